@@ -1,0 +1,6 @@
+namespace SelleZo.Sequence.Studio.Themes
+{
+    internal class SequenceThemeStylesheetsProvider : BaseThemeStylesheetsProvider
+    {
+    }
+}

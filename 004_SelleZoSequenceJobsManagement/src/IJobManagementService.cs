@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using System.ServiceModel;
+
+namespace SelleZo.Sequence.Jobs.Management
+{
+    /// <summary>
+    /// A service used to manage Sequence jobs.
+    /// </summary>
+    [ServiceContract(Namespace = Constants.JobManagementServiceAccessTokenHeaderNs)]
+    public interface IJobManagementService
+    {
+        /// <summary>
+        /// Gets all registered jobs.
+        /// </summary>
+        /// <returns>A list of <c>JobData</c> objects.</returns>
+        [OperationContract]
+        IEnumerable<JobData> GetJobs();
+
+        /// <summary>
+        /// Gets a single job by <c>Id</c>.
+        /// </summary>
+        /// <param name="jobId">The id of the job.</param>
+        /// <returns>A <c>JobData</c> object representing the job requested.</returns>
+        [OperationContract]
+        JobData GetJob(Guid jobId);
+
+        /// <summary>
+        /// Starts the specified job if it isn't already running.
+        /// </summary>
+        /// <param name="jobId">The id of the job to start.</param>
+        /// <returns>A <c>JobData</c> representing the request job.</returns>
+        [OperationContract]
+        JobData StartJob(Guid jobId);
+
+        /// <summary>
+        /// Stops the specified job if it is running.
+        /// </summary>
+        /// <param name="jobId">The id of the job to stop.</param>
+        /// <returns>A <c>JobData</c> representing the request job.</returns>
+        [OperationContract]
+        JobData StopJob(Guid jobId);
+    }
+}

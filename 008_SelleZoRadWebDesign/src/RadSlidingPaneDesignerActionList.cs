@@ -1,0 +1,47 @@
+using System.Web.UI.Design;
+using System.ComponentModel;
+using System.Web.UI.WebControls;
+using System.ComponentModel.Design;
+using SelleZo.Rad.Web.UI;
+
+namespace SelleZo.Rad.Web.Design
+{
+    /// <summary>
+    /// Sliding pane action list under the shared "Splitter" product. The learning center and skin
+    /// chooser are both turned off here.
+    /// </summary>
+    internal class RadSlidingPaneDesignerActionList : RadWebControlDesignerActionList
+    {
+        private RadSlidingPaneDesigner _designer;
+
+        public RadSlidingPaneDesignerActionList(RadSlidingPaneDesigner designer, IComponent component)
+            : base(designer, component)
+        {
+            this._designer = designer;
+        }
+
+        protected override string ProductName
+        {
+            get
+            {
+                return "Splitter";
+            }
+        }
+
+        protected override bool EnableLearningCenter
+        {
+            get
+            {
+                return false;
+            }
+        }
+
+        protected override bool EnableSkinChooser
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.IdentityModel.Protocols.OpenIdConnect;
+
+namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Messages
+{
+	class OpenIdConnectMessage : IMessage
+	{
+	}
+}

@@ -1,0 +1,6 @@
+namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.OpenIdRecommendation
+{
+	class Errors
+	{
+	}
+}

@@ -1,0 +1,56 @@
+using System;
+
+namespace SelleZo.Sequence.Jobs.Listeners.Email
+{
+	/// <summary>
+	/// Email listener job handler factory.
+	/// </summary>
+	public class EmailListenerJobHandlerFactory : IJobHandlerFactory
+	{
+		/// <summary>
+		/// Chooses the protocol handler for the job's command. Returns null when the protocol is
+		/// none of IMAP, POP3 or EWS.
+		/// </summary>
+		public IJobHandler GetHandler(JobExecutionContext executionContext)
+		{
+			IJobHandler jobHandler = null;
+
+			EmailListenerCommand command = executionContext.Definition.Command as EmailListenerCommand;
+			// The definition must carry an EmailListenerCommand; any other command type is
+			// rejected here.
+			if (command == null)
+			{
+				throw new ArgumentException("executionContext does not contain Definition of type " + typeof(EmailListenerCommand).FullName);
+			}
+
+			switch (command.Protocol)
+			{
+				//IMAP
+				case EmailProtocol.Imap:
+					jobHandler = new ImapEmailListenerJobHandler(executionContext.Definition, executionContext);
+					break;
+
+				//POP3
+				case EmailProtocol.Pop3:
+					jobHandler = new Pop3EmailListenerJobHandler(executionContext.Definition, executionContext);
+					break;
+
+				//EWS
+				case EmailProtocol.Ews:
+					jobHandler = new EwsEmailListenerJobHandler(executionContext.Definition, executionContext);
+					break;
+			}
+
+			return jobHandler;
+		}
+
+		/// <summary>
+		/// Assumes every handler it is given came from GetHandler, so the cast to
+		/// ListenerJobHandler&lt;MailMessage&gt; holds.
+		/// </summary>
+		public void ReleaseHandler(IJobHandler handler)
+		{
+			((ListenerJobHandler<MailMessage>)handler).Dispose();
+		}
+	}
+}

@@ -1,0 +1,88 @@
+using System;
+using SelleZo.Sequence.Configuration;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Diagnostics;
+using SelleZo.Sequence.Security;
+
+namespace SelleZo.Sequence.Activities
+{
+	/// <summary>
+	/// Represents base operational activity.
+	/// </summary>
+	[Serializable]
+	[DebuggingTypeDescriptionProvider(Cm.OperationalActivityDebuggingTypeDescriptionProvider)]
+	public abstract class OperationalActivity : DataBoundActivity, ICompensationTargetActivity, IGotoTargetActivity, ISecurableItem
+	{
+		public OperationalActivity()
+		{
+
+		}
+
+		/// <summary>
+		/// Indicates how workflow variables will be refreshed after the execution of the activity.
+		/// </summary>
+		[RsCategory("CmActivityBehaviorCategory")]
+		[RsDisplayNameAttribute("CmOperationalActivityWorkflowVariablesRefreshMode")]
+		public WorkflowVariableRefreshMode WorkflowVariablesRefreshMode
+		{
+			// Falls back to LocalSync when no value has been stored for this activity.
+			get { return Get("WorkflowVariablesRefreshMode", WorkflowVariableRefreshMode.LocalSync); }
+			set { Set("WorkflowVariablesRefreshMode", value); }
+		}
+
+		/// <summary>
+		/// The base version returns default(T), which is null for reference types, so callers must
+		/// handle a missing executor unless a derived class overrides this.
+		/// </summary>
+		protected internal virtual T GetExecutor<T>(object instance)
+		{
+			return default(T);
+		}
+
+		/// <summary>
+		/// The base instance is created first because the message instances are attached to it.
+		/// </summary>
+		protected internal override ActivityInstance CreateInstance(ActivityExecutionContext ctx)
+		{
+			ActivityInstance activityInstance = base.CreateInstance(ctx);
+
+			CreateMessageInstances(activityInstance);
+
+			return activityInstance;
+		}
+
+		protected virtual void CreateMessageInstances(ActivityInstance activityInstance)
+		{
+			// The cast goes through object because this class does not itself implement
+			// IMessageActivity; only a derived class that does will get messages.
+			IMessageActivity messageTarget = (object)this as IMessageActivity;
+
+			if (messageTarget == null)
+			{
+				return;
+			}
+
+			Message message = messageTarget.Message;
+
+			// No message instances are created when there is no message, when it is disabled, or
+			// when it is a popup.
+			if (message == null
+				|| !message.Enabled
+				|| message.Popup)
+			{
+				return;
+			}
+
+			// The trace call is guarded so the diagnostic work is skipped when information tracing
+			// is off.
+			if (DiagnosticUtility.Runtime.ShouldTraceInformation)
+			{
+				DiagnosticUtility.Runtime.MessageInstanceCreating(activityInstance);
+			}
+
+			message.CreateMessageInstances(activityInstance);
+		}
+	}
+}

@@ -1,0 +1,19 @@
+namespace SelleZo.Sequence.Data
+{
+	/// <summary>
+	/// Internal classification of database objects.
+	/// </summary>
+	internal enum DatabaseObjectType
+	{
+		Table,
+		View,
+		StoredProcedure,
+		UserDefinedFunction,
+		Trigger,
+		Index,
+		XmlSchemaCollection,
+		SqlAssembly,
+		UnresolvedEntity,
+		Synonym,
+	}
+}

@@ -1,0 +1,15 @@
+using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using System.Diagnostics.CodeAnalysis;
+
+namespace SelleZo.Sequence.Expressions.Compilation
+{
+	/// <summary>
+	/// Rewrites a parsed expression using the parse context; the aggregate attributes name the
+	/// normalizers that implement this.
+	/// </summary>
+	public interface IExpressionNormalizer
+    {
+        Expression Normalize(Expression expression, ExpressionParseContext context);
+    }
+}

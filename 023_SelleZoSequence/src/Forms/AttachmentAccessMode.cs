@@ -1,0 +1,16 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+
+namespace SelleZo.Sequence.Forms
+{
+	/// <summary>
+	/// Stored as a byte, so the order fixes the persisted values.
+	/// </summary>
+	[Serializable]
+    public enum AttachmentAccessMode : byte
+    {
+		Private,
+		Public,
+		Internal
+    }
+}

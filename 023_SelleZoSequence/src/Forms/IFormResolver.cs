@@ -1,0 +1,10 @@
+namespace SelleZo.Sequence.Forms
+{
+    /// <summary>
+    /// Provides the form to use.
+    /// </summary>
+    public interface IFormResolver
+    {
+		Form ResolveForm();
+    }
+}

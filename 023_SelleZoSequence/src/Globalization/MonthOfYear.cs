@@ -1,0 +1,23 @@
+using System.Diagnostics.CodeAnalysis;
+
+namespace SelleZo.Sequence.Globalization
+{
+	/// <summary>
+	/// Values run from 1 to 12, so zero is not a valid month.
+	/// </summary>
+	public enum MonthOfYear
+	{
+		January = 1,
+		February = 2,
+		March = 3,
+		April = 4,
+		May = 5,
+		June = 6,
+		July = 7,
+		August = 8,
+		September = 9,
+		October = 10,
+		November = 11,
+		December = 12
+	}
+}

@@ -1,0 +1,18 @@
+namespace SelleZo.Sequence.Runtime
+{
+    /// <summary>
+    /// Defines subscription missed messages behavior.
+    /// </summary>
+    public enum NotificationMissedMessagesBehaviorType
+    {
+        /// <summary>
+        /// Preserve missed messages when late subscriber is joined.
+        /// </summary>
+        PreserveMissedMessages = 0,
+        /// <summary>
+        /// Ignore missed messages when late subscriber is joined.
+        /// It is needed for the cases when executed observer does not require missed messages.
+        /// </summary>
+        IgnoreMissedMessages = 1,
+    }
+}

@@ -1,0 +1,18 @@
+using SelleZo.Sequence.Design.Services;
+
+namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions {
+    /// <summary>
+    /// The name "AnalyticsPublishDesigner" must match the one used by
+    /// PublishDesignerOptionUtilityService.
+    /// </summary>
+    public class PublishDesignerOptionService : DesignerOptionServiceBase {
+
+        public PublishDesignerOptionService()
+            : base("AnalyticsPublishDesigner") {
+        }
+        
+        protected override DesignerOptions CreateDesignerOption() {
+            return new PublishDesignerOptions();
+        }
+    }
+}

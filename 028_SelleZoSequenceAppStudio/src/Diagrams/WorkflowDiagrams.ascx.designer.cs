@@ -1,0 +1,6 @@
+namespace SelleZo.Sequence.AppStudio.Diagrams {
+    
+    
+    public partial class WorkflowDiagrams {
+    }
+}

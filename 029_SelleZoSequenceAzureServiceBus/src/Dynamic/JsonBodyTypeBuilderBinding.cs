@@ -1,0 +1,26 @@
+namespace SelleZo.Sequence.AzureServiceBus.Dynamic
+{
+    using SelleZo.Sequence.Dynamic;
+    using SelleZo.Sequence.ComponentModel;
+    using SelleZo.Sequence.Expressions;
+    using System.Security.Principal;
+    using System.Xml.Serialization;
+
+
+    /// <summary>
+    /// Same storage as the string binding; only the expression format changes to JSON.
+    /// </summary>
+    public class JsonBodyTypeBuilderBinding : StringBodyTypeBuilderBinding
+    {
+        public JsonBodyTypeBuilderBinding(Binding parent)
+            : base(parent)
+        { }
+
+        [SqExpression(Format = SqExpressionFormat.Json)]
+        public override string Body
+        {
+            get { return base.Body; }
+            set { base.Body = value; }
+        }
+    }
+}

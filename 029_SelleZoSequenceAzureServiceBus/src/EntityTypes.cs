@@ -1,0 +1,11 @@
+namespace SelleZo.Sequence.AzureServiceBus
+{
+    /// <summary>
+    /// Chooses whether a message targets a queue or a topic.
+    /// </summary>
+    public enum EntityTypes
+    {
+        Queue,
+        Topic
+    }
+}

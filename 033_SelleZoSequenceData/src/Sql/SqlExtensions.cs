@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data.Common;
+using System.Data.SqlClient;
+
+namespace SelleZo.Sequence.Data.Sql
+{
+    internal static class SqlExtensions
+    {
+        /// <summary>
+        /// Copies the strings in the collection's own order; an empty collection gives an empty
+        /// array.
+        /// </summary>
+        internal static string[] ToArray(this StringCollection stringCollection)
+        {
+            List<string> list = new List<string>();
+            foreach (string st in stringCollection)
+            {
+                list.Add(st);
+            }
+            return list.ToArray();
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.DataStreams.Design.Web;
+
+namespace SelleZo.Sequence.DataStreams.Design.Web
+{
+	public class DashboardWebDesigner : SelleZo.Sequence.Design.Web.WorkflowElementWebDesigner<Dashboard>
+	{
+		/// <summary>
+		/// Only the owner definition window has a view; any other type returns null.
+		/// </summary>
+		public override object GetView(WebDesignerWindowType viewType)
+		{
+			if (viewType == WebDesignerWindowType.OwnerDefinition)
+			{
+				return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Dashboards/DashboardDefinitionWindowView.ascx");
+			}
+
+			return null;
+		}
+	}
+}

@@ -1,0 +1,3 @@
+namespace SelleZo.Sequence.DataStreams.Design.Web
+{
+}

@@ -1,0 +1,20 @@
+using SelleZo.Sequence.Design.Web.UI.Extensions.DataModel;
+
+namespace SelleZo.Sequence.DataStreams.Design.Web
+{
+    /// <summary>
+    /// Represents the web tools designer in a web site for showing a custom entity data model in the tree view, and then convert to (.net) domain entity
+    /// </summary>
+    public sealed class DataStreamEntityDataModelWebDesigner : EntityDataModelWebDesigner
+    {
+        /// <summary>
+        /// Gets the allowed entities kinds returned by the designer when used as a filter.
+        /// </summary>
+        protected override EntityQueryAllowedTypeKind AllowedEntityQueryTypeKind
+        {
+            // Only EDM entity types, CLR entity types and EDM complex types are offered when the
+            // designer acts as a filter.
+            get { return EntityQueryAllowedTypeKind.EdmEntityType | EntityQueryAllowedTypeKind.ClrEntityType | EntityQueryAllowedTypeKind.EdmComplexType; }
+        }
+    }
+}

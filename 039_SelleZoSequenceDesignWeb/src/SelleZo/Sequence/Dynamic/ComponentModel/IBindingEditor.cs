@@ -1,0 +1,10 @@
+namespace SelleZo.Sequence.Dynamic.ComponentModel
+{
+	/// <summary>
+	/// Base for binding editors, exposing the topmost binding.
+	/// </summary>
+	interface IBindingEditor
+	{
+		Binding RootBinding { get; }
+	}
+}

@@ -1,0 +1,14 @@
+namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
+{
+    public class StopSharingActivityDesigner : ActivityDesigner
+    {
+        /// <summary>
+        /// Loads the stop-sharing wizard control through the host's control loader on each call.
+        /// </summary>
+        public override IWorkflowElementWizardView<Sequence.ActivityModel.Activity> GetWizardView()
+        {
+            return (ActivityWizardView)(Host.GetService<IControlLoaderService>().
+                       LoadControl("~/Web/UI/Activities/AccessControl/StopSharingActivityWizard.ascx"));
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleZo.Sequence.Design.Web.UI.CodeEditor
+{
+    public partial class CodeEditorControl
+    {
+        protected CodeTextBox RuleConditionEditor;
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleZo.Sequence.Design.Web.UI.Deployment
+{
+	public partial class SolutionVersionManagement
+	{
+		protected global::SelleZo.Sequence.Design.Web.UI.WebControls.WizardForm WizardForm;
+	}
+}

@@ -1,0 +1,41 @@
+namespace SelleZo.Sequence.Design.Web.UI.Editors
+{
+    using System;
+    using System.ComponentModel;
+    using System.Linq;
+    using System.Collections.Generic;
+    using System.Data;
+    using System.Globalization;
+    using SelleZo.Sequence.Web;
+
+    public class LanguageWebUITypeEditor : CultureInfoWebUITypeEditor
+    {
+        public override object CreateValueControl(ITypeDescriptorContext context)
+        {
+            var value = new LanguagePropertyGridItem(context);
+            return value;
+        }
+
+        internal class LanguagePropertyGridItem : CultureInfoPropertyGridItem
+        {
+            public LanguagePropertyGridItem(ITypeDescriptorContext context) : base(context) { }
+
+            protected override IEnumerable<CultureInfo> GetCultures()
+            {
+                var engine = (SelleZo.Sequence.Runtime.IServiceProviderEx)WorkflowEngineHttpModule.Engine;
+                var wds = engine.GetService<SelleZo.Sequence.Runtime.IWorkflowDefinitionService>();
+                DataTable cultures;
+
+                wds.DataManager.GetDataTable(new Guid("4D72F024-7C31-484a-A82E-C17B0D753132"), out cultures);
+
+                var value = from r in cultures.AsEnumerable()
+                            select SelleZo.Sequence.Globalization.GlobalizationInfo.CreateCulture(r.Field<string>("fldCulture"))
+                            into c
+                            orderby c.DisplayName
+                            select c;
+
+                return value;
+            }
+        }
+    }
+}

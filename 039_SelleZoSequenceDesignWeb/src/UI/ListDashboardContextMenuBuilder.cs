@@ -1,0 +1,31 @@
+using SelleZo.Rad.Web.UI;
+using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+using SelleZo.Sequence.Utility;
+using System.Web;
+using System.Web.Hosting;
+using System.Xml.Linq;
+
+namespace SelleZo.Sequence.Design.Web.UI
+{
+    /// <summary>
+    /// Context menus for the administration list dashboard, built from AdministrationMenus.xml.
+    /// </summary>
+    class ListDashboardContextMenuBuilder : AdministrationContextMenuBuilder<AdministrationListContextMenu>
+    {
+        private static XDocument ReadMenuXml()
+        {
+            using (var read =
+                    XmlReaderUtil.CreateSafeXmlReader(
+                        HostingEnvironment.MapPath("~/Administration/Resources/Administration/Menus/AdministrationMenus.xml")))
+            {
+                return XDocument.Load(read);
+            }
+        }
+
+        /// <summary>
+        /// Loaded once per builder instance, when the builder is constructed.
+        /// </summary>
+        internal override XDocument ContextMenusXDocument { get; } = ReadMenuXml();
+    }
+}

@@ -1,0 +1,31 @@
+namespace SelleZo.Sequence.Design.Web.UI.Security
+{
+    public partial class AccessControlRoles
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlElement HtmlTag;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl body;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl mainContainer;
+
+        protected global::SelleZo.Rad.Web.UI.RadScriptManager RadScriptManager;
+
+        protected global::SelleZo.Rad.Web.UI.RadWindow ExportRadWindow;
+
+        protected global::SelleZo.Sequence.Design.Web.UI.WebControls.WizardForm ExportWizardForm;
+
+        protected global::SelleZo.Sequence.Design.Web.UI.WebControls.WizardTemplatedPage ExportWizardPage;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl gridTitle;
+
+        protected global::System.Web.UI.WebControls.Label tableNameLabel;
+
+        protected global::System.Web.UI.WebControls.Image ExportImage;
+
+        protected global::SelleZo.Rad.Web.UI.RadGrid RolesTableGridView;
+
+        protected global::SelleZo.Sequence.Forms.Web.UI.Controls.Button addButton;
+    }
+}

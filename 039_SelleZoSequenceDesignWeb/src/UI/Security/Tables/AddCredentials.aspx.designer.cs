@@ -1,0 +1,9 @@
+namespace SelleZo.Sequence.Design.Web.UI.Security.Tables
+{
+    public partial class AddCredentials
+    {
+        protected global::System.Web.UI.WebControls.Label lblTableName;
+
+        protected RunAsEditor CredentialControl;
+    }
+}

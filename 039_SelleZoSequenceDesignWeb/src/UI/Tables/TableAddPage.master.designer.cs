@@ -1,0 +1,29 @@
+namespace SelleZo.Sequence.Design.Web.UI.Tables
+{
+    public partial class TableAddPage
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlElement HtmlTag;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder head;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl body;
+
+        protected global::System.Web.UI.HtmlControls.HtmlForm AddForm;
+
+        protected global::SelleZo.Rad.Web.UI.RadScriptManager ScriptManager;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder titleHolder;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder fieldsHolder;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder rightButtonsHolder;
+
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl pageFooter;
+
+        protected global::SelleZo.Sequence.Forms.Web.UI.Controls.Button btnAdd;
+
+        protected global::SelleZo.Sequence.Forms.Web.UI.Controls.Button btnCancel;
+
+        protected global::System.Web.UI.WebControls.ContentPlaceHolder leftButtonsHolder;
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelleZo.Sequence.Design.Web
+{
+    /// <summary>
+    /// Workflow root designer for web design scenarios.
+    /// </summary>   
+    public class WorkflowWebRootDesigner : WorkflowElementWebRootDesigner<Runtime.Workflow>
+    {
+    }
+}

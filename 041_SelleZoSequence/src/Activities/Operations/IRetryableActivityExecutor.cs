@@ -1,0 +1,11 @@
+namespace SelleZo.Sequence.Activities.Operations
+{
+    /// <summary>
+    /// CanRetry reports whether Retry is allowed.
+    /// </summary>
+    public interface IRetryableActivityExecutor
+    {
+        bool CanRetry();
+        void Retry();
+    }
+}

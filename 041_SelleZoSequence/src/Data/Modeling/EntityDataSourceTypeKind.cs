@@ -1,0 +1,13 @@
+namespace SelleZo.Sequence.Data.Modeling;
+
+/// <summary>
+/// Kinds of source an entity's data can come from.
+/// </summary>
+public enum EntityDataSourceTypeKind
+{
+	Table,
+	StoredProcedure,
+	SqlQuery,
+	Service,
+	File
+}

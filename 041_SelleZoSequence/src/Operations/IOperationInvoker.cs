@@ -1,0 +1,9 @@
+namespace SelleZo.Sequence.Operations;
+
+/// <summary>
+/// Runs an operation for a context.
+/// </summary>
+public interface IOperationInvoker
+{
+	void Invoke(OperationContext operationContext);
+}

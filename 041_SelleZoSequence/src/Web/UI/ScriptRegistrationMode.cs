@@ -1,0 +1,10 @@
+namespace SelleZo.Sequence.Web.UI;
+
+/// <summary>
+/// Startup registers a script to run at startup.
+/// </summary>
+public enum ScriptRegistrationMode
+{
+	Default,
+	Startup
+}

@@ -1,0 +1,46 @@
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Design.Web;
+using SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Activities;
+using SelleZo.Sequence.Design.Web.UI.Extensions;
+
+namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
+{
+    /// <summary>
+    /// Defines the web designer interface for form activity derived classes.
+    /// </summary>
+    public sealed class FormActivityWebDesigner : WorkflowElementWebDesigner<Activity>
+    {
+        #region Constructor
+
+        public FormActivityWebDesigner()
+            : base()
+        {
+        }
+
+        #endregion
+
+        #region IActivityWebDesigner
+
+        /// <summary>
+        /// Window opens the form definition editor, and DialogWindow opens the form activity
+        /// wizard.
+        /// </summary>
+        public override object GetView(WebDesignerWindowType viewType)
+        {
+            switch (viewType)
+            {
+                case WebDesignerWindowType.Window:
+                    return Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/UXStudio/FormDefinitionWindowView.ascx");
+
+                case WebDesignerWindowType.DialogWindow:
+                    return Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/Extensions/Forms/Activities/FormActivityWizard.ascx");
+
+                default:
+                    // Any other window type has no view, and callers get null.
+                    return null;
+            }
+        }
+
+        #endregion
+    }
+}

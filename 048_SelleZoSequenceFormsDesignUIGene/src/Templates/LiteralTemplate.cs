@@ -1,0 +1,33 @@
+using System.CodeDom.Compiler;
+
+using SelleZo.Sequence.Forms.Design.UIGeneration;
+using SelleZo.Sequence.Forms.Design;
+
+using SelleZo.Sequence.Forms.Design.UIGeneration.Templates;
+
+using SelleZo.Sequence.Data.Modeling;
+
+namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
+{
+    [GeneratedCodeAttribute("Microsoft.VisualStudio.TextTemplating", "14.0.0.0")]
+    public class LiteralTemplate : UIGenerator
+    {
+        public override string TransformText()
+        {
+            UIGenerationContext g = (UIGenerationContext)Session["UIGenerationContext"];
+            
+            var property = g.Property;
+            var controlId = g.DefineControl(property.Name);
+            
+            Write("<asp:Literal runat=\"server\" ID=\"");
+            Write(ToStringHelper.ToStringWithCulture(controlId));
+            Write("\" Mode=\"Encode\"></asp:Literal>\r\n<sq:BindableControl runat=\"server\" TargetControlID=\"");
+            Write(ToStringHelper.ToStringWithCulture(controlId));
+            Write("\" DataField=\"");
+            Write(ToStringHelper.ToStringWithCulture(HtmlAttributeEncode(property.EntityProperty.Name)));
+            Write("\"></sq:BindableControl>");
+            
+            return this.GenerationEnvironment.ToString();
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using SelleZo.Sequence.Data.Modeling;
+
+namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
+{
+    public class RadioButtonListTemplateInfo : PropertyUIGeneratorInfo<RadioButtonListTemplate>
+    {
+        public override Guid Id
+        {
+            get { return Constants.RadioButtonListTemplateId; }
+        }
+
+        public override string DisplayName
+        {
+            get { return "RadioButton"; }
+        }
+
+        public override Type ControlType
+        {
+            get { return typeof(Web.UI.Controls.RadioButtonList); }
+        }
+
+        public override bool IsApplicable(EntityProperty property, ITemplateUIGeneratorInfo templateInfo)
+        {
+			// Only Value kinds qualify. Outside RelatedDetails mode the property must be an
+			// association, because the template casts its Association to EntityAssociation.
+			if (property.TypeKind != EntityTypeKind.Value ||
+				templateInfo.Mode != UIGenerationMode.RelatedDetails && !property.IsAssociation)
+				return false;
+
+			return true;
+        }
+    }
+}

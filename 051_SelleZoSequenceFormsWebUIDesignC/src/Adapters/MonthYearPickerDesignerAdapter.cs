@@ -1,0 +1,25 @@
+using System.ComponentModel.Design;
+using SelleZo.Rad.Web.Design.Adapters;
+using SelleZo.Rad.Web.UI;
+using SelleZo.Sequence.Forms.Design;
+using SelleZo.Sequence.Forms.Design.Adapters;
+using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+using System.Web.UI;
+
+namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
+{
+    /// <summary>
+    /// Adds nothing to RadMonthYearPickerDesignerAdapter. Month-year picker design-time behaviour
+    /// is inherited as is.
+    /// </summary>
+    public class MonthYearPickerDesignerAdapter : RadMonthYearPickerDesignerAdapter
+    {
+        public MonthYearPickerDesignerAdapter(Control control, IFormElement element, DesignerRegionAdapter regionAdapter)
+            : base(control, element, regionAdapter)
+        {
+                
+        }
+
+     
+    }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel.Design;
+using SelleZo.Sequence.Forms.Design;
+using System.Web.UI;
+using System.Web.UI.Design;
+using System.Web.UI.Design.WebControls;
+using System.Web.UI.WebControls;
+using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+using SelleZo.Sequence.Forms.Design.Adapters;
+
+namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
+{
+    /// <summary>
+    /// Builds a MonthYearPickerDesignerAdapter from the control, the element and the parent region.
+    /// The designer host argument is ignored by this provider.
+    /// </summary>
+    public class MonthYearPickerDesignerAdapterProvider : FormElementDesignerProvider 
+    {
+        public override FormElementDesigner CreateFormElementDesigner(IDesignerHost designerHost, Control control, IFormElement element, DesignerRegionAdapter parentRegionAdapter)
+        {
+            return new MonthYearPickerDesignerAdapter(control, element, parentRegionAdapter);
+        }
+    }
+}

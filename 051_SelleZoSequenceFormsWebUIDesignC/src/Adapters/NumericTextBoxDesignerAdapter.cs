@@ -1,0 +1,25 @@
+using System.ComponentModel.Design;
+using SelleZo.Rad.Web.Design.Adapters;
+using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.Texts;
+using SelleZo.Sequence.Forms.Design;
+using SelleZo.Sequence.Forms.Design.Adapters;
+using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+using System.Web.UI;
+
+namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
+{
+    /// <summary>
+    /// Adds nothing to RadNumericTextBoxDesignerAdapter. Basic settings for numeric inputs come
+    /// entirely from that base adapter.
+    /// </summary>
+    public class NumericTextBoxDesignerAdapter  : RadNumericTextBoxDesignerAdapter
+    {
+        public NumericTextBoxDesignerAdapter(Control control, IFormElement element, DesignerRegionAdapter regionAdapter)
+            : base(control, element, regionAdapter)
+        {
+
+        }
+     
+    }
+}

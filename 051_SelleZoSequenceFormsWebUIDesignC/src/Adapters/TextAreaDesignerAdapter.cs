@@ -1,0 +1,20 @@
+using SelleZo.Rad.Texts;
+using SelleZo.Rad.Web.Design.Adapters;
+using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.Texts;
+using SelleZo.Sequence.Forms.Design;
+
+namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
+{
+    /// <summary>
+    /// Text area elements reuse the text box adapter's behaviour unchanged. The control type is
+    /// fully qualified here because System.Web.UI is not imported.
+    /// </summary>
+    public class TextAreaDesignerAdapter : RadTextBoxDesignerAdapter
+    {
+        public TextAreaDesignerAdapter(System.Web.UI.Control control, IFormElement element, DesignerRegionAdapter regionAdapter)
+            : base(control, element, regionAdapter)
+        { 
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using System.ComponentModel.Design;
+using SelleZo.Rad.Texts;
+using SelleZo.Rad.Web.Design.Adapters;
+using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.Texts;
+using SelleZo.Sequence.Forms.Design;
+using SelleZo.Sequence.Forms.Design.Adapters;
+using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+using System.Web.UI;
+
+namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
+{
+    /// <summary>
+    /// Adds nothing to RadTextBoxDesignerAdapter, the same base used by TextAreaDesignerAdapter, so
+    /// both share text box settings.
+    /// </summary>
+    public class TextBoxDesignerAdapter  : RadTextBoxDesignerAdapter
+    {
+        public TextBoxDesignerAdapter(Control control, IFormElement element, DesignerRegionAdapter regionAdapter)
+            : base(control, element, regionAdapter)
+        {
+
+        }
+     
+    }
+}

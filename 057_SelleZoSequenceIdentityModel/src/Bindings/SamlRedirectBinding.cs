@@ -1,0 +1,76 @@
+namespace SelleZo.Sequence.IdentityModel.Bindings
+{
+    using System.Web;
+    using System.Xml;
+    using global::ComponentSpace.SAML2.Profiles.SSOBrowser;
+    using global::ComponentSpace.SAML2.Profiles.SingleLogout;
+    using SelleZo.Sequence.IdentityModel.Utils;
+
+    /// <summary>
+    /// HTTP-Redirect binding: SAML messages travel in the query string.
+    /// </summary>
+    internal class SamlRedirectBinding : SamlBinding
+    {
+        public override void ReceiveResponse(HttpRequestBase request, out XmlElement samlResponseXml, out string relayState)
+        {
+            // Login responses are only read through the POST binding. Calling this always throws.
+            throw new System.InvalidOperationException();
+        }
+
+        public override void SendLogoutRequest(
+            HttpResponseBase response,
+            IPartnerIdentityProviderOptions idp, 
+            XmlElement logoutRequestXml, 
+            string singleLogoutServiceUrl, 
+            string relayState) 
+        {
+            SingleLogoutService.SendLogoutRequestByHTTPRedirect(response, singleLogoutServiceUrl, logoutRequestXml, relayState);
+        }
+
+        public override void RecieveLogoutResponse(HttpRequestBase request, out XmlElement samlResponseXml, out string relayState)
+        {
+            bool isSigned;
+            SingleLogoutService.ReceiveLogoutResponseByHTTPRedirect(request, out samlResponseXml, out relayState, out isSigned);
+        }
+
+        public override void ReceiveLogoutMessage(
+            HttpRequestBase request,
+            out XmlElement samleResponseXml, 
+            out string relayState, 
+            out bool isRequest, 
+            out bool? isSigned)
+        {
+            bool signed;
+            SingleLogoutService.ReceiveLogoutMessageByHTTPRedirect(request, out samleResponseXml, out relayState, out isRequest, out signed);
+            // Converts the library's plain bool into the nullable form shared with the POST
+            // binding, where null means not reported.
+            isSigned = signed;
+        }
+
+        public override bool CanUnbind(HttpRequestBase request)
+        {
+            // Checks only the query string, for any HTTP method.
+            return request.QueryString["SAMLRequest"] != null || request.QueryString["SAMLResponse"] != null;
+        }
+
+        protected override bool ShouldSignAuthnRequest(IPartnerIdentityProviderOptions idp)
+        {
+            // Same rule as the base class: follows the provider's SignAuthnRequest setting.
+            return idp.SignAuthnRequest;
+        }
+
+        protected override void SendLoginRequest(
+            HttpRequestBase request,
+            HttpResponseBase response,
+            IPartnerIdentityProviderOptions idp,
+            string idpURL,
+            string relayState, 
+            XmlElement authnRequestXml)
+        {
+            // The SP private key is passed on every redirect login, whatever SignAuthnRequest
+            // says. CreateAuthnRequest may also have signed the XML itself.
+            System.Security.Cryptography.X509Certificates.X509Certificate2 spSigningCert = CertificateHelper.GetLocalServiceProviderSignatureCertificate(idp);
+            ServiceProvider.SendAuthnRequestByHTTPRedirect(response, idpURL, authnRequestXml, relayState, spSigningCert.PrivateKey);
+        }
+    }
+}

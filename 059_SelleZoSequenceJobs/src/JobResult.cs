@@ -1,0 +1,13 @@
+namespace SelleZo.Sequence.Jobs
+{
+    /// <summary>
+    /// Outcome of a job run, stored as the last run result.
+    /// </summary>
+    public enum JobResult
+    {
+        Unknown,
+        Succeeded,
+        Canceled,
+        Faulted,
+    }
+}

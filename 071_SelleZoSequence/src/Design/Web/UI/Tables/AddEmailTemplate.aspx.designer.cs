@@ -1,0 +1,9 @@
+namespace SelleZo.Sequence.Design.Web.UI.Tables
+{
+    public partial class AddEmailTemplate
+    {
+        protected global::System.Web.UI.WebControls.Label lblTableName;
+
+        protected global::SelleZo.Sequence.Net.Email.Design.Web.UI.EmailTemplateEditor EmailTemplateEditorControl;
+    }
+}

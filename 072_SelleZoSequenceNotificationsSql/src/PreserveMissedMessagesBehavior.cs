@@ -1,0 +1,18 @@
+namespace SelleZo.Sequence.Notifications.Sql
+{
+    using System.Data.SqlClient;
+    using SelleZo.Sequence.Runtime;
+
+    internal sealed class PreserveMissedMessagesBehavior : IMissedMessagesBehavior
+    {
+        public NotificationMissedMessagesBehaviorType BehaviorType => NotificationMissedMessagesBehaviorType.Preserve;
+
+        public void ConnectionOpened(SqlConnection connection)
+        {
+        }
+
+        public void ConnectionLost()
+        {
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelleZo.Sequence.Runtime.Web.UI
+{
+    public partial class ProcessRecord : PortalBasePage
+    {
+
+    }
+}

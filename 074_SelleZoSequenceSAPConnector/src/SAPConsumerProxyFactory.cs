@@ -1,0 +1,127 @@
+using SelleZo.Sequence.Dynamic;
+using System;
+using System.Collections.Generic;
+
+namespace SelleZo.Sequence.SAPConnector
+{
+    /// <summary>
+    /// Builds proxies for one consumer and caches a formatter and instance provider per proxy type,
+    /// shared by every proxy of that type.
+    /// </summary>
+    internal sealed class SAPConsumerProxyFactory : DynamicProxyFactory
+    {
+        #region Private Fields
+
+        private SAPConsumerProxyReflector reflector;
+        /// <summary>
+        /// Read outside the lock in CreateProxy and written only inside it.
+        /// </summary>
+        private Dictionary<Type, SAPConsumerProxyCachedData> cache;
+        private string connectionName;
+
+        #endregion
+
+        #region Class SAPConsumerProxyCachedData
+
+        private sealed class SAPConsumerProxyCachedData
+        {
+            #region Private Fields
+
+            private IDynamicProxyBehavior formatter;
+            private IDynamicProxyInstanceProvider instanceProvider;
+
+            #endregion
+
+
+            #region Instance Construction
+
+            internal SAPConsumerProxyCachedData(IDynamicProxyBehavior formatter, IDynamicProxyInstanceProvider instanceProvider)
+            {
+                this.formatter = formatter;
+                this.instanceProvider = instanceProvider;
+            }
+
+            #endregion
+
+
+            #region Internal Properties
+            internal IDynamicProxyBehavior Formatter
+            {
+                get { return formatter; }
+            }
+
+            internal IDynamicProxyInstanceProvider InstanceProvider
+            {
+                get { return instanceProvider; }
+            }
+            #endregion
+        }
+
+        #endregion
+
+        #region Instance Construction
+
+        internal SAPConsumerProxyFactory(DynamicProxyTypeResolver typeResolver, String connectionName) : base(typeResolver)
+        {
+            this.connectionName = connectionName;
+            cache = new Dictionary<Type, SAPConsumerProxyCachedData>();
+        }
+
+        #endregion
+
+        #region Internal Properties
+
+        internal String ConnectionName
+        {
+            get { return connectionName; }
+        }
+
+        #endregion
+
+        #region Protected Methods
+
+        protected override DynamicProxyReflector CreateReflector(DynamicProxyTypeResolver typeResolver)
+        {
+            // Kept in a field as well as returned, so the factory holds the reflector it created.
+            reflector = new SAPConsumerProxyReflector(this, typeResolver);
+            return reflector;
+        }
+
+        protected override DynamicProxy CreateProxy(Type proxyType)
+        {
+            DynamicProxySettings settings = new DynamicProxySettings();
+
+            // One-way calls are off; formatting is on so the XML formatter below takes effect, and
+            // instances are released after use.
+            settings.SupportsOneWayMethod = false;
+            settings.SupportsFormatting = true;
+            settings.ShouldReleaseInstance = true;
+            
+            DynamicProxy proxy = new SAPConsumerProxy(proxyType, this, settings);
+
+            SAPConsumerProxyCachedData cachedData;
+
+            // The first lookup avoids the lock on the common hit; the second, under the lock,
+            // stops two threads both creating and storing an entry for the same type.
+            if (cache.TryGetValue(proxyType, out cachedData) == false)
+            {
+                lock (this)
+                {
+                    if (cache.TryGetValue(proxyType, out cachedData) == false)
+                    {
+                         cachedData = new SAPConsumerProxyCachedData(new XmlDynamicMethodFormatBehavior(proxyType), new SAPConsumerProxyInstanceProvider(proxyType));
+                         cache[proxyType] = cachedData;
+                    }
+                }
+            }
+            
+            // The cached formatter is shared, but each proxy gets a new binding extension.
+            proxy.Behaviors.Add(cachedData.Formatter);
+            proxy.Extensions.Add(new SAPConsumerBindingExtension(this, cachedData.InstanceProvider));
+
+            return proxy;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
+{
+    public partial class SAPConnectionStringWizard
+    {
+        protected global::SelleZo.Sequence.Design.Web.UI.WebControls.WizardForm WizardForm;
+
+        protected global::SelleZo.Sequence.Design.Web.UI.WebControls.WizardTemplatedPage ConnectionStringPage;
+    }
+}

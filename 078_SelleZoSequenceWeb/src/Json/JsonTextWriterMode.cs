@@ -1,0 +1,11 @@
+namespace SelleZo.Sequence.Web.Json
+{
+    /// <summary>
+    /// Selects whether output is strict JSON or JavaScript syntax.
+    /// </summary>
+    public enum JsonTextWriterMode
+    {
+        Json,
+        JavaScript
+    }
+}

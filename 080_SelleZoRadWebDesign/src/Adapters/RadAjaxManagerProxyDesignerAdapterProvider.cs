@@ -1,0 +1,21 @@
+using System.ComponentModel.Design;
+using System.Web.UI;
+using SelleZo.Sequence.Forms.Design;
+
+namespace SelleZo.Rad.Web.Design.Adapters
+{
+    public class RadAjaxManagerProxyDesignerAdapterProvider : FormElementDesignerProvider
+    {
+        public RadAjaxManagerProxyDesignerAdapterProvider()
+        { }
+
+        /// <summary>
+        /// Builds a new proxy adapter on every call and passes the parent region adapter on
+        /// unchanged.
+        /// </summary>
+        public override FormElementDesigner CreateFormElementDesigner(IDesignerHost designerHost, Control control, IFormElement element, DesignerRegionAdapter parentRegionAdapter)
+        {
+            return new RadAjaxManagerProxyDesignerAdapter(control, element, parentRegionAdapter);
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.ComponentModel.Design;
+using System.Web.UI;
+using SelleZo.Sequence.Forms.Design;
+
+namespace SelleZo.Rad.Web.Design.Adapters
+{
+    public class RadButtonDesignerAdapterProvider : FormElementDesignerProvider
+    {
+        public RadButtonDesignerAdapterProvider()
+        { }
+
+        /// <summary>
+        /// Builds a new button adapter on every call and passes the parent region adapter on as its
+        /// region.
+        /// </summary>
+        public override FormElementDesigner CreateFormElementDesigner(IDesignerHost designerHost, Control control, IFormElement element, DesignerRegionAdapter parentRegionAdapter)
+        {
+            return new RadButtonDesignerAdapter(control, element, parentRegionAdapter);
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections;
+using System.Web.UI;
+using SelleZo.Sequence.Forms.Design;
+
+namespace SelleZo.Rad.Web.Design.Adapters
+{
+    public class RadNumericTextBoxDesignerAdapter : RadWebControlDesignerAdapter
+    {
+        public RadNumericTextBoxDesignerAdapter(Control control, IFormElement element, DesignerRegionAdapter regionAdapter) :
+            base(control, element, regionAdapter)
+        { }
+
+        protected override void FilterBasicProperties(IDictionary properties)
+        {
+            // Keeps the base list, then adds EmptyMessage and ReadOnly beside the common state
+            // properties, with spaced forms for two-word names.
+            base.FilterBasicProperties(properties);
+
+            MarkAsBasicUIProperty("EmptyMessage", "Empty Message", properties);
+            MarkAsBasicUIProperty("Enabled", properties);
+            MarkAsBasicUIProperty("ReadOnly", "Read Only", properties);
+            MarkAsBasicUIProperty("TabIndex", "Tab Index", properties);
+            MarkAsBasicUIProperty("ToolTip", properties);
+            MarkAsBasicUIProperty("Visible", properties);
+        }
+    }
+}

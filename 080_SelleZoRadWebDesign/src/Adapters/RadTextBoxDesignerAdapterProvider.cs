@@ -1,0 +1,22 @@
+using System.ComponentModel.Design;
+using System.Web.UI;
+using SelleZo.Sequence.Forms.Design;
+
+namespace SelleZo.Rad.Web.Design.Adapters
+{
+    public class RadTextBoxDesignerAdapterProvider : FormElementDesignerProvider
+    {
+        public RadTextBoxDesignerAdapterProvider()
+        {
+        }
+
+        /// <summary>
+        /// Builds a new text box adapter on every call and passes the parent region adapter on as
+        /// its region.
+        /// </summary>
+        public override FormElementDesigner CreateFormElementDesigner(IDesignerHost designerHost, Control control, IFormElement element, DesignerRegionAdapter parentRegionAdapter)
+        {
+            return new RadTextBoxDesignerAdapter(control, element, parentRegionAdapter);
+        }
+    }
+}

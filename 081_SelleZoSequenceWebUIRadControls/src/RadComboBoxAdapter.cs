@@ -1,0 +1,114 @@
+using SelleZo.Rad.Web.UI;
+
+using SelleZo.Sequence.Data.Modeling;
+
+using System;
+using System.Collections;
+
+using System.Diagnostics.CodeAnalysis;
+
+namespace SelleZo.Sequence.Web.UI.RadControls
+{
+    /// <summary>
+    /// Binds a combo box either to a plain value or, for single-key associations, to the key with
+    /// the display text kept beside it.
+    /// </summary>
+    [SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly")]
+    public sealed class RadComboBoxAdapter : BindableControlAdapter<RadComboBox>
+    {
+
+        public RadComboBoxAdapter(RadComboBox control) : base(control) { }
+
+        protected internal override void SetValues(EntityProperty property, BindingContext bindingContext)
+        {
+            BindingValue bindingValue0 = null;
+
+            if (property.TypeKind == EntityTypeKind.Array || property.TypeKind == EntityTypeKind.Entity)
+            {
+                var ea = property.Association;
+                // Composite keys are not supported; with more than one key member nothing is
+                // selected.
+                if (ea.KeyMembers.Count == 1)
+                {
+                    if (base.Control.EnableAutomaticLoadOnDemand || base.Control.EnableLoadOnDemand)
+                    {
+                        // In load-on-demand mode the items may not be loaded yet, so the display
+                        // text is set directly, but only when the box shows no text already.
+                        if (string.IsNullOrEmpty(base.Control.Text) && ea.DisplayMember != null)
+                        {
+                            base.Control.Text = base.GetFormattedValue(ea.DisplayMember, bindingContext);
+                        }
+                    }
+                    bindingValue0 = base.GetBindingValue(ea.KeyMembers[0], bindingContext);
+                }
+            }
+            else
+            {
+                bindingValue0 = base.GetBindingValue(property, bindingContext);
+            }
+
+            // An empty value leaves the current selection in place.
+            if (bindingValue0 != null && !bindingValue0.IsEmpty)
+            {
+                base.Control.SelectedValue = bindingValue0.Value.ToString();
+            }
+        }
+
+        protected internal override void SetValues(string dataField, Type dataType, BindingContext bindingContext)
+        {
+            BindingValue bindingValue0 = base.GetBindingValue(dataField, dataType, bindingContext);
+
+            if (bindingValue0 != null && !bindingValue0.IsEmpty)
+            {
+                base.Control.SelectedValue = bindingValue0.Value.ToString();
+            }
+        }
+
+        protected internal override void ExtractValues(IDictionary dictionary, EntityProperty property, BindingContext bindingContext)
+        {
+            if (property.TypeKind == EntityTypeKind.Array || property.TypeKind == EntityTypeKind.Entity)
+            {
+                var ea = property.Association;
+                if (ea.KeyMembers.Count == 1)
+                {
+                    string value = null;
+                    string text = null;
+
+                    // In load-on-demand mode there may be no selected item, so the value and text
+                    // come from the control itself.
+                    if (base.Control.EnableAutomaticLoadOnDemand || base.Control.EnableLoadOnDemand)
+                    {
+                        value = base.Control.SelectedValue;
+                        text = base.Control.Text;
+                    }
+                    else
+                    {
+                        var selectedItem = base.Control.SelectedItem;
+                        if (selectedItem != null)
+                        {
+                            value = selectedItem.Value;
+                            text = selectedItem.Text;
+                        }
+                    }
+
+                    // With nothing selected, both key and display member receive the converted
+                    // null.
+                    dictionary[ea.KeyMembers[0].Name] = base.ConvertValueBack(value, ea.KeyMembers[0]);
+                    if (ea.DisplayMember != null)
+                    {
+                        dictionary[ea.DisplayMember.Name] = base.ConvertValueBack(text, ea.DisplayMember);
+                    }
+                }
+            }
+            else
+            {
+                dictionary[property.Name] = base.ConvertValueBack(base.Control.SelectedValue, property);
+            }
+        }
+
+        protected internal override void ExtractValues(IDictionary dictionary, string dataField, Type dataType, BindingContext bindingContext)
+        {
+            dictionary[dataField] = base.ConvertValueBack(base.Control.SelectedValue, dataType);
+        }
+    }
+}
