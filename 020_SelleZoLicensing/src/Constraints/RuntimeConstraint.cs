@@ -10,7 +10,7 @@ namespace SelleZo.Licensing.Constraints
 	{
         #region Constructor
 
-        public RuntimeConstraint(License license) : base(license)
+        public RuntimeConstraint(SelleZo.Licensing.License license) : base(license)
 		{
         }
 
