@@ -10,9 +10,7 @@ using System.Globalization;
 using System.Drawing.Design;
 using System.Xml.Serialization;
 using System.Security.Permissions;
-using SelleZo.Rad.Web.UI.GridCrudLayout;
 using System.Web.UI.Design.WebControls;
-using SelleZo.Rad.Web.Design;
 using SelleZo.Rad.Licensing;
 
 namespace SelleZo.Rad.Web.UI

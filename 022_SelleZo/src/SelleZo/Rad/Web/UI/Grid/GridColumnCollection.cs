@@ -1,0 +1,61 @@
+using System.Collections.ObjectModel;
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>
+    /// The declared columns of a table view; a column added here belongs to that view.
+    /// </summary>
+    public class GridColumnCollection : Collection<GridColumn>
+    {
+        private readonly GridTableView owner;
+
+        public GridColumnCollection(GridTableView owner)
+        {
+            this.owner = owner;
+        }
+
+        public GridColumn FindByUniqueNameSafe(string uniqueName)
+        {
+            foreach (GridColumn column in this)
+            {
+                if (column.UniqueName == uniqueName)
+                {
+                    return column;
+                }
+            }
+            return null;
+        }
+
+        protected override void InsertItem(int index, GridColumn item)
+        {
+            item.Owner = owner;
+            base.InsertItem(index, item);
+            owner.ResetRenderColumns();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            this[index].Owner = null;
+            base.RemoveItem(index);
+            owner.ResetRenderColumns();
+        }
+    }
+
+    /// <summary>The detail tables of a table view.</summary>
+    public class GridTableViewCollection : Collection<GridTableView>
+    {
+        private readonly GridTableView owner;
+
+        public GridTableViewCollection(GridTableView owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, GridTableView item)
+        {
+            item.ParentTableView = owner;
+            item.OwnerGrid = owner.OwnerGrid;
+            base.InsertItem(index, item);
+        }
+    }
+}

@@ -1,0 +1,208 @@
+using System;
+using System.Globalization;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace SelleZo.Rad.Web.UI
+{
+    public enum GridInsertVisiblityMode { Visible, AlwaysHidden, AlwaysVisible }
+
+    public enum GridButtonColumnType { LinkButton, PushButton, ImageButton, FontIconButton }
+
+    public enum GridDateTimeColumnPickerType { DatePicker, DateTimePicker, TimePicker, None }
+
+    /// <summary>A column whose cells can be edited.</summary>
+    public abstract class GridEditableColumn : GridColumn
+    {
+        public bool ReadOnly { get; set; }
+        public GridInsertVisiblityMode InsertVisiblityMode { get; set; }
+        public string DefaultInsertValue { get; set; }
+    }
+
+    /// <summary>Shows the value of one data field, formatted by DataFormatString.</summary>
+    public class GridBoundColumn : GridEditableColumn
+    {
+        public string DataField { get; set; }
+        public string DataFormatString { get; set; }
+        public string FooterAggregateFormatString { get; set; }
+        public GridAggregateFunction Aggregate { get; set; }
+
+        protected override string GetDefaultUniqueName()
+        {
+            return string.IsNullOrEmpty(DataField) ? base.GetDefaultUniqueName() : DataField;
+        }
+
+        public override string GetSortExpression()
+        {
+            return string.IsNullOrEmpty(SortExpression) ? DataField : SortExpression;
+        }
+
+        public override void InitializeCell(TableCell cell, int columnIndex, GridItem inItem)
+        {
+            base.InitializeCell(cell, columnIndex, inItem);
+            if (inItem is GridHeaderItem && HeaderText == null)
+            {
+                cell.Text = HttpUtility.HtmlEncode(DataField ?? string.Empty);
+            }
+            else if (inItem is GridDataItem && inItem.DataItem != null && !string.IsNullOrEmpty(DataField))
+            {
+                object value = DataBinder.GetPropertyValue(inItem.DataItem, DataField);
+                cell.Text = HttpUtility.HtmlEncode(FormatDataValue(value));
+            }
+        }
+
+        protected virtual string FormatDataValue(object value)
+        {
+            if (value == null || value == DBNull.Value)
+            {
+                return string.Empty;
+            }
+            return string.IsNullOrEmpty(DataFormatString)
+                ? Convert.ToString(value, CultureInfo.CurrentCulture)
+                : string.Format(CultureInfo.CurrentCulture, DataFormatString, value);
+        }
+
+        /// <summary>The text before the value, then the value in the footer's format.</summary>
+        public string FormatCellText(string text, string value)
+        {
+            string format = !string.IsNullOrEmpty(FooterAggregateFormatString) ? FooterAggregateFormatString
+                : (!string.IsNullOrEmpty(DataFormatString) ? DataFormatString : "{0}");
+            return text + string.Format(CultureInfo.CurrentCulture, format, value);
+        }
+    }
+
+    public class GridNumericColumn : GridBoundColumn
+    {
+        internal bool IsBetweenFilter { get; set; }
+    }
+
+    public class GridDateTimeColumn : GridBoundColumn
+    {
+        public GridDateTimeColumnPickerType PickerType { get; set; }
+        public bool EnableRangeFiltering { get; set; }
+        internal bool IsBetweenFilter { get; set; }
+    }
+
+    public class GridRatingColumn : GridEditableColumn
+    {
+        public string DataField { get; set; }
+        internal bool IsBetweenFilter { get; set; }
+    }
+
+    public class GridCheckBoxColumn : GridEditableColumn
+    {
+        public string DataField { get; set; }
+    }
+
+    public class GridDropDownColumn : GridEditableColumn
+    {
+        public string DataField { get; set; }
+        public bool EnableEmptyListItem { get; set; }
+    }
+
+    public class GridAutoCompleteColumn : GridEditableColumn
+    {
+        public string DataField { get; set; }
+    }
+
+    public class GridTemplateColumn : GridEditableColumn
+    {
+        public string DataField { get; set; }
+        public string ClientItemTemplate { get; set; }
+        public ITemplate ItemTemplate { get; set; }
+
+        public override void InitializeCell(TableCell cell, int columnIndex, GridItem inItem)
+        {
+            base.InitializeCell(cell, columnIndex, inItem);
+            if (inItem is GridDataItem && ItemTemplate != null)
+            {
+                ItemTemplate.InstantiateIn(cell);
+            }
+        }
+    }
+
+    public class GridCalculatedColumn : GridColumn
+    {
+        public string[] DataFields { get; set; }
+        public string Expression { get; set; }
+        public string DataFormatString { get; set; }
+    }
+
+    public class GridButtonColumn : GridColumn
+    {
+        public GridButtonColumnType ButtonType { get; set; }
+        public string CommandName { get; set; }
+        public string CommandArgument { get; set; }
+        public string Text { get; set; }
+        public string DataTextField { get; set; }
+        public string DataTextFormatString { get; set; }
+        public string ImageUrl { get; set; }
+    }
+
+    public class GridEditCommandColumn : GridColumn
+    {
+        public GridEditCommandColumn()
+        {
+            EditText = "Edit";
+        }
+
+        public string EditText { get; set; }
+        public GridButtonColumnType ButtonType { get; set; }
+        public string EditImageUrl { get; set; }
+    }
+
+    public class GridHyperLinkColumn : GridColumn
+    {
+        public string DataTextField { get; set; }
+        public string DataTextFormatString { get; set; }
+        public string[] DataNavigateUrlFields { get; set; }
+        public string DataNavigateUrlFormatString { get; set; }
+        public string NavigateUrl { get; set; }
+        public string Target { get; set; }
+        public string Text { get; set; }
+    }
+
+    public class GridImageColumn : GridColumn
+    {
+        public string DataAlternateTextField { get; set; }
+        public string DataAlternateTextFormatString { get; set; }
+        public string[] DataImageUrlFields { get; set; }
+        public string DataImageUrlFormatString { get; set; }
+        public Unit ImageHeight { get; set; }
+        public Unit ImageWidth { get; set; }
+        public string AlternateText { get; set; }
+        public string ImageUrl { get; set; }
+    }
+
+    public class GridBinaryImageColumn : GridEditableColumn
+    {
+        public string DataAlternateTextField { get; set; }
+        public string DataAlternateTextFormatString { get; set; }
+    }
+
+    public class GridAttachmentColumn : GridEditableColumn
+    {
+        public string DataTextField { get; set; }
+        public string FileNameTextField { get; set; }
+        public string FileNameTextFormatString { get; set; }
+    }
+
+    /// <summary>The column holding the expand/collapse buttons of hierarchy rows.</summary>
+    public class GridExpandColumn : GridColumn
+    {
+        public override bool Groupable
+        {
+            get { return false; }
+            set { }
+        }
+    }
+
+    public class GridGroupSplitterColumn : GridColumn
+    {
+    }
+
+    public class GridDragDropColumn : GridColumn
+    {
+    }
+}

@@ -1,0 +1,164 @@
+using System;
+using System.Web.UI;
+
+namespace SelleZo.Rad.Web.UI
+{
+    public class GridPagerStyle
+    {
+        public GridPagerStyle()
+        {
+            PageButtonCount = 10;
+        }
+
+        public bool EnableSEOPaging { get; set; }
+        public int PageButtonCount { get; set; }
+        public bool AlwaysVisible { get; set; }
+        public GridPagerMode Mode { get; set; }
+    }
+
+    /// <summary>Turns a flat self-referencing table into nested detail tables.</summary>
+    public class GridSelfHierarchySettings
+    {
+        public GridSelfHierarchySettings()
+        {
+            MaximumDepth = 10;
+        }
+
+        public string KeyName { get; set; }
+        public string ParentKeyName { get; set; }
+        public int MaximumDepth { get; set; }
+
+        /// <summary>True when both key fields are named.</summary>
+        public bool IsSet()
+        {
+            return !string.IsNullOrEmpty(KeyName) && !string.IsNullOrEmpty(ParentKeyName);
+        }
+    }
+
+    /// <summary>Settings of the status bar, kept in the grid's view state.</summary>
+    public class GridStatusBarItemSettings
+    {
+        private readonly StateBag viewState;
+        private readonly RadGrid owner;
+
+        public GridStatusBarItemSettings(StateBag viewState, RadGrid owner)
+        {
+            this.viewState = viewState;
+            this.owner = owner;
+        }
+
+        public string ReadyText
+        {
+            get { return (string)viewState["StatusBarReadyText"] ?? "Ready"; }
+            set { viewState["StatusBarReadyText"] = value; }
+        }
+    }
+
+    public enum GridBatchEditType { Cells, Row }
+
+    public enum GridBatchEditOpenEvent { Click, DblClick, None }
+
+    public class GridBatchEditingSettings
+    {
+        public bool SaveAllHierarchyLevels { get; set; }
+        public bool HighlightDeletedRows { get; set; }
+        public GridBatchEditType EditType { get; set; }
+        public GridBatchEditOpenEvent OpenEditingEvent { get; set; }
+    }
+
+    public class GridEditFormSettings
+    {
+        public GridEditFormType EditFormType { get; set; }
+    }
+
+    /// <summary>How the grid behaves in the browser.</summary>
+    public class GridClientSettings
+    {
+        public enum GridColumnsReorderMethod { Swap, Reorder }
+
+        private readonly GridVirtualizationSettings virtualization = new GridVirtualizationSettings();
+        private readonly GridSelectingSettings selecting = new GridSelectingSettings();
+        private readonly GridScrollingSettings scrolling = new GridScrollingSettings();
+
+        public string ActiveRowIndex { get; set; }
+        public bool AllowKeyboardNavigation { get; set; }
+        public GridColumnsReorderMethod ColumnsReorderMethod { get; set; }
+
+        public GridVirtualizationSettings Virtualization
+        {
+            get { return virtualization; }
+        }
+
+        public GridSelectingSettings Selecting
+        {
+            get { return selecting; }
+        }
+
+        public GridScrollingSettings Scrolling
+        {
+            get { return scrolling; }
+        }
+
+        /// <summary>True when the table view or one of its detail tables filters by column.</summary>
+        public bool IsFilteringEnabled(GridTableView tableView)
+        {
+            if (tableView.AllowFilteringByColumn)
+            {
+                return true;
+            }
+            foreach (GridTableView detail in tableView.DetailTables)
+            {
+                if (IsFilteringEnabled(detail))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+    }
+
+    public class GridSelectingSettings
+    {
+        public GridCellSelectionMode CellSelectionMode { get; set; }
+    }
+
+    public class GridScrollingSettings
+    {
+        public bool AllowScroll { get; set; }
+        public string ScrollTop { get; set; }
+        public string ScrollLeft { get; set; }
+    }
+
+    /// <summary>Client-side virtual scrolling: rows are fetched as the user scrolls.</summary>
+    public class GridVirtualizationSettings
+    {
+        public GridVirtualizationSettings()
+        {
+            InitiallyCachedItemsCount = 100;
+        }
+
+        public bool EnableVirtualization { get; set; }
+        public int InitiallyCachedItemsCount { get; set; }
+        public string LoadingPanelID { get; set; }
+        public int CurrentPageIndex { get; set; }
+        public decimal ItemAtTop { get; set; }
+        public int StartIndex { get; set; }
+
+        /// <summary>Virtualization cannot page a table that has detail tables or groups.</summary>
+        internal void ValidateTableViewLimitations(GridTableView tableView)
+        {
+            if (tableView.HasDetailTables || tableView.GroupByExpressions.Count > 0)
+            {
+                throw new GridException("Virtualization is not supported with hierarchy or grouping.");
+            }
+        }
+
+        internal void ValidateProperties()
+        {
+            if (InitiallyCachedItemsCount < 0)
+            {
+                throw new GridException("InitiallyCachedItemsCount must not be negative.");
+            }
+        }
+    }
+}
