@@ -14,7 +14,7 @@ HEAD = '''<?xml version="1.0" encoding="utf-8"?>
   <resheader name="reader"><value>System.Resources.ResXResourceReader, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>
   <resheader name="writer"><value>System.Resources.ResXResourceWriter, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>
 '''
-MEMBER = re.compile(r'((?:[ \t]*///[^\n]*\n)+)[ \t]*(?:public|internal) static string (\w+)\s*\{(?:[^{}]|\{[^{}]*?)*?ResourceManager\.GetString\("([^"]+)"')
+MEMBER = re.compile(r'((?:[ \t]*///[^\n]*\n)+)[ \t]*(?:public|internal) static string (\w+)\s*\{(?:[^{}]|\{[^{}]*?)*?ResourceManager\.GetString\(((?:"[^"]*"\s*\+\s*)*"[^"]*")')
 BASE = re.compile(r'new global::System\.Resources\.ResourceManager\("([^"]+)"')
 
 def text_of(comment):
@@ -38,6 +38,7 @@ for path in sys.argv[1:]:
         continue
     out = [HEAD]
     for comment, member, key in MEMBER.findall(src):
+        key = ''.join(re.findall(r'"([^"]*)"', key))
         value = text_of(comment)
         if value is None:
             continue

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.Security;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;

@@ -29,10 +29,10 @@ namespace SelleZo.Sequence
 	public enum ActivityInstanceStatus : byte
 	{
 		/// <summary>
-		/// The value 1 is skipped. These numbers are stored as bytes, so existing values must not
-		/// be renumbered.
+		/// These numbers are stored as bytes, so existing values must not be renumbered.
 		/// </summary>
 		Created = 0,
+		EventIssued = 1,
 		Pending = 2,
 		Executed = 3,
 		Redirected = 4,

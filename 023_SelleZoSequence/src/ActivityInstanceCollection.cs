@@ -301,7 +301,7 @@ namespace SelleZo.Sequence
 		private bool IsCheckPermissionRequired()
 		{
 			return !this.owner.IsExecuting
-				&& this.owner.Store.DataPersistenceMode == DataPersistenceMode.Database 
+				&& this.owner.Store.DataPersistenceMode == WorkflowExecutionPersistenceMode.Default 
 				&& this.owner.Status != WorkflowInstanceStatus.Deleting
 				&& this.owner.Status != WorkflowInstanceStatus.Aborting;
 		}

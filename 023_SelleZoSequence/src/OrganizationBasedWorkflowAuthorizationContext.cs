@@ -1,4 +1,5 @@
 using SelleZo.Sequence.Security.AccessControl;
+using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Runtime;
 using System;
 using System.Collections;

@@ -46,14 +46,14 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// Runs only from Inactive. A repeat call on an instance already executed does nothing, so
+        /// Runs only from Created. A repeat call on an instance already executed does nothing, so
         /// the error row is not inserted twice.
         /// </summary>
         protected internal override void Execute(ActivityExecutionContext ctx)
         {
             ActivityInstance current = ctx.CurrentInstance;
 
-            if (current.Status == ActivityInstanceStatus.Inactive)
+            if (current.Status == ActivityInstanceStatus.Created)
             {
                 try
                 {
@@ -85,7 +85,7 @@ namespace SelleZo.Sequence.Activities
                     pars.ExceptionXml = exceptionXml;
 
                     // The insert happens before the data key and status are set. If it throws, the
-                    // status stays Inactive, but the finally block still marks the instance
+                    // status stays Created, but the finally block still marks the instance
                     // modified.
                     ctx.WorkflowInstance.Store.GetExecutor(this.DataSource).ExecuteInsert(pars);
 

@@ -52,14 +52,14 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// Runs only from Inactive. It resolves the target and stores its Id in the instance Value,
+        /// Runs only from Created. It resolves the target and stores its Id in the instance Value,
         /// which OnRedirecting reads later.
         /// </summary>
         protected internal override void Execute(ActivityExecutionContext ctx)
         {
             ActivityInstance current = ctx.CurrentInstance;
 
-            if (current.Status == ActivityInstanceStatus.Inactive)
+            if (current.Status == ActivityInstanceStatus.Created)
             {
                 try
                 {

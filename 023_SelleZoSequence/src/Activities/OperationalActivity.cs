@@ -33,6 +33,23 @@ namespace SelleZo.Sequence.Activities
 		}
 
 		/// <summary>
+		/// Raised for an instance of this activity just before it is rolled back.
+		/// </summary>
+		[field: NonSerialized]
+		public event EventHandler<ActivityInstanceEventArgs> InstanceRollingBack;
+
+		protected override void RollbackInstance(ActivityInstance activityInstance)
+		{
+			EventHandler<ActivityInstanceEventArgs> handler = InstanceRollingBack;
+			if (handler != null)
+			{
+				handler(this, new ActivityInstanceEventArgs(activityInstance));
+			}
+
+			base.RollbackInstance(activityInstance);
+		}
+
+		/// <summary>
 		/// The base version returns default(T), which is null for reference types, so callers must
 		/// handle a missing executor unless a derived class overrides this.
 		/// </summary>

@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Activities
 
         public override MessageMode Mode
         {
-            get { return Get("Mode", MessageMode.Task); }
+            get { return Get("Mode", MessageMode.None); }
             set { Set("Mode", value); }
         }
 
@@ -218,7 +218,7 @@ namespace SelleZo.Sequence.Activities
 
                         // Evaluated on a new Message before Format is set, so the body format
                         // follows that default.
-                        SqExpressionFormat bodyFormat = (template.Format == MessageFormat.Html) ? SqExpressionFormat.Html : SqExpressionFormat.String;
+                        SqExpressionFormat bodyFormat = (template.Format == MessageFormat.Html) ? SqExpressionFormat.HtmlString : SqExpressionFormat.String;
 
                         string resourceValue = GetResourceString(activity, rm, "Subject");
                         if (!String.IsNullOrEmpty(resourceValue))

@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 using System.Collections.Specialized;
 
@@ -24,7 +25,15 @@ namespace SelleZo.Sequence.Configuration
 			parameters.Add(name, value);
 			ConfigurationProperty prop = new ConfigurationProperty(name, typeof(string), null, null, null, ConfigurationPropertyOptions.None);
 			Properties.Add(prop);
-			base[prop] = value;
+			// Mono's configuration system knows only the properties an element had when it was
+			// created and refuses to store this one; the value is still kept in Parameters.
+			try
+			{
+				base[prop] = value;
+			}
+			catch (InvalidOperationException)
+			{
+			}
 			return true;
 		}
 

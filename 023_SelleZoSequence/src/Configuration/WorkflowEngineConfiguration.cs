@@ -61,12 +61,12 @@ namespace SelleZo.Sequence.Configuration
 
 		static IWorkflowEngineConfiguration GetFileBasedConfiguration(string configurationPath, string configurationName)
 		{            
-			Configuration config;
+			System.Configuration.Configuration config;
 
 			// The lock keeps two threads from opening and caching the same file at once.
 			lock (configCacheLock)
 			{
-				config = configCache[configurationPath] as Configuration;
+				config = configCache[configurationPath] as System.Configuration.Configuration;
 				if (config == null)
 				{
 					config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = configurationPath }, ConfigurationUserLevel.None);
@@ -104,10 +104,10 @@ namespace SelleZo.Sequence.Configuration
 
 		class FileBasedWorkflowRuntimeConfiguration : WorkflowEngineConfiguration
 		{
-			Configuration configuration;
+			System.Configuration.Configuration configuration;
 			string configurationName;
 
-			internal FileBasedWorkflowRuntimeConfiguration(Configuration configuration, string configurationName)
+			internal FileBasedWorkflowRuntimeConfiguration(System.Configuration.Configuration configuration, string configurationName)
 			{
 				this.configuration = configuration;
 				this.configurationName = configurationName;

@@ -35,6 +35,14 @@ namespace SelleZo.Sequence.Data
 		}
 
 		/// <summary>
+		/// The items as the List every loader of this collection creates; the members below search and index it.
+		/// </summary>
+		private new System.Collections.Generic.List<DbDataSourceParameter> Items
+		{
+			get { return (System.Collections.Generic.List<DbDataSourceParameter>)base.Items; }
+		}
+
+		/// <summary>
 		/// Throws a NullReferenceException if any stored parameter has a null ParameterName.
 		/// </summary>
 		public bool Contains(string parameterName)

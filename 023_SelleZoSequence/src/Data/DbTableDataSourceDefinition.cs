@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 
 using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Data.Indexes;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Utility;
 
@@ -254,5 +257,34 @@ namespace SelleZo.Sequence.Data
         public string FullName => TableFullName;
 
         #endregion
+
+        /// <summary>
+        /// True when the column is one of the key fields (case-insensitive).
+        /// </summary>
+        public bool IsKeyExists(string columnName)
+        {
+            string[] keyFields = KeyFields;
+            return keyFields != null && keyFields.Any(k => string.Equals(k, columnName, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>
+        /// The index that identifies the data source's rows: one clustered index over the key
+        /// fields (the persistence managers leave the primary key on fldId non-clustered then).
+        /// </summary>
+        public IEnumerable<IDbTableIndex> GetTableIndexes()
+        {
+            string[] keyFields = (KeyFields ?? new string[0]).Where(k => !string.IsNullOrEmpty(k)).ToArray();
+            if (keyFields.Length == 0)
+            {
+                return new List<IDbTableIndex>();
+            }
+
+            var index = new DbTableIndex { IsClustered = true, Name = DbTableIndexManager.IndexNamePrefix + TableName + "_" + string.Join("_", keyFields) };
+            foreach (string keyField in keyFields)
+            {
+                index.Columns.Add(new DbIndexColumn { Name = keyField, ColumnOrdering = eColumnOrderType.Ascending });
+            }
+            return new List<IDbTableIndex> { index };
+        }
     }
 }

@@ -315,7 +315,7 @@ namespace SelleZo.Sequence.Diagnostics
             }
         }
 
-        public void TraceWarning(string message, Exception ex)
+        public void TraceWarning(string message, Exception ex = null)
         {
             if (this.ShouldTrace(TraceEventType.Warning))
             {

@@ -57,7 +57,7 @@ namespace SelleZo.Sequence.Expressions
 				// only when throwOnError is set.
 				if (!TypeUtil.TryConvertValue(value, targetType, out object convertedValue))
 				{
-					throw SelleZo.Sequence.Utility.ThrowUtil.CannotConvertType(convertedValue, targetType);
+					throw SelleZo.Sequence.Utility.ThrowUtil.CannotConvertType(value, targetType);
 				}
 
 				this.To.SetValue(context, convertedValue);

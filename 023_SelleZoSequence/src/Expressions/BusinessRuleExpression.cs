@@ -76,7 +76,7 @@ namespace SelleZo.Sequence.Expressions
 
 				sb.Append("(");
 
-				if (String.IsNullOrEmpty(expressionStr))
+				if (string.IsNullOrEmpty(expressionStr))
 					sb.Append(trueBusinessRuleExpressionString);
 				else
 					sb.Append(expressionStr);

@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.Expressions
 						{
 							// Quotes inside the activity name are escaped so the generated string
 							// literal stays well formed.
-							activityInstanceExpression = "rt.WorkflowInstance.Activity(\"" + info.Activity.Name.Replace("\"", "\\\"") + "\")";
+							activityInstanceExpression = SqExpression.Object("rt.WorkflowInstance.Activity(\"" + info.Activity.Name.Replace("\"", "\\\"") + "\")");
 							dataFieldName = info.DataFieldName;
 						}
 

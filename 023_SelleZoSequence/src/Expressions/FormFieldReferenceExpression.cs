@@ -125,7 +125,7 @@ namespace SelleZo.Sequence.Expressions
 
 			while (current != null)
 			{
-				if (current is Activity || current is ProcessModel.Workflow)
+				if (current is Activity || current is Workflow)
 				{
 					return Compilation.ExpressionParseContext.Create(current);
 				}

@@ -63,7 +63,7 @@ namespace SelleZo.Sequence.Forms {
                 data = executor.Execute(filter);
                 tempSelectAll = true;
             } else if (key == null) {
-                data = executor.Execute(null, 0, 1);
+                data = executor.Execute((IDictionary<string, object>)null, 0, 1);
             } else {
                 string orderBy = null;
                 if (arguments != null && !string.IsNullOrEmpty(arguments.OrderBy)) {

@@ -188,7 +188,7 @@ namespace SelleZo.Sequence.Forms
             if (radioButtonField != null)
             {
                 // A vertical layout drops the row tags, so every option is added to one row.
-                if (radioButtonField.RepeatDirection == ItemOrientation.Vertical)
+                if (radioButtonField.RepeatDirection == OptionGroupFieldRepeatDirection.Vertical)
                 {
                     tr = "";
                     endTr = "";
@@ -214,7 +214,7 @@ namespace SelleZo.Sequence.Forms
                             }
                             // The sort column is wrapped in brackets. The reader is used with
                             // column 0 as the value and DataTextField as the label.
-                            System.Data.Common.DbDataReader reader = (System.Data.Common.DbDataReader)executor.Execute(null, "[" + radioButtonField.DataSortField + "]");
+                            System.Data.Common.DbDataReader reader = (System.Data.Common.DbDataReader)executor.Execute((System.Collections.Generic.IDictionary<string, object>)null, "[" + radioButtonField.DataSortField + "]");
 
                             if (reader.HasRows)
                             {

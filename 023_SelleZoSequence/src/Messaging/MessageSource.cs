@@ -10,6 +10,7 @@ namespace SelleZo.Sequence.Messaging
 	public enum MessageSource : byte
 	{
 		System,
-		User
+		User,
+		Undefined
 	}
 }

@@ -38,8 +38,8 @@ namespace SelleZo.Sequence.Messaging {
 		}
 
 		public TaskDueDateCalculationOptions DueDateCalculationOptions {
-			// Defaults to None when no value has been stored.
-			get { return Get<TaskDueDateCalculationOptions>("DueDateCalculationOptions", TaskDueDateCalculationOptions.None); }
+			// Defaults to FromTaskInstanceCreationDate (0) when no value has been stored.
+			get { return Get<TaskDueDateCalculationOptions>("DueDateCalculationOptions", TaskDueDateCalculationOptions.FromTaskInstanceCreationDate); }
 			set { Set("DueDateCalculationOptions", value); }
 		}
 

@@ -43,8 +43,8 @@ namespace SelleZo.Sequence.Messaging
 		/// <summary>Gets or sets the task reminder calculation options.</summary>
 		public TaskReminderCalculationOptions CalculationOptions
 		{
-			// Defaults to None when unset so no option flags apply.
-			get { return Get<TaskReminderCalculationOptions>("CalculationOptions", TaskReminderCalculationOptions.None); }
+			// Defaults to DueDate (0) when unset.
+			get { return Get<TaskReminderCalculationOptions>("CalculationOptions", TaskReminderCalculationOptions.DueDate); }
 			set { Set("CalculationOptions", value); }
 		}
 	}

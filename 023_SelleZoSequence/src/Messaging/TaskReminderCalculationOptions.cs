@@ -3,12 +3,12 @@ using System.Diagnostics.CodeAnalysis;
 namespace SelleZo.Sequence.Messaging
 {
 	/// <summary>
-	/// BeforeDueDate is 0, so it is the default.
+	/// DueDate is 0, so it is the default.
 	/// </summary>
 	public enum TaskReminderCalculationOptions : byte
     {
-        BeforeDueDate = 0,
-        AfterActivityCreation = 1,
-        SpecificDate = 2,
+        DueDate = 0,
+        ActivityCreation = 1,
+        Explicit = 2,
     }
 }

@@ -230,8 +230,8 @@ namespace SelleZo.Sequence.Runtime
 
 				lock (this.syncRoot)
 				{
-					if (this.result == WorkflowEngineLifeTimeManagerWaitResult.Succeeded)
-						this.result = signaled ? WorkflowEngineLifeTimeManagerWaitResult.Disposed : WorkflowEngineLifeTimeManagerWaitResult.Expired;
+					if (this.result == WorkflowEngineLifeTimeManagerWaitResult.Waiting)
+						this.result = signaled ? WorkflowEngineLifeTimeManagerWaitResult.Succeeded : WorkflowEngineLifeTimeManagerWaitResult.Expired;
 				}
 
 				lock (this.syncRoot)

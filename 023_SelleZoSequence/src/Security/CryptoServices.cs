@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Security
         /// Order matters: the salt is needed before any hash provider is built, and the providers
         /// are registered globally only after both have been chosen.
         /// </summary>
-        protected override void OnStarted()
+        protected internal override void OnStarted()
         {
             base.OnStarted();
 

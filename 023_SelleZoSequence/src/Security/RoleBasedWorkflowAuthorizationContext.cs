@@ -363,7 +363,7 @@ namespace SelleZo.Sequence.Security
 				}
 				else
 				{
-					ObsUserInfo user = engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
+					IUserInfo user = engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
 					userPrincipal = new UserPrincipal(user);
 				}
 			return userPrincipal;

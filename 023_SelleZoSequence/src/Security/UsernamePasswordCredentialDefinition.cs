@@ -1,5 +1,4 @@
 using SelleZo.Sequence.ComponentModel;
-using SelleZo.Sequence.Security.Properties;
 
 namespace SelleZo.Sequence.Security
 {
@@ -8,6 +7,7 @@ namespace SelleZo.Sequence.Security
 	using System.Linq;
 
 	using SelleZo.Sequence.Diagnostics;
+	using SelleZo.Sequence.Security.Properties;
 
 	/// <summary>
 	/// Username and password credential definition

@@ -78,9 +78,9 @@ namespace SelleZo.Sequence.Security
 				}
 			}
 
-			// RolesOnly spaces use the organization-based check, and every other mode uses the
+			// OrganizationBased spaces use the organization-based check, and every other mode uses the
 			// role-based check.
-			if (workflow.Space.Authorization.AuthorizationMode == WorkflowSpaceAuthorizationMode.RolesOnly)
+			if (workflow.Space.Authorization.AuthorizationMode == WorkflowSpaceAuthorizationMode.OrganizationBased)
 			{
 				return OrganizationBasedWorkflowAuthorizationContext.CanStartImplementation(engine, workflow, userId);
 			}

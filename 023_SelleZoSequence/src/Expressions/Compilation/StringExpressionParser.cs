@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Expressions.Compilation
 
    using Utility;
 
-   using Linq = System.Linq;
+   using Linq = System.Linq.Expressions;
 
    internal class StringExpressionParser
    {

@@ -1,0 +1,26 @@
+using System;
+using System.Globalization;
+
+namespace SelleZo.Sequence.ComponentModel
+{
+	/// <summary>
+	/// The member must have a value: null, an empty string and an empty expression fail.
+	/// </summary>
+	public class RequiredAttribute : ValidationRuleAttribute
+	{
+		public override void Validate(object instance, string memberName, object value, ValidationContext context)
+		{
+			if (IsEmpty(value))
+			{
+				context.Errors.Add(new ValidationError(String.Format(CultureInfo.CurrentCulture, Rs.CmValRequiredAttributeError, memberName), ValidationErrorLevel.Error, this, context.CurrentSource, value));
+			}
+		}
+
+		internal static bool IsEmpty(object value)
+		{
+			return value == null
+				|| (value is string && ((string)value).Length == 0)
+				|| (value is Expressions.SqExpression && ((Expressions.SqExpression)value).IsEmpty);
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using LinqExpression = System.Linq.Expressions.Expression;
+
+namespace SelleZo.Sequence.Dynamic
+{
+	/// <summary>
+	/// A composite value built by setting its public writable properties and fields, one member
+	/// binding each. At the root it also holds the bindings of the methods called on the type.
+	/// </summary>
+	public sealed class TypeTypeBinding : TypeBinding
+	{
+		private List<MemberBinding> members;
+		private readonly List<MethodBinding> methods = new List<MethodBinding>();
+		private readonly List<CustomMemberBinding> customMembers = new List<CustomMemberBinding>();
+		private readonly TypeBuilderBinding typeBuilder;
+
+		internal TypeTypeBinding(Type type, Binding parent)
+			: base(type, parent)
+		{
+			if (parent != null && type.IsDefined(typeof(TypeBuilderBindingAttribute), true))
+				typeBuilder = CreateTypeBuilder(type, this);
+		}
+
+		/// <summary>
+		/// Created on first use, so a type that contains itself is expanded only as deep as it is
+		/// read.
+		/// </summary>
+		public MemberBinding[] Members => MemberList.ToArray();
+
+		private List<MemberBinding> MemberList
+		{
+			get
+			{
+				if (members == null)
+				{
+					const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance;
+					members = Type.GetProperties(flags).Where(p => p.CanWrite && p.GetIndexParameters().Length == 0).Cast<MemberInfo>()
+						.Concat(Type.GetFields(flags).Where(f => !f.IsInitOnly))
+						.Where(m => !m.IsDefined(typeof(IgnoreMemberBindingAttribute), true))
+						.Select(m => CreateMember(m, this)).ToList();
+				}
+				return members;
+			}
+		}
+
+		public MethodBinding[] Methods => methods.ToArray();
+
+		public CustomMemberBinding[] CustomMembers => customMembers.ToArray();
+
+		public TypeBuilderBinding TypeBuilder => typeBuilder;
+
+		/// <summary>
+		/// The binding of the method, created on first request.
+		/// </summary>
+		public MethodBinding GetMethod(MethodInfo method, ParameterDirection direction)
+		{
+			var binding = methods.FirstOrDefault(m => m.MethodInfo == method);
+			if (binding == null)
+			{
+				binding = CreateMethod(method, direction, this);
+				methods.Add(binding);
+			}
+			return binding;
+		}
+
+		internal override void Accept(BindingVisitor visitor)
+		{
+			visitor.VisitTypeType(this);
+		}
+
+		protected override void LoadContent(XElement element)
+		{
+			foreach (var item in element.Elements(Namespace + "Member"))
+			{
+				var member = MemberList.FirstOrDefault(m => m.Name == (string)item.Attribute("Name"));
+				member?.Load(item);
+			}
+			foreach (var item in element.Elements(Namespace + "Method"))
+			{
+				var method = methods.FirstOrDefault(m => m.MethodInfo.Name == (string)item.Attribute("Name"));
+				method?.Load(item);
+			}
+		}
+
+		protected override void SaveContent(XElement element)
+		{
+			foreach (var member in MemberList.Where(m => !m.TypeBinding.IsNull))
+			{
+				var item = new XElement(Namespace + "Member", new XAttribute("Name", member.Name));
+				member.Save(item);
+				element.Add(item);
+			}
+			foreach (var method in methods)
+			{
+				var item = new XElement(Namespace + "Method", new XAttribute("Name", method.MethodInfo.Name));
+				method.Save(item);
+				element.Add(item);
+			}
+		}
+
+		/// <summary>
+		/// A new instance with every bound member set; types without a public parameterless
+		/// constructor give their default.
+		/// </summary>
+		protected override LinqExpression ToValueExpression(BindingContext ctx)
+		{
+			if (Type.IsAbstract || (!Type.IsValueType && Type.GetConstructor(Type.EmptyTypes) == null))
+				return base.ToValueExpression(ctx);
+			var bindings = MemberList.Where(m => !m.TypeBinding.IsNull)
+				.Select(m => (System.Linq.Expressions.MemberBinding)LinqExpression.Bind(m.MemberInfo, m.ToExpression(ctx)));
+			return LinqExpression.MemberInit(LinqExpression.New(Type), bindings);
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace SelleZo.Sequence.Internal
+{
+    /// <summary>
+    /// Marks a single workflow element value that is stored as a record of its own.
+    /// </summary>
+    interface IPersistedWorkflowElement
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace SelleZo.Sequence.Security.AccessControl
+{
+    /// <summary>
+    /// Turns a resource into its <see cref="ResourceId"/>; modules derive from it for their own
+    /// resources. The default takes a resource that already is a <see cref="ResourceId"/>.
+    /// </summary>
+    public class DefaultResourceIdResolver
+    {
+        public virtual ResourceId Resolve(object resource)
+        {
+            var resourceId = resource as ResourceId;
+            if (resourceId == null)
+                throw new NotSupportedException(string.Format("No resource id is known for '{0}'.", resource));
+            return resourceId;
+        }
+    }
+}

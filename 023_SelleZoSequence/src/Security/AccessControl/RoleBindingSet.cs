@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace SelleZo.Sequence.Security.AccessControl
+{
+    /// <summary>
+    /// The role bindings of a resource, by role name.
+    /// </summary>
+    public sealed class RoleBindingSet
+    {
+        private readonly RoleCollection roles;
+        private readonly IResourceSecurityStore store;
+
+        internal RoleBindingSet(RoleCollection roles, IResourceSecurityStore store)
+        {
+            this.roles = roles;
+            this.store = store;
+        }
+
+        public RoleBinding this[string roleName]
+        {
+            get
+            {
+                var role = roles[roleName];
+                if (role == null)
+                    throw new KeyNotFoundException(string.Format("There is no role '{0}'.", roleName));
+                return new RoleBinding(role, store);
+            }
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SelleZo.Sequence.Security.AccessControl
+{
+    /// <summary>
+    /// The roles of a module, found by name or internal id (null when absent). Roles added here
+    /// (virtual roles) get negative internal ids so they never meet stored ones.
+    /// </summary>
+    public sealed class RoleCollection : IEnumerable<Role>
+    {
+        private readonly AccessControlModule module;
+        private readonly List<Role> roles = new List<Role>();
+
+        internal RoleCollection(AccessControlModule module)
+        {
+            this.module = module;
+        }
+
+        public int Count
+        {
+            get { return roles.Count; }
+        }
+
+        public Role this[string name]
+        {
+            get { return roles.FirstOrDefault(r => r.Name == name); }
+        }
+
+        public Role this[int internalId]
+        {
+            get { return roles.FirstOrDefault(r => r.InternalId == internalId); }
+        }
+
+        public Role Add(string name)
+        {
+            var entry = new RoleEntry { InternalId = -(roles.Count + 1), Id = Guid.NewGuid(), Name = name, IsSytem = true };
+            var role = new Role(module, entry);
+            roles.Add(role);
+            return role;
+        }
+
+        internal Role Add(RoleEntry entry)
+        {
+            var role = new Role(module, entry);
+            roles.Add(role);
+            return role;
+        }
+
+        public IEnumerator<Role> GetEnumerator()
+        {
+            return roles.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}

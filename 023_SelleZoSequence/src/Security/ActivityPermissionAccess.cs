@@ -1,0 +1,17 @@
+namespace SelleZo.Sequence.Security
+{
+    /// <summary>
+    /// Access to a workflow or step, ordered from least to most: callers compare with &lt; and &gt;.
+    /// The organization-based and the role-based checks name the same levels differently.
+    /// </summary>
+    public enum ActivityPermissionAccess
+    {
+        None = 0,
+        Read = 1,
+        View = Read,
+        Resubmit = 2,
+        Execute = Resubmit,
+        FullControl = 3,
+        Modify = FullControl,
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Forms;
+
+namespace SelleZo.Sequence
+{
+    /// <summary>
+    /// A workflow definition: its activities, the links between them, its forms, diagrams and
+    /// groups. Each collection is a value of the property bag named after the property.
+    /// </summary>
+    [Serializable]
+    public class Workflow : WorkflowElement, INamedWorkflowElement, IExtensibleWorkflowElement
+    {
+        [NonSerialized]
+        private WorkflowDiagramManager diagramManager;
+
+        [NonSerialized]
+        private WorkflowElementExtensionCollection extensions;
+
+        [Browsable(false)]
+        public Guid Id
+        {
+            get { return GetGuid("Id"); }
+        }
+
+        public string Name
+        {
+            get { return Get<string>("Name"); }
+            set { Set("Name", value); }
+        }
+
+        [Browsable(false)]
+        public WorkflowSpace Space
+        {
+            get { return Parent as WorkflowSpace; }
+        }
+
+        [Browsable(false)]
+        public ActivityCollection Activities
+        {
+            get { return GetOrCreate<ActivityCollection>("Activities"); }
+        }
+
+        [Browsable(false)]
+        public LinkCollection Links
+        {
+            get { return GetOrCreate<LinkCollection>("Links"); }
+        }
+
+        [Browsable(false)]
+        public FormCollection Forms
+        {
+            get { return GetOrCreate<FormCollection>("Forms"); }
+        }
+
+        [Browsable(false)]
+        public WorkflowDiagramCollection Diagrams
+        {
+            get { return GetOrCreate<WorkflowDiagramCollection>("Diagrams"); }
+        }
+
+        [Browsable(false)]
+        public WorkflowVariableCollection Variables
+        {
+            get { return GetOrCreate<WorkflowVariableCollection>("Variables"); }
+        }
+
+        [Browsable(false)]
+        public ActivityGroupCollection ActivityGroups
+        {
+            get { return GetOrCreate<ActivityGroupCollection>("ActivityGroups"); }
+        }
+
+        [RsDisplayName("CmWorkflowStagesDisplayName")]
+        [Editor(Cm.WorkflowStagesWebUITypeEditor, typeof(IWebUITypeEditor))]
+        public WorkflowStageDefinition Stages
+        {
+            get { return GetOrCreate<WorkflowStageDefinition>("Stages"); }
+        }
+
+        [Browsable(false)]
+        public WorkflowGlobalization Globalization
+        {
+            get { return GetOrCreate<WorkflowGlobalization>("Globalization"); }
+        }
+
+        [Browsable(false)]
+        public CultureInfo DefaultCulture
+        {
+            get { return Globalization.Culture; }
+        }
+
+        public TimeSpan ExecutionLockDuration
+        {
+            get { return Get<TimeSpan>("ExecutionLockDuration"); }
+            set { Set("ExecutionLockDuration", value); }
+        }
+
+        [Browsable(false)]
+        public int OldId
+        {
+            get { return Get<int>("OldId"); }
+        }
+
+        [Browsable(false)]
+        public DateTime CreatedAt
+        {
+            get { return Get<DateTime>("CreatedAt"); }
+            internal set { Set("CreatedAt", value); }
+        }
+
+        [Browsable(false)]
+        public int CreatedById
+        {
+            get { return Get<int>("CreatedById"); }
+            internal set { Set("CreatedById", value); }
+        }
+
+        [Browsable(false)]
+        public DateTime UpdatedAt
+        {
+            get { return Get<DateTime>("UpdatedAt"); }
+            internal set { Set("UpdatedAt", value); }
+        }
+
+        [Browsable(false)]
+        public int UpdatedById
+        {
+            get { return Get<int>("UpdatedById"); }
+            internal set { Set("UpdatedById", value); }
+        }
+
+        /// <summary>
+        /// The start event of the main flow: the first start-event activity that no container
+        /// diagram claims as its own start.
+        /// </summary>
+        [Browsable(false)]
+        public Activity StartActivity
+        {
+            get
+            {
+                var containerStarts = Diagrams.OfType<Diagrams.ContainerWorkflowDiagram>()
+                    .Select(d => d.StartEventActivity == null ? Guid.Empty : d.StartEventActivity.ToId)
+                    .ToList();
+
+                return Activities.FirstOrDefault(a => a is IStartEventActivity && !containerStarts.Contains(a.Id));
+            }
+        }
+
+        [Browsable(false)]
+        public IWorkflowElementExtensionCollection Extensions
+        {
+            get
+            {
+                if (extensions == null)
+                {
+                    extensions = new WorkflowElementExtensionCollection(this);
+                }
+                return extensions;
+            }
+        }
+
+        internal WorkflowDiagramManager DiagramManager
+        {
+            get
+            {
+                if (diagramManager == null)
+                {
+                    diagramManager = new WorkflowDiagramManager(this);
+                }
+                return diagramManager;
+            }
+        }
+
+        public Activity GetActivity(Guid activityId)
+        {
+            return Activities[activityId];
+        }
+
+        public Activity GetActivity(ActivityReference reference)
+        {
+            return Activities[reference.ToId];
+        }
+
+        public Activity GetActivityByName(string name)
+        {
+            return Activities.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public Form GetForm(FormReference reference)
+        {
+            return Forms[reference.ToId];
+        }
+
+        protected override void Init()
+        {
+            base.Init();
+
+            if (GetGuid("Id") == Guid.Empty)
+            {
+                Set("Id", Guid.NewGuid());
+            }
+        }
+
+        public override string ToString()
+        {
+            return Name ?? base.ToString();
+        }
+    }
+}

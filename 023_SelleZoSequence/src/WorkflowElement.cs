@@ -1,0 +1,485 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using SelleZo.Sequence.Internal;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Utility;
+
+namespace SelleZo.Sequence
+{
+    /// <summary>
+    /// Base of every object of a workflow definition. All values live in a property bag by name;
+    /// child elements and collections are values of that bag. An element added to a persisted
+    /// collection becomes an owner: a unit stored on its own.
+    /// </summary>
+    [Serializable]
+    public abstract class WorkflowElement
+    {
+        private IPropertyBag propertyBag;
+        private WorkflowElement parent;
+        private bool isOwner;
+        private bool isReadOnly;
+
+        [NonSerialized]
+        private WorkflowContext context;
+
+        [NonSerialized]
+        private object syncRoot;
+
+        [NonSerialized]
+        private WorkflowElementLocalizer localizer;
+
+        protected WorkflowElement()
+        {
+            this.propertyBag = new PropertyBag();
+            Init();
+        }
+
+        #region Properties
+
+        internal IPropertyBag PropertyBag
+        {
+            get { return propertyBag; }
+        }
+
+        [Browsable(false)]
+        public WorkflowContext Context
+        {
+            get { return context; }
+        }
+
+        [Browsable(false)]
+        public WorkflowElement Parent
+        {
+            get { return parent; }
+        }
+
+        /// <summary>
+        /// The nearest element, this one included, that is stored on its own.
+        /// </summary>
+        internal WorkflowElement Owner
+        {
+            get
+            {
+                // Without an owner on the way up, the top of the tree stands for it.
+                WorkflowElement element = this;
+                while (!element.isOwner && element.parent != null)
+                {
+                    element = element.parent;
+                }
+                return element;
+            }
+        }
+
+        /// <summary>
+        /// Lock object of this element.
+        /// </summary>
+        protected internal object SyncRoot
+        {
+            get
+            {
+                if (syncRoot == null)
+                {
+                    System.Threading.Interlocked.CompareExchange(ref syncRoot, new object(), null);
+                }
+                return syncRoot;
+            }
+        }
+
+        internal bool IsOwner
+        {
+            get { return isOwner; }
+        }
+
+        [Browsable(false)]
+        public bool IsPersisted
+        {
+            get
+            {
+                IPersistedPropertyBag bag = propertyBag as IPersistedPropertyBag;
+                return bag != null && bag.IsPersisted;
+            }
+        }
+
+        [Browsable(false)]
+        public bool IsReadOnly
+        {
+            get { return isReadOnly || (parent != null && parent.IsReadOnly); }
+        }
+
+        /// <summary>
+        /// Key of the element in localization resources: its id, or its name where it has none.
+        /// </summary>
+        internal virtual string LocalId
+        {
+            get
+            {
+                Guid id;
+                if (propertyBag.TryGet("Id", out id))
+                {
+                    return id.ToString();
+                }
+                return propertyBag.GetString("Name");
+            }
+        }
+
+        #endregion
+
+        #region Initialization
+
+        /// <summary>
+        /// Called once the element holds its values: after construction and after each load.
+        /// </summary>
+        protected virtual void Init()
+        {
+        }
+
+        internal void Init(IPropertyBag bag)
+        {
+            this.propertyBag = bag;
+            Init();
+        }
+
+        internal void SetAsOwner()
+        {
+            isOwner = true;
+        }
+
+        internal void SetReadOnly()
+        {
+            isReadOnly = true;
+        }
+
+        /// <summary>
+        /// Attaches this element and every loaded child to the context.
+        /// </summary>
+        internal void AttachContext(WorkflowContext context)
+        {
+            WorkflowContext previous = this.context;
+            if (isOwner && previous != null && !ReferenceEquals(previous, context))
+            {
+                previous.OnWorkflowElementDetached(this);
+            }
+            this.context = context;
+
+            // Entering or leaving an edit context starts or ends editing of the element.
+            if (!ReferenceEquals(previous, context))
+            {
+                if (previous is IWorkflowEditContext)
+                {
+                    OnEndEdit();
+                }
+                if (context is IWorkflowEditContext)
+                {
+                    OnBeginEdit();
+                }
+            }
+
+            foreach (WorkflowElement child in EnumerateChildWorkflowElements(false))
+            {
+                child.AttachContext(context);
+            }
+
+            // Owners are kept by their context; the hook runs once the whole tree is attached.
+            if (context != null)
+            {
+                if (isOwner)
+                {
+                    context.OnWorkflowElementAttached(this);
+                }
+                OnAttached();
+            }
+        }
+
+        /// <summary>
+        /// Takes this element and its loaded children out of their context.
+        /// </summary>
+        internal void DetachContext()
+        {
+            AttachContext(null);
+        }
+
+        /// <summary>
+        /// Takes the context of the parent when this element has none yet.
+        /// </summary>
+        internal void EnsureContext()
+        {
+            if (context == null && parent != null)
+            {
+                parent.EnsureContext();
+                context = parent.context;
+            }
+        }
+
+        #endregion
+
+        #region Values
+
+        protected internal T Get<T>(string propertyName)
+        {
+            return propertyBag.Get<T>(propertyName);
+        }
+
+        protected internal T Get<T>(string propertyName, T defaultValue)
+        {
+            T value;
+            return propertyBag.TryGet(propertyName, out value) ? value : defaultValue;
+        }
+
+        protected internal Guid GetGuid(string propertyName)
+        {
+            return propertyBag.GetGuid(propertyName);
+        }
+
+        protected internal int GetInt32(string propertyName)
+        {
+            return propertyBag.GetInt32(propertyName);
+        }
+
+        protected internal string GetString(string propertyName)
+        {
+            return propertyBag.GetString(propertyName);
+        }
+
+        /// <summary>
+        /// The value translated for the current localization context, else the element's own.
+        /// </summary>
+        protected internal T GetLocalized<T>(string propertyName)
+        {
+            if (localizer == null)
+            {
+                System.Threading.Interlocked.CompareExchange(ref localizer, new WorkflowElementLocalizer(this), null);
+            }
+            return localizer.Get<T>(propertyName);
+        }
+
+        protected internal U GetOrCreate<U>(string propertyName) where U : class
+        {
+            return GetOrCreate<U>(propertyName, () => CreateValue<U>(propertyName));
+        }
+
+        /// <summary>
+        /// A created value is stored without a change notification: a default is not an edit.
+        /// </summary>
+        protected internal U GetOrCreate<U>(string propertyName, Func<U> creator) where U : class
+        {
+            U value;
+            if (propertyBag.TryGet(propertyName, out value) && value != null)
+            {
+                return value;
+            }
+
+            value = creator();
+            propertyBag.Set(propertyName, value);
+            AdoptValue(propertyName, value);
+            return value;
+        }
+
+        private U CreateValue<U>(string propertyName)
+        {
+            // Collections are built for their owner and named by the property that holds them.
+            if (typeof(IWorkflowElementCollection).IsAssignableFrom(typeof(U)))
+            {
+                return (U)Activator.CreateInstance(typeof(U), propertyName, this);
+            }
+
+            return (U)Activator.CreateInstance(typeof(U), true);
+        }
+
+        protected internal void Set<T>(string propertyName, T value)
+        {
+            SetValue(propertyName, value);
+        }
+
+        protected internal void Set(string propertyName, object value)
+        {
+            SetValue(propertyName, value);
+        }
+
+        /// <summary>
+        /// Rejects edits of read-only elements and reports the owner as modified to an edit context.
+        /// </summary>
+        private void SetValue(string propertyName, object value)
+        {
+            if (IsReadOnly)
+            {
+                throw ThrowUtil.OperationOnReadOnlyItem();
+            }
+
+            OnPropertyChanging(propertyName);
+
+            IWorkflowEditContext editContext = context as IWorkflowEditContext;
+            if (editContext != null)
+            {
+                editContext.NotifyWorkflowElementChanging(new WorkflowElementChangingEventArgs(Owner, WorkflowElementChangeAction.Modify));
+            }
+
+            propertyBag.Set(propertyName, value);
+            AdoptValue(propertyName, value);
+
+            if (editContext != null)
+            {
+                editContext.NotifyWorkflowElementChanged(new WorkflowElementChangedEventArgs(Owner, WorkflowElementChangeAction.Modify));
+            }
+        }
+
+        private void AdoptValue(string propertyName, object value)
+        {
+            WorkflowElement element = value as WorkflowElement;
+            if (element != null)
+            {
+                element.SetParent(this);
+                if (element.context == null)
+                {
+                    element.AttachContext(context);
+                }
+                return;
+            }
+
+            IWorkflowElementCollection collection = value as IWorkflowElementCollection;
+            if (collection != null)
+            {
+                collection.SetOwner(this);
+            }
+        }
+
+        #endregion
+
+        #region Parent and children
+
+        /// <summary>
+        /// Runs after the element and its children are attached to a context.
+        /// </summary>
+        protected virtual void OnAttached()
+        {
+        }
+
+        /// <summary>
+        /// Runs when the element is attached to an edit context.
+        /// </summary>
+        protected virtual void OnBeginEdit()
+        {
+        }
+
+        /// <summary>
+        /// Runs when the element leaves an edit context.
+        /// </summary>
+        protected virtual void OnEndEdit()
+        {
+        }
+
+        /// <summary>
+        /// Runs before a value is stored through Set.
+        /// </summary>
+        protected virtual void OnPropertyChanging(string propertyName)
+        {
+        }
+
+        /// <summary>
+        /// Runs each time the element is (re)attached under its parent.
+        /// </summary>
+        protected virtual void OnSetParent()
+        {
+        }
+
+        /// <summary>
+        /// Runs before the element moves away from its current parent.
+        /// </summary>
+        protected virtual void OnDetaching()
+        {
+        }
+
+        private void SetParent(WorkflowElement newParent)
+        {
+            if (parent != null && !ReferenceEquals(parent, newParent))
+            {
+                OnDetaching();
+            }
+
+            parent = newParent;
+            OnSetParent();
+        }
+
+        /// <summary>
+        /// Called by a collection of this element before it takes the item.
+        /// </summary>
+        internal void RegisterWorkflowElement(WorkflowElement item, IWorkflowElementCollection collection, int index)
+        {
+            item.SetParent(this);
+            if (item.context == null && context != null)
+            {
+                item.AttachContext(context);
+            }
+        }
+
+        internal void FixUpParentChildRelationship()
+        {
+            foreach (string name in new List<string>(propertyBag.PropertyGetters))
+            {
+                FixUpParentChildRelationship(name);
+            }
+        }
+
+        /// <summary>
+        /// Points the child element, or the loaded items of the collection, held under the name
+        /// back at this element, down the whole tree.
+        /// </summary>
+        internal void FixUpParentChildRelationship(string qualifiedName)
+        {
+            object value = propertyBag.Get(qualifiedName);
+
+            WorkflowElement element = value as WorkflowElement;
+            if (element != null)
+            {
+                element.SetParent(this);
+                element.FixUpParentChildRelationship();
+                return;
+            }
+
+            IWorkflowElementCollection collection = value as IWorkflowElementCollection;
+            if (collection != null)
+            {
+                collection.SetOwner(this);
+                if (collection.IsLoaded)
+                {
+                    foreach (WorkflowElement item in collection)
+                    {
+                        item.SetParent(this);
+                        item.FixUpParentChildRelationship();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Direct children: element values and the items of collection values. Unloaded
+        /// collections are loaded only when asked.
+        /// </summary>
+        internal IEnumerable<WorkflowElement> EnumerateChildWorkflowElements(bool load)
+        {
+            foreach (string name in new List<string>(propertyBag.PropertyGetters))
+            {
+                object value = propertyBag.Get(name);
+
+                WorkflowElement element = value as WorkflowElement;
+                if (element != null)
+                {
+                    yield return element;
+                    continue;
+                }
+
+                IWorkflowElementCollection collection = value as IWorkflowElementCollection;
+                if (collection != null && (load || collection.IsLoaded))
+                {
+                    foreach (WorkflowElement item in collection)
+                    {
+                        yield return item;
+                    }
+                }
+            }
+        }
+
+        #endregion
+    }
+}
