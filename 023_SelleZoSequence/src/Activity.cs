@@ -129,6 +129,24 @@ namespace SelleZo.Sequence
         }
 
         /// <summary>
+        /// Activities this one's outgoing links lead to, in link order (each once).
+        /// </summary>
+        [Browsable(false)]
+        public System.Collections.ObjectModel.ReadOnlyCollection<Activity> TargetActivities
+        {
+            get { return TargetLinks.Select(l => l.TargetActivity).Where(a => a != null).Distinct().ToList().AsReadOnly(); }
+        }
+
+        /// <summary>
+        /// Activities whose outgoing links arrive at this one (each once).
+        /// </summary>
+        [Browsable(false)]
+        public System.Collections.ObjectModel.ReadOnlyCollection<Activity> SourceActivities
+        {
+            get { return SourceLinks.Select(l => l.SourceActivity).Where(a => a != null).Distinct().ToList().AsReadOnly(); }
+        }
+
+        /// <summary>
         /// A blocking activity waits for more than one incoming branch before it runs.
         /// </summary>
         [Browsable(false)]

@@ -488,7 +488,7 @@ namespace SelleZo.Sequence.Web
 
             if (context == null)
             {
-                throw ThrowUtil.HttpContextRequired();
+                throw Utility.ThrowUtil.HttpContextRequired();
             }
 
             RedirectToAccessDeniedPage(new AuthenticationContext(context), endRequest);

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Web
         {
             if (context == null)
             {
-                Utility.ThrowUtil.ArgumentNullException("context");
+                throw Utility.ThrowUtil.ArgumentNullException("context");
             }
 
             this.context = context;

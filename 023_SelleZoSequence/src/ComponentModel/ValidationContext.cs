@@ -16,6 +16,7 @@ namespace SelleZo.Sequence.ComponentModel
 		private ValidationOptions options;
 		private IServiceProvider provider;
 		private ValidationErrorCollection errors;
+		private System.Collections.IDictionary state;
 
 		public ValidationContext(IServiceProvider provider) :
 			this(provider, new ValidationErrorCollection())
@@ -62,6 +63,23 @@ namespace SelleZo.Sequence.ComponentModel
 				}
 				return sources;
 			}
+		}
+
+		/// <summary>
+		/// Values that a validator shares with the validators of the members it contains (e.g. the
+		/// model namespace); a missing key reads as null.
+		/// </summary>
+		public System.Collections.IDictionary State
+		{
+			get { return state ?? (state = new System.Collections.Hashtable()); }
+		}
+
+		/// <summary>
+		/// The expression parse context in use: the top of <see cref="ExpressionContextStack"/>, or null.
+		/// </summary>
+		public ExpressionParseContext ExpressionContext
+		{
+			get { return expressionContextStack != null && expressionContextStack.Count > 0 ? expressionContextStack.Peek() : null; }
 		}
 
 		public Stack<ExpressionParseContext> ExpressionContextStack

@@ -68,7 +68,7 @@ namespace SelleZo.Sequence.ComponentModel
 
 		protected virtual void ValidateInstance(ValidationContext context)
 		{
-			foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(instance))
+			foreach (PropertyDescriptor property in TypeDescriptor.GetProperties(instance).Cast<PropertyDescriptor>().OrderBy(ValidationOrderAttribute.GetOrder))
 			{
 				var attributes = property.Attributes.Cast<Attribute>().ToList();
 				object value = property.GetValue(instance);
@@ -82,7 +82,8 @@ namespace SelleZo.Sequence.ComponentModel
 
 		protected virtual bool CanValidateMember(string name, IEnumerable<Attribute> attributes, object value, ValidationContext context)
 		{
-			return true;
+			// Members marked [IgnoreValidation] are skipped.
+			return !attributes.OfType<IgnoreValidationAttribute>().Any();
 		}
 
 		protected virtual void Validate(string name, IEnumerable<IValidationRule> rules, object value, ValidationContext context)
@@ -102,7 +103,7 @@ namespace SelleZo.Sequence.ComponentModel
 		/// Validates a value whose type names a validation provider, or each such item of a
 		/// collection.
 		/// </summary>
-		protected void ValidateRecursive(object value, ValidationContext context)
+		protected virtual void ValidateRecursive(object value, ValidationContext context)
 		{
 			if (value == null || value is string)
 				return;

@@ -9,6 +9,7 @@ namespace SelleZo.Sequence.Data
 	{
 		Image,
 		File,
-		Xslt
+		Xslt,
+		Custom
 	}
 }

@@ -15,11 +15,22 @@ namespace SelleZo.Sequence.Data
 	{
 		private readonly IDbConnectionDefinition definition;
 		private DbConnection connection;
+		private readonly bool disposeConnection = true;
 
 		protected DatabaseObjectsManager(IDbConnectionDefinition definition, DbConnection connection)
 		{
 			this.definition = definition;
 			this.connection = connection;
+		}
+
+		/// <summary>
+		/// A connection the caller shares (an ambient transaction's) is passed with
+		/// disposeConnection false and is left open when the manager is disposed.
+		/// </summary>
+		protected DatabaseObjectsManager(IDbConnectionDefinition definition, DbConnection connection, bool disposeConnection)
+			: this(definition, connection)
+		{
+			this.disposeConnection = disposeConnection;
 		}
 
 		protected IDbConnectionDefinition Definition => definition;
@@ -77,6 +88,11 @@ namespace SelleZo.Sequence.Data
 
 		internal virtual DbParameterCollection GetStoredProcedureParameters(string spName) { throw new NotSupportedException(); }
 
+		/// <summary>
+		/// The scripts of the objects and of everything they depend on, dependencies first.
+		/// </summary>
+		internal virtual System.Collections.Generic.IEnumerable<SelleZo.Sequence.Utility.Pair<DatabaseObject, StringCollection>> ScriptDatabaseObjectsWithDependencies(System.Collections.Generic.IEnumerable<DatabaseObject> databaseObjects) { throw new NotSupportedException(); }
+
 		protected void Execute(string[] scripts)
 		{
 			foreach (string script in scripts)
@@ -117,7 +133,8 @@ namespace SelleZo.Sequence.Data
 		{
 			if (disposing && connection != null)
 			{
-				connection.Dispose();
+				if (disposeConnection)
+					connection.Dispose();
 				connection = null;
 			}
 		}

@@ -8,40 +8,40 @@ namespace SelleZo.Sequence.Internal
     /// In-memory property bag of a workflow element that has not been loaded from a store.
     /// </summary>
     [Serializable]
-    sealed class PropertyBag : IPropertyBag
+    class PropertyBag : IPropertyBag
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.Ordinal);
 
-        public IEnumerable<string> PropertyGetters { get { return values.Keys; } }
+        public virtual IEnumerable<string> PropertyGetters { get { return values.Keys; } }
 
-        public IEnumerable<string> PropertySetters { get { return values.Keys; } }
+        public virtual IEnumerable<string> PropertySetters { get { return values.Keys; } }
 
-        public bool ContainsGet(string propertyName) { return values.ContainsKey(propertyName); }
+        public virtual bool ContainsGet(string propertyName) { return values.ContainsKey(propertyName); }
 
         // Any name can be written to an in-memory bag.
-        public bool ContainsSet(string propertyName) { return true; }
+        public virtual bool ContainsSet(string propertyName) { return true; }
 
-        public object Get(string propertyName)
+        public virtual object Get(string propertyName)
         {
             object value;
             values.TryGetValue(propertyName, out value);
             return value;
         }
 
-        public T Get<T>(string propertyName)
+        public virtual T Get<T>(string propertyName)
         {
             T value;
             TryGet(propertyName, out value);
             return value;
         }
 
-        public Guid GetGuid(string propertyName) { return Get<Guid>(propertyName); }
+        public virtual Guid GetGuid(string propertyName) { return Get<Guid>(propertyName); }
 
-        public string GetString(string propertyName) { return Get<string>(propertyName); }
+        public virtual string GetString(string propertyName) { return Get<string>(propertyName); }
 
-        public int GetInt32(string propertyName) { return Get<int>(propertyName); }
+        public virtual int GetInt32(string propertyName) { return Get<int>(propertyName); }
 
-        public bool TryGet<T>(string propertyName, out T propertyValue)
+        public virtual bool TryGet<T>(string propertyName, out T propertyValue)
         {
             object value;
             if (values.TryGetValue(propertyName, out value) && value is T)
@@ -54,11 +54,22 @@ namespace SelleZo.Sequence.Internal
             return false;
         }
 
-        public void Set<T>(string propertyName, T propertyValue) { values[propertyName] = propertyValue; }
+        public virtual void Set<T>(string propertyName, T propertyValue) { values[propertyName] = propertyValue; }
 
-        public void Set(string propertyName, object propertyValue) { values[propertyName] = propertyValue; }
+        public virtual void Set(string propertyName, object propertyValue) { values[propertyName] = propertyValue; }
 
-        public void Remove(string propertyName) { values.Remove(propertyName); }
+        public virtual void Remove(string propertyName) { values.Remove(propertyName); }
+
+        /// <summary>
+        /// Adds a value under a name the bag does not hold yet (entities loaded from a store add
+        /// their runtime properties this way).
+        /// </summary>
+        internal virtual void Add(string propertyName, object propertyValue) { values.Add(propertyName, propertyValue); }
+
+        /// <summary>
+        /// The object that derived bags lock on while they write.
+        /// </summary>
+        internal object SyncRoot { get { return ((System.Collections.ICollection)values).SyncRoot; } }
 
         public void OnDeserialization(object sender)
         {

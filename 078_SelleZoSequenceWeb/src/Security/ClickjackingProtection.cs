@@ -213,7 +213,7 @@ namespace SelleZo.Sequence.Web.Security
         {
             if (!ValidateVirtualUrl(path))
             {
-                ThrowUtil.ArgumentException("The virtual path is not in a valid format.", "path");
+                throw Utility.ThrowUtil.ArgumentException("The virtual path is not in a valid format.", "path");
             }
         }
 

@@ -176,7 +176,7 @@ namespace SelleZo.Sequence.Web.Utility
             }
             catch (SecurityException)
             {
-                using (SecurityManager.RevertToSelf())
+                using (SelleZo.Sequence.Security.SecurityManager.RevertToSelf())
                 {
                     try
                     {

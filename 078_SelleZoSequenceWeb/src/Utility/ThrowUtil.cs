@@ -9,6 +9,11 @@ namespace SelleZo.Sequence.Web.Utility
 			return new ArgumentException(message);
 		}
 
+		internal static Exception ArgumentException(string message, string paramName)
+		{
+			return new ArgumentException(message, paramName);
+		}
+
 		internal static Exception ArgumentNullException(string paramName)
 		{
 			return new ArgumentNullException(paramName);

@@ -1,0 +1,47 @@
+namespace SelleZo.Sequence.Web.Security
+{
+    using System.Globalization;
+    using System.Text;
+
+    /// <summary>
+    /// Encodes text for output into pages and scripts so that it can't break out of its context.
+    /// </summary>
+    public static class AntiXss
+    {
+        /// <summary>
+        /// Encodes <paramref name="input"/> for a JavaScript (or JSON) string literal: letters,
+        /// digits, space, '.', ',', '-' and '_' stay; every other character becomes \uXXXX.
+        /// With <paramref name="emitQuotes"/> the result is wrapped in single quotes.
+        /// </summary>
+        public static string JavaScriptEncode(string input, bool emitQuotes)
+        {
+            var builder = new StringBuilder();
+            if (emitQuotes)
+            {
+                builder.Append('\'');
+            }
+
+            if (input != null)
+            {
+                foreach (char c in input)
+                {
+                    if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')
+                        || c == ' ' || c == '.' || c == ',' || c == '-' || c == '_')
+                    {
+                        builder.Append(c);
+                    }
+                    else
+                    {
+                        builder.Append("\\u").Append(((int)c).ToString("x4", CultureInfo.InvariantCulture));
+                    }
+                }
+            }
+
+            if (emitQuotes)
+            {
+                builder.Append('\'');
+            }
+            return builder.ToString();
+        }
+    }
+}
