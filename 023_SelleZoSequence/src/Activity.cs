@@ -40,6 +40,12 @@ namespace SelleZo.Sequence
             set { Set("Alias", value); }
         }
 
+        public string Description
+        {
+            get { return Get<string>("Description"); }
+            set { Set("Description", value); }
+        }
+
         /// <summary>
         /// A disabled activity is passed over by the engine. New activities are enabled.
         /// </summary>
@@ -227,8 +233,17 @@ namespace SelleZo.Sequence
             ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
         }
 
+        /// <summary>
+        /// A run that reaches the activity without an instance creates one here; the new instance
+        /// joins the run's queue as it is added to the workflow instance. Overrides that pick or
+        /// create the instances themselves (gateways) do not call the base.
+        /// </summary>
         protected virtual void OnExecuting(ActivityExecutingEventArgs e)
         {
+            if (e.CurrentInstance == null)
+            {
+                CreateInstance(e.Context);
+            }
         }
 
         protected virtual void OnExecuted(ActivityExecutedEventArgs e)

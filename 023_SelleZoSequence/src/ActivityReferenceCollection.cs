@@ -15,5 +15,21 @@ namespace SelleZo.Sequence
             : base(info, context)
         {
         }
+
+        /// <summary>
+        /// Removes the reference to the activity with the given id; false when there is none.
+        /// </summary>
+        public bool Remove(Guid activityId)
+        {
+            foreach (ActivityReference reference in this)
+            {
+                if (reference.ToId == activityId)
+                {
+                    return Remove(reference);
+                }
+            }
+
+            return false;
+        }
     }
 }

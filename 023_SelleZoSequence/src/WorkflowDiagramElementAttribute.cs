@@ -23,6 +23,30 @@ namespace SelleZo.Sequence
             Resizable = resizable;
         }
 
+        /// <summary>
+        /// An element with an overlay image: its alignment, offset (x, y) and size (width, height)
+        /// on the element (the diagram resources place the overlay with them).
+        /// </summary>
+        public WorkflowDiagramElementAttribute(int color, int width, int height, string styleName, bool resizable,
+            SelleZo.Sequence.ComponentModel.ImageHorizontalAlignment imageHorizontalAlignment,
+            SelleZo.Sequence.ComponentModel.ImageVerticalAlignment imageVerticalAlignment,
+            int imageOffsetX, int imageOffsetY, int imageWidth, int imageHeight, string overlayName)
+            : this(color, width, height, styleName, overlayName, resizable)
+        {
+            ImageHorizontalAlignment = imageHorizontalAlignment;
+            ImageVerticalAlignment = imageVerticalAlignment;
+            ImageOffset = new System.Drawing.Point(imageOffsetX, imageOffsetY);
+            ImageSize = new System.Drawing.Size(imageWidth, imageHeight);
+        }
+
+        public SelleZo.Sequence.ComponentModel.ImageHorizontalAlignment ImageHorizontalAlignment { get; private set; }
+
+        public SelleZo.Sequence.ComponentModel.ImageVerticalAlignment ImageVerticalAlignment { get; private set; }
+
+        public System.Drawing.Point ImageOffset { get; private set; }
+
+        public System.Drawing.Size ImageSize { get; private set; }
+
         public int Color { get; private set; }
 
         public int Width { get; private set; }

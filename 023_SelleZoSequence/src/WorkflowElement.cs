@@ -152,6 +152,14 @@ namespace SelleZo.Sequence
         }
 
         /// <summary>
+        /// A detached copy of this element: of its own values only, or (deep) of its children too.
+        /// </summary>
+        public WorkflowElement Clone(bool deep)
+        {
+            return new WorkflowElementCloner(this).Clone(deep);
+        }
+
+        /// <summary>
         /// Attaches this element and every loaded child to the context.
         /// </summary>
         internal void AttachContext(WorkflowContext context)
@@ -322,6 +330,8 @@ namespace SelleZo.Sequence
             {
                 editContext.NotifyWorkflowElementChanged(new WorkflowElementChangedEventArgs(Owner, WorkflowElementChangeAction.Modify));
             }
+
+            OnPropertyChanged(propertyName);
         }
 
         private void AdoptValue(string propertyName, object value)
@@ -377,6 +387,13 @@ namespace SelleZo.Sequence
         }
 
         /// <summary>
+        /// Runs after a value has been stored through Set.
+        /// </summary>
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+        }
+
+        /// <summary>
         /// Runs each time the element is (re)attached under its parent.
         /// </summary>
         protected virtual void OnSetParent()
@@ -388,6 +405,19 @@ namespace SelleZo.Sequence
         /// </summary>
         protected virtual void OnDetaching()
         {
+        }
+
+        /// <summary>
+        /// Runs when the element has been removed from its collection; its parent is still set,
+        /// so the element can tidy up what refers to it.
+        /// </summary>
+        protected virtual void OnRemoved()
+        {
+        }
+
+        internal void NotifyRemoved()
+        {
+            OnRemoved();
         }
 
         private void SetParent(WorkflowElement newParent)

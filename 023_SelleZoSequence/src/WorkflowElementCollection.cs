@@ -275,6 +275,8 @@ namespace SelleZo.Sequence
                 RemoveItem(removedItem);
             }
 
+            removedItem.NotifyRemoved();
+
             this.OnCollectionChanged(collectionChangedArgs);
 
             return true;

@@ -43,7 +43,7 @@ namespace SelleZo.Sequence
                 // the template is not shaped by the caller's permissions or culture.
                 using (SecurityManager.RevertToSelf())
                 {
-                    using (GlobalizationContext.Create(null))
+                    using (GlobalizationContext.Create((LocalizationContext)null))
                     {
                         Hashtable table = new Hashtable();
                         WorkflowElementLocalizationMap map = new WorkflowElementLocalizationMap();

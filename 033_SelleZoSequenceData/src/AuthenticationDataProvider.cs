@@ -4,7 +4,6 @@ using SelleZo.Sequence.Security.Tokens;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Data.Utility;
-using SelleZo.Sequence.Data.SqlDataProvider;
 using SelleZo.Sequence.Globalization;
 using System.Data.Common;
 

@@ -5,7 +5,6 @@ using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Data.Utility;
 using System.Data;
-using SelleZo.Sequence.Data.SqlDataProvider;
 using SelleZo.Sequence.Globalization;
 
 namespace SelleZo.Sequence.Data
@@ -71,7 +70,7 @@ namespace SelleZo.Sequence.Data
                     // user is returned rather than picking one.
                     if (reader.Read())
                     {
-                        DiagnosticUtility.EventLog.LogError(Rs.ExAuthAmbiguousUserDetected.Format(result.UserName, result.UserId, reader.Get<string>("UserName"), reader.Get<int>("UserId")));
+                        DiagnosticUtility.EventLog.LogError(RsUtil.Format(Rs.ExAuthAmbiguousUserDetected, result.UserName, result.UserId, reader.Get<string>("UserName"), reader.Get<int>("UserId")));
                         return null;
                     }
                 }

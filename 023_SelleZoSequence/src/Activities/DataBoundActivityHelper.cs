@@ -30,19 +30,51 @@ namespace SelleZo.Sequence.Activities
 			get { return activity; }
 		}
 
-		public IEnumerable<object> DataSources
+		/// <summary>
+		/// The data sources of the activity; a derived helper may list other kinds of data source
+		/// (entity queries), which its overrides of the Execute methods then handle.
+		/// </summary>
+		protected internal virtual IEnumerable DataSources
 		{
 			get { return this.Cast<object>(); }
 		}
 
-		public virtual DbTableDataSourceDefinition GetUnderlinedDataSourceDefinition(object dataSource)
+		protected internal virtual DbTableDataSourceDefinition GetUnderlinedDataSourceDefinition(object dataSource)
 		{
 			return dataSource as DbTableDataSourceDefinition;
 		}
 
-		public virtual int ExecuteDelete(object dataSource, IDictionary<string, object> key)
+		/// <summary>
+		/// The rows of the table data source that match the key.
+		/// </summary>
+		protected internal virtual object ExecuteSelect(object dataSource, IDictionary<string, object> key)
 		{
-			return ((IDbTableDataSourceExecutor)((DbDataSourceDefinition)dataSource).GetExecutor()).ExecuteDelete(key);
+			return GetTableExecutor(dataSource).Execute(key);
+		}
+
+		protected internal virtual bool ExecuteHasRows(object dataSource, IDictionary<string, object> key)
+		{
+			return GetTableExecutor(dataSource).GetNumberOfRows(key) > 0;
+		}
+
+		protected internal virtual object ExecuteInsert(object dataSource, IDictionary<string, object> values)
+		{
+			return GetTableExecutor(dataSource).ExecuteInsert(values);
+		}
+
+		protected internal virtual int ExecuteUpdate(object dataSource, IDictionary<string, object> key, IDictionary<string, object> values)
+		{
+			return GetTableExecutor(dataSource).ExecuteUpdate(values, key);
+		}
+
+		protected internal virtual int ExecuteDelete(object dataSource, IDictionary<string, object> key)
+		{
+			return GetTableExecutor(dataSource).ExecuteDelete(key);
+		}
+
+		private static IDbTableDataSourceExecutor GetTableExecutor(object dataSource)
+		{
+			return (IDbTableDataSourceExecutor)((DbDataSourceDefinition)dataSource).GetExecutor();
 		}
 
 		public IEnumerator<DbDataSourceDefinition> GetEnumerator()

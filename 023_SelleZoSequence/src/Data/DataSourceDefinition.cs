@@ -28,6 +28,19 @@ namespace SelleZo.Sequence.Data
         private IDataSourceCacheMonitor cacheMonitor;
 
         /// <summary>
+        /// Raised after a property of the data source has been set (activities keep their data
+        /// source settings consistent while it is edited).
+        /// </summary>
+        [field: NonSerialized]
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected override void OnPropertyChanged(string propertyName)
+        {
+            base.OnPropertyChanged(propertyName);
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
         /// Gets the executor that can be used to execute the queries addressed by this data source.
         /// </summary>
         public abstract IDataSourceExecutor GetExecutor();

@@ -35,6 +35,11 @@ namespace SelleZo.Sequence.Data
 
 		protected IDbConnectionDefinition Definition => definition;
 
+		/// <summary>
+		/// Whether disposing the manager disposes its connection.
+		/// </summary>
+		protected bool DisposeConnection => disposeConnection;
+
 		protected DbConnection Connection
 		{
 			get

@@ -57,6 +57,12 @@ namespace SelleZo.Sequence.Data
 			set { Set("Precision", value); }
 		}
 
+		public byte Scale
+		{
+			get { return Get<byte>("Scale"); }
+			set { Set("Scale", value); }
+		}
+
 		public SqExpression Value
 		{
 			get { return Get<SqExpression>("Value"); }

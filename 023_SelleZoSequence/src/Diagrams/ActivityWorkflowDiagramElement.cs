@@ -20,6 +20,15 @@ namespace SelleZo.Sequence.Diagrams
             get { return this.GetOrCreate<ActivityReference>("Activity"); }
         }
 
+        /// <summary>
+        /// Whether the diagram shows the activity's description on the shape.
+        /// </summary>
+        public bool DisplayDescription
+        {
+            get { return this.Get<bool>("DisplayDescription"); }
+            set { this.Set("DisplayDescription", value); }
+        }
+
         protected override void OnSetParent()
         {
             base.OnSetParent();

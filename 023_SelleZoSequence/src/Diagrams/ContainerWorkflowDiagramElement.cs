@@ -21,6 +21,33 @@ namespace SelleZo.Sequence.Diagrams
             get { return this.GetOrCreate<WorkflowDiagramReference>("Diagram"); }
         }
 
+        public string Name
+        {
+            get { return this.Get<string>("Name"); }
+            set { this.Set("Name", value); }
+        }
+
+        public string Alias
+        {
+            get { return this.Get<string>("Alias"); }
+            set { this.Set("Alias", value); }
+        }
+
+        public string Description
+        {
+            get { return this.Get<string>("Description"); }
+            set { this.Set("Description", value); }
+        }
+
+        /// <summary>
+        /// Whether the diagram shows the description on the shape.
+        /// </summary>
+        public bool DisplayDescription
+        {
+            get { return this.Get<bool>("DisplayDescription"); }
+            set { this.Set("DisplayDescription", value); }
+        }
+
         protected override void OnSetParent()
         {
             base.OnSetParent();

@@ -18,6 +18,7 @@ namespace SelleZo.Sequence.Forms
 		private readonly Form form;
 		private readonly DbTableDataSourceDefinition dataSource;
 		private List<FormDataRowView> rows;
+		private string[] columns;
 		private DataKey dataKey;
 		private int totalRowCount;
 		private string sortColumn;
@@ -47,6 +48,11 @@ namespace SelleZo.Sequence.Forms
 
 		public FormDataRowView this[int index] { get { EnsureRows(); return rows[index]; } }
 
+		/// <summary>
+		/// The names of the columns the data source returned.
+		/// </summary>
+		public IList<string> Columns { get { EnsureRows(); return Array.AsReadOnly(columns); } }
+
 		internal void SetSortInternal(string column, ListSortDirection direction)
 		{
 			sortColumn = column;
@@ -66,6 +72,7 @@ namespace SelleZo.Sequence.Forms
 			DataView view = source.Select(form, dataSource, arguments, out dataKey, out totalRowCount);
 			string[] keyFields = dataSource.KeyFields ?? dataSource.PrimaryKeyFields ?? new string[0];
 			rows = view == null ? new List<FormDataRowView>() : view.Cast<DataRowView>().Select(r => new FormDataRowView(this, r, keyFields)).ToList();
+			columns = view == null ? new string[0] : view.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToArray();
 		}
 
 		public IEnumerator<FormDataRowView> GetEnumerator()

@@ -96,6 +96,16 @@ namespace SelleZo.Sequence.Globalization
         }
 
         /// <summary>
+        /// Changes the culture for the current process; the UI culture stays as it is.
+        /// </summary>
+        /// <param name="culture"></param>
+        /// <returns>Returns a new GlobalizationContext object that provides a current thread culture.</returns>
+        public static GlobalizationContext Create(CultureInfo culture)
+        {
+            return new GlobalizationContext(culture, (CultureInfo)null);
+        }
+
+        /// <summary>
         /// Changes the culture and the UI culture for the current process.
         /// </summary>
         /// <param name="culture"></param>

@@ -20,7 +20,9 @@ namespace SelleZo.Sequence.Obs
 	{
 		Success,
 		LicensedUserNumberExceeded,
-		LicensedDeveloperNumberExceeded
+		LicensedDeveloperNumberExceeded,
+		// No status came back from the store.
+		Failed
 	}
 
 	public enum ObsChangeAction : int

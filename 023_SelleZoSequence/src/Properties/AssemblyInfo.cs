@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 // Part 041 (SelleZo.Sequence.Extensions) uses the core's internal helpers (Guard, TypeUtil, ThrowUtil, RsUtil, Rs),
 // the data-source cache monitor and the internal WorkflowElement members (AttachContext, SetAsOwner).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Extensions")]
-// Part 024 (SelleZo.Sequence.Activities), the built-in activities, uses the core's internal helpers (TypeUtil, WfUtil)
-// and the form-activity expression normalizer.
-[assembly: InternalsVisibleTo("SelleZo.Sequence.Activities")]
+// Part 040 (SelleZo.Sequence.Diagrams) uses the core's internal helpers (WfUtil, TypeUtil).
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Diagrams")]
+// Part 049 (SelleZo.Sequence.Forms.HtmlView) reads the form field type ids (WfUtil.GetFormFieldTypeId).
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]

@@ -8,6 +8,44 @@ namespace SelleZo.Sequence.Security
     [Serializable]
     public class Permission
     {
+        public Permission()
+        {
+        }
+
+        /// <summary>
+        /// A stored entry: it grants either a user (userId) or a group (orgId), optionally through
+        /// a process role of an activity, and may cascade to related groups.
+        /// </summary>
+        public Permission(Guid id, Guid workflowElementId, int? userId, string userDisplayName, int? orgId, string orgName, string orgPath,
+            ActivityPermissionAccess permissionAccess, Guid roleActivityId, ProcessRole processRole, bool isEntireOrganization, CascadeType cascadeType, bool publicMode)
+        {
+            Id = id;
+            WorkflowElementId = workflowElementId;
+            UserId = userId.GetValueOrDefault();
+            UserDisplayName = userDisplayName;
+            OrgId = orgId.GetValueOrDefault();
+            OrgName = orgName;
+            OrgPath = orgPath;
+            PermissionAccess = permissionAccess;
+            RoleActivityId = roleActivityId;
+            ProcessRole = processRole;
+            IsEntireOrganization = isEntireOrganization;
+            CascadeType = cascadeType;
+            PublicMode = publicMode;
+        }
+
+        public Guid Id { get; set; }
+
+        public string UserDisplayName { get; set; }
+
+        public string OrgName { get; set; }
+
+        public string OrgPath { get; set; }
+
+        public ProcessRole ProcessRole { get; set; }
+
+        public CascadeType CascadeType { get; set; }
+
         public Guid WorkflowElementId { get; set; }
 
         public Guid RoleActivityId { get; set; }

@@ -15,5 +15,17 @@ namespace SelleZo.Sequence.Utility
         {
             return Guid.TryParse(value, out result);
         }
+
+        /// <summary>
+        /// A Guid made from the MD5 hash of the text's UTF-8 bytes: the same text always gives
+        /// the same Guid (null counts as empty text).
+        /// </summary>
+        public static Guid StringToGuid(string value)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(value ?? string.Empty)));
+            }
+        }
     }
 }

@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.Utility
     /// <summary>
     /// Reflection helpers.
     /// </summary>
-    internal static class TypeUtil
+    internal static partial class TypeUtil
     {
         internal static bool TypeHasPublicParameterlessConstructor(Type type)
         {
@@ -129,6 +129,14 @@ namespace SelleZo.Sequence.Utility
         /// </summary>
         internal static bool TryConvertValue(object value, Type targetType, out object result)
         {
+            return TryConvertValue(value, targetType, System.Globalization.CultureInfo.InvariantCulture, out result);
+        }
+
+        /// <summary>
+        /// As above, with the culture the converters format and parse in.
+        /// </summary>
+        internal static bool TryConvertValue(object value, Type targetType, System.Globalization.CultureInfo culture, out object result)
+        {
             result = null;
             if (value == null)
             {
@@ -148,20 +156,20 @@ namespace SelleZo.Sequence.Utility
                 TypeConverter converter = TypeDescriptor.GetConverter(type);
                 if (converter.CanConvertFrom(value.GetType()))
                 {
-                    result = converter.ConvertFrom(null, System.Globalization.CultureInfo.InvariantCulture, value);
+                    result = converter.ConvertFrom(null, culture, value);
                     return true;
                 }
 
                 TypeConverter sourceConverter = TypeDescriptor.GetConverter(value.GetType());
                 if (sourceConverter.CanConvertTo(type))
                 {
-                    result = sourceConverter.ConvertTo(null, System.Globalization.CultureInfo.InvariantCulture, value, type);
+                    result = sourceConverter.ConvertTo(null, culture, value, type);
                     return true;
                 }
 
                 if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
                 {
-                    result = Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+                    result = Convert.ChangeType(value, type, culture);
                     return true;
                 }
             }

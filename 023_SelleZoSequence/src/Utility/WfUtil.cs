@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Utility
     /// <summary>
     /// Helpers over the workflow element tree.
     /// </summary>
-    internal static class WfUtil
+    internal static partial class WfUtil
     {
         /// <summary>
         /// Type id of the solution class built when no other is registered.

@@ -172,5 +172,65 @@ namespace SelleZo.Sequence.Data.Odbc
 
 			return result;
 		}
+
+		/// <summary>
+		/// Column metadata of the data source's result, read without fetching rows. The command is
+		/// built as in Execute.
+		/// </summary>
+		public override DataTable GetSchemaTable(DataSourceExecutionContext context)
+		{
+			object[] args = context.ExpressionParameters.ToArray();
+			string commandText = dbDataSourceDefinition.CommandText ?? dbDataSourceDefinition.CommandTextExpression.Invoke<string>(args);
+
+			using (OdbcConnection cn = new OdbcConnection(dbDataSourceDefinition.ConnectionDefinition.ConnectionString))
+			using (OdbcCommand cmd = cn.CreateCommand())
+			{
+				cmd.CommandTimeout = dbDataSourceDefinition.CommandTimeout;
+				int numberOfParams = dbDataSourceDefinition.Parameters == null ? 0 : dbDataSourceDefinition.Parameters.Count;
+				for (int index = 0; index < numberOfParams; index++)
+				{
+					var definition = dbDataSourceDefinition.Parameters[index];
+					cmd.Parameters.Add(new OdbcParameter
+					{
+						ParameterName = definition.ParameterName,
+						DbType = definition.DbType,
+						Direction = definition.Direction,
+						Size = definition.Size,
+						Value = FixNull(definition.Value.Invoke<object>(args))
+					});
+				}
+
+				switch (dbDataSourceDefinition.CommandType)
+				{
+					case CommandType.StoredProcedure:
+						cmd.CommandText = "{call " + commandText + (numberOfParams > 0 ? "(" + string.Join(",", Enumerable.Repeat("?", numberOfParams)) + ")" : string.Empty) + "}";
+						cmd.CommandType = CommandType.StoredProcedure;
+						break;
+					case CommandType.TableDirect:
+						cmd.CommandText = "SELECT * FROM " + commandText;
+						break;
+					default:
+						cmd.CommandText = commandText;
+						break;
+				}
+
+				try
+				{
+					cn.Open();
+					using (OdbcDataReader reader = cmd.ExecuteReader(CommandBehavior.SchemaOnly))
+					{
+						return reader.GetSchemaTable();
+					}
+				}
+				catch (Exception ex)
+				{
+					DiagnosticUtility.EventLog.LogError("OdbcDataSourceExecutor.GetSchemaTable failed.", ex);
+					if (!dbDataSourceDefinition.IgnoreDataSourceErrors)
+						throw;
+				}
+			}
+
+			return null;
+		}
 	}
 }

@@ -98,5 +98,50 @@ namespace SelleZo.Sequence.Data.OleDb
 
             return result;
         }
+
+        /// <summary>
+        /// Column metadata of the data source's result, read without fetching rows. The command is
+        /// built as in Execute.
+        /// </summary>
+        public override DataTable GetSchemaTable(DataSourceExecutionContext context)
+        {
+            object[] expressionParameters = context.ExpressionParameters.ToArray();
+            string commandText = this.dbDataSourceDefinition.CommandText ?? this.dbDataSourceDefinition.CommandTextExpression.Invoke<string>(expressionParameters);
+
+            DbCommand command = dataProvider.CreateCommandByCommandType(this.dbDataSourceDefinition.CommandType, commandText);
+            command.CommandTimeout = this.dbDataSourceDefinition.CommandTimeout;
+            if (this.dbDataSourceDefinition.Parameters != null)
+            {
+                foreach (var definition in this.dbDataSourceDefinition.Parameters)
+                {
+                    command.Parameters.Add(new OleDbParameter
+                    {
+                        ParameterName = definition.ParameterName,
+                        DbType = definition.DbType,
+                        Direction = definition.Direction,
+                        Size = definition.Size,
+                        Value = FixNull(definition.Value.Invoke<object>(expressionParameters))
+                    });
+                }
+            }
+
+            try
+            {
+                using (IDataReader reader = dataProvider.ExecuteReader(command, CommandBehavior.SchemaOnly))
+                {
+                    return reader.GetSchemaTable();
+                }
+            }
+            catch (Exception err)
+            {
+                DiagnosticUtility.EventLog.LogError("OleDbDataSourceExecutor.GetSchemaTable failed.", err);
+                if (!this.dbDataSourceDefinition.IgnoreDataSourceErrors)
+                {
+                    throw;
+                }
+            }
+
+            return null;
+        }
     }
 }

@@ -341,7 +341,7 @@ namespace SelleZo.Sequence.Data.Sql
 					// Objects listed in tblSystemDatabaseObjects and all assemblies are skipped
 					// and only traced, so they never appear in the returned list.
 					if ((!(IsSystemObject(databaseObject)))
-								&& (databaseObject.DatabaseObjectType != DatabaseObjectType.Assembly)) {
+								&& (databaseObject.DatabaseObjectType != DatabaseObjectType.SqlAssembly)) {
 
 						DiagnosticUtility.Designtime.TraceInformation(string.Format(Rs.InfCreationOfScriptForDatabaseObjectStarted, databaseObject.DatabaseObjectType, databaseObject.Schema, databaseObject.Name));
 						try {
@@ -760,10 +760,10 @@ ORDER	BY sch.[name], obj.[name]";
 			var dp = new SqlDataProvider(this.Definition.ConnectionString);
 			DbCommand cmd = dp.CreateCommandByCommandType(CommandType.Text, sql);
 			cmd.CommandTimeout = ConfigUtil.GetDatabase().CommandTimeout;
-			// Suffix puts % in front and Prefix puts % after, so for spName Get, Prefix gives
-			// Get%, Suffix %Get and SuffixAndPrefix %Get%; any other filter leaves the pattern as
+			// EndsWith puts % in front and StartsWith puts % after, so for spName Get, StartsWith
+			// gives Get%, EndsWith %Get and Contains %Get%; any other filter leaves the pattern as
 			// given.
-			cmd.AddInParameter("spName", DbType.String, (filter == SearchFilter.SuffixAndPrefix || filter == SearchFilter.Suffix ? "%" : string.Empty) + spName + (filter == SearchFilter.SuffixAndPrefix || filter == SearchFilter.Prefix ? "%" : string.Empty));
+			cmd.AddInParameter("spName", DbType.String, (filter == SearchFilter.Contains || filter == SearchFilter.EndsWith ? "%" : string.Empty) + spName + (filter == SearchFilter.Contains || filter == SearchFilter.StartsWith ? "%" : string.Empty));
 
 			StringCollection spNames = new StringCollection();
 			// CloseConnection closes the provider's connection when the reader is disposed.

@@ -63,7 +63,7 @@ namespace SelleZo.Sequence.Data.Sql
             {
                 // Compression is applied to partition number 1 only, which covers a table that is
                 // not partitioned.
-                index.PhysicalPartitions.Add(new PhysicalPartition(index, 1, compression));
+                index.PhysicalPartitions.Add(new PhysicalPartition(index, 1, (DataCompressionType)compression));
             }
 
             table.Indexes.Add(index);

@@ -12,6 +12,17 @@ namespace SelleZo.Sequence.Data.Sql
 	/// </summary>
 	internal sealed class SqlDelegationDataProvider : DelegationDataProvider
 	{
+        /// <summary>
+        /// Inserts or updates every delegation of the XML list in one call.
+        /// </summary>
+        internal override void UpdateDelegation(string xmlDelegation)
+        {
+            DbCommand command = this.Provider.CreateCommandByCommandType(CommandType.StoredProcedure, "spDelegation_UpdateDelegations");
+            command.AddInParameter("@xml", DbType.Xml, xmlDelegation);
+
+            this.Provider.ExecuteNonQuery(command);
+        }
+
         internal override void EndDelegation(int id, DateTime completionDate)
         {
             // Marks the delegation with the given id as ended at completionDate.

@@ -20,5 +20,16 @@ namespace SelleZo.Sequence.Data.Sql
             }
             return list.ToArray();
         }
+
+        /// <summary>
+        /// Appends the strings of another collection, in its order.
+        /// </summary>
+        internal static void AddRange(this StringCollection stringCollection, StringCollection value)
+        {
+            foreach (string st in value)
+            {
+                stringCollection.Add(st);
+            }
+        }
     }
 }

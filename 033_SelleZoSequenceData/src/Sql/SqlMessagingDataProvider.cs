@@ -119,14 +119,14 @@ namespace SelleZo.Sequence.Data.Sql
                 while (dr.Read())
                 {
                     // Department recipients carry no email and an empty behavior type. The
-                    // escalation level is fixed to Select and the following argument to 0,
+                    // escalation level is fixed to NotSet and the following argument to 0,
                     // whatever escalationLevel was sent to the procedure.
                     RecipientCreationResult result = new RecipientCreationResult(
                         dr.Get<int>("fldUserId"),
                         string.Empty,
                         Guid.Empty,
                         dr.Get<int>("fldOrgId"),
-                        Obs.EscalationLevel.Select,
+                        Obs.EscalationLevel.NotSet,
                         0,
                         dr.Get<Guid>("fldCalendarId"),
                         dr.Get<string>("fldTimeZoneId") == null ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(dr.Get<string>("fldTimeZoneId")));
@@ -164,7 +164,7 @@ namespace SelleZo.Sequence.Data.Sql
                         string.Empty,
                         Guid.Empty,
                         dr.Get<int>("fldOrgId"),
-                        Obs.EscalationLevel.Select,
+                        Obs.EscalationLevel.NotSet,
                         0,
                         dr.Get<Guid>("fldCalendarId"),
                         dr.Get<string>("fldTimeZoneId") == null ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(dr.Get<string>("fldTimeZoneId")));
@@ -247,7 +247,7 @@ namespace SelleZo.Sequence.Data.Sql
                 // leaves data exactly as the caller passed it.
                 data.Id = (long)result;
 
-                data.SendStatus = SendStatus.Pending;
+                data.SendStatus = SendStatus.NotSent;
                 data.IsRead = false;
                 data.SendRetries = 0;
             }
@@ -630,7 +630,7 @@ namespace SelleZo.Sequence.Data.Sql
                         dr.Get<string>("fldEmail"),
                         dr.Get<Guid>("fldMessageBehaviorType"),
                         dr.Get<int>("fldOrgId"),
-                        Obs.EscalationLevel.Select,
+                        Obs.EscalationLevel.NotSet,
                         0,
                         dr.Get<Guid>("fldCalendarId"),
                         dr.Get<string>("fldTimeZoneId") == null ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(dr.Get<string>("fldTimeZoneId")),

@@ -67,7 +67,7 @@ namespace SelleZo.Sequence.Data.Sql
 
         public event EventHandler<NotificationEventArgs> Receive;
 
-        protected override void OnStarted()
+        protected internal override void OnStarted()
         {
             base.OnStarted();
 
@@ -148,7 +148,7 @@ namespace SelleZo.Sequence.Data.Sql
             started = true;
         }
 
-        protected override void OnStopped()
+        protected internal override void OnStopped()
         {
             base.OnStopped();
 

@@ -10,6 +10,7 @@ using SelleZo.Sequence.Data.Utility;
 using SelleZo.Sequence.Hosting;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Utility;
+using Group = SelleZo.Sequence.Obs.Group;
 
 namespace SelleZo.Sequence.Data.Sql
 {
@@ -662,6 +663,75 @@ namespace SelleZo.Sequence.Data.Sql
                     extendedPropFields.Length == 0 ? "NULL" : string.Join(", ", extendedPropFields.Select(epf => "[" + epf + "]")));
                 }
             }
+        }
+
+        /// <summary>
+        /// Adds the user through spObs_CreateUser, which checks the licensed numbers of users and
+        /// developers as spObs_UpdateUser does and returns the Status and the new UserId. The
+        /// extended properties are written afterwards, as for groups.
+        /// </summary>
+        internal override User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status)
+        {
+            status = MemberUpdateStatus.Failed;
+            int userId = 0;
+
+            DbCommand command = Provider.CreateCommandByCommandType(CommandType.StoredProcedure,
+                                                                    "spObs_CreateUser");
+            command.AddInParameter("EmpName", DbType.String, firstName);
+            command.AddInParameter("EmpLastName", DbType.String, lastName);
+            command.AddInParameter("EmpUseName", DbType.String, useName);
+            command.AddInParameter("Email", DbType.String, email);
+            command.AddInParameter("Domain", DbType.String, domain);
+            command.AddInParameter("Password", DbType.String, password);
+            command.AddInParameter("PasswordFormat", DbType.Int32, (int)passwordFormat);
+            command.AddInParameter("Language", DbType.String, language);
+            command.AddInParameter("TimeZoneId", DbType.String, timeZoneId ?? string.Empty);
+            command.AddInParameter("OrganizationRoleId", DbType.Int32, organizationRoleId);
+            command.AddInParameter("GlobalAdmin", DbType.Boolean, isGlobalAdmin);
+            command.AddInParameter("Developer", DbType.Boolean, isDeveloper);
+            command.AddInParameter("Active", DbType.Boolean, isActive);
+            command.AddInParameter("Calendar", DbType.Guid, calendarId);
+            command.AddInParameter("MaxNumOfUsers", DbType.Int32, GetLicensedNumber("users"));
+            command.AddInParameter("MaxNumOfDevelopers", DbType.Int32, GetLicensedNumber("developers"));
+            command.AddInParameter("startPage", DbType.Int32, startPageId);
+
+            using (IDataReader reader = Provider.ExecuteReader(command, CommandBehavior.CloseConnection))
+            {
+                if (reader.Read())
+                {
+                    status = reader.Get<MemberUpdateStatus>("Status");
+                    userId = reader.Get<int>("UserId");
+                }
+            }
+
+            if (status != MemberUpdateStatus.Success || userId == 0)
+                return null;
+
+            if (extendedProperties != null && extendedProperties.Count > 0)
+            {
+                var upsertCommand = UserTableHelper.CreateUpsertCommand(userId, extendedProperties);
+                Provider.ExecuteNonQuery(upsertCommand);
+            }
+
+            return GetUserByUserId(userId);
+        }
+
+        /// <summary>
+        /// The licensed number of the constraint, or int.MaxValue (no limit) when the licence does
+        /// not give one, as in UpdateUser.
+        /// </summary>
+        private static int GetLicensedNumber(string constraint)
+        {
+            int number = 0;
+            if (WorkflowRuntimeEnvironment.LicenseContext != null)
+            {
+                IDictionary constraints = WorkflowRuntimeEnvironment.LicenseContext.Constraints;
+                if (constraints.Contains(constraint))
+                {
+                    int.TryParse(constraints[constraint].ToString(), out number);
+                }
+            }
+            return number == 0 ? int.MaxValue : number;
         }
 
         internal override MemberUpdateStatus UpdateUser(User user)
@@ -1690,7 +1760,7 @@ namespace SelleZo.Sequence.Data.Sql
         {
             // The name is escaped for use inside a LIKE pattern before it goes to the procedure,
             // so wildcard characters in the name match literally.
-            string groupNameParameter = groupName.SafeSqlLikeClauseLiteral();
+            string groupNameParameter = DbUtil.SafeSqlLikeClauseLiteral(groupName);
             var groups = new List<Group>();
 
             DbCommand command = Provider.CreateCommandByCommandType(CommandType.StoredProcedure,

@@ -1459,15 +1459,15 @@ namespace SelleZo.Sequence.Data.Sql
         {
             switch (dataSourceRelationType)
             {
-                case DbDataSourceRelationType.Inner:
+                case DbDataSourceRelationType.InnerJoin:
                     return "INNER JOIN";
-                case DbDataSourceRelationType.Left:
+                case DbDataSourceRelationType.LeftJoin:
                     return "LEFT JOIN";
-                case DbDataSourceRelationType.Right:
+                case DbDataSourceRelationType.RightJoin:
                     return "RIGHT JOIN";
-                case DbDataSourceRelationType.Full:
+                case DbDataSourceRelationType.FullJoin:
                     return "FULL JOIN";
-                case DbDataSourceRelationType.Cross:
+                case DbDataSourceRelationType.CrossJoin:
                     return "CROSS JOIN";
                 default:
                     throw new NotSupportedException("The specified data source relation type is not supported.");
@@ -1483,21 +1483,21 @@ namespace SelleZo.Sequence.Data.Sql
         {
             switch (comparisonOperator)
             {
-                case DbComparisonOperator.EqualTo:
+                case DbComparisonOperator.Equals:
                     return "=";
-                case DbComparisonOperator.GreaterThan:
+                case DbComparisonOperator.Greater:
                     return ">";
-                case DbComparisonOperator.LessThen:
+                case DbComparisonOperator.Less:
                     return "<";
-                case DbComparisonOperator.GreaterThanOrEqualTo:
+                case DbComparisonOperator.GreaterOrEqual:
                     return ">=";
-                case DbComparisonOperator.LessThenOrEqualTo:
+                case DbComparisonOperator.LessOrEqual:
                     return "<=";
-                case DbComparisonOperator.NotEqualTo:
+                case DbComparisonOperator.NotEqual:
                     return "<>";
-                case DbComparisonOperator.NotGreaterThan:
+                case DbComparisonOperator.NotGreater:
                     return "!>";
-                case DbComparisonOperator.NotLessThen:
+                case DbComparisonOperator.NotLess:
                     return "!<";
                 case DbComparisonOperator.Like:
                     return "LIKE";

@@ -102,6 +102,11 @@ namespace SelleZo.Sequence.Data.Utility
             throw new InvalidOperationException(RsUtil.Format(Rs.ExResourceFileDoesNotExist, resourceName, assembly.FullName));
         }
 
+        internal static Exception SqlDatabaseBrokerDisabled()
+        {
+            return new InvalidOperationException("Service Broker is disabled in the database; SQL notifications need it (ALTER DATABASE ... SET ENABLE_BROKER).");
+        }
+
         internal static Exception AsyncOperationsNotSupported()
         {
             // Throws directly and carries no message text.

@@ -917,7 +917,12 @@ namespace SelleZo.Sequence.Expressions.Compilation
             {
                 var promoted = PromoteArguments(indexer.GetIndexParameters(), args);
                 if (promoted != null)
-                    return Normalize(Expression.Property(expr, indexer, promoted), indexer);
+                {
+                    // An indexer is read through its getter (a get_Item call), and the getter
+                    // carries the normalizers.
+                    MethodInfo getter = indexer.GetGetMethod();
+                    return Normalize(Expression.Call(expr, getter, promoted), getter);
+                }
             }
             throw ParseError(errorPos, ExprRs.NoApplicableIndexer, GetTypeName(expr.Type));
         }

@@ -1,0 +1,19 @@
+using System;
+using System.Linq;
+using SelleZo.Sequence.Runtime;
+
+namespace SelleZo.Sequence.Utility
+{
+    internal static partial class WfUtil
+    {
+        /// <summary>
+        /// The workflow, among those the engine's definition service knows, that holds the activity;
+        /// null when none does.
+        /// </summary>
+        internal static Workflow GetWorkflowByActivityId(IServiceProvider engine, Guid activityId)
+        {
+            var definitions = (IWorkflowDefinitionService)engine.GetService(typeof(IWorkflowDefinitionService));
+            return definitions == null ? null : definitions.Workflows.FirstOrDefault(w => w.GetActivity(activityId) != null);
+        }
+    }
+}
