@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
         /// </summary>
         protected T Field
         {
-            get { return field; }
+            get { return this.field; }
         }
 
         /// <summary>

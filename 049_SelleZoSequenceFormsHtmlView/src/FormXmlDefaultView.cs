@@ -480,10 +480,10 @@ namespace SelleZo.Sequence.Forms.HtmlView
 			{
 				switch (dataSource.ReturnType)
 				{
-					case DbReturnType.Table:
+					case DbReturnType.DataSet:
 						EnumerateFilteredDataSet(writer, field, selectedValue, filteringValue);
 						break;
-					case DbReturnType.Reader:
+					case DbReturnType.DataReader:
 						EnumerateFilteredDataReader(writer, field, selectedValue, filteringValue);
 						break;
 					default:
@@ -533,19 +533,19 @@ namespace SelleZo.Sequence.Forms.HtmlView
 					throw new InvalidCastException();
 				}
 
-				if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.Reader)
+				if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.DataReader)
 				{
 					// The sort column is wrapped in square brackets so names with spaces or
 					// reserved words still work. The reader is disposed once all items are
 					// written.
-					using (IDataReader sourceReader = (IDataReader)executor.Execute(null, "[" + field.DataSortField + "]"))
+					using (IDataReader sourceReader = (IDataReader)executor.Execute((IDictionary<string, object>)null, "[" + field.DataSortField + "]"))
 					{
 						EnumerateDataReader(writer, sourceReader, field, selectedValue);
 					}
 				}
-				else if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.Table)
+				else if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.DataSet)
 				{
-					DataSet dataSet = (DataSet)executor.Execute(null, "[" + field.DataSortField + "]");
+					DataSet dataSet = (DataSet)executor.Execute((IDictionary<string, object>)null, "[" + field.DataSortField + "]");
 					EnumerateDataSet(writer, dataSet, field, selectedValue);
 					return;
 				}
@@ -559,14 +559,14 @@ namespace SelleZo.Sequence.Forms.HtmlView
 					throw new InvalidCastException();
 				}
 
-				if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.Reader)
+				if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.DataReader)
 				{
 					using (IDataReader sourceReader = (IDataReader)executor.Execute())
 					{
 						EnumerateDataReader(writer, sourceReader, field, selectedValue);
 					}
 				}
-				else if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.Table)
+				else if (dbDataSource.ReturnType == SelleZo.Sequence.Data.DbReturnType.DataSet)
 				{
 					DataSet dataSet = (DataSet)executor.Execute();
 					EnumerateDataSet(writer, dataSet, field, selectedValue);
@@ -1101,7 +1101,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 				}
 			}
 
-			if (dataSource.ReturnType == DbReturnType.Reader)
+			if (dataSource.ReturnType == DbReturnType.DataReader)
 			{
 				using (IDataReader reader = (IDataReader)executor.Execute(context))
 				{
@@ -1112,7 +1112,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 					}
 				}
 			}
-			else if (dataSource.ReturnType == DbReturnType.Table)
+			else if (dataSource.ReturnType == DbReturnType.DataSet)
 			{
 				DataSet dataSet = (DataSet)executor.Execute(context);
 
@@ -1149,7 +1149,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 			Dictionary<string, object> filter = new Dictionary<string, object>();
 			filter.Add(listField.DataValueField, value);
 
-			if (dataSource.ReturnType == DbReturnType.Reader)
+			if (dataSource.ReturnType == DbReturnType.DataReader)
 			{
 				using (IDataReader reader = (IDataReader)executor.Execute(filter))
 				{
@@ -1159,7 +1159,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 					}
 				}
 			}
-			else if (dataSource.ReturnType == DbReturnType.Table)
+			else if (dataSource.ReturnType == DbReturnType.DataSet)
 			{
 				DataSet dataSet = (DataSet)executor.Execute(filter);
 

@@ -228,7 +228,7 @@ namespace SelleZo.Sequence.Forms.HtmlView.Utility
             {
                 // When the read demand fails, the check is retried under the reverted identity;
                 // any failure there counts as a missing directory.
-                using (SecurityManager.RevertToSelf())
+                using (SelleZo.Sequence.Security.SecurityManager.RevertToSelf())
                     try
                     {
                         return Directory.Exists(directoryName);
