@@ -12,7 +12,12 @@ namespace SelleZo.Sequence
 		Default = 1,
 		InMemory = 2,
 		External = 4,
-		All = Default | InMemory | External
+		All = Default | InMemory | External,
+		/// <summary>
+		/// An activity that only invokes a method (a built-in command): it runs in the default and
+		/// the in-memory store.
+		/// </summary>
+		MethodInvocation = Default | InMemory
 	}
 
 	[Serializable]

@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Activities
 	 TypeDescriptionProvider(typeof(ActivityTypeDescriptionProvider<AssignActivity>)),
 	 ToolboxBitmap(typeof(AssignActivity), "Toolbox.Bitmaps.AssignActivity.bmp"),
 	 ValidationProvider(typeof(AssignActivityValidationProvider)),
-	 ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Auto | ActivityExecutionPersistenceMode.PersistInitializedState)]
+	 ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
 
 	public sealed class AssignActivity : OperationalActivity, ICompensatableActivity
 	{
@@ -56,14 +56,14 @@ namespace SelleZo.Sequence.Activities
 		}
 
 		/// <summary>
-		/// Runs only while the instance is Pending, so a re-entered or closed instance does
+		/// Runs only for a new (Created) instance, so a re-entered or executed instance does
 		/// nothing.
 		/// </summary>
 		protected override void Execute(ActivityExecutionContext ctx)
 		{
 
 			ActivityInstance instance = ctx.CurrentInstance;
-			if (instance.Status == ActivityInstanceStatus.Pending)
+			if (instance.Status == ActivityInstanceStatus.Created)
 			{
 				try
 				{
@@ -74,8 +74,8 @@ namespace SelleZo.Sequence.Activities
 						Assignments.Invoke(context, ThrowOnErrorInvoking);
 
 					// Reached only if every assignment returned; on an exception the instance
-					// stays Pending.
-					instance.SetStatus(ActivityInstanceStatus.Closed);
+					// stays Created.
+					instance.SetStatus(ActivityInstanceStatus.Executed);
 				}
 				finally
 				{

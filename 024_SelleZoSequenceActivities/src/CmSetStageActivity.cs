@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Activities
     [ValidationProvider(typeof(ComponentModel.Validation.SetStageActivityValidationProvider))]
     [TypeDescriptionProvider(typeof(ActivityTypeDescriptionProvider<SetStageActivity>))]
     [DeploymentActions(CanBeSelectedForImport = true, DeploymentName = "Activity")]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Step)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public sealed class SetStageActivity : OperationalActivity
     {
         /// <summary>
@@ -58,7 +58,7 @@ namespace SelleZo.Sequence.Activities
             get
             {
                 var stage = this.Get<SqExpression>("Stage");
-                return (stage == null || stage.Parse<string>(this).Body.NodeType == System.Linq.Expressions.ExpressionType.Constant);
+                return (stage == null || stage.Parse(typeof(string), this).Body.NodeType == System.Linq.Expressions.ExpressionType.Constant);
             }
         }
 
@@ -73,17 +73,17 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// Runs only for an instance whose status is still None, so a step that is already
+        /// Runs only for an instance whose status is still Created, so a step that is already
         /// completed is not applied a second time.
         /// </summary>
         protected override void Execute(ActivityExecutionContext ctx)
         {
             var activityInstance = ctx.CurrentInstance;
-            if (activityInstance.Status == ActivityInstanceStatus.None)
+            if (activityInstance.Status == ActivityInstanceStatus.Created)
             {
                 try
                 {
-                    var executor = Operations.WorkflowExecutor.GetExecutor(activityInstance.WorkflowInstance);
+                    var executor = SelleZo.Sequence.Operations.WorkflowExecutor.GetExecutor(activityInstance.WorkflowInstance);
                     var oldStage = activityInstance.WorkflowInstance.Stage;
                     var newStage = this.Stage.Invoke<string>(activityInstance.WorkflowInstance, activityInstance);
 
@@ -97,7 +97,7 @@ namespace SelleZo.Sequence.Activities
                     this.UpdateDataSource(ctx, oldStage, newStage);
 
                     // Completed is set only once the row is written; if anything above throws, the
-                    // status stays None, but the finally block still marks the instance modified.
+                    // status stays Created, but the finally block still marks the instance modified.
                     activityInstance.SetStatus(ActivityInstanceStatus.Completed);
                 }
                 finally
@@ -125,7 +125,7 @@ namespace SelleZo.Sequence.Activities
                 // The lookup runs with the ambient transaction suppressed, so the read does not
                 // enlist in the transaction that is rolling back.
                 using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
-                using (var results = dataSource.Execute(dataKeyValue))
+                using (var results = (IDataReader)dataSource.Execute(dataKeyValue))
                 {
                     if (results.Read())
                     {
@@ -141,7 +141,7 @@ namespace SelleZo.Sequence.Activities
                 // found row leads to SetStage.
                 if (hasResult)
                 {
-                    var workflowExecutor = Operations.WorkflowExecutor.GetExecutor(
+                    var workflowExecutor = SelleZo.Sequence.Operations.WorkflowExecutor.GetExecutor(
                         activityInstance.WorkflowInstance);
 
                     if (workflowExecutor.CanSetStage(oldStage))
@@ -179,8 +179,7 @@ namespace SelleZo.Sequence.Activities
     }
 
     /// <summary>
-    /// Defines the table for the set-stage log. Only the mandatory fields are used, and none of
-    /// them can be updated after insert.
+    /// Defines the table for the set-stage log. Only the mandatory fields are used.
     /// </summary>
     internal sealed class SetStageActivityPersistenceManager : ActivityPersistenceManager
     {
@@ -193,11 +192,11 @@ namespace SelleZo.Sequence.Activities
         {
             return new[]
             {
-                new Data.DbDataField("fldId", DbType.Int64, 8, identity: true, keyType: Data.DbKeyType.PrimaryKey, idGenerator: Data.PersistenceIdGenerator.MaxPlusOne, updatable: false),
-                new Data.DbDataField("fldIWfId", DbType.Int64, 8, updatable: false, nullable: true),
-                new Data.DbDataField("fldIActId", DbType.Int64, 8, updatable: false, nullable: true),
-                new Data.DbDataField(SetStageActivity.FieldOldStage, DbType.String, 255, updatable: false, nullable: true),
-                new Data.DbDataField(SetStageActivity.FieldNewStage, DbType.String, 255, updatable: false, nullable: true)
+                new Data.DbDataField("fldId", DbType.Int64, 8, false, Data.DbKeyType.PrimaryKey, true, true, 1, 1),
+                new Data.DbDataField("fldIWfId", DbType.Int64, 8, true),
+                new Data.DbDataField("fldIActId", DbType.Int64, 8, true),
+                new Data.DbDataField(SetStageActivity.FieldOldStage, DbType.String, 255, true),
+                new Data.DbDataField(SetStageActivity.FieldNewStage, DbType.String, 255, true)
             };
         }
 

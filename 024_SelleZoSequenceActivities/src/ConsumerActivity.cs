@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.Activities
     /// </summary>
     [Serializable]
     [TypeDescriptionProvider(typeof(ActivityTypeDescriptionProvider<ConsumerActivity>))]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Step)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public abstract class ConsumerActivity : OperationalActivity, ICompensatableActivity, IDynamicMethodActivity
     {
         /// <summary>
@@ -79,12 +79,12 @@ namespace SelleZo.Sequence.Activities
         protected override void Execute(ActivityExecutionContext ctx)
         {
             var activityInstance = ctx.CurrentInstance;
-            if (activityInstance.Status == ActivityInstanceStatus.None)
+            if (activityInstance.Status == ActivityInstanceStatus.Created)
             {
                 try
                 {
                     // When CreateInstance returns null, nothing is stored and the status stays
-                    // None; only SetModified runs.
+                    // Created; only SetModified runs.
                     var methodInstance =
                         this.Method.CreateInstance(new MethodInvocationOptions(false, new object[] { activityInstance }));
 

@@ -80,7 +80,7 @@ namespace SelleZo.Sequence.Activities
 		protected override void Execute(ActivityExecutionContext ctx)
 		{
 			ActivityInstance instance = ctx.CurrentInstance;
-			if (instance.Status == ActivityInstanceStatus.Pending)
+			if (instance.Status == ActivityInstanceStatus.Created)
 			{
 				try
 				{
@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.Activities
 						}
 					}
 
-					instance.SetStatus(ActivityInstanceStatus.Closed);
+					instance.SetStatus(ActivityInstanceStatus.Executed);
 				}
 				finally
 				{

@@ -90,7 +90,7 @@ namespace SelleZo.Sequence.Activities
 
 				// With no field assignments or a non-Pending instance nothing is inserted, yet the
 				// instance is still closed below.
-				if (instance.Status == ActivityInstanceStatus.Pending && this.QueryFieldAssignments.Count > 0)
+				if (instance.Status == ActivityInstanceStatus.Created && this.QueryFieldAssignments.Count > 0)
 				{
 					RuntimeExpression runtimeContext = RuntimeExpression.Create(instance);
 					Object invocResult = SourceQuery.Invoke(ThrowOnErrorInvoking, runtimeContext);
@@ -148,7 +148,7 @@ namespace SelleZo.Sequence.Activities
 				}
 
 				// Closes even when nothing was inserted.
-				instance.SetStatus(ActivityInstanceStatus.Closed);
+				instance.SetStatus(ActivityInstanceStatus.Executed);
 			}
 			finally
 			{

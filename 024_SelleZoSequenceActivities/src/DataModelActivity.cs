@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Activities
 		typeof(IWebDesigner)),
      ToolboxBitmap(typeof(DataModelActivity), "Toolbox.Bitmaps.DataModelActivity.bmp"),
      TypeDescriptionProvider(typeof(ActivityTypeDescriptionProvider<DataModelActivity>))]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Auto | ActivityExecutionPersistenceMode.PersistInitializedState)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public class DataModelActivity : OperationalActivity, IEntityBoundActivity
     {
         public DataModelActivity()

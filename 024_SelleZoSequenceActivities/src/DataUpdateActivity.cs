@@ -161,9 +161,9 @@ namespace SelleZo.Sequence.Activities
                         }
                     }
 
-                    // The status only moves to Closed after the submit succeeds; an exception
+                    // The status only moves to Executed after the submit succeeds; an exception
                     // leaves the instance in Created.
-                    activityInstance.SetStatus(ActivityInstanceStatus.Closed);
+                    activityInstance.SetStatus(ActivityInstanceStatus.Executed);
                 }
                 finally
                 {

@@ -129,7 +129,7 @@ namespace SelleZo.Sequence.Activities
 			// so KeyField returns null until set.
 			DbTableDataSourceDefinition ds = (DbTableDataSourceDefinition)base.CreateDataSource();
 			ds.KeyFields = null;
-			ds.ReturnType = DbReturnType.None;
+			ds.ReturnType = DbReturnType.NonQuery;
 			return ds;
 		}
 
@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.Activities
 		{
 			base.OnCreated();
 			// set data source return type to none
-			SourceDataSource.ReturnType = DbReturnType.None;
+			SourceDataSource.ReturnType = DbReturnType.NonQuery;
 			// Blocking is the default, so the activity waits for data unless it is configured
 			// otherwise.
 			IsBlocking = true;
@@ -166,23 +166,23 @@ namespace SelleZo.Sequence.Activities
 			ActivityInstance activityInstance = ctx.CurrentInstance;
 			object inputData = ctx.InputData;
 
-			// New: a blocking activity linked to the start activity always waits. Otherwise an
+			// Created: a blocking activity linked to the start activity always waits. Otherwise an
 			// existing row finishes it at once; a blocking activity with no input waits; anything
 			// else stores any input and finishes.
 			switch (activityInstance.Status)
 			{
-				case ActivityInstanceStatus.New:
+				case ActivityInstanceStatus.Created:
 					if (IsBlocking && activityInstance.IsConnectedToStartActivity())
 					{
-						activityInstance.SetStatus(ActivityInstanceStatus.Executing);
+						activityInstance.SetStatus(ActivityInstanceStatus.Pending);
 					}
 					else if (HasData(activityInstance))
 					{
-						activityInstance.SetStatus(ActivityInstanceStatus.Finished);
+						activityInstance.SetStatus(ActivityInstanceStatus.Executed);
 					}
 					else if (IsBlocking && inputData == null)
 					{
-						activityInstance.SetStatus(ActivityInstanceStatus.Executing);
+						activityInstance.SetStatus(ActivityInstanceStatus.Pending);
 					}
 					else
 					{
@@ -190,24 +190,24 @@ namespace SelleZo.Sequence.Activities
 						{
 							InsertData(activityInstance, inputData);
 						}
-						activityInstance.SetStatus(ActivityInstanceStatus.Finished);
+						activityInstance.SetStatus(ActivityInstanceStatus.Executed);
 					}
 					break;
-				case ActivityInstanceStatus.Executing:
-					// Without input, a blocking activity stays Executing and is called again
+				case ActivityInstanceStatus.Pending:
+					// Without input, a blocking activity stays Pending and is called again
 					// later.
 					if (inputData != null)
 					{
 						InsertData(activityInstance, inputData);
-						activityInstance.SetStatus(ActivityInstanceStatus.Finished);
+						activityInstance.SetStatus(ActivityInstanceStatus.Executed);
 					}
 					else if (!IsBlocking)
 					{
-						activityInstance.SetStatus(ActivityInstanceStatus.Finished);
+						activityInstance.SetStatus(ActivityInstanceStatus.Executed);
 					}
 					break;
-				case ActivityInstanceStatus.Finished:
-				case ActivityInstanceStatus.Aborted:
+				case ActivityInstanceStatus.Executed:
+				case ActivityInstanceStatus.Completed:
 					// A non-blocking activity that has already ended still stores late input, but
 					// its status does not change.
 					if (!IsBlocking && inputData != null)
@@ -215,8 +215,8 @@ namespace SelleZo.Sequence.Activities
 						InsertData(activityInstance, inputData);
 					}
 					break;
-				case ActivityInstanceStatus.Idle:
-				case ActivityInstanceStatus.Suspended:
+				case ActivityInstanceStatus.Deleted:
+				case ActivityInstanceStatus.RolledBack:
 					break;
 			}
 		}
@@ -227,10 +227,10 @@ namespace SelleZo.Sequence.Activities
 
 		private void OnDataSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			// DON'T CHANGE THIS, THIS ACTIVITY MUST USE DbReturnType.None
-			if (e.PropertyName == "ReturnType" && DataSource.ReturnType != DbReturnType.None)
+			// DON'T CHANGE THIS, THIS ACTIVITY MUST USE DbReturnType.NonQuery
+			if (e.PropertyName == "ReturnType" && DataSource.ReturnType != DbReturnType.NonQuery)
 			{
-				DataSource.ReturnType = DbReturnType.None;
+				DataSource.ReturnType = DbReturnType.NonQuery;
 			}
 		}
 
@@ -250,10 +250,10 @@ namespace SelleZo.Sequence.Activities
 				}
 			}
 
-			// DON'T CHANGE THIS, THIS ACTIVITY MUST USE DbReturnType.None
-			if (e.PropertyName == "ReturnType" && SourceDataSource.ReturnType != DbReturnType.None)
+			// DON'T CHANGE THIS, THIS ACTIVITY MUST USE DbReturnType.NonQuery
+			if (e.PropertyName == "ReturnType" && SourceDataSource.ReturnType != DbReturnType.NonQuery)
 			{
-				SourceDataSource.ReturnType = DbReturnType.None;
+				SourceDataSource.ReturnType = DbReturnType.NonQuery;
 			}
 		}
 

@@ -120,7 +120,7 @@ namespace SelleZo.Sequence.Activities
 								//int.MaxValue is for NTEXT/NVARCHAR(Max) fields when Size in schema is -1.
 								(dbField.Field<bool>("IsLong") ? int.MaxValue : dbField.Field<int?>("ColumnSize")),
 								dbField.Field<bool>("AllowDBNull"),
-								dbField.Field<string>("ColumnName") == activity.KeyField ? DbKeyType.Primary : DbKeyType.None)).OfType<IDbDataField>().ToList();
+								dbField.Field<string>("ColumnName") == activity.KeyField ? DbKeyType.PrimaryKey : DbKeyType.None)).OfType<IDbDataField>().ToList();
 					}
 					catch(Exception ex2)
 					{

@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Activities {
 	[RsCategoryAttribute(@"CmServerSideSection")]
 	[System.ComponentModel.TypeDescriptionProvider(typeof(ActivityTypeDescriptionProvider<EmptyActivity>))]
 	[DeploymentActionsAttribute(CanBeSelectedForImport = true, DeploymentName = "Activity")]
-	[ActivityExecutionPersistenceModeAttribute(ActivityExecutionPersistenceMode.Executing | ActivityExecutionPersistenceMode.Idle | ActivityExecutionPersistenceMode.Finished)]
+	[ActivityExecutionPersistenceModeAttribute(ActivityExecutionPersistenceMode.All)]
 	[System.Drawing.ToolboxBitmap(typeof(SelleZo.Sequence.Activities.EmptyActivity), "Toolbox.Bitmaps.EmptyActivity.bmp")]
 	public sealed class EmptyActivity : SelleZo.Sequence.Activity, IFlowActivity {
 

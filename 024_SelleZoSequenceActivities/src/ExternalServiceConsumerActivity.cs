@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// Default definition: the ExternalServiceConsumerProvider provider with synchronized
+        /// Default definition: the ExternalServiceConsumerProvider provider with in-out (synchronized)
         /// parameter direction.
         /// </summary>
         private static MethodDefinition CreateMethodDefinition()
@@ -77,7 +77,7 @@ namespace SelleZo.Sequence.Activities
             return new MethodDefinition()
             {
                 ProviderName = "ExternalServiceConsumerProvider",
-                ParameterDirection = ParameterDirection.Synchronized,
+                ParameterDirection = ParameterDirection.InOut,
             };
         }
     }

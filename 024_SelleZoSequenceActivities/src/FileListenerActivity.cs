@@ -71,16 +71,16 @@ namespace SelleZo.Sequence.Activities
             ActivityInstanceStatus st = ctx.CurrentInstance.Status;
             switch (st)
             {
-                case ActivityInstanceStatus.New:
-                    // The first call always waits; the next call inserts the input and finishes,
-                    // even when the input is null, which then fails the type check.
-                    ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executing);
+                case ActivityInstanceStatus.Created:
+                    // The first call always waits (Pending); the next call inserts the input and
+                    // finishes, even when the input is null, which then fails the type check.
+                    ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
                     break;
                
-                case ActivityInstanceStatus.Executing:
+                case ActivityInstanceStatus.Pending:
                     ActivityInstance activityInstance = ctx.CurrentInstance;
                     InsertData(activityInstance, ctx.InputData);
-                    activityInstance.SetStatus(ActivityInstanceStatus.Finished);
+                    activityInstance.SetStatus(ActivityInstanceStatus.Executed);
                     break;
             }
         }
@@ -127,10 +127,10 @@ namespace SelleZo.Sequence.Activities
         {
             if (e.PropertyName == "ReturnType")
             {
-                // The file data source must keep DbReturnType.None, so any other value is reset.
-                if (FileDataSource.ReturnType != DbReturnType.None)
+                // The file data source must keep DbReturnType.NonQuery, so any other value is reset.
+                if (FileDataSource.ReturnType != DbReturnType.NonQuery)
                 {
-                    FileDataSource.ReturnType = DbReturnType.None;
+                    FileDataSource.ReturnType = DbReturnType.NonQuery;
                 }
             }
         }

@@ -139,7 +139,7 @@ namespace SelleZo.Sequence.Activities
 				case FormActivityFormReplaceType.Duplicate:
                     // The duplicate is a separate form with its own Id, so later edits to it do
                     // not touch the source form.
-                    editedForm = (Form)new WorkflowElementDuplicator(Workflow.GetForm(formReference)).Duplicate();
+                    editedForm = (Form)new WorkflowElementDuplicator(Workflow.GetForm(formReference)).Duplicate(Workflow.GetForm(formReference).Title);
 					FormRef = new FormReference(editedForm.Id);
 					Workflow.Forms.Add( editedForm );
 					break;
@@ -234,14 +234,14 @@ namespace SelleZo.Sequence.Activities
 		#region Execution
 
 		/// <summary>
-		/// The first call moves the instance from Initial to Executing and returns. Later calls
+		/// The first call moves the instance from Created to Pending and returns. Later calls
 		/// only act on FormActivityDataSourceUpdateArguments input.
 		/// </summary>
 		protected override void Execute( ActivityExecutionContext ctx )
 		{
 			var activityInstance = ctx.CurrentInstance;
 
-			if( activityInstance.Status == ActivityInstanceStatus.Initial )
+			if( activityInstance.Status == ActivityInstanceStatus.Created )
 			{
 				// Copying from an earlier run happens only when both the activity allows it and
 				// the workflow instance records which instance it was duplicated from.
@@ -253,7 +253,7 @@ namespace SelleZo.Sequence.Activities
 					}
 				}
 
-				activityInstance.SetStatus( ActivityInstanceStatus.Executing );
+				activityInstance.SetStatus( ActivityInstanceStatus.Pending );
 
 				return;
 			}
@@ -271,9 +271,9 @@ namespace SelleZo.Sequence.Activities
 						formDataSource.UpdateInternal( updateArguments.Data );
 					}
 
-					// Completion is only applied from Executing, so a repeated submit after
+					// Completion is only applied from Pending, so a repeated submit after
 					// completion does not change the status again.
-					if( updateArguments.SetCompleted && activityInstance.Status == ActivityInstanceStatus.Executing )
+					if( updateArguments.SetCompleted && activityInstance.Status == ActivityInstanceStatus.Pending )
 						activityInstance.SetStatus( ActivityInstanceStatus.Completed );
 				}
 				finally
@@ -314,10 +314,9 @@ namespace SelleZo.Sequence.Activities
 				// The deletion is sent as a single Delete row keyed by the instance's data key,
 				// through the same update path that form submissions use.
 				var frm = new FormInstance(Form);
-				var row = frm.CreateRow();
+				var row = frm.NewRow();
 				row.ActionType = FormInstanceRowActionType.Delete;
 				row.UniqueDataKey = activityInstance.DataKeyValue;
-				frm.Rows.Add(row);
 
 				formDataSource.UpdateInternal(frm);
 			}
@@ -370,10 +369,10 @@ namespace SelleZo.Sequence.Activities
 
 		ActivityPermissionAccess IActivityAuthorizationExtension.GetPermissionAccess( ActivityInstance activityInstance, int userId, ActivityPermissionAccess permission )
 		{
-			// In ActivitiesCreator mode, write access is reduced to read for anyone except the
+			// In organization-based mode, modify access is reduced to read for anyone except the
 			// user who created the instance; every other request is returned unchanged.
-			if( permission == ActivityPermissionAccess.Write &&
-				activityInstance.WorkflowInstance.AuthorizationContext.AuthorizationMode == WorkflowSpaceAuthorizationMode.ActivitiesCreator &&
+			if( permission == ActivityPermissionAccess.Modify &&
+				activityInstance.WorkflowInstance.AuthorizationContext.AuthorizationMode == WorkflowSpaceAuthorizationMode.OrganizationBased &&
 				userId != activityInstance.CreatedById )
 				return ActivityPermissionAccess.Read;
 

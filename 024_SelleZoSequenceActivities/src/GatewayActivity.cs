@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Activities
     /// instance, keyed by link, gateway instance and source instance.
     /// </summary>
     [Serializable]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.BeforeAndAfterExecute)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public abstract class GatewayActivity : DataBoundActivity, IBlockingActivity
     {
         #region Constructors
@@ -36,7 +36,6 @@ namespace SelleZo.Sequence.Activities
         public override bool SupportsMultipleSourceInstances
         {
             get { return true; }
-            set { base.SupportsMultipleSourceInstances = value; }
         }
 
         bool IBlockingActivity.IsBlocking
@@ -51,9 +50,9 @@ namespace SelleZo.Sequence.Activities
 
         protected override DbDataSourceDefinition CreateDataSource()
         {
-            // Forces list results so that every stored token row of the workflow can be loaded.
+            // Forces DataSet results so that every stored token row of the workflow can be loaded.
             var def = base.CreateDataSource();
-            def.ReturnType = DbReturnType.List;
+            def.ReturnType = DbReturnType.DataSet;
             return def;
         }
 
@@ -130,7 +129,7 @@ namespace SelleZo.Sequence.Activities
                 
                 gatewayInstance = e.WorkflowInstance.GetActivityInstance(actInstanceId);
                 // Completed instances are never reused; in that case nothing is added here.
-                if (gatewayInstance.Status == ActivityInstanceStatus.Pending || gatewayInstance.Status == ActivityInstanceStatus.Waiting)
+                if (gatewayInstance.Status == ActivityInstanceStatus.Created || gatewayInstance.Status == ActivityInstanceStatus.Pending)
                 {
                     if (!e.Instances.Contains(gatewayInstance))
                     {
@@ -204,11 +203,11 @@ namespace SelleZo.Sequence.Activities
 
         private void OnDataSourcePropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Any other return type is reverted to List, because token loading depends on list
+            // Any other return type is reverted to DataSet, because token loading depends on set
             // results.
-            if (e.PropertyName == "ReturnType" && DataSource.ReturnType != DbReturnType.List)
+            if (e.PropertyName == "ReturnType" && DataSource.ReturnType != DbReturnType.DataSet)
             {
-                DataSource.ReturnType = DbReturnType.List;
+                DataSource.ReturnType = DbReturnType.DataSet;
             }
         }
         #endregion // Methods

@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Activities
     [RsCategory(Constants.CmFlowActivitiesSection)]
     [ToolboxBitmap(typeof(IfElseActivity), "Toolbox.Bitmaps.IfElseActivity.bmp")]
     [WorkflowDiagramElement(0xFFFFFF, 60, 60, "condition", "", false)]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.BeforeAndAfterExecute)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public sealed class IfElseActivity : ConditionalActivity
     {
         #region Constructors
@@ -94,11 +94,11 @@ namespace SelleZo.Sequence.Activities
 
         protected override void OnRedirecting(ActivityRedirectingEventArgs e)
         {
-            // Start from an empty link set so that a skipped or unmatched instance follows no
-            // link.
+            // Start from an empty link set so that a skipped (already Completed) or unmatched
+            // instance follows no link.
             e.Links.Clear();
             ActivityInstance instance = e.CurrentInstance;
-            if (instance.Status == ActivityInstanceStatus.Skipped)
+            if (instance.Status == ActivityInstanceStatus.Completed)
             {
                 return;
             }
@@ -127,7 +127,7 @@ namespace SelleZo.Sequence.Activities
                 // retry is scheduled.
                 if (!MultipleCheck)
                 {
-                    instance.SetStatus(ActivityInstanceStatus.Skipped);
+                    instance.SetStatus(ActivityInstanceStatus.Completed);
                     return;
                 }
 
@@ -187,23 +187,24 @@ namespace SelleZo.Sequence.Activities
                         shouldSkipRedirection = false;
                     }
                 }
+                // A skipped redirection stays Executed, so the instance is redirected again at
+                // NextRedirect.
                 if (shouldSkipRedirection)
                 {
-                    instance.SetStatus(ActivityInstanceStatus.Skipped);
+                    instance.SetStatus(ActivityInstanceStatus.Executed);
                 }
                 else
                 {
-                    instance.SetStatus(ActivityInstanceStatus.Complete);
+                    instance.SetStatus(ActivityInstanceStatus.Completed);
                 }
                 return;
             }
 
             // Records the chosen target id on the instance before following the link.
             instance.Value = linkRef.ToId;
-            // Keeps a skipped status as it is rather than overwriting it with Complete.
-            if (instance.Status != ActivityInstanceStatus.Skipped)
+            if (instance.Status != ActivityInstanceStatus.Completed)
             {
-                instance.SetStatus(ActivityInstanceStatus.Complete);
+                instance.SetStatus(ActivityInstanceStatus.Completed);
             }
             e.Links.Add(linkRef.Link);
         }

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Activities
     [ToolboxBitmap(typeof(JoinAndActivity), "Toolbox.Bitmaps.JoinAndActivity.bmp")]
     [WorkflowDiagramElement(0xFFFFFF, 60, 60, 
         "activity_Rhombus", false, 
-        ImageHorizontalAlignment.Center, ImageVerticalAlignment.Center,
+        ImageHorizontalAlignment.Center, ImageVerticalAlignment.Middle,
         0, 0, 20, 20, "SelleZo_Sequence_Activities_JoinAndActivity_Overlay")]
     [ActivityImage("SubProcessActivity.png")]
     [Designer("SelleZo.Sequence.Design.Web.UI.Activities.JoinAnd.JoinActivityDesigner, " +
@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Activities
         protected override void Execute(ActivityExecutionContext ctx)
         {
             // Set the DataKeyValue so that the next time this activity is executed it will pickup it's data.
-            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Pending)
+            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
             {
                 ctx.CurrentInstance.DataKeyValue = new DataKey(
                     new DataKeyMember("fldIActId", ctx.CurrentInstance.Id));
@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Activities
 
             // Tokens are recorded only while the join is still open, so a completed join adds no
             // further rows.
-            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Pending || ctx.CurrentInstance.Status ==  ActivityInstanceStatus.Waiting)
+            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created || ctx.CurrentInstance.Status ==  ActivityInstanceStatus.Pending)
             {
                 var outgoingLink = ctx.SourceInstance.Activity.TargetLinks.Where(link => link.TargetActivity == this).FirstOrDefault();
                 if (outgoingLink != null)
@@ -58,11 +58,11 @@ namespace SelleZo.Sequence.Activities
             // A null or short row count keeps the join waiting; it is rechecked on every arrival.
             if (activityView.Data != null && activityView.Data.Count == SourceActivities.Count)
             {
-                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Complete);
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
             }
             else
             {
-                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Waiting);
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
             }
         }
 

@@ -145,17 +145,17 @@ namespace SelleZo.Sequence.Activities
 
 		                    if (header.ActivityId != Guid.Empty)
 		                    {
-			                    // Only listeners that are already Executing in the new instance
+			                    // Only listeners that are already waiting (Pending) in the new instance
 			                    // can take the call.
-			                    instancesToExecute.UnionWith(newWorkflowInstance.ActivityInstances.Where(ai => ai.Status == ActivityInstanceStatus.Executing && (ai.Activity is T) && ai.ActivityId == header.ActivityId));
+			                    instancesToExecute.UnionWith(newWorkflowInstance.ActivityInstances.Where(ai => ai.Status == ActivityInstanceStatus.Pending && (ai.Activity is T) && ai.ActivityId == header.ActivityId));
 		                    }
 		                    else if (!string.IsNullOrEmpty(header.ActivityName))
 		                    {
-			                    instancesToExecute.UnionWith(newWorkflowInstance.ActivityInstances.Where(ai => ai.Status == ActivityInstanceStatus.Executing && (ai.Activity is T) && string.Compare(ai.Activity.Name, header.ActivityName, true) == 0));
+			                    instancesToExecute.UnionWith(newWorkflowInstance.ActivityInstances.Where(ai => ai.Status == ActivityInstanceStatus.Pending && (ai.Activity is T) && string.Compare(ai.Activity.Name, header.ActivityName, true) == 0));
 		                    }
 		                    else
 		                    {
-			                    instancesToExecute.UnionWith(newWorkflowInstance.ActivityInstances.Where(ai => ai.Status == ActivityInstanceStatus.Executing && (ai.Activity is T)));
+			                    instancesToExecute.UnionWith(newWorkflowInstance.ActivityInstances.Where(ai => ai.Status == ActivityInstanceStatus.Pending && (ai.Activity is T)));
 		                    }
 	                    }
                     }
@@ -175,16 +175,16 @@ namespace SelleZo.Sequence.Activities
                             IBlockingActivity blockingActivity = activity as IBlockingActivity;
 
                             // A blocking listener only resumes a waiting instance; a non-blocking
-                            // one may also be run again when Completed or Waiting.
+                            // one may also be run again when Completed or Executed.
                             if (blockingActivity != null && blockingActivity.IsBlocking)
                             {
-                                args.StatusFilter.Add(ActivityInstanceStatus.Executing);
+                                args.StatusFilter.Add(ActivityInstanceStatus.Pending);
                             }
                             else
                             {
-                                args.StatusFilter.Add(ActivityInstanceStatus.Executing);
+                                args.StatusFilter.Add(ActivityInstanceStatus.Pending);
                                 args.StatusFilter.Add(ActivityInstanceStatus.Completed);
-                                args.StatusFilter.Add(ActivityInstanceStatus.Waiting);
+                                args.StatusFilter.Add(ActivityInstanceStatus.Executed);
                             }
                             
                             instancesToExecute.UnionWith(engine.GetServiceWithCheck<IWorkflowExecutionService>().SelectActivityInstance(args));                            
@@ -215,8 +215,8 @@ namespace SelleZo.Sequence.Activities
                         Workflow workflow = ai.Activity.Workflow;
 
                         // Per-instance execute rights are checked only when the space authorizes
-                        // by activity.
-                        if (workflow.Space.Authorization.AuthorizationMode == WorkflowSpaceAuthorizationMode.Activities)
+                        // by activity roles.
+                        if (workflow.Space.Authorization.AuthorizationMode == WorkflowSpaceAuthorizationMode.RoleBased)
                         {
                             ai.WorkflowInstance.AuthorizationContext.VerifyAccess(WorkflowRuntimeAuthorizedActions.ExecuteInstance);
                         }
@@ -458,7 +458,7 @@ namespace SelleZo.Sequence.Activities
             return activityDefinition != null && 
                    activityDefinition.ProviderName == providerName && 
                    activityDefinition.FactoryName == factoryName &&
-                   activityDefinition.ServiceName == GetTypeName(serviceType) &&
+                   activityDefinition.TypeName == GetTypeName(serviceType) &&
                    activityDefinition.Signature == methodInfo.ToString();
         }
 

@@ -76,11 +76,11 @@ namespace SelleZo.Sequence.Activities
 
 		protected override void Execute(ActivityExecutionContext ctx)
 		{
-			// A completed instance is put back to DataAcquired instead of running the base
-			// execution again.
+			// A completed instance is put back to EventIssued (its data acquired) instead of
+			// running the base execution again.
 			if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Completed)
 			{
-				ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.DataAcquired);
+				ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.EventIssued);
 			}
 			else
 			{

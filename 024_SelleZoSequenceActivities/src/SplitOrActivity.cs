@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Activities
     [ToolboxBitmap(typeof(SplitOrActivity), "Toolbox.Bitmaps.SplitOrActivity.bmp")]
     [WorkflowDiagramElement(0xFFFFFF, 60, 60,
         "activity_Rhombus", false,
-        ImageHorizontalAlignment.Center, ImageVerticalAlignment.Center,
+        ImageHorizontalAlignment.Center, ImageVerticalAlignment.Middle,
         0, 0, 20, 20, "SelleZo_Sequence_Activities_SplitOrActivity_Overlay")]
     [ActivityImage("InclusiveGatewayActivity.png")]
     [Designer("SelleZo.Sequence.Design.Web.UI.Activities.SplitOr.SplitOrActivityDesigner, " +
@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Activities
         protected override void Execute(ActivityExecutionContext ctx)
         {
             // Set the DataKeyValue so that the next time this activity is executed it will pickup it's data.
-            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Pending)
+            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
             {
                 ctx.CurrentInstance.DataKeyValue = new DataKey(
                     new DataKeyMember("fldIActId", ctx.CurrentInstance.Id));
@@ -72,14 +72,15 @@ namespace SelleZo.Sequence.Activities
                 e.Links.Add(link);
             }
 
-            // If no link qualifies, the instance waits instead of completing.
+            // If no link qualifies, the instance waits (stays Executed, so it is redirected again)
+            // instead of completing.
             if (e.Links.Count > 0)
             {
-                e.CurrentInstance.SetStatus(ActivityInstanceStatus.Complete);
+                e.CurrentInstance.SetStatus(ActivityInstanceStatus.Completed);
             }
             else
             {
-                e.CurrentInstance.SetStatus(ActivityInstanceStatus.Waiting);
+                e.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
             }
         }
 

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Activities
     [Designer("SelleZo.Sequence.Design.Web.UI.Activities.Sp.StoredProcedureActivityDesigner, SelleZo.Sequence.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(IWebWorkflowElementDesigner))]
     [TypeDescriptionProvider(typeof(ActivityTypeDescriptionProvider<StoredProcedureActivity>))]
     [ToolboxBitmap(typeof(StoredProcedureActivity), "Toolbox.Bitmaps.StoredProcedureActivity.bmp")]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.AfterExecutionWithCustomCommit)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public sealed class StoredProcedureActivity : OperationalActivity, ICompensatableActivity
     {
         [RsCategory("CmActivityDataCategory"), RsDisplayName("CmStoredProcedureActivityStoredProcedureName")]
@@ -86,9 +86,9 @@ namespace SelleZo.Sequence.Activities
         {
             ActivityInstance ai = ctx.CurrentInstance;
 
-            // Only an idle instance runs the procedure; any other status leaves the instance
-            // untouched, so a re-entry does not call it twice.
-            if (ai.Status == ActivityInstanceStatus.Idle)
+            // Only a new (Created) instance runs the procedure; any other status leaves the
+            // instance untouched, so a re-entry does not call it twice.
+            if (ai.Status == ActivityInstanceStatus.Created)
             {
                 try
                 {
@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Activities
                     dsctx.ExpressionParameters.Add(ai.WorkflowInstance);
                     dsctx.ThrowOnErrorInvoking = this.ThrowOnErrorInvoking;
                     ((DbDataSourceExecutor)((DataSourceDefinition)this.DataSource).GetExecutor()).Execute(dsctx);
-                    ai.SetStatus(ActivityInstanceStatus.Closed);
+                    ai.SetStatus(ActivityInstanceStatus.Executed);
                 }
                 catch
                 {
@@ -119,7 +119,7 @@ namespace SelleZo.Sequence.Activities
                 {
                     UseDefaultConnection = true,
                     CommandType = CommandType.StoredProcedure,
-                    ReturnType = DbReturnType.Auto
+                    ReturnType = DbReturnType.DataSet
                 };
         }
     }

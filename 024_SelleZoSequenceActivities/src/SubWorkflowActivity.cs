@@ -186,9 +186,9 @@ namespace SelleZo.Sequence.Activities
         {
             try
             {
-                // An idle instance starts the child; any later call is the resume after the child
-                // finished, with the child passed as input data.
-                if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Idle)
+                // A new (Created) instance starts the child; any later call is the resume after the
+                // child finished, with the child passed as input data.
+                if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
                 {
                     // The child is started under the run-as identity when one applies; the context
                     // is disposed right after, and a null from Impersonate is fine for using.
@@ -361,8 +361,8 @@ namespace SelleZo.Sequence.Activities
                 }
 
                 // After the inputs are assigned the child is redirected, unless it already
-                // completed or all its subtasks completed.
-                if (sw.Status != WorkflowInstanceStatus.Completed && sw.Status != WorkflowInstanceStatus.AllSubTasksCompleted)
+                // completed or was aborted.
+                if (sw.Status != WorkflowInstanceStatus.Completed && sw.Status != WorkflowInstanceStatus.Aborted)
                 {
                     sw.Redirect();
                 }
@@ -379,11 +379,11 @@ namespace SelleZo.Sequence.Activities
                     this.OnSubWorkflowCompleted(ctx.CurrentInstance, sw);
                 }
 
-                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Closed);
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
             }
-            else if (sw.Status == WorkflowInstanceStatus.AllSubTasksCompleted)
+            else if (sw.Status == WorkflowInstanceStatus.Aborted)
             {
-                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Closed);
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
             }
             else
             {
@@ -394,7 +394,7 @@ namespace SelleZo.Sequence.Activities
                 }
 
                 // Blocking waits for the child; non-blocking closes now and carries on.
-                var cs = this.IsBlocking ? ActivityInstanceStatus.Waiting : ActivityInstanceStatus.Closed;
+                var cs = this.IsBlocking ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed;
                 ctx.CurrentInstance.SetStatus(cs);
             }
 
@@ -410,7 +410,7 @@ namespace SelleZo.Sequence.Activities
             // the child started.
             if (this.IsBlocking)
             {
-                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Closed);
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
             }
         }
 

@@ -70,12 +70,12 @@ namespace SelleZo.Sequence.Activities
 			if (sourceActivityInstance != null)
 			{
 				WorkflowInstance workflowInstance = sourceActivityInstance.WorkflowInstance;
-				// A parent that is completed, suspended or terminated is not resumed, and one-way
+				// A parent that is completed, aborted or deleted is not resumed, and one-way
 				// subworkflows never wait for the child.
 				if (
 				   workflowInstance.Status != WorkflowInstanceStatus.Completed
-				&& workflowInstance.Status != WorkflowInstanceStatus.Suspended
-				&& workflowInstance.Status != WorkflowInstanceStatus.Terminated
+				&& workflowInstance.Status != WorkflowInstanceStatus.Aborted
+				&& workflowInstance.Status != WorkflowInstanceStatus.Deleted
 				)
 				{
 

@@ -35,8 +35,10 @@ namespace SelleZo.Sequence.Activities
     [RsDescription("CmSwitchActivityDescription")]
     [ToolboxBitmap(typeof(SwitchActivity), "Toolbox.Bitmaps.SwitchActivity.bmp")]
     [ActivityImage("ExclusiveGatewayActivity.png")]
-    [WorkflowDiagramElement(Width = 60, Height = 60, Image = "activity_Rhombus",
-        MimeFilter = "SelleZo_Sequence_Activities_SwitchActivity_Overlay", OverlayBottom = 20, OverlayLeft = 20)]
+    [WorkflowDiagramElement(0xFFFFFF, 60, 60,
+        "activity_Rhombus", false,
+        ImageHorizontalAlignment.Center, ImageVerticalAlignment.Middle,
+        0, 0, 20, 20, "SelleZo_Sequence_Activities_SwitchActivity_Overlay")]
     public sealed class SwitchActivity : SplitActivity
     {
         /// <summary>
@@ -45,9 +47,9 @@ namespace SelleZo.Sequence.Activities
         /// <param name="ctx">The workflow execution context.</param>
         protected override void Execute(ActivityExecutionContext ctx)
         {
-            // Only the first pass through an initialized instance records its data key and
-            // incoming link; later calls while Executing do nothing.
-            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Initialized)
+            // Only the first pass through a new (Created) instance records its data key and
+            // incoming link; later calls do nothing.
+            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
             {
                 ctx.CurrentInstance.DataKeyValue = new DataKey(new DataKeyMember("fldIActId", ctx.CurrentInstance.Id));
 
@@ -92,7 +94,7 @@ namespace SelleZo.Sequence.Activities
             finally
             {
                 // This runs even when a link check or an expression throws; then nothing is
-                // selected and the instance falls back to Executing.
+                // selected and the instance falls back to Executed.
                 if (selected != null)
                 {
                     e.Links.Add(selected.LinkRef.Link);
@@ -101,9 +103,9 @@ namespace SelleZo.Sequence.Activities
                 }
                 else
                 {
-                    // With no condition true and no link added, the instance stays Executing, so
-                    // the case waits here instead of completing.
-                    e.CurrentInstance.SetStatus(ActivityInstanceStatus.Executing);
+                    // With no condition true and no link added, the instance stays Executed (and is
+                    // redirected again), so the case waits here instead of completing.
+                    e.CurrentInstance.SetStatus(ActivityInstanceStatus.Executed);
                 }
             }
         }

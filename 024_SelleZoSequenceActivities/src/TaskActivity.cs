@@ -87,12 +87,12 @@ namespace SelleZo.Sequence.Activities
 		{
 			base.OnExecuting(e);
 
-			// Splitting happens only when the engine hands over exactly one instance still in
-			// Ready; popup tasks are split later, when the popup message arrives.
+			// Splitting happens only when the engine hands over exactly one instance still
+			// Created; popup tasks are split later, when the popup message arrives.
 			if (e.Instances.Count == 1)
 			{
 				ActivityInstance activityInstance = e.Instances[0];
-				if (activityInstance.Status == ActivityInstanceStatus.Ready && Instancing == TaskActivityInstancing.MultipleInstancing && !Task.Popup)
+				if (activityInstance.Status == ActivityInstanceStatus.Created && Instancing == TaskActivityInstancing.MultipleInstancing && !Task.Popup)
 				{
 					var first = true;
 					foreach (RecipientCreationResult recipient in
@@ -117,11 +117,11 @@ namespace SelleZo.Sequence.Activities
 
 		protected override void Execute(ActivityExecutionContext ctx)
 		{
-			// The first call only moves the instance from Ready to Running; later calls carry
+			// The first call only moves the instance from Created to Pending; later calls carry
 			// input data and dispatch on its type.
-			if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Ready)
+			if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
 			{
-				ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Running);
+				ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
 			}
 			else
 			{
@@ -146,7 +146,7 @@ namespace SelleZo.Sequence.Activities
 						// just written.
 						if (args.SetAllTasskCompleted)
 						{
-							IList<MessageInstance> tasks = activityInstance.MessagesInstances;
+							IList<MessageInstance> tasks = activityInstance.MessagesInstances.ToList();
 							foreach (var task in tasks)
 							{
 								taskInstance = (TaskInstance)task;
@@ -169,9 +169,9 @@ namespace SelleZo.Sequence.Activities
 							taskInstance.Save();
 						}
 
-						// The instance is closed only from Running, so a repeated SetCompleted on
+						// The instance is completed only from Pending, so a repeated SetCompleted on
 						// a finished instance changes nothing.
-						if (args.SetCompleted && activityInstance.Status == ActivityInstanceStatus.Running)
+						if (args.SetCompleted && activityInstance.Status == ActivityInstanceStatus.Pending)
 						{
 							activityInstance.SetStatus(ActivityInstanceStatus.Completed);
 						}
@@ -191,9 +191,9 @@ namespace SelleZo.Sequence.Activities
 
 					try
 					{
-						// Fetch and return are ignored once the instance is Closed, but it is
+						// Fetch and return are ignored once the instance is Completed, but it is
 						// still marked modified.
-						if (activityInstance.Status != ActivityInstanceStatus.Closed)
+						if (activityInstance.Status != ActivityInstanceStatus.Completed)
 						{
 							TaskInstance taskInstance = fetchReturnArgs.TaskInstance;
 							if (fetchReturnArgs.Fetch)
@@ -268,7 +268,7 @@ namespace SelleZo.Sequence.Activities
 							else
 							{
 								formInstance.Rows[0].UniqueDataKey = taskInstance.DataKeyValue;
-								formInstance.Rows[0].ActionType = FormInstanceRowActionType.Modify;
+								formInstance.Rows[0].ActionType = FormInstanceRowActionType.Update;
 							}
 
 							new TaskActivityDataSourceUpdateArguments(taskInstance, args.Data);
@@ -347,7 +347,7 @@ namespace SelleZo.Sequence.Activities
 				bool isFetched = (task.ActivityInstance.FetchedById ?? 0) != 0;
 				if (!isFetched)
 				{
-					permission = ActivityPermissionAccess.ViewRecordNoDataSource;
+					permission = ActivityPermissionAccess.View;
 				}
 			}
 			return permission;

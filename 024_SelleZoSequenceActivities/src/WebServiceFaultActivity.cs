@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Activities
 	[ToolboxBitmap(typeof(WebServiceFaultActivity), "Toolbox.Bitmaps.WebServiceOutputActivity.bmp")]
 	[RsDescription("CmWebServiceFaultActivityDescription")]
 	[ValidationProvider(typeof(WebServiceFaultActivityValidationProvider))]
-	[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Sync | ActivityExecutionPersistenceMode.ASync | ActivityExecutionPersistenceMode.DeferredExecution)]
+	[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public sealed class WebServiceFaultActivity : OperationalActivity
 	{
 		#region Properties
@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Activities
 		[RsDisplayName("CmWebServiceFaultActivityInputActivity")]
 		[Editor(AssemblyInfo.WebServiceFaultActivityInputActivityEditorType, typeof(IWebUITypeEditor))]
 		[TypeConverter(typeof(ActivityReferenceTypeConverter))]
-		[BasicUIBrowsable]
+		[BasicUIBrowsable(true)]
 		public ActivityReference InputActivity
 		{
 			get
@@ -56,8 +56,8 @@ namespace SelleZo.Sequence.Activities
 		/// <value>The fault string.</value>
 		[RsDisplayName("CmWebServiceFaultActivityFaultString")]
 		[Editor(AssemblyInfo.WebServiceFaultActivityFaultStringEditorType, typeof(IWebUITypeEditor))]
-		[SqExpression(Format = SqExpressionFormat.Text)]
-		[BasicUIBrowsable]
+		[SqExpression(Format = SqExpressionFormat.String)]
+		[BasicUIBrowsable(true)]
 		public SqExpression FaultString
 		{
 			get
@@ -89,7 +89,7 @@ namespace SelleZo.Sequence.Activities
 			var inst = ctx.CurrentInstance;
 			// Only the first pass acts; if the instance is already past Initialized, this call
 			// does nothing, so the fault is built and stored once per instance.
-			if (inst.Status == ActivityInstanceStatus.Initialized)
+			if (inst.Status == ActivityInstanceStatus.Created)
 			{
 				try
 				{
@@ -153,7 +153,7 @@ namespace SelleZo.Sequence.Activities
 
 					// Ending is set only after the row is written; if the insert throws, the
 					// status stays Initialized, but the finally still marks the instance modified.
-					inst.SetStatus(ActivityInstanceStatus.Ending);
+					inst.SetStatus(ActivityInstanceStatus.Executed);
 				}
 				finally
 				{

@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Activities
                 {
                     new DbDataField(AssemblyInfo.CommonTableFieldId,
                         DbType.Int64, 8, false,
-                        DbKeyType.Primary, true, true, 1, 1),
+                        DbKeyType.PrimaryKey, true, true, 1, 1),
                     new DbDataField(AssemblyInfo.WebServiceFaultActivityTableFieldActId,
                         DbType.Int64, 8, false),
                     new DbDataField(WebServiceFaultActivityTableParameters.FaultStringField,

@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Activities
     [DebuggingTypeDescriptionProvider(WmlNames.DynMethodActivityDebuggingTypeDescriptionProvider)]
     [ToolboxBitmap(typeof(WebServiceListenerActivity), "Toolbox.Bitmaps.WebServiceListenerActivity.bmp")]
     [RsDescription("CmWebServiceListenerActivityDescription")]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Sync | ActivityExecutionPersistenceMode.ASync | ActivityExecutionPersistenceMode.DeferredExecution)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public class WebServiceListenerActivity : ListenerActivity, IDynamicMethodActivity
     {
         #region Properties
@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// Called when activity instance is initialized (instance state <see cref="ActivityInstanceStatus.Uninitialized"/>).
+        /// Called when activity instance is initialized (instance state <see cref="ActivityInstanceStatus.Created"/>).
         /// </summary>
         protected override void Init()
         {
@@ -76,15 +76,15 @@ namespace SelleZo.Sequence.Activities
 
             switch (inst.Status)
             {
-                // The first pass only moves to Executing; the call itself is handled on a later
-                // pass.
-                case ActivityInstanceStatus.Initialized:
-                    inst.SetStatus(ActivityInstanceStatus.Executing);
+                // The first pass only moves to Pending (waiting for the call); the call itself is
+                // handled on a later pass.
+                case ActivityInstanceStatus.Created:
+                    inst.SetStatus(ActivityInstanceStatus.Pending);
                     break;
 
-                case ActivityInstanceStatus.Ending:
-                case ActivityInstanceStatus.Executing:
-                case ActivityInstanceStatus.Queued:
+                case ActivityInstanceStatus.Executed:
+                case ActivityInstanceStatus.Pending:
+                case ActivityInstanceStatus.EventIssued:
                     try
                     {
                         // InputData must be an object[] of two items, the target and an object[]
@@ -121,9 +121,9 @@ namespace SelleZo.Sequence.Activities
                             ? new object[] { methodInstance.ReturnValue, methodInstance.OutArray }
                             : new object[] { methodInstance.OutArray };
 
-                        // if we were executing, then back to end
-                        if (inst.Status == ActivityInstanceStatus.Executing)
-                            inst.SetStatus(ActivityInstanceStatus.Ending);
+                        // if we were waiting, then on to executed
+                        if (inst.Status == ActivityInstanceStatus.Pending)
+                            inst.SetStatus(ActivityInstanceStatus.Executed);
                     }
                     catch
                     {
@@ -179,7 +179,7 @@ namespace SelleZo.Sequence.Activities
                 new MethodDefinition()
                 {
                     ProviderName = "WebServiceListenerProvider",
-                    ParameterDirection = ParameterDirection.Input
+                    ParameterDirection = ParameterDirection.In
                 };
         }
     }

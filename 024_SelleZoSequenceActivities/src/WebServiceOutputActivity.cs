@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Activities
     [ToolboxBitmap(typeof(WebServiceOutputActivity), "Toolbox.Bitmaps.WebServiceOutputActivity.bmp")]
     [RsDescription("CmWebServiceOutputActivityDescription")]
     [ValidationProvider(typeof(WebServiceOutputActivityValidationProvider))]
-    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Sync | ActivityExecutionPersistenceMode.ASync | ActivityExecutionPersistenceMode.DeferredExecution)]
+    [ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
     public sealed class WebServiceOutputActivity : OperationalActivity, ICompensatableActivity, IDynamicMethodActivity
     {
         #region Properties
@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Activities
 		/// </summary>
 		/// <value>The input activity to reference the execution instance from.</value>
 		[RsDisplayName("CmWebServiceOutputActivityInputActivity")]
-		[BasicUIBrowsable]
+		[BasicUIBrowsable(true)]
 		public ActivityReference InputActivity
 		{
             get { return Get<ActivityReference>("InputActivity"); }
@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// Called when activity instance is initialized (instance state <see cref="ActivityInstanceStatus.Uninitialized"/>).
+        /// Called when activity instance is initialized (instance state <see cref="ActivityInstanceStatus.Created"/>).
         /// </summary>
         protected override void Init()
         {
@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Activities
         {
             var inst = ctx.CurrentInstance;
             // As with the fault step, only the first pass acts; on later passes this does nothing.
-            if (inst.Status == ActivityInstanceStatus.Initialized)
+            if (inst.Status == ActivityInstanceStatus.Created)
             {
                 try
                 {
@@ -159,7 +159,7 @@ namespace SelleZo.Sequence.Activities
 
                     // Reached only when the call succeeded; any earlier throw leaves the status
                     // unchanged, but the finally still marks it modified.
-                    inst.SetStatus(ActivityInstanceStatus.Ending);
+                    inst.SetStatus(ActivityInstanceStatus.Executed);
 
                 }
                 finally
@@ -187,7 +187,7 @@ namespace SelleZo.Sequence.Activities
                 new MethodDefinition()
                 {
                     ProviderName = "WebServiceListenerProvider",
-                    ParameterDirection = ParameterDirection.Input
+                    ParameterDirection = ParameterDirection.In
                 };
         }
     }

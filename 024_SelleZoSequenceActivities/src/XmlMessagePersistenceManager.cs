@@ -23,7 +23,7 @@ namespace SelleZo.Sequence.Activities
                 {
                     new DbDataField(AssemblyInfo.CommonTableFieldId,
                         System.Data.DbType.Int64, 8, false,
-                        DbKeyType.Primary, true, true, 1, 1),
+                        DbKeyType.PrimaryKey, true, true, 1, 1),
                     new DbDataField(AssemblyInfo.CommonTableFieldActId,
                         System.Data.DbType.Int64, 8, false),
                     new DbDataField(AssemblyInfo.XmlMessageTableFieldRequest,

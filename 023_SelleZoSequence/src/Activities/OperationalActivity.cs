@@ -50,6 +50,29 @@ namespace SelleZo.Sequence.Activities
 		}
 
 		/// <summary>
+		/// A run whose input is an operation (a form submit, a task fetch...) runs the operation's
+		/// handler on this instance, after its policies allow it; any other run completes the
+		/// instance as the base does.
+		/// </summary>
+		protected internal override void Execute(ActivityExecutionContext ctx)
+		{
+			IActivityOperationContext operation = ctx.InputData as IActivityOperationContext;
+			if (operation != null && operation.Handler != null)
+			{
+				Exception exception = null;
+				if (!operation.Handler.CanExecuteActivity(ctx, ref exception))
+				{
+					throw exception ?? new UnauthorizedAccessException();
+				}
+
+				operation.Handler.ExecuteActivity(ctx);
+				return;
+			}
+
+			base.Execute(ctx);
+		}
+
+		/// <summary>
 		/// The base version returns default(T), which is null for reference types, so callers must
 		/// handle a missing executor unless a derived class overrides this.
 		/// </summary>

@@ -9,7 +9,6 @@ using System.Xml;
 
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Serialization;
-using SelleZo.Sequence.Templating;
 using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Sequence.Diagrams.Templating

@@ -219,11 +219,14 @@ using SelleZo.Sequence.Security;
 			catch (Exception ex)
 			{
 				// Parse and validation errors are traced here, and only when error tracing is
-				// enabled. They are never rethrown, so one bad file does not stop the scan.
+				// enabled. They are never rethrown, so one bad file does not stop the scan; the
+				// bad template itself is left out.
 				if (DiagnosticUtility.Designtime.ShouldTraceError)
 				{
 					DiagnosticUtility.Designtime.TraceErrorData(ex);
 				}
+
+				retValue = null;
 			}
 
 			return retValue;

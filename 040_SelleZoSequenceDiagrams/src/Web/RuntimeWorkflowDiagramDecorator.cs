@@ -94,18 +94,18 @@ namespace SelleZo.Sequence.Diagrams.Web
         }
 
         /// <summary>
-        /// A Pending or Accepted result counts as succeeded once the status is Complete or
-        /// Rejected, and as pending before that; a Rejected result is always faulted.
+        /// A result not yet set (None) or Succeeded counts as succeeded once the status is Completed
+        /// or Redirected, and as pending before that; a Faulted result is always faulted.
         /// </summary>
         private RuntimeWorkflowDiagramElementStatus GetActivityInstanceStatus(ActivityInstance activityInstance)
         {
             switch(activityInstance.Result)
             {
-                case ActivityInstanceResult.Pending:
-                case ActivityInstanceResult.Accepted:
-                    return ((activityInstance.Status == ActivityInstanceStatus.Complete) || (activityInstance.Status == ActivityInstanceStatus.Rejected)) ? RuntimeWorkflowDiagramElementStatus.Succeeded : RuntimeWorkflowDiagramElementStatus.Pending;
+                case ActivityInstanceResult.None:
+                case ActivityInstanceResult.Succeeded:
+                    return ((activityInstance.Status == ActivityInstanceStatus.Completed) || (activityInstance.Status == ActivityInstanceStatus.Redirected)) ? RuntimeWorkflowDiagramElementStatus.Succeeded : RuntimeWorkflowDiagramElementStatus.Pending;
 
-                case ActivityInstanceResult.Rejected:
+                case ActivityInstanceResult.Faulted:
                     return RuntimeWorkflowDiagramElementStatus.Faulted;
 
                 default:

@@ -149,7 +149,7 @@ namespace SelleZo.Sequence.Diagrams.Web
             writer.WriteProperty("Height", Height);
             writer.WriteProperty("Title", Title);
             writer.WriteProperty("Description", Description);
-            writer.WriteProperty("Description", ShowDescription);
+            writer.WriteProperty("ShowDescription", ShowDescription);
             writer.WriteProperty("Style", Style);
             writer.WriteProperty("Overlay", Overlay);
             writer.WriteProperty("TypeKind", TypeKind);

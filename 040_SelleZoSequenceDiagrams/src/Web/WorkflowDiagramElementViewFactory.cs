@@ -264,7 +264,7 @@ namespace SelleZo.Sequence.Diagrams.Web
                 sourceId != targetId)
             {
                 // Links with no redirect mode are drawn dashed.
-                string style = ((link.RedirectMode == WorkflowRedirectMode.None) ? "dedge;stroke-dasharray=10,2" : "edge");
+                string style = ((link.RedirectMode == WorkflowRedirectMode.Disabled) ? "dedge;stroke-dasharray=10,2" : "edge");
                 // Type 3 is a plain link, 1 the true branch of an if/else, and 2 its else branch.
                 int type = 3;
 

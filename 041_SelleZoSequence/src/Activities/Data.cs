@@ -1,4 +1,5 @@
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Expressions;
@@ -301,7 +302,7 @@ namespace SelleZo.Sequence.Activities
                     {
                         foreach (var query in container.Queries)
                         {
-                            if (query.TypeKind == EntityQueryKind.Embedded)
+                            if (!query.IsReference)
                                 yield return query;
                         }
                     }
@@ -537,7 +538,7 @@ namespace SelleZo.Sequence.Activities
             foreach (var query in model.DefaultContainer.Queries.Where(q => !q.IsReference))
             {
                 var ds = query.DataSource.UnderlinedDataSource as Linq.LinqDataSourceDefinition;
-                if (ds != null && ds.TableType == Linq.LinqTableType.DbTable)
+                if (ds != null && ds.TableType == Linq.LinqDataSourceDefinitionType.Table)
                 {    
                     yield return CreatePersistenceManager(query, ds, Options);
                 }

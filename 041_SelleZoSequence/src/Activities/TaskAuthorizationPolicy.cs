@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Activities
     {
         public static readonly TaskAuthorizationPolicy Read = new TaskAuthorizationPolicy(ActivityPermissionAccess.Read);
 
-        public static readonly TaskAuthorizationPolicy ReadAndWrite = new TaskAuthorizationPolicy(ActivityPermissionAccess.ReadAndWrite);
+        public static readonly TaskAuthorizationPolicy ReadAndWrite = new TaskAuthorizationPolicy(ActivityPermissionAccess.Resubmit);
 
         public static readonly TaskAuthorizationPolicy FullControl = new TaskAuthorizationPolicy(ActivityPermissionAccess.FullControl);
 

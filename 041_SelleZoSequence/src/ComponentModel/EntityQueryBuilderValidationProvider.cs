@@ -421,8 +421,8 @@ namespace SelleZo.Sequence.ComponentModel
 
                     try
                     {
-                        DynamicProxy dynamicProxy = dataSourceDefinition.Method.Factory.CreateProxy(dataSourceDefinition.Method.ServiceName);
-                        var method = dataSourceDefinition.Method.GetCompiledMethodNoCache(dynamicProxy, context.ExpressionContext);
+                        DynamicProxy dynamicProxy = dataSourceDefinition.Method.Factory.CreateProxy(dataSourceDefinition.Method.TypeName);
+                        var method = dataSourceDefinition.Method.GetCompiledMethod(dynamicProxy, context.ExpressionContext);
 
                         var param = method.ReturnParameter;
                         pctx.WellKnownTypeFilters.Add(new MethodDefinitionWellKnownTypeFilter(dataSourceDefinition.Method.Factory.Reflector));

@@ -133,7 +133,7 @@ namespace SelleZo.Sequence.ComponentModel
                         if (container == null)
                         {
                             string message = string.Format(RsEx.ExDataModelNotExist, containerNamespace, modelNamespace);
-                            context.Errors.Add(new ValidationError(message, ValidationErrorLevel.Critical, null, context.CurrentSource, containerNamespace));
+                            context.Errors.Add(new ValidationError(message, ValidationErrorLevel.FatalError, null, context.CurrentSource, containerNamespace));
                             return;
                         }
 
@@ -145,13 +145,13 @@ namespace SelleZo.Sequence.ComponentModel
                         // the local name.
                         if (!container.Queries.Any(q => { return queryName == q.Name.LocalName; }))
                         {
-                            var error = new ValidationError(string.Format(RsEx.CmValQueryReferencePathNotFound, queryName, Instance.ReferencePath), ValidationErrorLevel.Critical, null, context.SourceFullPath, Instance);
+                            var error = new ValidationError(string.Format(RsEx.CmValQueryReferencePathNotFound, queryName, Instance.ReferencePath), ValidationErrorLevel.FatalError, null, context.SourceFullPath, Instance);
                             context.Errors.Add(error);
                         }
                     }
                     catch (System.InvalidOperationException ioex)
                     {
-                        context.Errors.Add(new ValidationError(ioex.Message, ValidationErrorLevel.Critical, null, context.CurrentSource, containerNamespace));
+                        context.Errors.Add(new ValidationError(ioex.Message, ValidationErrorLevel.FatalError, null, context.CurrentSource, containerNamespace));
                     }
                 }
             }

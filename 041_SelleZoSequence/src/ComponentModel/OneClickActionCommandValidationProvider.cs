@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.ComponentModel
                 {
                     // Every assignment target is assumed to be an expression-based reference; any
                     // other target type makes this cast throw outside the try block.
-                    SqExpression expression = ((ExpressionBasedReferenceExpression)(SqExpression)assign.To).Expression;
+                    SqExpression expression = ((ExpressionBasedReferenceExpression)assign.To).Expression;
                     try
                     {
                         var expressionContext = context.ExpressionContext;
@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.ComponentModel
                     }
                     catch (Exception pe)
                     {
-                        var error = new ValidationError(string.Format(RsEx.CmValOneClickActionFieldMissing, Instance.Name, pe.Message), ValidationErrorLevel.Critical, null, context.SourceFullPath, expression);
+                        var error = new ValidationError(string.Format(RsEx.CmValOneClickActionFieldMissing, Instance.Name, pe.Message), ValidationErrorLevel.FatalError, null, context.SourceFullPath, expression);
                         context.Errors.Add(error);
                     }
                 }

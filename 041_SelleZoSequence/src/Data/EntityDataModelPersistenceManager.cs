@@ -133,12 +133,12 @@ namespace SelleZo.Sequence.Data
                 }
 
                 // Identity columns always start at 1 and step by 1.
-                return new DbDataField( property.DataSourceName, type, size, property.Nullable, description, DbKeyType.Primary, isIndexActive: isIndexActive, isAutoIncrement: property.IsIdentity, autoIncrementStart: 1L, autoIncrementStep: 1L );
+                return new DbDataField( property.DataSourceName, type, size, property.Nullable, DbKeyType.PrimaryKey, isIndexActive, property.IsIdentity, 1L, 1L );
             }
             else
             {
                 // Fields that are not keys never get an active index.
-                return new DbDataField( property.DataSourceName, type, size, property.Nullable, description, DbKeyType.None, isIndexActive: false, isAutoIncrement: property.IsIdentity, autoIncrementStart: 1L, autoIncrementStep: 1L );
+                return new DbDataField( property.DataSourceName, type, size, property.Nullable, DbKeyType.None, false, property.IsIdentity, 1L, 1L );
             }
         }
 

@@ -75,7 +75,7 @@ namespace SelleZo.Sequence.Data
                 // Only data sources whose underlying source is a LINQ definition are looked at;
                 // any other kind gives null and is left out.
                 LinqDataSourceDefinition dataSource = query.DataSource.UnderlinedDataSource as LinqDataSourceDefinition;
-                if( dataSource != null && dataSource.TableType == DbTableType.System )
+                if( dataSource != null && dataSource.TableType == LinqDataSourceDefinitionType.Table )
                 {
                     // Evaluated lazily: nothing is resolved until the caller enumerates, and it
                     // runs again on each enumeration. Options may be null when the one-argument

@@ -221,9 +221,9 @@ namespace SelleZo.Sequence.Data
 
                 foreach (EntityQuery query in container.Queries)
                 {
-                    // Only queries of kind Program are listed. Other kinds are not shown in the
-                    // debugger view.
-                    if(query.TypeKind ==  EntityTypeKind.Program)
+                    // Only queries without parameters are listed, since the debugger view runs
+                    // each listed query without arguments.
+                    if(!query.IsParameterizable)
                         localQueryNames.Add(ns + query.Name.LocalName);
                 }
 

@@ -292,7 +292,7 @@ namespace SelleZo.Sequence.Data
         #endregion
 
         #region WorkflowEngineService Overrides
-        protected override void OnStarted()
+        protected internal override void OnStarted()
         {
             base.OnStarted();
 
@@ -373,7 +373,7 @@ namespace SelleZo.Sequence.Data
         }
 
 
-        protected override void OnStopped()
+        protected internal override void OnStopped()
         {
             base.OnStopped();
 

@@ -266,7 +266,7 @@ namespace SelleZo.Sequence.Linq
             }
             else if (member != null && !member.IsAssociation)
             {
-                return TypeUtil.GetDefaultValue(member.ClrMember);
+                return TypeUtil.GetDefaultValue(member.ClrType);
             }
 
             return null;

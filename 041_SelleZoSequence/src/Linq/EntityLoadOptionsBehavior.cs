@@ -45,8 +45,8 @@ namespace SelleZo.Sequence.Linq
 
             foreach (EntityQuery query in container.Queries)
             {
-                // Only Linq sources can take an in-memory Where over IDataRow.
-                if (query.DataSource.TypeKind != EntityDataSourceTypeKind.Linq)
+                // Only table (LINQ) sources can take an in-memory Where over IDataRow.
+                if (query.DataSource.TypeKind != EntityDataSourceTypeKind.Table)
                 {
                     // NOTE: We cannot apply primary key filtering behavior to other collections
                     //	other than IQueryable or IEnumerable.

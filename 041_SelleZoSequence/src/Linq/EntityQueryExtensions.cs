@@ -284,7 +284,7 @@ namespace SelleZo.Sequence.Linq
 					normalized = Expression.Lambda(EntityQueryExpressionParser.Rewrite(normalized.Body), parameter);
 					expression = Expression.Call(
 						typeof(Queryable),
-						sort.SortDirection == ListSortDirection.Ascending ? orderByKey : orderByKeyDesc,
+						sort.SortDirection == EntityQuerySortDirection.Ascending ? orderByKey : orderByKeyDesc,
 						new[] { elementType, normalized.Body.Type },
 						expression,
 						Expression.Quote(normalized));

@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Messaging
     [Serializable]   
     public sealed class AllUsersRecipientPickerList : RecipientPickerList
     {
-        public override RecipientPickerListType RecipientType => RecipientPickerListType.Users;
+        public override RecipientPickerListType RecipientType => RecipientPickerListType.User;
         
         /// <summary>
         /// Filters, counts and pages the "ViewComboEmpNew" rows; context.Page is zero-based, so

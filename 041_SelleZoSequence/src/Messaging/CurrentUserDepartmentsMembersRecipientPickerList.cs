@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Messaging
     [Serializable]
     public sealed class CurrentUserDepartmentsMembersRecipientPickerList : RecipientPickerList
     {
-        public override RecipientPickerListType RecipientType => RecipientPickerListType.Users;
+        public override RecipientPickerListType RecipientType => RecipientPickerListType.User;
 
         public bool CascadeDown
         {

@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Messaging
     [Serializable]
     public sealed class ExpressionUserRecipientPickerList : ExpressionRecipientPickerList
     {
-        public override RecipientPickerListType RecipientType => RecipientPickerListType.Users;
+        public override RecipientPickerListType RecipientType => RecipientPickerListType.User;
 
         /// <summary>
         /// Evaluates the expression and turns its result into users, then searches, counts and

@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Messaging
     [Serializable]
     public sealed class PredefinedDepartmentsMembersRecipientPickerList : PredefinedUserRecipientsPickerList
     {
-        public override RecipientPickerListType RecipientType => RecipientPickerListType.Users;
+        public override RecipientPickerListType RecipientType => RecipientPickerListType.User;
 
         public bool CascadeDown
         {

@@ -7,7 +7,7 @@ namespace SelleZo.Sequence.Messaging
     [Serializable]
     public class PredefinedUserRecipientsPickerList : RecipientPickerList
     {
-        public override RecipientPickerListType RecipientType => RecipientPickerListType.Users;
+        public override RecipientPickerListType RecipientType => RecipientPickerListType.User;
 
         /// <summary>
         /// The recipient collection is created on first access and kept under the

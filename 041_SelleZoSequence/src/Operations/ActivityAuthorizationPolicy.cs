@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Operations
         /// <summary>
         /// The read/write access policy.
         /// </summary>
-        public static readonly ActivityAuthorizationPolicy ReadAndWrite = new ActivityAuthorizationPolicy(ActivityPermissionAccess.ReadAndWrite);
+        public static readonly ActivityAuthorizationPolicy ReadAndWrite = new ActivityAuthorizationPolicy(ActivityPermissionAccess.Resubmit);
 
         /// <summary>
         /// The full acces policy.
@@ -30,7 +30,7 @@ namespace SelleZo.Sequence.Operations
         /// at its default value, and the enum constructor leaves action null.
         /// </summary>
         private readonly ActivityPermissionAccess minPermissionAccess;
-        private readonly string action;
+        private readonly AuthorizedActionQualifiedName action;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ActivityAuthorizationPolicy"/> class.
@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Operations
         /// Builds a policy that checks a named action through the workflow authorisation context
         /// instead of a permission level.
         /// </summary>
-        public ActivityAuthorizationPolicy(string action)
+        public ActivityAuthorizationPolicy(AuthorizedActionQualifiedName action)
         {
             this.action = action;
         }
@@ -68,11 +68,11 @@ namespace SelleZo.Sequence.Operations
             {
                 var activityInstance = activityContext.ActivityInstance;
 
-                // A non-empty action takes precedence; the permission-level comparison applies
+                // A given action takes precedence; the permission-level comparison applies
                 // only when no action is given.
-                if (!String.IsNullOrEmpty(this.action))
+                if (this.action != null)
                 {
-                    if (!activityInstance.WorkflowInstance.AuthorizationContext.CheckAccess((AuthorizedActionQualifiedName)this.action, activityInstance))
+                    if (!activityInstance.WorkflowInstance.AuthorizationContext.CheckAccess(this.action, activityInstance))
                     {
                         exception = ThrowUtilEx.OperationOnActivityInstanceUnauthorizedAccess();
                     }

@@ -56,11 +56,11 @@ namespace SelleZo.Sequence.Operations
                     operationContext.Callback(operationContext);
                 }
 
-                // Only NotRunning and Ready are moved to Running; other statuses are left
-                // unchanged.
-                if (activityInstance.Status == ActivityInstanceStatus.NotRunning || activityInstance.Status == ActivityInstanceStatus.Ready)
+                // Only a not yet executed instance (Created or Pending) is marked Executed; other
+                // statuses are left unchanged.
+                if (activityInstance.Status == ActivityInstanceStatus.Created || activityInstance.Status == ActivityInstanceStatus.Pending)
                 {
-                    activityInstance.SetStatus(ActivityInstanceStatus.Running);
+                    activityInstance.SetStatus(ActivityInstanceStatus.Executed);
                 }
             }
             finally

@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.Operations
         /// <summary>
         /// Do check access in either a read, read-and-write, or full-control level.
         /// </summary>
-        public static readonly WorkflowAuthorizationPolicy ReadAndWrite = new WorkflowAuthorizationPolicy(ActivityPermissionAccess.ReadAndWrite);
+        public static readonly WorkflowAuthorizationPolicy ReadAndWrite = new WorkflowAuthorizationPolicy(ActivityPermissionAccess.Resubmit);
 
         /// <summary>
         /// Do check access in either a read, read-and-write, or full-control level.
@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Operations
         /// because a non-empty action takes the other branch.
         /// </summary>
         readonly ActivityPermissionAccess minPermissionAccess;
-        readonly string action;
+        readonly AuthorizedActionQualifiedName action;
 
         /// <summary>
         /// Initializes a new instance of WorkflowAuthorizationPolicy.
@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Operations
         /// <summary>
         /// Initializes a new instance of WorkflowAuthorizationPolicy.
         /// </summary>
-        public WorkflowAuthorizationPolicy(string action)
+        public WorkflowAuthorizationPolicy(AuthorizedActionQualifiedName action)
         {
             this.action = action;
         }
@@ -63,9 +63,8 @@ namespace SelleZo.Sequence.Operations
             {
                 WorkflowInstance instance = workflowContext.WorkflowInstance;
 
-                // An empty action string counts as no action, so the check falls back to comparing
-                // permission levels.
-                if (string.IsNullOrEmpty(action))
+                // Without an action the check falls back to comparing permission levels.
+                if (action == null)
                 {
                     ActivityPermissionAccess permissionAccess = instance.AuthorizationContext.PermissionAccess;
                     // This relies on the enum order rising from Read through ReadAndWrite to
@@ -84,7 +83,7 @@ namespace SelleZo.Sequence.Operations
                     {
                         // The same allowance holds for a named action: a denied action passes
                         // while executing, except ModifyInstance, which is always enforced.
-                        if ((AuthorizedActionQualifiedName)action == WorkflowRuntimeAuthorizedActions.ModifyInstance ||
+                        if (action == WorkflowRuntimeAuthorizedActions.ModifyInstance ||
                             !instance.IsExecuting)
                             exception = ThrowUtilEx.OperationOnWorkflowInstanceUnauthorizedAccess();
                     }

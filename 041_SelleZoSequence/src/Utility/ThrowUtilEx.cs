@@ -662,18 +662,18 @@ namespace SelleZo.Sequence.Utility
         {
             // An exception that is already an OperationInvocationException is returned unchanged,
             // so wrapping twice does not nest it.
-            if (ex is OperationInvocationException)
+            if (ex is Operations.OperationInvocationException)
                 return ex;
-            return new OperationInvocationException(RsEx.ExOperationInvocationException, ex);
+            return new Operations.OperationInvocationException(RsEx.ExOperationInvocationException, ex);
         }
 
         internal static Exception OperationAccessException(Exception ex)
         {
             // An exception that is already an OperationAccessException is returned unchanged, so
             // wrapping twice does not nest it.
-            if (ex is OperationAccessException)
+            if (ex is Operations.OperationAccessException)
                 return ex;
-            return new OperationAccessException(RsEx.ExOperationAccessException, ex);
+            return new Operations.OperationAccessException(RsEx.ExOperationAccessException, ex);
         }
 
         internal static Exception OperationOnWorkflowInstanceUnauthorizedAccess()

@@ -6,6 +6,12 @@ namespace SelleZo.Sequence.Web.Json
     public enum JsonTextWriterMode
     {
         Json,
-        JavaScript
+        JavaScript,
+
+        /// <summary>
+        /// Script for TabularJsonTextWriter.WriteTable (rows plus a types table); like JavaScript
+        /// it is not JSON, but strings keep double quotes.
+        /// </summary>
+        Tabular
     }
 }

@@ -51,11 +51,11 @@ namespace SelleZo.Sequence.Activities.Operations
 
                 if (operationContext.ForceCloseActivity)
                 {
-                    // When forced, only Open or Established activities move to Completing; any
-                    // other status is left as it is.
-                    if (activityInstance.Status == ActivityInstanceStatus.Open || activityInstance.Status == ActivityInstanceStatus.Established)
+                    // When forced, only a not yet executed activity (Created or Pending) is marked
+                    // Executed; any other status is left as it is.
+                    if (activityInstance.Status == ActivityInstanceStatus.Created || activityInstance.Status == ActivityInstanceStatus.Pending)
                     {
-                        activityInstance.SetStatus(ActivityInstanceStatus.Completing);
+                        activityInstance.SetStatus(ActivityInstanceStatus.Executed);
                     }
                 }
             }

@@ -102,9 +102,9 @@ namespace SelleZo.Sequence.Activities.Operations
 
                 int authUser = SecurityManager.CurrentAuthenticatedUser.UserId;
 
-                // All access permits claiming any task. Own access permits it only when the task
+                // FullControl permits claiming any task. Resubmit permits it only when the task
                 // is addressed to the signed-in user. Other access levels are refused.
-                if (permissionAccess == ActivityPermissionAccess.All || (permissionAccess == ActivityPermissionAccess.Own && messageInstance.ToId == authUser))
+                if (permissionAccess == ActivityPermissionAccess.FullControl || (permissionAccess == ActivityPermissionAccess.Resubmit && messageInstance.ToId == authUser))
                 {
                     return true;
                 }

@@ -72,7 +72,7 @@ namespace SelleZo.Sequence.Activities.Operations
             }
 
             /// <summary>
-            /// Retry is allowed only while the instance is still Open and its result is Cancelled.
+            /// Retry is allowed only while the instance is still Pending and its result is Canceled.
             /// The cast assumes the concrete context type, so any other context that satisfies the
             /// constraint fails here.
             /// </summary>
@@ -81,8 +81,8 @@ namespace SelleZo.Sequence.Activities.Operations
                 RetryableActivityOperationContext context = (RetryableActivityOperationContext)operationContext;
                 ActivityInstance activityInstance = context.ActivityInstance;
 
-                return activityInstance.Status == ActivityInstanceStatus.Open
-                    && activityInstance.Result == ActivityInstanceResult.Cancelled;
+                return activityInstance.Status == ActivityInstanceStatus.Pending
+                    && activityInstance.Result == ActivityInstanceResult.Canceled;
             }
         }
     }

@@ -90,11 +90,11 @@ namespace SelleZo.Sequence.Activities.Operations
 
                 ActivityPermissionAccess permissionAccess = taskInstance.ActivityInstance.GetPermissionAccess();
                 int userId = SecurityManager.CurrentAuthenticatedUser.UserId;
-                // FullControl permits a return on any task. ReadAndWrite permits it only on the
+                // FullControl permits a return on any task. Resubmit permits it only on the
                 // current user's own task. In both cases the fetcher must be the task's ToId, so a
                 // task fetched by someone else is refused.
                 if (permissionAccess == ActivityPermissionAccess.FullControl
-                    || (permissionAccess == ActivityPermissionAccess.ReadAndWrite && taskInstance.ToId == userId))
+                    || (permissionAccess == ActivityPermissionAccess.Resubmit && taskInstance.ToId == userId))
                 {
                     if (activityInstance.FetchedById == taskInstance.ToId)
                     {

@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Data.Caching
 
                 if (factory != null)
                 {
-                    var type = factory.Reflector.GetType(methodDS.Method.ServiceName);
+                    var type = factory.Reflector.GetType(methodDS.Method.TypeName);
                     // Yields null when the service type cannot be resolved, and the hash is then
                     // built without a prefix.
                     return type?.AssemblyQualifiedName;

@@ -11,7 +11,7 @@ using System.Threading;
 
 namespace SelleZo.Sequence.Data.Caching
 {
-    internal sealed class EntityMemoryCache : IEntityMemoryCache
+    internal sealed class EntityMemoryCache : IEntityMemoryCache, IEnumerable
     {
 
         private readonly MemoryCache memoryCache;

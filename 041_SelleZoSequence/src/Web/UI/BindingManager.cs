@@ -619,13 +619,13 @@ namespace SelleZo.Sequence.Web.UI
         }
 
         /// <summary>
-        /// A query can load a related element when it reads a CLR type source or has a parameter
+        /// A query can load a related element when it reads a table source or has a parameter
         /// masked ItemKey1.
         /// </summary>
         private static bool CanSelectElementById(EntityQuery entityQuery)
         {
             // Query that returns all records can be associated
-            if (entityQuery.DataSource.TypeKind == DataSourceTypeKind.ClrType)
+            if (entityQuery.DataSource.TypeKind == EntityDataSourceTypeKind.Table)
             {
                 return true;
             }

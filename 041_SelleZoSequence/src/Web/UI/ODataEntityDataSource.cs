@@ -178,7 +178,7 @@ namespace SelleZo.Sequence.Web.UI
             if (dataModelAccessor != null)
             {
                 // The cast throws if the accessor's data model is not an EntityDataModel.
-                EntityModelNamespace defaultModelNamespace = ((EntityDataModel)dataModelAccessor.DataModel).EntityModelNamespace;
+                string defaultModelNamespace = ((EntityDataModel)dataModelAccessor.DataModel).EntityModelNamespace;
                 contextNamespace = new EntityNamespace(defaultModelNamespace);
             }
 

@@ -205,7 +205,7 @@ namespace SelleZo.Sequence.Web.UI
                     registrationKey = src.ToLower();
                 }
 
-                if (this.RegistrationMode == ScriptBlockRegistrationMode.Include)
+                if (this.RegistrationMode == ScriptRegistrationMode.ClientScriptBlock)
                 {
                     ScriptManager.RegisterClientScriptInclude(control, type, registrationKey, src);
                 }
@@ -236,7 +236,7 @@ namespace SelleZo.Sequence.Web.UI
                     registrationKey = src.ToLower();
                 }
 
-                if (this.RegistrationMode == ScriptBlockRegistrationMode.Include)
+                if (this.RegistrationMode == ScriptRegistrationMode.ClientScriptBlock)
                 {
                     this.Page.ClientScript.RegisterClientScriptInclude(type, registrationKey, src);
                 }

@@ -5,6 +5,6 @@ namespace SelleZo.Sequence.Web.UI;
 /// </summary>
 public enum ScriptRegistrationMode
 {
-	Default,
+	ClientScriptBlock,
 	Startup
 }

@@ -147,7 +147,7 @@ namespace SelleZo.Sequence.Data.Modeling.Emit
             {
                 // No member of that name exists yet, so a property with no type is created just to
                 // carry the data-source attribute.
-                member = new ReflectedProperty(builder.Name, null, contextType);
+                member = new ReflectedProperty(builder.Name, null, contextType, null, null);
                 contextType.AddMember(member);
             }
 

@@ -9,7 +9,7 @@ namespace SelleZo.Rad.Web.UI
     /// Base of the library's skinned controls: a named skin, a render mode and the switches for
     /// the embedded stylesheets and scripts.
     /// </summary>
-    public abstract class RadWebControl : WebControl, ISkinnableControl
+    public abstract partial class RadWebControl : WebControl, ISkinnableControl
     {
         protected RadWebControl()
             : base(HtmlTextWriterTag.Div)

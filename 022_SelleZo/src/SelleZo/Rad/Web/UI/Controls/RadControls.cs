@@ -27,7 +27,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("Editor")]
-    public class RadEditor : RadWebControl
+    public partial class RadEditor : RadWebControl
     {
     }
 
@@ -95,7 +95,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("Upload")]
-    public class RadUpload : RadWebControl
+    public partial class RadUpload : RadWebControl
     {
     }
 

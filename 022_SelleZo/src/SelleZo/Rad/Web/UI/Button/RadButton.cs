@@ -1,0 +1,129 @@
+using System;
+using System.ComponentModel;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>
+    /// Push button written as a submit input. When pressed it validates its group (unless told
+    /// not to), raises Click and Command, and bubbles the command to its containers.
+    /// </summary>
+    [EmbeddedSkin("Button")]
+    public class RadButton : RadWebControl, IButtonControl, IPostBackEventHandler
+    {
+        private static readonly object EventClick = new object();
+        private static readonly object EventCommand = new object();
+
+        public RadButton()
+            : base(HtmlTextWriterTag.Input)
+        {
+        }
+
+        [DefaultValue("")]
+        public virtual string Text
+        {
+            get { return GetViewStateValue("Text", string.Empty); }
+            set { ViewState["Text"] = value; }
+        }
+
+        [DefaultValue("")]
+        public string CommandName
+        {
+            get { return GetViewStateValue("CommandName", string.Empty); }
+            set { ViewState["CommandName"] = value; }
+        }
+
+        [DefaultValue("")]
+        public string CommandArgument
+        {
+            get { return GetViewStateValue("CommandArgument", string.Empty); }
+            set { ViewState["CommandArgument"] = value; }
+        }
+
+        [DefaultValue(true)]
+        public bool CausesValidation
+        {
+            get { return GetViewStateValue("CausesValidation", true); }
+            set { ViewState["CausesValidation"] = value; }
+        }
+
+        [DefaultValue("")]
+        public string ValidationGroup
+        {
+            get { return GetViewStateValue("ValidationGroup", string.Empty); }
+            set { ViewState["ValidationGroup"] = value; }
+        }
+
+        [DefaultValue("")]
+        public string PostBackUrl
+        {
+            get { return GetViewStateValue("PostBackUrl", string.Empty); }
+            set { ViewState["PostBackUrl"] = value; }
+        }
+
+        public event EventHandler Click
+        {
+            add { Events.AddHandler(EventClick, value); }
+            remove { Events.RemoveHandler(EventClick, value); }
+        }
+
+        public event CommandEventHandler Command
+        {
+            add { Events.AddHandler(EventCommand, value); }
+            remove { Events.RemoveHandler(EventCommand, value); }
+        }
+
+        protected virtual void OnClick(EventArgs e)
+        {
+            EventHandler handler = (EventHandler)Events[EventClick];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        protected virtual void OnCommand(CommandEventArgs e)
+        {
+            CommandEventHandler handler = (CommandEventHandler)Events[EventCommand];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+            RaiseBubbleEvent(this, e);
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
+            string css = "RadButton RadButton_" + RuntimeSkin;
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, string.IsNullOrEmpty(CssClass) ? css : css + " " + CssClass);
+            if (!IsEnabled)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");
+            }
+            if (PostBackUrl.Length > 0)
+            {
+                writer.AddAttribute("formaction", ResolveClientUrl(PostBackUrl));
+            }
+        }
+
+        void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
+        {
+            RaisePostBackEvent(eventArgument);
+        }
+
+        protected virtual void RaisePostBackEvent(string eventArgument)
+        {
+            if (CausesValidation && Page != null)
+            {
+                Page.Validate(ValidationGroup);
+            }
+            OnClick(EventArgs.Empty);
+            OnCommand(new CommandEventArgs(CommandName, CommandArgument));
+        }
+    }
+}

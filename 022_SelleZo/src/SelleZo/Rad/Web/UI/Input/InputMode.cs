@@ -1,0 +1,10 @@
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>How a text box takes its text: one line, several lines, or hidden characters.</summary>
+    public enum InputMode
+    {
+        SingleLine,
+        MultiLine,
+        Password
+    }
+}

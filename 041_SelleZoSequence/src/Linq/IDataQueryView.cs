@@ -1,0 +1,8 @@
+namespace SelleZo.Sequence.Linq;
+
+/// <summary>
+/// View over the rows of an untyped query.
+/// </summary>
+public interface IDataQueryView : IEntityQueryView<IDataRow>
+{
+}

@@ -1,0 +1,13 @@
+using System.Runtime.CompilerServices;
+
+// The LINQ data source executor (assembly SelleZo.Sequence.Linq, named by LinqDataSourceExecutorFactory) reads
+// the internal execution context and builds rows, factories and load options with this assembly's internals.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Linq")]
+
+// Part 046 (SelleZo.Sequence.Forms): its FormControl implements the internal IExpressionEvaluatorAccessor that
+// SqExpressionBuilder looks for.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms")]
+
+// Part 052 (SelleZo.Sequence.Forms.Web.v8): its file upload adapter overrides the protected internal binding members,
+// and its grid reads entity rows and their property descriptors.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Web.v8")]
