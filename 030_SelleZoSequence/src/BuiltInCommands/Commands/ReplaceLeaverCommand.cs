@@ -83,9 +83,7 @@ namespace SelleZo.Sequence.BuiltInCommands.Commands
                 }
             }
 
-            // The result reports SourceInstance's id, while the procedure was called with
-            // WorkflowInstance's id.
-            return new ReplaceLeaverCommandResult { WorkflowInstanceId = ctx.SourceInstance.Id };
+            return new ReplaceLeaverCommandResult { WorkflowInstanceId = ctx.WorkflowInstance.Id };
         }
     }
     #endregion //class ReplaceLeaverCommand
