@@ -53,6 +53,15 @@ namespace SelleZo.Sequence.Forms
 		/// </summary>
 		public IList<string> Columns { get { EnsureRows(); return Array.AsReadOnly(columns); } }
 
+		public bool IsSorted => sortColumn != null;
+
+		/// <summary>
+		/// The column the rows are sorted by; null when unsorted.
+		/// </summary>
+		public string Sort => sortColumn;
+
+		public ListSortDirection SortDirection => sortDirection;
+
 		internal void SetSortInternal(string column, ListSortDirection direction)
 		{
 			sortColumn = column;

@@ -8,6 +8,9 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Forms.ComponentModel;
 using SelleZo.Sequence.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.Forms.ComponentModel.RsCategoryAttribute;
+using RsDescriptionAttribute = SelleZo.Sequence.Forms.ComponentModel.RsDescriptionAttribute;
+using RsDisplayNameAttribute = SelleZo.Sequence.Forms.ComponentModel.RsDisplayNameAttribute;
 using System.Collections.Generic;
 
 namespace SelleZo.Sequence.Forms.Activities
@@ -100,6 +103,21 @@ namespace SelleZo.Sequence.Forms.Activities
         public override ActivityView GetView()
         {
             return new FormActivityView(this);
+        }
+
+        /// <summary>
+        /// The first call only moves a created instance to Pending, so the workflow waits for the
+        /// form to be submitted; later calls (the submit) reach the base execution.
+        /// </summary>
+        protected override void Execute(ActivityExecutionContext ctx)
+        {
+            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
+            {
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
+                return;
+            }
+
+            base.Execute(ctx);
         }
 
         /// <summary>

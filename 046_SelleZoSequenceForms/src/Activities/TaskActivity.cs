@@ -19,6 +19,9 @@ using SelleZo.Sequence.Operations;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Forms.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.Forms.ComponentModel.RsCategoryAttribute;
+using RsDescriptionAttribute = SelleZo.Sequence.Forms.ComponentModel.RsDescriptionAttribute;
+using RsDisplayNameAttribute = SelleZo.Sequence.Forms.ComponentModel.RsDisplayNameAttribute;
 using SelleZo.Sequence.Forms.Core;
 using SelleZo.Sequence.Forms.Diagnostics;
 using SelleZo.Sequence.Forms.Utility;
@@ -262,11 +265,11 @@ namespace SelleZo.Sequence.Forms.Activities
         /// <param name="ctx">workflow execution isntance</param>
         protected override void Execute(ActivityExecutionContext ctx)
         {
-            // The first call only moves an initialized instance to Executing and returns, so the
+            // The first call only moves a created instance to Pending and returns, so the
             // activity waits for its task. Only later calls reach the base execution.
-            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Initialized)
+            if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
             {
-                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Executing);
+                ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
                 return;
             }
 
@@ -358,12 +361,12 @@ namespace SelleZo.Sequence.Forms.Activities
         {
             TaskInstance taskInstance = messageInstance as TaskInstance;
             // A queued task that nobody has fetched yet has FetchedById missing or zero. Until
-            // then, access is cut down to ComputeExecutionActionOnly whatever was requested.
+            // then, access is cut down to Read whatever was requested.
             if (taskInstance != null && taskInstance.IsQueue)
             {
                 if (taskInstance.ActivityInstance.FetchedById.GetValueOrDefault() == 0)
                 {
-                    permission = ActivityPermissionAccess.ComputeExecutionActionOnly;
+                    permission = ActivityPermissionAccess.Read;
                 }
             }
             return permission;

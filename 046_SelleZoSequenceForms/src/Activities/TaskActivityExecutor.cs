@@ -146,7 +146,7 @@ namespace SelleZo.Sequence.Forms.Activities
         {
             Guard.ArgumentNotNull("recipients", recipients);
 
-            var context = new RecallTaskOperationContext(recallTaskHandler, ActivityInstance, recipients);
+            var context = new RecallTaskOperationContext(recallTaskHandler, ActivityInstance, recipients, null);
             ExecuteOperation(context);
         }
 
@@ -221,7 +221,7 @@ namespace SelleZo.Sequence.Forms.Activities
             Guard.ArgumentNotNull("fromRecipients", fromRecipients);
             Guard.ArgumentNotNull("task", task);
 
-            var context = new ReassignTaskOperationContext(reassignTaskHandler, ActivityInstance, fromRecipients, task, keepRecipientInputData);
+            var context = new ReassignTaskOperationContext(reassignTaskHandler, ActivityInstance, fromRecipients, task, keepRecipientInputData, null);
             ExecuteOperation(context);
         }
 

@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Forms.Activities
 		/// "DataContext42" for task 42, so every TaskView of that task shares one context while the
 		/// activity instance lives.
 		/// </summary>
-		[EntityBoundActivityViewExpressionNormalizer()]
+		[SelleZo.Sequence.Activities.EntityBoundActivityViewExpressionNormalizer()]
 		public EntityDataModelView Data
 		{
 			get

@@ -3,6 +3,7 @@ using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Forms.Activities;
 using System;
 using System.ComponentModel;
+using TaskActivity = SelleZo.Sequence.Forms.Activities.TaskActivity;
 
 namespace SelleZo.Sequence.Forms.ComponentModel
 {
@@ -26,10 +27,10 @@ namespace SelleZo.Sequence.Forms.ComponentModel
         {
             TaskActivity task = new TaskActivity();
 
-            // The body format follows the new task's message format: HTML messages get the
-            // NHibernate expression format, all others C#. The subject is always created as C#.
-            var format = ((IMessageActivity)task).Message.Format == Messaging.MessageFormat.Html ? SqExpressionFormat.NHibernate : SqExpressionFormat.Csharp;
-            ((IMessageActivity)task).Message.Subject = SqExpression.Create(Rs.CmMessageDefaultSubject, SqExpressionFormat.Csharp);
+            // The body format follows the new task's message format: HTML messages get the HTML
+            // string format, all others the plain string format. The subject is always a plain string.
+            var format = ((IMessageActivity)task).Message.Format == Messaging.MessageFormat.Html ? SqExpressionFormat.HtmlString : SqExpressionFormat.String;
+            ((IMessageActivity)task).Message.Subject = SqExpression.Create(Rs.CmMessageDefaultSubject, SqExpressionFormat.String);
             ((IMessageActivity)task).Message.Body = SqExpression.Create(Rs.CmMessageDefaultTaskBody, format);
 
             return task;

@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.Forms.Core
 				} else {
 					// The hash is the markup turned into a Guid and written in "N" form, 32 hex
 					// digits with no dashes, which can serve as a class name.
-					this.Set<String>( "HashString", value.StringToGuid().ToString( "N" ) );
+					this.Set<String>( "HashString", GuidUtil.StringToGuid( value ).ToString( "N" ) );
 				}
 			}
 		}

@@ -1,4 +1,3 @@
-using Serializable = System.SerializableAttribute;
 using System;
 
 namespace SelleZo.Sequence.Forms.Core

@@ -8,6 +8,8 @@ using SelleZo.Sequence.Collections;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Drawing;
 using SelleZo.Sequence.Forms.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.Forms.ComponentModel.RsCategoryAttribute;
+using RsDisplayNameAttribute = SelleZo.Sequence.Forms.ComponentModel.RsDisplayNameAttribute;
 using SelleZo.Sequence.Forms.Drawing;
 using SelleZo.Sequence.Forms.Utility;
 

@@ -306,7 +306,7 @@ namespace SelleZo.Sequence.Forms.Utility {
 		}
 
 		internal static Exception TaskInstanceDoesNotExist( long taskInstanceInstanceId ) {
-			return new ItemDoesNotExistException( RsUtil.Format( Rs.ExTaskInstanceDoesNotExist, taskInstanceInstanceId ) );
+			return new SelleZo.Sequence.ComponentModel.ItemDoesNotExistException( RsUtil.Format( Rs.ExTaskInstanceDoesNotExist, taskInstanceInstanceId ) );
 		}
 
 		internal static Exception TaskInstanceDoesNotBelongToActivityInstance( long activityInstanceId ) {

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Forms.Activities.Operations
 		internal SubmitFormOperationHandler()
 		{
 			System.Collections.Generic.List<IOperationPolicy> policies = new System.Collections.Generic.List<IOperationPolicy>();
-			policies.Add(new ActivityAuthorizationPolicy(ActivityPermissionAccess.Write));
+			policies.Add(new ActivityAuthorizationPolicy(ActivityPermissionAccess.Execute));
 			this.policies = policies.AsReadOnly();
 		}
 
@@ -40,9 +40,9 @@ namespace SelleZo.Sequence.Forms.Activities.Operations
 						dataContextManager.SubmitChangesInternal(changes);
 				}
 
-				// Completion happens only from Running, so a forced close of an activity that is
+				// Completion happens only from Pending, so a forced close of an activity that is
 				// already finished or stopped leaves its status alone.
-				if (operationContext.ForceCloseActivity && (activityInstance.Status == ActivityInstanceStatus.Running))
+				if (operationContext.ForceCloseActivity && (activityInstance.Status == ActivityInstanceStatus.Pending))
 				{
 					activityInstance.SetStatus(ActivityInstanceStatus.Completed);
 				}

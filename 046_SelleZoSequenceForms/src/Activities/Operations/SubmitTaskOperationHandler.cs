@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.Forms.Activities.Operations
             // Submitting requires read and write access to the task.
             policies = new System.Collections.Generic.List<IOperationPolicy>
             {
-                TaskAuthorizationPolicy.ReadAndWrite,
+                SelleZo.Sequence.Activities.TaskAuthorizationPolicy.ReadAndWrite,
             }.AsReadOnly();
         }
 
@@ -86,8 +86,8 @@ namespace SelleZo.Sequence.Forms.Activities.Operations
                     }
                 }
 
-                // Only an active activity is completed; any other status is left unchanged.
-                if (operationContext.ForceCloseActivity == true && activityInstance.Status == ActivityInstanceStatus.Active)
+                // Only a pending activity is completed; any other status is left unchanged.
+                if (operationContext.ForceCloseActivity == true && activityInstance.Status == ActivityInstanceStatus.Pending)
                 {
                     activityInstance.SetStatus(ActivityInstanceStatus.Completed);
                 }

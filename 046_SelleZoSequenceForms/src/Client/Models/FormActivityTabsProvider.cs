@@ -2,6 +2,7 @@ using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Client.Controllers;
 using SelleZo.Sequence.Client.Models;
 using SelleZo.Sequence.Forms.Activities;
+using FormActivity = SelleZo.Sequence.Forms.Activities.FormActivity;
 using System.Collections.Generic;
 
 namespace SelleZo.Sequence.Forms.Client.Models

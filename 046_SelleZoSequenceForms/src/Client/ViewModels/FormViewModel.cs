@@ -66,8 +66,8 @@ namespace SelleZo.Sequence.Forms.Client.ViewModels
         {
             get
             {
-                // Without an activity instance, full Administer access is returned.
-                return this.activityInstance != null ? this.activityInstance.GetPermissionAccess() : ActivityPermissionAccess.Administer;
+                // Without an activity instance, full FullControl access is returned.
+                return this.activityInstance != null ? this.activityInstance.GetPermissionAccess() : ActivityPermissionAccess.FullControl;
             }
         }
 

@@ -163,7 +163,7 @@ namespace SelleZo.Sequence.Forms.Web.UI {
                     // any other level, or no template, gets the V8 or classic default.
                     if (string.IsNullOrEmpty(controlsSkin)) {
                         if (formViewTemplate != null) {
-                            controlsSkin = (formViewTemplate.CompatibilityLevel == FormsVersion.V7
+                            controlsSkin = (formViewTemplate.CompatibilityLevel == FormViewTemplateCompatibilityLevel.V7
                                 ? FormConfigurationUtility.FormControlSkin
                                 : FormConfigurationUtility.FormControlSkinV8);
                         } else {
