@@ -93,6 +93,24 @@ namespace SelleZo.Sequence
             get { return Globalization.Culture; }
         }
 
+        /// <summary>
+        /// The UI culture the workflow's texts are shown in; null when its globalization names none.
+        /// </summary>
+        [Browsable(false)]
+        public CultureInfo DefaultUICulture
+        {
+            get { return Globalization.UICulture; }
+        }
+
+        /// <summary>
+        /// The workflow's primary diagram; null when it has none.
+        /// </summary>
+        [Browsable(false)]
+        public WorkflowDiagram Diagram
+        {
+            get { return DiagramManager.PrimaryDiagram; }
+        }
+
         public TimeSpan ExecutionLockDuration
         {
             get { return Get<TimeSpan>("ExecutionLockDuration"); }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Web.UI;
+using System.Web.UI.WebControls;
 using SelleZo.Sequence.Web.UI;
 
 namespace SelleZo.Sequence.Forms.Web.UI.Controls

@@ -521,9 +521,10 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
 		{
 			get
 			{
-				// Reads a non-public property by reflection. This throws if the runtime type has
-				// no EnableLegacyRendering property or its value is not a bool.
-				return (bool)this.GetType().GetProperty("EnableLegacyRendering", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty).GetValue(this, null);
+				// Reads a non-public property by reflection. A runtime without the property (Mono
+				// has no legacy rendering) renders as not legacy.
+				PropertyInfo property = this.GetType().GetProperty("EnableLegacyRendering", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetProperty);
+				return property != null && (bool)property.GetValue(this, null);
 			}
 		}
 

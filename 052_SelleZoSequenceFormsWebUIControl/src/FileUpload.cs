@@ -566,9 +566,9 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             get
             {
                 // EnableLegacyRendering is read by reflection as a non-public instance property;
-                // if it is missing this throws.
+                // a runtime without it (Mono has no legacy rendering) renders as not legacy.
                 PropertyInfo enableLegacyRenderingProperty = GetType().GetProperty("EnableLegacyRendering", BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic);
-                return (bool)(enableLegacyRenderingProperty.GetValue(this, null));
+                return enableLegacyRenderingProperty != null && (bool)(enableLegacyRenderingProperty.GetValue(this, null));
             }
         }
 

@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
         {
             // Unqualified name resolves to this namespace's GridBatchEditingCommand, not the base
             // library's, so each pending edit uses the form's own batch command handling.
-            return new GridBatchEditingCommand(ownerTableView, dataSourceView, command);
+            return new GridBatchEditingCommand((GridTableView)ownerTableView, dataSourceView, command);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
     /// Gets the <see cref="GridTableView"/> instance to use in TableViews collection.
     /// </summary>
     /// <returns></returns>
-    public override GridTableView CreateTableView()
+    public override SelleZo.Rad.Web.UI.GridTableView CreateTableView()
     {
       return new GridTableView(this);
     }
@@ -251,7 +251,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
       return result;
     }
 
-    protected override bool SerializeNumericColumnDataForContextFilterMenu(GridTableView tableView, GridColumn column, Dictionary<string, object> _columnData)
+    protected override bool SerializeNumericColumnDataForContextFilterMenu(SelleZo.Rad.Web.UI.GridTableView tableView, GridColumn column, Dictionary<string, object> _columnData)
     {
       var result = base.SerializeNumericColumnDataForContextFilterMenu(tableView, column, _columnData);
 
@@ -389,12 +389,12 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
       }
     }
 
-    protected override void OnBatchEditCommand(GridBatchEditingEventArgs e)
+    protected override void OnBatchEditCommand(SelleZo.Rad.Web.UI.GridBatchEditingEventArgs e)
     {
       base.OnBatchEditCommand(e);
     }
 
-    protected override GridBatchEditingEventArgs CreateGridBatchEditingEventArgs(GridItem item, string commandArgument, bool isGlobalBatchEdit)
+    protected override SelleZo.Rad.Web.UI.GridBatchEditingEventArgs CreateGridBatchEditingEventArgs(GridItem item, string commandArgument, bool isGlobalBatchEdit)
     {
       return new GridBatchEditingEventArgs(item, commandArgument, isGlobalBatchEdit);
     }

@@ -23,6 +23,32 @@ namespace SelleZo.Sequence.Messaging
 			Email = messageInstance.Email;
 		}
 
+		/// <summary>
+		/// A recipient picked from the recipients of sent messages: one message instance (with the
+		/// organization it went through), or a whole group of them (messageInstanceId 0).
+		/// </summary>
+		public MessageInstanceRecipient(string name, long messageInstanceId, int organizationId)
+		{
+			Name = name;
+			MessageInstanceId = messageInstanceId;
+			OrganizationId = organizationId;
+		}
+
+		public long MessageInstanceId
+		{
+			get { return Get<long>("MessageInstanceId"); }
+			private set { Set("MessageInstanceId", value); }
+		}
+
+		/// <summary>
+		/// Where the recipient sits in the recipients tree it was picked from.
+		/// </summary>
+		public string Path
+		{
+			get { return Get<string>("Path"); }
+			set { Set("Path", value); }
+		}
+
 		public int UserId
 		{
 			get { return Get<int>("UserId"); }

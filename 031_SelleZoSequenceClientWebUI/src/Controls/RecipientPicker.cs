@@ -41,9 +41,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
         /// </summary>
         private static readonly IDictionary<RecipientPickerListType, string> recipientTypeMapping = new Dictionary<RecipientPickerListType, string>
         {
-            { RecipientPickerListType.Users, "0" },
-            { RecipientPickerListType.Departments, "1" },
-            { RecipientPickerListType.Roles, "2" },
+            { RecipientPickerListType.User, "0" },
+            { RecipientPickerListType.Department, "1" },
+            { RecipientPickerListType.OrganizationRole, "2" },
         };
         private int totalRows = 0;
         private int rowsBoundToAvailableList = 0;

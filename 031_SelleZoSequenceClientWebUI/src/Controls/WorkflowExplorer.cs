@@ -223,7 +223,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
         {
             if (globalizationContext != null)
             {
-                globalizationContext.Dispose();
+                ((IDisposable)globalizationContext).Dispose();
                 globalizationContext = null;
             }
         }

@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             get
             {
                 var createMessageViewModel = DataContext as CreateMessageViewModel;
-                return (createMessageViewModel == null) ? MessageFormat.Textual : createMessageViewModel.Format;
+                return (createMessageViewModel == null) ? MessageFormat.PlainText : createMessageViewModel.Format;
             }
         }
 
@@ -168,7 +168,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
                     this.subjectTextBox.Text = createMessageViewModel.Subject;
 
                     //Body
-                    if (this.Format == MessageFormat.Textual)
+                    if (this.Format == MessageFormat.PlainText)
                     {
                         this.bodyTextBox.Text = createMessageViewModel.Body;
                     }
@@ -188,11 +188,11 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
 
                     //Mode
                     this.messageModeDropDownList.Items.Add(new ListItem(Rs.GetString("None"), ((int)MessageMode.None).ToString()));
-                    this.messageModeDropDownList.Items.Add(new ListItem(Rs.GetString("SendLink"), ((int)MessageMode.WithLink).ToString()));
+                    this.messageModeDropDownList.Items.Add(new ListItem(Rs.GetString("SendLink"), ((int)MessageMode.SendLink).ToString()));
 
                     if (!createMessageViewModel.IsTask)
                     {
-                        this.messageModeDropDownList.Items.Add(new ListItem(Rs.GetString("EmailOnly"), ((int)MessageMode.ByEmailOnly).ToString()));
+                        this.messageModeDropDownList.Items.Add(new ListItem(Rs.GetString("EmailOnly"), ((int)MessageMode.EmailOnly).ToString()));
                     }
 
                     this.messageModeDropDownList.SelectedValue = ((int)createMessageViewModel.Mode).ToString(System.Globalization.CultureInfo.InvariantCulture);
@@ -237,7 +237,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             this.toTextBox.ImageUrl = this.ImagesPath + "goToList.png";
             this.subjectTextBox.Style.Add("width", "99.5%");
 
-            if (this.Format == MessageFormat.Textual)
+            if (this.Format == MessageFormat.PlainText)
             {
                 this.bodyTextBox.TextMode = TextBoxMode.MultiLine;
                 this.bodyTextBox.EnableViewState = true;
@@ -344,7 +344,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             tableCell.ColumnSpan = 2;
             dataRow.Cells.Add(tableCell);
 
-            if (this.Format == MessageFormat.Textual)
+            if (this.Format == MessageFormat.PlainText)
             {
                 this.bodyTextBox = new TextBox();
                 this.bodyTextBox.ID = "body";
@@ -462,7 +462,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             if (createMessageViewModel != null)
             {
                 createMessageViewModel.Subject = this.subjectTextBox.Text;
-                createMessageViewModel.Body = (Format == MessageFormat.Textual) ? this.bodyTextBox.Text : SimpleGetSafeHtmlFragment(this.bodyHtmlEditor.Content);
+                createMessageViewModel.Body = (Format == MessageFormat.PlainText) ? this.bodyTextBox.Text : SimpleGetSafeHtmlFragment(this.bodyHtmlEditor.Content);
                 createMessageViewModel.SendAnother = sendAnother;
 
                 int messageModeValue;

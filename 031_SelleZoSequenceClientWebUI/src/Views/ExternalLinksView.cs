@@ -95,7 +95,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
                 // even for users holding the right.
                 bool result= SocialFeatureExtension != null && SocialFeatureExtension.EnableSharing &&
                        Model.RootController.WorkflowInstance.Workflow.Space.Authorization.AuthorizationMode ==
-                       WorkflowSpaceAuthorizationMode.Standard &&
+                       WorkflowSpaceAuthorizationMode.OrganizationBased &&
                        Model.RootController.WorkflowInstance.AuthorizationContext.CheckAccess(
                            WorkflowRuntimeAuthorizedActions.ShareInstance);
 

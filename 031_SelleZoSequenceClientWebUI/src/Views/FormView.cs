@@ -225,7 +225,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
                         if (key.StartsWith("sc") && key.Length > 2)
                         {
                             string key2 = "so" + key.Substring(2);
-                            var oper = DbComparisonOperator.Equal;
+                            var oper = DbComparisonOperator.Equals;
                             string[] values = HttpContext.Current.Request.QueryString[key].Split(',');
                             string[] operations = HttpContext.Current.Request.QueryString[key2] != null ? HttpContext.Current.Request.QueryString[key2].Split(',') : null;
                             for (int i = 0; i < values.Length; i++)
@@ -1248,7 +1248,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
         {
             StringBuilder sb = new StringBuilder();
 
-            int activityId = model.ActivityInstance.WorkflowInstanceId;
+            long activityId = model.ActivityInstance.WorkflowInstanceId;
 
             int permission = this.GetPermissionCode();
 

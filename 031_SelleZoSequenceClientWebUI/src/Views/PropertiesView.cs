@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
 		/// <value>The relative path to the Images directory.</value>
 		protected string ImagesLocaltion
 		{
-			get { return PathUtil.ThemePath + "WorkflowExplorer/Images/"; }
+			get { return Utils.PathUtil.ThemePath + "WorkflowExplorer/Images/"; }
 		}
 
 		/// <summary>

@@ -18,6 +18,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             /// </summary>
             private class ToolBarAdapter7 : ToolBarAdapter
             {
+                private ToolBarViewToolBar owner;
+                private RadWindowManager windowManager;
+
                 internal ToolBarAdapter7(ToolBarViewToolBar owner, SelleZo.Sequence.UI.Commands.ToolBar toolBar, RadWindowManager windowManager)
                     : base(owner, toolBar)
                 {
@@ -82,6 +85,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             /// </summary>
             private class ToolBarAdapter8 : ToolBarAdapter
             {
+                private ToolBarViewToolBar owner;
+                private RadWindowManager windowManager;
+
                 internal ToolBarAdapter8(ToolBarViewToolBar owner, SelleZo.Sequence.UI.Commands.ToolBar toolBar, RadWindowManager windowManager)
                     : base(owner, toolBar)
                 {

@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
 
         /// <summary>
         /// The link style comes from the "linkstyle" query string first, then from app settings.
-        /// Only 1 (straight) and 5 (orthogonal) change the style; any other or unparsable value
+        /// Only 1 (elbow) and 5 (orthogonal) change the style; any other or unparsable value
         /// keeps the control's default.
         /// </summary>
         protected override void CreateChildControls()
@@ -47,11 +47,11 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             }
             if (linkStyle == 1)
             {
-                diagram.LinkStyle = LinkStyle.Straight;
+                diagram.LinkStyle = LinkStyle.ElbowConnector;
             }
             if (linkStyle == 5)
             {
-                diagram.LinkStyle = LinkStyle.OrthogonalSimple;
+                diagram.LinkStyle = LinkStyle.OrthConnector;
             }
             diagram.PreRender += new EventHandler(OnDiagramPreRender);
 

@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls.Adapters
                         Control.PersistedFileId = attachmentId;
                         Control.PersistedFileName = attachmentName;
 
-                        DataManagerControl dataManagerControl = DataManagerControl.GetCurrent(Control);
+                        DataManagerControl dataManagerControl = DataManagerControl.GetCurrent((System.Web.UI.Control)Control);
                         // When there is no data manager, or it has no URL format, no link is built
                         // and PersistedFileUrl keeps its previous value.
                         if (dataManagerControl != null && !String.IsNullOrEmpty(dataManagerControl.AttachmentUrlFormatString))

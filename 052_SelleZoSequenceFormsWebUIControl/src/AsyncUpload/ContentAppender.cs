@@ -23,6 +23,19 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls.AsyncUpload
             this.fileName = fileName;
         }
 
+        /// <summary>
+        /// Appends this request's part to the file at the path; a relative path (the upload id) is
+        /// taken in the temporary folder, where AsyncPostedFile reads the whole file from.
+        /// </summary>
+        public void AppendTo(string fullPath)
+        {
+            using (Stream output = new FileStream(Path.Combine(Path.GetTempPath(), fullPath), FileMode.Append, FileAccess.Write))
+            {
+                this.fileContent.CopyTo(output);
+                this.appendedContentLength = output.Length;
+            }
+        }
+
         public long AppendedContentLength
         {
             get

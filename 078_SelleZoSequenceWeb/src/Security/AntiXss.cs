@@ -43,5 +43,31 @@ namespace SelleZo.Sequence.Web.Security
             }
             return builder.ToString();
         }
+
+        /// <summary>
+        /// Encodes <paramref name="input"/> for HTML text or attribute values: the same characters
+        /// stay as for script; every other one becomes a numeric character reference (&amp;#NN;).
+        /// Null gives an empty string.
+        /// </summary>
+        public static string HtmlEncode(string input)
+        {
+            var builder = new StringBuilder();
+            if (input != null)
+            {
+                foreach (char c in input)
+                {
+                    if ((c >= 'a' && c <= 'z') || (c >= 'A' && c <= 'Z') || (c >= '0' && c <= '9')
+                        || c == ' ' || c == '.' || c == ',' || c == '-' || c == '_')
+                    {
+                        builder.Append(c);
+                    }
+                    else
+                    {
+                        builder.Append("&#").Append(((int)c).ToString(CultureInfo.InvariantCulture)).Append(';');
+                    }
+                }
+            }
+            return builder.ToString();
+        }
     }
 }

@@ -167,10 +167,15 @@ namespace SelleZo.Rad.Web.UI
             set { MasterTableView.PageSize = value; }
         }
 
-        public bool AllowPaging
+        /// <summary>Whether the master table pages; kept in view state so derived grids can read it there.</summary>
+        public virtual bool AllowPaging
         {
-            get { return MasterTableView.AllowPaging; }
-            set { MasterTableView.AllowPaging = value; }
+            get { return ViewState["AllowPaging"] != null && (bool)ViewState["AllowPaging"]; }
+            set
+            {
+                ViewState["AllowPaging"] = value;
+                MasterTableView.AllowPaging = value;
+            }
         }
 
         public bool AllowCustomPaging
@@ -192,7 +197,7 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>True when a pager is rendered above the rows as well as below them.</summary>
         internal bool IsClientCommandAssigned { get; set; }
 
-        public CultureInfo Culture
+        public virtual CultureInfo Culture
         {
             get { return (CultureInfo)ViewState["Culture"] ?? CultureInfo.CurrentCulture; }
             set { ViewState["Culture"] = value; }
@@ -260,7 +265,7 @@ namespace SelleZo.Rad.Web.UI
             remove { Events.RemoveHandler(EventSelectedIndexChanged, value); }
         }
 
-        protected virtual GridTableView CreateTableView()
+        public virtual GridTableView CreateTableView()
         {
             return new GridTableView(this);
         }
@@ -402,6 +407,9 @@ namespace SelleZo.Rad.Web.UI
             {
                 _columnData.Add("CurrentFilterFunctionContextMenu", column.CurrentFilterFunction.ToString());
                 _columnData.Add("CurrentFilterValueContextMenu", column.CurrentFilterValue);
+                SerializeDateTimeColumnDataForContextFilterMenu(column, _columnData);
+                SerializeNumericColumnDataForContextFilterMenu(tableView, column, _columnData);
+                SerializeMaskedColumnDataForContextFilterMenu(column, _columnData);
             }
         }
 
@@ -416,6 +424,11 @@ namespace SelleZo.Rad.Web.UI
         {
             base.PerformDataBinding(data);
             EnsureChildControls();
+            // A grid that pages (derived grids may page by default) makes its master table page.
+            if (AllowPaging)
+            {
+                MasterTableView.AllowPaging = true;
+            }
             MasterTableView._currentDataSource = data;
             MasterTableView.DataBind();
             SetHierarchyIndexes(MasterTableView);
@@ -478,6 +491,9 @@ namespace SelleZo.Rad.Web.UI
                     break;
                 case RebindGridCommandName:
                     view.Rebind();
+                    break;
+                case BatchEditCommandName:
+                    OnBatchEditCommand(CreateGridBatchEditingEventArgs(e.Item, Convert.ToString(e.CommandArgument, CultureInfo.InvariantCulture), false));
                     break;
             }
             return true;

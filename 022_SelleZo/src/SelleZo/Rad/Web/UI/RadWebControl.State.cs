@@ -8,6 +8,12 @@ namespace SelleZo.Rad.Web.UI
             get { return string.IsNullOrEmpty(Skin) ? "Default" : Skin; }
         }
 
+        /// <summary>The page's script manager (the controls expect one on the page).</summary>
+        protected System.Web.UI.ScriptManager ScriptManager
+        {
+            get { return Page == null ? null : System.Web.UI.ScriptManager.GetCurrent(Page); }
+        }
+
         /// <summary>
         /// The value stored in view state under the key, or the default when nothing is stored.
         /// </summary>

@@ -26,6 +26,7 @@ namespace SelleZo.Rad.Web.UI
         private RadComboBoxItemCollection items;
         private RadComboBoxLocalization localization;
         private string cachedSelectedValue;
+        private RadComboBoxSelectedIndexChangedEventArgs pendingChange;
         private bool isCallback;
 
         public RadComboBox()
@@ -222,15 +223,15 @@ namespace SelleZo.Rad.Web.UI
             }
         }
 
-        public event EventHandler SelectedIndexChanged
+        public event RadComboBoxSelectedIndexChangedEventHandler SelectedIndexChanged
         {
             add { Events.AddHandler(EventSelectedIndexChanged, value); }
             remove { Events.RemoveHandler(EventSelectedIndexChanged, value); }
         }
 
-        protected virtual void OnSelectedIndexChanged(EventArgs e)
+        protected virtual void OnSelectedIndexChanged(RadComboBoxSelectedIndexChangedEventArgs e)
         {
-            EventHandler handler = (EventHandler)Events[EventSelectedIndexChanged];
+            var handler = (RadComboBoxSelectedIndexChangedEventHandler)Events[EventSelectedIndexChanged];
             if (handler != null)
             {
                 handler(this, e);
@@ -277,7 +278,13 @@ namespace SelleZo.Rad.Web.UI
         {
             OnDataBinding(EventArgs.Empty);
             DataSourceView view = GetData();
+            // SelectArguments keeps one instance per control; each select gets the arguments anew.
             DataSourceSelectArguments args = SelectArguments;
+            DataSourceSelectArguments fresh = CreateDataSourceSelectArguments();
+            args.StartRowIndex = fresh.StartRowIndex;
+            args.MaximumRows = fresh.MaximumRows;
+            args.RetrieveTotalRowCount = fresh.RetrieveTotalRowCount;
+            args.SortExpression = fresh.SortExpression;
             view.Select(args, OnDataSourceViewSelectCallback);
             RequiresDataBinding = false;
             MarkAsDataBound();
@@ -303,6 +310,8 @@ namespace SelleZo.Rad.Web.UI
                 SetEndOfItems(total);
                 if (!pagedByView)
                 {
+                    // The arguments then describe the page taken here.
+                    SelectArguments.StartRowIndex = NumberOfItems;
                     data = GetNextItems(data, helper);
                 }
             }
@@ -551,6 +560,7 @@ namespace SelleZo.Rad.Web.UI
                 return false;
             }
             string before = SelectedValue;
+            string beforeText = Text;
             if (UIReadOnly)
             {
                 SelectedValue = posted;
@@ -568,12 +578,13 @@ namespace SelleZo.Rad.Web.UI
                 }
                 Text = posted;
             }
+            pendingChange = new RadComboBoxSelectedIndexChangedEventArgs(Text, beforeText, SelectedValue, before);
             return before != SelectedValue;
         }
 
         void IPostBackDataHandler.RaisePostDataChangedEvent()
         {
-            OnSelectedIndexChanged(EventArgs.Empty);
+            OnSelectedIndexChanged(pendingChange);
         }
 
         #endregion

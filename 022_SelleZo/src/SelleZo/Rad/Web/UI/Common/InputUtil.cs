@@ -2,7 +2,7 @@ using System.Globalization;
 
 namespace SelleZo.Rad.Web.UI
 {
-    internal static class InputUtil
+    internal static partial class InputUtil
     {
         /// <summary>
         /// Expands a one-letter standard date format ("d", "D", "t", "T", "g", "G", "f", "F")

@@ -90,7 +90,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("TreeView")]
-    public class RadTreeView : RadWebControl
+    public partial class RadTreeView : RadWebControl
     {
     }
 
@@ -100,7 +100,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("Window")]
-    public abstract class RadWindowBase : RadWebControl
+    public abstract partial class RadWindowBase : RadWebControl
     {
     }
 

@@ -9,7 +9,7 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>
     /// A column of a grid table view: its header, its cells and its filter state.
     /// </summary>
-    public abstract class GridColumn : ICloneable
+    public abstract partial class GridColumn : ICloneable
     {
         private string uniqueName;
         private TableItemStyle headerStyle;

@@ -5,7 +5,7 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>
     /// The declared columns of a table view; a column added here belongs to that view.
     /// </summary>
-    public class GridColumnCollection : Collection<GridColumn>
+    public partial class GridColumnCollection : Collection<GridColumn>
     {
         private readonly GridTableView owner;
 
@@ -42,7 +42,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>The detail tables of a table view.</summary>
-    public class GridTableViewCollection : Collection<GridTableView>
+    public partial class GridTableViewCollection : Collection<GridTableView>
     {
         private readonly GridTableView owner;
 
@@ -53,8 +53,11 @@ namespace SelleZo.Rad.Web.UI
 
         protected override void InsertItem(int index, GridTableView item)
         {
-            item.ParentTableView = owner;
-            item.OwnerGrid = owner.OwnerGrid;
+            if (owner != null)
+            {
+                item.ParentTableView = owner;
+                item.OwnerGrid = owner.OwnerGrid;
+            }
             base.InsertItem(index, item);
         }
     }

@@ -72,12 +72,12 @@ namespace SelleZo.Rad.Web.UI
         }
     }
 
-    public class GridNumericColumn : GridBoundColumn
+    public partial class GridNumericColumn : GridBoundColumn
     {
         internal bool IsBetweenFilter { get; set; }
     }
 
-    public class GridDateTimeColumn : GridBoundColumn
+    public partial class GridDateTimeColumn : GridBoundColumn
     {
         public GridDateTimeColumnPickerType PickerType { get; set; }
         public bool EnableRangeFiltering { get; set; }
@@ -95,7 +95,7 @@ namespace SelleZo.Rad.Web.UI
         public string DataField { get; set; }
     }
 
-    public class GridDropDownColumn : GridEditableColumn
+    public partial class GridDropDownColumn : GridEditableColumn
     {
         public string DataField { get; set; }
         public bool EnableEmptyListItem { get; set; }

@@ -108,7 +108,7 @@ namespace SelleZo.Rad.Web.UI
     /// A batch of client-side edits posted as one command; executing it raises BatchEditCommand
     /// on the grid through the row.
     /// </summary>
-    public class GridBatchEditingEventArgs : EventArgs
+    public partial class GridBatchEditingEventArgs : EventArgs
     {
         public GridBatchEditingEventArgs(GridItem item, string commandArgument, bool isGlobalBatchEdit)
         {

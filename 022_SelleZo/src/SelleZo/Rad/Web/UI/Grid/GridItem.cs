@@ -59,7 +59,7 @@ namespace SelleZo.Rad.Web.UI
         {
             for (int i = 0; i < columns.Length; i++)
             {
-                TableCell cell = ItemType == GridItemType.Header ? new TableHeaderCell() : new TableCell();
+                TableCell cell = ItemType == GridItemType.Header ? new GridTableHeaderCell() : new TableCell();
                 columns[i].InitializeCell(cell, i, this);
                 if (!columns[i].Display)
                 {

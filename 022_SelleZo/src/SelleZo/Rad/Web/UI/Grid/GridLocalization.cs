@@ -8,7 +8,7 @@ namespace SelleZo.Rad.Web.UI
     /// wins; otherwise the key gives it: "AggregateFunctionSum" gives "Sum", "GreaterThanText"
     /// gives "Greater Than".
     /// </summary>
-    public class GridLocalization
+    public partial class GridLocalization
     {
         private readonly StateBag viewState;
 

@@ -140,7 +140,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>The menu on a column header: sort ascending, descending or not at all.</summary>
-    public class GridHeaderContextMenu : RadContextMenu
+    public partial class GridHeaderContextMenu : RadContextMenu
     {
         private readonly RadGrid owner;
 

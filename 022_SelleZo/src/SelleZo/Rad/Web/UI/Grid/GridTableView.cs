@@ -16,7 +16,7 @@ namespace SelleZo.Rad.Web.UI
     /// One table of the grid (the master table or a detail table): binds its data source and
     /// renders a header row and one row per record of the current page.
     /// </summary>
-    public class GridTableView : WebControl, INamingContainer
+    public partial class GridTableView : WebControl, INamingContainer
     {
         private GridColumnCollection columns;
         private GridTableViewCollection detailTables;
@@ -120,12 +120,12 @@ namespace SelleZo.Rad.Web.UI
 
         public GridColumnCollection Columns
         {
-            get { return columns ?? (columns = new GridColumnCollection(this)); }
+            get { return columns ?? (columns = CreateColumnCollection(new ArrayList())); }
         }
 
         public GridTableViewCollection DetailTables
         {
-            get { return detailTables ?? (detailTables = new GridTableViewCollection(this)); }
+            get { return detailTables ?? (detailTables = CreateTableViewCollection()); }
         }
 
         public bool HasDetailTables
@@ -402,8 +402,8 @@ namespace SelleZo.Rad.Web.UI
             items.Clear();
             allItems.Clear();
 
-            List<object> records = ResolveData(_currentDataSource ?? DataSource).Cast<object>().ToList();
-            records = ApplySort(records);
+            _resolvedDataSource = null;
+            List<object> records = ResolvedDataSource.Cast<object>().ToList();
             PagingManager = new GridPagingManager(AllowCustomPaging ? VirtualItemCount : records.Count);
             if (AllowPaging && !AllowCustomPaging && PageSize > 0)
             {
@@ -420,25 +420,29 @@ namespace SelleZo.Rad.Web.UI
                 }
                 ResetRenderColumns();
             }
-            GridColumn[] columnsToRender = RenderColumns;
+            CreateChildControls(records, true);
+            if (OwnerGrid != null)
+            {
+                OwnerGrid.PrepareItems();
+            }
+        }
 
+        /// <summary>
+        /// Builds the header, the items of the records (through CreateItems) and, when there are
+        /// none, the "no records" row. Returns the number of records.
+        /// </summary>
+        protected virtual int CreateChildControls(IEnumerable dataSource, bool useDataSource)
+        {
+            GridColumn[] columnsToRender = RenderColumns;
             if (ShowHeader && (OwnerGrid == null || OwnerGrid.ShowHeader))
             {
                 GridHeaderItem header = new GridHeaderItem(this);
                 header.TableSection = TableRowSection.TableHeader;
                 AddItem(header, columnsToRender);
             }
-            for (int i = 0; i < records.Count; i++)
-            {
-                GridDataItem item = new GridDataItem(this, i, i % 2 == 0 ? GridItemType.Item : GridItemType.AlternatingItem);
-                item.DataItem = records[i];
-                item.EditFormItem = item;
-                item.CssClass = i % 2 == 0 ? "rgRow" : "rgAltRow";
-                item.TableSection = TableRowSection.TableBody;
-                AddItem(item, columnsToRender);
-                items.Add(item);
-                item.DataBind();
-            }
+            List<object> records = dataSource.Cast<object>().ToList();
+            ControlState = records;
+            CreateItems(records.GetEnumerator(), columnsToRender, gridTable.Controls);
             if (records.Count == 0)
             {
                 GridItem noRecords = new GridItem(this, -1, GridItemType.NoRecordsItem);
@@ -449,10 +453,17 @@ namespace SelleZo.Rad.Web.UI
                 gridTable.Rows.Add(noRecords);
                 allItems.Add(noRecords);
             }
-            if (OwnerGrid != null)
-            {
-                OwnerGrid.PrepareItems();
-            }
+            return records.Count;
+        }
+
+        /// <summary>Adds a data item the item builder made to the table and binds it.</summary>
+        internal void AddDataItem(GridDataItem item, GridColumn[] columnsToRender, ControlCollection controls)
+        {
+            item.Initialize(columnsToRender);
+            controls.Add(item);
+            allItems.Add(item);
+            items.Add(item);
+            item.DataBind();
         }
 
         private void AddItem(GridItem item, GridColumn[] columnsToRender)
@@ -494,6 +505,10 @@ namespace SelleZo.Rad.Web.UI
             gridTable.CssClass = SkinnedControlHelper.FormatCssClass(ParentTableView == null ? "rgMasterTable" : "rgDetailTable", CssClass);
             gridTable.Width = Width;
             gridTable.Attributes["id"] = ClientID;
+            if (Dir == GridTableTextDirection.RTL)
+            {
+                gridTable.Attributes["dir"] = "rtl";
+            }
             gridTable.RenderControl(writer);
         }
 
@@ -532,17 +547,19 @@ namespace SelleZo.Rad.Web.UI
         {
             using (HtmlTextWriter writer = new HtmlTextWriter(output))
             {
+                ExportingHelper.PrepareForExport(GetGridTable());
                 RenderControl(writer);
             }
         }
 
         private void WriteCsv(TextWriter output)
         {
+            Grid.Export.TableViewExporter exporter = CreateExporter();
             GridColumn[] bound = RenderColumns.Where(c => c.Visible && c is GridBoundColumn).ToArray();
             output.WriteLine(string.Join(",", bound.Select(c => CsvField(c.HeaderText ?? c.UniqueName))));
             foreach (GridDataItem item in Items)
             {
-                output.WriteLine(string.Join(",", bound.Select(c => CsvField(HttpUtility.HtmlDecode(item[c.UniqueName].Text)))));
+                output.WriteLine(string.Join(",", bound.Select(c => CsvField(HttpUtility.HtmlDecode(exporter.GetCellText(item.DataItem, item[c.UniqueName]))))));
             }
         }
 

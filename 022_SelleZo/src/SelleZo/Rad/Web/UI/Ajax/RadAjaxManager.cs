@@ -1,0 +1,40 @@
+using System.ComponentModel;
+using System.Web.UI;
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>
+    /// The page's AJAX manager; partial updates go through the page's ScriptManager and update
+    /// panels, so it writes nothing of its own.
+    /// </summary>
+    [EmbeddedSkin("Ajax")]
+    public class RadAjaxManager : RadWebControl
+    {
+        protected override void Render(HtmlTextWriter writer)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The page's manager of the Rad skin stylesheets (each control registers its own skin's
+    /// stylesheet); EnableStyleSheetCombine asks for them combined into one request.
+    /// </summary>
+    public class RadStyleSheetManager : Control
+    {
+        [DefaultValue(false)]
+        public virtual bool EnableStyleSheetCombine
+        {
+            get { return ViewState["EnableStyleSheetCombine"] != null && (bool)ViewState["EnableStyleSheetCombine"]; }
+            set { ViewState["EnableStyleSheetCombine"] = value; }
+        }
+    }
+
+    /// <summary>Shows the tooltips of the page's elements; the browser's own tooltips stand in for it.</summary>
+    [EmbeddedSkin("ToolTip")]
+    public class RadToolTipManager : RadWebControl
+    {
+        protected override void Render(HtmlTextWriter writer)
+        {
+        }
+    }
+}

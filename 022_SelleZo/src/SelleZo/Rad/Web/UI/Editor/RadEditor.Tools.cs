@@ -1,0 +1,171 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+using System.Web.UI;
+using System.Xml;
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>A tool (button, drop-down) of the editor's tool bar, by name ("Bold", "Copy"...).</summary>
+    public class EditorTool
+    {
+        public EditorTool()
+        {
+        }
+
+        public EditorTool(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; set; }
+    }
+
+    public class EditorToolCollection : Collection<EditorTool>
+    {
+    }
+
+    /// <summary>A group of tools shown together on the tool bar.</summary>
+    public class EditorToolGroup
+    {
+        private readonly EditorToolCollection tools = new EditorToolCollection();
+
+        public EditorToolCollection Tools
+        {
+            get { return tools; }
+        }
+
+        /// <summary>The tool of the name; null when the group has none.</summary>
+        public EditorTool FindTool(string name)
+        {
+            return tools.FirstOrDefault(t => t.Name == name);
+        }
+    }
+
+    public class EditorToolGroupCollection : Collection<EditorToolGroup>
+    {
+    }
+
+    /// <summary>What a control hands to its client-side object.</summary>
+    public interface IScriptDescriptor
+    {
+        void AddProperty(string name, object value);
+    }
+
+    /// <summary>
+    /// The editor's tool bar: tool groups, loaded from a tools file; below the content the bar of
+    /// the edit modes (Design, Html, Preview) its EditModes allow.
+    /// </summary>
+    public partial class RadEditor
+    {
+        private readonly EditorToolGroupCollection tools = new EditorToolGroupCollection();
+
+        public EditorToolGroupCollection Tools
+        {
+            get { return tools; }
+        }
+
+        /// <summary>The user can resize the editor.</summary>
+        [DefaultValue(true)]
+        public virtual bool EnableResize
+        {
+            get { return GetViewStateValue("EnableResize", true); }
+            set { ViewState["EnableResize"] = value; }
+        }
+
+        /// <summary>Name of the client function called when the editor has loaded.</summary>
+        [DefaultValue("")]
+        public virtual string OnClientLoad
+        {
+            get { return GetViewStateValue("OnClientLoad", string.Empty); }
+            set { ViewState["OnClientLoad"] = value; }
+        }
+
+        /// <summary>
+        /// Replaces the tools with those of a tools file: one group per "tools" element, one tool
+        /// per "tool" element in it, named by its "name" attribute.
+        /// </summary>
+        public void LoadToolsFile(XmlDocument document)
+        {
+            tools.Clear();
+            foreach (XmlElement groupElement in document.GetElementsByTagName("tools"))
+            {
+                var group = new EditorToolGroup();
+                foreach (XmlElement toolElement in groupElement.GetElementsByTagName("tool"))
+                {
+                    group.Tools.Add(new EditorTool(toolElement.GetAttribute("name")));
+                }
+                tools.Add(group);
+            }
+        }
+
+        protected override void Render(HtmlTextWriter writer)
+        {
+            RenderBeginTag(writer);
+            RenderToolBar(writer);
+            RenderContents(writer);
+            RenderEditModes(writer);
+            RenderEndTag(writer);
+        }
+
+        private void RenderToolBar(HtmlTextWriter writer)
+        {
+            if (tools.Count == 0)
+                return;
+
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "reToolBar");
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            foreach (EditorToolGroup group in tools)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "reToolGroup");
+                writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                foreach (EditorTool tool in group.Tools)
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Class, "reTool re" + tool.Name);
+                    writer.AddAttribute(HtmlTextWriterAttribute.Title, tool.Name);
+                    writer.AddAttribute("data-tool", tool.Name);
+                    writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                    writer.RenderEndTag();
+                }
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
+        }
+
+        /// <summary>The bar that switches between the edit modes EditModes allows.</summary>
+        protected virtual void RenderEditModes(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "reEditorModes");
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            foreach (EditModes mode in new[] { EditModes.Design, EditModes.Html, EditModes.Preview })
+            {
+                if ((EditModes & mode) == mode)
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Class, "reMode_" + mode.ToString().ToLower(CultureInfo.InvariantCulture));
+                    writer.AddAttribute("data-mode", ((int)mode).ToString(CultureInfo.InvariantCulture));
+                    writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                    writer.WriteEncodedText(mode.ToString());
+                    writer.RenderEndTag();
+                }
+            }
+            writer.RenderEndTag();
+        }
+
+        /// <summary>Hands the editor's client properties to its client-side object.</summary>
+        protected virtual void DescribeClientProperties(IScriptDescriptor descriptor)
+        {
+            DescribeProperty(descriptor, "onClientLoad", OnClientLoad, string.Empty);
+            DescribeProperty(descriptor, "enableResize", EnableResize, true);
+        }
+
+        /// <summary>Hands the value over only when it differs from the client's default.</summary>
+        protected void DescribeProperty(IScriptDescriptor descriptor, string name, object value, object defaultValue)
+        {
+            if (!Equals(value, defaultValue))
+            {
+                descriptor.AddProperty(name, value);
+            }
+        }
+    }
+}

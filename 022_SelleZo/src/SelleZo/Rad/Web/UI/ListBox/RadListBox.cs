@@ -1,0 +1,318 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace SelleZo.Rad.Web.UI
+{
+    public enum ListBoxVerticalAlign
+    {
+        Top,
+        Middle,
+        Bottom
+    }
+
+    public enum ListBoxHorizontalAlign
+    {
+        Left,
+        Center,
+        Right
+    }
+
+    public enum ListBoxButtonPosition
+    {
+        Right,
+        Left,
+        Top,
+        Bottom
+    }
+
+    /// <summary>Whether transferring an item moves it to the other list or copies it there.</summary>
+    public enum ListBoxTransferMode
+    {
+        Move,
+        Copy
+    }
+
+    public delegate void RadListBoxItemEventHandler(object sender, RadListBoxItemEventArgs e);
+
+    public delegate void RadListBoxTransferringEventHandler(object sender, RadListBoxTransferringEventArgs e);
+
+    public delegate void RadListBoxTransferredEventHandler(object sender, RadListBoxTransferredEventArgs e);
+
+    public class RadListBoxItemEventArgs : EventArgs
+    {
+        public RadListBoxItemEventArgs(RadListBoxItem item)
+        {
+            Item = item;
+        }
+
+        public RadListBoxItem Item { get; private set; }
+    }
+
+    /// <summary>Items about to go from one list to the other; Cancel stops the transfer.</summary>
+    public class RadListBoxTransferringEventArgs : EventArgs
+    {
+        public RadListBoxTransferringEventArgs(IList<RadListBoxItem> items, RadListBox sourceListBox, RadListBox destinationListBox)
+        {
+            Items = items;
+            SourceListBox = sourceListBox;
+            DestinationListBox = destinationListBox;
+        }
+
+        public IList<RadListBoxItem> Items { get; private set; }
+
+        public RadListBox SourceListBox { get; private set; }
+
+        public RadListBox DestinationListBox { get; private set; }
+
+        public bool Cancel { get; set; }
+    }
+
+    public class RadListBoxTransferredEventArgs : EventArgs
+    {
+        public RadListBoxTransferredEventArgs(IList<RadListBoxItem> items, RadListBox sourceListBox, RadListBox destinationListBox)
+        {
+            Items = items;
+            SourceListBox = sourceListBox;
+            DestinationListBox = destinationListBox;
+        }
+
+        public IList<RadListBoxItem> Items { get; private set; }
+
+        public RadListBox SourceListBox { get; private set; }
+
+        public RadListBox DestinationListBox { get; private set; }
+    }
+
+    /// <summary>Size and place of the transfer buttons.</summary>
+    public class ListBoxButtonSettings
+    {
+        public Unit AreaWidth { get; set; }
+
+        public Unit AreaHeight { get; set; }
+
+        public ListBoxVerticalAlign VerticalAlign { get; set; }
+
+        public ListBoxHorizontalAlign HorizontalAlign { get; set; }
+
+        public ListBoxButtonPosition Position { get; set; }
+
+        public bool ShowTransferAll { get; set; }
+    }
+
+    /// <summary>Captions of the transfer buttons.</summary>
+    public class RadListBoxLocalization
+    {
+        public string ToRight { get; set; }
+
+        public string ToLeft { get; set; }
+    }
+
+    /// <summary>An item of a list box; DataItem is the data item it was bound from.</summary>
+    public class RadListBoxItem
+    {
+        private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public RadListBoxItem()
+        {
+        }
+
+        public RadListBoxItem(string text, string value)
+        {
+            Text = text;
+            Value = value;
+        }
+
+        public string Text { get; set; }
+
+        public string Value { get; set; }
+
+        public string ToolTip { get; set; }
+
+        public object DataItem { get; set; }
+
+        /// <summary>Custom attributes of the item; a missing one reads null.</summary>
+        public RadTreeNode.NodeAttributes Attributes
+        {
+            get { return new RadTreeNode.NodeAttributes(attributes); }
+        }
+
+        internal object[] Save()
+        {
+            return new object[] { Text, Value, ToolTip, attributes.Keys.ToArray(), attributes.Values.ToArray() };
+        }
+
+        internal static RadListBoxItem Load(object[] state)
+        {
+            var item = new RadListBoxItem((string)state[0], (string)state[1]) { ToolTip = (string)state[2] };
+            var keys = (string[])state[3];
+            var values = (string[])state[4];
+            for (int i = 0; i < keys.Length; i++)
+                item.attributes[keys[i]] = values[i];
+            return item;
+        }
+    }
+
+    public class RadListBoxItemCollection : Collection<RadListBoxItem>
+    {
+    }
+
+    /// <summary>
+    /// A list of items, bound from a data source (DataTextField, DataValueField) or added in code
+    /// and kept in view state; items can be transferred to the list TransferToID names.
+    /// Transfer calls the Transferring and Transferred events of this list.
+    /// </summary>
+    [EmbeddedSkin("ListBox")]
+    public class RadListBox : RadWebControl
+    {
+        private readonly RadListBoxItemCollection items = new RadListBoxItemCollection();
+        private readonly ListBoxButtonSettings buttonSettings = new ListBoxButtonSettings();
+        private readonly RadListBoxLocalization localization = new RadListBoxLocalization();
+
+        public RadListBoxItemCollection Items
+        {
+            get { return items; }
+        }
+
+        public ListBoxButtonSettings ButtonSettings
+        {
+            get { return buttonSettings; }
+        }
+
+        public RadListBoxLocalization Localization
+        {
+            get { return localization; }
+        }
+
+        public object DataSource { get; set; }
+
+        public string DataTextField { get; set; }
+
+        public string DataValueField { get; set; }
+
+        public bool AllowTransfer { get; set; }
+
+        public bool AllowDelete { get; set; }
+
+        public bool AllowTransferOnDoubleClick { get; set; }
+
+        public bool AutoPostBackOnTransfer { get; set; }
+
+        public ListBoxTransferMode TransferMode { get; set; }
+
+        public string TransferToID { get; set; }
+
+        /// <summary>Name of the client function called when the list has loaded.</summary>
+        public string OnClientLoad { get; set; }
+
+        public event EventHandler DataBound;
+
+        public event RadListBoxItemEventHandler ItemDataBound;
+
+        public event RadListBoxTransferringEventHandler Transferring;
+
+        public event RadListBoxTransferredEventHandler Transferred;
+
+        /// <summary>The first item of the value; null when none has it.</summary>
+        public RadListBoxItem FindItemByValue(string value)
+        {
+            return items.FirstOrDefault(i => i.Value == value);
+        }
+
+        /// <summary>
+        /// Replaces the items with one per data item (text and value read from the named fields,
+        /// or the data item itself), raising ItemDataBound for each and DataBound at the end.
+        /// </summary>
+        public override void DataBind()
+        {
+            OnDataBinding(EventArgs.Empty);
+            items.Clear();
+            var source = DataSource as IEnumerable;
+            if (source != null)
+            {
+                foreach (object dataItem in source)
+                {
+                    var item = new RadListBoxItem(GetField(dataItem, DataTextField), GetField(dataItem, DataValueField)) { DataItem = dataItem };
+                    items.Add(item);
+                    ItemDataBound?.Invoke(this, new RadListBoxItemEventArgs(item));
+                }
+            }
+            DataBound?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Sends the items to the destination list (a copy in Copy mode); false when a Transferring
+        /// handler cancelled.
+        /// </summary>
+        public bool Transfer(IList<RadListBoxItem> transferred, RadListBox destination)
+        {
+            var transferring = new RadListBoxTransferringEventArgs(transferred, this, destination);
+            Transferring?.Invoke(this, transferring);
+            if (transferring.Cancel)
+                return false;
+
+            foreach (RadListBoxItem item in transferred)
+            {
+                destination.Items.Add(TransferMode == ListBoxTransferMode.Copy ? RadListBoxItem.Load(item.Save()) : item);
+                if (TransferMode == ListBoxTransferMode.Move)
+                    items.Remove(item);
+            }
+            Transferred?.Invoke(this, new RadListBoxTransferredEventArgs(transferred, this, destination));
+            return true;
+        }
+
+        private static string GetField(object dataItem, string field)
+        {
+            object value = string.IsNullOrEmpty(field) ? dataItem : DataBinder.GetPropertyValue(dataItem, field);
+            return value == null ? null : value.ToString();
+        }
+
+        protected override object SaveViewState()
+        {
+            return new object[] { base.SaveViewState(), items.Select(i => i.Save()).ToArray() };
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            var state = (object[])savedState;
+            base.LoadViewState(state[0]);
+            items.Clear();
+            foreach (object[] item in (object[])state[1])
+                items.Add(RadListBoxItem.Load(item));
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "RadListBox RadListBox_" + RuntimeSkin);
+            if (!string.IsNullOrEmpty(TransferToID))
+                writer.AddAttribute("data-transfer-to", TransferToID);
+            if (!string.IsNullOrEmpty(OnClientLoad))
+                writer.AddAttribute("data-onclientload", OnClientLoad);
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "rlbList");
+            writer.RenderBeginTag(HtmlTextWriterTag.Ul);
+            foreach (RadListBoxItem item in items)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rlbItem");
+                if (item.Value != null)
+                    writer.AddAttribute("data-value", item.Value);
+                if (!string.IsNullOrEmpty(item.ToolTip))
+                    writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
+                foreach (string key in item.Attributes.Keys)
+                    writer.AddAttribute("data-" + key, item.Attributes[key]);
+                writer.RenderBeginTag(HtmlTextWriterTag.Li);
+                writer.WriteEncodedText(item.Text ?? string.Empty);
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
+        }
+    }
+}

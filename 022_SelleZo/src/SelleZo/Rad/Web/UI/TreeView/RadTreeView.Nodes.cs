@@ -1,0 +1,297 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.Linq;
+using System.Web.UI;
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>
+    /// The tree's nodes, written as nested lists; with CheckBoxes each checkable node gets a check
+    /// box whose state comes back with the postback. The nodes are kept in view state.
+    /// </summary>
+    public partial class RadTreeView : IPostBackDataHandler
+    {
+        private RadTreeNodeCollection nodes;
+
+        public RadTreeNodeCollection Nodes
+        {
+            get { return nodes ?? (nodes = new RadTreeNodeCollection(null)); }
+        }
+
+        public virtual bool CheckBoxes
+        {
+            get { return GetViewStateValue("CheckBoxes", false); }
+            set { ViewState["CheckBoxes"] = value; }
+        }
+
+        /// <summary>Name of the client function called when a node's check box changes.</summary>
+        public virtual string OnClientNodeChecked
+        {
+            get { return GetViewStateValue("OnClientNodeChecked", string.Empty); }
+            set { ViewState["OnClientNodeChecked"] = value; }
+        }
+
+        /// <summary>Name of the client function called when the tree has loaded.</summary>
+        public virtual string OnClientLoad
+        {
+            get { return GetViewStateValue("OnClientLoad", string.Empty); }
+            set { ViewState["OnClientLoad"] = value; }
+        }
+
+        public void ExpandAllNodes()
+        {
+            foreach (RadTreeNode node in Nodes)
+            {
+                node.Expanded = true;
+                foreach (RadTreeNode descendant in node.GetAllNodes())
+                    descendant.Expanded = true;
+            }
+        }
+
+        protected override void OnInit(EventArgs e)
+        {
+            base.OnInit(e);
+            if (Page != null)
+                Page.RegisterRequiresPostBack(this);
+        }
+
+        protected override object SaveViewState()
+        {
+            return new object[] { base.SaveViewState(), Nodes.Select(n => n.Save()).ToArray() };
+        }
+
+        protected override void LoadViewState(object savedState)
+        {
+            var state = (object[])savedState;
+            base.LoadViewState(state[0]);
+            Nodes.Clear();
+            foreach (object[] node in (object[])state[1])
+                Nodes.Add(RadTreeNode.Load(node));
+        }
+
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            base.AddAttributesToRender(writer);
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "RadTreeView RadTreeView_" + RuntimeSkin);
+            if (!string.IsNullOrEmpty(OnClientLoad))
+                writer.AddAttribute("data-onclientload", OnClientLoad);
+            if (!string.IsNullOrEmpty(OnClientNodeChecked))
+                writer.AddAttribute("data-onclientnodechecked", OnClientNodeChecked);
+        }
+
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            RenderNodes(writer, Nodes, string.Empty);
+        }
+
+        private void RenderNodes(HtmlTextWriter writer, RadTreeNodeCollection list, string prefix)
+        {
+            if (list.Count == 0)
+                return;
+
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtUL");
+            writer.RenderBeginTag(HtmlTextWriterTag.Ul);
+            for (int i = 0; i < list.Count; i++)
+            {
+                RadTreeNode node = list[i];
+                string path = prefix + i.ToString(CultureInfo.InvariantCulture);
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtLI");
+                foreach (string key in node.Attributes.Keys)
+                    writer.AddAttribute("data-" + key, node.Attributes[key]);
+                if (!string.IsNullOrEmpty(node.Value))
+                    writer.AddAttribute("data-value", node.Value);
+                writer.RenderBeginTag(HtmlTextWriterTag.Li);
+                if (CheckBoxes && node.Checkable)
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                    writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+                    writer.AddAttribute(HtmlTextWriterAttribute.Value, path);
+                    if (node.Checked)
+                        writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
+                    writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                    writer.RenderEndTag();
+                }
+                if (!string.IsNullOrEmpty(node.ImageUrl))
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Src, ResolveClientUrl(node.ImageUrl));
+                    writer.AddAttribute(HtmlTextWriterAttribute.Alt, string.Empty);
+                    writer.RenderBeginTag(HtmlTextWriterTag.Img);
+                    writer.RenderEndTag();
+                }
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtIn");
+                writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                writer.Write(node.Text);
+                writer.RenderEndTag();
+                if (node.Expanded)
+                    RenderNodes(writer, node.Nodes, path + "_");
+                writer.RenderEndTag();
+            }
+            writer.RenderEndTag();
+        }
+
+        /// <summary>
+        /// Every checkable node is checked exactly when its check box was posted checked.
+        /// </summary>
+        bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
+        {
+            if (!CheckBoxes || !IsEnabled)
+                return false;
+
+            var posted = new HashSet<string>(postCollection.GetValues(postDataKey) ?? new string[0]);
+            bool changed = false;
+            SetChecked(Nodes, string.Empty, posted, ref changed);
+            return changed;
+        }
+
+        private static void SetChecked(RadTreeNodeCollection list, string prefix, HashSet<string> posted, ref bool changed)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                string path = prefix + i.ToString(CultureInfo.InvariantCulture);
+                RadTreeNode node = list[i];
+                if (node.Checkable)
+                {
+                    bool isChecked = posted.Contains(path);
+                    changed |= isChecked != node.Checked;
+                    node.Checked = isChecked;
+                }
+                SetChecked(node.Nodes, path + "_", posted, ref changed);
+            }
+        }
+
+        void IPostBackDataHandler.RaisePostDataChangedEvent()
+        {
+        }
+    }
+
+    /// <summary>A node of a tree: its text (written as it is), value, image and child nodes.</summary>
+    public class RadTreeNode
+    {
+        private readonly RadTreeNodeCollection nodes;
+        private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        public RadTreeNode()
+        {
+            nodes = new RadTreeNodeCollection(this);
+            Checkable = true;
+        }
+
+        public RadTreeNode(string text, string value)
+            : this()
+        {
+            Text = text;
+            Value = value;
+        }
+
+        public string Text { get; set; }
+
+        public string Value { get; set; }
+
+        public string ImageUrl { get; set; }
+
+        public bool Checkable { get; set; }
+
+        public bool Checked { get; set; }
+
+        public bool Expanded { get; set; }
+
+        public RadTreeNode ParentNode { get; internal set; }
+
+        public RadTreeNodeCollection Nodes
+        {
+            get { return nodes; }
+        }
+
+        /// <summary>Custom attributes of the node, written with it; a missing one reads null.</summary>
+        public NodeAttributes Attributes
+        {
+            get { return new NodeAttributes(attributes); }
+        }
+
+        /// <summary>All nodes below this one, depth first.</summary>
+        public IList<RadTreeNode> GetAllNodes()
+        {
+            var all = new List<RadTreeNode>();
+            foreach (RadTreeNode node in nodes)
+            {
+                all.Add(node);
+                all.AddRange(node.GetAllNodes());
+            }
+            return all;
+        }
+
+        internal object[] Save()
+        {
+            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray() };
+        }
+
+        internal static RadTreeNode Load(object[] state)
+        {
+            var node = new RadTreeNode((string)state[0], (string)state[1])
+            {
+                ImageUrl = (string)state[2],
+                Checkable = (bool)state[3],
+                Checked = (bool)state[4],
+                Expanded = (bool)state[5]
+            };
+            var keys = (string[])state[6];
+            var values = (string[])state[7];
+            for (int i = 0; i < keys.Length; i++)
+                node.attributes[keys[i]] = values[i];
+            foreach (object[] child in (object[])state[8])
+                node.Nodes.Add(Load(child));
+            return node;
+        }
+
+        public sealed class NodeAttributes
+        {
+            private readonly Dictionary<string, string> values;
+
+            internal NodeAttributes(Dictionary<string, string> values)
+            {
+                this.values = values;
+            }
+
+            public string this[string key]
+            {
+                get
+                {
+                    string value;
+                    return values.TryGetValue(key, out value) ? value : null;
+                }
+                set { values[key] = value; }
+            }
+
+            public IEnumerable<string> Keys
+            {
+                get { return values.Keys; }
+            }
+        }
+    }
+
+    /// <summary>The child nodes of a node (or the top nodes of a tree); adding a node sets its parent.</summary>
+    public class RadTreeNodeCollection : Collection<RadTreeNode>
+    {
+        private readonly RadTreeNode owner;
+
+        internal RadTreeNodeCollection(RadTreeNode owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, RadTreeNode item)
+        {
+            item.ParentNode = owner;
+            base.InsertItem(index, item);
+        }
+
+        protected override void SetItem(int index, RadTreeNode item)
+        {
+            item.ParentNode = owner;
+            base.SetItem(index, item);
+        }
+    }
+}
