@@ -26,13 +26,16 @@ namespace SelleZo.Sequence.Configuration
 			ConfigurationProperty prop = new ConfigurationProperty(name, typeof(string), null, null, null, ConfigurationPropertyOptions.None);
 			Properties.Add(prop);
 			// Mono's configuration system knows only the properties an element had when it was
-			// created and refuses to store this one; the value is still kept in Parameters.
+			// created and refuses to store this one; the value is still kept in Parameters, and the
+			// property is taken out again, since Mono reads every listed property when it hashes
+			// the section (as ASP.NET does for each section of a web.config).
 			try
 			{
 				base[prop] = value;
 			}
 			catch (InvalidOperationException)
 			{
+				Properties.Remove(name);
 			}
 			return true;
 		}
