@@ -4,13 +4,13 @@ namespace SelleZo.Sequence.Files.Data.Csv {
     /// </summary>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "15.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-    internal class CsvValidationMessages {
+    internal class Rs {
 
         private static global::System.Resources.ResourceManager resourceMan;
 
         private static global::System.Globalization.CultureInfo resourceCulture;
 
-        internal CsvValidationMessages() {
+        internal Rs() {
         }
         
         /// <summary>
@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.Files.Data.Csv {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SelleZo.Sequence.Files.Data.Csv.Rs", typeof(CsvValidationMessages).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("SelleZo.Sequence.Files.Data.Csv.Rs", typeof(Rs).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,0 +1,23 @@
+namespace SelleZo.Sequence.Files.Data
+{
+    /// <summary>
+    /// The type a field's file value is read as and written from. Auto keeps the value as the file holds it.
+    /// </summary>
+    public enum FieldTypeKind
+    {
+        Auto,
+        Bool,
+        Char,
+        Byte,
+        Int16,
+        Int32,
+        Int64,
+        Single,
+        Double,
+        Decimal,
+        DateTime,
+        Date,
+        Time,
+        Guid
+    }
+}
