@@ -8,7 +8,7 @@ namespace SelleZo.Sequence.Notifications.Sql
         private readonly ServiceBroker serviceBroker;
         private System.Action<SqlConnection> behaveAction;
 
-        public NotificationMissedMessagesBehaviorType BehaviorType => NotificationMissedMessagesBehaviorType.Ignore;
+        public NotificationMissedMessagesBehaviorType BehaviorType => NotificationMissedMessagesBehaviorType.IgnoreMissedMessages;
 
         public IgnoreMissedMessagesBehavior(ServiceBroker serviceBroker)
         {

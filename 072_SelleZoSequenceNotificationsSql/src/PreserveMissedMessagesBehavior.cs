@@ -5,7 +5,7 @@ namespace SelleZo.Sequence.Notifications.Sql
 
     internal sealed class PreserveMissedMessagesBehavior : IMissedMessagesBehavior
     {
-        public NotificationMissedMessagesBehaviorType BehaviorType => NotificationMissedMessagesBehaviorType.Preserve;
+        public NotificationMissedMessagesBehaviorType BehaviorType => NotificationMissedMessagesBehaviorType.PreserveMissedMessages;
 
         public void ConnectionOpened(SqlConnection connection)
         {

@@ -35,7 +35,8 @@ namespace SelleZo.Sequence.Notifications.Sql
         private static string GetConnectionString(string connectionString, bool async, bool pooling)
         {
             SqlConnectionStringBuilder builder = new SqlConnectionStringBuilder(connectionString);
-            builder["Asynchronous Processing"] = async;
+            // Mono's SqlClient knows no such keyword (asynchronous calls need no switch there) and throws on it.
+            if (builder.ContainsKey("Asynchronous Processing")) builder["Asynchronous Processing"] = async;
             builder["Pooling"] = pooling;
             return builder.ConnectionString;
         }

@@ -58,10 +58,10 @@ namespace SelleZo.Sequence.Notifications.Sql
 
             switch (connectivityBehaviorType)
             {                
-                case NotificationMissedMessagesBehaviorType.Ignore:
+                case NotificationMissedMessagesBehaviorType.IgnoreMissedMessages:
                     missedMessagesBehavior = new IgnoreMissedMessagesBehavior(serviceBroker);
                     break;
-                case NotificationMissedMessagesBehaviorType.Preserve:
+                case NotificationMissedMessagesBehaviorType.PreserveMissedMessages:
                 // Unknown values fall back to preserving missed messages.
                 default:
                     missedMessagesBehavior = new PreserveMissedMessagesBehavior();

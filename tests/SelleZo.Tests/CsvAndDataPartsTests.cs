@@ -8,6 +8,7 @@ using System.Text;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Files.Data;
 using SelleZo.Sequence.Files.Data.Csv;
+using SelleZo.Sequence.Runtime;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -79,6 +80,65 @@ namespace SelleZo.Tests
 			var error = Assert.Single(context.Errors.Cast<ValidationError>());
 			Assert.Equal(ValidationErrorLevel.Error, error.Level);
 			Assert.Equal("Two or more fields have the same source index.", error.ErrorText);
+		}
+	}
+
+	public class NotificationsSqlTests
+	{
+		/// <summary>
+		/// The notification service reads the process configuration once, so the engine runs in a
+		/// domain of its own with its own configuration file.
+		/// </summary>
+		static string RunInDomain(string engineSection, CrossAppDomainDelegate job)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"notifications\" type=\"SelleZo.Sequence.Configuration.NotificationServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine>" + engineSection + "</sequence.engine></configuration>");
+			var domain = AppDomain.CreateDomain("notifications", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.DoCallBack(job);
+				return (string)domain.GetData("result");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+			}
+		}
+
+		static void NotifyThroughTheEngine()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run();
+			try
+			{
+				var notifications = engine.GetService<INotificationService>();
+				string received = null;
+				notifications.Receive += (s, e) => received = e.Origination + ":" + e.Message.Scope + ":" + ((NotificationMessage<int>)e.Message).Value;
+				notifications.Notify(new NotificationMessage<int>("orders") { Value = 42 });
+				AppDomain.CurrentDomain.SetData("result", notifications.GetType().Name + ":" + received);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void LocalOnlyServiceListedInTheEngineDeliversNotificationsToItsSubscribers()
+		{
+			var result = RunInDomain(
+				"<services><add type=\"SelleZo.Sequence.Notifications.Sql.SqlServiceBrokerNotificationServiceFactory, SelleZo.Sequence.Notifications.Sql\" /></services>"
+				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1,1;Initial Catalog=Sequence;Integrated Security=True\" /></persistence>"
+				+ "<notifications enabled=\"true\" localOnly=\"true\" scope=\"tests\" />",
+				NotifyThroughTheEngine);
+
+			Assert.Equal("SqlServiceBrokerNotificationServiceFactory:Local:orders:42", result);
 		}
 	}
 }

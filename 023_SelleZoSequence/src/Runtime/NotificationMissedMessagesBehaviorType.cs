@@ -14,5 +14,10 @@ namespace SelleZo.Sequence.Runtime
         /// It is needed for the cases when executed observer does not require missed messages.
         /// </summary>
         IgnoreMissedMessages = 1,
+        /// <summary>
+        /// Resend notifications missed while the connection was down (the engine's default
+        /// notification instance asks for it; the SQL notification service preserves them).
+        /// </summary>
+        ResendNotifications = 2,
     }
 }
