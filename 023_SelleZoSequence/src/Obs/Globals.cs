@@ -35,7 +35,10 @@ namespace SelleZo.Sequence.Obs
 		GroupMoved,
 		Recycled,
 		UserTableSchemaChanged,
-		GroupTableSchemaChanged
+		GroupTableSchemaChanged,
+		// Every user, or every organization, changed at once (the administration service's directory-property update).
+		UserFlush,
+		OrganizationFlush
 	}
 
 	public enum OrganizationRoleChangeAction : int

@@ -11,3 +11,7 @@ using System.Runtime.CompilerServices;
 // Part 052 (SelleZo.Sequence.Forms.Web.v8): its file upload adapter overrides the protected internal binding members,
 // and its grid reads entity rows and their property descriptors.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Web.v8")]
+
+// Part 025 (SelleZo.Sequence.Administration): its service announces a table's field changes with the internal
+// entity-model workspace notification.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Administration")]
