@@ -10,7 +10,7 @@ using SelleZo.Sequence.Expressions.Compilation;
 
 namespace SelleZo.Sequence.Net.Email
 {
-    [ComponentModel.Designer("SelleZo.Sequence.Net.Email.Design.Expressions.EmailTemplateExpressionPropertiesTreeDesigner, SelleZo.Sequence.Net.Email.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", "SelleZo.Sequence.Design.Expressions.IExpressionTreeDesigner, SelleZo.Sequence.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1")]
+    [System.ComponentModel.Designer("SelleZo.Sequence.Net.Email.Design.Expressions.EmailTemplateExpressionPropertiesTreeDesigner, SelleZo.Sequence.Net.Email.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", "SelleZo.Sequence.Design.Expressions.IExpressionTreeDesigner, SelleZo.Sequence.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1")]
     sealed class EmailTemplateExpressionProperties : IDictionary<string, object>
     {
         /// <summary>

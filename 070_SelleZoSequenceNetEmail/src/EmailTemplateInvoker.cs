@@ -4,7 +4,7 @@ using Expressions = SelleZo.Sequence.Expressions;
 
 namespace SelleZo.Sequence.Net.Email
 {
-    using IO;
+    // using IO; -- no type of SelleZo.Sequence.IO is used here, and no part declares that namespace
 
     /// <summary>
     /// Compiles an HTML template once and fills it with the given property values each time it is

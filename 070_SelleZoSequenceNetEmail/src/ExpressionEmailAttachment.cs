@@ -5,10 +5,10 @@ using System.Linq.Expressions;
 
 namespace SelleZo.Sequence.Net.Email
 {
-    using ComponentModel;
+    using SelleZo.Sequence.ComponentModel;
     using Forms;
     using SelleZo.Sequence.Expressions;
-    using SelleZo.Sequence.IO;
+    // using SelleZo.Sequence.IO; -- the attachment types are in SelleZo.Sequence.Forms; no part declares SelleZo.Sequence.IO
 
     [Serializable]
     public class ExpressionEmailAttachment : EmailAttachment
@@ -66,7 +66,7 @@ namespace SelleZo.Sequence.Net.Email
 
                         // Attachments scoped to an activity instance are accepted only when that
                         // activity belongs to the current workflow instance.
-                        if (attachmentDefinition.AccessMode == AttachmentAccessMode.ActivityInstance)
+                        if (attachmentDefinition.AccessMode == AttachmentAccessMode.Private)
                         {
                             if (emailAttachmentContext.ActivityInstance.WorkflowInstance.GetActivityInstance(attachmentDefinition.ActivityInstanceId.GetValueOrDefault()) == null)
                             {

@@ -148,6 +148,34 @@ namespace SelleZo.Sequence.Expressions
 			}
 		}
 
+		/// <summary>
+		/// The form the e-mail part calls: evaluated immediately, a failure is thrown to the caller
+		/// (as throwOnError); otherwise it is traced and gives null.
+		/// </summary>
+		public object Invoke(bool immediate, object parameters)
+		{
+			return Invoke(immediate, new object[] { parameters });
+		}
+
+		public T Invoke<T>(bool immediate, object parameters)
+		{
+			try
+			{
+				return Invoke<T>(parameters);
+			}
+			catch (Exception ex)
+			{
+				if (immediate)
+					throw;
+
+				if (DiagnosticUtility.Runtime.ShouldTraceError)
+				{
+					DiagnosticUtility.Runtime.TraceErrorData(ex);
+				}
+				return default(T);
+			}
+		}
+
 		public T Invoke<T>(params object[] args)
 		{
 			object value = Invoke(args);

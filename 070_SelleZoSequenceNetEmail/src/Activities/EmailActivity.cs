@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.Net.Email.Activities
 
 			// Only an awaiting instance is processed; any other status makes this call a no-op, so
 			// a closed step is not sent a second time.
-			if (activityInstance.Status == ActivityInstanceStatus.Awaiting) {
+			if (activityInstance.Status == ActivityInstanceStatus.Created) {
 				try {
 					// The template is evaluated against the running instance, so expressions in
 					// the message see this step's context.
@@ -109,7 +109,7 @@ namespace SelleZo.Sequence.Net.Email.Activities
                     store.SaveInstance(email);
 					
 					// Mark instance as completed.
-					activityInstance.SetStatus( ActivityInstanceStatus.Closed );
+					activityInstance.SetStatus( ActivityInstanceStatus.Executed );
 				} catch ( Exception ex ) {
                     throw ex;
                 } finally {

@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Net.Email.ComponentModel
 	/// Supplies the designer validator for EmailActivity; the instance passed in must be an
 	/// EmailActivity or the cast throws.
 	/// </summary>
-	public sealed class EmailActivityValidationProvider : ActivityValidationProvider
+	public sealed class EmailActivityValidationProvider : ValidationProvider
 	{
 		public override Validator GetValidator(object instance, IServiceProvider serviceProvider)
 		{
@@ -60,11 +60,11 @@ namespace SelleZo.Sequence.Net.Email.ComponentModel
 		{
 			var activity = new EmailActivity();
 			var format = activity.Message.IsBodyHtml ? 
-				SelleZo.Sequence.Expressions.SqExpressionFormat.Html : 
-				SelleZo.Sequence.Expressions.SqExpressionFormat.PlainText;
+				SelleZo.Sequence.Expressions.SqExpressionFormat.HtmlString : 
+				SelleZo.Sequence.Expressions.SqExpressionFormat.String;
 			activity.Message.Subject = SelleZo.Sequence.Expressions.SqExpression.Create(
 				Resources.Rs.CmEmailMessageDefaultSubject,
-				SelleZo.Sequence.Expressions.SqExpressionFormat.PlainText);
+				SelleZo.Sequence.Expressions.SqExpressionFormat.String);
 			activity.Message.Body = SelleZo.Sequence.Expressions.SqExpression.Create(
 				Resources.Rs.CmEmailMessageDefaultBody,
 				format);
