@@ -93,7 +93,20 @@ namespace SelleZo.Sequence.Net.Email
 
         internal IList<IEmailAttachmentInfo> LinkedResources
         {
-            get { return linkedResources; }
+            get
+            {
+                // A message with no body template has no linked resources: an empty list, made
+                // once under the lock, so that sending it does not fail on a null list.
+                if (linkedResources == null)
+                {
+                    lock (linkedResourcesLock)
+                    {
+                        if (linkedResources == null)
+                            linkedResources = new List<IEmailAttachmentInfo>();
+                    }
+                }
+                return linkedResources;
+            }
             set { linkedResources = value; }
         }
 

@@ -171,7 +171,7 @@ namespace SelleZo.Tests
         /// Stands in for the mail server the SMTP Tester sends through: takes one connection on a
         /// loopback port, asks for AUTH LOGIN and records the envelope and message it receives.
         /// </summary>
-        class SmtpServer
+        internal class SmtpServer
         {
             readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             public readonly Task Received;
