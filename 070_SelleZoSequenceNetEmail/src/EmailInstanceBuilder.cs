@@ -55,8 +55,8 @@ namespace SelleZo.Sequence.Net.Email
 
             if (message.IsBodyHtml)
             {
-                // EmailBody is set only when a template is named. An HTML message without a
-                // template leaves EmailBody unassigned and carries only Body.
+                // A named template fills the body and moves its inline images into linked resources;
+                // an HTML message without a template sends its body as it is.
                 if (!string.IsNullOrEmpty(message.BodyTemplateName))
                 {
                     var template = EmailTemplateDefinition.GetEmailTemplate(
@@ -87,6 +87,8 @@ namespace SelleZo.Sequence.Net.Email
                     email.LinkedResources = transformation.LinkedResources;
                     email.EmailBody = document.ToString();
                 }
+                else
+                    email.EmailBody = body;
             }
             else
             {

@@ -25,7 +25,6 @@ namespace SelleZo.Tests
 				From = SqExpression.Object("\"shop@localhost\""),
 				Subject = SqExpression.Object("\"Order \" + $order + \" shipped\""),
 				Body = SqExpression.Object("\"Dear \" + $customer"),
-				IsBodyHtml = false,
 			};
 			message.To.Add(new EmailAddress { Email = SqExpression.Object(to) });
 			return message;
