@@ -16,10 +16,10 @@ namespace SelleZo.Tests
 		{
 			public static readonly List<string> Calls = new List<string>();
 
-			protected override void Initialize(NameValueCollection config) { Calls.Add("Initialize:" + config["mode"]); }
-			protected override void OnStarted() { Calls.Add("Started:" + Engine.IsStarted); }
-			protected override void OnStopping() { Calls.Add("Stopping"); }
-			protected override void OnStopped() { Calls.Add("Stopped"); }
+			protected internal override void Initialize(NameValueCollection config) { Calls.Add("Initialize:" + config["mode"]); }
+			protected internal override void OnStarted() { Calls.Add("Started:" + Engine.IsStarted); }
+			protected internal override void OnStopping() { Calls.Add("Stopping"); }
+			protected internal override void OnStopped() { Calls.Add("Stopped"); }
 			protected override void Dispose(bool disposing) { Calls.Add("Dispose"); }
 		}
 

@@ -1,0 +1,355 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Xml.Linq;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Providers;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Utility;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class ObsMessagingTests
+	{
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+
+		/// <summary>
+		/// The organization store of the tests: users, groups and memberships held as rows, and a
+		/// licensed number of users taken from its configuration element.
+		/// </summary>
+		internal sealed class RowsObsProvider : IObsDataProvider
+		{
+			public static RowsObsProvider Current;
+			public readonly List<User> Users = new List<User>();
+			public readonly List<Group> Groups = new List<Group>();
+			// (user, group, manager of the group)
+			public readonly List<Tuple<int, int, bool>> Memberships = new List<Tuple<int, int, bool>>();
+			public readonly Dictionary<int, string> Passwords = new Dictionary<int, string>();
+			int maxUsers;
+
+			public void Initialize(NameValueCollection config)
+			{
+				maxUsers = int.Parse(config["maxUsers"]);
+				Users.Add(NewUser(1, "Ann", "Lee"));
+				Users.Add(NewUser(2, "Ben", "Ray"));
+				Groups.Add(new Group { GroupId = 10, DisplayName = "Sales", CalendarId = new Guid("11111111-1111-1111-1111-111111111111") });
+				Groups.Add(new Group { GroupId = 11, DisplayName = "Export" });
+				Memberships.Add(Tuple.Create(1, 10, false));
+				Memberships.Add(Tuple.Create(2, 10, true));
+				Memberships.Add(Tuple.Create(2, 11, false));
+				Current = this;
+			}
+
+			static User NewUser(int id, string first, string last)
+			{
+				return new User(id, new UserPreferences(1, "~/")) { FirstName = first, LastName = last, UserName = first.ToLowerInvariant() };
+			}
+
+			public void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Encrypted; }
+
+			public User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status)
+			{
+				if (Users.Count >= maxUsers)
+				{
+					status = MemberUpdateStatus.LicensedUserNumberExceeded;
+					return null;
+				}
+				status = MemberUpdateStatus.Success;
+				User user = NewUser(Users.Max(u => u.UserId) + 1, firstName, lastName);
+				Users.Add(user);
+				Passwords[user.UserId] = password;
+				return user;
+			}
+
+			public User GetUserByUserId(int userId) { return Users.FirstOrDefault(u => u.UserId == userId); }
+			public Group GetGroupByGroupId(int id) { return Groups.FirstOrDefault(g => g.GroupId == id); }
+			public IEnumerable<Group> GetMemberOf(int userId) { return Memberships.Where(m => m.Item1 == userId).Select(m => GetGroupByGroupId(m.Item2)); }
+			public IEnumerable<Member> GetMembers(int groupId) { return Memberships.Where(m => m.Item2 == groupId).Select(m => (Member)GetUserByUserId(m.Item1)); }
+			public bool IsUserGroupManager(int userId) { return Memberships.Any(m => m.Item1 == userId && m.Item3); }
+			public bool IsUserGroupManager(int userId, int groupId) { return Memberships.Any(m => m.Item1 == userId && m.Item2 == groupId && m.Item3); }
+
+			// The direct managers of a user: the managers of the groups the user belongs to, each
+			// with the calendar of the group.
+			public IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId)
+			{
+				return from own in Memberships
+					   where own.Item1 == userId
+					   from manager in Memberships
+					   where manager.Item2 == own.Item2 && manager.Item3 && manager.Item1 != userId
+					   select new Pair<int, Guid>(manager.Item1, GetGroupByGroupId(own.Item2).CalendarId);
+			}
+
+			public Group CreateGroup(string name, int parentGroupId, bool isDepartment, bool isRelease, string email, bool inheritPermsFromParent, Guid calendarId, IDictionary<string, object> extendedProperties) { throw NotUsed(); }
+			public OrganizationRole CreateOrganizationRole(string roleName, string roleDescription) { throw NotUsed(); }
+			public MemberUpdateStatus UpdateUser(User user) { throw NotUsed(); }
+			public MemberUpdateStatus SetGlobalAdministrator(int userId, bool isGlobalAdmin) { throw NotUsed(); }
+			public MemberUpdateStatus SetDeveloper(int userId, bool isDeveloper) { throw NotUsed(); }
+			public bool UpdateGroup(Group group) { throw NotUsed(); }
+			public bool UpdateOrganizationRole(OrganizationRole organizationRole) { throw NotUsed(); }
+			public bool DeleteUser(int userId) { throw NotUsed(); }
+			public bool DeleteGroup(int groupId, bool checkSubgroups) { throw NotUsed(); }
+			public bool DeleteOrganizationRole(int organizationRoleId) { throw NotUsed(); }
+			public bool DeleteOrganizationRole(string name) { throw NotUsed(); }
+			public bool AddUserToGroup(int userId, int groupId, int organizationRoleId, bool isAdmin, bool preserveData) { throw NotUsed(); }
+			public bool RemoveUserFromGroup(int userId, int groupId) { throw NotUsed(); }
+			public bool MoveUser(int userId, int fromGroupId, int toGroupId, int organizationRoleId, bool isAdmin) { throw NotUsed(); }
+			public bool MoveGroup(int groupId, int toGroupId) { throw NotUsed(); }
+			public Group GetGroupByPath(string path) { throw NotUsed(); }
+			public string GetGroupNumberPath(int groupId) { throw NotUsed(); }
+			public OrganizationRole GetOrganizationRoleById(int organizationRoleId) { throw NotUsed(); }
+			public UserPreferences GetUserPreferences(int userId) { throw NotUsed(); }
+			public void SetUserPreferences(int userId, UserPreferences userPreferences) { throw NotUsed(); }
+			public void SetUserPassword(int userId, string password, UserPasswordFormat passwordFormat) { throw NotUsed(); }
+			public void UpdateUserGMT(int userId, double userGMT) { throw NotUsed(); }
+			public IEnumerable<int> GetUsersOfOUManager(int userId) { throw NotUsed(); }
+			public IEnumerable<OrganizationRole> GetOrganizationRoles() { throw NotUsed(); }
+			public IEnumerable<OrganizationRole> GetGroupUserRoles(int groupId) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByDisplayName(string displayName, ObsSearchFilter filter) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByUserName(string userName) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByEmail(string email) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByUserNameAndDomainName(string userName, string domainName) { throw NotUsed(); }
+			public IEnumerable<Group> GetGroupsByGroupName(string groupName, ObsSearchFilter filter) { throw NotUsed(); }
+			public IEnumerable<Group> GetUserParentGroups(int userId, int level) { throw NotUsed(); }
+			public Guid GetDefaultCalendar() { throw NotUsed(); }
+			public Group GetParentGroup(int childGroupId) { throw NotUsed(); }
+			public IEnumerable<User> GetAdminsInGroup(int groupId) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersInRole(int groupId, int roleId) { throw NotUsed(); }
+			public IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { throw NotUsed(); }
+			public IDictionary<string, int> GetProductValues() { throw NotUsed(); }
+			public bool IsExistsUsersWithoutRole(int groupId) { throw NotUsed(); }
+			public IEnumerable<RoleAssignment> GetUserRoleAssignmentsForGroup(int groupId, int userId) { throw NotUsed(); }
+			public bool IsGroupManagerOfGroupInObsHierarchy(int userId, int groupId) { throw NotUsed(); }
+			public bool IsGroupManagerOfUserInObsHierarchy(int managerId, int userId) { throw NotUsed(); }
+			public ObsImage GetUserPicture(int userId) { throw NotUsed(); }
+			public DateTime GetUserPictureUpdatedAt(int userId) { throw NotUsed(); }
+			public void SetUserPicture(int userId, ObsImage image) { throw NotUsed(); }
+			public void SetUserCulture(int userId, string culture) { throw NotUsed(); }
+			public void SetUserProfileSettings(int userId, string key, string value) { throw NotUsed(); }
+			public string GetUserProfileSettings(int userId, string key) { throw NotUsed(); }
+			public void RemoveUserProfileSettings(int userId, string key) { throw NotUsed(); }
+			public void RemoveUserPicture(int userId) { throw NotUsed(); }
+			public void AddRoleAssigmentsToGroup(int groupId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
+			public void UpdateUserRoleAssigmentsInGroup(int groupId, int userId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
+			public void AddUserRoleToGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
+			public void DeleteUserRoleFromGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
+			public void SetUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
+			public void RevokeUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
+			public OrganizationRole GetOrganizationRoleByName(string name) { throw NotUsed(); }
+			public bool IsUserInRoleInGroup(int groupId, int userId, string name) { throw NotUsed(); }
+			public bool IsUserInRoleInObsSubTree(int groupId, int userId, string name) { throw NotUsed(); }
+			public bool IsUserMemberInObsSubTree(int groupId, int userId) { throw NotUsed(); }
+			public bool IsUserInRoleForSolutionAndGroup(int userId, int groupId, int rootGroupId, string roleName) { throw NotUsed(); }
+			public OrganizationRole CreateOrganizationRole(string roleName, string roleAlias, string roleDescription, bool isDistinct) { throw NotUsed(); }
+			public IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly) { throw NotUsed(); }
+			public IEnumerable<Group> GetGroupObsSubTree(int groupId) { throw NotUsed(); }
+			public IDictionary<string, object> GetGroupExtendedProperties(int groupId) { throw NotUsed(); }
+			public void GroupSchemaChanged() { throw NotUsed(); }
+			public IDictionary<string, object> GetUserExtendedProperties(int userId) { throw NotUsed(); }
+			public void UserSchemaChanged() { throw NotUsed(); }
+			public IEnumerable<Group> GetGroupsInObsSubTreeByUserRole(int groupId, int userId, string roleName) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The message store of the tests: it numbers and keeps the message instances it receives.
+		/// </summary>
+		internal sealed class RecordingMessagingProvider : IMessagingDataProvider
+		{
+			public static RecordingMessagingProvider Current;
+			public readonly List<MessageInstanceMetadata> Created = new List<MessageInstanceMetadata>();
+
+			public void Initialize(NameValueCollection config) { Current = this; }
+
+			public void CreateMessageInstance(MessageInstanceMetadata data)
+			{
+				data.Id = 500 + Created.Count;
+				data.SendStatus = SendStatus.NotSent;
+				Created.Add(data);
+			}
+
+			public MessageInstanceMetadata GetMessageInstance(long messageInstanceId) { return Created.FirstOrDefault(m => m.Id == messageInstanceId); }
+			public IEnumerable<MessageInstanceMetadata> GetMessageInstances(long activityInstanceId) { return Created.Where(m => m.ActivityInstanceId == activityInstanceId).ToList(); }
+
+			public void UpdateReadStatus(long messageInstanceId, bool isRead) { throw NotUsed(); }
+			public void CloseMessageInstance(long messageInstanceId, DateTime completionDate) { throw NotUsed(); }
+			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
+			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
+			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }
+			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
+			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { throw NotUsed(); }
+			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
+			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { throw NotUsed(); }
+			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
+			public void ClearRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
+			public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source) { throw NotUsed(); }
+			public IEnumerable<RecipientCreationResult> GetRecipientsFromRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
+			public void FetchTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
+			public void ReturnTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
+			public void UpdateReturnedTaskInstances(long taskInstanceId) { throw NotUsed(); }
+			public IEnumerable<MessageAttachmentInstanceMetadata> GetMessageAttachmentInstances(MessageInstance messageInstance) { throw NotUsed(); }
+			public void LoadMessageAttachmentInstanceContent(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetTaskReminderInstanceByMessageInstance(long messageInstanceId, int userId) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetLastDefinedTaskReminderInstanceOfUser(int userId) { throw NotUsed(); }
+			public void UpdateTaskReminderInstance(TaskReminderInstanceMetadata data) { throw NotUsed(); }
+			public void DeleteTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
+			public void AddTaskReminderInstanceBreadCrumbs(long workflowInstanceId, long activityInstanceId, TaskReminderInstanceMetadata data) { throw NotUsed(); }
+			public void DeleteTaskReminderInstanceBreadCrumbs(long activityInstanceId, int userId) { throw NotUsed(); }
+			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesFromBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
+			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesForBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// Runs an engine from a configuration file that lists the services and, in its
+		/// persistence section, the test's provider, as a host's configuration does.
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime, string services, string providers)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine><services>" + services + "</services>"
+				+ "<persistence><database connectionString=\"none\" /><providers>" + providers + "</providers></persistence>"
+				+ "</sequence.engine></configuration>");
+
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+			return runtime.Run(setup);
+		}
+
+		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";
+		const string MessagingServiceLine = "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />";
+
+		static string ProviderLine(Type type, string attributes = "")
+		{
+			return "<add type=\"" + type.AssemblyQualifiedName + "\" " + attributes + " />";
+		}
+
+		[Fact]
+		public void ObsServiceAnswersAUsersGroupsAndManagerFromTheProvidersRows()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\""));
+			try
+			{
+				IObsService obs = engine.GetServiceWithCheck<IObsService>();
+
+				User ann = obs.GetUserByUserId(1);
+				Assert.Equal("Ann Lee", ann.DisplayName);
+				// The user's groups load through the service on first use.
+				Assert.Equal(new[] { "Sales" }, ann.MemberOf.Select(g => g.DisplayName));
+				Assert.Equal(new[] { "Ann Lee", "Ben Ray" }, obs.GetGroupById(10).Members.Cast<User>().Select(u => u.DisplayName));
+
+				Pair<int, Guid> manager = Assert.Single(obs.GetHierarchyRoleUserId(1, EscalationLevel.Direct, 0));
+				Assert.Equal(2, manager.First);
+				Assert.Equal("Ben Ray", obs.GetUserByUserId(manager.First).DisplayName);
+
+				IObsService2 managers = engine.GetServiceWithCheck<IObsService2>();
+				Assert.True(managers.IsUserGroupManager(2, 10));
+				Assert.False(managers.IsUserGroupManager(2, 11));
+				Assert.False(managers.IsUserGroupManager(1));
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void CreatingAUserStoresTheEncodedPasswordAndStopsAtTheLicensedNumber()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"3\""));
+			try
+			{
+				IObsService obs = engine.GetServiceWithCheck<IObsService>();
+				RowsObsProvider rows = RowsObsProvider.Current;
+
+				User cleo = obs.CreateUser("Cleo", "Fox", "cleo", "cleo@example.org", "", "s3cret", "en-US", null, 0, false, false, true, Guid.Empty, 1);
+				Assert.Equal(3, cleo.UserId);
+				// The store is set to encrypted passwords: it gets the cipher, never the password.
+				Assert.NotEqual("s3cret", rows.Passwords[3]);
+				Assert.Equal("s3cret", Cryptography.Decrypt(rows.Passwords[3]));
+
+				var refused = Assert.Throws<LicenseException>(() =>
+					obs.CreateUser("Dan", "Oak", "dan", "dan@example.org", "", "pw", "en-US", null, 0, false, false, true, Guid.Empty, 1));
+				Assert.Equal("LicensedUserNumberExceeded", refused.Message);
+				Assert.Equal(3, rows.Users.Count);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		static ActivityInstance NewActivityInstance(IWorkflowEngine engine, Activity activity, long workflowInstanceId, long activityInstanceId, int creatorId, DateTime createdAt)
+		{
+			var workflowInstance = (WorkflowInstance)FormatterServices.GetUninitializedObject(typeof(WorkflowInstance));
+			typeof(WorkflowInstance).GetField("engine", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(workflowInstance, engine);
+			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(workflowInstance, new WorkflowInstanceMetadata { Id = workflowInstanceId, CreatedById = creatorId, OwnedById = creatorId });
+			var metadata = new ActivityInstanceMetadata { Id = activityInstanceId, CreatedById = creatorId, CreatedAt = createdAt };
+			var constructor = typeof(ActivityInstance).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null,
+				new[] { typeof(Activity), typeof(ActivityInstanceMetadata), typeof(WorkflowInstance) }, null);
+			return (ActivityInstance)constructor.Invoke(new object[] { activity, metadata, workflowInstance });
+		}
+
+		[Fact]
+		public void SendingATaskGivesTheProviderOneTaskInstanceForTheRecipient()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(RecordingMessagingProvider)));
+			try
+			{
+				DateTime activityCreated = new DateTime(2026, 3, 2, 9, 0, 0);
+				var activity = new TaskActivity { Name = "Review" };
+				Task task = activity.Task;
+				task.Subject = SqExpression.String("Review order 42");
+				task.Body = SqExpression.String("Please review the order.");
+				task.DueDate = SqExpression.Object("2");
+				task.DueDateTimeUnit = TimeUnit.Day;
+				task.DueDateCalculationOptions = TaskDueDateCalculationOptions.FromActivityInstanceCreationDate;
+				task.SenderMode = MessageSenderMode.ActivityInstanceCreator;
+				ActivityInstance activityInstance = NewActivityInstance(engine, activity, 7, 70, 5, activityCreated);
+				var recipient = new RecipientCreationResult(3, "ann@example.org", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 5, 5, MessageSource.User);
+
+				MessageInstance sent = task.CreateMessageInstance(activityInstance.WorkflowInstance, activityInstance, recipient);
+
+				MessageInstanceMetadata received = Assert.Single(RecordingMessagingProvider.Current.Created);
+				Assert.Equal(MessageType.Task, received.MessageType);
+				Assert.Equal(3, received.ToId);
+				Assert.Equal("ann@example.org", received.Email);
+				Assert.Equal("Review order 42", received.Subject);
+				Assert.Equal("Please review the order.", received.Body);
+				Assert.Equal(5, received.FromId);
+				Assert.Equal(7L, received.WorkflowInstanceId);
+				Assert.Equal(70L, received.ActivityInstanceId);
+				Assert.Equal(activityCreated.AddDays(2), received.DueDate);
+				Assert.NotNull(received.Culture);
+
+				var taskInstance = Assert.IsType<TaskInstance>(sent);
+				Assert.Equal(received.Id, taskInstance.Id);
+				Assert.Same(sent, Assert.Single(activityInstance.MessagesInstances));
+				Assert.Same(activityInstance, taskInstance.ActivityInstance);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
