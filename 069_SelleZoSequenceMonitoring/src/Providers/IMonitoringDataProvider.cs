@@ -40,5 +40,15 @@ namespace SelleZo.Sequence.Monitoring.Providers
 		void UpdatePalette( Palette palette );
 
 		void DeletePalette( Palette palette );
+
+		// The dashboard filters that IMonitoringService and IMonitoringDesignService hand out and
+		// keep are stored here too.
+		IEnumerable<DashboardFilter> GetDashboardFilters();
+
+		DashboardFilter GetDashboardFilter( Guid filterId );
+
+		void UpdateDashboardFilter( DashboardFilter filter );
+
+		void DeleteDashboardFilter( Guid filterId );
 	}
 }
