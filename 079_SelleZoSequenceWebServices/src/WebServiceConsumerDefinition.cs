@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.Web.Services
 					this.credentialName = value;
 					if (!string.IsNullOrEmpty(value))
 					{
-						this.credentialType = CredentialType.Custom;
+						this.credentialType = CredentialType.Store;
 					}
 				}
 			}

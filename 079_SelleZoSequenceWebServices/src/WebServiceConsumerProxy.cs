@@ -32,11 +32,11 @@ namespace SelleZo.Sequence.Web.Services
 		
 		CredentialType credentialType = this.CredentialType;
 		// Process and Workflow both send the default credentials of the current security context.
-		if (credentialType == CredentialType.Process || credentialType == CredentialType.Workflow)
+		if (credentialType == CredentialType.Application || credentialType == CredentialType.Impersonated)
 		{
 			client.UseDefaultCredentials = true;
 		}
-		else if (credentialType == CredentialType.Custom)
+		else if (credentialType == CredentialType.Store)
 		{
 			string credentialName = this.CredentialName;
 			// An empty name falls through to the base impersonation, as the following comment
@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Web.Services
 				// registered module's scheme; otherwise only under the matching one, compared
 				// case-insensitively.
 				bool isSpecific = !string.IsNullOrEmpty(authenticationType);
-				IEnumerator modules = AuthenticationManager.RegisteredModules;
+				IEnumerator modules = System.Net.AuthenticationManager.RegisteredModules;
 				while (modules.MoveNext())
 				{
 					string currentAuthenticationType = ((IAuthenticationModule)modules.Current).AuthenticationType;

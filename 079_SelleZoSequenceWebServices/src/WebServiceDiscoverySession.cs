@@ -64,7 +64,7 @@ namespace SelleZo.Sequence.Web.Services
             {
                 // Explicit credentials are used only when a credential name is given. Every other
                 // case falls back to the default credentials of the current identity.
-                if (options.CredentialType == CredentialType.Explicit &&
+                if (options.CredentialType == CredentialType.Store &&
                     !string.IsNullOrEmpty(options.CredentialName))
                 {
                     CredentialCache credentialCache = new CredentialCache();
@@ -77,7 +77,7 @@ namespace SelleZo.Sequence.Web.Services
 
                     // The same credential is registered under every registered authentication
                     // scheme, so any challenge type the server sends can be answered.
-                    IEnumerator e = AuthenticationManager.RegisteredModules;
+                    IEnumerator e = System.Net.AuthenticationManager.RegisteredModules;
                     while (e.MoveNext())
                     {
                         credentialCache.Add(
@@ -170,11 +170,11 @@ namespace SelleZo.Sequence.Web.Services
             {
                 switch (credentialType)
                 {
-                    case CredentialType.RemoteUser:
+                    case CredentialType.Application:
 
                         return SecurityManager.RevertToSelf();
 
-                    case CredentialType.ProcessCredentials:
+                    case CredentialType.Impersonated:
 
                         return SecurityManager.RevertToOriginal();
 

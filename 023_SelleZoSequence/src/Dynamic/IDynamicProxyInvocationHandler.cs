@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 
 namespace SelleZo.Sequence.Dynamic
@@ -7,6 +8,11 @@ namespace SelleZo.Sequence.Dynamic
 	/// </summary>
 	public interface IDynamicProxyInvocationHandler
 	{
+		/// <summary>
+		/// Values the caller hands to the handler for the next call (e.g. the listener activity header).
+		/// </summary>
+		IDictionary<string, object> Properties { get; }
+
 		object Invoke(MethodInfo method, object instance, object[] input, out object[] output);
 	}
 }
