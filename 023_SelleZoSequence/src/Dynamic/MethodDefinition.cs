@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml;
 using SelleZo.Sequence.Expressions.Compilation;
 using SelleZo.Sequence.Security;
 
@@ -102,20 +104,50 @@ namespace SelleZo.Sequence.Dynamic
 		public MethodInstance CreateInstance(MethodInvocationOptions invocationOptions)
 		{
 			DynamicProxy proxy = CreateProxy(invocationOptions == null ? new object[0] : invocationOptions.ProxyArguments);
+			// The options' formatting switch (on unless turned off) lets the proxy's formatters log
+			// the request and response XML that the activity stores.
+			proxy.Settings.FormattingEnabled = invocationOptions == null || invocationOptions.FormattingEnabled;
 			MethodInfo method = Factory.Reflector.GetMethod(proxy.ProxyType, Signature);
 			var inputs = new object[method.GetParameters().Count(p => !p.IsOut)];
 			return new DynamicMethodProxy(this, proxy, inputs).Invoke(invocationOptions);
 		}
 
 		/// <summary>
-		/// A logged call rebuilt from its request and response XML, without calling anything.
+		/// A logged call rebuilt from its request and response XML, without calling anything: the
+		/// proxy's formatters read the inputs, the return value and the outputs back.
 		/// </summary>
 		public MethodInstance CreateInstance(string requestXml, string responseXml, object[] proxyArguments)
 		{
 			DynamicProxy proxy = Factory.CreateProxy(TypeName);
-			var instance = new MethodInstance(Factory.Reflector.GetMethod(proxy.ProxyType, Signature));
+			proxy.Settings.FormattingEnabled = true;
+			var method = new DynamicMethod(proxy, Factory.Reflector.GetMethod(proxy.ProxyType, Signature));
+			foreach (var behavior in proxy.Behaviors)
+				behavior.ApplyBehavior(method);
+
+			var instance = new MethodInstance(method.MethodInfo);
 			instance.RequestXml = requestXml;
 			instance.ResponseXml = responseXml;
+
+			if (method.RequestFormatter != null && !string.IsNullOrEmpty(requestXml))
+			{
+				using (var reader = XmlReader.Create(new StringReader(requestXml)))
+				{
+					object[] inputs;
+					method.RequestFormatter.Deserialize(reader, null, out inputs);
+					instance.InArray = inputs;
+				}
+			}
+
+			if (method.ResponseFormatter != null && !string.IsNullOrEmpty(responseXml))
+			{
+				using (var reader = XmlReader.Create(new StringReader(responseXml)))
+				{
+					object[] outputs;
+					instance.ReturnValue = method.ResponseFormatter.Deserialize(reader, null, out outputs);
+					instance.OutArray = outputs;
+				}
+			}
+
 			return instance;
 		}
 
