@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.SAPConnector {
 	/// <summary>
 	/// A workflow engine service that hosts the SAP connector.
 	/// </summary>
-	[LicenseProvider(typeof(LicenseProvider))]
+	[LicenseProvider(typeof(SelleZo.Licensing.LicenseProvider))]
 	public sealed class SAPRuntime : WorkflowEngineService {
 		/// <summary>
 		/// Creates a new SAPRuntime instance.

@@ -176,6 +176,10 @@ namespace SelleZo.Tests
 						// What the activity stores and its view gives to expressions (Greet.Method.ReturnValue).
 						var view = new MethodView(method.CreateInstance(call.RequestXml, call.ResponseXml, new object[] { activity }));
 						Assert.Equal("Hello, World", view.ReturnValue);
+
+						// One factory (one compiled proxy assembly) per consumer definition.
+						Assert.Same(method.Factory, method.Factory);
+						Assert.Throws<InvalidOperationException>(() => engine.GetService<IDynamicProxyRuntime>().CreateFactory("NoSuchProvider", "Greeter"));
 					}
 				}
 				finally
