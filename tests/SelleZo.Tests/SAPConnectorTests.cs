@@ -1,0 +1,113 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Dynamic;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.SAPConnector;
+using SelleZo.Sequence.SAPConnector.Activities;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class SAPConnectorTests
+	{
+		static readonly Assembly Connector = typeof(SAPRuntime).Assembly;
+
+		[Fact]
+		public void ConnectorRuntimeIsRefusedWithoutALicence()
+		{
+			Assert.Throws<SelleZo.Licensing.LicenseException>(() => LicenseManager.Validate(typeof(SAPRuntime), new object()));
+		}
+
+		/// <summary>
+		/// Hands the proxy a context logged on with the connection string, as the connector's
+		/// instance provider does with a stored connection.
+		/// </summary>
+		sealed class LogonInstanceProvider : IDynamicProxyInstanceProvider
+		{
+			readonly string connectionString;
+
+			public LogonInstanceProvider(string connectionString)
+			{
+				this.connectionString = connectionString;
+			}
+
+			public object CreateInstance(DynamicProxy proxy)
+			{
+				return Activator.CreateInstance(proxy.ProxyType, connectionString);
+			}
+
+			public void ReleaseInstance(object instance)
+			{
+				((IDisposable)instance).Dispose();
+			}
+		}
+
+		static object New(string typeName, params object[] args)
+		{
+			return Activator.CreateInstance(Connector.GetType("SelleZo.Sequence.SAPConnector." + typeName, true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
+		}
+
+		static void Add(object owner, string list, object item)
+		{
+			((IList)owner.GetType().GetField(list, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner)).Add(item);
+		}
+
+		[Fact]
+		public void RfcConsumerCallsItsFunctionModuleThroughTheGeneratedContext()
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" "
+				+ "providers=\"SAPConsumerFactoryProvider=SelleZo.Sequence.SAPConnector.SAPConsumerProxyFactoryProvider, SelleZo.Sequence.SAPConnector\" />"
+				+ "</services></sequence.engine></configuration>");
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(setup);
+			try
+			{
+				// A consumer of SAP's connection test module: REQUTEXT goes to the system, ECHOTEXT comes back.
+				object consumer = New("SAPConsumerDefinition");
+				consumer.GetType().GetProperty("Name").SetValue(consumer, "Echo");
+				consumer.GetType().GetProperty("ConnectionName").SetValue(consumer, "Stand-in");
+				object function = New("Models.FunctionDefinition", Guid.NewGuid().ToString(), "STFC_CONNECTION", "Echo", "public", "Connection test");
+				Add(function, "Exports", New("Models.ExportDefinition", "REQUTEXT", "String", "true", "text", "", "", ""));
+				Add(function, "Imports", New("Models.ImportDefinition", "ECHOTEXT", "String", "true", "false", "", "", ""));
+				object model = consumer.GetType().GetProperty("Model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(consumer);
+				Add(model, "Functions", function);
+
+				var activity = new RfcConsumerActivity { Name = "Echo" };
+				MethodDefinition method = activity.Method;
+				using ((IDisposable)New("SAPConsumerDefinitionContext", consumer))
+				{
+					IDynamicProxyFactory factory = engine.GetService<IDynamicProxyRuntime>().CreateFactory(method.ProviderName, "Echo");
+					Type context = factory.Reflector.GetProxyTypes().Single();
+					MethodInfo echo = factory.Reflector.GetMethods(context).Single();
+					Assert.Equal("System.String Echo(System.String)", echo.ToString());
+
+					DynamicProxy proxy = factory.CreateProxy(factory.Reflector.GetTypeName(context));
+					proxy.InstanceProvider = new LogonInstanceProvider("USER=tester PASSWD=secret LANG=EN CLIENT=800 ASHOST=127.0.0.1 SYSNR=00");
+					object[] outputs;
+					Assert.Equal("ping 42", proxy.Invoke(echo.ToString(), new object[] { "ping 42" }, out outputs));
+
+					proxy.InstanceProvider = new LogonInstanceProvider("PASSWD=secret LANG=EN CLIENT=800 ASHOST=127.0.0.1 SYSNR=00");
+					Assert.Contains("no user name", Assert.ThrowsAny<Exception>(() => proxy.Invoke(echo.ToString(), new object[] { "ping" }, out outputs)).Message);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
