@@ -9,6 +9,8 @@ using System.Threading;
 using System.Xml.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.BuiltInCommands;
+using SelleZo.Sequence.BuiltInCommands.Activities;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Web.Services;
@@ -101,18 +103,18 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Runs an engine whose "services" section lists the dynamic proxy runtime with the web
-		/// service consumer provider, as a host's configuration does.
+		/// Runs an engine whose "services" section lists the dynamic proxy runtime with the given
+		/// providers (and further services), as a host's configuration does.
 		/// </summary>
-		static IWorkflowEngine RunWithDynamicProxyRuntime(WorkflowRuntime runtime)
+		static IWorkflowEngine RunWithDynamicProxyRuntime(WorkflowRuntime runtime, string providers, params string[] services)
 		{
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
 				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
 				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
 				+ "</sectionGroup></configSections><sequence.engine><services>"
-				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" "
-				+ "providers=\"WebServiceConsumerProvider=SelleZo.Sequence.Web.Services.WebServiceConsumerProxyFactoryProvider, SelleZo.Sequence.Web.Services\" />"
+				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" providers=\"" + providers + "\" />"
+				+ string.Concat(services.Select(s => "<add type=\"" + s + "\" />"))
 				+ "</services></sequence.engine></configuration>");
 
 			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
@@ -138,7 +140,7 @@ namespace SelleZo.Tests
 			using (var service = new GreeterService())
 			{
 				var runtime = new WorkflowRuntime();
-				IWorkflowEngine engine = RunWithDynamicProxyRuntime(runtime);
+				IWorkflowEngine engine = RunWithDynamicProxyRuntime(runtime, "WebServiceConsumerProvider=SelleZo.Sequence.Web.Services.WebServiceConsumerProxyFactoryProvider, SelleZo.Sequence.Web.Services");
 				try
 				{
 					// The consumer as the designer's wizard makes it: discovered from the service's description.
@@ -186,6 +188,44 @@ namespace SelleZo.Tests
 				{
 					runtime.Shutdown();
 				}
+			}
+		}
+			[Fact]
+		public void BuiltInCommandActivityReachesItsCommandThroughTheRuntime()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = RunWithDynamicProxyRuntime(runtime,
+				"BuiltInCommandConsumerProvider=SelleZo.Sequence.BuiltInCommands.BuiltInCommandProxyFactoryProvider, SelleZo.Sequence.BuiltInCommands",
+				"SelleZo.Sequence.BuiltInCommands.BuiltInCommandService, SelleZo.Sequence.BuiltInCommands");
+			try
+			{
+				var workflow = new Workflow();
+				var activity = new BuiltInCommandActivity { Name = "Redirect" };
+				workflow.Activities.Add(activity);
+				AttachToEngine(workflow, engine);
+
+				// The command as the designer's wizard picks it from the command service.
+				BuiltInCommandDefinition command = engine.GetService<IBuiltInCommandService>().GetCommandDefinitionByFullName("SelleZo.Sequence.BuiltInCommands.Commands.RedirectProcessCommand.RedirectProcess");
+				MethodDefinition method = activity.Method;
+				method.TypeName = command.ServiceName;
+				method.Signature = command.Signature;
+				IDynamicProxyReflector reflector = method.Factory.Reflector;
+				Type service = reflector.GetType(command.ServiceName);
+				var bindings = (TypeTypeBinding)Binding.CreateType(service, reflector);
+				bindings.IsNull = false;
+				bindings.GetMethod(reflector.GetMethod(service, command.Signature), method.ParameterDirection).Parameters.Single().TypeBinding.Value = "-1";
+				method.Bindings = bindings.ToXml();
+
+				MethodInstance call = method.CreateInstance(new MethodInvocationOptions(false, new object[] { activity }));
+
+				Assert.Equal(-1L, call.InArray.Single());
+				Assert.Contains("-1", call.RequestXml);
+				var error = Assert.IsType<ArgumentOutOfRangeException>(call.Error);
+				Assert.Equal("workflowInstanceId", error.ParamName);
+			}
+			finally
+			{
+				runtime.Shutdown();
 			}
 		}
 	}

@@ -44,7 +44,8 @@ namespace SelleZo.Sequence.Dynamic
 		public IDynamicProxyFactory CreateFactory(string factoryName)
 		{
 			object state = GetFactoryState(factoryName);
-			string factoryHash = GetFactoryHash(factoryName, state);
+			// A provider with one default factory is asked for it without a name.
+			string factoryHash = GetFactoryHash(factoryName, state) ?? string.Empty;
 
 			lock (syncRoot)
 			{
@@ -52,7 +53,7 @@ namespace SelleZo.Sequence.Dynamic
 				if (factories.TryGetValue(factoryHash, out factory))
 					return factory;
 
-				string builderHash = GetFactoryBuilderHash(factoryName, factoryHash, state);
+				string builderHash = GetFactoryBuilderHash(factoryName, factoryHash, state) ?? string.Empty;
 				DynamicProxyFactoryBuildResult result;
 				if (!buildResults.TryGetValue(builderHash, out result))
 				{

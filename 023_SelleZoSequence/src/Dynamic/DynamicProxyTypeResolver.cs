@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.Dynamic
 		/// A full name of one of the assemblies' public types gives that type; any other name is
 		/// looked up as an assembly-qualified name, and null comes back when nothing has it.
 		/// </summary>
-		public Type ResolveType(string typeName)
+		public virtual Type ResolveType(string typeName)
 		{
 			Guard.ArgumentNotNullOrEmpty("typeName", typeName);
 			EnsureTypes();
@@ -55,7 +55,7 @@ namespace SelleZo.Sequence.Dynamic
 			return Type.GetType(typeName, false);
 		}
 
-		public string ResolveTypeName(Type type)
+		public virtual string ResolveTypeName(Type type)
 		{
 			Guard.ArgumentNotNull("type", type);
 
