@@ -9,3 +9,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Diagrams")]
 // Part 049 (SelleZo.Sequence.Forms.HtmlView) reads the form field type ids (WfUtil.GetFormFieldTypeId).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]
+// The tests (SelleZo.Tests) give the engine data providers of their own, which implement the internal provider
+// contracts (IWorkflowDefinitionDataProvider, IWorkflowExecutionDataProvider) over the internal metadata types.
+[assembly: InternalsVisibleTo("SelleZo.Tests")]
