@@ -250,8 +250,18 @@ namespace SelleZo.Sequence
         {
         }
 
+        /// <summary>
+        /// An instance still waiting (created or pending, as a task is until it is done) follows
+        /// no link: the runtime redirects every instance it has just run, and the waiting one
+        /// moves on when it is run again and has executed.
+        /// </summary>
         protected virtual void OnRedirecting(ActivityRedirectingEventArgs e)
         {
+            ActivityInstanceStatus status = e.CurrentInstance.Status;
+            if (status == ActivityInstanceStatus.Created || status == ActivityInstanceStatus.Pending)
+            {
+                e.Cancel = true;
+            }
         }
 
         protected virtual void OnInstanceRollbackToSelf(ActivityInstanceEventArgs e)

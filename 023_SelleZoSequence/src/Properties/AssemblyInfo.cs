@@ -9,6 +9,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Diagrams")]
 // Part 049 (SelleZo.Sequence.Forms.HtmlView) reads the form field type ids (WfUtil.GetFormFieldTypeId).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]
-// The tests (SelleZo.Tests) give the engine data providers of their own, which implement the internal provider
+// The tests' own data providers (tests/SelleZo.Tests.Persistence, kept in memory) implement the internal provider
 // contracts (IWorkflowDefinitionDataProvider, IWorkflowExecutionDataProvider) over the internal metadata types.
-[assembly: InternalsVisibleTo("SelleZo.Tests")]
+[assembly: InternalsVisibleTo("SelleZo.Tests.Persistence")]

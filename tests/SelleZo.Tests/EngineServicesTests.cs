@@ -1,0 +1,223 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class EngineServicesTests
+	{
+		sealed class UserInfo : IUserInfo
+		{
+			public int UserId { get { return 7; } }
+			public string UserName { get { return "designer"; } }
+			public string Domain { get { return null; } }
+			public string DisplayName { get { return "Designer"; } }
+			public string FirstName { get { return null; } }
+			public string LastName { get { return null; } }
+			public string Email { get { return null; } }
+			public string DateFormat { get { return null; } }
+			public bool IsActive { get { return true; } }
+			public Guid CalendarId { get { return Guid.Empty; } }
+			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
+			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
+			public bool Ltr { get { return true; } }
+			public bool IsAdministrator { get { return false; } }
+			public bool IsDeveloper { get { return false; } }
+		}
+
+		/// <summary>
+		/// Waits, as a task does, until it is run again with input: the first run leaves the
+		/// instance pending, a run with input data marks it executed.
+		/// </summary>
+		[Serializable]
+		[ActivityMetadata(WaitActivity.TypeId)]
+		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+		public sealed class WaitActivity : Activity
+		{
+			public const string TypeId = "{5B1E4F0C-2D7A-4C36-9E1B-8A0F3C6D2E71}";
+
+			protected override void Execute(ActivityExecutionContext ctx)
+			{
+				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
+			}
+		}
+
+		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
+		const string EmptyTypeId = "{FBD51725-9583-4540-B56D-221BC957F93D}";
+		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
+
+		/// <summary>
+		/// Runs an engine from a configuration that lists the workflow services and, in the
+		/// persistence section, the tests' own memory providers, as a host's configuration does.
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
+				+ EmptyTypeId + "=" + typeof(EmptyActivity).AssemblyQualifiedName + ";"
+				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
+				+ WaitActivity.TypeId + "=" + typeof(WaitActivity).AssemblyQualifiedName;
+
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<services>"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "</persistence>"
+				+ "</sequence.engine></configuration>");
+
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+			return runtime.Run(setup);
+		}
+
+		static SecurityContext SignIn()
+		{
+			return SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true);
+		}
+
+		/// <summary>
+		/// Start, the given activities in a row, End; each link followed automatically.
+		/// </summary>
+		static Workflow Flow(string name, params Activity[] steps)
+		{
+			var workflow = new Workflow();
+			workflow.Name = name;
+
+			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
+			activities.AddRange(steps);
+			activities.Add(new EndEventActivity { Name = "End" });
+
+			foreach (Activity activity in activities)
+				workflow.Activities.Add(activity);
+			for (int i = 1; i < activities.Count; i++)
+				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+
+			return workflow;
+		}
+
+		static List<string> RecordEvents(IWorkflowExecutionService execution)
+		{
+			var events = new List<string>();
+			execution.WorkflowInstanceExecuting += (s, e) => events.Add("Executing");
+			execution.WorkflowInstanceIdled += (s, e) => events.Add("Idled");
+			execution.WorkflowInstanceCompleting += (s, e) => events.Add("Completing");
+			execution.WorkflowInstanceCompleted += (s, e) => events.Add("Completed " + e.WorkflowInstance.Status);
+			return events;
+		}
+
+		[Fact]
+		public void SavedWorkflowRunsToItsEndThroughTheExecutionService()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SignIn())
+				{
+					var step = new EmptyActivity { Name = "Step" };
+					Workflow workflow = Flow("Two steps", step);
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+					Assert.Equal(new[] { "Two steps" }, MemoryDefinitionDataProvider.StoredNames("Workflows"));
+					Assert.Equal(new[] { "Start", "Step", "End" }, MemoryDefinitionDataProvider.StoredNames("Activities"));
+
+					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+					List<string> events = RecordEvents(execution);
+
+					WorkflowInstance instance = execution.StartWorkflow(workflow.Id);
+
+					Assert.Equal(WorkflowInstanceStatus.Completed, instance.Status);
+					Assert.Equal(new[] { "Executing", "Completing", "Completed Completed" }, events);
+					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(instance.Id));
+					Assert.Equal(new[] { "Start", "Step", "End" },
+						MemoryExecutionDataProvider.StoredActivityInstances(instance.Id).Select(a => instance.Workflow.GetActivity(a.Key).Name));
+					Assert.All(MemoryExecutionDataProvider.StoredActivityInstances(instance.Id), a => Assert.Equal(ActivityInstanceStatus.Completed, a.Value));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void InstanceIdlesOnAWaitingActivityAndResumesToCompletion()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SignIn())
+				{
+					Workflow workflow = Flow("Wait", new WaitActivity { Name = "Wait" });
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+					List<string> events = RecordEvents(execution);
+
+					long id = execution.StartWorkflow(workflow.Id).Id;
+
+					Assert.Equal(new[] { "Executing", "Idled" }, events);
+					Assert.Equal(WorkflowInstanceStatus.Idle, MemoryExecutionDataProvider.StoredStatus(id));
+					Assert.Equal(new[] { ActivityInstanceStatus.Completed, ActivityInstanceStatus.Pending },
+						MemoryExecutionDataProvider.StoredActivityInstances(id).Select(a => a.Value).ToArray());
+
+					// The stored instance is opened again and its waiting activity run with input.
+					WorkflowInstance instance = execution.GetWorkflowInstance(id);
+					ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is WaitActivity);
+					Assert.Equal(ActivityInstanceStatus.Pending, waiting.Status);
+					execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
+
+					Assert.Equal(new[] { "Executing", "Idled", "Executing", "Completing", "Completed Completed" }, events);
+					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(id));
+					Assert.Equal(3, MemoryExecutionDataProvider.StoredActivityInstances(id).Count(a => a.Value == ActivityInstanceStatus.Completed));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void StartOfAWorkflowTheDefinitionsLackIsRefused()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SignIn())
+				{
+					Guid unknown = Guid.NewGuid();
+					var ex = Assert.Throws<ArgumentException>(() => engine.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(unknown));
+					Assert.StartsWith("Version '" + unknown + "' of workflow", ex.Message);
+					Assert.Empty(MemoryExecutionDataProvider.Writes);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
