@@ -127,6 +127,14 @@ namespace SelleZo.Sequence.Runtime
 
 		#endregion
 
+		/// <summary>
+		/// The context the stored definitions live in (read-only).
+		/// </summary>
+		internal WorkflowDefinitionContext Context
+		{
+			get { return this.context; }
+		}
+
 		#region IWorkflowDefinitionService
 
 		public IEnumerable<Solution> Solutions

@@ -300,6 +300,12 @@ namespace SelleZo.Sequence.Runtime
 				definitionService.OnWorkflowElementChanged(workflowElement, action);
 			}
 
+			FormDefinitionService formDefinitionService = GetService<FormDefinitionService>();
+			if (formDefinitionService != null)
+			{
+				formDefinitionService.OnWorkflowElementChanged(workflowElement);
+			}
+
 			INotificationService notificationService = GetService<INotificationService>();
 			if (notificationService != null)
 			{
@@ -446,6 +452,15 @@ namespace SelleZo.Sequence.Runtime
 
 		void IWorkflowDefinitionLoadService.LoadFormFields(Form form, ICollection<FormField> items)
 		{
+			if (form is StandaloneForm)
+			{
+				IFormDefinitionService forms = GetService<IFormDefinitionService>();
+				StandaloneForm storedStandalone;
+				if (forms != null && forms.TryGetForm(form.Id, form.GetType(), out storedStandalone))
+					CloneChildren(storedStandalone.Fields, items);
+				return;
+			}
+
 			Workflow stored = form.Workflow == null ? null : StoredWorkflow(form.Workflow);
 			if (stored == null)
 				return;
