@@ -76,6 +76,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
@@ -212,6 +213,105 @@ namespace SelleZo.Tests
 					var ex = Assert.Throws<ArgumentException>(() => engine.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(unknown));
 					Assert.StartsWith("Version '" + unknown + "' of workflow", ex.Message);
 					Assert.Empty(MemoryExecutionDataProvider.Writes);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+			[Fact]
+		public void EditContextSavesAChangedCopyAndTheDefinitionsFollow()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SignIn())
+				{
+					var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
+					Workflow workflow = Flow("Draft", new EmptyActivity { Name = "Step" });
+					design.AddWorkflow(workflow);
+					Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
+					Assert.True(stored.IsReadOnly);
+
+					using (WorkflowEditContext context = design.RequestEditContext(stored))
+					{
+						var copy = (Workflow)context.RootWorkflowElement;
+						Assert.NotSame(stored, copy);
+						copy.Name = "Final";
+						copy.GetActivityByName("Step").Name = "Review";
+						Assert.Equal("Draft", stored.Name);
+
+						context.SubmitChanges();
+					}
+
+					Workflow reloaded = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
+					Assert.Equal("Final", reloaded.Name);
+					Assert.Equal(new[] { "Start", "Review", "End" }, reloaded.Activities.Select(a => a.Name));
+					Assert.Equal(new[] { "Final" }, MemoryDefinitionDataProvider.StoredNames("Workflows"));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void AbortedInstanceIsStoredAsAbortedAndRefusesToResume()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SignIn())
+				{
+					Workflow workflow = Flow("Wait", new WaitActivity { Name = "Wait" });
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+					var aborted = new List<long>();
+					execution.WorkflowInstanceAborted += (s, e) => aborted.Add(e.WorkflowInstance.Id);
+
+					WorkflowInstance instance = execution.StartWorkflow(workflow.Id);
+					ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is WaitActivity);
+
+					Assert.False(execution.AbortWorkflowInstance(instance.Id).Cancelled);
+
+					Assert.Equal(new[] { instance.Id }, aborted);
+					Assert.Equal(WorkflowInstanceStatus.Aborted, MemoryExecutionDataProvider.StoredStatus(instance.Id));
+					Assert.Throws<InvalidOperationException>(() => execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void RollbackToAnActivityInstanceDropsTheInstancesAfterIt()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SignIn())
+				{
+					Workflow workflow = Flow("Two waits", new WaitActivity { Name = "First" }, new WaitActivity { Name = "Second" });
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+
+					long id = execution.StartWorkflow(workflow.Id).Id;
+					ActivityInstance first = execution.GetWorkflowInstance(id).ActivityInstances.Single(a => a.Activity.Name == "First");
+					execution.ExecuteActivity(ActivityExecutionContext.Create(first, "done"), true);
+					Assert.Equal(3, MemoryExecutionDataProvider.StoredActivityInstances(id).Count);
+
+					Assert.False(execution.RollbackToActivityInstance(first.Id).Cancelled);
+
+					Assert.Equal(new[] { "Start", "First" },
+						MemoryExecutionDataProvider.StoredActivityInstances(id).Select(a => workflow.Activities[a.Key].Name));
+					Assert.Equal(WorkflowInstanceStatus.Idle, MemoryExecutionDataProvider.StoredStatus(id));
 				}
 			}
 			finally

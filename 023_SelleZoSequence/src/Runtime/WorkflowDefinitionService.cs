@@ -258,14 +258,17 @@ namespace SelleZo.Sequence.Runtime
 		/// parent's context, with <paramref name="create"/>.
 		/// </summary>
 		void LoadChildren<T>(WorkflowElement parent, Func<IWorkflowDefinitionDataContext, IPersistedPropertyBag, IEnumerable<IPersistedPropertyBag>> read,
-			Func<IPersistedPropertyBag, WorkflowContext, T> create, ICollection<T> items)
+			Func<IPersistedPropertyBag, WorkflowContext, T> create, ICollection<T> items) where T : WorkflowElement
 		{
 			IPersistedPropertyBag parentBag = (IPersistedPropertyBag)parent.PropertyBag;
 			using (IWorkflowDefinitionDataContext dataContext = DataProvider.CreateContext())
 			{
 				foreach (IPersistedPropertyBag bag in read(dataContext, parentBag))
 				{
-					items.Add(create(bag, parent.Context));
+					// Each child is stored on its own, as an element added to the collection is.
+					T element = create(bag, parent.Context);
+					element.SetAsOwner();
+					items.Add(element);
 				}
 			}
 		}
@@ -334,15 +337,31 @@ namespace SelleZo.Sequence.Runtime
 				return;
 			}
 
+			// The space the element is in: its own ancestor, or, for an edited copy (which has no
+			// parent), the space of the stored workflow it copies.
 			WorkflowElement element = workflowElement;
+			Workflow storedWorkflow = null;
 			while (element != null && !(element is WorkflowSpace))
 			{
+				if (element is Workflow && storedWorkflow == null)
+				{
+					TryGetWorkflow(((Workflow)element).Id, out storedWorkflow);
+				}
 				element = element.Parent;
 			}
 
 			if (element != null)
 			{
 				ReloadWorkflowSpace(element.PropertyBag.Get<Guid>("Id"), action == WorkflowElementChangeAction.Delete && ReferenceEquals(element, workflowElement));
+			}
+			else if (storedWorkflow != null && storedWorkflow.Space != null)
+			{
+				ReloadWorkflowSpace(storedWorkflow.Space.Id, false);
+			}
+			else
+			{
+				// A copy of an element inside a workflow names no workflow: everything is read again.
+				Load();
 			}
 		}
 

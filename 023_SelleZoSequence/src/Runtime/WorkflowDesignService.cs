@@ -405,14 +405,18 @@ namespace SelleZo.Sequence.Runtime
 		/// Copies of the stored children, so edits never touch the definitions being run. An
 		/// element stored by this very edit has no stored counterpart yet and starts empty.
 		/// </summary>
-		static void CloneChildren<T>(IEnumerable<T> stored, ICollection<T> items) where T : WorkflowElement
+		static void CloneChildren<T>(WorkflowElement owner, IEnumerable<T> stored, ICollection<T> items) where T : WorkflowElement
 		{
 			if (stored == null)
 				return;
 
 			foreach (T item in stored)
 			{
-				items.Add((T)item.Clone(false));
+				// Each copy is stored on its own and is edited in its owner's edit context.
+				T copy = (T)item.Clone(false);
+				copy.SetAsOwner();
+				copy.AttachContext(owner.Context);
+				items.Add(copy);
 			}
 		}
 
@@ -420,7 +424,7 @@ namespace SelleZo.Sequence.Runtime
 		{
 			WorkflowSpace stored;
 			if (DefinitionService.TryGetWorkflowSpace(workflowSpace.Id, out stored))
-				CloneChildren(stored.Workflows, items);
+				CloneChildren(workflowSpace, stored.Workflows, items);
 		}
 
 		Workflow StoredWorkflow(Workflow workflow)
@@ -433,21 +437,21 @@ namespace SelleZo.Sequence.Runtime
 		{
 			Workflow stored = StoredWorkflow(workflow);
 			if (stored != null)
-				CloneChildren(stored.Activities, items);
+				CloneChildren(workflow, stored.Activities, items);
 		}
 
 		void IWorkflowDefinitionLoadService.LoadLinks(Workflow workflow, ICollection<Link> items)
 		{
 			Workflow stored = StoredWorkflow(workflow);
 			if (stored != null)
-				CloneChildren(stored.Links, items);
+				CloneChildren(workflow, stored.Links, items);
 		}
 
 		void IWorkflowDefinitionLoadService.LoadForms(Workflow workflow, ICollection<Form> items)
 		{
 			Workflow stored = StoredWorkflow(workflow);
 			if (stored != null)
-				CloneChildren(stored.Forms, items);
+				CloneChildren(workflow, stored.Forms, items);
 		}
 
 		void IWorkflowDefinitionLoadService.LoadFormFields(Form form, ICollection<FormField> items)
@@ -457,7 +461,7 @@ namespace SelleZo.Sequence.Runtime
 				IFormDefinitionService forms = GetService<IFormDefinitionService>();
 				StandaloneForm storedStandalone;
 				if (forms != null && forms.TryGetForm(form.Id, form.GetType(), out storedStandalone))
-					CloneChildren(storedStandalone.Fields, items);
+					CloneChildren(form, storedStandalone.Fields, items);
 				return;
 			}
 
@@ -467,14 +471,14 @@ namespace SelleZo.Sequence.Runtime
 
 			Form storedForm = stored.Forms.FirstOrDefault(f => f.Id == form.Id);
 			if (storedForm != null)
-				CloneChildren(storedForm.Fields, items);
+				CloneChildren(form, storedForm.Fields, items);
 		}
 
 		void IWorkflowDefinitionLoadService.LoadWorkflowDiagrams(Workflow workflow, ICollection<WorkflowDiagram> items)
 		{
 			Workflow stored = StoredWorkflow(workflow);
 			if (stored != null)
-				CloneChildren(stored.Diagrams, items);
+				CloneChildren(workflow, stored.Diagrams, items);
 		}
 
 		void IWorkflowDefinitionLoadService.LoadWorkflowDiagramElements(WorkflowDiagram workflowDiagram, ICollection<WorkflowDiagramElement> items)
@@ -485,7 +489,7 @@ namespace SelleZo.Sequence.Runtime
 
 			WorkflowDiagram storedDiagram = stored.Diagrams.FirstOrDefault(d => d.Id == workflowDiagram.Id);
 			if (storedDiagram != null)
-				CloneChildren(storedDiagram.Elements, items);
+				CloneChildren(workflowDiagram, storedDiagram.Elements, items);
 		}
 
 		#endregion
