@@ -45,7 +45,7 @@ namespace SelleZo.Tests
 		{
 			public const string TypeId = "{5B1E4F0C-2D7A-4C36-9E1B-8A0F3C6D2E71}";
 
-			protected override void Execute(ActivityExecutionContext ctx)
+			protected internal override void Execute(ActivityExecutionContext ctx)
 			{
 				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
 			}
