@@ -2,6 +2,7 @@ using Microsoft.IdentityModel.Tokens;
 using System;
 using System.Collections.Generic;
 using System.IdentityModel.Metadata;
+using X509RawDataKeyIdentifierClause = System.IdentityModel.Tokens.X509RawDataKeyIdentifierClause;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel.Security;
