@@ -1,6 +1,6 @@
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling.Commands;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Messages.AuthorizationCodeFlow;
-using SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages.SignInResponseStage;
+using static SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages.SignInResponseStage;
 using System;
 using System.IdentityModel.Services;
 using System.Security.Claims;

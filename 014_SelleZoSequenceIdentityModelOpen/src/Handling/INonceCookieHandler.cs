@@ -2,7 +2,7 @@ using SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Infrastructure;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Messages.AuthorizationCodeFlow;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages;
-using SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages.SignInResponseStage;
+using static SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages.SignInResponseStage;
 
 namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling
 {

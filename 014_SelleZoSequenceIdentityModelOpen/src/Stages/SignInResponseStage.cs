@@ -12,7 +12,7 @@ using System.IdentityModel.Tokens.Jwt;
 using SelleZo.Sequence.IdentityModel.Tokens.SigningKeys;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Infrastructure;
 using System.IdentityModel.Services;
-using SelleZo.Sequence.IdentityModel.OpenIdConnect.Datamodel;
+//using SelleZo.Sequence.IdentityModel.OpenIdConnect.Datamodel; (no part holds this namespace, and nothing here uses it)
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling.Commands;
 using SelleZo.Sequence.Diagnostics;
 
@@ -91,7 +91,7 @@ namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages
             // id_token's claims, algorithm and validation parameters. Only the last step reports
             // Success; every earlier step returns None, so a pipeline that stops early never
             // reaches Success.
-            ErrorStateAndContext errorStateAndContext = ErrorStateAndContext.MakeUnerredState(context)
+            var errorStateAndContext = ErrorStateAndContext.MakeUnerredState(context)
 
 
                 .Process<AuthenticationContext>(ParseAuthenticationResponse)

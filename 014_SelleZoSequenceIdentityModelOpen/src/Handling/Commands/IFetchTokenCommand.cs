@@ -1,7 +1,7 @@
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Configuration;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Messages.AuthorizationCodeFlow;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages;
-using SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages.SignInResponseStage;
+using static SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages.SignInResponseStage;
 
 namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling.Commands
 {

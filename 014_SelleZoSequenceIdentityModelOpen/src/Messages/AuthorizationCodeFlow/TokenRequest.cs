@@ -4,7 +4,7 @@ using SelleZo.Sequence.IdentityModel.OpenIdConnect.Messages;
 
 namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Messages.AuthorizationCodeFlow
 {
-	class TokenRequest : IOutgoingMessage
+	class TokenRequest
 	{
 		[OutputAlias( "grant_type" )]
 		internal string GrantType { get; set; }
