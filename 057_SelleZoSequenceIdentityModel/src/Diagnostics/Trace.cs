@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.IdentityModel.Diagnostics
     using System.Security.Cryptography.X509Certificates;
     using SelleZo.Sequence.IdentityModel.Commands;
     using global::ComponentSpace.SAML2.Assertions;
+    using AudienceRestriction = global::ComponentSpace.SAML2.Assertions.AudienceRestriction;
     using SelleZo.Sequence.Diagnostics;
     using System.Text;
     using System.Security.Claims;

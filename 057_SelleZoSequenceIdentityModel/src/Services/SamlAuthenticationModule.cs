@@ -13,6 +13,7 @@ namespace SelleZo.Sequence.IdentityModel.Services
     using SelleZo.Sequence.IdentityModel.Diagnostics;
 
     using Trace = SelleZo.Sequence.IdentityModel.Diagnostics.Trace;
+    using HttpContextWrapper = System.Web.HttpContextWrapper;
     using SelleZo.Sequence.Diagnostics;
 
     /// <summary>
