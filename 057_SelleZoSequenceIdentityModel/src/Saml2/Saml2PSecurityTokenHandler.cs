@@ -5,40 +5,84 @@ namespace SelleZo.Sequence.IdentityModel.Saml2
     using System.IdentityModel.Tokens;
     using System.Security.Claims;
     using System.Security.Cryptography.X509Certificates;
+    using System.Xml;
 
     /// <summary>
-    /// Reads the assertions of a SAML 2.0 protocol (samlp) response as tokens and makes claims of them.
-    /// The assertion consumer checks the response's signatures against the partner's certificates
-    /// before this handler reads it, so the signing key here is the certificate the assertion embeds;
-    /// the issuer name is the one the assertion states, and the audiences allowed are the federation
-    /// configuration's. (No part holds this type; written from its caller, the assertion consumer.)
+    /// Reads the assertions of a SAML 2.0 protocol (samlp) response as tokens and makes claims of them,
+    /// through the framework's SAML 2.0 token handler. The assertion consumer checks the response's
+    /// signatures against the partner's certificates before this handler reads it, so the signing key
+    /// here is the certificate the assertion embeds; the issuer name is the one the assertion states,
+    /// and the audiences allowed are the federation configuration's. The framework's handler is reached
+    /// only when this one is first used, so a runtime without it (Mono) fails at that point and not
+    /// before. (No part holds this type; written from its caller, the assertion consumer.)
     /// </summary>
-    internal class Saml2PSecurityTokenHandler : Saml2SecurityTokenHandler
+    internal class Saml2PSecurityTokenHandler
     {
-        public Saml2PSecurityTokenHandler()
+        // Held as an object, so that loading this class does not load the framework's handler.
+        private object handler;
+
+        private Handler Inner
         {
-            Configuration = new SecurityTokenHandlerConfiguration
+            get { return (Handler)(handler ?? (handler = new Handler())); }
+        }
+
+        public SamlSecurityTokenRequirement SamlSecurityTokenRequirement
+        {
+            get { return Inner.SamlSecurityTokenRequirement; }
+        }
+
+        public bool CanReadToken(XmlReader reader)
+        {
+            return Inner.CanReadToken(reader);
+        }
+
+        public SecurityToken ReadToken(XmlReader reader)
+        {
+            return Inner.ReadToken(reader);
+        }
+
+        public void DetectReplayedToken(SecurityToken token)
+        {
+            Inner.DetectReplayedTokenOf(token);
+        }
+
+        public void ValidateConditions(Saml2Conditions conditions, bool enforceAudienceRestriction)
+        {
+            Inner.ValidateConditionsOf(conditions, enforceAudienceRestriction);
+        }
+
+        public ClaimsIdentity CreateClaims(Saml2SecurityToken samlToken)
+        {
+            return Inner.CreateClaimsOf(samlToken);
+        }
+
+        private sealed class Handler : Saml2SecurityTokenHandler
+        {
+            public Handler()
             {
-                IssuerNameRegistry = new ReturnRequestedIssuerNameRegistry(),
-                IssuerTokenResolver = new EmbeddedCertificateTokenResolver(),
-                CertificateValidator = X509CertificateValidator.None,
-                AudienceRestriction = FederatedAuthentication.FederationConfiguration.IdentityConfiguration.AudienceRestriction
-            };
-        }
+                Configuration = new SecurityTokenHandlerConfiguration
+                {
+                    IssuerNameRegistry = new ReturnRequestedIssuerNameRegistry(),
+                    IssuerTokenResolver = new EmbeddedCertificateTokenResolver(),
+                    CertificateValidator = X509CertificateValidator.None,
+                    AudienceRestriction = FederatedAuthentication.FederationConfiguration.IdentityConfiguration.AudienceRestriction
+                };
+            }
 
-        public new void DetectReplayedToken(SecurityToken token)
-        {
-            base.DetectReplayedToken(token);
-        }
+            public void DetectReplayedTokenOf(SecurityToken token)
+            {
+                DetectReplayedToken(token);
+            }
 
-        public new void ValidateConditions(Saml2Conditions conditions, bool enforceAudienceRestriction)
-        {
-            base.ValidateConditions(conditions, enforceAudienceRestriction);
-        }
+            public void ValidateConditionsOf(Saml2Conditions conditions, bool enforceAudienceRestriction)
+            {
+                ValidateConditions(conditions, enforceAudienceRestriction);
+            }
 
-        public new ClaimsIdentity CreateClaims(Saml2SecurityToken samlToken)
-        {
-            return base.CreateClaims(samlToken);
+            public ClaimsIdentity CreateClaimsOf(Saml2SecurityToken samlToken)
+            {
+                return CreateClaims(samlToken);
+            }
         }
 
         /// <summary>
