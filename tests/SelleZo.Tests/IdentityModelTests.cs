@@ -214,6 +214,37 @@ namespace SelleZo.Tests
 			}
 		}
 
+		// ---- 014: OpenID Connect sign-in ----
+
+		[Fact]
+		public void SignInInitiationRedirectsToTheAuthorityWithStateAndANonceCookie()
+		{
+			using (var site = new IdentitySite("SelleZo.Sequence.IdentityModel.Services.OpenIdConnectAuthenticationHttpModule, SelleZo.Sequence.IdentityModel.OpenIdConnect",
+				"openIdConnect", "SelleZo.Sequence.IdentityModel.OpenIdConnect.Configuration.OpenIdConnectConfigurationSection, SelleZo.Sequence.IdentityModel.OpenIdConnect",
+				"<openIdConnect discoveryKind=\"JsonWebKeySet\" discoveryUri=\"http://127.0.0.1/keys\" authority=\"https://127.0.0.1/authorize\""
+				+ " tokenEndpoint=\"https://127.0.0.1/token\" logoutEndpoint=\"https://127.0.0.1/logout\" validIssuer=\"https://127.0.0.1\""
+				+ " tokenRequestAuthorizationMethod=\"client_secret_post\" clientId=\"sequence\" clientSecret=\"secret\" authorizationRequestHttpMethod=\"GET\""
+				+ " cookieEncryptionKey=\"0123456789abcdefghijklmn\" cookieEncryptionInitializationVector=\"iv-bytes\" />"))
+			{
+				Exchange response = site.Send("GET", "/oidcServices/SignInInitiation?ReturnUrl=%2FDefault.aspx", null);
+
+				Assert.Equal(302, response.Status);
+				string location = response.ResponseHeaders.First(h => h.Key == "Location").Value;
+				Assert.StartsWith("https://127.0.0.1/authorize?", location);
+				var query = HttpUtility.ParseQueryString(new Uri(location).Query);
+				Assert.Equal("sequence", query["client_id"]);
+				Assert.Equal("code", query["response_type"]);
+				Assert.Equal("http://127.0.0.1/oidcServices/signinresponse", query["redirect_uri"]);
+				Assert.Equal("/Default.aspx", Encoding.Unicode.GetString(Convert.FromBase64String(query["state"])));
+
+				// The nonce and state are kept in a cookie named after the nonce, to be checked on the way back.
+				string cookieName;
+				using (var sha256 = SHA256.Create())
+					cookieName = "OpenIdConnect.nonce." + HttpUtility.UrlEncode(Convert.ToBase64String(sha256.ComputeHash(Encoding.UTF8.GetBytes(query["nonce"]))));
+				Assert.Contains(response.ResponseHeaders, h => h.Key == "Set-Cookie" && h.Value.StartsWith(cookieName + "="));
+			}
+		}
+
 		// ---- 057: SAML sign-in ----
 
 		static XmlDocument SamlResponse(string nameId)
