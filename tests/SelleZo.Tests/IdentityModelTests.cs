@@ -210,6 +210,9 @@ namespace SelleZo.Tests
 
 				// Same key id, another key: the cached key doesn't verify it.
 				Assert.Throws<SecurityTokenInvalidSignatureException>(() => handler.ValidateToken(Jwt(otherKey, "idp-1"), parameters, out validated));
+
+				// An unknown key id soon after a fetch is refused without fetching the keys again (the throttle).
+				Assert.ThrowsAny<SecurityTokenException>(() => handler.ValidateToken(Jwt(otherKey, "idp-2"), parameters, out validated));
 				Assert.Equal(1, keySet.Requests);
 			}
 		}
