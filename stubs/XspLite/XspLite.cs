@@ -50,7 +50,7 @@ sealed class ExchangeWorkerRequest : SimpleWorkerRequest
     public override string GetHttpVerbName() { return exchange.Verb; }
     public override string GetHttpVersion() { return exchange.Protocol; }
     public override string GetRawUrl() { return exchange.RawUrl; }
-    // The file path runs to the end of the first segment with an extension (the rest is path info),
+    // The file path runs to the end of the last segment with an extension (the rest is path info),
     // or over the whole path when none has one; SimpleWorkerRequest cuts it at the first slash.
     public override string GetFilePath() { int end = PathInfoStart(exchange.Path); return end < 0 ? exchange.Path : exchange.Path.Substring(0, end); }
     public override string GetPathInfo() { int end = PathInfoStart(exchange.Path); return end < 0 ? "" : exchange.Path.Substring(end); }
