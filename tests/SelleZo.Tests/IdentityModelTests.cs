@@ -283,23 +283,36 @@ namespace SelleZo.Tests
 			assertion.InsertAfter(response.ImportNode(signedXml.GetXml(), true), assertion.FirstChild);
 		}
 
+		/// <summary>
+		/// A site whose SAML module has the identity provider's certificate as the partner's and, as the
+		/// service provider's own, the same key pair (a file with its private key).
+		/// </summary>
+		static IdentitySite SamlSite(string folder, X509Certificate2 certificate)
+		{
+			string certificateFile = Path.Combine(folder, "idp.cer");
+			File.WriteAllBytes(certificateFile, certificate.Export(X509ContentType.Cert));
+			string keyFile = Path.Combine(folder, "sp.pfx");
+			File.WriteAllBytes(keyFile, Convert.FromBase64String(IdentityProviderPfx));
+
+			return new IdentitySite("SelleZo.Sequence.IdentityModel.Services.SamlAuthenticationModule, SelleZo.Sequence.IdentityModel.Saml2",
+				"saml", "SelleZo.Sequence.IdentityModel.Configuration.SamlConfigurationSection, SelleZo.Sequence.IdentityModel.Saml2",
+				"<saml enabled=\"true\" modulePath=\"/AuthServices\" samlCommandFactoryType=\"SelleZo.Sequence.IdentityModel.Commands.CommandFactory, SelleZo.Sequence.IdentityModel.Saml2\">"
+				+ "<serviceProvider name=\"http://127.0.0.1/sp\" localCertificateFile=\"" + keyFile + "\" localCertificatePassword=\"test\" />"
+				+ "<partnerIdentityProviders><add name=\"https://idp.test\" localCertificateFile=\"" + keyFile + "\" partnerCertificateFile=\"" + certificateFile + "\""
+				+ " singleSignOnServiceUrl=\"https://idp.test/sso\" singleSignOnServiceBinding=\"urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST\" signAuthnRequest=\"true\" wantAssertionSigned=\"true\""
+				// Mono gives a TimeSpan setting declared by attribute no default (null): these two are given.
+				+ " logoutRequestLifeTime=\"00:03:00\" clockSkew=\"00:00:00\" /></partnerIdentityProviders>"
+				+ "</saml>");
+		}
+
 		[Fact]
 		public void AssertionConsumerChecksTheAssertionSignatureAndRefusesAnAlteredAssertion()
 		{
 			X509Certificate2 certificate = IdentityProviderCertificate();
 			string folder = Path.Combine(Path.GetTempPath(), "sz-idp-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
-			string certificateFile = Path.Combine(folder, "idp.cer");
-			File.WriteAllBytes(certificateFile, certificate.Export(X509ContentType.Cert));
 
-			using (var site = new IdentitySite("SelleZo.Sequence.IdentityModel.Services.SamlAuthenticationModule, SelleZo.Sequence.IdentityModel.Saml2",
-				"saml", "SelleZo.Sequence.IdentityModel.Configuration.SamlConfigurationSection, SelleZo.Sequence.IdentityModel.Saml2",
-				"<saml enabled=\"true\" modulePath=\"/AuthServices\" samlCommandFactoryType=\"SelleZo.Sequence.IdentityModel.Commands.CommandFactory, SelleZo.Sequence.IdentityModel.Saml2\">"
-				+ "<serviceProvider name=\"http://127.0.0.1/sp\" localCertificateFile=\"" + certificateFile + "\" />"
-				+ "<partnerIdentityProviders><add name=\"https://idp.test\" localCertificateFile=\"" + certificateFile + "\" partnerCertificateFile=\"" + certificateFile + "\" wantAssertionSigned=\"true\""
-				// Mono gives a TimeSpan setting declared by attribute no default (null): these two are given.
-				+ " logoutRequestLifeTime=\"00:03:00\" clockSkew=\"00:00:00\" /></partnerIdentityProviders>"
-				+ "</saml>"))
+			using (var site = SamlSite(folder, certificate))
 			{
 				XmlDocument signed = SamlResponse("alice");
 				SignAssertion(signed, certificate);
@@ -317,6 +330,38 @@ namespace SelleZo.Tests
 				// token classes make: Mono has none of them, so the request ends there.
 				Assert.DoesNotContain("failed to verify", IdentitySite.Body(accepted));
 				Assert.Contains("System.IdentityModel.Tokens.Saml2SecurityToken", IdentitySite.Body(accepted));
+			}
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void SignInPostsASignedAuthenticationRequestToTheIdentityProvider()
+		{
+			X509Certificate2 certificate = IdentityProviderCertificate();
+			string folder = Path.Combine(Path.GetTempPath(), "sz-idp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+
+			using (var site = SamlSite(folder, certificate))
+			{
+				Exchange response = site.Send("GET", "/AuthServices/SignIn?ReturnUrl=%2FDefault.aspx", null);
+
+				Assert.Equal(200, response.Status);
+				var form = new XmlDocument();
+				form.LoadXml(IdentitySite.Body(response).Replace("<!DOCTYPE html>", ""));
+				Assert.Equal("https://idp.test/sso?binding=urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST", ((XmlElement)form.GetElementsByTagName("form")[0]).GetAttribute("action"));
+				var fields = form.GetElementsByTagName("input").Cast<XmlElement>().ToDictionary(input => input.GetAttribute("name"), input => input.GetAttribute("value"));
+				Assert.Equal("http://127.0.0.1/Default.aspx", fields["RelayState"]);
+
+				var request = new XmlDocument { PreserveWhitespace = true };
+				request.LoadXml(Encoding.UTF8.GetString(Convert.FromBase64String(fields["SAMLRequest"])));
+				Assert.Equal("AuthnRequest", request.DocumentElement.LocalName);
+				Assert.Equal("http://127.0.0.1/AuthServices/Acs?binding=urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST", request.DocumentElement.GetAttribute("AssertionConsumerServiceURL"));
+				Assert.Equal("http://127.0.0.1/sp", request.GetElementsByTagName("Issuer", Saml)[0].InnerText);
+
+				// Signed with the service provider's key.
+				var signedXml = new SignedXml(request.DocumentElement);
+				signedXml.LoadXml((XmlElement)request.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
+				Assert.True(signedXml.CheckSignature(certificate, true));
 			}
 			Directory.Delete(folder, true);
 		}

@@ -21,20 +21,32 @@ namespace SelleZo.Sequence.IdentityModel.Commands
         /// </summary>
         internal static void SignInOrOutSessionAuthenticationModule(this CommandResult commandResult)
         {
+            // The session module's work sits in methods of its own, so that a result that does neither
+            // needs none of it (Mono has no System.IdentityModel.Services).
             if (commandResult.Principal != null)
             {
-                var sessionToken = commandResult.SessionNotOnOrAfter.HasValue
-                    ? new SessionSecurityToken(commandResult.Principal, null, DateTime.UtcNow, commandResult.SessionNotOnOrAfter.Value)
-                    : new SessionSecurityToken(commandResult.Principal);
-
-                DiagnosticUtility.Host.TraceSessionSecurityToken(sessionToken);
-                SessionAuthenticationModule().AuthenticateSessionSecurityToken(sessionToken, true);
+                SignIn(commandResult);
             }
             else if (commandResult.TerminateLocalSession)
             {
-                DiagnosticUtility.Host.TraceDeleteSessionCookie();
-                SessionAuthenticationModule().DeleteSessionTokenCookie();
+                SignOut();
             }
+        }
+
+        private static void SignIn(CommandResult commandResult)
+        {
+            var sessionToken = commandResult.SessionNotOnOrAfter.HasValue
+                ? new SessionSecurityToken(commandResult.Principal, null, DateTime.UtcNow, commandResult.SessionNotOnOrAfter.Value)
+                : new SessionSecurityToken(commandResult.Principal);
+
+            DiagnosticUtility.Host.TraceSessionSecurityToken(sessionToken);
+            SessionAuthenticationModule().AuthenticateSessionSecurityToken(sessionToken, true);
+        }
+
+        private static void SignOut()
+        {
+            DiagnosticUtility.Host.TraceDeleteSessionCookie();
+            SessionAuthenticationModule().DeleteSessionTokenCookie();
         }
 
         /// <summary>
