@@ -52,8 +52,6 @@ namespace SelleZo.Tests
 			gateway = (Gateway)ApplicationHost.CreateApplicationHost(typeof(Gateway), "/", site);
 		}
 
-		public string Folder { get { return site; } }
-
 		public Exchange Send(string verb, string pathAndQuery, string form)
 		{
 			int query = pathAndQuery.IndexOf('?');
