@@ -41,7 +41,10 @@ namespace SelleZo.Tests
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
 				+ "<section name=\"web\" type=\"SelleZo.Sequence.Web.Configuration.WebConfigurationSection, SelleZo.Sequence.Web\" />"
 				+ "</sectionGroup></configSections><sequence.engine>"
-				+ "<services><add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(WebRuntimeProbe.NamedUserProvider).AssemblyQualifiedName + "\" /></services>"
+				+ "<services><add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(WebRuntimeProbe.NamedUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" /><add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" /><add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" /></services>"
 				+ "<authentication enabled=\"true\" />"
 				+ "<web><security><xsrfProtection enabled=\"true\" /></security></web>"
 				+ "</sequence.engine></configuration>");
@@ -114,7 +117,7 @@ namespace SelleZo.Tests
 		public string StartEngine()
 		{
 			var engine = WorkflowEngineHttpModule.Engine;
-			return engine.IsStarted + " " + (engine.GetService<IAuthenticationService>() is AuthenticationService) + " " + ReferenceEquals(engine, WorkflowEngineHttpModule.Engine);
+			return engine.IsStarted + " " + (engine.GetService<IAuthenticationService>() is AuthenticationService && engine.GetService<SelleZo.Sequence.Runtime.IWorkflowExecutionService>() != null && engine.GetService<SelleZo.Sequence.Runtime.IObsService>() != null) + " " + ReferenceEquals(engine, WorkflowEngineHttpModule.Engine);
 		}
 
 		/// <summary>
