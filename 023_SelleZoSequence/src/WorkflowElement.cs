@@ -443,6 +443,27 @@ namespace SelleZo.Sequence
             }
         }
 
+        /// <summary>
+        /// Places an element that stands in for one of this element's children (the clone an edit
+        /// context edits, under the child's local id) under this element, so that it resolves what
+        /// the child resolves through its parents.
+        /// </summary>
+        internal void RegisterWorkflowElement(WorkflowElement item, string localId)
+        {
+            item.SetParent(this);
+        }
+
+        /// <summary>
+        /// Takes a stand-in placed by RegisterWorkflowElement back out from under this element.
+        /// </summary>
+        internal void UnregisterWorkflowElement(WorkflowElement item)
+        {
+            if (ReferenceEquals(item.parent, this))
+            {
+                item.SetParent(null);
+            }
+        }
+
         internal void FixUpParentChildRelationship()
         {
             foreach (string name in new List<string>(propertyBag.PropertyGetters))

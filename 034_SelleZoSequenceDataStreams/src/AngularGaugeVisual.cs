@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.DataStreams.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.DataStreams.ComponentModel.RsCategoryAttribute;
 using SelleZo.Sequence.DataStreams.Runtime;
 
 namespace SelleZo.Sequence.DataStreams

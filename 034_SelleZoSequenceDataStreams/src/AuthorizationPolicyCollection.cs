@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.DataStreams
 		/// </summary>
 		protected override ICollection<AuthorizationPolicy> CreateItemsCollection()
 		{
-			return new AuthorizationPolicyCollectionInternal(Owner);
+			return new AuthorizationPolicyCollectionInternal((DataStream)Owner);
 		}
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.DataStreams
 		protected override ICollection<AuthorizationPolicy> LoadPersistedItems()
 		{
 			ICollection<AuthorizationPolicy> items = CreateItemsCollection();
-			Owner.Context.Provider.GetService<IDataStreamDefinitionLoadService>().LoadAuthorizationPolicies(Owner, items);
+			Owner.Context.Provider.GetService<IDataStreamDefinitionLoadService>().LoadAuthorizationPolicies((DataStream)Owner, items);
 			return items;
 		}
 

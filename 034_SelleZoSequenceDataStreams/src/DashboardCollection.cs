@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.DataStreams
 
 		protected override ICollection<Dashboard> CreateItemsCollection()
 		{
-			return new DashboardCollectionInternal(Owner);
+			return new DashboardCollectionInternal((DataStream)Owner);
 		}
 
 		/// <summary>
@@ -61,7 +61,7 @@ namespace SelleZo.Sequence.DataStreams
 		protected override ICollection<Dashboard> LoadPersistedItems()
 		{
 			ICollection<Dashboard> items = CreateItemsCollection();
-			Owner.Context.Provider.GetService<IDataStreamDefinitionLoadService>().LoadDashboards(Owner, items);
+			Owner.Context.Provider.GetService<IDataStreamDefinitionLoadService>().LoadDashboards((DataStream)Owner, items);
 			return items;
 		}
 

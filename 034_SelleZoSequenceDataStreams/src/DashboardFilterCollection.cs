@@ -39,13 +39,13 @@ namespace SelleZo.Sequence.DataStreams
 
 		protected override ICollection<DashboardFilter> CreateItemsCollection()
 		{
-			return new FilterCollectionInternal(Owner);
+			return new FilterCollectionInternal((DataStream)Owner);
 		}
 
 		protected override ICollection<DashboardFilter> LoadPersistedItems()
 		{
 			ICollection<DashboardFilter> items = CreateItemsCollection();
-			Owner.Context.Provider.GetService<IDataStreamDefinitionLoadService>().LoadDashboardFilters(Owner, items);
+			Owner.Context.Provider.GetService<IDataStreamDefinitionLoadService>().LoadDashboardFilters((DataStream)Owner, items);
 			return items;
 		}
 

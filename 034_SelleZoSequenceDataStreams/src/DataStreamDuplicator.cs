@@ -96,7 +96,7 @@ namespace SelleZo.Sequence.DataStreams
                 pb.Key = null;
             }
 
-            foreach (WorkflowElement child in WfUtil.EnumerateChildWorkflowElements(workflowElement, true))
+            foreach (WorkflowElement child in WfUtil.EnumerateChildWorkflowElements(workflowElement, true, false))
             {
                 FixCloneId(child);
             }
@@ -104,7 +104,7 @@ namespace SelleZo.Sequence.DataStreams
 
         private void FixCloneIdReferences(WorkflowElement workflowElement)
         {
-            foreach (WorkflowElement child in WfUtil.EnumerateChildWorkflowElements(workflowElement, true))
+            foreach (WorkflowElement child in WfUtil.EnumerateChildWorkflowElements(workflowElement, true, false))
             {
                 // A reference is redirected, but its own children are not searched further.
                 if (child is IDataStreamElementReference)

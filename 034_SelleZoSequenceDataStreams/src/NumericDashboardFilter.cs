@@ -15,6 +15,6 @@ namespace SelleZo.Sequence.DataStreams
         [Editor("SelleZo.Sequence.DataStreams.Design.Web.Filters.NumericFilterNumberTypeWebUITypeEditor, SelleZo.Sequence.DataStreams.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1",
             typeof(IWebUITypeEditor))]
         [Required]
-        public EntityTypeKind NumericType { get { return Get<EntityTypeKind>("NumericType", EntityTypeKind.Int); } set { Set<EntityTypeKind>("NumericType", value); } }
+        public EntityTypeKind NumericType { get { return Get<EntityTypeKind>("NumericType", EntityTypeKind.Int32); } set { Set<EntityTypeKind>("NumericType", value); } }
     }
 }

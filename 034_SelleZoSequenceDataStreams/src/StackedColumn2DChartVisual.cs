@@ -2,6 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.DataStreams.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.DataStreams.ComponentModel.RsCategoryAttribute;
 using SelleZo.Sequence.DataStreams.Runtime;
 using SelleZo.Sequence.Extensions;
 

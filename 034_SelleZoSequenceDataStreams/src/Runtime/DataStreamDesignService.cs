@@ -119,7 +119,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
         public DataStreamEditContext RequestEditContext(DataStreamElement dataStreamElement)
         {
-            return CreateEditContext(dataStreamElement, WorkflowElementChangeAction.Update);
+            return CreateEditContext(dataStreamElement, WorkflowElementChangeAction.Modify);
         }
 
         public void SubmitChanges(DataStreamEditContext context, WorkflowEditContextSubmitOptions option, int secondsTimeout)
@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             context.SaveChanges(provider, secondsTimeout);
         }
 
-        protected override void OnStarted()
+        protected internal override void OnStarted()
         {
             base.OnStarted();
 
@@ -138,7 +138,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             defLoadService = (IDataStreamDefinitionLoadService)definitionService;
         }
 
-        protected override void OnStopped()
+        protected internal override void OnStopped()
         {
             base.OnStopped();
         }
@@ -184,11 +184,11 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 parent.RegisterWorkflowElement(rootDataStreamElement, dataStreamElement.LocalId);
             }
 
-            context.ContextDisposed += new EventHandler(OnWorkflowEditContextDisposed);
+            context.ContextDisposing += new EventHandler(OnWorkflowEditContextDisposed);
 
             // Only Update contexts notify on save. Every context also runs the same registration
             // when disposed.
-            if (action == WorkflowElementChangeAction.Update)
+            if (action == WorkflowElementChangeAction.Modify)
             {
                 context.ContextSaved += new EventHandler<EventArgs>(OnDataStreamEditContextSaved);
             }

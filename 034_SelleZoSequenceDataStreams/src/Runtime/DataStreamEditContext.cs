@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
     public void SubmitChanges()
     {
-      SubmitChanges(WorkflowEditContextSubmitOptions.Default);
+      SubmitChanges(WorkflowEditContextSubmitOptions.All);
     }
 
     public void SubmitChanges(WorkflowEditContextSubmitOptions options)

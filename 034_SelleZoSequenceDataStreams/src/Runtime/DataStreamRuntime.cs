@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             return this.dataStreamCache.TryGetValue(dataStreamId, out dataStream);
         }
 
-        protected override void OnStarted()
+        protected internal override void OnStarted()
         {
             base.OnStarted();
             // Only a start without an intervening stop is rejected, because OnStopped clears the
@@ -133,7 +133,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
         }
 
-        protected override void OnStopped()
+        protected internal override void OnStopped()
         {
             // The cache is kept here, and the next start replaces it with a freshly loaded one.
             base.OnStopped();
@@ -266,7 +266,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     return;
                 }
             }
-            else if (action == WorkflowElementChangeAction.Update)
+            else if (action == WorkflowElementChangeAction.Modify)
             {
                 //reload datastream metadata
                 DataStream datastream = null;

@@ -341,7 +341,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 String selectExpression = dataView.Select;
                 if (String.IsNullOrEmpty(selectExpression) == false)
                 {
-                    query = query.Select(declaredQueryType, selectExpression);
+                    query = query.Select(declaredQueryType, selectExpression, null);
                 }
 
                 return query;
@@ -350,7 +350,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             private IQueryable ExecuteGroupByExpression(IQueryable query, EntityQuery declaredQueryType)
             {
                 String groupByExpression = dataView.GroupBy;
-                query = query.GroupBy(declaredQueryType, groupByExpression);
+                query = query.GroupBy(declaredQueryType, groupByExpression, null);
 
                 return query;
             }

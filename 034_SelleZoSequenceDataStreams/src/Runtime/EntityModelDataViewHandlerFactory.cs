@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 	using System.Threading;
 	using System.Collections.Generic;
 	using Utility;
+	using Guard = SelleZo.Sequence.Utility.Guard;
 
 	/// <summary>
 	/// Builds handlers for one entity-model data view. The data source and both parameter

@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             return new GridVisualFormatterContent(this.VisualFormatter, skin, request);
         }
 
-        private class GridVisualFormatterContent : Client.VisualFormatterContent<GridFormatter>
+        private class GridVisualFormatterContent : VisualFormatterContent<GridFormatter>
         {
             private Lazy<string> format;
 

@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     writer.WritePropertyName("format");
                     // Integers use "#" with zero decimals; all other numeric types use the general
                     // "n" format with no decimals setting.
-                    if (DashboardFilter.NumericType == EntityTypeKind.Int)
+                    if (DashboardFilter.NumericType == EntityTypeKind.Int32)
                     {
                         writer.WriteValue("#");
                         writer.WritePropertyName("decimals");

@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
     {
         Lazy<IVisualBinding> visualTemplate;
 
-        public VisualDescriptor(Extensibility.Visual visual, DataStreamDescriptor dataStreamDescriptor)
+        public VisualDescriptor(Visual visual, DataStreamDescriptor dataStreamDescriptor)
         {
             Guard.ArgumentNotNull(nameof(visual), visual);
             Guard.ArgumentNotNull(nameof(dataStreamDescriptor), dataStreamDescriptor);
@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
         internal DataStreamDescriptor DataStreamDescriptor { get; }
 
-        internal Extensibility.Visual Visual { get; }
+        internal Visual Visual { get; }
 
         public IDataStreamElementBinding VisualBinding
         {

@@ -20,6 +20,14 @@ namespace SelleZo.Sequence.Security.AccessControl
             return CheckAccess(action, new ResourceAuthorizationContext(resource, user));
         }
 
+        /// <summary>
+        /// Checks the action for the user the session acts as.
+        /// </summary>
+        public bool CheckAccess(AuthorizedActionQualifiedName action, object resource, AuthenticatedUser user)
+        {
+            return CheckAccess(action, resource, new UserPrincipal(user.CurrentUserInfo));
+        }
+
         public bool CheckAccess(AuthorizedActionQualifiedName action, ResourceAuthorizationContext context)
         {
             DefaultResourceAuthorizationPolicy deciding;

@@ -26,5 +26,15 @@ namespace SelleZo.Sequence.Security.AccessControl
                 return new RoleBinding(role, store);
             }
         }
+
+        /// <summary>
+        /// Removes every role binding of the resource from its store at once, as when the resource
+        /// itself is deleted.
+        /// </summary>
+        public void DeleteAll()
+        {
+            store.DeleteAllRoleAssignments();
+            store.AcceptChanges();
+        }
     }
 }
