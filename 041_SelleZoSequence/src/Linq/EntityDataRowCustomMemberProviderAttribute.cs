@@ -11,7 +11,8 @@ namespace SelleZo.Sequence.Linq
 	[AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, Inherited = true)]
 	internal sealed class EntityDataRowCustomMemberProviderAttribute : CustomMemberProviderAttribute
 	{
-		private static readonly System.Reflection.MethodInfo FieldMethod = typeof(IDataRow).GetMethod("Field", new[] { typeof(string) });
+		// Field(string) beside the generic Field<T>(string): Mono's GetMethod(name, types) finds both and fails as ambiguous.
+		private static readonly System.Reflection.MethodInfo FieldMethod = System.Linq.Enumerable.Single(typeof(IDataRow).GetMethods(), m => m.Name == "Field" && !m.IsGenericMethodDefinition);
 
 		public override Expression GetMember(string memberName, Expression instance, ExpressionParseContext context)
 		{

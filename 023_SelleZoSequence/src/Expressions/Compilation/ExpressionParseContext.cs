@@ -261,7 +261,9 @@ namespace SelleZo.Sequence.Expressions.Compilation
                 {
                     return this.itParameterStack.Peek();
                 }
-                return null;
+                // Outside an aggregate or a loop, the unnamed parameter (a named parameter given the
+                // empty name, such as the row of a query predicate) is 'it'.
+                return this.parameters.FirstOrDefault(p => p.Name == string.Empty);
             }
         }
 

@@ -622,6 +622,13 @@ namespace SelleZo.Sequence.Expressions.Compilation
                 return context.RuntimeExprParameter;
             }
 
+            // "@name" reads the expression's input by name, as rt.Input["name"] does.
+            if (name[0] == '@')
+            {
+                NextToken();
+                return ParseInputReference(name.Substring(1), pos);
+            }
+
             if (name[0] == '$')
             {
                 var parameter = context.Parameters.FirstOrDefault(p => String.Equals(p.Name, name, StringComparison.OrdinalIgnoreCase));
@@ -673,6 +680,23 @@ namespace SelleZo.Sequence.Expressions.Compilation
                 return ParseMemberAccess(null, context.ItParameter);
 
             throw ParseError(pos, ExprRs.UnknownIdentifier, name);
+        }
+
+        /// <summary>
+        /// The input value of the given name, read through the indexer of the input's own type, so
+        /// that a normalizer on that indexer can bind the value when the expression is parsed.
+        /// </summary>
+        private Expression ParseInputReference(string name, int pos)
+        {
+            Expression input = GetMember(context.RuntimeExprParameter, "Input", pos);
+            object value = context.RuntimeExpr != null ? context.RuntimeExpr.Input : null;
+            PropertyInfo indexer = value == null ? null : value.GetType().GetProperty("Item", new[] { typeof(string) });
+            if (indexer == null)
+                indexer = typeof(IDictionary<string, object>).GetProperty("Item");
+
+            MethodInfo getter = indexer.GetGetMethod(true);
+            Expression e = Expression.Call(Expression.Convert(input, indexer.DeclaringType), getter, Expression.Constant(name));
+            return Normalize(e, getter);
         }
 
         private Expression ParseIif()
@@ -1197,7 +1221,7 @@ namespace SelleZo.Sequence.Expressions.Compilation
                     t = TokenId.StringLiteral;
                     break;
                 default:
-                    if (Char.IsLetter(ch) || ch == '$' || ch == '_')
+                    if (Char.IsLetter(ch) || ch == '$' || ch == '_' || ch == '@')
                     {
                         do { NextChar(); } while (Char.IsLetterOrDigit(ch) || ch == '_');
                         t = TokenId.Identifier;

@@ -1,0 +1,453 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.DataStreams;
+using SelleZo.Sequence.DataStreams.Contracts;
+using SelleZo.Sequence.DataStreams.Data;
+using SelleZo.Sequence.DataStreams.Packaging;
+using SelleZo.Sequence.DataStreams.Runtime;
+using SelleZo.Sequence.DataStreams.Serialization;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// An ASP.NET application domain over a temporary site whose web.config lists the data stream
+	/// runtime and design services, the persistence section with the probe's package store as data
+	/// provider, and the dataStreams section naming the probe's package provider.
+	/// </summary>
+	public sealed class DataStreamsDomain : IDisposable
+	{
+		readonly string site;
+
+		public DataStreamsDomain()
+		{
+			site = Path.Combine(Path.GetTempPath(), "sz-streams-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(site, "bin"));
+			string bin = Path.GetDirectoryName(typeof(DataStreamsProbe).Assembly.Location);
+			foreach (string file in Directory.GetFiles(bin, "*.dll"))
+				File.Copy(file, Path.Combine(site, "bin", Path.GetFileName(file)));
+
+			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"dataStreams\" type=\"SelleZo.Sequence.DataStreams.Configuration.DataStreamConfigurationSection, SelleZo.Sequence.DataStreams\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<services>"
+				+ "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamRuntime, SelleZo.Sequence.DataStreams\" />"
+				+ "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamDesignService, SelleZo.Sequence.DataStreams\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
+				+ "<providers><add type=\"" + typeof(SelleZo.Tests.Persistence.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" /></providers></persistence>"
+				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamsProbe.PackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
+				+ "</sequence.engine></configuration>");
+
+			Probe = (DataStreamsProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(DataStreamsProbe), "/", site);
+		}
+
+		public DataStreamsProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Unload();
+			Directory.Delete(site, true);
+		}
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="DataStreamsDomain"/>. Packages live in memory for the life of the domain,
+	/// standing in for the database that stores them.
+	/// </summary>
+	public sealed class DataStreamsProbe : MarshalByRefObject
+	{
+		const string OrdersModel =
+			"<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\">" +
+			"<EntityContainer Namespace=\"ref:Self\">" +
+			"<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" />" +
+			"<EntityType Name=\"OrderItem\" DataSource=\"Orders\">" +
+			"<EntityProperty Name=\"Id\" DataSourceName=\"fldId\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />" +
+			"<EntityProperty Name=\"Customer\" DataSourceName=\"fldCustomer\" TypeKind=\"String\" />" +
+			"<EntityProperty Name=\"Amount\" DataSourceName=\"fldAmount\" TypeKind=\"Decimal\" />" +
+			"</EntityType>" +
+			"<EntityQuery Name=\"Orders\" ElementType=\"OrderItem\" DataSource=\"Orders\" TypeKind=\"Table\" />" +
+			"</EntityContainer>" +
+			"</EntityModelFragment>";
+
+		/// <summary>
+		/// The test's table: its executor answers every read with the same rows.
+		/// </summary>
+		public sealed class OrdersTable : DataSourceDefinition
+		{
+			public override IDataSourceExecutor GetExecutor()
+			{
+				return (IDataSourceExecutor)new TableExecutor().GetTransparentProxy();
+			}
+		}
+
+		/// <summary>
+		/// The table's executor: answers a read with the rows of the table that pass the filter it is
+		/// sent, in the order it is sent, as the database would.
+		/// </summary>
+		sealed class TableExecutor : RealProxy
+		{
+			public TableExecutor() : base(typeof(IDbTableDataSourceExecutor)) { }
+
+			static DataTable Orders()
+			{
+				var rows = new DataTable();
+				rows.Columns.Add("fldId", typeof(int));
+				rows.Columns.Add("fldCustomer", typeof(string));
+				rows.Columns.Add("fldAmount", typeof(decimal));
+				rows.Rows.Add(7, "ACME", 250m);
+				rows.Rows.Add(8, "Bolt", 40m);
+				rows.Rows.Add(9, "Crane", 120m);
+				return rows;
+			}
+
+			static bool Passes(DataRow row, DbDataSourceExecutionFilterItem item)
+			{
+				int order = Comparer<object>.Default.Compare(row[item.ColumnName], Convert.ChangeType(item.ColumnValue, row.Table.Columns[item.ColumnName].DataType, CultureInfo.InvariantCulture));
+				switch (item.ComparisonOperator)
+				{
+					case DbComparisonOperator.Equals: return order == 0;
+					case DbComparisonOperator.NotEqual: return order != 0;
+					case DbComparisonOperator.Greater: return order > 0;
+					case DbComparisonOperator.GreaterOrEqual: return order >= 0;
+					case DbComparisonOperator.Less: return order < 0;
+					case DbComparisonOperator.LessOrEqual: return order <= 0;
+					default: throw new NotSupportedException(item.ComparisonOperator.ToString());
+				}
+			}
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				var method = (System.Reflection.MethodInfo)call.MethodBase;
+				var parameters = method.GetParameters();
+				var args = call.Args;
+
+				DataTable table = Orders();
+				var filter = args.OfType<DbDataSourceExecutionFilter>().FirstOrDefault();
+				var kept = table.Rows.Cast<DataRow>().Where(r => filter == null || filter.All(item => Passes(r, item))).ToList();
+				var result = table.Clone();
+				foreach (var row in kept)
+					result.ImportRow(row);
+				string orderBy = parameters.Where(p => p.Name == "orderBy").Select(p => (string)args[p.Position]).FirstOrDefault();
+				if (!string.IsNullOrEmpty(orderBy))
+					result = new System.Data.DataView(result, null, orderBy, DataViewRowState.CurrentRows).ToTable();
+
+				if (parameters.Length > 0 && parameters.Last().IsOut)
+					args[args.Length - 1] = result.Rows.Count;
+				object value = method.ReturnType == typeof(int) ? (object)result.Rows.Count : method.ReturnType == typeof(void) ? null : result;
+				return new ReturnMessage(value, args, args.Length, call.LogicalCallContext, call);
+			}
+		}
+
+		sealed class Package : DataStreamPackage
+		{
+			readonly Guid id;
+			readonly string name;
+
+			public Package(Guid id, string name)
+			{
+				this.id = id;
+				this.name = name;
+			}
+
+			public override Guid Id { get { return id; } }
+			public override string Name { get { return name; } }
+			public DataStreamPackagePart Root { get; set; }
+			public override DataStreamPackagePart DataStream { get { return Root; } }
+			public override ICollection<DataStreamPackagePart> Dashboards { get { return Parts(DataStreamPackagePartKind.Dashboard); } }
+			public override ICollection<DataStreamPackagePart> Visuals { get { return Parts(DataStreamPackagePartKind.Visual); } }
+			public override ICollection<DataStreamPackagePart> DataSources { get { return Parts(DataStreamPackagePartKind.DataModel); } }
+			public override IDataStreamPackagePartSerializer Serializer { get { return null; } }
+
+			ICollection<DataStreamPackagePart> Parts(DataStreamPackagePartKind kind)
+			{
+				return PackageStore.PartsOf(id).Where(p => p.Kind == kind).ToList();
+			}
+
+			internal override IDataStreamPackagePart CreatePackagePart<T>()
+			{
+				return new Part(this);
+			}
+		}
+
+		sealed class Part : DataStreamPackagePart
+		{
+			readonly DataStreamPackage package;
+
+			public Part(DataStreamPackage package) { this.package = package; }
+
+			public override DataStreamPackage Package { get { return package; } }
+			public override Guid Id { get; set; }
+			public override string Name { get; set; }
+			public override string ContentType { get; set; }
+			public override DataStreamPackagePartKind Kind { get; set; }
+			internal override string Data { get; set; }
+			public override Stream Open() { return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Data)); }
+		}
+
+		/// <summary>
+		/// The engine's data stream package data provider: packages and their parts, kept in memory.
+		/// </summary>
+		public sealed class PackageStore : IDataStreamPackageDataProvider, IRetryErrorDetectionPolicy
+		{
+			static readonly List<Package> packages = new List<Package>();
+			static readonly List<DataStreamPackagePart> parts = new List<DataStreamPackagePart>();
+
+			internal static IEnumerable<DataStreamPackagePart> PartsOf(Guid dataStreamId)
+			{
+				return parts.Where(p => p.Package.Id == dataStreamId);
+			}
+
+			public void Initialize(NameValueCollection config) { }
+
+			public bool IsTransient(Exception error) { return false; }
+
+			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
+
+			public DataStreamPackage GetDataStreamPackage(Guid dataStreamId)
+			{
+				return packages.Single(p => p.Id == dataStreamId);
+			}
+
+			public ICollection<DataStreamPackage> GetDataStreamsPackages()
+			{
+				return packages.Cast<DataStreamPackage>().ToList();
+			}
+
+			public ICollection<DataStreamPackagePart> GetDataStreamPackageParts(DataStreamPackage package)
+			{
+				return PartsOf(package.Id).ToList();
+			}
+
+			ICollection<IDataStreamPackagePart> IDataStreamPackageDataProvider.GetDataStreamPackageParts(Guid dataStreamId, DataStreamPackagePartKind kind)
+			{
+				return PartsOf(dataStreamId).Where(p => p.Kind == kind).Cast<IDataStreamPackagePart>().ToList();
+			}
+
+			void IDataStreamPackageDataProvider.AddDataStreamPackage(IDataStreamPackage package, IEnumerable<IDataStreamPackagePart> added)
+			{
+				var stored = (Package)package;
+				foreach (DataStreamPackagePart part in added)
+				{
+					if (part.Kind == DataStreamPackagePartKind.DataStream)
+						stored.Root = part;
+					else
+						parts.Add(part);
+				}
+				packages.Add(stored);
+			}
+
+			void IDataStreamPackageDataProvider.UpdateDataStreamPackage(IDataStreamPackage package, IEnumerable<IDataStreamPackagePart> added, IEnumerable<IDataStreamPackagePart> modified, IEnumerable<IDataStreamPackagePart> deleted)
+			{
+				throw new NotSupportedException();
+			}
+
+			void IDataStreamPackageDataProvider.DeleteDataStreamPackage(IDataStreamPackage package)
+			{
+				throw new NotSupportedException();
+			}
+		}
+
+		/// <summary>
+		/// The package provider the dataStreams section names: makes the package a data stream is
+		/// saved in, and reads packages from the store.
+		/// </summary>
+		public sealed class PackageProvider : IDataStreamPackageProvider
+		{
+			readonly PackageStore store = new PackageStore();
+
+			public IEnumerable<DataStreamPackage> GetDataStreamPackages() { return store.GetDataStreamsPackages(); }
+
+			public DataStreamPackage GetDataStreamPackage(string qualifiedName)
+			{
+				return store.GetDataStreamsPackages().SingleOrDefault(p => p.QualifiedName == qualifiedName);
+			}
+
+			public DataStreamPackage GetDataStreamPackage(Guid dataStreamId) { return store.GetDataStreamPackage(dataStreamId); }
+
+			public DataStreamPackage CreateDataStreamPackage(DataStream dataStream) { return new Package(dataStream.Id, dataStream.Name); }
+
+			public void AddDataStreamPackage(DataStreamPackage package) { throw new NotSupportedException(); }
+
+			public void UpdatePackage(DataStreamPackage package) { throw new NotSupportedException(); }
+		}
+
+		sealed class User : IUserInfo
+		{
+			public int UserId { get { return 7; } }
+			public string UserName { get { return "alice"; } }
+			public string Domain { get { return null; } }
+			public string DisplayName { get { return UserName; } }
+			public string FirstName { get { return null; } }
+			public string LastName { get { return null; } }
+			public string Email { get { return null; } }
+			public string DateFormat { get { return null; } }
+			public bool IsActive { get { return true; } }
+			public Guid CalendarId { get { return Guid.Empty; } }
+			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
+			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
+			public bool Ltr { get { return true; } }
+			public bool IsAdministrator { get { return false; } }
+			public bool IsDeveloper { get { return false; } }
+		}
+
+		/// <summary>
+		/// Each call acts within a request of its own, as the web application serves data streams.
+		/// </summary>
+		static void NewRequest()
+		{
+			System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Default.aspx", "", new StringWriter()));
+		}
+
+		static IDisposable SignIn()
+		{
+			var user = new User();
+			return SecurityManager.CreateContext(new AuthenticatedUser(user, user, null));
+		}
+
+		/// <summary>
+		/// Defines a data stream over the test's table (a data view of the orders whose amount is at
+		/// least the request's "min", largest first) and saves it through the design service.
+		/// Returns the ids of the data stream and of its data view.
+		/// </summary>
+		public Guid[] DefineOrdersStream()
+		{
+			NewRequest();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
+			try
+			{
+				using (SignIn())
+				{
+					var model = new DataStreamEntityDataModel();
+					model.DataSources.Add(new OrdersTable { Name = "Orders" });
+					model.EntityModelFragment = OrdersModel;
+					var dataSource = new EntityModelDataSource { Name = "Sales", DataModel = model };
+
+					var view = new EntityModelDataView
+					{
+						Name = "LargeOrders",
+						QueryName = "Orders",
+						Where = "Amount >= @min",
+						OrderBy = "Amount desc",
+						DataSourceReference = new DataSourceReference(dataSource.Id),
+					};
+					view.WhereParameters.Add(new RequestParameter { Name = "min", DataType = ParameterDataType.Decimal, IsRequired = true });
+
+					var dataStream = new DataStream { Name = "Sales", Container = "Default" };
+					dataStream.DataSources.Add(dataSource);
+					dataStream.DataViews.Add(view);
+
+					engine.GetServiceWithCheck<IDataStreamDesignService>().AddDataStream(dataStream);
+					return new[] { dataStream.Id, view.Id };
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// Starts an engine, whose data stream runtime loads the saved packages, and sends the data
+		/// stream a data request for the view; returns the response as the JSON a client receives.
+		/// </summary>
+		public string RequestData(Guid dataStreamId, Guid dataViewId, string min)
+		{
+			NewRequest();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
+			try
+			{
+				using (SignIn())
+				{
+					var streams = engine.GetServiceWithCheck<IDataStreamRuntime>().Configuration.Services.GetService<IDataStreamDescriptionProvider>();
+					DataStreamDescriptor descriptor = streams.GetDataStream("Default/Sales");
+					Assert.Equal(dataStreamId, descriptor.DataStream.Id);
+
+					var request = new DataRequest();
+					var viewRequest = new DataViewRequest { Id = dataViewId, Name = "LargeOrders" };
+					if (min != null)
+						viewRequest.Parameters["min"] = min;
+					request.DataViews.Add(viewRequest);
+
+					IResponse response = descriptor.RequestHandler.ProcessRequestAsync(request, CancellationToken.None).Result;
+					return JsonConvert.SerializeObject(response, new JsonObjectConverter());
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		public void Unload()
+		{
+			System.Web.HttpRuntime.UnloadAppDomain();
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+	}
+
+	public class DataStreamsTests : IClassFixture<DataStreamsDomain>
+	{
+		readonly DataStreamsProbe probe;
+		static Guid[] ids;
+
+		public DataStreamsTests(DataStreamsDomain domain)
+		{
+			probe = domain.Probe;
+			if (ids == null)
+				ids = probe.DefineOrdersStream();
+		}
+
+		[Fact]
+		public void SavedDataStreamRunsItsViewOverTheTable()
+		{
+			JObject response = JObject.Parse(probe.RequestData(ids[0], ids[1], "100"));
+
+			Assert.Equal(200, (int)response["status"]);
+			var view = (JObject)response["dataViews"].Single();
+			Assert.Equal(200, (int)view["status"]);
+			var rows = (JArray)view["data"];
+			Assert.Equal(new[] { 7, 9 }, rows.Select(r => (int)r["Id"]));
+			Assert.Equal(new[] { "ACME", "Crane" }, rows.Select(r => (string)r["Customer"]));
+			Assert.Equal(new[] { 250m, 120m }, rows.Select(r => (decimal)r["Amount"]));
+		}
+
+		[Fact]
+		public void MissingRequiredParameterFailsOnlyItsView()
+		{
+			JObject response = JObject.Parse(probe.RequestData(ids[0], ids[1], null));
+
+			Assert.Equal(200, (int)response["status"]);
+			var view = (JObject)response["dataViews"].Single();
+			Assert.Equal(500, (int)view["status"]);
+			// An error response names the view by its id.
+			Assert.Equal(ids[1].ToString(), (string)view["name"]);
+			Assert.Equal(JTokenType.Null, view["data"].Type);
+		}
+	}
+}
