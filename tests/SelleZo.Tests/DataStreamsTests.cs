@@ -371,14 +371,14 @@ namespace SelleZo.Tests
 		/// Starts an engine, whose data stream runtime loads the saved packages, and sends the data
 		/// stream a data request for the view; returns the response as the JSON a client receives.
 		/// </summary>
-		public string RequestData(Guid dataStreamId, Guid dataViewId, string min)
+		public string RequestData(Guid dataStreamId, Guid dataViewId, string min, bool signedIn = true)
 		{
 			NewRequest();
 			var runtime = new WorkflowRuntime();
 			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
 			try
 			{
-				using (SignIn())
+				using (signedIn ? SignIn() : null)
 				{
 					var streams = engine.GetServiceWithCheck<IDataStreamRuntime>().Configuration.Services.GetService<IDataStreamDescriptionProvider>();
 					DataStreamDescriptor descriptor = streams.GetDataStream("Default/Sales");
@@ -448,6 +448,16 @@ namespace SelleZo.Tests
 			// An error response names the view by its id.
 			Assert.Equal(ids[1].ToString(), (string)view["name"]);
 			Assert.Equal(JTokenType.Null, view["data"].Type);
+		}
+
+		[Fact]
+		public void AnonymousRequestIsRefusedBeforeAnyView()
+		{
+			JObject response = JObject.Parse(probe.RequestData(ids[0], ids[1], "100", false));
+
+			Assert.Equal(403, (int)response["status"]);
+			Assert.Equal("Request requires authenticated user.", (string)response["statusDescription"]);
+			Assert.Null(response["dataViews"]);
 		}
 	}
 }
