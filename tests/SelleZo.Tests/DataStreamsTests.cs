@@ -89,7 +89,7 @@ namespace SelleZo.Tests
 			"</EntityModelFragment>";
 
 		/// <summary>
-		/// The test's table: its executor answers every read with the same rows.
+		/// The test's table of orders, read through its executor.
 		/// </summary>
 		public sealed class OrdersTable : DataSourceDefinition
 		{
