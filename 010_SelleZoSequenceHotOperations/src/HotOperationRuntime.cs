@@ -38,6 +38,14 @@ namespace SelleZo.Sequence.HotOperations
 			get { return this.resourceManager; }
 		}
 
+		/// <summary>
+		/// The engine of the service, for the runtime's execution listener.
+		/// </summary>
+		internal new IWorkflowEngine Engine
+		{
+			get { return base.Engine; }
+		}
+
 		internal HotOperationRuntime()
 		{
 			this.executionListener = new WorkflowExecutionListener(this);
@@ -51,7 +59,7 @@ namespace SelleZo.Sequence.HotOperations
 			// the data provider's error detection. Must be created after the data provider, which
 			// it depends on.
 			this.executionRetry = Retry.Create(
-				new Retry.FixedRetryBackoffPolicy(retryCount: 30, retryInterval: TimeSpan.FromSeconds(1)),
+				new Retry.FixedRetryBackoffPolicy(maxRetryCount: 30, backoff: TimeSpan.FromSeconds(1)),
 				this.dataProvider.ErrorDetection);
 			InitailizeResourceManager();
 			// Listener starts only after the provider, retry and resources are ready, so events
@@ -74,13 +82,13 @@ namespace SelleZo.Sequence.HotOperations
 			// Kept empty if the retry gives up by throwing, so tracing is skipped rather than
 			// seeing stale results.
 			var failedAllocations = Enumerable.Empty<ActionResult>();
-			this.executionRetry.Execute(()=> {
+			this.executionRetry.Execute<object>(()=> {
 				failedAllocations = this.dataProvider.UpdateCaseAllocation(
 						solution.Id,
 						solution.RootResourceGroup.Id,
 						executionResult.MasterWorkflowInstanceId,
 						executionResult.Allocations.Select(g => g.GroupId),
-						noAllocationOnNotAssignedState: false);
+						overrideExceptions: false);
 				// Retry needs a return value; null is ignored.
 				return null;
 			});
@@ -125,7 +133,7 @@ namespace SelleZo.Sequence.HotOperations
 		void IHotOperationRuntimeInternal.AddSolutionCase(HotOperationSolution solution, long workflowInstanceId)
 		{
 			var helper = new HotOperationEntityDataProvider(solution, this.Engine);
-			this.executionRetry.Execute(() =>
+			this.executionRetry.Execute<object>(() =>
 				{
 					helper.AddSolutionCase(workflowInstanceId);
 					return null;
@@ -139,7 +147,7 @@ namespace SelleZo.Sequence.HotOperations
 			// the error.
 			try
 			{
-				this.executionRetry.Execute(() =>
+				this.executionRetry.Execute<object>(() =>
 					{
 						this.dataProvider.AddDynamicTask(solution.Id, executionResult);
 						return null;
@@ -156,7 +164,7 @@ namespace SelleZo.Sequence.HotOperations
 		void IHotOperationRuntimeInternal.UpdateSolutionTaskCompletionDate(HotOperationSolution solution, long activityInstanceId, DateTime? completionDate)
 		{
 			var helper = new HotOperationEntityDataProvider(solution, this.Engine);
-			this.executionRetry.Execute(() =>
+			this.executionRetry.Execute<object>(() =>
 				{
 					helper.UpdateTaskCompletion(activityInstanceId, completionDate);
 					return null;
@@ -170,7 +178,7 @@ namespace SelleZo.Sequence.HotOperations
 
 		void IHotOperationRuntimeInternal.FetchActivityInstance(Guid solutionId, long activityInstanceId, int userId)
 		{
-			this.executionRetry.Execute(() =>
+			this.executionRetry.Execute<object>(() =>
 				{
 					this.dataProvider.FetchTask(solutionId, activityInstanceId, userId);
 					return null;
@@ -179,7 +187,7 @@ namespace SelleZo.Sequence.HotOperations
 
 		void IHotOperationRuntimeInternal.ReturnActivityInstance(Guid solutionId, long activityInstanceId, int userId, bool asTeamLeader)
 		{
-			this.executionRetry.Execute(() =>
+			this.executionRetry.Execute<object>(() =>
 				{
 					// Team leader and user returns take separate data provider paths.
 					if (asTeamLeader)
@@ -274,7 +282,7 @@ namespace SelleZo.Sequence.HotOperations
 
 		void IHotOperationRuntimeInternal.UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles)
 		{
-			this.executionRetry.Execute(() =>
+			this.executionRetry.Execute<object>(() =>
 				{
 					this.dataProvider.UpdateDynamicTaskRoles(dynamicTaskId, roles);
 					return null;

@@ -5,6 +5,9 @@ using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.HotOperations.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.HotOperations.ComponentModel.RsCategoryAttribute;
+using RsDescriptionAttribute = SelleZo.Sequence.HotOperations.ComponentModel.RsDescriptionAttribute;
+using RsDisplayNameAttribute = SelleZo.Sequence.HotOperations.ComponentModel.RsDisplayNameAttribute;
 using SelleZo.Sequence.HotOperations.ComponentModel.Validation;
 
 namespace SelleZo.Sequence.HotOperations

@@ -130,7 +130,7 @@ namespace SelleZo.Sequence.HotOperations
                 {
                     foreach (EntityQuery dataSource in dataContext.Queries)
                     {
-                        if (dataSource.TypeKind == EntityQueryTypeKind.Sql)
+                        if (dataSource.TypeKind == EntityQueryTypeKind.Table)
                         {
                             yield return dataSource;
                         }
@@ -151,7 +151,7 @@ namespace SelleZo.Sequence.HotOperations
                 {
                     foreach (EntityQuery dataSource in dataContext.Queries)
                     {
-                        if (dataSource.TypeKind == EntityQueryTypeKind.Sql && dataSource.Name.LocalName.IndexOf("Task", StringComparison.OrdinalIgnoreCase) > -1)
+                        if (dataSource.TypeKind == EntityQueryTypeKind.Table && dataSource.Name.LocalName.IndexOf("Task", StringComparison.OrdinalIgnoreCase) > -1)
                         {
                             yield return dataSource;
                         }

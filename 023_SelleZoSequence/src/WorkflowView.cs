@@ -35,6 +35,22 @@ namespace SelleZo.Sequence
             get { return workflow; }
         }
 
+        /// <summary>
+        /// The id of the instance the view is over (the allocation traces of part 010 name it).
+        /// </summary>
+        public long WorkflowInstanceId
+        {
+            get { return owner.Id; }
+        }
+
+        /// <summary>
+        /// The id of the master workflow instance of the instance the view is over.
+        /// </summary>
+        public long MasterWorkflowInstanceId
+        {
+            get { return owner.MasterWorkflowInstanceId; }
+        }
+
         [WorkflowVariableDictionaryExpressionNormalizer]
         public IDictionary<string, object> Variables
         {

@@ -6,6 +6,9 @@ using SelleZo.Sequence.Runtime;
 using System.Drawing;
 using SelleZo.Sequence.HotOperations.Activities.Operations;
 using SelleZo.Sequence.HotOperations.ComponentModel;
+using RsCategoryAttribute = SelleZo.Sequence.HotOperations.ComponentModel.RsCategoryAttribute;
+using RsDescriptionAttribute = SelleZo.Sequence.HotOperations.ComponentModel.RsDescriptionAttribute;
+using RsDisplayNameAttribute = SelleZo.Sequence.HotOperations.ComponentModel.RsDisplayNameAttribute;
 using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.AccessControl;
@@ -163,7 +166,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
 
 		[Editor("SelleZo.Sequence.HotOperations.Design.Web.UI.Editors.DynamicTaskActivityWebUITypeEditor, SelleZo.Sequence.HotOperations.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(IWebUITypeEditor))]
 		[ExpressionValidation(IsRequired = false)]
-		[Expressions.SqExpression(Format = Expressions.SqExpressionFormat.Default)]
+		[Expressions.SqExpression(Format = Expressions.SqExpressionFormat.String)]
 		[BasicUIBrowsable(true)]
 		[RsDisplayName("CmDynamicTaskActivitySubjectDisplayName")]
 		[LocalizableMember]
@@ -288,22 +291,22 @@ namespace SelleZo.Sequence.HotOperations.Activities
 			base.OnInstanceCompleted(e);
 		}
 
-		protected override Data.DataModel CreateDataModel()
+		protected override SelleZo.Sequence.Data.DataModel CreateDataModel()
 		{
 			return new ActivityEntityDataModel();
 		}
 
-		protected override Data.DbDataSourceDefinition CreateDataSource()
+		protected override SelleZo.Sequence.Data.DbDataSourceDefinition CreateDataSource()
 		{
 			return null;
 		}
 
-		protected override IEnumerable<Data.IPersistenceManager> GetPersistanceManagers()
+		protected override IEnumerable<SelleZo.Sequence.Data.IPersistenceManager> GetPersistanceManagers()
 		{
 			return new DynamicTaskActivityHelper(this).GetPersistanceManagers();
 		}
 
-		protected override IEnumerable<Data.DbDataSourceDefinition> EnumerateDataSources()
+		protected override IEnumerable<SelleZo.Sequence.Data.DbDataSourceDefinition> EnumerateDataSources()
 		{
 			return new DynamicTaskActivityHelper(this);
 		}
@@ -340,7 +343,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
 		/// </summary>
 		protected override void Execute(ActivityExecutionContext ctx)
 		{
-			if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Running)
+			if (ctx.CurrentInstance.Status == ActivityInstanceStatus.Created)
 			{
 				try
 				{
@@ -349,7 +352,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
 					var solution = ctx.CurrentInstance.GetHotOperationSolution();
 
 					workflowRuntime.AddSolutionTask(solution, executionResult);
-					ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Idle);
+					ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
 				}
 				finally
 				{

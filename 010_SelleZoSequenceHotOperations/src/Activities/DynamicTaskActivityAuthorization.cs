@@ -25,13 +25,13 @@ namespace SelleZo.Sequence.HotOperations.Activities
 			// ActivityInstance is not fetched, then apply Assignee settings with no changes
 			if (fetchedById == 0)
 			{
-				return ActivityPermissionAccess.Allow;
+				return permission;
 			}
 
 			// Other user has fetched the task, apply no update permissions
-			if (userId != fetchedById && permission == ActivityPermissionAccess.Update)
+			if (userId != fetchedById && permission > ActivityPermissionAccess.Read)
 			{
-				return ActivityPermissionAccess.Deny;
+				return ActivityPermissionAccess.Read;
 			}
 
 			// Same user has fetched the task or already disallowed for another reason, keep update permissions

@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
           foreach (EntityQuery eq in ec.Queries)
           {
             // Only entity-kind queries are offered as data sources; other query kinds are skipped.
-            if (eq.TypeKind == EntityQueryTypeKind.Entity)
+            if (eq.TypeKind == EntityQueryTypeKind.Table)
               yield return (object) eq;
           }
         }

@@ -7,6 +7,7 @@ using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.HotOperations.Activities;
 using SelleZo.Sequence.HotOperations.Data;
+using ActionFailReasons = SelleZo.Sequence.HotOperations.Data.ActionResult.ActionResultReason;
 using SelleZo.Sequence.HotOperations.Operations;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;

@@ -1,6 +1,7 @@
 using System;
 using System.Xml.Serialization;
 using SelleZo.Sequence.HotOperations.Data;
+using ActionFailReasons = SelleZo.Sequence.HotOperations.Data.ActionResult.ActionResultReason;
 
 namespace SelleZo.Sequence.HotOperations.Operations
 {

@@ -5,6 +5,7 @@ using SelleZo.Sequence.HotOperations.Data;
 using SelleZo.Sequence.HotOperations.IntegrationEvents;
 using SelleZo.Sequence.HotOperations.Utility;
 using SelleZo.Sequence.Operations;
+using SelleZo.Sequence.Runtime;
 
 namespace SelleZo.Sequence.HotOperations.Operations
 {

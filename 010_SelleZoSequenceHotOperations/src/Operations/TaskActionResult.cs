@@ -1,5 +1,6 @@
 using System;
 using SelleZo.Sequence.HotOperations.Data;
+using ActionFailedReason = SelleZo.Sequence.HotOperations.Data.ActionResult.ActionResultReason;
 using SelleZo.Sequence.HotOperations.IntegrationEvents;
 
 namespace SelleZo.Sequence.HotOperations.Operations

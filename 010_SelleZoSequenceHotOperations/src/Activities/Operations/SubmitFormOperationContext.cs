@@ -77,7 +77,7 @@ namespace SelleZo.Sequence.HotOperations.Activities.Operations
     {
       List<IOperationPolicy> policies = new List<IOperationPolicy>();
       // Submit permission is checked before the fetch ownership check.
-      policies.Add(new ActivityAuthorizationPolicy(ActivityPermissionAccess.Submit));
+      policies.Add(new ActivityAuthorizationPolicy(ActivityPermissionAccess.Resubmit));
       policies.Add(new TaskFetchByCurrentUserPolicy());
 
       this.policies =
@@ -117,7 +117,7 @@ namespace SelleZo.Sequence.HotOperations.Activities.Operations
         {
           // Forced close completes only an in-progress instance; other statuses are left as they
           // are.
-          if (activityInstance.Status == ActivityInstanceStatus.InProgress)
+          if (activityInstance.Status == ActivityInstanceStatus.Pending)
           {
             activityInstance.SetStatus(ActivityInstanceStatus.Completed);
           }
