@@ -289,7 +289,8 @@ namespace SelleZo.Sequence
             // Collections are built for their owner and named by the property that holds them.
             if (typeof(IWorkflowElementCollection).IsAssignableFrom(typeof(U)))
             {
-                return (U)Activator.CreateInstance(typeof(U), propertyName, this);
+                // A collection's constructor may be internal to its assembly, as other values' are.
+                return (U)Activator.CreateInstance(typeof(U), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new object[] { propertyName, this }, null);
             }
 
             return (U)Activator.CreateInstance(typeof(U), true);

@@ -1,0 +1,6 @@
+using System.Runtime.CompilerServices;
+
+// The tests (tests/SelleZo.Tests) list a hot operations data provider of their own in an engine's
+// persistence section and drive the runtime as its activities and operations do; the provider
+// contract (IHotOperationDataProvider) and the runtime's internal interface are internal.
+[assembly: InternalsVisibleTo("SelleZo.Tests")]

@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Resources;
+using System.Xml;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.HotOperations;
+using SelleZo.Sequence.HotOperations.Activities;
+using SelleZo.Sequence.HotOperations.Data;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Serialization;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class HotOperationsTests
+	{
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+
+		/// <summary>
+		/// The hot operations store of the tests: it records the calls the runtime makes and answers
+		/// a resource group's metadata; a call may be set to fail once with an error that its error
+		/// detection counts as transient.
+		/// </summary>
+		internal sealed class RecordingHotOperationProvider : IHotOperationDataProvider, IRetryErrorDetectionPolicy
+		{
+			public static RecordingHotOperationProvider Current;
+			public readonly List<string> Calls = new List<string>();
+			public int TransientFailures;
+			public Exception Failure;
+
+			public void Initialize(NameValueCollection config) { Current = this; }
+
+			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
+
+			public bool IsTransient(Exception ex) { return ex is TimeoutException; }
+
+			void Fail()
+			{
+				if (TransientFailures > 0)
+				{
+					TransientFailures--;
+					throw new TimeoutException("deadlock victim");
+				}
+				if (Failure != null)
+					throw Failure;
+			}
+
+			public void AddDynamicTask(Guid solutionId, IDynamicTaskActivityExecutionResult executionResult)
+			{
+				Calls.Add("AddDynamicTask attempt");
+				Fail();
+				Calls.Add(string.Format("AddDynamicTask {0} {1} {2} {3}", solutionId, executionResult.MasterWorkflowInstanceId, executionResult.ActivityInstanceId, executionResult.Subject));
+			}
+
+			public ResourceGroupMetadata GetResourceGroupMetadata(Guid solutionId, int groupId, DateTime startDate, DateTime endDate)
+			{
+				Calls.Add(string.Format("GetResourceGroupMetadata {0} {1} {2:s} {3:s} {4}", solutionId, groupId, startDate, endDate, endDate.Kind));
+				return new ResourceGroupMetadata { CountOfCases = 3, SumOfCasesEffort = 120 };
+			}
+
+			public IEnumerable<ActionResult> ReturnTaskByUser(Guid solutionId, long activityInstanceId, int userId)
+			{
+				Calls.Add(string.Format("ReturnTaskByUser {0} {1}", activityInstanceId, userId));
+				return new ActionResult[0];
+			}
+
+			public IEnumerable<ActionResult> ReturnTaskByTeamLeader(Guid solutionId, long activityInstanceId, int teamLeaderUserId)
+			{
+				Calls.Add(string.Format("ReturnTaskByTeamLeader {0} {1}", activityInstanceId, teamLeaderUserId));
+				return new ActionResult[0];
+			}
+
+			public bool CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId) { throw NotUsed(); }
+			public bool CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReallocateTask(Guid solutionId, IEnumerable<TaskAllocation> tasksAllocation, IEnumerable<int> allocateTo, bool reallocateAll) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReallocateCases(Guid solutionId, IEnumerable<long> cases, IEnumerable<int> allocateTo) { throw NotUsed(); }
+			public IEnumerable<ActionResult> FetchTask(Guid solutionId, long activityInstanceId, int userId) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReassignTasksToRoles(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> roles) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReassignTasksToUsers(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> users) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ResetTasksAssignments(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks) { throw NotUsed(); }
+			public IEnumerable<ActionResult> UpdateCaseAllocation(Guid solutionId, int rootResourceGroup, long masterWorkflowInstanceId, IEnumerable<int> groupsToAllocate, bool overrideExceptions) { throw NotUsed(); }
+			public IEnumerable<int> GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
+			public IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
+			public void UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles) { throw NotUsed(); }
+			public bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The definition store of the tests: a solution is saved as its XML and read back from it.
+		/// </summary>
+		public sealed class SolutionStore : WorkflowEngineService, IWorkflowDefinitionService
+		{
+			readonly Dictionary<Guid, string> saved = new Dictionary<Guid, string>();
+
+			public void Save(Solution solution)
+			{
+				var text = new StringWriter();
+				using (XmlWriter writer = XmlWriter.Create(text))
+					new XmlWorkflowElementSerializer().Serialize(writer, solution);
+				saved[solution.Id] = text.ToString();
+			}
+
+			public bool TryGetSolution(Guid solutionId, out Solution solution)
+			{
+				solution = null;
+				string xml;
+				if (!saved.TryGetValue(solutionId, out xml))
+					return false;
+				using (XmlReader reader = XmlReader.Create(new StringReader(xml)))
+					solution = (Solution)new XmlWorkflowElementSerializer().Deserialize(reader);
+				return true;
+			}
+
+			public Solution GetSolution(Guid solutionId)
+			{
+				Solution solution;
+				TryGetSolution(solutionId, out solution);
+				return solution;
+			}
+
+			public IEnumerable<Solution> Solutions { get { throw NotUsed(); } }
+			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { throw NotUsed(); } }
+			public IEnumerable<Workflow> Workflows { get { throw NotUsed(); } }
+			public SystemDataManager DataManager { get { throw NotUsed(); } }
+			public WorkflowExtensionManager ExtensionManager { get { throw NotUsed(); } }
+			public WorkflowFactory Factory { get { throw NotUsed(); } }
+			public GlobalWorkflowDefinition GlobalVariables { get { throw NotUsed(); } }
+			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { throw NotUsed(); }
+			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { throw NotUsed(); }
+			public Workflow GetWorkflow(Guid workflowId) { throw NotUsed(); }
+			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The resource managers the runtime layers its own over at start (the core serves none).
+		/// </summary>
+		public sealed class Resources : WorkflowEngineService, IResourceManagerProvider
+		{
+			public ResourceManager GetGlobalResourceManager() { return new ResourceManager("Global", typeof(Resources).Assembly); }
+			public ResourceManager GetResourceManager(string baseName, string virtualPath) { return new ResourceManager(baseName, typeof(Resources).Assembly); }
+		}
+
+		sealed class TaskResult : IDynamicTaskActivityExecutionResult
+		{
+			public long ActivityInstanceId { get; set; }
+			public DateTime? DueDate { get; set; }
+			public int? Effort { get; set; }
+			public long MasterWorkflowInstanceId { get; set; }
+			public int Prioritization { get; set; }
+			public string Subject { get; set; }
+		}
+
+		/// <summary>
+		/// Runs an engine from a configuration file that lists the hot operations runtime and the
+		/// test's services, and the test's data provider in its persistence section.
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine><services>"
+				+ "<add type=\"" + typeof(Resources).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SolutionStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
+				+ "</services><persistence><database connectionString=\"none\" /><providers>"
+				+ "<add type=\"" + typeof(RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
+				+ "</providers></persistence></sequence.engine></configuration>");
+
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+			return runtime.Run(setup);
+		}
+
+		[Fact]
+		public void ASavedSolutionIsReadBackThroughTheHotOperationsRuntime()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				var solution = new HotOperationSolution { Effort = 40, RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
+				// A new solution gets its default plan and its data model of case and task tables.
+				Assert.True(solution.Plans.Cast<Plan>().Single().IsDefault);
+				Assert.Equal("HotOperations", solution.Container);
+				engine.GetServiceWithCheck<SolutionStore>().Save(solution);
+
+				IHotOperationRuntime hotOperations = engine.GetServiceWithCheck<IHotOperationRuntime>();
+				ResourceGroupMetadata metadata = hotOperations.GetResourceGroupMetadata(solution.Id, 10);
+
+				// The effort comes from the saved solution, the rest from the store, asked for the
+				// current month.
+				Assert.Equal((short?)40, metadata.CaseBaseEffort);
+				Assert.Equal(3, metadata.CountOfCases);
+				DateTime now = engine.GetEngineTime();
+				DateTime first = new DateTime(now.Year, now.Month, 1);
+				DateTime last = first.AddMonths(1).AddSeconds(-1);
+				Assert.Equal(string.Format("GetResourceGroupMetadata {0} 10 {1:s} {2:s} Utc", solution.Id, first, last),
+					RecordingHotOperationProvider.Current.Calls.Single());
+
+				var readBack = (HotOperationSolution)engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetSolution(solution.Id);
+				Assert.NotSame(solution, readBack);
+				Assert.Equal(10, readBack.RootResourceGroup.Id);
+				Assert.Equal(solution.Plans.Cast<Plan>().Single().Id, readBack.Plans.Cast<Plan>().Single().Id);
+				// Its data model keeps one table a solution for its cases, tasks and allocations.
+				Assert.Equal(new[] { "Cases", "Tasks", "AllocatedTasks", "AllocatedCases" }.Select(t => "tblHotOps_" + solution.Id.ToString("N") + "_" + t),
+					((EntityDataModel)readBack.DataModel).DataSources.Cast<DbTableDataSourceDefinition>().Select(d => d.TableName));
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void ADynamicTaskIsAddedAgainAfterATransientErrorAndOtherErrorsSurface()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
+				var provider = RecordingHotOperationProvider.Current;
+				var solution = new HotOperationSolution();
+				var task = new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" };
+
+				provider.TransientFailures = 1;
+				hotOperations.AddSolutionTask(solution, task);
+				Assert.Equal(new[] { "AddDynamicTask attempt", "AddDynamicTask attempt", "AddDynamicTask " + solution.Id + " 7 70 Check order 42" }, provider.Calls);
+
+				provider.Calls.Clear();
+				provider.Failure = new InvalidOperationException("no such solution");
+				Assert.Same(provider.Failure, Assert.Throws<InvalidOperationException>(() => hotOperations.AddSolutionTask(solution, task)));
+				Assert.Equal(new[] { "AddDynamicTask attempt" }, provider.Calls);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void ATeamLeadersReturnTakesTheTeamLeaderPath()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
+				Guid solutionId = Guid.NewGuid();
+
+				hotOperations.ReturnActivityInstance(solutionId, 70, 5, true);
+				hotOperations.ReturnActivityInstance(solutionId, 71, 6, false);
+
+				Assert.Equal(new[] { "ReturnTaskByTeamLeader 70 5", "ReturnTaskByUser 71 6" }, RecordingHotOperationProvider.Current.Calls);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
