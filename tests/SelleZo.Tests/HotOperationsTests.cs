@@ -6,7 +6,9 @@ using System.Linq;
 using System.Resources;
 using System.Xml;
 using SelleZo.Sequence;
+using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.HotOperations.Activities;
 using SelleZo.Sequence.HotOperations.Data;
@@ -265,6 +267,38 @@ namespace SelleZo.Tests
 			{
 				runtime.Shutdown();
 			}
+		}
+	
+		static AllocationRule Rule(string name, params int[] groups)
+		{
+			var then = new ResourceGroupAllocationStatement();
+			foreach (int group in groups)
+				then.Groups.Add(new ObsResourceGroup { GroupId = group });
+			return new AllocationRule { Name = name, IfCondition = SqExpression.Object("true"), ThenStatement = then };
+		}
+
+		static string[] Validate(WorkflowElement element)
+		{
+			var services = new System.ComponentModel.Design.ServiceContainer();
+			var context = new ValidationContext(services);
+			Validator.GetValidator(element, services).Validate(context);
+			return context.Errors.Cast<ValidationError>().Select(e => e.ErrorText).ToArray();
+		}
+
+		[Fact]
+		public void APlanNeedsARuleAndAGroupIsAllocatedByOneRuleOnly()
+		{
+			var plan = new Plan();
+			Assert.Equal(new[] { "The plan must hold at least one allocation rule." }, Validate(plan));
+
+			plan.AllocationRuleSet.Items.Add(Rule("Large orders", 10, 11));
+			plan.AllocationRuleSet.Items.Add(Rule("Exports", 11, 12));
+			plan.AllocationRuleSet.Items.Add(Rule("Returns", 13));
+			Assert.Equal(new[] { "The group \"11\" is allocated by more than one rule." }, Validate(plan));
+
+			// A rule's own fields: the name and the THEN statement are mandatory.
+			var unnamed = new AllocationRule { IfCondition = SqExpression.Object("true") };
+			Assert.Equal(new[] { "The Name field of the rule is mandatory.", "The THEN field of the rule is mandatory." }, Validate(unnamed));
 		}
 	}
 }
