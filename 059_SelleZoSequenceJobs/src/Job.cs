@@ -221,7 +221,7 @@ namespace SelleZo.Sequence.Jobs
                         OnActivating();
                         // The task scheduler is obtained before the instance manager and
                         // scheduler, since instances run their tasks on it.
-                        taskScheduler = taskSchedulerFactory.CreateTaskScheduler(definition.Priority);
+                        taskScheduler = taskSchedulerFactory.CreateTaskScheduler((int)definition.Priority);
                         instanceManager = JobInstanceManager.Create(this);
                         scheduler = new JobScheduler(this);
                         // Marked Activated before the scheduler starts, because Start ignores

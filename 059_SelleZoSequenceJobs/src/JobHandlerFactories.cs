@@ -255,16 +255,16 @@ namespace SelleZo.Sequence.Jobs
             JobHandlerAttribute jobHandlerAttribute = GetJobHandlerAttribute(executionContext.Command);
 
             JobHandlerContextMode handlerContextMode = executionContext.Command.HandlerContextMode;
-            if (handlerContextMode == JobHandlerContextMode.Undefined)
+            if (handlerContextMode == JobHandlerContextMode.Default)
             {
                 handlerContextMode = jobHandlerAttribute.HandlerContextMode;
             }
 
             switch (handlerContextMode)
             {
-                case JobHandlerContextMode.CallPerCommand:
+                case JobHandlerContextMode.PerCommand:
                     return GetHandlerFactoryPerCommand(executionContext);
-                case JobHandlerContextMode.CallPerHost:
+                case JobHandlerContextMode.Single:
                     return GetHandlerFactorySingleton(executionContext);
                 default:
                     return GetHandlerFactoryPerCall(executionContext);

@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Jobs
             manager.SetState(JobState.Queued);
             // Passing the token means a run cancelled before it begins never invokes the callback,
             // so no result is recorded for it.
-            Task.Factory.StartNew(ExecuteJobCallback, context, tokenSource.Token, context.Definition.ThreadMode == JobThreadMode.LongRunning ? TaskCreationOptions.LongRunning : TaskCreationOptions.None, manager.TaskScheduler);
+            Task.Factory.StartNew(ExecuteJobCallback, context, tokenSource.Token, context.Definition.ThreadMode == JobThreadMode.NewThread ? TaskCreationOptions.LongRunning : TaskCreationOptions.None, manager.TaskScheduler);
         }
 
         internal void Cancel()
@@ -166,9 +166,9 @@ namespace SelleZo.Sequence.Jobs
         {
             switch (job.Definition.InstanceStartMode)
             {
-            case JobInstanceStartMode.QueueConcurrentInstance:
+            case JobInstanceStartMode.Queue:
                 return new QueueJobInstanceManager(job);
-            case JobInstanceStartMode.StopExistingInstance:
+            case JobInstanceStartMode.StopExisting:
                 return new StopExistingJobInstanceManager(job);
             default:
                 return new IgnoreNewJobInstanceManager(job);

@@ -400,7 +400,7 @@ namespace SelleZo.Sequence.Jobs
 
                 DiagnosticUtility.Trace.JobManagerActionProcessing(jobId, action);
 
-                if (action == JobStoreAction.Create)
+                if (action == JobStoreAction.Added)
                 {
                     // A create for a job that is already known is ignored, so a duplicate
                     // notification is harmless.

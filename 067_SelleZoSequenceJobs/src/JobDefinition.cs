@@ -27,6 +27,11 @@ namespace SelleZo.Sequence.Jobs
         
         [DataMember]
         public string HostName { get; set; }
+
+        /// <summary>
+        /// The group of the job's host; set from the store's row by whoever reads the definition, not serialized.
+        /// </summary>
+        public string HostGroupName { get; set; }
         
         [DataMember]
         public string Description { get; set; }
