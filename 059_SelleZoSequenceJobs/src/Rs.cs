@@ -273,5 +273,10 @@ namespace SelleZo.Sequence.Jobs
         {
             get { return ResourceManager.GetString("TraceJobStoreFailedToDeserializeJobDefinition", Culture); }
         }
+    
+        internal static string ExServiceNotAvailable
+        {
+            get { return ResourceManager.GetString("ExServiceNotAvailable", Culture); }
+        }
     }
 }

@@ -12,6 +12,11 @@ namespace SelleZo.Sequence.Jobs.Distribution
         public TimeSpan RetrySendMessageInterval { get; }
 
         /// <summary>
+        /// How long a station waits for an answer to its leader query: the election timeout.
+        /// </summary>
+        public TimeSpan LeaderQueryResponseTimeout => this.ElectionTimeout;
+
+        /// <summary>
         /// Defaults: monitor every 1 s, heartbeat timeout 1 min, election timeout 5 s, send retry
         /// every 2 s.
         /// </summary>

@@ -19,5 +19,9 @@ namespace SelleZo.Sequence.Runtime
         /// notification instance asks for it; the SQL notification service preserves them).
         /// </summary>
         ResendNotifications = 2,
+        /// <summary>
+        /// Fail the request when messages can't be delivered (the jobs distribution stations ask for it).
+        /// </summary>
+        FailRequest = 3,
     }
 }

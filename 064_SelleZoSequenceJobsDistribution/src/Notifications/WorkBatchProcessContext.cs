@@ -1,7 +1,7 @@
 using System.Threading;
 using LinqEx = System.Linq.Enumerable;
 
-namespace SelleZo.Sequence.Jobs.Distribution.Notifications
+namespace SelleZo.Sequence.Jobs.Distribution
 {
     using System;
 

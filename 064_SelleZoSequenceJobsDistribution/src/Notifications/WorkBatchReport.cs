@@ -1,4 +1,4 @@
-namespace SelleZo.Sequence.Jobs.Distribution.Notifications
+namespace SelleZo.Sequence.Jobs.Distribution
 {
     using System;
     using System.Collections.Generic;
