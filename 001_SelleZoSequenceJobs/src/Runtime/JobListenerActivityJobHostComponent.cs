@@ -462,7 +462,7 @@ namespace SelleZo.Sequence.Jobs.Runtime
 
                 // Disabled, cancelled or completed jobs get no subscription now; the job's
                 // Activating event opens it later.
-                if (job.Enabled && job.State != JobState.Cancelled && job.State != JobState.Completed)
+                if (job.Enabled && job.State != JobState.Suspended && job.State != JobState.Disabled)
                 {
                     this.Open();
                 }
@@ -720,7 +720,7 @@ namespace SelleZo.Sequence.Jobs.Runtime
 
             private void RegisterEvents()
             {
-                this.job.Activating += new EventHandler<CancellableJobEventArgs>(OnJobActivating);
+                this.job.Activating += new EventHandler(OnJobActivating);
                 this.job.Deactivated += new EventHandler(OnJobDeactivated);
                 this.job.Recycled += new EventHandler(OnJobRecycled);
                 this.job.Disposed += new EventHandler(OnJobDisposed);
@@ -728,7 +728,7 @@ namespace SelleZo.Sequence.Jobs.Runtime
 
             private void UnregisterEvents()
             {
-                this.job.Activating -= new EventHandler<CancellableJobEventArgs>(OnJobActivating);
+                this.job.Activating -= new EventHandler(OnJobActivating);
                 this.job.Deactivated -= new EventHandler(OnJobDeactivated);
                 this.job.Recycled -= new EventHandler(OnJobRecycled);
                 this.job.Disposed -= new EventHandler(OnJobDisposed);
@@ -915,7 +915,7 @@ namespace SelleZo.Sequence.Jobs.Runtime
                 {
                     // Any engine state other than Running counts as cancelled, so handlers stop
                     // during engine shutdown even if the component itself was never closed.
-                    if (this.lifeTimeManager.State != WorkflowEngineLifetimeState.Running)
+                    if (this.lifeTimeManager.State != WorkflowEngineLifetimeState.Opened)
                         return true;
 
                     return this.cancellationTokenSource.Token.IsCancellationRequested;
@@ -928,7 +928,7 @@ namespace SelleZo.Sequence.Jobs.Runtime
                 // own OperationCanceledException before the engine state is consulted.
                 this.cancellationTokenSource.Token.ThrowIfCancellationRequested();
 
-                if (this.lifeTimeManager.State != WorkflowEngineLifetimeState.Running)
+                if (this.lifeTimeManager.State != WorkflowEngineLifetimeState.Opened)
                 {
                     // Cancelling a throwaway source yields a standard OperationCanceledException
                     // when the engine is no longer running, even though the host-wide token is

@@ -365,6 +365,14 @@ namespace SelleZo.Sequence.Jobs.Diagnostics
         }
 
         /// <summary>
+        /// Writes a warning message.
+        /// </summary>
+        public void TraceWarning(string message)
+        {
+            this.TraceEvent(TraceEventType.Warning, message);
+        }
+
+        /// <summary>
         /// Writes warning data for exceptions with aditional user defined information.
         /// </summary>
         /// <param name="message">Message to write to the log.</param>

@@ -12,6 +12,12 @@ namespace SelleZo.Sequence.Jobs.Notifications
     {
         [DataMember]
         public string JobHostName { get; set; }
+
+        /// <summary>
+        /// The group of hosts the notice is for; a host takes it when its group or its name matches.
+        /// </summary>
+        [DataMember]
+        public string JobHostGroupName { get; set; }
         
         [DataMember]
         public Guid JobId { get; set; }
@@ -37,6 +43,12 @@ namespace SelleZo.Sequence.Jobs.Notifications
         /// </summary>
         [DataMember()]
         public string JobHostName { get; set; }
+
+        /// <summary>
+        /// Job Host group name.
+        /// </summary>
+        [DataMember()]
+        public string JobHostGroupName { get; set; }
         
         /// <summary>
         /// Job ID.
