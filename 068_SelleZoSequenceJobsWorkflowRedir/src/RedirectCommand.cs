@@ -3,7 +3,7 @@ using System.Runtime.Serialization;
 
 namespace SelleZo.Sequence.Jobs.WorkflowRedirect
 {
-    [System.ComponentModel.Designer("SelleZo.Sequence.Jobs.WorkflowRedirect.Design.Web.WorkflowRedirectCommandWebDesigner, SelleZo.Sequence.Jobs.WorkflowRedirect.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(ComponentModel.IWebDesigner))]
+    [System.ComponentModel.Designer("SelleZo.Sequence.Jobs.WorkflowRedirect.Design.Web.WorkflowRedirectCommandWebDesigner, SelleZo.Sequence.Jobs.WorkflowRedirect.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(SelleZo.Sequence.ComponentModel.IWebDesigner))]
     [JobHandler("SelleZo.Sequence.Jobs.WorkflowRedirect.RedirectWorkerJobHandlerFactory, SelleZo.Sequence.Jobs.WorkflowRedirect, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1")]
     [CommandMetadata("{278C9D2F-EB7F-4575-92C8-E0B2A17F284A}", true)]
     [DisplayName("Workflow Redirect (Preview)")]
@@ -29,6 +29,6 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
         /// The context mode is always Shared; the setter ignores any assigned value so
         /// configuration cannot change it.
         /// </summary>
-        public override JobHandlerContextMode HandlerContextMode { get => JobHandlerContextMode.Shared; set { } }
+        public override JobHandlerContextMode HandlerContextMode { get => JobHandlerContextMode.Single; set { } }
     }
 }

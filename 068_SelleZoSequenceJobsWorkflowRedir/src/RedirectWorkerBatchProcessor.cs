@@ -91,7 +91,7 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
 
                                     // Instances that are no longer suspended are skipped but still
                                     // marked successful, so they are not handed out again.
-                                    if (workflowInstance.Status == WorkflowInstanceStatus.Suspended)
+                                    if (workflowInstance.Status == WorkflowInstanceStatus.Idle)
                                     {
                                         if (logger.IsDebugEnabled())
                                         {

@@ -29,6 +29,8 @@ namespace SelleZo.Sequence.Logging
 
         void Warning(string message);
 
+        void Warning(string message, Exception exception);
+
         void Error(string message);
 
         void Error(string message, Exception exception);
@@ -97,6 +99,11 @@ namespace SelleZo.Sequence.Logging
             public void Information(string message) { Write(TraceEventType.Information, message); }
 
             public void Warning(string message) { Write(TraceEventType.Warning, message); }
+
+            public void Warning(string message, Exception exception)
+            {
+                Write(TraceEventType.Warning, message + Environment.NewLine + exception);
+            }
 
             public void Error(string message) { Write(TraceEventType.Error, message); }
 
