@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using System.Threading;
+using System.Threading.Tasks;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Jobs;
+using SelleZo.Sequence.Jobs.Data;
+using SelleZo.Sequence.Runtime;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class JobsEngineTests
+	{
+		/// <summary>
+		/// The test's job: it names a ledger; the handler closes it, or fails when it is locked.
+		/// </summary>
+		[DataContract]
+		[JobHandler(typeof(CloseLedgerHandler))]
+		public sealed class CloseLedgerCommand : Command
+		{
+			[DataMember]
+			public string Ledger { get; set; }
+		}
+
+		public sealed class CloseLedgerHandler : IJobHandler
+		{
+			public static readonly List<string> Closed = new List<string>();
+
+			public Task ExecuteAsync(JobExecutionContext executionContext, CancellationToken cancellationToken)
+			{
+				return Task.Run(() =>
+				{
+					var command = (CloseLedgerCommand)executionContext.Command;
+					if (command.Ledger == "locked")
+						throw new InvalidOperationException("The ledger is locked.");
+					lock (Closed)
+						Closed.Add(command.Ledger + "@" + DateTime.Now.ToString("o"));
+				});
+			}
+		}
+
+		/// <summary>
+		/// Registers the test's command with the host, as the built-in commands' component does.
+		/// </summary>
+		public sealed class LedgerCommandsComponentFactory : JobHostComponentFactory
+		{
+			public override IJobHostComponent CreateComponent(JobHostContext context, NameValueCollection config)
+			{
+				context.HandlerFactories.RegisterCommand(typeof(CloseLedgerCommand));
+				return base.CreateComponent(context, config);
+			}
+		}
+
+		[DataContract(Name = "Settings", Namespace = "http://schemas.vendor.example/sequence/jobs/2014/12")]
+		sealed class Settings
+		{
+			[DataMember] public JobInstanceStartMode InstanceStartMode { get; set; }
+			[DataMember] public bool Enabled { get; set; }
+			[DataMember] public TimeSpan ExecutionTimeLimit { get; set; }
+			[DataMember] public DateTime CreatedAt { get; set; }
+			[DataMember] public bool IsHidden { get; set; }
+			[DataMember] public JobThreadMode ThreadMode { get; set; }
+			[DataMember] public JobPriority Priority { get; set; }
+		}
+
+		/// <summary>
+		/// The system database of the tests: one host, its jobs as stored rows, and the history
+		/// the job manager writes (started rows numbered from 41, completed rows).
+		/// </summary>
+		internal sealed class LedgerJobsProvider : IJobHostDataProvider, IDataProvider, SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy
+		{
+			public static readonly List<JobData> Jobs = new List<JobData>();
+			public static readonly List<string> History = new List<string>();
+			static int nextHistoryId = 41;
+
+			public void Initialize(NameValueCollection config) { }
+
+			public SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
+
+			public bool IsTransient(Exception ex) { return false; }
+
+			public Task<JobHostData> GetJobHostAsync(Guid id)
+			{
+				return Task.FromResult(new JobHostData { Id = id, Name = "ledger-host", DisplayName = "Ledger host", HostGroupName = "Default" });
+			}
+
+			public Task<IEnumerable<JobData>> GetJobsAsync(string hostName)
+			{
+				return Task.FromResult<IEnumerable<JobData>>(Jobs.Where(j => j.HostName == hostName).ToList());
+			}
+
+			public Task<JobData> GetJobAsync(Guid id, string hostName)
+			{
+				return Task.FromResult(Jobs.FirstOrDefault(j => j.Id == id && j.HostName == hostName));
+			}
+
+			public Task<int> UpdateJobStartedAsync(JobData job)
+			{
+				lock (History)
+				{
+					int id = nextHistoryId++;
+					History.Add("started " + job.Id + " " + id + " " + job.LastRunTime.Value.ToString("o"));
+					return Task.FromResult(id);
+				}
+			}
+
+			public Task UpdateJobCompletedAsync(JobData job)
+			{
+				lock (History)
+					History.Add("completed " + job.Id + " " + job.LastHistoryId + " " + job.LastRunResult + " " + job.LastRunError + " " + (job.LastRunDuration != null));
+				return Task.FromResult<object>(null);
+			}
+		}
+
+		static string Serialize<T>(object value, params Type[] knownTypes)
+		{
+			var serializer = new DataContractSerializer(typeof(T), knownTypes);
+			using (var stream = new MemoryStream())
+			{
+				serializer.WriteObject(stream, value);
+				return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+			}
+		}
+
+		/// <summary>
+		/// A stored job row: enabled, run once at the given time on this host.
+		/// </summary>
+		static JobData Row(Guid id, string ledger, DateTime runAt)
+		{
+			return new JobData
+			{
+				Id = id,
+				Name = "Close " + ledger,
+				HostName = "ledger-host",
+				HostGroupName = "Default",
+				SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromMinutes(1) }),
+				CommandXml = Serialize<Command>(new CloseLedgerCommand { Ledger = ledger }, typeof(CloseLedgerCommand)),
+				TriggerXml = Serialize<Trigger>(new TimeTrigger { StartBoundary = runAt }, typeof(TimeTrigger)),
+			};
+		}
+
+		/// <summary>
+		/// The jobs section is read from the process configuration, so the engine runs in a domain
+		/// of its own with a configuration file that lists the jobs engine service, the test's
+		/// provider and the host's components.
+		/// </summary>
+		static string[] RunInDomain(CrossAppDomainDelegate job)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
+				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"" + typeof(LedgerJobsProvider).AssemblyQualifiedName + "\" /></providers></persistence>"
+				+ "<jobs hostId=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f\" maxConcurrencyLevel=\"2\"><components>"
+				+ "<add type=\"" + typeof(LedgerCommandsComponentFactory).AssemblyQualifiedName + "\" />"
+				+ "</components></jobs>"
+				+ "</sequence.engine></configuration>");
+			var domain = AppDomain.CreateDomain("jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.DoCallBack(job);
+				return (string[])domain.GetData("result");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>
+		/// Starts the engine with the stored jobs, waits until the history has the wanted number
+		/// of completed rows, and hands back the history and the closed ledgers.
+		/// </summary>
+		static void RunJobs(IEnumerable<JobData> rows, int completions)
+		{
+			LedgerJobsProvider.Jobs.AddRange(rows);
+			var runtime = new WorkflowRuntime();
+			runtime.Run();
+			try
+			{
+				DateTime until = DateTime.Now.AddSeconds(20);
+				while (DateTime.Now < until)
+				{
+					lock (LedgerJobsProvider.History)
+						if (LedgerJobsProvider.History.Count(h => h.StartsWith("completed")) >= completions)
+							break;
+					Thread.Sleep(100);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+			AppDomain.CurrentDomain.SetData("result", LedgerJobsProvider.History.Concat(CloseLedgerHandler.Closed.Select(c => "closed " + c)).ToArray());
+		}
+
+		static readonly Guid MarchJob = new Guid("0b9f3c1e-7d2a-4e5b-8c6d-1a2b3c4d5e6f");
+		static readonly Guid LockedJob = new Guid("1c8e2d0f-6e3b-4f4a-9b5c-2b3c4d5e6f70");
+
+		static void RunTheMarchLedgerJob()
+		{
+			DateTime runAt = DateTime.Now.AddSeconds(2);
+			RunJobs(new[] { Row(MarchJob, "march", runAt) }, 1);
+		}
+
+		[Fact]
+		public void AScheduledJobRunsThroughTheJobManagerAtItsTimeAndItsRunIsRecorded()
+		{
+			DateTime before = DateTime.Now;
+			string[] result = RunInDomain(RunTheMarchLedgerJob);
+			DateTime runAt = before.AddSeconds(2);
+
+			// One run, started by the schedule (not at once when the host opened) and closed
+			// under the history id that the store gave the start.
+			string started = Assert.Single(result, r => r.StartsWith("started"));
+			string[] startedParts = started.Split(' ');
+			Assert.Equal(MarchJob.ToString(), startedParts[1]);
+			Assert.Equal("41", startedParts[2]);
+			DateTime startedAt = DateTime.Parse(startedParts[3], null, System.Globalization.DateTimeStyles.RoundtripKind);
+			Assert.InRange(startedAt, runAt.AddMilliseconds(-300), runAt.AddSeconds(5));
+
+			Assert.Equal("completed " + MarchJob + " 41 Succeeded  True", Assert.Single(result, r => r.StartsWith("completed")));
+			Assert.StartsWith("closed march@", Assert.Single(result, r => r.StartsWith("closed")));
+		}
+
+		static void RunTheLockedLedgerJob()
+		{
+			RunJobs(new[] { Row(LockedJob, "locked", DateTime.Now.AddSeconds(1)) }, 1);
+		}
+
+		[Fact]
+		public void AJobWhoseHandlerFailsIsRecordedAsFaultedWithItsError()
+		{
+			string[] result = RunInDomain(RunTheLockedLedgerJob);
+
+			Assert.Single(result, r => r.StartsWith("started " + LockedJob + " 41 "));
+			Assert.Equal("completed " + LockedJob + " 41 Faulted The ledger is locked. True", Assert.Single(result, r => r.StartsWith("completed")));
+			Assert.DoesNotContain(result, r => r.StartsWith("closed"));
+		}
+	}
+}
