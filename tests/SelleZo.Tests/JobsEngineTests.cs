@@ -247,5 +247,27 @@ namespace SelleZo.Tests
 			Assert.Equal("completed " + LockedJob + " 41 Faulted The ledger is locked. True", Assert.Single(result, r => r.StartsWith("completed")));
 			Assert.DoesNotContain(result, r => r.StartsWith("closed"));
 		}
+
+		[Fact]
+		public void CalendarTriggersRunOnTheDaysTheySelectAndRepetitionsStopAtTheirDuration()
+		{
+			// Mondays and Wednesdays at 09:00: from a Tuesday to the Wednesday, then to the Monday.
+			ITriggerStrategy weekly = TriggerStrategyFactory.Create(new WeeklyTrigger { DaysOfWeek = DaysOfWeek.Monday | DaysOfWeek.Wednesday, StartTime = TimeSpan.FromHours(9) });
+			Assert.Equal(new DateTime(2026, 3, 4, 9, 0, 0), weekly.GetNextRunTime(new DateTime(2026, 3, 3, 10, 0, 0)));
+			Assert.Equal(new DateTime(2026, 3, 9, 9, 0, 0), weekly.GetNextRunTime(new DateTime(2026, 3, 4, 9, 0, 0)));
+
+			// The last day of February is found in the next leap year.
+			ITriggerStrategy monthly = TriggerStrategyFactory.Create(new MonthlyTrigger { DaysOfMonth = DaysOfMonth.Last, MonthsOfYear = MonthsOfYear.February, StartTime = TimeSpan.FromHours(18) });
+			Assert.Equal(new DateTime(2027, 2, 28, 18, 0, 0), monthly.GetNextRunTime(new DateTime(2026, 3, 1)));
+			Assert.Equal(new DateTime(2028, 2, 29, 18, 0, 0), monthly.GetNextRunTime(new DateTime(2027, 3, 1)));
+
+			// A start trigger repeated every 10 minutes for 30 minutes runs four times.
+			ITriggerStrategy repeated = TriggerStrategyFactory.Create(new StartTrigger { Repetition = new RepetitionPattern { Interval = TimeSpan.FromMinutes(10), Duration = TimeSpan.FromMinutes(30) } });
+			DateTime first = repeated.GetFirstRunTime();
+			Assert.Equal(first.AddMinutes(10), repeated.GetNextRunTime(first));
+			Assert.Equal(first.AddMinutes(20), repeated.GetNextRunTime(first.AddMinutes(10)));
+			Assert.Equal(first.AddMinutes(30), repeated.GetNextRunTime(first.AddMinutes(20)));
+			Assert.Equal(DateTime.MinValue, repeated.GetNextRunTime(first.AddMinutes(30)));
+		}
 	}
 }
