@@ -54,9 +54,10 @@ namespace SelleZo.Sequence.Logging
 
     /// <summary>
     /// Loggers over a trace source ("sequence.jobs" unless named otherwise), so the entries go where
-    /// the host's configuration sends that source.
+    /// the host's configuration sends that source. Listed in the engine's services, it is the logger
+    /// factory that the stations and the redirect jobs ask the host for.
     /// </summary>
-    public sealed class TraceSourceLoggerFactory : ILoggerFactory
+    public sealed class TraceSourceLoggerFactory : SelleZo.Sequence.Runtime.WorkflowEngineService, ILoggerFactory
     {
         private readonly TraceSource source;
 
