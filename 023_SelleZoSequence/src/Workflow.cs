@@ -111,6 +111,15 @@ namespace SelleZo.Sequence
             get { return DiagramManager.PrimaryDiagram; }
         }
 
+        /// <summary>
+        /// The variable whose value lists show as an instance's text; null when none is chosen.
+        /// </summary>
+        public WorkflowVariable DisplayField
+        {
+            get { return Get<WorkflowVariable>("DisplayField"); }
+            set { Set("DisplayField", value); }
+        }
+
         public TimeSpan ExecutionLockDuration
         {
             get { return Get<TimeSpan>("ExecutionLockDuration"); }

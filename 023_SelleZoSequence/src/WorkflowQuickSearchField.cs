@@ -19,6 +19,15 @@ namespace SelleZo.Sequence
             set { Set("Caption", value); }
         }
 
+        /// <summary>
+        /// The database type of the field's value.
+        /// </summary>
+        public System.Data.DbType FieldType
+        {
+            get { return Get<System.Data.DbType>("FieldType"); }
+            set { Set("FieldType", value); }
+        }
+
         public bool CanSearch
         {
             get { return Get<bool>("CanSearch"); }

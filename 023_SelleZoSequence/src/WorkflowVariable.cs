@@ -26,6 +26,24 @@ namespace SelleZo.Sequence
             set { Set("DefaultValue", value); }
         }
 
+        /// <summary>
+        /// The name lists show for the variable; its name when none is set.
+        /// </summary>
+        public string Alias
+        {
+            get { return Get<string>("Alias") ?? Name; }
+            set { Set("Alias", value); }
+        }
+
+        /// <summary>
+        /// Whether lists of instances show the variable as a column.
+        /// </summary>
+        public bool IsVisible
+        {
+            get { return Get<bool>("IsVisible", true); }
+            set { Set("IsVisible", value); }
+        }
+
         public override string ToString()
         {
             return Name ?? base.ToString();

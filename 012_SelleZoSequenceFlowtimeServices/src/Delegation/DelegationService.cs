@@ -99,14 +99,14 @@ namespace SelleZo.Sequence.Flowtime.Services.Delegation
 	
 				message.Subject = SqExpression.String(string.Format(subject, originalName));
 				message.Body = SqExpression.String(bodyBuilder.ToString());
-				message.Mode = MessageMode.Email;
+				message.Mode = MessageMode.EmailOnly;
 
 				/* Add recipient. */
 				var recipient = new UserRecipient();
 				// Sent to the replacement user, while the original user below is passed as the
 				// sender of the instances.
 				recipient.UserId = replaceEmpId;
-				recipient.EscalationLevel = EscalationLevel.None;
+				recipient.EscalationLevel = EscalationLevel.NotSet;
 				recipient.OrganizationRoleName = null;
 
 				var recipientSet = new RecipientSet();

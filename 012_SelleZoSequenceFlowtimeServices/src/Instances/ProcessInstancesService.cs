@@ -14,6 +14,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Instances
     using SelleZo.Sequence.Security.AccessControl;
     using SelleZo.Sequence.ServiceModel.Security;
     using SelleZo.Sequence.Utility;
+    using Guard = SelleZo.Sequence.Flowtime.Services.Utility.Guard;
 
     /// <summary>
     /// Represents the Flowtime process instances service.
@@ -305,7 +306,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Instances
                 DelegationRights delegationRights = this.GetDelegationRights(user, workflowSpace.Id, out inDelegationMode);
                 // A delegate with anything less than full rights loses all start permission, even
                 // if the user's own permission is higher.
-                if (inDelegationMode && delegationRights != DelegationRights.Full)
+                if (inDelegationMode && delegationRights != DelegationRights.AllowProcessAndInstance)
                 {
                     permissionAccess = ActivityPermissionAccess.None;
                 }

@@ -271,7 +271,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Messages
             if (message != null)
             {
                 var reminder = message.GetUserDefinedReminder();
-                if (reminder != null && !reminder.IsReadOnly && reminder.Status != TaskReminderStatus.Canceled)
+                if (reminder != null && !reminder.IsReadOnly && reminder.Status != TaskReminderStatus.Deleted)
                 {
                     reminder.Delete();
                     return new CommandResult(taskInstanceId.ToString(), false);
@@ -317,7 +317,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Messages
                 if (reminder != null)
                 {
                     var result = new TaskReminderData();
-                    if (reminder.Status == TaskReminderStatus.Completed)
+                    if (reminder.Status == TaskReminderStatus.Activated)
                     {
                         reminder.InitializeWithDefaults();
                         result.DueDate = reminder.DueDate;

@@ -365,7 +365,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Messages
                     var data = new TaskReminderData();
                     // A removed reminder is reset to defaults, and its due date is returned
                     // without the user time conversion applied in the other branch.
-                    if (reminder.Status ==  TaskReminderStatus.Removed)
+                    if (reminder.Status ==  TaskReminderStatus.Activated)
                     {
                         reminder.InitializeWithDefaults();
                         data.DueDate = reminder.DueDate;

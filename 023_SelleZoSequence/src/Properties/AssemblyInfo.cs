@@ -9,3 +9,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Diagrams")]
 // Part 049 (SelleZo.Sequence.Forms.HtmlView) reads the form field type ids (WfUtil.GetFormFieldTypeId).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]
+// Part 012 (SelleZo.Sequence.Flowtime.Services) asks which activities can start a workflow by hand (WfUtil).
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Flowtime.Services")]

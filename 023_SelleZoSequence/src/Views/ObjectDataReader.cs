@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Views
 	/// <summary>
 	/// One record of a view: its field values by field name.
 	/// </summary>
-	public class ObjectDataRecord
+	public partial class ObjectDataRecord
 	{
 		private readonly IDictionary<string, object> values;
 

@@ -18,6 +18,11 @@ namespace SelleZo.Sequence.Flowtime.Services.Views.Messages
             get { return this.Engine.GetService<IMessagesAggregationViewService>(); }
         }
 
+        protected override ViewSettings CreateSettings()
+        {
+            return MessagesAggregationView.CreateViewSettings();
+        }
+
         protected override ObjectDataReader GetView()
         {
             return MessagesAggregationView.GetView(Settings) as ObjectDataReader;

@@ -10,6 +10,15 @@ namespace SelleZo.Sequence.Security.AccessControl
     {
         private readonly Hashtable state = new Hashtable();
 
+        /// <summary>
+        /// The signed-in user is checked as the user acting (the delegate's principal while a
+        /// delegate acts for someone else).
+        /// </summary>
+        public ResourceAuthorizationContext(object resource, AuthenticatedUser user)
+            : this(resource, user == null ? null : new UserPrincipal(user.CurrentUserInfo))
+        {
+        }
+
         public ResourceAuthorizationContext(object resource, UserPrincipal user)
         {
             Resource = resource;

@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.UI.Commands
 	/// name maps to, made by the adapter the type names in its ObjectBuilderAdapter attribute
 	/// (plain construction without one).
 	/// </summary>
-	public class ObjectBuilder
+	public partial class ObjectBuilder
 	{
 		public ObjectBuilder(Type objectType)
 		{

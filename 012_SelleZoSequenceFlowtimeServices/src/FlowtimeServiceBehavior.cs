@@ -1,0 +1,108 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using SelleZo.Sequence.Flowtime.Services.Configuration;
+using SelleZo.Sequence.Flowtime.Services.Utility;
+
+namespace SelleZo.Sequence.Flowtime.Services
+{
+	/// <summary>
+	/// Makes the service's instances through a FlowtimeServiceInstanceProvider, so that each one
+	/// gets the configuration section of the service it is hosted as.
+	/// </summary>
+	public class FlowtimeServiceBehavior : IServiceBehavior
+	{
+		private readonly string serviceName;
+
+		public FlowtimeServiceBehavior(string serviceName)
+		{
+			this.serviceName = serviceName;
+		}
+
+		public string ServiceName
+		{
+			get { return serviceName; }
+		}
+
+		protected virtual FlowtimeServiceInstanceProvider CreateFlowtimeServiceInstanceProvider()
+		{
+			return new FlowtimeServiceInstanceProvider(ServiceName);
+		}
+
+		public void AddBindingParameters(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase, Collection<ServiceEndpoint> endpoints, BindingParameterCollection bindingParameters)
+		{
+		}
+
+		public void ApplyDispatchBehavior(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+		{
+			var provider = CreateFlowtimeServiceInstanceProvider();
+			foreach (ChannelDispatcherBase channelDispatcherBase in serviceHostBase.ChannelDispatchers)
+			{
+				var channelDispatcher = channelDispatcherBase as ChannelDispatcher;
+				if (channelDispatcher == null)
+					continue;
+
+				foreach (EndpointDispatcher endpoint in channelDispatcher.Endpoints)
+				{
+					if (!endpoint.IsSystemEndpoint)
+						endpoint.DispatchRuntime.InstanceProvider = provider;
+				}
+			}
+		}
+
+		public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Creates the hosted service class and, for a configurable service, hands it its section.
+	/// </summary>
+	public class FlowtimeServiceInstanceProvider : IInstanceProvider
+	{
+		private readonly string serviceName;
+
+		public FlowtimeServiceInstanceProvider(string serviceName)
+		{
+			this.serviceName = serviceName;
+		}
+
+		public string ServiceName
+		{
+			get { return serviceName; }
+		}
+
+		protected virtual ServiceConfigurationSection ConfigurationSection()
+		{
+			return ConfigUtil.GetSection(ServiceName);
+		}
+
+		public object GetInstance(InstanceContext instanceContext)
+		{
+			return GetInstance(instanceContext, null);
+		}
+
+		public object GetInstance(InstanceContext instanceContext, Message message)
+		{
+			var instance = Activator.CreateInstance(instanceContext.Host.Description.ServiceType);
+
+			var configurable = instance as ConfigurableService;
+			if (configurable != null)
+			{
+				configurable.Initialize(ConfigurationSection());
+			}
+
+			return instance;
+		}
+
+		public void ReleaseInstance(InstanceContext instanceContext, object instance)
+		{
+			var disposable = instance as IDisposable;
+			if (disposable != null)
+				disposable.Dispose();
+		}
+	}
+}
