@@ -17,9 +17,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 {
 	/// <summary>
 	/// The web contract of ProcessesService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IProcessesService
 	{
 		[OperationContract]
@@ -45,9 +55,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 
 	/// <summary>
 	/// The web contract of DelegatorsService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IDelegatorsService
 	{
 		[OperationContract]
@@ -73,9 +93,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 
 	/// <summary>
 	/// The web contract of DelegationService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IDelegationService
 	{
 		[OperationContract]
@@ -97,9 +127,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 
 	/// <summary>
 	/// The web contract of UserInstancesService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IUserInstancesService
 	{
 		[OperationContract]
@@ -137,9 +177,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 
 	/// <summary>
 	/// The web contract of ProcessInstancesService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IProcessInstancesService
 	{
 		[OperationContract]
@@ -181,9 +231,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 
 	/// <summary>
 	/// The web contract of UserMessagesService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IUserMessagesService
 	{
 		[OperationContract]
@@ -297,9 +357,19 @@ namespace SelleZo.Sequence.Flowtime.Services
 
 	/// <summary>
 	/// The web contract of GroupMessagesService: JSON in and out; ExportToExcel takes the list request as the raw
-	/// request body and answers with the workbook.
+	/// request body and answers with the workbook. Lists answer with the response types their columns
+	/// build, and a row's context menu goes out with the rows, so their types are known to the
+	/// contract.
 	/// </summary>
 	[ServiceContract]
+	[ServiceKnownType(typeof(BasedColumnsViewResponse))]
+	[ServiceKnownType(typeof(ProcessInstancesViewResponse))]
+	[ServiceKnownType(typeof(ContextMenu))]
+	[ServiceKnownType(typeof(ToolBarItem))]
+	[ServiceKnownType(typeof(InvokeCommand))]
+	[ServiceKnownType(typeof(OpenDialogCommand))]
+	[ServiceKnownType(typeof(OpenWindowCommand))]
+	[ServiceKnownType(typeof(JavaScriptCommand))]
 	public interface IGroupMessagesService
 	{
 		[OperationContract]
