@@ -20,6 +20,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
     using Sequence.Runtime;
     using Sequence.Web.Utility;
     using FormControls = Sequence.Forms.Web.UI.Controls;
+    using PathUtil = Client.Web.Utils.PathUtil;
 
     [WebDialogWindowOptionsAttribute(typeof(EditCasePropertiesView))]
     public class EditCasePropertiesView : Panel, INamingContainer, IDataItemContainer, IEditCasePropertiesUIView, IUIView, IWebDialogWindowOptionsProvider, IWebDialogWindow
@@ -509,7 +510,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             if (type == typeof(float)) { return Sequence.Web.UI.BindingDataType.Single; }
             if (type == typeof(Guid)) { return Sequence.Web.UI.BindingDataType.Guid; }
 
-            if (type == typeof(TimeSpan)) { return Sequence.Web.UI.BindingDataType.TimeSpan; }
+            if (type == typeof(TimeSpan)) { return Sequence.Web.UI.BindingDataType.Time; }
 
             return Sequence.Web.UI.BindingDataType.Object;
         }

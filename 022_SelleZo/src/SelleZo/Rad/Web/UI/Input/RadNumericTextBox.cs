@@ -20,7 +20,8 @@ namespace SelleZo.Rad.Web.UI
 
     /// <summary>
     /// Number entry: the value is shown with the culture's number format and the set decimal
-    /// digits, and read back in that culture; text that is no number clears the value.
+    /// digits, and read back in that culture; text that is no number, or lies outside MinValue and
+    /// MaxValue, clears the value.
     /// </summary>
     [EmbeddedSkin("Input")]
     public class RadNumericTextBox : RadInputControl
@@ -45,6 +46,45 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["Value"] = value; }
         }
 
+        /// <summary>The type DbValue gives the number as; double unless set.</summary>
+        public virtual Type DataType
+        {
+            get { return GetViewStateValue("DataType", typeof(double)); }
+            set { ViewState["DataType"] = value; }
+        }
+
+        /// <summary>
+        /// The value as data binding reads and writes it: the number as DataType, or null; null and
+        /// DBNull clear it, anything else is taken as a number.
+        /// </summary>
+        [Bindable(true, BindingDirection.TwoWay)]
+        public virtual object DbValue
+        {
+            get
+            {
+                double? value = Value;
+                return value.HasValue ? Convert.ChangeType(value.Value, DataType, CultureInfo.InvariantCulture) : null;
+            }
+            set
+            {
+                Value = value == null || Convert.IsDBNull(value) ? (double?)null : Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            }
+        }
+
+        /// <summary>The least number the box takes; text below it clears the value.</summary>
+        public virtual double MinValue
+        {
+            get { return GetViewStateValue("MinValue", double.MinValue); }
+            set { ViewState["MinValue"] = value; }
+        }
+
+        /// <summary>The greatest number the box takes; text above it clears the value.</summary>
+        public virtual double MaxValue
+        {
+            get { return GetViewStateValue("MaxValue", double.MaxValue); }
+            set { ViewState["MaxValue"] = value; }
+        }
+
         public override string Text
         {
             get
@@ -55,7 +95,8 @@ namespace SelleZo.Rad.Web.UI
             set
             {
                 double number;
-                Value = !string.IsNullOrEmpty(value) && double.TryParse(value, NumberStyles.Number, Culture, out number) ? number : (double?)null;
+                Value = !string.IsNullOrEmpty(value) && double.TryParse(value, NumberStyles.Number, Culture, out number)
+                    && number >= MinValue && number <= MaxValue ? number : (double?)null;
             }
         }
     }
