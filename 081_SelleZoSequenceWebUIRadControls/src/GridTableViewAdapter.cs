@@ -78,19 +78,19 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             // A control outside any grid item is treated as plain display.
             if (gridDataItem == null)
             {
-                return BoundControlMode.Normal;
+                return BoundControlMode.ReadOnly;
             }
 
             if (!gridDataItem.IsInEditMode)
             {
-                return BoundControlMode.Normal;
+                return BoundControlMode.ReadOnly;
             }
 
             // An insert item is also an editable item, so the insert check must come before
             // falling back to edit.
             return gridDataItem is IGridInsertItem
-                       ? BoundControlMode.InsertItem
-                       : BoundControlMode.EditItem;
+                       ? BoundControlMode.Insert
+                       : BoundControlMode.Edit;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             {
                 // A null value is assigned as is, which clears the check state; the field overload
                 // keeps the current state instead.
-                base.Control.Checked = base.GetValue<bool?>(property, bindingContext);
+                base.Control.Checked = base.GetValue<bool?>(property, bindingContext) == true;
             }
         }
 
@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             bool? v = base.GetValue<bool?>(dataField, dataType, bindingContext);
             if (v != null)
             {
-                base.Control.Checked = v;
+                base.Control.Checked = v.Value;
             }
         }
 

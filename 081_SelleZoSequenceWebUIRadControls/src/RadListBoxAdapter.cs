@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
         {
             BindingValue bindingValue0 = null;
 
-            if (property.TypeKind == EntityTypeKind.Array || property.TypeKind == EntityTypeKind.Entity)
+            if (property.TypeKind == EntityTypeKind.List || property.TypeKind == EntityTypeKind.Query)
             {
                 var ea = property.Association;
                 // Composite keys are not supported; with more than one key member nothing is
@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
 
         protected internal override void ExtractValues(IDictionary dictionary, EntityProperty property, BindingContext bindingContext)
         {
-            if (property.TypeKind == EntityTypeKind.Array || property.TypeKind == EntityTypeKind.Entity)
+            if (property.TypeKind == EntityTypeKind.List || property.TypeKind == EntityTypeKind.Query)
             {
                 var ea = property.Association;
                 if (ea.KeyMembers.Count == 1)

@@ -29,9 +29,9 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             else
                 effectiveProperty = property;
 
-            if (effectiveProperty.TypeKind == EntityTypeKind.TimeSpan)
+            if (effectiveProperty.TypeKind == EntityTypeKind.Time)
                 time = GetValue<TimeSpan?>(effectiveProperty, bindingContext);
-            else if (effectiveProperty.TypeKind == EntityTypeKind.DateTime2)
+            else if (effectiveProperty.TypeKind == EntityTypeKind.DateTime)
             {
                 DateTime? value = GetValue<DateTime?>(effectiveProperty, bindingContext);
 
@@ -76,9 +76,9 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             // Associations are never written back from this control.
             if (!property.IsAssociation)
             {
-                if (property.TypeKind == EntityTypeKind.TimeSpan)
+                if (property.TypeKind == EntityTypeKind.Time)
                     dictionary[property.Name] = ConvertValueBack(Control.SelectedTime, property);
-                else if (property.TypeKind == EntityTypeKind.DateTime2)
+                else if (property.TypeKind == EntityTypeKind.DateTime)
                     dictionary[property.Name] = ConvertValueBack(((RadDatePicker)Control).SelectedDate, property);
                 else
                     throw new InvalidOperationException(string.Format("Cannot extract time from type '{0}'.", property.ClrType.FullName));

@@ -8,6 +8,10 @@ using System.Runtime.CompilerServices;
 // SqExpressionBuilder looks for.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms")]
 
+// Part 081 (SelleZo.Sequence.Web.UI.RadControls.v8): its control adapters override the protected internal members of
+// BindableControlAdapter and BoundControlAdapter as they are declared.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Web.UI.RadControls.v8")]
+
 // Part 052 (SelleZo.Sequence.Forms.Web.v8): its file upload adapter overrides the protected internal binding members,
 // and its grid reads entity rows and their property descriptors.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Web.v8")]

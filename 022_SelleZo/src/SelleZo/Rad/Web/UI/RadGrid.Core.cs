@@ -89,6 +89,12 @@ namespace SelleZo.Rad.Web.UI
         internal bool ShouldCallOnSelectedCellChanged { get; set; }
         internal bool ShouldCallClientDeleteCommand { get; set; }
 
+        /// <summary>Reads the data again and binds the grid's views to it.</summary>
+        public void Rebind()
+        {
+            MasterTableView.Rebind();
+        }
+
         public GridTableView MasterTableView
         {
             get

@@ -10,7 +10,7 @@ namespace SelleZo.Rad.Web.UI
     /// not to), raises Click and Command, and bubbles the command to its containers.
     /// </summary>
     [EmbeddedSkin("Button")]
-    public class RadButton : RadWebControl, IButtonControl, IPostBackEventHandler
+    public partial class RadButton : RadWebControl, IButtonControl, IPostBackEventHandler
     {
         private static readonly object EventClick = new object();
         private static readonly object EventCommand = new object();
@@ -95,6 +95,11 @@ namespace SelleZo.Rad.Web.UI
 
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
+            if (ToggleType != ButtonToggleType.None)
+            {
+                AddToggleAttributesToRender(writer);
+                return;
+            }
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);

@@ -99,6 +99,17 @@ namespace SelleZo.Rad.Web.UI
             : base(ownerTableView, itemIndex, itemType)
         {
         }
+
+        /// <summary>Whether the row shows its editors: a data row set to Edit, and the insert row.</summary>
+        public virtual bool IsInEditMode
+        {
+            get { return false; }
+        }
+    }
+
+    /// <summary>The row a view inserts its new record from.</summary>
+    public interface IGridInsertItem
+    {
     }
 
     /// <summary>A row bound to one record of the data source.</summary>
@@ -111,6 +122,14 @@ namespace SelleZo.Rad.Web.UI
 
         /// <summary>The edit form row of this item; the item itself when editing in place.</summary>
         public GridEditableItem EditFormItem { get; internal set; }
+
+        /// <summary>Whether the row is being edited.</summary>
+        public bool Edit { get; set; }
+
+        public override bool IsInEditMode
+        {
+            get { return Edit; }
+        }
     }
 
     public class GridHeaderItem : GridItem

@@ -224,8 +224,13 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>The row of a view's new record.</summary>
-    public class GridEditFormInsertItem : GridEditableItem
+    public class GridEditFormInsertItem : GridEditableItem, IGridInsertItem
     {
+        public override bool IsInEditMode
+        {
+            get { return true; }
+        }
+
         public GridEditFormInsertItem(GridTableView ownerTableView)
             : base(ownerTableView, -1, GridItemType.EditFormItem)
         {

@@ -356,6 +356,50 @@ namespace SelleZo.Rad.Web.UI
             _currentDataSource = DataSource;
         }
 
+        /// <summary>
+        /// The data source the view reads: the data source control its DataSourceID names (looked
+        /// up from its naming container), else its DataSource.
+        /// </summary>
+        public object DataSourceObject
+        {
+            get
+            {
+                if (BoundUsingDataSourceID)
+                {
+                    for (Control container = NamingContainer; container != null; container = container.NamingContainer)
+                    {
+                        Control source = container.FindControl(DataSourceID);
+                        if (source != null)
+                        {
+                            return source;
+                        }
+                    }
+                    return null;
+                }
+                return DataSource;
+            }
+        }
+
+        /// <summary>Inserts the record of the insert row: raises the grid's PerformInsert command from it.</summary>
+        public void PerformInsert(GridEditableItem insertItem, bool suppressRebind)
+        {
+            insertItem.FireCommandEvent(RadGrid.PerformInsertCommandName, string.Empty);
+            if (!suppressRebind)
+            {
+                Rebind();
+            }
+        }
+
+        /// <summary>Updates the record of an edited row: raises the grid's Update command from it.</summary>
+        public void PerformUpdate(GridEditableItem editedItem, bool suppressRebind)
+        {
+            editedItem.FireCommandEvent(RadGrid.UpdateCommandName, string.Empty);
+            if (!suppressRebind)
+            {
+                Rebind();
+            }
+        }
+
         public void Rebind()
         {
             ObtainDataSource(IsClone ? GridRebindReason.ExplicitRebind | GridRebindReason.DetailTableBinding : GridRebindReason.ExplicitRebind);

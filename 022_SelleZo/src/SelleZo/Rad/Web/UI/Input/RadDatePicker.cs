@@ -162,6 +162,13 @@ namespace SelleZo.Rad.Web.UI
     /// </summary>
     public class RadTimePicker : RadDateTimePicker
     {
+        /// <summary>The time of day of the selected date; setting it selects that time today.</summary>
+        public virtual TimeSpan? SelectedTime
+        {
+            get { return SelectedDate.HasValue ? SelectedDate.Value.TimeOfDay : (TimeSpan?)null; }
+            set { SelectedDate = value.HasValue ? DateTime.Today.Add(value.Value) : (DateTime?)null; }
+        }
+
         protected override string InputType
         {
             get { return "time"; }

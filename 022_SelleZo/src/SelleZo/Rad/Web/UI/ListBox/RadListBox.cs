@@ -135,6 +135,8 @@ namespace SelleZo.Rad.Web.UI
 
         public object DataItem { get; set; }
 
+        public bool Selected { get; set; }
+
         /// <summary>Custom attributes of the item; a missing one reads null.</summary>
         public RadTreeNode.NodeAttributes Attributes
         {
@@ -143,12 +145,12 @@ namespace SelleZo.Rad.Web.UI
 
         internal object[] Save()
         {
-            return new object[] { Text, Value, ToolTip, attributes.Keys.ToArray(), attributes.Values.ToArray() };
+            return new object[] { Text, Value, ToolTip, attributes.Keys.ToArray(), attributes.Values.ToArray(), Selected };
         }
 
         internal static RadListBoxItem Load(object[] state)
         {
-            var item = new RadListBoxItem((string)state[0], (string)state[1]) { ToolTip = (string)state[2] };
+            var item = new RadListBoxItem((string)state[0], (string)state[1]) { ToolTip = (string)state[2], Selected = (bool)state[5] };
             var keys = (string[])state[3];
             var values = (string[])state[4];
             for (int i = 0; i < keys.Length; i++)
@@ -218,6 +220,30 @@ namespace SelleZo.Rad.Web.UI
         public event RadListBoxTransferredEventHandler Transferred;
 
         /// <summary>The first item of the value; null when none has it.</summary>
+        /// <summary>The first selected item; null when none is.</summary>
+        public RadListBoxItem SelectedItem
+        {
+            get { return items.FirstOrDefault(i => i.Selected); }
+        }
+
+        /// <summary>
+        /// The value of the selected item, empty when none is; setting it selects the item with that
+        /// value alone (none when no item has it).
+        /// </summary>
+        public string SelectedValue
+        {
+            get
+            {
+                var item = SelectedItem;
+                return item == null ? string.Empty : item.Value;
+            }
+            set
+            {
+                foreach (var item in items)
+                    item.Selected = item.Value == value;
+            }
+        }
+
         public RadListBoxItem FindItemByValue(string value)
         {
             return items.FirstOrDefault(i => i.Value == value);
@@ -301,7 +327,7 @@ namespace SelleZo.Rad.Web.UI
             writer.RenderBeginTag(HtmlTextWriterTag.Ul);
             foreach (RadListBoxItem item in items)
             {
-                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rlbItem");
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, item.Selected ? "rlbItem rlbSelected" : "rlbItem");
                 if (item.Value != null)
                     writer.AddAttribute("data-value", item.Value);
                 if (!string.IsNullOrEmpty(item.ToolTip))
