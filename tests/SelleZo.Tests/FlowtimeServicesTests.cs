@@ -11,8 +11,13 @@ using System.ServiceModel.Description;
 using SelleZo.Sequence.Flowtime.Services;
 using System.Text;
 using System.Web;
+using System.Web.UI;
+using SelleZo.Sequence.Client.Models;
+using SelleZo.Sequence.Client.ViewModels;
+using SelleZo.Sequence.Client.Web.UI.Views;
 using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Spreadsheet;
+using Row = DocumentFormat.OpenXml.Spreadsheet.Row;
+using Cell = DocumentFormat.OpenXml.Spreadsheet.Cell;
 using SelleZo.Sequence.Flowtime.Services.Activators;
 using SelleZo.Sequence.Flowtime.Services.Instances;
 using SelleZo.Sequence.Flowtime.Services.Views;
@@ -310,6 +315,116 @@ namespace SelleZo.Tests
 					.Select(r => string.Join("|", r.Elements<Cell>().Select(c => c.InnerText))).ToList();
 				Assert.Equal(new[] { "Process|Overdue", "Expense claim|True", "Purchase order|False" }, rows);
 			}
+		}
+	}
+
+	public class CasePropertiesViewTests
+	{
+		/// <summary>
+		/// A page that runs a whole request over one control, outside a server form.
+		/// </summary>
+		private sealed class ViewPage : Page
+		{
+			private readonly Control control;
+
+			public ViewPage(Control control)
+			{
+				this.control = control;
+				// A posted form here was not rendered by this page first, so it carries no event validation.
+				EnableEventValidation = false;
+			}
+
+			public override void VerifyRenderingInServerForm(Control control)
+			{
+			}
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				Controls.Add(control);
+			}
+		}
+
+		static EditCasePropertiesView NewView()
+		{
+			var view = new EditCasePropertiesView { ID = "props" };
+			new EditCasePropertiesViewModel(view, new[]
+			{
+				new CaseProperty("Title", "Title & summary", typeof(string), "Lost luggage"),
+				new CaseProperty("Amount", "Amount", typeof(int), 42),
+				new CaseProperty("Urgent", "Urgent", typeof(bool), true),
+				new CaseProperty("Blob", "Blob", typeof(byte[]), new byte[0])
+			})
+			{
+				SubmitButtonText = "Save",
+				CancelButtonText = "Cancel"
+			};
+			return view;
+		}
+
+		/// <summary>
+		/// The dialog's form posted back, as a web server hands it to ASP.NET.
+		/// </summary>
+		sealed class PostBack : System.Web.Hosting.SimpleWorkerRequest
+		{
+			readonly byte[] body;
+
+			public PostBack(string query, string body, TextWriter output)
+				: base("/", Path.GetTempPath(), "RuntimeDialog.aspx", query, output)
+			{
+				this.body = Encoding.UTF8.GetBytes(body);
+			}
+
+			public override string GetHttpVerbName() { return "POST"; }
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				if (index == HeaderContentType) return "application/x-www-form-urlencoded";
+				if (index == HeaderContentLength) return body.Length.ToString();
+				return base.GetKnownRequestHeader(index);
+			}
+
+			public override byte[] GetPreloadedEntityBody() { return body; }
+			public override int GetPreloadedEntityBodyLength() { return body.Length; }
+			public override int GetTotalEntityBodyLength() { return body.Length; }
+			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+		}
+
+		[Fact]
+		public void SubmitSendsTheEnteredValuesToTheOpener()
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new PostBack("clientCorrelationId=c7",
+				"__EVENTTARGET=&props%24Title=Found+luggage&props%24Amount=17&props%24SubmitButton=Save", output));
+			try
+			{
+				new ViewPage(NewView()).ProcessRequest(context);
+			}
+			catch (System.Threading.ThreadAbortException)
+			{
+				System.Threading.Thread.ResetAbort();
+			}
+			context.Response.Flush();
+			string html = output.ToString();
+
+			Assert.Contains("window.opener.postMessage(JSON.stringify({data: {\"Title\":\"Found luggage\",\"Amount\":17,\"Urgent\":false}, messageId: \"c7\"})", html);
+			Assert.DoesNotContain("<form", html);
+		}
+
+		[Fact]
+		public void ViewShowsAControlForEachPropertyFilledWithItsValue()
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new HttpRequest("RuntimeDialog.aspx", "http://localhost/RuntimeDialog.aspx", ""), new HttpResponse(output));
+			new ViewPage(NewView()).ProcessRequest(context);
+			string html = output.ToString();
+
+			Assert.Contains(">Title &amp; summary</label>", html);
+			Assert.Contains("value=\"Lost luggage\"", html);
+			Assert.Contains("value=\"42\"", html);
+			Assert.Contains("checked=\"checked\"", html);
+			Assert.DoesNotContain("Blob", html);
+			Assert.Contains("value=\"Save\"", html);
 		}
 	}
 }
