@@ -427,4 +427,84 @@ namespace SelleZo.Tests
 			Assert.Contains("value=\"Save\"", html);
 		}
 	}
+
+	public class RadControlAdaptersTests
+	{
+		/// <summary>
+		/// A record's editors: a date input and a rating bound by a binding group to the record's
+		/// fields, on a page of their own.
+		/// </summary>
+		sealed class RecordEditor : System.Web.UI.WebControls.Panel, IDataItemContainer
+		{
+			public readonly SelleZo.Rad.Web.UI.RadDateInput Due = new SelleZo.Rad.Web.UI.RadDateInput { ID = "Due", Culture = CultureInfo.InvariantCulture, DateFormat = "yyyy-MM-dd" };
+			public readonly SelleZo.Rad.Web.UI.RadRating Stars = new SelleZo.Rad.Web.UI.RadRating { ID = "Stars" };
+			public readonly SelleZo.Sequence.Web.UI.BindingGroupControl Group = new SelleZo.Sequence.Web.UI.BindingGroupControl();
+
+			public object DataItem { get; set; }
+			public int DataItemIndex { get { return 0; } }
+			public int DisplayIndex { get { return 0; } }
+
+			protected override void CreateChildControls()
+			{
+				Controls.Add(Due);
+				Controls.Add(Stars);
+				Group.Bindings.Add(new SelleZo.Sequence.Web.UI.ControlBinding { ControlID = "Due", DataField = "Due", DataType = SelleZo.Sequence.Web.UI.BindingDataType.DateTime });
+				Group.Bindings.Add(new SelleZo.Sequence.Web.UI.ControlBinding { ControlID = "Stars", DataField = "Stars", DataType = SelleZo.Sequence.Web.UI.BindingDataType.Int32 });
+				Controls.Add(Group);
+			}
+
+			protected override void OnPreRender(EventArgs e)
+			{
+				DataBind();
+				base.OnPreRender(e);
+			}
+		}
+
+		public sealed class Record
+		{
+			public DateTime Due { get; set; }
+			public int Stars { get; set; }
+		}
+
+		sealed class EditorPage : Page
+		{
+			readonly Control editor;
+
+			public EditorPage(Control editor) { this.editor = editor; }
+
+			public override void VerifyRenderingInServerForm(Control control) { }
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				Controls.Add(editor);
+			}
+		}
+
+		[Fact]
+		public void DateInputAndRatingAreBoundThroughTheirAdapters()
+		{
+			// A record without a date leaves the date input's own date (the date input's adapter treats
+			// the default date as none).
+			var editor = new RecordEditor { ID = "rec", DataItem = new Record { Stars = 3 } };
+			editor.Due.SelectedDate = new DateTime(2026, 5, 1);
+			var output = new StringWriter();
+			new EditorPage(editor).ProcessRequest(new HttpContext(new HttpRequest("Record.aspx", "http://localhost/Record.aspx", ""), new HttpResponse(output)));
+			string html = output.ToString();
+
+			Assert.Contains("value=\"2026-05-01\"", html);
+			Assert.Contains("type=\"range\" min=\"0\" max=\"5\"", html);
+			Assert.Contains("value=\"3\"", html);
+
+			// What the user enters goes back as the fields' types; the date loses its kind.
+			editor.Due.Text = "2026-06-02";
+			editor.Stars.Text = "9";
+			var values = new System.Collections.Specialized.OrderedDictionary();
+			editor.Group.ExtractValues(values);
+
+			Assert.Equal(new DateTime(2026, 6, 2), values["Due"]);
+			Assert.Equal(DateTimeKind.Unspecified, ((DateTime)values["Due"]).Kind);
+			Assert.Equal(5, values["Stars"]);
+		}
+	}
 }
