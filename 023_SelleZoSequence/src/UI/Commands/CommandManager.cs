@@ -267,13 +267,13 @@ namespace SelleZo.Sequence.UI.Commands
 			var element = builder.Element;
 
 			if (adapter != null && element != null)
-				ApplyAttributes(adapter, element, builder.Document, context, true);
+				ApplyAttributes(adapter, element, builder.Document, context);
 
 			var result = builder.Build(adapter, context);
 			if (result == null || element == null)
 				return result;
 
-			ApplyAttributes(result, element, builder.Document, context, false);
+			ApplyAttributes(result, element, builder.Document, context);
 
 			foreach (var child in element.Elements())
 			{
@@ -307,7 +307,7 @@ namespace SelleZo.Sequence.UI.Commands
 			return result;
 		}
 
-		private void ApplyAttributes(object target, XElement element, CommandDocument document, CommandContext context, bool onlyDeclared)
+		private void ApplyAttributes(object target, XElement element, CommandDocument document, CommandContext context)
 		{
 			foreach (var attribute in element.Attributes())
 			{
