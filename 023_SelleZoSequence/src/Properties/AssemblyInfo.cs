@@ -12,3 +12,5 @@ using System.Runtime.CompilerServices;
 // The tests' own data providers (tests/SelleZo.Tests.Persistence, kept in memory) implement the internal provider
 // contracts (IWorkflowDefinitionDataProvider, IWorkflowExecutionDataProvider) over the internal metadata types.
 [assembly: InternalsVisibleTo("SelleZo.Tests.Persistence")]
+// Part 012 (SelleZo.Sequence.Flowtime.Services) asks which activities can start a workflow by hand (WfUtil).
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Flowtime.Services")]

@@ -1,84 +1,243 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 
 namespace SelleZo.Sequence.Views
 {
 	/// <summary>
-	/// What a view is asked for: the page, the order and the filter; each view's settings add
-	/// its own scope. A view service creates the settings its data provider reads.
+	/// The order a view sorts its rows in; None leaves the view's own order.
+	/// </summary>
+	public enum SortDirection
+	{
+		None = 0,
+		Ascending = 1,
+		Descending = 2
+	}
+
+	/// <summary>
+	/// What a view service reads: the page asked for and its sort; after the read, the number of
+	/// rows the view holds in all and on the page returned.
 	/// </summary>
 	[Serializable]
-	public abstract class ViewSettings
+	public class ViewSettings
 	{
-		protected ViewSettings()
+		public ViewSettings()
 		{
 			PageNum = 1;
-			PageSize = 50;
+			PageSize = 25;
 		}
 
-		/// <summary>
-		/// The page to return, counted from 1.
-		/// </summary>
 		public int PageNum { get; set; }
 
 		public int PageSize { get; set; }
 
+		public string SortField { get; set; }
+
+		public SortDirection SortDirection { get; set; }
+
+		/// <summary>
+		/// Dates are shown as they are stored instead of in the current user's time.
+		/// </summary>
+		public bool IgnoreUserTime { get; set; }
+
+		public int TotalRows { get; set; }
+
+		public int CurrentRows { get; set; }
+
 		public SortExpression SortExpression { get; set; }
 
-		public FilterExpression FilterExpression { get; set; }
-	}
-
-	public enum ConditionOperator
-	{
-		Equal
+		public Query.FilterExpression FilterExpression { get; set; }
 	}
 
 	/// <summary>
-	/// One condition of a filter: a field compared with a value.
+	/// The period of a message list, counted back from today; Custom uses FromDate and ToDate.
 	/// </summary>
-	[Serializable]
-	public sealed class FilterCondition
+	public enum ViewSettingsPeriod
 	{
-		public FilterCondition(string fieldName, ConditionOperator conditionOperator, object value)
-		{
-			if (string.IsNullOrEmpty(fieldName))
-				throw new ArgumentNullException(nameof(fieldName));
+		All = 0,
+		Today = 1,
+		Yesterday = 2,
+		ThisWeek = 3,
+		LastWeek = 4,
+		ThisMonth = 5,
+		LastMonth = 6,
+		Custom = 7
+	}
 
-			FieldName = fieldName;
-			Operator = conditionOperator;
-			Value = value;
-		}
-
-		public string FieldName { get; }
-
-		public ConditionOperator Operator { get; }
-
-		public object Value { get; }
+	public enum WorkflowInstanceViewStatus
+	{
+		All = 0,
+		Open = 1,
+		Active = 2,
+		Close = 3
 	}
 
 	/// <summary>
-	/// The conditions a view's rows must all meet.
+	/// Which of the user's workflow instances a view lists: those the user created, owns, is
+	/// currently working on, or both created and owns.
 	/// </summary>
-	[Serializable]
-	public class FilterExpression
+	public enum WorkflowInstancesViewType
 	{
-		private readonly List<FilterCondition> conditions = new List<FilterCondition>();
+		All = 0,
+		Creator = 1,
+		Owner = 2,
+		Both = 3,
+		Current = 4
+	}
 
-		public IList<FilterCondition> Conditions
+	public enum MessageInstanceViewType
+	{
+		All = 0,
+		Inbox = 1,
+		InProgress = 2,
+		Completed = 3,
+		Terminated = 4,
+		MyActions = 5
+	}
+
+	public enum MessageInstanceViewItemType
+	{
+		All = 0,
+		Inbox = 1,
+		Task = 2,
+		Notification = 3
+	}
+
+	/// <summary>
+	/// A list that can be filtered by field values and by a filter expression.
+	/// </summary>
+	public class FilteredViewSettings : ViewSettings
+	{
+		public string SearchString { get; set; }
+
+		public Dictionary<string, object> FilterFields { get; set; }
+	}
+
+	public class WorkflowInstancesViewSettings : FilteredViewSettings
+	{
+		public WorkflowInstanceViewStatus WorkflowInstanceState { get; set; }
+
+		public WorkflowInstancesViewType ViewType { get; set; }
+
+		public Guid WorkflowSpaceId { get; set; }
+
+		/// <summary>
+		/// The variables whose values each row carries.
+		/// </summary>
+		public WorkflowVariable[] PropagationFields { get; set; }
+
+		public Dictionary<WorkflowQuickSearchField, object> QuickSearchFields { get; set; }
+	}
+
+	public class MessagesViewSettings : FilteredViewSettings
+	{
+		public MessagesViewSettings()
 		{
-			get { return conditions; }
+			ToDate = DateTime.MaxValue;
 		}
 
-		public void AddCondition(string fieldName, ConditionOperator conditionOperator, object value)
-		{
-			conditions.Add(new FilterCondition(fieldName, conditionOperator, value));
-		}
+		public MessageInstanceViewType MessageInstanceViewType { get; set; }
 
-		public void Accept(ViewQueryVisitor visitor)
-		{
-			visitor.Visit(this);
-		}
+		public MessageInstanceViewItemType MessageInstanceViewItemType { get; set; }
+
+		public string SearchFrom { get; set; }
+
+		public string SearchSubject { get; set; }
+
+		public string SearchBody { get; set; }
+
+		public ViewSettingsPeriod Period { get; set; }
+
+		public DateTime FromDate { get; set; }
+
+		public DateTime ToDate { get; set; }
+
+		public Guid WorkflowSpaceId { get; set; }
+
+		/// <summary>
+		/// The names of the variables whose values each row carries.
+		/// </summary>
+		public string[] PropagationFields { get; set; }
+
+		public bool IncludeReminders { get; set; }
+	}
+
+	/// <summary>
+	/// The messages of a group's members; CascadeDown takes in the groups below it.
+	/// </summary>
+	public class GroupMessagesViewSettings : MessagesViewSettings
+	{
+		public int GroupId { get; set; }
+
+		public bool CascadeDown { get; set; }
+	}
+
+	public class WorkflowTemplatesViewSettings : ViewSettings
+	{
+		public Guid CategoryId { get; set; }
+
+		public string SearchWorkflowName { get; set; }
+	}
+
+	public class DelegationsViewSettings : ViewSettings
+	{
+		public bool ShowHistory { get; set; }
+
+		/// <summary>
+		/// The user whose delegations are listed.
+		/// </summary>
+		public int ViewUserIdDelegations { get; set; }
+	}
+
+	/// <summary>
+	/// A view of engine data: it makes the settings a read takes, and reads the rows they select.
+	/// </summary>
+	public interface IViewService
+	{
+		ViewSettings CreateViewSettings();
+
+		ObjectDataReader GetView(ViewSettings settings);
+	}
+
+	/// <summary>
+	/// The distinct values a column of a view holds under the settings' filters.
+	/// </summary>
+	public interface IColumnValuesViewService
+	{
+		List<object> GetColumnValues(string columnName, ViewSettings settings);
+	}
+
+	public interface IWorkflowInstancesViewService : IViewService { }
+
+	public interface IWorkflowInstancesColumnValuesViewService : IColumnValuesViewService { }
+
+	public interface IWorkflowInstancesAggregationViewService : IViewService { }
+
+	public interface IWorkflowInstancesAggregationByOwnerViewService : IViewService { }
+
+	public interface IWorkflowTemplatesViewService : IViewService { }
+
+	public interface IMessageViewService : IViewService { }
+
+	public interface IMessagesColumnValuesViewService : IColumnValuesViewService { }
+
+	public interface IMessagesAggregationViewService : IViewService { }
+
+	public interface IGroupMessagesViewService : IViewService { }
+
+	public interface IGroupMessagesColumnValuesViewService : IColumnValuesViewService { }
+
+	public interface IDelegatorsViewService : IViewService { }
+
+	public interface IDelegationsViewService : IViewService { }
+
+	/// <summary>
+	/// The workflow categories: CategoryId, CategoryName and ParentId (Guid.Empty for a root).
+	/// </summary>
+	public interface IWorkflowCategoriesViewService
+	{
+		IDataReader GetAllCategories();
 	}
 
 	/// <summary>
@@ -134,7 +293,7 @@ namespace SelleZo.Sequence.Views
 		{
 		}
 
-		public virtual void Visit(FilterExpression expression)
+		public virtual void Visit(Query.FilterExpression expression)
 		{
 		}
 	}

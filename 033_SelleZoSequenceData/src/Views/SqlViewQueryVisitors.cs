@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.Text;
+using SelleZo.Sequence.Views.Query;
 
 namespace SelleZo.Sequence.Views.Data.Sql
 {
@@ -45,19 +46,30 @@ namespace SelleZo.Sequence.Views.Data.Sql
 
 		public override void Visit(FilterExpression expression)
 		{
+			string join = expression.FilterOperator == LogicalOperator.Or ? " OR " : " AND ";
 			foreach (var condition in expression.Conditions)
 			{
 				if (builder.Length > 0)
-					builder.Append(" AND ");
+					builder.Append(join);
 
-				string column = SqlViewQueryText.Column(condition.FieldName);
-				if (condition.Value == null || condition.Value is DBNull)
+				string column = SqlViewQueryText.Column(condition.AttributeName);
+				object value = condition.Values.Count > 0 ? condition.Values[0] : null;
+				switch (condition.Operator)
 				{
-					builder.Append(column).Append(" IS NULL");
-				}
-				else
-				{
-					builder.Append(column).Append(" = ").Append(SqlViewQueryText.Literal(condition.Value));
+					case ConditionOperator.Equal:
+						if (value == null || value is DBNull)
+							builder.Append(column).Append(" IS NULL");
+						else
+							builder.Append(column).Append(" = ").Append(SqlViewQueryText.Literal(value));
+						break;
+					case ConditionOperator.Null:
+						builder.Append(column).Append(" IS NULL");
+						break;
+					case ConditionOperator.NotNull:
+						builder.Append(column).Append(" IS NOT NULL");
+						break;
+					default:
+						throw new NotSupportedException(condition.Operator.ToString());
 				}
 			}
 		}
