@@ -52,8 +52,8 @@ namespace SelleZo.Sequence.AzureServiceBus.Activities
             return new MethodDefinition()
             {
                 ProviderName = "AzureServiceBusConsumerProvider",
-                ParameterDirection = Dynamic.ParameterDirection.Input,
-                ServiceName = "AzureServiceBusClient",
+                ParameterDirection = Sequence.Dynamic.ParameterDirection.In,
+                TypeName = "AzureServiceBusClient",
                 Signature = "Void Send(SelleZo.Sequence.AzureServiceBus.Contracts.BrokeredMessage)"
             };
         }

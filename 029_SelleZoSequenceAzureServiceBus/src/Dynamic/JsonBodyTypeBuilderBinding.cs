@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.AzureServiceBus.Dynamic
             : base(parent)
         { }
 
-        [SqExpression(Format = SqExpressionFormat.Json)]
+        [SqExpression(Format = SqExpressionFormat.JsonString)]
         public override string Body
         {
             get { return base.Body; }

@@ -9,6 +9,7 @@ namespace SelleZo.Sequence.AzureServiceBus.Dynamic
     using System.Security.Principal;
     using System.Xml.Linq;
     using System.Xml.Serialization;
+    using LinqExpression = System.Linq.Expressions.Expression;
 
     /// <summary>
     /// Designer binding for a string body that tells "explicitly set" apart from "empty".
@@ -40,13 +41,32 @@ namespace SelleZo.Sequence.AzureServiceBus.Dynamic
             }
         }
 
-        [SqExpression(Format = SqExpressionFormat.Text)]
+        [SqExpression(Format = SqExpressionFormat.String)]
         [Editor("SelleZo.Sequence.Design.Web.UI.Editors.WorkflowCodeExpressionWebUITypeEditor, SelleZo.Sequence.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(IWebUITypeEditor))]
         [RefreshProperties(RefreshProperties.All)]
         public virtual string Body
         {
             get { return body; }
             set { body = value; }
+        }
+
+        /// <summary>
+        /// The body type (the parent binding's type) with its Value set from the body text, read
+        /// in the format the Body property declares.
+        /// </summary>
+        protected override LinqExpression ToExpression(BindingContext ctx)
+        {
+            var type = ((TypeBinding)Parent).Type;
+
+            if (IsNull)
+            {
+                return LinqExpression.Constant(null, type);
+            }
+
+            var format = GetType().GetProperty("Body").GetCustomAttributes(typeof(SqExpressionAttribute), true).Cast<SqExpressionAttribute>().First().Format;
+            var value = SqExpression.Create(body ?? string.Empty, format).Parse(typeof(string), ctx.ParseContext).Body;
+
+            return LinqExpression.MemberInit(LinqExpression.New(type), LinqExpression.Bind(type.GetProperty("Value"), value));
         }
 
         protected override void Load(XContainer xContainer)

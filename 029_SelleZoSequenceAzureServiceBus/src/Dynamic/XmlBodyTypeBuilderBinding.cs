@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.AzureServiceBus.Dynamic
             : base(parent)
         { }
 
-        [SqExpression(Format = SqExpressionFormat.Xml)]
+        [SqExpression(Format = SqExpressionFormat.XmlString)]
         public override string Body
         {
             get { return base.Body; }
