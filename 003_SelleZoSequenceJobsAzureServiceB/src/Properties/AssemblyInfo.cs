@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests reach the listener, which the job handler uses from inside this assembly.
+[assembly: InternalsVisibleTo("SelleZo.Tests")]
