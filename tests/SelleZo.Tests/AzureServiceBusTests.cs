@@ -181,6 +181,12 @@ namespace SelleZo.Tests
 				message.IsNull = false;
 				message.Members.Single(m => m.Name == "Label").TypeBinding.Value = "\"order\" + \" 42\"";
 				message.Members.Single(m => m.Name == "MessageId").TypeBinding.Value = "\"o-42\"";
+				var content = (TypeTypeBinding)message.Members.Single(m => m.Name == "Body").TypeBinding;
+				content.DerivedType = typeof(SelleZo.Sequence.AzureServiceBus.Contracts.StringContent);
+				content.IsNull = false;
+				var text = (TypeTypeBinding)content.Members.Single(m => m.Name == "Body").TypeBinding;
+				text.IsNull = false;
+				((SelleZo.Sequence.AzureServiceBus.Dynamic.StringBodyTypeBuilderBinding)text.TypeBuilder).Body = "Order 42 shipped";
 				method.Bindings = bindings.ToXml();
 
 				MethodInstance call = method.CreateInstance(new MethodInvocationOptions(false, new object[] { activity }));
@@ -190,6 +196,8 @@ namespace SelleZo.Tests
 				Assert.True(received.TryTake(out delivered, TimeSpan.FromSeconds(10)));
 				Assert.Equal("order 42", delivered.Label);
 				Assert.Equal("o-42", delivered.MessageId);
+				using (var reader = new StreamReader(delivered.GetBody<Stream>()))
+					Assert.Equal("Order 42 shipped", reader.ReadToEnd());
 
 				// A connection the table doesn't hold is refused by name.
 				Assert.Contains("Azure Service Bus client", Assert.Throws<InvalidOperationException>(() => engine.GetService<IDynamicProxyRuntime>().CreateFactory(method.ProviderName, "Invoices")).Message);

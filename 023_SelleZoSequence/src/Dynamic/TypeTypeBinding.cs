@@ -16,13 +16,29 @@ namespace SelleZo.Sequence.Dynamic
 		private List<MemberBinding> members;
 		private readonly List<MethodBinding> methods = new List<MethodBinding>();
 		private readonly List<CustomMemberBinding> customMembers = new List<CustomMemberBinding>();
-		private readonly TypeBuilderBinding typeBuilder;
+		private TypeBuilderBinding typeBuilder;
+		private Type derivedType;
 
 		internal TypeTypeBinding(Type type, Binding parent)
 			: base(type, parent)
 		{
 			if (parent != null && type.IsDefined(typeof(TypeBuilderBindingAttribute), true))
 				typeBuilder = CreateTypeBuilder(type, this);
+		}
+
+		/// <summary>
+		/// The type the value is built as: the bound type or one derived from it (an abstract
+		/// member gets a concrete type this way). Changing it rebuilds the members and the builder.
+		/// </summary>
+		public Type DerivedType
+		{
+			get { return derivedType ?? Type; }
+			set
+			{
+				derivedType = value == null || value == Type ? null : value;
+				members = null;
+				typeBuilder = Parent != null && DerivedType.IsDefined(typeof(TypeBuilderBindingAttribute), true) ? CreateTypeBuilder(DerivedType, this) : null;
+			}
 		}
 
 		/// <summary>
@@ -38,8 +54,8 @@ namespace SelleZo.Sequence.Dynamic
 				if (members == null)
 				{
 					const BindingFlags flags = BindingFlags.Public | BindingFlags.Instance;
-					members = Type.GetProperties(flags).Where(p => p.CanWrite && p.GetIndexParameters().Length == 0).Cast<MemberInfo>()
-						.Concat(Type.GetFields(flags).Where(f => !f.IsInitOnly))
+					members = DerivedType.GetProperties(flags).Where(p => p.CanWrite && p.GetIndexParameters().Length == 0).Cast<MemberInfo>()
+						.Concat(DerivedType.GetFields(flags).Where(f => !f.IsInitOnly))
 						.Where(m => !m.IsDefined(typeof(IgnoreMemberBindingAttribute), true))
 						.Select(m => CreateMember(m, this)).ToList();
 				}
@@ -74,6 +90,10 @@ namespace SelleZo.Sequence.Dynamic
 
 		protected override void LoadContent(XElement element)
 		{
+			var derivedTypeName = (string)element.Attribute("Type");
+			if (derivedTypeName != null)
+				DerivedType = Reflector.GetType(derivedTypeName);
+			typeBuilder?.Load(element);
 			foreach (var item in element.Elements(Namespace + "Member"))
 			{
 				var member = MemberList.FirstOrDefault(m => m.Name == (string)item.Attribute("Name"));
@@ -88,6 +108,10 @@ namespace SelleZo.Sequence.Dynamic
 
 		protected override void SaveContent(XElement element)
 		{
+			if (derivedType != null)
+				element.Add(new XAttribute("Type", Reflector.GetTypeName(derivedType)));
+			if (typeBuilder != null && !typeBuilder.IsNull)
+				typeBuilder.Save(element);
 			foreach (var member in MemberList.Where(m => !m.TypeBinding.IsNull))
 			{
 				var item = new XElement(Namespace + "Member", new XAttribute("Name", member.Name));
@@ -108,11 +132,16 @@ namespace SelleZo.Sequence.Dynamic
 		/// </summary>
 		protected override LinqExpression ToValueExpression(BindingContext ctx)
 		{
-			if (Type.IsAbstract || (!Type.IsValueType && Type.GetConstructor(Type.EmptyTypes) == null))
+			// A type builder (e.g. a message body's text) makes the value itself.
+			if (typeBuilder != null)
+				return typeBuilder.IsNull ? base.ToValueExpression(ctx) : LinqExpression.Convert(typeBuilder.ToExpression(ctx), Type);
+			Type type = DerivedType;
+			if (type.IsAbstract || (!type.IsValueType && type.GetConstructor(Type.EmptyTypes) == null))
 				return base.ToValueExpression(ctx);
 			var bindings = MemberList.Where(m => !m.TypeBinding.IsNull)
 				.Select(m => (System.Linq.Expressions.MemberBinding)LinqExpression.Bind(m.MemberInfo, m.ToExpression(ctx)));
-			return LinqExpression.MemberInit(LinqExpression.New(Type), bindings);
+			LinqExpression value = LinqExpression.MemberInit(LinqExpression.New(type), bindings);
+			return type == Type ? value : LinqExpression.Convert(value, Type);
 		}
 	}
 }

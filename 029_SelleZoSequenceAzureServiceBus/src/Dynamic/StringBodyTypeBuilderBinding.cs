@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.AzureServiceBus.Dynamic
         /// </summary>
         protected override LinqExpression ToExpression(BindingContext ctx)
         {
-            var type = ((TypeBinding)Parent).Type;
+            var type = ((TypeTypeBinding)Parent).DerivedType;
 
             if (IsNull)
             {
