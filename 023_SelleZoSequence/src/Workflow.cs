@@ -32,6 +32,12 @@ namespace SelleZo.Sequence
             set { Set("Name", value); }
         }
 
+        public string Alias
+        {
+            get { return Get<string>("Alias"); }
+            set { Set("Alias", value); }
+        }
+
         [Browsable(false)]
         public WorkflowSpace Space
         {

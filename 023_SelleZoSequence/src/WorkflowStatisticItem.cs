@@ -13,5 +13,14 @@ namespace SelleZo.Sequence
             get { return Get<string>("Name"); }
             set { Set("Name", value); }
         }
+
+        /// <summary>
+        /// The expression the statistic is computed from (part 082's statistics provider sends it to the database).
+        /// </summary>
+        public string Expression
+        {
+            get { return Get<string>("Expression"); }
+            set { Set("Expression", value); }
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Obs
     /// An image stored for the organization (a user's picture): its bytes and content type.
     /// </summary>
     [Serializable]
-    public sealed class ObsImage
+    public sealed partial class ObsImage
     {
         public ObsImage(string name, string contentType, int contentLength, byte[] content)
             : this(Guid.Empty, name, contentType, contentLength, content, DateTime.UtcNow)

@@ -9,3 +9,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Diagrams")]
 // Part 049 (SelleZo.Sequence.Forms.HtmlView) reads the form field type ids (WfUtil.GetFormFieldTypeId).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]
+// Part 082 (SelleZo.Sequence.WindowsServices) turns its reminders into the core's task reminder metadata.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices")]

@@ -1,5 +1,6 @@
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.WindowsServices.BRS.Messaging;
 using SelleZo.Sequence.WindowsServices.BRS.Providers;

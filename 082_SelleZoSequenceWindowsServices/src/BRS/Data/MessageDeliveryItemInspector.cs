@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.Data
 				{
 					// Names are read inside a localization context for the item's language, so
 					// they come back in the recipient's language.
-					using (SelleZo.Sequence.Globalization.GlobalizationContext.Create(null, SelleZo.Sequence.Globalization.LocalizationContext.Create(item.Language)))
+					using (SelleZo.Sequence.Globalization.GlobalizationContext.Create((System.Globalization.CultureInfo)null, SelleZo.Sequence.Globalization.LocalizationContext.Create(item.Language)))
 					{
 						item.WorkflowName = workflow.Name;
 						item.WorkflowAlias = workflow.Alias;
@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.Data
 			string senderEmail = null;
 			var defaultEmail = emailSenderInfo.PredefinedSenderEmails[item.WorkflowId.GetValueOrDefault()];
 
-			if (item.SenderMode == Sequence.Messaging.MessageSenderMode.System)
+			if (item.SenderMode == Sequence.Messaging.MessageSenderMode.SystemDefault)
 			{
 				var messageType = emailSenderInfo.MessageTypes[item.CustomType];
 

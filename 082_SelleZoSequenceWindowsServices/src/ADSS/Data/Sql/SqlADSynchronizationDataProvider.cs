@@ -18,6 +18,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Data.Sql
     using System.Text;
     using System.Text.RegularExpressions;
     using Microsoft.Azure.ActiveDirectory.GraphClient;
+    using Action = SelleZo.Sequence.WindowsServices.ADSS.Action;
 
     /// <summary>
     /// Represents database context that supplies data from Microsoft SQL Server for ADSynchronizationService.
