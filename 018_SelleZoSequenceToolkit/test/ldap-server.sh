@@ -2,6 +2,7 @@
 # Stands in for the Active Directory domain controller that the LDAP Query Tester queries:
 # Debian's slapd (apt-get install slapd ldap-utils) with a small directory of its own in DIR.
 #   ldap-server.sh start DIR PORT   starts slapd on ldap://127.0.0.1:PORT/ and loads two users
+#                                   and a group of both (for the directory synchronisation, part 083)
 #   ldap-server.sh stop DIR         stops it
 # Base dc=toolkit,dc=local; bind as cn=admin,dc=toolkit,dc=local with password "secret".
 set -e
@@ -11,10 +12,17 @@ if [ "$1" = stop ]; then
     exit 0
 fi
 mkdir -p "$DIR/db"
+# Active Directory names a user's and a group's structural class "user" and "group", which the
+# directory synchronisation (part 083) reads; these two classes give the entries the same names.
+cat > "$DIR/ad.schema" <<SCHEMA
+objectclass ( 1.3.6.1.4.1.4203.666.83.1 NAME 'user' SUP inetOrgPerson STRUCTURAL )
+objectclass ( 1.3.6.1.4.1.4203.666.83.2 NAME 'group' SUP groupOfNames STRUCTURAL )
+SCHEMA
 cat > "$DIR/slapd.conf" <<CONF
 include /etc/ldap/schema/core.schema
 include /etc/ldap/schema/cosine.schema
 include /etc/ldap/schema/inetorgperson.schema
+include $DIR/ad.schema
 modulepath /usr/lib/ldap
 moduleload back_mdb
 pidfile $DIR/slapd.pid
@@ -42,6 +50,7 @@ ou: People
 
 dn: uid=jdoe,ou=People,dc=toolkit,dc=local
 objectClass: inetOrgPerson
+objectClass: user
 uid: jdoe
 cn: John Doe
 sn: Doe
@@ -52,10 +61,17 @@ title: Clerk
 
 dn: uid=asmith,ou=People,dc=toolkit,dc=local
 objectClass: inetOrgPerson
+objectClass: user
 uid: asmith
 cn: Ann Smith
 sn: Smith
 givenName: Ann
 displayName: Ann Smith
 mail: asmith@toolkit.local
+
+dn: cn=Clerks,ou=People,dc=toolkit,dc=local
+objectClass: group
+cn: Clerks
+member: uid=jdoe,ou=People,dc=toolkit,dc=local
+member: uid=asmith,ou=People,dc=toolkit,dc=local
 LDIF

@@ -35,7 +35,9 @@ namespace SelleZo.Sequence.Obs
 		GroupMoved,
 		Recycled,
 		UserTableSchemaChanged,
-		GroupTableSchemaChanged
+		GroupTableSchemaChanged,
+		// The directory synchronisation (part 083) changed the whole organisation at once.
+		RefreshAll
 	}
 
 	public enum OrganizationRoleChangeAction : int

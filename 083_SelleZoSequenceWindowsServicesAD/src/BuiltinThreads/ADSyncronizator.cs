@@ -101,7 +101,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
 
             // Get data provider to work with database
             IADSynchronizationServiceStateDataProvider serviceStateProvider = null;
-            ServiceState lastState = ServiceState.Undefined;
+            ServiceState lastState = ServiceState.Stopped;
             var adSyncConfiguration = BuiltinThreadsConfigurationSection.Config.ADSyncronization;
 
             try
@@ -116,7 +116,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
 
                 // Fetch ADFilters and ADProperties from the database.
                 provider.GetADFiltersAndProperties(filters, adProperties);
-                TimeSpan commandTimeOut = TimeSpan.FromSeconds(ConfigUtil.GetDatabase().CommandTimeout);
+                TimeSpan commandTimeOut = TimeSpan.FromSeconds(SelleZo.Sequence.Utility.ConfigUtil.GetDatabase().CommandTimeout);
 
                 // The provider must also implement the bulk interface; otherwise this cast throws
                 // and the cycle ends in the Error state.
@@ -260,7 +260,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                 }
 
                 DiagnosticUtility.Runtime.TraceErrorData(errorMessage);
-                lastState = ServiceState.Error;
+                lastState = ServiceState.Failed;
 
                 if (adSyncConfiguration.StopServiceAfterFailure)
                 {
@@ -1108,7 +1108,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
 
             // Get data provider to work with database
             IADSynchronizationServiceStateDataProvider serviceStateProvider = null;
-            ServiceState lastState = ServiceState.Undefined;
+            ServiceState lastState = ServiceState.Stopped;
 
             try
             {
@@ -1176,7 +1176,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
             {
                 string errorMessage = "SelleZo Sequence Active Directory Synchronization Service.\n" + ex.Message + "\n" + ex.StackTrace;
                 DiagnosticUtility.Runtime.TraceErrorData(errorMessage);
-                lastState = ServiceState.Error;
+                lastState = ServiceState.Failed;
 
                 if (adSyncConfiguration.StopServiceAfterFailure)
                 {
@@ -1589,7 +1589,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                         switch (objectClass)
                         {
                             case "user":
-                                if (uniqueKey == UniqueKeyProperty.ObjectGuid)
+                                if (uniqueKey == UniqueKeyProperty.objectGuid)
                                 {
                                     provider.DeleteUser(objectGuid, filter.Id);
                                 }
@@ -1744,7 +1744,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
             AuthenticationContext authenticationContext = new AuthenticationContext(authContext, false);
             AuthenticationResult authenticationResult = null;
 
-            if (identificationType == AzureIdentificationType.Certificate)
+            if (identificationType == AzureIdentificationType.CertificateThumbprint)
             {
                 X509Certificate2 certificate = null;
 
@@ -1768,7 +1768,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                 // must point at the same service.
                 authenticationResult = await authenticationContext.AcquireTokenAsync(graphApiBaseUri, credential);
             }
-            else if (identificationType == AzureIdentificationType.ClientSecret)
+            else if (identificationType == AzureIdentificationType.ClientSecretKey)
             {
                 ClientCredential credential = new ClientCredential(clientId, identification);
 

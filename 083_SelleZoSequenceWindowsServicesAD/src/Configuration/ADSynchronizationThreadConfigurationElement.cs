@@ -109,7 +109,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Configuration
         /// Decides which directory attribute matches a user across cycles; changing it on an
         /// existing installation can make known users look new.
         /// </summary>
-        [ConfigurationProperty("adUniqueKey", IsRequired = true, DefaultValue = UniqueKeyProperty.sAMAccountName)]
+        [ConfigurationProperty("adUniqueKey", IsRequired = true, DefaultValue = UniqueKeyProperty.domainUserName)]
         public UniqueKeyProperty ADUniqueKey
         {
             get
