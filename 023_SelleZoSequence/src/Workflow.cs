@@ -38,6 +38,15 @@ namespace SelleZo.Sequence
             set { Set("Alias", value); }
         }
 
+        /// <summary>
+        /// Whether this is the version of its space that runs new instances.
+        /// </summary>
+        [Browsable(false)]
+        public bool IsActive
+        {
+            get { return Space != null && Space.ActiveWorkflow == this; }
+        }
+
         [Browsable(false)]
         public WorkflowSpace Space
         {

@@ -16,3 +16,6 @@ using System.Runtime.InteropServices;
 
 // The following GUID is for the ID of the typelib if this project is exposed to COM
 [assembly: Guid("75caad8e-41d0-429b-9fa5-f2d16c444280")]
+
+// The background runtime service (part 084) builds the delivery inspector and template provider and reads the internal message members.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices.BRS")]

@@ -1163,7 +1163,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS
             INotificationService service = engine.GetService<INotificationService>();
             Subscription.Notifications.ServiceInstanceSubscriptionNotificationMessage message =
                 new Subscription.Notifications.ServiceInstanceSubscriptionNotificationMessage(
-                    SelleZo.Sequence.WindowsServices.BRS.Configuration.BuiltinThreadsConfigurationSection.Config.Subscriber.Id, Subscription.Notifications.SubscriptionAction.InstanceAdded, minLastRedirectAt);
+                    SelleZo.Sequence.WindowsServices.BRS.Configuration.BuiltinThreadsConfigurationSection.Config.Subscriber.Id, Subscription.Notifications.SubscriptionAction.Added, minLastRedirectAt);
             if (service != null)
             {
                 service.Receive += new EventHandler<NotificationEventArgs>(OnNotificationReceive);
@@ -1187,7 +1187,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS
             INotificationService service = engine.GetService<INotificationService>();
             Subscription.Notifications.ServiceInstanceSubscriptionNotificationMessage message =
                 new Subscription.Notifications.ServiceInstanceSubscriptionNotificationMessage(
-                   instanceId, Subscription.Notifications.SubscriptionAction.InstanceRemoved, minLastRedirectAt);
+                   instanceId, Subscription.Notifications.SubscriptionAction.Removed, minLastRedirectAt);
             if (service != null)
             {
                 service.Receive -= new EventHandler<NotificationEventArgs>(OnNotificationReceive);
@@ -1223,7 +1223,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS
                         // rewound to the oldest last-redirect time. This lets the work that
                         // instance had not finished be picked up again. The rewind happens between
                         // Stop and Resume so it is not changed while a pass is running.
-                        if (advancedRedirector != null && advancedRedirector.Started && message.Action == Subscription.Notifications.SubscriptionAction.InstanceRemoved)
+                        if (advancedRedirector != null && advancedRedirector.Started && message.Action == Subscription.Notifications.SubscriptionAction.Removed)
                         {
                             advancedRedirector.Stop();
                             // minLastRedirectAt holds ticks; for example, 621355968000000000

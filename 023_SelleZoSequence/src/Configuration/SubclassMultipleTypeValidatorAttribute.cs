@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Configuration
 	{
 		Type[] baseClasses;
 
-		public SubclassMultipleTypeValidatorAttribute(Type[] baseClasses)
+		public SubclassMultipleTypeValidatorAttribute(params Type[] baseClasses)
 		{
 			this.baseClasses = baseClasses;
 		}

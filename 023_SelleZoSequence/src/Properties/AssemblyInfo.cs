@@ -11,3 +11,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]
 // Part 082 (SelleZo.Sequence.WindowsServices) turns its reminders into the core's task reminder metadata.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices")]
+// Part 084 (SelleZo.Sequence.WindowsServices.BRS) sends the messages through the core's internal messaging service, template invoker and helpers.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices.BRS")]

@@ -109,13 +109,13 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
                                         // instances.
                                         if (dbListener.IsBlocking)
                                         {
-                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Executing);
+                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Pending);
                                         }
                                         else
                                         {
-                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Executing);
-                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Ready);
-                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Suspended);
+                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Pending);
+                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.Created);
+                                            selectArgs.StatusFilter.Add(ActivityInstanceStatus.EventIssued);
                                         }
 
                                         ListenerActivityExecutor.Execute(engine, dbListener, parameters, selectArgs);

@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
         {
 			string bodyToSend = null;
 			string body = null;
-			SendStatus sendStatus = SendStatus.ReadyForSending;
+			SendStatus sendStatus = SendStatus.NotSent;
 			int pageSize = messageSendingConfiguration.PageSize;
 
 			try
@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
                                 // Only non-Message items go to delegates. A delegate failure
                                 // inside the loop is logged there and does not change this item's
                                 // status.
-                                if (item.MessageDeliveryItemType != MessageDeliveryItemType.Message)
+                                if (item.MessageDeliveryItemType != MessageDeliveryItemType.QueueWithMailbox)
                                 {
                                     SendEmailToDelegatees(client, engine, provider, item, item.FromEmail, messageSendingConfiguration,
                                                           doc, xsl, bodyToSend);
@@ -110,12 +110,12 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
 
                                 // This is reached only when the main send and the delegate loop
                                 // both return without throwing.
-                                sendStatus = SendStatus.SendCompleted;
+                                sendStatus = SendStatus.Sent;
                             }
                             catch (Exception ex)
                             {
                                 LogExceptionMessage(ex, item.ActivityInstanceId.GetValueOrDefault(), item.Id, item.Email);
-                                sendStatus = SendStatus.SendFailed;
+                                sendStatus = SendStatus.Failed;
                             }
                         }
                         finally
@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
                             // Message items are updated through their activity instance, so every
                             // delivery row of that activity gets the same status. Other kinds are
                             // updated by their own id.
-                            if (item.MessageDeliveryItemType != MessageDeliveryItemType.Message)
+                            if (item.MessageDeliveryItemType != MessageDeliveryItemType.QueueWithMailbox)
                             {
                                 // The retry count stored is always the previous count plus one.
                                 // Example: SendRetries 2 in the row and 3 in the configuration
@@ -427,7 +427,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
             // A plain-text body sent as HTML is encoded and wrapped in <pre> to keep its line
             // breaks. Bodies that already start with <pre> are left as they are, and an empty body
             // stays empty.
-            if (isHtmlBody && item.Format == MessageFormat.Text)
+            if (isHtmlBody && item.Format == MessageFormat.PlainText)
             {                
                 if (body.Length > 0 && 
                     !body.StartsWith("<pre>"))
@@ -863,27 +863,27 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
         private void UpdateMessageSendStatus(IMessageDeliveryDataProvider provider, long messageInstanceId, SendStatus sendStatus,
                                              int sendRetries, int maxSendRetries)
         {
-            if ((sendStatus == SendStatus.SendCompleted) ||
-                (sendStatus == SendStatus.SendFailed && maxSendRetries <= sendRetries))
+            if ((sendStatus == SendStatus.Sent) ||
+                (sendStatus == SendStatus.Failed && maxSendRetries <= sendRetries))
             {
                 provider.UpdateSendStatus(messageInstanceId, sendStatus, sendRetries);
             }
-            else if (sendStatus == SendStatus.SendFailed)
+            else if (sendStatus == SendStatus.Failed)
             {
-                provider.UpdateSendStatus(messageInstanceId, SendStatus.ReadyForSending, sendRetries);
+                provider.UpdateSendStatus(messageInstanceId, SendStatus.NotSent, sendRetries);
             }
         }
 
         private void UpdateSendStatusByActivityInstance(IMessageDeliveryDataProvider provider, long activityInstanceId, SendStatus sendStatus, int sendRetries, int maxSendRetries)
         {
-            if ((sendStatus == SendStatus.SendCompleted) ||
-                (sendStatus == SendStatus.SendFailed && maxSendRetries <= sendRetries))
+            if ((sendStatus == SendStatus.Sent) ||
+                (sendStatus == SendStatus.Failed && maxSendRetries <= sendRetries))
             {
                 provider.UpdateSendStatusByActivityInstance(activityInstanceId, sendStatus, sendRetries);
             }
-            else if (sendStatus == SendStatus.SendFailed)
+            else if (sendStatus == SendStatus.Failed)
             {
-                provider.UpdateSendStatusByActivityInstance(activityInstanceId, SendStatus.ReadyForSending, sendRetries);
+                provider.UpdateSendStatusByActivityInstance(activityInstanceId, SendStatus.NotSent, sendRetries);
             }
         }
 
@@ -917,7 +917,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
             // A message with no workflow is looked up under Guid.Empty.
             string predefinedEmail = emailSenderInfo.PredefinedSenderEmails[item.WorkflowId.GetValueOrDefault()];
 
-            if (item.SenderMode == MessageSenderMode.UseMessageTypeSetting)
+            if (item.SenderMode == MessageSenderMode.SystemDefault)
             {
                 var messageType = emailSenderInfo.MessageTypes[item.CustomType];
 
@@ -925,13 +925,13 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
                 {
                     switch (messageType.SenderMode)
                     {
-                        case MessageSystemSenderMode.AssignedPerson:
+                        case MessageSystemSenderMode.ActivityInstanceCreator:
                             senderEmail = CalculateSenderEmailByUserId(item.ActivityInstanceCreatorId.GetValueOrDefault(), predefinedEmail);
                             break;
                         case MessageSystemSenderMode.WorkflowInstanceCreator:
                             senderEmail = CalculateSenderEmailByUserId(item.WorkflowInstanceCreatorId.GetValueOrDefault(), predefinedEmail);
                             break;
-                        case MessageSystemSenderMode.MessageCreator:
+                        case MessageSystemSenderMode.MessageSender:
                             senderEmail = CalculateSenderEmailByUserId(item.FromId, predefinedEmail);
                             break;
                         case MessageSystemSenderMode.WorkflowInstanceOwner:
@@ -1000,12 +1000,12 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
         {
             string actionUrl = null;
 
-            if (messageDeliveryItem.MessageDeliveryItemType == MessageDeliveryItemType.System && messageDeliveryItem.CustomType != ReminderMessageType)
+            if (messageDeliveryItem.MessageDeliveryItemType == MessageDeliveryItemType.EmailOnly && messageDeliveryItem.CustomType != ReminderMessageType)
             {
                 actionUrl = messageSendingConfiguration.SiteUrl.Replace("_layouts/", string.Empty);
             }
-            else if ((messageDeliveryItem.MessageDeliveryItemType != MessageDeliveryItemType.System && !String.IsNullOrEmpty(messageDeliveryItem.ToName)) ||
-                        (messageDeliveryItem.MessageDeliveryItemType == MessageDeliveryItemType.System && messageDeliveryItem.CustomType == ReminderMessageType))
+            else if ((messageDeliveryItem.MessageDeliveryItemType != MessageDeliveryItemType.EmailOnly && !String.IsNullOrEmpty(messageDeliveryItem.ToName)) ||
+                        (messageDeliveryItem.MessageDeliveryItemType == MessageDeliveryItemType.EmailOnly && messageDeliveryItem.CustomType == ReminderMessageType))
             {
                 // Reminders are always treated as having an activity instance, so without a custom
                 // link they open Runtime.aspx.

@@ -42,7 +42,14 @@ namespace SelleZo.Sequence.WindowsServices.BRS.Messaging
 		/// <summary>
 		/// Approve, Decline, Monitoring and WorkflowStatus together give 15.
 		/// </summary>
-		WorkflowStatus = 8
+		WorkflowStatus = 8,
+
+		// Further actions the e-mail sender (part 084) offers in the Outlook actions header.
+		Complete = 16,
+
+		Retain = 32,
+
+		Reject = 64
 	}
 
 	/// <summary>
