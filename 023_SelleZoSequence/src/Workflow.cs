@@ -84,6 +84,12 @@ namespace SelleZo.Sequence
         }
 
         [Browsable(false)]
+        public WorkflowStatistics Statistics
+        {
+            get { return GetOrCreate<WorkflowStatistics>("Statistics"); }
+        }
+
+        [Browsable(false)]
         public ActivityGroupCollection ActivityGroups
         {
             get { return GetOrCreate<ActivityGroupCollection>("ActivityGroups"); }

@@ -3,12 +3,20 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.DirectoryServices;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.ServiceProcess;
+using System.Text;
 using System.Threading;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.WindowsServices.BRS.Messaging;
+using SelleZo.Sequence.WindowsServices.BRS.Providers;
 using SelleZo.Sequence.WindowsServices.ADSS;
 using SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads;
 using SelleZo.Sequence.WindowsServices.ADSS.Providers;
@@ -17,6 +25,162 @@ using Xunit;
 
 namespace SelleZo.Tests
 {
+	/// <summary>
+	/// The background runtime service (084): its e-mail sender thread sends the queued messages
+	/// through the SMTP server its configuration names, here a small one of the test's own on a
+	/// loopback port. The queue is the test's provider below; the engine's definition service
+	/// (which no part implements yet) is the test's own, holding no workflow.
+	/// </summary>
+	public class BackgroundRuntimeServiceTests
+	{
+		public sealed class NoWorkflowsDefinitionService : WorkflowEngineService, IWorkflowDefinitionService
+		{
+			public IEnumerable<Solution> Solutions { get { return new Solution[0]; } }
+			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { return new WorkflowSpace[0]; } }
+			public IEnumerable<Workflow> Workflows { get { return new Workflow[0]; } }
+			public SystemDataManager DataManager { get { return null; } }
+			public WorkflowExtensionManager ExtensionManager { get { return null; } }
+			public WorkflowFactory Factory { get { return null; } }
+			public GlobalWorkflowDefinition GlobalVariables { get { return null; } }
+			public Solution GetSolution(Guid solutionId) { return null; }
+			public bool TryGetSolution(Guid solutionId, out Solution solution) { solution = null; return false; }
+			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { return null; }
+			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { workflowSpace = null; return false; }
+			public Workflow GetWorkflow(Guid workflowId) { return null; }
+			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = null; return false; }
+		}
+
+		/// <summary>
+		/// One system message queued for Ann Smith; records the send status the sender stores.
+		/// </summary>
+		public sealed class MessageQueueProvider : IMessageDeliveryDataProvider, ISubscriberDataProvider
+		{
+			public void Initialize(NameValueCollection config) { }
+
+			public MessageDeliveryItemCollection GetNotDeliveredMessages(int numOfServices, int modValue, int pageSize = 0)
+			{
+				var queue = new MessageDeliveryItemCollection();
+				if (AppDomain.CurrentDomain.GetData("status") == null)
+				{
+					queue.Add(new MessageDeliveryItem
+					{
+						Id = 42, ToName = "Ann Smith", Email = "asmith@toolkit.local", FromEmail = "sequence@127.0.0.1",
+						Subject = "Invoice 42 approved", Body = "Your invoice was approved.", Format = MessageFormat.Html,
+						Language = CultureInfo.GetCultureInfo("en-US"), TimeZone = TimeZoneInfo.Utc, Headers = new Dictionary<string, object>(),
+						Attachments = new List<MessageAttachmentDeliveryItem>(), MessageDeliveryItemType = MessageDeliveryItemType.EmailOnly,
+					});
+				}
+				return queue;
+			}
+
+			public MessageDelegateItemCollection GetDelegateEmails(long messageInstanceId) { return new MessageDelegateItemCollection(); }
+			public void UpdateSendStatus(long messageInstanceId, SendStatus status, int sendRetries) { AppDomain.CurrentDomain.SetData("status", messageInstanceId + " " + status + " " + sendRetries); }
+			public void UpdateSendStatusByActivityInstance(long activityInstanceId, SendStatus status, int sendRetries) { throw new NotSupportedException(); }
+			public string GetMessageTemplate(string name, CultureInfo culture) { return null; }
+
+			public void Subscribe(Guid instanceId, int timeout, out object[] output) { output = new object[] { 1, 0, DateTime.UtcNow }; }
+			public void Unsubscribe(Guid instanceId, out object[] output) { output = new object[] { DateTime.UtcNow }; }
+		}
+
+		/// <summary>
+		/// Takes one SMTP session on a loopback port and keeps its recipient and message.
+		/// </summary>
+		sealed class SmtpReceiver
+		{
+			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			public readonly System.Threading.Tasks.Task Received;
+			public string RcptTo, Data;
+
+			public SmtpReceiver()
+			{
+				listener.Start();
+				Received = System.Threading.Tasks.Task.Run(() =>
+				{
+					using (TcpClient client = listener.AcceptTcpClient())
+					using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+					using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+					{
+						writer.WriteLine("220 localhost ESMTP");
+						string line;
+						while ((line = reader.ReadLine()) != null)
+						{
+							string command = line.ToUpperInvariant();
+							if (command.StartsWith("RCPT TO:"))
+								RcptTo = line.Substring(8).Trim();
+							if (command == "DATA")
+							{
+								writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
+								var data = new StringBuilder();
+								while ((line = reader.ReadLine()) != null && line != ".")
+									data.AppendLine(line);
+								Data = data.ToString();
+							}
+							else if (command == "QUIT")
+							{
+								writer.WriteLine("221 Bye");
+								break;
+							}
+							writer.WriteLine("250 OK");
+						}
+					}
+					listener.Stop();
+				});
+			}
+
+			public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+		}
+
+		static void RunTheServiceUntilTheMessageIsSent()
+		{
+			var service = (ServiceBase)Activator.CreateInstance(Type.GetType("SelleZo.Sequence.WindowsServices.BRS.BackgroundRuntimeService, SelleZo.Sequence.WindowsServices.BRS", true), true);
+			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+			for (int i = 0; i < 300 && AppDomain.CurrentDomain.GetData("status") == null; i++)
+				Thread.Sleep(100);
+			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+		}
+
+		[Fact]
+		public void EmailSenderThreadSendsTheQueuedMessageThroughTheConfiguredSmtpServer()
+		{
+			var smtp = new SmtpReceiver();
+			string xslt = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(xslt, "en-US"));
+			File.WriteAllText(Path.Combine(xslt, "en-US", "MessageBody.xslt"), "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">"
+				+ "<xsl:template match=\"/message\"><html><body><p><xsl:value-of select=\"body\" /></p></body></html></xsl:template></xsl:stylesheet>");
+
+			// The service's own App.config, with only the e-mail sender and the subscriber running,
+			// the test's queue and definition service, and the test's SMTP server and XSLT folder.
+			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.BRS.exe.config"))
+				.Replace("interval=\"1\"", "interval=\"0\"")
+				.Replace("<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"0\"", "<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"10\"")
+				.Replace("smtpPort=\"25\"", "smtpPort=\"" + smtp.Port + "\"")
+				.Replace("messageXsltFolder=\"Xslt\"", "messageXsltFolder=\"" + xslt + "\"")
+				.Replace("<services>", "<services><add type=\"" + typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName + "\" />");
+			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
+			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(MessageQueueProvider).AssemblyQualifiedName + "\" />" + config.Substring(end);
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, config);
+			var domain = AppDomain.CreateDomain("brs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			string status;
+			try
+			{
+				domain.DoCallBack(RunTheServiceUntilTheMessageIsSent);
+				status = (string)domain.GetData("status");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+				Directory.Delete(xslt, true);
+			}
+
+			Assert.True(smtp.Received.Wait(10000));
+			Assert.Equal("<asmith@toolkit.local>", smtp.RcptTo);
+			Assert.Contains("Subject: Invoice 42 approved", smtp.Data);
+			Assert.Equal("42 Sent 1", status);
+		}
+	}
+
 	/// <summary>
 	/// The directory synchronisation service (083) against Debian's slapd, started by the Toolkit's
 	/// 018_SelleZoSequenceToolkit/test/ldap-server.sh (two users and a group of both). The services
@@ -96,7 +260,7 @@ namespace SelleZo.Tests
 			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.ADSS.exe.config"));
 			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
 			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(OrganizationProvider).AssemblyQualifiedName + "\" />" + config.Substring(end)
-				.Replace("interval=\"1\"", "interval=\"10\"");
+				.Replace("interval=\"1\"", "interval=\"0\"");
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, config);
 			var domain = AppDomain.CreateDomain("adss", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });

@@ -547,7 +547,10 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
             string messageDirectory = Path.Combine(xslFolder, language.Name);
             string messageTransformPath = Path.Combine(messageDirectory, "MessageBody.xslt");
             XslCompiledTransform xslt = null;
-            bool useCache = HttpRuntime.Cache != null;
+            // Under Mono, starting the web runtime (HttpRuntime) outside a web application replaces
+            // the application domain's configuration system, and the service then no longer finds
+            // its own sections; its cache is used only where a web request is being served.
+            bool useCache = HttpContext.Current != null && HttpRuntime.Cache != null;
 
             if (useCache && HttpRuntime.Cache[messageTransformPath] != null)
             {
