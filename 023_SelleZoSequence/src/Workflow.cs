@@ -32,6 +32,21 @@ namespace SelleZo.Sequence
             set { Set("Name", value); }
         }
 
+        public string Alias
+        {
+            get { return Get<string>("Alias"); }
+            set { Set("Alias", value); }
+        }
+
+        /// <summary>
+        /// Whether this is the version of its space that runs new instances.
+        /// </summary>
+        [Browsable(false)]
+        public bool IsActive
+        {
+            get { return Space != null && Space.ActiveWorkflow == this; }
+        }
+
         [Browsable(false)]
         public WorkflowSpace Space
         {
@@ -66,6 +81,12 @@ namespace SelleZo.Sequence
         public WorkflowVariableCollection Variables
         {
             get { return GetOrCreate<WorkflowVariableCollection>("Variables"); }
+        }
+
+        [Browsable(false)]
+        public WorkflowStatistics Statistics
+        {
+            get { return GetOrCreate<WorkflowStatistics>("Statistics"); }
         }
 
         [Browsable(false)]

@@ -38,7 +38,9 @@ namespace SelleZo.Sequence.Obs
 		GroupTableSchemaChanged,
 		// Every user, or every organization, changed at once (the administration service's directory-property update).
 		UserFlush,
-		OrganizationFlush
+		OrganizationFlush,
+		// The directory synchronisation (part 083) changed the whole organisation at once.
+		RefreshAll
 	}
 
 	public enum OrganizationRoleChangeAction : int

@@ -14,3 +14,7 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Tests.Persistence")]
 // Part 012 (SelleZo.Sequence.Flowtime.Services) asks which activities can start a workflow by hand (WfUtil).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Flowtime.Services")]
+// Part 082 (SelleZo.Sequence.WindowsServices) turns its reminders into the core's task reminder metadata.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices")]
+// Part 084 (SelleZo.Sequence.WindowsServices.BRS) sends the messages through the core's internal messaging service, template invoker and helpers.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices.BRS")]

@@ -1,0 +1,329 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.DirectoryServices;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.ServiceProcess;
+using System.Text;
+using System.Threading;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.WindowsServices.BRS.Messaging;
+using SelleZo.Sequence.WindowsServices.BRS.Providers;
+using SelleZo.Sequence.WindowsServices.ADSS;
+using SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads;
+using SelleZo.Sequence.WindowsServices.ADSS.Providers;
+using SelleZo.Sequence.WindowsServices.Subscription.Providers;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The background runtime service (084): its e-mail sender thread sends the queued messages
+	/// through the SMTP server its configuration names, here a small one of the test's own on a
+	/// loopback port. The queue is the test's provider below; the engine's definition service
+	/// (which no part implements yet) is the test's own, holding no workflow.
+	/// </summary>
+	public class BackgroundRuntimeServiceTests
+	{
+		public sealed class NoWorkflowsDefinitionService : WorkflowEngineService, IWorkflowDefinitionService
+		{
+			public IEnumerable<Solution> Solutions { get { return new Solution[0]; } }
+			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { return new WorkflowSpace[0]; } }
+			public IEnumerable<Workflow> Workflows { get { return new Workflow[0]; } }
+			public SystemDataManager DataManager { get { return null; } }
+			public WorkflowExtensionManager ExtensionManager { get { return null; } }
+			public WorkflowFactory Factory { get { return null; } }
+			public GlobalWorkflowDefinition GlobalVariables { get { return null; } }
+			public Solution GetSolution(Guid solutionId) { return null; }
+			public bool TryGetSolution(Guid solutionId, out Solution solution) { solution = null; return false; }
+			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { return null; }
+			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { workflowSpace = null; return false; }
+			public Workflow GetWorkflow(Guid workflowId) { return null; }
+			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = null; return false; }
+		}
+
+		/// <summary>
+		/// One system message queued for Ann Smith; records the send status the sender stores.
+		/// </summary>
+		public sealed class MessageQueueProvider : IMessageDeliveryDataProvider, ISubscriberDataProvider
+		{
+			public void Initialize(NameValueCollection config) { }
+
+			public MessageDeliveryItemCollection GetNotDeliveredMessages(int numOfServices, int modValue, int pageSize = 0)
+			{
+				var queue = new MessageDeliveryItemCollection();
+				if (AppDomain.CurrentDomain.GetData("status") == null)
+				{
+					queue.Add(new MessageDeliveryItem
+					{
+						Id = 42, ToName = "Ann Smith", Email = "asmith@toolkit.local", FromEmail = "sequence@127.0.0.1",
+						Subject = "Invoice 42 approved", Body = "Your invoice was approved.", Format = MessageFormat.Html,
+						Language = CultureInfo.GetCultureInfo("en-US"), TimeZone = TimeZoneInfo.Utc, Headers = new Dictionary<string, object>(),
+						Attachments = new List<MessageAttachmentDeliveryItem>(), MessageDeliveryItemType = MessageDeliveryItemType.EmailOnly,
+					});
+				}
+				return queue;
+			}
+
+			public MessageDelegateItemCollection GetDelegateEmails(long messageInstanceId) { return new MessageDelegateItemCollection(); }
+			public void UpdateSendStatus(long messageInstanceId, SendStatus status, int sendRetries) { AppDomain.CurrentDomain.SetData("status", messageInstanceId + " " + status + " " + sendRetries); }
+			public void UpdateSendStatusByActivityInstance(long activityInstanceId, SendStatus status, int sendRetries) { throw new NotSupportedException(); }
+			public string GetMessageTemplate(string name, CultureInfo culture) { return null; }
+
+			public void Subscribe(Guid instanceId, int timeout, out object[] output) { output = new object[] { 1, 0, DateTime.UtcNow }; }
+			public void Unsubscribe(Guid instanceId, out object[] output) { output = new object[] { DateTime.UtcNow }; }
+		}
+
+		/// <summary>
+		/// Takes one SMTP session on a loopback port and keeps its recipient and message.
+		/// </summary>
+		sealed class SmtpReceiver
+		{
+			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			public readonly System.Threading.Tasks.Task Received;
+			public string RcptTo, Data;
+
+			public SmtpReceiver()
+			{
+				listener.Start();
+				Received = System.Threading.Tasks.Task.Run(() =>
+				{
+					using (TcpClient client = listener.AcceptTcpClient())
+					using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+					using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+					{
+						writer.WriteLine("220 localhost ESMTP");
+						string line;
+						while ((line = reader.ReadLine()) != null)
+						{
+							string command = line.ToUpperInvariant();
+							if (command.StartsWith("RCPT TO:"))
+								RcptTo = line.Substring(8).Trim();
+							if (command == "DATA")
+							{
+								writer.WriteLine("354 End data with <CR><LF>.<CR><LF>");
+								var data = new StringBuilder();
+								while ((line = reader.ReadLine()) != null && line != ".")
+									data.AppendLine(line);
+								Data = data.ToString();
+							}
+							else if (command == "QUIT")
+							{
+								writer.WriteLine("221 Bye");
+								break;
+							}
+							writer.WriteLine("250 OK");
+						}
+					}
+					listener.Stop();
+				});
+			}
+
+			public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+		}
+
+		static void RunTheServiceUntilTheMessageIsSent()
+		{
+			var service = (ServiceBase)Activator.CreateInstance(Type.GetType("SelleZo.Sequence.WindowsServices.BRS.BackgroundRuntimeService, SelleZo.Sequence.WindowsServices.BRS", true), true);
+			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+			for (int i = 0; i < 300 && AppDomain.CurrentDomain.GetData("status") == null; i++)
+				Thread.Sleep(100);
+			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+		}
+
+		[Fact]
+		public void EmailSenderThreadSendsTheQueuedMessageThroughTheConfiguredSmtpServer()
+		{
+			var smtp = new SmtpReceiver();
+			string xslt = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(xslt, "en-US"));
+			File.WriteAllText(Path.Combine(xslt, "en-US", "MessageBody.xslt"), "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">"
+				+ "<xsl:template match=\"/message\"><html><body><p><xsl:value-of select=\"body\" /></p></body></html></xsl:template></xsl:stylesheet>");
+
+			// The service's own App.config, with only the e-mail sender and the subscriber running,
+			// the test's queue and definition service, and the test's SMTP server and XSLT folder.
+			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.BRS.exe.config"))
+				.Replace("interval=\"1\"", "interval=\"0\"")
+				.Replace("<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"0\"", "<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"10\"")
+				.Replace("smtpPort=\"25\"", "smtpPort=\"" + smtp.Port + "\"")
+				.Replace("messageXsltFolder=\"Xslt\"", "messageXsltFolder=\"" + xslt + "\"")
+				.Replace("<services>", "<services><add type=\"" + typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName + "\" />");
+			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
+			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(MessageQueueProvider).AssemblyQualifiedName + "\" />" + config.Substring(end);
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, config);
+			var domain = AppDomain.CreateDomain("brs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			string status;
+			try
+			{
+				domain.DoCallBack(RunTheServiceUntilTheMessageIsSent);
+				status = (string)domain.GetData("status");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+				Directory.Delete(xslt, true);
+			}
+
+			Assert.True(smtp.Received.Wait(10000));
+			Assert.Equal("<asmith@toolkit.local>", smtp.RcptTo);
+			Assert.Contains("Subject: Invoice 42 approved", smtp.Data);
+			Assert.Equal("42 Sent 1", status);
+		}
+	}
+
+	/// <summary>
+	/// The directory synchronisation service (083) against Debian's slapd, started by the Toolkit's
+	/// 018_SelleZoSequenceToolkit/test/ldap-server.sh (two users and a group of both). The services
+	/// read their configuration from the process configuration file, so each run has an application
+	/// domain of its own with its own file; the system database is the test's own provider below.
+	/// </summary>
+	public class WindowsServicesTests : IClassFixture<ToolkitTests.LdapServer>
+	{
+		readonly ToolkitTests.LdapServer ldap;
+
+		public WindowsServicesTests(ToolkitTests.LdapServer ldap)
+		{
+			this.ldap = ldap;
+		}
+
+		/// <summary>
+		/// The organisation data of the test: one directory filter over the slapd directory, and a
+		/// record of what the synchronisation hands over, kept in the domain's data.
+		/// </summary>
+		public sealed class OrganizationProvider : IADSynchronizationDataProvider, IADBulkSynchronizationDataProvider, IADSynchronizationServiceStateDataProvider, ISubscriberDataProvider
+		{
+			static void Record(string line)
+			{
+				lock (typeof(OrganizationProvider))
+				{
+					var log = (string)AppDomain.CurrentDomain.GetData("log");
+					AppDomain.CurrentDomain.SetData("log", log + line + "\n");
+				}
+			}
+
+			public void Initialize(NameValueCollection config) { }
+
+			public void GetADFiltersAndProperties(IList<ADFilter> filters, IList<ADProperty> properties)
+			{
+				filters.Add(new ADFilter(7, (string)AppDomain.CurrentDomain.GetData("ldap"), "(|(objectClass=user)(objectClass=group))", null, true, true, true, DateTime.UtcNow.AddDays(-1)));
+				properties.Add(new ADProperty("mail", ADClassType.User, false, "DirectoryString", "nvarchar(255)"));
+			}
+
+			public void HandleUser(List<ADProperty> properties, DirectoryEntry de, ADFilter filter, string domain, UniqueKeyProperty uniqueKey, string apostrophe)
+			{
+				Record("user " + domain + "\\" + de.Properties["uid"].Value + " " + string.Join(",", properties.Where(p => p.ClassType == ADClassType.User).Select(p => de.Properties[p.PropertyName].Value)));
+			}
+
+			public void HandleGroup(List<ADProperty> properties, DirectoryEntry de, ADFilter filter, UniqueKeyProperty uniqueKey, string apostrophe)
+			{
+				Record("group " + de.Properties["cn"].Value + " " + string.Join("|", de.Properties["member"].Cast<object>().OrderBy(m => m.ToString())));
+			}
+
+			public void HandleOrganization(List<ADProperty> properties, DirectoryEntry de, ADFilter filter, UniqueKeyProperty uniqueKey, string apostrophe) { Record("organization " + de.Name); }
+			public void HandleBulkGroupMembershipUpdate() { Record("membership updated"); }
+			public void ExecuteDeleteQuery(int filterId, UniqueKeyProperty uniqueKey) { Record("delete query " + filterId + " " + uniqueKey); }
+			public void UpdateLastSyncAt(int filterId, DateTime lastSyncAt) { Record("synchronized " + filterId); }
+			public void DeleteTemporaryTables(int filterId) { Record("temporary tables dropped " + filterId); }
+			public void ClearGroupMembershipHelper() { }
+			public void UpdateState(ServiceState state, DateTimeOffset? date) { Record("state " + state); }
+
+			public void Subscribe(Guid instanceId, int timeout, out object[] output) { output = new object[] { true }; }
+			public void Unsubscribe(Guid instanceId, out object[] output) { output = null; Record("unsubscribed"); }
+
+			public DataSet GenerateHelperDataTables() { throw new NotSupportedException(); }
+			public void ClearHelperTables() { }
+			public void FillDataRow(DataRow row, IEnumerable<ADProperty> properties, DirectoryEntry de) { throw new NotSupportedException(); }
+			public void BulkCopyTable(string tableName, DataTable table, IEnumerable<ADProperty> properties) { throw new NotSupportedException(); }
+			public void MergeEmployees(UniqueKeyProperty uniqueKey) { throw new NotSupportedException(); }
+			public void MergeOrganizations() { throw new NotSupportedException(); }
+			public bool CheckedIfSqlTimeoutException(Exception ex) { return false; }
+			public int FindConflictsBeforeMerging(UniqueKeyProperty uniqueKey, DateTimeOffset lastSyncAt) { throw new NotSupportedException(); }
+			public void ClearOldConflictingRows(int numberOfCyclesToStore) { throw new NotSupportedException(); }
+		}
+
+		/// <summary>
+		/// Runs job in a domain whose configuration is the ADSS service's own App.config with the
+		/// test's provider in place of the SQL Server ones; returns what the provider recorded.
+		/// </summary>
+		string RunAdss(CrossAppDomainDelegate job)
+		{
+			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.ADSS.exe.config"));
+			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
+			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(OrganizationProvider).AssemblyQualifiedName + "\" />" + config.Substring(end)
+				.Replace("interval=\"1\"", "interval=\"0\"");
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, config);
+			var domain = AppDomain.CreateDomain("adss", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.SetData("ldap", ldap.Path);
+				domain.DoCallBack(job);
+				return (string)domain.GetData("log");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+			}
+		}
+
+		static void RunTheServiceUntilOneCycleEnds()
+		{
+			var service = new ADSynchronizationService();
+			MethodInfo onStart = typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic);
+			MethodInfo onStop = typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic);
+			onStart.Invoke(service, new object[] { new string[0] });
+			for (int i = 0; i < 300 && !((string)AppDomain.CurrentDomain.GetData("log") ?? "").Contains("state Stopped"); i++)
+				Thread.Sleep(100);
+			onStop.Invoke(service, null);
+		}
+
+		[Fact]
+		public void SynchronisationHandsTheDirectoryUsersAndGroupMembershipToTheOrganizationProvider()
+		{
+			var log = RunAdss(RunTheServiceUntilOneCycleEnds).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+
+			Assert.Equal("state Running", log.First());
+			Assert.Equal(new[] { "user TOOLKIT\\asmith asmith@toolkit.local", "user TOOLKIT\\jdoe jdoe@toolkit.local" }, log.Where(l => l.StartsWith("user ")).OrderBy(l => l));
+			Assert.Equal("group Clerks uid=asmith,ou=People,dc=toolkit,dc=local|uid=jdoe,ou=People,dc=toolkit,dc=local", Assert.Single(log, l => l.StartsWith("group ")));
+			// The service unregisters once for each of its configured retry attempts (2).
+			Assert.Equal(new[] { "delete query 7 objectGuid", "synchronized 7", "membership updated", "state Stopped", "unsubscribed", "unsubscribed" }, log.SkipWhile(l => !l.StartsWith("delete")));
+		}
+
+		static void SynchronizeWithBothKeys()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
+			try
+			{
+				new ADSyncronizator().Synchronize(engine, "TOOLKIT", null, 100, 60, UniqueKeyProperty.Both, "''");
+			}
+			catch (ArgumentException ex)
+			{
+				AppDomain.CurrentDomain.SetData("log", (string)AppDomain.CurrentDomain.GetData("log") + ex.Message);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void BothUniqueKeysAreRefusedOutsideTheBulkSynchronisationBeforeAnyWork()
+		{
+			Assert.Equal("The \"Both\" value of \"adUniqueKey\" is supported only in the bulk synchronization."
+				+ "\r\nChange the value of \"adUniqueKey\" to \"objectGuid\" or to \"domainUserName\", or change the value of \"useBulkSynchronization\" to \"true\" in \"SelleZo.Sequence.WindowsServices.ADSS.exe.config\".",
+				RunAdss(SynchronizeWithBothKeys));
+		}
+	}
+}
