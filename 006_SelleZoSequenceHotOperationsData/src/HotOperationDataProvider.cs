@@ -105,18 +105,18 @@ namespace SelleZo.Sequence.HotOperations.Data
             return this.ResetAssignments(solutionId, groupId, caseTasks);
         }
 
-        bool IHotOperationDataProvider.CanFetchTask(Guid solutionId, long activityInstanceId, int userId)
+        bool IHotOperationDataProvider.CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId)
         {
-            return this.CanFetchTask(solutionId, activityInstanceId, userId);
+            return this.CanFetchTask(solutionId, rootGroupId, activityInstanceId, userId);
         }
 
         /// <summary>
         /// asTeamLeader tells the caller which return path applies, ReturnTaskByUser or
         /// ReturnTaskByTeamLeader.
         /// </summary>
-        bool IHotOperationDataProvider.CanReturnTask(Guid solutionId, long activityInstanceId, int userId, out bool asTeamLeader)
+        bool IHotOperationDataProvider.CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader)
         {
-            return this.CanReturnTask(solutionId, activityInstanceId, userId, out asTeamLeader);
+            return this.CanReturnTask(solutionId, rootGroupId, activityInstanceId, userId, out asTeamLeader);
         }
 
         IEnumerable<ActionResult> IHotOperationDataProvider.UpdateCaseAllocation(Guid solutionId, int rootResourceGroup, long masterWorkflowInstanceId, IEnumerable<int> groupsToAllocate, bool overrideExceptions)
@@ -132,6 +132,29 @@ namespace SelleZo.Sequence.HotOperations.Data
         void IHotOperationDataProvider.UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles)
         {
             this.UpdateDynamicTaskRoles(dynamicTaskId, roles);
+        }
+
+        IRetryErrorDetectionPolicy IHotOperationDataProvider.ErrorDetection
+        {
+            get
+            {
+                return this.ErrorDetection;
+            }
+        }
+
+        IEnumerable<int> IHotOperationDataProvider.GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId)
+        {
+            return this.GetAsigneesOfDynamicTask(solutionId, groupId, masterWorkflowSpaceId, activityInstanceId);
+        }
+
+        IEnumerable<int> IHotOperationDataProvider.GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId)
+        {
+            return this.GetGroupsDynamicTaskAllocatedTo(solutionId, groupId, masterWorkflowSpaceId, activityInstanceId);
+        }
+
+        bool IHotOperationDataProvider.CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role)
+        {
+            return this.CanUpdateCases(solutionId, rootGroupId, cases, userId, role);
         }
 
         abstract internal void AddDynamicTask(Guid solutionId, Activities.IDynamicTaskActivityExecutionResult executionResult);
@@ -152,15 +175,21 @@ namespace SelleZo.Sequence.HotOperations.Data
 
         abstract internal IEnumerable<ActionResult> ResetAssignments(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks);
 
-        abstract internal bool CanReturnTask(Guid solutionId, long activityInstanceId, int userId, out bool asTeamLeader);
+        abstract internal bool CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader);
 
-        abstract internal bool CanFetchTask(Guid solutionId, long activityInstanceId, int userId);
+        abstract internal bool CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId);
 
         abstract internal IEnumerable<ActionResult> UpdateCaseAllocation(Guid solutionId, int rootResourceGroup, long masterWorkflowInstanceId, IEnumerable<int> groupsToAllocate, bool overrideExceptions);
 
         abstract internal ResourceGroupMetadata GetResourceGroupMetadata(Guid solutionId, int groupId, DateTime startDate, DateTime endDate);
 
         abstract internal void UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles);
+
+        abstract internal IEnumerable<int> GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId);
+
+        abstract internal IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId);
+
+        abstract internal bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role);
         #endregion IHotOperationDataProvider
     }
 }

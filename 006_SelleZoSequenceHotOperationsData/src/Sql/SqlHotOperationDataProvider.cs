@@ -257,7 +257,7 @@ namespace SelleZo.Sequence.HotOperations.Data.Sql
             }
         }
 
-        internal override bool CanReturnTask(Guid solutionId, long activityInstanceId, int userId, out bool asTeamLeader)
+        internal override bool CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader)
         {
             // Both results stay false when the procedure returns no row.
             bool canReturn = false;
@@ -266,6 +266,7 @@ namespace SelleZo.Sequence.HotOperations.Data.Sql
             using (var command = Provider.CreateStoredProcCommand("spHotOpsRT_CanReturnDynamicTask"))
             {
                 command.AddInParameter("solutionId", DbType.Guid, solutionId);
+                command.AddInParameter("rootGroupId", DbType.Int32, rootGroupId);
                 command.AddInParameter("taskId", DbType.Int64, activityInstanceId);
                 command.AddInParameter("userId", DbType.Int32, userId);
 
@@ -282,13 +283,14 @@ namespace SelleZo.Sequence.HotOperations.Data.Sql
             return canReturn;
         }
 
-        internal override bool CanFetchTask(Guid solutionId, long activityInstanceId, int userId)
+        internal override bool CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId)
         {
             bool canFetch = false;
 
             using (var command = Provider.CreateStoredProcCommand("spHotOpsRT_CanFetchDynamicTask"))
             {
                 command.AddInParameter("solutionId", DbType.Guid, solutionId);
+                command.AddInParameter("rootGroupId", DbType.Int32, rootGroupId);
                 command.AddInParameter("taskId", DbType.Int64, activityInstanceId);
                 command.AddInParameter("userId", DbType.Int32, userId);
 
@@ -360,6 +362,47 @@ namespace SelleZo.Sequence.HotOperations.Data.Sql
             return metadata;
         }
 
+        internal override IEnumerable<int> GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId)
+        {
+            return GetDynamicTaskIds("spHotOpsRT_GetDynamicTaskAssignees", "UserId", solutionId, groupId, masterWorkflowSpaceId, activityInstanceId);
+        }
+
+        internal override IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId)
+        {
+            return GetDynamicTaskIds("spHotOpsRT_GetDynamicTaskAllocatedGroups", "GroupId", solutionId, groupId, masterWorkflowSpaceId, activityInstanceId);
+        }
+
+        internal override bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role)
+        {
+            using (var command = Provider.CreateStoredProcCommand("spHotOpsRT_CanUpdateHotCases"))
+            {
+                DataTable casesTable = new DataTable("HotCases");
+                DataColumn caseIdColumn = new DataColumn("CaseId", typeof(long));
+                caseIdColumn.AllowDBNull = false;
+                casesTable.Columns.Add(caseIdColumn);
+
+                foreach (long caseId in cases.Distinct())
+                {
+                    DataRow row = casesTable.NewRow();
+                    row["CaseId"] = caseId;
+                    casesTable.Rows.Add(row);
+                }
+
+                var casesParam = new SqlParameter("@cases", SqlDbType.Structured);
+                casesParam.TypeName = "dbo.HotOpsCases";
+                casesParam.Value = casesTable;
+                command.Parameters.Add(casesParam);
+                command.AddInParameter("@solutionId", DbType.Guid, solutionId);
+                command.AddInParameter("@rootGroupId", DbType.Int32, rootGroupId);
+                command.AddInParameter("@userId", DbType.Int32, userId);
+                // An empty role asks whether the user may update the cases as a member of their groups.
+                command.AddInParameter("@role", DbType.String, 256, role ?? string.Empty);
+
+                object result = Provider.ExecuteScalar(command);
+                return result is bool && (bool)result;
+            }
+        }
+
         #region Private methods
         /// <summary>
         /// Shared by role, user and reset reassignment. roleId and userId use 0 to mean "not set".
@@ -400,6 +443,29 @@ namespace SelleZo.Sequence.HotOperations.Data.Sql
                 {
                     return AddActionResult(reader);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Reads one id column of the rows a dynamic task's procedure returns (its assignees or
+        /// the groups it is allocated to).
+        /// </summary>
+        private IEnumerable<int> GetDynamicTaskIds(string procedure, string column, Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId)
+        {
+            using (var command = Provider.CreateStoredProcCommand(procedure))
+            {
+                command.AddInParameter("solutionId", DbType.Guid, solutionId);
+                command.AddInParameter("groupId", DbType.Int32, groupId);
+                command.AddInParameter("masterWorkflowSpaceId", DbType.Guid, masterWorkflowSpaceId);
+                command.AddInParameter("taskId", DbType.Int64, activityInstanceId);
+
+                List<int> ids = new List<int>();
+                using (var reader = Provider.ExecuteReader(command))
+                {
+                    while (reader.Read())
+                        ids.Add(reader.Get<int>(column));
+                }
+                return ids;
             }
         }
 

@@ -4,3 +4,6 @@ using System.Runtime.CompilerServices;
 // persistence section and drive the runtime as its activities and operations do; the provider
 // contract (IHotOperationDataProvider) and the runtime's internal interface are internal.
 [assembly: InternalsVisibleTo("SelleZo.Tests")]
+
+// The SQL Server hot operations data provider (006) implements the internal provider contract.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.HotOperations.Data")]
