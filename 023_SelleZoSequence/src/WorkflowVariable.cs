@@ -44,6 +44,15 @@ namespace SelleZo.Sequence
             set { Set("IsVisible", value); }
         }
 
+        /// <summary>
+        /// Whether the variable stands in the workflow for the global variable of its name.
+        /// </summary>
+        public bool IsGlobal
+        {
+            get { return Get<bool>("IsGlobal", false); }
+            set { Set("IsGlobal", value); }
+        }
+
         public override string ToString()
         {
             return Name ?? base.ToString();

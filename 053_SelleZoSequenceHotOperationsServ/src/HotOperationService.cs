@@ -36,6 +36,14 @@ namespace SelleZo.Sequence.HotOperations.Services
             get { return HotOperationRuntime.ResourceManager; }
         }
 
+        /// <summary>
+        /// The user the engine authenticated for the call.
+        /// </summary>
+        protected AuthenticatedUser AuthenticatedUser
+        {
+            get { return Engine.GetCurrentUser(); }
+        }
+
         [XsrfTokenOperationBehavior]
         public List<SolutionItem> GetHotOperationsSolutions()
         {

@@ -1,7 +1,9 @@
 using System;
+using System.ComponentModel;
 using System.Runtime.Serialization;
 
 using SelleZo.Sequence.Flowtime.Services.Views;
+using SelleZo.Sequence.Views;
 
 namespace SelleZo.Sequence.HotOperations.Services
 {
@@ -36,5 +38,22 @@ namespace SelleZo.Sequence.HotOperations.Services
         /// </summary>
         [DataMember]
         public bool IncludePropagation { get; set; }
+
+        /// <summary>
+        /// The sort the request's SortField and SortDirection ask for; null when it names none.
+        /// </summary>
+        public SortExpression SortExpression
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(SortField) || SortDirection == SortDirection.None)
+                {
+                    return null;
+                }
+                var expression = new SortExpression();
+                expression.AddField(SortField, SortDirection == SortDirection.Descending ? ListSortDirection.Descending : ListSortDirection.Ascending);
+                return expression;
+            }
+        }
     }
 }

@@ -3,6 +3,7 @@ using SelleZo.Sequence.Flowtime.Services.Aspects;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using SelleZo.Sequence.UI.Commands;
+using CommandResult = SelleZo.Sequence.Flowtime.Services.CommandResult;
 using SelleZo.Sequence.Flowtime.Services.Views;
 using System.Collections.Generic;
 using SelleZo.Sequence.Flowtime.Services;

@@ -16,6 +16,8 @@ using System.Web;
 
 namespace SelleZo.Sequence.HotOperations.Services
 {
+    using Diagnostics = SelleZo.Sequence.Diagnostics;
+
     /// <summary>
     /// Ops-manager grid service: lists dynamic tasks for a solution and reallocates them.
     /// SolutionId is per-instance state set by each entry point.

@@ -7,6 +7,7 @@ using SelleZo.Sequence.HotOperations.Views;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.ServiceModel.Security;
 using SelleZo.Sequence.UI.Commands;
+using CommandResult = SelleZo.Sequence.Flowtime.Services.CommandResult;
 using SelleZo.Sequence.Utility;
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,8 @@ using System.Web;
 
 namespace SelleZo.Sequence.HotOperations.Services
 {
+    using Diagnostics = SelleZo.Sequence.Diagnostics;
+
     /// <summary>
     /// Team-leader grid service: lists allocated tasks per solution and reassigns, resets or
     /// returns them. SolutionId is per-instance state set by each entry point before columns or
@@ -188,7 +191,7 @@ namespace SelleZo.Sequence.HotOperations.Services
             try
             {
                 IHotOperationExecutor executor = HotOperationRuntime.GetExecutor(solutionId);
-                IList<TaskActionResult> result = executor.ReassignTasksToRoles(groupId, caseTasks, new[] { roleId });
+                IEnumerable<TaskActionResult> result = executor.ReassignTasksToRoles(groupId, caseTasks, new[] { roleId });
 
                 return GetMultipleItemsCommandResult(result, caseTasks.Select(ct => ct.TaskId));
             }
@@ -206,7 +209,7 @@ namespace SelleZo.Sequence.HotOperations.Services
             try
             {
                 IHotOperationExecutor executor = HotOperationRuntime.GetExecutor(solutionId);
-                IList<TaskActionResult> result = executor.ResetAssignments(groupId, caseTasks);
+                IEnumerable<TaskActionResult> result = executor.ResetAssignments(groupId, caseTasks);
 
                 return GetMultipleItemsCommandResult(result, caseTasks.Select(ct => ct.TaskId));
             }

@@ -18,6 +18,21 @@ namespace SelleZo.Sequence.HotOperations.Views
         public Guid MasterWorkflowSpaceId { get; set; }
 
         public WorkflowVariable[] PropagationFields { get; set; }
+
+        /// <summary>
+        /// The group the view is read for (an operations manager group or a team).
+        /// </summary>
+        public int groupId { get; set; }
+
+        /// <summary>
+        /// The solution's root resource group.
+        /// </summary>
+        public int RootGroupId { get; set; }
+
+        /// <summary>
+        /// Whether the view adds the columns of the propagated variables.
+        /// </summary>
+        public bool IncludePropagation { get; set; }
     }
 
     public enum HotCasesViewType : byte
@@ -53,8 +68,6 @@ namespace SelleZo.Sequence.HotOperations.Views
     [Serializable]
     public class HotCasesViewSettings : HotOperationViewSettings
     {
-        public int groupId { get; set; }
-
         public HotCasesViewType HotCasesViewType { get; set; }
 
         public bool Aggregated { get; set; }
@@ -97,8 +110,6 @@ namespace SelleZo.Sequence.HotOperations.Views
 
         public int? TeamId { get; set; }
 
-        public int RootGroupId { get; set; }
-
         public AssignedDynamicTasksViewType AssignedDynamicTasksViewType { get; set; }
 
         public AssignedDynamicTasksBoardViewType AssignedDynamicTasksBoardViewType { get; set; }
@@ -111,8 +122,6 @@ namespace SelleZo.Sequence.HotOperations.Views
     public class AllocatedDynamicTasksViewSettings : HotOperationViewSettings
     {
         public int UserId { get; set; }
-
-        public int groupId { get; set; }
 
         public AllocatedDynamicTasksViewType AllocatedDynamicTasksViewType { get; set; }
     }

@@ -6,14 +6,14 @@ using System.Runtime.Serialization.Json;
 
 namespace SelleZo.Sequence.Flowtime.Services.Utility
 {
-	internal static class DataContractJsonUtil
+	public static class DataContractJsonUtil
 	{
 		internal static DateTime DataContractDateTimeParse(string date)
 		{
 			return DataContractJsonDeserializer<DateTime>(date);
 		}
 
-		internal static bool CanConvertToDateTime(object date)
+		public static bool CanConvertToDateTime(object date)
 		{
 			if (date == null)
 			{
@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Utility
 			return Regex.IsMatch(date.ToString(), pattern, RegexOptions.IgnoreCase);
 		}
 
-		internal static bool TryDataContractDateTimeParse(object date, out DateTime dateTime)
+		public static bool TryDataContractDateTimeParse(object date, out DateTime dateTime)
 		{
 			dateTime = new DateTime();
 
