@@ -4,10 +4,12 @@ using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.Linq;
+using SelleZo.Sequence;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.HotOperations.Activities;
 using SelleZo.Sequence.HotOperations.Data;
+using SelleZo.Sequence.HotOperations.Services;
 using SelleZo.Sequence.HotOperations.Views;
 using SelleZo.Sequence.HotOperations.Views.Data;
 using SelleZo.Sequence.Runtime;
@@ -27,7 +29,10 @@ namespace SelleZo.Tests
 		{
 			readonly List<Tuple<Guid, IDynamicTaskActivityExecutionResult>> tasks = new List<Tuple<Guid, IDynamicTaskActivityExecutionResult>>();
 
-			public void Initialize(NameValueCollection config) { }
+			public static TaskStore Current;
+			public DynamicTasksViewSettings LastSettings;
+
+			public void Initialize(NameValueCollection config) { Current = this; }
 
 			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
 
@@ -59,6 +64,7 @@ namespace SelleZo.Tests
 
 			public List<object> GetColumnValues(string columnName, ViewSettings settings)
 			{
+				LastSettings = (DynamicTasksViewSettings)settings;
 				return Tasks(settings).Select(t => (object)t.Subject).Distinct().ToList();
 			}
 
@@ -79,6 +85,30 @@ namespace SelleZo.Tests
 			public IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
 			public void UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles) { throw NotUsed(); }
 			public bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The definition store of the tests: the solutions it was given, and no global variables.
+		/// </summary>
+		public sealed class Definitions : WorkflowEngineService, IWorkflowDefinitionService
+		{
+			internal static readonly Dictionary<Guid, Solution> Saved = new Dictionary<Guid, Solution>();
+
+			public bool TryGetSolution(Guid solutionId, out Solution solution) { return Saved.TryGetValue(solutionId, out solution); }
+			public GlobalWorkflowDefinition GlobalVariables { get { return new GlobalWorkflowVariableDefinition(); } }
+
+			static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+			public Solution GetSolution(Guid solutionId) { throw NotUsed(); }
+			public IEnumerable<Solution> Solutions { get { throw NotUsed(); } }
+			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { throw NotUsed(); } }
+			public IEnumerable<Workflow> Workflows { get { throw NotUsed(); } }
+			public SystemDataManager DataManager { get { throw NotUsed(); } }
+			public WorkflowExtensionManager ExtensionManager { get { throw NotUsed(); } }
+			public WorkflowFactory Factory { get { throw NotUsed(); } }
+			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { throw NotUsed(); }
+			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { throw NotUsed(); }
+			public Workflow GetWorkflow(Guid workflowId) { throw NotUsed(); }
+			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { throw NotUsed(); }
 		}
 
 		sealed class TaskResult : IDynamicTaskActivityExecutionResult
@@ -104,7 +134,7 @@ namespace SelleZo.Tests
 				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
 				+ "</sectionGroup></configSections><sequence.engine><services>"
 				+ "<add type=\"" + typeof(HotOperationsTests.Resources).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(HotOperationsTests.SolutionStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(Definitions).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.Views.DynamicTasksViewService, SelleZo.Sequence.HotOperations.Services\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
@@ -146,6 +176,34 @@ namespace SelleZo.Tests
 
 				Assert.Equal(new object[] { "Check order 42", "Call the customer" },
 					engine.GetServiceWithCheck<IDynamicTasksColumnValuesViewService>().GetColumnValues("Subject", settings));
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void TheOpsManagersAggregatedTasksServiceAsksTheViewForItsGroupInTheSolutionsRootGroup()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				var solution = new HotOperationSolution { RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
+				Definitions.Saved[solution.Id] = solution;
+				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
+
+				var request = new OpsManagerTasksViewRequest { SolutionId = solution.Id, GroupId = 12 };
+				Assert.Equal(new object[] { "Check order 42" }, new OpsManagerAggregatedTasksService().GetColumnValues("Subject", request));
+
+				// The request's solution and group, the solution's root group, and the aggregated
+				// form of the view reach the view's settings.
+				DynamicTasksViewSettings settings = TaskStore.Current.LastSettings;
+				Assert.Equal(new object[] { solution.Id, 12, 10, true }, new object[] { settings.SolutionId, settings.groupId, settings.RootGroupId, settings.Aggregated });
+
+				// No solution asked for: no list.
+				Assert.Null(new OpsManagerAggregatedTasksService().GetColumnValues("Subject", new OpsManagerTasksViewRequest()));
 			}
 			finally
 			{
