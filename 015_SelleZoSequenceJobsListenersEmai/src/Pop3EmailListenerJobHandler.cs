@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using SelleZo.Sequence.Jobs.Diagnostics;
+using Model = SelleZo.Sequence.Jobs.Listeners.Email; // the model classes are in the contracts namespace
 using Convert = SelleZo.Sequence.Jobs.Listeners.Email.Utility.Convert;
 
 namespace SelleZo.Sequence.Jobs.Listeners.Email
@@ -204,7 +205,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
                             }
 
                             DiagnosticUtility.Trace.TraceInformation("Creating MailMessage.");
-                            message = new SelleZo.Sequence.Jobs.Listeners.Email.Model.MailMessage(
+                            message = new Model.MailMessage(
                                 originalMessage.MessageId.Id,
                                 originalMessage.EnvelopeId,
                                 to,

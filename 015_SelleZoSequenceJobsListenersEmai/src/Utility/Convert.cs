@@ -3,6 +3,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using Rebex.Mail;
+using Model = SelleZo.Sequence.Jobs.Listeners.Email; // the model classes are in the contracts namespace
 
 namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
 {
@@ -128,7 +129,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
                 }
             }
 
-            return new SelleZo.Sequence.Jobs.Listeners.Email.Model.Attachment(
+            return new Model.Attachment(
                 fileName: LimitFileNameTo255Chars(
                     !string.IsNullOrEmpty(attachment.DisplayName) && GetExtension(attachment.DisplayName).Equals(GetExtension(attachment.FileName), StringComparison.OrdinalIgnoreCase) ?
                     attachment.DisplayName : attachment.FileName),
@@ -175,7 +176,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
                 }
             }
 
-            return new SelleZo.Sequence.Jobs.Listeners.Email.Model.Attachment(
+            return new Model.Attachment(
                 fileName: LimitFileNameTo255Chars(linkedResource.FileName),
                 contentId: linkedResource.ContentId?.Id,
                 contentLocation: linkedResource.ContentLocation,

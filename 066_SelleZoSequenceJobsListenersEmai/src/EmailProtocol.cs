@@ -1,0 +1,14 @@
+namespace SelleZo.Sequence.Jobs.Listeners.Email
+{
+    /// <summary>
+    /// The protocol an e-mail listener job reads its mailbox with (written from its callers: the
+    /// handler factory and the command's designer).
+    /// </summary>
+    public enum EmailProtocol
+    {
+        Imap,
+        Pop3,
+        Ews,
+        Graph
+    }
+}

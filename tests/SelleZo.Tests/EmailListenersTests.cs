@@ -1,0 +1,372 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Jobs;
+using SelleZo.Sequence.Jobs.Data;
+using SelleZo.Sequence.Jobs.Listeners.Email;
+using SelleZo.Sequence.Jobs.Runtime;
+using SelleZo.Sequence.MBus;
+using SelleZo.Sequence.Providers;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class EmailListenersTests
+	{
+		/// <summary>
+		/// A POP3 server on 127.0.0.1 holding the test's mailbox: USER/PASS, UIDL, LIST, RETR, DELE
+		/// (applied at QUIT), QUIT.
+		/// </summary>
+		sealed class Pop3Server : IDisposable
+		{
+			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			internal readonly List<KeyValuePair<string, string>> Mailbox = new List<KeyValuePair<string, string>>();
+			readonly string user, password;
+
+			internal Pop3Server(string user, string password)
+			{
+				this.user = user;
+				this.password = password;
+				listener.Start();
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							TcpClient client = listener.AcceptTcpClient();
+							new Thread(() => Serve(client)) { IsBackground = true }.Start();
+						}
+					}
+					catch (SocketException) { }
+					catch (ObjectDisposedException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+			void Serve(TcpClient client)
+			{
+				using (client)
+				using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+				using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+				{
+					writer.WriteLine("+OK test POP3 server");
+					bool signedIn = false;
+					string givenUser = null;
+					var deleted = new HashSet<string>();
+					List<KeyValuePair<string, string>> box = null;
+					string line;
+					while ((line = reader.ReadLine()) != null)
+					{
+						string[] words = line.Split(' ');
+						string verb = words[0].ToUpperInvariant();
+						if (verb == "USER") { givenUser = words[1]; writer.WriteLine("+OK"); }
+						else if (verb == "PASS")
+						{
+							signedIn = givenUser == user && line.Substring(5) == password;
+							writer.WriteLine(signedIn ? "+OK" : "-ERR invalid login");
+							lock (Mailbox) box = Mailbox.ToList();
+						}
+						else if (verb == "QUIT")
+						{
+							lock (Mailbox) Mailbox.RemoveAll(m => deleted.Contains(m.Key));
+							writer.WriteLine("+OK bye");
+							return;
+						}
+						else if (!signedIn) writer.WriteLine("-ERR sign in first");
+						else if (verb == "UIDL" || verb == "LIST")
+						{
+							writer.WriteLine("+OK");
+							for (int i = 0; i < box.Count; i++)
+								writer.WriteLine((i + 1) + " " + (verb == "UIDL" ? box[i].Key : box[i].Value.Length.ToString()));
+							writer.WriteLine(".");
+						}
+						else if (verb == "RETR")
+						{
+							writer.WriteLine("+OK");
+							foreach (string text in box[int.Parse(words[1]) - 1].Value.Split(new[] { "\r\n" }, StringSplitOptions.None))
+								writer.WriteLine(text.StartsWith(".") ? "." + text : text);
+							writer.WriteLine(".");
+						}
+						else if (verb == "DELE") { deleted.Add(box[int.Parse(words[1]) - 1].Key); writer.WriteLine("+OK"); }
+						else writer.WriteLine("-ERR unknown command");
+					}
+				}
+			}
+
+			public void Dispose()
+			{
+				listener.Stop();
+			}
+		}
+
+		[DataContract(Name = "Settings", Namespace = "http://schemas.vendor.example/sequence/jobs/2014/12")]
+		sealed class Settings
+		{
+			[DataMember] public bool Enabled { get; set; }
+			[DataMember] public TimeSpan ExecutionTimeLimit { get; set; }
+		}
+
+		/// <summary>
+		/// The system database of the tests: one host, its jobs as stored rows, the history of their runs.
+		/// </summary>
+		internal sealed class MailJobsProvider : IJobHostDataProvider, IDataProvider, SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy
+		{
+			public static readonly List<JobData> Jobs = new List<JobData>();
+			public static readonly List<string> History = new List<string>();
+
+			public void Initialize(NameValueCollection config) { }
+
+			public SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
+
+			public bool IsTransient(Exception ex) { return false; }
+
+			public Task<JobHostData> GetJobHostAsync(Guid id)
+			{
+				return Task.FromResult(new JobHostData { Id = id, Name = "mail-host", DisplayName = "Mail host", HostGroupName = "Default" });
+			}
+
+			public Task<IEnumerable<JobData>> GetJobsAsync(string hostName)
+			{
+				return Task.FromResult<IEnumerable<JobData>>(Jobs.Where(j => j.HostName == hostName).ToList());
+			}
+
+			public Task<JobData> GetJobAsync(Guid id, string hostName)
+			{
+				return Task.FromResult(Jobs.FirstOrDefault(j => j.Id == id && j.HostName == hostName));
+			}
+
+			public Task<int> UpdateJobStartedAsync(JobData job)
+			{
+				lock (History) History.Add("started");
+				return Task.FromResult(1);
+			}
+
+			public Task UpdateJobCompletedAsync(JobData job)
+			{
+				lock (History) History.Add("completed " + job.LastRunResult + " " + job.LastRunError);
+				return Task.FromResult<object>(null);
+			}
+		}
+
+		/// <summary>
+		/// The credentials system table with the test's one credential, its password stored encrypted.
+		/// </summary>
+		public sealed class CredentialTableProvider : IDbSystemDataSourceProvider
+		{
+			public void Initialize(NameValueCollection config) { }
+
+			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
+			{
+				return new[] { new CredentialTable() };
+			}
+
+			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
+			{
+				return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
+			}
+		}
+
+		sealed class CredentialTable : DbPredefinedDataSourceDefinition
+		{
+			public CredentialTable()
+				: base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
+			{
+				TableName = "tblCredentials";
+			}
+
+			public override IDataSourceExecutor GetExecutor()
+			{
+				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
+			}
+		}
+
+		sealed class TableLoader : RealProxy
+		{
+			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+
+				var table = (DataTable)call.Args[0];
+				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
+					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
+				table.Rows.Add(Guid.NewGuid(), "Support mailbox", "support", Cryptography.Encrypt("s3cret"), null, null);
+				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+			}
+		}
+
+		static string Serialize<T>(object value, params Type[] knownTypes)
+		{
+			var serializer = new DataContractSerializer(typeof(T), knownTypes);
+			using (var stream = new MemoryStream())
+			{
+				serializer.WriteObject(stream, value);
+				return Encoding.UTF8.GetString(stream.ToArray());
+			}
+		}
+
+		static string[] RunInDomain(CrossAppDomainDelegate job)
+		{
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<services><add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" /><providers>"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(CredentialTableProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MailJobsProvider).AssemblyQualifiedName + "\" />"
+				+ "</providers></persistence>"
+				+ "<jobs hostId=\"3d2c1b0a-9f8e-4d7c-8b6a-5f4e3d2c1b0a\" maxConcurrencyLevel=\"2\"><components>"
+				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email\" />"
+				+ "</components></jobs>"
+				+ "</sequence.engine></configuration>");
+			var domain = AppDomain.CreateDomain("mail-jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.DoCallBack(job);
+				return (string[])domain.GetData("result");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+			}
+		}
+
+		static readonly Guid Pop3Job = new Guid("5e4d3c2b-1a09-4f8e-a7d6-c5b4a3928170");
+
+		const string Message = "Return-Path: <ann@customer.example>\r\n"
+			+ "Received: from mx.customer.example by mail.example; Tue, 3 Mar 2026 09:15:02 +0100\r\n"
+			+ "Message-ID: <order-42@customer.example>\r\n"
+			+ "From: \"Ann Lee\" <ann@customer.example>\r\n"
+			+ "To: support@example.com, \"Bob\" <bob@example.com>\r\n"
+			+ "Subject: =?utf-8?B?T3JkZXIgNDIg4oCTIGRhbWFnZWQ=?=\r\n"
+			+ "Date: Tue, 3 Mar 2026 09:14:55 +0100\r\n"
+			+ "X-Priority: 1\r\n"
+			+ "MIME-Version: 1.0\r\n"
+			+ "Content-Type: multipart/mixed; boundary=\"b1\"\r\n"
+			+ "\r\n"
+			+ "--b1\r\n"
+			+ "Content-Type: text/plain; charset=utf-8\r\n"
+			+ "Content-Transfer-Encoding: quoted-printable\r\n"
+			+ "\r\n"
+			+ "The box arrived broken.\r\n"
+			+ ".signature\r\n"
+			+ "--b1\r\n"
+			+ "Content-Type: application/pdf; name=\"photo.pdf\"\r\n"
+			+ "Content-Disposition: attachment; filename=\"photo.pdf\"\r\n"
+			+ "Content-Transfer-Encoding: base64\r\n"
+			+ "\r\n"
+			+ "JVBERi0xLjQ=\r\n"
+			+ "--b1--\r\n";
+
+		/// <summary>
+		/// The engine runs the stored POP3 listener job; a subscriber of the job's topic takes the
+		/// message and acknowledges it, and the server is left empty.
+		/// </summary>
+		static void RunThePop3ListenerJob()
+		{
+			var result = new List<string>();
+			using (var server = new Pop3Server("support", "s3cret"))
+			{
+				server.Mailbox.Add(new KeyValuePair<string, string>("uid-7", Message));
+				var command = new EmailListenerCommand
+				{
+					Protocol = EmailProtocol.Pop3,
+					EmailServer = "127.0.0.1",
+					Port = server.Port,
+					SslMode = SslMode.None,
+					CredentialName = "Support mailbox",
+					IncludeAttachmentsAndLinkedResources = true,
+				};
+				MailJobsProvider.Jobs.Add(new JobData
+				{
+					Id = Pop3Job,
+					Name = "Support mailbox",
+					HostName = "mail-host",
+					HostGroupName = "Default",
+					SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromMinutes(1) }),
+					CommandXml = Serialize<Command>(command, typeof(EmailListenerCommand)),
+					TriggerXml = Serialize<Trigger>(new TimeTrigger { StartBoundary = DateTime.Now.AddSeconds(2) }, typeof(TimeTrigger)),
+				});
+
+				var runtime = new WorkflowRuntime();
+				IWorkflowEngine engine = runtime.Run();
+				try
+				{
+					var bus = (IMessageBus)((IServiceProvider)engine.GetService<JobWorkflowEngineService>()).GetService(typeof(IMessageBus));
+					TopicSubscriber subscriber = bus.CreateTopicSubscriber(Pop3Job.ToString(), "test");
+					Queue acknowledgements = bus.CreateQueue(Pop3Job + "_AcknowledgementQueue");
+					acknowledgements.Open();
+					subscriber.OnMessageAsync(async (message, token) =>
+					{
+						var mail = message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>();
+						lock (result)
+							result.Add(string.Join(" | ", message.CorrelationId, mail.Subject, mail.From.Single().ToString(),
+								string.Join(",", mail.To.Select(a => a.Address)), mail.Priority, mail.BodyText.Trim(),
+								mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content),
+								mail.ReceivedDate.Value.ToUniversalTime().ToString("HH:mm:ss")));
+						await acknowledgements.SendAsync(new Message { CorrelationId = message.CorrelationId }, token);
+					});
+					subscriber.Open();
+
+					DateTime until = DateTime.Now.AddSeconds(20);
+					while (DateTime.Now < until)
+					{
+						lock (MailJobsProvider.History)
+							if (MailJobsProvider.History.Any(h => h.StartsWith("completed")))
+								break;
+						Thread.Sleep(100);
+					}
+				}
+				finally
+				{
+					runtime.Shutdown();
+				}
+				lock (server.Mailbox)
+					result.Add("left on server: " + server.Mailbox.Count);
+			}
+			lock (MailJobsProvider.History)
+				result.AddRange(MailJobsProvider.History);
+			AppDomain.CurrentDomain.SetData("result", result.ToArray());
+		}
+
+		[Fact]
+		public void Pop3ListenerHandsOnTheMailboxMessageAndDeletesItWhenAcknowledged()
+		{
+			string[] result = RunInDomain(RunThePop3ListenerJob);
+
+			Assert.Equal("order-42@customer.example|1|uid-7 | Order 42 – damaged | \"Ann Lee\" <ann@customer.example> | support@example.com,bob@example.com | High"
+				+ " | The box arrived broken.\r\n.signature | photo.pdf %PDF-1.4 | 08:15:02", Assert.Single(result, r => r.Contains("|")));
+			Assert.Contains("completed Succeeded ", result);
+			Assert.Contains("left on server: 0", result);
+		}
+	}
+}
