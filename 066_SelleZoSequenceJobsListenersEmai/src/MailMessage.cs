@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 
 namespace SelleZo.Sequence.Jobs.Listeners.Email
@@ -155,6 +157,54 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
                 }
                 writer.WriteEndElement();
             });
+        }
+
+        /// <summary>
+        /// Reads back the text of <see cref="GetSerializedMailAddressCollection"/> or of
+        /// <see cref="GetSerializedMailAddress"/>; empty for null.
+        /// </summary>
+        public static MailAddressCollection GetMailAddressCollection(string serialized)
+        {
+            var addresses = new MailAddressCollection();
+            foreach (XElement address in Read(serialized, "MailAddress"))
+            {
+                addresses.Add(new MailAddress((string)address.Element("Address"), (string)address.Element("DisplayName")));
+            }
+
+            return addresses;
+        }
+
+        public static MailHeaderCollection GetMailHeaderCollection(string serialized)
+        {
+            var headers = new MailHeaderCollection();
+            foreach (XElement header in Read(serialized, "MailHeader"))
+            {
+                headers.Add(new MailHeader((string)header.Element("Name"), (string)header.Element("Value")));
+            }
+
+            return headers;
+        }
+
+        public static StringCollection GetStringCollection(string serialized)
+        {
+            var values = new StringCollection();
+            foreach (XElement value in Read(serialized, "String"))
+            {
+                values.Add(value.Value);
+            }
+
+            return values;
+        }
+
+        static XElement[] Read(string serialized, string elementName)
+        {
+            if (string.IsNullOrEmpty(serialized))
+            {
+                return new XElement[0];
+            }
+
+            XElement root = XElement.Parse(serialized);
+            return root.Name == elementName ? new[] { root } : root.Elements(elementName).ToArray();
         }
 
         static string Write(Action<XmlWriter> write)
