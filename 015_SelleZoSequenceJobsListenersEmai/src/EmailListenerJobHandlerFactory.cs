@@ -39,6 +39,13 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 				case EmailProtocol.Ews:
 					jobHandler = new EwsEmailListenerJobHandler(executionContext.Definition, executionContext);
 					break;
+
+				//Graph: the handler of part 017, which this part doesn't reference
+				case EmailProtocol.Graph:
+					jobHandler = (IJobHandler)Activator.CreateInstance(
+						Type.GetType("SelleZo.Sequence.Jobs.Listeners.Email.GraphApi.GraphApiEmailListenerJobHandler, SelleZo.Sequence.Jobs.Listeners.Email.GraphApi", true),
+						System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { executionContext.Definition, executionContext }, null);
+					break;
 			}
 
 			return jobHandler;

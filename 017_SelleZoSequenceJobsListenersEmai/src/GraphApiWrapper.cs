@@ -39,6 +39,9 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.GraphApi
                 nameof(tokenBasedCredentials)));
 
             this.graphServiceClient = new GraphServiceClient(new ClientCredentialProvider(tokenBasedCredentials), null);
+            // The service's address: Graph's own unless the application's settings name another.
+            string baseUrl = System.Configuration.ConfigurationManager.AppSettings["GraphApiBaseUrl"];
+            if (!string.IsNullOrEmpty(baseUrl)) this.graphServiceClient.BaseUrl = baseUrl;
             // All requests target the mailbox of command.SmtpAddress, not the signed-in user.
             this.currentUserRequestBuilder = this.graphServiceClient.Users[command.SmtpAddress];
         }

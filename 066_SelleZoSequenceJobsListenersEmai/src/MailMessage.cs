@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
     {
         public MailMessage(string messageId, string envelopeAddress, MailAddressCollection to, MailAddressCollection replyTo,
             MailAddressCollection bcc, MailAddressCollection cc, MailAddressCollection from, MailAddress sender,
-            string subject, string body, string plainTextBody, DateTime date, MailHeaderCollection headers, MailPriority priority,
+            string subject, string body, string plainTextBody, DateTime? date, MailHeaderCollection headers, MailPriority priority,
             DateTime? receivedDate, StringCollection inReplyTo, AttachmentCollection attachments, AttachmentCollection resources,
             Attachment msg = null)
         {
@@ -66,7 +66,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 
         public string BodyText { get; private set; }
 
-        public DateTime Date { get; private set; }
+        public DateTime? Date { get; private set; }
 
         public MailHeaderCollection Headers { get; private set; }
 
