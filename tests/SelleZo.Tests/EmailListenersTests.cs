@@ -118,6 +118,91 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// A Graph mail service on 127.0.0.1: a token endpoint for the test's application, and one
+		/// mailbox with its folders and messages (as Graph's JSON) read and deleted through the
+		/// REST paths the listener uses.
+		/// </summary>
+		sealed class GraphServer : IDisposable
+		{
+			readonly HttpListener listener = new HttpListener();
+			internal readonly Dictionary<string, string> Folders = new Dictionary<string, string>();
+			internal readonly Dictionary<string, string> Messages = new Dictionary<string, string>();
+			internal readonly List<string> Requests = new List<string>();
+
+			internal GraphServer(int port)
+			{
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				listener.Start();
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+							Serve(listener.GetContext());
+					}
+					catch (HttpListenerException) { }
+					catch (ObjectDisposedException) { }
+					catch (InvalidOperationException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			void Serve(HttpListenerContext context)
+			{
+				string path = context.Request.Url.AbsolutePath;
+				string query = Uri.UnescapeDataString(context.Request.Url.Query);
+				int status = 200;
+				string body = null;
+				lock (Requests) Requests.Add(context.Request.HttpMethod + " " + path + query);
+				if (path == "/token")
+				{
+					string form = new StreamReader(context.Request.InputStream).ReadToEnd();
+					if (form.Contains("client_id=app-1") && form.Contains("client_secret=app-secret") && form.Contains("grant_type=client_credentials"))
+						body = "{\"access_token\":\"tok-1\",\"token_type\":\"Bearer\",\"expires_in\":3600}";
+					else
+						status = 401;
+				}
+				else if (context.Request.Headers["Authorization"] != "Bearer tok-1")
+				{
+					status = 401;
+				}
+				else if (path == "/v1.0/users/support@example.com/mailFolders")
+				{
+					string name = query.Substring(query.IndexOf("DisplayName eq '") + 16).TrimEnd('\'');
+					body = "{\"value\":[" + string.Join(",", Folders.Where(f => f.Value == name).Select(f => "{\"id\":\"" + f.Key + "\",\"displayName\":\"" + f.Value + "\"}")) + "]}";
+				}
+				else if (path.StartsWith("/v1.0/users/support@example.com/mailFolders/inbox-1/messages"))
+				{
+					lock (Messages) body = "{\"value\":[" + string.Join(",", Messages.Keys.Select(id => "{\"id\":\"" + id + "\"}")) + "]}";
+				}
+				else if (path.StartsWith("/v1.0/users/support@example.com/messages/"))
+				{
+					string id = path.Substring(path.LastIndexOf('/') + 1);
+					lock (Messages)
+					{
+						if (!Messages.ContainsKey(id)) status = 404;
+						else if (context.Request.HttpMethod == "DELETE") { Messages.Remove(id); status = 204; }
+						else body = Messages[id];
+					}
+				}
+				else status = 404;
+
+				context.Response.StatusCode = status;
+				if (body != null)
+				{
+					byte[] bytes = Encoding.UTF8.GetBytes(body);
+					context.Response.ContentType = "application/json";
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				}
+				context.Response.Close();
+			}
+
+			public void Dispose()
+			{
+				listener.Close();
+			}
+		}
+
 		[DataContract(Name = "Settings", Namespace = "http://schemas.vendor.example/sequence/jobs/2014/12")]
 		sealed class Settings
 		{
@@ -199,6 +284,11 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// The credential rows: name, user name, password, credential string, credential type.
+		/// </summary>
+		static readonly List<string[]> Credentials = new List<string[]>();
+
 		sealed class TableLoader : RealProxy
 		{
 			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
@@ -212,7 +302,8 @@ namespace SelleZo.Tests
 				var table = (DataTable)call.Args[0];
 				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
 					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				table.Rows.Add(Guid.NewGuid(), "Support mailbox", "support", Cryptography.Encrypt("s3cret"), null, null);
+				foreach (string[] credential in Credentials)
+					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
 				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 			}
 		}
@@ -227,7 +318,7 @@ namespace SelleZo.Tests
 			}
 		}
 
-		static string[] RunInDomain(CrossAppDomainDelegate job)
+		static string[] RunInDomain(CrossAppDomainDelegate job, string appSettings = "", int port = 0)
 		{
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
@@ -235,7 +326,7 @@ namespace SelleZo.Tests
 				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
 				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
 				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "</sectionGroup></configSections><appSettings>" + appSettings + "</appSettings><sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" /><providers>"
@@ -248,6 +339,7 @@ namespace SelleZo.Tests
 				+ "</components></jobs>"
 				+ "</sequence.engine></configuration>");
 			var domain = AppDomain.CreateDomain("mail-jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			domain.SetData("port", port);
 			try
 			{
 				domain.DoCallBack(job);
@@ -288,15 +380,64 @@ namespace SelleZo.Tests
 			+ "--b1--\r\n";
 
 		/// <summary>
-		/// The engine runs the stored POP3 listener job; a subscriber of the job's topic takes the
-		/// message and acknowledges it, and the server is left empty.
+		/// The engine runs the stored listener job; a subscriber of the job's topic describes the
+		/// message it is handed and acknowledges it.
 		/// </summary>
-		static void RunThePop3ListenerJob()
+		static List<string> RunListenerJob(Guid jobId, EmailListenerCommand command, Func<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage, string> describe)
 		{
 			var result = new List<string>();
+			MailJobsProvider.Jobs.Add(new JobData
+			{
+				Id = jobId,
+				Name = "Mailbox",
+				HostName = "mail-host",
+				HostGroupName = "Default",
+				SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromMinutes(1) }),
+				CommandXml = Serialize<Command>(command, typeof(EmailListenerCommand)),
+				TriggerXml = Serialize<Trigger>(new TimeTrigger { StartBoundary = DateTime.Now.AddSeconds(2) }, typeof(TimeTrigger)),
+			});
+
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run();
+			try
+			{
+				var bus = (IMessageBus)((IServiceProvider)engine.GetService<JobWorkflowEngineService>()).GetService(typeof(IMessageBus));
+				TopicSubscriber subscriber = bus.CreateTopicSubscriber(jobId.ToString(), "test");
+				Queue acknowledgements = bus.CreateQueue(jobId + "_AcknowledgementQueue");
+				acknowledgements.Open();
+				subscriber.OnMessageAsync(async (message, token) =>
+				{
+					var mail = message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>();
+					lock (result)
+						result.Add(message.CorrelationId + " | " + describe(mail));
+					await acknowledgements.SendAsync(new Message { CorrelationId = message.CorrelationId }, token);
+				});
+				subscriber.Open();
+
+				DateTime until = DateTime.Now.AddSeconds(20);
+				while (DateTime.Now < until)
+				{
+					lock (MailJobsProvider.History)
+						if (MailJobsProvider.History.Any(h => h.StartsWith("completed")))
+							break;
+					Thread.Sleep(100);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+			lock (MailJobsProvider.History)
+				result.AddRange(MailJobsProvider.History);
+			return result;
+		}
+
+		static void RunThePop3ListenerJob()
+		{
 			using (var server = new Pop3Server("support", "s3cret"))
 			{
 				server.Mailbox.Add(new KeyValuePair<string, string>("uid-7", Message));
+				Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 				var command = new EmailListenerCommand
 				{
 					Protocol = EmailProtocol.Pop3,
@@ -306,56 +447,14 @@ namespace SelleZo.Tests
 					CredentialName = "Support mailbox",
 					IncludeAttachmentsAndLinkedResources = true,
 				};
-				MailJobsProvider.Jobs.Add(new JobData
-				{
-					Id = Pop3Job,
-					Name = "Support mailbox",
-					HostName = "mail-host",
-					HostGroupName = "Default",
-					SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromMinutes(1) }),
-					CommandXml = Serialize<Command>(command, typeof(EmailListenerCommand)),
-					TriggerXml = Serialize<Trigger>(new TimeTrigger { StartBoundary = DateTime.Now.AddSeconds(2) }, typeof(TimeTrigger)),
-				});
-
-				var runtime = new WorkflowRuntime();
-				IWorkflowEngine engine = runtime.Run();
-				try
-				{
-					var bus = (IMessageBus)((IServiceProvider)engine.GetService<JobWorkflowEngineService>()).GetService(typeof(IMessageBus));
-					TopicSubscriber subscriber = bus.CreateTopicSubscriber(Pop3Job.ToString(), "test");
-					Queue acknowledgements = bus.CreateQueue(Pop3Job + "_AcknowledgementQueue");
-					acknowledgements.Open();
-					subscriber.OnMessageAsync(async (message, token) =>
-					{
-						var mail = message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>();
-						lock (result)
-							result.Add(string.Join(" | ", message.CorrelationId, mail.Subject, mail.From.Single().ToString(),
-								string.Join(",", mail.To.Select(a => a.Address)), mail.Priority, mail.BodyText.Trim(),
-								mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content),
-								mail.ReceivedDate.Value.ToUniversalTime().ToString("HH:mm:ss")));
-						await acknowledgements.SendAsync(new Message { CorrelationId = message.CorrelationId }, token);
-					});
-					subscriber.Open();
-
-					DateTime until = DateTime.Now.AddSeconds(20);
-					while (DateTime.Now < until)
-					{
-						lock (MailJobsProvider.History)
-							if (MailJobsProvider.History.Any(h => h.StartsWith("completed")))
-								break;
-						Thread.Sleep(100);
-					}
-				}
-				finally
-				{
-					runtime.Shutdown();
-				}
+				List<string> result = RunListenerJob(Pop3Job, command, mail => string.Join(" | ", mail.Subject, mail.From.Single().ToString(),
+					string.Join(",", mail.To.Select(a => a.Address)), mail.Priority, mail.BodyText.Trim(),
+					mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content),
+					mail.ReceivedDate.Value.ToUniversalTime().ToString("HH:mm:ss")));
 				lock (server.Mailbox)
 					result.Add("left on server: " + server.Mailbox.Count);
+				AppDomain.CurrentDomain.SetData("result", result.ToArray());
 			}
-			lock (MailJobsProvider.History)
-				result.AddRange(MailJobsProvider.History);
-			AppDomain.CurrentDomain.SetData("result", result.ToArray());
 		}
 
 		[Fact]
@@ -365,6 +464,56 @@ namespace SelleZo.Tests
 
 			Assert.Equal("order-42@customer.example|1|uid-7 | Order 42 – damaged | \"Ann Lee\" <ann@customer.example> | support@example.com,bob@example.com | High"
 				+ " | The box arrived broken.\r\n.signature | photo.pdf %PDF-1.4 | 08:15:02", Assert.Single(result, r => r.Contains("|")));
+			Assert.Contains("completed Succeeded ", result);
+			Assert.Contains("left on server: 0", result);
+		}
+
+		static readonly Guid GraphJob = new Guid("6f5e4d3c-2b1a-4098-b7e6-d5c4b3a29180");
+
+		const string GraphMessage = "{\"id\":\"AAMk-1\",\"internetMessageId\":\"<quote-7@partner.example>\",\"subject\":\"Quote 7\","
+			+ "\"from\":{\"emailAddress\":{\"address\":\"li@partner.example\",\"name\":\"Li Wei\"}},"
+			+ "\"toRecipients\":[{\"emailAddress\":{\"address\":\"support@example.com\",\"name\":\"Support\"}}],\"ccRecipients\":[],\"bccRecipients\":[],\"replyTo\":[],"
+			+ "\"importance\":\"low\",\"sentDateTime\":\"2026-03-03T08:00:00Z\",\"receivedDateTime\":\"2026-03-03T08:00:05Z\",\"hasAttachments\":true,"
+			+ "\"body\":{\"contentType\":\"html\",\"content\":\"<p>Please quote.</p>\"},"
+			+ "\"internetMessageHeaders\":[{\"name\":\"In-Reply-To\",\"value\":\"<quote-6@example.com>\"}],"
+			+ "\"attachments\":[{\"@odata.type\":\"#microsoft.graph.fileAttachment\",\"id\":\"at-1\",\"name\":\"specs.txt\",\"contentType\":\"text/plain\",\"size\":5,\"isInline\":false,\"contentBytes\":\"c3BlY3M=\"}]}";
+
+		static void RunTheGraphListenerJob()
+		{
+			int port = (int)AppDomain.CurrentDomain.GetData("port");
+			using (var server = new GraphServer(port))
+			{
+				server.Folders.Add("inbox-1", "Inbox");
+				server.Messages.Add("AAMk-1", GraphMessage);
+				Credentials.Add(new[] { "Graph app", "app-1", "app-secret", "TokenEndpoint=http://127.0.0.1:" + port + "/token",
+					"SelleZo.Sequence.IdentityModel.OAuth.OAuth2ClientCredentialDefinition, SelleZo.Sequence.IdentityModel.OAuth, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1" });
+				var command = new EmailListenerCommand
+				{
+					Protocol = EmailProtocol.Graph,
+					SmtpAddress = "support@example.com",
+					Folder = "Inbox",
+					CredentialName = "Graph app",
+					IncludeAttachmentsAndLinkedResources = true,
+				};
+				List<string> result = RunListenerJob(GraphJob, command, mail => string.Join(" | ", mail.Subject, mail.From.Single().ToString(),
+					mail.Priority, mail.BodyHtml, mail.InReplyTo[0], mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content)));
+				lock (server.Messages)
+					result.Add("left on server: " + server.Messages.Count);
+				AppDomain.CurrentDomain.SetData("result", result.ToArray());
+			}
+		}
+
+		[Fact]
+		public void GraphListenerHandsOnTheMailboxMessageAndDeletesItWhenAcknowledged()
+		{
+			var free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			string[] result = RunInDomain(RunTheGraphListenerJob, "<add key=\"GraphApiBaseUrl\" value=\"http://127.0.0.1:" + port + "/v1.0\" />", port);
+
+			Assert.Equal("<quote-7@partner.example>|AAMk-1 | Quote 7 | \"Li Wei\" <li@partner.example> | Low | <p>Please quote.</p> | <quote-6@example.com> | specs.txt specs",
+				Assert.Single(result, r => r.Contains("|")));
 			Assert.Contains("completed Succeeded ", result);
 			Assert.Contains("left on server: 0", result);
 		}
