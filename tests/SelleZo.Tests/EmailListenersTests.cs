@@ -336,6 +336,7 @@ namespace SelleZo.Tests
 				+ "</providers></persistence>"
 				+ "<jobs hostId=\"3d2c1b0a-9f8e-4d7c-8b6a-5f4e3d2c1b0a\" maxConcurrencyLevel=\"2\"><components>"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email\" />"
+				+ "<add type=\"" + typeof(ServiceBusCommandsComponentFactory).AssemblyQualifiedName + "\" />"
 				+ "</components></jobs>"
 				+ "</sequence.engine></configuration>");
 			var domain = AppDomain.CreateDomain("mail-jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
@@ -383,7 +384,7 @@ namespace SelleZo.Tests
 		/// The engine runs the stored listener job; a subscriber of the job's topic describes the
 		/// message it is handed and acknowledges it.
 		/// </summary>
-		static List<string> RunListenerJob(Guid jobId, EmailListenerCommand command, Func<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage, string> describe)
+		static List<string> RunListenerJob(Guid jobId, Command command, Func<Message, string> describe, int timeLimitSeconds = 60)
 		{
 			var result = new List<string>();
 			MailJobsProvider.Jobs.Add(new JobData
@@ -392,8 +393,8 @@ namespace SelleZo.Tests
 				Name = "Mailbox",
 				HostName = "mail-host",
 				HostGroupName = "Default",
-				SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromMinutes(1) }),
-				CommandXml = Serialize<Command>(command, typeof(EmailListenerCommand)),
+				SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromSeconds(timeLimitSeconds) }),
+				CommandXml = Serialize<Command>(command, command.GetType()),
 				TriggerXml = Serialize<Trigger>(new TimeTrigger { StartBoundary = DateTime.Now.AddSeconds(2) }, typeof(TimeTrigger)),
 			});
 
@@ -407,9 +408,8 @@ namespace SelleZo.Tests
 				acknowledgements.Open();
 				subscriber.OnMessageAsync(async (message, token) =>
 				{
-					var mail = message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>();
 					lock (result)
-						result.Add(message.CorrelationId + " | " + describe(mail));
+						result.Add(message.CorrelationId + " | " + describe(message));
 					await acknowledgements.SendAsync(new Message { CorrelationId = message.CorrelationId }, token);
 				});
 				subscriber.Open();
@@ -432,6 +432,11 @@ namespace SelleZo.Tests
 			return result;
 		}
 
+		static string Describe<T>(T body, Func<T, string> describe)
+		{
+			return describe(body);
+		}
+
 		static void RunThePop3ListenerJob()
 		{
 			using (var server = new Pop3Server("support", "s3cret"))
@@ -447,10 +452,10 @@ namespace SelleZo.Tests
 					CredentialName = "Support mailbox",
 					IncludeAttachmentsAndLinkedResources = true,
 				};
-				List<string> result = RunListenerJob(Pop3Job, command, mail => string.Join(" | ", mail.Subject, mail.From.Single().ToString(),
+				List<string> result = RunListenerJob(Pop3Job, command, message => Describe(message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>(), mail => string.Join(" | ", mail.Subject, mail.From.Single().ToString(),
 					string.Join(",", mail.To.Select(a => a.Address)), mail.Priority, mail.BodyText.Trim(),
 					mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content),
-					mail.ReceivedDate.Value.ToUniversalTime().ToString("HH:mm:ss")));
+					mail.ReceivedDate.Value.ToUniversalTime().ToString("HH:mm:ss"))));
 				lock (server.Mailbox)
 					result.Add("left on server: " + server.Mailbox.Count);
 				AppDomain.CurrentDomain.SetData("result", result.ToArray());
@@ -495,8 +500,8 @@ namespace SelleZo.Tests
 					CredentialName = "Graph app",
 					IncludeAttachmentsAndLinkedResources = true,
 				};
-				List<string> result = RunListenerJob(GraphJob, command, mail => string.Join(" | ", mail.Subject, mail.From.Single().ToString(),
-					mail.Priority, mail.BodyHtml, mail.InReplyTo[0], mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content)));
+				List<string> result = RunListenerJob(GraphJob, command, message => Describe(message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>(), mail => string.Join(" | ", mail.Subject, mail.From.Single().ToString(),
+					mail.Priority, mail.BodyHtml, mail.InReplyTo[0], mail.Attachments.Single().FileName + " " + Encoding.ASCII.GetString(mail.Attachments.Single().Content))));
 				lock (server.Messages)
 					result.Add("left on server: " + server.Messages.Count);
 				AppDomain.CurrentDomain.SetData("result", result.ToArray());
@@ -516,6 +521,53 @@ namespace SelleZo.Tests
 				Assert.Single(result, r => r.Contains("|")));
 			Assert.Contains("completed Succeeded ", result);
 			Assert.Contains("left on server: 0", result);
+		}
+
+		/// <summary>
+		/// Registers the Service Bus listener command with the host (no part holds a component for it).
+		/// </summary>
+		public sealed class ServiceBusCommandsComponentFactory : JobHostComponentFactory
+		{
+			public override IJobHostComponent CreateComponent(JobHostContext context, NameValueCollection config)
+			{
+				context.HandlerFactories.RegisterCommand(typeof(SelleZo.Sequence.Jobs.AzureServiceBus.AzureServiceBusListenerCommand));
+				return base.CreateComponent(context, config);
+			}
+		}
+
+		static readonly Guid ServiceBusJob = new Guid("7a6b5c4d-3e2f-4a1b-9c8d-e7f6a5b4c3d2");
+
+		static void RunTheServiceBusListenerJob()
+		{
+			const string connection = "Endpoint=sb://127.0.0.1/;SharedAccessKeyName=RootManageSharedAccessKey;SharedAccessKey=c2VjcmV0";
+			var order = new Microsoft.ServiceBus.Messaging.BrokeredMessage(new MemoryStream(Encoding.UTF8.GetBytes("Order 42 shipped")), true) { MessageId = "o-42", Label = "order" };
+			order.Properties["Region"] = "north";
+			var queue = Microsoft.ServiceBus.Messaging.QueueClient.CreateFromConnectionString(connection, "orders-" + ServiceBusJob.ToString("N"));
+			queue.Send(order);
+			var command = new SelleZo.Sequence.Jobs.AzureServiceBus.AzureServiceBusListenerCommand
+			{
+				ConnectionString = connection,
+				ClientType = SelleZo.Sequence.Jobs.AzureServiceBus.ClientType.QueueClient,
+				EntityPath = "orders-" + ServiceBusJob.ToString("N"),
+			};
+			List<string> result = RunListenerJob(ServiceBusJob, command, message =>
+			{
+				var brokered = message.GetBody<Microsoft.ServiceBus.Messaging.BrokeredMessage>();
+				using (var reader = new StreamReader(brokered.GetBody<Stream>()))
+					return string.Join(" | ", message.Id, brokered.Label, message.Properties["Region"], reader.ReadToEnd());
+			}, 4);
+			result.Add("left on queue: " + (queue.Receive(TimeSpan.FromMilliseconds(200)) == null ? 0 : 1));
+			AppDomain.CurrentDomain.SetData("result", result.ToArray());
+		}
+
+		[Fact]
+		public void ServiceBusListenerHandsOnAQueuedMessageUntilItsRunIsStopped()
+		{
+			string[] result = RunInDomain(RunTheServiceBusListenerJob);
+
+			Assert.Equal("o-42 | o-42 | order | north | Order 42 shipped", Assert.Single(result, r => r.Contains("|")));
+			Assert.Single(result, r => r.StartsWith("completed"));
+			Assert.Contains("left on queue: 0", result);
 		}
 	}
 }
