@@ -203,6 +203,106 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// An IMAP server on 127.0.0.1 holding the test's folders: LOGIN, SELECT/EXAMINE, FETCH (UID),
+		/// UID FETCH BODY.PEEK[], UID COPY, UID STORE \\Deleted, EXPUNGE, LOGOUT.
+		/// </summary>
+		sealed class ImapServer : IDisposable
+		{
+			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			internal readonly Dictionary<string, List<KeyValuePair<int, string>>> Folders = new Dictionary<string, List<KeyValuePair<int, string>>>(StringComparer.OrdinalIgnoreCase);
+			int nextUid = 100;
+
+			internal ImapServer()
+			{
+				listener.Start();
+				new Thread(() =>
+				{
+					try
+					{
+						while (true)
+						{
+							TcpClient client = listener.AcceptTcpClient();
+							new Thread(() => Serve(client)) { IsBackground = true }.Start();
+						}
+					}
+					catch (SocketException) { }
+					catch (ObjectDisposedException) { }
+				}) { IsBackground = true }.Start();
+			}
+
+			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+			internal void Add(string folder, string message)
+			{
+				lock (Folders)
+				{
+					if (!Folders.ContainsKey(folder)) Folders[folder] = new List<KeyValuePair<int, string>>();
+					Folders[folder].Add(new KeyValuePair<int, string>(++nextUid, message));
+				}
+			}
+
+			void Serve(TcpClient client)
+			{
+				using (client)
+				using (var reader = new StreamReader(client.GetStream(), Encoding.ASCII))
+				using (var writer = new StreamWriter(client.GetStream(), Encoding.ASCII) { NewLine = "\r\n", AutoFlush = true })
+				{
+					writer.WriteLine("* OK test IMAP server ready");
+					string selected = null;
+					var deleted = new HashSet<int>();
+					string line;
+					while ((line = reader.ReadLine()) != null)
+					{
+						string[] words = line.Split(' ');
+						string tag = words[0], verb = words[1].ToUpperInvariant();
+						if (verb == "UID") verb += " " + words[2].ToUpperInvariant();
+						lock (Folders)
+						{
+							List<KeyValuePair<int, string>> box = selected == null ? null : Folders[selected];
+							if (verb == "LOGIN") writer.WriteLine(line == tag + " LOGIN \"support\" \"s3cret\"" ? tag + " OK LOGIN completed" : tag + " NO invalid login");
+							else if (verb == "SELECT" || verb == "EXAMINE")
+							{
+								selected = words[2].Trim('"');
+								writer.WriteLine("* " + Folders[selected].Count + " EXISTS");
+								writer.WriteLine(tag + " OK done");
+							}
+							else if (verb == "FETCH")
+							{
+								for (int i = 0; i < box.Count; i++)
+									writer.WriteLine("* " + (i + 1) + " FETCH (UID " + box[i].Key + ")");
+								writer.WriteLine(tag + " OK FETCH completed");
+							}
+							else if (verb == "UID FETCH")
+							{
+								int i = box.FindIndex(m => m.Key == int.Parse(words[3]));
+								writer.WriteLine("* " + (i + 1) + " FETCH (UID " + box[i].Key + " BODY[] {" + box[i].Value.Length + "}");
+								writer.Write(box[i].Value);
+								writer.WriteLine(")");
+								writer.WriteLine(tag + " OK FETCH completed");
+							}
+							else if (verb == "UID COPY")
+							{
+								string target = words[4].Trim('"');
+								if (!Folders.ContainsKey(target)) Folders[target] = new List<KeyValuePair<int, string>>();
+								Folders[target].Add(new KeyValuePair<int, string>(++nextUid, box.Single(m => m.Key == int.Parse(words[3])).Value));
+								writer.WriteLine(tag + " OK COPY completed");
+							}
+							else if (verb == "UID STORE") { deleted.Add(int.Parse(words[3])); writer.WriteLine(tag + " OK STORE completed"); }
+							else if (verb == "EXPUNGE") { box.RemoveAll(m => deleted.Contains(m.Key)); writer.WriteLine(tag + " OK EXPUNGE completed"); }
+							else if (verb == "LOGOUT") { writer.WriteLine("* BYE"); writer.WriteLine(tag + " OK LOGOUT completed"); return; }
+							else writer.WriteLine(tag + " BAD unknown command");
+						}
+					}
+				}
+			}
+
+			public void Dispose()
+			{
+				listener.Stop();
+			}
+		}
+
 		[DataContract(Name = "Settings", Namespace = "http://schemas.vendor.example/sequence/jobs/2014/12")]
 		sealed class Settings
 		{
@@ -521,6 +621,44 @@ namespace SelleZo.Tests
 				Assert.Single(result, r => r.Contains("|")));
 			Assert.Contains("completed Succeeded ", result);
 			Assert.Contains("left on server: 0", result);
+		}
+
+		static readonly Guid ImapJob = new Guid("8b7c6d5e-4f3a-4b2c-8d1e-f0a9b8c7d6e5");
+
+		static void RunTheImapListenerJob()
+		{
+			using (var server = new ImapServer())
+			{
+				server.Add("INBOX", Message);
+				Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
+				var command = new EmailListenerCommand
+				{
+					Protocol = EmailProtocol.Imap,
+					EmailServer = "127.0.0.1",
+					Port = server.Port,
+					SslMode = SslMode.None,
+					CredentialName = "Support mailbox",
+					Folder = "INBOX",
+					Action = EmailMessageInfo.Move,
+					MoveTargetFolder = "Done",
+				};
+				List<string> result = RunListenerJob(ImapJob, command, message => Describe(message.GetBody<SelleZo.Sequence.Jobs.Listeners.Email.MailMessage>(),
+					mail => mail.Subject + " | " + (mail.Attachments.Count == 0 ? "no attachments" : "attachments")));
+				lock (server.Folders)
+					result.Add("inbox " + server.Folders["INBOX"].Count + ", done " + (server.Folders.ContainsKey("Done") ? server.Folders["Done"].Count : 0));
+				AppDomain.CurrentDomain.SetData("result", result.ToArray());
+			}
+		}
+
+		[Fact]
+		public void ImapListenerHandsOnTheFolderMessageAndMovesItWhenAcknowledged()
+		{
+			string[] result = RunInDomain(RunTheImapListenerJob);
+
+			// Attachments are left out unless the command asks for them.
+			Assert.Equal("order-42@customer.example|1|101 | Order 42 – damaged | no attachments", Assert.Single(result, r => r.Contains("|")));
+			Assert.Contains("completed Succeeded ", result);
+			Assert.Contains("inbox 0, done 1", result);
 		}
 
 		/// <summary>
