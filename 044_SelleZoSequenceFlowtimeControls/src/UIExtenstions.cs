@@ -84,6 +84,14 @@ namespace SelleZo.Sequence.Flowtime.Controls
         }
 
         /// <summary>
+        /// Sets a value into the state bag; the form the controls call without a type argument.
+        /// </summary>
+        public static void Set(this StateBag bag, String key, object value)
+        {
+            bag[key] = value;
+        }
+
+        /// <summary>
         /// Returns true if the specified dictionaries are equal, false otherwise.
         /// </summary>
         /// <typeparam name="TKey">The type of the keys.</typeparam>

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Views;
 
 namespace SelleZo.Sequence.Flowtime.Controls
 {

@@ -258,6 +258,12 @@ namespace SelleZo.Sequence.Views
 		public string FieldName { get; }
 
 		public ListSortDirection Direction { get; }
+
+		/// <summary>The field's name, as the flowtime grid reads it.</summary>
+		public string Field
+		{
+			get { return FieldName; }
+		}
 	}
 
 	/// <summary>
@@ -276,6 +282,23 @@ namespace SelleZo.Sequence.Views
 		public void AddField(string fieldName, ListSortDirection direction)
 		{
 			fields.Add(new SortField(fieldName, direction));
+		}
+
+		/// <summary>The fields, as the flowtime grid reads them.</summary>
+		public IList<SortField> SortFields
+		{
+			get { return fields; }
+		}
+
+		public bool IsEmpty
+		{
+			get { return fields.Count == 0; }
+		}
+
+		/// <summary>Adds a field in a view's sort direction; None sorts ascending.</summary>
+		public void AddSortField(string fieldName, SortDirection direction)
+		{
+			AddField(fieldName, direction == SortDirection.Descending ? ListSortDirection.Descending : ListSortDirection.Ascending);
 		}
 
 		public void Accept(ViewQueryVisitor visitor)

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Web.Utility
 	public static class JsUtil
 	{
 
-		public static string EncloseJsValueString(string value)
+		public static string EncloseJsValueString(this string value)
 		{
 			return EncloseJsValueString(value, false);
 		}
