@@ -11,5 +11,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
         Auto = 0,
         Fixed = 1,
         Fluid = 2,
+        /// <summary>The grid laid out by the server, as the portal's dashboard web part asks.</summary>
+        Server = 3,
     }
 }

@@ -6,6 +6,7 @@ using System.Web.UI.WebControls;
 using System.Collections.Generic;
 using System.Web.UI.WebControls.WebParts;
 using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Views;
 using SelleZo.Sequence.Flowtime.SharePoint.Resources;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.ProcessEngine.Search;

@@ -57,6 +57,14 @@ namespace SelleZo.Sequence.Globalization
         }
 
         /// <summary>
+        /// Restores what this context changed, for callers (the portal's web parts) that dispose it directly.
+        /// </summary>
+        public void Dispose()
+        {
+            ((IDisposable)this).Dispose();
+        }
+
+        /// <summary>
         /// Explicit interface implementation, so callers dispose through a using block or a cast to
         /// IDisposable.
         /// </summary>

@@ -2,6 +2,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
 {
     using SelleZo.Sequence.Flowtime.Controls;
     using SelleZo.Sequence.Messaging;
+    using SelleZo.Sequence.Views;
     using System;
     using System.Web;
     using System.Web.ClientServices;
