@@ -5,6 +5,7 @@ using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime.Web.UI.Controls;
 using SelleZo.Sequence.Runtime.Web.UI.Localization;
+using RsManager = SelleZo.Sequence.Runtime.Web.UI.Localization.RsManager;
 using SelleZo.Sequence.Runtime.Web.UI.Themes;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Views;

@@ -23,7 +23,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI
 
         protected virtual string ViewName => Request.QueryString["view"];
         protected virtual string ConfigName => "Dialog";
-        protected virtual WorkflowExplorerDisplayMode DisplayMode => WorkflowExplorerDisplayMode.Standard;
+        protected virtual WorkflowExplorerDisplayMode DisplayMode => WorkflowExplorerDisplayMode.Normal;
 
         string IWorkflowExplorerPage.DocumentType {
             get { return DocumentType; }

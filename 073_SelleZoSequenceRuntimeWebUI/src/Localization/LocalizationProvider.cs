@@ -30,7 +30,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Localization
 	}
 
 	[Serializable]
-	public class RsCollection : SelleZo.PropertyBag<string,string>
+	public class RsCollection : PropertyBag<string,string>
 	{
 		public RsCollection() : base()
 		{

@@ -1,6 +1,7 @@
 using SelleZo.Rad.Web.UI;
 using System.Web.UI.HtmlControls;
 using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
 using System.Security.Principal;
 using SelleZo.Sequence.Runtime.Web.UI.Localization;
 using SelleZo.Sequence.Utility;

@@ -4,6 +4,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Masters
 	using SelleZo.Sequence.Client.Web.UI.Controls;
 	using SelleZo.Sequence.Flowtime.Controls;
 	using SelleZo.Sequence.Runtime.Web.UI.Localization;
+	using RsManager = SelleZo.Sequence.Runtime.Web.UI.Localization.RsManager;
 	using SelleZo.Sequence.Runtime.Web.UI.WebControls;
 	using System;
 	using System.Web;

@@ -977,13 +977,13 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
             //Create the data string for the chart.
             switch (chart.Type)
             {
-                case ChartType.AdvancedGauge:
+                case ChartType.AdvancedAngular:
                     builder.Append(this.CreateAdvancedAngularXml(chart));
                     break;
-                case ChartType.Gauge:
+                case ChartType.Angular:
                     builder.Append(this.CreateAngularXml(chart));
                     break;
-                case ChartType.Bar:
+                case ChartType.Bars:
                     builder.Append(this.CreateBarsXml(chart));
                     break;
                 case ChartType.Doughnut:
@@ -1581,8 +1581,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     // Gauge-type charts pass only the first column as name and value. Other charts
                     // pass every column of the row.
                     case ChartType.Linear:
-                    case ChartType.Gauge:
-                    case ChartType.AdvancedGauge:
+                    case ChartType.Angular:
+                    case ChartType.AdvancedAngular:
                         url = string.Format(
                             "{0}&name={1}&value={2}", url, node.ChildNodes[0].Name, node.ChildNodes[0].InnerText);
 
@@ -1657,7 +1657,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     node.Attributes[nodeAttribue].Value = Server.UrlEncode(chart.DisplayParameters[key]);
                     return;
                 }
-                else if (string.Equals(key, "Color", StringComparison.OrdinalIgnoreCase) && (chart.Type != ChartType.AdvancedGauge))
+                else if (string.Equals(key, "Color", StringComparison.OrdinalIgnoreCase) && (chart.Type != ChartType.AdvancedAngular))
                 {
                     node.Attributes[nodeAttribue].Value = chart.DisplayParameters[key] + ",ffffff";
                     return;
@@ -1679,7 +1679,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
             // the square of the parameter count.
             for (int i = 0; i < chart.DisplayParameters.Count; i++)
             {
-                var kvp = chart.DisplayParameters.ElementAt(i);
+                var kvp = new KeyValuePair<string, string>(chart.DisplayParameters.GetKey(i), chart.DisplayParameters[i]);
                 var key = kvp.Key;
                 var value = kvp.Value;
 

@@ -146,7 +146,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 // block accepts null, but the foreach then has no reader to enumerate.
                 using (var data = GetTreeData(workflowInstanceId))
                 {
-                    foreach (var row in data)
+                    foreach (ObjectDataRecord row in data)
                     {
                         var nodeValue = "-1";
                         var subflowid = row["SubflowId"].ToString();

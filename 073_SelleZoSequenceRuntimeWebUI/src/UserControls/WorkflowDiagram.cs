@@ -126,7 +126,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         {
             // Links with no redirect mode draw dashed; if/else branches get their own colours, and
             // other links are grey.
-            var style = link.RedirectMode == WorkflowRedirectMode.None ? "stroke-dasharray=10,2;" + "strokeWidth=2;" + "dashed=1;" : "strokeWidth=2;";
+            var style = link.RedirectMode == WorkflowRedirectMode.Disabled ? "stroke-dasharray=10,2;" + "strokeWidth=2;" + "dashed=1;" : "strokeWidth=2;";
             if (link.SourceActivity is Activities.IfElseActivity)
             {
                 var ifActivity = (Activities.IfElseActivity)link.SourceActivity;
@@ -275,11 +275,11 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 switch (actInstance.Result)
                 {
                     case ActivityInstanceResult.Succeeded:
-                    case ActivityInstanceResult.Pending:
+                    case ActivityInstanceResult.None:
 
                         // Succeeded or pending shows the success icon only once the instance is
                         // completed or closed; results not listed get no icon.
-                        iconResult = (actInstance.Status == ActivityInstanceStatus.Completed || actInstance.Status == ActivityInstanceStatus.Closed ? "Succeeded.png" : "Pending.png");
+                        iconResult = (actInstance.Status == ActivityInstanceStatus.Completed || actInstance.Status == ActivityInstanceStatus.Executed ? "Succeeded.png" : "Pending.png");
                         break;
                     case ActivityInstanceResult.Faulted:
                         iconResult = "Faulted.png";

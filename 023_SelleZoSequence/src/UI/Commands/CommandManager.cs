@@ -149,7 +149,7 @@ namespace SelleZo.Sequence.UI.Commands
 		{
 			this.commonServices = commonServices;
 			var mappings = commonServices.MappingTable;
-			foreach (var type in new[] { typeof(ToolBar), typeof(ToolBarItem), typeof(ContextMenu), typeof(InvokeCommand), typeof(OpenDialogCommand), typeof(OpenWindowCommand), typeof(JavaScriptCommand), typeof(CommandParameter), typeof(CommandResult) })
+			foreach (var type in new[] { typeof(ToolBar), typeof(ToolBarItem), typeof(ContextMenu), typeof(Menu), typeof(InvokeCommand), typeof(OpenDialogCommand), typeof(OpenWindowCommand), typeof(JavaScriptCommand), typeof(CommandParameter), typeof(CommandResult) })
 			{
 				if (mappings.GetMappedType(new XmlQualifiedName(type.Name, CommandsNamespace)) == null)
 					mappings.RegisterMapping(new XmlQualifiedName(type.Name, CommandsNamespace), type);
