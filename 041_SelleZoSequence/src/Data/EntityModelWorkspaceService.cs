@@ -205,10 +205,10 @@ namespace SelleZo.Sequence.Data
                                 Expression.Call(dataContextParameter,
                                     typeof(DataContext).GetMethod("GetDataQuery", new [] { typeof(string) }),
                                     Expression.Constant("DataModels")),
-                                Expression.Call(Expression.Constant(this), typeof(NamespacesProvider).GetMethod("GetDataModelsQueryWhereExpression", BindingFlags.Instance | BindingFlags.NonPublic)),
+                                Expression.Call(Expression.Constant(this), typeof(NamespacesProvider).GetMethod("GetDataModelsQueryWhereExpression", BindingFlags.Instance | BindingFlags.NonPublic))),
                                 Expression.Quote(((Expression<Func<IDataRow, string>>)((r) => r.Field<string>("Namespace"))))
                             )
-                        )), dataContextParameter));
+                        ), dataContextParameter));
 
                 this.createDataContext = createDataContext;
             }
