@@ -1,7 +1,10 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Mail;
+using SelleZo.Sequence.Net.Email;
 using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
 using SelleZo.Sequence.WindowsServices.BRS.Messaging;
 
 namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
@@ -14,15 +17,18 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
 		/// <summary>
 		/// With a server named in the e-mail sender thread's configuration, the client connects to
 		/// that server and port with its SSL and credential settings: the default credentials, or
-		/// the configured user name and password, or none. The system's default SMTP connection,
-		/// used when the thread names no server, is kept by the e-mail part (070), which is not in
-		/// the build yet.
+		/// the configured user name and password, or none. When the thread names no server, it uses
+		/// the system's default SMTP connection (the e-mail part's connections, 070) and its credential.
 		/// </summary>
 		private SmtpClient GetSmtpClient(IWorkflowEngine engine, MessageSendingConfiguration messageSendingConfiguration)
 		{
 			if (!messageSendingConfiguration.UseSmtpSettingsFromEmailSenderThreadConfiguration)
 			{
-				throw new NotSupportedException("No SMTP server is set in the e-mail sender thread's configuration, and the system's default SMTP connection (part 070) is not available.");
+				var connection = SmtpConnectionDefinition.GetConnections(engine).First(c => c.Default);
+				var defaultClient = new SmtpClient(connection.Server, connection.Port);
+				defaultClient.EnableSsl = connection.Ssl;
+				defaultClient.Credentials = CredentialDefinition.GetCredential(engine, connection.CredentialName).ToNetworkCredential();
+				return defaultClient;
 			}
 
 			var client = new SmtpClient(messageSendingConfiguration.SmtpServer, messageSendingConfiguration.SmtpPort);
