@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Dynamic;
+using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Tests.Persistence;
 using Xunit;
@@ -10,7 +11,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// Faults found in parts already in the build: resources embedded under the name their
-	/// ResourceManager reads (079, 074).
+	/// ResourceManager reads (079, 074); the engine serving the core's resource managers (010).
 	/// </summary>
 	public class FixupsTests
 	{
@@ -45,6 +46,64 @@ namespace SelleZo.Tests
 				var proxies = engine.GetService<IDynamicProxyRuntime>();
 				Assert.Contains("WorkflowDefinitionService is required", Assert.ThrowsAny<Exception>(() => proxies.CreateFactory("WebServiceConsumerProvider", "Nobody")).Message);
 				Assert.Contains("WorkflowDefinitionService is required", Assert.ThrowsAny<Exception>(() => proxies.CreateFactory("SAPConsumerFactoryProvider", "Nobody")).Message);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// The hot operations runtime starts on the resource managers the engine serves: the ResX
+		/// files under the process configuration's sequence.engine/resources section, in an
+		/// application domain of its own (System.Web, used by other tests, takes over Mono's
+		/// ConfigurationManager in theirs).
+		/// </summary>
+		[Fact]
+		public void HotOperationsRuntimeReadsItsTextsThroughTheEnginesResourceManagers()
+		{
+			string resx = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(resx, "Sequence", "HotOperations"));
+			File.WriteAllText(Path.Combine(resx, "Sequence", "HotOperations", "HotOperations.resx"), "<root>"
+				+ "<resheader name=\"resmimetype\"><value>text/microsoft-resx</value></resheader>"
+				+ "<resheader name=\"reader\"><value>System.Resources.ResXResourceReader, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>"
+				+ "<resheader name=\"writer\"><value>System.Resources.ResXResourceWriter, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>"
+				+ "<data name=\"Title\"><value>Hot operations</value></data></root>");
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine><resources resXFilesLocation=\"" + resx + "\" /><services>"
+				+ "<add type=\"" + typeof(HotOperationsTests.SolutionStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
+				+ "</services><persistence><database connectionString=\"none\" /><providers>"
+				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
+				+ "</providers></persistence></sequence.engine></configuration>");
+			var domain = AppDomain.CreateDomain("resources", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.DoCallBack(ReadTheHotOperationsTitle);
+				Assert.Equal("Hot operations", domain.GetData("title"));
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+				Directory.Delete(resx, true);
+			}
+		}
+
+		static void ReadTheHotOperationsTitle()
+		{
+			var runtime = new WorkflowRuntime();
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			try
+			{
+				AppDomain.CurrentDomain.SetData("title", runtime.Run(setup).GetServiceWithCheck<IHotOperationRuntime>().ResourceManager.GetString("Title"));
 			}
 			finally
 			{

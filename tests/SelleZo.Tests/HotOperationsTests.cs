@@ -138,7 +138,9 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The resource managers the runtime layers its own over at start (the core serves none).
+		/// The resource managers the runtime layers its own over at start. The engine's own read the
+		/// process configuration, which System.Web (used by other tests here) takes over under Mono;
+		/// FixupsTests starts the runtime on them in an application domain of its own.
 		/// </summary>
 		public sealed class Resources : WorkflowEngineService, IResourceManagerProvider
 		{

@@ -8,7 +8,8 @@ namespace SelleZo.Sequence.Runtime
 	/// The default <see cref="IWorkflowEngine"/> that <see cref="WorkflowRuntime.Run()"/> creates.
 	/// On its first start it loads the services listed in the "services" section and the data
 	/// providers of the "persistence" section of its configuration; it hands out those services,
-	/// the persistence service and itself (also as its <see cref="IWorkflowEngineLifeTimeManager"/>).
+	/// the persistence service, itself (also as its <see cref="IWorkflowEngineLifeTimeManager"/>) and
+	/// the resource managers (<see cref="IResourceManagerProvider"/>).
 	/// </summary>
 	public class WorkflowEngine : IWorkflowEngine, IWorkflowEngineLifeTimeManager
 	{
@@ -16,6 +17,7 @@ namespace SelleZo.Sequence.Runtime
 		readonly WorkflowEngineLifeTimeManagerHelper lifeTime;
 		List<WorkflowEngineService> services;
 		WorkflowPersistenceService persistenceService;
+		readonly IResourceManagerProvider resourceManagerProvider = new SelleZo.Sequence.Resources.ResXResourceManagerProvider();
 		bool isStarted;
 		bool disposed;
 
@@ -128,6 +130,10 @@ namespace SelleZo.Sequence.Runtime
 						return service;
 				}
 			}
+
+			// The ResX files of the "sequence.engine/resources" section, unless a listed service serves them.
+			if (serviceType == typeof(IResourceManagerProvider))
+				return this.resourceManagerProvider;
 
 			return null;
 		}
