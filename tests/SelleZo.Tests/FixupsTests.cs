@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using SelleZo.Sequence;
+using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.Runtime;
@@ -11,7 +12,8 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// Faults found in parts already in the build: resources embedded under the name their
-	/// ResourceManager reads (079, 074); the engine serving the core's resource managers (010).
+	/// ResourceManager reads (079, 074); the entity model workspace starting (041); the engine
+	/// serving the core's resource managers (010).
 	/// </summary>
 	public class FixupsTests
 	{
@@ -46,6 +48,24 @@ namespace SelleZo.Tests
 				var proxies = engine.GetService<IDynamicProxyRuntime>();
 				Assert.Contains("WorkflowDefinitionService is required", Assert.ThrowsAny<Exception>(() => proxies.CreateFactory("WebServiceConsumerProvider", "Nobody")).Message);
 				Assert.Contains("WorkflowDefinitionService is required", Assert.ThrowsAny<Exception>(() => proxies.CreateFactory("SAPConsumerFactoryProvider", "Nobody")).Message);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void EntityModelWorkspaceStartsWithTheServicesThatRegisterTheirModels()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime, "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
+				+ "<add type=\"SelleZo.Sequence.AzureServiceBus.AzureServiceBusConsumerDefinitionService, SelleZo.Sequence.AzureServiceBus\" />");
+			try
+			{
+				Assert.True(engine.IsStarted);
+				Assert.NotNull(engine.GetService<IEntityDataModelService>());
 			}
 			finally
 			{
