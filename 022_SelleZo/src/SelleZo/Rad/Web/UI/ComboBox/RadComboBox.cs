@@ -19,7 +19,7 @@ namespace SelleZo.Rad.Web.UI
     /// when a "more results" box or virtual scrolling is on).
     /// </summary>
     [EmbeddedSkin("ComboBox")]
-    public class RadComboBox : RadDataBoundControl, IPostBackDataHandler, ICallbackEventHandler
+    public partial class RadComboBox : RadDataBoundControl, IPostBackDataHandler, ICallbackEventHandler
     {
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -333,7 +333,9 @@ namespace SelleZo.Rad.Web.UI
                     RadComboBoxItem item = (RadComboBoxItem)CreateItem();
                     item.Text = GetFieldText(record, DataTextField);
                     item.Value = GetFieldText(record, DataValueField);
+                    item.DataItem = record;
                     Items.Add(item);
+                    OnItemDataBound(new RadComboBoxItemEventArgs(item));
                 }
             }
             if (cachedSelectedValue != null)
@@ -416,6 +418,13 @@ namespace SelleZo.Rad.Web.UI
                 if (EnableAutomaticLoadOnDemand)
                 {
                     DataBind();
+                }
+                else if (Events[EventItemsRequested] != null)
+                {
+                    var requested = new RadComboBoxItemsRequestedEventArgs(FilterText, NumberOfItems);
+                    OnItemsRequested(requested);
+                    EndOfItems = requested.EndOfItems;
+                    ShowMoreResultsMessage = requested.Message;
                 }
             }
             finally

@@ -28,6 +28,10 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>The combo box whose Items hold this item.</summary>
         internal RadComboBox ComboBoxOwner { get; set; }
 
+        /// <summary>The record the item was bound to; set during data binding only.</summary>
+        [System.ComponentModel.Browsable(false)]
+        public object DataItem { get; set; }
+
         public virtual bool Selected
         {
             get { return selected; }

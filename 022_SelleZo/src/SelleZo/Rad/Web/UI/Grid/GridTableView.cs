@@ -354,6 +354,11 @@ namespace SelleZo.Rad.Web.UI
                 OwnerGrid.OnDetailTableDataBind(new GridDetailTableDataBindEventArgs(this, ParentTableView));
             }
             _currentDataSource = DataSource;
+            if (OwnerGrid != null && ParentTableView == null && OwnerGrid.HasNeedDataSourceHandler && !OwnerGrid.IsBoundUsingDataSourceIDInternal)
+            {
+                OwnerGrid.OnNeedDataSource(new GridNeedDataSourceEventArgs(reason));
+                _currentDataSource = DataSource ?? OwnerGrid.DataSource;
+            }
         }
 
         /// <summary>
@@ -507,7 +512,15 @@ namespace SelleZo.Rad.Web.UI
             controls.Add(item);
             allItems.Add(item);
             items.Add(item);
+            if (OwnerGrid != null)
+            {
+                OwnerGrid.OnItemCreated(new GridItemEventArgs(item));
+            }
             item.DataBind();
+            if (OwnerGrid != null)
+            {
+                OwnerGrid.OnItemDataBound(new GridItemEventArgs(item));
+            }
         }
 
         private void AddItem(GridItem item, GridColumn[] columnsToRender)
@@ -515,6 +528,10 @@ namespace SelleZo.Rad.Web.UI
             item.Initialize(columnsToRender);
             gridTable.Rows.Add(item);
             allItems.Add(item);
+            if (OwnerGrid != null)
+            {
+                OwnerGrid.OnItemCreated(new GridItemEventArgs(item));
+            }
         }
 
         /// <summary>Orders the records by the view's sort expressions, first expression first.</summary>
