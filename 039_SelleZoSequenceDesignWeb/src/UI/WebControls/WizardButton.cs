@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             string text = Text;
             WizardButtonType buttonType = ButtonType;
 
-            if (buttonType != WizardButtonType.None)
+            if (buttonType != WizardButtonType.Custom)
             {
                 if (string.IsNullOrEmpty(text))
                 {
