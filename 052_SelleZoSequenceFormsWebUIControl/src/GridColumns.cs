@@ -1,0 +1,29 @@
+namespace SelleZo.Sequence.Forms.Web.UI.Controls
+{
+    // The forms grid's columns, as GridCheckBoxColumn is: written from their callers (039's table views).
+
+    public class GridBoundColumn : SelleZo.Rad.Web.UI.GridBoundColumn
+    {
+    }
+
+    public class GridButtonColumn : SelleZo.Rad.Web.UI.GridButtonColumn
+    {
+    }
+
+    public class GridNumericColumn : SelleZo.Rad.Web.UI.GridNumericColumn
+    {
+    }
+
+    public class GridDateTimeColumn : SelleZo.Rad.Web.UI.GridDateTimeColumn
+    {
+    }
+
+    /// <summary>
+    /// The attachment column; <see cref="AttachmentDataField"/> names the field that holds the
+    /// attachment.
+    /// </summary>
+    public class GridAttachmentColumn : SelleZo.Rad.Web.UI.GridAttachmentColumn
+    {
+        public string AttachmentDataField { get; set; }
+    }
+}
