@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 			}
 		}
 
-		public ComponentModel.IWebDesigner Designer
+		public SelleZo.Sequence.ComponentModel.IWebDesigner Designer
 		{
 			get
 			{

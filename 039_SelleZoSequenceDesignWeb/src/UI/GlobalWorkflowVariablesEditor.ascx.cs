@@ -19,7 +19,7 @@ using SelleZo.Sequence.Web.Security;
 using SelleZo.Sequence.Web.UI;
 using SelleZo.Sequence.WorkflowModel;
 using System.Data;
-using WorkflowVariable = SelleZo.Sequence.WorkflowModel.WorkflowVariable;
+using WorkflowVariable = SelleZo.Sequence.WorkflowVariable;
 using System.Diagnostics;
 
 namespace SelleZo.Sequence.Design.Web.UI

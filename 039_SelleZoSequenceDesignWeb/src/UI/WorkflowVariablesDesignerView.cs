@@ -13,8 +13,8 @@ using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web.Utility;
-using Text = SelleZo.Text;
-using Compiler = SelleZo.Sequence.Compilers;
+// using Text = SelleZo.Text; (unused alias of a type no part declares)
+// using Compiler = SelleZo.Sequence.Compilers; (unused alias of a type no part declares)
 
 namespace SelleZo.Sequence.Design.Web.UI
 {
@@ -173,7 +173,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
 		protected class TableDataContextManager : DataContextManager
 		{
-			internal TableDataContextManager(Data.DataModel primaryModel, IServiceProvider serviceProvider)
+			internal TableDataContextManager(SelleZo.Sequence.Data.DataModel primaryModel, IServiceProvider serviceProvider)
 				: base(primaryModel, serviceProvider)
 			{
 			}

@@ -11,7 +11,7 @@ using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Security.AccessControl.Activities;
 using SelleZo.Sequence.Web.UI;
 using SelleZo.Sequence.Web.Utility;
-using ActivityPage = SelleZo.Sequence.Web.UI.ActivityPage;
+using ActivityPage = SelleZo.Sequence.Design.Web.UI.ActivityPage;
 using WizardTemplatedPage = SelleZo.Sequence.Design.Web.UI.WebControls.WizardTemplatedPage;
 
 namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl

@@ -5,7 +5,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
         /// <summary>
         /// Loads the stop-sharing wizard control through the host's control loader on each call.
         /// </summary>
-        public override IWorkflowElementWizardView<Sequence.ActivityModel.Activity> GetWizardView()
+        public override IWorkflowElementWizardView<SelleZo.Sequence.Activity> GetWizardView()
         {
             return (ActivityWizardView)(Host.GetService<IControlLoaderService>().
                        LoadControl("~/Web/UI/Activities/AccessControl/StopSharingActivityWizard.ascx"));

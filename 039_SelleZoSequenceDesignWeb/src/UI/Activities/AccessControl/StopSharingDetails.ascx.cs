@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
         }
 
         #region Overrides of ActivityDesignerView
-        public override void SaveTo(SelleZo.Sequence.ActivityModel.Activity workflowElement)
+        public override void SaveTo(SelleZo.Sequence.Activity workflowElement)
         {
             base.SaveTo(workflowElement);
             var activityAccessControl = workflowElement as StopSharingActivity;

@@ -13,7 +13,7 @@ using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Utility;
 
-using UIExtensions = SelleZo.Sequence.Design.Web.UI.WebExtensions;
+// using UIExtensions = SelleZo.Sequence.Design.Web.UI.WebExtensions; (unused alias of a type no part declares)
 
    namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 {

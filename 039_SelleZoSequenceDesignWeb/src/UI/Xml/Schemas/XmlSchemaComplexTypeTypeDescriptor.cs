@@ -5,7 +5,7 @@ using System.Xml;
 using System.Xml.Schema;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Design.Web.UI.Editors;
-using Cm = SelleZo.Sequence.Design.Web.UI.Xml.Schemas.XmlSchemaComponentModelMetadata;
+using Cm = SelleZo.Sequence.Design.Web.UI.Xml.Schemas.Cm;
 
 
 namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
