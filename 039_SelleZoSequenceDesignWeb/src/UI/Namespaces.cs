@@ -264,3 +264,4 @@ namespace SelleZo.Utility { }
 namespace SelleZo.Web { }
 namespace SelleZo.Web.UI { }
 namespace Tables.Resources { }
+namespace WebExceptionHandling { }

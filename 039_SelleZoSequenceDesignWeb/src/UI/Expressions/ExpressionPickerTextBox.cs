@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
     /// Text box with a fixed button that opens the expression wizard modal and writes the chosen
     /// expression back into the box.
     /// </summary>
-    public class ExpressionPickerTextBox : Forms.Web.UI.Controls.TextBox
+    public class ExpressionPickerTextBox : SelleZo.Sequence.Forms.Web.UI.Controls.TextBox
     {
         [DefaultValue(false)]
         [Description("Whether to register the selected skin automatically")]

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
     using System.Web.UI.HtmlControls;
     using System.Web.UI.WebControls;
     using System.Web;
-    using Tables.Resources;
+    using SelleZo.Sequence.Design.Web.UI.Tables.Resources;
     using SelleZo.Sequence.Utility;
 
     public partial class AccessControlRoles : AdministrationPage

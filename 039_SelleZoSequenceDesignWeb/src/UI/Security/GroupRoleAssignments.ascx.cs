@@ -61,7 +61,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 		/// Exposes the group grid to the base class, which works on whichever grid the subclass
 		/// returns.
 		/// </summary>
-		protected override Forms.Web.UI.Controls.Grid Grid
+		protected override SelleZo.Sequence.Forms.Web.UI.Controls.Grid Grid
 		{
 			get { return this.GroupGrid; }
 		}
@@ -87,10 +87,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			{
 				var data = (RoleAssignmentData)e.Item.DataItem;
 
-				var nameLabel = e.Item.FindControl<Forms.Web.UI.Controls.Label>("NameLabel");
-				var pathLabel = e.Item.FindControl<Forms.Web.UI.Controls.Label>("PathLabel");
-				var includeChildrenCheckbox = e.Item.FindControl<Forms.Web.UI.Controls.CheckBox>("IncludeChildrenCheckBox");
-				var rolesInGrupComboBox = e.Item.FindControl<Forms.Web.UI.Controls.ComboBox>("RolesInGroupComboBox");
+				var nameLabel = e.Item.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.Label>("NameLabel");
+				var pathLabel = e.Item.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.Label>("PathLabel");
+				var includeChildrenCheckbox = e.Item.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.CheckBox>("IncludeChildrenCheckBox");
+				var rolesInGrupComboBox = e.Item.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.ComboBox>("RolesInGroupComboBox");
 				var deleteImageButton = e.Item.FindControl<ImageButton>("DeleteImageButton");
 
 				var roleInGroupValidator = e.Item.FindControl<CustomValidator>("RolesInGroupCustomValidator");
@@ -232,7 +232,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			{
 				args.IsValid = false;
 				var customValidator = (CustomValidator)source;
-				var control = customValidator.NamingContainer.FindControl<Forms.Web.UI.Controls.ComboBox>(customValidator.ControlToValidate);
+				var control = customValidator.NamingContainer.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.ComboBox>(customValidator.ControlToValidate);
 
 				if (control.Text == args.Value)
 				{
@@ -247,9 +247,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 		/// </summary>
 		protected void IncludeChildrenCheckBox_CheckedChanged(object sender, EventArgs e)
 		{
-			var checkBox = (Forms.Web.UI.Controls.CheckBox)sender;
+			var checkBox = (SelleZo.Sequence.Forms.Web.UI.Controls.CheckBox)sender;
 			var container = (GridDataItem)checkBox.NamingContainer;
-			var rolesInGroupComboBox = container.FindControl<Forms.Web.UI.Controls.ComboBox>("RolesInGroupComboBox");
+			var rolesInGroupComboBox = container.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.ComboBox>("RolesInGroupComboBox");
 			int roleId;
 			int roleInGroupId = -1;
 			if (int.TryParse(this.Request["roleId"], out roleId) && int.TryParse(rolesInGroupComboBox.SelectedValue, out roleInGroupId))
@@ -271,9 +271,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			// fails the row validator is never stored.
 			if (this.Page.IsValid)
 			{
-				var rolesInGroupComboBox = (Forms.Web.UI.Controls.ComboBox)sender;
+				var rolesInGroupComboBox = (SelleZo.Sequence.Forms.Web.UI.Controls.ComboBox)sender;
 				var container = (GridDataItem)rolesInGroupComboBox.NamingContainer;
-				var includeChildrenCheckbox = container.FindControl<Forms.Web.UI.Controls.CheckBox>("IncludeChildrenCheckBox");
+				var includeChildrenCheckbox = container.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.CheckBox>("IncludeChildrenCheckBox");
 				int roleId;
 				int oldRoleInGroupId = -1;
 				int roleInGroupId = -1;

@@ -55,8 +55,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			{
 				var dataItem = (RoleAssignmentData)e.Item.DataItem;
 
-				var nameLabel = e.Item.FindControl<Forms.Web.UI.Controls.Label>("NameLabel");
-				var emailLabel = e.Item.FindControl<Forms.Web.UI.Controls.Label>("EmailLabel");
+				var nameLabel = e.Item.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.Label>("NameLabel");
+				var emailLabel = e.Item.FindControl<SelleZo.Sequence.Forms.Web.UI.Controls.Label>("EmailLabel");
 				var deleteButton = e.Item.FindControl<ImageButton>("DeleteImageButton");
 
 				nameLabel.Text = dataItem.EmployeeName;

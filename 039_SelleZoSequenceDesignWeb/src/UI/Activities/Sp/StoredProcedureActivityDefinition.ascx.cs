@@ -19,6 +19,8 @@ using SelleZo.Sequence.Forms.Web.UI.Controls;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Web.Security;
 using Label = SelleZo.Sequence.Forms.Web.UI.Controls.Label;
+using TextBox = SelleZo.Sequence.Forms.Web.UI.Controls.TextBox;
+using Button = SelleZo.Sequence.Forms.Web.UI.Controls.Button;
 using System.Text;
 using System.Web.UI.HtmlControls;
 
