@@ -477,6 +477,12 @@ namespace SelleZo.Rad.Web.UI
                     else if (page == "First") index = 0;
                     else if (page == "Last") index = view.PageCount - 1;
                     else int.TryParse(page, out index);
+                    GridPageChangedEventArgs pageArgs = new GridPageChangedEventArgs(e.Item, e.CommandSource, e, Math.Max(0, index));
+                    OnPageIndexChanged(pageArgs);
+                    if (pageArgs.Canceled)
+                    {
+                        break;
+                    }
                     view.CurrentPageIndex = Math.Max(0, index);
                     view.Rebind();
                     break;

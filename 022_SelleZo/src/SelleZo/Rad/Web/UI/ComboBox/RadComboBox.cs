@@ -335,6 +335,11 @@ namespace SelleZo.Rad.Web.UI
                     item.Value = GetFieldText(record, DataValueField);
                     item.DataItem = record;
                     Items.Add(item);
+                    if (ItemTemplate != null)
+                    {
+                        ItemTemplate.InstantiateIn(item);
+                        item.DataBind();
+                    }
                     OnItemDataBound(new RadComboBoxItemEventArgs(item));
                 }
             }

@@ -1,5 +1,7 @@
 using System;
 using System.ComponentModel;
+using System.Web.Script.Serialization;
+using System.Web.UI;
 
 namespace SelleZo.Rad.Web.UI
 {
@@ -20,6 +22,18 @@ namespace SelleZo.Rad.Web.UI
         }
 
         public RadComboBoxItem Item { get; private set; }
+    }
+
+    /// <summary>The combo box's state as its client script reads it.</summary>
+    public class RadComboBoxClientState
+    {
+        public string Value { get; set; }
+
+        public string Text { get; set; }
+
+        public bool Enabled { get; set; }
+
+        public string EmptyMessage { get; set; }
     }
 
     public delegate void RadComboBoxItemEventHandler(object sender, RadComboBoxItemEventArgs e);
@@ -59,6 +73,73 @@ namespace SelleZo.Rad.Web.UI
         {
             get { return ViewState["Filter"] == null ? RadComboBoxFilter.None : (RadComboBoxFilter)ViewState["Filter"]; }
             set { ViewState["Filter"] = value; }
+        }
+
+        /// <summary>The text the input shows while it is empty.</summary>
+        [DefaultValue("")]
+        public virtual string EmptyMessage
+        {
+            get { return (string)ViewState["EmptyMessage"] ?? string.Empty; }
+            set { ViewState["EmptyMessage"] = value; }
+        }
+
+        /// <summary>Whether the client selects the first item that matches the text typed.</summary>
+        [DefaultValue(true)]
+        public virtual bool MarkFirstMatch
+        {
+            get { return ViewState["MarkFirstMatch"] == null || (bool)ViewState["MarkFirstMatch"]; }
+            set { ViewState["MarkFirstMatch"] = value; }
+        }
+
+        /// <summary>The client function called when the selection changes.</summary>
+        [DefaultValue("")]
+        public virtual string OnClientSelectedIndexChanged
+        {
+            get { return (string)ViewState["OnClientSelectedIndexChanged"] ?? string.Empty; }
+            set { ViewState["OnClientSelectedIndexChanged"] = value; }
+        }
+
+        /// <summary>The client function called when the input loses the focus.</summary>
+        [DefaultValue("")]
+        public virtual string OnClientBlur
+        {
+            get { return (string)ViewState["OnClientBlur"] ?? string.Empty; }
+            set { ViewState["OnClientBlur"] = value; }
+        }
+
+        /// <summary>The template each bound item is made from; its controls are found through the item.</summary>
+        [Browsable(false)]
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadComboBoxItem))]
+        public virtual ITemplate ItemTemplate { get; set; }
+
+        /// <summary>The state the client script starts from, as JSON.</summary>
+        protected virtual string SaveClientState()
+        {
+            return new JavaScriptSerializer().Serialize(new RadComboBoxClientState
+            {
+                Value = SelectedValue,
+                Text = Text,
+                Enabled = Enabled,
+                EmptyMessage = EmptyMessage
+            });
+        }
+
+        /// <summary>The hidden field "{ClientID}_ClientState" that carries the client state.</summary>
+        public virtual void RenderClientStateField(HtmlTextWriter writer)
+        {
+            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_ClientState");
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, ClientID + "_ClientState");
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "hidden");
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, SaveClientState());
+            writer.RenderBeginTag(HtmlTextWriterTag.Input);
+            writer.RenderEndTag();
+        }
+
+        public override void RenderEndTag(HtmlTextWriter writer)
+        {
+            RenderClientStateField(writer);
+            base.RenderEndTag(writer);
         }
 
         public event RadComboBoxItemEventHandler ItemDataBound

@@ -102,3 +102,40 @@ namespace SelleZo.Rad.Web.UI
         }
     }
 }
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>A page command of the grid: the page it asks for. The handler sets the page; Canceled stops the grid's own paging.</summary>
+    public class GridPageChangedEventArgs : GridCommandEventArgs
+    {
+        public GridPageChangedEventArgs(GridItem item, object commandSource, System.Web.UI.WebControls.CommandEventArgs originalArgs, int newPageIndex)
+            : base(item, commandSource, originalArgs)
+        {
+            NewPageIndex = newPageIndex;
+        }
+
+        public int NewPageIndex { get; private set; }
+    }
+
+    public delegate void GridPageChangedEventHandler(object sender, GridPageChangedEventArgs e);
+
+    public partial class RadGrid
+    {
+        private static readonly object EventPageIndexChanged = new object();
+
+        public event GridPageChangedEventHandler PageIndexChanged
+        {
+            add { Events.AddHandler(EventPageIndexChanged, value); }
+            remove { Events.RemoveHandler(EventPageIndexChanged, value); }
+        }
+
+        protected virtual void OnPageIndexChanged(GridPageChangedEventArgs e)
+        {
+            GridPageChangedEventHandler handler = (GridPageChangedEventHandler)Events[EventPageIndexChanged];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+    }
+}

@@ -224,7 +224,16 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>The row of a view's new record.</summary>
-    public class GridEditFormInsertItem : GridEditableItem, IGridInsertItem
+    /// <summary>The row of a grid's edit form: the editors of an item being edited.</summary>
+    public class GridEditFormItem : GridEditableItem
+    {
+        public GridEditFormItem(GridTableView ownerTableView, int itemIndex, GridItemType itemType)
+            : base(ownerTableView, itemIndex, itemType)
+        {
+        }
+    }
+
+    public class GridEditFormInsertItem : GridEditFormItem, IGridInsertItem
     {
         public override bool IsInEditMode
         {

@@ -123,7 +123,7 @@ namespace SelleZo.Rad.Web.UI
                 }
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtIn");
                 writer.RenderBeginTag(HtmlTextWriterTag.Span);
-                writer.Write(node.Text);
+                writer.Write(EnableNodeTextHtmlEncoding ? System.Web.HttpUtility.HtmlEncode(node.Text) : node.Text);
                 writer.RenderEndTag();
                 if (node.Expanded)
                     RenderNodes(writer, node.Nodes, path + "_");
@@ -168,7 +168,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>A node of a tree: its text (written as it is), value, image and child nodes.</summary>
-    public class RadTreeNode
+    public partial class RadTreeNode
     {
         private readonly RadTreeNodeCollection nodes;
         private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -225,7 +225,7 @@ namespace SelleZo.Rad.Web.UI
 
         internal object[] Save()
         {
-            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray() };
+            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu };
         }
 
         internal static RadTreeNode Load(object[] state)
@@ -243,6 +243,12 @@ namespace SelleZo.Rad.Web.UI
                 node.attributes[keys[i]] = values[i];
             foreach (object[] child in (object[])state[8])
                 node.Nodes.Add(Load(child));
+            if (state.Length > 11)
+            {
+                node.ExpandMode = (TreeNodeExpandMode)state[9];
+                node.Selected = (bool)state[10];
+                node.EnableContextMenu = (bool)state[11];
+            }
             return node;
         }
 
@@ -273,7 +279,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>The child nodes of a node (or the top nodes of a tree); adding a node sets its parent.</summary>
-    public class RadTreeNodeCollection : Collection<RadTreeNode>
+    public partial class RadTreeNodeCollection : Collection<RadTreeNode>
     {
         private readonly RadTreeNode owner;
 
@@ -285,12 +291,14 @@ namespace SelleZo.Rad.Web.UI
         protected override void InsertItem(int index, RadTreeNode item)
         {
             item.ParentNode = owner;
+            item.OwnerCollection = this;
             base.InsertItem(index, item);
         }
 
         protected override void SetItem(int index, RadTreeNode item)
         {
             item.ParentNode = owner;
+            item.OwnerCollection = this;
             base.SetItem(index, item);
         }
     }
