@@ -44,7 +44,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Administration
     using System.Web.Script.Serialization;
     using SelleZo.Sequence.Activities.Participants;
     using SelleZo.Sequence.Security.AccessControl;
-    using SelleZo.Sequence.Workflow;
+    using static SelleZo.Sequence.Workflow;
     using System.Diagnostics.CodeAnalysis;
     using SelleZo.Sequence.Web.Utility;
     using SelleZo.Sequence.Experiences;

@@ -6,6 +6,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Deployment.ComponentModel;
+using ValidationError = SelleZo.Sequence.Deployment.ComponentModel.ValidationError;
+using ValidationErrorCollection = SelleZo.Sequence.Deployment.ComponentModel.ValidationErrorCollection;
 using SelleZo.Sequence.Hosting;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Design.Repository;

@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
     /// extensions, 3 general member mappings, 4 synchronization member mappings, 5 job host
     /// mappings, 6 import, 7 result. Reordering pages in the markup breaks every index used here.
     /// </summary>
-    public class RestoreWorkflow : Web.UI.Deployment.BaseWorkflowDeploymentPage
+    public class RestoreWorkflow : Design.Web.UI.Deployment.BaseWorkflowDeploymentPage
     {
         /// <summary>
         /// Set by each navigation handler before the page changes, so WizardForm_ActivePageChanged

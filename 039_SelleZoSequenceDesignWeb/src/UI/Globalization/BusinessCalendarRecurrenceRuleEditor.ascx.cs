@@ -8,6 +8,8 @@ using System.Web.UI.WebControls;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Forms.Design.UserControls;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
+using TextBox = SelleZo.Sequence.Forms.Web.UI.Controls.TextBox;
+using Label = System.Web.UI.WebControls.Label;
 using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.Web.Utility;
 

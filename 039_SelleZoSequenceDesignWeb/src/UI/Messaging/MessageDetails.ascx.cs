@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using Expressions;
-    using Forms.Web.UI.Controls;
+    using SelleZo.Sequence.Forms.Web.UI.Controls;
     using SelleZo.Rad.Web.UI;
     using SelleZo.Sequence.Activities;
     using SelleZo.Sequence.Client.Web.UI.Controls;

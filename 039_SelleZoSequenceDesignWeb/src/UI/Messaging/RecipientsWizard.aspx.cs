@@ -3,6 +3,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.Design.Web.UI.Masters;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
+using Wizard = SelleZo.Sequence.Design.Web.UI.Masters.Wizard;
 
 namespace SelleZo.Sequence.Design.Web.UI.Messaging
 {

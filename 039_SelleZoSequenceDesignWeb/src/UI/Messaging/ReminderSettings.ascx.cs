@@ -13,7 +13,7 @@ using SelleZo.Sequence.Web.Utility;
 
 namespace SelleZo.Sequence.Design.Web.UI.Messaging
 {
-    public partial class ReminderSettings : SelleZo.Sequence.Design.Web.UI.MessageDesignerView
+    public partial class ReminderSettings : SelleZo.Sequence.Design.Web.UI.Messaging.MessageDesignerView
     {
         protected override void OnInit(EventArgs e)
         {

@@ -11,6 +11,7 @@ using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Design.Web.UI.Expressions;
 using SelleZo.Sequence.Design.Web.UI.FlowChart;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
+using GridView = SelleZo.Sequence.Design.Web.UI.WebControls.GridView;
 using SelleZo.Sequence.Expressions;
 
 namespace SelleZo.Sequence.Design.Web.UI.Messaging

@@ -16,7 +16,7 @@ using SelleZo.Sequence.Web.UI;
 using ComboBox=SelleZo.Sequence.Forms.Web.UI.Controls.ComboBox;
 using Literal=System.Web.UI.WebControls.Literal;
 using Resources=SelleZo.Sequence.Design.Web.UI.Tables.Resources;
-using Workflow=SelleZo.Sequence.Definitions.Workflow;
+using Workflow=SelleZo.Sequence.Workflow;
 
 #endregion
 

@@ -10,7 +10,7 @@ using SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 using System.ComponentModel;
 using System.Text;
 using System.Linq;
-using SelleZo.Sequence.Design.DataSource;
+// using SelleZo.Sequence.Design.DataSource; -- no part declares this namespace, and declaring it would hide the DataSource control from this part's files
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.GlobalDefinitions;

@@ -10,7 +10,7 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web.Security;
 using SelleZo.Sequence.Web.UI;
-using SelleZo.Sequence.Workflow;
+using static SelleZo.Sequence.Workflow;
 using System;
 using System.Web.Script.Serialization;
 using System.Web.UI;

@@ -2,7 +2,7 @@ using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
-using SelleZo.Sequence.Workflow;
+using static SelleZo.Sequence.Workflow;
 using System.Web.UI;
 
 namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors

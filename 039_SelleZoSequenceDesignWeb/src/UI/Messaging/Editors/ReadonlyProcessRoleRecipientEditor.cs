@@ -2,7 +2,7 @@ using SelleZo.Sequence.Design.Activities;
 using SelleZo.Sequence.Design.Web.UI.Designers;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Utility;
-using SelleZo.Sequence.Workflow;
+using static SelleZo.Sequence.Workflow;
 using System;
 using System.Web.UI;
 

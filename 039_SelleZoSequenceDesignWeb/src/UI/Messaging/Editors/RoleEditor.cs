@@ -4,6 +4,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
 	using System.Security.Permissions;
 
+	using System.Web;
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
 
