@@ -54,7 +54,9 @@ namespace SelleZo.Sequence
 	public enum WorkflowSpaceAuthorizationMode
 	{
 		OrganizationBased,
-		RoleBased
+		RoleBased,
+		// No mode chosen yet (the new-workflow wizard then lets the user choose); added for 039's callers.
+		NotDefined
 	}
 
 	/// <summary>

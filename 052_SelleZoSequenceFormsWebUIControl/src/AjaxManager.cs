@@ -1,0 +1,10 @@
+namespace SelleZo.Sequence.Forms.Web.UI.Controls
+{
+    /// <summary>
+    /// The forms' AJAX manager: the Rad AJAX manager under the forms' controls namespace. Written from
+    /// its callers (039's table row editor).
+    /// </summary>
+    public class AjaxManager : SelleZo.Rad.Web.UI.RadAjaxManager
+    {
+    }
+}
