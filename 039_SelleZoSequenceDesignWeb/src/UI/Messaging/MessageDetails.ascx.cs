@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     using SelleZo.Sequence.Messaging;
     using SelleZo.Sequence.Web.UI;
     using SelleZo.Sequence.Web.Utility;
-    using Activity = SelleZo.Sequence.Activities.Activity;
+    using Activity = SelleZo.Sequence.Activity;
 
     public partial class MessageDetails : MessageDesignerView
     {

@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Tables {
         /// Auto-generated field.
         /// To modify move field declaration from designer file to code-behind file.
         /// </remarks>
-        protected global::SelleZo.Sequence.Design.Web.UI.Messaging.Tables.MessageTemplateEditor MessageTemplateEditorControl;
+        protected global::SelleZo.Sequence.Design.Web.UI.Messaging.MessageTemplateEditor MessageTemplateEditorControl;
         
         /// <summary>
         /// Master property.
