@@ -9,7 +9,7 @@ namespace SelleZo.Rad.Web.UI
     /// Base of the text-entry controls: a span holding one input whose value is posted under the
     /// control's unique id. Derived controls decide how the text is shown and read back.
     /// </summary>
-    public abstract class RadInputControl : RadWebControl, IPostBackDataHandler, IEditableTextControl
+    public abstract partial class RadInputControl : RadWebControl, IPostBackDataHandler, IEditableTextControl
     {
         private static readonly object EventTextChanged = new object();
 
@@ -119,6 +119,11 @@ namespace SelleZo.Rad.Web.UI
         protected override void RenderContents(HtmlTextWriter writer)
         {
             RenderInput(writer);
+            // A shown button (ButtonContainer, which a derived control adds to its children) follows the input.
+            if (ShowButton && HasControls())
+            {
+                RenderChildren(writer);
+            }
         }
 
         bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
