@@ -44,6 +44,16 @@ namespace SelleZo.Sequence
             set { Set("IsVisible", value); }
         }
 
+        /// <summary>
+        /// Whether the variable stands for one of the global workflow variables (the deployment of
+        /// global variables and the team views read it).
+        /// </summary>
+        public bool IsGlobal
+        {
+            get { return Get<bool>("IsGlobal", false); }
+            set { Set("IsGlobal", value); }
+        }
+
         public override string ToString()
         {
             return Name ?? base.ToString();

@@ -9,17 +9,12 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using SelleZo.Sequence.Data;
-using SelleZo.Sequence.Data.EntityModelWorkspaceService;
 using SelleZo.Sequence.Data.Modeling;
-using SelleZo.Sequence.Data.MSSQL;
-using SelleZo.Sequence.Data.MSSQL.Administration;
-using SelleZo.Sequence.Data.MSSQL.Administration.Objects;
+using DataModelSerializer = SelleZo.Sequence.Data.EntityModelWorkspaceService.DataModelSerializer;
 using SelleZo.Sequence.Deployment;
 using SelleZo.Sequence.Deployment.Data;
-using SelleZo.Sequence.Deployment.ObjectsHandler;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Extensions;
-using SelleZo.Sequence.Extensions.DataProcessExtension;
 
 namespace SelleZo.Sequence.Deployment {
     partial class DataModelsDeploymentManager {

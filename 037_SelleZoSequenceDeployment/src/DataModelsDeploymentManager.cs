@@ -3,20 +3,12 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using System.Xml;
 using System.Xml.XPath;
-using SelleZo.Sequence.Deployment.ObjectsHandler;
 using SelleZo.Sequence.Deployment.Utility;
 using SelleZo.Sequence.Extensions;
-using SelleZo.Sequence.Messages;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Data;
-using SelleZo.Sequence.Data.MSSQL;
-using SelleZo.Sequence.Data.MSSQL.Administration;
-using SelleZo.Sequence.Data.MSSQL.Administration.Objects;
-using SelleZo.Sequence.Extensions.DataProcessExtension;
 using SelleZo.Sequence.Data.Modeling;
-using SelleZo.Sequence.Data.EntityModelWorkspaceService;
-using SelleZo.Sequence.Workflow.Modeling;
 
 namespace SelleZo.Sequence.Deployment {
     internal sealed partial class DataModelsDeploymentManager : DeploymentManager {

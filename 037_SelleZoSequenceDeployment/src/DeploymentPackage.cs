@@ -6,10 +6,6 @@ namespace SelleZo.Sequence.Deployment
 	using System.Xml.XPath;
 	using System.Xml.Schema;
 	using System.IO.Packaging;
-    using SelleZo.Sequence.ImageUtilities;
-	using SelleZo.Sequence.WorkflowDefinition;
-	using SelleZo.Sequence.AdministrationTasks;
-	using SelleZo.Sequence.Deployment.AdministrationTasks;
 	using Engine = SelleZo.Sequence.Runtime;
 	using SelleZo.Sequence.Deployment.Utility;
 	using SelleZo.Sequence.Utility;

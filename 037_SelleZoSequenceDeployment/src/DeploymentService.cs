@@ -3,7 +3,7 @@ using SelleZo.Sequence.Deployment.ComponentModel;
 using SelleZo.Sequence.Deployment.ComponentModel.Validation;
 using SelleZo.Sequence.Deployment.DeploymentManagers;
 using SelleZo.Sequence.Deployment.Mappings;
-using SelleZo.Sequence.Deployment.Properties;
+using MappingType = SelleZo.Sequence.Deployment.Mappings.MappingType;
 using SelleZo.Sequence.Deployment.Providers;
 using SelleZo.Sequence.Deployment.Utility;
 using SelleZo.Sequence.Diagnostics;
@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Deployment
         /// <summary>
         /// Occurs when the Machina+ is started.
         /// </summary>
-        protected override void OnStarted()
+        protected internal override void OnStarted()
         {
             // Built-in validators are registered before the optional connector's validators, so a
             // type listed in both keeps its built-in order.
@@ -86,6 +86,7 @@ namespace SelleZo.Sequence.Deployment
         /// Creates the deployment managers for the purpose of packaging.
         /// </summary>
         /// <returns></returns>
+        // ACCESS_CONTROL_MANAGERS: the jobs, role, role-based permission and OBS mapping managers are written against an access-control model and a jobs part this build lacks (see the project file); they stay out until those exist.
         private DeploymentManager[] CreateDeploymentManagers()
         {
             return new DeploymentManager[]
@@ -94,12 +95,16 @@ namespace SelleZo.Sequence.Deployment
 				new SystemSettingsDeploymentManager(this),
 				new SystemTablesDeploymentManager(this),
     			new GlobalWorkflowVariablesDeploymentManager(this),
+#if ACCESS_CONTROL_MANAGERS
                 new JobsDeploymentManager(this),
+#endif
 				new WorkflowElementsDeploymentManager(this),
 				new DatabaseObjectsDeploymentManager(this),
 				new DatabaseObjectsWithDependenciesDeploymentManager(this),
 				new PermissionsDeploymentManager(this),
+#if ACCESS_CONTROL_MANAGERS
 				new RoleBasedPermissionsDeploymentManager(this),
+#endif
 				new ExternalFilesDeploymentManager(this)
 			};
         }
@@ -131,14 +136,20 @@ namespace SelleZo.Sequence.Deployment
                     new GlobalWorkflowVariablesDeploymentManager(this) { Definition = definition },
 				    new AddRecordTableDeploymetManager(this) { Definition = definition },
 				    new DataModelsDeploymentManager(this) { Definition = definition },
+#if ACCESS_CONTROL_MANAGERS
                     new JobsDeploymentManager(this) { Definition = definition },
+#endif
 				    new WorkflowElementsDeploymentManager(this) { Definition = definition },
 				    new SystemTablesDeploymentManager(this, true) { Definition = definition },
 				    new DatabaseObjectsDeploymentManager(this) { Definition = definition },
 				    new DatabaseObjectsWithDependenciesDeploymentManager(this) { Definition = definition },
 				    new PermissionsDeploymentManager(this) { Definition = definition },
+#if ACCESS_CONTROL_MANAGERS
 				    new RoleDeploymentManager(this) { Definition = definition },
+#endif
+#if ACCESS_CONTROL_MANAGERS
 				    new RoleBasedPermissionsDeploymentManager(this) { Definition = definition },
+#endif
 				    new ExternalFilesDeploymentManager(this) { Definition = definition }
 			    };
             }
@@ -152,14 +163,22 @@ namespace SelleZo.Sequence.Deployment
 				    new SystemSettingsDeploymentManager(this) { Definition = definition },
 				    new SystemTablesDeploymentManager(this) { Definition = definition },
 				    new GlobalWorkflowVariablesDeploymentManager(this) { Definition = definition },
+#if ACCESS_CONTROL_MANAGERS
                     new JobsDeploymentManager(this) { Definition = definition },
+#endif
 				    new WorkflowElementsDeploymentManager(this) { Definition = definition },
 				    new DatabaseObjectsWithDependenciesDeploymentManager(this) { Definition = definition },
 				    new PermissionsDeploymentManager(this) { Definition = definition },
+#if ACCESS_CONTROL_MANAGERS
 				    new RoleDeploymentManager(this) { Definition = definition },
+#endif
+#if ACCESS_CONTROL_MANAGERS
 				    new RoleBasedPermissionsDeploymentManager(this) { Definition = definition },
+#endif
 				    new ExternalFilesDeploymentManager(this) { Definition = definition },
+#if ACCESS_CONTROL_MANAGERS
 				    new ObsMappingsDeploymentManager(this) { Definition = definition }
+#endif
 			    };
             }
 
@@ -198,12 +217,18 @@ namespace SelleZo.Sequence.Deployment
             if (manager is DataModelsDeploymentManager) type = "data models";
             if (manager is ExternalFilesDeploymentManager) type = "external files";
             if (manager is PermissionsDeploymentManager) type = "permissions";
+#if ACCESS_CONTROL_MANAGERS
             if (manager is RoleBasedPermissionsDeploymentManager) type = "role-based permissions";
+#endif
             if (manager is StatisticsDeploymentManager) type = "statistics";
             if (manager is SystemTablesDeploymentManager) type = "system tables";
             if (manager is GlobalWorkflowVariablesDeploymentManager) type = "global variables";
+#if ACCESS_CONTROL_MANAGERS
             if (manager is ObsMappingsDeploymentManager) type = "OBS mappings";
+#endif
+#if ACCESS_CONTROL_MANAGERS
             if (manager is JobsDeploymentManager) type = "jobs and hosts";
+#endif
 
             return type;
         }
@@ -985,11 +1010,15 @@ namespace SelleZo.Sequence.Deployment
         /// </returns>
         public MemberMappingCollection GetMappings(ImportDefinitions definition, bool withPermissions)
         {
+#if ACCESS_CONTROL_MANAGERS
             ObsMappingsDeploymentManager manager = new ObsMappingsDeploymentManager(this) { Definition = definition };
 
             DeploymentPackage package = GetDeploymentPackage(definition);
 
             return manager.GetMappings(package, withPermissions);
+#else
+            throw DeploymentThrowUtil.DeploymentException("The OBS mappings deployment manager is not in this build.");
+#endif
         }
 
         /// <summary>
@@ -1033,11 +1062,15 @@ namespace SelleZo.Sequence.Deployment
         /// </returns>
         public JobHostMappingCollection GetJobHostMappings(ImportDefinitions definition)
         {
+#if ACCESS_CONTROL_MANAGERS
             JobsDeploymentManager manager = new JobsDeploymentManager(this) { Definition = definition };
 
             DeploymentPackage package = GetDeploymentPackage(definition);
 
             return manager.GetMappings(package);
+#else
+            throw DeploymentThrowUtil.DeploymentException("The jobs deployment manager is not in this build.");
+#endif
         }
 
         void IDeploymentServiceInternal.ScriptDatabaseObjectsWithDependencies(XmlWriter writer, IEnumerable<DatabaseObject> databaseObjects, Dictionary<string, object> dataModelTables)
@@ -1053,10 +1086,10 @@ namespace SelleZo.Sequence.Deployment
                     // Tables and views are written unless they are system tables or views that are
                     // not deployed, and tables that belong to data models are left out as well;
                     // every other object type is always written.
-                    if ((scriptResult.First.DatabaseObjectType != DatabaseObjectType.SqlTable && scriptResult.First.DatabaseObjectType != DatabaseObjectType.SqlView)
-                        || (scriptResult.First.DatabaseObjectType == DatabaseObjectType.SqlTable
+                    if ((scriptResult.First.DatabaseObjectType != DatabaseObjectType.Table && scriptResult.First.DatabaseObjectType != DatabaseObjectType.View)
+                        || (scriptResult.First.DatabaseObjectType == DatabaseObjectType.Table
                                 && !Util.CheckIfNonDeploymentSystemTable(scriptResult.First.Name) && !dataModelTables.ContainsKey(scriptResult.First.Name))
-                            || (scriptResult.First.DatabaseObjectType == DatabaseObjectType.SqlView
+                            || (scriptResult.First.DatabaseObjectType == DatabaseObjectType.View
                                 && !Util.CheckIfNonDeploymentSystemView(scriptResult.First.Name)))
                     {
                         writer.WriteStartElement(Rs.XmlElementDatabaseObject);

@@ -8,10 +8,8 @@ namespace SelleZo.Sequence.Deployment
 	using System.Xml.Schema;
 	using System.Collections.Generic;
 	using System.Data;
-	using SelleZo.Sequence.WorkflowDefinition;
-	using SelleZo.Sequence.AdministrationTasks;
-	using SelleZo.Sequence.Deployment.AdministrationTasks;
 	using Engine = SelleZo.Sequence.Runtime;
+	using SelleZo.Sequence.Runtime;
 	using SelleZo.Sequence.Data;
 	using SelleZo.Sequence.Deployment.Utility;
 	using SelleZo.Sequence.Utility;

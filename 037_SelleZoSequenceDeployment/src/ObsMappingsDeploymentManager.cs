@@ -11,7 +11,6 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.SocialFeatures;
 using SelleZo.Sequence.Utility;
-using SelleZo.Sequence.Security.AccessControl.Activities;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.AccessControl;
 using System.Xml.Serialization;

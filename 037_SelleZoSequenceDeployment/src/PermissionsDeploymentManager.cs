@@ -308,7 +308,7 @@ namespace SelleZo.Sequence.Deployment
                     &&
                     permission.RoleActivityId != Guid.Empty)
                 {
-                    permission.RoleActivityId = definition.WorkflowElementIdsMapping[permission.RoleActivityId.Value];
+                    permission.RoleActivityId = definition.WorkflowElementIdsMapping[permission.RoleActivityId];
                 }
             }
         }
@@ -369,7 +369,7 @@ namespace SelleZo.Sequence.Deployment
 
             // Other authorization modes export nothing and add no permissions file, so import will
             // find no section.
-            if (workflow.Space.Authorization.AuthorizationMode == WorkflowSpaceAuthorizationMode.ActivityBased)
+            if (workflow.Space.Authorization.AuthorizationMode == WorkflowSpaceAuthorizationMode.OrganizationBased)
             {
                 var permissionSerializer = new XmlPermissionSerializer();
                 permissionSerializer.PermissionSerialized += new EventHandler<XmlPermissionSerializationEventArgs>(PermissionSerialized);

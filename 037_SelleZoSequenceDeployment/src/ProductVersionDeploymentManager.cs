@@ -3,8 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using SelleZo.Sequence.Deployment.ObjectsHandler;
-using SelleZo.Sequence.Messages;
 using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Sequence.Deployment {

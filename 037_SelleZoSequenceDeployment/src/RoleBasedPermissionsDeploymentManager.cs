@@ -10,9 +10,9 @@ namespace SelleZo.Sequence.Deployment
     using Security.AccessControl;
     using Obs;
     using Utility;
+    using SelleZo.Sequence.Utility;
     using Mappings;
     using Data;
-    using Sequence.Localization;
     using System.Linq;
 
     /// <summary>

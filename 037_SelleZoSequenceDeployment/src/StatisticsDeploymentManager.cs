@@ -8,9 +8,7 @@ using System.Xml;
 using System.Xml.XPath;
 using System.IO;
 using SelleZo.Sequence.Data;
-using SelleZo.Sequence.WorkflowRuntimeService2011;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Sequence.Services;
 using SelleZo.Sequence.Deployment.Utility;
 using SelleZo.Sequence.Utility;
 

@@ -7,14 +7,11 @@ namespace SelleZo.Sequence.Deployment
     using System.Xml.XPath;
 
     using Obs;
-    using Workflow;
     using Data;
     using Security.AccessControl;
     using Runtime;
-    using Externals;
-    using WorkflowProvider;
-    using Localization;
     using Utility;
+    using SelleZo.Sequence.Utility;
 
     /// <summary>
     /// Carries the engine and storage time-zone ids through a deployment package.

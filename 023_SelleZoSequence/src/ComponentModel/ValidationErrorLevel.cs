@@ -10,6 +10,9 @@ namespace SelleZo.Sequence.ComponentModel
         Error,
         FatalError,
         Information,
-        ValidationFailed
+        ValidationFailed,
+        // The deployment validators report what they checked and found in order (Success) and notes (Info).
+        Info,
+        Success
     }
 }

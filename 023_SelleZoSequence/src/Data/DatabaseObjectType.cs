@@ -15,5 +15,7 @@ namespace SelleZo.Sequence.Data
 		SqlAssembly,
 		UnresolvedEntity,
 		Synonym,
+		// The data stream deployment scripts user-defined table types with the other objects.
+		UserDefinedTableType,
 	}
 }

@@ -127,6 +127,24 @@ namespace SelleZo.Sequence.Data
 			Execute(scripts);
 		}
 
+		public virtual void CreateIndexes(string[] scripts)
+		{
+			Execute(scripts);
+		}
+
+		/// <summary>
+		/// Like the table's scripts, a table's trigger and index scripts need the provider's own tools.
+		/// </summary>
+		public virtual string[] GetTriggersScripts()
+		{
+			throw new NotSupportedException();
+		}
+
+		public virtual string[] GetIndexesScripts()
+		{
+			throw new NotSupportedException();
+		}
+
 		/// <summary>
 		/// Scripting a table needs the provider's own tools; plain ADO.NET has none.
 		/// </summary>

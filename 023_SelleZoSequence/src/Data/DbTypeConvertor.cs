@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.Data
         /// </summary>
         /// <param name="type">The type.</param>
         /// <returns>The corresponding DbType.</returns>
-        public static DbType ToDbType(Type type)
+        public static DbType ToDbType(this Type type)
         {
             Guard.ArgumentNotNull("type", type);
 

@@ -19,6 +19,14 @@ namespace SelleZo.Sequence.Runtime
         /// <summary>
         /// Submit workflow definition and data tables changes.
         /// </summary>
-        All = DefinitionOnly | DataTablesOnly
+        All = DefinitionOnly | DataTablesOnly,
+        /// <summary>
+        /// The deployment's names: Update submits everything, like All; the others ask for
+        /// checks that the submit does not run here and so change nothing.
+        /// </summary>
+        Update = All,
+        ConsistencyCheck = 0x4,
+        FullValidation = 0x8,
+        IgnoreValidationErrors = 0x10
     }
 }

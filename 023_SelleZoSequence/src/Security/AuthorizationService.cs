@@ -39,5 +39,25 @@ namespace SelleZo.Sequence.Security
         {
             return Provider.GetTablePermission(userId, tableId);
         }
+
+        public IList<Permission> GetWorkflowPermissions(Guid workflowId)
+        {
+            return Provider.GetWorkflowPermissions(workflowId);
+        }
+
+        public IList<Permission> GetActivityPermissions(Guid activityId)
+        {
+            return Provider.GetActivityPermissions(activityId);
+        }
+
+        public void AddWorkflowPermission(Permission permission)
+        {
+            Provider.AddWorkflowPermission(permission);
+        }
+
+        public void AddActivityPermission(Permission permission)
+        {
+            Provider.AddActivityPermission(permission);
+        }
     }
 }

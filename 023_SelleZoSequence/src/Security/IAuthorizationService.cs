@@ -17,5 +17,14 @@ namespace SelleZo.Sequence.Security
         IDictionary<long, ActivityPermissionAccess> GetActivityInstancesPermissions(int userId, long workflowInstanceId);
 
         TablePermissionAccess GetTablePermission(int userId, Guid tableId);
+
+        // The deployment managers export and import a workflow's and its activities' permissions.
+        IList<Permission> GetWorkflowPermissions(Guid workflowId);
+
+        IList<Permission> GetActivityPermissions(Guid activityId);
+
+        void AddWorkflowPermission(Permission permission);
+
+        void AddActivityPermission(Permission permission);
     }
 }

@@ -18,12 +18,12 @@ namespace SelleZo.Sequence.Utility
             };
         }
 
-        public static XmlReader CreateSafeXmlReader(Stream input)
+        public static XmlReader CreateSafeXmlReader(this Stream input)
         {
             return XmlReader.Create(input, CreateSettings());
         }
 
-        public static XmlReader CreateSafeXmlReader(TextReader input)
+        public static XmlReader CreateSafeXmlReader(this TextReader input)
         {
             return XmlReader.Create(input, CreateSettings());
         }

@@ -3,12 +3,7 @@ namespace SelleZo.Sequence.Deployment.Analytics
     using System;
     using SelleZo.Sequence.Data;
     using SelleZo.Sequence.DataStreams;
-    using SelleZo.Sequence.DataSources;
-    using SelleZo.Sequence.HumanResources;
-    using SelleZo.Sequence.MetaData;
     using SelleZo.Sequence.Runtime;
-    using SelleZo.Sequence.SAPConnector.Data;
-    using SelleZo.Sequence.SAPConnector.MetaType;
     using SelleZo.Sequence.Security;
     using SelleZo.Sequence.Security.AccessControl;
     using SelleZo.Sequence.Utility;

@@ -17,23 +17,20 @@ namespace SelleZo.Sequence.Deployment.Analytics
     using SelleZo.Sequence.Data;
     using SelleZo.Sequence.DataStreams;
     using SelleZo.Sequence.DataStreams.Runtime;
-    using SelleZo.Sequence.Definitions;
     using SelleZo.Sequence.Deployment.Analytics.ComponentModel.Validation;
     using SelleZo.Sequence.Deployment.Analytics.DeploymentManagers;
     using SelleZo.Sequence.Deployment.Analytics.Providers;
-    using SelleZo.Sequence.Deployment.Analytics.Serialization;
     using SelleZo.Sequence.Deployment.ComponentModel;
     using SelleZo.Sequence.Deployment.ComponentModel.Validation;
     using SelleZo.Sequence.Deployment.Serialization;
-    using SelleZo.Sequence.Deployment.Services;
     using SelleZo.Sequence.Deployment.Utility;
     using SelleZo.Sequence.Diagnostics;
     using SelleZo.Sequence.Extensions;
     using SelleZo.Sequence.Messaging;
     using SelleZo.Sequence.Net;
     using SelleZo.Sequence.Runtime;
-    using SelleZo.Sequence.Runtime.Xml;
     using SelleZo.Sequence.Serialization;
+    using XmlWorkflowElementSerializer = SelleZo.Sequence.Deployment.Serialization.XmlWorkflowElementSerializer;
     using SelleZo.Sequence.Utility;
 
     public sealed class DataStreamDeploymentService : WorkflowEngineService, IDataStreamDeploymentService, IDataStreamDeploymentServiceInternal

@@ -13,6 +13,9 @@ namespace SelleZo.Sequence.Deployment.Analytics
         /// <summary>
         /// Restore from
         /// </summary>
-        RestoreFrom
+        RestoreFrom,
+
+        // Read by DataStreamDeploymentService's import-mode check: an existing data stream is kept.
+        IgnoreIfExists
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using SelleZo.Sequence.ComponentModel;
 using System.Collections;
 
 namespace SelleZo.Sequence.Deployment.ComponentModel

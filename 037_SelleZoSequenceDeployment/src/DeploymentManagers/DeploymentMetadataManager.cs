@@ -34,5 +34,9 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
         internal override void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, ImportType importType)
         {
         }
+
+        protected override void SelectImportItems(XmlWriter writer, DeploymentPackage package, ImportDefinitions definition)
+        {
+        }
     }
 }

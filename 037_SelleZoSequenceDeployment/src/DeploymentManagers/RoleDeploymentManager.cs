@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using SelleZo.Sequence.Security.AccessControl;
-using SelleZo.Sequence.Security.AccessControl.Activities;
 using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Sequence.Deployment.DeploymentManagers

@@ -20,6 +20,7 @@ using System.Xml.Linq;
 
 namespace SelleZo.Sequence.Deployment.Solutions
 {
+	using SelleZo.Sequence.Deployment.Solutions.DeploymentManagers;
 	/// <summary>
 	/// Runs solution export and import through three deployment managers in a fixed order, logs
 	/// their progress through trace events, and stores and validates saved package versions.
@@ -53,7 +54,7 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			this.distinctsValidators = new Dictionary<Type, Type>();
 		}
 
-		protected override void OnStarted()
+		protected internal override void OnStarted()
 		{
 			// A null argument loads the validator list embedded in this assembly.
 			this.RegisterDeploymentValidators(null);

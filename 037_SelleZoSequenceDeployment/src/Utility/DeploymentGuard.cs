@@ -1,4 +1,3 @@
-using SelleZo.Sequence.SourceControl.Configuration;
 using System;
 using SelleZo.Sequence.Security;
 

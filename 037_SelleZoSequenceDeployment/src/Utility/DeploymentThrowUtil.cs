@@ -1,4 +1,3 @@
-using SelleZo.Sequence.SourceControl.Configuration;
 using System;
 
 namespace SelleZo.Sequence.Deployment.Utility

@@ -9,5 +9,7 @@ namespace SelleZo.Sequence.Linq;
 public enum LinqDataSourceDefinitionType
 {
 	Table = 0,
-	ExternalTable = 1
+	ExternalTable = 1,
+	// A view on the database; the data stream deployment scripts the views on the default connection.
+	View = 2
 }

@@ -2,10 +2,8 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Deployment.Analytics;
 using SelleZo.Sequence.Deployment.Data;
-using SelleZo.Sequence.Deployment.Results;
 using SelleZo.Sequence.Deployment.Utility;
 using SelleZo.Sequence.Diagnostics;
-using SelleZo.Sequence.Properties;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using System;
@@ -104,7 +102,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 			if (package.FileExists(Rs.FileNameUserDataModels))
 			{
 				xmlDocument = new XmlDocument();
-				using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameUserDataModels)))
+				using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameUserDataModels)))
 				{
 					xmlDocument.Load(reader);
 				}
@@ -121,7 +119,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 				namespaceManager.AddNamespace("metadata", MetadataNamespace);
 
 				XPathDocument importDoc = null;
-				using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(new StringReader(definition.ObjectsXml)))
+				using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(new StringReader(definition.ObjectsXml)))
 				{
 					importDoc = new XPathDocument(reader);
 				}
@@ -134,7 +132,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 					XPathNavigator dataNode = exportItems.Current.SelectSingleNode(string.Format(CultureInfo.InvariantCulture, "./metadata:{0}", Rs.XmlElementEntityModelFragment), namespaceManager);
 					string dataModelNamespace = exportItems.Current.SelectSingleNode(string.Format(CultureInfo.InvariantCulture, "./metadata:{0}", Rs.XmlElementEntityModelNamespace), namespaceManager).Value;
 
-					using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(new StringReader(dataNode.Value.Trim())))
+					using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(new StringReader(dataNode.Value.Trim())))
 					{
 						// to detect unreadable XML
 						XDocument.Load(reader, LoadOptions.PreserveWhitespace);
@@ -203,7 +201,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 			if (package.FileExists(Rs.FileNameExternalDataModels))
 			{
 				xmlDocument = new XmlDocument();
-				using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameExternalDataModels)))
+				using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameExternalDataModels)))
 				{
 					xmlDocument.Load(reader);
 				}
@@ -221,7 +219,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 				namespaceManager.AddNamespace("metadata", MetadataNamespace);
 
 				XPathDocument importDoc = null;
-				using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(new StringReader(definition.ObjectsXml)))
+				using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(new StringReader(definition.ObjectsXml)))
 				{
 					importDoc = new XPathDocument(reader);
 				}
@@ -234,7 +232,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 					XPathNavigator dataNode = exportItems.Current.SelectSingleNode(string.Format(CultureInfo.InvariantCulture, "./metadata:{0}", Rs.XmlElementEntityModelFragment), namespaceManager);
 					XDocument doc = null;
 
-					using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(new StringReader(dataNode.Value.Trim())))
+					using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(new StringReader(dataNode.Value.Trim())))
 					{
 						// to detect unreadable XML
 						doc = XDocument.Load(reader, LoadOptions.PreserveWhitespace);
@@ -309,7 +307,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 					XNamespace fileDataModelNamespace = MetadataNamespace;
 
 					XDocument xdoc = null;
-					using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(memoryStream))
+					using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(memoryStream))
 					{
 						 xdoc = XDocument.Load(reader);
 					}
@@ -410,7 +408,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 					XNamespace fileDataModelNamespace = MetadataNamespace;
 
 					XDocument xdoc = null;
-					using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(memoryStream))
+					using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(memoryStream))
 					{
 						xdoc = XDocument.Load(reader);
 					}
@@ -457,7 +455,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 			// A table with no rows file in the package is skipped without any message.
 			if (package.FileExists(FieldDataLocation + ds.TableName + ".xml"))
 			{
-				using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(FieldDataLocation + ds.TableName + ".xml")))
+				using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(FieldDataLocation + ds.TableName + ".xml")))
 				{
 					//import data
 					var table = new System.Data.DataTable(ds.TableName);

@@ -1177,7 +1177,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         {
             IEntityDataModelService entityModelService = this.Service.Engine.GetService<IEntityDataModelService>();
             IEntityModelWorkspace workspace = this.Service.Engine.GetService<IEntityModelWorkspace>();
-            Data.EntityModelWorkspaceService.DataModelSerializer dataModelSerializer = new Data.EntityModelWorkspaceService.DataModelSerializer();
+            Sequence.Data.EntityModelWorkspaceService.DataModelSerializer dataModelSerializer = new Sequence.Data.EntityModelWorkspaceService.DataModelSerializer();
             using (MemoryStream stream = new MemoryStream())
             {
                 using (XmlWriter xmlWriter = XmlWriter.Create(stream))
@@ -1212,7 +1212,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         {
             IEntityDataModelService entityModelService = this.Service.Engine.GetService<IEntityDataModelService>();
             IEntityModelWorkspace workspace = this.Service.Engine.GetService<IEntityModelWorkspace>();
-            Data.EntityModelWorkspaceService.DataModelSerializer dataModelSerializer = new Data.EntityModelWorkspaceService.DataModelSerializer();
+            Sequence.Data.EntityModelWorkspaceService.DataModelSerializer dataModelSerializer = new Sequence.Data.EntityModelWorkspaceService.DataModelSerializer();
             using (MemoryStream stream = new MemoryStream())
             {
                 using (XmlWriter xmlWriter = XmlWriter.Create(stream))

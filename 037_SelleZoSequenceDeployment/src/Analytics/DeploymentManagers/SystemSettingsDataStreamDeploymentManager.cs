@@ -1,8 +1,6 @@
 using SelleZo.Sequence.Deployment.Analytics;
 using SelleZo.Sequence.Deployment.Data;
-using SelleZo.Sequence.Deployment.Results;
 using SelleZo.Sequence.Deployment.Utility;
-using SelleZo.Sequence.Properties;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using System;
@@ -192,7 +190,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 				// here in practice. The check only guards against a writer that produced nothing.
 				if (memoryStream.Length > 0)
 				{
-					using (XmlReader reader = Utility.XmlReaderUtil.CreateSafeXmlReader(memoryStream))
+					using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(memoryStream))
 					{
 						try
 						{

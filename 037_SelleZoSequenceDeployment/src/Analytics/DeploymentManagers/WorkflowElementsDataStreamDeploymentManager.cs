@@ -437,10 +437,10 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         private void WorkflowElementDeserialized(object sender, WorkflowElementSerializerEventArgs e)
         {
             if (e.WorkflowElement.PropertyBag.PropertySetters.Contains("CreatedById"))
-                e.WorkflowElement.PropertyBag.Set(nameof(WorkflowElement.CreatedById), SecurityManager.CurrentAuthenticatedUser.UserId);
+                e.WorkflowElement.PropertyBag.Set("CreatedById", SecurityManager.CurrentAuthenticatedUser.UserId);
 
             if (e.WorkflowElement.PropertyBag.PropertySetters.Contains("UpdatedById"))
-                e.WorkflowElement.PropertyBag.Set(nameof(WorkflowElement.UpdatedById), SecurityManager.CurrentAuthenticatedUser.UserId);
+                e.WorkflowElement.PropertyBag.Set("UpdatedById", SecurityManager.CurrentAuthenticatedUser.UserId);
 
             OnItemImported(
                    new DeploymentProcessItemEventArgs(DeploymentProcessItemStatus.Success)

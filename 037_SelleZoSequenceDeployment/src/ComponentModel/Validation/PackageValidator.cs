@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Linq;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Sequence.Services;
 using SelleZo.Sequence.Serialization;
 using SelleZo.Sequence.SourceControl;
 using SelleZo.Sequence.Utility;

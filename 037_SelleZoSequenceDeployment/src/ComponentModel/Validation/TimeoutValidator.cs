@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 	using System.Reflection;
 	using System.Transactions;
 	using SelleZo.Sequence.Utility;
+	using ValidationErrorLevel = SelleZo.Sequence.ComponentModel.ValidationErrorLevel;
 
 	/// <summary>
 	/// Reports how the configured database, transaction and hosted script timeouts compare with the

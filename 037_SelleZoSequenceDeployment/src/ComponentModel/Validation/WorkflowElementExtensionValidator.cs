@@ -4,6 +4,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 	using System.Linq;
 	using SelleZo.Sequence.Runtime;
 	using SelleZo.Sequence.Utility;
+	using ValidationErrorLevel = SelleZo.Sequence.ComponentModel.ValidationErrorLevel;
 
 	/// <summary>
 	/// Checks each workflow element extension named in the package against the extensions

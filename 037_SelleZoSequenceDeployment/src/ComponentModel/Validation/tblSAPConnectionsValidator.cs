@@ -6,6 +6,8 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
     using System.Linq;
     using System.Xml;
     using SelleZo.Sequence.ComponentModel;
+    using ValidationContext = SelleZo.Sequence.Deployment.ComponentModel.ValidationContext;
+    using ValidationError = SelleZo.Sequence.Deployment.ComponentModel.ValidationError;
     using SelleZo.Sequence.SAPConnector;
     using SelleZo.Sequence.Utility;
 

@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Deployment.Data;
-using SelleZo.Sequence.Deployment.Properties;
 using SelleZo.Sequence.Forms;
 using SelleZo.Sequence.Monitoring;
 using SelleZo.Sequence.Runtime;
@@ -350,7 +349,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
             XDocument doc = null;
             // The document is fully loaded, and the reader disposed, before the database
             // connection is opened.
-            using (var reader = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameDatabaseObjects)))
+            using (var reader = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameDatabaseObjects)))
             {
                 doc = XDocument.Load(reader);
             }
@@ -425,7 +424,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                 XNamespace sequenceNameSpace = "http://pmnsoft.com/sequence/2008/03/metadata";
                 XDocument doc = null;
 
-                using (var reader = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameUserDataModels)))
+                using (var reader = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameUserDataModels)))
                 {
                     doc = XDocument.Load(reader);
                 }
@@ -471,7 +470,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                 XNamespace sequenceNameSpace = "http://pmnsoft.com/sequence/2008/03/metadata";
                 XDocument doc = null;
 
-                using (var reader = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameUserDataModels)))
+                using (var reader = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameUserDataModels)))
                 {
                     doc = XDocument.Load(reader);
                 }
@@ -526,7 +525,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
             // A table with no data file in the package is left untouched.
             if (package.FileExists(@"FieldsData\" + ds.TableName + ".xml"))
             {
-                using (var dataTableStream = Utility.XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(@"FieldsData\" + ds.TableName + ".xml")))
+                using (var dataTableStream = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(@"FieldsData\" + ds.TableName + ".xml")))
                 {
                     var table = new DataTable(ds.TableName);
                     table.ReadXml(dataTableStream);

@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
     using System.Xml;
     using System.Xml.Linq;
     using Utility;
+    using SelleZo.Sequence.Utility;
 
     internal class ProductVersionDashboardDeploymentManager : DashboardDeploymentManager
     {

@@ -12,6 +12,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
     using Monitoring;
     using SelleZo.Sequence.Data;
     using Utility;
+    using SelleZo.Sequence.Utility;
 
     /// <summary>
     /// Moves the rows of the tables listed in the embedded DashboardTables.xml. Each table's script

@@ -12,6 +12,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
     using Runtime;
     using Security;
     using SelleZo.Sequence.Serialization;
+    using XmlWorkflowElementSerializer = SelleZo.Sequence.Deployment.Serialization.XmlWorkflowElementSerializer;
 
     internal sealed class WorkflowElementsDashboardDeploymentManager : DashboardDeploymentManager
     {

@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using SelleZo.Sequence.Deployment.Mappings;
 using SelleZo.Sequence.Deployment.Serialization;
+using XmlWorkflowElementSerializer = SelleZo.Sequence.Deployment.Serialization.XmlWorkflowElementSerializer;
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;

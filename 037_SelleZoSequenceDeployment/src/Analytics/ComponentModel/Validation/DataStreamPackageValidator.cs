@@ -9,16 +9,13 @@ namespace SelleZo.Sequence.Deployment.Analytics.ComponentModel.Validation
     using SelleZo.Sequence.ComponentModel;
     using SelleZo.Sequence.Data;
     using SelleZo.Sequence.Deployment.ComponentModel.Validation;
-    using SelleZo.Sequence.Deployment.Globalization;
     using SelleZo.Sequence.Runtime;
     using SelleZo.Sequence.Security.AccessControl;
     using SelleZo.Sequence.Utility;
     using ValidationContext = SelleZo.Sequence.Deployment.ComponentModel.ValidationContext;
     using ValidationError = SelleZo.Sequence.Deployment.ComponentModel.ValidationError;
-    using Utility.Configuration;
     using DataStreams.Runtime;
     using DataStreams;
-    using Localization;
 
     /// <summary>
     /// Checks a package before import or restore: the file opens as a package, holds the workflow

@@ -6,7 +6,8 @@ namespace SelleZo.Sequence.Deployment.Analytics.ComponentModel.Validation
 
     using SelleZo.Sequence.Activities;
     using SelleZo.Sequence.ComponentModel;
-    using SelleZo.Sequence.ComponentModel.Localization;
+    using ValidationContext = SelleZo.Sequence.Deployment.ComponentModel.ValidationContext;
+    using ValidationError = SelleZo.Sequence.Deployment.ComponentModel.ValidationError;
     using SelleZo.Sequence.DataStreams.Runtime;
     using SelleZo.Sequence.Deployment;
     using SelleZo.Sequence.Deployment.ComponentModel.Validation;

@@ -1,0 +1,21 @@
+// Written from its callers (IDashboardDeploymentService.CreateImportDefinitions, the dashboard
+// deployment managers): a dashboard package to import and whether it overwrites what exists.
+namespace SelleZo.Sequence.Deployment.Dashboard
+{
+    public class DashboardImportDefinition : DashboardDeploymentDefinition
+    {
+        internal DashboardImportDefinition(byte[] package, string sharedResourcesPath, bool overwrite)
+            : base(null, sharedResourcesPath)
+        {
+            Package = package;
+            Overwrite = overwrite;
+        }
+
+        /// <summary>
+        /// The package's content, as uploaded.
+        /// </summary>
+        internal byte[] Package { get; private set; }
+
+        public bool Overwrite { get; private set; }
+    }
+}

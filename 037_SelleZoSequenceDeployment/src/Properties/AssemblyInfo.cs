@@ -1,0 +1,6 @@
+// The deployment data providers (SelleZo.Sequence.Deployment.Data) implement this assembly's internal
+// provider interfaces.
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Deployment.Data")]
+[assembly: InternalsVisibleTo("SelleZo.Tests")]
