@@ -83,6 +83,14 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["EmptyMessage"] = value; }
         }
 
+        /// <summary>Whether the client highlights the item under the mouse when items are made from a template.</summary>
+        [DefaultValue(false)]
+        public virtual bool HighlightTemplatedItems
+        {
+            get { return ViewState["HighlightTemplatedItems"] != null && (bool)ViewState["HighlightTemplatedItems"]; }
+            set { ViewState["HighlightTemplatedItems"] = value; }
+        }
+
         /// <summary>Whether the client selects the first item that matches the text typed.</summary>
         [DefaultValue(true)]
         public virtual bool MarkFirstMatch
