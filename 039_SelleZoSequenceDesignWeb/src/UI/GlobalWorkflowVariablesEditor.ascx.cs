@@ -21,6 +21,10 @@ using SelleZo.Sequence.WorkflowModel;
 using System.Data;
 using WorkflowVariable = SelleZo.Sequence.WorkflowVariable;
 using System.Diagnostics;
+using TextBox = System.Web.UI.WebControls.TextBox;
+using Label = System.Web.UI.WebControls.Label;
+using CheckBox = System.Web.UI.WebControls.CheckBox;
+using Button = System.Web.UI.WebControls.Button;
 
 namespace SelleZo.Sequence.Design.Web.UI
 {

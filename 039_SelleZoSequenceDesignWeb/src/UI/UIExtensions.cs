@@ -64,6 +64,14 @@ namespace SelleZo.Sequence.Design.Web.UI
             bag[key] = value;
         }
 
+        /// <summary>
+        /// Sets a ViewState value given without a type argument (the callers' ViewState.Set(key, value)).
+        /// </summary>
+        public static void Set(this StateBag bag, string key, object value)
+        {
+            bag[key] = value;
+        }
+
         #endregion
 
         #region Control extension methods

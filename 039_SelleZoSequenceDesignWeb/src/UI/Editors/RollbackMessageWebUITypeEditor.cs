@@ -91,8 +91,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                     var onclick = new RollbackMessageActivityOpenWindowOptions((Activity)Instance, this);
 
                     var openWndRef = (ScriptManager.GetCurrent(Page) == null) ?
-                                    Extensions.UIExtensions.GetOpenWindowReference(Page.ClientScript, onclick)
-                                    : Extensions.UIExtensions.GetOpenWindowReference(ScriptManager.GetCurrent(Page), onclick);
+                                    SelleZo.Sequence.Design.Web.UI.UIExtensions.GetOpenWindowReference(Page.ClientScript, onclick)
+                                    : SelleZo.Sequence.Design.Web.UI.UIExtensions.GetOpenWindowReference(ScriptManager.GetCurrent(Page), onclick);
 
                     openWizardButton.Attributes.Remove("disabled");
                     openWizardButton.Attributes.Add("onclick", openWndRef);

@@ -18,6 +18,9 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Forms;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web;
+using CheckBoxField = SelleZo.Sequence.Forms.CheckBoxField;
+using ImageField = SelleZo.Sequence.Forms.ImageField;
+using ButtonField = SelleZo.Sequence.Forms.ButtonField;
 
 namespace SelleZo.Sequence.Design.Web.UI.Forms
 {

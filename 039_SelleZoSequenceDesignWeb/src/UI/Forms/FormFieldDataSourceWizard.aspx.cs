@@ -141,7 +141,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 
         private void OnCancelButtonClick(object sender, EventArgs e)
         {
-            Page.ClientScript.RegisterStartupScript(typeof(Page), "key", "top.closeDialog(window);", true);
+            Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "key", "top.closeDialog(window);", true);
         }
 
         private void OnNextButtonClick(object sender, WebControls.WizardFormNavigationEventArgs e)
@@ -268,7 +268,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
                     editContext.SubmitChanges();
 
                     // The client is told to finish only after the changes are submitted.
-                    Page.ClientScript.RegisterStartupScript(typeof(Page), "key", "<script type=\"text/javascript\">\n<!--\n\tFinishJob();\n//-->\n</script>\n");
+                    Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "key", "<script type=\"text/javascript\">\n<!--\n\tFinishJob();\n//-->\n</script>\n");
                 }
             }
             catch (Exception ex)

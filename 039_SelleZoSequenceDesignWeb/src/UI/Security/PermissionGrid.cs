@@ -11,6 +11,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
     using System.Linq;
     using System.Web.UI;
     using System.Web.UI.WebControls;
+    using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn;
     using System.Collections.Generic;
 
     /// <summary>

@@ -12,6 +12,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
     using System.Web;
     using System.Web.UI;
     using System.Web.UI.WebControls;
+    using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn;
 
     /// <summary>
     /// Renders a TablePermissions data grid (using RadGrid control) representing the table permissions for a Table Categories, Tables, and/or Columns.

@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 		{
 			get
 			{
-				return Tables.Resources.RsText.DesigntimeRolesWizardTitle;
+				return SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText.DesigntimeRolesWizardTitle;
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 		{
 			get
 			{
-				return Tables.Resources.RsText.DesigntimeRolesTitle;
+				return SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText.DesigntimeRolesTitle;
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 		{
 			get
 			{
-				return Tables.Resources.RsText.DesigntimeRolesHint;
+				return SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText.DesigntimeRolesHint;
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 		{
 			get
 			{
-				return Tables.Resources.RsText.DesigntimeRolesNote;
+				return SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText.DesigntimeRolesNote;
 			}
 		}
 

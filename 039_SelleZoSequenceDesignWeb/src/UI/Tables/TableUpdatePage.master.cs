@@ -134,7 +134,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
             base.OnPreRender(e);
 
             TableUpdateBasePage pageBase = base.Page as TableUpdateBasePage;
-            if (pageBase != null && pageBase.Permission != Security.TablePermissionAccess.Write)
+            if (pageBase != null && pageBase.Permission != SelleZo.Sequence.Security.TablePermissionAccess.Write)
             {
                 btnUpdate.Visible = false;
             }

@@ -58,7 +58,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.Pages
             {
                 using (WorkflowEditContext context = this.Host.RequestEditContext())
                 {
-                    ((SelleZo.Sequence.Design.Web.UI.Workflow)context.RootWorkflowElement).Extensions.Find<WorkflowUIExtension>().Icon = this.IconSelector.Icon;
+                    ((SelleZo.Sequence.Workflow)context.RootWorkflowElement).Extensions.Find<WorkflowUIExtension>().Icon = this.IconSelector.Icon;
                     context.SubmitChanges(WorkflowEditContextSubmitOptions.Flush);
                 }
             }
