@@ -1,0 +1,19 @@
+using System;
+
+namespace SelleZo.Sequence.Utility
+{
+	/// <summary>
+	/// 039's type helpers, called as extensions of a type (the core's TypeUtil holds the same as plain
+	/// static methods). Written from their callers.
+	/// </summary>
+	internal static class TypeExtensions
+	{
+		/// <summary>
+		/// The type a nullable type wraps, or the type itself.
+		/// </summary>
+		internal static Type GetNonNullableType(this Type type)
+		{
+			return Nullable.GetUnderlyingType(type) ?? type;
+		}
+	}
+}
