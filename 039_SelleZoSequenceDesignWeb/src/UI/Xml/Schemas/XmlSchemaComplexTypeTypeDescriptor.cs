@@ -118,7 +118,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		/// Every call unwraps the node and passes on its SchemaObject.
 		/// </summary>
 		internal XmlSchemaObjectPropertyDescription(
-			PropertyDescriptor parent, Attribute[] attributes)
+			PropertyDescriptor parent, params Attribute[] attributes)
 			: base(parent, attributes)
 		{
 			this.parent = parent;
@@ -217,7 +217,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		#region Construction
 
 		internal XmlSchemaAttributeFixedOrDefaultPropertyDescription(
-			PropertyDescriptor parent, Attribute[] attributes)
+			PropertyDescriptor parent, params Attribute[] attributes)
 			: base(parent, attributes)
 		{
 			this.parent = parent;
