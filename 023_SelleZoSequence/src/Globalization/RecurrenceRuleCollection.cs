@@ -10,6 +10,7 @@ namespace SelleZo.Sequence.Globalization
     [XmlInclude(typeof(DailyRecurrenceRule))]
     [XmlInclude(typeof(WeeklyRecurrenceRule))]
     [XmlInclude(typeof(MonthlyRecurrenceRule))]
+    [XmlInclude(typeof(YearlyRecurrenceRule))]
     [Serializable]
     public class RecurrenceRuleCollection : Collection<RecurrenceRule>
     {

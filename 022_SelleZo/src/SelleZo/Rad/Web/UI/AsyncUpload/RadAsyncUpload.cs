@@ -99,6 +99,16 @@ namespace SelleZo.Rad.Web.UI
         }
 
         /// <summary>How long a temporary file is kept.</summary>
+        /// <summary>
+        /// The folder (an application path) the uploaded files are saved in, under their own names,
+        /// when the page posts back; none when empty.
+        /// </summary>
+        public string TargetFolder
+        {
+            get { return GetViewStateValue("TargetFolder", string.Empty); }
+            set { ViewState["TargetFolder"] = value; }
+        }
+
         public TimeSpan TemporaryFileExpiration
         {
             get { return GetViewStateValue("TemporaryFileExpiration", TimeSpan.FromHours(4)); }
@@ -264,6 +274,15 @@ namespace SelleZo.Rad.Web.UI
                     if (files.AllKeys[i].StartsWith(prefix, StringComparison.Ordinal) && posted != null && !string.IsNullOrEmpty(posted.FileName))
                     {
                         UploadedFiles.Add(UploadedFile.FromHttpPostedFile(posted));
+                    }
+                }
+                if (!string.IsNullOrEmpty(TargetFolder) && UploadedFiles.Count > 0)
+                {
+                    string target = Page.Server.MapPath(TargetFolder);
+                    Directory.CreateDirectory(target);
+                    foreach (UploadedFile file in UploadedFiles)
+                    {
+                        file.SaveAs(Path.Combine(target, file.GetName()), true);
                     }
                 }
             }

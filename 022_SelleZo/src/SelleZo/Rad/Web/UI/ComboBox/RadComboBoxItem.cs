@@ -28,6 +28,13 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>The combo box whose Items hold this item.</summary>
         internal RadComboBox ComboBoxOwner { get; set; }
 
+        /// <summary>The combo box that holds the item.</summary>
+        [System.ComponentModel.Browsable(false)]
+        public RadComboBox Owner
+        {
+            get { return ComboBoxOwner; }
+        }
+
         /// <summary>The record the item was bound to; set during data binding only.</summary>
         [System.ComponentModel.Browsable(false)]
         public object DataItem { get; set; }

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace SelleZo.Rad.Web.UI
+{
+    public partial class GridTableView
+    {
+        /// <summary>The view's selected rows, in their order.</summary>
+        public GridItem[] GetSelectedItems()
+        {
+            List<GridItem> selected = new List<GridItem>();
+            foreach (GridDataItem item in Items)
+            {
+                if (item.Selected)
+                {
+                    selected.Add(item);
+                }
+            }
+            return selected.ToArray();
+        }
+    }
+}
