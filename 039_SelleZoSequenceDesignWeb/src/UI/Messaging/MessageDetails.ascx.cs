@@ -22,6 +22,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     using SelleZo.Sequence.Web.UI;
     using SelleZo.Sequence.Web.Utility;
     using Activity = SelleZo.Sequence.Activity;
+    using Button = System.Web.UI.WebControls.Button;
 
     public partial class MessageDetails : MessageDesignerView
     {
