@@ -243,6 +243,11 @@ namespace SelleZo.Sequence
             return Forms[reference.ToId];
         }
 
+        public Form GetForm(Guid formId)
+        {
+            return Forms[formId];
+        }
+
         protected override void Init()
         {
             base.Init();

@@ -8,6 +8,23 @@ namespace SelleZo.Sequence
     [Serializable]
     public sealed class WorkflowStatisticItem : WorkflowElement
     {
+        public WorkflowStatisticItem()
+        {
+            // Each new item gets a fresh Id (as recipients do); a stored item's Id is loaded over it.
+            Set("Id", Guid.NewGuid());
+        }
+
+        public Guid Id
+        {
+            get { return Get<Guid>("Id"); }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description"); }
+            set { Set("Description", value); }
+        }
+
         public string Name
         {
             get { return Get<string>("Name"); }

@@ -14,6 +14,13 @@ namespace SelleZo.Sequence
         {
             get { return GetOrCreate<WorkflowStatisticItemCollection>("StatisticItems"); }
         }
+
+        /// <summary>How often the statistics' history is taken (the designer's history interval).</summary>
+        public byte HistoryInterval
+        {
+            get { return Get<byte>("HistoryInterval"); }
+            set { Set("HistoryInterval", value); }
+        }
     }
 
     /// <summary>
