@@ -100,7 +100,16 @@ namespace SelleZo.Rad.Web.UI
                 AddToggleAttributesToRender(writer);
                 return;
             }
-            writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+            if (NavigateUrl.Length > 0)
+            {
+                // A button with a NavigateUrl goes to it instead of posting back.
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "button");
+                writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "window.location.href=" + System.Web.HttpUtility.JavaScriptStringEncode(ResolveClientUrl(NavigateUrl), true) + ";return false;");
+            }
+            else
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+            }
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);

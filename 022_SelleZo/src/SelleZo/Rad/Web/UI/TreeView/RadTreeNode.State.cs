@@ -9,6 +9,9 @@ namespace SelleZo.Rad.Web.UI
 
         public bool Selected { get; set; }
 
+        /// <summary>The ID of the tree's context menu the node shows.</summary>
+        public string ContextMenuID { get; set; }
+
         /// <summary>Whether the node shows the tree's context menu.</summary>
         public bool EnableContextMenu { get; set; }
 

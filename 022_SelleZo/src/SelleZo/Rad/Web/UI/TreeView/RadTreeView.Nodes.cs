@@ -225,7 +225,7 @@ namespace SelleZo.Rad.Web.UI
 
         internal object[] Save()
         {
-            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu };
+            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu, ContextMenuID };
         }
 
         internal static RadTreeNode Load(object[] state)
@@ -248,6 +248,7 @@ namespace SelleZo.Rad.Web.UI
                 node.ExpandMode = (TreeNodeExpandMode)state[9];
                 node.Selected = (bool)state[10];
                 node.EnableContextMenu = (bool)state[11];
+                node.ContextMenuID = state.Length > 12 ? (string)state[12] : null;
             }
             return node;
         }
