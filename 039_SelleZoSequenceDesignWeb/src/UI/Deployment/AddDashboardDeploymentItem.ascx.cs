@@ -14,6 +14,7 @@ using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.InProcessServiceConsumers;
 using SelleZo.Sequence.Monitoring;
+using DashboardFilter = SelleZo.Sequence.Monitoring.DashboardFilter;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Tasks;
 

@@ -23,6 +23,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     using SelleZo.Sequence.Web.Utility;
     using Activity = SelleZo.Sequence.Activity;
     using Button = System.Web.UI.WebControls.Button;
+    using TextBox = System.Web.UI.WebControls.TextBox;
 
     public partial class MessageDetails : MessageDesignerView
     {

@@ -19,6 +19,7 @@ using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
 using Button = SelleZo.Sequence.Forms.Web.UI.Controls.Button;
+using Label = System.Web.UI.WebControls.Label;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Web.Security;

@@ -12,6 +12,8 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Design.Web.UI.Masters;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
+using Label = System.Web.UI.WebControls.Label;
+using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn;
 using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Web.Security;

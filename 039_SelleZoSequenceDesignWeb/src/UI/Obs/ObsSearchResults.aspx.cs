@@ -6,6 +6,7 @@ using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.Masters;
 using SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
+using Label = System.Web.UI.WebControls.Label;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Obs.Views.Groups;
 using SelleZo.Sequence.Runtime;

@@ -8,6 +8,7 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Design.Web.UI.Tables.Obs;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
+using CheckBox = System.Web.UI.WebControls.CheckBox;
 using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;

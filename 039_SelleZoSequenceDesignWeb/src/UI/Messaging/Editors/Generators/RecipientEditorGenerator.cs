@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors.Generators
 
 	using SelleZo.Sequence.Messaging;
 	using SelleZo.Sequence.ComponentModel;
+	using RecipientEditorAttribute = SelleZo.Sequence.Messaging.RecipientEditorAttribute;
 	using SelleZo.Sequence.Utility;
 
 	/// <summary>
