@@ -410,7 +410,7 @@ namespace SelleZo.Sequence
 
             public WorkflowInternalCollection(WorkflowSpace owner)
             {
-                if (owner.Context is WorkflowDefinitionContext)
+                if (owner?.Context is WorkflowDefinitionContext)
                 {
                     idToWorkflowMap = new Dictionary<Guid, Workflow>();
                 }

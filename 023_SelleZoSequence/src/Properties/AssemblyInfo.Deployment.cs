@@ -3,3 +3,5 @@
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Deployment")]
+// Its SQL Server data provider (SelleZo.Sequence.Deployment.Data) scripts the same database objects.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Deployment.Data")]

@@ -66,6 +66,11 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
             try
             {
                 Workflow workflow = Service.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(definition.WorkflowId);
+
+                // A stored workflow loads its collections when they are first read, and the serializer
+                // writes what the workflow holds: they are read here so that the package carries them.
+                object[] loaded = { workflow.Activities, workflow.Links, workflow.Forms, workflow.Diagrams, workflow.Variables, workflow.ActivityGroups };
+
                 XNamespace ns = SelleZo.Sequence.Serialization.XmlWorkflowElementSerializer.NamespaceURI;
 
                 using (MemoryStream stream = new MemoryStream())
@@ -75,13 +80,17 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
                         writer.WriteStartElement(Rs.XmlElementWorkflowElements);
 
                         // The workflow's space is named by its id, which the package readers look for.
-                        writer.WriteStartElement("WorkflowSpace", ns.NamespaceName);
-                        writer.WriteElementString("Id", ns.NamespaceName, workflow.Space.Id.ToString("D"));
-                        writer.WriteElementString("Name", ns.NamespaceName, workflow.Space.Name);
-                        writer.WriteEndElement();
+                        if (workflow.Space != null)
+                        {
+                            writer.WriteStartElement("WorkflowSpace", ns.NamespaceName);
+                            writer.WriteElementString("Id", ns.NamespaceName, workflow.Space.Id.ToString("D"));
+                            writer.WriteElementString("Name", ns.NamespaceName, workflow.Space.Name);
+                            writer.WriteEndElement();
+                        }
 
                         OnItemExporting(new DeploymentProcessItemEventArgs(DeploymentProcessItemStatus.Success) { Definition = definition, CustomMessage = string.Format("Serialization of workflow {0} has started.", workflow.Name) });
-                        serializer.Options.ExcludePersistedObjects = true;
+                        // The activities, links and forms are stored objects of their own; the package carries them.
+                        serializer.Options.ExcludePersistedObjects = false;
                         serializer.Serialize(writer, workflow);
                         writer.WriteEndElement();
                     }

@@ -6,7 +6,6 @@ using PNMVersion = SelleZo.Sequence.Deployment.DeploymentVersion;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Deployment.Solutions;
-using SelleZo.Sequence.Global;
 using System.Data.SqlClient;
 
 namespace SelleZo.Sequence.Deployment.Data.Sql

@@ -1,6 +1,5 @@
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Deployment.Solutions;
-using SelleZo.Sequence.Global;
 using System;
 using System.Collections.Generic;
 using System.Data;
