@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.Deployment
         /// Creates the deployment managers for the purpose of packaging.
         /// </summary>
         /// <returns></returns>
-        // ACCESS_CONTROL_MANAGERS: the jobs, role, role-based permission and OBS mapping managers are written against an access-control model and a jobs part this build lacks (see the project file); they stay out until those exist.
+        // ACCESS_CONTROL_MANAGERS: the role, role-based permission and OBS mapping managers are written against an access-control model this build lacks (see the project file); they stay out until it exists.
         private DeploymentManager[] CreateDeploymentManagers()
         {
             return new DeploymentManager[]
@@ -95,9 +95,7 @@ namespace SelleZo.Sequence.Deployment
 				new SystemSettingsDeploymentManager(this),
 				new SystemTablesDeploymentManager(this),
     			new GlobalWorkflowVariablesDeploymentManager(this),
-#if ACCESS_CONTROL_MANAGERS
                 new JobsDeploymentManager(this),
-#endif
 				new WorkflowElementsDeploymentManager(this),
 				new DatabaseObjectsDeploymentManager(this),
 				new DatabaseObjectsWithDependenciesDeploymentManager(this),
@@ -136,9 +134,7 @@ namespace SelleZo.Sequence.Deployment
                     new GlobalWorkflowVariablesDeploymentManager(this) { Definition = definition },
 				    new AddRecordTableDeploymetManager(this) { Definition = definition },
 				    new DataModelsDeploymentManager(this) { Definition = definition },
-#if ACCESS_CONTROL_MANAGERS
                     new JobsDeploymentManager(this) { Definition = definition },
-#endif
 				    new WorkflowElementsDeploymentManager(this) { Definition = definition },
 				    new SystemTablesDeploymentManager(this, true) { Definition = definition },
 				    new DatabaseObjectsDeploymentManager(this) { Definition = definition },
@@ -163,9 +159,7 @@ namespace SelleZo.Sequence.Deployment
 				    new SystemSettingsDeploymentManager(this) { Definition = definition },
 				    new SystemTablesDeploymentManager(this) { Definition = definition },
 				    new GlobalWorkflowVariablesDeploymentManager(this) { Definition = definition },
-#if ACCESS_CONTROL_MANAGERS
                     new JobsDeploymentManager(this) { Definition = definition },
-#endif
 				    new WorkflowElementsDeploymentManager(this) { Definition = definition },
 				    new DatabaseObjectsWithDependenciesDeploymentManager(this) { Definition = definition },
 				    new PermissionsDeploymentManager(this) { Definition = definition },
@@ -226,9 +220,7 @@ namespace SelleZo.Sequence.Deployment
 #if ACCESS_CONTROL_MANAGERS
             if (manager is ObsMappingsDeploymentManager) type = "OBS mappings";
 #endif
-#if ACCESS_CONTROL_MANAGERS
             if (manager is JobsDeploymentManager) type = "jobs and hosts";
-#endif
 
             return type;
         }
@@ -1062,15 +1054,11 @@ namespace SelleZo.Sequence.Deployment
         /// </returns>
         public JobHostMappingCollection GetJobHostMappings(ImportDefinitions definition)
         {
-#if ACCESS_CONTROL_MANAGERS
             JobsDeploymentManager manager = new JobsDeploymentManager(this) { Definition = definition };
 
             DeploymentPackage package = GetDeploymentPackage(definition);
 
             return manager.GetMappings(package);
-#else
-            throw DeploymentThrowUtil.DeploymentException("The jobs deployment manager is not in this build.");
-#endif
         }
 
         void IDeploymentServiceInternal.ScriptDatabaseObjectsWithDependencies(XmlWriter writer, IEnumerable<DatabaseObject> databaseObjects, Dictionary<string, object> dataModelTables)

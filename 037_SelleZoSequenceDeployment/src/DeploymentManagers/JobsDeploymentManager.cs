@@ -7,6 +7,7 @@ using System.Xml;
 using System.Xml.XPath;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Deployment.Mappings;
+using SelleZo.Sequence.Jobs.Activities;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 
