@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using Expressions;
-    using Forms.Web.UI.Controls;
+    using SelleZo.Sequence.Forms.Web.UI.Controls;
     using SelleZo.Rad.Web.UI;
     using SelleZo.Sequence.Activities;
     using SelleZo.Sequence.Client.Web.UI.Controls;
@@ -21,7 +21,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     using SelleZo.Sequence.Messaging;
     using SelleZo.Sequence.Web.UI;
     using SelleZo.Sequence.Web.Utility;
-    using Activity = SelleZo.Sequence.Activities.Activity;
+    using Activity = SelleZo.Sequence.Activity;
+    using Button = System.Web.UI.WebControls.Button;
+    using TextBox = System.Web.UI.WebControls.TextBox;
 
     public partial class MessageDetails : MessageDesignerView
     {

@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -95,6 +97,22 @@ namespace SelleZo.Rad.Web.UI
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public virtual ITemplate EmptyDataTemplate { get; set; }
+
+        [Browsable(false)]
+        public IList<RadListViewItem> Items
+        {
+            get
+            {
+                EnsureChildControls();
+                List<RadListViewItem> items = new List<RadListViewItem>();
+                foreach (Control control in base.Controls)
+                {
+                    if (control is RadListViewDataItem)
+                        items.Add((RadListViewItem)control);
+                }
+                return items;
+            }
+        }
 
         public event RadListViewItemEventHandler ItemDataBound
         {
