@@ -2,7 +2,8 @@
 // parts it references); these empty declarations let those usings compile (they add no types).
 // Not declared: SelleZo.Sequence.Design.Workflow and SelleZo.Sequence.Design.DataSource; a namespace of either
 // name would hide the Workflow and DataSource types from every file under SelleZo.Sequence.Design, so the
-// few usings of them are turned into comments instead.
+// few usings of them are turned into comments instead. Nor SelleZo.Sequence.Design.Web.UI.Resources and
+// SelleZo.Sequence.Util: they would hide Resources.RsFieldLabels and Util.LogError from the files under them.
 namespace ComponentModel.Design { }
 namespace Forms.Web.UI.Controls { }
 namespace SelleZo.Data { }
@@ -91,7 +92,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Displet { }
 namespace SelleZo.Sequence.Design.Web.UI.Externals.Resources { }
 namespace SelleZo.Sequence.Design.Web.UI.FlowChart { }
 namespace SelleZo.Sequence.Design.Web.UI.Management { }
-namespace SelleZo.Sequence.Design.Web.UI.Resources { }
 namespace SelleZo.Sequence.Design.Web.UI.Services { }
 namespace SelleZo.Sequence.Design.Web.UI.ShowDialogs { }
 namespace SelleZo.Sequence.Design.Web.UI.Skins { }
@@ -226,7 +226,6 @@ namespace SelleZo.Sequence.Specialized.Data { }
 namespace SelleZo.Sequence.Specialized.Exceptions { }
 namespace SelleZo.Sequence.Specifications { }
 namespace SelleZo.Sequence.Tasks { }
-namespace SelleZo.Sequence.Util { }
 namespace SelleZo.Sequence.Utilities.Extensions { }
 namespace SelleZo.Sequence.Utility.Web { }
 namespace SelleZo.Sequence.Utils { }
