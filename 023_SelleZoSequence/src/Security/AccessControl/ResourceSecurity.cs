@@ -23,6 +23,12 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         public RoleBindingSet RoleBindings { get; private set; }
 
+        /// <summary>The resource's stored role assignments, of every role.</summary>
+        public System.Collections.Generic.IEnumerable<RoleAssignment> RoleAssignments
+        {
+            get { return System.Linq.Enumerable.Select(store.GetRoleAssignments(), e => new RoleAssignment(e)); }
+        }
+
         public void AcceptChanges()
         {
             store.AcceptChanges();

@@ -5,6 +5,7 @@ using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Security.AccessControl.Activities;
+using RoleAssignment = SelleZo.Sequence.Security.AccessControl.RoleAssignment;
 
 namespace SelleZo.Sequence.Design.Web.UI.Security
 {

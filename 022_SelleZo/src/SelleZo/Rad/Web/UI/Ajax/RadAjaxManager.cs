@@ -8,8 +8,19 @@ namespace SelleZo.Rad.Web.UI
     /// panels, so it writes nothing of its own.
     /// </summary>
     [EmbeddedSkin("Ajax")]
-    public class RadAjaxManager : RadWebControl
+    public class RadAjaxManager : RadWebControl, IPostBackEventHandler
     {
+        /// <summary>Raised when the page's script posts back to the manager with an argument.</summary>
+        public event AjaxRequestEventHandler AjaxRequest;
+
+        void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
+        {
+            if (AjaxRequest != null)
+            {
+                AjaxRequest(this, new AjaxRequestEventArgs(eventArgument));
+            }
+        }
+
         protected override void Render(HtmlTextWriter writer)
         {
         }

@@ -286,11 +286,21 @@ namespace SelleZo.Rad.Web.UI
                     }
                 }
             }
-            return false;
+            return UploadedFiles.Count > 0;
         }
+
+        /// <summary>Raised for each file taken in on the postback.</summary>
+        public event FileUploadedEventHandler FileUploaded;
 
         void IPostBackDataHandler.RaisePostDataChangedEvent()
         {
+            if (FileUploaded != null)
+            {
+                foreach (UploadedFile file in UploadedFiles)
+                {
+                    FileUploaded(this, new FileUploadedEventArgs(file));
+                }
+            }
         }
     }
 }
