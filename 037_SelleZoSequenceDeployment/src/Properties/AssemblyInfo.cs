@@ -4,3 +4,4 @@ using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Deployment.Data")]
 [assembly: InternalsVisibleTo("SelleZo.Tests")]
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Design")]

@@ -31,7 +31,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			var dataStreamId = new Guid(Request["dataStreamId"]);
 			string encodedDatastreamId = AntiXss.UrlEncode(Request["dataStreamId"]);
 
-			btnRestore.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/RestoreDataStream.aspx?dataStreamId={0}&importType={1}", encodedDatastreamId, DataStreamImportType.Restore));
+			btnRestore.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/RestoreDataStream.aspx?dataStreamId={0}&importType={1}", encodedDatastreamId, DataStreamImportType.RestoreFrom));
 			btnManageSaved.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/DataStreamVersionManagement.aspx?dataStreamId={0}", encodedDatastreamId));
 			btnCreatePackage.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/CreateDataStreamPackage.aspx?dataStreamId={0}", encodedDatastreamId));
 

@@ -110,7 +110,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 		{
 			try
 			{
-				string xmlFileName = GetService<IDataStreamDeploymentService>().GetObjectsListFromPackage(fileName, DataStreamImportType.Restore);
+				string xmlFileName = GetService<IDataStreamDeploymentService>().GetObjectsListFromPackage(fileName, DataStreamImportType.RestoreFrom);
 				var retVal = new XmlDocument();
                 using (var reader = XmlReaderUtil.CreateSafeXmlReader(new StringReader(xmlFileName)))
 				{

@@ -94,8 +94,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 					// Error, Fatal and Exception all count as errors, so the single Errors
 					// checkbox controls all three levels.
 					if (validationError.Level == ValidationErrorLevel.Error || 
-						validationError.Level == ValidationErrorLevel.Fatal ||
-						validationError.Level == ValidationErrorLevel.Exception)
+						validationError.Level == ValidationErrorLevel.FatalError ||
+						validationError.Level == ValidationErrorLevel.Error)
 					{
 						if(chkShowErrors.Checked)
 						{
@@ -135,8 +135,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 						{
 							case ValidationErrorLevel.Warning: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationWarning.gif"; break;
 							case ValidationErrorLevel.Error:
-							case ValidationErrorLevel.Fatal:
-							case ValidationErrorLevel.Exception: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationError.gif"; break;
+							case ValidationErrorLevel.FatalError:
+							case ValidationErrorLevel.Error: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationError.gif"; break;
 							case ValidationErrorLevel.Information: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationInformation.gif"; break;
 						}
 					}
@@ -145,8 +145,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     // Url; they only get text.
                     if ((validationError.Level == ValidationErrorLevel.Warning)
                         || (validationError.Level == ValidationErrorLevel.Error)
-                        || (validationError.Level == ValidationErrorLevel.Exception)
-                        || (validationError.Level == ValidationErrorLevel.Fatal))
+                        || (validationError.Level == ValidationErrorLevel.Error)
+                        || (validationError.Level == ValidationErrorLevel.FatalError))
                     {
                         if (!string.IsNullOrEmpty(validationError.Url))
                         {

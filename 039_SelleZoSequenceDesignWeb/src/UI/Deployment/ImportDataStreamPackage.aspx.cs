@@ -54,7 +54,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             {
                 case DataStreamImportType.Import:
                     return "You don't have sufficient permissions to import a dashboard suite.";
-                case DataStreamImportType.Restore:
+                case DataStreamImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a dashboard suite.";
                 default:                    
                     return null;

@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             {
                 case SolutionImportType.Import:
                     return "You don't have sufficient permissions to import a solution.";
-                case SolutionImportType.Restore:
+                case SolutionImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a solution.";
                 default:
                     break;

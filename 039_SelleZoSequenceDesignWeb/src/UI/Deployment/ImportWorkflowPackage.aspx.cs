@@ -72,9 +72,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             switch ((ImportType)Enum.Parse(typeof(ImportType), Request["importType"], true))
             {
                 case ImportType.Import:
-                case ImportType.Duplicate:
+                case ImportType.ImportAsDuplicatedWorkflow:
                     return "You don't have sufficient permissions to import a workflow.";
-                case ImportType.Restore:
+                case ImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a workflow.";
                 default:
                     return null;
@@ -613,7 +613,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                                 }
                                 WizardForm.ActivePageIndex++;
                             }
-                            else if (importType == ImportType.Restore)
+                            else if (importType == ImportType.RestoreFrom)
                             {
                                 args.IsValid = false;
                                 cvalAttachment.ErrorMessage = DesignRs.PackageDoesNotContainWorkflow;

@@ -56,9 +56,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 (DataStreamImportType) Enum.Parse(typeof (DataStreamImportType), Request["importType"], true);
             switch (importType)
             {
-                case DataStreamImportType.ImportDataStream:
+                case DataStreamImportType.Import:
                     return "You don't have sufficient permissions to import a dashboard suite.";
-                case DataStreamImportType.RestoreDataStream:
+                case DataStreamImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a dashboard suite.";
                 default:
                     return null;
@@ -172,7 +172,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     try
                     {
                         string filesPath = Server.MapPath("~/Shared Resources");
-                        DataStreamImportType importType = DataStreamImportType.RestoreDataStream;
+                        DataStreamImportType importType = DataStreamImportType.RestoreFrom;
                         XmlDocument result = importElementsTree.GetImportXml();
                         string fileName = ViewState["fileName"].ToString();
 
@@ -412,7 +412,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                             }
                             else
                             {
-                                if (importType == DataStreamImportType.RestoreDataStream)
+                                if (importType == DataStreamImportType.RestoreFrom)
                                 {
                                     args.IsValid = false;
                                     cvalAttachment.ErrorMessage = DesignRs.PackageDoesNotContainDataStream;

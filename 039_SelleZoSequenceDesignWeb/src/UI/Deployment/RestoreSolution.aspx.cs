@@ -64,7 +64,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			{
 				case SolutionImportType.Import:
 					return "You don't have sufficient permissions to import a solution.";
-				case SolutionImportType.Restore:
+				case SolutionImportType.RestoreFrom:
 					return "You don't have sufficient permissions to restore a solution.";
 				default:
 					return null;
@@ -173,7 +173,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 						var solutionsPath = Server.MapPath("~/Shared Resources");
 						// The definition used for the actual import is always built as Restore,
 						// whatever importType the request carried.
-						var importType = SolutionImportType.Restore;
+						var importType = SolutionImportType.RestoreFrom;
 						var fileName = ViewState["fileName"].ToString();
 						var deploymentService = this.GetService<ISolutionDeploymentService>();
 						var definition = (SolutionImportDefinition)deploymentService.CreateImportDefinitions(fileName, solutionsPath, importType);
@@ -505,7 +505,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 							}
 							else
 							{
-								if (importType == SolutionImportType.Restore)
+								if (importType == SolutionImportType.RestoreFrom)
 								{
 									args.IsValid = false;
 									valAttachment.ErrorMessage = DesignRs.PackageDoesNotContainWorkflow;

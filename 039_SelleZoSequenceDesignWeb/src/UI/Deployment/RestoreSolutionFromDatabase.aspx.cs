@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             {
                 return "You don't have sufficient permissions to import a solution.";
             }
-            else if (type == SolutionImportType.Restore)
+            else if (type == SolutionImportType.RestoreFrom)
             {
                 return "You don't have sufficient permissions to restore a solution.";
             }

@@ -79,10 +79,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             switch ((ImportType)Enum.Parse(typeof(ImportType), Request["importType"], true))
             {
                 case ImportType.Import:
-                case ImportType.Duplicate:
+                case ImportType.ImportAsDuplicatedWorkflow:
                     return "You don't have sufficient permissions to import a workflow.";
 
-                case ImportType.Restore:
+                case ImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a workflow.";
             }
             // Only reached if ImportType gains a member that is not listed above.
@@ -110,7 +110,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 var chkCreateNewDataSources = WizardForm.WizardPages[0].FindControl<CheckBox>("chkCreateNewDataSources");
 
                 //In case of duplicate, the data sources could be creating reference to the previous workflow Id.
-                if (importType == ImportType.Duplicate)
+                if (importType == ImportType.ImportAsDuplicatedWorkflow)
                 {
                     chkCreateNewDataSources.Enabled = true;
                 }
@@ -232,7 +232,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                         bool createNewDataSources = chkCreateNewDataSources.Checked;
                         // Restore or duplicate is taken from the radio button the user picked, not
                         // from the importType query value the page was opened with.
-                        ImportType importType = rbOverwrite.Checked ? ImportType.Restore : ImportType.Duplicate;
+                        ImportType importType = rbOverwrite.Checked ? ImportType.RestoreFrom : ImportType.ImportAsDuplicatedWorkflow;
                         XmlDocument selectedElementsXml = importElementsTree.GetImportXml();
                         string fileName = ViewState["fileName"].ToString();
                         var deploymentService = GetService<IDeploymentService>();
@@ -515,7 +515,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             if (WizardForm.ActivePageIndex == 1)
             {
                 WizardButton btnValidate = WizardForm.WizardPages[1].FindControl<WizardButton>("btnValidate");
-                ImportType importType = WizardForm.WizardPages[0].FindControl<RadioButton>("rbOverwrite").Checked ? ImportType.Restore : ImportType.Duplicate;
+                ImportType importType = WizardForm.WizardPages[0].FindControl<RadioButton>("rbOverwrite").Checked ? ImportType.RestoreFrom : ImportType.ImportAsDuplicatedWorkflow;
 
                 OpenWindowOptions openWindowOptions = new OpenWindowOptions(this);
                 // The package path is encrypted before it goes into the validation window's URL,
@@ -662,7 +662,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                         {
                             string fileName = Path.Combine(Server.MapPath(attachment.TargetFolder), uploaded.GetName());
                             int fileSize = Convert.ToInt32(uploaded.ContentLength);
-                            var importType = WizardForm.WizardPages[0].FindControl<RadioButton>("rbOverwrite").Checked ? ImportType.Restore : ImportType.Duplicate;
+                            var importType = WizardForm.WizardPages[0].FindControl<RadioButton>("rbOverwrite").Checked ? ImportType.RestoreFrom : ImportType.ImportAsDuplicatedWorkflow;
                             Guid workflowId = WorkflowId;
 
                             if (this.GetService<IDeploymentService>().ValidateImportedPackage(fileName, workflowId, importType))
@@ -685,7 +685,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                                 // The error message depends on the mode: a restore needs the
                                 // package to hold the workflow, and a duplicate has to go into an
                                 // existing space.
-                                if (importType == ImportType.Restore)
+                                if (importType == ImportType.RestoreFrom)
                                 {
                                     args.IsValid = false;
                                     cvalAttachment.ErrorMessage = DesignRs.PackageDoesNotContainWorkflow; ;

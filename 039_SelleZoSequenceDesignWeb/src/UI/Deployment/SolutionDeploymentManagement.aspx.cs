@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             string urlParam = AntiXss.UrlEncode(Request["solutionId"]);
 
             lbtnCreateSolutionCopy.OnClientClick = GetClientClick("CreateSolutionCopy.aspx?solutionId=" + urlParam);
-            lbtnRestoreSolution.OnClientClick = GetClientClick("RestoreSolution.aspx?solutionId=" + urlParam + "&importType=" + SolutionImportType.Restore);
+            lbtnRestoreSolution.OnClientClick = GetClientClick("RestoreSolution.aspx?solutionId=" + urlParam + "&importType=" + SolutionImportType.RestoreFrom);
             lbtnSavedSolutions.OnClientClick = GetClientClick("SolutionVersionManagement.aspx?solutionId=" + urlParam);
             lbtnCreateSolutionPackage.OnClientClick = GetClientClick("CreateSolutionPackage.aspx?solutionId=" + urlParam);
         }

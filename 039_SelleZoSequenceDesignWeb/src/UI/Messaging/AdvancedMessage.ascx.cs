@@ -141,7 +141,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 hyperlinkWizardOptions.PageTitle = "Message Activity Wizard";
                 hyperlinkWizardOptions.WizardTitle = "Customize Message Hyperlink";
                 hyperlinkWizardOptions.ClientValueControl = hyperlinkTextBox.ClientID;
-                hyperlinkWizardOptions.ExpressionFormat = SqExpressionFormat.Text;
+                hyperlinkWizardOptions.ExpressionFormat = SqExpressionFormat.String;
 
                 hyperlinkExpressionButton.OnClientClick = ScriptManager.GetCurrent(this.Page).GetShowModalDialogReference(hyperlinkWizardOptions);
 

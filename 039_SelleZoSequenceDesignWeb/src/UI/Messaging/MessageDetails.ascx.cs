@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
         protected void OnFormatMessageChanged(object sender, EventArgs e)
         {
-            MessageFormat format = (this.formatMessageDropDown.SelectedValue == "2" || this.formatMessageDropDown.SelectedValue == "3") ? MessageFormat.Text : MessageFormat.Html;
+            MessageFormat format = (this.formatMessageDropDown.SelectedValue == "2" || this.formatMessageDropDown.SelectedValue == "3") ? MessageFormat.PlainText : MessageFormat.Html;
 
             this.SetDesignByFormat(format, this.formatMessageDropDown.SelectedValue == "1");
 
@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 this.calculatePerRecipientCheckBox.Enabled = false;
                 this.calculatePerRecipientCheckBox.Checked = true;
 
-                this.SetDesignByFormat(MessageFormat.Text, false);
+                this.SetDesignByFormat(MessageFormat.PlainText, false);
 
                 this.MessageBodyEditorEx.EditModes = EditModes.Preview;
                 this.MessageBodyEditorEx.Enabled = false;
@@ -165,7 +165,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 this.MessageBodyEditorEx.Content = (this.Message.Body ?? string.Empty).ToString();
 
                 this.MessageEditor.LocalizationMode = ((byte)this.Message.LocalizationMode).ToString();
-                if (format == MessageFormat.Text)
+                if (format == MessageFormat.PlainText)
                 {
                     this.formatMessageDropDown.SelectedValue = "2";
                 }
@@ -218,7 +218,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 options.PageTitle = "Message Activity Wizard";
                 options.WizardTitle = "Customize Message Subject";
                 options.ClientValueControl = this.subjectTextBox.ClientID;
-                options.ExpressionFormat = SqExpressionFormat.PlainText;
+                options.ExpressionFormat = SqExpressionFormat.String;
                 this.subjectExpressionButton.OnClientClick = ScriptManager.GetCurrent(this.Page).GetShowModalDialogReference(options);
 
                 //messageExpressionButton wizard
@@ -230,7 +230,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
                 if (this.formatMessageDropDown.SelectedValue != "2")
                 {
-                    options.ExpressionFormat = SqExpressionFormat.RichText;
+                    options.ExpressionFormat = SqExpressionFormat.HtmlString;
                 }
 
                 options.EnableHtmlDesigntime = this.formatMessageDropDown.SelectedValue != "3";
@@ -295,10 +295,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
                 if (!this.useTemplateCheckBox.Checked)
                 {
-                    var format = this.formatMessageDropDown.SelectedValue == "2" ? MessageFormat.Text : MessageFormat.Html;
+                    var format = this.formatMessageDropDown.SelectedValue == "2" ? MessageFormat.PlainText : MessageFormat.Html;
                     var body = SimpleGetSafeHtmlFragment(HttpUtility.HtmlDecode(this.MessageBodyEditorEx.Content));
-                    var htmlBodyType = (format == MessageFormat.Text) ? SqExpressionFormat.PlainText : SqExpressionFormat.RichText;
-                    message.Subject = SqExpression.Create(this.subjectTextBox.Text, SqExpressionFormat.PlainText);
+                    var htmlBodyType = (format == MessageFormat.PlainText) ? SqExpressionFormat.String : SqExpressionFormat.HtmlString;
+                    message.Subject = SqExpression.Create(this.subjectTextBox.Text, SqExpressionFormat.String);
                     message.Body = SqExpression.Create(body, htmlBodyType);
                     message.Format = format;
                     message.DesigntimeSettings.EnableHtmlPreview = this.formatMessageDropDown.SelectedValue == "1";

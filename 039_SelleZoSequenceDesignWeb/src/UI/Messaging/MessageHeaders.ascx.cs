@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                     CancelPostBack = true,
                     PageTitle = "Message Activity Wizard",
                     WizardTitle = "Edit Message Headers",
-                    ExpressionFormat = SqExpressionFormat.Text,
+                    ExpressionFormat = SqExpressionFormat.String,
                     ValidateOnClose = true,
                     ValidateEmptyExpression = true,
                     ClientValueControl = headerValueTextBox.ClientID,

@@ -27,10 +27,10 @@ protected override void OnPreRender(EventArgs e){base.OnPreRender(e);this.Regist
 =Message.SupportsRecipientsRestriction;if(!(Message is SelleZo.Sequence.Messaging.Task))enableReassigningCheckBox.Enabled=false;}protected void OnDueDateValidate(object source,WebControls.ServerValidateEventArgs args){args.IsValid
 =DueDateIsValid();}private void RegisterMessageWizards(){if(Message!=null){if(Message is SelleZo.Sequence.Messaging.Task){var workflowExpressionWizardOptions=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);workflowExpressionWizardOptions.PageTitle
 ="Message Activity Wizard";workflowExpressionWizardOptions.WizardTitle="Customize Message Due Date";workflowExpressionWizardOptions.ClientValueControl=dueDateTextBox.ClientID;workflowExpressionWizardOptions.ExpressionType
-=TypeCode.Int32;workflowExpressionWizardOptions.ValidateOnClose=true;workflowExpressionWizardOptions.ExpressionFormat=SqExpressionFormat.Text;dueDateExpressionButton.OnClientClick=Page.ClientScript.GetShowModalDialogReference(
+=TypeCode.Int32;workflowExpressionWizardOptions.ValidateOnClose=true;workflowExpressionWizardOptions.ExpressionFormat=SqExpressionFormat.String;dueDateExpressionButton.OnClientClick=Page.ClientScript.GetShowModalDialogReference(
 workflowExpressionWizardOptions);}var workflowExpressionWizardOptions1=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);workflowExpressionWizardOptions1.PageTitle="Message Activity Wizard";
 // Importance allows an empty expression, unlike the due date, which must type to Int32.
-workflowExpressionWizardOptions1.WizardTitle="Customize Message Importance";workflowExpressionWizardOptions1.ExpressionFormat=SqExpressionFormat.Text;workflowExpressionWizardOptions1.ClientValueControl=highPriorityTextBox.ClientID;
+workflowExpressionWizardOptions1.WizardTitle="Customize Message Importance";workflowExpressionWizardOptions1.ExpressionFormat=SqExpressionFormat.String;workflowExpressionWizardOptions1.ClientValueControl=highPriorityTextBox.ClientID;
 workflowExpressionWizardOptions1.ValidateEmptyExpression=false;workflowExpressionWizardOptions1.ExpressionType=TypeCode.Boolean;workflowExpressionWizardOptions1.ValidateOnClose=true;highPriorityExpressionButton.
 OnClientClick=Page.ClientScript.GetShowModalDialogReference(workflowExpressionWizardOptions1);if(RestrictRecipientsCheckBox.Checked){var showModalDialogOptions=new RecipientPickerDefinitionWizardOptions(this);
 // Restriction only counts when the message supports it, so a stored non-default picker is not

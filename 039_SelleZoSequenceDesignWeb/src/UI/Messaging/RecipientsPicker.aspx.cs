@@ -146,7 +146,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 					PageTitle = "Expression Recipient",
 					WizardTitle = "Expression Recipient",
 					ClientValueControl = recipientTextBox.ClientID,
-					ExpressionFormat = SqExpressionFormat.Text,
+					ExpressionFormat = SqExpressionFormat.String,
 					ValidateOnClose = true,
 			};
 			ExpressionFieldButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(options);
@@ -249,7 +249,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 						options.CancelPostBack = false;
 						options.PageTitle = "Message Activity Wizard";
 						options.WizardTitle = "Edit External Recipient";
-						options.ExpressionFormat = SqExpressionFormat.Text;
+						options.ExpressionFormat = SqExpressionFormat.String;
 						options.ValidateOnClose = true;
 						options.ClientValueControl = recipientNameTextBox.ClientID;
 						options.ExpressionType = TypeCode.Object;
@@ -261,7 +261,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 						epOptions.CancelPostBack = false;
 						epOptions.PageTitle = "Message Activity Wizard";
 						epOptions.WizardTitle = "Edit Expression Department Recipient";
-						epOptions.ExpressionFormat = SqExpressionFormat.Text;
+						epOptions.ExpressionFormat = SqExpressionFormat.String;
 						epOptions.ValidateOnClose = true;
 						epOptions.ClientValueControl = recipientNameTextBox.ClientID;
 						epOptions.ExpressionType = TypeCode.Object;
@@ -271,7 +271,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 						var euOptions = new SelleZo.Sequence.Design.Web.UI.Expressions.WorkflowExpressionWizardOptions(this, Activity.Workflow, Activity);
 						euOptions.PageTitle = "Message Activity Wizard";
 						euOptions.WizardTitle = "Edit Expression User Recipient";
-						euOptions.ExpressionFormat = SqExpressionFormat.Text;
+						euOptions.ExpressionFormat = SqExpressionFormat.String;
 						euOptions.ValidateOnClose = true;
 						euOptions.ClientValueControl = recipientNameTextBox.ClientID;
 						euOptions.ExpressionType = TypeCode.Object;

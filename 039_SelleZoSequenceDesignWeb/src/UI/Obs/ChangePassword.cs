@@ -127,11 +127,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             {
                 if (CurrentUser.IsAdministrator || (IsUserTable && CurrentUser.IsDeveloper))
                 {
-                    tablePermission = TablePermissionAccess.Edit;
+                    tablePermission = TablePermissionAccess.Write;
                 }
                 else if (ObsInternalService.IsGroupManagerOfUserInObsHierarchy(CurrentUser.UserId, empId))
                 {
-                    tablePermission = TablePermissionAccess.Edit;
+                    tablePermission = TablePermissionAccess.Write;
                 }
                 else
                 {

@@ -235,13 +235,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                     }
                     // The change-password dialog is wired only for users who may modify; others
                     // get a disabled link below.
-                    if (this.Permission == TablePermissionAccess.Modify)
+                    if (this.Permission == TablePermissionAccess.Write)
                         ChangePasswordLinkButton.Attributes["onclick"] = "top.showModalDialog('Web/UI/Obs/ChangePassword.aspx?EmpId=" + EmployeeId + "',null,'height=188" + ",width=450" + ",status=no" + ",toolbar=no" + ",menubar=no" + ",location=no');return false;";
                 }
 
                 // Anyone without Modify, including None, loses the save button and password link,
                 // so the page becomes read-only.
-                if (this.Permission != TablePermissionAccess.Modify)
+                if (this.Permission != TablePermissionAccess.Write)
                 {
                     this.SaveButton.Visible = this.ChangePasswordLinkButton.Enabled = false;
                 }
@@ -666,11 +666,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                 // Administrators, and developers on user tables, always get Modify.
                 if (CurrentUser.IsAdministrator || (this.IsUserTable && CurrentUser.IsDeveloper))
                 {
-                    accessPermission = TablePermissionAccess.Modify;
+                    accessPermission = TablePermissionAccess.Write;
                 }
                 else if (this.ObsInternalService.IsGroupManagerOfUserInObsHierarchy(CurrentUser.UserId, empId))
                 {
-                    accessPermission = TablePermissionAccess.Modify;
+                    accessPermission = TablePermissionAccess.Write;
                 }
                 else
                 {

@@ -109,7 +109,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Stages
 
 				#region setup Add Button
 				// Without read-write access, Add, Edit and Remove all stay disabled.
-				if (SystemDefinitionObjectHost.PermissionAccess == TablePermissionAccess.ReadWrite)
+				if (SystemDefinitionObjectHost.PermissionAccess == TablePermissionAccess.Write)
 				{
 					AddButton.Enabled = true;
 

@@ -204,7 +204,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
                     ButtonsPosition = InputButtonsPosition.Right,
                     Skin = "ExpressionPickerTextArea",
                     TextMode = InputMode.MultiLine,
-                    ExpressionFormat = SqExpressionFormat.Text,
+                    ExpressionFormat = SqExpressionFormat.String,
                     Width = Unit.Percentage(100),
                     ExpressionPageTitle = "Expression Recipient",
                     ExpressionWizardTitle = "Expression Recipient",
@@ -222,7 +222,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
                 ControlToValidate = "ExpressionPickerTextBox",
                 DisableTypeConvert = true,
                 ValidateEmptyExpression = false,
-                ExpressionFormat = SqExpressionFormat.Text,
+                ExpressionFormat = SqExpressionFormat.String,
                 SetFocusOnError = true,
                 Display = ValidatorDisplay.None
             };
