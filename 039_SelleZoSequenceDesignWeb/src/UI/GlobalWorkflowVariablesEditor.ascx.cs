@@ -321,7 +321,7 @@ namespace SelleZo.Sequence.Design.Web.UI
                 CancelPostBack = true,
                 PageTitle = "Workflow Variable Source Expression",
                 WizardTitle = "Workflow Variable Source Expression",
-                ExpressionFormat = SqExpressionFormat.Text,
+                ExpressionFormat = SqExpressionFormat.String,
                 Url = "~/Web/UI/WorkflowVariableSourceWizard.aspx",
                 Object = txtVariableSource.Text,
                 Width = Unit.Pixel(500),

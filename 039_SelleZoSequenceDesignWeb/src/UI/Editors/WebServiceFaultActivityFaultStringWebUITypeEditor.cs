@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                 var options = (Expressions.WorkflowExpressionWizardOptions)Options;
                 options.PageTitle = "Fault String Editor";
                 options.WizardTitle = "Fault String Editor";
-                options.ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Text;
+                options.ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.String;
 
                 options.ClientValueControl = Value?.ClientID;
                 options.ValidateOnClose = true;

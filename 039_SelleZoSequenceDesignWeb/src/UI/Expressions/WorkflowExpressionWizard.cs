@@ -220,7 +220,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
                 // Braces only apply to text-format expressions. The format is read after
                 // InitializeFromOptions, so it reflects the options.
-                if (expressionBuilder.ExpressionFormat == SqExpressionFormat.Text && wizardOptions.SurroundWithBraces)
+                if (expressionBuilder.ExpressionFormat == SqExpressionFormat.String && wizardOptions.SurroundWithBraces)
                 {
                     SurroundWithBraces = true;
                 }

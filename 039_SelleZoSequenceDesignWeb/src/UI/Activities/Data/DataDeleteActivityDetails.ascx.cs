@@ -47,7 +47,7 @@ using SelleZo.Sequence.Utility;
             options.PageTitle = "Select Query";
             options.WizardTitle = "Query";
             options.ClientValueControl = TargetQueryTextBox.ClientID;
-            options.ExpressionFormat = SqExpressionFormat.Text;
+            options.ExpressionFormat = SqExpressionFormat.String;
             options.CancelPostBack = false;
             options.AllowComplexTypeSelection = true;
 

@@ -125,7 +125,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 			options.PageTitle = "Select Query";
 			options.WizardTitle = "Query";
 			options.ClientValueControl = SourceQueryTextBox.ClientID;
-			options.ExpressionFormat = SqExpressionFormat.Text;
+			options.ExpressionFormat = SqExpressionFormat.String;
 			options.CancelPostBack = false;
 			options.AllowComplexTypeSelection = true;
 			SourceQueryExpressionButton.OnClientClick = ScriptManager.GetCurrent( this.Page ).GetShowModalDialogReference( options );
@@ -296,7 +296,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 				options.PageTitle = "Insert Data";
 				options.WizardTitle = "Expression";
 				options.ClientValueControl = valueExpressionTextBox.ClientID;
-				options.ExpressionFormat = SqExpressionFormat.Text;
+				options.ExpressionFormat = SqExpressionFormat.String;
 				// The value wizard browses fields of the current source query text, including
 				// unsaved edits.
 				options.DataSourcePath = new[] { SourceQueryTextBox.Text };

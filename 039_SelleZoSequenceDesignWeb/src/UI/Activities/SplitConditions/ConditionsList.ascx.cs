@@ -124,7 +124,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SplitConditions
                 options.CancelPostBack = false;
                 options.PageTitle = WfUtil.GetActivityDisplayName(activity) + " Activity";
                 options.WizardTitle = "Condition Expression";
-                options.ExpressionFormat = SqExpressionFormat.Text;
+                options.ExpressionFormat = SqExpressionFormat.String;
                 options.ClientValueControl = expressionTextBox.ClientID;
                 options.ExpressionType = TypeCode.Boolean;
 

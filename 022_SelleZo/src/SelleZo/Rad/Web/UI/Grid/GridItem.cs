@@ -105,6 +105,15 @@ namespace SelleZo.Rad.Web.UI
         {
             get { return false; }
         }
+
+        /// <summary>
+        /// The value of the data key field <paramref name="keyName"/> (one of the table view's
+        /// DataKeyNames) of the record the item is bound to; null when the item holds no record.
+        /// </summary>
+        public object GetDataKeyValue(string keyName)
+        {
+            return DataItem != null ? DataBinder.Eval(DataItem, keyName) : null;
+        }
     }
 
     /// <summary>The row a view inserts its new record from.</summary>

@@ -226,6 +226,12 @@ namespace SelleZo.Rad.Web.UI
             get { return items.FirstOrDefault(i => i.Selected); }
         }
 
+        /// <summary>The index of the first selected item; -1 when none is.</summary>
+        public int SelectedIndex
+        {
+            get { return items.IndexOf(SelectedItem); }
+        }
+
         /// <summary>
         /// The value of the selected item, empty when none is; setting it selects the item with that
         /// value alone (none when no item has it).
