@@ -133,11 +133,11 @@ namespace SelleZo.Sequence
         }
 
         /// <summary>
-        /// The variable whose value lists show as an instance's text; null when none is chosen.
+        /// The named expression whose value lists show as an instance's text; null when none is chosen.
         /// </summary>
-        public WorkflowVariable DisplayField
+        public WorkflowDisplayField DisplayField
         {
-            get { return Get<WorkflowVariable>("DisplayField"); }
+            get { return Get<WorkflowDisplayField>("DisplayField"); }
             set { Set("DisplayField", value); }
         }
 

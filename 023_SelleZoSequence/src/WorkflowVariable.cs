@@ -53,6 +53,15 @@ namespace SelleZo.Sequence
             set { Set("IsGlobal", value); }
         }
 
+        /// <summary>
+        /// The length of a string variable's stored value; null for no limit (MAX).
+        /// </summary>
+        public int? Size
+        {
+            get { return Get<int?>("Size"); }
+            set { Set("Size", value); }
+        }
+
         public override string ToString()
         {
             return Name ?? base.ToString();

@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 				IDynamicMethodActivity activity = this.Instance as IDynamicMethodActivity;
 				if (activity != null)
 				{
-					this.Text = activity.Method.BindingsXml;
+					this.Text = activity.Method.Bindings;
 				}
 
 				base.OnPreRender(e);

@@ -32,11 +32,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 			{
 				IDynamicMethodActivity activity = Instance as IDynamicMethodActivity;
 				// The method name is looked up only when a service name is set.
-				if (activity != null && activity.Method != null && !string.IsNullOrEmpty(activity.Method.ServiceName))
+				if (activity != null && activity.Method != null && !string.IsNullOrEmpty(activity.Method.TypeName))
 				{
 					// Methods are matched on their full signature text, so overloads with the same
 					// name stay distinct.
-					var methodInfo = activity.Method.Factory.Reflector.GetMethods(activity.Method.ServiceName).FirstOrDefault(a=>a.ToString() == activity.Method.Signature);
+					var methodInfo = activity.Method.Factory.Reflector.GetMethods(activity.Method.TypeName).FirstOrDefault(a=>a.ToString() == activity.Method.Signature);
 					// When no method matches, the text is left as set by the base class.
 					if (methodInfo != default(System.Reflection.MethodInfo))
 					{

@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
             // default category.
             if (!String.IsNullOrEmpty(wizard.Activity.Method.Signature))
             {
-                selected = BuiltInCommandsService.FindBuitInCommand(wizard.Activity.Method.ServiceName, wizard.Activity.Method.Signature);
+                selected = BuiltInCommandsService.FindBuitInCommand(wizard.Activity.Method.TypeName, wizard.Activity.Method.Signature);
                 if (selected != null)
                     wizard.SelectorView.SelectedCategory = selected.Category;
 
@@ -68,11 +68,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
                 wizard.SelectorView.SelectedCommandDescription = selected.Description;
                 // Existing bindings are restored only if the stored service type resolves.
                 // Otherwise the editor stays empty while the command is still shown as selected.
-                if (Type.GetType(wizard.Activity.Method.ServiceName) != null)
+                if (Type.GetType(wizard.Activity.Method.TypeName) != null)
                 {
-                    wizard.MethodBinding.ServiceName = Type.GetType(wizard.Activity.Method.ServiceName).AssemblyQualifiedName;
+                    wizard.MethodBinding.ServiceName = Type.GetType(wizard.Activity.Method.TypeName).AssemblyQualifiedName;
                     wizard.MethodBinding.Signature = wizard.Activity.Method.Signature;
-                    wizard.MethodBinding.BindingsXml = wizard.Activity.Method.BindingsXml;
+                    wizard.MethodBinding.BindingsXml = wizard.Activity.Method.Bindings;
                     wizard.MethodBinding.CredentialType = wizard.Activity.Method.CredentialType;
                     wizard.MethodBinding.CredentialName = wizard.Activity.Method.CredentialName;
                 }
@@ -105,9 +105,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
 
             // The factory name is fixed; it is not taken from the command definition.
             activity.Method.FactoryName = "Default";
-            activity.Method.ServiceName = cmdDefinition.ServiceName;
+            activity.Method.TypeName = cmdDefinition.ServiceName;
             activity.Method.Signature = cmdDefinition.Signature;
-            activity.Method.BindingsXml = wizard.MethodBinding.BindingsXml;
+            activity.Method.Bindings = wizard.MethodBinding.BindingsXml;
             activity.Method.CredentialType = wizard.MethodBinding.CredentialType;
             activity.Method.CredentialName = wizard.MethodBinding.CredentialName;
         }

@@ -101,9 +101,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceConsumer
                 var editor = MethodBinding;
                 MethodDefinition method = ((WebServiceConsumerActivity)workflowElement).Method;
                 method.FactoryName = definition.Name;
-                method.ServiceName = editor.ServiceName;
+                method.TypeName = editor.ServiceName;
                 method.Signature = editor.Signature;
-                method.BindingsXml = editor.BindingsXml;
+                method.Bindings = editor.BindingsXml;
                 method.CredentialType = editor.CredentialType;
                 method.CredentialName = editor.CredentialName;
                 method.AuthenticationType = editor.AuthenticationType;
@@ -122,9 +122,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceConsumer
                 WsConsumersList.SelectedDefinitionName = method.FactoryName;
 
                 var editor = MethodBinding;
-                editor.ServiceName = method.ServiceName;
+                editor.ServiceName = method.TypeName;
                 editor.Signature = method.Signature;
-                editor.BindingsXml = method.BindingsXml;
+                editor.BindingsXml = method.Bindings;
                 editor.CredentialType = method.CredentialType;
                 editor.CredentialName = method.CredentialName;
                 editor.AuthenticationType = method.AuthenticationType;

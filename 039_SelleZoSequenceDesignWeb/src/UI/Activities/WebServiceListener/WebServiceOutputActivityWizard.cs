@@ -128,9 +128,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
             // same service the listener exposes.
             outputMethod.ProviderName = this.InputActivity.Method.ProviderName;
             outputMethod.FactoryName = this.InputActivity.Method.FactoryName;
-            outputMethod.ServiceName = editor.ServiceName;
+            outputMethod.TypeName = editor.ServiceName;
             outputMethod.Signature = editor.Signature;
-            outputMethod.BindingsXml = editor.BindingsXml;
+            outputMethod.Bindings = editor.BindingsXml;
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -166,7 +166,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
 
                     MethodBindingEditor editor = this.MethodBinding;
 
-                    editor.ServiceName = parentMethod.ServiceName;
+                    editor.ServiceName = parentMethod.TypeName;
                     // Service name and signature always follow the input activity; only the
                     // bindings come from this activity.
                     editor.Signature = parentMethod.Signature;
@@ -185,7 +185,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
                                 this.GetService<IUIService>().ShowError("The current bindings definition was reset because the Input Activity configuration was changed.");
                             }
 
-                            editor.BindingsXml = method.BindingsXml;
+                            editor.BindingsXml = method.Bindings;
                         }
                     }
                 }
@@ -247,9 +247,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
                 this.IsInputActivityMethodSignatureValid(parentMethod);
 
                 MethodBindingEditor editor = this.MethodBinding;
-                editor.ServiceName = parentMethod.ServiceName;
+                editor.ServiceName = parentMethod.TypeName;
                 editor.Signature = parentMethod.Signature;
-                editor.BindingsXml = parentMethod.BindingsXml;
+                editor.BindingsXml = parentMethod.Bindings;
             }
         }
 
