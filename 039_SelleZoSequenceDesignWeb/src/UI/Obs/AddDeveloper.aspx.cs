@@ -18,6 +18,9 @@ using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     /// <summary>
     /// OBS add developer page
     /// </summary>

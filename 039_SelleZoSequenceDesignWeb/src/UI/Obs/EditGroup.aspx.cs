@@ -17,6 +17,9 @@ using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     /// <summary>
     /// Page that edits an existing group's properties and reports the new name back to the parent
     /// frame's tree.

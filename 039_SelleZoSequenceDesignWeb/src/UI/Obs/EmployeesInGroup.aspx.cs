@@ -25,6 +25,9 @@ using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     /// <summary>
     /// Page that lists a group's employees with links to remove, move, or edit each one.
     /// </summary>

@@ -22,6 +22,9 @@ using Workflow=SelleZo.Sequence.Workflow;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     /// <summary>
     /// User control that edits a group's name, mailbox, calendar and cost per person; the hosting
     /// page supplies the group through DataSource and handles the Save event.

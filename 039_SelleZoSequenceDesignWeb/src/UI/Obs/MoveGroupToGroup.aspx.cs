@@ -17,6 +17,9 @@ using SelleZo.Sequence.Web.Security;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsAlerts;
+
     /// <summary>
     /// Page that moves a department under another department, the target being chosen in the
     /// organisation tree.

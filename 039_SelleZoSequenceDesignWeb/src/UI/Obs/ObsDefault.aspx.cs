@@ -8,6 +8,9 @@ using SelleZo.Sequence.Design.Web.UI.Masters;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText;
+
 
     public class ObsDefault : ObsSecuredPage
     {

@@ -30,6 +30,9 @@ using SelleZo.Sequence.Web.Security;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     /// <summary>
     /// UpdateEmployee is used in the OBS management for adding Employee or making changes
     /// to an existing one. It manages database communication and UI interaction.

@@ -19,6 +19,9 @@ using SelleZo.Sequence.Mapping;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     /// <summary>
     /// Edit table of <see cref="OrganizationRole"/>.
     /// </summary>

@@ -9,6 +9,9 @@ using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 
 namespace SelleZo.Sequence.Design.Web.UI.Data.Tables
 {
+	// Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+	using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
 	/// <summary>
 	/// Adds one named connection definition to the connection strings table, with an optional test
 	/// that opens the connection before saving.

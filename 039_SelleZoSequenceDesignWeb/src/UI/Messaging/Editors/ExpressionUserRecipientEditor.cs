@@ -1,6 +1,7 @@
 namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 {
 	using SelleZo.Sequence.Messaging;
+	using SelleZo.Sequence.Utility;
 	using SelleZo.Sequence.InProcessServiceConsumers.Utility;
 	using SelleZo.Sequence.Web.Security;
 

@@ -17,6 +17,9 @@ using Encoder = SelleZo.Sequence.Web.Security.AntiXss;
 
 namespace SelleZo.Sequence.Design.Web.UI.Variables.Tables
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     public partial class UpdateVariable : TableUpdateBasePage
     {
         const string TypeString = @"System.String";
