@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Design.Web.UI
         {
             get
             {
-                return WebDesignerWindowType.None;
+                return WebDesignerWindowType.Unspecified;
             }
         }
 
@@ -161,7 +161,7 @@ namespace SelleZo.Sequence.Design.Web.UI
                         // supplies one for the window type.
                         var view = this.Page as IComponentDesignerView;
 
-                        if (view == null && this.WindowType != WebDesignerWindowType.None)
+                        if (view == null && this.WindowType != WebDesignerWindowType.Unspecified)
                         {
                             var control = webDesigner.GetView(this.WindowType) as Control;
                             if (control == null)

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 		{
 			get
 			{
-				return WebDesignerWindowType.Window;
+				return WebDesignerWindowType.DesignerWindow;
 			}
 		}
 

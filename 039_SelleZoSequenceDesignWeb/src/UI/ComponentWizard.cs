@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 		{
 			get
 			{
-				return WebDesignerWindowType.Wizard;
+				return WebDesignerWindowType.WizardWindow;
 			}
 		}
 

@@ -442,7 +442,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateWorkflowPropertyNode(Workflow workflow, Type propertyType)
         {
-            return new WorkflowPropertyExpressionTreeNode(workflow, propertyType, this)
+            return new WorkflowPropertyExpressionTreeNode(workflow, propertyType, this, false)
             {
                 ImageUrl = GetImageLocation("metadata.png"),
                 NavigateUrl = "javascript://"
@@ -451,7 +451,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateActivityNode(Activity activity)
         {
-            return new ActivityExpressionTreeNode(activity, this)
+            return new ActivityExpressionTreeNode(activity, this, false)
             {
                 PopulateOnDemand = true,
                 ImageUrl = GetImageLocation("activity.png"),
@@ -461,7 +461,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateDataFieldNode(string fieldName)
         {
-            return new DataFieldExpressionTreeNode(fieldName, this)
+            return new DataFieldExpressionTreeNode(fieldName, this, false)
             {
                 ImageUrl = GetImageLocation("field.png"),
                 NavigateUrl = "javascript://"
@@ -470,7 +470,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateFormFieldNode(Activity activity, FormField formField, string fieldName, string parentExpression)
         {
-            FormFieldExpressionTreeNode node = new FormFieldExpressionTreeNode(activity, formField, fieldName, this)
+            FormFieldExpressionTreeNode node = new FormFieldExpressionTreeNode(activity, formField, fieldName, this, false)
             {
                 ImageUrl = GetImageLocation("field.png"),
                 NavigateUrl = "javascript://"
@@ -487,7 +487,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateActivityPropertyNode(Activity activity, Type propertyType)
         {
-            ActivityPropertyExpressionTreeNode node = new ActivityPropertyExpressionTreeNode(activity, propertyType, this)
+            ActivityPropertyExpressionTreeNode node = new ActivityPropertyExpressionTreeNode(activity, propertyType, this, false)
             {
                 ImageUrl = GetImageLocation("metadata.png"),
                 NavigateUrl = "javascript://"
@@ -504,7 +504,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateEntityQueryNode(EntityQuery entityQuery, string parentExpression)
         {
-            return new EntityQueryExpressionTreeNode(entityQuery, this)
+            return new EntityQueryExpressionTreeNode(entityQuery, this, false)
             {
                 ImageUrl = GetImageLocation("query.png"),
                 NavigateUrl = "javascript://"
@@ -513,7 +513,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public IExpressionTreeNode CreateEntityPropertyNode(EntityProperty entityProperty, string parentExpression)
         {
-            return new EntityPropertyExpressionTreeNode(entityProperty, this)
+            return new EntityPropertyExpressionTreeNode(entityProperty, this, false)
             {
                 ImageUrl = GetImageLocation("field.png"),
                 NavigateUrl = "javascript://"
@@ -848,7 +848,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         protected override TreeNode CreateNode()
         {
-            return new ExpressionTreeNode(this);
+            return new ExpressionTreeNode(this, false);
         }
 
         protected internal bool OnNodePopulating(ExpressionTreeNode node)
