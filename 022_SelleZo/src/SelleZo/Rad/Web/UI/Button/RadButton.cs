@@ -93,6 +93,16 @@ namespace SelleZo.Rad.Web.UI
             RaiseBubbleEvent(this, e);
         }
 
+        /// <summary>
+        /// The client function (its name, or a function expression) called with (sender, args) when
+        /// the button is clicked, before it posts back.
+        /// </summary>
+        public string OnClientClicked
+        {
+            get { return (string)ViewState["OnClientClicked"] ?? string.Empty; }
+            set { ViewState["OnClientClicked"] = value; }
+        }
+
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             if (ToggleType != ButtonToggleType.None)
@@ -109,6 +119,10 @@ namespace SelleZo.Rad.Web.UI
             else
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+                if (OnClientClicked.Length > 0)
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var f=" + OnClientClicked + ";if(typeof f==='function'){f(this,{});}");
+                }
             }
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
