@@ -34,6 +34,21 @@ namespace SelleZo.Sequence.Security
             PublicMode = publicMode;
         }
 
+        /// <summary>
+        /// A new entry, given its own id, with no display names (the store reads those).
+        /// </summary>
+        public Permission(Guid workflowElementId, int? userId, int? orgId, ActivityPermissionAccess permissionAccess, Guid roleActivityId,
+            ProcessRole processRole, bool isEntireOrganization, CascadeType cascadeType, bool publicMode)
+            : this(Guid.NewGuid(), workflowElementId, userId, orgId, permissionAccess, roleActivityId, processRole, isEntireOrganization, cascadeType, publicMode)
+        {
+        }
+
+        public Permission(Guid id, Guid workflowElementId, int? userId, int? orgId, ActivityPermissionAccess permissionAccess, Guid roleActivityId,
+            ProcessRole processRole, bool isEntireOrganization, CascadeType cascadeType, bool publicMode)
+            : this(id, workflowElementId, userId, null, orgId, null, null, permissionAccess, roleActivityId, processRole, isEntireOrganization, cascadeType, publicMode)
+        {
+        }
+
         public Guid Id { get; set; }
 
         public string UserDisplayName { get; set; }

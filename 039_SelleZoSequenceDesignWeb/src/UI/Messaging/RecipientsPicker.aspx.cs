@@ -5,6 +5,7 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Design.Web.UI.Expressions;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Messaging;
+using ProcessRole = SelleZo.Sequence.Security.ProcessRole;
 using SelleZo.Sequence.Runtime;
 using System;
 using System.Collections.Generic;

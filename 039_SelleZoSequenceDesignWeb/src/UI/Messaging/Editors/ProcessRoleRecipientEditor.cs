@@ -5,6 +5,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
     using System.Web.UI.WebControls;
 
     using SelleZo.Sequence.Messaging;
+
+    using ProcessRole = SelleZo.Sequence.Security.ProcessRole;
     using SelleZo.Sequence.Utility;
     using SelleZo.Sequence.Web.Security;
 

@@ -1,6 +1,7 @@
 using SelleZo.Sequence.Design.Activities;
 using SelleZo.Sequence.Design.Web.UI.Designers;
 using SelleZo.Sequence.Messaging;
+using ProcessRole = SelleZo.Sequence.Security.ProcessRole;
 using SelleZo.Sequence.Utility;
 using static SelleZo.Sequence.Workflow;
 using System;

@@ -12,6 +12,7 @@ using SelleZo.Sequence.Design.Web.UI.Obs;
 using pobs = SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Messaging;
+using ProcessRole = SelleZo.Sequence.Security.ProcessRole;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.Runtime;
