@@ -63,6 +63,14 @@ namespace SelleZo.Sequence.Expressions
 			return Create(expression, SqExpressionFormat.JsonString);
 		}
 
+		/// <summary>
+		/// The text of a string expression (as the designer's text boxes hold it); null stays null.
+		/// </summary>
+		public static implicit operator SqExpression(string expression)
+		{
+			return expression == null ? null : String(expression);
+		}
+
 		public override string ToString()
 		{
 			var sb = new StringBuilder();
