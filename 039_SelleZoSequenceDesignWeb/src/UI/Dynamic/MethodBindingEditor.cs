@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
 		public ParameterDirection ParameterDirection
 		{
 			// Defaults to both Request and Response when nothing is stored.
-			get { return ViewState.Get("ParameterDirection", ParameterDirection.Request | ParameterDirection.Response); }
+			get { return ViewState.Get("ParameterDirection", ParameterDirection.In | ParameterDirection.Out); }
 			set { ViewState.Set<ParameterDirection>("ParameterDirection", value); }
 		}
 
@@ -319,15 +319,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
 
 			// Both flags are checked first. Otherwise the Request test would match
 			// Request|Response as well.
-			if ((ParameterDirection & (ParameterDirection.Request | ParameterDirection.Response)) == (ParameterDirection.Request | ParameterDirection.Response))
+			if ((ParameterDirection & (ParameterDirection.In | ParameterDirection.Out)) == (ParameterDirection.In | ParameterDirection.Out))
 			{
 				DirectionLabel.Text = "Request/Response";
 			}
-			else if ((ParameterDirection & ParameterDirection.Request) == ParameterDirection.Request)
+			else if ((ParameterDirection & ParameterDirection.In) == ParameterDirection.In)
 			{
 				DirectionLabel.Text = "Request";
 			}
-			else if ((ParameterDirection & ParameterDirection.Response) == ParameterDirection.Response)
+			else if ((ParameterDirection & ParameterDirection.Out) == ParameterDirection.Out)
 			{
 				DirectionLabel.Text = "Response";
 			}
@@ -610,9 +610,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
 
 		internal void InitFrom(MethodDefinition method)
 		{
-			ServiceName = method.ServiceName;
+			ServiceName = method.TypeName;
 			Signature = method.Signature;
-			BindingsXml = method.BindingsXml;
+			BindingsXml = method.Bindings;
 			// CredentialType is set before CredentialName. In the other order, a non-Token type
 			// would clear the name that had just been set.
 			CredentialType = method.CredentialType;

@@ -462,9 +462,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
                 this.DataSource = ds.InternalDataSource;
             }
 
-            editor.ServiceName = methodDefinition.ServiceName;
+            editor.ServiceName = methodDefinition.TypeName;
             editor.Signature = methodDefinition.Signature;
-            editor.BindingsXml = methodDefinition.BindingsXml;
+            editor.BindingsXml = methodDefinition.Bindings;
             editor.CredentialType = methodDefinition.CredentialType;
             editor.CredentialName = methodDefinition.CredentialName;
             editor.AuthenticationType = methodDefinition.AuthenticationType;
@@ -480,9 +480,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
             MethodDefinition methodDefinition = ds.Method;
             methodDefinition.ProviderName = this.SelectedProviderName;
             methodDefinition.FactoryName = this.SelectedFactoryName;
-            methodDefinition.ServiceName = editor.ServiceName;
+            methodDefinition.TypeName = editor.ServiceName;
             methodDefinition.Signature = editor.Signature;
-            methodDefinition.BindingsXml = editor.BindingsXml;
+            methodDefinition.Bindings = editor.BindingsXml;
             methodDefinition.CredentialType = editor.CredentialType;
             methodDefinition.CredentialName = editor.CredentialName;
             methodDefinition.AuthenticationType = editor.AuthenticationType;

@@ -14,6 +14,17 @@ namespace SelleZo.Rad.Web.UI
             this.owner = owner;
         }
 
+        /// <summary>The column of that unique name; a name no column has is an error (FindByUniqueNameSafe gives null).</summary>
+        public GridColumn FindByUniqueName(string uniqueName)
+        {
+            GridColumn column = FindByUniqueNameSafe(uniqueName);
+            if (column == null)
+            {
+                throw new GridException(string.Format("Cannot find a column with UniqueName '{0}'", uniqueName));
+            }
+            return column;
+        }
+
         public GridColumn FindByUniqueNameSafe(string uniqueName)
         {
             foreach (GridColumn column in this)

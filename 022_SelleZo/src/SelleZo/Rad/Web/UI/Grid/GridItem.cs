@@ -25,6 +25,13 @@ namespace SelleZo.Rad.Web.UI
         public GridItemType ItemType { get; private set; }
         public object DataItem { get; set; }
         public virtual bool Expanded { get; set; }
+
+        /// <summary>Whether the row shows its editors: a data row set to Edit, and the insert row.</summary>
+        public virtual bool IsInEditMode
+        {
+            get { return false; }
+        }
+
         public bool Display { get; set; }
         public virtual bool Selected { get; set; }
 
@@ -98,12 +105,6 @@ namespace SelleZo.Rad.Web.UI
         public GridEditableItem(GridTableView ownerTableView, int itemIndex, GridItemType itemType)
             : base(ownerTableView, itemIndex, itemType)
         {
-        }
-
-        /// <summary>Whether the row shows its editors: a data row set to Edit, and the insert row.</summary>
-        public virtual bool IsInEditMode
-        {
-            get { return false; }
         }
 
         /// <summary>
