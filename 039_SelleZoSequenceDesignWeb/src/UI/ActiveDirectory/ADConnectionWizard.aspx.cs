@@ -15,6 +15,8 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using TextBox = System.Web.UI.WebControls.TextBox;
+using CheckBox = System.Web.UI.WebControls.CheckBox;
 
 namespace SelleZo.Sequence.Design.Web.UI.ActiveDirectory
 {
