@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
             IDataStreamDefinitionService ds = GetService<IDataStreamDefinitionService>();
 
-            DataStreams.DataStream dataStream = ds.GetDataStream(id);
+            global::SelleZo.Sequence.DataStreams.DataStream dataStream = ds.GetDataStream(id);
             TextBox txtName = WizardForm.WizardPages[0].FindControl<TextBox>("txtName");
             TextBox txtComments = WizardForm.WizardPages[0].FindControl<TextBox>("txtComments");
 
@@ -232,7 +232,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
             if (!IsPostBack && !IsAsync)
             {
-                DataStreams.DataStream dataStream = GetService<IDataStreamDefinitionService>().GetDataStream(id);
+                global::SelleZo.Sequence.DataStreams.DataStream dataStream = GetService<IDataStreamDefinitionService>().GetDataStream(id);
                 
                 foreach (WizardPage page in WizardForm.WizardPages)
                 {

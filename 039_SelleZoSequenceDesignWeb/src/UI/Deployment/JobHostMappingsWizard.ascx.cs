@@ -75,8 +75,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 e.Item.ItemType == GridItemType.Item)
             {
                 JobHostMapping mapping = (JobHostMapping)e.Item.DataItem;
-                var txtLabel = e.Item.FindControl<Forms.Web.UI.Controls.Label>("lblJobName");
-                var txtLabelSource = e.Item.FindControl<Forms.Web.UI.Controls.Label>("lblSourceHostName");
+                var txtLabel = e.Item.FindControl<global::SelleZo.Sequence.Forms.Web.UI.Controls.Label>("lblJobName");
+                var txtLabelSource = e.Item.FindControl<global::SelleZo.Sequence.Forms.Web.UI.Controls.Label>("lblSourceHostName");
                 var cmbItems = e.Item.FindControl<RadComboBox>("cmbTargetHosts");
 
                 txtLabel.Text = mapping.JobName;

@@ -352,7 +352,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             {
                 IDataStreamDefinitionService service = GetService<IDataStreamDefinitionService>();                
                 Guid dataStreamId = new Guid(Page.Request["dataStreamId"]);                
-                DataStreams.DataStream dataStream = service.GetDataStream(dataStreamId);
+                global::SelleZo.Sequence.DataStreams.DataStream dataStream = service.GetDataStream(dataStreamId);
 
                 foreach (WizardPage page in WizardForm.WizardPages)
                 {

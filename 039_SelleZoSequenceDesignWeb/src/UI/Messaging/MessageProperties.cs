@@ -60,7 +60,7 @@ WebControls.ListItem("None",((byte)(0)).ToString()){Selected=true});emailModeDro
 &&!(Activity is SelleZo.Sequence.Forms.Activities.IFormActivity))emailModeDropDown.Items.Add(new WebControls.ListItem("Email Only",((byte)(4)).ToString()));}private bool DueDateIsValid(){if(Message is SelleZo.Sequence.Messaging.Task)
 {if(dueDateTextBox.Text=="")return false;var sqExpression=SqExpression.Object(dueDateTextBox.Text);try{var type=sqExpression.Parse(Activity).Body.Type;if(type!=typeof(int))if(!TypeUtil.TryConvertValue(TypeUtil.GetDefaultValue(type),typeof(int),out
 _))return false;}catch{return false;}}return true;}private void EnsureRecipientPickerLists(){if(RestrictRecipientsCheckBox.Checked&&ViewState.Get<List<RecipientPickerList>>("RecipientPickerLists")==null){var recipientPickerListList=new
-List<RecipientPickerList>();recipientPickerListList=Message.RecipientPicker.RecipientPickerLists.Select(s=>s.Clone()).Cast<RecipientPickerList>().ToList();ViewState.Set("RecipientPickerLists",recipientPickerListList);
+List<RecipientPickerList>();recipientPickerListList=Message.RecipientPicker.RecipientPickerLists.Select(s=>s.Clone(true)).Cast<RecipientPickerList>().ToList();ViewState.Set("RecipientPickerLists",recipientPickerListList);
 
 }}public override void SaveTo(Activity workflowElement){if(Initialized){var message=GetMessage(workflowElement);message.Mode=(MessageMode)Enum.Parse(typeof(MessageMode),emailModeDropDown.SelectedValue);
 // UseDefault becomes true, and the lists are cleared, whenever restriction is unsupported or

@@ -557,14 +557,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 item = Grid.EditItems[0];
                 // The editor values are saved into a clone, so a failed uniqueness check leaves
                 // the stored recipient unchanged.
-                recipientEdit = (SelleZo.Sequence.Messaging.Recipient)DataSource.RecipientSet.Recipients[item.ItemIndex].Clone();
+                recipientEdit = (SelleZo.Sequence.Messaging.Recipient)DataSource.RecipientSet.Recipients[item.ItemIndex].Clone(true);
             }
             else if (Grid.MasterTableView.IsItemInserted)
             {
                 item = Grid.MasterTableView.GetInsertItem();
                 // The pending insert is cloned for the same reason: validation must not write into
                 // InsertedRecipient.
-                recipientEdit = (SelleZo.Sequence.Messaging.Recipient)InsertedRecipient.Clone();
+                recipientEdit = (SelleZo.Sequence.Messaging.Recipient)InsertedRecipient.Clone(true);
             }
 
             if (item != null)

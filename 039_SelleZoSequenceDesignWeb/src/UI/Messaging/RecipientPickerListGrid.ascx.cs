@@ -134,7 +134,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             if (e.Item is GridDataItem)
             {
-                ((RadLabel)e.Item.FindControl<Forms.Web.UI.Controls.Label>("ValueLabel")).Text = e.Item.DataItem.ToString();
+                ((RadLabel)e.Item.FindControl<global::SelleZo.Sequence.Forms.Web.UI.Controls.Label>("ValueLabel")).Text = e.Item.DataItem.ToString();
             }
         }
 

@@ -91,7 +91,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 
 		protected void cvName_ServerValidate(object source, ServerValidateEventArgs e)
 		{
-			UI.ScriptManager sm = UI.ScriptManager.GetCurrent(this.Page);
+			System.Web.UI.ScriptManager sm = System.Web.UI.ScriptManager.GetCurrent(this.Page);
 
 			if (!IsNew)
 				e.IsValid = !Workflow.Statistics.StatisticItems.Any(si => si.Id != StatisticId && si.Name == e.Value);
@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 				e.IsValid = !Workflow.Statistics.StatisticItems.Any(si => si.Name == e.Value);
 
             if (!e.IsValid && sm != null && sm.IsInAsyncPostBack)
-                UI.ScriptManager.RegisterStartupScript(this, typeof(StatisticDetails), "NameAlreadyExists",
+                System.Web.UI.ScriptManager.RegisterStartupScript(this, typeof(StatisticDetails), "NameAlreadyExists",
                     "var nameAlreadyExists = \" - " + AntiXss.JavaScriptEncode(cvName.ErrorMessage, false) + "\";\\n", true);
 		}
 	}

@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
 			{
 				activeEditor = null;
 				EnsureChildControls();
-				SetActiveEditor((RecipientPickerList)value.Clone());
+				SetActiveEditor((RecipientPickerList)value.Clone(true));
 				ListTypeDropDownList.SelectedValue = value.GetType().AssemblyQualifiedName;
 				ListNameTextBox.Text = value.Name;
 			}
