@@ -8,5 +8,13 @@ namespace SelleZo.Sequence
     [Serializable]
     public abstract class SolutionView : WorkflowElement
     {
+        /// <summary>
+        /// The view's name, unique among the solution's views.
+        /// </summary>
+        public String Name
+        {
+            get { return this.Get<String>("Name"); }
+            set { this.Set<String>("Name", value); }
+        }
     }
 }

@@ -271,9 +271,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
             SelectedFactoryName = details.FactoryName;
 
-            methodBinding.ServiceName = details.ServiceName;
+            methodBinding.ServiceName = details.TypeName;
             methodBinding.Signature = details.Signature;
-            methodBinding.BindingsXml = details.BindingsXml;
+            methodBinding.BindingsXml = details.Bindings;
             methodBinding.CredentialType = details.CredentialType;
             methodBinding.CredentialName = details.CredentialName;
             methodBinding.AuthenticationType = details.AuthenticationType;
@@ -287,9 +287,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
             details.ProviderName = SelectedProviderName;
             details.FactoryName = SelectedFactoryName;
-            details.ServiceName = methodBinding.ServiceName;
+            details.TypeName = methodBinding.ServiceName;
             details.Signature = methodBinding.Signature;
-            details.BindingsXml = methodBinding.BindingsXml;
+            details.Bindings = methodBinding.BindingsXml;
             details.CredentialType = methodBinding.CredentialType;
             details.CredentialName = methodBinding.CredentialName;
             details.AuthenticationType = methodBinding.AuthenticationType;
