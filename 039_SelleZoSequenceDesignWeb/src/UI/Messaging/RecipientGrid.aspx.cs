@@ -257,7 +257,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             SelleZo.Sequence.Messaging.Recipient recipient = null;
 
-            if (e.Item is GridDataInsertItem)
+            if (e.Item is IGridInsertItem)
             {
                 recipient = InsertedRecipient;
             }
@@ -335,7 +335,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
         protected void OnGridItemCreated(object sender, GridItemEventArgs e)
         {
-            if (e.Item is GridDataInsertItem)
+            if (e.Item is IGridInsertItem)
             {
                 SelleZo.Sequence.Messaging.Recipient recipient = InsertedRecipient;
                 CreateGridItemControls(e.Item, recipient, true);
@@ -437,7 +437,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             if (Page.IsValid)
             {
                 SelleZo.Sequence.Messaging.Recipient recipient = null;
-                if (e.Item is GridDataInsertItem)
+                if (e.Item is IGridInsertItem)
                 {
                     recipient = InsertedRecipient;
                 }
