@@ -93,8 +93,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
                         rootWorkflow.Statistics.HistoryInterval = (byte)StatisticDetails.HistoryInterval;
 
                         context.Validate();
-                        context.SubmitChanges(WorkflowEditContextSubmitOptions.Validate
-                            | WorkflowEditContextSubmitOptions.SaveDefinition);
+                        context.SubmitChanges(WorkflowEditContextSubmitOptions.FullValidation
+                            | WorkflowEditContextSubmitOptions.DefinitionOnly);
                     }
                     // The dialog closes only after a successful submit. Any exception shows its
                     // message and keeps the dialog open.

@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
                         workflow.Statistics.HistoryInterval = (byte)this.StatisticDetails.HistoryInterval;
 
 						context.Validate();
-						context.SubmitChanges(WorkflowEditContextSubmitOptions.SubmitDefinition | WorkflowEditContextSubmitOptions.Publish);
+						context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.Publish);
 					}
 					else
 						throw new InvalidOperationException("The specified statistics does not exist.");
