@@ -27,10 +27,10 @@ protected override void OnPreRender(EventArgs e){base.OnPreRender(e);this.Regist
 =Message.SupportsRecipientsRestriction;if(!(Message is SelleZo.Sequence.Messaging.Task))enableReassigningCheckBox.Enabled=false;}protected void OnDueDateValidate(object source,WebControls.ServerValidateEventArgs args){args.IsValid
 =DueDateIsValid();}private void RegisterMessageWizards(){if(Message!=null){if(Message is SelleZo.Sequence.Messaging.Task){var workflowExpressionWizardOptions=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);workflowExpressionWizardOptions.PageTitle
 ="Message Activity Wizard";workflowExpressionWizardOptions.WizardTitle="Customize Message Due Date";workflowExpressionWizardOptions.ClientValueControl=dueDateTextBox.ClientID;workflowExpressionWizardOptions.ExpressionType
-=TypeCode.Int32;workflowExpressionWizardOptions.ValidateOnClose=true;workflowExpressionWizardOptions.ExpressionFormat=SqExpressionFormat.Text;dueDateExpressionButton.OnClientClick=Page.ClientScript.GetShowModalDialogReference(
+=TypeCode.Int32;workflowExpressionWizardOptions.ValidateOnClose=true;workflowExpressionWizardOptions.ExpressionFormat=SqExpressionFormat.String;dueDateExpressionButton.OnClientClick=Page.ClientScript.GetShowModalDialogReference(
 workflowExpressionWizardOptions);}var workflowExpressionWizardOptions1=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);workflowExpressionWizardOptions1.PageTitle="Message Activity Wizard";
 // Importance allows an empty expression, unlike the due date, which must type to Int32.
-workflowExpressionWizardOptions1.WizardTitle="Customize Message Importance";workflowExpressionWizardOptions1.ExpressionFormat=SqExpressionFormat.Text;workflowExpressionWizardOptions1.ClientValueControl=highPriorityTextBox.ClientID;
+workflowExpressionWizardOptions1.WizardTitle="Customize Message Importance";workflowExpressionWizardOptions1.ExpressionFormat=SqExpressionFormat.String;workflowExpressionWizardOptions1.ClientValueControl=highPriorityTextBox.ClientID;
 workflowExpressionWizardOptions1.ValidateEmptyExpression=false;workflowExpressionWizardOptions1.ExpressionType=TypeCode.Boolean;workflowExpressionWizardOptions1.ValidateOnClose=true;highPriorityExpressionButton.
 OnClientClick=Page.ClientScript.GetShowModalDialogReference(workflowExpressionWizardOptions1);if(RestrictRecipientsCheckBox.Checked){var showModalDialogOptions=new RecipientPickerDefinitionWizardOptions(this);
 // Restriction only counts when the message supports it, so a stored non-default picker is not
@@ -60,7 +60,7 @@ WebControls.ListItem("None",((byte)(0)).ToString()){Selected=true});emailModeDro
 &&!(Activity is SelleZo.Sequence.Forms.Activities.IFormActivity))emailModeDropDown.Items.Add(new WebControls.ListItem("Email Only",((byte)(4)).ToString()));}private bool DueDateIsValid(){if(Message is SelleZo.Sequence.Messaging.Task)
 {if(dueDateTextBox.Text=="")return false;var sqExpression=SqExpression.Object(dueDateTextBox.Text);try{var type=sqExpression.Parse(Activity).Body.Type;if(type!=typeof(int))if(!TypeUtil.TryConvertValue(TypeUtil.GetDefaultValue(type),typeof(int),out
 _))return false;}catch{return false;}}return true;}private void EnsureRecipientPickerLists(){if(RestrictRecipientsCheckBox.Checked&&ViewState.Get<List<RecipientPickerList>>("RecipientPickerLists")==null){var recipientPickerListList=new
-List<RecipientPickerList>();recipientPickerListList=Message.RecipientPicker.RecipientPickerLists.Select(s=>s.Clone()).Cast<RecipientPickerList>().ToList();ViewState.Set("RecipientPickerLists",recipientPickerListList);
+List<RecipientPickerList>();recipientPickerListList=Message.RecipientPicker.RecipientPickerLists.Select(s=>s.Clone(true)).Cast<RecipientPickerList>().ToList();ViewState.Set("RecipientPickerLists",recipientPickerListList);
 
 }}public override void SaveTo(Activity workflowElement){if(Initialized){var message=GetMessage(workflowElement);message.Mode=(MessageMode)Enum.Parse(typeof(MessageMode),emailModeDropDown.SelectedValue);
 // UseDefault becomes true, and the lists are cleared, whenever restriction is unsupported or

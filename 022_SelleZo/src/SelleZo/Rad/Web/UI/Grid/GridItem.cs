@@ -25,6 +25,13 @@ namespace SelleZo.Rad.Web.UI
         public GridItemType ItemType { get; private set; }
         public object DataItem { get; set; }
         public virtual bool Expanded { get; set; }
+
+        /// <summary>Whether the row shows its editors: a data row set to Edit, and the insert row.</summary>
+        public virtual bool IsInEditMode
+        {
+            get { return false; }
+        }
+
         public bool Display { get; set; }
         public virtual bool Selected { get; set; }
 
@@ -100,10 +107,13 @@ namespace SelleZo.Rad.Web.UI
         {
         }
 
-        /// <summary>Whether the row shows its editors: a data row set to Edit, and the insert row.</summary>
-        public virtual bool IsInEditMode
+        /// <summary>
+        /// The value of the data key field <paramref name="keyName"/> (one of the table view's
+        /// DataKeyNames) of the record the item is bound to; null when the item holds no record.
+        /// </summary>
+        public object GetDataKeyValue(string keyName)
         {
-            get { return false; }
+            return DataItem != null ? DataBinder.Eval(DataItem, keyName) : null;
         }
     }
 
