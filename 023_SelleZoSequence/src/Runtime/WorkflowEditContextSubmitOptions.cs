@@ -27,33 +27,6 @@ namespace SelleZo.Sequence.Runtime
         Update = All,
         ConsistencyCheck = 0x4,
         FullValidation = 0x8,
-        IgnoreValidationErrors = 0x10,
-        /// <summary>
-        /// The activity designers' and pages' names: each submits the workflow definition, like
-        /// DefinitionOnly; what else the name asks for the submit does not run here.
-        /// </summary>
-        Automatic = DefinitionOnly,
-        RevalidateWorkflow = DefinitionOnly,
-        PassActivityDefintion = DefinitionOnly,
-        RefreshFromWorkflowElement = DefinitionOnly,
-        ApplyChangesToWorkflowElement = DefinitionOnly,
-        PreserveCurrentActivePage = DefinitionOnly,
-        RevertLocalChangesOnException = DefinitionOnly,
-        EditOnly = DefinitionOnly,
-        RelationshipsOnly = DefinitionOnly,
-        CheckOut = DefinitionOnly,
-        LockWorkflow = DefinitionOnly,
-        NoDispose = DefinitionOnly,
-        UpdateWorkflow = DefinitionOnly,
-        DoNotRetrieveBuildComponents = DefinitionOnly,
-        SaveChanges = DefinitionOnly,
-        BindRuntimeDefinition = DefinitionOnly,
-        Definition = DefinitionOnly,
-        InMemoryDefinition = DefinitionOnly,
-        Suspend = DefinitionOnly,
-        LockTimeout = DefinitionOnly,
-        ImportService = DefinitionOnly,
-        CreateParallelServices = DefinitionOnly,
-        RefreshObjectModelOnSubmitChangeFailed = DefinitionOnly
+        IgnoreValidationErrors = 0x10
     }
 }
