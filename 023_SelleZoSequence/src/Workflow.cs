@@ -233,6 +233,11 @@ namespace SelleZo.Sequence
             return Activities[reference.ToId];
         }
 
+        public Link GetLink(Guid linkId)
+        {
+            return Links[linkId];
+        }
+
         public Activity GetActivityByName(string name)
         {
             return Activities.FirstOrDefault(a => string.Equals(a.Name, name, StringComparison.OrdinalIgnoreCase));

@@ -58,5 +58,11 @@ namespace SelleZo.Sequence
         public string OverlayName { get; private set; }
 
         public bool Resizable { get; private set; }
+
+        /// <summary>
+        /// Whether the element shows the activity's description on the diagram (the designer
+        /// passes the description on only then).
+        /// </summary>
+        public bool DisplayDescription { get; set; }
     }
 }

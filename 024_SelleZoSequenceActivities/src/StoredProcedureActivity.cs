@@ -57,6 +57,36 @@ namespace SelleZo.Sequence.Activities
             }
         }
 
+        /// <summary>
+        /// How many more times a failed call of the procedure is made (0: none).
+        /// </summary>
+        [BasicUIBrowsable(true)]
+        public int RetryCount
+        {
+            get { return this.Get<int>("RetryCount", 0); }
+            set { this.Set<int>("RetryCount", value); }
+        }
+
+        /// <summary>
+        /// Seconds waited before a failed call is made again.
+        /// </summary>
+        [BasicUIBrowsable(true)]
+        public int RetryDelay
+        {
+            get { return this.Get<int>("RetryDelay", 0); }
+            set { this.Set<int>("RetryDelay", value); }
+        }
+
+        /// <summary>
+        /// The command timeout of the call, in seconds: the data source's (null sets its default back).
+        /// </summary>
+        [BasicUIBrowsable(true)]
+        public int? CommandTimeout
+        {
+            get { return this.DataSource.CommandTimeout; }
+            set { this.DataSource.CommandTimeout = value ?? new DbDataSourceDefinition().CommandTimeout; }
+        }
+
         [Browsable(false)]
         public bool HasCompensatingActivity
         {
@@ -98,7 +128,20 @@ namespace SelleZo.Sequence.Activities
                     dsctx.ExpressionParameters.Add(ai);
                     dsctx.ExpressionParameters.Add(ai.WorkflowInstance);
                     dsctx.ThrowOnErrorInvoking = this.ThrowOnErrorInvoking;
-                    ((DbDataSourceExecutor)((DataSourceDefinition)this.DataSource).GetExecutor()).Execute(dsctx);
+                    // A failed call is made again RetryCount times, RetryDelay seconds apart; the
+                    // last failure is thrown.
+                    for (int attempt = 0; ; attempt++)
+                    {
+                        try
+                        {
+                            ((DbDataSourceExecutor)((DataSourceDefinition)this.DataSource).GetExecutor()).Execute(dsctx);
+                            break;
+                        }
+                        catch when (attempt < this.RetryCount)
+                        {
+                            System.Threading.Thread.Sleep(TimeSpan.FromSeconds(this.RetryDelay));
+                        }
+                    }
                     ai.SetStatus(ActivityInstanceStatus.Executed);
                 }
                 catch

@@ -80,6 +80,23 @@ namespace SelleZo.Sequence.ComponentModel
 			}
 		}
 
+		/// <summary>
+		/// Checks a value for the named member against that member's rules (as if it were set),
+		/// adding the errors to the context; an unknown member has no rules.
+		/// </summary>
+		public void ValidateMember(string name, object value, ValidationContext context)
+		{
+			PropertyDescriptor property = TypeDescriptor.GetProperties(instance)[name];
+			if (property == null)
+				return;
+
+			var attributes = property.Attributes.Cast<Attribute>().ToList();
+			if (CanValidateMember(name, attributes, value, context))
+			{
+				Validate(name, attributes.OfType<IValidationRule>(), value, context);
+			}
+		}
+
 		protected virtual bool CanValidateMember(string name, IEnumerable<Attribute> attributes, object value, ValidationContext context)
 		{
 			// Members marked [IgnoreValidation] are skipped.

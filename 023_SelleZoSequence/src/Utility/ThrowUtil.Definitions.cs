@@ -12,6 +12,11 @@ namespace SelleZo.Sequence.Utility
             return new ArgumentException(Fill(Rs.ExSolutionDoesNotExist, args));
         }
 
+        internal static Exception WorkflowVariableDoesNotExist(params object[] args)
+        {
+            return new ArgumentException(Fill(Rs.ExWorkflowVariableDoesNotExist, args));
+        }
+
         internal static Exception WorkflowSpaceDoesNotExist(params object[] args)
         {
             return new ArgumentException(Fill(Rs.ExWorkflowSpaceDoesNotExist, args));

@@ -36,6 +36,11 @@ namespace SelleZo.Sequence.Utility
             return (WorkflowDiagramElementAttribute)Attribute.GetCustomAttribute(activityType, typeof(WorkflowDiagramElementAttribute), true);
         }
 
+        internal static WorkflowDiagramElementAttribute GetWorkflowDiagramElementAttribute(Activity activity)
+        {
+            return GetWorkflowDiagramElementAttribute(activity.GetType());
+        }
+
         /// <summary>
         /// The prefix followed by the first number (from 1) that no item's name uses, compared
         /// without regard to case.

@@ -31,5 +31,16 @@ namespace SelleZo.Sequence.Utility
             DisplayNameAttribute displayName = (DisplayNameAttribute)TypeDescriptor.GetAttributes(activity.GetType())[typeof(DisplayNameAttribute)];
             return displayName == null || string.IsNullOrEmpty(displayName.DisplayName) ? activity.GetType().Name : displayName.DisplayName;
         }
+
+        /// <summary>
+        /// A name for a new activity of the type in the workflow: the type's display name (or class
+        /// name) followed by the first number no activity of the workflow is named with.
+        /// </summary>
+        internal static string GetNewActivityName(Workflow workflow, Type activityType)
+        {
+            DisplayNameAttribute displayName = (DisplayNameAttribute)TypeDescriptor.GetAttributes(activityType)[typeof(DisplayNameAttribute)];
+            string prefix = displayName == null || string.IsNullOrEmpty(displayName.DisplayName) ? activityType.Name : displayName.DisplayName;
+            return GetNewName(workflow.Activities, a => a.Name, prefix);
+        }
     }
 }

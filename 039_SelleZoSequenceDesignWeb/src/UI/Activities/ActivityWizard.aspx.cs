@@ -8,6 +8,7 @@ using System.Web.UI.WebControls;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Web.Security;
 
 namespace SelleZo.Sequence.Design.Web.UI.Activities

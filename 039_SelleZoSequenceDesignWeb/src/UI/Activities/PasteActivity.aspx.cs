@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities
                             if (srcFormAct.Form != null)
                             {
                                 elementCopy = new WorkflowElementDuplicator(srcFormAct.Form);
-                                SelleZo.Sequence.Forms.Form form =(Form)elementCopy.Duplicate(dstFormAct.Name);
+                                SelleZo.Sequence.Forms.Form form =(SelleZo.Sequence.Forms.Form)elementCopy.Duplicate(dstFormAct.Name);
                                 wf.Forms.Add(form);
                                 dstFormAct.FormRef = new FormReference(form.Id);
                             }
@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities
                         elem.PointY = pasteToY;
                     }
                     context.SubmitChanges(
-                        WorkflowEditContextSubmitOptions.CheckOut | WorkflowEditContextSubmitOptions.LockWorkflow,
+                        WorkflowEditContextSubmitOptions.DefinitionOnly,
                         6000);
                 }
             }

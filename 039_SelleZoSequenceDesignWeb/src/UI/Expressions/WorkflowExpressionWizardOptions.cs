@@ -54,6 +54,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
         {
         }
 
+        public WorkflowExpressionWizardOptions(System.Web.UI.Control owner, Workflow workflow)
+            : this(owner, workflow, null, null)
+        {
+        }
+
         public WorkflowExpressionWizardOptions(System.Web.UI.Control owner, Workflow workflow, Activity activity)
             : this(owner, workflow, activity, null)
         {

@@ -29,6 +29,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         private static readonly object EventNextButtonClick = new object();
         private static readonly object EventBackButtonClick = new object();
         private static readonly object EventCommand = new object();
+        private static readonly object EventActivePageChanged = new object();
 
         private readonly MultiView views;
         private readonly WizardPageCollection wizardPages;
@@ -76,7 +77,13 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
                 int index = this.views.ActiveViewIndex;
                 return index < 0 && this.wizardPages.Count > 0 ? 0 : index;
             }
-            set { this.views.ActiveViewIndex = value; }
+            set
+            {
+                int index = ActivePageIndex;
+                this.views.ActiveViewIndex = value;
+                if (index != value)
+                    OnActivePageChanged(EventArgs.Empty);
+            }
         }
 
         [Browsable(false)]
@@ -152,6 +159,15 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         {
             add { Events.AddHandler(EventCommand, value); }
             remove { Events.RemoveHandler(EventCommand, value); }
+        }
+
+        /// <summary>
+        /// Raised after another page became the active one.
+        /// </summary>
+        public event EventHandler ActivePageChanged
+        {
+            add { Events.AddHandler(EventActivePageChanged, value); }
+            remove { Events.RemoveHandler(EventActivePageChanged, value); }
         }
 
         #endregion
@@ -294,6 +310,13 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         protected virtual void OnFinishButtonClick(EventArgs e)
         {
             EventHandler handler = (EventHandler)Events[EventFinishButtonClick];
+            if (handler != null)
+                handler(this, e);
+        }
+
+        protected virtual void OnActivePageChanged(EventArgs e)
+        {
+            EventHandler handler = (EventHandler)Events[EventActivePageChanged];
             if (handler != null)
                 handler(this, e);
         }

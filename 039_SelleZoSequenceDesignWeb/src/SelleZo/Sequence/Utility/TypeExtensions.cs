@@ -15,5 +15,14 @@ namespace SelleZo.Sequence.Utility
 		{
 			return Nullable.GetUnderlyingType(type) ?? type;
 		}
+
+		/// <summary>
+		/// The type's TypeCode (Object for a type with none of its own), as the expression wizards
+		/// take their expression type.
+		/// </summary>
+		internal static TypeCode TypeToTypeCode(this Type type)
+		{
+			return Type.GetTypeCode(type);
+		}
 	}
 }

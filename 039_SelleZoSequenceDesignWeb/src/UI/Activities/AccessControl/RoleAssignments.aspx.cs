@@ -127,7 +127,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
                 {
                     // On failure the dialog stays open and the client-side saved flag is cleared.
                     ScriptManager.RegisterStartupScript(this, GetType(), "Error", "saved = false;", true);
-                    ShowError(ex);
+                    GetService<IUIService>().ShowError(ex);
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
                     sharingActivity.RoleAssignments.Add(item.ToRoleAssignmentElement(RoleId, this));
                 }
 
-                editCtx.SubmitChanges(WorkflowEditContextSubmitOptions.BindRuntimeDefinition);
+                editCtx.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
                 // The editor's change tracking is reset only after the submit succeeds, so a
                 // failed save keeps the pending changes.
                 userRoleAssgnmentsEditor.AcceptChanges();

@@ -132,7 +132,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
 						}
 					}
 
-					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.SaveChanges);
+					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
 				}
 			}
 			catch (UnauthorizedAccessException ex) { this.ShowError(ex.Message); }

@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
                                   PageTitle = "Set Stop Sharing Activity Wizard",
                                   WizardTitle = "Set Sharing Activity",
                                   ClientValueControl = DynamicExpression.ClientID,
-                                  ExpressionFormat = SqExpressionFormat.Activity,
+                                  ExpressionFormat = SqExpressionFormat.Object,
                                   ExpressionType = TypeCode.Int64,
                                   ValidateEmptyExpression = false,
                                   ValidateOnClose = true,

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
         {
             // These are the same submit options as the error handler designer: revalidate the
             // workflow and pass the activity definition.
-            options = WorkflowEditContextSubmitOptions.RevalidateWorkflow | WorkflowEditContextSubmitOptions.PassActivityDefintion;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

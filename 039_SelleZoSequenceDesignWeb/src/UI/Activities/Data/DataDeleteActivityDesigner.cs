@@ -22,7 +22,7 @@ using SelleZo.Sequence.Design.Web.UI.Activities.Data;
         {
             // Changes are applied to the element and then refreshed from it; a timeout of 0 is
             // passed on unchanged.
-            options = SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions.RefreshFromWorkflowElement | SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions.ApplyChangesToWorkflowElement;
+            options = SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

@@ -87,7 +87,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
                                         {
                                             PageTitle = "Select Query",
                                             WizardTitle = "Query",
-                                            ExpressionFormat = SqExpressionFormat.LambdaExpression,
+                                            ExpressionFormat = SqExpressionFormat.Object,
                                             CancelPostBack = false,
                                             AllowComplexTypeSelection = true
                                         };
@@ -258,7 +258,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
                  {
                      PageTitle = "Update Data",
                      WizardTitle = "Expression",
-                     ExpressionFormat = SqExpressionFormat.LambdaExpression,
+                     ExpressionFormat = SqExpressionFormat.Object,
                      DataSourcePath = new String[] { TargetQueryTextBox.Text },
                      AllowComplexTypeSelection = true
                  };

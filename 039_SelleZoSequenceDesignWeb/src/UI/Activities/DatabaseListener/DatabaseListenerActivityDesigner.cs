@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.DatabaseListener
 
 		public override void GetSubmitChangesArguments(out SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions options, out int timeout)
 		{
-			options = SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions.LockTimeout | SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions.ImportService;
+			options = SelleZo.Sequence.Runtime.WorkflowEditContextSubmitOptions.DefinitionOnly;
 			timeout = 0;
 		}
 	}

@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.DatabaseListener
 				PageTitle = "Database Listener Activity",
 				WizardTitle = "Key Value Expression",
 				ClientValueControl = KeyValueTextBox.ID,
-				ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.VisualBasic
+				ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Object
 			};
 			KeyValueButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(optionsKey);
 

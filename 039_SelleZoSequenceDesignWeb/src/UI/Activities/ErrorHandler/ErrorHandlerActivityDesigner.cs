@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.ErrorHandler
         {
             // Submitting passes the activity definition and asks for the workflow to be
             // revalidated; a timeout of zero is passed through as given.
-            options = WorkflowEditContextSubmitOptions.RevalidateWorkflow | WorkflowEditContextSubmitOptions.PassActivityDefintion;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
 

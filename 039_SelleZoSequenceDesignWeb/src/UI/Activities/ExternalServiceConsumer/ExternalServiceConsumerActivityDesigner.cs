@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.ExternalServiceConsumer
 
 		public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
 		{
-			options = WorkflowEditContextSubmitOptions.LockTimeout | WorkflowEditContextSubmitOptions.ImportService;
+			options = WorkflowEditContextSubmitOptions.DefinitionOnly;
 			timeout = 0;
 		}
 	}

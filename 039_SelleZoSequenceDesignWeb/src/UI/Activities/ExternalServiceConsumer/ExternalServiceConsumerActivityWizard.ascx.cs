@@ -74,9 +74,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.ExternalServiceConsumer
 				var methodDefinition = ((ExternalServiceConsumerActivity)workflowElement).Method;
 
 				methodDefinition.FactoryName = definition.Name;
-				methodDefinition.ServiceName = methodBinding.ServiceName;
+				methodDefinition.TypeName = methodBinding.ServiceName;
 				methodDefinition.Signature = methodBinding.Signature;
-				methodDefinition.BindingsXml = methodBinding.BindingsXml;
+				methodDefinition.Bindings = methodBinding.BindingsXml;
                 methodDefinition.CredentialType = methodBinding.CredentialType;
                 methodDefinition.CredentialName = methodBinding.CredentialName;
 			}
@@ -88,9 +88,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.ExternalServiceConsumer
 			{
 				var methodDefinition = Activity.Method;
 				this.ExternalAssembliesList.SelectedDefinitionName = methodDefinition.FactoryName;
-				this.MethodBinding.ServiceName = methodDefinition.ServiceName;
+				this.MethodBinding.ServiceName = methodDefinition.TypeName;
 				this.MethodBinding.Signature = methodDefinition.Signature;
-				this.MethodBinding.BindingsXml = methodDefinition.BindingsXml;
+				this.MethodBinding.BindingsXml = methodDefinition.Bindings;
                 this.MethodBinding.CredentialType = methodDefinition.CredentialType;
                 this.MethodBinding.CredentialName = methodDefinition.CredentialName;
 		    }

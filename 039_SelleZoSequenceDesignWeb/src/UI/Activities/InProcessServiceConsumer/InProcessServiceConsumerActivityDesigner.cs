@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.InProcessServiceConsumer
 
 		public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
 		{
-			options = WorkflowEditContextSubmitOptions.DoNotRetrieveBuildComponents;
+			options = WorkflowEditContextSubmitOptions.DefinitionOnly;
 			timeout = 0;
 		}
 	}
@@ -113,9 +113,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.InProcessServiceConsumer
 				var dynamicMethodBinding = MethodBinding;
 				var method = ((InProcessServiceConsumerActivity)workflowElement).Method;
 				method.FactoryName = definition.Name;
-				method.ServiceName = dynamicMethodBinding.ServiceName;
+				method.TypeName = dynamicMethodBinding.ServiceName;
 				method.Signature = dynamicMethodBinding.Signature;
-				method.BindingsXml = dynamicMethodBinding.BindingsXml;
+				method.Bindings = dynamicMethodBinding.BindingsXml;
 				method.CredentialType = dynamicMethodBinding.CredentialType;
 				method.CredentialName = dynamicMethodBinding.CredentialName;
 				method.IsOneWay = dynamicMethodBinding.IsOneWay;
@@ -133,9 +133,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.InProcessServiceConsumer
 				{
 					InProcessConsumersList.SelectedDefinitionName = method.FactoryName;
 					var dynamicMethodBinding = MethodBinding;
-					dynamicMethodBinding.ServiceName = method.ServiceName;
+					dynamicMethodBinding.ServiceName = method.TypeName;
 					dynamicMethodBinding.Signature = method.Signature;
-					dynamicMethodBinding.BindingsXml = method.BindingsXml;
+					dynamicMethodBinding.BindingsXml = method.Bindings;
 					dynamicMethodBinding.CredentialType = method.CredentialType;
 					dynamicMethodBinding.CredentialName = method.CredentialName;
 					dynamicMethodBinding.AuthenticationType = method.AuthenticationType;

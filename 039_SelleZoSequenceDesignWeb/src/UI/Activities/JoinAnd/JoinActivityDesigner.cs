@@ -22,7 +22,7 @@ using SelleZo.Sequence.ServiceModel;
         {
             // Same submit behaviour as the other activity designers: apply the changes, then
             // refresh from the element, with a timeout of 0.
-            options = WorkflowEditContextSubmitOptions.RefreshFromWorkflowElement | WorkflowEditContextSubmitOptions.ApplyChangesToWorkflowElement;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

@@ -22,7 +22,7 @@ using SelleZo.Sequence.ServiceModel;
         {
             // Changes are applied to the workflow element and then read back from it; a timeout of
             // 0 is passed on unchanged.
-            options = WorkflowEditContextSubmitOptions.RefreshFromWorkflowElement | WorkflowEditContextSubmitOptions.ApplyChangesToWorkflowElement;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

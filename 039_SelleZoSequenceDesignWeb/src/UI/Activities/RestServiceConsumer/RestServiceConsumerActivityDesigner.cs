@@ -18,8 +18,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.RestServiceConsumer
 
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.PreserveCurrentActivePage |
-                WorkflowEditContextSubmitOptions.RevertLocalChangesOnException;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
 
             // The timeout is written as 000, which is zero.
             timeout = 000;

@@ -108,9 +108,9 @@ using SelleZo.Sequence.ServiceModel;
 
             MethodDefinition method = ((RestServiceConsumerActivity)workflowElement).Method;
             method.FactoryName = definition.Name;
-            method.ServiceName = methodBinding.ServiceName;
+            method.TypeName = methodBinding.ServiceName;
             method.Signature = methodBinding.Signature;
-            method.BindingsXml = methodBinding.BindingsXml;
+            method.Bindings = methodBinding.BindingsXml;
             method.CredentialType = methodBinding.CredentialType;
             method.CredentialName = methodBinding.CredentialName;
             method.IsOneWay = methodBinding.IsOneWay;
@@ -137,9 +137,9 @@ using SelleZo.Sequence.ServiceModel;
                 ConsumersList.SelectedDefinitionName = method.FactoryName;
 
                 MethodBindingEditor mb = MethodBinding;
-                mb.ServiceName = method.ServiceName;
+                mb.ServiceName = method.TypeName;
                 mb.Signature = method.Signature;
-                mb.BindingsXml = method.BindingsXml;
+                mb.BindingsXml = method.Bindings;
                 mb.CredentialType = method.CredentialType;
                 mb.CredentialName = method.CredentialName;
                 mb.AuthenticationType = method.AuthenticationType;

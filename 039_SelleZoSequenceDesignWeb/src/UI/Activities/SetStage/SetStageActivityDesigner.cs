@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SetStage
         {
             // Submits both the stored and the in-memory workflow definition; a timeout of zero is
             // passed through as given.
-            options = WorkflowEditContextSubmitOptions.Definition | WorkflowEditContextSubmitOptions.InMemoryDefinition;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

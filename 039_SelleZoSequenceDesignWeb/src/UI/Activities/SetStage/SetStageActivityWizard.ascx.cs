@@ -141,7 +141,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SetStage
             {
                 PageTitle = "Set Stage Activity Wizard",
                 WizardTitle = "Set Stage",
-                ExpressionFormat = SqExpressionFormat.LambdaExpression,
+                ExpressionFormat = SqExpressionFormat.Object,
                 ExpressionType = TypeCode.String
             };
 

@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SharePointListener
 
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.EditOnly | WorkflowEditContextSubmitOptions.RelationshipsOnly;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

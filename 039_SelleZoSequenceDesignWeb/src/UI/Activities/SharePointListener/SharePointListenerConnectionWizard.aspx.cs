@@ -168,7 +168,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SharePointListener
                 CancelPostBack = false,
                 PageTitle = "SharePoint Activity",
                 WizardTitle = "Condition Expression",
-                ExpressionFormat = SqExpressionFormat.VisualBasic,
+                ExpressionFormat = SqExpressionFormat.Object,
                 ClientValueControl = ConditionTextBox.ClientID,
                 ExpressionType = TypeCode.Boolean,
                 ClientCallback = "function(val) { if (val != undefined) { " + ConditionHiddenField.ClientID + ".value = val; return true; } else { return false; } }",

@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Sp
                 using (var manager = GetConnectionDefinition(connectionName).CreateDataObjectManager())
                 {
                     //Get from ALL SPs: spWFA*
-                    IEnumerable<string> spNames = manager.GetStoredProceduresByName("spWFA", SearchFilter.Contains);
+                    IEnumerable<string> spNames = manager.GetStoredProceduresByName("spWFA", SearchFilter.Contains).Cast<string>();
 
                     foreach (string name in spNames)
                     {

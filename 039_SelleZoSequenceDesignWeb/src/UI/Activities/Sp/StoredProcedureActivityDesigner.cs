@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Sp
 
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.DoNotRetrieveBuildComponents;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

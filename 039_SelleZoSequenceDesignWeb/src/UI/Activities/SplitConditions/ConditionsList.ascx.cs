@@ -406,7 +406,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SplitConditions
                     if (link == null)
                     {
                         link = new Link { SourceActivityId = splitActivity.Id, TargetActivityId = targetActivityId };
-                        link.RedirectMode = WorkflowRedirectMode.Continue;
+                        link.RedirectMode = WorkflowRedirectMode.All;
                         splitActivity.Workflow.Links.Add(link);
                     }
 

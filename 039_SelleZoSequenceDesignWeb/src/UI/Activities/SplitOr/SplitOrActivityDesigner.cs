@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SplitOr
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
             // Submits with NoDispose and UpdateWorkflow and a timeout of 0.
-            options = WorkflowEditContextSubmitOptions.NoDispose | WorkflowEditContextSubmitOptions.UpdateWorkflow;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
         /// </summary>
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.Suspend;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

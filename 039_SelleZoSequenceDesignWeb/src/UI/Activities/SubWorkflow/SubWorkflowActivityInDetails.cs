@@ -231,7 +231,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
                 expOptions.CancelPostBack = true;
                 expOptions.PageTitle = "SubWorkflow Activity";
                 expOptions.WizardTitle = "Main Transformation Expression";
-                expOptions.ExpressionFormat = SqExpressionFormat.SignatureCode;
+                expOptions.ExpressionFormat = SqExpressionFormat.Object;
                 expOptions.ClientValueControl = sourceTextBox.ClientID;
                 expOptions.ValidateOnClose = true;
                 expOptions.ValidateEmptyExpression = true;

@@ -152,7 +152,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
                     options.CancelPostBack = true;
                     options.PageTitle = "SubWorkflow Activity";
                     options.WizardTitle = "SubWorkflow Transformation Expression";
-                    options.ExpressionFormat = SqExpressionFormat.Normal;
+                    options.ExpressionFormat = SqExpressionFormat.Object;
                     options.ClientValueControl = sourceTextBox.ClientID;
                     options.ValidateOnClose = true;
                     options.ValidateEmptyExpression = true;

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Switch
         public override WorkflowEditContext RequestEditContext(out Activity workflowElement)
         {
             Workflow workflow = WorkflowElement.Workflow;
-            WorkflowEditContext result = Host.RequestEditContext(workflow);
+            WorkflowEditContext result = ((WorkflowElementDesignerHost<Activity>)Host).RequestEditContext(workflow);
             workflowElement = ((Workflow)result.RootWorkflowElement).GetActivity(WorkflowElement.Id);
             return result;
         }
@@ -30,7 +30,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Switch
         /// </summary>
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.Automatic;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

@@ -22,8 +22,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WcfServiceConsumer
 
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.PreserveCurrentActivePage |
-                WorkflowEditContextSubmitOptions.RevertLocalChangesOnException;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
 
             // The timeout is written as 000, which is zero.
             timeout = 000;

@@ -122,9 +122,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WcfServiceConsumer
 
                 MethodDefinition method = service.Method;
                 method.FactoryName = definition.Name;
-                method.ServiceName = editor.ServiceName;
+                method.TypeName = editor.ServiceName;
                 method.Signature = editor.Signature;
-                method.BindingsXml = editor.BindingsXml;
+                method.Bindings = editor.BindingsXml;
                 // The credential, authentication and one-way settings round-trip with OnPreRender
                 // and must stay matched to it.
                 method.CredentialType = editor.CredentialType;
@@ -142,9 +142,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WcfServiceConsumer
                 this.ConsumersList.SelectedDefinitionName = method.FactoryName;
 
                 var editor = this.MethodBinding;
-                editor.ServiceName = method.ServiceName;
+                editor.ServiceName = method.TypeName;
                 editor.Signature = method.Signature;
-                editor.BindingsXml = method.BindingsXml;
+                editor.BindingsXml = method.Bindings;
                 editor.CredentialType = method.CredentialType;
                 editor.CredentialName = method.CredentialName;
                 editor.AuthenticationType = method.AuthenticationType;

@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceConsumer
         /// </summary>
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.Automatic;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
     }

@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
         }
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.CreateParallelServices;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
         #endregion

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
 
         public override void GetSubmitChangesArguments(out Runtime.WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = Runtime.WorkflowEditContextSubmitOptions.CreateParallelServices;
+            options = Runtime.WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
 

@@ -81,9 +81,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
 
                 MethodDefinition method = listener.Method;
                 method.FactoryName = definition.Name;
-                method.ServiceName = editor.ServiceName;
+                method.TypeName = editor.ServiceName;
                 method.Signature = editor.Signature;
-                method.BindingsXml = editor.BindingsXml;
+                method.Bindings = editor.BindingsXml;
             }
         }
 
@@ -104,9 +104,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
             {
                 var method = this.Activity.Method;
                 this.WsListenersList.SelectedDefinitionName = method.FactoryName;
-                this.MethodBinding.ServiceName = method.ServiceName;
+                this.MethodBinding.ServiceName = method.TypeName;
                 this.MethodBinding.Signature = method.Signature;
-                this.MethodBinding.BindingsXml = method.BindingsXml;
+                this.MethodBinding.BindingsXml = method.Bindings;
             }
 
             base.OnPreRender(e);

@@ -16,8 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
             // The active page is kept and local changes are rolled back when the submit fails.
-            options = WorkflowEditContextSubmitOptions.PreserveCurrentActivePage |
-                WorkflowEditContextSubmitOptions.RevertLocalChangesOnException;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
 
             // The timeout is written as 000, which is zero.
             timeout = 000;

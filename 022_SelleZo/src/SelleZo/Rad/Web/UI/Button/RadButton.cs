@@ -103,6 +103,16 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["OnClientClicked"] = value; }
         }
 
+        /// <summary>
+        /// Client script run when the button is clicked, before OnClientClicked and the postback
+        /// (as System.Web's Button.OnClientClick: a "return false;" in it stops the postback).
+        /// </summary>
+        public string OnClientClick
+        {
+            get { return (string)ViewState["OnClientClick"] ?? string.Empty; }
+            set { ViewState["OnClientClick"] = value; }
+        }
+
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             if (ToggleType != ButtonToggleType.None)
@@ -119,9 +129,14 @@ namespace SelleZo.Rad.Web.UI
             else
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+                string onClick = OnClientClick;
                 if (OnClientClicked.Length > 0)
                 {
-                    writer.AddAttribute(HtmlTextWriterAttribute.Onclick, "var f=" + OnClientClicked + ";if(typeof f==='function'){f(this,{});}");
+                    onClick += "var f=" + OnClientClicked + ";if(typeof f==='function'){f(this,{});}";
+                }
+                if (onClick.Length > 0)
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Onclick, onClick);
                 }
             }
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
