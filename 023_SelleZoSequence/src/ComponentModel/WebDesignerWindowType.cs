@@ -7,6 +7,8 @@ namespace SelleZo.Sequence.ComponentModel
 	{
 		Unspecified,
 		DesignerWindow,
-		WizardWindow
+		WizardWindow,
+		/// <summary>The view an item's designer shows to edit the item (a credential's editor).</summary>
+		View
 	}
 }

@@ -59,5 +59,60 @@ namespace SelleZo.Sequence.Security
         {
             Provider.AddActivityPermission(permission);
         }
+
+        public void UpdateWorkflowPermission(Permission permission)
+        {
+            Provider.UpdateWorkflowPermission(permission);
+        }
+
+        public void DeleteWorkflowPermission(Permission permission)
+        {
+            Provider.DeleteWorkflowPermission(permission);
+        }
+
+        public void DeleteWorkflowPermissions(Guid workflowId)
+        {
+            Provider.DeleteWorkflowPermissions(workflowId);
+        }
+
+        public void UpdateActivityPermission(Permission permission)
+        {
+            Provider.UpdateActivityPermission(permission);
+        }
+
+        public void DeleteActivityPermission(Permission permission)
+        {
+            Provider.DeleteActivityPermission(permission);
+        }
+
+        public void DeleteActivityPermissions(Guid activityId)
+        {
+            Provider.DeleteActivityPermissions(activityId);
+        }
+
+        public IList<TablePermission> GetTablePermissions(Guid tableId)
+        {
+            return Provider.GetTablePermissions(tableId);
+        }
+
+        public void AddTablePermission(TablePermission permission)
+        {
+            Provider.AddTablePermission(permission);
+        }
+
+        public void UpdateTablePermission(TablePermission permission)
+        {
+            Provider.UpdateTablePermission(permission);
+        }
+
+        public void DeleteTablePermission(TablePermission permission)
+        {
+            Provider.DeleteTablePermission(permission);
+        }
+
+        public IList<Permission> GetGroupPermissions(int groupId)
+        {
+            return Provider.GetGroupPermissions(groupId);
+        }
     }
 }

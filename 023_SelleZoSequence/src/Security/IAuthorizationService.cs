@@ -26,5 +26,29 @@ namespace SelleZo.Sequence.Security
         void AddWorkflowPermission(Permission permission);
 
         void AddActivityPermission(Permission permission);
+
+        // The designer's permission editors change and remove them, and edit the tables' permissions.
+        void UpdateWorkflowPermission(Permission permission);
+
+        void DeleteWorkflowPermission(Permission permission);
+
+        void DeleteWorkflowPermissions(Guid workflowId);
+
+        void UpdateActivityPermission(Permission permission);
+
+        void DeleteActivityPermission(Permission permission);
+
+        void DeleteActivityPermissions(Guid activityId);
+
+        IList<TablePermission> GetTablePermissions(Guid tableId);
+
+        void AddTablePermission(TablePermission permission);
+
+        void UpdateTablePermission(TablePermission permission);
+
+        void DeleteTablePermission(TablePermission permission);
+
+        // The organization editor lists a group's workflow permissions.
+        IList<Permission> GetGroupPermissions(int groupId);
     }
 }

@@ -14,6 +14,8 @@ namespace SelleZo.Sequence.Security
 
         Permission GetActivityPermission(Guid permissionId);
 
+        TablePermission GetTablePermission(Guid permissionId);
+
         void DeleteWorkflowPermission(Guid permissionId);
 
         void DeleteActivityPermission(Guid permissionId);

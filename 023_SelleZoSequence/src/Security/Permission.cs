@@ -43,6 +43,16 @@ namespace SelleZo.Sequence.Security
         {
         }
 
+        /// <summary>
+        /// A new entry that says whether it covers the entire workflow (the permission editors).
+        /// </summary>
+        public Permission(Guid workflowElementId, int? userId, int? orgId, ActivityPermissionAccess permissionAccess, Guid roleActivityId,
+            ProcessRole processRole, bool isEntireOrganization, CascadeType cascadeType, bool publicMode, bool entireWorkflow)
+            : this(workflowElementId, userId, orgId, permissionAccess, roleActivityId, processRole, isEntireOrganization, cascadeType, publicMode)
+        {
+            EntireWorkflow = entireWorkflow;
+        }
+
         public Permission(Guid id, Guid workflowElementId, int? userId, int? orgId, ActivityPermissionAccess permissionAccess, Guid roleActivityId,
             ProcessRole processRole, bool isEntireOrganization, CascadeType cascadeType, bool publicMode)
             : this(id, workflowElementId, userId, null, orgId, null, null, permissionAccess, roleActivityId, processRole, isEntireOrganization, cascadeType, publicMode)

@@ -11,6 +11,12 @@ namespace SelleZo.Sequence.Security
         Creator,
         Requestor,
         Recipient,
-        NA
+        NA,
+        // The permission editors' names: the creator of the instance, and the recipient who
+        // holds the activity.
+        Designer = Creator,
+        General = Recipient,
+        Owner = Recipient,
+        CurrentAssignee = Recipient,
     }
 }

@@ -5,5 +5,19 @@ namespace SelleZo.Sequence.Security
         None = 0,
         Read = 1,
         Write = 2,
+        // The designer's names for the same levels.
+        NoAccess = None,
+        View = Read,
+        Update = Write,
+        Modify = Write,
+        Edit = Write,
+        UpdateAccess = Write,
+        AdvancedAccess = Write,
+        All = Write,
+        FullControl = Write,
+        Select = Read,
+        Execute = Write,
+        Manage = Write,
+        Administration = Write,
     }
 }

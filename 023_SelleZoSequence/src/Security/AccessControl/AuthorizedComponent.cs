@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.Security.AccessControl
         {
             Id = id;
             QualifiedName = qualifiedName;
-            Actions = actions;
+            Actions = new AuthorizedActionCollection(actions);
             Policies = policies;
         }
 
@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         public string QualifiedName { get; private set; }
 
-        public IList<AuthorizedAction> Actions { get; private set; }
+        public AuthorizedActionCollection Actions { get; private set; }
 
         internal IList<DefaultResourceAuthorizationPolicy> Policies { get; private set; }
 

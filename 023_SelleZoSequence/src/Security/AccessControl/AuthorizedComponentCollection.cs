@@ -12,5 +12,19 @@ namespace SelleZo.Sequence.Security.AccessControl
         {
             return item.Id;
         }
+
+        /// <summary>The component of the given qualified name (the designer's role pages name it so).</summary>
+        public AuthorizedComponent this[string qualifiedName]
+        {
+            get
+            {
+                foreach (var component in this)
+                {
+                    if (component.QualifiedName == qualifiedName)
+                        return component;
+                }
+                throw new System.Collections.Generic.KeyNotFoundException(string.Format("There is no component '{0}'.", qualifiedName));
+            }
+        }
     }
 }

@@ -1,19 +1,22 @@
+using System;
+
 namespace SelleZo.Sequence.Security.AccessControl
 {
     /// <summary>
     /// The role assignments of one resource of a module. With <c>virtualRoles</c> the bindings name
     /// the module's virtual roles, otherwise its stored roles.
     /// </summary>
-    public sealed class ResourceSecurity
+    public sealed class ResourceSecurity : IDisposable
     {
         private readonly IResourceSecurityStore store;
+        private readonly RoleCollection roles;
 
         public ResourceSecurity(AccessControlModule module, ResourceId resourceId, IResourceSecurityStoreProvider storeProvider, bool virtualRoles)
         {
             Module = module;
             ResourceId = resourceId;
             store = storeProvider.GetStore(module.Id, resourceId);
-            var roles = virtualRoles ? module.VirtualRoles : module.GetRoleManager().RoleCollection;
+            roles = virtualRoles ? module.VirtualRoles : module.GetRoleManager().RoleCollection;
             RoleBindings = new RoleBindingSet(roles, store);
         }
 
@@ -23,15 +26,26 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         public RoleBindingSet RoleBindings { get; private set; }
 
-        /// <summary>The resource's stored role assignments, of every role.</summary>
-        public System.Collections.Generic.IEnumerable<RoleAssignment> RoleAssignments
+        /// <summary>The roles the resource's bindings can name.</summary>
+        public System.Collections.Generic.IEnumerable<Role> Roles
         {
-            get { return System.Linq.Enumerable.Select(store.GetRoleAssignments(), e => new RoleAssignment(e)); }
+            get { return roles; }
+        }
+
+        /// <summary>The resource's stored role assignments, of every role.</summary>
+        public RoleAssignmentCollection RoleAssignments
+        {
+            get { return new RoleAssignmentCollection(store, roles); }
         }
 
         public void AcceptChanges()
         {
             store.AcceptChanges();
+        }
+
+        public void Dispose()
+        {
+            store.Dispose();
         }
     }
 }

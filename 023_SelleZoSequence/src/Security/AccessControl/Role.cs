@@ -15,6 +15,12 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         internal RoleEntry Entry { get; private set; }
 
+        /// <summary>Added to an editable role manager and not stored yet.</summary>
+        internal bool IsNew { get; set; }
+
+        /// <summary>Renamed or described anew since it was read or stored.</summary>
+        internal bool Changed { get; set; }
+
         public int InternalId
         {
             get { return Entry.InternalId; }
@@ -28,11 +34,21 @@ namespace SelleZo.Sequence.Security.AccessControl
         public string Name
         {
             get { return Entry.Name; }
+            set
+            {
+                Entry.Name = value;
+                Changed = true;
+            }
         }
 
         public string Description
         {
             get { return Entry.Description; }
+            set
+            {
+                Entry.Description = value;
+                Changed = true;
+            }
         }
 
         public bool IsSystem

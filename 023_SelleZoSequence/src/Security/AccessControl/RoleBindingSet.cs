@@ -27,6 +27,18 @@ namespace SelleZo.Sequence.Security.AccessControl
             }
         }
 
+        /// <summary>The binding of the role of the given internal id.</summary>
+        public RoleBinding this[int roleInternalId]
+        {
+            get
+            {
+                var role = roles[roleInternalId];
+                if (role == null)
+                    throw new KeyNotFoundException(string.Format("There is no role {0}.", roleInternalId));
+                return new RoleBinding(role, store);
+            }
+        }
+
         /// <summary>
         /// Removes every role binding of the resource from its store at once, as when the resource
         /// itself is deleted.

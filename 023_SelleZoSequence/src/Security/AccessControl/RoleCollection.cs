@@ -13,6 +13,7 @@ namespace SelleZo.Sequence.Security.AccessControl
     {
         private readonly AccessControlModule module;
         private readonly List<Role> roles = new List<Role>();
+        private readonly List<Role> deleted = new List<Role>();
 
         internal RoleCollection(AccessControlModule module)
         {
@@ -40,6 +41,35 @@ namespace SelleZo.Sequence.Security.AccessControl
             var role = new Role(module, entry);
             roles.Add(role);
             return role;
+        }
+
+        /// <summary>
+        /// A new stored role; the role manager stores it on AcceptChanges.
+        /// </summary>
+        public Role Add(string name, string description)
+        {
+            var entry = new RoleEntry { Id = Guid.NewGuid(), Name = name, Description = description };
+            var role = new Role(module, entry) { IsNew = true };
+            roles.Add(role);
+            return role;
+        }
+
+        /// <summary>
+        /// Removes the role of the given name; a stored one is deleted from the store on AcceptChanges.
+        /// </summary>
+        public void Delete(string name)
+        {
+            var role = this[name];
+            if (role == null)
+                throw new KeyNotFoundException(string.Format("There is no role '{0}'.", name));
+            roles.Remove(role);
+            if (!role.IsNew)
+                deleted.Add(role);
+        }
+
+        internal IList<Role> Deleted
+        {
+            get { return deleted; }
         }
 
         internal Role Add(RoleEntry entry)

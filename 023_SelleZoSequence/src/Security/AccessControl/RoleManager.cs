@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using SelleZo.Sequence.Providers;
 
@@ -5,13 +6,17 @@ namespace SelleZo.Sequence.Security.AccessControl
 {
     /// <summary>
     /// The stored roles of a module with their rules, read from the access control data provider.
+    /// An editable manager stores added, changed and deleted roles and changed rules on
+    /// <see cref="AcceptChanges"/>.
     /// </summary>
-    public sealed class RoleManager
+    public sealed class RoleManager : IDisposable
     {
+        private readonly AccessControlModule module;
         private readonly RoleCollection roles;
 
         internal RoleManager(AccessControlModule module, bool editable)
         {
+            this.module = module;
             Editable = editable;
             roles = new RoleCollection(module);
             IAccessControlDataProvider provider = module.Context.DataProvider;
@@ -33,7 +38,7 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         public bool Editable { get; private set; }
 
-        public IEnumerable<Role> Roles
+        public RoleCollection Roles
         {
             get { return roles; }
         }
@@ -41,6 +46,55 @@ namespace SelleZo.Sequence.Security.AccessControl
         internal RoleCollection RoleCollection
         {
             get { return roles; }
+        }
+
+        public AuthorizedComponentCollection Components
+        {
+            get { return module.Components; }
+        }
+
+        /// <summary>
+        /// Stores the changes: deleted roles are removed, new roles added (they get their internal
+        /// id), renamed roles updated, and the rules whose actions were set written.
+        /// </summary>
+        public void AcceptChanges()
+        {
+            if (!Editable)
+                throw new InvalidOperationException("The role manager was not opened for editing.");
+
+            IAccessControlDataProvider provider = module.Context.DataProvider;
+            foreach (Role role in roles.Deleted)
+            {
+                provider.DeleteRole(role.InternalId);
+            }
+            roles.Deleted.Clear();
+
+            foreach (Role role in roles)
+            {
+                if (role.IsNew)
+                {
+                    role.Entry.InternalId = provider.AddRole(module.Id, role.Id, role.Name, role.Description);
+                    role.IsNew = false;
+                }
+                else if (role.Changed)
+                {
+                    provider.UpdateRole(role.Entry);
+                }
+                role.Changed = false;
+
+                foreach (AuthorizedComponentRule rule in role.RuleSet.Rules)
+                {
+                    if (!rule.Changed)
+                        continue;
+                    rule.Entry.RoleInternalId = role.InternalId;
+                    provider.UpdateRule(rule.Entry);
+                    rule.Changed = false;
+                }
+            }
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

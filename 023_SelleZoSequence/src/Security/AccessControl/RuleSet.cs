@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Security.AccessControl
     {
         private readonly Role role;
         private readonly AccessControlModule module;
-        private readonly Dictionary<Guid, Rule> rules = new Dictionary<Guid, Rule>();
+        private readonly Dictionary<Guid, AuthorizedComponentRule> rules = new Dictionary<Guid, AuthorizedComponentRule>();
 
         internal RuleSet(Role role, AccessControlModule module)
         {
@@ -18,24 +18,35 @@ namespace SelleZo.Sequence.Security.AccessControl
             this.module = module;
         }
 
-        public Rule this[Guid componentId]
+        public AuthorizedComponentRule this[Guid componentId]
         {
             get
             {
-                Rule rule;
+                AuthorizedComponentRule rule;
                 if (!rules.TryGetValue(componentId, out rule))
                 {
                     var entry = new RuleEntry { RoleInternalId = role.InternalId, ComponentId = componentId };
-                    rule = new Rule(module.Components[componentId], entry);
+                    rule = new AuthorizedComponentRule(module.Components[componentId], entry);
                     rules.Add(componentId, rule);
                 }
                 return rule;
             }
         }
 
+        /// <summary>The rule on the component of the given qualified name.</summary>
+        public AuthorizedComponentRule this[string componentName]
+        {
+            get { return this[module.Components[componentName].Id]; }
+        }
+
+        internal IEnumerable<AuthorizedComponentRule> Rules
+        {
+            get { return rules.Values; }
+        }
+
         internal void Add(RuleEntry entry)
         {
-            rules[entry.ComponentId] = new Rule(module.Components[entry.ComponentId], entry);
+            rules[entry.ComponentId] = new AuthorizedComponentRule(module.Components[entry.ComponentId], entry);
         }
     }
 }

@@ -12,6 +12,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn;
+    using PermissionProcessRole = SelleZo.Sequence.Security.ProcessRole;
     using System.Collections.Generic;
 
     /// <summary>
@@ -334,7 +335,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                         // group id, and a group id wins over a process role. Only a non-empty role
                         // activity id that resolves to a named activity gets a name. Any other
                         // case leaves Name null.
-                        if (this.permission.UserId.Value > 0)
+                        if (this.permission.UserId > 0)
                         {
                             this.name = this.permission.UserDisplayName;
                         }
@@ -342,11 +343,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                         {
                             this.name = this.permission.OrgName;
                         }
-                        else if (this.permission.RoleActivityId.HasValue)
+                        else if (this.permission.RoleActivityId != null)
                         {
-                            if (this.Permission.RoleActivityId.Value != Guid.Empty)
+                            if (this.Permission.RoleActivityId != Guid.Empty)
                             {
-                                var activity = this.workflow.GetActivity(this.permission.RoleActivityId.Value);
+                                var activity = this.workflow.GetActivity(this.permission.RoleActivityId);
                                 if (activity != null && activity.Name.Length > 0)
                                 {
                                     // Only the Designer and General roles produce a name. Any
@@ -448,11 +449,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             {
                 // This uses the same precedence as Name. An entry with neither a positive user id
                 // nor a positive group id counts as a process role.
-                if (this.permission.UserId.Value > 0)
+                if (this.permission.UserId > 0)
                 {
                     return "User";
                 }
-                else if (this.permission.OrgId.Value > 0)
+                else if (this.permission.OrgId > 0)
                 {
                     return "Group";
                 }

@@ -443,7 +443,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			}
 		}
 
-		internal RoleAssignmentData(long id, int roleInternalId, RoleAssignmentEntryType type, int? groupId, string groupName, string groupPath, int? roleInGroupId, string roleInGroupName, int? employeeId, string employeeName, string employeeEmail)
+		internal RoleAssignmentData(long id, int roleInternalId, RoleAssignmentEntryType type, int? groupId = null, string groupName = null, string groupPath = null, int? roleInGroupId = null, string roleInGroupName = null, int? assignedUserId = null, string employeeName = null, string employeeEmail = null)
 		{
 			this.id = id;
 			this.roleInternalId = roleInternalId;
@@ -464,12 +464,23 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			}
 			else if (type == RoleAssignmentEntryType.User)
 			{
-				this.employeeId = employeeId;
+				this.employeeId = assignedUserId;
 				this.employeeName = employeeName;
 				this.employeeEmail = employeeEmail;
 			}
 			// The state is set last so the assignments above count as initial data, and the new
 			// object starts Detached rather than Modified.
+			this.state = RoleAssignmentDataState.Detached;
+		}
+
+		/// <summary>
+		/// A new, empty row of a role (the expression grids' insert), detached until added.
+		/// </summary>
+		internal RoleAssignmentData(long id, int roleInternalId, bool includeChildren)
+		{
+			this.id = id;
+			this.roleInternalId = roleInternalId;
+			this.includeChildren = includeChildren;
 			this.state = RoleAssignmentDataState.Detached;
 		}
 

@@ -18,5 +18,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			this.Scrollable = false;
 			this.ShowStatusBar = false;
 		}
+
+		/// <summary>
+		/// The role assignments page of one role of a module on a resource.
+		/// </summary>
+		public RoleAssignmentsOptions(Control owner, System.Guid moduleId, System.Guid resourceId, int roleInternalId)
+			: this(owner, string.Format("~/Web/UI/Security/RoleAssignmentsContainer.aspx?moduleId={0}&resourceId={1}&roleId={2}", moduleId, resourceId, roleInternalId))
+		{
+		}
 	}
 }

@@ -93,8 +93,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
         protected override void OnPreRender(EventArgs e)
         {
-            RegisterControlOnClient(RunAsListDropDownList);
-            RegisterControlOnClient(NewRunAsHiddenField);
+            this.RegisterControlOnClient(RunAsListDropDownList);
+            this.RegisterControlOnClient(NewRunAsHiddenField);
             Page.ClientScript.RegisterShowModalDialogScriptBlock(this);
 
             typeListView.DataSource = CredentialDesigner.Descriptors;

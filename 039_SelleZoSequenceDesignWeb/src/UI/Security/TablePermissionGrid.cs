@@ -499,7 +499,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                     // Takes UserId.Value as present. A UserId above zero gives the user's display
                     // name, otherwise an OrgId above zero gives the group name. With neither, name
                     // stays null and is looked up again on every get.
-                    if (permission.UserId.Value > 0)
+                    if (permission.UserId > 0)
                     {
                         this.name = permission.UserDisplayName;
                     }
@@ -553,7 +553,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         {
             // Any permission whose UserId is not above zero counts as "Group", including one with
             // no OrgId. This must agree with Name, which picks the user name under the same test.
-            if (permission.UserId.Value > 0)
+            if (permission.UserId > 0)
             {
                 return "User";
             }

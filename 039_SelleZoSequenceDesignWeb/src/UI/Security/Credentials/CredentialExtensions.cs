@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Credentials
         /// <summary>
         /// Builds a designer only to read its width; returns 0 px when no designer is found.
         /// </summary>
-        public static Unit GetDesignerWidth(Type type, IServiceProvider serviceProvider)
+        public static Unit GetDesignerWidth(this Type type, IServiceProvider serviceProvider)
         {
             IWebDesigner designerInstance = null;
             Type designerType = null;

@@ -19,11 +19,18 @@ namespace SelleZo.Rad.Web.UI.ButtonBase
         {
         }
 
+        /// <summary>Checked, unchecked, or neither (null) for a box that has no state yet.</summary>
         [DefaultValue(false)]
-        public virtual bool Checked
+        public virtual bool? Checked
         {
-            get { return GetViewStateValue("Checked", false); }
+            get { return GetViewStateValue<bool?>("Checked", false); }
             set { ViewState["Checked"] = value; }
+        }
+
+        bool ICheckBoxControl.Checked
+        {
+            get { return Checked == true; }
+            set { Checked = value; }
         }
 
         [DefaultValue("")]
@@ -78,7 +85,7 @@ namespace SelleZo.Rad.Web.UI.ButtonBase
             writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, inputId);
-            if (Checked)
+            if (Checked == true)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
             }
@@ -108,7 +115,7 @@ namespace SelleZo.Rad.Web.UI.ButtonBase
                 return false;
             }
             bool posted = postCollection[postDataKey] != null;
-            if (posted == Checked)
+            if (posted == (Checked == true))
             {
                 return false;
             }

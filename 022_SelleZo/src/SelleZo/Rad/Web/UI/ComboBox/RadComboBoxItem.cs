@@ -9,6 +9,7 @@ namespace SelleZo.Rad.Web.UI
     public class RadComboBoxItem : ControlItem
     {
         private bool selected;
+        private readonly System.Web.UI.AttributeCollection attributes = new System.Web.UI.AttributeCollection(new System.Web.UI.StateBag(true));
 
         public RadComboBoxItem()
         {
@@ -35,9 +36,19 @@ namespace SelleZo.Rad.Web.UI
             get { return ComboBoxOwner; }
         }
 
+        /// <summary>Custom attributes of the item, for its template and the page's code.</summary>
+        [System.ComponentModel.Browsable(false)]
+        public System.Web.UI.AttributeCollection Attributes
+        {
+            get { return attributes; }
+        }
+
         /// <summary>The record the item was bound to; set during data binding only.</summary>
         [System.ComponentModel.Browsable(false)]
         public object DataItem { get; set; }
+
+        /// <summary>Whether the item's check box is checked (combo boxes that show check boxes).</summary>
+        public bool Checked { get; set; }
 
         public virtual bool Selected
         {
@@ -74,6 +85,19 @@ namespace SelleZo.Rad.Web.UI
                 }
             }
             return null;
+        }
+
+        /// <summary>The index of the first item with the value (case-sensitive), or -1.</summary>
+        public int FindItemIndexByValue(string value)
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                if (this[i].Value == value)
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
 
         /// <summary>The first item with the text (case-sensitive), or null.</summary>

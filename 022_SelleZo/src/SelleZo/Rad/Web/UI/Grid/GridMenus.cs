@@ -106,6 +106,39 @@ namespace SelleZo.Rad.Web.UI
         public bool ClickToOpen { get; set; }
         public bool EnableAutoScroll { get; set; }
 
+        /// <summary>The records DataBind makes the menu's items of.</summary>
+        public object DataSource { get; set; }
+
+        /// <summary>The record field an item's text is read from; empty: the record's text.</summary>
+        public string DataTextField { get; set; }
+
+        /// <summary>The record field an item's value is read from; empty: the item's text.</summary>
+        public string DataValueField { get; set; }
+
+        /// <summary>Adds one item per record of the data source.</summary>
+        protected override void OnDataBinding(EventArgs e)
+        {
+            base.OnDataBinding(e);
+            var records = DataSource as System.Collections.IEnumerable;
+            if (records == null)
+            {
+                return;
+            }
+            foreach (object record in records)
+            {
+                string text = string.IsNullOrEmpty(DataTextField) ? Convert.ToString(record) : Convert.ToString(DataBinder.Eval(record, DataTextField));
+                string value = string.IsNullOrEmpty(DataValueField) ? text : Convert.ToString(DataBinder.Eval(record, DataValueField));
+                items.Add(new RadMenuItem(text) { Value = value });
+            }
+        }
+
+        /// <summary>Name of the client function called before an item's click is handled.</summary>
+        public virtual string OnClientItemClicking
+        {
+            get { return GetViewStateValue("OnClientItemClicking", string.Empty); }
+            set { ViewState["OnClientItemClicking"] = value; }
+        }
+
         public event RadMenuEventHandler ItemClick;
 
         protected virtual void OnItemClick(RadMenuEventArgs e)
@@ -124,6 +157,8 @@ namespace SelleZo.Rad.Web.UI
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             CssClass = SkinnedControlHelper.FormatCssClass("RadMenu RadMenu_Context", CssClass);
+            if (!string.IsNullOrEmpty(OnClientItemClicking))
+                writer.AddAttribute("data-onclientitemclicking", OnClientItemClicking);
             base.AddAttributesToRender(writer);
         }
     }

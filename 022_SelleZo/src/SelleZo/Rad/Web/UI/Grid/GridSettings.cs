@@ -99,6 +99,14 @@ namespace SelleZo.Rad.Web.UI
             get { return scrolling; }
         }
 
+        private readonly GridClientEvents clientEvents = new GridClientEvents();
+
+        /// <summary>The client functions the grid's script calls on its events.</summary>
+        public GridClientEvents ClientEvents
+        {
+            get { return clientEvents; }
+        }
+
         /// <summary>True when the table view or one of its detail tables filters by column.</summary>
         public bool IsFilteringEnabled(GridTableView tableView)
         {
@@ -127,6 +135,15 @@ namespace SelleZo.Rad.Web.UI
         public bool AllowScroll { get; set; }
         public string ScrollTop { get; set; }
         public string ScrollLeft { get; set; }
+        /// <summary>Height of the scrolled data area.</summary>
+        public System.Web.UI.WebControls.Unit ScrollHeight { get; set; }
+    }
+
+    /// <summary>Names of the client functions called on the grid's client events.</summary>
+    public class GridClientEvents
+    {
+        /// <summary>Called once the grid's client object is created.</summary>
+        public string OnGridCreated { get; set; }
     }
 
     /// <summary>Client-side virtual scrolling: rows are fetched as the user scrolls.</summary>

@@ -137,6 +137,23 @@ namespace SelleZo.Rad.Web.UI
 
         public bool Selected { get; set; }
 
+        internal RadListBoxItemCollection Owner { get; set; }
+
+        /// <summary>The item's position in the list that holds it; -1 when none holds it.</summary>
+        public int Index
+        {
+            get { return Owner != null ? Owner.IndexOf(this) : -1; }
+        }
+
+        /// <summary>Takes the item out of the list that holds it.</summary>
+        public void Remove()
+        {
+            if (Owner != null)
+            {
+                Owner.Remove(this);
+            }
+        }
+
         /// <summary>Custom attributes of the item; a missing one reads null.</summary>
         public RadTreeNode.NodeAttributes Attributes
         {
@@ -160,6 +177,43 @@ namespace SelleZo.Rad.Web.UI
     }
 
     public class RadListBoxItemCollection : Collection<RadListBoxItem>
+    {
+        protected override void InsertItem(int index, RadListBoxItem item)
+        {
+            base.InsertItem(index, item);
+            item.Owner = this;
+        }
+
+        protected override void SetItem(int index, RadListBoxItem item)
+        {
+            Release(this[index]);
+            base.SetItem(index, item);
+            item.Owner = this;
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            Release(this[index]);
+            base.RemoveItem(index);
+        }
+
+        // An item moved to another list already belongs to that one.
+        private void Release(RadListBoxItem item)
+        {
+            if (item.Owner == this)
+                item.Owner = null;
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (RadListBoxItem item in this)
+                Release(item);
+            base.ClearItems();
+        }
+    }
+
+    /// <summary>The container the list's HeaderTemplate is instantiated in, shown above the items.</summary>
+    public class RadListBoxHeader : Control, INamingContainer
     {
     }
 
@@ -208,8 +262,39 @@ namespace SelleZo.Rad.Web.UI
 
         public string TransferToID { get; set; }
 
+        /// <summary>The hint the list shows while it holds no items.</summary>
+        public string EmptyMessage { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadListBoxHeader))]
+        public ITemplate HeaderTemplate { get; set; }
+
+        private RadListBoxHeader header;
+
+        /// <summary>The controls of the HeaderTemplate (FindControl finds them by their IDs).</summary>
+        public RadListBoxHeader Header
+        {
+            get
+            {
+                EnsureChildControls();
+                return header;
+            }
+        }
+
+        protected override void CreateChildControls()
+        {
+            Controls.Clear();
+            header = new RadListBoxHeader { ID = "Header" };
+            if (HeaderTemplate != null)
+                HeaderTemplate.InstantiateIn(header);
+            Controls.Add(header);
+        }
+
         /// <summary>Name of the client function called when the list has loaded.</summary>
         public string OnClientLoad { get; set; }
+
+        /// <summary>Name of the client function called before a double-clicked item is handled.</summary>
+        public string OnClientItemDoubleClicking { get; set; }
 
         public event EventHandler DataBound;
 
@@ -325,10 +410,26 @@ namespace SelleZo.Rad.Web.UI
                 writer.AddAttribute("data-transfer-to", TransferToID);
             if (!string.IsNullOrEmpty(OnClientLoad))
                 writer.AddAttribute("data-onclientload", OnClientLoad);
+            if (!string.IsNullOrEmpty(OnClientItemDoubleClicking))
+                writer.AddAttribute("data-onclientitemdoubleclicking", OnClientItemDoubleClicking);
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            if (HeaderTemplate != null)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rlbHeader");
+                writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                Header.RenderControl(writer);
+                writer.RenderEndTag();
+            }
+            if (items.Count == 0 && !string.IsNullOrEmpty(EmptyMessage))
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rlbEmptyMessage");
+                writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                writer.WriteEncodedText(EmptyMessage);
+                writer.RenderEndTag();
+            }
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "rlbList");
             writer.RenderBeginTag(HtmlTextWriterTag.Ul);
             foreach (RadListBoxItem item in items)
