@@ -35,6 +35,13 @@ namespace SelleZo.Sequence.Dynamic
 
 		public ParameterDirection Direction => direction;
 
+		/// <summary>
+		/// The method's signature (<see cref="MethodInfo.ToString"/>), as the reflector finds methods by.
+		/// </summary>
+		public string Signature => methodInfo.ToString();
+
+		public string Name => methodInfo.Name;
+
 		public ParameterBinding[] Parameters => parameters.ToArray();
 
 		public IEnumerable<ParameterInfo> InParametersInfo => methodInfo.GetParameters().Where(p => !p.IsOut);

@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.Utility
         /// <summary>
         /// Strings and value types are primitive here: they are values, not objects to walk.
         /// </summary>
-        internal static bool IsPrimitiveType(Type type)
+        internal static bool IsPrimitiveType(this Type type)
         {
             type = GetNonNullableType(type);
             return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)

@@ -124,9 +124,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
 
 					// Only Token keeps a credential name, and NoCredentials also clears the
 					// authentication type.
-					if (value != CredentialType.Token)
+					if (value != CredentialType.Store)
 						CredentialName = null;
-					if (value == CredentialType.NoCredentials)
+					if (value == CredentialType.None)
 						AuthenticationType = null;
 				}
 			}
@@ -143,7 +143,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
 					// Setting a non-empty name switches the type to Token, which in turn keeps the
 					// name. An empty or null name leaves the type as it is.
 					if (!string.IsNullOrEmpty(value))
-						CredentialType = CredentialType.Token;
+						CredentialType = CredentialType.Store;
 				}
 			}
 		}
@@ -232,7 +232,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
 			// NoCredentials then clears AuthenticationType as well.
 			AuthenticationType = string.Empty;
 			CredentialName = string.Empty;
-			CredentialType = CredentialType.NoCredentials;
+			CredentialType = CredentialType.None;
 			factory = null;
 
 			BindingEditor.Invalidate();

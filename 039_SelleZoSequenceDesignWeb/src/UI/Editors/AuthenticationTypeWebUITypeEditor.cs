@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                     if (Instance is IDynamicMethodActivity dma)
                     {
                         if ((dma.Method != null) &&
-                            (dma.Method.CredentialType != SelleZo.Sequence.Security.CredentialType.Anonymous))
+                            (dma.Method.CredentialType != SelleZo.Sequence.Security.CredentialType.None))
                             dropDown.Enabled = false;
                     }
                     else
@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                         // MethodBindingTypeDescriptor, and the cast throws for other types.
                         var bindingEditor = ((MethodBindingTypeDescriptor)Instance).Editor as IMethodBindingEditor;
                         if ((bindingEditor != null) &&
-                            (bindingEditor.CredentialType != SelleZo.Sequence.Security.CredentialType.Anonymous))
+                            (bindingEditor.CredentialType != SelleZo.Sequence.Security.CredentialType.None))
                             dropDown.Enabled = false;
                     }
                 }

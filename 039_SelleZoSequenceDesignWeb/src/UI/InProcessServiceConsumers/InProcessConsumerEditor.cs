@@ -42,11 +42,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<InProcessServiceConsumerDefinition>();
+                return ViewState.Get<InProcessServiceConsumerDefinition>("Definition");
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("Definition", value);
             }
         }
 
@@ -54,11 +54,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<bool>();
+                return ViewState.Get<bool>("IsNew");
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("IsNew", value);
             }
         }
 
@@ -66,11 +66,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<string>();
+                return ViewState.Get<string>("SelectedDefinitionName");
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("SelectedDefinitionName", value);
             }
         }
 
@@ -81,11 +81,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<Unit>(Unit.Pixel(300));
+                return ViewState.Get<Unit>("Height", Unit.Pixel(300));
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("Height", value);
             }
         }
 
@@ -97,11 +97,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<bool>();
+                return ViewState.Get<bool>("Initialized");
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("Initialized", value);
             }
         }
 
@@ -203,7 +203,7 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
             }
 
             // Set on every request because this message is not kept in ViewState.
-            SpecialCharactersErrorMessage = Tables.Resources.RsAlerts.NameSpecialCharacter2;
+            SpecialCharactersErrorMessage = RsAlerts.NameSpecialCharacter2;
 
             base.OnPreRender(e);
         }

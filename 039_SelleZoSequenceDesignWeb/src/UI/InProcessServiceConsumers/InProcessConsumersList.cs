@@ -54,11 +54,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<string>();
+                return ViewState.Get<string>("SelectedDefinitionName");
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("SelectedDefinitionName", value);
             }
         }
 
@@ -87,11 +87,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
             get
             {
                 // Defaults to 350 pixels when nothing has been stored.
-                return ViewState.Get<Unit>(Unit.Pixel(350));
+                return ViewState.Get<Unit>("Height", Unit.Pixel(350));
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("Height", value);
             }
         }
 
@@ -102,11 +102,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
         {
             get
             {
-                return ViewState.Get<bool>();
+                return ViewState.Get<bool>("Initialized");
             }
             set
             {
-                ViewState.Set(value);
+                ViewState.Set("Initialized", value);
             }
         }
 
@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
             this.RegisterControlOnClient(inProcessConsumersDropDownList);
             this.RegisterControlOnClient(NewInProcessConsumerHiddenField);
             ScriptManager.RegisterStartupScript(Page, typeof(Control), "AllowDblClick", "OnInProcessConsumersDropDownListInit();", true);
-            this.RegisterShowModalDialogScriptBlock();
+            Page.ClientScript.RegisterShowModalDialogScriptBlock(this);
             if (!Initialized)
             {
                 inProcessConsumersDropDownList.Height = Height;

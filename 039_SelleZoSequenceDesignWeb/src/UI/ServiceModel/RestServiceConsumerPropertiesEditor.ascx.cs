@@ -26,6 +26,8 @@ using UI = SelleZo.Sequence.Design.Web.UI;
 
 namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 {
+    using Service = System.Web.Services.Description.Service; // not the designer's Web.UI.Service namespace
+
     public class RestServiceConsumerPropertiesEditor : SequenceUserControl
     {
         private IRestServiceConsumerDefinitionState provider;
@@ -453,7 +455,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
                 // still rebinds the list, so the row shows the stored schema again.
                 if (String.IsNullOrEmpty(currentHidden.Value))
                 {
-                    GetService<UI.IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
+                    GetService<IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
                     return;
                 }
 
@@ -477,7 +479,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
                 // "b" already exists is refused.
                 if (ServiceDescription.Types.Schemas.Any(s=> s.TargetNamespace != currentSchemaNamespace && s.TargetNamespace == newSchema.TargetNamespace))
                 {
-                    GetService<UI.IUIService>().ShowMessage(String.Format(CultureInfo.InvariantCulture, DesignRs.ExRestConsumerSchemaExists, newSchema.TargetNamespace));
+                    GetService<IUIService>().ShowMessage(String.Format(CultureInfo.InvariantCulture, DesignRs.ExRestConsumerSchemaExists, newSchema.TargetNamespace));
                     return;
                 }
 
@@ -506,11 +508,11 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
             }
             catch (XmlSchemaException ex)
             {
-                GetService<UI.IUIService>().ShowMessage(ex.Message);
+                GetService<IUIService>().ShowMessage(ex.Message);
             }
             catch (Exception)
             {
-                GetService<UI.IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
+                GetService<IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
             }
             finally
             {
@@ -557,11 +559,11 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
                 }
                 catch (XmlSchemaException ex)
                 {
-                    GetService<UI.IUIService>().ShowMessage(ex.Message);
+                    GetService<IUIService>().ShowMessage(ex.Message);
                 }
                 catch (Exception)
                 {
-                    GetService<UI.IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
+                    GetService<IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
                 }
                 finally
                 {
@@ -597,11 +599,11 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
             catch (XmlSchemaException ex)
             {
                 string message = String.Format(CultureInfo.InvariantCulture, DesignRs.ExRestConsumerSchemaDeletionXmlError, ex.Message);
-                GetService<UI.IUIService>().ShowMessage(message);
+                GetService<IUIService>().ShowMessage(message);
             }
             catch (Exception)
             {
-                GetService<UI.IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
+                GetService<IUIService>().ShowMessage(DesignRs.ExRestConsumerSchemaInvalid);
             }
             finally
             {
