@@ -62,6 +62,16 @@ namespace SelleZo.Sequence
             set { Set("Size", value); }
         }
 
+        /// <summary>
+        /// The expression the variable takes its value from, as the designer's variable editors
+        /// set it; null when none is set.
+        /// </summary>
+        public SelleZo.Sequence.Expressions.SqExpression SourceValue
+        {
+            get { return Get<SelleZo.Sequence.Expressions.SqExpression>("SourceValue"); }
+            set { Set("SourceValue", value); }
+        }
+
         public override string ToString()
         {
             return Name ?? base.ToString();

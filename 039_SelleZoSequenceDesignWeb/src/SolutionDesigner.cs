@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Design.Web
         /// </summary>
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.Configuration)
+            if (viewType == WebDesignerWindowType.DesignerWindow)
             {
                 return this.Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/Solutions/SolutionConfiguration.ascx");
             }

@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Design.Web
         {
             // By default the object model is refreshed when submitting changes fails. The zero
             // timeout is passed on unchanged, and its meaning is left to the submit call.
-            options = WorkflowEditContextSubmitOptions.RefreshObjectModelOnSubmitChangeFailed;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
 

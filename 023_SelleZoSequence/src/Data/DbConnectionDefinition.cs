@@ -27,7 +27,7 @@ using SelleZo.Sequence.Security;
 namespace SelleZo.Sequence.Data
 {
 	[Serializable]
-	public sealed class DbConnectionDefinition : IDbConnectionDefinition
+	public sealed class DbConnectionDefinition : IDbConnectionDefinition, ISystemDefinitionObject
 	{
 		#region Static members
 		/// <summary>

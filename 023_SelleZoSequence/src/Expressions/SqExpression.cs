@@ -102,6 +102,14 @@ namespace SelleZo.Sequence.Expressions
 		}
 
 		/// <summary>
+		/// Parses the expression with its body converted to TResult.
+		/// </summary>
+		public LambdaExpression Parse<TResult>(params object[] args)
+		{
+			return Parse(typeof(TResult), args);
+		}
+
+		/// <summary>
 		/// Parses and compiles the expression; later invocations reuse the compiled form.
 		/// </summary>
 		public void Compile(params object[] args)

@@ -1,6 +1,7 @@
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+using SelleZo.Sequence.Design.Web.UI.Tables;
 using SelleZo.Sequence.Utility;
 using System;
 using System.Collections.Generic;

@@ -81,7 +81,7 @@ namespace SelleZo.Sequence.Design.Web.UI
             get 
             {
                 // Returns Required when no permission has been stored yet.
-                return ViewState.Get<Security.MenuPermissions>("Permission", Security.MenuPermissions.Required);
+                return ViewState.Get<Security.MenuPermissions>("Permission", Security.MenuPermissions.LimitedAccess);
             }
             set 
             {

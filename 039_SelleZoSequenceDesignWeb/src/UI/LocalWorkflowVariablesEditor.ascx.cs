@@ -422,7 +422,7 @@ namespace SelleZo.Sequence.Design.Web.UI
             options.CancelPostBack = true;
             options.PageTitle = "Workflow Variable Source Expression";
             options.WizardTitle = "Workflow Variable Source Expression";
-            options.ExpressionFormat = SqExpressionFormat.InfoPath;
+            options.ExpressionFormat = SqExpressionFormat.String;
             options.Url = "~/Web/UI/WorkflowVariableSourceWizard.aspx";
             options.Object = txtVariableSourceExpression.Text;
 

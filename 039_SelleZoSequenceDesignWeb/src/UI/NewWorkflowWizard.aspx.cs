@@ -106,7 +106,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 								((Solution)context.RootWorkflowElement).MasterWorkflow =
 									new ActiveWorkflowReference(newWorkflow.Space.Id);
 
-								context.SubmitChanges(WorkflowEditContextSubmitOptions.ValidateResult | WorkflowEditContextSubmitOptions.RemoveOvalScripts,
+								context.SubmitChanges(WorkflowEditContextSubmitOptions.FullValidation | WorkflowEditContextSubmitOptions.DefinitionOnly,
 									0);
 							}
 						}

@@ -591,7 +591,7 @@ function __sendExtraData(dataKey)
             // neither the window name is empty.
             if (!String.IsNullOrEmpty(options.Name))
                 name = options.Name;
-            else if (options.Target != OpenWindowTargetOption.None)
+            else if (options.Target != OpenWindowTarget.None)
                 name = "_" + options.Target.ToString().ToLower(); 
 
             // Use WidthScript if present

@@ -160,7 +160,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 		/// </summary>
 		protected override void OnPreRender(EventArgs e)
 		{
-			ItemsGrid.MasterTableView.Dir = Ltr ? GridTableTextDirection.LeftToRight : GridTableTextDirection.RightToLeft;
+			ItemsGrid.MasterTableView.Dir = Ltr ? GridTableTextDirection.LTR : GridTableTextDirection.RTL;
 			ItemsGrid.MasterTableView.Columns[0].HeaderText = nameHeaderColumn;
 			ItemsGrid.MasterTableView.Columns[1].HeaderText = percentageHeaderColumn;
 			AddOptionButton.Text = addOptionButtonText;

@@ -73,7 +73,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
 					// The result is validated on submit with the same option set as the new
 					// workflow wizard, but with 500 instead of 0.
-					context.SubmitChanges(WorkflowEditContextSubmitOptions.ValidateResult | WorkflowEditContextSubmitOptions.RemoveOvalScripts,
+					context.SubmitChanges(WorkflowEditContextSubmitOptions.FullValidation | WorkflowEditContextSubmitOptions.DefinitionOnly,
 						500);
 				}
 			}

@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
 
         protected override void RenderFrame(HtmlTextWriter writer)
         {
-            if (FrameType == FrameWindowType.Tabbed)
+            if (FrameType == FrameWindowType.Docked)
             {
                 base.RenderFrame(writer);
             }

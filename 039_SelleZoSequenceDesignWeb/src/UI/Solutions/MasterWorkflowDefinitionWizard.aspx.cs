@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Solutions
 
                     MasterWorkflowDefinitionControl.SaveTo(solution);
 
-                    context.SubmitChanges(WorkflowEditContextSubmitOptions.RefreshDesigner);
+                    context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
                 }
             }
             catch (Exception ex)

@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Solutions
         {
             get
             {
-                return WebDesignerWindowType.Wizard;
+                return WebDesignerWindowType.WizardWindow;
             }
         }
 

@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Stages
                     var workflow = (Workflow)context.RootWorkflowElement;
                     this.WorkflowStagesList.SaveTo(workflow);
                     // ReloadRuntime is passed so the saved stage settings are applied on submit.
-                    context.SubmitChanges(WorkflowEditContextSubmitOptions.ReloadRuntime);
+                    context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
                 }
             }
             catch (Exception ex)

@@ -131,7 +131,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 						WorkflowStatisticItem statistic = workflow.Statistics.StatisticItems.FirstOrDefault(s => s.Id == StatisticId);
 						workflow.Statistics.StatisticItems.Remove(statistic);
 						context.Validate();
-						context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.Publish);
+						context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.FullValidation);
 					}
 					DataBind();
 					message = "The selected statistics was successfully deleted.";

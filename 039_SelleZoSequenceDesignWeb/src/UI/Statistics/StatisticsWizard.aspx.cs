@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
                         workflow.Statistics.HistoryInterval = (byte)this.StatisticDetails.HistoryInterval;
 
 						context.Validate();
-						context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.Publish);
+						context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.FullValidation);
 					}
 					else
 						throw new InvalidOperationException("The specified statistics does not exist.");
@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 		{
 			if (Page.IsValid)
 			{
-				Host.GetService<Web.UI.WebControls.ValidationSummary>();
+				Host.GetService<WebControls.ValidationSummary>();
 				if (this.wizardForm.ActivePageIndex == 0 && this.EditStatisticExpression.Statistic != Statistic)
 				{
 					this.EditStatisticExpression.Statistic = Statistic;

@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
                         WorkflowStatisticItem statistic = flow.Statistics.StatisticItems.FirstOrDefault(s => s.Id == statisticId);
                         flow.Statistics.StatisticItems.Remove(statistic);
                         context.Validate();
-                        context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.Publish);
+                        context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.FullValidation);
                         return true;
                     }
                 }

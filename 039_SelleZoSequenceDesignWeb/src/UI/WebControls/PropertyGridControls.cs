@@ -405,7 +405,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             }
             // Only this member is checked, not the objects below it.
             validationContext.Options.IsRecursive = false;
-            Validator.GetValidator(Instance, context).ValidateMember(PropertyDescriptor, value, validationContext);
+            Validator.GetValidator(Instance, context).ValidateMember(PropertyDescriptor.Name, value, validationContext);
             // The pushed context is popped only when validation returns; an exception from
             // ValidateMember skips the pop.
             if (currentContext != null)

@@ -33,6 +33,22 @@ namespace SelleZo.Sequence.Client.Web.Utils
 		}
 
 		/// <summary>
+		/// The folder SharedResourcesPath maps to on disk, with a trailing separator; the
+		/// application base folder's "Shared Resources" outside a request.
+		/// </summary>
+		public static string SharedResourcesPhysicalPath
+		{
+			get
+			{
+				HttpContext context = HttpContext.Current;
+				string path = context != null
+					? context.Server.MapPath(SharedResourcesPath)
+					: System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, SharedResourcesDirectory.TrimEnd('/'));
+				return path.EndsWith(System.IO.Path.DirectorySeparatorChar.ToString()) ? path : path + System.IO.Path.DirectorySeparatorChar;
+			}
+		}
+
+		/// <summary>
 		/// The folder of the theme the "SelleZo.Sequence.Flowtime.Theme" setting names ("Cora"
 		/// when unset), with a trailing slash.
 		/// </summary>

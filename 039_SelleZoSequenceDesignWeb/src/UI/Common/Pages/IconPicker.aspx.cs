@@ -59,7 +59,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.Pages
                 using (WorkflowEditContext context = this.Host.RequestEditContext())
                 {
                     ((SelleZo.Sequence.Workflow)context.RootWorkflowElement).Extensions.Find<WorkflowUIExtension>().Icon = this.IconSelector.Icon;
-                    context.SubmitChanges(WorkflowEditContextSubmitOptions.Flush);
+                    context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
                 }
             }
             catch (Exception ex)

@@ -96,7 +96,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
                 wizardOptions.CancelPostBack = true;
                 wizardOptions.PageTitle = "Headers Wizard";
                 wizardOptions.WizardTitle = "Edit Headers";
-                wizardOptions.ExpressionFormat = SqExpressionFormat.ExpressionLanguageExtended;
+                wizardOptions.ExpressionFormat = SqExpressionFormat.String;
                 wizardOptions.ValidateOnClose = true;
                 wizardOptions.ValidateEmptyExpression = true;
                 wizardOptions.ClientValueControl = headerValueTextBox.ClientID;

@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Variables.Tables
                     definition.Items.Remove(variable);
                     // Conflicting edits are overwritten, so this delete wins over changes made
                     // since the context was opened.
-                    editContext.SubmitChanges(WorkflowEditContextSubmitOptions.OverwriteConflicts | WorkflowEditContextSubmitOptions.RefreshItemAfterSubmitChanges);
+                    editContext.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
                 }
                 base.OnMasterDeleteCommand(sender, e);
             }

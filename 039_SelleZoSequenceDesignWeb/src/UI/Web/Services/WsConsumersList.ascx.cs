@@ -9,6 +9,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
 	using System.Web.UI.WebControls.WebParts;
 	using System.Web.UI.HtmlControls;
 
+	using SelleZo.Sequence.Security;
 	using SelleZo.Sequence.Web;
 	using SelleZo.Sequence.Web.Services;
 

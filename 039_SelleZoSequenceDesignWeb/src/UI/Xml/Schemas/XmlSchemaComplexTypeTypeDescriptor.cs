@@ -316,7 +316,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		
 		#region Construction
 
-		internal XmlSchemaElementTypePropertyDescription(XmlSchemaElement owner, Attribute[] attributes)
+		internal XmlSchemaElementTypePropertyDescription(XmlSchemaElement owner, params Attribute[] attributes)
 			: base("Type", attributes)
 		{
 			this.owner = owner;
@@ -451,7 +451,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		
 		#region Construction
 
-		internal XmlSchemaAttributeTypePropertyDescription(XmlSchemaAttribute owner, Attribute[] attributes) : base("Type", attributes)
+		internal XmlSchemaAttributeTypePropertyDescription(XmlSchemaAttribute owner, params Attribute[] attributes) : base("Type", attributes)
 		{
 			this.owner = owner;
 		}
@@ -569,7 +569,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		
 		#region Construction
 
-		internal XmlSchemaSimpleTypeTypePropertyDescription(XmlSchemaSimpleType owner, Attribute[] attributes) : base("Type", attributes)
+		internal XmlSchemaSimpleTypeTypePropertyDescription(XmlSchemaSimpleType owner, params Attribute[] attributes) : base("Type", attributes)
 		{
 			this.owner = owner;
 		}

@@ -157,7 +157,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas {
 		public override void AddChild(Type schemaObjectType, out IXmlSchemaObjectTreeNode treeNode) {
 			treeNode = XsdUtil.CreateNewXmlSchemaObjectTreeNode(schemaObjectType, this, Owner);
 			XmlSchemaElement element = SchemaObject;
-			XmlSchemaAnnotated childSchemaObject = treeNode.SchemaObject;
+			XmlSchemaAnnotated childSchemaObject = (XmlSchemaAnnotated)treeNode.SchemaObject;
 			XmlSchemaComplexType xmlSchemaComplexType = element.SchemaType as XmlSchemaComplexType;
 			
 			// Adding a child to an element without an inline complex type creates one, replacing
@@ -181,7 +181,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas {
 		/// <param name="node"><see cref="IXmlSchemaObjectTreeNode"/> child to remove from this node.</param>
 		public override void RemoveChild(IXmlSchemaObjectTreeNode node) {
 			XmlSchemaElement element = SchemaObject;
-			XmlSchemaAnnotated childSchemaObject = node.SchemaObject;
+			XmlSchemaAnnotated childSchemaObject = (XmlSchemaAnnotated)node.SchemaObject;
 			XmlSchemaComplexType xmlSchemaComplexType = element.SchemaType as XmlSchemaComplexType;
 			
 			if (xmlSchemaComplexType == null) {

@@ -51,6 +51,7 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object EventGroupsChanging = new object();
         private static readonly object EventSortCommand = new object();
         private static readonly object EventItemCommand = new object();
+        private static readonly object EventDeleteCommand = new object();
         private static readonly object EventRowDrop = new object();
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -257,6 +258,29 @@ namespace SelleZo.Rad.Web.UI
         {
             add { Events.AddHandler(EventItemCommand, value); }
             remove { Events.RemoveHandler(EventItemCommand, value); }
+        }
+
+        /// <summary>A row's Delete command, raised after ItemCommand unless that canceled it.</summary>
+        public event GridCommandEventHandler DeleteCommand
+        {
+            add { Events.AddHandler(EventDeleteCommand, value); }
+            remove { Events.RemoveHandler(EventDeleteCommand, value); }
+        }
+
+        /// <summary>The first data key value of the first selected row of the master table; null when none is selected.</summary>
+        [Browsable(false)]
+        public object SelectedValue
+        {
+            get
+            {
+                GridItem[] selected = MasterTableView.GetSelectedItems();
+                string[] keys = MasterTableView.DataKeyNames;
+                if (selected.Length == 0 || keys == null || keys.Length == 0)
+                {
+                    return null;
+                }
+                return ((GridDataItem)selected[0]).GetDataKeyValue(keys[0]);
+            }
         }
 
         public event GridDragDropEventHandler RowDrop
@@ -503,6 +527,13 @@ namespace SelleZo.Rad.Web.UI
                     break;
                 case RebindGridCommandName:
                     view.Rebind();
+                    break;
+                case DeleteCommandName:
+                    GridCommandEventHandler deleteHandler = (GridCommandEventHandler)Events[EventDeleteCommand];
+                    if (deleteHandler != null)
+                    {
+                        deleteHandler(this, e);
+                    }
                     break;
                 case BatchEditCommandName:
                     OnBatchEditCommand(CreateGridBatchEditingEventArgs(e.Item, Convert.ToString(e.CommandArgument, CultureInfo.InvariantCulture), false));

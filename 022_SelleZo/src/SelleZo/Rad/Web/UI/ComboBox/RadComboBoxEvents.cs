@@ -121,6 +121,12 @@ namespace SelleZo.Rad.Web.UI
         [TemplateContainer(typeof(RadComboBoxItem))]
         public virtual ITemplate ItemTemplate { get; set; }
 
+        /// <summary>The template of the header shown above the items of the drop-down.</summary>
+        [Browsable(false)]
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadComboBox))]
+        public virtual ITemplate HeaderTemplate { get; set; }
+
         /// <summary>The state the client script starts from, as JSON.</summary>
         protected virtual string SaveClientState()
         {

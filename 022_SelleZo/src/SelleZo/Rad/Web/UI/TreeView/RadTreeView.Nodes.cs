@@ -41,6 +41,23 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["OnClientLoad"] = value; }
         }
 
+        /// <summary>The value of the first selected node, depth first; empty when none is selected.</summary>
+        public string SelectedValue
+        {
+            get
+            {
+                foreach (RadTreeNode node in Nodes)
+                {
+                    if (node.Selected)
+                        return node.Value;
+                    RadTreeNode selected = node.GetAllNodes().FirstOrDefault(n => n.Selected);
+                    if (selected != null)
+                        return selected.Value;
+                }
+                return string.Empty;
+            }
+        }
+
         public void ExpandAllNodes()
         {
             foreach (RadTreeNode node in Nodes)
@@ -103,6 +120,8 @@ namespace SelleZo.Rad.Web.UI
                     writer.AddAttribute("data-" + key, node.Attributes[key]);
                 if (!string.IsNullOrEmpty(node.Value))
                     writer.AddAttribute("data-value", node.Value);
+                if (!node.AllowDrag)
+                    writer.AddAttribute("data-allowdrag", "false");
                 writer.RenderBeginTag(HtmlTextWriterTag.Li);
                 if (CheckBoxes && node.Checkable)
                 {
@@ -177,6 +196,7 @@ namespace SelleZo.Rad.Web.UI
         {
             nodes = new RadTreeNodeCollection(this);
             Checkable = true;
+            AllowDrag = true;
         }
 
         public RadTreeNode(string text, string value)
@@ -197,6 +217,9 @@ namespace SelleZo.Rad.Web.UI
         public bool Checked { get; set; }
 
         public bool Expanded { get; set; }
+
+        /// <summary>Whether the client lets the node be dragged; true unless set otherwise.</summary>
+        public bool AllowDrag { get; set; }
 
         public RadTreeNode ParentNode { get; internal set; }
 
@@ -225,7 +248,7 @@ namespace SelleZo.Rad.Web.UI
 
         internal object[] Save()
         {
-            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu, ContextMenuID };
+            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu, ContextMenuID, AllowDrag };
         }
 
         internal static RadTreeNode Load(object[] state)
@@ -249,6 +272,7 @@ namespace SelleZo.Rad.Web.UI
                 node.Selected = (bool)state[10];
                 node.EnableContextMenu = (bool)state[11];
                 node.ContextMenuID = state.Length > 12 ? (string)state[12] : null;
+                node.AllowDrag = state.Length > 13 ? (bool)state[13] : true;
             }
             return node;
         }
