@@ -1,10 +1,10 @@
 namespace SelleZo.Sequence.Forms.Web.UI.Controls
 {
     /// <summary>
-    /// The forms' label: the web label under the forms' controls namespace. Written from its callers
-    /// (039's activity editors).
+    /// The forms' label: the web control library's label under the forms' controls namespace
+    /// (039's editors cast it to RadLabel). Written from its callers (039's activity editors).
     /// </summary>
-    public class Label : System.Web.UI.WebControls.Label
+    public class Label : global::SelleZo.Rad.Web.UI.RadLabel
     {
     }
 }

@@ -1,6 +1,6 @@
 // Stands in for Interop.ActiveDs, the COM interop assembly of Windows' Active DS type library (ADSI),
-// which no registry serves and which has no COM server under Mono. It holds only the members part 082
-// calls. Under Mono, System.DirectoryServices reads over LDAP and hands attribute values as strings
+// which no registry serves and which has no COM server under Mono. It holds only the members parts 082
+// and 039 (the designer's directory attribute page: a schema class's and attribute's definitions) call. Under Mono, System.DirectoryServices reads over LDAP and hands attribute values as strings
 // and byte arrays, never as these ADSI value objects, so the interfaces are implemented by nothing
 // here; ADsSecurityUtilityClass converts a security descriptor between the raw (byte array) and
 // hexadecimal string forms, and refuses the ADSI object form (IID), which needs ADSI.
@@ -37,6 +37,21 @@ namespace ActiveDs
 
     public interface IADsSecurityDescriptor
     {
+    }
+
+    /// <summary>A schema class: the attributes its objects must and may have (arrays of names).</summary>
+    public interface IADsClass
+    {
+        string Parent { get; }
+        object MandatoryProperties { get; set; }
+        object OptionalProperties { get; set; }
+    }
+
+    /// <summary>A schema attribute: its syntax name and whether it holds several values.</summary>
+    public interface IADsProperty
+    {
+        string Syntax { get; set; }
+        bool MultiValued { get; set; }
     }
 
     public class ADsSecurityUtilityClass

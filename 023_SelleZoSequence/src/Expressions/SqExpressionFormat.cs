@@ -22,6 +22,12 @@ namespace SelleZo.Sequence.Expressions
         /// <summary>
         /// Returns the actual object constant.
         /// </summary>
-        Object = 4
+        Object = 4,
+        /// <summary>
+        /// The designer's names for an expression that returns the object itself (a recipient list,
+        /// a function call's parameter value).
+        /// </summary>
+        ObjectOriented = Object,
+        XPath = Object
     }
 }

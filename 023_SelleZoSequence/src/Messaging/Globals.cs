@@ -29,6 +29,13 @@ namespace SelleZo.Sequence.Messaging
 		Week,
 		Month,
 		Year,
-		Hour
+		Hour,
+		Minute,
+		// The designer's names for the units.
+		Minutes = Minute,
+		Hours = Hour,
+		Days = Day,
+		Weeks = Week,
+		Months = Month
 	}
 }

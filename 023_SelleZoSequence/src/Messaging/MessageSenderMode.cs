@@ -11,6 +11,8 @@ namespace SelleZo.Sequence.Messaging
         ActivityInstanceCreator,
         WorkflowInstanceCreator,
         Custom,
-        WorkflowInstanceOwner
+        WorkflowInstanceOwner,
+        // The designer's name for the system default sender (taken from the engine's parameters).
+        FromParameters = SystemDefault
     }
 }

@@ -9,7 +9,12 @@ namespace SelleZo.Sequence.Obs
 		Direct,
 		X2, 
 		X3,
-		Top
+		Top,
+		// The designer's names: no level (a recipient without an organization role), and the
+		// holder of the role itself.
+		None = NotSet,
+		Constant = NotSet,
+		CurrentRole = Direct
 	}
 
 	/// <summary>

@@ -190,12 +190,13 @@ namespace SelleZo.Sequence.Runtime
         bool DeleteOrganizationRole(string name);
 
         /// <summary>
-        /// This is the same as IObsService.CreateGroup, with extended properties added.
+        /// This is the same as IObsService.CreateGroup, with extended properties added. (The
+        /// parameters carry the names the designer's add-group page passes them by.)
         /// </summary>
         Group CreateGroup(string name, int parentGroupId, bool isDepartment,
-            bool isRelease, string email, bool inheritPermissions,
+            bool isRelease, string mailbox, bool inheritsPermissionsFromParent,
             Guid calendarId ,
-            System.Collections.Generic.IDictionary<string, object> extendedProperties);
+            System.Collections.Generic.IDictionary<string, object> customProperties);
 
 
         IEnumerable<Group> GetGroupObsSubTree(int groupId);

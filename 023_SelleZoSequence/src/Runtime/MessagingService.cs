@@ -259,6 +259,7 @@ namespace SelleZo.Sequence.Runtime
                 case TimeUnit.Month: return from.AddMonths((int)count);
                 case TimeUnit.Year: return from.AddYears((int)count);
                 case TimeUnit.Hour: return from.AddHours(count);
+                case TimeUnit.Minute: return from.AddMinutes(count);
                 default: return null;
             }
         }

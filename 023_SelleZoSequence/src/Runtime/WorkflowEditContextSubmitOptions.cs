@@ -27,6 +27,17 @@ namespace SelleZo.Sequence.Runtime
         Update = All,
         ConsistencyCheck = 0x4,
         FullValidation = 0x8,
-        IgnoreValidationErrors = 0x10
+        IgnoreValidationErrors = 0x10,
+        /// <summary>
+        /// The designer's message wizard submits the definition without waiting for work done in
+        /// the background; the core submits in line, so this is DefinitionOnly.
+        /// </summary>
+        NoAsyncWait = DefinitionOnly,
+        /// <summary>
+        /// The designer's new-version page: SendUpdates submits everything, like All; GenerateSources
+        /// asks for the sources to be made again, which the submit does not do here.
+        /// </summary>
+        SendUpdates = All,
+        GenerateSources = 0x20
     }
 }

@@ -13,5 +13,10 @@ namespace SelleZo.Sequence.Security
         Execute = Resubmit,
         FullControl = 3,
         Modify = FullControl,
+        // The designer's names; Undefined (no permission at all) makes the group permission
+        // editor delete the permission.
+        NoAccess = None,
+        ReadWrite = Resubmit,
+        Undefined = -1,
     }
 }

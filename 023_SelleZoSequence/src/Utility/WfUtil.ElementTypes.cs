@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Utility
         }
 
         /// <summary>The activity type's display name, or its class name when it has none.</summary>
-        internal static string GetActivityDisplayName(Activity activity)
+        internal static string GetActivityDisplayName(this Activity activity)
         {
             DisplayNameAttribute displayName = (DisplayNameAttribute)TypeDescriptor.GetAttributes(activity.GetType())[typeof(DisplayNameAttribute)];
             return displayName == null || string.IsNullOrEmpty(displayName.DisplayName) ? activity.GetType().Name : displayName.DisplayName;

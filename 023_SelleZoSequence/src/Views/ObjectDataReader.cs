@@ -7,7 +7,7 @@ namespace SelleZo.Sequence.Views
 	/// <summary>
 	/// The records a view of engine data returns, read once in order.
 	/// </summary>
-	public class ObjectDataReader : IEnumerable, IDisposable
+	public class ObjectDataReader : IEnumerable<ObjectDataRecord>, IDisposable
 	{
 		private IEnumerable<ObjectDataRecord> records;
 
@@ -16,12 +16,17 @@ namespace SelleZo.Sequence.Views
 			this.records = records;
 		}
 
-		public IEnumerator GetEnumerator()
+		public IEnumerator<ObjectDataRecord> GetEnumerator()
 		{
 			if (records == null)
 				throw new ObjectDisposedException(GetType().Name);
 
 			return records.GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		public void Dispose()
@@ -55,6 +60,18 @@ namespace SelleZo.Sequence.Views
 				object value;
 				return values.TryGetValue(name, out value) ? value : null;
 			}
+		}
+
+		/// <summary>
+		/// The field's value as T: the default of T when the record has no such field or it is a
+		/// database null (the designer's grids read their columns so).
+		/// </summary>
+		public T GetValue<T>(string name)
+		{
+			object value = this[name];
+			if (value == null || Convert.IsDBNull(value))
+				return default(T);
+			return (T)value;
 		}
 	}
 }

@@ -17,9 +17,13 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using TextBox = System.Web.UI.WebControls.TextBox;
 using CheckBox = System.Web.UI.WebControls.CheckBox;
+using Button = System.Web.UI.WebControls.Button;
+using Label = System.Web.UI.WebControls.Label;
 
 namespace SelleZo.Sequence.Design.Web.UI.ActiveDirectory
 {
+	using Data = SelleZo.Sequence.Data; // found before the SelleZo.Sequence.Design.Web.UI.Data namespace
+
 	/// <summary>
 	/// Grid-based page for editing directory domain connections, each either on-premises or Azure,
 	/// with nested connection rows.

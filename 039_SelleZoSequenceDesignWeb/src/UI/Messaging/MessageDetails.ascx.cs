@@ -1,5 +1,7 @@
 namespace SelleZo.Sequence.Design.Web.UI.Messaging
 {
+    using Data = SelleZo.Sequence.Data; // found before the SelleZo.Sequence.Design.Web.UI.Data namespace
+
     using System;
     using System.Collections.Generic;
     using System.Globalization;

@@ -62,6 +62,31 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             LocalizationMode = ((byte)MessageLocalizationMode.Inherited).ToString();
         }
 
+        /// <summary>
+        /// Saves what each of the message's designer pages inside the container holds into the
+        /// activity, in the pages' order (the message wizard's OK).
+        /// </summary>
+        public void SaveTo(Activity activity)
+        {
+            SaveTo(this, activity);
+        }
+
+        private static void SaveTo(Control parent, Activity activity)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                MessageDesignerView view = control as MessageDesignerView;
+                if (view != null)
+                {
+                    view.SaveTo(activity);
+                }
+                else
+                {
+                    SaveTo(control, activity);
+                }
+            }
+        }
+
         private static CheckBox FindCheckBox(Control parent, string id)
         {
             foreach (Control control in parent.Controls)

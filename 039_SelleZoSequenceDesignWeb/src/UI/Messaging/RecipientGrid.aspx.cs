@@ -482,7 +482,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             else
             {
                 ExpressionTextBoxValidator validator = e.Item.FindControl<RecipientEditor>("RecipientEditor")?.FindControl<ExpressionTextBoxValidator>("ExpressionPickerTextBoxExpressionValidator");
-                CustomValidator customValidator = FindControl<CustomValidator>("GridUniqueRecipientsValidator");
+                CustomValidator customValidator = this.FindControl<CustomValidator>("GridUniqueRecipientsValidator");
                 // The summary is shown only when the expression validator or the uniqueness
                 // validator reported the error.
                 GridValidationSummary.Enabled = (validator != null && !(validator.IsValid)) || (customValidator != null && !(customValidator.IsValid));
@@ -505,7 +505,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             else
             {
                 ExpressionTextBoxValidator validator = e.Item.FindControl<RecipientEditor>("RecipientEditor")?.FindControl<ExpressionTextBoxValidator>("ExpressionPickerTextBoxExpressionValidator");
-                CustomValidator customValidator = FindControl<CustomValidator>("GridUniqueRecipientsValidator");
+                CustomValidator customValidator = this.FindControl<CustomValidator>("GridUniqueRecipientsValidator");
                 GridValidationSummary.Enabled = (validator != null && !(validator.IsValid)) || (customValidator != null && !(customValidator.IsValid));
             }
             GridStateCustomValidator.Enabled = true;

@@ -15,6 +15,8 @@ using Button = SelleZo.Sequence.Forms.Web.UI.Controls.Button;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    using Data = SelleZo.Sequence.Data; // found before the SelleZo.Sequence.Design.Web.UI.Data namespace
+
     public partial class AddRolesInGroup : ObsGroupSecuredPage
     {
         #region Nested Types

@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
 	/// <summary>
 	/// Query page for a single employee, with access granted per employee rather than per table.
 	/// </summary>
-	public class EmployeeSecuredPage : EntityQueryPage
+	public class EmployeeSecuredPage : Tables.EntityQueryPage
 	{
 		/// <summary>
 		/// The employee id is read from "Id", or from "EmpId" when "Id" is empty, then cached in

@@ -14,6 +14,8 @@ using Label = SelleZo.Sequence.Forms.Web.UI.Controls.Label;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    using Linq = SelleZo.Sequence.Linq; // found before the SelleZo.Sequence.Design.Linq namespace
+
     /// <summary>
     /// Combo box whose items show a name with an optional description under it. Its properties fall
     /// back to this class's own defaults, not the base defaults, until a value is assigned.

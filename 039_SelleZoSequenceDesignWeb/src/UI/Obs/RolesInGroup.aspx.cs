@@ -41,6 +41,9 @@ using SelleZo.Sequence.Design.Utils;
 
 namespace SelleZo.Sequence.Design.Web.UI.Obs
 {
+    // Inside the namespace, so that it is found before the SelleZo.Sequence.Design.Resources namespace.
+    using Resources = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
+
     public class RolesInGroup : ObsGroupSecuredPage
     {
         private const string GroupManagerColumnName = "Group Manager";

@@ -7,6 +7,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
     using SelleZo.Sequence.Messaging;
 
     using ProcessRole = SelleZo.Sequence.Security.ProcessRole;
+    using Activities = SelleZo.Sequence.Activities; // found before the SelleZo.Sequence.Design.Web.UI.Activities namespace
     using SelleZo.Sequence.Utility;
     using SelleZo.Sequence.Web.Security;
 

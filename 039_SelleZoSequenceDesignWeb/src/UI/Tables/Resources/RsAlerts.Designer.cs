@@ -227,5 +227,23 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables.Resources {
                 return ResourceManager.GetString("TypeNameEmpty", resourceCulture);
             }
         }
+
+        internal static string SelectAGroup {
+            get {
+                return ResourceManager.GetString("SelectAGroup", resourceCulture);
+            }
+        }
+
+        internal static string GroupMoveSuccess {
+            get {
+                return ResourceManager.GetString("GroupMoveSuccess", resourceCulture);
+            }
+        }
+
+        internal static string EmployeeExistsInGroup {
+            get {
+                return ResourceManager.GetString("EmployeeExistsInGroup", resourceCulture);
+            }
+        }
     }
 }

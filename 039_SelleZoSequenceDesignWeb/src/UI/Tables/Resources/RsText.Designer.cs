@@ -245,5 +245,29 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables.Resources {
                 return ResourceManager.GetString("Workflows", resourceCulture);
             }
         }
+
+        internal static string MovingGroup {
+            get {
+                return ResourceManager.GetString("MovingGroup", resourceCulture);
+            }
+        }
+
+        internal static string WelcomeToOrganization {
+            get {
+                return ResourceManager.GetString("WelcomeToOrganization", resourceCulture);
+            }
+        }
+
+        internal static string OrganizationTreeDescription {
+            get {
+                return ResourceManager.GetString("OrganizationTreeDescription", resourceCulture);
+            }
+        }
+
+        internal static string Here {
+            get {
+                return ResourceManager.GetString("Here", resourceCulture);
+            }
+        }
     }
 }

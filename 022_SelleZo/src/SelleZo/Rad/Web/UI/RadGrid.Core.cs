@@ -52,6 +52,7 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object EventSortCommand = new object();
         private static readonly object EventItemCommand = new object();
         private static readonly object EventDeleteCommand = new object();
+        private static readonly object EventInsertCommand = new object();
         private static readonly object EventRowDrop = new object();
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -63,7 +64,7 @@ namespace SelleZo.Rad.Web.UI
         private TableItemStyle activeItemStyle;
         private TableItemStyle selectedItemStyle;
         private readonly List<string> editIndexes = new List<string>();
-        private readonly List<string> selectedIndexes = new List<string>();
+        private readonly GridIndexCollection selectedIndexes = new GridIndexCollection();
         private readonly List<string> selectedCellIndexes = new List<string>();
         private readonly List<string> clientUnselectableIndexes = new List<string>();
         private string callbackArgument;
@@ -215,7 +216,7 @@ namespace SelleZo.Rad.Web.UI
             get { return editIndexes; }
         }
 
-        public List<string> SelectedIndexes
+        public GridIndexCollection SelectedIndexes
         {
             get { return selectedIndexes; }
         }
@@ -265,6 +266,13 @@ namespace SelleZo.Rad.Web.UI
         {
             add { Events.AddHandler(EventDeleteCommand, value); }
             remove { Events.RemoveHandler(EventDeleteCommand, value); }
+        }
+
+        /// <summary>The insert row's PerformInsert command, raised after ItemCommand unless that canceled it.</summary>
+        public event GridCommandEventHandler InsertCommand
+        {
+            add { Events.AddHandler(EventInsertCommand, value); }
+            remove { Events.RemoveHandler(EventInsertCommand, value); }
         }
 
         /// <summary>The first data key value of the first selected row of the master table; null when none is selected.</summary>
@@ -533,6 +541,13 @@ namespace SelleZo.Rad.Web.UI
                     if (deleteHandler != null)
                     {
                         deleteHandler(this, e);
+                    }
+                    break;
+                case PerformInsertCommandName:
+                    GridCommandEventHandler insertHandler = (GridCommandEventHandler)Events[EventInsertCommand];
+                    if (insertHandler != null)
+                    {
+                        insertHandler(this, e);
                     }
                     break;
                 case BatchEditCommandName:

@@ -25,6 +25,7 @@ namespace SelleZo.Rad.Web.UI
             Groupable = true;
             ShowFilterIcon = true;
             FilterListOptions = "VaryByDataType";
+            AllowFiltering = true;
         }
 
         public virtual string UniqueName
@@ -40,6 +41,10 @@ namespace SelleZo.Rad.Web.UI
         }
 
         public string HeaderText { get; set; }
+        /// <summary>The tooltip of the column's header cell.</summary>
+        public string HeaderTooltip { get; set; }
+        /// <summary>Whether the column takes part in filtering by column; true unless set otherwise.</summary>
+        public bool AllowFiltering { get; set; }
         public string FooterText { get; set; }
         public bool Visible { get; set; }
         public bool Display { get; set; }
@@ -120,6 +125,7 @@ namespace SelleZo.Rad.Web.UI
             if (inItem is GridHeaderItem)
             {
                 cell.Text = HttpUtility.HtmlEncode(HeaderText ?? string.Empty);
+                cell.ToolTip = HeaderTooltip ?? string.Empty;
                 cell.MergeStyle(HeaderStyle);
             }
             else if (inItem is GridDataItem)

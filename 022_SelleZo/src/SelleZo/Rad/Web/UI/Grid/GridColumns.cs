@@ -138,6 +138,10 @@ namespace SelleZo.Rad.Web.UI
         public string DataTextField { get; set; }
         public string DataTextFormatString { get; set; }
         public string ImageUrl { get; set; }
+        /// <summary>The question the client asks before the command; ConfirmTextFields fill the format's placeholders.</summary>
+        public string ConfirmText { get; set; }
+        public string[] ConfirmTextFields { get; set; }
+        public string ConfirmTextFormatString { get; set; }
     }
 
     public class GridEditCommandColumn : GridColumn
@@ -161,6 +165,8 @@ namespace SelleZo.Rad.Web.UI
         public string NavigateUrl { get; set; }
         public string Target { get; set; }
         public string Text { get; set; }
+        /// <summary>An image the link shows instead of its text.</summary>
+        public string ImageUrl { get; set; }
     }
 
     public class GridImageColumn : GridColumn

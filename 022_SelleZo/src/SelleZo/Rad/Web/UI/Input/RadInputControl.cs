@@ -94,6 +94,14 @@ namespace SelleZo.Rad.Web.UI
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Onchange, Page.ClientScript.GetPostBackEventReference(this, string.Empty));
             }
+            if (!string.IsNullOrEmpty(EmptyMessage))
+            {
+                writer.AddAttribute("placeholder", EmptyMessage);
+            }
+            if (!string.IsNullOrEmpty(ClientEvents.OnFocus))
+            {
+                writer.AddAttribute("data-onfocus", ClientEvents.OnFocus);
+            }
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -118,9 +126,15 @@ namespace SelleZo.Rad.Web.UI
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            // A shown button (ButtonContainer, which a derived control adds to its children) goes
+            // on the side ButtonsPosition names.
+            bool button = ShowButton && HasControls();
+            if (button && ButtonsPosition == InputButtonsPosition.Left)
+            {
+                RenderChildren(writer);
+            }
             RenderInput(writer);
-            // A shown button (ButtonContainer, which a derived control adds to its children) follows the input.
-            if (ShowButton && HasControls())
+            if (button && ButtonsPosition == InputButtonsPosition.Right)
             {
                 RenderChildren(writer);
             }
