@@ -15,6 +15,14 @@ namespace SelleZo.Sequence.Security.AccessControl
         {
         }
 
+        /// <summary>
+        /// Whether an action of the given name is in the collection.
+        /// </summary>
+        public bool Contains(string actionName)
+        {
+            return this.Any(a => a.Name == actionName);
+        }
+
         public override string ToString()
         {
             return string.Join(", ", this.Select(a => a.DisplayName));

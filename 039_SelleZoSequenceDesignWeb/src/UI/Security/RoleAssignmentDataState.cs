@@ -15,6 +15,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         Unchanged,
         Added,
         Deleted,
-        Modified
+        Modified,
+        /// <summary>
+        /// No state: the assignment belongs to no collection (the sharing activity's role page names
+        /// Detached so).
+        /// </summary>
+        None = Detached
     }
 }
