@@ -9,10 +9,11 @@ using SelleZo.Sequence.Logging;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web.Utility;
 using SelleZo.Sequence.Web.Validation;
-using Rs = SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsAlerts;
 
 namespace SelleZo.Sequence.Design.Web.UI
 {
+	using Rs = SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsAlerts;
+
 	public partial class WorkflowStageSetItemsEditor : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>
 	{
 		public override Guid SystemTableId
