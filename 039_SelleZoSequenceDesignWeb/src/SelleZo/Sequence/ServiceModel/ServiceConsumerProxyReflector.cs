@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.ServiceModel;
 using System.Xml.Linq;
 using SelleZo.Sequence.Dynamic;
@@ -24,6 +25,15 @@ namespace SelleZo.Sequence.ServiceModel
 		protected override bool IsProxyType(Type type)
 		{
 			return GetClientBaseType(type) != null;
+		}
+
+		/// <summary>
+		/// The service's operations: the methods the generated client declares, not the client
+		/// base's own (Open, Close, Abort).
+		/// </summary>
+		protected override bool IsProxyMethod(MethodInfo method)
+		{
+			return GetClientBaseType(method.DeclaringType) != null;
 		}
 
 		/// <summary>
