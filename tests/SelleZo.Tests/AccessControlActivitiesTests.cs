@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Providers;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.AccessControl;
+using SelleZo.Sequence.Security.AccessControl.Activities;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	public class AccessControlActivitiesTests
+	{
+		sealed class UserInfo : IUserInfo
+		{
+			public int UserId { get { return 7; } }
+			public string UserName { get { return "designer"; } }
+			public string Domain { get { return null; } }
+			public string DisplayName { get { return "Designer"; } }
+			public string FirstName { get { return null; } }
+			public string LastName { get { return null; } }
+			public string Email { get { return null; } }
+			public string DateFormat { get { return null; } }
+			public bool IsActive { get { return true; } }
+			public Guid CalendarId { get { return Guid.Empty; } }
+			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
+			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
+			public bool Ltr { get { return true; } }
+			public bool IsAdministrator { get { return false; } }
+			public bool IsDeveloper { get { return false; } }
+		}
+
+		/// <summary>
+		/// The tests' access control store: one role ("Viewers", internal id 1) and the role
+		/// assignments of each resource, kept in memory.
+		/// </summary>
+		public sealed class MemoryAccessControlDataProvider : IAccessControlDataProvider
+		{
+			public static readonly Guid ViewersId = new Guid("6D1F0A52-3B7C-4E28-9A41-0C5E8B2D7F13");
+			public static readonly Dictionary<string, List<RoleAssignmentEntry>> Assignments = new Dictionary<string, List<RoleAssignmentEntry>>();
+			private static long nextId;
+
+			public IRetryErrorDetectionPolicy ErrorDetection { get { return new Retry.RetryErrorDetectionPolicy(e => false); } }
+
+			public void Initialize(NameValueCollection config)
+			{
+				Assignments.Clear();
+			}
+
+			public IEnumerable<RoleEntry> GetRoles(Guid moduleId)
+			{
+				return new[] { new RoleEntry { InternalId = 1, Id = ViewersId, Name = "Viewers" } };
+			}
+
+			public int AddRole(Guid moduleId, Guid id, string roleName, string roleDescription) { throw new NotSupportedException(); }
+			public void UpdateRole(RoleEntry role) { throw new NotSupportedException(); }
+			public void DeleteRole(int roleId) { throw new NotSupportedException(); }
+			public RuleEntry GetRule(Guid moduleId, int roleId, Guid componentId) { return null; }
+			public IEnumerable<RuleEntry> GetRules(Guid moduleId, Guid componentId) { return Enumerable.Empty<RuleEntry>(); }
+			public void UpdateRule(RuleEntry rule) { throw new NotSupportedException(); }
+
+			static List<RoleAssignmentEntry> Of(ResourceId resourceId)
+			{
+				List<RoleAssignmentEntry> list;
+				if (!Assignments.TryGetValue(resourceId.ToString(), out list))
+					Assignments.Add(resourceId.ToString(), list = new List<RoleAssignmentEntry>());
+				return list;
+			}
+
+			public IEnumerable<RoleAssignmentEntry> GetRoleAssignments(Guid moduleId, ResourceId resourceId) { return Of(resourceId).ToList(); }
+
+			public long AddRoleAssignment(Guid moduleId, ResourceId resourceId, RoleAssignmentEntry entry)
+			{
+				entry.Id = ++nextId;
+				Of(resourceId).Add(entry);
+				return entry.Id;
+			}
+
+			public void DeleteRoleAssignment(Guid moduleId, ResourceId resourceId, long id) { Of(resourceId).RemoveAll(e => e.Id == id); }
+
+			public long DeleteRoleAssignment(Guid moduleId, ResourceId resourceId, RoleAssignmentEntry entry)
+			{
+				DeleteRoleAssignment(moduleId, resourceId, entry.Id);
+				return entry.Id;
+			}
+
+			public void DeleteAllRoleAssignments(Guid moduleId, ResourceId resourceId) { Of(resourceId).Clear(); }
+
+			public void GetAccessRights(Guid moduleId, Guid componentId, ResourceId resourceId, int userId, out int allowMask, out int denyMask)
+			{
+				allowMask = 0;
+				denyMask = 0;
+			}
+		}
+
+		/// <summary>
+		/// Waits until it is run again with input.
+		/// </summary>
+		[Serializable]
+		[ActivityMetadata(WaitActivity.TypeId)]
+		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+		public sealed class WaitActivity : Activity
+		{
+			public const string TypeId = "{2E7B9C14-5A3D-4F60-8B12-9D4C6E1F0A37}";
+
+			protected internal override void Execute(ActivityExecutionContext ctx)
+			{
+				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
+			}
+		}
+
+		static string TypeRow(Type type)
+		{
+			var metadata = (ActivityMetadataAttribute)Attribute.GetCustomAttribute(type, typeof(ActivityMetadataAttribute));
+			return metadata.Guid + "=" + type.AssemblyQualifiedName;
+		}
+
+		/// <summary>
+		/// An engine whose configuration lists the workflow services, the access control service and,
+		/// under persistence, the tests' memory providers (this file's access control store among them).
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string activityTypes = string.Join(";", new[] { typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(SharingActivity), typeof(StopSharingActivity) }.Select(TypeRow));
+
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<services>"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryAccessControlDataProvider).AssemblyQualifiedName + "\" />"
+				+ "</persistence>"
+				+ "</sequence.engine></configuration>");
+
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+			return runtime.Run(setup);
+		}
+
+		static Workflow Flow(params Activity[] steps)
+		{
+			var workflow = new Workflow { Name = "Shared" };
+			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
+			activities.AddRange(steps);
+			activities.Add(new EndEventActivity { Name = "End" });
+			foreach (Activity activity in activities)
+				workflow.Activities.Add(activity);
+			for (int i = 1; i < activities.Count; i++)
+				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+			return workflow;
+		}
+
+		[Fact]
+		public void SharingGivesItsRolesOnTheInstanceAndStopSharingTakesThemBack()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+				{
+					var sharing = new SharingActivity { Name = "Share" };
+					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = MemoryAccessControlDataProvider.ViewersId, UserId = 5 });
+					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = MemoryAccessControlDataProvider.ViewersId, GroupId = 3, IncludeChildren = true });
+					// A role no longer stored gives nothing.
+					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = Guid.NewGuid(), Everyone = true });
+					var stop = new StopSharingActivity { Name = "Stop", SharingActivity = new ActivityReference(sharing.Id) };
+					Workflow workflow = Flow(sharing, new WaitActivity { Name = "Wait" }, stop);
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+					WorkflowInstance instance = execution.StartWorkflow(workflow.Id);
+					long sharingRun = instance.ActivityInstances.Single(a => a.Activity is SharingActivity).Id;
+
+					List<RoleAssignmentEntry> given = MemoryAccessControlDataProvider.Assignments[instance.Workflow.Space.Id + "/" + instance.Id];
+					Assert.Equal(2, given.Count);
+					Assert.All(given, e => Assert.Equal(1, e.RoleInternalId));
+					Assert.All(given, e => Assert.Equal(sharingRun, e.AssignedByActivityInstanceId));
+					Assert.Contains(given, e => e.Type == RoleAssignmentEntryType.User && e.UserId == 5);
+					Assert.Contains(given, e => e.Type == RoleAssignmentEntryType.GroupWithChildren && e.GroupId == 3);
+
+					ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is WaitActivity);
+					execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
+
+					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(instance.Id));
+					Assert.Empty(MemoryAccessControlDataProvider.Assignments[instance.Workflow.Space.Id + "/" + instance.Id]);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
