@@ -45,6 +45,19 @@ namespace SelleZo.Sequence
         public bool IsActive
         {
             get { return Space != null && Space.ActiveWorkflow == this; }
+            // True makes this the active version of its space; false leaves the space with no
+            // active version when this one was it. A version not in a space has nothing to change.
+            set
+            {
+                if (Space != null && value != IsActive)
+                    Space.SetAsActiveWorkflow(value ? Id : Guid.Empty);
+            }
+        }
+
+        public string Description
+        {
+            get { return Get<string>("Description"); }
+            set { Set("Description", value); }
         }
 
         [Browsable(false)]

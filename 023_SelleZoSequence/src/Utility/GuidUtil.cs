@@ -17,6 +17,16 @@ namespace SelleZo.Sequence.Utility
         }
 
         /// <summary>
+        /// The Guid of text in any of the Guid formats; Guid.Empty for null, empty or malformed
+        /// text (the designer compares table ids read from its settings files so).
+        /// </summary>
+        public static Guid ConvertFrom(string value)
+        {
+            Guid result;
+            return Guid.TryParse(value, out result) ? result : Guid.Empty;
+        }
+
+        /// <summary>
         /// A Guid made from the MD5 hash of the text's UTF-8 bytes: the same text always gives
         /// the same Guid (null counts as empty text).
         /// </summary>

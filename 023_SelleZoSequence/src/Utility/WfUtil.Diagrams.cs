@@ -26,6 +26,15 @@ namespace SelleZo.Sequence.Utility
             return metadata == null ? Guid.Empty : new Guid(metadata.Guid);
         }
 
+        /// <summary>
+        /// The id the activity type's ActivityMetadata names, else Guid.Empty.
+        /// </summary>
+        internal static Guid GetActivityTypeId<T>() where T : Activity
+        {
+            ActivityMetadataAttribute metadata = (ActivityMetadataAttribute)Attribute.GetCustomAttribute(typeof(T), typeof(ActivityMetadataAttribute), true);
+            return metadata == null ? Guid.Empty : new Guid(metadata.Guid);
+        }
+
         internal static ActivityImageAttribute GetActivityImageAttribute(Type activityType)
         {
             return (ActivityImageAttribute)Attribute.GetCustomAttribute(activityType, typeof(ActivityImageAttribute), true);

@@ -15,5 +15,22 @@ namespace SelleZo.Sequence.Deployment.Dashboard
             : base(items)
         {
         }
+
+        /// <summary>
+        /// Raised by Add when an item was added (the export grid then sorts its items again). The
+        /// handlers are not kept when the collection is serialized (into a page's view state).
+        /// </summary>
+        [field: NonSerialized]
+        public event EventHandler<EventArgs> ItemAdded;
+
+        public new void Add(DashboardDeploymentItem item)
+        {
+            base.Add(item);
+            EventHandler<EventArgs> handler = ItemAdded;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
     }
 }

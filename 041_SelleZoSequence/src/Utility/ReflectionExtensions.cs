@@ -64,6 +64,15 @@ namespace SelleZo.Sequence.Utility
 		}
 
 		/// <summary>
+		/// The type of a property or field (the designer's expression trees list members so).
+		/// </summary>
+		internal static Type GetPropertyOrFieldType(this MemberInfo member)
+		{
+			var property = member as PropertyInfo;
+			return property != null ? property.PropertyType : ((FieldInfo)member).FieldType;
+		}
+
+		/// <summary>
 		/// The type of the public instance property or field of the given name (case ignored), or
 		/// null when the type has none.
 		/// </summary>

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Web.Security
         /// digits, space, '.', ',', '-' and '_' stay; every other character becomes \uXXXX.
         /// With <paramref name="emitQuotes"/> the result is wrapped in single quotes.
         /// </summary>
-        public static string JavaScriptEncode(string input, bool emitQuotes)
+        public static string JavaScriptEncode(this string input, bool emitQuotes)
         {
             var builder = new StringBuilder();
             if (emitQuotes)

@@ -64,7 +64,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
         {
             // Per-definition mode copies permissions of the workflow and of each activity. Any
             // other mode copies only the role assignments on the space resource.
-            if (workflow.Space.Authorization.AuthorizationMode == SelleZo.Sequence.WorkflowSpaceAuthorizationMode.PerIProcessDefinitionAuthorization)
+            if (workflow.Space.Authorization.AuthorizationMode == SelleZo.Sequence.WorkflowSpaceAuthorizationMode.OrganizationBased)
             {
                 // Throws KeyNotFoundException if the duplicator did not map the source workflow
                 // id.

@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
             lbtnCreateNewVersion.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/CreateNewVersion.aspx?workflowId={0}", encodedWorkflowId));
             lbtnCreateCopy.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/CreateCopy.aspx?workflowId={0}", encodedWorkflowId));
-            lbtnRestore.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/RestoreWorkflow.aspx?workflowId={0}&importType={1}", encodedWorkflowId, ImportType.RestoreWorkflow));
+            lbtnRestore.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/RestoreWorkflow.aspx?workflowId={0}&importType={1}", encodedWorkflowId, ImportType.RestoreFrom));
             lbtnManageSaved.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/VersionManagement.aspx?workflowId={0}", encodedWorkflowId));
             lbtnCreatePackage.OnClientClick = GetClientClick(string.Format("~/Web/UI/Deployment/CreateWorkflowPackage.aspx?workflowId={0}", encodedWorkflowId));
         }

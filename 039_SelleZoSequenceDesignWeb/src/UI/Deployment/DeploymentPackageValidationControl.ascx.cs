@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 							case ValidationErrorLevel.Warning: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationWarning.gif"; break;
 							case ValidationErrorLevel.Error:
 							case ValidationErrorLevel.FatalError:
-							case ValidationErrorLevel.Error: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationError.gif"; break;
+							case ValidationErrorLevel.ValidationFailed: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationError.gif"; break;
 							case ValidationErrorLevel.Information: iconImage.ImageUrl = "~/Web/UI/Resources/Images/ComponentModel/ValidationInformation.gif"; break;
 						}
 					}

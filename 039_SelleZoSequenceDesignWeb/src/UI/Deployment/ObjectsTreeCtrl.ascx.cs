@@ -149,7 +149,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 		{
 			try
 			{
-				var objectsListXml = this.GetService<IDeploymentService>().GetObjectsListFromPackage(fileName, ImportType.Advanced);
+				var objectsListXml = this.GetService<IDeploymentService>().GetObjectsListFromPackage(fileName, ImportType.Import);
 				var xDoc = new XmlDocument();
 
 				using (var reader = XmlReaderUtil.CreateSafeXmlReader(new StringReader(objectsListXml)))

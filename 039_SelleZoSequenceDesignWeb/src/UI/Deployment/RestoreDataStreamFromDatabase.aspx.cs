@@ -53,9 +53,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             DataStreamImportType operation = (DataStreamImportType)Enum.Parse(typeof(DataStreamImportType), Request["importType"], true);
             switch (operation)
             {
-                case DataStreamImportType.ImportAnalyticSuite:
+                case DataStreamImportType.Import:
                     return "You don't have sufficient permissions to import a dashboard suite.";
-                case DataStreamImportType.RestoreAnalyticSuite:
+                case DataStreamImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a dashboard suite.";
             }
             return null;

@@ -88,10 +88,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             ImportType importType = (ImportType)Enum.Parse(typeof(ImportType), Request["importType"], true);
             switch (importType)
             {
-                case ImportType.Default:
+                case ImportType.ImportAsDuplicatedWorkflow:
                 case ImportType.Import:
                     return "You don't have sufficient permissions to import a workflow.";
-                case ImportType.RestoreFromDatabase:
+                case ImportType.RestoreFrom:
                     return "You don't have sufficient permissions to restore a workflow.";
                 default:
                     return null;

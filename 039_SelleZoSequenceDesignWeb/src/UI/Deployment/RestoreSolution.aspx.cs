@@ -421,7 +421,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 				// The package path is encrypted before being placed in the validation window's
 				// query string.
 				openWindowOptions.Url = String.Format("~/Web/UI/Deployment/SolutionDeploymentPackageValidation.aspx?packagePath={0}&importType={1}&solutionId={2}",
-					AntiXss.UrlEncode(Security.Cryptography.Encrypt(ViewState["fileName"].ToString())),
+					AntiXss.UrlEncode(SelleZo.Sequence.Security.Cryptography.Encrypt(ViewState["fileName"].ToString())),
 					AntiXss.UrlEncode(Request["importType"]),
 					AntiXss.UrlEncode(Request["solutionId"]));
 				openWindowOptions.Width = Unit.Pixel(800);

@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
             type = (SolutionImportType)Enum.Parse(typeof(SolutionImportType), Request["importType"], true);
 
-            if (type == SolutionImportType.Copy)
+            if (type == SolutionImportType.Import)
             {
                 return "You don't have sufficient permissions to import a solution.";
             }

@@ -30,7 +30,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			var deploymentService = GetService<IDeploymentService>();
 			var context = new ValidationContext(this);
 			var packageValidation = WizardForm.ActivePage.FindControl<DeploymentPackageValidationControl>("deploymentPackageValidationControl");
-			var packageFileName = Security.Cryptography.Decrypt(Request["packagePath"]);
+			var packageFileName = SelleZo.Sequence.Security.Cryptography.Decrypt(Request["packagePath"]);
 			var importType = (ImportType)Enum.Parse(typeof(ImportType), Request["importType"]);
 			// Guid.Empty is passed when no workflowId is given.
 			var workflowId = Guid.Empty;

@@ -191,7 +191,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                 {
                     Workflow workflow = null;
                     Activity activity = null;
-                    Forms.Form form = null;
+                    SelleZo.Sequence.Forms.Form form = null;
                     // The last item of each kind wins; items of other types and nulls are skipped.
                     foreach (var item in runtimeArguments)
                     {
@@ -209,9 +209,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                                 continue;
                             }
 
-                            if (item is Forms.Form)
+                            if (item is SelleZo.Sequence.Forms.Form)
                             {
-                                form = (Forms.Form)item;
+                                form = (SelleZo.Sequence.Forms.Form)item;
                                 continue;
                             }
                         }

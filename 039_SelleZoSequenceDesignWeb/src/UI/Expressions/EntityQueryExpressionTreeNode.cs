@@ -44,7 +44,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
         {
             get
             {
-                return typeof(Linq.IEntityQueryView);
+                return typeof(SelleZo.Sequence.Linq.IEntityQueryView);
             }
         }
     }

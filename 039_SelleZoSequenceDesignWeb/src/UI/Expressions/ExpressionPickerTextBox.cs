@@ -8,6 +8,7 @@ using SelleZo.Sequence.Design.Web.UI.Expressions;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Rad.Web.UI;
+using Button = System.Web.UI.WebControls.Button;
 
 namespace SelleZo.Sequence.Design.Web.UI.Expressions
 {
@@ -194,7 +195,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                 {
                     Workflow workflowArg = null;
                     Activity activityArg = null;
-                    Forms.Form formArg = null;
+                    SelleZo.Sequence.Forms.Form formArg = null;
 
                     // If an argument of the same kind appears more than once, the last one wins.
                     // Null arguments and unknown kinds are skipped.
@@ -210,9 +211,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                             {
                                 activityArg = (Activity)arg;
                             }
-                            else if (arg is Forms.Form)
+                            else if (arg is SelleZo.Sequence.Forms.Form)
                             {
-                                formArg = (Forms.Form)arg;
+                                formArg = (SelleZo.Sequence.Forms.Form)arg;
                             }
                         }
                     }

@@ -239,7 +239,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
         /// </summary>
         bool HtmlEditorMode
         {
-            get { return ExpressionFormat == SqExpressionFormat.Html; }
+            get { return ExpressionFormat == SqExpressionFormat.HtmlString; }
         }
 
         TextBox ExpressionTextControl

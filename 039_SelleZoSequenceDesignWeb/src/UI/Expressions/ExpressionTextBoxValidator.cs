@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
         public Expressions.SqExpressionFormat ExpressionFormat
         {
-            get { return ViewState.Get<Expressions.SqExpressionFormat>("ExpressionFormat", Expressions.SqExpressionFormat.PlainText); }
+            get { return ViewState.Get<Expressions.SqExpressionFormat>("ExpressionFormat", Expressions.SqExpressionFormat.String); }
             set { ViewState.Set<Expressions.SqExpressionFormat>("ExpressionFormat", value); }
         }
 
@@ -141,7 +141,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
                     // Rich editor content arrives HTML-encoded, for example "&lt;" for "<", and
                     // has to be decoded before parsing.
-                    if (format == Expressions.SqExpressionFormat.Html)
+                    if (format == Expressions.SqExpressionFormat.HtmlString)
                         expressionText = HttpUtility.HtmlDecode(expressionText);
 
                     var expression = Expressions.SqExpression.Create(expressionText, format);

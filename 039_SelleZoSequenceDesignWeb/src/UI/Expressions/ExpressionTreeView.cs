@@ -672,7 +672,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                 if (!String.IsNullOrEmpty(this.AssociatedExpressionTextBoxId))
                 {
                     Control control = ExpressionTreeView.FindControl(this.Parent.NamingContainer, this.AssociatedExpressionTextBoxId);
-                    if (control is ExpressionTextBox && ((ExpressionTextBox)control).ExpressionFormat == SqExpressionFormat.Html)
+                    if (control is ExpressionTextBox && ((ExpressionTextBox)control).ExpressionFormat == SqExpressionFormat.HtmlString)
                     {
                         prepend = @"escapeHTML(";
                         append = @")";

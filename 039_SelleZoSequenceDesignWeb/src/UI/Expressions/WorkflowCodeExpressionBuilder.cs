@@ -102,14 +102,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                 // format keeps the string-expression base and only changes the language.
                 switch (expressionFormat)
                 {
-                    case SqExpressionFormat.Xaml:
+                    case SqExpressionFormat.Object:
                         languageBase = "sqexpression";
                         language = "sqexpression";
                         break;
-                    case SqExpressionFormat.Json:
+                    case SqExpressionFormat.JsonString:
                         language = "sqjsonexpression";
                         break;
-                    case SqExpressionFormat.Xml:
+                    case SqExpressionFormat.XmlString:
                         language = "sqxmlexpression";
                         break;
                     default:
@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
                 // This is an OR-assignment, so a true value set earlier is kept. Non-Xaml formats
                 // always force complex-type selection on, and Xaml leaves it as it was configured.
-                ExpressionTreeView.AllowComplexTypeSelection |= (expressionFormat != SqExpressionFormat.Xaml);
+                ExpressionTreeView.AllowComplexTypeSelection |= (expressionFormat != SqExpressionFormat.Object);
             }
         }
 

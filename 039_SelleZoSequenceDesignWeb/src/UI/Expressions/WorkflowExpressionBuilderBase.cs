@@ -633,7 +633,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
             {
                 // With no format given, this defaults to Xaml, so the braces handling below
                 // applies.
-                this.ExpressionFormat = SqExpressionFormat.Xaml;
+                this.ExpressionFormat = SqExpressionFormat.Object;
             }
 
             if (options.EnableHtmlDesigntime.HasValue)
@@ -656,7 +656,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
             // A Xaml expression wrapped in braces is unwrapped, for example "{ a + b }" gives "a +
             // b". Text that is not fully wrapped is dropped to empty, and null or empty text is
             // left as it is.
-            if ((this.ExpressionFormat == SqExpressionFormat.Xaml) &&
+            if ((this.ExpressionFormat == SqExpressionFormat.Object) &&
                 options.SurroundWithBraces &&
                 !String.IsNullOrEmpty(expression))
             {

@@ -298,7 +298,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 				var container = EntityModelWorkspace.GetContainer(ns);
 				if (container != null)
 				{
-					var ds = container.DataSources.FirstOrDefault(d => string.Equals(d.Table, tableName, StringComparison.OrdinalIgnoreCase));
+					var ds = container.DataSources.FirstOrDefault(d => string.Equals(d.Table?.TableName, tableName, StringComparison.OrdinalIgnoreCase));
 					if (ds != null)
 						return ds;
 				}
@@ -450,7 +450,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 						{
 							// Only LINQ data source definitions refresh alias, id and name. Other
 							// kinds leave the previous values.
-							var ds = model.DataSources.FirstOrDefault(g => g.Name == query.DataSource.Name.LocalName) as LinqDataSourceDefinition;
+							var ds = model.DataSources.FirstOrDefault(g => g.Name == query.DataSource.Name.LocalName) as SelleZo.Sequence.Linq.LinqDataSourceDefinition;
 							if (ds != null)
 							{
 								TableAlias = ds.Name;

@@ -17,6 +17,8 @@ using System.Data;
 namespace SelleZo.Sequence.Design.Web.UI.Globalization
 {
     using Sequence = SelleZo.Sequence.Globalization;
+    // Inside the namespace: the core's SelleZo.Sequence.Rs (which the designer sees) would hide the using above.
+    using Rs = SelleZo.Sequence.Design.Properties.Rs;
 
     public class BusinessCalendarRecurrenceRuleList : SequenceUserControl
     {

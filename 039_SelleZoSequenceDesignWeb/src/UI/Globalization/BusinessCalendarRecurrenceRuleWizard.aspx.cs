@@ -15,6 +15,8 @@ using SelleZo.Sequence.Design.Properties;
 namespace SelleZo.Sequence.Design.Web.UI.Globalization
 {
     using Sequence = SelleZo.Sequence.Globalization;
+    // Inside the namespace: the core's SelleZo.Sequence.Rs (which the designer sees) would hide the using above.
+    using Rs = SelleZo.Sequence.Design.Properties.Rs;
 
     public class BusinessCalendarRecurrenceRuleWizard : SequencePage
     {

@@ -11,6 +11,8 @@ using Utils = SelleZo.Sequence.Utility;
 namespace SelleZo.Sequence.Design.Web.UI.Globalization
 {
     using Sequence = SelleZo.Sequence.Globalization;
+    // Inside the namespace: the core's SelleZo.Sequence.Rs (which the designer sees) would hide the using above.
+    using Rs = SelleZo.Sequence.Design.Properties.Rs;
 
     public class BusinessCalendarWorkingTimeControl : UserControl
     {

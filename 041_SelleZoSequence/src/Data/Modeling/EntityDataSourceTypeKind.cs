@@ -9,5 +9,7 @@ public enum EntityDataSourceTypeKind
 	StoredProcedure,
 	SqlQuery,
 	Service,
-	File
+	File,
+	// The designer's form data source: a table of the database.
+	Database
 }

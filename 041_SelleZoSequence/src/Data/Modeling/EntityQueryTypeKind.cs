@@ -11,5 +11,7 @@ public enum EntityQueryTypeKind
 	StoredProcedure,
 	SqlQuery,
 	Service,
-	File
+	File,
+	// The designer's form data source: a query reference to another entity.
+	Entity
 }

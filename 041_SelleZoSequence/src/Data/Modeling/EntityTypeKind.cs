@@ -82,5 +82,37 @@ public enum EntityTypeKind
 	List = 26,
 	[BasicUIBrowsable(true)]
 	Time = 27,
-	Xml = 28
+	Xml = 28,
+	/// <summary>
+	/// The designer's table and form pages name these kinds too (an association to another
+	/// entity, long and rich text, links, the string encodings, offsets and spans of time).
+	/// </summary>
+	[Browsable(false)]
+	EntityReference = 29,
+	[Browsable(false)]
+	Text = 30,
+	[Browsable(false)]
+	RichText = 31,
+	[Browsable(false)]
+	WebLink = 32,
+	[Browsable(false)]
+	Custom = 33,
+	[Browsable(false)]
+	Name = 34,
+	[Browsable(false)]
+	Memo = 35,
+	[Browsable(false)]
+	DateTimeOffset = 36,
+	[Browsable(false)]
+	None = 37,
+	[Browsable(false)]
+	Utf8String = 38,
+	[Browsable(false)]
+	AnsiString = 39,
+	[Browsable(false)]
+	AnsiChars = 40,
+	[Browsable(false)]
+	TimeSpan = 41,
+	[Browsable(false)]
+	Unknown = 42
 }

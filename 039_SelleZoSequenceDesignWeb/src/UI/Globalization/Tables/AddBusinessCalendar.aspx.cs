@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
-// using DesignRs = SelleZo.Sequence.Design.Properties.Rs; (unused alias of a type no part declares)
+using DesignRs = SelleZo.Sequence.Design.Properties.Rs;
 using WebTableRs = SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 
 using Sequence = SelleZo.Sequence;

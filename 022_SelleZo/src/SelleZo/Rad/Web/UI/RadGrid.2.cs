@@ -376,7 +376,7 @@ namespace SelleZo.Rad.Web.UI
                     }
 
                     string sortExpression = column.GetSortExpression();
-                    if (this.AllowSorting && !String.IsNullOrEmpty(sortExpression))
+                    if (this.AllowSorting && column.AllowSorting && !String.IsNullOrEmpty(sortExpression))
                     {
                         _columnData.Add("SortExpression", sortExpression);
                     }

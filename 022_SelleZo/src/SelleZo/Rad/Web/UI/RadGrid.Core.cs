@@ -526,7 +526,7 @@ namespace SelleZo.Rad.Web.UI
                     {
                         next = existing.SortOrder == GridSortOrder.Ascending ? GridSortOrder.Descending : GridSortOrder.None;
                     }
-                    if (!view.AllowMultiColumnSorting)
+                    if (!view.AllowMultiColumnSorting && !view.SortExpressions.AllowMultiColumnSorting)
                     {
                         view.SortExpressions.Clear();
                     }

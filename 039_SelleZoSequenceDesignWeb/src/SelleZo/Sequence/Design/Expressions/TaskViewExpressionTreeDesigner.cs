@@ -1,3 +1,4 @@
+using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Messaging;

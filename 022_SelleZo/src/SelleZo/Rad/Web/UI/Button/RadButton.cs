@@ -128,7 +128,8 @@ namespace SelleZo.Rad.Web.UI
             }
             else
             {
-                writer.AddAttribute(HtmlTextWriterAttribute.Type, "submit");
+                // Without AutoPostBack the button runs only its client script.
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, AutoPostBack ? "submit" : "button");
                 string onClick = OnClientClick;
                 if (OnClientClicked.Length > 0)
                 {

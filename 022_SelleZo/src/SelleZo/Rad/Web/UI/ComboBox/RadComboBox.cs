@@ -60,6 +60,28 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["DataTextField"] = value; }
         }
 
+        /// <summary>The format the bound text is shown in ("{0}" holds the value); empty for none.</summary>
+        [DefaultValue("")]
+        public virtual string DataTextFormatString
+        {
+            get { return (string)ViewState["DataTextFormatString"] ?? string.Empty; }
+            set { ViewState["DataTextFormatString"] = value; }
+        }
+
+        /// <summary>The index of the first item with the text, or -1; ignoreCase compares without case.</summary>
+        public int FindItemIndexByText(string text, bool ignoreCase)
+        {
+            StringComparison comparison = ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.Ordinal;
+            for (int i = 0; i < Items.Count; i++)
+            {
+                if (string.Equals(Items[i].Text, text, comparison))
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
+
         [DefaultValue("")]
         public virtual string DataValueField
         {

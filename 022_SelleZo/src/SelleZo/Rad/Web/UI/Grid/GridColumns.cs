@@ -23,7 +23,16 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>Shows the value of one data field, formatted by DataFormatString.</summary>
     public class GridBoundColumn : GridEditableColumn
     {
+        private bool htmlEncode = true;
+
         public string DataField { get; set; }
+
+        /// <summary>Whether the cell's text is HTML-encoded; true unless set otherwise.</summary>
+        public bool HtmlEncode
+        {
+            get { return htmlEncode; }
+            set { htmlEncode = value; }
+        }
         public string DataFormatString { get; set; }
         public string FooterAggregateFormatString { get; set; }
         public GridAggregateFunction Aggregate { get; set; }
@@ -48,7 +57,7 @@ namespace SelleZo.Rad.Web.UI
             else if (inItem is GridDataItem && inItem.DataItem != null && !string.IsNullOrEmpty(DataField))
             {
                 object value = DataBinder.GetPropertyValue(inItem.DataItem, DataField);
-                cell.Text = HttpUtility.HtmlEncode(FormatDataValue(value));
+                cell.Text = HtmlEncode ? HttpUtility.HtmlEncode(FormatDataValue(value)) : FormatDataValue(value);
             }
         }
 
@@ -142,6 +151,9 @@ namespace SelleZo.Rad.Web.UI
         public string ConfirmText { get; set; }
         public string[] ConfirmTextFields { get; set; }
         public string ConfirmTextFormatString { get; set; }
+        /// <summary>How the question is asked (the browser's dialog or the page's window), and the window's title.</summary>
+        public GridConfirmDialogType ConfirmDialogType { get; set; }
+        public string ConfirmTitle { get; set; }
     }
 
     public class GridEditCommandColumn : GridColumn

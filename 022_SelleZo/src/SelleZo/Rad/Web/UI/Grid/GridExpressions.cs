@@ -82,6 +82,24 @@ namespace SelleZo.Rad.Web.UI
         public string FieldName { get; set; }
         public GridSortOrder SortOrder { get; set; }
 
+        /// <summary>
+        /// The sort order a word names: "ASC"/"Ascending" or "DESC"/"Descending" (any case);
+        /// None for any other word.
+        /// </summary>
+        public static GridSortOrder SortOrderFromString(string order)
+        {
+            string word = (order ?? string.Empty).Trim();
+            if (word.Equals("ASC", StringComparison.OrdinalIgnoreCase) || word.Equals("Ascending", StringComparison.OrdinalIgnoreCase))
+            {
+                return GridSortOrder.Ascending;
+            }
+            if (word.Equals("DESC", StringComparison.OrdinalIgnoreCase) || word.Equals("Descending", StringComparison.OrdinalIgnoreCase))
+            {
+                return GridSortOrder.Descending;
+            }
+            return GridSortOrder.None;
+        }
+
         /// <summary>"Name ASC", "Name DESC" or just "Name" when unsorted.</summary>
         public override string ToString()
         {
@@ -100,6 +118,12 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>The sort expressions of a table view, at most one per field.</summary>
     public class GridSortExpressionCollection : Collection<GridSortExpression>
     {
+        /// <summary>
+        /// Whether the view sorts by several fields at once (as the view's own setting): a sort
+        /// command then adds its field to the others instead of replacing them.
+        /// </summary>
+        public bool AllowMultiColumnSorting { get; set; }
+
         public bool TryGetExpression(string fieldName, out GridSortExpression expression)
         {
             expression = this.FirstOrDefault(e => e.FieldName == fieldName);

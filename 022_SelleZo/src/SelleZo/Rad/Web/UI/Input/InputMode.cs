@@ -5,6 +5,8 @@ namespace SelleZo.Rad.Web.UI
     {
         SingleLine,
         MultiLine,
-        Password
+        Password,
+        // One line holding a web address (the browser's url input).
+        Url
     }
 }

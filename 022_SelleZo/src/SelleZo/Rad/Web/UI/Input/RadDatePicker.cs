@@ -14,6 +14,14 @@ namespace SelleZo.Rad.Web.UI
     public partial class RadDatePicker : RadWebControl, IPostBackDataHandler
     {
         private static readonly object EventSelectedDateChanged = new object();
+        private RadDateInput dateInput;
+
+        /// <summary>The picker's text box: the style set on it is given to the input the picker renders.</summary>
+        [Browsable(false)]
+        public RadDateInput DateInput
+        {
+            get { return dateInput ?? (dateInput = new RadDateInput()); }
+        }
 
         [DefaultValue(null)]
         public virtual DateTime? SelectedDate
@@ -105,6 +113,13 @@ namespace SelleZo.Rad.Web.UI
             if (AutoPostBack && Page != null)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Onchange, Page.ClientScript.GetPostBackEventReference(this, string.Empty));
+            }
+            if (dateInput != null)
+            {
+                foreach (string key in dateInput.Style.Keys)
+                {
+                    writer.AddStyleAttribute(key, dateInput.Style[key]);
+                }
             }
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
             writer.RenderEndTag();

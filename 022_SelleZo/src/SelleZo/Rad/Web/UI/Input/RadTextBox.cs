@@ -17,6 +17,14 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["TextMode"] = value; }
         }
 
+        /// <summary>The most characters the box takes; 0 for no limit.</summary>
+        [DefaultValue(0)]
+        public virtual int MaxLength
+        {
+            get { return GetViewStateValue("MaxLength", 0); }
+            set { ViewState["MaxLength"] = value; }
+        }
+
         /// <summary>Rows of a multi-line box.</summary>
         [DefaultValue(2)]
         public virtual int Rows
@@ -41,8 +49,12 @@ namespace SelleZo.Rad.Web.UI
                 writer.RenderEndTag();
                 return;
             }
-            writer.AddAttribute(HtmlTextWriterAttribute.Type, TextMode == InputMode.Password ? "password" : "text");
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, TextMode == InputMode.Password ? "password" : (TextMode == InputMode.Url ? "url" : "text"));
             AddInputAttributes(writer);
+            if (MaxLength > 0)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Maxlength, MaxLength.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            }
             // A password is never written back into the page.
             writer.AddAttribute(HtmlTextWriterAttribute.Value, TextMode == InputMode.Password ? string.Empty : GetEditValue());
             writer.RenderBeginTag(HtmlTextWriterTag.Input);

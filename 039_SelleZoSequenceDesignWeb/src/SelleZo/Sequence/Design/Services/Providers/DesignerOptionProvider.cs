@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.Design.Services.Providers
 
         internal static DesignerOptionServiceBase GetDesigner(string pageName)
         {
-            WorkflowUser currentUser = WorkflowRuntime.Engine.GetCurrentUser();
+            SelleZo.Sequence.Security.AuthenticatedUser currentUser = WorkflowRuntime.Engine.GetCurrentUser();
             return GetDesignerFromCache(currentUser.UserId, pageName);
         }
 
