@@ -63,7 +63,7 @@ namespace SelleZo.Rad.Web.UI
         private GridLocalization localization;
         private TableItemStyle activeItemStyle;
         private TableItemStyle selectedItemStyle;
-        private readonly List<string> editIndexes = new List<string>();
+        private readonly GridIndexCollection editIndexes = new GridIndexCollection();
         private readonly GridIndexCollection selectedIndexes = new GridIndexCollection();
         private readonly List<string> selectedCellIndexes = new List<string>();
         private readonly List<string> clientUnselectableIndexes = new List<string>();
@@ -211,7 +211,7 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["Culture"] = value; }
         }
 
-        public List<string> EditIndexes
+        public GridIndexCollection EditIndexes
         {
             get { return editIndexes; }
         }

@@ -1,0 +1,193 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using System.Web;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Design.Web.UI.SourceControl;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.SourceControl;
+using SelleZo.Sequence.Utility;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The designer's web UI (039): its source-control handler as the designer's client posts to it.
+	/// </summary>
+	public class DesignWebTests
+	{
+		sealed class UserInfo : IUserInfo
+		{
+			public int UserId { get { return 7; } }
+			public string UserName { get { return "ann"; } }
+			public string Domain { get { return null; } }
+			public string DisplayName { get { return "Ann"; } }
+			public string FirstName { get { return "Ann"; } }
+			public string LastName { get { return null; } }
+			public string Email { get { return null; } }
+			public string DateFormat { get { return null; } }
+			public bool IsActive { get { return true; } }
+			public Guid CalendarId { get { return Guid.Empty; } }
+			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
+			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
+			public bool Ltr { get { return true; } }
+			public bool IsAdministrator { get { return false; } }
+			public bool IsDeveloper { get { return true; } }
+		}
+
+		/// <summary>
+		/// The source control the test's engine lists among its services: it records the check-outs
+		/// it is asked for.
+		/// </summary>
+		public sealed class RecordingSourceControl : WorkflowEngineService, ISourceControlService
+		{
+			public static readonly List<string> Calls = new List<string>();
+
+			public void CheckOut(WorkflowElement workflowElement, int userId, bool recursive)
+			{
+				Calls.Add("CheckOut " + workflowElement + " " + userId + " " + recursive);
+			}
+
+			public void CheckIn(WorkflowElement workflowElement, int userId, string labelName, string labelDescription, bool recursive) { throw new NotSupportedException(); }
+			public void UndoCheckOut(WorkflowElement workflowElement, int userId, bool recursive) { throw new NotSupportedException(); }
+			public WorkflowElementSourceControlStatus IsCheckedOut(WorkflowElement workflowElement) { throw new NotSupportedException(); }
+			public IDictionary<WorkflowElement, WorkflowElementSourceControlStatus> GetWorkflowElementsStatus(Workflow workflow) { throw new NotSupportedException(); }
+			public IEnumerable<SourceControlVersion> GetVersions(Guid workflowId, WorkflowElement workflowElement) { throw new NotSupportedException(); }
+			public void GetVersion(WorkflowElement workflowElement, int userId, int versionId, string labelName, bool recursive) { throw new NotSupportedException(); }
+		}
+
+		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
+		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
+
+		/// <summary>
+		/// An engine from a configuration listing the definition services, the test's source control
+		/// and, for persistence, the tests' memory providers.
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
+				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
+
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<services>"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"" + typeof(RecordingSourceControl).AssemblyQualifiedName + "\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "</persistence>"
+				+ "</sequence.engine></configuration>");
+
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+			return runtime.Run(setup);
+		}
+
+		/// <summary>The designer's XML posted to a handler, as a web server hands it to ASP.NET.</summary>
+		sealed class Post : System.Web.Hosting.SimpleWorkerRequest
+		{
+			readonly byte[] body;
+
+			public Post(string body, TextWriter output)
+				: base("/", Path.GetTempPath(), "CheckOutHandler.asmx", "", output)
+			{
+				this.body = Encoding.UTF8.GetBytes(body);
+			}
+
+			public override string GetHttpVerbName() { return "POST"; }
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				if (index == HeaderContentType) return "text/xml";
+				if (index == HeaderContentLength) return body.Length.ToString(CultureInfo.InvariantCulture);
+				return base.GetKnownRequestHeader(index);
+			}
+
+			public override byte[] GetPreloadedEntityBody() { return body; }
+			public override int GetPreloadedEntityBodyLength() { return body.Length; }
+			public override int GetTotalEntityBodyLength() { return body.Length; }
+			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+		}
+
+		static string Handle(IHttpHandler handler, string body)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new Post(body, output));
+			context.Items["AuthenticatedUser"] = new AuthenticatedUser(new UserInfo(), new UserInfo(), null);
+			handler.ProcessRequest(context);
+			context.Response.Flush();
+			return output.ToString();
+		}
+
+		static Workflow SavedWorkflow(IWorkflowEngine engine, string name)
+		{
+			var workflow = new Workflow { Name = name };
+			var start = new StartEventActivity { Name = "Start" };
+			var end = new EndEventActivity { Name = "End" };
+			workflow.Activities.Add(start);
+			workflow.Activities.Add(end);
+			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+			{
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+			}
+			return workflow;
+		}
+
+		[Fact]
+		public void CheckOutHandlerChecksThePostedWorkflowOutToTheSignedInUser()
+		{
+			RecordingSourceControl.Calls.Clear();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				Workflow workflow = SavedWorkflow(engine, "Leave request");
+
+				string response = Handle(new CheckOutHandler(), "<root><workflowId>" + workflow.Id + "</workflowId>"
+					+ "<workflowElementId>" + workflow.Id + "</workflowElementId>"
+					+ "<workflowElementType>" + WfUtil.GetWorkflowTypeId(typeof(Workflow)) + "</workflowElementType>"
+					+ "<recursive>true</recursive></root>");
+
+				Assert.Equal("", response);
+				Assert.Equal(new[] { "CheckOut Leave request 7 True" }, RecordingSourceControl.Calls);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void CheckOutHandlerAnswersARequestItCannotReadWithTheErrorAndChecksNothingOut()
+		{
+			RecordingSourceControl.Calls.Clear();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				string response = Handle(new CheckOutHandler(), "<root><workflowId>not a guid</workflowId></root>");
+
+				Assert.NotEqual("", response);
+				Assert.Empty(RecordingSourceControl.Calls);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
