@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Web;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Design.Web.UI.SourceControl;
+using StatisticsWebService = SelleZo.Sequence.Design.Web.UI.Statistics.WorkflowStatisticsService;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.SourceControl;
@@ -17,7 +19,8 @@ using Xunit;
 namespace SelleZo.Tests
 {
 	/// <summary>
-	/// The designer's web UI (039): its source-control handler as the designer's client posts to it.
+	/// The designer's web UI (039): its source-control handler as the designer's client posts to it,
+	/// its statistics web service.
 	/// </summary>
 	public class DesignWebTests
 	{
@@ -140,11 +143,16 @@ namespace SelleZo.Tests
 			workflow.Activities.Add(start);
 			workflow.Activities.Add(end);
 			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			Save(engine, workflow);
+			return workflow;
+		}
+
+		static void Save(IWorkflowEngine engine, Workflow workflow)
+		{
 			using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
 			{
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 			}
-			return workflow;
 		}
 
 		[Fact]
@@ -183,6 +191,34 @@ namespace SelleZo.Tests
 
 				Assert.NotEqual("", response);
 				Assert.Empty(RecordingSourceControl.Calls);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void StatisticsServiceDeletesTheStatisticFromTheStoredWorkflow()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				var workflow = new Workflow { Name = "Claims" };
+				var late = new WorkflowStatisticItem { Name = "Late" };
+				var open = new WorkflowStatisticItem { Name = "Open" };
+				workflow.Statistics.StatisticItems.Add(late);
+				workflow.Statistics.StatisticItems.Add(open);
+				Save(engine, workflow);
+
+				using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+				{
+					Assert.True(new StatisticsWebService().DeleteStatistic(workflow.Id, late.Id));
+				}
+
+				Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
+				Assert.Equal(new[] { "Open" }, stored.Statistics.StatisticItems.Select(i => i.Name));
 			}
 			finally
 			{
