@@ -45,9 +45,14 @@ namespace SelleZo.Sequence.Utility
             return (WorkflowDiagramElementAttribute)Attribute.GetCustomAttribute(activityType, typeof(WorkflowDiagramElementAttribute), true);
         }
 
+        /// <summary>
+        /// The activity type's diagram element; a type that names none is drawn as a plain activity
+        /// element (white, 100 x 60, resizable, its description not shown).
+        /// </summary>
         internal static WorkflowDiagramElementAttribute GetWorkflowDiagramElementAttribute(Activity activity)
         {
-            return GetWorkflowDiagramElementAttribute(activity.GetType());
+            return GetWorkflowDiagramElementAttribute(activity.GetType())
+                ?? new WorkflowDiagramElementAttribute(0xFFFFFF, 100, 60, "activity", true);
         }
 
         /// <summary>
