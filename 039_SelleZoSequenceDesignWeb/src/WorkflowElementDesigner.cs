@@ -16,6 +16,12 @@ namespace SelleZo.Sequence.Design.Web
         private IWorkflowElementDesignerHost<T> host;
 
         /// <summary>
+        /// The submit options a designer saves with by default (those GetSubmitChangesArguments
+        /// gives). Written from its callers (063's job listener activity designer).
+        /// </summary>
+        protected static readonly WorkflowEditContextSubmitOptions DefaultSaveOptions = WorkflowEditContextSubmitOptions.DefinitionOnly;
+
+        /// <summary>
         /// Initializes a new instance of <see cref="WorkflowElementDesigner{T}"/>.
         /// </summary>
         public WorkflowElementDesigner()

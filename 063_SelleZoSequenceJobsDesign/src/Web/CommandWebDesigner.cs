@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.MainWindow)
+            if (viewType == WebDesignerWindowType.View)
             {
                 return this.Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/Jobs/CommandDesignerView.ascx");
             }

@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web
         public override object GetView(WebDesignerWindowType viewType)
         {
             var loader = Host.GetService<IControlLoaderService>();
-            if (viewType == WebDesignerWindowType.MainWindow)
+            if (viewType == WebDesignerWindowType.DesignerWindow)
             {
                 return loader.LoadControl("~/Web/UI/Jobs/JobDefinitionEditor.ascx");
             }

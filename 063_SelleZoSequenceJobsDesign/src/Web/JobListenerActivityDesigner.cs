@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web
 			WorkflowEditContext context = base.RequestEditContext(out workflowElement);
 
 			context.ChangesSaved += OnEditContextChangesSaved;
-			context.ContextDisposed += OnEditContextDisposed;
+			context.ContextDisposing += OnEditContextDisposed;
 
             return context;
         }
@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web
 			WorkflowEditContext context = (WorkflowEditContext)sender;
 
 			context.ChangesSaved -= OnEditContextChangesSaved;
-			context.ContextDisposed -= OnEditContextDisposed;
+			context.ContextDisposing -= OnEditContextDisposed;
 		}
     }
 }

@@ -16,6 +16,8 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
     using SelleZo.Sequence.Design.Web.UI;
 
     using TimeSpan = System.TimeSpan;
+    using Label = System.Web.UI.WebControls.Label;
+    using CheckBox = System.Web.UI.WebControls.CheckBox;
     
     /// <summary>
     /// Editor for a job definition's schedule and run settings. It loads the settings from the
@@ -124,7 +126,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 
             if(!this.Initialized && jobDef != null)
             {
-                if (jobDef.InstanceStartMode == JobInstanceStartMode.Restart)
+                if (jobDef.InstanceStartMode == JobInstanceStartMode.StopExisting)
                 {
                     jobInstanceStartModeChk.Checked = true;
                 }
@@ -280,11 +282,11 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
             jobDefinition.ExecutionTimeLimit = System.TimeSpan.Parse(this.StopJobDropdownlist.SelectedValue);
             if (jobInstanceStartModeChk.Checked)
             {
-                jobDefinition.InstanceStartMode = JobInstanceStartMode.Restart;
+                jobDefinition.InstanceStartMode = JobInstanceStartMode.StopExisting;
             }
             else
             {
-                jobDefinition.InstanceStartMode = JobInstanceStartMode.AllowMultiple;
+                jobDefinition.InstanceStartMode = JobInstanceStartMode.Default;
             }
 
             if (this.Type == TriggerType.Frequency)

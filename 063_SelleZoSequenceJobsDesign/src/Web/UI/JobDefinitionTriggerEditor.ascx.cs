@@ -19,5 +19,10 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
         {
             get { var editor = this.NamingContainer as IJobDefinitionEditor; return editor != null ? editor.Host : null; }
         }
+
+        // The view has no inputs of its own, so it writes nothing to the definition.
+        protected internal override void SaveTo(JobDefinition component)
+        {
+        }
     }
 }

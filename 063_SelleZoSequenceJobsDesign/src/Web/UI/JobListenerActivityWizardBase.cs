@@ -67,7 +67,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 
 			if (designer != null)
 			{
-				System.Web.UI.Control view = designer.GetView(SelleZo.Sequence.ComponentModel.WebDesignerWindowType.Editor) as System.Web.UI.Control;
+				System.Web.UI.Control view = designer.GetView(SelleZo.Sequence.ComponentModel.WebDesignerWindowType.DesignerWindow) as System.Web.UI.Control;
 
 				if (view != null)
 				{

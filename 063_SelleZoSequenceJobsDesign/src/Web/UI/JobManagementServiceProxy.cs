@@ -89,7 +89,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 				}
 				else
 				{
-					jobData.State = PJMMS.JobStateData.NotScheduled.ToString();
+					jobData.State = PJMMS.JobStateData.Unknown.ToString();
 					jobData.ProgressStatus = DesignRs.JobManagementServiceProxyJobNotFound;
 					jobData.IsError = true;
 				}
@@ -114,7 +114,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 				// the lookup failed.
 				jobData = new JobDataProxy
 				{
-					State = PJMMS.JobStateData.NotScheduled.ToString(),
+					State = PJMMS.JobStateData.Unknown.ToString(),
 					ProgressStatus = ex.Message,
 					IsError = true
 				};

@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 		{
 			get
 			{
-				return WebDesignerWindowType.PropertyEditor;
+				return WebDesignerWindowType.View;
 			}
 		}
 
@@ -181,7 +181,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 
 		private void LocalizeJobHistoryGrid()
 		{
-			JobRunHistoryGrid.MasterTableView.NoMasterRecordsText = DesignRs.JobRunHistoryJobRunHistoryGridNoMasterRecordsText;
+			JobRunHistoryGrid.MasterTableView.NoRecordsText = DesignRs.JobRunHistoryJobRunHistoryGridNoMasterRecordsText;
 
 			if (GlobalizationInfo.Current.IsRightToLeft)
 			{

@@ -18,6 +18,7 @@ using System.Linq;
 using System.Web.UI.HtmlControls;
 using System.ComponentModel;
 using System.Web.Script.Services;
+using EntityQueryPage = SelleZo.Sequence.Design.Web.UI.Tables.EntityQueryPage;
 
 namespace SelleZo.Sequence.Jobs.Design.Web.UI
 {
@@ -181,7 +182,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
             var isRefreshGridRequired = true;
             if (e.CommandName == Start)
             {
-                if (jobManagementItem.Status != JobStateData.Stopped.ToString())
+                if (jobManagementItem.Status != JobStateData.Ready.ToString())
                 {
                     return;
                 }
@@ -189,9 +190,9 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
             }
             else if (e.CommandName == Stop)
             {
-                if (jobManagementItem.Status != JobStateData.Started.ToString() &&
-                    jobManagementItem.Status != JobStateData.Paused.ToString() &&
-                    jobManagementItem.Status != JobStateData.InError.ToString())
+                if (jobManagementItem.Status != JobStateData.Running.ToString() &&
+                    jobManagementItem.Status != JobStateData.Queued.ToString() &&
+                    jobManagementItem.Status != JobStateData.RecyclePending.ToString())
                 {
                     return;
                 }
@@ -209,9 +210,9 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
             }
             else if (e.CommandName == Delete)
             {
-                if (jobManagementItem.Status != JobStateData.Terminated.ToString() &&
-                    jobManagementItem.Status != JobStateData.Stopped.ToString() &&
-                    jobManagementItem.Status != JobStateData.InitializationFailed.ToString())
+                if (jobManagementItem.Status != JobStateData.Unknown.ToString() &&
+                    jobManagementItem.Status != JobStateData.Ready.ToString() &&
+                    jobManagementItem.Status != JobStateData.Disabled.ToString())
                 {
                     return;
                 }
@@ -618,7 +619,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
                 {
                     var JobDataItem = jobsDataList.Find((item) => item.Id == curJobManagementItem.Id);
                     curJobManagementItem.Active = JobDataItem != null ? JobDataItem.IsActive : false;
-                    curJobManagementItem.Status = JobDataItem != null ? JobDataItem.State.ToString() : JobStateData.Terminated.ToString();
+                    curJobManagementItem.Status = JobDataItem != null ? JobDataItem.State.ToString() : JobStateData.Unknown.ToString();
                     curJobManagementItem.LastRunTime = JobDataItem?.LastRunTime;
                     curJobManagementItem.NextRunTime = JobDataItem?.NextRunTime;
                     curJobManagementItem.LastRunResult = JobDataItem != null ? JobDataItem.LastRunResult.ToString() : JobResultData.Unknown.ToString();
@@ -812,7 +813,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
             JobsHostLabel.Text = DesignRs.ResourceManager.GetString("JobsHost") != null ?
                 DesignRs.ResourceManager.GetString("JobsHost") : "Jobs Host";
 
-            JobsDefinitionRadGrid.MasterTableView.NoMasterRecordsText = DesignRs.ResourceManager.GetString("JobsManagementNoMasterRecordsText") != null ?
+            JobsDefinitionRadGrid.MasterTableView.NoRecordsText = DesignRs.ResourceManager.GetString("JobsManagementNoMasterRecordsText") != null ?
                 DesignRs.ResourceManager.GetString("JobsManagementNoMasterRecordsText") : "There are no jobs in this host selection.";
 
             RefreshGridLinkButton.ToolTip = DesignRs.ResourceManager.GetString("JobsManagementRefreshGrid") != null ?

@@ -32,6 +32,11 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
             }
         }
 
+        // The view has no inputs of its own, so it writes nothing to the definition.
+        protected internal override void SaveTo(JobDefinition component)
+        {
+        }
+
         #endregion
 
     }

@@ -53,6 +53,17 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["EnableEmbeddedBaseStylesheet"] = value; }
         }
 
+        /// <summary>
+        /// Whether the skin's stylesheet is also sent with a partial (AJAX) update, which cannot add
+        /// links to the page header. Written from its callers (063's job settings editor).
+        /// </summary>
+        [DefaultValue(false)]
+        public virtual bool EnableAjaxSkinRendering
+        {
+            get { return ViewState["EnableAjaxSkinRendering"] != null && (bool)ViewState["EnableAjaxSkinRendering"]; }
+            set { ViewState["EnableAjaxSkinRendering"] = value; }
+        }
+
         /// <summary>The skin in effect: the one set, else the control's "Default" skin.</summary>
         protected internal string RuntimeSkin
         {
@@ -89,6 +100,17 @@ namespace SelleZo.Rad.Web.UI
             if (EnableEmbeddedSkins)
             {
                 SkinRegistrar.RegisterSkinStyleSheet(this, RuntimeSkin);
+            }
+            ScriptManager scriptManager = Page == null ? null : ScriptManager.GetCurrent(Page);
+            if (EnableEmbeddedSkins && EnableAjaxSkinRendering && scriptManager != null && scriptManager.IsInAsyncPostBack)
+            {
+                EmbeddedSkinAttribute attribute = SkinRegistrar.GetEmbeddedSkinAttribute(GetType(), RuntimeSkin);
+                if (attribute != null)
+                {
+                    string url = Page.ClientScript.GetWebResourceUrl(attribute.ResourceType, attribute.CssResourceName);
+                    ScriptManager.RegisterClientScriptBlock(this, typeof(RadDataBoundControl), "AjaxSkin:" + url,
+                        "(function(){var l=document.createElement('link');l.rel='stylesheet';l.type='text/css';l.href='" + url + "';document.getElementsByTagName('head')[0].appendChild(l);})();", true);
+                }
             }
         }
     }

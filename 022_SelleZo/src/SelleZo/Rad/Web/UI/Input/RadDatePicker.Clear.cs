@@ -1,0 +1,13 @@
+namespace SelleZo.Rad.Web.UI
+{
+    public partial class RadDatePicker
+    {
+        /// <summary>
+        /// Clears the selected date. Written from its callers (063's job settings editor).
+        /// </summary>
+        public void Clear()
+        {
+            SelectedDate = null;
+        }
+    }
+}
