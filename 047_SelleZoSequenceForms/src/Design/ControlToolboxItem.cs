@@ -10,7 +10,7 @@ using System.Web.UI.Design;
 using System.ComponentModel.Design;
 
 using BaseToolboxItem = SelleZo.Sequence.Design.Web.UI.Shell.IToolboxItem;
-using ShellToolboxItem = SelleZo.Sequence.Design.Web.UI.Shell.ToolboxItem;
+using ShellToolboxItem = SelleZo.Sequence.Design.Web.UI.WebControls.ToolboxItem;
 
 namespace SelleZo.Sequence.Forms.Design {
 

@@ -20,6 +20,7 @@ namespace SelleZo.Sequence.Forms.Design
     using SelleZo.Sequence.Forms.Design.Services;
     using SelleZo.Sequence.Forms.Design.UIGeneration;
     using SelleZo.Sequence.Forms.Design.Utility;
+    using ToolboxService = SelleZo.Sequence.Design.Web.UI.Shell.ToolboxService;
 
     public class FormDocumentDesigner : WebFormsRootDesigner, IRootDesigner, IFormDocumentDesigner, IFormDocumentDesignerInternal
     {

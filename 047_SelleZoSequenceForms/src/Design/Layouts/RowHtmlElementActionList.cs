@@ -72,7 +72,7 @@ namespace SelleZo.Sequence.Forms.Design.Layouts
 
             foreach (DesignerActionItem actionItem in actionItems)
             {
-                actionItem.Properties.Add(Wrappers.DesignerActionListWrapper.SafeDesignerActionItemPropertyKey, true);
+                actionItem.Properties.Add(DesignerActionListWrapper.SafeDesignerActionItemPropertyKey, true);
             }
 
             return actionItems;

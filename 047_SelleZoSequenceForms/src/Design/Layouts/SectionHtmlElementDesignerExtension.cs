@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Forms.Design.Layouts
         /// The base call adds the layout-row list first, so that list appears ahead of the section
         /// list.
         /// </summary>
-        internal override void FilterActionLists(IList<Wrappers.DesignerActionListWrapper> actionLists)
+        internal override void FilterActionLists(IList<DesignerActionListWrapper> actionLists)
         {
             base.FilterActionLists(actionLists);
 

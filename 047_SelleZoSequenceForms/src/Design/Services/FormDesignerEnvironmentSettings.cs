@@ -21,9 +21,9 @@ namespace SelleZo.Sequence.Forms.Design.Services
             // Each compatibility level has its own control template folder, data source control
             // assembly and tag prefix. Type.GetType returns null if that assembly cannot be
             // loaded.
-            settingsCache.Add(FormViewTemplateCompatibilityLevel.Default, new FormDesignerEnvironmentSettings
+            settingsCache.Add(FormViewTemplateCompatibilityLevel.V7, new FormDesignerEnvironmentSettings
             {
-                CompatibilityLevel = FormViewTemplateCompatibilityLevel.Default,
+                CompatibilityLevel = FormViewTemplateCompatibilityLevel.V7,
                 ControlTemplatesVirtualPath = "~/Shared Resources/Components/Forms/ControlTemplates",
                 DataSourceControlType = Type.GetType("SelleZo.Sequence.Forms.Web.UI.Controls.DataSource, SelleZo.Sequence.Forms.Web, Version=7.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1"),
                 ControlTagPrefix = "sq",
@@ -32,9 +32,9 @@ namespace SelleZo.Sequence.Forms.Design.Services
             });
 
             // Only this level adds the layout designer extension.
-            settingsCache.Add(FormViewTemplateCompatibilityLevel.Net40, new FormDesignerEnvironmentSettings
+            settingsCache.Add(FormViewTemplateCompatibilityLevel.V8, new FormDesignerEnvironmentSettings
             {
-                CompatibilityLevel = FormViewTemplateCompatibilityLevel.Net40,
+                CompatibilityLevel = FormViewTemplateCompatibilityLevel.V8,
                 ControlTemplatesVirtualPath = "~/Shared Resources/Components/Forms/ControlTemplatesV8",
                 DataSourceControlType = Type.GetType("SelleZo.Sequence.Forms.Web.UI.Controls.DataSource, SelleZo.Sequence.Forms.Web.v8, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1"),
                 ControlTagPrefix = "sq8",

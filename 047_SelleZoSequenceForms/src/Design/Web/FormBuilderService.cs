@@ -34,6 +34,7 @@ using System.Web.UI.Design.WebControls;
 using System.Web.Script.Serialization;
 using System.Web.Script.Services;
 using System.Web.Caching;
+using SecurityManager = SelleZo.Sequence.Security.SecurityManager;
 
 
 using SelleZo.Sequence.Design.Web;

@@ -83,7 +83,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design
             {
                 PropertyDescriptor descriptor = (PropertyDescriptor)properties["VirtualPath"];
 
-                properties["VirtualPath"] = TypeDescriptor.CreateProperty(descriptor.ComponentType, descriptor, new Attribute[] { new EditorAttribute(Rs.VirtualPathWebUITypeEditor, typeof(ComponentModel.IWebUITypeEditor)) });
+                properties["VirtualPath"] = TypeDescriptor.CreateProperty(descriptor.ComponentType, descriptor, new Attribute[] { new EditorAttribute(Rs.VirtualPathWebUITypeEditor, typeof(SelleZo.Sequence.ComponentModel.IWebUITypeEditor)) });
             }
         }
     }

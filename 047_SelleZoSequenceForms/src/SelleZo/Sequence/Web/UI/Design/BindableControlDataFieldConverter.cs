@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Web.UI.Design
 		/// </summary>
 		protected override void AppendStandardValues(ITypeDescriptorContext context, IEntityDataSourceViewSchema schema, System.Collections.Generic.Dictionary<string, List<string>> propMap)
 		{
-			if (schema.Query != null && schema.IsReference() == false && schema.Query.TypeKind == SelleZo.Sequence.Data.Modeling.EntityQueryTypeKind.EntityType)
+			if (schema.Query != null && schema.IsReference() == false && schema.Query.TypeKind == SelleZo.Sequence.Data.Modeling.EntityQueryTypeKind.Entity)
 			{
 				propMap["<New field...>"] = null;
 			}

@@ -241,7 +241,7 @@ namespace System.Web.UI.Design.WebControls.Adapters
 					sb.Append(Environment.NewLine);
 					sb.Append("var associationFields = new Array();");
 					sb.Append(Environment.NewLine);
-					var order1 = from p in dataFieldSchema.GetProperties() where (p.Property.IsAssociation && p.Property.TypeKind != EntityTypeKind.Primitive) select p;
+					var order1 = from p in dataFieldSchema.GetProperties() where (p.Property.IsAssociation && p.Property.TypeKind != EntityTypeKind.None) select p;
 					int associationFieldsIndex = 0;
 					int optionFieldsIndex = 0;
 					foreach (IEntityDataSourceFieldSchema item in order1)

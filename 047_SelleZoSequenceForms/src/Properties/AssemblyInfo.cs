@@ -1,0 +1,13 @@
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+// The version the forms runtime names this assembly under ("SelleZo.Sequence.Forms.Design, Version=8.0.0.0").
+[assembly: AssemblyVersion("8.0.0.0")]
+
+// The parts that build on the designer's internal services (the form designer's validation, the UI
+// generators, the designer extensions and the studio), and the tests.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Validation")]
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Design.UIGeneration")]
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Extensions.Design")]
+[assembly: InternalsVisibleTo("SelleZo.Sequence.UXStudio")]
+[assembly: InternalsVisibleTo("SelleZo.Tests")]
