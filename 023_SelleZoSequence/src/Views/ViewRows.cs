@@ -1,0 +1,95 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace SelleZo.Sequence.Views
+{
+	/// <summary>
+	/// What the engine's own view services share: the rows a view selected are sorted as the
+	/// settings say (their sort expression, else their sort field), cut to the page asked for,
+	/// and counted into the settings (TotalRows before paging, CurrentRows after).
+	/// </summary>
+	internal static class ViewRows
+	{
+		internal static ObjectDataReader Page(IEnumerable<Dictionary<string, object>> rows, ViewSettings settings, string defaultSortField, ListSortDirection defaultDirection)
+		{
+			var fields = new List<SortField>();
+			if (settings.SortExpression != null && !settings.SortExpression.IsEmpty)
+			{
+				fields.AddRange(settings.SortExpression.Fields);
+			}
+			else if (!string.IsNullOrEmpty(settings.SortField))
+			{
+				fields.Add(new SortField(settings.SortField, settings.SortDirection == SortDirection.Descending ? ListSortDirection.Descending : ListSortDirection.Ascending));
+			}
+			else if (defaultSortField != null)
+			{
+				fields.Add(new SortField(defaultSortField, defaultDirection));
+			}
+
+			IEnumerable<Dictionary<string, object>> sorted = rows;
+			IOrderedEnumerable<Dictionary<string, object>> ordered = null;
+			foreach (var field in fields)
+			{
+				string name = field.FieldName;
+				Func<Dictionary<string, object>, object> key = r => { object v; return r.TryGetValue(name, out v) && v != DBNull.Value ? v : null; };
+				if (ordered == null)
+					ordered = field.Direction == ListSortDirection.Descending ? sorted.OrderByDescending(key, ViewValueComparer.Default) : sorted.OrderBy(key, ViewValueComparer.Default);
+				else
+					ordered = field.Direction == ListSortDirection.Descending ? ordered.ThenByDescending(key, ViewValueComparer.Default) : ordered.ThenBy(key, ViewValueComparer.Default);
+			}
+			var all = (ordered ?? sorted).ToList();
+
+			settings.TotalRows = all.Count;
+			var page = settings.PageSize > 0
+				? all.Skip((Math.Max(settings.PageNum, 1) - 1) * settings.PageSize).Take(settings.PageSize).ToList()
+				: all;
+			settings.CurrentRows = page.Count;
+			return new ObjectDataReader(page.Select(r => new ObjectDataRecord(r)).ToList());
+		}
+
+		/// <summary>
+		/// A filtered view keeps the rows that hold each filter field's value.
+		/// </summary>
+		internal static bool MatchesFilterFields(Dictionary<string, object> row, Dictionary<string, object> filterFields)
+		{
+			if (filterFields == null)
+				return true;
+
+			foreach (var filter in filterFields)
+			{
+				object value;
+				if (!row.TryGetValue(filter.Key, out value) || !object.Equals(Convert.ToString(value), Convert.ToString(filter.Value)))
+					return false;
+			}
+			return true;
+		}
+
+		internal static bool Contains(string text, string search)
+		{
+			return string.IsNullOrEmpty(search) || (text != null && text.IndexOf(search, StringComparison.CurrentCultureIgnoreCase) >= 0);
+		}
+	}
+
+	/// <summary>
+	/// Compares the values of one sort field: nulls first, values of one type by their own order.
+	/// </summary>
+	internal sealed class ViewValueComparer : IComparer<object>
+	{
+		internal static readonly ViewValueComparer Default = new ViewValueComparer();
+
+		public int Compare(object x, object y)
+		{
+			if (x == null || y == null)
+				return x == null ? (y == null ? 0 : -1) : 1;
+
+			var comparable = x as IComparable;
+			if (comparable != null && x.GetType() == y.GetType())
+				return comparable.CompareTo(y);
+
+			return string.Compare(Convert.ToString(x), Convert.ToString(y), StringComparison.CurrentCulture);
+		}
+	}
+}
