@@ -3,6 +3,9 @@ using System;
 
 namespace SelleZo.Sequence.HotOperations.Web
 {
+    // Diagnostics below is the core's (SelleZo.Sequence.Diagnostics), not 010's internal SelleZo.Sequence.HotOperations.Diagnostics.
+    using Diagnostics = SelleZo.Sequence.Diagnostics;
+
     public class Default : PortalBasePage
     {
         /// <summary>

@@ -15,6 +15,9 @@ using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Sequence.HotOperations.Web
 {
+    // Diagnostics below is the core's (SelleZo.Sequence.Diagnostics), not 010's internal SelleZo.Sequence.HotOperations.Diagnostics.
+    using Diagnostics = SelleZo.Sequence.Diagnostics;
+
     /// <summary>
     /// Base for role pages: builds the solution context, checks access in OnLoad and adds the
     /// solution selector widget on success.
