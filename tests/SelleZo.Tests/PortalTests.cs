@@ -1,0 +1,336 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.Tokens;
+using SelleZo.Sequence.Views;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The runtime portal's site (the repository's sites/Portal markup) in a temporary folder,
+	/// hosted in an ASP.NET application domain as XspLite hosts it, over the tests' own stores: its
+	/// web.config lists the engine's authentication, organisation, authorization, workflow and view
+	/// services, the tests' memory providers under persistence (the users alice/secret and
+	/// bob/pw), forms sign-in at _layouts/FormLogin.aspx, the site's global texts, and the engine
+	/// and sign-in modules.
+	/// </summary>
+	public sealed class PortalSite : IDisposable
+	{
+		readonly string site;
+
+		public PortalSite()
+		{
+			site = Path.Combine(Path.GetTempPath(), "sz-portal-" + Guid.NewGuid().ToString("N"));
+			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
+			string binaries = Path.GetDirectoryName(typeof(PortalSite).Assembly.Location);
+			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
+				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+
+			string markup = Path.Combine(Repository(), "sites", "Portal");
+			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
+			{
+				string relative = file.Substring(markup.Length + 1);
+				if (relative.StartsWith("bin") || relative.StartsWith("obj") || Path.GetFileName(file) == "web.config" || file.EndsWith(".csproj"))
+					continue;
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
+				File.Copy(file, Path.Combine(site, relative));
+			}
+
+			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
+				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
+				+ EngineServicesTests.WaitActivity.TypeId + "=" + typeof(EngineServicesTests.WaitActivity).AssemblyQualifiedName;
+
+			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<resources resXFilesLocation=\"" + Path.Combine(site, "App_Data", "Resources") + "\" />"
+				+ "<services>"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.WorkflowTemplatesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.WorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "</persistence>"
+				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" /></forms></authentication>"
+				+ "</sequence.engine>"
+				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" />"
+				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
+				+ "<add name=\"Authentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
+				+ "<pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35\" /></controls></pages>"
+				+ "</system.web></configuration>");
+
+			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site);
+		}
+
+		static string Repository([CallerFilePath] string file = null)
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+		}
+
+		public PortalProbe Probe { get; private set; }
+
+		/// <summary>
+		/// Sends a request as a browser would; a user name and password ("alice:secret") sign it in.
+		/// </summary>
+		public Exchange Send(string verb, string pathAndQuery, string form, string user)
+		{
+			int query = pathAndQuery.IndexOf('?');
+			var exchange = new Exchange
+			{
+				Verb = verb,
+				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
+				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
+				RawUrl = pathAndQuery,
+				RemoteAddress = "127.0.0.1",
+				Protocol = "HTTP/1.1",
+			};
+			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			if (user != null)
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+			if (form != null)
+			{
+				exchange.RequestBody = Encoding.UTF8.GetBytes(form);
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Type", "application/x-www-form-urlencoded"));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
+			}
+			return Probe.Send(exchange);
+		}
+
+		public static string Body(Exchange exchange)
+		{
+			return Encoding.UTF8.GetString(exchange.ResponseBody);
+		}
+
+		public static string Header(Exchange exchange, string name)
+		{
+			return exchange.ResponseHeaders.Where(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Select(h => h.Value).FirstOrDefault();
+		}
+
+		/// <summary>
+		/// A postback of a page as its form rendered it (its hidden state fields), with the fields given.
+		/// </summary>
+		public static string PostBack(Exchange page, params string[] fields)
+		{
+			var values = Regex.Matches(Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
+				.Select(m => new { Name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
+				.Where(f => f.Name.StartsWith("__"))
+				.Select(f => f.Name + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Value)));
+			return string.Join("&", values.Concat(fields));
+		}
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Signs a request's user in through the authentication service: the request names the user
+	/// and password in the header <see cref="Header"/> ("name:password"), which the service hands
+	/// to the organisation store as a user name token. No part issues the session that a sign-in
+	/// marks to be issued (SequenceSessionActionState.Issue), so a test's later requests sign in so.
+	/// </summary>
+	public sealed class PortalRequestUserProvider : AuthenticationProvider
+	{
+		public const string Header = "X-Portal-User";
+
+		public override bool CanCreateToken()
+		{
+			return HttpContext.Current != null && HttpContext.Current.Request.Headers[Header] != null;
+		}
+
+		public override AuthenticationToken CreateToken()
+		{
+			string[] user = HttpContext.Current.Request.Headers[Header].Split(':');
+			return new UsernameAuthenticationToken(user[0], user[1], false);
+		}
+
+		public override bool CanAuthenticate(AuthenticationToken token)
+		{
+			return false;
+		}
+
+		public override IUserInfo Authenticate(AuthenticationToken token)
+		{
+			return null;
+		}
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="PortalSite"/>'s domain: passes requests to ASP.NET as XspLite does,
+	/// and reaches the engine the web module started, as a user of the organisation store.
+	/// </summary>
+	public sealed class PortalProbe : MarshalByRefObject
+	{
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		public void Close()
+		{
+			HttpRuntime.UnloadAppDomain();
+		}
+
+		public Exchange Send(Exchange exchange)
+		{
+			return new Gateway().Process(exchange);
+		}
+
+		static T As<T>(int userId, bool unrestricted, Func<IWorkflowEngine, T> action)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			HttpContext.Current = new HttpContext(new SimpleWorkerRequest("Default.aspx", "", new StringWriter()));
+			try
+			{
+				IUserInfo user = engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
+				using (SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), unrestricted))
+				{
+					return action(engine);
+				}
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+
+		/// <summary>
+		/// Saves a process (Start, a waiting step, End) as a designer does and lets the users
+		/// given start it; returns its workflow's id.
+		/// </summary>
+		public Guid AddProcess(string name, params int[] starters)
+		{
+			return As(7, true, engine =>
+			{
+				var workflow = new Workflow { Name = name };
+				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new EngineServicesTests.WaitActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
+				foreach (Activity activity in activities)
+					workflow.Activities.Add(activity);
+				for (int i = 1; i < activities.Length; i++)
+					workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+				foreach (int starter in starters)
+					engine.GetServiceWithCheck<IAuthorizationService>().AddWorkflowPermission(
+						new Permission(workflow.Id, starter, null, ActivityPermissionAccess.Execute, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
+				return workflow.Id;
+			});
+		}
+
+		static List<string> Rows(ObjectDataReader reader, params string[] fields)
+		{
+			using (reader)
+				return reader.Cast<ObjectDataRecord>().Select(r => string.Join(" ", fields.Select(f => Convert.ToString(r[f])))).ToList();
+		}
+
+		/// <summary>
+		/// The portal's process list as the user sees it: "name" a row.
+		/// </summary>
+		public string[] StartableProcesses(int userId)
+		{
+			return As(userId, false, engine =>
+			{
+				var view = engine.GetServiceWithCheck<IWorkflowTemplatesViewService>();
+				return Rows(view.GetView(view.CreateViewSettings()), "WorkflowName").ToArray();
+			});
+		}
+
+		/// <summary>
+		/// The user's running instances: "id name status" a row.
+		/// </summary>
+		public string[] OpenInstances(int userId)
+		{
+			return As(userId, false, engine =>
+			{
+				var view = engine.GetServiceWithCheck<IWorkflowInstancesViewService>();
+				var settings = (WorkflowInstancesViewSettings)view.CreateViewSettings();
+				settings.WorkflowInstanceState = WorkflowInstanceViewStatus.Open;
+				return Rows(view.GetView(settings), "WorkflowInstanceId", "WorkflowName", "Status").ToArray();
+			});
+		}
+	}
+
+	public class PortalTests : IClassFixture<PortalSite>
+	{
+		internal const string WrongCredentials = "Your Username or Password are wrong, please retype your username\\password and try again or contact your system administrator if the problem persist";
+
+		readonly PortalSite site;
+
+		public PortalTests(PortalSite site)
+		{
+			this.site = site;
+		}
+
+		Exchange SignIn(string user, string password)
+		{
+			Exchange page = site.Send("GET", "/_layouts/FormLogin.aspx", null, null);
+			Assert.True(page.Status == 200, PortalSite.Body(page));
+			return site.Send("POST", "/_layouts/FormLogin.aspx", PortalSite.PostBack(page, "UserName=" + user, "Password=" + password, "txtUserGMT=", "SignInButton=Sign+in"), null);
+		}
+
+		[Fact]
+		public void SignInPageRefusesAWrongPassword()
+		{
+			Exchange answer = SignIn("alice", "wrong");
+
+			Assert.True(answer.Status == 200, PortalSite.Body(answer));
+			Assert.True(PortalSite.Body(answer).Contains(WrongCredentials), PortalSite.Body(answer));
+		}
+
+		[Fact]
+		public void SignInPageLetsTheUserInWithTheRightPassword()
+		{
+			Exchange answer = SignIn("alice", "secret");
+
+			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.Equal("/_layouts/RunTime.aspx", PortalSite.Header(answer, "Location"));
+		}
+
+		[Fact]
+		public void RunTimeStartsAProcessTheUserMayStartWhichShowsAsTheUsersInstance()
+		{
+			Guid leave = site.Probe.AddProcess("Leave request", 7);
+			site.Probe.AddProcess("Payroll run", 8);
+
+			Assert.Contains("Leave request", site.Probe.StartableProcesses(7));
+			Assert.DoesNotContain("Payroll run", site.Probe.StartableProcesses(7));
+
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, "alice:secret");
+
+			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
+			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
+			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.OpenInstances(7));
+			Assert.Empty(site.Probe.OpenInstances(8));
+		}
+	}
+}
