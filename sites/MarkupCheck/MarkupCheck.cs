@@ -63,7 +63,7 @@ public sealed class MarkupChecker : MarshalByRefObject
     {
         const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
         var problems = new List<string>();
-        var built = new HashSet<string>(type.GetMethods(flags | System.Reflection.BindingFlags.Static).Where(m => m.Name.StartsWith("__BuildControl")).Select(m => m.Name.Substring("__BuildControl".Length).TrimStart('_')), StringComparer.Ordinal);
+        var built = new HashSet<string>(type.GetMethods(flags | System.Reflection.BindingFlags.Static).Select(m => m.Name), StringComparer.Ordinal);
         var own = type.GetFields(flags).ToDictionary(f => f.Name, f => f.FieldType, StringComparer.Ordinal);
         for (Type t = type.BaseType; t != null && t.Assembly != typeof(System.Web.UI.Control).Assembly; t = t.BaseType)
         {
@@ -74,7 +74,7 @@ public sealed class MarkupChecker : MarshalByRefObject
                 Type markupType;
                 if (own.TryGetValue(field.Name, out markupType))
                     problems.Add(field.Name + " is " + markupType.FullName + " in the markup, " + field.FieldType.FullName + " in " + t.Name);
-                else if (!built.Contains(field.Name))
+                else if (!built.Contains("__BuildControl" + field.Name) && !built.Contains("__BuildControl_" + field.Name))
                     problems.Add(field.Name + " (" + field.FieldType.Name + " in " + t.Name + ") has no control in the markup");
             }
         }

@@ -19,7 +19,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Error
     /// </summary>
     public class CustomError : PortalBasePage
     {
-        protected HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl HtmlTag;
 
         protected HtmlGenericControl bodyTag;
 

@@ -11,7 +11,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Masters
 {
     public class Empty : PortalMasterBasePage
     {
-        protected HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl HtmlTag;
         protected HtmlGenericControl Body;
         protected HtmlForm portal;
         protected CompositeScriptManager CompositeScriptManager;

@@ -17,7 +17,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Masters
 /// </summary>
 public class Portal : SelleZo.Sequence.Runtime.Web.UI.Masters.PortalMasterBasePage
 {
-    protected System.Web.UI.HtmlControls.HtmlElement HtmlTag;
+    // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+    protected System.Web.UI.HtmlControls.HtmlControl HtmlTag;
     protected System.Web.UI.HtmlControls.HtmlGenericControl Body;
     protected System.Web.UI.HtmlControls.HtmlForm portal;
     protected SelleZo.Rad.Web.UI.CompositeScriptManager CompositeScriptManager;

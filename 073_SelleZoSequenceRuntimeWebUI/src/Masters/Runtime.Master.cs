@@ -16,7 +16,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Masters
 	public class Runtime : MasterPage
 	{
 		protected ContentPlaceHolder dth;
-		protected HtmlElement htmlTag;
+		// Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+		protected HtmlControl htmlTag;
 		protected ContentPlaceHolder ieh;
 		protected ContentPlaceHolder lh;
 		protected ContentPlaceHolder rh;

@@ -33,7 +33,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Masters
 public class Subform : System.Web.UI.MasterPage
 {
 	protected ContentPlaceHolder dth;
-	protected HtmlElement htmlTag;
+	// Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+	protected HtmlControl htmlTag;
 	protected ContentPlaceHolder ieh;
 	protected ContentPlaceHolder lh;
 	protected ContentPlaceHolder rh;

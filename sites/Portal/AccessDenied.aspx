@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Runtime.Web.UI.AccessDenied, SelleZo.Sequence.Runtime.Web.UI" %>
+<html>
+<head runat="server"></head>
+<body>
+<div id="Message" runat="server"></div>
+</body>
+</html>

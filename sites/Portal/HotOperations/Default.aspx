@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.HotOperations.Web.Default, SelleZo.Sequence.HotOperations.Web" %>

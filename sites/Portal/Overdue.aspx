@@ -1,0 +1,5 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Runtime.Web.UI.Pages.Overdue, SelleZo.Sequence.Runtime.Web.UI" %>
+<%@ Register TagPrefix="ft" TagName="UserMessagesGridControl" Src="~/_controltemplates/Flowtime/UserMessagesGridControl.ascx" %>
+<asp:Content ContentPlaceHolderID="Content" runat="server">
+<ft:UserMessagesGridControl ID="UserMessagesGridControl" runat="server" />
+</asp:Content>

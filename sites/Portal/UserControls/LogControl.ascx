@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Runtime.Web.UI.UserControls.LogControl, SelleZo.Sequence.Runtime.Web.UI" %>

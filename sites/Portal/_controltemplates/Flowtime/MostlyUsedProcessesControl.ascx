@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Flowtime.Controls.MostlyUsedProcessesControl, SelleZo.Sequence.Flowtime.Controls" %>
+<asp:Panel ID="MostlyUsedProcessesPanel" runat="server" />

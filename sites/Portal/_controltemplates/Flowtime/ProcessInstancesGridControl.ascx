@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Flowtime.Controls.ProcessInstancesGridControl, SelleZo.Sequence.Flowtime.Controls" %>
+<asp:Panel ID="InstancesContainer" runat="server" />
