@@ -265,16 +265,30 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The user's running instances: "id name status" a row.
+		/// The user's instances in the state given: "id name status" a row.
 		/// </summary>
-		public string[] OpenInstances(int userId)
+		public string[] Instances(int userId, WorkflowInstanceViewStatus state)
 		{
 			return As(userId, false, engine =>
 			{
 				var view = engine.GetServiceWithCheck<IWorkflowInstancesViewService>();
 				var settings = (WorkflowInstancesViewSettings)view.CreateViewSettings();
-				settings.WorkflowInstanceState = WorkflowInstanceViewStatus.Open;
+				settings.WorkflowInstanceState = state;
 				return Rows(view.GetView(settings), "WorkflowInstanceId", "WorkflowName", "Status").ToArray();
+			});
+		}
+
+		/// <summary>
+		/// Runs the instance's waiting step again with input, as the user, which completes it.
+		/// </summary>
+		public void Resume(int userId, long workflowInstanceId)
+		{
+			As(userId, false, engine =>
+			{
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				ActivityInstance waiting = execution.GetWorkflowInstance(workflowInstanceId).ActivityInstances.Single(a => a.Activity is EngineServicesTests.WaitActivity);
+				execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
+				return 0;
 			});
 		}
 	}
@@ -329,8 +343,42 @@ namespace SelleZo.Tests
 			Assert.True(answer.Status == 302, PortalSite.Body(answer));
 			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
 			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
-			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.OpenInstances(7));
-			Assert.Empty(site.Probe.OpenInstances(8));
+			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
+			Assert.Empty(site.Probe.Instances(8, WorkflowInstanceViewStatus.All));
+		}
+
+		[Fact]
+		public void RunTimeRefusesToStartAProcessTheUserMayNotStart()
+		{
+			Guid payroll = site.Probe.AddProcess("Payroll close", 8);
+
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, "alice:secret");
+
+			Assert.True(answer.Status == 500, PortalSite.Body(answer));
+			Assert.Contains("UnauthorizedAccessException", PortalSite.Body(answer));
+			Assert.DoesNotContain(site.Probe.Instances(7, WorkflowInstanceViewStatus.All), row => row.Contains("Payroll close"));
+		}
+
+		[Fact]
+		public void RunTimeSendsARequestWithoutAUserToTheSignInPage()
+		{
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx", null, null);
+
+			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(answer, "Location"));
+		}
+
+		[Fact]
+		public void ACompletedInstanceLeavesTheUsersOpenInstancesForTheClosedOnes()
+		{
+			Guid trip = site.Probe.AddProcess("Trip approval", 7);
+			string location = PortalSite.Header(site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + trip, null, "alice:secret"), "Location");
+			long id = long.Parse(location.Substring(location.IndexOf('=') + 1));
+
+			site.Probe.Resume(7, id);
+
+			Assert.DoesNotContain(id + " Trip approval Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
+			Assert.Contains(id + " Trip approval Completed", site.Probe.Instances(7, WorkflowInstanceViewStatus.Close));
 		}
 	}
 }
