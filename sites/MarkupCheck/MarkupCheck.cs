@@ -32,7 +32,7 @@ public sealed class MarkupChecker : MarshalByRefObject
             try
             {
                 Type type = BuildManager.GetCompiledType(virtualPath);
-                string mismatch = type == null ? null : CheckControlFields(type);
+                string mismatch = type == null ? CheckServiceHost(Path.Combine(root, file)) : CheckControlFields(type);
                 if (mismatch == null)
                     results.Add("ok   " + virtualPath + " -> " + (type == null ? "(no type)" : type.BaseType.FullName));
                 else
@@ -77,6 +77,31 @@ public sealed class MarkupChecker : MarshalByRefObject
                 else if (!built.Contains("__BuildControl" + field.Name) && !built.Contains("__BuildControl_" + field.Name))
                     problems.Add(field.Name + " (" + field.FieldType.Name + " in " + t.Name + ") has no control in the markup");
             }
+        }
+        return problems.Count == 0 ? null : string.Join("; ", problems);
+    }
+
+    // A .svc compiles to no type: its directive's Service must load and its Factory must be a WCF host factory.
+    static string CheckServiceHost(string path)
+    {
+        if (!path.EndsWith(".svc", StringComparison.OrdinalIgnoreCase))
+            return null;
+        string text = File.ReadAllText(path);
+        var problems = new List<string>();
+        Type factoryBase = Type.GetType("System.ServiceModel.Activation.ServiceHostFactoryBase, System.ServiceModel, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", true);
+        foreach (var attribute in new[] { "Service", "Factory" })
+        {
+            var match = System.Text.RegularExpressions.Regex.Match(text, "\\b" + attribute + "=\"([^\"]*)\"");
+            if (!match.Success)
+            {
+                if (attribute == "Service") problems.Add("no Service");
+                continue;
+            }
+            Type type = Type.GetType(match.Groups[1].Value, false);
+            if (type == null)
+                problems.Add(attribute + " " + match.Groups[1].Value + " does not load");
+            else if (attribute == "Factory" && !factoryBase.IsAssignableFrom(type))
+                problems.Add("Factory " + type.FullName + " is not a " + factoryBase.Name);
         }
         return problems.Count == 0 ? null : string.Join("; ", problems);
     }

@@ -13,8 +13,14 @@ namespace SelleZo.Sequence.Flowtime.Services.Activators
 	/// Base for host factories: each subclass names a config section whose ServiceType selects the
 	/// WCF service class.
 	/// </summary>
-	public abstract class FlowtimeServiceActivator
+	public abstract class FlowtimeServiceActivator : System.ServiceModel.Activation.ServiceHostFactoryBase
 	{
+		// A .svc names the activator as its Factory; the service type comes from the activator's configuration.
+		public override ServiceHostBase CreateServiceHost(string constructorString, Uri[] baseAddresses)
+		{
+			return CreateServiceHost(baseAddresses);
+		}
+
 		public abstract string ServiceName { get; }
 
 		protected ServiceConfigurationSection ConfigurationSection
