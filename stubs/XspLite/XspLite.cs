@@ -165,7 +165,7 @@ static class XspLite
             var exchange = new Exchange
             {
                 Verb = request.HttpMethod,
-                Path = request.Url.AbsolutePath,
+                Path = Uri.UnescapeDataString(request.Url.AbsolutePath),
                 Query = request.Url.Query.TrimStart('?'),
                 RawUrl = request.RawUrl,
                 RemoteAddress = request.RemoteEndPoint.Address.ToString(),
