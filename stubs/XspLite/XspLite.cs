@@ -142,6 +142,9 @@ static class XspLite
     {
         int port = int.Parse(args[0]);
         string root = Path.GetFullPath(args[1]);
+        // The application base ends with a separator, as a web server gives it (a relative folder
+        // resolved against it as a URI then lands inside the site).
+        if (!root.EndsWith(Path.DirectorySeparatorChar.ToString())) root += Path.DirectorySeparatorChar;
         XspLite.root = root;
         gateway = (Gateway)ApplicationHost.CreateApplicationHost(typeof(Gateway), "/", root);
 
