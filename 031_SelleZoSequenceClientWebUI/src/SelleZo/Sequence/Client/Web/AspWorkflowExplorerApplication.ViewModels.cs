@@ -233,8 +233,9 @@ namespace SelleZo.Sequence.Client.Web
 
 		/// <summary>
 		/// The form of the activity instance open (of the task's activity instance for a task):
-		/// DataBinding reads the page of rows the view asks for; Save stores the posted data,
-		/// Submit stores it and completes the activity, both by running the activity with it.
+		/// DataBinding reads the page of rows the view asks for (a task's own rows); Save stores the
+		/// posted data, Submit stores it and completes the activity (and the task), both by running
+		/// the activity with it.
 		/// </summary>
 		private void CreateFormViewModel(IFormUIView view, ActivityController activityController, MessageController messageController)
 		{
@@ -274,7 +275,7 @@ namespace SelleZo.Sequence.Client.Web
 
 			view.DataBinding += (sender, e) =>
 			{
-				FormDataSource source = model.FormActivity.GetFormDataSource(activityInstance);
+				FormDataSource source = model.FormActivity.GetFormDataSource(task != null ? (object)task : activityInstance);
 				var arguments = new FormDataSourceSelectArguments(view.PageIndex, view.PageSize)
 				{
 					SearchCriteria = view.SearchCriteria,
@@ -291,7 +292,10 @@ namespace SelleZo.Sequence.Client.Web
 			model.SavingErrors = false;
 			try
 			{
-				var arguments = new FormActivityDataSourceUpdateArguments(model.Data, submit);
+				var taskModel = model as TaskFormViewModel;
+				var arguments = taskModel != null
+					? new TaskActivityDataSourceUpdateArguments(taskModel.TaskInstance, model.Data, submit, submit || taskModel.SetTaskCompleted, taskModel.SetAllTasksCompleted)
+					: new FormActivityDataSourceUpdateArguments(model.Data, submit);
 				rootController.ExecuteActivity(ActivityExecutionContext.Create(model.ActivityInstance, arguments), submit, submit && model.CanNavigateFromView);
 			}
 			catch (Exception ex)
