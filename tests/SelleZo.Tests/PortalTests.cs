@@ -59,7 +59,7 @@ namespace SelleZo.Tests
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
 				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />"
 				+ "</sectionGroup></configSections><sequence.engine>"
-				+ "<resources resXFilesLocation=\"" + Path.Combine(site, "App_Data", "Resources") + "\" />"
+				+ "<resources resXFilesLocation=\"App_Data/Resources/\" />"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
@@ -86,7 +86,8 @@ namespace SelleZo.Tests
 				+ "<pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35\" /></controls></pages>"
 				+ "</system.web></configuration>");
 
-			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site);
+			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
+			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site + Path.DirectorySeparatorChar);
 		}
 
 		static string Repository([CallerFilePath] string file = null)
