@@ -345,6 +345,9 @@ namespace SelleZo.Tests
 			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
 			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
 			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
+			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, "alice:secret");
+			Assert.True(instance.Status == 200, PortalSite.Body(instance));
+			Assert.Contains("class=\"weSideBarTitle\">Leave request<", PortalSite.Body(instance));
 			Assert.Empty(site.Probe.Instances(8, WorkflowInstanceViewStatus.All));
 		}
 
