@@ -29,6 +29,8 @@ public sealed class MarkupChecker : MarshalByRefObject
         {
             string virtualPath = "~/" + file;
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest(file, "", TextWriter.Null));
+            // The .ashx/.asmx parser reads the application instance's assembly location (a server sets it).
+            HttpContext.Current.ApplicationInstance = new HttpApplication();
             try
             {
                 Type type = BuildManager.GetCompiledType(virtualPath);

@@ -2,7 +2,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 {
     public partial class AccessControlRoles
     {
-        protected global::System.Web.UI.HtmlControls.HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected global::System.Web.UI.HtmlControls.HtmlControl HtmlTag;
 
         protected global::System.Web.UI.HtmlControls.HtmlGenericControl body;
 

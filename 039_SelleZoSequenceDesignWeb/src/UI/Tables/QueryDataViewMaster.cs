@@ -52,7 +52,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
         private static string DeleteColumn = "DeleteColumn";
         private static string Permanent = "Permanent";
 
-        protected HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl HtmlTag;
         protected ContentPlaceHolder head;
         protected HtmlGenericControl body;
         protected HtmlForm form1;

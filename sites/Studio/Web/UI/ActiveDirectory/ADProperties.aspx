@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ActiveDirectory.ADProperties, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage ID="ActiveDirectoryPropertiesWizard" runat="server"><ContentTemplate><input type="hidden" id="hdU" runat="server" /><input type="hidden" id="hdP" runat="server" /><rad:RadGrid ID="dgProperties" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+</form>
+</body>
+</html>

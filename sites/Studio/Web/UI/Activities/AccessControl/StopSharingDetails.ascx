@@ -1,0 +1,10 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.AccessControl.StopSharingDetails, SelleZo.Sequence.Design" %>
+<asp:RadioButton ID="SetFromListRadioButton" runat="server" />
+<asp:Label ID="SetFromListLabel" runat="server" />
+<asp:DropDownList ID="SharingActiviesDropDownList" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredSharingActivies" runat="server" />
+<asp:RadioButton ID="SetDynamicRadioButton" runat="server" />
+<asp:Label ID="SetDynamicLabel" runat="server" />
+<asp:TextBox ID="DynamicExpression" runat="server" />
+<asp:Button ID="DynamicExpressionButton" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredDynamicExpression" runat="server" />

@@ -1,0 +1,12 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.Data.DataActivityTransactionDetails, SelleZo.Sequence.Design" %>
+<asp:Label ID="Label2" runat="server" />
+<asp:CheckBox ID="EnableTransactionCheckBox" runat="server" />
+<asp:Label ID="TransactionTimeoutLabel" runat="server" />
+<asp:Label ID="Label1" runat="server" />
+<asp:TextBox ID="TransactionTimeoutTextBox" runat="server" />
+<asp:TextBox ID="MaximumRowsToProcessTextBox" runat="server" />
+<asp:CheckBox ID="FailOnMaximumRowsCheckBox" runat="server" />
+<asp:RequiredFieldValidator ID="TransactionTimeoutRequiredValidator" runat="server" />
+<asp:RegularExpressionValidator ID="TransactionTimeoutRegExValidator" runat="server" />
+<asp:RegularExpressionValidator ID="MaximumRowsRegExValidator" runat="server" />
+<asp:RequiredFieldValidator ID="MaximumRowsToProcessTextBoxReqFieldValidator" runat="server" />

@@ -1,0 +1,11 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.Data.DataInsertActivityDetails, SelleZo.Sequence.Design" %>
+<asp:UpdatePanel ID="DataInsertActivityDetailsUpdatePanel" runat="server" />
+<asp:DropDownList ID="TargetActivityDropDownList" runat="server" />
+<asp:DropDownList ID="TargetQueryDropDownList" runat="server" />
+<asp:TextBox ID="SourceQueryTextBox" runat="server" />
+<asp:Button ID="SourceQueryExpressionButton" runat="server" />
+<asp:RequiredFieldValidator ID="SourceQueryRequiredFieldValidator" runat="server" />
+<asp:CustomValidator ID="SourceQueryValidator" runat="server" />
+<asp:GridView ID="AssignmentsGrid" runat="server" />
+<asp:LinkButton ID="AddRowButton" runat="server" />
+<asp:CustomValidator ID="QueryFieldNonEmptyExpressionsValidator" runat="server" />

@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.RestServiceConsumer.RestServiceConsumerActivityWizard, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage ID="ActivityDetailsPage" runat="server" />
+<sd:WizardTemplatedPage ID="UseExistingRestServicePage" runat="server" />
+<sd:WizardTemplatedPage ID="MethodBindingPage" runat="server" />
+</sd:WizardForm>

@@ -1,0 +1,6 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow.SubWorkflowActivityInDetails, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="expressi9" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
+<expressi9:ExpressionTreeView ID="MainTreeView" runat="server" />
+<asp:GridView ID="TransformationGridView" runat="server" />
+<asp:LinkButton ID="AddConditionButton" runat="server" />
+<expressi9:ExpressionTreeView ID="SubTreeView" runat="server" />

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ActivityDesignerView, SelleZo.Sequence.Design" %>

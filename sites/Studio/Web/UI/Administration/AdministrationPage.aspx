@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Administration.AdministrationPage, SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+</form>
+</body>
+</html>

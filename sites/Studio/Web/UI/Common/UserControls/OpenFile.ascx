@@ -1,0 +1,13 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Common.UserControls.OpenFile, SelleZo.Sequence.Design" %>
+<asp:Panel ID="lookInPanel" runat="server" />
+<asp:UpdatePanel ID="LookinUpdatePanel" runat="server" />
+<asp:Label ID="lblPath" runat="server" />
+<asp:TextBox ID="txtPath" runat="server" />
+<asp:ImageButton ID="ibtngoUp" runat="server" />
+<asp:UpdatePanel ID="SearchUpdatePanel" runat="server" />
+<asp:TextBox ID="SearchInFolderTextBox" runat="server" />
+<asp:UpdatePanel ID="FilterListUpdatePanel" runat="server" />
+<asp:DataList ID="dlFilesAndFolders" runat="server" />
+<asp:UpdatePanel ID="FileNameUpdatePanel" runat="server" />
+<asp:Label ID="lblFileName" runat="server" />
+<asp:TextBox ID="txtFileName" runat="server" />

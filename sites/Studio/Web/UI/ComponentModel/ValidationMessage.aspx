@@ -1,0 +1,14 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ComponentModel.ValidationMessage, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage ID="ValidationProgressPage" runat="server" />
+<sd:WizardTemplatedPage ID="ValidationPage" runat="server" />
+</sd:WizardForm>
+<asp:UpdatePanel ID="GridPanel" runat="server" />
+</form>
+</body>
+</html>

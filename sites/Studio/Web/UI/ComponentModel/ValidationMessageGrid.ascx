@@ -1,0 +1,6 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ComponentModel.ValidationMessageGrid, SelleZo.Sequence.Design" %>
+<asp:Panel ID="ValidationSuccessPanel" runat="server" />
+<asp:Image ID="Image1" runat="server" />
+<asp:Literal ID="ValidationSuccessText" runat="server" />
+<asp:Panel ID="ValidationMessagesGridPanel" runat="server" />
+<asp:GridView ID="ValidationMessagesGridView" runat="server" />

@@ -1,0 +1,15 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.DashboardImportFrame, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:ValidationSummary ID="validationSummary" runat="server" />
+<asp:FileUpload ID="fileDashboardPackage" runat="server" />
+<input type="hidden" id="hFilePath" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" />
+<asp:CustomValidator ID="cvalAttachment" runat="server" />
+<asp:Button ID="btnUpload" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,13 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.DeploymentPackageValidationControl, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<asp:Panel ID="ValidationSuccessPanel" runat="server" />
+<asp:Literal ID="lblMessage" runat="server" />
+<asp:Panel ID="ValidationMessagesGridPanel" runat="server" />
+<asp:CheckBox ID="chkShowErrors" runat="server" />
+<asp:CheckBox ID="chkShowWarnings" runat="server" />
+<asp:CheckBox ID="chkShowInformation" runat="server" />
+<sd:WizardButton ID="btnRefresh" runat="server" />
+<asp:Label ID="lblValidationFailedHeader" runat="server" />
+<asp:UpdatePanel ID="updatePanel" runat="server" />
+<rad:RadGrid ID="ValidationMessagesGridView" runat="server" />

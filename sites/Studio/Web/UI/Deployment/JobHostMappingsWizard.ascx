@@ -1,0 +1,4 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.JobHostMappingsWizard, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<rad:RadGrid ID="gridJobMappings" runat="server" />
+<asp:ObjectDataSource ID="dsJobHost" runat="server" />

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.SolutionVersionManagement, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="VersionManagementControl" Src="~/Web/UI/Deployment/VersionManagementControl.ascx" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:VersionManagementControl ID="versionManagementControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+</form>
+</body>
+</html>

@@ -1,0 +1,4 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Externals.ExternalAssemblyEditor, SelleZo.Sequence.Design" %>
+<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:FileUpload ID="AssemblyFileUpload" runat="server" />
+<asp:Label ID="FileNameLabel" runat="server" />

@@ -1,0 +1,18 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Forms.FormFieldDataSourceList, SelleZo.Sequence.Design" %>
+<table>
+<tr id="keyMembersRow" runat="server"><td></td></tr>
+<tr id="displayMembersRow" runat="server"><td></td></tr>
+</table>
+<asp:RadioButtonList ID="TableTypeRadioButtonList" runat="server" />
+<asp:ListBox ID="UserTablesList" runat="server" />
+<asp:ListBox ID="SystemTablesList" runat="server" />
+<div id="EmptyPanel" runat="server"></div>
+<asp:Label ID="Label2" runat="server" />
+<asp:TextBox ID="TableAliasTextBox" runat="server" />
+<asp:Button ID="refreshMembersButton" runat="server" />
+<asp:RequiredFieldValidator ID="rfvTableAlias" runat="server" />
+<input type="text" id="TableIdTextBox" runat="server" />
+<asp:DropDownList ID="keyMembersDropDown" runat="server" />
+<asp:RequiredFieldValidator ID="rfvKeyName" runat="server" />
+<asp:DropDownList ID="displayMembersDropDown" runat="server" />
+<asp:RequiredFieldValidator ID="rfvDisplayName" runat="server" />

@@ -1,0 +1,13 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.MessageAttachments, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<table>
+<tr id="compressFileRow" runat="server"><td></td></tr>
+</table>
+<asp:UpdatePanel ID="attachmentUpdatePanel" runat="server" />
+<sd:GridView ID="attachmentGridView" runat="server" />
+<asp:LinkButton ID="addAttachmentButton" runat="server" />
+<asp:CheckBox ID="compressFileCheckBox" runat="server" />
+<asp:Label ID="Label1" runat="server" />
+<asp:TextBox ID="compressedFileNameTextBox" runat="server" />
+<asp:CustomValidator ID="FileNameRequiredValidator" runat="server" />
+<input type="hidden" id="attValueHidden" runat="server" />

@@ -1,0 +1,10 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.MessageTemplateEditor, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="WorkflowCodeExpressionBuilder" Src="~/Web/UI/Expressions/WorkflowCodeExpressionBuilder.ascx" %>
+<asp:Label ID="NameLabel" runat="server" />
+<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:Label ID="CultureLabel" runat="server" />
+<asp:DropDownList ID="CultureDropDownList" runat="server" />
+<asp:Label ID="TemplateLabel" runat="server" />
+<uc:WorkflowCodeExpressionBuilder ID="ExpressionBuilder" runat="server" />
+<asp:PlaceHolder ID="WorkflowCodeExpressionBuilderPlaceHolder" runat="server" />

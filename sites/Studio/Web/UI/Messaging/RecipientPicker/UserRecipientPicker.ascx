@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker.UserRecipientPicker, SelleZo.Sequence.Design" %>
+<table>
+<tr><td id="listUserCell" runat="server"></td></tr>
+</table>
+<asp:TextBox ID="textBoxUser" runat="server" />
+<asp:ImageButton ID="Browse" runat="server" />
+<asp:ListBox ID="listBoxUser" runat="server" />

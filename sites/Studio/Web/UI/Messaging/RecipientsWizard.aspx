@@ -1,0 +1,7 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.RecipientsWizard, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Masters/Wizard.master" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<asp:Content ContentPlaceHolderID="wh" runat="server">
+<sd:WizardForm ID="wizardForm" runat="server">
+<sd:WizardTemplatedPage ID="recipientsWizard" runat="server" />
+</sd:WizardForm>
+</asp:Content>

@@ -1,0 +1,15 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.Tables.AddCustomMessageType, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Tables/TableAddPage.master" %>
+<asp:Content ContentPlaceHolderID="titleHolder" runat="server">
+<asp:Label ID="lblTitle" runat="server" />
+<asp:Label ID="Label1" runat="server" />
+<asp:Label ID="lblTableName" runat="server" />
+<asp:Label ID="NameLabel" runat="server" />
+<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:CustomValidator ID="NameCustomValidator" runat="server" />
+<asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
+<asp:Label ID="IconLabel" runat="server" />
+<asp:TextBox ID="IconTextBox" runat="server" />
+<asp:Label ID="UrlLabel" runat="server" />
+<asp:TextBox ID="UrlTextBox" runat="server" />
+</asp:Content>

@@ -1,0 +1,11 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.AddDeveloper, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Tables/TableAddPage.master" %>
+<%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
+<%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
+<asp:Content ContentPlaceHolderID="titleHolder" runat="server">
+<asp:Label ID="lblTableName" runat="server" />
+<sx:DataManagerControl ID="dmDataManager" runat="server" />
+<asp:Label ID="lblDeveloper" runat="server" />
+<sf:ComboBox ID="cmbDeveloper" runat="server" />
+<asp:RequiredFieldValidator ID="rfvDeveloper" runat="server" />
+<sf:DataSource ID="dsDevelopers" runat="server" />
+</asp:Content>

@@ -1,0 +1,15 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.AddEmployeeRole, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Tables/TableAddPage.master" %>
+<asp:Content ContentPlaceHolderID="titleHolder" runat="server">
+<asp:Label ID="lblTableName" runat="server" />
+<asp:Label ID="lblName" runat="server" />
+<asp:TextBox ID="txtName" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
+<asp:Label ID="lblRoleDescription" runat="server" />
+<asp:TextBox ID="txtRoleDescription" runat="server" />
+<asp:RequiredFieldValidator ID="RoleDescriptionRequiredFieldValidator" runat="server" />
+<asp:Label ID="lblRemarks" runat="server" />
+<asp:TextBox ID="txtRemarks" runat="server" />
+<asp:Label ID="lblIsDistinct" runat="server" />
+<asp:CheckBox ID="chkIsDistinct" runat="server" />
+</asp:Content>

@@ -1,0 +1,11 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.ObsSearchResults, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sf:Grid ID="SearchResultsGrid" runat="server" />
+<asp:ObjectDataSource ID="dataSource" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,22 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.AccessControlRoles, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
+<html id="HtmlTag" runat="server">
+<head runat="server"></head>
+<body id="body" runat="server">
+<form id="form1" runat="server">
+<sd:WizardForm ID="ExportWizardForm" runat="server">
+<sd:WizardTemplatedPage ID="ExportWizardPage" runat="server"><ContentTemplate><asp:RadioButtonList ID="ExportOptions" runat="server" /><asp:Button ID="Export" runat="server" /><asp:Button ID="Cancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+<rad:RadScriptManager ID="RadScriptManager" runat="server" />
+<div id="mainContainer" runat="server"></div>
+<rad:RadWindow ID="ExportRadWindow" runat="server" />
+<div id="gridTitle" runat="server"></div>
+<asp:Label ID="tableNameLabel" runat="server" />
+<asp:Image ID="ExportImage" runat="server" />
+<rad:RadGrid ID="RolesTableGridView" runat="server" />
+<sf:Button ID="addButton" runat="server" />
+</form>
+</body>
+</html>

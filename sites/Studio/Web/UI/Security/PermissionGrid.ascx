@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.PermissionGrid, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<rad:RadGrid ID="PermissionsGrid" runat="server" />

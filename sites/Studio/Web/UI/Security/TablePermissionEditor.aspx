@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.TablePermissionEditor, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage ID="AssignPermissionsPage" runat="server" />
+</sd:WizardForm>
+<input type="hidden" id="hiddenGrouptValue" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,4 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.TablePermissionGrid, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<rad:RadGrid ID="PermissionsGrid" runat="server" />
+<asp:LinkButton ID="AddPermissionRecord" runat="server" />

@@ -1,0 +1,23 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.Tables.CredentialsManagement, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
+<html id="HtmlTag" runat="server">
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="ExportWizardForm" runat="server">
+<sd:WizardTemplatedPage ID="ExportWizardPage" runat="server"><ContentTemplate><asp:RadioButtonList ID="ExportOptions" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+<rad:RadScriptManager ID="RadScriptManager" runat="server" />
+<rad:RadWindow ID="ExportRadWindow" runat="server" />
+<asp:UpdatePanel ID="CredentialsDefinitionUpdatePanel" runat="server" />
+<div id="gridTitle" runat="server"></div>
+<asp:Label ID="CredentialsTitleLabel" runat="server" />
+<asp:Image ID="ExportImage" runat="server" />
+<rad:RadGrid ID="CredentialsDefinitionRadGrid" runat="server" />
+<sf:Button ID="AddButton" runat="server" />
+<rad:RadContextMenu ID="TypeContextMenu" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Design.Web.UI.Shell.DesignerOptionService, SelleZo.Sequence.Design" %>

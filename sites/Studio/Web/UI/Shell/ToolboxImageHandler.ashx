@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="SelleZo.Sequence.Design.Web.UI.Shell.ToolboxImageHandler, SelleZo.Sequence.Design" %>

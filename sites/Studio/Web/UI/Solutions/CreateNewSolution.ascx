@@ -1,0 +1,8 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Solutions.CreateNewSolution, SelleZo.Sequence.Design" %>
+<asp:ListBox ID="solutionTypesList" runat="server" />
+<asp:Label ID="NameSolutionType" runat="server" />
+<asp:Label ID="DescriptionSolutionType" runat="server" />
+<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:RegularExpressionValidator ID="Regularexpressionvalidator1" runat="server" />
+<asp:CustomValidator ID="UniqueSolutionNameValidator" runat="server" />
+<asp:CheckBox ID="openWizardChk" runat="server" />

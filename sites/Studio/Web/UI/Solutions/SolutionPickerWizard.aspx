@@ -1,0 +1,14 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Solutions.SolutionPickerWizard, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="OpenFile" Src="~/Web/UI/Common/UserControls/OpenFile.ascx" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:OpenFile ID="SolutionOpenFile" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+<sd:ValidationSummary ID="PageValidationSummary" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="SelleZo.Sequence.Design.Web.UI.SourceControl.CheckInHandler, SelleZo.Sequence.Design" %>

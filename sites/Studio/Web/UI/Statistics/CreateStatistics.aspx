@@ -1,0 +1,15 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Statistics.CreateStatistics, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="wizardForm" runat="server">
+<sd:WizardTemplatedPage ID="editStatisticPage" runat="server" />
+</sd:WizardForm>
+<asp:ScriptManager ID="PageScriptManager" runat="server" />
+<asp:UpdatePanel ID="statisticsPanel" runat="server" />
+<sd:ValidationSummary ID="PageValidationSummary" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Design.Web.UI.Statistics.WorkflowStatisticsService, SelleZo.Sequence.Design" %>
