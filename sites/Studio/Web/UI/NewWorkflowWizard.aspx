@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="NewWorkflowWizardPage" runat="server" />
+<sd:WizardTemplatedPage ID="NewWorkflowWizardPage" runat="server"><ContentTemplate><asp:Panel ID="PermissionTypePanel" runat="server" /><asp:RadioButtonList ID="PermissionTypesRadioList" runat="server" /><asp:TextBox ID="txtWorkflowName" runat="server" /><asp:TextBox ID="txtWorkflowAlias" runat="server" /><asp:TextBox ID="txtWorkflowDescription" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

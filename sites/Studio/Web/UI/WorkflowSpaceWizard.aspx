@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="workflowSpaceWizard" runat="server" />
+<sd:WizardTemplatedPage ID="workflowSpaceWizard" runat="server"><ContentTemplate><asp:TextBox ID="txtWorkflowSpaceName" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -1,11 +1,13 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.DashboardExport, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="AddDashboardDeploymentItem" Src="~/Web/UI/Deployment/AddDashboardDeploymentItem.ascx" %>
+<%@ Register TagPrefix="uc" TagName="DashboardExportGrid" Src="~/Web/UI/Deployment/DashboardExportGrid.ascx" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage1" runat="server" />
+<sd:WizardTemplatedPage ID="WizardTemplatedPage1" runat="server"><ContentTemplate><asp:Panel ID="pnlSuccesMessage" runat="server" /><asp:Panel ID="pnlErrorMessage" runat="server" /><asp:Label ID="lblErrorMessage" runat="server" /><uc:DashboardExportGrid ID="dashboardExportGrid" runat="server" /><uc:AddDashboardDeploymentItem ID="addDashboardDeploymentItem" runat="server" /><asp:LinkButton ID="lbtnDownload" runat="server" /><sd:WizardButton ID="btnExport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><sd:WizardButton ID="btnNext" runat="server" /><sd:WizardButton ID="btnAddItems" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -1,10 +1,12 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.DashboardImport, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="ActionStatus" Src="~/Web/UI/Deployment/ActionStatus.ascx" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:TextBox ID="txtFilePath" runat="server" /><asp:CheckBox ID="chkOverwrite" runat="server" /><sd:WizardButton ID="btnImportHidden" runat="server" /><sd:WizardButton ID="btnImport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnBack" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="updatePanel" runat="server" />
 </form>

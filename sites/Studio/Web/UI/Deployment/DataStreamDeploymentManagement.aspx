@@ -5,6 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:LinkButton ID="lbtnCreateCopy" runat="server" /><asp:LinkButton ID="lbtnRestore" runat="server" /><asp:LinkButton ID="lbtnManageSaved" runat="server" /><asp:LinkButton ID="lbtnCreatePackage" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

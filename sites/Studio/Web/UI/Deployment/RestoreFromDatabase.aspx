@@ -1,11 +1,15 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.RestoreFromDatabase, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="ActionStatus" Src="~/Web/UI/Deployment/ActionStatus.ascx" %>
+<%@ Register TagPrefix="uc" TagName="JobHostMappingsWizard" Src="~/Web/UI/Deployment/JobHostMappingsWizard.ascx" %>
+<%@ Register TagPrefix="uc" TagName="MappingsWizard" Src="~/Web/UI/Deployment/MappingsWizard.ascx" %>
+<%@ Register TagPrefix="uc" TagName="ObjectsTreeCtrl" Src="~/Web/UI/Deployment/ObjectsTreeCtrl.ascx" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:RadioButton ID="rbCancel" runat="server" /><asp:RadioButton ID="rbIgnore" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ObjectsTreeCtrl ID="importElementsTree" runat="server" /><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><uc:MappingsWizard ID="mappingsWizard" runat="server" /><uc:JobHostMappingsWizard ID="mwJobs" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><asp:RadioButton ID="rbIgnore" runat="server" /><asp:Button ID="btnOpenWorkflow" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /><asp:RadioButton ID="rbCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -1,11 +1,13 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.RestoreSolutionFromDatabase, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="ActionStatus" Src="~/Web/UI/Deployment/ActionStatus.ascx" %>
+<%@ Register TagPrefix="uc" TagName="PlanMappingsWizard" Src="~/Web/UI/Deployment/PlanMappingsWizard.ascx" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="btnBack" runat="server" /><asp:Label ID="lblClickBackStart" runat="server" /><asp:Label ID="lblClickBackEnd" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><uc:PlanMappingsWizard ID="rootMappingWizard" runat="server" /><uc:PlanMappingsWizard ID="planMappingsWizard" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /><asp:Label ID="lblClickBackStart" runat="server" /><asp:Label ID="lblClickBackEnd" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -1,11 +1,12 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Forms.FormFieldComboDataSource, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="FormFieldDataSourceList" Src="~/Web/UI/Forms/FormFieldDataSourceList.ascx" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="FormFieldDataSourceListPage" runat="server" />
+<sd:WizardTemplatedPage ID="FormFieldDataSourceListPage" runat="server"><ContentTemplate><uc:FormFieldDataSourceList ID="FormFieldDataSourceListControl" runat="server" /><asp:Button ID="Ok" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="messageEditorPage" runat="server"><ContentTemplate><%-- Cancel: PWUW.WizardButton not placed --%></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="messageEditorPage" runat="server"><ContentTemplate><sd:WizardButton ID="Cancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="MainValidationSummary" runat="server" />
 </form>

@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="sqlFunctionDefinitionWizard" runat="server" />
+<sd:WizardTemplatedPage ID="sqlFunctionDefinitionWizard" runat="server"><ContentTemplate><sd:GridView ID="parametersGrid" runat="server" /><asp:Label ID="functionName" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

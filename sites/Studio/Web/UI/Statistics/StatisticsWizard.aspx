@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="editStatisticPage" runat="server" />
+<sd:WizardTemplatedPage ID="editStatisticPage" runat="server"><ContentTemplate><sd:WizardButton ID="Finish" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:ScriptManager ID="PageScriptManager" runat="server" />
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
