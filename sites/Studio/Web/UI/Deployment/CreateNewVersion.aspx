@@ -5,8 +5,8 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="workflowDuplicationWizard" runat="server"><ContentTemplate><sd:WizardButton ID="btnCreate" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><asp:TextBox ID="txtNewWorkflowName" runat="server" /><asp:CheckBox ID="chkCreateNewDataSources" runat="server" /><asp:CheckBox ID="chkMakeActive" runat="server" /><asp:Button ID="btnOpenWorkflow" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage ID="actionMessageWizard" runat="server" />
+<sd:WizardTemplatedPage ID="workflowDuplicationWizard" runat="server"><ContentTemplate><sd:WizardButton ID="btnCreate" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><asp:TextBox ID="txtNewWorkflowName" runat="server" /><asp:CheckBox ID="chkCreateNewDataSources" runat="server" /><asp:CheckBox ID="chkMakeActive" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="actionMessageWizard" runat="server"><ContentTemplate><asp:Button ID="btnOpenWorkflow" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

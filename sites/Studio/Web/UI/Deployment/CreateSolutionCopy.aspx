@@ -6,8 +6,8 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="solutionDuplicationWizard" runat="server"><ContentTemplate><sd:WizardButton ID="btnDuplicate" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><asp:TextBox ID="txtNewSolutionName" runat="server" /><asp:Button ID="btnBack" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage ID="actionMessageWizard" runat="server" />
+<sd:WizardTemplatedPage ID="solutionDuplicationWizard" runat="server"><ContentTemplate><sd:WizardButton ID="btnDuplicate" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><asp:TextBox ID="txtNewSolutionName" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="actionMessageWizard" runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnBack" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -5,7 +5,8 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="wizardTemplatedPage" runat="server"><ContentTemplate><asp:TextBox ID="txtName" runat="server" /><asp:TextBox ID="txtComments" runat="server" /><sd:WizardButton ID="btnExport" runat="server" /><sd:WizardButton ID="WizardButtonCancel" runat="server" /><asp:Button ID="btnBack" runat="server" /><sd:WizardButton ID="WizardButtonFinish" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="wizardTemplatedPage" runat="server"><ContentTemplate><asp:TextBox ID="txtName" runat="server" /><asp:TextBox ID="txtComments" runat="server" /><sd:WizardButton ID="btnExport" runat="server" /><sd:WizardButton ID="WizardButtonCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:Button ID="btnBack" runat="server" /><sd:WizardButton ID="WizardButtonFinish" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />

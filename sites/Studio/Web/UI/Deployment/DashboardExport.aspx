@@ -7,7 +7,9 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage1" runat="server"><ContentTemplate><asp:Panel ID="pnlSuccesMessage" runat="server" /><asp:Panel ID="pnlErrorMessage" runat="server" /><asp:Label ID="lblErrorMessage" runat="server" /><uc:DashboardExportGrid ID="dashboardExportGrid" runat="server" /><uc:AddDashboardDeploymentItem ID="addDashboardDeploymentItem" runat="server" /><asp:LinkButton ID="lbtnDownload" runat="server" /><sd:WizardButton ID="btnExport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><sd:WizardButton ID="btnNext" runat="server" /><sd:WizardButton ID="btnAddItems" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WizardTemplatedPage1" runat="server"><ContentTemplate><uc:DashboardExportGrid ID="dashboardExportGrid" runat="server" /><sd:WizardButton ID="btnExport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><sd:WizardButton ID="btnNext" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:AddDashboardDeploymentItem ID="addDashboardDeploymentItem" runat="server" /><sd:WizardButton ID="btnAddItems" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:Panel ID="pnlSuccesMessage" runat="server" /><asp:Panel ID="pnlErrorMessage" runat="server" /><asp:Label ID="lblErrorMessage" runat="server" /><asp:LinkButton ID="lbtnDownload" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

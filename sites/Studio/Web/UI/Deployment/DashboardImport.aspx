@@ -6,7 +6,8 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:TextBox ID="txtFilePath" runat="server" /><asp:CheckBox ID="chkOverwrite" runat="server" /><sd:WizardButton ID="btnImportHidden" runat="server" /><sd:WizardButton ID="btnImport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnBack" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:TextBox ID="txtFilePath" runat="server" /><asp:CheckBox ID="chkOverwrite" runat="server" /><sd:WizardButton ID="btnImportHidden" runat="server" /><sd:WizardButton ID="btnImport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnBack" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="updatePanel" runat="server" />
 </form>

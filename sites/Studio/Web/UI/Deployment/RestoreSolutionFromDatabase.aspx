@@ -7,7 +7,10 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><uc:PlanMappingsWizard ID="rootMappingWizard" runat="server" /><uc:PlanMappingsWizard ID="planMappingsWizard" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /><asp:Label ID="lblClickBackStart" runat="server" /><asp:Label ID="lblClickBackEnd" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:PlanMappingsWizard ID="rootMappingWizard" runat="server" /><asp:Label ID="lblClickBackStart" runat="server" /><asp:Label ID="lblClickBackEnd" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:PlanMappingsWizard ID="planMappingsWizard" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -10,7 +10,14 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><asp:CheckBox ID="chkCreateNewDataSources" runat="server" /><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><asp:CustomValidator ID="cvalAttachment" runat="server" /><asp:Label ID="lblMessage" runat="server" /><uc:ObjectsTreeCtrl ID="importElementsTree" runat="server" /><uc:JobHostMappingsWizard ID="mwJobs" runat="server" /><asp:RadioButton ID="rbOverwrite" runat="server" /><uc:MappingsWizard ID="mappingsWizard" runat="server" /><uc:ActionStatus ID="actionStatus" runat="server" /><asp:RadioButton ID="rbIgnore" runat="server" /><asp:Button ID="btnOpenWorkflow" runat="server" /><asp:RadioButton ID="rbCreateNewVersion" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /><asp:RadioButton ID="rbCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><asp:CheckBox ID="chkCreateNewDataSources" runat="server" /><asp:CustomValidator ID="cvalAttachment" runat="server" /><asp:Label ID="lblMessage" runat="server" /><asp:RadioButton ID="rbOverwrite" runat="server" /><asp:RadioButton ID="rbCreateNewVersion" runat="server" /><asp:RadioButton ID="rbCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ObjectsTreeCtrl ID="importElementsTree" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:RadioButton ID="rbIgnore" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:MappingsWizard ID="mappingsWizard" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:JobHostMappingsWizard ID="mwJobs" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnOpenWorkflow" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

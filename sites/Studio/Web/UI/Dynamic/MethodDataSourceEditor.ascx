@@ -1,7 +1,8 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Dynamic.MethodDataSourceEditor, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="MethodBindingEditor" Src="~/Web/UI/Dynamic/MethodBindingEditor.ascx" %>
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="SelectFactoryPage" runat="server" />
+<sd:WizardTemplatedPage ID="SelectFactoryPage" runat="server"><ContentTemplate><asp:DropDownList ID="ProvidersDropDownList" runat="server" /><asp:ListBox ID="ResultMembersListBox" runat="server" /><asp:TextBox ID="TextFieldTextBox" runat="server" /><asp:TextBox ID="ValueFieldTextBox" runat="server" /><asp:TextBox ID="DataSourceTextBox" runat="server" /><asp:PlaceHolder ID="ProvidersPh" runat="server" /><uc:MethodBindingEditor ID="MethodBinding" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="BindingsPage" runat="server" />
 <sd:WizardTemplatedPage ID="FieldSelectionPage" runat="server" />
 </sd:WizardForm>

@@ -7,9 +7,9 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="FormFieldDataSourceListPage" runat="server"><ContentTemplate><uc:FormFieldDataSource ID="FormFieldDataSourceControl" runat="server" /><uc:FormFieldDataSource ID="FormFieldNewDataSourceControl" runat="server" /><uc:FormFieldDataSourceList ID="FormFieldDataSourceListControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage ID="FormFieldDataSourcePage" runat="server" />
-<sd:WizardTemplatedPage ID="FormFieldNewDataSourcePage" runat="server" />
+<sd:WizardTemplatedPage ID="FormFieldDataSourceListPage" runat="server"><ContentTemplate><uc:FormFieldDataSourceList ID="FormFieldDataSourceListControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="FormFieldDataSourcePage" runat="server"><ContentTemplate><uc:FormFieldDataSource ID="FormFieldDataSourceControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="FormFieldNewDataSourcePage" runat="server"><ContentTemplate><uc:FormFieldDataSource ID="FormFieldNewDataSourceControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="Validationsummary1" runat="server" />
 </form>

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="InProcessConsumerPage" runat="server"><ContentTemplate><uc:InProcessConsumerEditor ID="InProcessConsumerEditor" runat="server" /><asp:Button ID="Ok" runat="server" /><asp:Button ID="Ok" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="InProcessConsumerPage" runat="server"><ContentTemplate><uc:InProcessConsumerEditor ID="InProcessConsumerEditor" runat="server" /><asp:Button ID="Ok" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdateProgress ID="UpdateProgress1" runat="server" />
 </form>

@@ -1,6 +1,6 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.RecipientsPicker, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="expressi9" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
-<%@ Register TagPrefix="obs11" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="UserPicker" Src="~/Web/UI/Obs/UserPicker.ascx" %>
 <asp:ScriptManager ID="scriptManager1" runat="server" />
@@ -8,7 +8,7 @@
 <asp:DropDownList ID="SelectClass" runat="server" />
 <asp:Panel ID="userPickerPanel" runat="server" />
 <uc:UserPicker ID="userPicker" runat="server" />
-<obs11:ObsTree ID="obsTree" runat="server" />
+<obs12:ObsTree ID="obsTree" runat="server" />
 <div id="recipientListBoxContainer" runat="server"></div>
 <asp:ListBox ID="recipientListBox" runat="server" />
 <div id="TRTextBox" runat="server"></div>

@@ -1,5 +1,5 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.MoveToGroupForm, SelleZo.Sequence.Design" %>
-<%@ Register TagPrefix="obs11" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
 <html>
@@ -7,7 +7,7 @@
 <body>
 <form id="form1" runat="server">
 <sx:DataManagerControl ID="dmDataManager" runat="server" />
-<obs11:OrganizationTree ID="organizationTree" runat="server" />
+<obs12:OrganizationTree ID="organizationTree" runat="server" />
 <asp:TextBox ID="OrganizationNameTextBox" runat="server" />
 <asp:Label ID="EmployeeRolesLabel" runat="server" />
 <sf:ComboBox ID="EmployeeRolesComboBox" runat="server" />

@@ -1,6 +1,6 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.UserRoleAssignments, SelleZo.Sequence.Design" %>
-<%@ Register TagPrefix="obs11" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
-<obs11:ObsUserPicker ID="UserSearchTextBox" runat="server" />
+<obs12:ObsUserPicker ID="UserSearchTextBox" runat="server" />
 <asp:UpdatePanel ID="updatePanel" runat="server" />
 <sf:Grid ID="UserGrid" runat="server" />

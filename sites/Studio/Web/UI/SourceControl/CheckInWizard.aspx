@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="SourceControlPage" runat="server" />
+<sd:WizardTemplatedPage ID="SourceControlPage" runat="server"><ContentTemplate><table><tr><td id="ActsCheckBoxTd" runat="server"></td></tr></table><table><tr><td id="FutureInstancesOnlyCheckBoxTd" runat="server"></td></tr></table><input type="text" id="LabelTextBox" runat="server" /><textarea id="ADescriptionTextBox" runat="server"></textarea><input type="checkbox" id="ActsCheckBox" runat="server" /><input type="checkbox" id="FutureInstancesOnlyCheckBox" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 </form>

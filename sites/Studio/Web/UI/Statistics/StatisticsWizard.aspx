@@ -1,11 +1,13 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Statistics.StatisticsWizard, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="EditStatisticExpression" Src="~/Web/UI/Statistics/EditStatisticExpression.ascx" %>
+<%@ Register TagPrefix="uc" TagName="StatisticDetails" Src="~/Web/UI/Statistics/StatisticDetails.ascx" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="editStatisticPage" runat="server"><ContentTemplate><sd:WizardButton ID="Finish" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="editStatisticPage" runat="server"><ContentTemplate><uc:StatisticDetails ID="statisticDetails" runat="server" /><uc:EditStatisticExpression ID="createStatistic" runat="server" /><sd:WizardButton ID="Finish" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:ScriptManager ID="PageScriptManager" runat="server" />
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />

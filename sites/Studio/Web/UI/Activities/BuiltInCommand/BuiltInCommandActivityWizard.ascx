@@ -3,8 +3,8 @@
 <%@ Register TagPrefix="uc" TagName="BuiltInCommandSelector" Src="~/Web/UI/BuiltInCommand/BuiltInCommandSelector.ascx" %>
 <%@ Register TagPrefix="uc" TagName="MethodBindingEditor" Src="~/Web/UI/Dynamic/MethodBindingEditor.ascx" %>
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="ActivityDetailsPage" runat="server"><ContentTemplate><uc:BuiltInCommandSelector ID="CommandSelector" runat="server" /><uc:MethodBindingEditor ID="MethodBinding" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage ID="BuiltInCommandPage" runat="server" />
-<sd:WizardTemplatedPage ID="CommandBindingPage" runat="server" />
+<sd:WizardTemplatedPage ID="ActivityDetailsPage" runat="server" />
+<sd:WizardTemplatedPage ID="BuiltInCommandPage" runat="server"><ContentTemplate><uc:BuiltInCommandSelector ID="CommandSelector" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="CommandBindingPage" runat="server"><ContentTemplate><uc:MethodBindingEditor ID="MethodBinding" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdateProgress ID="UpdateProgress" runat="server" />

@@ -1,11 +1,11 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker.RecipientPickerListSelector, SelleZo.Sequence.Design" %>
-<%@ Register TagPrefix="obs11" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="UserRecipientPicker" Src="~/Web/UI/Messaging/RecipientPicker/UserRecipientPicker.ascx" %>
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <asp:Panel ID="UserPickerPanel" runat="server" />
 <uc:UserRecipientPicker ID="UserPicker" runat="server" />
-<obs11:ObsTree ID="ObsTree" runat="server" />
+<obs12:ObsTree ID="ObsTree" runat="server" />
 <asp:Panel ID="RecipientListBoxContainer" runat="server" />
 <asp:ListBox ID="RecipientListBox" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel2" runat="server" />

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WebServiceConsumerPage" runat="server"><ContentTemplate><uc:WsConsumerDisco ID="WsConsumerDisco" runat="server" /><asp:Button ID="Ok" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WebServiceConsumerPage" runat="server"><ContentTemplate><asp:Button ID="Ok" runat="server" /><uc:WsConsumerDisco ID="WsConsumerDisco" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>
