@@ -1,6 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.DeploymentPackageValidationControl, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<rad:RadGrid ID="ValidationMessagesGridView" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Image ID="IconImage" runat="server" /><asp:HyperLink ID="linkMessage" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid>
 <asp:Panel ID="ValidationSuccessPanel" runat="server" />
 <asp:Literal ID="lblMessage" runat="server" />
 <asp:Panel ID="ValidationMessagesGridPanel" runat="server" />
@@ -10,4 +11,3 @@
 <sd:WizardButton ID="btnRefresh" runat="server" />
 <asp:Label ID="lblValidationFailedHeader" runat="server" />
 <asp:UpdatePanel ID="updatePanel" runat="server" />
-<rad:RadGrid ID="ValidationMessagesGridView" runat="server" />

@@ -1,3 +1,3 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.PlanMappingsWizard, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<rad:RadGrid ID="mappingsGrid" runat="server" />
+<rad:RadGrid ID="mappingsGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Panel ID="pnlSource" runat="server" /><asp:Panel ID="pnlTarget" runat="server" /><asp:HiddenField ID="txtTargetId" runat="server" /><asp:HiddenField ID="txtTarget" runat="server" /><asp:HiddenField ID="txtTargetPath" runat="server" /><input type="button" id="btn3Dots" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid>

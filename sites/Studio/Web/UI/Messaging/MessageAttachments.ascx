@@ -3,8 +3,8 @@
 <table>
 <tr id="compressFileRow" runat="server"><td></td></tr>
 </table>
+<sd:GridView ID="attachmentGridView" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:DropDownList ID="attachmentTypeDropDown" runat="server" /><asp:TextBox ID="attachmentValueTextBox" runat="server" /><asp:Button ID="valueExpressionButton" runat="server" /><asp:ImageButton ID="deleteButton" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView>
 <asp:UpdatePanel ID="attachmentUpdatePanel" runat="server" />
-<sd:GridView ID="attachmentGridView" runat="server" />
 <asp:LinkButton ID="addAttachmentButton" runat="server" />
 <asp:CheckBox ID="compressFileCheckBox" runat="server" />
 <asp:Label ID="Label1" runat="server" />

@@ -3,6 +3,7 @@
 <%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="UserPicker" Src="~/Web/UI/Obs/UserPicker.ascx" %>
+<sd:GridView ID="gvRecipients" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:Button ID="recipientExpressionButton" runat="server" /><asp:DropDownList ID="orgRolesDropDown" runat="server" /><asp:DropDownList ID="hierarchyDropDown" runat="server" /><asp:Label ID="recipientTypeLabel" runat="server" /><asp:ImageButton ID="ibtnRemove" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView>
 <asp:ScriptManager ID="scriptManager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <asp:DropDownList ID="SelectClass" runat="server" />
@@ -17,6 +18,5 @@
 <expressi9:ExpressionTextBoxValidator ID="RecipientTextBoxValidator" runat="server" />
 <asp:Button ID="addRecipientButton" runat="server" />
 <input type="hidden" id="hiddenRecipientValue" runat="server" />
-<sd:GridView ID="gvRecipients" runat="server" />
 <asp:CustomValidator ID="cvGvRecipients" runat="server" />
 <asp:CustomValidator ID="cvUniqueRecipients" runat="server" />

@@ -9,13 +9,13 @@
 <sd:WizardForm ID="ExportWizardForm" runat="server">
 <sd:WizardTemplatedPage ID="ExportWizardPage" runat="server"><ContentTemplate><asp:RadioButtonList ID="ExportOptions" runat="server" /><asp:Button ID="Export" runat="server" /><asp:Button ID="Cancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
+<rad:RadGrid ID="RolesTableGridView" runat="server" />
 <rad:RadScriptManager ID="RadScriptManager" runat="server" />
 <div id="mainContainer" runat="server"></div>
 <rad:RadWindow ID="ExportRadWindow" runat="server" />
 <div id="gridTitle" runat="server"></div>
 <asp:Label ID="tableNameLabel" runat="server" />
 <asp:Image ID="ExportImage" runat="server" />
-<rad:RadGrid ID="RolesTableGridView" runat="server" />
 <sf:Button ID="addButton" runat="server" />
 </form>
 </body>

@@ -1,9 +1,10 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.GroupRoleAssignments, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
+<sf:Grid ID="GroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="NameLabel" runat="server" /><asp:Label ID="PathLabel" runat="server" /><asp:CheckBox ID="IncludeChildrenCheckBox" runat="server" /><sf:ComboBox ID="RolesInGroupComboBox" runat="server" /><asp:ImageButton ID="DeleteImageButton" runat="server" /><asp:CustomValidator ID="RolesInGroupCustomValidator" runat="server" /><asp:ValidationSummary ID="RolesInGroupValidationSummary" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <obs12:ObsGroupPicker ID="GroupSearchTextBox" runat="server" />
 <asp:UpdatePanel ID="updatePanel" runat="server" />
-<sf:Grid ID="GroupGrid" runat="server" />
 <sx:DataManagerControlProxy ID="dmManagerProxy" runat="server" />
 <sf:DataSource ID="RolesDataSource" runat="server" />

@@ -1,3 +1,3 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.PermissionGrid, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<rad:RadGrid ID="PermissionsGrid" runat="server" />
+<rad:RadGrid ID="PermissionsGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="lblName" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid>

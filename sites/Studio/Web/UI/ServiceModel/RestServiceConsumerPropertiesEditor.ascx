@@ -1,4 +1,5 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ServiceModel.RestServiceConsumerPropertiesEditor, SelleZo.Sequence.Design" %>
+<asp:Repeater ID="SchemasRepeater" runat="server" />
 <asp:Label ID="BaseUrlLabel" runat="server" />
 <asp:TextBox ID="BaseUrlTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="BaseUrlTextBoxRequiredValidator" runat="server" />
@@ -21,6 +22,5 @@
 <asp:CustomValidator ID="NameTextBoxNameExistsValidator" runat="server" />
 <asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
 <asp:Label ID="SchemasLabel" runat="server" />
-<asp:Repeater ID="SchemasRepeater" runat="server" />
 <asp:HiddenField ID="AddNewSchemaHidden" runat="server" />
 <asp:LinkButton ID="AddNewEmptySchemaLinkButton" runat="server" />

@@ -5,10 +5,10 @@
 <head runat="server"></head>
 <body id="body" runat="server">
 <form id="form1" runat="server">
+<asp:DetailsView ID="dvEditQuery" runat="server" />
 <sf:AjaxManager ID="ajaxManager" runat="server" />
 <sx:DataManagerControl ID="dmDataManager" runat="server" />
 <asp:Label ID="lblTitle" runat="server" />
-<asp:DetailsView ID="dvEditQuery" runat="server" />
 <sf:Button ID="btnUpdate" runat="server" />
 <sf:Button ID="btnClose" runat="server" />
 <sf:DataSource ID="dsTableDataSource" runat="server" />

@@ -2,6 +2,7 @@
 <%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="UserRecipientPicker" Src="~/Web/UI/Messaging/RecipientPicker/UserRecipientPicker.ascx" %>
+<sd:GridView ID="RecipientsGridView" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:TextBox ID="RecipientTextBox" runat="server" /><asp:ImageButton ID="RemoveImageButton" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView>
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <asp:Panel ID="UserPickerPanel" runat="server" />
 <uc:UserRecipientPicker ID="UserPicker" runat="server" />
@@ -13,4 +14,3 @@
 <asp:Button ID="AddRecipientButton" runat="server" />
 <input type="hidden" id="HiddenRecipientValue" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel3" runat="server" />
-<sd:GridView ID="RecipientsGridView" runat="server" />

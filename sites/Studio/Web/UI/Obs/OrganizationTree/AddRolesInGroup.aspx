@@ -5,6 +5,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:Label ID="EmployeesSelectionLabel" runat="server" />
 <asp:Panel ID="EmployeeSearchPanel" runat="server" />
@@ -14,7 +15,6 @@
 <rad:RadListBox ID="SelectedEmployeesListBox" runat="server" />
 <asp:CustomValidator ID="SelectedEmployeesValidator" runat="server" />
 <asp:Label ID="RolesSelectionLabel" runat="server" />
-<rad:RadListView ID="RolesListView" runat="server" />
 <asp:UpdatePanel ID="ButtonsUpdatePanel" runat="server" />
 <sf:Button ID="SaveRolesButton" runat="server" />
 <sf:Button ID="BackButton" runat="server" />

@@ -1,9 +1,11 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.RolesInGroup, SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <html>
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<sf:Grid ID="RolesInGroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <asp:Label ID="explanationLabel" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <sf:DataSource ID="EmployeesNotInGroupDataSource" runat="server" />
@@ -11,7 +13,6 @@
 <sf:TextBox ID="searchTextBox" runat="server" />
 <asp:Panel ID="searchButtonPanel" runat="server" />
 <input type="button" id="searchButton" runat="server" />
-<sf:Grid ID="RolesInGroupGrid" runat="server" />
 <asp:LinkButton ID="addEmployeeLink" runat="server" />
 <sf:Button ID="closeButton" runat="server" />
 </form>

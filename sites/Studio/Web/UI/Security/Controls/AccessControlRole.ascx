@@ -1,5 +1,6 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Security.Controls.AccessControlRole, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<asp:ListView ID="PermissionsList" runat="server"><LayoutTemplate><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><asp:ListView ID="ActionsList" runat="server" /><asp:Label ID="Category" runat="server" /><asp:Label ID="Action" runat="server" /><asp:Image ID="DetailsIcon" runat="server" /><asp:HiddenField ID="ActionValue" runat="server" /><asp:RadioButtonList ID="Rules" runat="server" /></ItemTemplate></asp:ListView>
 <asp:HiddenField ID="HasChanges" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
@@ -9,4 +10,3 @@
 <asp:TextBox ID="DescriptionTextBox" runat="server" />
 <asp:Label ID="PermissionsLabel" runat="server" />
 <rad:RadToolTipManager ID="DescriptionToolTipManager" runat="server" />
-<asp:ListView ID="PermissionsList" runat="server" />

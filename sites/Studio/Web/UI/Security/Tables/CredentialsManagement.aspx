@@ -9,13 +9,13 @@
 <sd:WizardForm ID="ExportWizardForm" runat="server">
 <sd:WizardTemplatedPage ID="ExportWizardPage" runat="server"><ContentTemplate><asp:RadioButtonList ID="ExportOptions" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
+<rad:RadGrid ID="CredentialsDefinitionRadGrid" runat="server" />
 <rad:RadScriptManager ID="RadScriptManager" runat="server" />
 <rad:RadWindow ID="ExportRadWindow" runat="server" />
 <asp:UpdatePanel ID="CredentialsDefinitionUpdatePanel" runat="server" />
 <div id="gridTitle" runat="server"></div>
 <asp:Label ID="CredentialsTitleLabel" runat="server" />
 <asp:Image ID="ExportImage" runat="server" />
-<rad:RadGrid ID="CredentialsDefinitionRadGrid" runat="server" />
 <sf:Button ID="AddButton" runat="server" />
 <rad:RadContextMenu ID="TypeContextMenu" runat="server" />
 </form>
