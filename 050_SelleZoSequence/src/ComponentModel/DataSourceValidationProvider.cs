@@ -3,6 +3,7 @@ using SelleZo.Sequence.Web.UI;
 using SelleZo.Sequence.Data;
 using System.Linq;
 using SelleZo.Sequence.Data.Modeling;
+using EntityDataSource = SelleZo.Sequence.Web.UI.EntityDataSource;
 
 namespace SelleZo.Sequence.ComponentModel
 {
