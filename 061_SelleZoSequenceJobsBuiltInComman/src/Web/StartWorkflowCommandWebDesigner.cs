@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.Jobs.BuiltInCommands.Design.Web
             {
                 // Only the property view has a panel here; every other window type falls through
                 // and gets null.
-                case WebDesignerWindowType.PropertyView:
+                case WebDesignerWindowType.View:
                     var controlLoader = Host.GetService<IControlLoaderService>();
                     // The path is resolved against the web application root, so the control must
                     // be deployed at exactly this location.
