@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Plans
                     // stored below.
                     if (rootGroup != null)
                     {
-                        var resourcesInfo = hotOperationRuntime.ResourceGroupManager.GetResourcesInfo(rootGroup);
+                        var resourcesInfo = hotOperationRuntime.ResourceGroupManager.GetResourcesInfo(rootGroup.Id);
 
                         ResourceGroups.Clear();
 
@@ -177,7 +177,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Plans
                 var component = Host.Designer.Component;
 
                 var defaultPlan = Solution.Plans.Where(p => p.IsDefault).Single();
-                var allocationRuleSet = (AllocationRuleSet)defaultPlan.AllocationRuleSet.Clone();
+                var allocationRuleSet = (AllocationRuleSet)defaultPlan.AllocationRuleSet.Clone(true);
 
                 AllocationRules = allocationRuleSet.Items.ToList();
 

@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Plans
 
                 // A clone is edited so that cancelling the dialog leaves the plan's own rule set
                 // unchanged.
-                this.PrioritizationRuleSet = (SelleZo.Sequence.HotOperations.PrioritizationRuleSet)plan.PrioritizationRuleSet.Clone();
+                this.PrioritizationRuleSet = (SelleZo.Sequence.HotOperations.PrioritizationRuleSet)plan.PrioritizationRuleSet.Clone(true);
             }
         }
 

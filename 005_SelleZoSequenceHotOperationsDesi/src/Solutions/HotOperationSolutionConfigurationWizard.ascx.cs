@@ -81,7 +81,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Solutions
 
                     // The options let the platform manage activity changes; 500 is passed through
                     // as given.
-                    editContext.SubmitChanges(WorkflowEditContextSubmitOptions.AutoManageActivityChanges, 500);
+                    editContext.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly, 500);
                 }
 
                 catch (CheckoutException ex)

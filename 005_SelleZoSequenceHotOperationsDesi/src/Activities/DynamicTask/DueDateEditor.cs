@@ -68,7 +68,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Activities.DynamicTask
                     ClientValueControl = DueDateTextBox.ClientID,
                     ExpressionType = System.TypeCode.Int32,
                     ValidateOnClose = true,
-                    ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Numeric,
+                    ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Object,
                 };
 
                 DueDateExpressionButton.OnClientClick = this.Page.ClientScript.GetShowModalDialogReference(expressionsOptions);

@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Activities.DynamicTask
                 ClientValueControl = SubjectTextBox.ClientID,
                 ExpressionType = System.TypeCode.String,
                 ValidateOnClose = true,
-                ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.StringConstant
+                ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.String
             };
 
             SubjectExpressionButton.OnClientClick = ScriptManager.GetCurrent(this.Page).GetShowModalDialogReference(expressionsOptions);
@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Activities.DynamicTask
                 ClientValueControl = DueDateTextBox.ClientID,
                 ExpressionType = System.TypeCode.Int32,
                 ValidateOnClose = true,
-                ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Numeric,
+                ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Object,
             };
 
             // Due date and effort both use Int32 numeric expressions; the due date is counted in
@@ -120,7 +120,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Activities.DynamicTask
                 ClientValueControl = EffortTextBox.ClientID,
                 ExpressionType = System.TypeCode.Int32,
                 ValidateOnClose = true,
-                ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Numeric,
+                ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Object,
             };
 
             EffortExpressionButton.OnClientClick = ScriptManager.GetCurrent(this.Page).GetShowModalDialogReference(effortOptions);

@@ -95,7 +95,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Activities.DynamicTask
 
 					// Changes are submitted with validation, so a rule failure throws and is shown
 					// to the user below.
-					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.Validate);
+					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.FullValidation | WorkflowEditContextSubmitOptions.DefinitionOnly);
 				}
 				catch (Exception ex)
 				{

@@ -2,6 +2,7 @@ using System;
 using System.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Design.Web.UI;
+using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Workflows;
 using SelleZo.Sequence.Rules;
 using SelleZo.Sequence.Runtime;
@@ -79,7 +80,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Activities.DynamicTask
 					var editor = wizardForm.ActivePage.FindControl<DynamicTaskActivityRolesEditor>("RolesEditor");
 					editor.SaveTo(activity);
 
-					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.Validate);
+					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.FullValidation | WorkflowEditContextSubmitOptions.DefinitionOnly);
 				}
 				catch (Exception ex)
 				{

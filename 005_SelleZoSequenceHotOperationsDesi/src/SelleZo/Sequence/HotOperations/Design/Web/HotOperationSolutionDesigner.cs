@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.Wizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 return this.Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/HotOperations/Solutions/HotOperationSolutionConfigurationWizard.ascx");
             }

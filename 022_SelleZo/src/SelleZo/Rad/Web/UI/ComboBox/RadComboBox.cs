@@ -555,6 +555,10 @@ namespace SelleZo.Rad.Web.UI
                 foreach (RadComboBoxItem item in Items)
                 {
                     writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Value);
+                    if (!string.IsNullOrEmpty(item.ToolTip))
+                    {
+                        writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
+                    }
                     if (item.Selected)
                     {
                         writer.AddAttribute(HtmlTextWriterAttribute.Selected, "selected");
@@ -578,6 +582,10 @@ namespace SelleZo.Rad.Web.UI
             foreach (RadComboBoxItem item in Items)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Text);
+                if (!string.IsNullOrEmpty(item.ToolTip))
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
+                }
                 writer.RenderBeginTag(HtmlTextWriterTag.Option);
                 writer.RenderEndTag();
             }

@@ -47,6 +47,13 @@ namespace SelleZo.Rad.Web.UI
         [System.ComponentModel.Browsable(false)]
         public object DataItem { get; set; }
 
+        /// <summary>The text shown when the pointer rests on the item (its title).</summary>
+        public string ToolTip
+        {
+            get { return attributes["title"]; }
+            set { attributes["title"] = value; }
+        }
+
         /// <summary>Whether the item's check box is checked (combo boxes that show check boxes).</summary>
         public bool Checked { get; set; }
 

@@ -21,6 +21,14 @@ namespace SelleZo.Rad.Web.UI
 
         public RadListView OwnerListView { get; private set; }
 
+        /// <summary>What the item shows: a record, an alternating record, a record being edited, the insert form.</summary>
+        public RadListViewItemType ItemType { get; internal set; }
+
+        public bool IsInEditMode
+        {
+            get { return ItemType == RadListViewItemType.EditItem || ItemType == RadListViewItemType.InsertItem; }
+        }
+
         protected override bool OnBubbleEvent(object source, EventArgs args)
         {
             CommandEventArgs commandArgs = args as CommandEventArgs;
@@ -34,7 +42,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>An item bound to one record of the data source.</summary>
-    public class RadListViewDataItem : RadListViewItem, IDataItemContainer
+    public class RadListViewDataItem : RadListViewEditableItem, IDataItemContainer
     {
         public RadListViewDataItem(RadListView ownerListView, int dataItemIndex)
             : base(ownerListView)
@@ -90,6 +98,10 @@ namespace SelleZo.Rad.Web.UI
     {
         private static readonly object ItemDataBoundEvent = new object();
         private static readonly object ItemCommandEvent = new object();
+        private static readonly object ItemCreatedEvent = new object();
+        private static readonly object NeedDataSourceEvent = new object();
+        private readonly List<RadListViewItem> createdItems = new List<RadListViewItem>();
+        private List<int> editIndexes;
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
         [TemplateContainer(typeof(RadListViewDataItem))]
@@ -98,6 +110,75 @@ namespace SelleZo.Rad.Web.UI
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public virtual ITemplate EmptyDataTemplate { get; set; }
 
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadListViewDataItem))]
+        public virtual ITemplate AlternatingItemTemplate { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadListViewDataItem))]
+        public virtual ITemplate EditItemTemplate { get; set; }
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadListViewInsertItem))]
+        public virtual ITemplate InsertItemTemplate { get; set; }
+
+        /// <summary>The frame around the items; they take the place of the control named by ItemPlaceholderID.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadListView))]
+        public virtual ITemplate LayoutTemplate { get; set; }
+
+        [DefaultValue("itemPlaceholder")]
+        public virtual string ItemPlaceholderID
+        {
+            get { return (string)ViewState["ItemPlaceholderID"] ?? "itemPlaceholder"; }
+            set { ViewState["ItemPlaceholderID"] = value; }
+        }
+
+        /// <summary>The indexes of the records shown in their edit template; kept across postbacks.</summary>
+        [Browsable(false)]
+        public IList<int> EditIndexes
+        {
+            get
+            {
+                if (editIndexes == null)
+                {
+                    editIndexes = (List<int>)ViewState["_!EditIndexes"] ?? new List<int>();
+                    ViewState["_!EditIndexes"] = editIndexes;
+                }
+                return editIndexes;
+            }
+        }
+
+        /// <summary>Where the insert form shows; None hides it.</summary>
+        [DefaultValue(RadListViewInsertItemPosition.None)]
+        public virtual RadListViewInsertItemPosition InsertItemPosition
+        {
+            get { return ViewState["InsertItemPosition"] == null ? RadListViewInsertItemPosition.None : (RadListViewInsertItemPosition)ViewState["InsertItemPosition"]; }
+            set { ViewState["InsertItemPosition"] = value; }
+        }
+
+        [Browsable(false)]
+        public bool IsItemInserted
+        {
+            get { return InsertItemPosition != RadListViewInsertItemPosition.None; }
+        }
+
+        /// <summary>Opens the insert form (first, unless another position is set) and binds again.</summary>
+        public void ShowInsertItem()
+        {
+            if (InsertItemPosition == RadListViewInsertItemPosition.None)
+            {
+                InsertItemPosition = RadListViewInsertItemPosition.FirstItem;
+            }
+            Rebind();
+        }
+
+        /// <summary>Asks NeedDataSource for the records again and rebuilds the items.</summary>
+        public void Rebind()
+        {
+            DataBind();
+        }
+
         [Browsable(false)]
         public IList<RadListViewItem> Items
         {
@@ -105,10 +186,10 @@ namespace SelleZo.Rad.Web.UI
             {
                 EnsureChildControls();
                 List<RadListViewItem> items = new List<RadListViewItem>();
-                foreach (Control control in base.Controls)
+                foreach (RadListViewItem item in createdItems)
                 {
-                    if (control is RadListViewDataItem)
-                        items.Add((RadListViewItem)control);
+                    if (item is RadListViewDataItem)
+                        items.Add(item);
                 }
                 return items;
             }
@@ -120,7 +201,19 @@ namespace SelleZo.Rad.Web.UI
             remove { Events.RemoveHandler(ItemDataBoundEvent, value); }
         }
 
-        public event RadListViewCommandEventHandler ItemCommand
+        public event RadListViewItemEventHandler ItemCreated
+        {
+            add { Events.AddHandler(ItemCreatedEvent, value); }
+            remove { Events.RemoveHandler(ItemCreatedEvent, value); }
+        }
+
+        public event EventHandler<RadListViewNeedDataSourceEventArgs> NeedDataSource
+        {
+            add { Events.AddHandler(NeedDataSourceEvent, value); }
+            remove { Events.RemoveHandler(NeedDataSourceEvent, value); }
+        }
+
+        public event EventHandler<RadListViewCommandEventArgs> ItemCommand
         {
             add { Events.AddHandler(ItemCommandEvent, value); }
             remove { Events.RemoveHandler(ItemCommandEvent, value); }
@@ -167,31 +260,115 @@ namespace SelleZo.Rad.Web.UI
 
         private int CreateItems(IEnumerable data, bool dataBinding)
         {
+            createdItems.Clear();
+            ControlCollection container = base.Controls;
+            int position = container.Count;
+            if (LayoutTemplate != null)
+            {
+                LayoutTemplate.InstantiateIn(this);
+                Control placeholder = FindPlaceholder(base.Controls, ItemPlaceholderID);
+                if (placeholder != null)
+                {
+                    container = placeholder.Parent.Controls;
+                    position = container.IndexOf(placeholder);
+                    container.Remove(placeholder);
+                }
+                else
+                {
+                    position = container.Count;
+                }
+            }
+
+            if (InsertItemPosition == RadListViewInsertItemPosition.FirstItem)
+            {
+                AddItem(container, ref position, new RadListViewInsertItem(this), RadListViewItemType.InsertItem, InsertItemTemplate, null, dataBinding);
+            }
             int index = 0;
             foreach (object dataItem in data)
             {
-                RadListViewDataItem item = new RadListViewDataItem(this, index);
-                if (ItemTemplate != null)
-                {
-                    ItemTemplate.InstantiateIn(item);
-                }
-                base.Controls.Add(item);
-                if (dataBinding)
-                {
-                    item.DataItem = dataItem;
-                    item.DataBind();
-                    OnItemDataBound(new RadListViewItemEventArgs(item));
-                    item.DataItem = null;
-                }
+                RadListViewItemType itemType = EditIndexes.Contains(index) ? RadListViewItemType.EditItem
+                    : index % 2 == 1 ? RadListViewItemType.AlternatingItem : RadListViewItemType.DataItem;
+                ITemplate template = itemType == RadListViewItemType.EditItem && EditItemTemplate != null ? EditItemTemplate
+                    : itemType == RadListViewItemType.AlternatingItem && AlternatingItemTemplate != null ? AlternatingItemTemplate
+                    : ItemTemplate;
+                AddItem(container, ref position, new RadListViewDataItem(this, index), itemType, template, dataItem, dataBinding);
                 index++;
             }
-            if (index == 0 && EmptyDataTemplate != null)
+            if (InsertItemPosition == RadListViewInsertItemPosition.LastItem)
+            {
+                AddItem(container, ref position, new RadListViewInsertItem(this), RadListViewItemType.InsertItem, InsertItemTemplate, null, dataBinding);
+            }
+            if (index == 0 && !IsItemInserted && EmptyDataTemplate != null)
             {
                 RadListViewItem empty = new RadListViewItem(this);
+                empty.ItemType = RadListViewItemType.EmptyItem;
                 EmptyDataTemplate.InstantiateIn(empty);
-                base.Controls.Add(empty);
+                container.AddAt(position, empty);
             }
             return index;
+        }
+
+        private static Control FindPlaceholder(ControlCollection controls, string id)
+        {
+            foreach (Control control in controls)
+            {
+                if (control.ID == id)
+                    return control;
+                Control found = FindPlaceholder(control.Controls, id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>Builds one item from its template, raises ItemCreated and, while binding, ItemDataBound.</summary>
+        private void AddItem(ControlCollection container, ref int position, RadListViewItem item, RadListViewItemType itemType, ITemplate template, object dataItem, bool dataBinding)
+        {
+            item.ItemType = itemType;
+            if (template != null)
+            {
+                template.InstantiateIn(item);
+            }
+            container.AddAt(position++, item);
+            createdItems.Add(item);
+            OnItemCreated(new RadListViewItemEventArgs(item));
+            if (dataBinding)
+            {
+                RadListViewDataItem boundItem = item as RadListViewDataItem;
+                if (boundItem != null)
+                {
+                    boundItem.DataItem = dataItem;
+                }
+                item.DataBind();
+                OnItemDataBound(new RadListViewItemEventArgs(item));
+                if (boundItem != null)
+                {
+                    boundItem.DataItem = null;
+                }
+            }
+        }
+
+        /// <summary>A list view bound through NeedDataSource asks for its records before it binds.</summary>
+        protected override void PerformSelect()
+        {
+            if (!IsBoundUsingDataSourceID)
+            {
+                EventHandler<RadListViewNeedDataSourceEventArgs> handler = (EventHandler<RadListViewNeedDataSourceEventArgs>)Events[NeedDataSourceEvent];
+                if (handler != null)
+                {
+                    handler(this, new RadListViewNeedDataSourceEventArgs());
+                }
+            }
+            base.PerformSelect();
+        }
+
+        protected virtual void OnItemCreated(RadListViewItemEventArgs e)
+        {
+            RadListViewItemEventHandler handler = (RadListViewItemEventHandler)Events[ItemCreatedEvent];
+            if (handler != null)
+            {
+                handler(this, e);
+            }
         }
 
         protected virtual void OnItemDataBound(RadListViewItemEventArgs e)
@@ -205,11 +382,64 @@ namespace SelleZo.Rad.Web.UI
 
         protected virtual void OnItemCommand(RadListViewCommandEventArgs e)
         {
-            RadListViewCommandEventHandler handler = (RadListViewCommandEventHandler)Events[ItemCommandEvent];
+            EventHandler<RadListViewCommandEventArgs> handler = (EventHandler<RadListViewCommandEventArgs>)Events[ItemCommandEvent];
             if (handler != null)
             {
                 handler(this, e);
             }
+            if (!e.Canceled)
+            {
+                PerformBuiltInCommand(e);
+            }
+        }
+
+        /// <summary>
+        /// The list view's own commands: Edit opens a record in its edit template, Update and Cancel
+        /// close it (Cancel also closes the insert form), InitInsert opens the insert form and
+        /// PerformInsert closes it; each binds the records again, as Delete does.
+        /// </summary>
+        private void PerformBuiltInCommand(RadListViewCommandEventArgs e)
+        {
+            RadListViewDataItem dataItem = e.ListViewItem as RadListViewDataItem;
+            switch (e.CommandName)
+            {
+                case "Edit":
+                    if (dataItem != null && !EditIndexes.Contains(dataItem.DataItemIndex))
+                    {
+                        EditIndexes.Add(dataItem.DataItemIndex);
+                    }
+                    break;
+                case "Update":
+                    if (dataItem != null)
+                    {
+                        EditIndexes.Remove(dataItem.DataItemIndex);
+                    }
+                    break;
+                case "Cancel":
+                    if (e.ListViewItem is RadListViewInsertItem)
+                    {
+                        InsertItemPosition = RadListViewInsertItemPosition.None;
+                    }
+                    else if (dataItem != null)
+                    {
+                        EditIndexes.Remove(dataItem.DataItemIndex);
+                    }
+                    break;
+                case "InitInsert":
+                    if (InsertItemPosition == RadListViewInsertItemPosition.None)
+                    {
+                        InsertItemPosition = RadListViewInsertItemPosition.FirstItem;
+                    }
+                    break;
+                case "PerformInsert":
+                    InsertItemPosition = RadListViewInsertItemPosition.None;
+                    break;
+                case "Delete":
+                    break;
+                default:
+                    return;
+            }
+            Rebind();
         }
 
         protected override bool OnBubbleEvent(object source, EventArgs args)
