@@ -114,7 +114,7 @@ namespace SelleZo.Sequence.Studio
             return string.Empty;
         }
 
-        public static string GetActivityEditorImage(SelleZo.Sequence.Activities.Activity activity)
+        public static string GetActivityEditorImage(SelleZo.Sequence.Activity activity)
         {
             var formActivity = activity as FormActivity;
             // Task activities count as non-form activities here and use index 1 directly.

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Studio
     using SelleZo.Sequence.Security.Configuration;
     using SelleZo.Sequence.Utility;
 
-    using Microsoft.IdentityModel.Web;
+    using System.IdentityModel.Services; // WIF's FederatedAuthentication (Microsoft.IdentityModel.Web in WIF 3.5)
 
     /// <summary>
     /// Sign-in page for the configured identity providers. It either sends the browser straight on

@@ -7,7 +7,7 @@ namespace SelleZo.Sequence.Studio
     using System.Web.SessionState;
     using System.Web.UI;
 
-    using Microsoft.IdentityModel.Web;
+    using System.IdentityModel.Services; // WIF's FederatedAuthentication (Microsoft.IdentityModel.Web in WIF 3.5)
 
     public class ClaimsLogout : System.Web.UI.Page
     {

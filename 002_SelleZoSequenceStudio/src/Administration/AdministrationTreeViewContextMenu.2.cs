@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.Studio.Administration
     /// Tree context menu bound to a node type id or a node value; both are kept in ViewState so
     /// they persist across postbacks.
     /// </summary>
-    internal class AdministrationTreeViewContextMenu : RadTreeViewContextMenu
+    internal partial class AdministrationTreeViewContextMenu : RadTreeViewContextMenu
     {
         #region Construct
         public AdministrationTreeViewContextMenu() { }

@@ -9,8 +9,9 @@ namespace SelleZo.Sequence.Studio.Administration
     /// Tree context menu that stores the node type id or the node value, and its permission, in
     /// view state so they survive postbacks.
     /// </summary>
-    class AdministrationTreeViewContextMenu : RadTreeViewContextMenu
+    partial class AdministrationTreeViewContextMenu : RadTreeViewContextMenu
     {
+#if DUPLICATE_OF_2 // AdministrationTreeViewContextMenu.2.cs holds these constructors (it sets TreeNodeType/TreeNodeValue)
         /// <summary>
         /// The parameterless constructor sets neither NodeTypeId nor NodeValue.
         /// </summary>
@@ -36,6 +37,7 @@ namespace SelleZo.Sequence.Studio.Administration
             NodeValue = nodeValue;
         }
 
+#endif
         public Guid NodeTypeId
         {
             get { return ViewState.Get<Guid>("NodeTypeId"); }
@@ -48,11 +50,13 @@ namespace SelleZo.Sequence.Studio.Administration
             private set { ViewState.Set<String>("NodeValue", value); }
         }
 
+#if DUPLICATE_OF_2 // .2.cs holds Permission; this one's default, MenuPermissions.Edit, is no member of the enum there
         public MenuPermissions Permission
         {
             // Defaults to Edit when no permission has been set.
             get { return ViewState.Get<MenuPermissions>("Permission", MenuPermissions.Edit); }
             set { ViewState.Set<MenuPermissions>("Permission", value); }
         }
+#endif
     }
 }

@@ -61,7 +61,15 @@ namespace SelleZo.Sequence.Studio.BasePages
 
         protected virtual void InitializePermissionViolationMessage()
         {
-            PermissionViolationMessage = Rs.ExNoPermissionsAccessPage;
+            PermissionViolationMessage = GetPermissionViolationMessage();
+        }
+
+        /// <summary>
+        /// The message of the error page when access is refused; pages name their own (the debugger pages do).
+        /// </summary>
+        protected virtual string GetPermissionViolationMessage()
+        {
+            return Rs.ExNoPermissionsAccessPage;
         }
     }
 }

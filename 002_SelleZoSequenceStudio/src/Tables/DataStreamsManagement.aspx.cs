@@ -17,6 +17,7 @@ using SelleZo.Rad.Web.UI;
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using EntityQueryPage = SelleZo.Sequence.Studio.BasePages.EntityQueryPage; // the Studio's own base page, not 039's
     /// <summary>
     /// Lists the dashboard suites from the "Default" container, with permission-based actions,
     /// client-side delete, version management and CSV export.

@@ -25,6 +25,7 @@ using System.Web.UI.HtmlControls;
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using EntityQueryPage = SelleZo.Sequence.Studio.BasePages.EntityQueryPage; // the Studio's own base page, not 039's
 	public class JobsManagement : EntityQueryPage
 	{
 		protected HtmlGenericControl body;

@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Studio.Tables
 	public class QueryDataView : EntityQueryPage
 	{
 		protected DataManagerControl dmDataManager;
-		protected Controls.DataSource dsTableDataSource;
+		protected Controls::DataSource dsTableDataSource;
 
 		protected override TablePermissionAccess MinimumPermissionsRequired
 		{

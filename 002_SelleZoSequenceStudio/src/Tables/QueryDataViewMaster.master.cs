@@ -40,10 +40,11 @@ using GridBoundColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridBoundColumn;
 using GridCheckBoxColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridCheckBoxColumn;
 using GridNumericColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridNumericColumn;
 using GridDateTimeColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridDateTimeColumn;
-using GridEditableColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridEditableColumn;
+using GridEditableColumn = SelleZo.Rad.Web.UI.GridEditableColumn; // the forms grid's columns derive from the Rad grid's editable column
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using EntityQueryPage = SelleZo.Sequence.Studio.BasePages.EntityQueryPage; // the Studio's own base page, not 039's
     public partial class QueryDataViewMaster : MasterPage
     {
         private static string EditColumn = "EditColumn";

@@ -30,6 +30,7 @@ using LinqExpressions = SelleZo.Sequence.Linq.Expressions;
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using EntityQueryPage = SelleZo.Sequence.Studio.BasePages.EntityQueryPage; // the Studio's own base page, not 039's
 	/// <summary>
 	/// Page for inserting or editing one record of an entity query; edit mode is chosen only when
 	/// the first key appears in the query string, otherwise the view switches to insert.
@@ -43,14 +44,14 @@ namespace SelleZo.Sequence.Studio.Tables
 
 		protected HtmlGenericControl body;
 		protected HtmlForm form1;
-		protected Forms.AjaxManager ajaxManager;
+		protected Forms::AjaxManager ajaxManager;
 		protected DataManagerControl dmDataManager;
 		protected System.Web.UI.WebControls.Label lblTitle;
 		protected DetailsView dvEditQuery;
 		protected System.Web.UI.WebControls.Button btnUpdate;
 		protected HtmlInputButton btnClose;
 		protected HtmlInputReset btnReset;
-		protected Forms.DataSource dsTableDataSource;
+		protected Forms::DataSource dsTableDataSource;
 
 		protected void Page_Load(object sender, EventArgs e)
 		{

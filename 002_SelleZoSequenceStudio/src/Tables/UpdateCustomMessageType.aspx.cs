@@ -14,6 +14,7 @@ using SelleZo.Sequence.Design.Web.UI;
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using Label = System.Web.UI.WebControls.Label; using TextBox = System.Web.UI.WebControls.TextBox; // the page's own web controls
 	/// <summary>
 	/// Edit page for a custom message type, where built-in types are shown read-only.
 	/// </summary>

@@ -1,5 +1,6 @@
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using EntityQueryPage = SelleZo.Sequence.Studio.BasePages.EntityQueryPage; // the Studio's own base page, not 039's
 	using System;
 	using System.Data;
 	using System.Data.SqlClient;

@@ -13,6 +13,7 @@ using SelleZo.Sequence.Studio.Resources;
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using EntityQueryPage = SelleZo.Sequence.Design.Web.UI.Tables.EntityQueryPage; // the tables' base page
     public class UpdatePalette : EntityQueryPage
     {
         protected System.Web.UI.HtmlControls.HtmlForm form1;

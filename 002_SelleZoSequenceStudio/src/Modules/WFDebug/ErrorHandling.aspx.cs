@@ -17,7 +17,7 @@ using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Web.UI;
 using SelleZo.Sequence.Activities.Operations;
 using SelleZo.Sequence.Monitoring.Extensions;
-using SelleZo.Sequence.Studio.Util;
+using static SelleZo.Sequence.Studio.Util;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Views;
 using SortDirection = SelleZo.Sequence.Views.SortDirection;

@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
                 false);
         }
 
-        private void AttachDebugger(Runtime.WorkflowInstance workflowInstance)
+        private void AttachDebugger(Sequence.WorkflowInstance workflowInstance)
         {
             var txtWorkflowInstanceId = ProcessLabPage.FindControl<TextBox>("txtWorkflowInstanceId");
 
@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
             }
         }
 
-        private Runtime.WorkflowInstance GetWorkflowInstance()
+        private Sequence.WorkflowInstance GetWorkflowInstance()
         {
             try
             {

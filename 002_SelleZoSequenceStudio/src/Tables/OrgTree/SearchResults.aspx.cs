@@ -4,7 +4,7 @@ using SelleZo.Sequence.Obs.Views.Groups;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Studio.BasePages;
 using SelleZo.Sequence.Studio.Resources;
-using SelleZo.Sequence.Studio.Util;
+using static SelleZo.Sequence.Studio.Util;
 using SelleZo.Sequence.Views;
 using System;
 using System.Collections;

@@ -2,7 +2,7 @@ using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Studio.BasePages;
-using SelleZo.Sequence.Studio.Util;
+using static SelleZo.Sequence.Studio.Util;
 using System;
 using System.Data;
 using System.Data.SqlClient;

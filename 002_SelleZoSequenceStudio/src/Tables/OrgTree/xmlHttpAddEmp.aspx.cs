@@ -1,5 +1,5 @@
 using SelleZo.Sequence.Studio.BasePages;
-using SelleZo.Sequence.Studio.Util;
+using static SelleZo.Sequence.Studio.Util;
 using SelleZo.Sequence.Web.Security;
 using SelleZo.Sequence.Diagnostics;
 using System;

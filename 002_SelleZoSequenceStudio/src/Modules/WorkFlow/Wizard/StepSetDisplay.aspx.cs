@@ -1,5 +1,6 @@
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard
 {
+	using WorkflowPage = SelleZo.Sequence.Studio.BasePages.WorkflowPage; // the Studio's own base page
     using System;
     using SelleZo.Sequence.Design.Web.UI;
     using SelleZo.Sequence.Studio.BasePages;

@@ -28,7 +28,7 @@ using Button = SelleZo.Sequence.Forms.Web.UI.Controls.Button;
 using CheckBox = SelleZo.Sequence.Forms.Web.UI.Controls.CheckBox;
 using Label = System.Web.UI.WebControls.Label;
 using GridTemplateColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridTemplateColumn;
-using GridEditFormInsertItem = SelleZo.Sequence.Forms.Web.UI.Controls.GridEditFormInsertItem;
+using GridEditFormInsertItem = SelleZo.Rad.Web.UI.GridEditFormInsertItem; // the grid creates the Rad grid's insert item
 
 namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 {

@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 	/// <summary>
 	/// Summary description for GenerateFormMethods.
 	/// </summary>
-	public class GenerateFormMethods : SelleZo.Sequence.Design.Web.WSPublisherPage<SelleZo.Sequence.Activities.FormActivity>
+	public class GenerateFormMethods : SelleZo.Sequence.Studio.WSPublisherPage<SelleZo.Sequence.Activities.FormActivity>
 	{
 		protected System.Web.UI.HtmlControls.HtmlForm Form1;
 		protected System.Web.UI.WebControls.Label Label1;

@@ -13,6 +13,7 @@ using SelleZo.Sequence.Design.Web.UI.Forms;
  
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 {
+	using ImageField = SelleZo.Sequence.Forms.ImageField; // the form designer's image field
 	public partial class SequenceImage : FormFieldPage
 	{
 		Guid fieldId;

@@ -18,6 +18,7 @@ using SelleZo.Sequence.Studio.BasePages;
 
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.xmlHttp
 {
+	using AdministrationSecuredPage = SelleZo.Sequence.Studio.BasePages.AdministrationSecuredPage; // the Studio's own base page
 	/// <summary>
 	/// XML endpoint that answers "0" when no other activity in the workflow uses the given form
 	/// name and "1" otherwise.
