@@ -42,6 +42,11 @@ namespace SelleZo.Sequence.Jobs.Design
             return this.serviceContainer.GetService(serviceType);
         }
 
+        public T GetService<T>()
+        {
+            return (T)GetService(typeof(T));
+        }
+
         public void Dispose()
         {
             this.serviceContainer.Dispose();

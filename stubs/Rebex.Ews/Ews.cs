@@ -87,6 +87,8 @@ namespace Rebex.Net
             return Task.Run(() => { throw Unavailable(serverName); });
         }
 
+        public void Connect(string serverName, int serverPort, Enum security) { throw Unavailable(serverName); }
+
         public Task LoginAsync(string userName, string password, EwsAuthentication method) { throw Unavailable(null); }
 
         public EwsFolderInfo FindFolder(EwsFolderId parentId, string folderName) { throw Unavailable(null); }

@@ -1,6 +1,6 @@
 // Stand-in for the Rebex IMAP client (Rebex.Net.Imap) that part 015's IMAP listener calls; no
 // registry serves the library. It talks IMAP4rev1 (RFC 3501) to the server over TCP: LOGIN,
-// SELECT/EXAMINE, UID FETCH, UID COPY, UID STORE \Deleted, EXPUNGE, LOGOUT; TLS at once
+// SELECT/EXAMINE, LIST, UID FETCH, UID COPY, UID STORE \Deleted, EXPUNGE, LOGOUT; TLS at once
 // (implicit) or after STARTTLS (explicit).
 using System;
 using System.Collections;
@@ -71,6 +71,28 @@ namespace Rebex.Net
                 }
                 return greeting;
             });
+        }
+
+        /// <summary>Connects as <see cref="ConnectAsync"/> does and waits (016's account checks).</summary>
+        public string Connect(string serverName, int serverPort, Enum security)
+        {
+            return ConnectAsync(serverName, serverPort, security).GetAwaiter().GetResult();
+        }
+
+        public void Login(string userName, string password)
+        {
+            LoginAsync(userName, password, ImapAuthentication.Auto).GetAwaiter().GetResult();
+        }
+
+        /// <summary>Whether the server lists a folder of that name (LIST "" name).</summary>
+        public bool FolderExists(string folderName)
+        {
+            foreach (Response response in Command("LIST \"\" " + Quote(folderName)))
+            {
+                if (response.Line.StartsWith("* LIST ", StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            return false;
         }
 
         public Task LoginAsync(string userName, string password, ImapAuthentication method)

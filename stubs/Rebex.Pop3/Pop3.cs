@@ -40,6 +40,17 @@ namespace Rebex.Net
             });
         }
 
+        /// <summary>Connects as <see cref="ConnectAsync"/> does and waits (016's account checks).</summary>
+        public string Connect(string serverName, int serverPort, Enum security)
+        {
+            return ConnectAsync(serverName, serverPort, security).GetAwaiter().GetResult();
+        }
+
+        public void Login(string userName, string password)
+        {
+            LoginAsync(userName, password).GetAwaiter().GetResult();
+        }
+
         public Task LoginAsync(string userName, string password)
         {
             return Task.Run(() =>

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Design.Web
         public override object GetView(WebDesignerWindowType viewType)
         {
             // Any other window type gets null, meaning no view is shown.
-            if (viewType == WebDesignerWindowType.Edit)
+            if (viewType == WebDesignerWindowType.View)
             {
                 IControlLoaderService loader = Host.GetService<IControlLoaderService>();
                 return loader.LoadControl(@"~/Web/UI/EmailListener/EmailListenerCommandDesignerView.ascx");
