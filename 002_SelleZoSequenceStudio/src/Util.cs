@@ -232,7 +232,7 @@ namespace SelleZo.Sequence.Studio
         /// </summary>        
         public static string GetConnectionString()
         {
-            return Utility.ConfigUtil.GetDatabase().ConnectionString;
+            return Sequence.Utility.ConfigUtil.GetDatabase().ConnectionString;
         }
 
         /// <summary>

@@ -17,6 +17,7 @@ using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web.Security;
 
 namespace SelleZo.Sequence.Studio.Administration;
+using Label = System.Web.UI.WebControls.Label; // the page's own web controls
 
 public class BreEditor : AdministrationSecuredPage
 {

@@ -14,6 +14,7 @@ using Convert = System.Convert;
 
 namespace SelleZo.Sequence.Studio.Controls
 {
+	using Label = System.Web.UI.WebControls.Label; using TextBox = System.Web.UI.WebControls.TextBox; using CheckBox = System.Web.UI.WebControls.CheckBox; // the template's own web controls
 	/// <summary>
 	/// Builds one grid cell that edits a single entity property and reads the entered value back
 	/// out. The control IDs made in InstantiateIn are looked up again by ExtractValues, so the

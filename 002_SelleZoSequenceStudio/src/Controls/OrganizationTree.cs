@@ -42,7 +42,7 @@ namespace SelleZo.Sequence.Studio.Controls
             {
                 // Uses the hosting administration page's engine when there is one, otherwise the
                 // engine of the HTTP module.
-                return this.Page is AdministrationPage ? ((AdministrationPage)this.Page).Engine : Web.WorkflowEngineHttpModule.Engine;
+                return this.Page is AdministrationPage ? ((AdministrationPage)this.Page).Engine : Sequence.Web.WorkflowEngineHttpModule.Engine;
             }
         }
 

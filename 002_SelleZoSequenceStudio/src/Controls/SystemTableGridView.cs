@@ -18,6 +18,7 @@ using SelleZo.Sequence.Security;
 
 namespace SelleZo.Sequence.Studio.Controls
 {
+	using DataKey = System.Web.UI.WebControls.DataKey; // the grid view's row keys
     /// <summary>
     /// User control that shows a system table in a pageable grid, choosing read-only or editable
     /// behaviour from the user's table permission and the IsReadOnly setting.

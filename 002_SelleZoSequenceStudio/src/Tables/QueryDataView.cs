@@ -71,7 +71,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
 		private void OnMasterColumnsLoaded(object sender, EventArgs e)
 		{
-			Controls.Grid grid = sender as Controls.Grid;
+			Controls::Grid grid = sender as Controls::Grid;
 
 			if (grid == null)
 			{
@@ -113,7 +113,7 @@ namespace SelleZo.Sequence.Studio.Tables
 		{
 			// When a view is defined, it is listed in place of the base query.
 			dsTableDataSource.QueryName = this.HasView ? this.QueryViewName : this.QueryName;
-			((Controls.Grid)sender).DataSourceID = "Content$dsTableDataSource";
+			((Controls::Grid)sender).DataSourceID = "Content$dsTableDataSource";
 			((SelleZo.Rad.Web.UI.RadGrid)sender).MasterTableView.DataSourceID = "Content$dsTableDataSource";
 		}
 

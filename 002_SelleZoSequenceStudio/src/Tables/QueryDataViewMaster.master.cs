@@ -44,6 +44,8 @@ using GridEditableColumn = SelleZo.Rad.Web.UI.GridEditableColumn; // the forms g
 
 namespace SelleZo.Sequence.Studio.Tables
 {
+	using GridAttachmentColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridAttachmentColumn; // the forms grid's attachment column (AttachmentDataField)
+	using Label = System.Web.UI.WebControls.Label; // the page's own web controls
 	using EntityQueryPage = SelleZo.Sequence.Studio.BasePages.EntityQueryPage; // the Studio's own base page, not 039's
     public partial class QueryDataViewMaster : MasterPage
     {

@@ -24,6 +24,8 @@ using SortDirection = SelleZo.Sequence.Views.SortDirection;
 
 namespace SelleZo.Sequence.Studio.Modules.WFDebug
 {
+	using GridBoundColumn = SelleZo.Rad.Web.UI.GridBoundColumn; using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn; using GridDateTimeColumn = SelleZo.Rad.Web.UI.GridDateTimeColumn; using GridNumericColumn = SelleZo.Rad.Web.UI.GridNumericColumn; using GridTableView = SelleZo.Rad.Web.UI.GridTableView; // the Rad grid's own
+	using Label = System.Web.UI.WebControls.Label; // the page's own web controls
 	/// <summary>
 	/// The page code behind for the stuck instance handling.
 	/// </summary>

@@ -15,6 +15,8 @@ using SelleZo.Sequence.Obs;
 
 namespace SelleZo.Sequence.Studio.Tables.OrgTree
 {
+	using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn; // the Rad grid's own
+	using Label = System.Web.UI.WebControls.Label; // the page's own web controls
 	 /// <summary>
 		/// Represents a web page for displaying department employees.
 		/// </summary>

@@ -87,7 +87,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
         protected void Page_Load(object sender, EventArgs e)
         {
             // Set the page title
-            lblTitle.Text = Util.Util.GetSystemText(136);
+            lblTitle.Text = Util.GetSystemText(136);
 
             //Support right to left languages
             if (!CurrentUser.CurrentUserInfo.Ltr)
@@ -117,8 +117,8 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
                 case DataControlRowType.DataRow:
                     var record = (ObjectDataRecord)e.Row.DataItem;
                     var linkButton = (LinkButton)e.Row.FindControl("lbtnGoToGroup");
-                    linkButton.Text = this.Server.HtmlEncode(Util.Util.NVL(record["fldPath"], ""));
-                    linkButton.OnClientClick = string.Format("return open_node(\"{0}\")", Util.Util.NVL(record["fldNumberPath"], ""));
+                    linkButton.Text = this.Server.HtmlEncode(Util.NVL(record["fldPath"], ""));
+                    linkButton.OnClientClick = string.Format("return open_node(\"{0}\")", Util.NVL(record["fldNumberPath"], ""));
                     break;
             }
         }

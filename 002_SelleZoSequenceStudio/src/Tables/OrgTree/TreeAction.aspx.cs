@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
                 string Permitions = string.Empty;
                 bool HasResultsFlag = false;
 
-                reader = Util.Util.GetDataReader("spOrgAndEmpNuggets", objSqlParamEmpId, objSqlParamParent, objSqlParamReadOnly);
+                reader = Util.GetDataReader("spOrgAndEmpNuggets", objSqlParamEmpId, objSqlParamParent, objSqlParamReadOnly);
                 while (reader.Read())
                 {
                     HasResultsFlag = true;
@@ -87,10 +87,10 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
                     string NodeKey;
                     string NodeName;
 
-                    PermCode = 3 * System.Math.Abs(Util.Util.NVL(reader["fldAdmin"], false) ? 1 : 0);
-                    NodeKey = Util.Util.NVL(reader["fldNumber"], string.Empty);
-                    NodeName = this.Server.HtmlEncode(Util.Util.NVL(reader["fldName"], string.Empty));
-                    if (Util.Util.NVL(reader["fldLevel"], 0) < 25)
+                    PermCode = 3 * System.Math.Abs(Util.NVL(reader["fldAdmin"], false) ? 1 : 0);
+                    NodeKey = Util.NVL(reader["fldNumber"], string.Empty);
+                    NodeName = this.Server.HtmlEncode(Util.NVL(reader["fldName"], string.Empty));
+                    if (Util.NVL(reader["fldLevel"], 0) < 25)
                     {
                         Children = 1;
                     }
@@ -98,11 +98,11 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
                     {
                         Children = 0;
                     }
-                    DocID = Util.Util.NVL(reader["ID"], "0");
-                    DocName = this.Server.HtmlEncode(Util.Util.NVL(reader["fldName"], string.Empty));
-                    TypeCode = Util.Util.NVL(reader["fldIcon"], 0);
-                    ParentID = Util.Util.NVL(reader["fldParent"], string.Empty);
-                    ParentIcon = Util.Util.NVL(reader["fldIcon"], string.Empty);
+                    DocID = Util.NVL(reader["ID"], "0");
+                    DocName = this.Server.HtmlEncode(Util.NVL(reader["fldName"], string.Empty));
+                    TypeCode = Util.NVL(reader["fldIcon"], 0);
+                    ParentID = Util.NVL(reader["fldParent"], string.Empty);
+                    ParentIcon = Util.NVL(reader["fldIcon"], string.Empty);
 
                     this.GetNode(table, NodeKey, ParentID, Children, PermCode, TypeCode, DocID, DocName, NodeName, ParentIcon);
                 }
@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
             }
             catch (Exception ex)
             {
-                Util.Util.LogError(ex, "Tables/OrgTree/OrgTreeContent.aspx", "BuildTree");
+                Util.LogError(ex, "Tables/OrgTree/OrgTreeContent.aspx", "BuildTree");
             }
             finally
             {

@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
             objPath = objPath.Length == 0 ? null : objPath;
             try
             {
-                bool blnResult = ObsService.AddUserToGroup(Util.Util.NVL(EmpId, 0), Util.Util.NVL(objPath, 8), Util.Util.NVL(EmpTitle, 0), Admin, false);
+                bool blnResult = ObsService.AddUserToGroup(Util.NVL(EmpId, 0), Util.NVL(objPath, 8), Util.NVL(EmpTitle, 0), Admin, false);
 
                 if (blnResult)
                 {
@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
             {
                 DiagnosticUtility.Designtime.TraceErrorData(ex);
                 // Log error in the Administration DB - Errors table
-                Util.Util.LogError(ex, "Tables/OrgTree/xmlHttpAddEmp.aspx", "Page_Load");
+                Util.LogError(ex, "Tables/OrgTree/xmlHttpAddEmp.aspx", "Page_Load");
             }
         }
 

@@ -1,5 +1,6 @@
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
 {
+	using Util = SelleZo.Sequence.Studio.Util; // the Studio's own helpers
     using System;
     using System.Data;
     using System.Web;
@@ -17,7 +18,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
     using Globalization;
     using Studio.Resources;
     using Studio.BasePages;
-    using Studio.Global.Controls;
+    // using Studio.Global.Controls; -- no such namespace: Global is the application class in SelleZo.Sequence.Studio
     using Studio.Modules.WorkFlow.Wizard.FormEditor.Controls;
     using Web.Security;
 
@@ -248,7 +249,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
 
 
             XmlDocument XmlDoc = new XmlDocument();
-            using (var xmlReader = Utility.XmlReaderUtil.CreateSafeXmlReader(new StringReader(hParam.Value)))
+            using (var xmlReader = Sequence.Utility.XmlReaderUtil.CreateSafeXmlReader(new StringReader(hParam.Value)))
             {
                 XmlDoc.Load(xmlReader);
             }

@@ -1,5 +1,6 @@
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard
 {
+	using Util = SelleZo.Sequence.Studio.Util; // the Studio's own helpers
     #region
     using System;
     using System.ComponentModel;

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
     {
         protected override void OnPreInit(EventArgs e)
         {
-            this.orgId = Util.Util.NVL(Request.QueryString["GID"], 0);
+            this.orgId = Util.NVL(Request.QueryString["GID"], 0);
             this.group = ObsService.GetGroupById(this.orgId);
             base.OnPreInit(e);
         }
@@ -61,10 +61,10 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
             }
             else
             {
-                workflowId = Util.Util.NVL(Request.QueryString["WFID"], Guid.Empty);
+                workflowId = Util.NVL(Request.QueryString["WFID"], Guid.Empty);
             }
 
-            orgId = Util.Util.NVL(Request.QueryString["GID"], 0);
+            orgId = Util.NVL(Request.QueryString["GID"], 0);
             workflowName = Request.QueryString["Resource"];
 
             GetStrings();
@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                     chkSub.Checked = true;
                 }
 
-                permCode = Util.Util.NVL(Request.QueryString["PermCode"], 0);
+                permCode = Util.NVL(Request.QueryString["PermCode"], 0);
                 Perm.SelectedIndex = permCode;
             }
             if (!CurrentUser.CurrentUserInfo.Ltr)

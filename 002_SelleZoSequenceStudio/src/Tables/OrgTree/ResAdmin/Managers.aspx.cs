@@ -47,7 +47,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
             // below.
             OrgKey = Server.HtmlEncode(Request.QueryString["Key"]);
 
-            if (Security.CurrentUser.CurrentUserInfo.Ltr)
+            if (CurrentUser.CurrentUserInfo.Ltr)
             {
                 BodyTag.Attributes["dir"] = "ltr";
             }

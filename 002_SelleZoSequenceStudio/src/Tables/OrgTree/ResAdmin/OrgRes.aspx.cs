@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Security.CurrentUser.CurrentUserInfo.Ltr)
+            if (CurrentUser.CurrentUserInfo.Ltr)
             {
                 BodyTag.Attributes["dir"] = "ltr";
             }

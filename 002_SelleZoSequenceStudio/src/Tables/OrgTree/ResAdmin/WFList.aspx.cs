@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
         {
             Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "", "<script type='text/javascript'> if(window.parent.location == window.location){window.navigate('" + Application["GlobalVirtualPath"] + "Main.aspx')}</script>");
 
-            if (Security.CurrentUser.CurrentUserInfo.Ltr)
+            if (CurrentUser.CurrentUserInfo.Ltr)
             {
                 BodyTag.Attributes["dir"] = "ltr";
             }

@@ -1,5 +1,6 @@
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 {
+	using ButtonField = SelleZo.Sequence.Forms.ButtonField; using CheckBoxField = SelleZo.Sequence.Forms.CheckBoxField; using ImageField = SelleZo.Sequence.Forms.ImageField; // the form's fields
     using SelleZo.Sequence.Data;
     using SelleZo.Sequence.Design.Utils;
     using SelleZo.Sequence.Design.Web.UI.Forms;
@@ -53,7 +54,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 
             var sb = new StringBuilder();
             sb.Append("<script type=\"text/javascript\">\n<!--\n\t");
-            sb.AppendFormat("var fieldType ='{0}';\n\t", Utility.WfUtil.GetFormFieldTypeId(type));
+            sb.AppendFormat("var fieldType ='{0}';\n\t", Sequence.Utility.WfUtil.GetFormFieldTypeId(type));
             sb.AppendFormat("var useWS ='{0}';\n", useWS);
             sb.Append("//-->\n</script>\n");
             Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "setValue", sb.ToString());

@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl
 
 				var service = GetService<ISourceControlService>();
 
-				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Design.Workflow)))
+				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Workflow)))
 				{
 					workflowElement = Workflow;
 				}

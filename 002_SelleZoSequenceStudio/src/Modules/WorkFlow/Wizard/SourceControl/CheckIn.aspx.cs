@@ -77,7 +77,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl
 			var service = Global.Engine.GetService<ISourceControlService>();
 			if (service != null)
 			{
-				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Design.Workflow)))
+				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Workflow)))
 				{
 					service.CheckIn(Workflow, CurrentUser.UserId, labelName, labelDescription, recursive);
 				}

@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl
 			var service = Global.Engine.GetService<ISourceControlService>();
 			if (service != null)
 			{
-				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Design.Workflow)))
+				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Workflow)))
 				{
 					// Only the workflow, form and activity branches call the service; type 201 and
 					// a missing service both return success.

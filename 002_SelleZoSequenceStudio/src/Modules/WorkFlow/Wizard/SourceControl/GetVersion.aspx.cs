@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl
 			{
 				// Each branch hands the matching element to the service; when no service is
 				// registered, nothing happens and the response is still empty.
-				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Design.Workflow)))
+				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Workflow)))
 				{
 					service.GetVersion(Workflow, CurrentUser.UserId, versionId, labelName, recursive);
 				}

@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl
 
 				WorkflowElementSourceControlStatus workflowElementSourceControlStatus = null;
 				ISourceControlService service = Global.Engine.GetService<ISourceControlService>();
-				Design.WorkflowElement workflowElement = null;
+				Sequence.WorkflowElement workflowElement = null;
 				string wfElementName = null;
 				if (service != null)
 				{

@@ -35,10 +35,10 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl
 				Guid workflowElementId = new Guid(Request.QueryString["workflowElementId"]);
 				Guid workflowElementType = new Guid(Request.QueryString["workflowElementType"]);
 				Button btnRestore = ListVersionsPage.FindControl<Button>("btnRestore");
-				Sequence.Design.WorkflowElement workflowElement = null;
+				Sequence.WorkflowElement workflowElement = null;
 				var service = GetService<ISourceControlService>();
 
-				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Design.Workflow)))
+				if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Sequence.Workflow)))
 				{
 					workflowElement = Workflow;
 				}

@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.xmlHttp
 			{
 				XmlDocument inputXml = new XmlDocument();
 
-				using (var reader = Utility.XmlReaderUtil.CreateSafeXmlReader(this.Request.InputStream))
+				using (var reader = Sequence.Utility.XmlReaderUtil.CreateSafeXmlReader(this.Request.InputStream))
 				{
 					inputXml.Load(reader);
 				}
@@ -43,8 +43,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.xmlHttp
 
 				// An unparsable workflowId or activityId leaves the value at whatever TryParse
 				// assigns, so the workflow lookup below normally fails and answers "1".
-				Utility.GuidUtil.TryParse(inputXml.SelectSingleNode("//workflowId").InnerText, out workflowId);
-				Utility.GuidUtil.TryParse(inputXml.SelectSingleNode("//activityId").InnerText, out activityId);
+				Sequence.Utility.GuidUtil.TryParse(inputXml.SelectSingleNode("//workflowId").InnerText, out workflowId);
+				Sequence.Utility.GuidUtil.TryParse(inputXml.SelectSingleNode("//activityId").InnerText, out activityId);
 
 				if (this.DesignService != null)
 				{
