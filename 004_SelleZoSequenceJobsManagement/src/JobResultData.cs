@@ -30,6 +30,8 @@ namespace SelleZo.Sequence.Jobs.Management
         /// The job failed with an error.
         /// </summary>
         [EnumMember]
-        Faulted = 0x3
+        Faulted = 0x3,
+        // The studio's jobs page (002): a job with no last run.
+        NotRun = Unknown
     }
 }

@@ -6,7 +6,9 @@ namespace SelleZo.Sequence
 	public enum WorkflowExecutionPersistenceMode
 	{
 		Default,
-		InMemory
+		InMemory,
+		// The studio's debugger (002) names the in-memory mode (no stored instance data) Disabled.
+		Disabled = InMemory
 	}
 
 	/// <summary>
@@ -56,7 +58,11 @@ namespace SelleZo.Sequence
 		OrganizationBased,
 		RoleBased,
 		// No mode chosen yet (the new-workflow wizard then lets the user choose); added for 039's callers.
-		NotDefined
+		NotDefined,
+		// The studio's dashboards (002): Basic (and FullAcl) for the organization-based mode, AccessControl for the role-based one.
+		Basic = OrganizationBased,
+		FullAcl = OrganizationBased,
+		AccessControl = RoleBased
 	}
 
 	/// <summary>

@@ -14,5 +14,8 @@ namespace SelleZo.Sequence.Activities
 
 		[RsDescription("CmTaskActivityInstancingMultipleInstancing")]
 		MultipleInstancing = 1,
+		// The studio's task form pages (002): one instance shared by the recipients, or one for each.
+		SharedInstance = SingleInstancing,
+		Instancing = MultipleInstancing,
 	}
 }

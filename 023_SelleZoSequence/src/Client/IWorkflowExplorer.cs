@@ -63,7 +63,9 @@ namespace SelleZo.Sequence.Client
 		/// <summary>
 		/// The explorer hosts a single activity instance (opened from an inbox item).
 		/// </summary>
-		SingleHosting
+		SingleHosting,
+		// The studio's debugger diagram (002) shows a diagram reloaded after a step in this mode.
+		Reload
 	}
 
 	/// <summary>

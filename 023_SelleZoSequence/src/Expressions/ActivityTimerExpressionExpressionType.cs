@@ -15,6 +15,14 @@ namespace SelleZo.Sequence.Expressions
         Fields,
         Roles,
         Calendars,
-        SqlFunctions
+        SqlFunctions,
+        // The studio's timer expression builder (002) names the kinds in the singular.
+        NoExpr = None,
+        User = Users,
+        Department = Departments,
+        Field = Fields,
+        Role = Roles,
+        Calendar = Calendars,
+        SqlFunction = SqlFunctions
     }
 }

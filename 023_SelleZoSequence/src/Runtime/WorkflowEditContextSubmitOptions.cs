@@ -38,6 +38,18 @@ namespace SelleZo.Sequence.Runtime
         /// asks for the sources to be made again, which the submit does not do here.
         /// </summary>
         SendUpdates = All,
-        GenerateSources = 0x20
+        GenerateSources = 0x20,
+        /// <summary>
+        /// The studio's pages (002): Default and Publish submit everything, Activity the definition only; NoUndo and
+        /// SkipRevisionRefresh submit the definition, DiscardChangesOnFailure and SaveTransaction everything (the core's
+        /// submit keeps no undo, refreshes no revision and is one transaction that changes nothing when it fails).
+        /// </summary>
+        Default = All,
+        Publish = All,
+        Activity = DefinitionOnly,
+        NoUndo = DefinitionOnly,
+        SkipRevisionRefresh = DefinitionOnly,
+        DiscardChangesOnFailure = All,
+        SaveTransaction = All
     }
 }

@@ -10,6 +10,12 @@ namespace SelleZo.Sequence.Security
         Lower,
         Upper,
         UpperAndLower,
-        ThisTable
+        ThisTable,
+        // The studio's group permission pages (002) name the cascades so.
+        NoCascade = None,
+        UpperGroups = Upper,
+        LowerGroups = Lower,
+        Both = UpperAndLower,
+        BothWays = UpperAndLower
     }
 }

@@ -18,5 +18,7 @@ namespace SelleZo.Sequence.Security
         General = Recipient,
         Owner = Recipient,
         CurrentAssignee = Recipient,
+        // The studio's permission page (002) grants a group's permission with no process role.
+        Unknown = None,
     }
 }

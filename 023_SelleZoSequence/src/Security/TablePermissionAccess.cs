@@ -19,5 +19,13 @@ namespace SelleZo.Sequence.Security
         Execute = Write,
         Manage = Write,
         Administration = Write,
+        // The studio's names (002): no access, reading, and the levels that write (data entry, editing, adding).
+        Disable = None,
+        Reader = Read,
+        ReadWrite = Write,
+        DataEntry = Write,
+        Editor = Write,
+        DirectEdit = Write,
+        Add = Write,
     }
 }
