@@ -1,6 +1,9 @@
 using System;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Forms.Core;
 using SelleZo.Sequence.Forms.Design;
 using SelleZo.Sequence.Forms.Design.Asp;
@@ -42,6 +45,34 @@ namespace SelleZo.Tests
 			{
 				Assert.Equal(template.Markup, reader.ReadToEnd());
 			}
+		}
+
+		[Fact]
+		public void DesignedDataSourceMustNameAQueryOfTheFormsDataModel()
+		{
+			var model = new EntityDataModel();
+			model.EntityModelFragment =
+				"<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\">" +
+				"<EntityContainer Namespace=\"ref:Self\">" +
+				"<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" />" +
+				"<EntityType Name=\"OrderItem\" DataSource=\"Orders\">" +
+				"<EntityProperty Name=\"Id\" DataSourceName=\"fldId\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />" +
+				"</EntityType>" +
+				"<EntityQuery Name=\"Orders\" ElementType=\"OrderItem\" DataSource=\"Orders\" TypeKind=\"Table\" />" +
+				"</EntityContainer>" +
+				"</EntityModelFragment>";
+			var dataSource = new SelleZo.Sequence.Forms.Web.UI.Controls.DataSource { ID = "OrdersSource", QueryName = "Orders" };
+			var context = new ValidationContext(new ServiceContainer());
+			context.State["FormDataModel"] = model;
+
+			Validator.GetValidator(dataSource, context.Provider).Validate(context);
+			Assert.Empty(context.Errors);
+
+			dataSource.QueryName = "Invoices";
+			Validator.GetValidator(dataSource, context.Provider).Validate(context);
+			var error = (ValidationError)Assert.Single(context.Errors);
+			Assert.Equal("The query 'Invoices' doesn't existe within the 'OrdersSource' control.", error.ErrorText);
+			Assert.Equal(ValidationErrorLevel.Error, error.Level);
 		}
 	}
 }

@@ -41,8 +41,7 @@ namespace SelleZo.Sequence.Runtime
         GenerateSources = 0x20,
         /// <summary>
         /// The studio's pages (002): Default and Publish submit everything, Activity the definition only; NoUndo and
-        /// SkipRevisionRefresh submit the definition, DiscardChangesOnFailure and SaveTransaction everything (the core's
-        /// submit keeps no undo, refreshes no revision and is one transaction that changes nothing when it fails).
+        /// SkipRevisionRefresh submit the definition, DiscardChangesOnFailure and SaveTransaction everything.
         /// </summary>
         Default = All,
         Publish = All,
