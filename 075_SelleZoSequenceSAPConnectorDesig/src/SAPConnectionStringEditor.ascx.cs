@@ -181,7 +181,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
 
             switch (this.connection.Type)
             {
-                case ConnectionType.SingleAppServer:
+                case ConnectionType.SingleApplicationServer:
                     this.SingleAppServerRadioButton.Checked = true;
                     this.HostTextBox.Text = this.connection.Host;
                     this.SystemNumberTextBox.Text = this.connection.SystemNumber;
@@ -192,7 +192,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
                     this.SIDTextBox.Text = this.connection.SID;
                     this.LogonGroupTextBox.Text = this.connection.LogonGroup;
                     break;
-                case ConnectionType.Http:
+                case ConnectionType.HTTPUrl:
                     this.HttpUrlRadioButton.Checked = true;
                     this.HttpUrlTextBox.Text = this.connection.HTTPUrl;
                     break;
@@ -214,7 +214,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
 
             if (this.SingleAppServerRadioButton.Checked)
             {
-                this.connection.Type = ConnectionType.SingleAppServer;
+                this.connection.Type = ConnectionType.SingleApplicationServer;
                 this.connection.Host = this.HostTextBox.Text;
                 this.connection.SystemNumber = this.SystemNumberTextBox.Text;
             }
@@ -227,7 +227,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
             }
             else if(this.HttpUrlRadioButton.Checked)
             {
-                this.connection.Type = ConnectionType.Http;
+                this.connection.Type = ConnectionType.HTTPUrl;
                 this.connection.HTTPUrl = this.HttpUrlTextBox.Text;
             }
         }

@@ -9,7 +9,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
     using SelleZo.Sequence.Design.Web.UI;
     using SelleZo.Sequence.Design.Web.UI.WebControls;
     using SelleZo.Sequence.Diagnostics;
-    using SelleZo.Sequence.SAPConnector.Definitions;
+    // using SelleZo.Sequence.SAPConnector.Definitions; (no such namespace: it would hide the Definitions model class)
     using SelleZo.Sequence.SAPConnector.Models;
 
     public partial class SAPConnectionStringWizard : SystemDefinitionObjectPage<SAPConnectionDefinition>

@@ -5,7 +5,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
     using System.Web.UI.WebControls;
     using SelleZo.Sequence.Design.Web.UI;
     using SelleZo.Sequence.Design.Web.UI.WebControls;
-    using SelleZo.Sequence.SAPConnector.Definitions;
+    // using SelleZo.Sequence.SAPConnector.Definitions; (no such namespace: it would hide the Definitions model class)
     using SelleZo.Sequence.Web.Utility;
 
     public partial class SAPConnectionStringsWizard : SystemDefinitionObjectPage<SAPConnectionDefinition>

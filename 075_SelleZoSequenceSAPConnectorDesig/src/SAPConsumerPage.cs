@@ -3,7 +3,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
     using System.IO;
     using System.Web.UI;
     using SelleZo.Sequence.Design.Web.UI;
-    using SelleZo.Sequence.SAPConnector.Definitions;
+    // using SelleZo.Sequence.SAPConnector.Definitions; (no such namespace: it would hide the Definitions model class)
 
     public abstract class SAPConsumerPage : SequencePage
     {

@@ -6,6 +6,7 @@ using System.Web;
 using System.Web.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using GridView = System.Web.UI.WebControls.GridView;
 using System.Web.UI.WebControls.WebParts;
 using System.ComponentModel;
 using SelleZo.Sequence.Design.Web;

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using GridView = System.Web.UI.WebControls.GridView;
 using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.WebControls;

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Activities.RfcConsumer
 
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
-            options = WorkflowEditContextSubmitOptions.Fast;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly;
             timeout = 0;
         }
 

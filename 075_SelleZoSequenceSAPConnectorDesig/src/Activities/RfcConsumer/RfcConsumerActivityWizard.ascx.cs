@@ -116,9 +116,9 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Activities.RfcConsumer
                 MethodDefinition definition = ((RfcConsumerActivity)workflowElement).Method;
 
                 definition.FactoryName = consumer.Name;
-                definition.ServiceName = bindingsEditor.ServiceName;
+                definition.TypeName = bindingsEditor.ServiceName;
                 definition.Signature = bindingsEditor.Signature;
-                definition.BindingsXml = bindingsEditor.BindingsXml;
+                definition.Bindings = bindingsEditor.BindingsXml;
                 definition.CredentialType = bindingsEditor.CredentialType;
                 definition.CredentialName = bindingsEditor.CredentialName;
                 definition.AuthenticationType = bindingsEditor.AuthenticationType;
@@ -137,9 +137,9 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Activities.RfcConsumer
                 this.ConsumersList.SelectedDefinitionName = definition.FactoryName;
 
                 MethodBindingEditor bindingsEditor = this.MethodBinding;
-                bindingsEditor.ServiceName = definition.ServiceName;
+                bindingsEditor.ServiceName = definition.TypeName;
                 bindingsEditor.Signature = definition.Signature;
-                bindingsEditor.BindingsXml = definition.BindingsXml;
+                bindingsEditor.BindingsXml = definition.Bindings;
                 bindingsEditor.CredentialType = definition.CredentialType;
                 bindingsEditor.CredentialName = definition.CredentialName;
                 bindingsEditor.AuthenticationType = definition.AuthenticationType;
