@@ -43,7 +43,9 @@ namespace SelleZo.Sequence
 		Redirected = 4,
 		Completed = 5,
 		Deleted = 6,
-		RolledBack = 7
+		RolledBack = 7,
+		// The studio's debugger service (002) names an activity instance stopped, waiting to run, Suspended.
+		Suspended = Pending
 	}
 
 	/// <summary>

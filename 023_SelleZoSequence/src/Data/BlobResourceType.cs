@@ -10,6 +10,8 @@ namespace SelleZo.Sequence.Data
 		Image,
 		File,
 		Xslt,
-		Custom
+		Custom,
+		// The studio's form image page (002) stores the image it uploads as the product's own (an image).
+		Sequence = Image
 	}
 }

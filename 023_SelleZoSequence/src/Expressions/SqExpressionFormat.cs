@@ -28,6 +28,11 @@ namespace SelleZo.Sequence.Expressions
         /// a function call's parameter value).
         /// </summary>
         ObjectOriented = Object,
-        XPath = Object
+        XPath = Object,
+        // The studio's expression builders (002): plain text (Text, UserFriendly, Sequence) and code (CSharp).
+        Text = String,
+        UserFriendly = String,
+        Sequence = String,
+        CSharp = Object
     }
 }

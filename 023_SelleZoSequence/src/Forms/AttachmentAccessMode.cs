@@ -11,6 +11,9 @@ namespace SelleZo.Sequence.Forms
     {
 		Private,
 		Public,
-		Internal
+		Internal,
+		// The studio's file viewer (002) skips its request check for an attachment read downstream; no attachment is
+		// stored so, so the check always runs.
+		DownStream = 3
     }
 }

@@ -18,5 +18,9 @@ namespace SelleZo.Sequence.Security
         NoAccess = None,
         ReadWrite = Resubmit,
         Undefined = -1,
+        // The studio's group permission pages (002).
+        ReadOnly = Read,
+        Write = Resubmit,
+        ReadAndWrite = Resubmit,
     }
 }

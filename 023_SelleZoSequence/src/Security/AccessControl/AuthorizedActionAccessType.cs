@@ -10,5 +10,7 @@ namespace SelleZo.Sequence.Security.AccessControl
         Allow = Permit,
         Allowed = Permit,
         Denied = Deny,
+        // The studio's access control role page (002).
+        NotDefined = NotSpecified,
     }
 }
