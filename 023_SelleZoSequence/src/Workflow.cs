@@ -96,6 +96,24 @@ namespace SelleZo.Sequence
             get { return GetOrCreate<WorkflowVariableCollection>("Variables"); }
         }
 
+        /// <summary>
+        /// The workflow's quick search fields (the studio's quick search wizard, 002, edits them).
+        /// </summary>
+        [Browsable(false)]
+        public WorkflowQuickSearchDefinition QuickSearchDefinition
+        {
+            get { return GetOrCreate<WorkflowQuickSearchDefinition>("QuickSearchDefinition"); }
+        }
+
+        /// <summary>
+        /// How the workflow's instances keep their data (the studio's debugger, 002, reads it).
+        /// </summary>
+        [Browsable(false)]
+        public WorkflowDataPersistence DataPersistence
+        {
+            get { return new WorkflowDataPersistence(this); }
+        }
+
         [Browsable(false)]
         public WorkflowStatistics Statistics
         {

@@ -9,6 +9,15 @@ namespace SelleZo.Sequence.Web.Security
     public static class AntiXss
     {
         /// <summary>
+        /// Encodes <paramref name="input"/> for an HTML attribute value, as <see cref="HtmlEncode"/> does (the studio, 002,
+        /// names it so).
+        /// </summary>
+        public static string HtmlAttributeEncode(this string input)
+        {
+            return HtmlEncode(input);
+        }
+
+        /// <summary>
         /// Encodes <paramref name="input"/> for a JavaScript (or JSON) string literal: letters,
         /// digits, space, '.', ',', '-' and '_' stay; every other character becomes \uXXXX.
         /// With <paramref name="emitQuotes"/> the result is wrapped in single quotes.
