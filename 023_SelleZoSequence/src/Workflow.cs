@@ -259,6 +259,16 @@ namespace SelleZo.Sequence
             return Activities[activityId];
         }
 
+        /// <summary>
+        /// The diagram with this id (the workflow's own or a container's), null when the workflow
+        /// has none; the empty id names the primary diagram (the designer's pages open a workflow
+        /// with no diagram id so).
+        /// </summary>
+        public WorkflowDiagram GetChildDiagram(Guid diagramId)
+        {
+            return diagramId == Guid.Empty ? Diagram : Diagrams[diagramId];
+        }
+
         public Activity GetActivity(ActivityReference reference)
         {
             return Activities[reference.ToId];

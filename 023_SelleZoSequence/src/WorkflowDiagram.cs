@@ -40,6 +40,31 @@ namespace SelleZo.Sequence
             get { return GetOrCreate<WorkflowDiagramElementCollection>("Elements"); }
         }
 
+        /// <summary>
+        /// The shape with this element id on this diagram; null when there is none.
+        /// </summary>
+        public WorkflowDiagramElement GetWorkflowDiagramElement(Guid elementId)
+        {
+            return Elements[elementId];
+        }
+
+        /// <summary>
+        /// The shape of the activity with this id on this diagram; null when the diagram does not show it.
+        /// </summary>
+        public ActivityWorkflowDiagramElement GetActivityDiagramElement(Guid activityId)
+        {
+            foreach (var element in Elements)
+            {
+                var activityElement = element as ActivityWorkflowDiagramElement;
+                if (activityElement != null && activityElement.ActivityRef.ToId == activityId)
+                {
+                    return activityElement;
+                }
+            }
+
+            return null;
+        }
+
         internal void RegisterActivity(ActivityWorkflowDiagramElement element)
         {
             Workflow?.DiagramManager.RegisterActivity(element);

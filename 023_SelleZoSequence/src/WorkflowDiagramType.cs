@@ -15,6 +15,8 @@ namespace SelleZo.Sequence
     public enum WorkflowDiagramType : byte
     {
         Primary,
-        Container
+        Container,
+        // The designer (028) names the workflow's own (primary) diagram so.
+        Standard = Primary
     }
 }

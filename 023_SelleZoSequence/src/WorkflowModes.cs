@@ -49,7 +49,14 @@ namespace SelleZo.Sequence
 		Disabled = 0,
 		Manual = 1,
 		Automatic = 2,
-		All = Manual | Automatic
+		All = Manual | Automatic,
+		// The designer (028) names a new link's default mode Continue, LateralSlide or Last (links
+		// start as All, see Link), and draws a Serial link dashed, as the runtime portal draws a
+		// link whose redirect is Disabled.
+		Continue = All,
+		LateralSlide = All,
+		Last = All,
+		Serial = Disabled
 	}
 
 	[Serializable]
@@ -59,6 +66,8 @@ namespace SelleZo.Sequence
 		RoleBased,
 		// No mode chosen yet (the new-workflow wizard then lets the user choose); added for 039's callers.
 		NotDefined,
+		// The designer's ribbon (028) names the organization-based mode so.
+		Organization = OrganizationBased,
 		// The studio's dashboards (002): Basic (and FullAcl) for the organization-based mode, AccessControl for the role-based one.
 		Basic = OrganizationBased,
 		FullAcl = OrganizationBased,

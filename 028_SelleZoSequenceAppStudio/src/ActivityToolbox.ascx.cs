@@ -15,6 +15,9 @@ using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Design.Web.UI.Shell;
 using System.Collections.Generic;
 using SelleZo.Sequence.Diagrams;
+using ToolboxItem = System.Drawing.Design.ToolboxItem;
+using IToolboxItemProvider = SelleZo.Sequence.Design.Web.UI.Shell.IToolboxItemProvider;
+using ToolboxService = SelleZo.Sequence.Design.Web.UI.Shell.ToolboxService;
 
 namespace SelleZo.Sequence.AppStudio
 {

@@ -20,6 +20,8 @@ using SelleZo.Sequence.Forms.Activities;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Utility;
+using IFormActivity = SelleZo.Sequence.Forms.Activities.IFormActivity;
+using FormActivity = SelleZo.Sequence.Forms.Activities.FormActivity;
 
 namespace SelleZo.Sequence.AppStudio
 {

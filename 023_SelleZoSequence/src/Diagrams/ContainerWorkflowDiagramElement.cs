@@ -19,6 +19,8 @@ namespace SelleZo.Sequence.Diagrams
         public WorkflowDiagramReference DiagramRef
         {
             get { return this.GetOrCreate<WorkflowDiagramReference>("Diagram"); }
+            // The designer points a new or copied container at its diagram.
+            set { this.Set("Diagram", value); }
         }
 
         public string Name

@@ -29,6 +29,11 @@ namespace SelleZo.Sequence.Expressions
         /// </summary>
         ObjectOriented = Object,
         XPath = Object,
+        /// <summary>
+        /// The e-mail designer's name (071) for the format of the sender and importance expressions,
+        /// which it saves with SqExpression.Object.
+        /// </summary>
+        Liquid = Object,
         // The studio's expression builders (002): plain text (Text, UserFriendly, Sequence) and code (CSharp).
         Text = String,
         UserFriendly = String,

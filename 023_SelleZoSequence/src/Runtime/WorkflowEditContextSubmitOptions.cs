@@ -40,6 +40,19 @@ namespace SelleZo.Sequence.Runtime
         SendUpdates = All,
         GenerateSources = 0x20,
         /// <summary>
+        /// The designer's diagram update manager submits with MapDiagrams | Merge: the definition, with
+        /// its diagrams, merged into the stored one; the core's submit writes the whole edited
+        /// definition, so both ask for DefinitionOnly.
+        /// </summary>
+        MapDiagrams = DefinitionOnly,
+        Merge = DefinitionOnly,
+        /// <summary>
+        /// The e-mail activity's designer (071) submits with ElementChanged | Validate: the changed
+        /// element's definition (DefinitionOnly), with the checks FullValidation asks for.
+        /// </summary>
+        ElementChanged = DefinitionOnly,
+        Validate = FullValidation,
+        /// <summary>
         /// The studio's pages (002): Default and Publish submit everything, Activity the definition only; NoUndo and
         /// SkipRevisionRefresh submit the definition, DiscardChangesOnFailure and SaveTransaction everything.
         /// </summary>

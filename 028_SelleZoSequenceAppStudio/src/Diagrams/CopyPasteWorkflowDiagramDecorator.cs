@@ -14,6 +14,10 @@ using System.Diagnostics;
 
 namespace SelleZo.Sequence.AppStudio.Diagrams
 {
+    // The diagram wrapper page hands the diagram control of 040 (its designer file declares that one);
+    // inside this namespace the name would otherwise find the designer's own WorkflowDiagramControl.
+    using WorkflowDiagramControl = SelleZo.Sequence.Diagrams.Web.UI.WorkflowDiagramControl;
+
     #region CopyPasteWorkflowDiagramDecorator
     /// <summary>
     /// Marks the elements held in the session copy context with a "cut" style, so a pending cut

@@ -209,6 +209,23 @@ namespace SelleZo.Sequence.Design.Web.UI
             }
         }
 
+        /// <summary>
+        /// Registers the control's script variable through the given script manager (the e-mail
+        /// designer's attachments view passes the page's), so it is also emitted on partial postbacks.
+        /// </summary>
+        public static void RegisterControlOnClient(this Control owner, ScriptManager manager, string clientId, Control c)
+        {
+            if (manager == null)
+            {
+                owner.RegisterControlOnClient(clientId, c);
+                return;
+            }
+
+            ScriptManager.RegisterStartupScript(owner.Page, typeof(Control), "register" + c.ClientID + "OnClient",
+                String.Concat("var ", clientId, " = document.getElementById('", c.ClientID, "');", "\n"),
+                true);
+        }
+
         public static void RegisterUpdatePanelCallBackErrorHandler(this ClientScriptManager manager)
         {
             // The flags guard against attaching the PageRequestManager handlers twice when

@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Web.Utility
 		/// <param name="value"></param>
 		/// <param name="useSingleQuoteChar"></param>
 		/// <returns></returns>
-		public static string StringToJsValueString(string value, bool useSingleQuoteChar)
+		public static string StringToJsValueString(this string value, bool useSingleQuoteChar)
 		{
 			// Null and empty both encode to an empty string.
 			if (String.IsNullOrEmpty(value))

@@ -15,6 +15,12 @@ using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web.Security;
 using RsFieldLabels = SelleZo.Sequence.Net.Email.Design.Web.UI.Tables.Resources.RsFieldLabels;
 using RsAlerts = SelleZo.Sequence.Net.Email.Design.Web.UI.Tables.Resources.RsAlerts;
+// The editor's labels, text boxes, button and check box are the ASP.NET ones (as in the e-mail designer's other views);
+// only the number box is the forms library's.
+using Label = System.Web.UI.WebControls.Label;
+using TextBox = System.Web.UI.WebControls.TextBox;
+using Button = System.Web.UI.WebControls.Button;
+using CheckBox = System.Web.UI.WebControls.CheckBox;
 
 namespace SelleZo.Sequence.Net.Email.Design.Web.UI
 {
