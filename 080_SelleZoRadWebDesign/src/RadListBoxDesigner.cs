@@ -67,7 +67,7 @@ namespace SelleZo.Rad.Web.Design
 
             // The same DataFieldConverter attribute is applied to all three properties,
             // TransferToID included.
-            Attribute[] attributes = new Attribute[] { new TypeConverterAttribute(typeof(DataFieldConverter)) };
+            Attribute[] attributes = new Attribute[] { new TypeConverterAttribute(typeof(SelleZo.Sequence.Web.UI.Design.DataFieldConverter)) };
 
             CreateProperty("DataKeyField", properties, attributes);
             CreateProperty("DataSortField", properties, attributes);

@@ -10,4 +10,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Design.UIGeneration")]
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Extensions.Design")]
 [assembly: InternalsVisibleTo("SelleZo.Sequence.UXStudio")]
+// The Rad controls' form designer adapters (080) read data keys through the designer helper.
+[assembly: InternalsVisibleTo("SelleZo.Rad.Web.Design.v8")]
 [assembly: InternalsVisibleTo("SelleZo.Tests")]

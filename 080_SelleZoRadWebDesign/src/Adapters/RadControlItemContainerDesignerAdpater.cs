@@ -72,7 +72,7 @@ namespace SelleZo.Rad.Web.Design.Adapters
             {
                 var actionItems = actionList.GetSortedActionItems();
 
-                foreach (var actionItem in actionItems)
+                foreach (DesignerActionItem actionItem in actionItems)
                 {
                     // Puts a client-side editControlItems call, keyed by the adapter Id, on the
                     // EditItems entry. The same collection is returned, and other items are left

@@ -19,7 +19,7 @@ namespace SelleZo.Rad.Web.UI
     /// when a "more results" box or virtual scrolling is on).
     /// </summary>
     [EmbeddedSkin("ComboBox")]
-    public partial class RadComboBox : RadDataBoundControl, IPostBackDataHandler, ICallbackEventHandler
+    public partial class RadComboBox : ControlItemContainer, IPostBackDataHandler, ICallbackEventHandler
     {
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -54,7 +54,7 @@ namespace SelleZo.Rad.Web.UI
         }
 
         [DefaultValue("")]
-        public virtual string DataTextField
+        public override string DataTextField
         {
             get { return (string)ViewState["DataTextField"] ?? string.Empty; }
             set { ViewState["DataTextField"] = value; }
@@ -83,7 +83,7 @@ namespace SelleZo.Rad.Web.UI
         }
 
         [DefaultValue("")]
-        public virtual string DataValueField
+        public override string DataValueField
         {
             get { return (string)ViewState["DataValueField"] ?? string.Empty; }
             set { ViewState["DataValueField"] = value; }

@@ -82,6 +82,8 @@ namespace SelleZo.Rad.Web.UI
 
         public string ActiveRowIndex { get; set; }
         public bool AllowKeyboardNavigation { get; set; }
+        /// <summary>Whether a column header can be dragged onto the group panel to group by it (set by 080's grid smart tag).</summary>
+        public bool AllowDragToGroup { get; set; }
         public GridColumnsReorderMethod ColumnsReorderMethod { get; set; }
 
         public GridVirtualizationSettings Virtualization

@@ -250,6 +250,18 @@ namespace SelleZo.Rad.Web.UI
 
         public string DataValueField { get; set; }
 
+        /// <summary>The data source field that keys each item (set by 080's list box designer).</summary>
+        public string DataKeyField { get; set; }
+
+        /// <summary>The data source field the items are sorted by (set by 080's list box designer).</summary>
+        public string DataSortField { get; set; }
+
+        /// <summary>Whether the user may move items up and down (set by 080's list box designer).</summary>
+        public bool AllowReorder { get; set; }
+
+        /// <summary>Whether an item may be transferred to a list that already holds it (set by 080's list box designer).</summary>
+        public bool AllowTransferDuplicates { get; set; }
+
         public bool AllowTransfer { get; set; }
 
         public bool AllowDelete { get; set; }
