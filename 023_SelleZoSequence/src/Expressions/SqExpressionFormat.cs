@@ -38,6 +38,10 @@ namespace SelleZo.Sequence.Expressions
         Text = String,
         UserFriendly = String,
         Sequence = String,
-        CSharp = Object
+        CSharp = Object,
+        // The data model designer's (042): the product's own expressions (SqExpression), code (Expression), either (Both).
+        SqExpression = String,
+        Expression = Object,
+        Both = Object
     }
 }

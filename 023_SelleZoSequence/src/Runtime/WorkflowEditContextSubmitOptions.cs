@@ -62,6 +62,16 @@ namespace SelleZo.Sequence.Runtime
         NoUndo = DefinitionOnly,
         SkipRevisionRefresh = DefinitionOnly,
         DiscardChangesOnFailure = All,
-        SaveTransaction = All
+        SaveTransaction = All,
+        /// <summary>
+        /// The data model and form designers (042): IgnoreValidation skips validation errors;
+        /// IncludeDependingObjects and ResolveDependencies submit the definition, ApplyDataTableChanges
+        /// the data tables; ValidateOutOfRootChildren asks for the consistency check.
+        /// </summary>
+        IgnoreValidation = IgnoreValidationErrors,
+        IncludeDependingObjects = DefinitionOnly,
+        ResolveDependencies = DefinitionOnly,
+        ApplyDataTableChanges = DataTablesOnly,
+        ValidateOutOfRootChildren = ConsistencyCheck
     }
 }

@@ -8,7 +8,7 @@ namespace SelleZo.Sequence.Utility
     /// </summary>
     internal static partial class TypeUtil
     {
-        internal static bool IsNullableType(Type type)
+        internal static bool IsNullableType(this Type type)
         {
             return type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Nullable<>);
         }

@@ -78,6 +78,15 @@ namespace SelleZo.Sequence.Forms.Design
         }
 
         /// <summary>
+        /// The adapter of a property grid's instance (the data model designer's web UI type editors): the instance is
+        /// the designed control.
+        /// </summary>
+        public static ControlDesignerAdapter GetControlDesignerAdapter(object instance)
+        {
+            return GetControlDesignerAdapter((Control)instance);
+        }
+
+        /// <summary>
         /// This is a counter, so blocks can nest. Every set to true must be paired with a set to
         /// false, or updates stay blocked for good.
         /// </summary>

@@ -11,5 +11,9 @@ public enum EntityDataSourceTypeKind
 	Service,
 	File,
 	// The designer's form data source: a table of the database.
-	Database
+	Database,
+	// The data model designer's (042): a form's list, a data source reached through a connection string.
+	List,
+	ConnectionString,
+	DbEntities = Database
 }

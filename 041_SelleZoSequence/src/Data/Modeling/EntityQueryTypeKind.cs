@@ -13,5 +13,21 @@ public enum EntityQueryTypeKind
 	Service,
 	File,
 	// The designer's form data source: a query reference to another entity.
-	Entity
+	Entity,
+	// The data model designer's (042) kinds: a view, a table-valued function, a column's values, a
+	// collection returned by a stored procedure, a list, an insert-or-update command, the source table
+	// of the model, an application task.
+	View,
+	TableFunction,
+	Column,
+	Collection,
+	List,
+	Upsert,
+	Source,
+	AppTask,
+	// The data model designer's names for the kinds above.
+	Lookup = LookupTable,
+	Sproc = StoredProcedure,
+	CommandText = SqlQuery,
+	WebService = Service
 }

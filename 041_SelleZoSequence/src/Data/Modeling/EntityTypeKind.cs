@@ -114,5 +114,12 @@ public enum EntityTypeKind
 	[Browsable(false)]
 	TimeSpan = 41,
 	[Browsable(false)]
-	Unknown = 42
+	Unknown = 42,
+	/// <summary>
+	/// The data model designer (042) names an object and a set (an association to many) too.
+	/// </summary>
+	[Browsable(false)]
+	Object = 43,
+	[Browsable(false)]
+	Set = 44
 }

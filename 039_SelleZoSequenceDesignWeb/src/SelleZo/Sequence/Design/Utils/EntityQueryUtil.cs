@@ -33,7 +33,7 @@ namespace SelleZo.Sequence.Design.Utils
         /// The id of the table the query reads: its data source's table definition; Guid.Empty
         /// when the query stands on no table.
         /// </summary>
-        public static Guid GetTableId(EntityQuery query)
+        public static Guid GetTableId(this EntityQuery query)
         {
             var table = query.DataSource == null ? null : query.DataSource.Table;
             return table == null ? Guid.Empty : table.Id;

@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 	/// <summary>
 	/// Represents the web based user interface type editor used to configure the one click action of an activity.
 	/// </summary>
-	public class ActivityOneClickActionWebUITypeEditor : Web.WebUITypeEditor
+	public class ActivityOneClickActionWebUITypeEditor : SelleZo.Sequence.Design.Web.WebUITypeEditor
 	{
 		public override object CreateValueControl(ITypeDescriptorContext context)
 		{

@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 	/// <summary>
 	/// Represents the web based user interface type editor used to edit the form tabs of an activity.
 	/// </summary>
-	public class FormActivityTabsWebUITypeEditor : Web.WebUITypeEditor
+	public class FormActivityTabsWebUITypeEditor : SelleZo.Sequence.Design.Web.WebUITypeEditor
 	{
 		public override object CreateValueControl(ITypeDescriptorContext context)
 		{

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 	/// <summary>
 	/// Represents the web based user interface type editor used to collect related members.
 	/// </summary>
-	public class RelatedMembersWebUITypeEditor : Web.WebUITypeEditor
+	public class RelatedMembersWebUITypeEditor : SelleZo.Sequence.Design.Web.WebUITypeEditor
 	{
 		public override object CreateValueControl(ITypeDescriptorContext context)
 		{
@@ -100,7 +100,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 				}
 				// Set before base.OnPreRender so the enabled state is final when the base item
 				// renders.
-				this.Button.Enabled = this.Options != null;
+				((WebControl)this.Button).Enabled = this.Options != null;
 				base.OnPreRender(e);
 			}
 

@@ -440,6 +440,8 @@ namespace SelleZo.Rad.Web.UI
             isCallback = true;
             try
             {
+                // The value selected when the items were requested, before they are cleared.
+                string requestedValue = SelectedValue;
                 Items.Clear();
                 EndOfItems = true;
                 if (EnableAutomaticLoadOnDemand)
@@ -449,6 +451,7 @@ namespace SelleZo.Rad.Web.UI
                 else if (Events[EventItemsRequested] != null)
                 {
                     var requested = new RadComboBoxItemsRequestedEventArgs(FilterText, NumberOfItems);
+                    requested.Value = requestedValue;
                     OnItemsRequested(requested);
                     EndOfItems = requested.EndOfItems;
                     ShowMoreResultsMessage = requested.Message;

@@ -53,6 +53,9 @@ namespace SelleZo.Rad.Web.UI
 
         public string Text { get; private set; }
 
+        /// <summary>The combo's selected value when the items were requested.</summary>
+        public string Value { get; internal set; }
+
         public int NumberOfItems { get; private set; }
 
         public bool EndOfItems { get; set; }

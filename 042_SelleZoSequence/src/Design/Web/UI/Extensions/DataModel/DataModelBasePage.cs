@@ -9,7 +9,7 @@ using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Web.Utility;
 using SelleZo.Sequence.Data.Modeling.Design;
-using ItemCheckedEventArgs = SelleZo.Sequence.Design.Web.UI.WebControls.ItemCheckedEventArgs;
+// using ItemCheckedEventArgs = SelleZo.Sequence.Design.Web.UI.WebControls.ItemCheckedEventArgs; (no part declares it and nothing here uses it)
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;

@@ -7,7 +7,7 @@ using System.Web.UI.HtmlControls;
 using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
-using ItemCheckedEventArgs = SelleZo.Sequence.Design.Web.UI.WebControls.ItemCheckedEventArgs;
+// using ItemCheckedEventArgs = SelleZo.Sequence.Design.Web.UI.WebControls.ItemCheckedEventArgs; (no part declares it and nothing here uses it)
 using ValidationSummary = SelleZo.Sequence.Design.Web.UI.WebControls.ValidationSummary;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.ComponentModel;

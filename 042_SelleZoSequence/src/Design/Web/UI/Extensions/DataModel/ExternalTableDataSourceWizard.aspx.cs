@@ -109,7 +109,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // runs.
             Response.Write("<html><head><script type=\"text/javascript\"><!--//\n");
             Response.Write("window.returnValue=");
-            Response.Write(retval.EncloseJsValueString(true));
+            Response.Write(JsUtil.EncloseJsValueString(retval, true));
             Response.Write(";\n");
             Response.Write("top.closeDialog(window)\n");
             Response.Write("\n//-->\n</script></head><body></body></html>");

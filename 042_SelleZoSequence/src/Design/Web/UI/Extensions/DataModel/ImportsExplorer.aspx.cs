@@ -317,7 +317,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 			protected override IEnumerable<ImportVirtualFile> VirtuaFiles {
 				get {
 					foreach (var activity in this.workflow.Activities) {
-						if (activity is Activities.IEntityBoundActivity) {
+						if (activity is SelleZo.Sequence.Activities.IEntityBoundActivity) {
 							yield return new ImportVirtualFile(VirtualPathUtility.Combine(this.VirtualPath, EntityNamespace.EscapeContainerString(activity.Name) + ".sqeml"));
 						}
 					}

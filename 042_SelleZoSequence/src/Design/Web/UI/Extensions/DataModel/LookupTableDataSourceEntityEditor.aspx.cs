@@ -19,6 +19,7 @@ using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Design;
 using SelleZo.Sequence.Data.Modeling;
+using SelleZo.Sequence.Data.Modeling.Design;
 using SelleZo.Sequence.Data.Modeling.Emit;
 using SelleZo.Sequence.DataAnnotations;
 using SelleZo.Sequence.Design;
@@ -813,7 +814,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             DbTableColumn newProp = this.ExternalFields[property.DataSourceName];
             EntityTypeKind kind = EntityTypeKindConverter.GetTypeKind(newProp.DbType);
             if (kind == EntityTypeKind.String && newProp.Size == -1)
-                kind = EntityTypeKind.LongString;
+                kind = EntityTypeKind.Text;
 
             property.IsGenerated = false;
             property.IsPrimaryKey = newProp.IsKey;
@@ -972,11 +973,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 valueProperty.DependsOn = oldName;
 
             }
-            else if (newTypeKind == EntityTypeKind.Hyperlink) {
+            else if (newTypeKind == EntityTypeKind.Url) {
                 int pos = property.Position;
                 this.entityType.RemoveProperty(oldName);
                 var ass = this.EntityType.DefineAssociation(oldName, false);
-                ass.TypeKind = EntityTypeKind.Hyperlink;
+                ass.TypeKind = EntityTypeKind.Url;
                 ass.IsForeignKey = true;
                 ass.Position = pos;
             }

@@ -155,7 +155,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
                 // This reads the saved component's model, so the new property is already included.
                 // Association-query members are left out.
-                var associationMembers = Component.GetDefaultEntityModel().GetQuery(Editor.QueryName).ElementType.Members.Where(m => m.IsAssociation && m.TypeKind != EntityTypeKind.AssociationQuery);
+                var associationMembers = Component.GetDefaultEntityModel().GetQuery(Editor.QueryName).ElementType.Members.Where(m => m.IsAssociation && m.TypeKind != EntityTypeKind.Query);
 
                 List<string> membersWithBindings = new List<string>();
                 List<string> associationNames = new List<string>();

@@ -16,6 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
     using SelleZo.Sequence.Expressions;
     using SelleZo.Sequence.Expressions.Compilation;
     using SelleZo.Sequence.Data.Modeling;
+    using SelleZo.Sequence.Data.Modeling.Design;
     using SelleZo.Sequence.Data.Modeling.Emit;
     using SelleZo.Sequence.Design.Web;
     using SelleZo.Sequence.Dynamic;
@@ -684,9 +685,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 var editor = wizard.BindingEditor;
                 definition.ProviderName = ProviderName;
                 definition.FactoryName = FactoryName;
-                definition.ServiceName = editor.ServiceName;
+                definition.TypeName = editor.ServiceName;
                 definition.Signature = editor.Signature;
-                definition.BindingsXml = editor.BindingsXml;
+                definition.Bindings = editor.BindingsXml;
                 definition.CredentialType = editor.CredentialType;
                 definition.CredentialName = editor.CredentialName;
                 definition.AuthenticationType = editor.AuthenticationType;

@@ -177,7 +177,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             this.Wizard.CancelButtonClick += OnCancelButtonClick;
             this.Wizard.FinishButtonClick += OnFinishButtonClick;
 
-            this.BindingEditor.ParameterDirection = ParameterDirection.Output;
+            this.BindingEditor.ParameterDirection = ParameterDirection.Out;
             this.BindingEditor.RetrieveFactory += OnMethodBindingRetrieveFactory;
             this.BindingEditor.RetrieveRuntime += OnRetrieveRuntime;
             this.BindingEditor.FilterProperties += OnBindingEditorFilterProperties;
@@ -229,9 +229,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             {
                 MethodDefinition method = this.DataSourceDefinition.Method;
 
-                this.BindingEditor.ServiceName = method.ServiceName;
+                this.BindingEditor.ServiceName = method.TypeName;
                 this.BindingEditor.Signature = method.Signature;
-                this.BindingEditor.BindingsXml = method.BindingsXml;
+                this.BindingEditor.BindingsXml = method.Bindings;
                 this.BindingEditor.CredentialType = method.CredentialType;
                 this.BindingEditor.CredentialName = method.CredentialName;
                 this.BindingEditor.AuthenticationType = method.AuthenticationType;
@@ -310,9 +310,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // Force data source definition's factory to be set even if wizard's previous page is visited or temp dictionary is no longer available
             method.ProviderName = this.FactorySelector.SelectedProviderName;
             method.FactoryName = this.FactorySelector.SelectedFactoryName;
-            method.ServiceName = editor.ServiceName;
+            method.TypeName = editor.ServiceName;
             method.Signature = editor.Signature;
-            method.BindingsXml = editor.BindingsXml;
+            method.Bindings = editor.BindingsXml;
             method.CredentialType = editor.CredentialType;
             method.CredentialName = editor.CredentialName;
             method.AuthenticationType = editor.AuthenticationType;
@@ -541,6 +541,22 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 dataSourceExpression = @"{"+dataSourceExpression+"}";
             }
             return dataSourceExpression;
+        }
+
+        /// <summary>
+        /// The binding's path from the method's result: the names of the named bindings above it and its own,
+        /// joined with dots; null for a binding under no named one, or under a parameter.
+        /// </summary>
+        private string GetDataSourceExpressionRecursive(Binding binding)
+        {
+            NamedTypeBinding namedBinding = binding as NamedTypeBinding;
+            if (namedBinding == null || namedBinding is ParameterBinding)
+            {
+                return null;
+            }
+
+            string parentExpression = GetDataSourceExpressionRecursive(binding.Parent);
+            return parentExpression == null ? namedBinding.Name : parentExpression + "." + namedBinding.Name;
         }
 
         protected virtual void OnBindingEditorFilterProperties(object sender, PropertyGridFilterEventArgs e)

@@ -54,11 +54,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 		{
 			get
 			{
-				return this.ViewState.Get<string>();
+				return this.ViewState.Get<string>("QueryName");
 			}
 			set
 			{
-				this.ViewState.Set(value);
+				this.ViewState.Set("QueryName", value);
 			}
 		}
 
@@ -66,11 +66,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 		{
 			get
 			{
-				return this.ViewState.Get<bool>();
+				return this.ViewState.Get<bool>("IsNew");
 			}
 			set
 			{
-				this.ViewState.Set(value);
+				this.ViewState.Set("IsNew", value);
 			}
 		}
 

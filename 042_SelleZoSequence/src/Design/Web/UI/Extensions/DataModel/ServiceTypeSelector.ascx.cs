@@ -42,8 +42,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 		public SelleZo.Sequence.Dynamic.Data.MethodDataSourceDefinition DataSourceDefinition { get; set; }
 		public bool IsNew
 		{
-			get { return this.ViewState.Get<bool>(); }
-			set { this.ViewState.Set(value); }
+			get { return this.ViewState.Get<bool>("IsNew"); }
+			set { this.ViewState.Set("IsNew", value); }
 		}
 
 		public string SelectedProviderName
@@ -90,8 +90,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
 		public string SelectedFactoryHash
 		{
-			get { return this.ViewState.Get<string>(); }
-			set { this.ViewState.Set(value); }
+			get { return this.ViewState.Get<string>("SelectedFactoryHash"); }
+			set { this.ViewState.Set("SelectedFactoryHash", value); }
 		}
 
 		public IDynamicProxyFactoryListEditor FactoryListEditor
@@ -248,7 +248,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
 			// The list editor is built first so its permission can be checked before it is added
 			// to the page.
-			var permissionForbidden = (listEditor as SystemDefinitionObjectUserControl<ISystemDefinitionObject>).PermissionAccess == PermissionAccess.Forbidden;
+			var permissionForbidden = (listEditor as SystemDefinitionObjectUserControl<ISystemDefinitionObject>).PermissionAccess == SelleZo.Sequence.Security.TablePermissionAccess.None;
 			if (permissionForbidden)
 			{
 				var errorMessageUrl = VirtualPathUtility.ToAbsolute("~/Error/Custom_Error.aspx") + "?errorMessage=" + AntiXss.UrlEncode("You don't have sufficient permissions to access\n" + web.DisplayName);

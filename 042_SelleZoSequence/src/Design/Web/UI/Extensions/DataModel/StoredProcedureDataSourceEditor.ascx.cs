@@ -187,10 +187,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 			wewOptions.InputProvider = typeof(HtmlFormInputRuntimeExpressionInputProvider).AssemblyQualifiedName;
 			wewOptions.ClientCallback = "expressionCallback";
 			ExpressionButton.Attributes["onclick"] = Page.ClientScript.GetShowModalDialogReference(wewOptions);
-			this.RegisterControlOnClient(Page, ExpressionButton);
+			this.RegisterControlOnClient(ExpressionButton);
 
-			this.RegisterControlOnClient(Page, this.StoredProceduresSearchBox);
-			this.RegisterControlOnClient(Page, this.StoredProceduresListBox);
+			this.RegisterControlOnClient(this.StoredProceduresSearchBox);
+			this.RegisterControlOnClient(this.StoredProceduresListBox);
 		}
 		#endregion
 

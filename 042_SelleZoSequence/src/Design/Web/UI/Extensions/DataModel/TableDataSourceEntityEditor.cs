@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         private DataModelDesignerOptions designerOptions;
         private IDataModel model;
         private Dictionary<string, string> entityTypeKindValues;
-        protected ValidationSummary ControlValidationSummary;
+        protected SelleZo.Sequence.Design.Web.UI.WebControls.ValidationSummary ControlValidationSummary;
         protected HiddenField BindingTreeViewX;
         protected HiddenField BindingTreeViewY;
         protected LinkButton DataSourceNameLabel;
@@ -497,7 +497,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                         typeTextBox.ToolTip = typeTextBox.Text = string.IsNullOrEmpty(entityAssociationProperty.RelatedEntityQuery) ? Utils.GetEnumValueDescription(rowView.TypeKind) : entityAssociationProperty.RelatedEntityQuery;
                         // Attachment references have a fixed target, so the button for choosing a
                         // data source is turned off for them.
-                        if (entityAssociationProperty.TypeKind == EntityTypeKind.Reference)
+                        if (entityAssociationProperty.TypeKind == EntityTypeKind.EntityReference)
                         {
                             addDataSourceButton.Enabled = false;
                         }
@@ -515,7 +515,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                                 CancelPostBack = false
                             };
 
-                            addDataSourceButton.OnClientClick = this.GetShowModalDialogReference(ScriptManager.GetCurrent(this.Page), dialog);
+                            addDataSourceButton.OnClientClick = ScriptManager.GetCurrent(this.Page).GetShowModalDialogReference(dialog);
                         }
                         ListView itemsListView = listRowItems.FindControl("ItemsListView") as ListView;
                         // The child grid shows only the properties that depend on this
@@ -650,7 +650,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 // multiline text.
                 if (typeKind == EntityTypeKind.Text && dbTableColumn.Size == -1)
                 {
-                    typeKind = EntityTypeKind.TextMultiline;
+                    typeKind = EntityTypeKind.MultilineText;
                 }
 
                 property.IsGenerated = false;
@@ -831,7 +831,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // Choosing Reference turns the field into an attachment association at the same
             // position, unless the names name+"Value" or name+"Text" are already taken; in that
             // case a warning is shown and the field stays unchanged.
-            if (entityTypeKind == EntityTypeKind.Reference)
+            if (entityTypeKind == EntityTypeKind.EntityReference)
             {
                 if (!this.AssociationFieldExists(name))
                 {
@@ -1193,7 +1193,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // integer key, which matches the related "Id"; name+"Text" holds the display text,
             // "FileName".
             var association = this.EntityType.DefineAssociation(name, false);
-            association.TypeKind = EntityTypeKind.Reference;
+            association.TypeKind = EntityTypeKind.EntityReference;
             association.DisplayMember = name + "Text";
             association.KeyMembers = name + "Value";
             association.RelatedEntityQuery = "sys.internal:Attachments/Attachments";
@@ -1202,7 +1202,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             association.IsForeignKey = true;
 
             EntityPropertyBuilder valueProperty = this.entityType.DefineProperty(name + "Value");
-            valueProperty.TypeKind = EntityTypeKind.Integer;
+            valueProperty.TypeKind = EntityTypeKind.Int32;
             valueProperty.Nullable = true;
             valueProperty.DependsOn = name;
 
@@ -1266,7 +1266,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             string fieldName = name;
             fieldName = FindFieldName(fieldName);
 
-            if (typeKind == EntityTypeKind.Reference)
+            if (typeKind == EntityTypeKind.EntityReference)
             {
                 this.CreateAttachmentAssociation(fieldName);
             }

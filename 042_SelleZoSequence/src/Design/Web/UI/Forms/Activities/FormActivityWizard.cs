@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
     /// Wizard view for a form step. Edits go to a cloned data model, which is carried between
     /// postbacks in a hidden field and written to the step only by SaveTo.
     /// </summary>
-    public class FormActivityWizard : Web.UI.ComponentDesignerWizardView<IFormActivity>, IDataModel
+    public class FormActivityWizard : SelleZo.Sequence.Design.Web.UI.ComponentDesignerWizardView<IFormActivity>, IDataModel
     {
         #region Fields
 

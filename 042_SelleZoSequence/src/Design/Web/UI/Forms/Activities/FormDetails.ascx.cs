@@ -202,7 +202,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
                     // returned.
                     if (instance.Template is FormTemplate formTemplate)
                     {
-                        var sourceTemplate = (FormTemplate)formTemplate.Clone();
+                        var sourceTemplate = (FormTemplate)formTemplate.Clone(true);
 
                         using (var editContext = GetService<IWorkflowDesignService>().RequestEditContext((WorkflowElement)form))
                         {

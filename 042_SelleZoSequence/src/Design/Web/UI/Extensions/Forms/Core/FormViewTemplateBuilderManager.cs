@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Core
                         if (builderManagerV7 == null)
                         {
                             builderManagerV7 =
-                                new FormViewTemplateBuilderManager(FormViewTemplateCompatibilityLevel.Version70);
+                                new FormViewTemplateBuilderManager(FormViewTemplateCompatibilityLevel.V7);
                         }
                     }
                 }
@@ -71,7 +71,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Core
                         if (builderManagerV8 == null)
                         {
                             builderManagerV8 =
-                                new FormViewTemplateBuilderManager(FormViewTemplateCompatibilityLevel.Version80);
+                                new FormViewTemplateBuilderManager(FormViewTemplateCompatibilityLevel.V8);
                         }
                     }
                 }
@@ -90,7 +90,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Core
         {
             // Only an exact "Version80" string selects the 8.0 manager; anything else, including
             // unknown text, falls back to 7.0.
-            if (compatibility == FormViewTemplateCompatibilityLevel.Version80.ToString())
+            if (compatibility == FormViewTemplateCompatibilityLevel.V8.ToString())
                 return BuilderManagerV8;
 
             return BuilderManagerV7;
@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Core
         {
             // Version70 reads the unsuffixed folder; any other level puts the enum name after
             // "ControlTemplates", for example "ControlTemplatesVersion80".
-            templatesVirtualPath = (compatibility == FormViewTemplateCompatibilityLevel.Version70)
+            templatesVirtualPath = (compatibility == FormViewTemplateCompatibilityLevel.V7)
                 ? "~/Shared Resources/Components/Forms/ControlTemplates/ViewTemplates/"
                 : "~/Shared Resources/Components/Forms/ControlTemplates" + compatibility + "/ViewTemplates/";
             this.compatibility = compatibility;
