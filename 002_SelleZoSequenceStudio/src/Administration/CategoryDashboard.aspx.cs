@@ -540,7 +540,7 @@ namespace SelleZo.Sequence.Studio.Administration
             {
                 try
                 {
-                    DataTable.Load(service.GetCategorySubTree(categoryId, categoryTypeId, startIndex, pageSize, filter));
+                    DataTable.Load(service.GetCategorySubTree(SelleZo.Sequence.Runtime.WorkflowEngineExtensions.GetCurrentUser(WorkflowElementHelper.Engine).UserId, categoryId, startIndex, pageSize, filter));
 
                     IEnumerable<HierarchyItem> categories = from item in DataTable.AsEnumerable()
                                                              select new HierarchyItem()

@@ -73,9 +73,9 @@ public class ListDashboard : System.Web.UI.UserControl
         base.OnLoad(e);
         // Menus are built on every load, not only the first, because dynamically added controls
         // are not restored from view state.
-        var dashboardContextMenuBuilder = new ListDashboardContextMenuBuilder();
+        var dashboardContextMenuBuilder = new ListDashboardContextMenuBuilder(Engine);
         dashboardContextMenuBuilder.BuildContextMenus();
-        var contextMenus = dashboardContextMenuBuilder.ContextMenus;
+        var contextMenus = dashboardContextMenuBuilder.GetContextMenus();
 
         if (contextMenus != null)
         {

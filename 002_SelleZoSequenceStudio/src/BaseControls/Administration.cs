@@ -12,6 +12,14 @@ namespace SelleZo.Sequence.Studio.BaseControls
 	/// </summary>
 	public class AdministrationControl : System.Web.UI.UserControl
 	{
+		/// <summary>
+		/// Declares a script variable, named after the control's ID, that holds the control's element.
+		/// </summary>
+		protected void RegisterControlOnClient(System.Web.UI.Control c)
+		{
+			SelleZo.Sequence.Design.Web.UI.UIExtensions.RegisterControlOnClient(this, c);
+		}
+
         /// <summary>
         /// Gets the Engine component ref.
         /// </summary>

@@ -351,6 +351,28 @@ namespace SelleZo.Sequence.Studio.BasePages
 
         #region IControlLoaderService Members
 
+        /// <summary>
+        /// Declares a script variable, named after the control's ID, that holds the control's element.
+        /// </summary>
+        protected void RegisterControlOnClient(Control c)
+        {
+            SelleZo.Sequence.Design.Web.UI.UIExtensions.RegisterControlOnClient(this, c);
+        }
+
+        protected static void RegisterControlOnClient(Control owner, Control c)
+        {
+            SelleZo.Sequence.Design.Web.UI.UIExtensions.RegisterControlOnClient(owner, c);
+        }
+
+        /// <summary>
+        /// Shows the error page with the message, as a refused access does.
+        /// </summary>
+        protected void RedirectToErrorPage(string message)
+        {
+            string pagePath = VirtualPathUtility.ToAbsolute("~/Error/Custom_Error.aspx");
+            Server.Transfer(pagePath + "?errorMessage=" + Server.UrlEncode(message));
+        }
+
         Control IControlLoaderService.LoadControl(string virtualPath)
         {
             return base.LoadControl(virtualPath);

@@ -71,5 +71,30 @@ namespace SelleZo.Sequence.Studio.BasePages
         {
             return Rs.ExNoPermissionsAccessPage;
         }
+
+        protected bool IsAdminOrDeveloper()
+        {
+            return CurrentUser != null && (CurrentUser.IsAdministrator || CurrentUser.IsDeveloper);
+        }
+
+        /// <summary>
+        /// Whether the signed-in user holds the given design-time permissions on the workflow element.
+        /// </summary>
+        protected bool HasDesignTimePermissions(WorkflowElement workflowElement, params SelleZo.Sequence.Security.AccessControl.AuthorizedActionQualifiedName[] permissionActions)
+        {
+            var designService = SelleZo.Sequence.Runtime.WorkflowEngineExtensions.GetServiceWithCheck<SelleZo.Sequence.Runtime.IWorkflowDesignService>(Engine);
+            return designService.CheckDesignTimePermissions(workflowElement, permissionActions);
+        }
+
+        /// <summary>
+        /// Sends a refused user to the error page (pages that know their subject late check again with it).
+        /// </summary>
+        protected void EnsurePermissions()
+        {
+            if (!IsAccessAllowed())
+            {
+                RedirectToErrorPageWhenNoSufficientPermissions();
+            }
+        }
     }
 }

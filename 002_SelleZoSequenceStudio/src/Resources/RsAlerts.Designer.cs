@@ -388,5 +388,284 @@ namespace SelleZo.Sequence.Studio.Resources {
                 return ResourceManager.GetString("WorkspaceExists", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Alias empty..
+        /// </summary>
+        internal static string AliasEmpty {
+            get {
+                return ResourceManager.GetString("AliasEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Approve delete dashboard suite?.
+        /// </summary>
+        internal static string ApproveDeleteDashboardSuiteQuestion {
+            get {
+                return ResourceManager.GetString("ApproveDeleteDashboardSuiteQuestion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Approve remove employee from group?.
+        /// </summary>
+        internal static string ApproveRemoveEmployeeFromGroupQuestion {
+            get {
+                return ResourceManager.GetString("ApproveRemoveEmployeeFromGroupQuestion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Approve remove employee?.
+        /// </summary>
+        internal static string ApproveRemoveEmployeeQuestion {
+            get {
+                return ResourceManager.GetString("ApproveRemoveEmployeeQuestion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Both fields empty..
+        /// </summary>
+        internal static string BothFieldsEmpty {
+            get {
+                return ResourceManager.GetString("BothFieldsEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connection string empty..
+        /// </summary>
+        internal static string ConnectionStringEmpty {
+            get {
+                return ResourceManager.GetString("ConnectionStringEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Description empty..
+        /// </summary>
+        internal static string DescriptionEmpty {
+            get {
+                return ResourceManager.GetString("DescriptionEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Developer empty..
+        /// </summary>
+        internal static string DeveloperEmpty {
+            get {
+                return ResourceManager.GetString("DeveloperEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Employee added successfully..
+        /// </summary>
+        internal static string EmployeeAddedSuccessfully {
+            get {
+                return ResourceManager.GetString("EmployeeAddedSuccessfully", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Employee empty..
+        /// </summary>
+        internal static string EmployeeEmpty {
+            get {
+                return ResourceManager.GetString("EmployeeEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Employee exists in group..
+        /// </summary>
+        internal static string EmployeeExistsInGroup {
+            get {
+                return ResourceManager.GetString("EmployeeExistsInGroup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Employee name unique in domain..
+        /// </summary>
+        internal static string EmployeeNameUniqueInDomain {
+            get {
+                return ResourceManager.GetString("EmployeeNameUniqueInDomain", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Employee update failed..
+        /// </summary>
+        internal static string EmployeeUpdateFailed {
+            get {
+                return ResourceManager.GetString("EmployeeUpdateFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Employee updated successfully..
+        /// </summary>
+        internal static string EmployeeUpdatedSuccessfully {
+            get {
+                return ResourceManager.GetString("EmployeeUpdatedSuccessfully", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Distinct organization role used more than once..
+        /// </summary>
+        internal static string ExDistinctOrganizationRoleUsedMoreThanOnce {
+            get {
+                return ResourceManager.GetString("ExDistinctOrganizationRoleUsedMoreThanOnce", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Organization role cannot set distinst..
+        /// </summary>
+        internal static string ExOrganizationRoleCannotSetDistinst {
+            get {
+                return ResourceManager.GetString("ExOrganizationRoleCannotSetDistinst", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to System role delete..
+        /// </summary>
+        internal static string ExSystemRoleDelete {
+            get {
+                return ResourceManager.GetString("ExSystemRoleDelete", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to System role name update..
+        /// </summary>
+        internal static string ExSystemRoleNameUpdate {
+            get {
+                return ResourceManager.GetString("ExSystemRoleNameUpdate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Failed to save group..
+        /// </summary>
+        internal static string FailedToSaveGroup {
+            get {
+                return ResourceManager.GetString("FailedToSaveGroup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Group move success..
+        /// </summary>
+        internal static string GroupMoveSuccess {
+            get {
+                return ResourceManager.GetString("GroupMoveSuccess", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Group was moved..
+        /// </summary>
+        internal static string GroupWasMoved {
+            get {
+                return ResourceManager.GetString("GroupWasMoved", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Must select employee..
+        /// </summary>
+        internal static string MustSelectEmployee {
+            get {
+                return ResourceManager.GetString("MustSelectEmployee", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Name unique..
+        /// </summary>
+        internal static string NameUnique {
+            get {
+                return ResourceManager.GetString("NameUnique", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No employees to add..
+        /// </summary>
+        internal static string NoEmployeesToAdd {
+            get {
+                return ResourceManager.GetString("NoEmployeesToAdd", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Passwords do not match..
+        /// </summary>
+        internal static string PasswordsDoNotMatch {
+            get {
+                return ResourceManager.GetString("PasswordsDoNotMatch", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Provider empty..
+        /// </summary>
+        internal static string ProviderEmpty {
+            get {
+                return ResourceManager.GetString("ProviderEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Remove employee from group..
+        /// </summary>
+        internal static string RemoveEmployeeFromGroup {
+            get {
+                return ResourceManager.GetString("RemoveEmployeeFromGroup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Role empty..
+        /// </summary>
+        internal static string RoleEmpty {
+            get {
+                return ResourceManager.GetString("RoleEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select a group..
+        /// </summary>
+        internal static string SelectAGroup {
+            get {
+                return ResourceManager.GetString("SelectAGroup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Successfully deleted.
+        /// </summary>
+        internal static string SuccessfullyDeleted {
+            get {
+                return ResourceManager.GetString("SuccessfullyDeleted", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Type name empty..
+        /// </summary>
+        internal static string TypeNameEmpty {
+            get {
+                return ResourceManager.GetString("TypeNameEmpty", resourceCulture);
+            }
+        }
     }
 }

@@ -7,6 +7,7 @@ using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.Tables;
 using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Services;
 using SelleZo.Sequence.Utility;
 

@@ -1,3 +1,4 @@
+using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Studio.BasePages;
 using System;

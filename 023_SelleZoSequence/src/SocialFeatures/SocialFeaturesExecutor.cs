@@ -36,6 +36,19 @@ namespace SelleZo.Sequence.SocialFeatures
 				return service == null ? 0 : service.GetQuestionsCount(workflowInstance.Id);
 			}
 		}
+
+		/// <summary>
+		/// The instance's questions and their answers, one data row each (Id, AttachmentId, ...); empty without the
+		/// social features service. The studio's file viewer (002) finds a question's attachment in it.
+		/// </summary>
+		public System.Collections.IEnumerable QuestionsAndAnswersView
+		{
+			get
+			{
+				var service = workflowInstance.Engine.GetService<ISocialFeaturesService>();
+				return service == null ? (System.Collections.IEnumerable)new object[0] : service.GetQuestionsAndAnswers(workflowInstance.Id);
+			}
+		}
 	}
 
 	/// <summary>
@@ -46,5 +59,7 @@ namespace SelleZo.Sequence.SocialFeatures
 		int GetCommentsCount(long workflowInstanceId);
 
 		int GetQuestionsCount(long workflowInstanceId);
+
+		System.Collections.IEnumerable GetQuestionsAndAnswers(long workflowInstanceId);
 	}
 }

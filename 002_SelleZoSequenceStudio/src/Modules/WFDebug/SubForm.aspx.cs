@@ -4,6 +4,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.Client.Globalization;
+using SelleZo.Sequence.Client;
 using SelleZo.Sequence.Client.Web;
 using SelleZo.Sequence.Client.Web.Streaming;
 using SelleZo.Sequence.Client.Web.UI;

@@ -73,7 +73,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
         public object GetActivityProperties(long workflowInstanceId, long activityInstanceId)
         {
             WorkflowInstance workflowInstance = GetWorkflowInstnace(workflowInstanceId);
-            return workflowInstance.ActivityInstances.Where(ai => ai.Id == activityInstanceId).Select(ai => new { ActivityId = ai.ActivityId.ToString("D").ToLower(), ActivityTypeId = ai.Activity.GetActivityTypeId().ToString("D").ToLower() });
+            return workflowInstance.ActivityInstances.Where(ai => ai.Id == activityInstanceId).Select(ai => new { ActivityId = ai.ActivityId.ToString("D").ToLower(), ActivityTypeId = WfUtil.GetActivityTypeId(ai.Activity).ToString("D").ToLower() });
         }
 
         private HashSet<Guid> GetEdgeLinksIds(long workflowInstanceId)

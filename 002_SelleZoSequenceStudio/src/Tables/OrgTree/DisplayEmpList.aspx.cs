@@ -281,11 +281,11 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 				{
 					txtMethod.Value = "";
 					DeleteEmployee();
-					Page.ClientScript.RegisterStartupScript(typeof(Page), "Script1", "<Script language=javascript>alert (\""+Util.GetSystemText(100391)+"\")</Script>");
+					Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "Script1", "<Script language=javascript>alert (\""+Util.GetSystemText(100391)+"\")</Script>");
 				}
 				if(txtMethod.@Value == "MTG")
 				{
-					Page.ClientScript.RegisterStartupScript(typeof(Page), "Script1", "<Script language=javascript>{window.navigate('MoveToGroup.aspx?OldOrgID="+HttpUtility.JavaScriptStringEncode(txtOrgId.@Value)+"&OldOrgNum="+HttpUtility.JavaScriptStringEncode(txtOrgNum.@Value)+"&EmpId="+HttpUtility.JavaScriptStringEncode(txtEmpId.@Value)+"');}</Script>");
+					Page.ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "Script1", "<Script language=javascript>{window.navigate('MoveToGroup.aspx?OldOrgID="+HttpUtility.JavaScriptStringEncode(txtOrgId.@Value)+"&OldOrgNum="+HttpUtility.JavaScriptStringEncode(txtOrgNum.@Value)+"&EmpId="+HttpUtility.JavaScriptStringEncode(txtEmpId.@Value)+"');}</Script>");
 				}
 
                 if (this.group != null)

@@ -101,7 +101,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
         {
             // The theme must be set in PreInit, as later stages reject it; right-to-left cultures
             // get their own theme.
-            Page.Theme = Globalization::Current.IsLeftToRight ? "ClassicWizard" : "ClassicWizard.he_IL";
+            Page.Theme = Sequence.Globalization.GlobalizationInfo.Current.IsLeftToRight ? "ClassicWizard" : "ClassicWizard.he_IL";
             base.OnPreInit(e);
         }
 
@@ -216,7 +216,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
             int _empLng = 0;
             int.TryParse(Session["EmpLng"]?.ToString(), out _empLng);
             string[] GsID = new string[] { "1", "22" };
-            AdministrationService.GetGlobalPageTexts(id, GsID, Dids, Globalization::Current.UICulture.Name, "ShowTitlesByLanguages.aspx");
+            AdministrationService.GetGlobalPageTexts(id, GsID, Dids, Sequence.Globalization.GlobalizationInfo.Current.UICulture.Name, "ShowTitlesByLanguages.aspx");
 
             // Dids[0] now holds the localized delete prompt that the client confirmDelete script
             // reads.
@@ -233,7 +233,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
             TableItemStyle ItemStyle04 = dgData.ItemStyle;
 
             // Header and cell alignment follow the reading direction of the current UI culture.
-            var grideAlignment = Globalization::Current.IsLeftToRight ? (int)HorizontalAlign.Left : (int)HorizontalAlign.Right;
+            var grideAlignment = Sequence.Globalization.GlobalizationInfo.Current.IsLeftToRight ? (int)HorizontalAlign.Left : (int)HorizontalAlign.Right;
             ItemStyle04.HorizontalAlign = (HorizontalAlign)grideAlignment;
             ItemStyle03.HorizontalAlign = HeaderStyle03.HorizontalAlign = HeaderStyle02.HorizontalAlign = HeaderStyle01.HorizontalAlign = HeaderStyle00.HorizontalAlign = (HorizontalAlign)grideAlignment ;
 
@@ -302,8 +302,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
             chartList = (Monitoring.ChartList)Session["chartList"];
             // The title in the current UI culture is sent back to the opener when any text exists;
             // the indexer is assumed to resolve that culture.
-            string title = chartList[ChartId].TextList.Count > 0 ? chartList[ChartId].TextList[Globalization::Current.UICulture.Name].Title : string.Empty;
-            string description = chartList[ChartId].TextList.Count > 0 ? chartList[ChartId].TextList[Globalization::Current.UICulture.Name].Description : string.Empty;
+            string title = chartList[ChartId].TextList.Count > 0 ? chartList[ChartId].TextList[Sequence.Globalization.GlobalizationInfo.Current.UICulture.Name].Title : string.Empty;
+            string description = chartList[ChartId].TextList.Count > 0 ? chartList[ChartId].TextList[Sequence.Globalization.GlobalizationInfo.Current.UICulture.Name].Description : string.Empty;
             GetControl<HtmlInputHidden>("hdTitle").Value = title;
             GetControl<HtmlInputHidden>("hdDescription").Value = description;
             // The key holds UniqueID so that each instance registers its own close script.

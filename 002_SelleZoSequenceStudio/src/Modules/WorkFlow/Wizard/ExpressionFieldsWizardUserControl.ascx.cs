@@ -144,7 +144,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard
             // The variable is added before its value and name are set, so the name comes from the
             // analyzed expression when it has a data field.
             WorkflowVariables.Add(wfv);
-            var expInfo = SelleZo.Sequence.Expressions.SqExpressionAnlyzer.Analyze(exp, Workflow);
+            var expInfo = SelleZo.Sequence.Expressions.SqExpressionAnlyzer.Analyze(exp, Workflow, null);
             wfv.SourceValue = exp;
 
             if (expInfo.HasDataField)

@@ -16,7 +16,9 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 	using SelleZo.Sequence.Studio.BasePages;
 	using SelleZo.Sequence.Web;
 	using SelleZo.Sequence.Web.Security;
-	using SelleZo.Sequence.Web.UI;
+	// using SelleZo.Sequence.Web.UI; -- its internal view-state and control extensions (041 shows the studio its internals) repeat the designer's; the two types used from it are named below
+	using EntityDataSourceContextEventArgs = SelleZo.Sequence.Web.UI.EntityDataSourceContextEventArgs;
+	using EntityDataSourceSelectEventArgs = SelleZo.Sequence.Web.UI.EntityDataSourceSelectEventArgs;
 
 	using SelleZo.Rad.Web.Data;
 	using SelleZo.Rad.Web.UI;

@@ -185,7 +185,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
             employee.Value = selectedUser.DisplayName;
 
             // A missing assignment, or a TitleId of 0, leaves the empty first entry selected.
-            RoleAssignment roleAssignment = ObsInternalService.GetUserRoleAssignmentForGroup(CurrentGroup.GroupId, selectedUser.UserId);
+            RoleAssignment roleAssignment = ObsInternalService.GetUserRoleAssignmentsForGroup(CurrentGroup.GroupId, selectedUser.UserId).FirstOrDefault();
             string roleId = "0";
 
             if (roleAssignment != null && roleAssignment.TitleId != 0)
@@ -352,7 +352,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
         /// </summary>
         private OrganizationRole GetTitle(int titleId)
         {
-            OrganizationRole tempTitle = new OrganizationRole(titleId, "", "");
+            OrganizationRole tempTitle = new OrganizationRole(titleId, "", "", "", false);
             return Titles.FirstOrDefault(title => (title.RoleId == tempTitle.RoleId));
         }
     }

@@ -334,7 +334,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                 // number, or 0 or less, nothing happens.
                 if (int.TryParse(chk.Attributes["UserId"], out userId) && userId > 0)
                 {
-                    if (chk.Checked)
+                    if (chk.Checked == true)
                     {
                         AddRole(userId);
                     }

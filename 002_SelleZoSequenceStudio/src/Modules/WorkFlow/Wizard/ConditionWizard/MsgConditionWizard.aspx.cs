@@ -117,7 +117,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard
                 {
                     // Cloned so that changes made in the wizard do not touch the object passed in
                     // until the dialog returns it.
-                    expression = (options.Object as BusinessRuleExpression).Clone() as BusinessRuleExpression;
+                    expression = (options.Object as BusinessRuleExpression).Clone(true) as BusinessRuleExpression;
                 }
                 else
                 {

@@ -183,7 +183,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 
                             try
                             {
-                                reader = executor.Execute(dictionary);
+                                reader = (IDataReader)executor.Execute(dictionary);
                                 if (reader.Read())
                                 {
                                     textbox6.Value = reader[fld.DataTextField].ToString();

@@ -1015,6 +1015,75 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             return tr;
         }
 
+        /// <summary>
+        /// A field's check box was changed: the field's flag of that name (updatable, required, overwritable, hidden,
+        /// disabled, duplicatable, filtered) takes its value, and the form is updated as a text box change updates it.
+        /// </summary>
+        private void checkBox_CheckedChanged(object sender, EventArgs e)
+        {
+            var chkBox = (CheckBox)sender;
+
+            if (FormDesigner.Field == null)
+            {
+                return;
+            }
+
+            try
+            {
+                using (var context = FormDesigner.RequestFieldEditContext())
+                {
+                    var field = context.Field;
+                    var inputField = field as InputField;
+                    var oldFieldName = field.Name;
+
+                    switch (chkBox.ID)
+                    {
+                        case "checkUpdate":
+                            if (inputField != null)
+                                inputField.IsUpdatable = chkBox.Checked;
+                            break;
+
+                        case "checkReq":
+                            if (inputField != null)
+                                inputField.IsRequired = chkBox.Checked;
+                            break;
+
+                        case "checkOver":
+                            if (inputField != null)
+                                inputField.IsOverwritable = chkBox.Checked;
+                            break;
+
+                        case "chkDuplicatable":
+                            if (inputField != null)
+                                inputField.IsDuplicatable = chkBox.Checked;
+                            break;
+
+                        case "checkHidd":
+                            field.IsVisible = !chkBox.Checked;
+                            break;
+
+                        case "checkDis":
+                            field.IsDisabled = chkBox.Checked;
+                            break;
+
+                        case "pFiltered":
+                            var filteredField = field as FilteredListField;
+                            if (filteredField != null)
+                                filteredField.IsFiltered = chkBox.Checked;
+                            break;
+                    }
+
+                    context.Validate();
+                    context.SubmitChanges();
+                    UpdateAndRefreshForm(field, oldFieldName);
+                }
+            }
+            catch (Exception ex)
+            {
+                GetService<Design.IUIService>().ShowError(ex.Message);
+            }
+        }
+
         private void txt_TextChanged(object sender, EventArgs e)
         {
             var txttBox = (TextBox)sender;

@@ -147,6 +147,8 @@ namespace SelleZo.Rad.Web.UI
         public string DataTextField { get; set; }
         public string DataTextFormatString { get; set; }
         public string ImageUrl { get; set; }
+        /// <summary>The CSS class of the column's buttons (the studio's error handling page styles its debug button so).</summary>
+        public string ButtonCssClass { get; set; }
         /// <summary>The question the client asks before the command; ConfirmTextFields fill the format's placeholders.</summary>
         public string ConfirmText { get; set; }
         public string[] ConfirmTextFields { get; set; }

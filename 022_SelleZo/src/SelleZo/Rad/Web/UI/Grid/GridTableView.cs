@@ -75,6 +75,13 @@ namespace SelleZo.Rad.Web.UI
         public bool AutoGenerateColumns { get; set; }
         public bool ShowHeader { get; set; }
         public string NoRecordsText { get; set; }
+
+        /// <summary>The studio's (002) name for <see cref="NoRecordsText"/> of the master table.</summary>
+        public string NoMasterRecordsText
+        {
+            get { return NoRecordsText; }
+            set { NoRecordsText = value; }
+        }
         public bool AllowPaging { get; set; }
         public bool AllowCustomPaging { get; set; }
         public int PageSize { get; set; }

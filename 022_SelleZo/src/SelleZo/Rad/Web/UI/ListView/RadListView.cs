@@ -102,6 +102,13 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object NeedDataSourceEvent = new object();
         private readonly List<RadListViewItem> createdItems = new List<RadListViewItem>();
         private List<int> editIndexes;
+        private RadListViewClientSettings clientSettings;
+
+        /// <summary>The templates of the list view's client binding.</summary>
+        public RadListViewClientSettings ClientSettings
+        {
+            get { return clientSettings ?? (clientSettings = new RadListViewClientSettings(ViewState)); }
+        }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
         [TemplateContainer(typeof(RadListViewDataItem))]
@@ -237,6 +244,19 @@ namespace SelleZo.Rad.Web.UI
         {
             CssClass = FormatCssClass("RadListView RadListView" + GetSkinSuffix(), CssClass);
             base.AddAttributesToRender(writer);
+            var binding = ClientSettings.DataBinding;
+            if (binding.LayoutTemplate != null)
+            {
+                writer.AddAttribute("data-layout-template", binding.LayoutTemplate);
+            }
+            if (binding.ItemTemplate != null)
+            {
+                writer.AddAttribute("data-item-template", binding.ItemTemplate);
+            }
+            if (binding.EmptyDataTemplate != null)
+            {
+                writer.AddAttribute("data-empty-data-template", binding.EmptyDataTemplate);
+            }
         }
 
         protected override void CreateChildControls()
