@@ -1,9 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence;
 using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.DebuggerVisualizers;
+using SelleZo.Sequence.DebuggerVisualizers.Web.UI.Common;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.HotOperations.Activities;
@@ -17,7 +24,8 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The designers of the hot operations (005) and of the SAP connector (075): the editors the
 	/// property grid opens for a dynamic task, the solution wizard's container page, the SAP
-	/// connection editor's connection test.
+	/// connection editor's connection test; the debugger's web visualizers (036): the quick watch's
+	/// rows of an evaluated expression, the visualizers offered for a value.
 	/// </summary>
 	public class DesignerPartsTests
 	{
@@ -130,6 +138,80 @@ namespace SelleZo.Tests
 			incomplete.Fill("", "secret");
 			Assert.False(incomplete.TestConnection(out message));
 			Assert.Equal("Not all parameters were filled.", message);
+		}
+
+		public sealed class Order
+		{
+			public string Number { get { return "42"; } }
+			public int[] Lines { get { return new[] { 7, 8 }; } }
+			public decimal Total { get { throw new InvalidOperationException("not priced yet"); } }
+		}
+
+		/// <summary>The debugger the test's visualizer window was opened from: it knows one variable.</summary>
+		sealed class Debugger : IVisualizerServiceProviderFactory, IDebuggeeExpressionEvaluator
+		{
+			public VisualizerServiceProvider CreateProvider(Page page)
+			{
+				var provider = new VisualizerServiceProvider();
+				provider.AddService(typeof(IDebuggeeExpressionEvaluator), this);
+				return provider;
+			}
+
+			public object Evaluate(string expression, IVisualizerTrace trace)
+			{
+				if (expression == "order")
+					return new Order();
+				throw new ArgumentException("Unknown variable " + expression);
+			}
+		}
+
+		sealed class Trace : IVisualizerTrace
+		{
+			public readonly List<string> Lines = new List<string>();
+			public void TraceMessage(string message) { Lines.Add(message); }
+			public void TraceError(Exception exception) { Lines.Add("error: " + exception.Message); }
+		}
+
+		static HttpContext Window(string query)
+		{
+			return new HttpContext(new SimpleWorkerRequest("/", Path.GetTempPath(), "QuickWatch.aspx", query, new StringWriter()));
+		}
+
+		[Fact]
+		public void QuickWatchListsTheEvaluatedExpressionAndItsMembers()
+		{
+			VisualizerServiceProviderFactories.Register("tests", new Debugger());
+			var trace = new Trace();
+			var host = new WebVisualizerHost("order", Window("vis.f=tests"), null, trace);
+			var views = new DebuggeeObjectViewManager(host);
+
+			DebuggeeObjectView result = views.GetMember(host.DebuggeeObjectSource, "", "(result)");
+			Assert.Equal(typeof(Order).FullName, result.Type);
+			Assert.True(result.CanExpandCollapse);
+
+			var members = views.GetMembers(result.RawValue, result.Path).ToList();
+			Assert.Equal(new[] { "/Lines", "/Number", "/Total" }, members.Select(m => m.Path));
+			Assert.Equal("\"42\"", members[1].Value);
+			Assert.False(members[1].CanExpandCollapse);
+			Assert.Equal("{not priced yet}", members[2].Value);
+			Assert.Equal(new[] { "Evaluating order", "error: not priced yet" }, trace.Lines);
+
+			Assert.Equal(new[] { "[0]=7", "[1]=8" }, views.GetMembers(members[0].RawValue, members[0].Path)
+				.Where(m => m.Name.StartsWith("[")).Select(m => m.Name + "=" + m.Value));
+
+			// A window opened with no debugger behind it can't evaluate.
+			Assert.Throws<InvalidOperationException>(() => new WebVisualizerHost(Window("vis.e=order"), null).DebuggeeObject);
+		}
+
+		[Fact]
+		public void TextValuesOfferTheTextAndXmlVisualizersAndCollectionsTheTable()
+		{
+			IList<WebDebuggerVisualizerInfo> forText = WebDebuggerVisualizerFactory.GetVisualizers(typeof(string));
+			Assert.Equal(new[] { "~/Debugger/Visualizers/Common/TextWebDebuggerVisualizer.aspx", "~/Debugger/Visualizers/Common/XmlStringWebDebuggerVisualizer.aspx" },
+				forText.Select(v => v.Visualizer.GetModalDialogOptions("<a/>").Url));
+
+			Assert.IsType<TabularDataDebuggerVisualizer>(WebDebuggerVisualizerFactory.GetVisualizers(typeof(List<Order>)).Single().Visualizer);
+			Assert.Empty(WebDebuggerVisualizerFactory.GetVisualizers(typeof(Order)));
 		}
 	}
 }

@@ -143,8 +143,9 @@ namespace SelleZo.Rad.Web.UI
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID);
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Text);
-            string css = "RadButton RadButton_" + RuntimeSkin;
+            string css = "RadButton RadButton_" + RuntimeSkin + (EnableSplitButton ? " rbSplitButton" : string.Empty);
             writer.AddAttribute(HtmlTextWriterAttribute.Class, string.IsNullOrEmpty(CssClass) ? css : css + " " + CssClass);
+            AddImageAttributesToRender(writer);
             if (!IsEnabled)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Disabled, "disabled");

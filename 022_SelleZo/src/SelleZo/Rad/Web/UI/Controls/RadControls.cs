@@ -80,7 +80,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("TreeList")]
-    public class RadTreeList : RadWebControl
+    public partial class RadTreeList : RadWebControl
     {
     }
 

@@ -1,0 +1,16 @@
+using System;
+
+namespace SelleZo.Sequence.DebuggerVisualizers
+{
+    /// <summary>
+    /// Receives what happens while a debuggee expression is evaluated and its members are read:
+    /// messages and the errors met. No part holds it; it is written from the quick watch's message
+    /// control, which implements it.
+    /// </summary>
+    public interface IVisualizerTrace
+    {
+        void TraceMessage(string message);
+
+        void TraceError(Exception exception);
+    }
+}
