@@ -96,6 +96,24 @@ namespace SelleZo.Sequence
             get { return GetOrCreate<WorkflowVariableCollection>("Variables"); }
         }
 
+        /// <summary>
+        /// The workflow's quick search fields (the studio's quick search wizard, 002, edits them).
+        /// </summary>
+        [Browsable(false)]
+        public WorkflowQuickSearchDefinition QuickSearchDefinition
+        {
+            get { return GetOrCreate<WorkflowQuickSearchDefinition>("QuickSearchDefinition"); }
+        }
+
+        /// <summary>
+        /// How the workflow's instances keep their data (the studio's debugger, 002, reads it).
+        /// </summary>
+        [Browsable(false)]
+        public WorkflowDataPersistence DataPersistence
+        {
+            get { return new WorkflowDataPersistence(this); }
+        }
+
         [Browsable(false)]
         public WorkflowStatistics Statistics
         {
@@ -239,6 +257,16 @@ namespace SelleZo.Sequence
         public Activity GetActivity(Guid activityId)
         {
             return Activities[activityId];
+        }
+
+        /// <summary>
+        /// The diagram with this id (the workflow's own or a container's), null when the workflow
+        /// has none; the empty id names the primary diagram (the designer's pages open a workflow
+        /// with no diagram id so).
+        /// </summary>
+        public WorkflowDiagram GetChildDiagram(Guid diagramId)
+        {
+            return diagramId == Guid.Empty ? Diagram : Diagrams[diagramId];
         }
 
         public Activity GetActivity(ActivityReference reference)

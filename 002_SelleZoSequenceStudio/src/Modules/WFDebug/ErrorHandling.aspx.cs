@@ -17,13 +17,15 @@ using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Web.UI;
 using SelleZo.Sequence.Activities.Operations;
 using SelleZo.Sequence.Monitoring.Extensions;
-using SelleZo.Sequence.Studio.Util;
+using static SelleZo.Sequence.Studio.Util;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Views;
 using SortDirection = SelleZo.Sequence.Views.SortDirection;
 
 namespace SelleZo.Sequence.Studio.Modules.WFDebug
 {
+	using GridBoundColumn = SelleZo.Rad.Web.UI.GridBoundColumn; using GridButtonColumn = SelleZo.Rad.Web.UI.GridButtonColumn; using GridDateTimeColumn = SelleZo.Rad.Web.UI.GridDateTimeColumn; using GridNumericColumn = SelleZo.Rad.Web.UI.GridNumericColumn; using GridTableView = SelleZo.Rad.Web.UI.GridTableView; // the Rad grid's own
+	using Label = System.Web.UI.WebControls.Label; // the page's own web controls
 	/// <summary>
 	/// The page code behind for the stuck instance handling.
 	/// </summary>

@@ -1,5 +1,6 @@
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 {
+	using ButtonField = SelleZo.Sequence.Forms.ButtonField; using CheckBoxField = SelleZo.Sequence.Forms.CheckBoxField; using ImageField = SelleZo.Sequence.Forms.ImageField; // the form's fields
     using SelleZo.Sequence.Data;
     using SelleZo.Sequence.Design.Utils;
     using SelleZo.Sequence.Design.Web.UI.Forms;
@@ -53,7 +54,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 
             var sb = new StringBuilder();
             sb.Append("<script type=\"text/javascript\">\n<!--\n\t");
-            sb.AppendFormat("var fieldType ='{0}';\n\t", Utility.WfUtil.GetFormFieldTypeId(type));
+            sb.AppendFormat("var fieldType ='{0}';\n\t", Sequence.Utility.WfUtil.GetFormFieldTypeId(type));
             sb.AppendFormat("var useWS ='{0}';\n", useWS);
             sb.Append("//-->\n</script>\n");
             Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "setValue", sb.ToString());
@@ -1012,6 +1013,75 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             tr.Cells.Add(BuildTableCellWithTextBox("formPageSize", pageSize.ToString(), "130px", false));
 
             return tr;
+        }
+
+        /// <summary>
+        /// A field's check box was changed: the field's flag of that name (updatable, required, overwritable, hidden,
+        /// disabled, duplicatable, filtered) takes its value, and the form is updated as a text box change updates it.
+        /// </summary>
+        private void checkBox_CheckedChanged(object sender, EventArgs e)
+        {
+            var chkBox = (CheckBox)sender;
+
+            if (FormDesigner.Field == null)
+            {
+                return;
+            }
+
+            try
+            {
+                using (var context = FormDesigner.RequestFieldEditContext())
+                {
+                    var field = context.Field;
+                    var inputField = field as InputField;
+                    var oldFieldName = field.Name;
+
+                    switch (chkBox.ID)
+                    {
+                        case "checkUpdate":
+                            if (inputField != null)
+                                inputField.IsUpdatable = chkBox.Checked;
+                            break;
+
+                        case "checkReq":
+                            if (inputField != null)
+                                inputField.IsRequired = chkBox.Checked;
+                            break;
+
+                        case "checkOver":
+                            if (inputField != null)
+                                inputField.IsOverwritable = chkBox.Checked;
+                            break;
+
+                        case "chkDuplicatable":
+                            if (inputField != null)
+                                inputField.IsDuplicatable = chkBox.Checked;
+                            break;
+
+                        case "checkHidd":
+                            field.IsVisible = !chkBox.Checked;
+                            break;
+
+                        case "checkDis":
+                            field.IsDisabled = chkBox.Checked;
+                            break;
+
+                        case "pFiltered":
+                            var filteredField = field as FilteredListField;
+                            if (filteredField != null)
+                                filteredField.IsFiltered = chkBox.Checked;
+                            break;
+                    }
+
+                    context.Validate();
+                    context.SubmitChanges();
+                    UpdateAndRefreshForm(field, oldFieldName);
+                }
+            }
+            catch (Exception ex)
+            {
+                GetService<Design.IUIService>().ShowError(ex.Message);
+            }
         }
 
         private void txt_TextChanged(object sender, EventArgs e)

@@ -19,7 +19,7 @@ namespace SelleZo.Rad.Web.UI
     /// when a "more results" box or virtual scrolling is on).
     /// </summary>
     [EmbeddedSkin("ComboBox")]
-    public partial class RadComboBox : RadDataBoundControl, IPostBackDataHandler, ICallbackEventHandler
+    public partial class RadComboBox : ControlItemContainer, IPostBackDataHandler, ICallbackEventHandler
     {
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -54,7 +54,7 @@ namespace SelleZo.Rad.Web.UI
         }
 
         [DefaultValue("")]
-        public virtual string DataTextField
+        public override string DataTextField
         {
             get { return (string)ViewState["DataTextField"] ?? string.Empty; }
             set { ViewState["DataTextField"] = value; }
@@ -83,7 +83,7 @@ namespace SelleZo.Rad.Web.UI
         }
 
         [DefaultValue("")]
-        public virtual string DataValueField
+        public override string DataValueField
         {
             get { return (string)ViewState["DataValueField"] ?? string.Empty; }
             set { ViewState["DataValueField"] = value; }
@@ -440,6 +440,8 @@ namespace SelleZo.Rad.Web.UI
             isCallback = true;
             try
             {
+                // The value selected when the items were requested, before they are cleared.
+                string requestedValue = SelectedValue;
                 Items.Clear();
                 EndOfItems = true;
                 if (EnableAutomaticLoadOnDemand)
@@ -449,6 +451,7 @@ namespace SelleZo.Rad.Web.UI
                 else if (Events[EventItemsRequested] != null)
                 {
                     var requested = new RadComboBoxItemsRequestedEventArgs(FilterText, NumberOfItems);
+                    requested.Value = requestedValue;
                     OnItemsRequested(requested);
                     EndOfItems = requested.EndOfItems;
                     ShowMoreResultsMessage = requested.Message;
@@ -555,6 +558,10 @@ namespace SelleZo.Rad.Web.UI
                 foreach (RadComboBoxItem item in Items)
                 {
                     writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Value);
+                    if (!string.IsNullOrEmpty(item.ToolTip))
+                    {
+                        writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
+                    }
                     if (item.Selected)
                     {
                         writer.AddAttribute(HtmlTextWriterAttribute.Selected, "selected");
@@ -578,6 +585,10 @@ namespace SelleZo.Rad.Web.UI
             foreach (RadComboBoxItem item in Items)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Text);
+                if (!string.IsNullOrEmpty(item.ToolTip))
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
+                }
                 writer.RenderBeginTag(HtmlTextWriterTag.Option);
                 writer.RenderEndTag();
             }

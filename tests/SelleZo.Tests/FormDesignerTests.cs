@@ -1,0 +1,78 @@
+using System;
+using System.ComponentModel.Design;
+using System.IO;
+using System.Linq;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Forms.Core;
+using SelleZo.Sequence.Forms.Design;
+using SelleZo.Sequence.Forms.Design.Asp;
+using SelleZo.Sequence.Forms.Design.Html;
+using SelleZo.Sequence.Forms.Web.Hosting;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The form designer (047): a form document edited as the document designer edits it (content
+	/// added beside or inside an element, an element's attributes set through its designer's
+	/// component); the markup it gives is the form template the forms runtime (046) serves.
+	/// Mono's WebFormsRootDesigner throws NotImplementedException from Initialize, so the
+	/// design surface's root designer itself can't be loaded here.
+	/// </summary>
+	public class FormDesignerTests
+	{
+		[Fact]
+		public void FormDesignedInTheDesignerIsTheTemplateTheFormsRuntimeServes()
+		{
+			IFormDocument document = AspDocument.Load("/SequenceForms/Form.ascx", "<%@ Control Language=\"C#\" %>\r\n<div class=\"form\"></div>\r\n", null);
+			var div = document.Elements.Single(e => e.IsElement && e.TagName == "div");
+
+			var added = document.AddFormElementContent("<table><tr><td>Name</td></tr></table>", div, FormElementLocation.LastChild).ToList();
+			var table = added.Single(e => e.IsElement && e.TagName == "table");
+
+			var designer = (HtmlElementDesigner)HtmlElementDesignerFactory.CreateHtmlElementDesigner(table, null);
+			designer.Initialize(new FormDocumentDesigner());
+			Assert.IsType<TableHtmlElementDesigner>(designer);
+			designer.HtmlElement.Class = "grid";
+			designer.HtmlElement.Title = "";
+
+			var template = new AspMarkupFormViewTemplate { Markup = document.ToString() };
+
+			Assert.Equal("<%@ Control Language=\"C#\" %>|<div class=\"form\">|<table class=\"grid\"><tr><td>Name</td></tr></table>|</div>|",
+				string.Join("|", template.Markup.Split('\n').Select(l => l.Trim())));
+			using (var reader = new StreamReader(new AspMarkupFormVirtualFile(template, "/SequenceForms/Form.ascx").Open()))
+			{
+				Assert.Equal(template.Markup, reader.ReadToEnd());
+			}
+		}
+
+		[Fact]
+		public void DesignedDataSourceMustNameAQueryOfTheFormsDataModel()
+		{
+			var model = new EntityDataModel();
+			model.EntityModelFragment =
+				"<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\">" +
+				"<EntityContainer Namespace=\"ref:Self\">" +
+				"<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" />" +
+				"<EntityType Name=\"OrderItem\" DataSource=\"Orders\">" +
+				"<EntityProperty Name=\"Id\" DataSourceName=\"fldId\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />" +
+				"</EntityType>" +
+				"<EntityQuery Name=\"Orders\" ElementType=\"OrderItem\" DataSource=\"Orders\" TypeKind=\"Table\" />" +
+				"</EntityContainer>" +
+				"</EntityModelFragment>";
+			var dataSource = new SelleZo.Sequence.Forms.Web.UI.Controls.DataSource { ID = "OrdersSource", QueryName = "Orders" };
+			var context = new ValidationContext(new ServiceContainer());
+			context.State["FormDataModel"] = model;
+
+			Validator.GetValidator(dataSource, context.Provider).Validate(context);
+			Assert.Empty(context.Errors);
+
+			dataSource.QueryName = "Invoices";
+			Validator.GetValidator(dataSource, context.Provider).Validate(context);
+			var error = (ValidationError)Assert.Single(context.Errors);
+			Assert.Equal("The query 'Invoices' doesn't existe within the 'OrdersSource' control.", error.ErrorText);
+			Assert.Equal(ValidationErrorLevel.Error, error.Level);
+		}
+	}
+}
