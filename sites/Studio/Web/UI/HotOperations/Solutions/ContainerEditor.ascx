@@ -1,0 +1,3 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.HotOperations.Design.Web.UI.Solutions.ContainerEditor, SelleZo.Sequence.HotOperations.Design" %>
+<asp:DropDownList ID="ContainersDropDownList" runat="server" />
+<asp:Label ID="ContainersDropDownMissingLabel" runat="server" />

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Jobs.Design.Web.UI.JobDefinitionTriggerEditor, SelleZo.Sequence.Jobs.Design" %>

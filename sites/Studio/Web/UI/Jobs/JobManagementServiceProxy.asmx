@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Jobs.Design.Web.UI.JobManagementServiceProxy, SelleZo.Sequence.Jobs.Design" %>
