@@ -4,6 +4,6 @@
 <asp:TextBox ID="__EXPRESSIONVALUE" runat="server" />
 <asp:Button ID="EvaluateButton" runat="server" />
 <asp:Button ID="ValidateButton" runat="server" />
-<rad:RadTreeList ID="ObjectViewTreeList" runat="server" />
+<rad:RadTreeList ID="ObjectViewTreeList" runat="server"><Columns><rad:TreeListTemplateColumn><ItemTemplate><controls10:QuickWatchObjectViewValueControl ID="ValueControl" runat="server" /></ItemTemplate></rad:TreeListTemplateColumn></Columns></rad:RadTreeList>
 <controls10:QuickWatchObjectViewMessageControl ID="MessageControl" runat="server" />
 <rad:RadContextMenu ID="RadContextMenu1" runat="server" />

@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="FunctionPage" runat="server"><ContentTemplate><asp:GridView ID="FieldsGridView" runat="server" /><asp:ObjectDataSource ID="FieldsDs" runat="server" /><asp:Button ID="Cancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="FunctionPage" runat="server"><ContentTemplate><asp:GridView ID="FieldsGridView" runat="server" DataSourceID="FieldsDs" AutoGenerateColumns="false"><Columns><asp:TemplateField><ItemTemplate><asp:CheckBox ID="SkipCheckBox" runat="server" /><asp:Literal ID="NameLiteral" runat="server" /><asp:TextBox ID="PropertyTextBox" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView><asp:ObjectDataSource ID="FieldsDs" runat="server" /><asp:Button ID="Cancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -3,12 +3,10 @@
 <%@ Register TagPrefix="uc" TagName="DynamicTaskActivityDetails" Src="~/Web/UI/HotOperations/Activities/DynamicTask/DynamicTaskActivityDetails.ascx" %>
 <%@ Register TagPrefix="uc" TagName="DynamicTaskActivityRolesEditor" Src="~/Web/UI/HotOperations/Activities/DynamicTask/DynamicTaskActivityRolesEditor.ascx" %>
 <asp:MultiView ID="DynamicTaskView" runat="server">
-<asp:View ID="DetailsStep" runat="server" />
-<asp:View ID="RolesStep" runat="server" />
+<asp:View ID="DetailsStep" runat="server"><uc:DynamicTaskActivityDetails ID="dynamicTaskActivityDetails" runat="server" /></asp:View>
+<asp:View ID="RolesStep" runat="server"><uc:DynamicTaskActivityRolesEditor ID="rolesEditor" runat="server" /></asp:View>
 </asp:MultiView>
 <sd:TabStrip ID="Tabs" runat="server">
 <sd:TabStripItem ID="detailsTab" runat="server" />
 <sd:TabStripItem ID="rolesTab" runat="server" />
 </sd:TabStrip>
-<uc:DynamicTaskActivityDetails ID="dynamicTaskActivityDetails" runat="server" />
-<uc:DynamicTaskActivityRolesEditor ID="rolesEditor" runat="server" />
