@@ -2,8 +2,7 @@
 <asp:TextBox ID="ClientTextBox" runat="server" />
 <asp:TextBox ID="UsernameTextBox" runat="server" />
 <asp:TextBox ID="PasswordTextBox" runat="server" />
-<asp:PlaceHolder ID="NewPasswordPlaceHolder" runat="server" />
-<asp:TextBox ID="NewPasswordTextBox" runat="server" />
+<asp:PlaceHolder ID="NewPasswordPlaceHolder" runat="server"><asp:TextBox ID="NewPasswordTextBox" runat="server" /></asp:PlaceHolder>
 <asp:TextBox ID="LanguageTextBox" runat="server" />
 <asp:TextBox ID="ExtensionsTextBox" runat="server" />
 <asp:RadioButton ID="SingleAppServerRadioButton" runat="server" />
