@@ -23,7 +23,7 @@ namespace SelleZo.Sequence.DataStreams
         )]
     [VisualMetadata]
     [Designer("SelleZo.Sequence.DataStreams.Design.Web.Visuals.VisualWebDesigner, SelleZo.Sequence.DataStreams.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(IWebDesigner))]
-    public abstract class Visual : DataStreamElement, IPersistedWorkflowElement
+    public abstract class Visual : DataStreamElement, IPersistedWorkflowElement, IVisualComponent
     {
         #region Constructors
 

@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.DataStreams.Design
     using SelleZo.Sequence.DataStreams.Runtime;
     using System;
     using System.Linq;
+    using System.Reflection;
 
     internal static class DataStreamDesigntimeExtensions
     {

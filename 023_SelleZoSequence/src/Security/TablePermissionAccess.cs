@@ -27,5 +27,7 @@ namespace SelleZo.Sequence.Security
         Editor = Write,
         DirectEdit = Write,
         Add = Write,
+        // The data streams designer's (035) name for the writing level.
+        Full = Write,
     }
 }

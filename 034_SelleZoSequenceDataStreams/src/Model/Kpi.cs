@@ -22,10 +22,10 @@ namespace SelleZo.Sequence.DataStreams
             set { Set<string>("Name", value); }
         }
 
-        public decimal MinimumValue
+        public double MinimumValue
         {
-            get { return Get<decimal>("MinimumValue"); }
-            set { Set<decimal>("MinimumValue", value); }
+            get { return Get<double>("MinimumValue"); }
+            set { Set<double>("MinimumValue", value); }
         }
 
         public KpiSegmentCollection Segments

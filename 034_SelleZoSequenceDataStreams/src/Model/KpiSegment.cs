@@ -11,10 +11,17 @@ namespace SelleZo.Sequence.DataStreams
     {
         public KpiSegment() { }
 
-        public decimal MaximumValue
+        /// <summary>The segment's name ("Segment 1", ...), as the KPI editor (035) shows it.</summary>
+        public string Name
         {
-            get { return Get<decimal>("MaximumValue"); }
-            set { Set<decimal>("MaximumValue", value); }
+            get { return Get<string>("Name"); }
+            set { Set<string>("Name", value); }
+        }
+
+        public double MaximumValue
+        {
+            get { return Get<double>("MaximumValue"); }
+            set { Set<double>("MaximumValue", value); }
         }
 
         public Color Color

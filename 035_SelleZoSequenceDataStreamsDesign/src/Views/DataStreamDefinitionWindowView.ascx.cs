@@ -7,7 +7,8 @@ using SelleZo.Sequence.Web.Utility;
 using SelleZo.Sequence.Web.Security;
 
 using static System.Web.HttpContext;
-using IServiceProvider = SelleZo.Sequence.Design.Web.UI.Shell.IServiceProvider;
+// No part declares SelleZo.Sequence.Design.Web.UI.Shell.IServiceProvider and this file names no IServiceProvider: the alias is left as a comment.
+// using IServiceProvider = SelleZo.Sequence.Design.Web.UI.Shell.IServiceProvider;
 using SelleZo.Sequence.DataStreams.Design.Utils;
 
 

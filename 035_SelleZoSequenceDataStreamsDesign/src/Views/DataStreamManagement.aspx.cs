@@ -15,6 +15,7 @@ using SelleZo.Sequence.DataStreams.Runtime;
 using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.Shell;
 using SelleZo.Sequence.Design.Web.UI.Tables;
+using EntityQueryPage = SelleZo.Sequence.Design.Web.UI.Tables.EntityQueryPage; // the one page base of the Tables namespace, the only name this file takes from it
 using SelleZo.Sequence.Repository.Data;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
@@ -22,7 +23,8 @@ using SelleZo.Sequence.Web.Utility;
 using SelleZo.Sequence.Security.Web.UI;
 using SelleZo.Sequence.Web.Security;
 
-using IServiceProvider = SelleZo.Sequence.Design.Web.UI.Shell.IServiceProvider;
+// No part declares SelleZo.Sequence.Design.Web.UI.Shell.IServiceProvider and this file names no IServiceProvider: the alias is left as a comment.
+// using IServiceProvider = SelleZo.Sequence.Design.Web.UI.Shell.IServiceProvider;
 
 namespace SelleZo.Sequence.DataStreams.Design.Views
 {
@@ -102,7 +104,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views
         {
             IDataStreamDefinitionService dataStreamDefinitionService = WorkflowRuntime.Engine.GetService<IDataStreamDefinitionService>();
 
-            DataStream[] dataStreams = dataStreamDefinitionService.DataStreams;
+            DataStream[] dataStreams = dataStreamDefinitionService.DataStreams.ToArray();
 
             // determine sorting expression
             string fieldName = "Name";

@@ -5,7 +5,7 @@ using SelleZo.Sequence.Runtime;
 
 namespace SelleZo.Sequence.DataStreams.Design.Web
 {
-	internal sealed class DataStreamRootComponentResolutionService : IRootComponentResolutionService
+	internal sealed class DataStreamRootComponentResolutionService : IRootComponentResolutionService, IComponentResolutionService
 	{
 		/// <summary>
 		/// Guid.Empty means no data stream was given.

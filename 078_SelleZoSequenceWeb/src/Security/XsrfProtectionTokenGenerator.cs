@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Web.Security
         /// <param name="context">The HTTP context.</param>
         /// <param name="nonce">The nonce.</param>
         /// <returns>XSRF token value. The same value for a single request (multiple calls).</returns>
-        public string GetXsrfToken(bool setCookie, HttpContext context, string nonce)
+        public string GetXsrfToken(bool setCookie, HttpContext context, string nonce = null)
         {
             Guard.ArgumentNotNull(nameof(context), context);
 

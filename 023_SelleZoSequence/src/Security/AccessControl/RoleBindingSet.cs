@@ -39,6 +39,22 @@ namespace SelleZo.Sequence.Security.AccessControl
             }
         }
 
+        /// <summary>The binding of the role of the given id (the data streams designer's security roles view, 035).</summary>
+        public RoleBinding this[System.Guid roleId]
+        {
+            get
+            {
+                Role role = null;
+                foreach (Role r in roles)
+                {
+                    if (r.Id == roleId) { role = r; break; }
+                }
+                if (role == null)
+                    throw new KeyNotFoundException(string.Format("There is no role {0}.", roleId));
+                return new RoleBinding(role, store);
+            }
+        }
+
         /// <summary>
         /// Removes every role binding of the resource from its store at once, as when the resource
         /// itself is deleted.

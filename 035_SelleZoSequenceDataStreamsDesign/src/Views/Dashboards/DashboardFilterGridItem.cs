@@ -1,7 +1,7 @@
 namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 {
     using System;
-    using Runtime;
+    using SelleZo.Sequence.DataStreams.Runtime;
     using System.Diagnostics.CodeAnalysis;
 
     /// <summary>

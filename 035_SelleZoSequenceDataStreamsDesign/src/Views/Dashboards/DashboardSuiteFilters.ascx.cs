@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
         {
             if (Page.IsValid && Editor.UpdateFilters())
             {
-                System.Web.UI.ScriptManager.RegisterClientScriptBlock(Page, typeof(Page), "closeDialog", "top.closeDialog(window);", true);
+                System.Web.UI.ScriptManager.RegisterClientScriptBlock(Page, typeof(System.Web.UI.Page), "closeDialog", "top.closeDialog(window);", true);
             }
         }
     }

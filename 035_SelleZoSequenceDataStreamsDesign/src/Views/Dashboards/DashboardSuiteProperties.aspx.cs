@@ -11,6 +11,7 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.DataStreams.Design.Utils;
 using SelleZo.Sequence.DataStreams.Runtime;
 using System.Threading;
+using WizardTemplatedPage = SelleZo.Sequence.Design.Web.UI.WebControls.WizardTemplatedPage;
 
 namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 {
@@ -111,7 +112,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 
         public override SelleZo.Sequence.ComponentModel.WebDesignerWindowType WindowType
         {
-            get { return ComponentModel.WebDesignerWindowType.Dialog; }
+            get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.Dialog; }
         }
     }
 }

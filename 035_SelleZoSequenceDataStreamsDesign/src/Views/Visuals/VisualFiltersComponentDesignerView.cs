@@ -29,6 +29,13 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         protected virtual RadGrid VisualFiltersGrid { get; }
 
         #endregion
+
+        /// <summary>
+        /// Matches the edited assignments to the selected query's fields or parameters; each editor
+        /// (table, service) gives its own rule, as in VisualFiltersEditorBase.
+        /// </summary>
+        protected abstract List<ParameterFilterAssignment> SyncQueryParametersAssignments(List<ParameterFilterAssignment> TargetParametersAssignments);
+
         #region Life Cycle Events
 
         /// <summary>
@@ -292,7 +299,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             if (parameter is ExpressionParameter)
             {
-                return ((ExpressionParameter)parameter).Value.ToString();
+                return ((ExpressionParameter)parameter).Expression.ToString();
             }
 
             if (parameter is ContextRequestParameter)

@@ -75,7 +75,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         /// Lives in the editor's state under "FormatterState" and is created on first read. Any
         /// value stored there that is not a Dictionary&lt;string, object&gt; reads as null.
         /// </summary>
-        protected IDictionary<string, object> FormatterState
+        protected IDictionary<string, dynamic> FormatterState
         {
             get
             {

@@ -7,7 +7,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
     using Newtonsoft.Json.Linq;
     using SelleZo.Rad.Web.UI;
     using SelleZo.Sequence.DataStreams.Visuals;
-    using static SelleZo.Sequence.DataStreams.Design.VisualEditorExtensions;
+    using static SelleZo.Sequence.DataStreams.Design.Views.Visuals.VisualEditorExtensions;
 
     /// <summary>
     /// Editor for gauge format settings; edits are kept in FormatterState across postbacks and

@@ -266,7 +266,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             // The colour is kept as its basic colour name, not as a Color, so it can go straight
             // into the chart JSON as paletteColors.
-            this.FormatterState.Set("ColorPalette", ((RadColorPicker)sender).SelectedColor.GetBasicColorName());
+            this.FormatterState.Set("ColorPalette", VisualEditorExtensions.GetBasicColorName(((RadColorPicker)sender).SelectedColor));
         }
 
         protected override string Format

@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             base.OnPreRender(e);
             this.Page.ClientScript.RegisterClientScriptInclude("designerhelperjs",
-                Web.Utility.UrlUtility.GetFingerprint(this.Page.ResolveUrl("~/Web/UI/Analytics/Resources/JavaScript/designer.helper.min.js")));
+                SelleZo.Sequence.Web.Utility.UrlUtility.GetFingerprint(this.Page.ResolveUrl("~/Web/UI/Analytics/Resources/JavaScript/designer.helper.min.js")));
         }
 
         protected override void OnVisualFiltersGridItemDataBound(object sender, GridItemEventArgs e)
@@ -186,7 +186,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             }
         }
 
-        public override void SaveTo(Design.Visual visual)
+        public override void SaveTo(DataStreams.Visual visual)
         {
             // When the list is null the method returns before the data view is touched, so its
             // earlier WhereParameters and Where are kept unchanged.

@@ -275,6 +275,13 @@ namespace SelleZo.Rad.Web.UI
             remove { Events.RemoveHandler(EventInsertCommand, value); }
         }
 
+        /// <summary>The selected rows of the master table, in order.</summary>
+        [Browsable(false)]
+        public System.Collections.ObjectModel.ReadOnlyCollection<GridItem> SelectedItems
+        {
+            get { return new System.Collections.ObjectModel.ReadOnlyCollection<GridItem>(MasterTableView.GetSelectedItems()); }
+        }
+
         /// <summary>The first data key value of the first selected row of the master table; null when none is selected.</summary>
         [Browsable(false)]
         public object SelectedValue

@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             }
 
             // SingleOrDefault throws InvalidOperationException if two bindings share this tile id.
-            TileBinding tileBinding = dashboardDescriptor.DashboardBinding.SingleOrDefault(t => t.TileId == tileId);
+            TileBinding tileBinding = ((System.Collections.Generic.IEnumerable<TileBinding>)dashboardDescriptor.DashboardBinding).SingleOrDefault(t => t.TileId == tileId);
             if (tileBinding == null)
             {
                 return Task.FromResult<IResponse>(request.CreateErrorResponse(ResponseStatusCode.NotFound, "Tile cannot be found"));

@@ -69,6 +69,32 @@ namespace SelleZo.Rad.Web.UI
                 selected = value;
             }
         }
+
+        /// <summary>The image shown before the item's text.</summary>
+        public string ImageUrl { get; set; }
+
+        /// <summary>The CSS class of the item's element.</summary>
+        public string CssClass
+        {
+            get { return attributes["class"]; }
+            set { attributes["class"] = value; }
+        }
+
+        /// <summary>The item's position in its combo box's items; -1 when it is in none.</summary>
+        [System.ComponentModel.Browsable(false)]
+        public int Index
+        {
+            get { return ComboBoxOwner == null ? -1 : ComboBoxOwner.Items.IndexOf(this); }
+        }
+
+        /// <summary>Takes the item out of its combo box's items.</summary>
+        public void Remove()
+        {
+            if (ComboBoxOwner != null)
+            {
+                ComboBoxOwner.Items.Remove(this);
+            }
+        }
     }
 
     /// <summary>The items of a combo box, in display order.</summary>
@@ -118,6 +144,28 @@ namespace SelleZo.Rad.Web.UI
                 }
             }
             return null;
+        }
+
+        /// <summary>The first item with the text, compared with or without case, or null.</summary>
+        public RadComboBoxItem FindItemByText(string text, bool ignoreCase)
+        {
+            foreach (RadComboBoxItem item in this)
+            {
+                if (string.Equals(item.Text, text, ignoreCase ? System.StringComparison.OrdinalIgnoreCase : System.StringComparison.Ordinal))
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Adds the items in order.</summary>
+        public void AddRange(System.Collections.Generic.IEnumerable<RadComboBoxItem> items)
+        {
+            foreach (RadComboBoxItem item in items)
+            {
+                Add(item);
+            }
         }
 
         protected override void InsertItem(int index, RadComboBoxItem item)
