@@ -36,8 +36,8 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
             switch (Editor.AdvancedOption.FieldTypeKind)
             {
-                case SelleZo.Sequence.Data.Files.FieldTypeKind.DateTime:
-                case SelleZo.Sequence.Data.Files.FieldTypeKind.Date:
+                case SelleZo.Sequence.Files.Data.FieldTypeKind.DateTime:
+                case SelleZo.Sequence.Files.Data.FieldTypeKind.Date:
                     {
                         var date = new DateTime(2017, 9, 24, 14, 47, 13, 500);
                         var converter = new DateTimeToStringConverter();
@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                         }
                     }
                     break;
-                case SelleZo.Sequence.Data.Files.FieldTypeKind.Time:
+                case SelleZo.Sequence.Files.Data.FieldTypeKind.Time:
                     {
                         var time = new TimeSpan(14, 50, 13, 500);
                         var converter = new TimeSpanToStringConverter();
