@@ -70,8 +70,9 @@ namespace SelleZo.Sequence
             public LinkInternalCollection(Workflow owner)
             {
                 // Only definition-context workflows keep an id map; other workflows fall back to a
-                // linear scan on lookup.
-                if (owner.Context is WorkflowDefinitionContext)
+                // linear scan on lookup. A collection being deserialized (cloned with a diagram
+                // element into an edit context) has no owner yet and keeps no map either.
+                if (owner?.Context is WorkflowDefinitionContext)
                 {
                     this.idToLinkMap = new Dictionary<Guid, Link>();
                 }

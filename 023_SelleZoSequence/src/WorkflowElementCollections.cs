@@ -53,7 +53,9 @@ namespace SelleZo.Sequence
 
             public WorkflowDiagramInternalCollection(Workflow owner)
             {
-                if (owner.Context is WorkflowDefinitionContext)
+                // A collection being deserialized (a diagram element cloned into an edit context)
+                // has no owner yet; it then keeps no map and looks its diagrams up by scanning.
+                if (owner?.Context is WorkflowDefinitionContext)
                 {
                     idToDiagramMap = new Dictionary<Guid, WorkflowDiagram>();
                 }
@@ -284,7 +286,9 @@ namespace SelleZo.Sequence
 
             public WorkflowDiagramElementInternalCollection(WorkflowDiagram owner)
             {
-                if (owner.Context is WorkflowDefinitionContext)
+                // A collection being deserialized (a diagram element cloned into an edit context)
+                // has no owner yet; it then keeps no map and looks its elements up by scanning.
+                if (owner?.Context is WorkflowDefinitionContext)
                 {
                     idToElementMap = new Dictionary<Guid, WorkflowDiagramElement>();
                 }

@@ -69,8 +69,9 @@ namespace SelleZo.Sequence.Forms
 			public FormInternalCollection(Workflow owner)
 			{
 				// The id map exists only in a definition context; in any other context, lookups
-				// fall back to a linear scan.
-				if (owner.Context is WorkflowDefinitionContext)
+				// fall back to a linear scan. A collection being deserialized (cloned with a
+				// diagram element into an edit context) has no owner yet and keeps no map either.
+				if (owner?.Context is WorkflowDefinitionContext)
 				{
 					this.idToFormMap = new Dictionary<Guid, Form>();
 				}
