@@ -537,7 +537,7 @@ namespace SelleZo.Sequence.Studio.Tables
 				s.Seek(0, SeekOrigin.Begin);
 				string fileName = uploadedFile.FileName;
 				string contentType = uploadedFile.ContentType;
-				int contentLength = (int)uploadedFile.ContentLength;
+				int contentLength = uploadedFile.ContentLength;
 				ObsImage image = new ObsImage(fileName, contentType, contentLength, logo);
 				pictureService.SetUserPicture(userId, image);
 				EmployeeImage.ImageUrl = string.Format("DisplayUserPicture.axd?userId={0}&width=168&height=168&updatedAt={1}", userId, DateTime.UtcNow.Ticks);

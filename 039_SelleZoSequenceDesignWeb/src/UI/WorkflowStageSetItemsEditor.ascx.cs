@@ -33,6 +33,15 @@ namespace SelleZo.Sequence.Design.Web.UI
 			set { nameHeaderColumn = value; }
 		}
 
+		/// <summary>
+		/// The header of the stages' description column, where the grid has one (the studio's stage pages set it).
+		/// </summary>
+		public string DescriptionHeaderColumn
+		{
+			get { return descriptionHeaderColumn; }
+			set { descriptionHeaderColumn = value; }
+		}
+
 		public string PercentageHeaderColumn
 		{
 			get { return percentageHeaderColumn; }
@@ -153,6 +162,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 		private string setNameLabelText = "Name";
 		private string nameHeaderColumn = "Name";
 		private string percentageHeaderColumn = "Percentage";
+		private string descriptionHeaderColumn;
 		private string addOptionButtonText = "Add Stage";
 
 		/// <summary>
@@ -164,6 +174,11 @@ namespace SelleZo.Sequence.Design.Web.UI
 			ItemsGrid.MasterTableView.Dir = Ltr ? GridTableTextDirection.LTR : GridTableTextDirection.RTL;
 			ItemsGrid.MasterTableView.Columns[0].HeaderText = nameHeaderColumn;
 			ItemsGrid.MasterTableView.Columns[1].HeaderText = percentageHeaderColumn;
+			var descriptionColumn = ItemsGrid.MasterTableView.Columns.FindByUniqueNameSafe("Description");
+			if (descriptionColumn != null && descriptionHeaderColumn != null)
+			{
+				descriptionColumn.HeaderText = descriptionHeaderColumn;
+			}
 			AddOptionButton.Text = addOptionButtonText;
 
 			SetNameLabel.Text = setNameLabelText;
