@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Files.Data
     {
         public static object ConvertValue(string value, FieldTypeKind fieldType, CultureInfo culture)
         {
-            if (fieldType == FieldTypeKind.Auto)
+            if (fieldType == FieldTypeKind.Auto || fieldType == FieldTypeKind.String || fieldType == FieldTypeKind.Unknown)
             {
                 return value;
             }
@@ -48,6 +48,12 @@ namespace SelleZo.Sequence.Files.Data
                     return DateTime.Parse(value, culture, DateTimeStyles.NoCurrentDateDefault).TimeOfDay;
                 case FieldTypeKind.Guid:
                     return Guid.Parse(value);
+                case FieldTypeKind.Currency:
+                    return decimal.Parse(value, NumberStyles.Currency, culture);
+                case FieldTypeKind.Number:
+                    return decimal.Parse(value, NumberStyles.Number, culture);
+                case FieldTypeKind.File:
+                    return System.Convert.FromBase64String(value);
                 default:
                     throw new ArgumentOutOfRangeException(nameof(fieldType), fieldType, null);
             }
@@ -76,6 +82,8 @@ namespace SelleZo.Sequence.Files.Data
                     return Format(value, "d", culture);
                 case FieldTypeKind.Time:
                     return value is TimeSpan ? ((TimeSpan)value).ToString("g", culture) : Format(value, "T", culture);
+                case FieldTypeKind.File:
+                    return value is byte[] ? System.Convert.ToBase64String((byte[])value) : System.Convert.ToString(value, culture);
                 default:
                     return System.Convert.ToString(value, culture);
             }

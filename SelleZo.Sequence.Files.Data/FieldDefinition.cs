@@ -50,5 +50,14 @@ namespace SelleZo.Sequence.Files.Data
             get { return Get<bool>(nameof(IsNullable)); }
             set { Set(nameof(IsNullable), value); }
         }
+
+        /// <summary>
+        /// The expression text of the value a file writer writes in this field.
+        /// </summary>
+        public string Value
+        {
+            get { return Get<string>(nameof(Value)); }
+            set { Set(nameof(Value), value); }
+        }
     }
 }

@@ -36,11 +36,11 @@ namespace SelleZo.Sequence.Files.Data
         }
 
         /// <summary>
-        /// The folder, relative to the connection's root, the file name is taken in.
+        /// The folder (an expression), relative to the connection's root, the file name is taken in.
         /// </summary>
-        public string RelativePath
+        public SqExpression RelativePath
         {
-            get { return Get<string>(nameof(RelativePath), string.Empty); }
+            get { return Get<SqExpression>(nameof(RelativePath)); }
             set { Set(nameof(RelativePath), value); }
         }
 
@@ -60,7 +60,8 @@ namespace SelleZo.Sequence.Files.Data
                 throw new InvalidOperationException("The file data source '" + Name + "' has no file name.");
             }
             var fileName = Convert.ToString(FileName.Invoke(args));
-            return string.IsNullOrEmpty(RelativePath) ? fileName : Path.Combine(RelativePath, fileName);
+            var relativePath = RelativePath == null || RelativePath.IsEmpty ? null : Convert.ToString(RelativePath.Invoke(args));
+            return string.IsNullOrEmpty(relativePath) ? fileName : Path.Combine(relativePath, fileName);
         }
 
         private sealed class FileDataSourceExecutor : IDataSourceExecutor

@@ -12,6 +12,8 @@ namespace SelleZo.Sequence.Files.Data.Csv
 		Space = ' ',
 		Tab = '\x9',
 		Comma = ',',
-		Semicolon = ';'
+		Semicolon = ';',
+		// The file data designer's (043) name.
+		OtherCharacters = Other
 	}
 }

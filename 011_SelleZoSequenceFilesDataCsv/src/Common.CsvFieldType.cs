@@ -6,6 +6,8 @@ namespace SelleZo.Sequence.Files.Data.Csv
 	public enum CsvFieldType
 	{
 		Delimited,
-		FixedWidth
+		FixedWidth,
+		// The file data designer's (043) name.
+		Fixed = FixedWidth
 	}
 }

@@ -75,7 +75,7 @@ namespace SelleZo.Sequence.Files.Data.OpenXml
     /// A field of a spreadsheet file: the column it is read from and its value converters.
     /// </summary>
     [Serializable]
-    public class OpenXmlFieldDefinition : FieldDefinition, IFromFieldValueConvertible<object>, IToFieldValueConvertible<object>
+    public class OpenXmlFieldDefinition : FieldDefinition, IFromFieldValueConvertible<string>, IToFieldValueConvertible<string>
     {
         public OpenXmlFieldDefinition()
         {
@@ -91,15 +91,15 @@ namespace SelleZo.Sequence.Files.Data.OpenXml
             set { Set(nameof(SourceIndex), value); }
         }
 
-        public IFromFieldValueConverter<object> FromConverter
+        public IFromFieldValueConverter<string> FromConverter
         {
-            get { return Get<IFromFieldValueConverter<object>>(nameof(FromConverter)); }
+            get { return Get<IFromFieldValueConverter<string>>(nameof(FromConverter)); }
             set { Set(nameof(FromConverter), value); }
         }
 
-        public IToFieldValueConverter<object> ToConverter
+        public IToFieldValueConverter<string> ToConverter
         {
-            get { return Get<IToFieldValueConverter<object>>(nameof(ToConverter)); }
+            get { return Get<IToFieldValueConverter<string>>(nameof(ToConverter)); }
             set { Set(nameof(ToConverter), value); }
         }
     }

@@ -60,6 +60,18 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             }
         }
 
+        /// <summary>
+        /// The file definition of the data source being edited, when it is of this editor's kind.
+        /// </summary>
+        protected TFileDefinition FileDefinition
+        {
+            get
+            {
+                var dataSource = Editor != null ? Editor.DataSourceDefinition : null;
+                return dataSource != null ? dataSource.FileDefinition as TFileDefinition : null;
+            }
+        }
+
         protected abstract void SetDefaultSourceOrder(TFieldDefinition fieldDefinition);
         protected abstract List<TFieldDefinition> GetFields();
         protected abstract void InitializeSpecificGrid();

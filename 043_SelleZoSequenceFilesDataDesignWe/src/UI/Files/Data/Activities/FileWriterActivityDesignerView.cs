@@ -3,6 +3,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities
     using System;
     using System.Collections.Generic;
     using SelleZo.Sequence.Design.Web.UI;
+    using SelleZo.Sequence.Design.Web.UI.WebControls;
     using SelleZo.Sequence.Files.Data.Activities;
 
     /// <summary>
@@ -47,6 +48,38 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities
     /// </summary>
     public class FileWriterActivityDesignerView : ActivityDesignerView
     {
+        /// <summary>
+        /// The activity being edited.
+        /// </summary>
+        public FileWriterActivity Activity
+        {
+            get { return Host != null ? Host.WorkflowElement as FileWriterActivity : null; }
+        }
+
+        /// <summary>
+        /// The wizard the page is shown in.
+        /// </summary>
+        protected WizardForm WizardForm
+        {
+            get
+            {
+                for (var control = Parent; control != null; control = control.Parent)
+                {
+                    var wizardView = control as ActivityWizardView;
+                    if (wizardView != null)
+                    {
+                        return wizardView.Wizard;
+                    }
+                    var wizard = control as WizardForm;
+                    if (wizard != null)
+                    {
+                        return wizard;
+                    }
+                }
+                return null;
+            }
+        }
+
         public FileWriterActivityEditor FileWriterActivityEditor
         {
             get

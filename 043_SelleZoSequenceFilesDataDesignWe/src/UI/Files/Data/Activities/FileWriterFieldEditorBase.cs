@@ -29,6 +29,14 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities
 		where TFileDefinition : FileDefinition
 		where TFieldDefinition : FieldDefinition, new()
 	{
+		/// <summary>
+		/// The file definition of the activity being edited, when it is of this editor's kind.
+		/// </summary>
+		protected TFileDefinition FileDefinition
+		{
+			get { return FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition as TFileDefinition; }
+		}
+
 		private static readonly string FieldItemPrefix = "Field";
 
 		internal const string SelectItemOnFocus = "function (sender, args) {{ return selectItem(\"{0}\"); }}";

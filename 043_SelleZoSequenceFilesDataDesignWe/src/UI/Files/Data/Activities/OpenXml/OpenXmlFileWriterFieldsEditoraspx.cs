@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.OpenXm
 			// no rows.
 			UpButton.Enabled = DownButton.Enabled = DeleteButton.Enabled = FieldsGrid.Items.Count > 0;
 
-			WorkflowExpressionWizardOptions options = new WorkflowExpressionWizardOptions(this, Activity.Parent, Activity);
+			WorkflowExpressionWizardOptions options = new WorkflowExpressionWizardOptions(this, (Workflow)Activity.Parent, Activity);
 			options.PageTitle = "Source Query";
 			options.ClientValueControl = SourceQueryTextBox.ClientID;
 			options.ExpressionFormat = SqExpressionFormat.Flint;
