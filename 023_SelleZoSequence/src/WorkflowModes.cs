@@ -49,14 +49,7 @@ namespace SelleZo.Sequence
 		Disabled = 0,
 		Manual = 1,
 		Automatic = 2,
-		All = Manual | Automatic,
-		// The designer (028) names a new link's default mode Continue, LateralSlide or Last (links
-		// start as All, see Link), and draws a Serial link dashed, as the runtime portal draws a
-		// link whose redirect is Disabled.
-		Continue = All,
-		LateralSlide = All,
-		Last = All,
-		Serial = Disabled
+		All = Manual | Automatic
 	}
 
 	[Serializable]
