@@ -13,8 +13,6 @@ namespace SelleZo.Sequence
         Swimlane,
         Label,
         Container,
-        Link,
-        // The designer (028) names a container shape so (its script's vertex type DiagramContainer is 4).
-        DiagramContainer = Container
+        Link
     }
 }

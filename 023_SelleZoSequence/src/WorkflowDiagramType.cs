@@ -15,8 +15,6 @@ namespace SelleZo.Sequence
     public enum WorkflowDiagramType : byte
     {
         Primary,
-        Container,
-        // The designer (028) names the workflow's own (primary) diagram so.
-        Standard = Primary
+        Container
     }
 }

@@ -674,7 +674,7 @@ namespace SelleZo.Sequence.AppStudio
             WorkflowDiagram activityDiag = workflow.DiagramManager.LookupDiagramByActivity(activityId);
 
             WorkflowDiagramProxy result = null;
-            if (activityDiag.Type == WorkflowDiagramType.Standard)
+            if (activityDiag.Type == WorkflowDiagramType.Primary)
             {
                 result = new WorkflowDiagramProxy(workflow);
                 result.Path = new WorkflowDiagramProxy[] { new WorkflowDiagramProxy(workflow) };

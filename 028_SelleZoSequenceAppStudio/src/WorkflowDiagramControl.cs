@@ -902,7 +902,7 @@ namespace SelleZo.Sequence.AppStudio
             // If there is an active cut context, append the cut mark to the style (if needed)
             if (context != null
                 && context.IsCut
-                && context.Elements.Any(element => element.Type == WorkflowDiagramElementType.DiagramContainer && !element.IsLink && element.Id == diagramElement.Id))
+                && context.Elements.Any(element => element.Type == WorkflowDiagramElementType.Container && !element.IsLink && element.Id == diagramElement.Id))
             {
                 style += ";cut;";
             }

@@ -158,7 +158,7 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
 		{
 			get
 			{
-				return this.Get("LinkStyle", LinkStyle.Switch);
+				return this.Get("LinkStyle", LinkStyle.EntityRelation);
 			}
 			set
 			{

@@ -125,11 +125,6 @@ namespace SelleZo.Sequence.Diagrams.Web {
         OrthConnector,
         
         Loop,
-
-        /// <summary>
-        /// The designer's options (028) name their default link style so: the first, EntityRelation.
-        /// </summary>
-        Switch = EntityRelation,
     }
     
     /// <summary>
