@@ -92,7 +92,18 @@ namespace SelleZo.Sequence.Files.Data
                 using (var stream = File.OpenRead(path))
                 using (var reader = definition.FileDefinition.GetDataReader(stream))
                 {
-                    table.Load(reader);
+                    // A file reader knows a field's type only from a record, so the columns take any
+                    // value and each record's values are added as they are read.
+                    for (var i = 0; i < reader.FieldCount; i++)
+                    {
+                        table.Columns.Add(reader.GetName(i), typeof(object));
+                    }
+                    var values = new object[reader.FieldCount];
+                    while (reader.Read())
+                    {
+                        reader.GetValues(values);
+                        table.Rows.Add(values);
+                    }
                 }
                 return table;
             }
