@@ -20,15 +20,11 @@ namespace SelleZo.Sequence.Files.Data
         Time,
         Guid,
         // The file data designer's (043) kinds: text kept as it is, money, a plain number, a file's
-        // content (Base64 text), a kind not known; and its names of the kinds above.
+        // content (Base64 text), a kind not known.
         String,
         Currency,
         Number,
         File,
-        Unknown,
-        Boolean = Bool,
-        Float = Double,
-        Id = Guid,
-        DateAndTime = DateTime
+        Unknown
     }
 }

@@ -12,8 +12,6 @@ namespace SelleZo.Sequence.Files.Data.Csv
 		Space = ' ',
 		Tab = '\x9',
 		Comma = ',',
-		Semicolon = ';',
-		// The file data designer's (043) name.
-		OtherCharacters = Other
+		Semicolon = ';'
 	}
 }

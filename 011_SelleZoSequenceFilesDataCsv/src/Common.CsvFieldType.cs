@@ -6,8 +6,6 @@ namespace SelleZo.Sequence.Files.Data.Csv
 	public enum CsvFieldType
 	{
 		Delimited,
-		FixedWidth,
-		// The file data designer's (043) name.
-		Fixed = FixedWidth
+		FixedWidth
 	}
 }

@@ -10,12 +10,12 @@ namespace SelleZo.Sequence.Files.Data.Design.Web {
         /// fields editor; every other view type returns null.
         /// </summary>
         public override object GetView(WebDesignerWindowType viewType) {
-            if (viewType == WebDesignerWindowType.DetailsView) {
+            if (viewType == WebDesignerWindowType.DesignerWindow) {
                 var cls = Host.GetService<IControlLoaderService>();
                 return cls.LoadControl("~/Web/UI/Files/Data/Csv/CsvFileDataSourcePropertiesEditor.ascx");
             }
 
-            if (viewType == WebDesignerWindowType.WizardView) {
+            if (viewType == WebDesignerWindowType.WizardWindow) {
                 var cls = Host.GetService<IControlLoaderService>();
                 return cls.LoadControl("~/Web/UI/Files/Data/Csv/CsvFileDataSourceFieldsEditor.ascx");
             }

@@ -26,7 +26,7 @@ namespace SelleZo.Tests
 				definition.FieldDelimiters.Add(new CsvFieldDelimiter(CsvFieldDelimiterType.Semicolon));
 				definition.Fields.Add(new CsvFieldDefinition("Name", 0) { FieldType = FieldTypeKind.String });
 				// What the true/false and date advanced option pages set on a field.
-				definition.Fields.Add(new CsvFieldDefinition("Paid", 1) { FieldType = FieldTypeKind.Boolean, FromConverter = new StringToBooleanConverter { TrueValue = "Y", FalseValue = "N" } });
+				definition.Fields.Add(new CsvFieldDefinition("Paid", 1) { FieldType = FieldTypeKind.Bool, FromConverter = new StringToBooleanConverter { TrueValue = "Y", FalseValue = "N" } });
 				definition.Fields.Add(new CsvFieldDefinition("Shipped", 2) { FieldType = FieldTypeKind.Date, FromConverter = new StringToDateTimeConverter { CustomFormat = "yyyy/MM/dd" } });
 
 				var dataSource = new FileDataSourceDefinition

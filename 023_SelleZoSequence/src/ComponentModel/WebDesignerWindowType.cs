@@ -22,11 +22,6 @@ namespace SelleZo.Sequence.ComponentModel
 		OwnerDefinition = DesignerWindow,
 		OwnerWizard = WizardWindow,
 		Dialog = WizardWindow,
-		Editor = View,
-		// The file data designer's (043): a file definition's details and data source properties (designer window), its wizard and data source fields (wizard window).
-		DetailsView = DesignerWindow,
-		DataSourceProperties = DesignerWindow,
-		WizardView = WizardWindow,
-		DataSourceFields = WizardWindow
+		Editor = View
 	}
 }

@@ -44,10 +44,6 @@ namespace SelleZo.Sequence.Expressions
         Expression = Object,
         Both = Object,
         // The data streams designer's (035) filter expressions: InfoPath-style expressions over the context node's parameters.
-        InfoPathWithContextNodeParameters = Object,
-        // The file data designer's (043) source query and field value expressions: code that returns the object itself.
-        Default = Object,
-        Flint = Object,
-        BiDirectional = Object
+        InfoPathWithContextNodeParameters = Object
     }
 }

@@ -38,11 +38,6 @@ namespace SelleZo.Sequence.Runtime
         /// asks for the sources to be made again, which the submit does not do here.
         /// </summary>
         SendUpdates = All,
-        /// <summary>
-        /// The file data designer's (043): the process state is the definition, the data sources its data tables.
-        /// </summary>
-        UpdateProcessState = DefinitionOnly,
-        UpdateDataSources = DataTablesOnly,
         GenerateSources = 0x20,
         /// <summary>
         /// The designer's diagram update manager submits with MapDiagrams | Merge: the definition, with

@@ -15,7 +15,5 @@ public enum EntityDataSourceTypeKind
 	// The data model designer's (042): a form's list, a data source reached through a connection string.
 	List,
 	ConnectionString,
-	DbEntities = Database,
-	// The file data designer's (043): a file data source, read only.
-	ReadOnly = File
+	DbEntities = Database
 }

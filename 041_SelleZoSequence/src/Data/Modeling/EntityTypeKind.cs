@@ -126,10 +126,5 @@ public enum EntityTypeKind
 	/// The data streams designer's (035) kind of an aggregation column (a sum, a count): a number.
 	/// </summary>
 	[Browsable(false)]
-	Number = Decimal,
-	// The file data designer's (043): a file field's binary content and a floating-point number.
-	[Browsable(false)]
-	Image = Binary,
-	[Browsable(false)]
-	Float = Double
+	Number = Decimal
 }

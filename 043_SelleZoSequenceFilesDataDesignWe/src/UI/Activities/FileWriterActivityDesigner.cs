@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Activities {
 
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout) {
             // Submitting this step updates both process state and data sources.
-            options = WorkflowEditContextSubmitOptions.UpdateProcessState | WorkflowEditContextSubmitOptions.UpdateDataSources;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.DataTablesOnly;
             timeout = 0;
         }
     }

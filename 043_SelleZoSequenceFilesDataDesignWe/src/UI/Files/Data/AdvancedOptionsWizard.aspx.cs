@@ -120,11 +120,11 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             // "~/Web/UI/Files/Data/DateAndTimeAdvancedOptions.ascx".
             switch (Editor.AdvancedOption.FieldTypeKind)
             {
-                case FieldTypeKind.Boolean:
+                case FieldTypeKind.Bool:
                     optionType = "Boolean";
                     break;
                 case FieldTypeKind.Date:
-                case FieldTypeKind.DateAndTime:
+                case FieldTypeKind.DateTime:
                 case FieldTypeKind.Time:
                     optionType = "DateAndTime";
                     break;

@@ -82,11 +82,11 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                         sbc.IgnoreCase = CaseSensitiveCheckBox.Checked;
                         sbc.TrueValue = BooleanTrueOptionTextBox.Text;
                         sbc.FalseValue = BooleanFalseOptionTextBox.Text;
-                        option = new AdvancedOption(ConverterType.From, FieldTypeKind.Boolean, sbc, null);
+                        option = new AdvancedOption(ConverterType.From, FieldTypeKind.Bool, sbc, null);
                     }
                     else
                     {
-                        option = new AdvancedOption(ConverterType.From, FieldTypeKind.Boolean, null, null);
+                        option = new AdvancedOption(ConverterType.From, FieldTypeKind.Bool, null, null);
                     }
                     break;
                 case ConverterType.To:
@@ -95,11 +95,11 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                         BooleanToStringConverter bsc = new BooleanToStringConverter();
                         bsc.TrueValue = BooleanTrueOptionTextBox.Text;
                         bsc.FalseValue = BooleanFalseOptionTextBox.Text;
-                        option = new AdvancedOption(ConverterType.To, FieldTypeKind.Boolean, null, bsc);
+                        option = new AdvancedOption(ConverterType.To, FieldTypeKind.Bool, null, bsc);
                     }
                     else
                     {
-                        option = new AdvancedOption(ConverterType.To, FieldTypeKind.Boolean, null, null);
+                        option = new AdvancedOption(ConverterType.To, FieldTypeKind.Bool, null, null);
                     }
                     break;
             }

@@ -126,8 +126,8 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             FieldsGrid.MasterTableView.GetColumn("FieldWidthColumn").HeaderText = DesignRs.FieldWidth;
             // The width column only applies to fixed-width files. The name column is made
             // narrower, 180 instead of 210 pixels, to leave room for it.
-            FieldsGrid.MasterTableView.GetColumn("FieldWidthColumn").Visible = this.FileDefinition.FieldType == CsvFieldType.Fixed;
-            FieldsGrid.MasterTableView.GetColumn("NameColumn").HeaderStyle.Width = this.FileDefinition.FieldType == CsvFieldType.Fixed ? Unit.Pixel(180) : Unit.Pixel(210);
+            FieldsGrid.MasterTableView.GetColumn("FieldWidthColumn").Visible = this.FileDefinition.FieldType == CsvFieldType.FixedWidth;
+            FieldsGrid.MasterTableView.GetColumn("NameColumn").HeaderStyle.Width = this.FileDefinition.FieldType == CsvFieldType.FixedWidth ? Unit.Pixel(180) : Unit.Pixel(210);
         }
 
         protected void OnFieldsGridItemDataBound(object sender, GridItemEventArgs e)
@@ -156,7 +156,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             advancedOptionButton.Enabled = advancedOptionTextBox.Enabled = isAdvancedOptionSupported;
             // In fixed-width layout the width column takes space, so the options box shrinks from
             // 160 to 100 pixels.
-            advancedOptionTextBox.Width = this.FileDefinition.FieldType == CsvFieldType.Fixed ? Unit.Pixel(100) : Unit.Pixel(160);
+            advancedOptionTextBox.Width = this.FileDefinition.FieldType == CsvFieldType.FixedWidth ? Unit.Pixel(100) : Unit.Pixel(160);
             
             fieldWidthTextBox.ClientEvents.OnFocus = string.Format(SelectItemOnFocus, dataItem.ItemIndex);
 
@@ -190,7 +190,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
             var fieldWidthTextBox = dataItem.FindControl<RadNumericTextBox>("FieldWidthTextBox");
 
-            if (this.FileDefinition.FieldType == CsvFieldType.Fixed)
+            if (this.FileDefinition.FieldType == CsvFieldType.FixedWidth)
             {
                 // A blank width becomes null rather than zero. Delimited layouts always clear the
                 // width, so a stale value is never kept after switching layout.

@@ -119,7 +119,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                     this.FileDelimitersEditor.Delimiters = this.CsvFileDefinition.FieldDelimiters.ToList();
                 }
 
-                if (this.CsvFileDefinition.FieldType==CsvFieldType.Fixed)
+                if (this.CsvFileDefinition.FieldType==CsvFieldType.FixedWidth)
                 {
                     // Fixed-width fields are always trimmed, so the box is forced on and locked.
                     this.TrimWhiteSpacesCheckBox.Checked = true;
@@ -168,7 +168,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 var fieldType = (CsvFieldType)Enum.Parse(typeof(CsvFieldType), this.FieldTypeRadioButtonList.SelectedValue);
                 this.CsvFileDefinition.FieldType = fieldType;
 
-                if (fieldType == CsvFieldType.Fixed)
+                if (fieldType == CsvFieldType.FixedWidth)
                 {
                     // Fixed-width files keep no delimiters.
                     this.CsvFileDefinition.FieldDelimiters.Clear();

@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
         {
             switch (fieldType)
             {
-                case FieldTypeKind.Boolean:
+                case FieldTypeKind.Bool:
                     return EntityTypeKind.Boolean;
                 case FieldTypeKind.Currency:
                     return EntityTypeKind.Decimal;
@@ -29,10 +29,10 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 case FieldTypeKind.DateTime:
                     return EntityTypeKind.DateTime;
                 case FieldTypeKind.File:
-                    return EntityTypeKind.Image;
-                case FieldTypeKind.Float:
-                    return EntityTypeKind.Float;
-                case FieldTypeKind.Id:
+                    return EntityTypeKind.Binary;
+                case FieldTypeKind.Double:
+                    return EntityTypeKind.Double;
+                case FieldTypeKind.Guid:
                     return EntityTypeKind.Guid;
                 case FieldTypeKind.Int16:
                     return EntityTypeKind.Int16;

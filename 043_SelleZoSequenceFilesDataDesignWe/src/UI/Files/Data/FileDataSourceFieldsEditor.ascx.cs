@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
                     if (designer != null)
                     {
-                        if (designer.GetView(WebDesignerWindowType.DataSourceFields) is Control control)
+                        if (designer.GetView(WebDesignerWindowType.WizardWindow) is Control control)
                         {
                             // A fixed ID keeps the control's client IDs stable across postbacks so
                             // its view state and events rebind to the same child.

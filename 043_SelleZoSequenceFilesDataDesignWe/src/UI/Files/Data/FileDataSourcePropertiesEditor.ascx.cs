@@ -75,7 +75,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
                     if (designer != null)
                     {
-                        if (designer.GetView(WebDesignerWindowType.DataSourceProperties) is Control control)
+                        if (designer.GetView(WebDesignerWindowType.DesignerWindow) is Control control)
                         {
                             // A fixed ID keeps client IDs and view state stable across postbacks.
                             control.ID = "FileDataSourceEditorControl";

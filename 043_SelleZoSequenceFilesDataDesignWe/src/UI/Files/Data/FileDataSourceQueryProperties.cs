@@ -296,7 +296,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 				#region data model builder
 
 				var dsBuilder = container.Container.DefineDataSource(newDataSourceName);
-				dsBuilder.TypeKind = EntityDataSourceTypeKind.ReadOnly;
+				dsBuilder.TypeKind = EntityDataSourceTypeKind.File;
 
 				dataSourceEntity = container.Container.DefineEntity(newDataSourceName);
 				dataSourceEntity.DataSource = newDataSourceName;

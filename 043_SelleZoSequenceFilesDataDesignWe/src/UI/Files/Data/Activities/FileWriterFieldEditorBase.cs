@@ -292,7 +292,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities
 				{
 					CancelPostBack = true,
 					PageTitle = "Edit Value",
-					ExpressionFormat = SqExpressionFormat.BiDirectional,
+					ExpressionFormat = SqExpressionFormat.Object,
 					ClientValueControl = valueTextBox.ClientID,
 					DataSourcePath = new[] { dataSourcePath },
 					ClientCallback = string.Concat("function(val) { if (val != undefined) { ", valueTextBox.ClientID, ".value = val; ", valueTextBox.ClientID, ".title = val; } return false; }"),

@@ -76,7 +76,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 			if (!string.IsNullOrWhiteSpace(this.DelimitersRadioButtonList.SelectedValue))
 			{
 				// Choosing "other" also needs non-empty text; whitespace alone is accepted here.
-				if (this.DelimitersRadioButtonList.SelectedValue == CsvFieldDelimiterType.OtherCharacters.ToString())
+				if (this.DelimitersRadioButtonList.SelectedValue == CsvFieldDelimiterType.Other.ToString())
 				{
 					if (!String.IsNullOrEmpty(this.OtherDelimiterTextBox.Text))
 					{
@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 			for (int i = 0; i < value.Count && i < 5; i++)
 			{
 				this.DelimitersRadioButtonList.SelectedValue = value[i].Type.ToString();
-				if (value[i].Type == CsvFieldDelimiterType.OtherCharacters)
+				if (value[i].Type == CsvFieldDelimiterType.Other)
 				{
 					this.OtherDelimiterTextBox.Text = value[i].Value;
 				}
@@ -118,7 +118,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 		List<CsvFieldDelimiter> GetSelectedDemilimetrs()
 		{
 			string selectedValue = this.DelimitersRadioButtonList.SelectedValue;
-			if (selectedValue == CsvFieldDelimiterType.OtherCharacters.ToString())
+			if (selectedValue == CsvFieldDelimiterType.Other.ToString())
 			{
 				// Custom delimiters are cut to 10 characters; "abcdefghijkl" becomes "abcdefghij".
 				return new List<CsvFieldDelimiter>() { new CsvFieldDelimiter(this.OtherDelimiterTextBox.Text.Substring(0, this.OtherDelimiterTextBox.Text.Length < 10 ? this.OtherDelimiterTextBox.Text.Length : 10)) };
@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 
 		void UpdateOtherDelimeterRadioButton()
 		{
-			if (this.DelimitersRadioButtonList.SelectedValue == CsvFieldDelimiterType.OtherCharacters.ToString())
+			if (this.DelimitersRadioButtonList.SelectedValue == CsvFieldDelimiterType.Other.ToString())
 			{
 				this.OtherDelimiterTextBox.Enabled = true;
 				return;

@@ -63,7 +63,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
             {
                 PageTitle = "Source Query",
                 ClientValueControl = SourceQueryTextBox.ClientID,
-                ExpressionFormat = SqExpressionFormat.Default,
+                ExpressionFormat = SqExpressionFormat.Object,
                 CancelPostBack = false,
                 AllowComplexTypeSelection = true
             };

@@ -65,7 +65,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.OpenXm
 			WorkflowExpressionWizardOptions options = new WorkflowExpressionWizardOptions(this, (Workflow)Activity.Parent, Activity);
 			options.PageTitle = "Source Query";
 			options.ClientValueControl = SourceQueryTextBox.ClientID;
-			options.ExpressionFormat = SqExpressionFormat.Flint;
+			options.ExpressionFormat = SqExpressionFormat.Object;
 			options.CancelPostBack = false;
 			options.AllowComplexTypeSelection = true;
 			SourceQueryButton.OnClientClick = UIExtensions.GetShowModalDialogReference(ScriptManager.GetCurrent(Page), options);
