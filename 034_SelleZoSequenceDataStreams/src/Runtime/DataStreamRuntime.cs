@@ -221,6 +221,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             {
                 loadedDatastream = (DataStream)serializer.Deserialize(xmlReader);
             }
+            // A stored data stream is the owner of its elements, as a newly added one is (the design service
+            // edits only owners: the designer's session asks for an edit context on it).
+            loadedDatastream.SetAsOwner();
             // The context is attached before the instance becomes visible in the cache.
             loadedDatastream.AttachContext(this.context);
             this.dataStreamCache.Add(loadedDatastream.Id, loadedDatastream);

@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
 					// for example Item2 "count" with Item1 "*" gives "Count".
 					string memberName = member.Item2.ToTitleCase() + Name.ToTitleCase();
 					// Every aggregation column is numeric.
-					var dummy  = new AggregationEntityProperty(memberName,memberName,EntityTypeKind.Number);
+					var dummy  = new AggregationEntityProperty(memberName,memberName,EntityTypeKind.Decimal);
 					memberList.Add( new EntityPropertyDescriptor(dummy) );
 				}
 				return new PropertyDescriptorCollection(memberList.ToArray());
@@ -231,7 +231,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
                 this.name = Name;
                 this.displayName = DisplayName;
                 // The TypeKind argument is ignored; the kind is always Number.
-                this.typeKind = EntityTypeKind.Number;
+                this.typeKind = EntityTypeKind.Decimal;
 
             }
 

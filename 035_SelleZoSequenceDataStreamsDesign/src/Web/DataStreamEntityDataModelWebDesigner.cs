@@ -14,7 +14,9 @@ namespace SelleZo.Sequence.DataStreams.Design.Web
         {
             // Only EDM entity types, CLR entity types and EDM complex types are offered when the
             // designer acts as a filter.
-            get { return EntityQueryAllowedTypeKind.EdmEntityType | EntityQueryAllowedTypeKind.ClrEntityType | EntityQueryAllowedTypeKind.EdmComplexType; }
+            // The names of another version (EDM entity types, CLR entity types, EDM complex types) are the query kinds
+            // 042 lists: entity sets the model defines (tables, lookups, SQL queries), services and stored procedures.
+            get { return EntityQueryAllowedTypeKind.Table | EntityQueryAllowedTypeKind.Lookup | EntityQueryAllowedTypeKind.SqlQuery | EntityQueryAllowedTypeKind.Service | EntityQueryAllowedTypeKind.StoredProcedure; }
         }
     }
 }

@@ -121,10 +121,5 @@ public enum EntityTypeKind
 	[Browsable(false)]
 	Object = 43,
 	[Browsable(false)]
-	Set = 44,
-	/// <summary>
-	/// The data streams designer's (035) kind of an aggregation column (a sum, a count): a number.
-	/// </summary>
-	[Browsable(false)]
-	Number = Decimal
+	Set = 44
 }

@@ -23,11 +23,5 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 		SqlQuery = 0x10,
         File =0x20,
 		All = 0x3F,
-		// The data streams designer's (035) names for the kinds it offers by the shape of their rows: queries over
-		// entity sets the model defines (tables, lookups, SQL queries), over CLR types (services), and over the
-		// complex result types of stored procedures.
-		EdmEntityType = Table | Lookup | SqlQuery,
-		ClrEntityType = Service,
-		EdmComplexType = StoredProcedure,
 	}
 }
