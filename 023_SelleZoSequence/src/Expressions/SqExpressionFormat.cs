@@ -42,8 +42,6 @@ namespace SelleZo.Sequence.Expressions
         // The data model designer's (042): the product's own expressions (SqExpression), code (Expression), either (Both).
         SqExpression = String,
         Expression = Object,
-        Both = Object,
-        // The data streams designer's (035) filter expressions: InfoPath-style expressions over the context node's parameters.
-        InfoPathWithContextNodeParameters = Object
+        Both = Object
     }
 }

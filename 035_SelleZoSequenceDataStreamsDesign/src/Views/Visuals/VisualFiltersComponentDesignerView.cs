@@ -351,7 +351,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             options.WizardTitle = "Filter Expression";
 
             options.ClientValueControl = expressionCollectedWhereParamValue.ClientID;
-            options.ExpressionFormat = SqExpressionFormat.InfoPathWithContextNodeParameters;
+            // The name of another version (InfoPath-style expressions over the context node's parameters) is the core's object expression.
+            options.ExpressionFormat = SqExpressionFormat.Object;
             // CancelPostBack is false, so closing the wizard posts the page back.
             options.CancelPostBack = false;
 

@@ -195,7 +195,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 			if (SelectedQueryParameters == null) { return null;}
 			// Only parameters whose Mask equals Direction are offered, each defaulting to the EQ
 			// operator.
-			return SelectedQueryParameters.Where(m => m.Mask == SelleZo.Sequence.Data.Modeling.EntityParameterMask.Direction).Select(m =>
+			return SelectedQueryParameters.Where(m => m.Mask == SelleZo.Sequence.Data.Modeling.EntityParameterMask.In).Select(m =>
 				new ParameterFilterAssignment
 				{
 					FieldName = m.Name,

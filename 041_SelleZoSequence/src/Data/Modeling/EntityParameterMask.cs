@@ -55,9 +55,5 @@ public enum EntityParameterMask
 	SearchValue = 32768 | In,
 	ContainsParam = 65536 | In,
 	Normal = In,
-	Count = TotalItemCount,
-	/// <summary>
-	/// The data streams designer's (035): the plain input parameters a visual's filters can set.
-	/// </summary>
-	Direction = In
+	Count = TotalItemCount
 }
