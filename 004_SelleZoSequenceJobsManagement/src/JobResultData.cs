@@ -30,8 +30,6 @@ namespace SelleZo.Sequence.Jobs.Management
         /// The job failed with an error.
         /// </summary>
         [EnumMember]
-        Faulted = 0x3,
-        // The studio's jobs page (002): a job with no last run.
-        NotRun = Unknown
+        Faulted = 0x3
     }
 }

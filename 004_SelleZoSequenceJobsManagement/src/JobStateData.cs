@@ -54,11 +54,6 @@ namespace SelleZo.Sequence.Jobs.Management
         /// Job is turned off.
         /// </summary>
         [EnumMember]
-        Disabled = 7,
-        // The studio's jobs page (002) names a queued job Pending, a running one Processing, and a job the host
-        // has no state for Unregistered.
-        Pending = Queued,
-        Processing = Running,
-        Unregistered = Unknown
+        Disabled = 7
     }
 }

@@ -13,9 +13,6 @@ namespace SelleZo.Sequence.Activities
 		SingleInstancing = 0,
 
 		[RsDescription("CmTaskActivityInstancingMultipleInstancing")]
-		MultipleInstancing = 1,
-		// The studio's task form pages (002): one instance shared by the recipients, or one for each.
-		SharedInstance = SingleInstancing,
-		Instancing = MultipleInstancing,
+		MultipleInstancing = 1
 	}
 }

@@ -12,9 +12,7 @@ namespace SelleZo.Sequence.Administration
 	public enum MoveResult
 	{
 		Failure = -1,
-		Success = 0,
-		// The data provider's result when the database reports no code (an error): a failure.
-		UnknownError = Failure
+		Success = 0
 	}
 
 	/// <summary>

@@ -26,9 +26,7 @@ namespace SelleZo.Sequence.DataStreams
 		internal enum DataSourceType : byte
 		{
 			Visual = 0,
-			Predefined = 1,
-			/// <summary>The filter properties page's (035) name for the visual (tile) source.</summary>
-			Tile = Visual
+			Predefined = 1
 		}
 
 		public string ComboDataSourceTypeKey

@@ -7,8 +7,6 @@ namespace SelleZo.Sequence.Deployment
     public enum ExternalObjectType : byte
     {
         Database,
-        File,
-        // The studio's external objects wizard (002) lists the database objects as Object beside the files.
-        Object = Database
+        File
     }
 }

@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.Studio.Tables
 			}
 			else if (e.CommandName == "stop")
 			{
-				if (currentJobManagementItem.Status != JobStateData.Processing.ToString() && currentJobManagementItem.Status != JobStateData.RecyclePending.ToString() && currentJobManagementItem.Status != JobStateData.Pending.ToString())
+				if (currentJobManagementItem.Status != JobStateData.Running.ToString() && currentJobManagementItem.Status != JobStateData.RecyclePending.ToString() && currentJobManagementItem.Status != JobStateData.Queued.ToString())
 					return;
 
 				successfullyDone = StopJob(jobHostId, jobDefinitionId);
@@ -124,7 +124,7 @@ namespace SelleZo.Sequence.Studio.Tables
 			}
 			else if (e.CommandName == "delete")
 			{
-				if (currentJobManagementItem.Status != JobStateData.Unregistered.ToString() && currentJobManagementItem.Status != JobStateData.Ready.ToString() &&
+				if (currentJobManagementItem.Status != JobStateData.Unknown.ToString() && currentJobManagementItem.Status != JobStateData.Ready.ToString() &&
 					currentJobManagementItem.Status != JobStateData.Disabled.ToString()) return;
 				successfullyDone = DeleteJob(jobDefinitionId);
 			}
@@ -221,7 +221,7 @@ namespace SelleZo.Sequence.Studio.Tables
 					var message = Resources.RsTableNames.ResourceManager.GetString("EnableJob") != null ? Resources.RsTableNames.ResourceManager.GetString("EnableJob") : "Are you sure you want to enable job?";
 					enableJobLinkButton.Attributes.Add("onclick", "javascript:return enableClick(\"" + message + "\")");
 
-					if (currentItem.Status != JobStateData.Disabled.ToString() && currentItem.Status != JobStateData.Unregistered.ToString())
+					if (currentItem.Status != JobStateData.Disabled.ToString() && currentItem.Status != JobStateData.Unknown.ToString())
 					{
 						statusLoadingImage.Style.Add("display", "block");
 						RunClientCheckJobStatusFunction(currentItem.Id.ToString(), currentItem.Status.ToString(), currentItem.HostId, statusLoadingImage.ClientID);
@@ -242,8 +242,8 @@ namespace SelleZo.Sequence.Studio.Tables
 					startJobDisableLinkButton.Visible = true;
 				}
 
-				if (currentItem.Status == JobStateData.Processing.ToString() ||
-						((currentItem.Status == JobStateData.RecyclePending.ToString() || currentItem.Status == JobStateData.Pending.ToString()) && currentItem.Enable))
+				if (currentItem.Status == JobStateData.Running.ToString() ||
+						((currentItem.Status == JobStateData.RecyclePending.ToString() || currentItem.Status == JobStateData.Queued.ToString()) && currentItem.Enable))
 				{
 					stopJobLinkButton.Visible = true;
 					stopJobDisableLinkButton.Visible = false;
@@ -257,7 +257,7 @@ namespace SelleZo.Sequence.Studio.Tables
 					stopJobDisableLinkButton.Visible = true;
 				}
 
-				if (currentItem.Status == JobStateData.Unregistered.ToString() || 
+				if (currentItem.Status == JobStateData.Unknown.ToString() || 
 						currentItem.Status == JobStateData.Ready.ToString() || currentItem.Status == JobStateData.Disabled.ToString())
 				{
 					deleteJobLinkButton.Visible = true;
@@ -578,10 +578,10 @@ namespace SelleZo.Sequence.Studio.Tables
 				foreach(JobManagementItem curJobManagementItem in jobManagementItemList)
 				{
 					JobData jobData = jobsDataList.Find(delegate(JobData item) { return item.Id == curJobManagementItem.Id; });
-					curJobManagementItem.Status = jobData != null ? jobData.State.ToString() : JobStateData.Unregistered.ToString();
+					curJobManagementItem.Status = jobData != null ? jobData.State.ToString() : JobStateData.Unknown.ToString();
 					curJobManagementItem.LastRunTime = jobData != null ? jobData.LastRunTime : (DateTime?)null;
 					curJobManagementItem.NextRunTime = jobData != null ? jobData.NextRunTime : (DateTime?)null;
-					curJobManagementItem.LastRunResult = jobData != null ? jobData.LastRunResult.ToString() : JobResultData.NotRun.ToString();
+					curJobManagementItem.LastRunResult = jobData != null ? jobData.LastRunResult.ToString() : JobResultData.Unknown.ToString();
 				}
 			}
 		}

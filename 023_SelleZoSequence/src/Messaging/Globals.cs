@@ -30,12 +30,6 @@ namespace SelleZo.Sequence.Messaging
 		Month,
 		Year,
 		Hour,
-		Minute,
-		// The designer's names for the units.
-		Minutes = Minute,
-		Hours = Hour,
-		Days = Day,
-		Weeks = Week,
-		Months = Month
+		Minute
 	}
 }

@@ -17,12 +17,6 @@ namespace SelleZo.Sequence.Messaging
 		/// <summary>
 		/// Applies personalization based on recipient's language
 		/// </summary>
-		Recipient,
-
-		/// <summary>
-		/// The designer's name for a message calculated once: it is localized once, as the
-		/// workflow specifies (Inherited).
-		/// </summary>
-		FirstCalculation = Inherited
+		Recipient
 	}
 }

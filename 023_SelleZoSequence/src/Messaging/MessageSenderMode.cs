@@ -11,8 +11,6 @@ namespace SelleZo.Sequence.Messaging
         ActivityInstanceCreator,
         WorkflowInstanceCreator,
         Custom,
-        WorkflowInstanceOwner,
-        // The designer's name for the system default sender (taken from the engine's parameters).
-        FromParameters = SystemDefault
+        WorkflowInstanceOwner
     }
 }

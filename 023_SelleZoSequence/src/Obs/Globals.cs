@@ -9,12 +9,7 @@ namespace SelleZo.Sequence.Obs
 		Direct,
 		X2, 
 		X3,
-		Top,
-		// The designer's names: no level (a recipient without an organization role), and the
-		// holder of the role itself.
-		None = NotSet,
-		Constant = NotSet,
-		CurrentRole = Direct
+		Top
 	}
 
 	/// <summary>

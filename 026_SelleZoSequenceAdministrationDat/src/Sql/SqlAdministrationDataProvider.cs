@@ -105,7 +105,7 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
 
         public override MoveResult MoveCategory(Guid categoryId, Guid newParentId)
         {
-			var result = MoveResult.UnknownError;
+			var result = MoveResult.Failure;
 			try
 			{
 				var command = this.Provider.CreateCommandByCommandType(

@@ -22,8 +22,6 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         Forbidden = 403,
         NotFound = 404,
         InternalServerError = 500,
-        NotImplemented = 501,
-        /// <summary>The designer's (035) name for a refused request: a forbidden one.</summary>
-        PermissionError = Forbidden
+        NotImplemented = 501
     }
 }

@@ -61,7 +61,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
 				// authentication error.
 				if (request.GetProperty<AuthenticatedUser>(DataStreamPropertyKeys.AuthenticatedUser) == null)
 				{
-					return Task.FromResult(request.CreateErrorResponse(ResponseStatusCode.PermissionError, Rs.ErrorPermissionsExpected));
+					return Task.FromResult(request.CreateErrorResponse(ResponseStatusCode.Forbidden, Rs.ErrorPermissionsExpected));
 				}
 
 				// Only requests that pass this check reach the inner handler.

@@ -71,7 +71,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
 				// is refused unless the user has an administrator or developer role.
 				if (!user.IsAdministrator && !user.IsDeveloper && permissions != TablePermissionAccess.Add)
 				{
-					return Task.FromResult(request.CreateErrorResponse(ResponseStatusCode.PermissionError, Rs.ErrorPermissionsExpected));
+					return Task.FromResult(request.CreateErrorResponse(ResponseStatusCode.Forbidden, Rs.ErrorPermissionsExpected));
 				}
 
 				return base.ProcessRequestAsync(request, cancellationToken);

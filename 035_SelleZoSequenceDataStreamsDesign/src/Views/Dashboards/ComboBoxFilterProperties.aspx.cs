@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
                     Enum.TryParse(ComboAdapter.Properties[ComboAdapter.ComboDataSourceTypeKey].ToString(), out ComboDashboardFilterPropertiesAdapter.DataSourceType typeValue);
                     ViewState["DataSourceType"] = typeValue;
                 }
-                return ViewState.Get("DataSourceType", ComboDashboardFilterPropertiesAdapter.DataSourceType.Tile);
+                return ViewState.Get("DataSourceType", ComboDashboardFilterPropertiesAdapter.DataSourceType.Visual);
             }
             set 
             { 
@@ -127,7 +127,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
         void IFilterPropertiesOptionEditor.UpdateProperties()
         {
             ComboAdapter.Properties[ComboAdapter.ComboDataSourceTypeKey] = this.DataSourceType;
-            if (DataSourceType == ComboDashboardFilterPropertiesAdapter.DataSourceType.Tile)
+            if (DataSourceType == ComboDashboardFilterPropertiesAdapter.DataSourceType.Visual)
             {
                 ComboAdapter.Properties[ComboAdapter.ComboVisualIdKey] = this.VisualsDropDownList.SelectedValue;
                 ComboAdapter.Properties[ComboAdapter.ComboDataSourceTextFieldKey] = this.DataTextDropDownList.SelectedValue;
@@ -154,7 +154,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
                 this.VisualsDropDownList.DataSource = DataStream.Visuals.OrderBy((Visual v) => v.Name).Where((Visual v) => this.GetIsPersistedQueryAggregated(v) == false);
                 this.VisualsDropDownList.DataBind();
 
-                if (DataSourceType == ComboDashboardFilterPropertiesAdapter.DataSourceType.Tile)
+                if (DataSourceType == ComboDashboardFilterPropertiesAdapter.DataSourceType.Visual)
                 {
                     if (VisualsDropDownList.TrySetSelectedValue(ComboAdapter.Properties[ComboAdapter.ComboVisualIdKey]?.ToString()))
                     {
@@ -200,7 +200,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
         {
             this.SaveChoicesGrid();
             SelectedChoice = -1;
-            DataSourceType = ComboDashboardFilterPropertiesAdapter.DataSourceType.Tile;
+            DataSourceType = ComboDashboardFilterPropertiesAdapter.DataSourceType.Visual;
             this.ChangeVisibilityPanels();                       
         }
         protected void OnAddChoiceClick(object sender, EventArgs e)
@@ -372,7 +372,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 
         private void ChangeVisibilityPanels()
         {
-            if (DataSourceType == ComboDashboardFilterPropertiesAdapter.DataSourceType.Tile)
+            if (DataSourceType == ComboDashboardFilterPropertiesAdapter.DataSourceType.Visual)
             {
                 this.VisualDataSource.Visible = true;
                 this.PredefinedDataSource.Visible = false;

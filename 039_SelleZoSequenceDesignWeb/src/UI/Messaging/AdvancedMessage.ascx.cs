@@ -119,7 +119,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 if (IsRollBackMessage && MessageEditor.UseTemplate)
                 {
                     cmbLocalizationMode.Enabled = Message.IsCalculatedOnce;
-                    cmbLocalizationMode.TrySetSelectedValue(((byte)MessageLocalizationMode.FirstCalculation).ToString());
+                    cmbLocalizationMode.TrySetSelectedValue(((byte)MessageLocalizationMode.Inherited).ToString());
                 }
             }
         }
@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             cmbSenderMode.Items.Add(new ListItem("Activity Instance Creator", ((byte)MessageSenderMode.ActivityInstanceCreator).ToString()));
             cmbSenderMode.Items.Add(new ListItem("Custom", ((byte)MessageSenderMode.Custom).ToString()));
-            cmbSenderMode.Items.Add(new ListItem("System Default", ((byte)MessageSenderMode.FromParameters).ToString()));
+            cmbSenderMode.Items.Add(new ListItem("System Default", ((byte)MessageSenderMode.SystemDefault).ToString()));
             cmbSenderMode.Items.Add(new ListItem("Workflow Instance Creator", ((byte)MessageSenderMode.WorkflowInstanceCreator).ToString()));
             cmbSenderMode.Items.Add(new ListItem("Workflow Instance Owner", ((byte)MessageSenderMode.WorkflowInstanceOwner).ToString()));
         }

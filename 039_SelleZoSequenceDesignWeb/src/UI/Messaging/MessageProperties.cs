@@ -48,14 +48,14 @@ enableReassigningCheckBox.Checked=Message.DynamicSettings.AllowReassign;}if(Mess
 dueDateTextBox.Text=task.DueDate==null||task.DueDate.ToString()==string.Empty?"1":task.DueDate.ToString();workingTimeCheckBox.Checked=task.UseWorkingTime;cmbCalculateDueDateFrom.SelectedValue=task.DueDateCalculationOptions.ToString();
 
 }else{dueDateTextBox.Enabled=false;dueDateExpressionButton.Enabled=false;timeZoneDropDown.Enabled=false;cmbCalculateDueDateFrom.Enabled=false;workingTimeCheckBox.Enabled=false;}}private void FillTimerDueDate()
-{timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Minutes.ToString(),((int)TimeUnit.Minutes).ToString()));timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Days.ToString(),((int)TimeUnit.Days).ToString()));
+{timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Minute.ToString(),((int)TimeUnit.Minute).ToString()));timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Day.ToString(),((int)TimeUnit.Day).ToString()));
 // Item values are the numeric enum values, which SaveTo parses back with Enum.Parse, so the
 // display order can differ from the enum order.
-timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Weeks.ToString(),((int)TimeUnit.Weeks).ToString()));timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Hours.ToString(),((int)TimeUnit.Hours).ToString()));
+timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Week.ToString(),((int)TimeUnit.Week).ToString()));timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Hour.ToString(),((int)TimeUnit.Hour).ToString()));
 
 // Values 0, 1 and 4 are parsed back as MessageMode; Email Only is offered only for rollback
 // messages or activities that are not form activities.
-timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Months.ToString(),((int)TimeUnit.Months).ToString()));}private void FillEmailMode(){emailModeDropDown.Items.Add(new
+timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Month.ToString(),((int)TimeUnit.Month).ToString()));}private void FillEmailMode(){emailModeDropDown.Items.Add(new
 WebControls.ListItem("None",((byte)(0)).ToString()){Selected=true});emailModeDropDown.Items.Add(new WebControls.ListItem("Send Link",((byte)(1)).ToString()));if(IsRollBackMessage||!(Activity is SelleZo.Sequence.Activities.IFormActivity)
 &&!(Activity is SelleZo.Sequence.Forms.Activities.IFormActivity))emailModeDropDown.Items.Add(new WebControls.ListItem("Email Only",((byte)(4)).ToString()));}private bool DueDateIsValid(){if(Message is SelleZo.Sequence.Messaging.Task)
 {if(dueDateTextBox.Text=="")return false;var sqExpression=SqExpression.Object(dueDateTextBox.Text);try{var type=sqExpression.Parse(Activity).Body.Type;if(type!=typeof(int))if(!TypeUtil.TryConvertValue(TypeUtil.GetDefaultValue(type),typeof(int),out

@@ -156,13 +156,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
                     var name = r.Name;
 
-                    if (obsRecipient != null && !string.IsNullOrEmpty(obsRecipient.OrganizationRoleName) && obsRecipient.EscalationLevel != EscalationLevel.None)
+                    if (obsRecipient != null && !string.IsNullOrEmpty(obsRecipient.OrganizationRoleName) && obsRecipient.EscalationLevel != EscalationLevel.NotSet)
                     {
                         var role = obs.GetOrganizationRoleByName(obsRecipient.OrganizationRoleName);
 
                         if (role != null)
                         {
-                            name = String.Format("{0} - {1}{2} ", name, role.RoleTitle, obsRecipient.EscalationLevel != EscalationLevel.CurrentRole ? " " + obsRecipient.EscalationLevel : ""); 
+                            name = String.Format("{0} - {1}{2} ", name, role.RoleTitle, obsRecipient.EscalationLevel != EscalationLevel.Direct ? " " + obsRecipient.EscalationLevel : ""); 
                         }
                     }
 

@@ -591,7 +591,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 		private void SaveRoleHierarchy(ObsRecipient recipient, DropDownList orgRolesDropDown, DropDownList hierarchyDropDown)
 		{
 			string role = orgRolesDropDown.SelectedValue;
-			EscalationLevel hierarchy = !string.IsNullOrEmpty(role) ? (EscalationLevel)Enum.Parse(typeof(EscalationLevel), hierarchyDropDown.SelectedValue) : EscalationLevel.Constant;
+			EscalationLevel hierarchy = !string.IsNullOrEmpty(role) ? (EscalationLevel)Enum.Parse(typeof(EscalationLevel), hierarchyDropDown.SelectedValue) : EscalationLevel.NotSet;
 			recipient.OrganizationRoleName = string.IsNullOrEmpty(role) ? null : role;
 			recipient.EscalationLevel = hierarchy;
 		}

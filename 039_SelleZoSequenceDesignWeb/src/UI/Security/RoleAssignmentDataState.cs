@@ -15,11 +15,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         Unchanged,
         Added,
         Deleted,
-        Modified,
-        /// <summary>
-        /// No state: the assignment belongs to no collection (the sharing activity's role page names
-        /// Detached so).
-        /// </summary>
-        None = Detached
+        Modified
     }
 }

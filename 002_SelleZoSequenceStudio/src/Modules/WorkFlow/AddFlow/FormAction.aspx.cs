@@ -230,7 +230,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.AddFlow
             SelInstancing.Disabled = isQueue;
             // The second option is selected when the task instances, or when the posted value is
             // already "0".
-            SelInstancing.Items[1].Selected = taskActivity.Instancing == TaskActivityInstancing.Instancing ||
+            SelInstancing.Items[1].Selected = taskActivity.Instancing == TaskActivityInstancing.MultipleInstancing ||
                 SelInstancing.Value == "0";
         }
 	}

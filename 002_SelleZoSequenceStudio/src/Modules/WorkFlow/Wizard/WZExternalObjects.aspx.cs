@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard
                 var externalObjects = DeploymentExternalObject.GetDeploymentExternalObjects(this.DefinitionService.DataManager, WorkflowId);
 
                 var table = WizardForm.WizardPages[0].FindControl<System.Web.UI.WebControls.GridView>("dgWZExternalObjectsBellow");
-                table.DataSource = externalObjects.Where((eo) => eo.ExternalObjectType == ExternalObjectType.Object).OrderBy((eo) => eo.Name);
+                table.DataSource = externalObjects.Where((eo) => eo.ExternalObjectType == ExternalObjectType.Database).OrderBy((eo) => eo.Name);
                 table.DataBind();
 
                 var tableTop = WizardForm.WizardPages[0].FindControl<System.Web.UI.WebControls.GridView>("dgWZExternalObjectsTop");

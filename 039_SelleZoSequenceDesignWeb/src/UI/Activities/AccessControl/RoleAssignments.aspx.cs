@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
             var userRoleAssgnmentsEditor = RoleAssignmentsPage.FindControl<RoleAssignmentsEditor>("RoleAssignmentsEditorControl");
             // Deleted rows and rows in the None state are dropped; every other state is written
             // back.
-            var data = userRoleAssgnmentsEditor.GetRoleAssignments().Where(ra => ra.State != RoleAssignmentDataState.Deleted && ra.State != RoleAssignmentDataState.None);
+            var data = userRoleAssgnmentsEditor.GetRoleAssignments().Where(ra => ra.State != RoleAssignmentDataState.Deleted && ra.State != RoleAssignmentDataState.Detached);
             using (var editCtx = this.GetService<IWorkflowDesignService>().RequestEditContext(Activity))
             {
                 var sharingActivity = (SharingActivity)editCtx.RootWorkflowElement;

@@ -77,7 +77,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
             var obsRecipient = (ObsRecipient)(object)recipient;
 
             // Level None is shown as an empty label instead of the enum name.
-            Text = obsRecipient.EscalationLevel == EscalationLevel.None ? string.Empty : obsRecipient.EscalationLevel.ToString();
+            Text = obsRecipient.EscalationLevel == EscalationLevel.NotSet ? string.Empty : obsRecipient.EscalationLevel.ToString();
         }
 
         public override void Save(Recipient recipient)

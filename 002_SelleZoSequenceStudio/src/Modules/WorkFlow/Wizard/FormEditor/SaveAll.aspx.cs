@@ -58,7 +58,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 					dbdsd.TableName = Request.Form["DataTbl"];
 					TaskActivity ta = activity as TaskActivity;
 					if (ta != null)
-						ta.Instancing = Util.NVL(Request.Form["SelInstancing"], TaskActivityInstancing.SharedInstance);
+						ta.Instancing = Util.NVL(Request.Form["SelInstancing"], TaskActivityInstancing.SingleInstancing);
 					ctx.Validate();
 					WorkflowEditContextSubmitOptions options = WorkflowEditContextSubmitOptions.Default;
 					if (activity.DataSource == null || !activity.DataSource.UseDefaultConnection)
