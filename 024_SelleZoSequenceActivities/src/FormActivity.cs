@@ -371,7 +371,7 @@ namespace SelleZo.Sequence.Activities
 		{
 			// In organization-based mode, modify access is reduced to read for anyone except the
 			// user who created the instance; every other request is returned unchanged.
-			if( permission == ActivityPermissionAccess.Modify &&
+			if( permission == ActivityPermissionAccess.FullControl &&
 				activityInstance.WorkflowInstance.AuthorizationContext.AuthorizationMode == WorkflowSpaceAuthorizationMode.OrganizationBased &&
 				userId != activityInstance.CreatedById )
 				return ActivityPermissionAccess.Read;

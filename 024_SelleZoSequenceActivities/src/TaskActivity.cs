@@ -347,7 +347,7 @@ namespace SelleZo.Sequence.Activities
 				bool isFetched = (task.ActivityInstance.FetchedById ?? 0) != 0;
 				if (!isFetched)
 				{
-					permission = ActivityPermissionAccess.View;
+					permission = ActivityPermissionAccess.Read;
 				}
 			}
 			return permission;

@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.AppStudio
                     // The edit is submitted once with MapDiagrams and Merge options and a value of
                     // 6000; merged is set only after a successful submit, so a failed submit
                     // leaves the manager able to retry.
-                    editContext.SubmitChanges(WorkflowEditContextSubmitOptions.MapDiagrams | WorkflowEditContextSubmitOptions.Merge, 6000);
+                    editContext.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly, 6000);
                     merged = true;
                     return diagramUpdateManager.CreateDiagramProxy();
                 }

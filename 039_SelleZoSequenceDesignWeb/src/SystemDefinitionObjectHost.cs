@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Design.Web
                     // Administrators and developers get full rights without a table lookup.
                     if (this.CurrentUser.IsAdministrator || this.CurrentUser.IsDeveloper)
                     {
-                        this.permissionAccess = TablePermissionAccess.Modify;
+                        this.permissionAccess = TablePermissionAccess.Write;
                     }
                     else
                     {
@@ -90,7 +90,7 @@ namespace SelleZo.Sequence.Design.Web
 
         internal void CheckViewPermissionAccess()
         {
-            if (this.PermissionAccess == TablePermissionAccess.NoAccess)
+            if (this.PermissionAccess == TablePermissionAccess.None)
             {
                 // Only NoAccess is refused for viewing; any other level may view.
                 this.serviceProvider.GetService<IUIService>().RedirectToAccessDeniedPage();
@@ -100,7 +100,7 @@ namespace SelleZo.Sequence.Design.Web
         internal void CheckEditPermissionAccess()
         {
             // Edits require Modify; every lower level is redirected.
-            if (this.PermissionAccess != TablePermissionAccess.Modify)
+            if (this.PermissionAccess != TablePermissionAccess.Write)
             {
                 this.serviceProvider.GetService<IUIService>().RedirectToAccessDeniedPage();
             }

@@ -242,7 +242,7 @@ namespace SelleZo.Tests
 
 				foreach (int starter in starters)
 					engine.GetServiceWithCheck<IAuthorizationService>().AddWorkflowPermission(
-						new Permission(workflow.Id, starter, null, ActivityPermissionAccess.Execute, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
+						new Permission(workflow.Id, starter, null, ActivityPermissionAccess.Resubmit, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
 				return workflow.Id;
 			});
 		}

@@ -55,13 +55,13 @@ namespace SelleZo.Sequence.Studio.BasePages
             {
                 if (CurrentUser.IsAdministrator || (IsUserTable && CurrentUser.IsDeveloper))
                 {
-                    permission = Security.TablePermissionAccess.Update;
+                    permission = Security.TablePermissionAccess.Write;
                 }
                 else
                 {
                     if (ObsInternalService.IsGroupManagerOfUserInObsHierarchy(CurrentUser.UserId, empId))
                     {
-                        permission = Security.TablePermissionAccess.Update;
+                        permission = Security.TablePermissionAccess.Write;
                     }
                     else
                     {

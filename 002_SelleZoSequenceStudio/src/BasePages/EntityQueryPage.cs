@@ -114,7 +114,7 @@ namespace SelleZo.Sequence.Studio.BasePages
 
         protected virtual TablePermissionAccess MinimumPermissionsRequired
         {
-            get { return SelleZo.Sequence.Security.TablePermissionAccess.Update; }
+            get { return SelleZo.Sequence.Security.TablePermissionAccess.Write; }
         }
 
         protected virtual bool AccessibleOnlyAdministrator
@@ -163,7 +163,7 @@ namespace SelleZo.Sequence.Studio.BasePages
             {
                 if (CurrentUser.IsAdministrator || (IsUserTable && CurrentUser.IsDeveloper))
                 {
-                    permission = TablePermissionAccess.Update;
+                    permission = TablePermissionAccess.Write;
                 }
                 else 
                 {

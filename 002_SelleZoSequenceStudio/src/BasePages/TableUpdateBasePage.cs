@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.Studio.BasePages
                 SetTitles();
                 // Data loads only for users with Update permission. A lower level that is still
                 // allowed shows an empty form.
-                if (Permission == TablePermissionAccess.Update)
+                if (Permission == TablePermissionAccess.Write)
                 {
                     LoadData();
                 }

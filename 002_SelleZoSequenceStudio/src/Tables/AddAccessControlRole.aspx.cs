@@ -85,7 +85,7 @@ namespace SelleZo.Sequence.Studio.Tables
         /// <returns></returns>
         protected override TablePermissionAccess GetAccessPermission()
         {
-            return TablePermissionAccess.Add;
+            return TablePermissionAccess.Write;
         }
 
         protected virtual string ComponentName
@@ -145,7 +145,7 @@ namespace SelleZo.Sequence.Studio.Tables
                         // actions in neither list are set to not specified.
                         if (allowedActions.Any(k => k == action.Value))
                         {
-                            accessType = AuthorizedActionAccessType.Allow;
+                            accessType = AuthorizedActionAccessType.Permit;
                         }
                         else if (deniedActions.Any(k => k == action.Value))
                         {

@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.Studio.Tables
 			ParamCulture.Value = SelleZo.Sequence.Globalization.GlobalizationInfo.Current.UICulture.Name;
 			SqlParameter IsAdd = new SqlParameter("@IsAdd", SqlDbType.Bit, 1);
 			IsAdd.Value = true;
-			if (this.Permission != TablePermissionAccess.NoAccess)
+			if (this.Permission != TablePermissionAccess.None)
 			{
 				try
 				{
@@ -161,7 +161,7 @@ namespace SelleZo.Sequence.Studio.Tables
 			
 			// Runs even when the data load is skipped for NoAccess, so that users without
 			// ReadWrite never see the Add or Reset buttons.
-			if(this.Permission != TablePermissionAccess.ReadWrite)
+			if(this.Permission != TablePermissionAccess.Write)
 			{
 				this.btnAdd.Visible = this.btnReset.Visible = false;
 			}

@@ -96,7 +96,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
                // A failed submit discards the pending change and the save runs as a transaction,
                // so a half-added variable is never kept.
-               designContext.SubmitChanges(WorkflowEditContextSubmitOptions.DiscardChangesOnFailure | WorkflowEditContextSubmitOptions.SaveTransaction);
+               designContext.SubmitChanges(WorkflowEditContextSubmitOptions.All);
             }
 
             RedirectDataViewPage();

@@ -127,7 +127,7 @@ namespace SelleZo.Sequence.Studio.Tables
 		/// </summary>
 		protected override TablePermissionAccess GetAccessPermission()
 		{
-			var access = TablePermissionAccess.Disable;
+			var access = TablePermissionAccess.None;
 
 			var editedUserId = EmployeeId;
 
@@ -137,11 +137,11 @@ namespace SelleZo.Sequence.Studio.Tables
 				// kinds.
 				if (CurrentUser.IsAdministrator || (IsUserTable && CurrentUser.IsDeveloper))
 				{
-					access = TablePermissionAccess.DataEntry;
+					access = TablePermissionAccess.Write;
 				}
 				else if (ObsInternalService.IsGroupManagerOfUserInObsHierarchy(CurrentUser.UserId, editedUserId))
 				{
-					access = TablePermissionAccess.DataEntry;
+					access = TablePermissionAccess.Write;
 				}
 				else
 				{

@@ -167,7 +167,7 @@ namespace SelleZo.Sequence.Studio.Tables
                 this.Form1.Attributes.Add("dir", GlobalizationInfo.Current.IsLeftToRight ? "ltr" : "rtl");
             }
 
-            if (this.Permission != TablePermissionAccess.Update)
+            if (this.Permission != TablePermissionAccess.Write)
             {
                 this.UpdateButton.Visible = false;
                 this.EditFilterButton.Attributes["disabled"] = "true";

@@ -182,7 +182,7 @@ namespace SelleZo.Sequence.Studio.Tables
             var tablePermission = autorizationService.GetTablePermission(CurrentUser.UserId, new Guid("86093b5e-e112-481e-966a-49d536f9197e"));
             // Without DirectEdit on this table, non-administrators and non-developers see the list
             // read-only, with no edit, delete, version, add or import actions.
-            if (!CurrentUser.IsAdministrator && !CurrentUser.IsDeveloper && tablePermission != TablePermissionAccess.DirectEdit)
+            if (!CurrentUser.IsAdministrator && !CurrentUser.IsDeveloper && tablePermission != TablePermissionAccess.Write)
             {
                 DataStreamsDefinitionRadGrid.MasterTableView.GetColumn("Edit").Visible = false;
                 DataStreamsDefinitionRadGrid.MasterTableView.GetColumn("Delete").Visible = false;

@@ -31,7 +31,7 @@ namespace SelleZo.Sequence.Studio.Tables
 		{
 			get
 			{
-				return TablePermissionAccess.View;
+				return TablePermissionAccess.Read;
 			}
 		}
 

@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.Studio.Tables
             // Only the Editor permission sets isPermitted to false; a page that is not a
             // TableAddBasePage keeps it true.
             if (basePage != null)
-                isPermitted = basePage.Permission != Security.TablePermissionAccess.Editor;
+                isPermitted = basePage.Permission != Security.TablePermissionAccess.Write;
             if (isPermitted)
                 btnAdd.Visible = false;
 

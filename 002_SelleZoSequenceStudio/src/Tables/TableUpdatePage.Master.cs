@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.Studio.Tables
             bool isPermitted = true;
             BasePages.TableUpdateBasePage basePage = this.Page as BasePages.TableUpdateBasePage;
             if (basePage != null)
-                isPermitted = basePage.Permission != Security.TablePermissionAccess.Editor;
+                isPermitted = basePage.Permission != Security.TablePermissionAccess.Write;
             if (isPermitted)
                 btnUpdate.Visible = false;
 

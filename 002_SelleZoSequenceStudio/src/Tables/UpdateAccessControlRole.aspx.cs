@@ -31,7 +31,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
 		protected override Security.TablePermissionAccess GetAccessPermission()
 		{
-			return Security.TablePermissionAccess.Update;
+			return Security.TablePermissionAccess.Write;
 		}
 
 		protected virtual Guid ModuleId
@@ -121,14 +121,14 @@ namespace SelleZo.Sequence.Studio.Tables
 						// lists becomes Allowed, and one in neither becomes NotDefined.
 						foreach (var action in ruleSet.Actions)
 						{
-							AuthorizedActionAccessType accessType = AuthorizedActionAccessType.NotDefined;
+							AuthorizedActionAccessType accessType = AuthorizedActionAccessType.NotSpecified;
 							if (newAllowedActions.Any(k => k == action.Value))
 							{
-								accessType = AuthorizedActionAccessType.Allowed;
+								accessType = AuthorizedActionAccessType.Permit;
 							}
 							else if (newDeniedActions.Any(k => k == action.Value))
 							{
-								accessType = AuthorizedActionAccessType.Denied;
+								accessType = AuthorizedActionAccessType.Deny;
 							}
 
 							ruleSet[action.Name] = accessType;

@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
             // Readers get only the title; the developer is never loaded, so OldDeveloperId stays
             // unset.
-            if (Permission != Security.TablePermissionAccess.Reader)
+            if (Permission != Security.TablePermissionAccess.Read)
             {
                 try
                 {

@@ -167,7 +167,7 @@ namespace SelleZo.Sequence.Studio.Tables
 						FillEmployeeData();
 					}
 
-					if (Permission == TablePermissionAccess.Manage)
+					if (Permission == TablePermissionAccess.Write)
 					{
 						// The password is changed in a separate popup, and "return false" keeps
 						// the link from posting back. Only managers get the handler.
@@ -177,7 +177,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
 				// Save and change-password are disabled for anyone below Manage, even when they
 				// can view the data.
-				if (Permission != TablePermissionAccess.Manage)
+				if (Permission != TablePermissionAccess.Write)
 					SaveButton.Visible = ChangePasswordLinkButton.Enabled = false;
 
 				EnableDisableControls();
@@ -628,10 +628,10 @@ namespace SelleZo.Sequence.Studio.Tables
 				// and a group manager in the hierarchy manages this employee regardless of table
 				// rights.
 				if (CurrentUser.IsAdministrator || (IsUserTable && CurrentUser.IsDeveloper))
-				{ tp = TablePermissionAccess.Manage; }
+				{ tp = TablePermissionAccess.Write; }
 
 				else if (ObsInternalService.IsGroupManagerOfUserInObsHierarchy(this.CurrentUser.UserId, empId))
-				{ tp = TablePermissionAccess.Manage; }
+				{ tp = TablePermissionAccess.Write; }
 
 				else
 					tp = AuthorizationService.GetTablePermission(CurrentUser.UserId, TableId);

@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.Studio.Tables
 			btnResetU.Value		= RsButtons.Reset;
 			btnClose.Value		= RsButtons.Close;
 
-			if(this.Permission != TablePermissionAccess.NoAccess)
+			if(this.Permission != TablePermissionAccess.None)
 			{
 				SqlDataReader dtrReader = null;
 
@@ -172,7 +172,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
 			// Hides the save and reset buttons in both modes for anyone without ReadWrite. Cancel
 			// and Close stay visible.
-			if(this.Permission != TablePermissionAccess.ReadWrite)
+			if(this.Permission != TablePermissionAccess.Write)
 			{
 				btnReset.Visible = btnUpdate.Visible = btnResetU.Visible = btnAdd.Visible = false;
 			}

@@ -89,7 +89,7 @@ namespace SelleZo.Sequence.Studio.Tables
 			btnReset.Value		= RsButtons.Reset;
 			btnClose.Value		= RsButtons.Close;
 
-			if(this.Permission != TablePermissionAccess.NoAccess)
+			if(this.Permission != TablePermissionAccess.None)
 			{
 				SqlDataReader dtrReader = null;
 
@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
 			}
 
-			if(this.Permission != TablePermissionAccess.ReadWrite)
+			if(this.Permission != TablePermissionAccess.Write)
 			{
 				btnReset.Visible = btnUpdate.Visible = false;
 			}

@@ -155,7 +155,7 @@ namespace SelleZo.Sequence.Studio.Tables
                 this.lblTitle.Text = RsFieldLabels.UpdateTable;
             }
 
-            if (this.Permission != TablePermissionAccess.Update)
+            if (this.Permission != TablePermissionAccess.Write)
             {
                 this.UpdateButton.Visible = false;
             }

@@ -186,7 +186,7 @@ namespace SelleZo.Sequence.Studio.Tables
 				}
 			}
 			
-			if (Permission != TablePermissionAccess.Update)
+			if (Permission != TablePermissionAccess.Write)
 			{
 				this.btnUpdate.Visible = this.btnResetU.Visible = this.btnAdd.Visible = this.btnReset.Visible = false;
 			}

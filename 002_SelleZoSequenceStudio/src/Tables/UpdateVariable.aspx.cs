@@ -104,7 +104,7 @@ namespace SelleZo.Sequence.Studio.Tables
 						// Type.GetType returns null for a type name it cannot resolve.
 						variable.Type = Type.GetType(VariableTypes.SelectedValue);
 						variable.IsGlobal = true;
-						editContext.SubmitChanges(WorkflowEditContextSubmitOptions.Publish);
+						editContext.SubmitChanges(WorkflowEditContextSubmitOptions.All);
 					}
 
 					RedirectDataViewPage();

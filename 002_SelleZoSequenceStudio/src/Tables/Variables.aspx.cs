@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.Studio.Tables
 					globalVariables.Items.Remove(variable);
 					// Publishes only when a variable was actually removed; the base delete handler
 					// still runs either way.
-					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.Publish);
+					editContext.SubmitChanges(WorkflowEditContextSubmitOptions.All);
 				}
 
 				base.OnMasterDeleteCommand(sender, e);

@@ -8,19 +8,10 @@ namespace SelleZo.Sequence.Security
     {
         None = 0,
         Read = 1,
-        View = Read,
         Resubmit = 2,
-        Execute = Resubmit,
         FullControl = 3,
-        Modify = FullControl,
-        // The designer's names; Undefined (no permission at all) makes the group permission
+        // Undefined (no permission at all) makes the group permission
         // editor delete the permission.
-        NoAccess = None,
-        ReadWrite = Resubmit,
         Undefined = -1,
-        // The studio's group permission pages (002).
-        ReadOnly = Read,
-        Write = Resubmit,
-        ReadAndWrite = Resubmit,
     }
 }

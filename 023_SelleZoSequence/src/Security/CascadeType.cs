@@ -11,11 +11,5 @@ namespace SelleZo.Sequence.Security
         Upper,
         UpperAndLower,
         ThisTable,
-        // The studio's group permission pages (002) name the cascades so.
-        NoCascade = None,
-        UpperGroups = Upper,
-        LowerGroups = Lower,
-        Both = UpperAndLower,
-        BothWays = UpperAndLower
     }
 }

@@ -8,7 +8,6 @@ namespace SelleZo.Sequence.Security
         None = 0,
         /// <summary>The delegate sees the process and its steps and acts on messages only.</summary>
         ViewProcessAndActivity = 1,
-        View = ViewProcessAndActivity,
         AllowProcessAndInstance = 2,
     }
 }

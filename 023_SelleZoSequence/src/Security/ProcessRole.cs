@@ -12,13 +12,5 @@ namespace SelleZo.Sequence.Security
         Requestor,
         Recipient,
         NA,
-        // The permission editors' names: the creator of the instance, and the recipient who
-        // holds the activity.
-        Designer = Creator,
-        General = Recipient,
-        Owner = Recipient,
-        CurrentAssignee = Recipient,
-        // The studio's permission page (002) grants a group's permission with no process role.
-        Unknown = None,
     }
 }

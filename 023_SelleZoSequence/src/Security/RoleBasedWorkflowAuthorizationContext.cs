@@ -84,7 +84,7 @@ namespace SelleZo.Sequence.Security
 				// a Completed or Aborted instance.
 				if (IsCheckPermissionRequired() == false)
 				{
-					return ActivityPermissionAccess.Modify;
+					return ActivityPermissionAccess.FullControl;
 				}
 
 				// A delegate with no delegation rights is refused before any role lookup is done.
@@ -101,34 +101,34 @@ namespace SelleZo.Sequence.Security
 				ActivityPermissionAccess permissionAccess = ActivityPermissionAccess.None;
 				if (CheckAccessCore(WorkflowRuntimeAuthorizedActions.ModifyInstance))
 				{
-					permissionAccess = ActivityPermissionAccess.Modify;
+					permissionAccess = ActivityPermissionAccess.FullControl;
 				}
 				else
 					if (CheckAccessCore(WorkflowRuntimeAuthorizedActions.StartInstance))
 					{
-						permissionAccess = ActivityPermissionAccess.Execute;
+						permissionAccess = ActivityPermissionAccess.Resubmit;
 					}
 					else
 						if (CheckAccessCore(WorkflowRuntimeAuthorizedActions.ViewInstance))
 						{
-							permissionAccess = ActivityPermissionAccess.View;
+							permissionAccess = ActivityPermissionAccess.Read;
 						}
 
 				// Completed and Aborted instances are capped at View, whatever role grants the
 				// user.
-				if (permissionAccess > ActivityPermissionAccess.View)
+				if (permissionAccess > ActivityPermissionAccess.Read)
 				{
 					if (this.WorkflowInstance.Status == WorkflowInstanceStatus.Completed ||
 						this.WorkflowInstance.Status == WorkflowInstanceStatus.Aborted)
 					{
-						return ActivityPermissionAccess.View;
+						return ActivityPermissionAccess.Read;
 					}
 				}
 
 				// Should not be able to perform actions but viewing while in "view share" mode.
-				if ((permissionAccess > ActivityPermissionAccess.View) && (InDelegation) && (DelegationRights == DelegationRights.View))
+				if ((permissionAccess > ActivityPermissionAccess.Read) && (InDelegation) && (DelegationRights == DelegationRights.ViewProcessAndActivity))
 				{
-					return ActivityPermissionAccess.View;
+					return ActivityPermissionAccess.Read;
 				}
 
 				return permissionAccess;
@@ -223,24 +223,24 @@ namespace SelleZo.Sequence.Security
 		/// </summary>
 		internal override ActivityPermissionAccess GetNativeActivityPermissionAccess(ActivityInstance activityInstance)
 		{
-			ActivityPermissionAccess permissionAccess = ActivityPermissionAccess.Modify;
+			ActivityPermissionAccess permissionAccess = ActivityPermissionAccess.FullControl;
 
 			if ((activityInstance.Activity is ISecurableItem) && IsCheckPermissionRequired() &&
 					(activityInstancePermissionTable.TryGetValue(activityInstance.Id, out permissionAccess) == false))
 			{
 				if (CheckAccessCore(WorkflowRuntimeAuthorizedActions.ModifyInstance))
 				{
-					permissionAccess = ActivityPermissionAccess.Modify;
+					permissionAccess = ActivityPermissionAccess.FullControl;
 				}
 				else
 					if (CheckAccessCore(WorkflowRuntimeAuthorizedActions.ExecuteInstance))
 					{
-						permissionAccess = ActivityPermissionAccess.Execute;
+						permissionAccess = ActivityPermissionAccess.Resubmit;
 					}
 					else
 						if (CheckAccessCore(WorkflowRuntimeAuthorizedActions.ViewInstance))
 						{
-							permissionAccess = ActivityPermissionAccess.View;
+							permissionAccess = ActivityPermissionAccess.Read;
 						}
 				activityInstancePermissionTable[activityInstance.Id] = permissionAccess;
 			}

@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
 
 				// The comparison with Add is an exact equality test, so any other permission value
 				// is refused unless the user has an administrator or developer role.
-				if (!user.IsAdministrator && !user.IsDeveloper && permissions != TablePermissionAccess.Add)
+				if (!user.IsAdministrator && !user.IsDeveloper && permissions != TablePermissionAccess.Write)
 				{
 					return Task.FromResult(request.CreateErrorResponse(ResponseStatusCode.Forbidden, Rs.ErrorPermissionsExpected));
 				}

@@ -339,7 +339,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views
                 CurrentUser.UserId,
                 new Guid("86093b5e-e112-481e-966a-49d536f9197e"));
             // Anything less than Full, including Read, counts as no designer access.
-            if (!CurrentUser.IsAdministrator && !CurrentUser.IsDeveloper && (accessDesigner != TablePermissionAccess.Full))
+            if (!CurrentUser.IsAdministrator && !CurrentUser.IsDeveloper && (accessDesigner != TablePermissionAccess.Write))
             {
                 DataStreamsDefinitionRadGrid.MasterTableView.GetColumn("Edit").Visible = false;
                 DataStreamsDefinitionRadGrid.MasterTableView.GetColumn("Delete").Visible = false;

@@ -145,7 +145,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
 		protected virtual TablePermissionAccess MinimumPermissionsRequired
 		{
-			get { return TablePermissionAccess.Update; }
+			get { return TablePermissionAccess.Write; }
 		}
 
 		protected virtual bool AccessibleOnlyAdministrator { get { return false; } }
@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 		protected override string GetPermissionViolationMessage()
 		{
 			// Placeholder {1} is the action and {0} the table name, in that order.
-			return string.Format("You don't have sufficient permissions to {1} the table '{0}'.", this.QueryName, this.MinimumPermissionsRequired == TablePermissionAccess.View ? "view and update" : "update");
+			return string.Format("You don't have sufficient permissions to {1} the table '{0}'.", this.QueryName, this.MinimumPermissionsRequired == TablePermissionAccess.Read ? "view and update" : "update");
 		}
 
 		protected virtual TablePermissionAccess GetAccessPermission()
@@ -189,7 +189,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 				// authorization service.
 				if (this.CurrentUser.IsAdministrator || (this.IsUserTable && this.CurrentUser.IsDeveloper))
 				{
-					permission = TablePermissionAccess.Update;
+					permission = TablePermissionAccess.Write;
 				}
 				else
 				{

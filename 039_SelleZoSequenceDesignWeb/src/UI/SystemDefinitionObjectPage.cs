@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
         protected virtual TablePermissionAccess MinimumPermission
         {
-            get { return TablePermissionAccess.View; }
+            get { return TablePermissionAccess.Read; }
         }
 
         protected SystemDataManager DataManager

@@ -97,7 +97,7 @@ namespace SelleZo.Sequence.Forms.Activities
 					TaskInstance instance = (TaskInstance)((OneClickActionContext)operationContext).Instance;
 
 					// If user does not have access to instance, check if task instance exists or is assigned into current user inbox.
-					if (instance.GetPermissionAccess() < ActivityPermissionAccess.Execute)
+					if (instance.GetPermissionAccess() < ActivityPermissionAccess.Resubmit)
 					{
 						if (instance != null)
 						{

@@ -521,7 +521,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 System.Xml.XmlAttribute permissionAttribute = xmlForm.CreateAttribute("Code");
                 // The form is always rendered with Modify permission, so the filter fields stay
                 // editable.
-                permissionAttribute.Value = ActivityPermissionAccess.Modify.ToString();
+                permissionAttribute.Value = ActivityPermissionAccess.FullControl.ToString();
                 permissionNode.Attributes.Append(permissionAttribute);
                 // The node is appended to the document's last child, which is taken to be the
                 // form's root element.

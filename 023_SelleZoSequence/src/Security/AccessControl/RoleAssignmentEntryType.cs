@@ -17,10 +17,5 @@ namespace SelleZo.Sequence.Security.AccessControl
         GroupWithChildrenCompositeRole = 5,
         /// <summary>Everyone.</summary>
         Anonymous = 6,
-        // The role assignments page's names for the group types.
-        Normal = Group,
-        IncludingChildren = GroupWithChildren,
-        RolesInGroup = GroupCompositeRole,
-        RolesInGroupAndIncludingChildren = GroupWithChildrenCompositeRole,
     }
 }

@@ -277,7 +277,7 @@ namespace SelleZo.Sequence.Deployment.Solutions.DeploymentManagers
                                         // Validation errors are ignored so that a restored
                                         // solution is saved even if it does not validate on this
                                         // system.
-                                        context.SubmitChanges(WorkflowEditContextSubmitOptions.Update | WorkflowEditContextSubmitOptions.IgnoreValidationErrors);
+                                        context.SubmitChanges(WorkflowEditContextSubmitOptions.All | WorkflowEditContextSubmitOptions.IgnoreValidationErrors);
                                         this.OnItemImported(new DeploymentProcessItemEventArgs(DeploymentProcessItemStatus.Success)
                                         {
                                             Definition = definition,

@@ -121,7 +121,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
                         // save changes
                         editContext.SubmitChanges(
-                            WorkflowEditContextSubmitOptions.SendUpdates |
+                            WorkflowEditContextSubmitOptions.All |
                                 WorkflowEditContextSubmitOptions.GenerateSources,
                             6000);
                     }

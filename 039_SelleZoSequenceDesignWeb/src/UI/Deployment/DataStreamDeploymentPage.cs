@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
         protected override bool IsAccessAllowed()
         {
             AuthenticatedUser user = CurrentUser;
-            return user != null && (user.IsAdministrator || Engine.GetService<IAuthorizationService>().GetTablePermission(user.UserId, tableId) == TablePermissionAccess.Manage);
+            return user != null && (user.IsAdministrator || Engine.GetService<IAuthorizationService>().GetTablePermission(user.UserId, tableId) == TablePermissionAccess.Write);
         }
 
     }

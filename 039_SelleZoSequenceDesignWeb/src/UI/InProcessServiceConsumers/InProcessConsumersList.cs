@@ -145,7 +145,7 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
                 }
                 // Only administrators can open the wizard; everyone else gets all editing buttons
                 // disabled.
-                if (PermissionAccess == TablePermissionAccess.Administration)
+                if (PermissionAccess == TablePermissionAccess.Write)
                 {
                     var wizardOptions = new InProcessConsumerWizardOptions(this)
                     {
@@ -181,7 +181,7 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
             {
                 // Buttons are re-enabled only for administrators, so the disabling done in
                 // OnPreRender stays in effect for other users.
-                if (PermissionAccess == TablePermissionAccess.Administration)
+                if (PermissionAccess == TablePermissionAccess.Write)
                 {
                     RemoveButton.Enabled = true;
                     EditButton.Enabled = true;

@@ -13,6 +13,6 @@ OnPreRender(EventArgs e){base.OnPreRender(e);wizardForm.HeaderStyle.CssClass+=" 
 ScriptManager.RegisterClientScriptInclude(this,GetType(),"MessageWizard",UrlUtility.GetFingerprint("~/Web/UI/Resources/JavaScript/Messaging/MessageWizard.js"));PWUW.WizardButton cancelButton=this.wizardForm.ActivePage.FindControl<PWUW.WizardButton>("Cancel");
 cancelButton.UseSubmitBehavior=false;cancelButton.OnClientClick="return Close();";}protected override void Render(System.Web.UI.HtmlTextWriter writer){messageEditorPage.Title="Message Details for "+
 this.Activity.Name;base.Render(writer);}protected void OnOkButtonClick(object sender,EventArgs e){if(!Page.IsValid)return;try{Activity activity;using(var context=Designer.RequestEditContext(out
-activity)){var control=wizardForm.FindControl<WizardTemplatedPage>("messageEditorPage").ContentTemplateContainer.FindControl<MessageEditor>("messageEditor");control.SaveTo(activity);context.SubmitChanges(WorkflowEditContextSubmitOptions.NoAsyncWait,
+activity)){var control=wizardForm.FindControl<WizardTemplatedPage>("messageEditorPage").ContentTemplateContainer.FindControl<MessageEditor>("messageEditor");control.SaveTo(activity);context.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly,
 0);}}catch(Exception ex){GetService<IUIService>().ShowError(ex.Message);return;}ScriptManager.RegisterClientScriptBlock(this,this.GetType(),"CloseMessageWizard","Close();",true);
 }}}

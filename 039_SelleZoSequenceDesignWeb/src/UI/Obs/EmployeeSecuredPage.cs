@@ -57,11 +57,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
 			{
 				if ((this.CurrentUser.IsAdministrator) || (this.IsUserTable && this.CurrentUser.IsDeveloper))
 				{
-					permission = TablePermissionAccess.FullControl;
+					permission = TablePermissionAccess.Write;
 				}
 				else if (ObsInternalService.IsGroupManagerOfUserInObsHierarchy(CurrentUser.UserId, empId))
 				{
-					permission = TablePermissionAccess.FullControl;
+					permission = TablePermissionAccess.Write;
 				}
 				else
 				{

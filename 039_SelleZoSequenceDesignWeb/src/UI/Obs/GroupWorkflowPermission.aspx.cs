@@ -267,9 +267,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             {
                 return new Dictionary<ActivityPermissionAccess, string>()
                 {
-                    { ActivityPermissionAccess.NoAccess, "No Access" },
+                    { ActivityPermissionAccess.None, "No Access" },
                     { ActivityPermissionAccess.Read, "Read" },
-                    { ActivityPermissionAccess.ReadWrite, "Read and Write" },
+                    { ActivityPermissionAccess.Resubmit, "Read and Write" },
                     { ActivityPermissionAccess.FullControl, "Full Control" }
                 };
             }

@@ -251,7 +251,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                         // components are not carried over.
                         foreach (var allowedAction in allowedActions)
                         {
-                            ruleSetDestination[allowedAction.Name] = AuthorizedActionAccessType.Allow;
+                            ruleSetDestination[allowedAction.Name] = AuthorizedActionAccessType.Permit;
                         }
 
                         // Denied actions are written after allowed ones, so an action found in

@@ -356,7 +356,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                                     roleActivityId = new Guid(permission.Id);
                                     // Any role name containing "Creator" maps to Requestor, and
                                     // every other name maps to Owner.
-                                    activityRole = (permission.Name.Contains("Creator") ? ProcessRole.Requestor : ProcessRole.Owner);
+                                    activityRole = (permission.Name.Contains("Creator") ? ProcessRole.Requestor : ProcessRole.Recipient);
                                     try
                                     {
                                         AddActivityPermissionRecordToDB(ActivityId, userId, organizationId, permissionAccess, roleActivityId, activityRole, isEntireOrganization, cascadeType, isPublic, isEntireWorkFlow);

@@ -57,7 +57,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
 		protected override TablePermissionAccess GetAccessPermission()
 		{
-			return TablePermissionAccess.Edit;
+			return TablePermissionAccess.Write;
 		}
 
 		protected virtual string ComponentName
@@ -109,14 +109,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 					// denied is set to Undefined, and allowed wins if a value is in both lists.
 					foreach (var action in ruleSet.Actions)
 					{
-						var actionAccessType = AuthorizedActionAccessType.Undefined;
+						var actionAccessType = AuthorizedActionAccessType.NotSpecified;
 						if (allowedActions.Any(k => k == action.Value))
 						{
-							actionAccessType = AuthorizedActionAccessType.Allowed;
+							actionAccessType = AuthorizedActionAccessType.Permit;
 						}
 						else if (deniedActions.Any(k => k == action.Value))
 						{
-							actionAccessType = AuthorizedActionAccessType.Denied;
+							actionAccessType = AuthorizedActionAccessType.Deny;
 						}
 						ruleSet[action.Name] = actionAccessType;
 					}

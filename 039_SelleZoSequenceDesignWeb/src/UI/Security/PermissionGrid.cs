@@ -354,10 +354,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                                     // other role leaves Name null.
                                     switch (this.permission.ProcessRole)
                                     {
-                                        case PermissionProcessRole.Designer:
+                                        case PermissionProcessRole.Creator:
                                             this.name = activity.Name + "-Creator";
                                             break;
-                                        case PermissionProcessRole.General:
+                                        case PermissionProcessRole.Recipient:
                                             this.name = activity.Name + "-Recipients";
                                             break;
                                     }

@@ -301,15 +301,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         /// </summary>
         private RoleAssignmentEntryType GetRoleAssignmentEntryType(bool includesChildren, int? rolesInGroup)
         {
-            RoleAssignmentEntryType type = RoleAssignmentEntryType.Normal;
+            RoleAssignmentEntryType type = RoleAssignmentEntryType.Group;
 
             if (includesChildren)
             {
-                type = rolesInGroup.HasValue && rolesInGroup != -1 ? RoleAssignmentEntryType.RolesInGroupAndIncludingChildren : RoleAssignmentEntryType.IncludingChildren;
+                type = rolesInGroup.HasValue && rolesInGroup != -1 ? RoleAssignmentEntryType.GroupWithChildrenCompositeRole : RoleAssignmentEntryType.GroupWithChildren;
             }
             else
             {
-                type = rolesInGroup.HasValue && rolesInGroup != -1 ? RoleAssignmentEntryType.RolesInGroup : RoleAssignmentEntryType.Normal;
+                type = rolesInGroup.HasValue && rolesInGroup != -1 ? RoleAssignmentEntryType.GroupCompositeRole : RoleAssignmentEntryType.Group;
             }
 
             return type;

@@ -116,7 +116,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 #region Component Permission Assurance
                 // Add, edit and remove are enabled only for advanced table access; any lower level
                 // leaves the list read-only.
-                if (PermissionAccess == TablePermissionAccess.AdvancedAccess)
+                if (PermissionAccess == TablePermissionAccess.Write)
                 {
                     AddButton.Enabled = true;
                     EditButton.Enabled = true;
@@ -156,7 +156,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             // constructor then throws, so callers only reach here with a selection.
             Credential = CredentialProvider.Instance.GetCredential(new Guid(value), this);
 
-            if (PermissionAccess == TablePermissionAccess.AdvancedAccess)
+            if (PermissionAccess == TablePermissionAccess.Write)
             {
                 RemoveButton.Enabled = true;
                 EditButton.Enabled = true;
@@ -254,7 +254,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             var button = e.Item.FindControl<LinkButton>("typeListBoxItem");
             button.Text = ui.DisplayName;
 
-            if (PermissionAccess == TablePermissionAccess.AdvancedAccess)
+            if (PermissionAccess == TablePermissionAccess.Write)
             {
                 var options = new RunAsWizardOptions(this)
                 {

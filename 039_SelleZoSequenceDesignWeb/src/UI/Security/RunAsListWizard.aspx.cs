@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         {
             get
             {
-                return TablePermissionAccess.UpdateAccess;
+                return TablePermissionAccess.Write;
             }
         }
 

@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
 		protected override TablePermissionAccess GetAccessPermission()
 		{
-			return TablePermissionAccess.Edit;
+			return TablePermissionAccess.Write;
 		}
 
 		protected virtual Guid ModuleId
@@ -123,14 +123,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 						// counts as Allowed.
 						foreach (var action in ruleSet.Actions)
 						{
-							var actionAccessType = AuthorizedActionAccessType.Undefined;
+							var actionAccessType = AuthorizedActionAccessType.NotSpecified;
 							if (allowedActions.Any(k => k == action.Value))
 							{
-								actionAccessType = AuthorizedActionAccessType.Allowed;
+								actionAccessType = AuthorizedActionAccessType.Permit;
 							}
 							else if (deniedActions.Any(k => k == action.Value))
 							{
-								actionAccessType = AuthorizedActionAccessType.Denied;
+								actionAccessType = AuthorizedActionAccessType.Deny;
 							}
 							ruleSet[action.Name] = actionAccessType;
 						}

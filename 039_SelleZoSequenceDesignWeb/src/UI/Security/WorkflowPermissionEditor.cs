@@ -464,7 +464,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                                 roleActivityId = new Guid(entitySelectedForPermission.Id);
                                 // The role kind comes from the display name: any name containing
                                 // "Creator" counts as Creator, and all others as CurrentAssignee.
-                                roleActivity = (entitySelectedForPermission.Name.Contains("Creator")) ? ProcessRole.Creator : ProcessRole.CurrentAssignee;
+                                roleActivity = (entitySelectedForPermission.Name.Contains("Creator")) ? ProcessRole.Creator : ProcessRole.Recipient;
                                 try
                                 {
                                     AddWorkflowPermissionRecordToDB(workflowId,

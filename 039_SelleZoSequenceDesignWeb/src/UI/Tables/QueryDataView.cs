@@ -31,7 +31,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
 
         protected override TablePermissionAccess MinimumPermissionsRequired
         {
-            get { return TablePermissionAccess.Select; }
+            get { return TablePermissionAccess.Read; }
         }
 
         public override void ProcessRequest(HttpContext context)

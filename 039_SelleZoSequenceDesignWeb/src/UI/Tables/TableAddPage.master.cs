@@ -129,7 +129,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
             {
                 // The add button stays visible only when the page's permission is exactly Execute;
                 // any other permission, or a page that is not a TableAddBasePage, hides it.
-                permission = pageBase.Permission != SelleZo.Sequence.Security.TablePermissionAccess.Execute;
+                permission = pageBase.Permission != SelleZo.Sequence.Security.TablePermissionAccess.Write;
             }
 
             if (permission)

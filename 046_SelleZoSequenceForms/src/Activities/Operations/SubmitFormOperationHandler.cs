@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Forms.Activities.Operations
 		internal SubmitFormOperationHandler()
 		{
 			System.Collections.Generic.List<IOperationPolicy> policies = new System.Collections.Generic.List<IOperationPolicy>();
-			policies.Add(new ActivityAuthorizationPolicy(ActivityPermissionAccess.Execute));
+			policies.Add(new ActivityAuthorizationPolicy(ActivityPermissionAccess.Resubmit));
 			this.policies = policies.AsReadOnly();
 		}
 

@@ -167,7 +167,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 
         public void WriteToDataBase(Guid workflowId, int orgId, ActivityPermissionAccess permissionAccess)
         {
-            Permission permission = new Permission(workflowId, 0, orgId, permissionAccess, Guid.Empty, ProcessRole.Unknown, this.entireOrg, (CascadeType)this.cascadeType, this.isPublic);
+            Permission permission = new Permission(workflowId, 0, orgId, permissionAccess, Guid.Empty, ProcessRole.None, this.entireOrg, (CascadeType)this.cascadeType, this.isPublic);
 
             this.AddPerm(permission);
         }

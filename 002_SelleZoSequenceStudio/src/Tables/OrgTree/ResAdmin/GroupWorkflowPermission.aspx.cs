@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                 var map = new Dictionary<ActivityPermissionAccess, string>();
                 map.Add(ActivityPermissionAccess.None, "No Access");
                 map.Add(ActivityPermissionAccess.Read, "Read");
-                map.Add(ActivityPermissionAccess.ReadAndWrite, "Read and Write");
+                map.Add(ActivityPermissionAccess.Resubmit, "Read and Write");
                 map.Add(ActivityPermissionAccess.FullControl, "Full Control");
                 return map;
             }
@@ -53,10 +53,10 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
             private static IDictionary<CascadeType, string> InitializeCascadeMap()
             {
                 var map = new Dictionary<CascadeType, string>();
-                map.Add(CascadeType.NoCascade, "No Cascade");
+                map.Add(CascadeType.None, "No Cascade");
                 map.Add(CascadeType.Lower, "Lower Groups");
                 map.Add(CascadeType.Upper, "Upper Groups");
-                map.Add(CascadeType.Both, "Upper and Lower Groups");
+                map.Add(CascadeType.UpperAndLower, "Upper and Lower Groups");
                 return map;
             }
             #endregion

@@ -316,19 +316,19 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
             string cascadeType = String.Empty;
                 switch (permission.CascadeType)
                 {
-                    case CascadeType.NoCascade:
+                    case CascadeType.None:
                         cascadeType = "No Cascade";
                         break;
 
-                    case CascadeType.UpperGroups:
+                    case CascadeType.Upper:
                         cascadeType = "Upper Groups";
                         break;
 
-                    case CascadeType.LowerGroups:
+                    case CascadeType.Lower:
                         cascadeType = "Lower Groups";
                         break;
 
-                    case CascadeType.BothWays:
+                    case CascadeType.UpperAndLower:
                         cascadeType = "Upper and Lower Groups";
                         break;
                 }
@@ -348,11 +348,11 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                         permitType = "No Access";
                         break;
 
-                    case ActivityPermissionAccess.ReadOnly:
+                    case ActivityPermissionAccess.Read:
                         permitType = "Read Only";
                         break;
 
-                    case ActivityPermissionAccess.Write:
+                    case ActivityPermissionAccess.Resubmit:
                         permitType = "Read and Write";
                         break;
 

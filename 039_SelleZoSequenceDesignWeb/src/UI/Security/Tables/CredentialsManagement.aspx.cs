@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Tables
         /// </summary>
         public bool EnableDelete
         {
-            get { return ViewState.Get("EnableDelete", true) && Permission == SelleZo.Sequence.Security.TablePermissionAccess.All && Editable; }
+            get { return ViewState.Get("EnableDelete", true) && Permission == SelleZo.Sequence.Security.TablePermissionAccess.Write && Editable; }
             set { ViewState.Set("EnableDelete", value); }
         }
 
@@ -65,7 +65,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Tables
         {
             get
             {
-                return SelleZo.Sequence.Security.TablePermissionAccess.View;
+                return SelleZo.Sequence.Security.TablePermissionAccess.Read;
             }
         }
 

@@ -307,7 +307,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 
                 editContext.Validate();
                 // Saved without an undo entry and without refreshing the revision.
-                editContext.SubmitChanges(WorkflowEditContextSubmitOptions.NoUndo | WorkflowEditContextSubmitOptions.SkipRevisionRefresh);
+                editContext.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly);
 
                 StringBuilder sb = new StringBuilder();
                 sb.Append("<script type=\"text/javascript\">\n<!--\n\t");

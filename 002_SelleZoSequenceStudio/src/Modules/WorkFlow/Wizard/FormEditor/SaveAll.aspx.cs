@@ -60,10 +60,10 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 					if (ta != null)
 						ta.Instancing = Util.NVL(Request.Form["SelInstancing"], TaskActivityInstancing.SingleInstancing);
 					ctx.Validate();
-					WorkflowEditContextSubmitOptions options = WorkflowEditContextSubmitOptions.Default;
+					WorkflowEditContextSubmitOptions options = WorkflowEditContextSubmitOptions.All;
 					if (activity.DataSource == null || !activity.DataSource.UseDefaultConnection)
 					{
-						options = WorkflowEditContextSubmitOptions.Activity;
+						options = WorkflowEditContextSubmitOptions.DefinitionOnly;
 					}
 					ctx.SubmitChanges(options, 180);
 				}

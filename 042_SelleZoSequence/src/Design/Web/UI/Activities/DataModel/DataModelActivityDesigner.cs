@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.DataModel
         {
             // Saving an activity's data model also submits the objects that depend on it and
             // applies its table changes.
-            options = WorkflowEditContextSubmitOptions.IncludeDependingObjects | WorkflowEditContextSubmitOptions.ApplyDataTableChanges;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.DataTablesOnly;
             // A timeout of 0 is passed on as given. Its meaning depends on the edit context that
             // consumes it.
             timeout = 0;

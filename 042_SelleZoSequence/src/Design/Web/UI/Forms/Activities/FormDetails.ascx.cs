@@ -213,7 +213,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
                                 rootWorkflowElement.Set<DataModel>("DataModel", sourceDataModel);
                                 rootWorkflowElement.Set<FormTemplate>("FormTemplate", sourceTemplate);
                             }
-                            editContext.SubmitChanges(WorkflowEditContextSubmitOptions.ResolveDependencies | WorkflowEditContextSubmitOptions.ValidateOutOfRootChildren);
+                            editContext.SubmitChanges(WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.ConsistencyCheck);
                         }
                     }
                 }

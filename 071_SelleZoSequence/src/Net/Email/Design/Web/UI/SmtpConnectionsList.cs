@@ -146,7 +146,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
                     OnConnectionsDropDownListSelectedIndexChanged(connectionsDropDownList, EventArgs.Empty);
                 }
                 
-                if (PermissionAccess == Security.TablePermissionAccess.ReadWrite)
+                if (PermissionAccess == Security.TablePermissionAccess.Write)
                 {
                     // The add dialog returns the new connection id into NewConnectionHiddenField,
                     // which OnAddButtonClick then reads.
@@ -200,7 +200,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
             }
 
             if (!string.IsNullOrEmpty(value) &&
-                PermissionAccess == Security.TablePermissionAccess.ReadWrite)
+                PermissionAccess == Security.TablePermissionAccess.Write)
             {
                 EditButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(
                     new SmtpConnectionWizardOptions(this)

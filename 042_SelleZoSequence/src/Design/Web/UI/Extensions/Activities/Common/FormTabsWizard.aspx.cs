@@ -71,7 +71,7 @@ else
 
                     // Validation is skipped so tabs can be saved even while the rest of the
                     // workflow is invalid.
-                    context.SubmitChanges(WorkflowEditContextSubmitOptions.IgnoreValidation);
+                    context.SubmitChanges(WorkflowEditContextSubmitOptions.IgnoreValidationErrors);
                 }      
             }
             catch (Exception ex)

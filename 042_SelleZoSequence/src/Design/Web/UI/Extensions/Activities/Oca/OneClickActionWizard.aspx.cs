@@ -44,7 +44,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Activities.Oca
                     page.SaveTo(activity);
                     // Validation is skipped so the expiration is saved even while the workflow is
                     // otherwise invalid.
-                    context.SubmitChanges(WorkflowEditContextSubmitOptions.IgnoreValidation);
+                    context.SubmitChanges(WorkflowEditContextSubmitOptions.IgnoreValidationErrors);
                 }      
             }
             catch (Exception ex)

@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI.Activities
         public override void GetSubmitChangesArguments(out WorkflowEditContextSubmitOptions options, out int timeout)
         {
             // Submitting marks the element as changed and asks for validation.
-            options = WorkflowEditContextSubmitOptions.ElementChanged | WorkflowEditContextSubmitOptions.Validate;
+            options = WorkflowEditContextSubmitOptions.DefinitionOnly | WorkflowEditContextSubmitOptions.FullValidation;
             // A timeout of zero is passed through as given; its meaning is up to the caller.
             timeout = 0;
         }
