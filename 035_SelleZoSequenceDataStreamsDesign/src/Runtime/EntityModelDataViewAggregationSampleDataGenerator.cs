@@ -331,7 +331,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
 
             public override EntityPropertySyncMode SyncMode
             {
-                get { return EntityPropertySyncMode.None; }
+                get { return EntityPropertySyncMode.Never; }
             }
 
             public override String DataSourceType

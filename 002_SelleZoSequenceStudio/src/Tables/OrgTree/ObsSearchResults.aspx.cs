@@ -119,7 +119,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 		{
 			switch (e.Item.ItemType)
 			{
-				case GridItemType.EmptyDataRow:
+				case GridItemType.NoRecordsItem:
 					Label noRecords = (Label)e.Item.FindControl("lblNoRecords");
 					noRecords.Text = RsText.NoItemsInView;
 					break;
@@ -140,7 +140,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 					lbPath.OnClientClick = string.Format("return open_node(\"{0}\")", Util.NVL(rowView["fldNumberPath"], ""));
 					break;
 
-				case GridItemType.EmptyDataRow:
+				case GridItemType.NoRecordsItem:
 					Label noRecordsLbl = (Label)e.Item.FindControl("lblNoRecords");
 					noRecordsLbl.Text = RsText.NoItemsInView;
 					break;

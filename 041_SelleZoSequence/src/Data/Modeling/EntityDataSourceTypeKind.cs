@@ -14,6 +14,5 @@ public enum EntityDataSourceTypeKind
 	Database,
 	// The data model designer's (042): a form's list, a data source reached through a connection string.
 	List,
-	ConnectionString,
-	DbEntities = Database
+	ConnectionString
 }

@@ -50,10 +50,7 @@ public enum EntityParameterMask
 	ItemKey3 = 16384 | In,
 	/// <summary>
 	/// The data model designer's (042): a search text, and a value the query looks for with "contains".
-	/// Its Normal is a plain input, its Count the total count of items.
 	/// </summary>
 	SearchValue = 32768 | In,
-	ContainsParam = 65536 | In,
-	Normal = In,
-	Count = TotalItemCount
+	ContainsParam = 65536 | In
 }

@@ -26,7 +26,5 @@ public enum EntityPropertySyncMode
 	/// <summary>
 	/// Synchronizes the property data with database when a record is updated.
 	/// </summary>
-	OnUpdate = 4,
-	// The data model designer's (042) name: never synchronised.
-	None = Never
+	OnUpdate = 4
 }

@@ -24,10 +24,5 @@ public enum EntityQueryTypeKind
 	List,
 	Upsert,
 	Source,
-	AppTask,
-	// The data model designer's names for the kinds above.
-	Lookup = LookupTable,
-	Sproc = StoredProcedure,
-	CommandText = SqlQuery,
-	WebService = Service
+	AppTask
 }

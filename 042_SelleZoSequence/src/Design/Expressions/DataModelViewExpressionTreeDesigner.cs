@@ -59,7 +59,7 @@ namespace SelleZo.Sequence.Design.Expressions
 			foreach (EntityQuery query in container.Queries)
 			{
 				// Only command-text queries are listed.
-				if (query.TypeKind == EntityQueryTypeKind.CommandText)
+				if (query.TypeKind == EntityQueryTypeKind.SqlQuery)
 				{
 					string name = query.Name.LocalName;
 					IExpressionTreeNode node = tree.Factory.CreateEntityQueryNode(query, parentExpression);

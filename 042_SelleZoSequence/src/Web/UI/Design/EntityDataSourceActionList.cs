@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.Web.UI.Design
             {
                 // Stored procedures skip the where-parameter wizard by default; tables and views
                 // use the order-by wizard instead.
-                bool useParametersWizard = query.TypeKind != EntityQueryTypeKind.Sproc;
+                bool useParametersWizard = query.TypeKind != EntityQueryTypeKind.StoredProcedure;
                 bool usesOrderByWizard = (query.TypeKind == EntityQueryTypeKind.Table || query.TypeKind == EntityQueryTypeKind.View);
                 // For parameterizable non-table queries the wizard appears only if some parameter
                 // is Normal or ContainsParam, which can turn it off for ordinary queries as well
@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Web.UI.Design
                 if (!usesOrderByWizard && query.IsParameterizable)
                 {
                     // If there any regular parameters, use wizard.
-                    useParametersWizard = query.Parameters.Any(p => p.Mask == EntityParameterMask.Normal || p.Mask == EntityParameterMask.ContainsParam);
+                    useParametersWizard = query.Parameters.Any(p => p.Mask == EntityParameterMask.In || p.Mask == EntityParameterMask.ContainsParam);
                 }
 
                 if (useParametersWizard)

@@ -303,7 +303,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
 				var queryBuilder = container.Container.DefineQuery(newDataSourceName);
 				queryBuilder.DataSource = newDataSourceName;
-				queryBuilder.TypeKind = EntityQueryTypeKind.CommandText;
+				queryBuilder.TypeKind = EntityQueryTypeKind.SqlQuery;
 				queryBuilder.ElementType = newDataSourceName;
 
 				#endregion

@@ -8,9 +8,7 @@ namespace SelleZo.Rad.Web.UI
         Item, AlternatingItem, Header, Footer, Pager, CommandItem, FilteringItem, EditItem, EditFormItem,
         GroupHeader, NoRecordsItem,
         // The designer's names for the footer row and the row shown when there are no records.
-        FooterItem = Footer, NoRecordsTemplate = NoRecordsItem,
-        // The studio's search results (002) name the no-records row so.
-        EmptyDataRow = NoRecordsItem
+        FooterItem = Footer, NoRecordsTemplate = NoRecordsItem
     }
 
     public enum GridSortOrder { None, Ascending, Descending }

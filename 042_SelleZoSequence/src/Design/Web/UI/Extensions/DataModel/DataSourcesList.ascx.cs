@@ -252,7 +252,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                     options.Width = new Unit(800);
                     options.Url = "~/Web/UI/Extensions/DataModel/StoredProcedureDataSourceEditorWizard.aspx";
                     break;
-                case EntityQueryTypeKind.WebService:
+                case EntityQueryTypeKind.Service:
                     options.Height = new Unit(620);
                     options.Width = new Unit(800);
                     options.Url = "~/Web/UI/Extensions/DataModel/ServiceDataSourceEditorWizard.aspx";
@@ -455,7 +455,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                     return "Lookup Tables";
                 case EntityQueryTypeKind.StoredProcedure:
                     return "Stored Procedures";
-                case EntityQueryTypeKind.WebService:
+                case EntityQueryTypeKind.Service:
                     return "Services";
                 case EntityQueryTypeKind.File:
                     return "Files";

@@ -829,7 +829,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             property.IsPersistent = true;
             property.IsIdentity = newProp.IsAutoIncrement;
             property.MaxLength = newProp.Size;
-            property.SyncMode = EntityPropertySyncMode.None;
+            property.SyncMode = EntityPropertySyncMode.Never;
         }
 
         protected void OnNameTextBoxTextChanged(object sender, EventArgs e) {
@@ -1218,7 +1218,7 @@ $(""#" + this.EntityModelClientName + @""").val(" + SelleZo.Sequence.Web.Utility
                         newDs.SchemaName = "dbo";
                         newDs.KeyFields = new[] { primaryKey != null ? primaryKey.Name : "" };
                         newDs.UseDefaultConnection = true; ;
-                        newDs.TableType = LinqDataSourceDefinitionType.UserTable;
+                        newDs.TableType = LinqDataSourceDefinitionType.Table;
 
                         this.EditableDataModel.DataSources.Add(newDs);
 

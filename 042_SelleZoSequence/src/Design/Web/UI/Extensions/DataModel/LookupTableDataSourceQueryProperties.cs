@@ -650,7 +650,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 // old name and renamed in place on the next line.
                 var query = IsNew ? builder.Container.DefineQueryReference(AliasTextBox.Text.Trim()) : builder.Container.GetQueryReference(QueryName);
                 query.Name = AliasTextBox.Text.Trim();
-                query.TypeKind = EntityQueryTypeKind.Lookup;
+                query.TypeKind = EntityQueryTypeKind.LookupTable;
                 query.ReferencePath = entityName.ToString();
                 // Keeps QueryName in step with the rename, so a later save or validation finds the
                 // reference under its new alias.

@@ -689,7 +689,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 		{
 			string name = param.ParameterName.Replace("@", "");
 			if (name.StartsWith("totalRowsCount", true, CultureInfo.CurrentCulture))
-				return EntityParameterMask.Count | EntityParameterMask.Out;
+				return EntityParameterMask.TotalItemCount | EntityParameterMask.Out;
 			if (name.StartsWith("pageIndex", true, CultureInfo.CurrentCulture))
 				return EntityParameterMask.PageIndex | EntityParameterMask.In;
 			if (name.StartsWith("pageSize", true, CultureInfo.CurrentCulture))

@@ -666,7 +666,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 property.IsPersistent = true;
                 property.IsIdentity = dbTableColumn.IsAutoIncrement;
                 property.MaxLength = dbTableColumn.Size;
-                property.SyncMode = EntityPropertySyncMode.None;
+                property.SyncMode = EntityPropertySyncMode.Never;
             }
         }
 

@@ -260,7 +260,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                             this.SecondaryFieldNameTextBox.Text = (linqDefinition.SecondaryKeyFields != null && linqDefinition.SecondaryKeyFields.Length > 0) ? linqDefinition.SecondaryKeyFields[0] : string.Empty;
                             this.ConnectionStringTextBox.Text = linqDefinition.ConnectionName;
 
-                            if (linqDefinition.TableType == LinqDataSourceDefinitionType.External)
+                            if (linqDefinition.TableType == LinqDataSourceDefinitionType.ExternalTable)
                             {
                                 TableTypeRadioButtonList.SelectedValue = "ExternalTable";
                                 // The table name is shown read-only-off but disabled, so an
@@ -436,7 +436,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // The default connection is shown as an empty box, and UpdateDataModel and
             // GetOrCreateDataSource read an empty box as "use default".
             this.ConnectionStringTextBox.Text = (protoDefinition.ConnectionName != DbConnectionDefinition.DefaultConnectionName) ? protoDefinition.ConnectionName : string.Empty;
-            IsExternal = protoDefinition.TableType == LinqDataSourceDefinitionType.External ? true : false;
+            IsExternal = protoDefinition.TableType == LinqDataSourceDefinitionType.ExternalTable ? true : false;
         }
 
         protected void CheckQueryName(object source, ServerValidateEventArgs args)
@@ -612,7 +612,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // Shared tables keep the table type of their source step.
             if (TableTypeRadioButtonList.SelectedValue != "CurrentWorkflow")
             {
-                linqDefinition.TableType = TableTypeRadioButtonList.SelectedValue == "ExternalTable" ? LinqDataSourceDefinitionType.External : LinqDataSourceDefinitionType.Database;
+                linqDefinition.TableType = TableTypeRadioButtonList.SelectedValue == "ExternalTable" ? LinqDataSourceDefinitionType.ExternalTable : LinqDataSourceDefinitionType.Table;
             }
 
             var entityModelBuilder = EntityModelFactory.Builder;
@@ -632,7 +632,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         private void CreateExternalTableBasedQuery(EntityTypeBuilder entity, LinqDataSourceDefinition definition)
         {
             var service = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IEntityModelWorkspace>();
-            definition.TableType = LinqDataSourceDefinitionType.External;
+            definition.TableType = LinqDataSourceDefinitionType.ExternalTable;
 
             // Reading TableSchema needs a context. The temporary context is attached only when the
             // definition has none, and it is disposed at the end of the block.
@@ -672,7 +672,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                             isSystem = true;
                         }
                     }
-                    entity.DefineProperty(column.ColumnName, new SelleZo.Sequence.DataAnnotations.EntityPropertyAttribute { TypeKind = kind, IsGenerated = false, IsPrimaryKey = column.IsKey, Nullable = column.AllowDbNull, IsSystem = isSystem, DefaultValue = null, DisplayName = column.ColumnName, DataSourceExpression = null, DataSourceName = column.ColumnName, DataSourceType = null, IsIdentity = column.IsAutoIncrement, IsPersistent = true, MaxLength = column.Size, SyncMode = EntityPropertySyncMode.None });
+                    entity.DefineProperty(column.ColumnName, new SelleZo.Sequence.DataAnnotations.EntityPropertyAttribute { TypeKind = kind, IsGenerated = false, IsPrimaryKey = column.IsKey, Nullable = column.AllowDbNull, IsSystem = isSystem, DefaultValue = null, DisplayName = column.ColumnName, DataSourceExpression = null, DataSourceName = column.ColumnName, DataSourceType = null, IsIdentity = column.IsAutoIncrement, IsPersistent = true, MaxLength = column.Size, SyncMode = EntityPropertySyncMode.Never });
                 }
             }
         }
@@ -709,7 +709,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
                 // The data source, entity and query all share the alias as their name, which is
                 // the link that UpdateDataModel relies on when renaming.
-                modelBuilder.Container.DefineDataSource(dataSourceName).TypeKind = EntityDataSourceTypeKind.DbEntities;
+                modelBuilder.Container.DefineDataSource(dataSourceName).TypeKind = EntityDataSourceTypeKind.Database;
                 entity = modelBuilder.Container.DefineEntity(dataSourceName);
                 entity.DataSource = dataSourceName;
                 var queryBuilder = modelBuilder.Container.DefineQuery(dataSourceName);
@@ -745,7 +745,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
         private static void CreateTableBasedQuery(EntityTypeBuilder entity, LinqDataSourceDefinition definition)
         {
-            definition.TableType = LinqDataSourceDefinitionType.Database;
+            definition.TableType = LinqDataSourceDefinitionType.Table;
             // Every new table gets an identity key plus the workflow link columns. The workflow
             // and activity ids are required, while the other two link columns may be null.
             entity.DefineProperty("fldId", new SelleZo.Sequence.DataAnnotations.EntityPropertyAttribute { TypeKind = EntityTypeKind.Int32, IsIdentity = true, IsPrimaryKey = true, Nullable = false });

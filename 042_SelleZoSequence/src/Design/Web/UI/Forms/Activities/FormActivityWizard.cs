@@ -515,7 +515,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
                 listDataSource.SecondaryKeyFields = new string[] { String.Empty };
                 listDataSource.SecondaryKeyValues = new SqExpression[] { SqExpression.Empty };
                 listDataSource.UseDefaultConnection = true;
-                listDataSource.TableType = LinqDataSourceDefinitionType.UserTable;
+                listDataSource.TableType = LinqDataSourceDefinitionType.Table;
 
                 DataModel.DataSources.Add(listDataSource);
 
