@@ -12,12 +12,7 @@ namespace SelleZo.Sequence
 		Default = 1,
 		InMemory = 2,
 		External = 4,
-		All = Default | InMemory | External,
-		/// <summary>
-		/// An activity that only invokes a method (a built-in command): it runs in the default and
-		/// the in-memory store.
-		/// </summary>
-		MethodInvocation = Default | InMemory
+		All = Default | InMemory | External
 	}
 
 	[Serializable]
@@ -43,9 +38,7 @@ namespace SelleZo.Sequence
 		Redirected = 4,
 		Completed = 5,
 		Deleted = 6,
-		RolledBack = 7,
-		// The studio's debugger service (002) names an activity instance stopped, waiting to run, Suspended.
-		Suspended = Pending
+		RolledBack = 7
 	}
 
 	/// <summary>

@@ -6,9 +6,7 @@ namespace SelleZo.Sequence
 	public enum WorkflowExecutionPersistenceMode
 	{
 		Default,
-		InMemory,
-		// The studio's debugger (002) names the in-memory mode (no stored instance data) Disabled.
-		Disabled = InMemory
+		InMemory
 	}
 
 	/// <summary>
@@ -58,13 +56,7 @@ namespace SelleZo.Sequence
 		OrganizationBased,
 		RoleBased,
 		// No mode chosen yet (the new-workflow wizard then lets the user choose); added for 039's callers.
-		NotDefined,
-		// The designer's ribbon (028) names the organization-based mode so.
-		Organization = OrganizationBased,
-		// The studio's dashboards (002): Basic (and FullAcl) for the organization-based mode, AccessControl for the role-based one.
-		Basic = OrganizationBased,
-		FullAcl = OrganizationBased,
-		AccessControl = RoleBased
+		NotDefined
 	}
 
 	/// <summary>

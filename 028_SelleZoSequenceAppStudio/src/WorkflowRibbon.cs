@@ -80,7 +80,7 @@ namespace SelleZo.Sequence.AppStudio
 			var authMode = space.Authorization.AuthorizationMode;
 			// At most one authorization-mode button is shown, and neither is shown for any other
 			// mode.
-			this.OrganizationAuthorizationModeRibbonButton.Visible = authMode == WorkflowSpaceAuthorizationMode.Organization;
+			this.OrganizationAuthorizationModeRibbonButton.Visible = authMode == WorkflowSpaceAuthorizationMode.OrganizationBased;
 			this.RoleBasedAuthorizationModeRibbonButton.Visible = authMode == WorkflowSpaceAuthorizationMode.RoleBased;
 
 			// Throws if either the AllowSimulation or the Simulation setting is missing from

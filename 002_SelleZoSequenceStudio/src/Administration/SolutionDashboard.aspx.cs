@@ -157,8 +157,8 @@ namespace SelleZo.Sequence.Studio.Administration
                 var authorizationMode = this.Solution.MasterWorkflow.Workflow.Space.Authorization.AuthorizationMode;
                 // Exactly one of the two permission actions is shown, chosen by the space's
                 // authorization mode. Any other mode hides both.
-                this.managePermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.Basic);
-                this.manageAccessPermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.AccessControl);
+                this.managePermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.OrganizationBased);
+                this.manageAccessPermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.RoleBased);
 	        }
 
 	        if (!Globalization.GlobalizationInfo.Current.IsLeftToRight)

@@ -73,8 +73,8 @@ namespace SelleZo.Sequence.Studio.Administration
             // Exactly one permission action is shown, chosen by the space's authorization mode.
             // Any other mode hides both.
             var authorizationMode = this.Workflow.Space.Authorization.AuthorizationMode;
-            this.managePermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.Basic);
-            this.manageAccessPermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.AccessControl);
+            this.managePermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.OrganizationBased);
+            this.manageAccessPermissionAction.Visible = (authorizationMode == WorkflowSpaceAuthorizationMode.RoleBased);
 
             if (!this.IsPostBack)
             {

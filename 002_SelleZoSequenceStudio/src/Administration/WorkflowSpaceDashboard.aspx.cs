@@ -99,9 +99,9 @@ namespace SelleZo.Sequence.Studio.Administration
                 var mode = this.WorkflowSpace.Authorization.AuthorizationMode;
                 // The ACL links and the role-based link are mutually exclusive, so exactly one
                 // permission set shows for FullAcl or RoleBased, and neither for any other mode.
-                this.managePermissionAction.Visible = mode == WorkflowSpaceAuthorizationMode.FullAcl;
+                this.managePermissionAction.Visible = mode == WorkflowSpaceAuthorizationMode.OrganizationBased;
                 this.manageAccessPermissionAction.Visible = mode == WorkflowSpaceAuthorizationMode.RoleBased;
-                this.convertToRoleBasedPermissionsAction.Visible = mode == WorkflowSpaceAuthorizationMode.FullAcl;
+                this.convertToRoleBasedPermissionsAction.Visible = mode == WorkflowSpaceAuthorizationMode.OrganizationBased;
 
                 // Texts are set only on the first request and rely on view state to survive
                 // postbacks, while visibility and enabled state are recomputed on every request.

@@ -48,8 +48,6 @@ namespace SelleZo.Sequence.Client
 	{
 		Normal = 0,
 
-		Default = Normal,
-
 		/// <summary>
 		/// A workflow instance is open: the explorer shows its tabs.
 		/// </summary>

@@ -10,8 +10,6 @@ namespace SelleZo.Sequence.Data
 		Image,
 		File,
 		Xslt,
-		Custom,
-		// The studio's form image page (002) stores the image it uploads as the product's own (an image).
-		Sequence = Image
+		Custom
 	}
 }

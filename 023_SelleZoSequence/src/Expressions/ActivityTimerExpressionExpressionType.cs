@@ -15,14 +15,6 @@ namespace SelleZo.Sequence.Expressions
         Fields,
         Roles,
         Calendars,
-        SqlFunctions,
-        // The studio's timer expression builder (002) names the kinds in the singular.
-        NoExpr = None,
-        User = Users,
-        Department = Departments,
-        Field = Fields,
-        Role = Roles,
-        Calendar = Calendars,
-        SqlFunction = SqlFunctions
+        SqlFunctions
     }
 }

@@ -21,9 +21,6 @@ namespace SelleZo.Sequence.Expressions
         /// <summary>
         /// AND type
         /// </summary>
-        And = 2,
-        // The studio's rule wizard and tester (002) name the rule with no operator so.
-        Nop = None,
-        Default = None
+        And = 2
     }
 }

@@ -11,7 +11,5 @@ namespace SelleZo.Sequence.Expressions
 
         [System.Obsolete("Use StandardTimer instead")]
         ActivityTimer = 1,
-        // The studio's business rule wizard (002) names the timer rule so.
-        TimeBased = StandardTimer,
     }
 }

@@ -22,26 +22,6 @@ namespace SelleZo.Sequence.Expressions
         /// <summary>
         /// Returns the actual object constant.
         /// </summary>
-        Object = 4,
-        /// <summary>
-        /// The designer's names for an expression that returns the object itself (a recipient list,
-        /// a function call's parameter value).
-        /// </summary>
-        ObjectOriented = Object,
-        XPath = Object,
-        /// <summary>
-        /// The e-mail designer's name (071) for the format of the sender and importance expressions,
-        /// which it saves with SqExpression.Object.
-        /// </summary>
-        Liquid = Object,
-        // The studio's expression builders (002): plain text (Text, UserFriendly, Sequence) and code (CSharp).
-        Text = String,
-        UserFriendly = String,
-        Sequence = String,
-        CSharp = Object,
-        // The data model designer's (042): the product's own expressions (SqExpression), code (Expression), either (Both).
-        SqExpression = String,
-        Expression = Object,
-        Both = Object
+        Object = 4
     }
 }

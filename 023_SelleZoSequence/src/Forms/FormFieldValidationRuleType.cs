@@ -9,9 +9,6 @@ namespace SelleZo.Sequence.Forms
     public enum FormFieldValidationRuleType : byte
     {
         SystemDefined = 1,
-        UserDefined = 2,
-        // The studio's input validation page (002): the standard (system) rules and the user's own.
-        Standard = SystemDefined,
-        User = UserDefined
+        UserDefined = 2
     }
 }

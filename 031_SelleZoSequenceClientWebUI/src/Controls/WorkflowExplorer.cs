@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
                     return application.DisplayMode;
                 }
 
-                return WorkflowExplorerDisplayMode.Default;
+                return WorkflowExplorerDisplayMode.Normal;
             }
         }
 
@@ -242,7 +242,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             {
                 this.application.DisplayMode = string.Compare(mode, "diagram", true) == 0
                     ? WorkflowExplorerDisplayMode.Diagram
-                    : WorkflowExplorerDisplayMode.Default;
+                    : WorkflowExplorerDisplayMode.Normal;
             }
         }
     }

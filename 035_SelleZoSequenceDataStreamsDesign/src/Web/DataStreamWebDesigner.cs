@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web
 		/// </summary>
 		public override object GetView(WebDesignerWindowType viewType)
 		{
-			if (viewType == WebDesignerWindowType.OwnerDefinition)
+			if (viewType == WebDesignerWindowType.DesignerWindow)
 			{
 				return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/DataStreamDefinitionWindowView.ascx");
 			}

@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 
             // A new run cannot be debugged when persistence is disabled, so the new-run option is
             // turned off and reopening the last instance is selected instead.
-            if (workflow.DataPersistence.DataPersistenceMode == WorkflowExecutionPersistenceMode.Disabled)
+            if (workflow.DataPersistence.DataPersistenceMode == WorkflowExecutionPersistenceMode.InMemory)
             {
                 rdNew.Enabled = false;
                 rdNew.Checked = false;
@@ -228,7 +228,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 
                 // With persistence disabled, the client is always told that no instance was found,
                 // even when the lookup returned one.
-                if (workflow.DataPersistence.DataPersistenceMode == WorkflowExecutionPersistenceMode.Disabled)
+                if (workflow.DataPersistence.DataPersistenceMode == WorkflowExecutionPersistenceMode.InMemory)
                 {
                     ClientScript.RegisterStartupScript(typeof(Page), "notInstanceFound", "NotifyInstanceNotFound();", true);
                 }

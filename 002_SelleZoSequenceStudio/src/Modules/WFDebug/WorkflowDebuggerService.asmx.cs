@@ -82,7 +82,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
             //get instance
             WorkflowInstance workflowInstance = GetWorkflowInstnace(workflowInstanceId);
             //run all (suspended and completed) instances
-            foreach (ActivityInstance activityInstance in workflowInstance.ActivityInstances.Where(ai => (ai.Status == ActivityInstanceStatus.Suspended) || (ai.Status == ActivityInstanceStatus.Completed)))
+            foreach (ActivityInstance activityInstance in workflowInstance.ActivityInstances.Where(ai => (ai.Status == ActivityInstanceStatus.Pending) || (ai.Status == ActivityInstanceStatus.Completed)))
             {
                 //foreach link that is connected to my target
                 foreach (Link targetLink in activityInstance.Activity.TargetLinks)

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.BuiltInCommands.Activities
     [ActivityImage("BuiltInCommandActivity.png")]
 	[TypeDescriptionProvider(typeof(BuiltInCommandActivityTypeDescriptorProvider))]
     [System.Drawing.ToolboxBitmap(typeof(BuiltInCommandActivity), "Toolbox.Bitmaps.BuiltInCommandActivity.bmp")]
-	[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.MethodInvocation)]
+	[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.Default | ActivityExecutionPersistenceMode.InMemory)]
 	public sealed class BuiltInCommandActivity : ConsumerActivity
 	{
 		/// <summary>

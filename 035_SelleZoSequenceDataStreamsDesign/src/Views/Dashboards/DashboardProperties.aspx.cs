@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
         /// </value>
         public override WebDesignerWindowType WindowType
         {
-            get { return WebDesignerWindowType.Modal; }
+            get { return WebDesignerWindowType.WizardWindow; }
         }
     }
 }

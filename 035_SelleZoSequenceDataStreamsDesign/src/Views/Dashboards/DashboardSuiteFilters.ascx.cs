@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 
         public override SelleZo.Sequence.ComponentModel.WebDesignerWindowType WindowType
         {
-            get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.Modal; }
+            get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.WizardWindow; }
         }
 
         protected override void CreateChildControls()

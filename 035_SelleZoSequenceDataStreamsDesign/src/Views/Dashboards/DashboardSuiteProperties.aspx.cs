@@ -112,7 +112,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 
         public override SelleZo.Sequence.ComponentModel.WebDesignerWindowType WindowType
         {
-            get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.Dialog; }
+            get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.WizardWindow; }
         }
     }
 }

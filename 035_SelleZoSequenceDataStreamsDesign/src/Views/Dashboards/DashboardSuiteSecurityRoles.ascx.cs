@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 
         public override WebDesignerWindowType WindowType
         {
-            get { return WebDesignerWindowType.Modal; }
+            get { return WebDesignerWindowType.WizardWindow; }
         }
 
         /// <summary>

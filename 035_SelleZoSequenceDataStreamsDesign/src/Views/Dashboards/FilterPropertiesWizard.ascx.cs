@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 
         public override WebDesignerWindowType WindowType
         {
-            get { return WebDesignerWindowType.Modal; }
+            get { return WebDesignerWindowType.WizardWindow; }
         }
 
         private PlaceHolder FilterPropertiesPlaceHolder

@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 			var designer = VisualTranslatorDesignerHost.Designer;
 			if (designer != null && VisualTranslatorEditorPlaceHolder != null)
 			{
-				var translatorEditor = designer.GetView(WebDesignerWindowType.Editor) as Control;
+				var translatorEditor = designer.GetView(WebDesignerWindowType.View) as Control;
 				if (translatorEditor != null)
 				{
 					translatorEditor.ID = "VisualTranslatorEditor";
@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 				return;
 			}
 
-			var view = VisualTranslatorDesignerHost.Designer?.GetView(WebDesignerWindowType.Editor) as IComponentDesignerView;
+			var view = VisualTranslatorDesignerHost.Designer?.GetView(WebDesignerWindowType.View) as IComponentDesignerView;
 			if (view != null)
 			{
 				view.SaveTo(component);

@@ -61,7 +61,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 			var designer = VisualFormatterDesignerHost.Designer;
 			if (designer != null)
 			{
-				var visualEditor = designer.GetView(WebDesignerWindowType.Editor) as Control;
+				var visualEditor = designer.GetView(WebDesignerWindowType.View) as Control;
 
 				if (visualEditor != null)
 				{
@@ -146,7 +146,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 				return;
 			}
 
-			((IComponentDesignerView)VisualFormatterDesignerHost.Designer.GetView(WebDesignerWindowType.Editor)).SaveTo(component);
+			((IComponentDesignerView)VisualFormatterDesignerHost.Designer.GetView(WebDesignerWindowType.View)).SaveTo(component);
 		}
 	}
 }

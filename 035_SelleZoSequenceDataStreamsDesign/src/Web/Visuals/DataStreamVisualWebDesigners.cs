@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Same Visual type as VisualWebDesigner below; which one applies is decided by how
                 // the designers are registered.
@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Editor for grid translators.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/GridDataTranslatorEditor.ascx");
@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Grid format editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualFormatGrid.ascx");
@@ -68,7 +68,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Number format editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualFormatNumber.ascx");
@@ -85,7 +85,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Gauge format editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualFormatGauge.ascx");
@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Circular format editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualFormatCircular.ascx");
@@ -120,7 +120,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Multi-series format editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualFormatMultiSeries.ascx");
@@ -138,7 +138,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Row to label-value translator editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/RowToLabelValueDataTranslatorEditor.ascx");
@@ -156,7 +156,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Scalar translator editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/ScalarTranslatorEditor.ascx");
@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Table to label-value translator editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/TableToLabelValueDataTranslatorEditor.ascx");
@@ -192,7 +192,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Line, column and bar format editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualFormatLineColumnBar.ascx");
@@ -210,7 +210,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // Table to multi-series translator editor.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/TableToMultiSeriesTranslatorEditor.ascx");
@@ -228,7 +228,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web.Visuals
     {
         public override object GetView(WebDesignerWindowType viewType)
         {
-            if (viewType == WebDesignerWindowType.OwnerWizard)
+            if (viewType == WebDesignerWindowType.WizardWindow)
             {
                 // General visual wizard view, unlike the composite view above.
                 return this.Host.GetService<SelleZo.Sequence.Design.Web.IControlLoaderService>().LoadControl("~/Web/UI/Analytics/Views/Visuals/VisualDefinitionWizardView.ascx");

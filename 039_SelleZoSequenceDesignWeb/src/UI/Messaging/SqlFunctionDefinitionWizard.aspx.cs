@@ -244,7 +244,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 				    WizardTitle = "Function Call Expression",
 				    ExpressionType = System.Web.UI.WebControls.Parameter.ConvertDbTypeToTypeCode(parameter.DbType),
 				    ClientValueControl = txtValue.ClientID,
-				    ExpressionFormat = SqExpressionFormat.XPath
+				    ExpressionFormat = SqExpressionFormat.Object
 				};
 
 				btnValueExpression.OnClientClick = Page.ClientScript.GetShowModalDialogReference(wizardOptions);

@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
                 options.PageTitle = "Recipient List";
                 options.WizardTitle = this.ExpressionWizardTitle;
                 options.ClientValueControl = this.expressionTextBox.ClientID;
-                options.ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.ObjectOriented;
+                options.ExpressionFormat = SelleZo.Sequence.Expressions.SqExpressionFormat.Object;
                 options.CancelPostBack = false;
             }
 

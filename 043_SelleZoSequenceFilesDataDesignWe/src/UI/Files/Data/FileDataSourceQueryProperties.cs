@@ -114,7 +114,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 (Workflow)((WorkflowElement)Activity).Parent, Activity)
             {
                 CancelPostBack = true, PageTitle = "Edit Source Path",
-                ExpressionFormat = SqExpressionFormat.CSharp,
+                ExpressionFormat = SqExpressionFormat.Object,
                 ValidateOnClose = true,
                 ClientValueControl = SourcePathTextBox.ClientID, ExpressionType = TypeCode.String,
                 ValidateEmptyExpression = true, ExpressionClrType = typeof(string).FullName,
@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                     (Workflow)((WorkflowElement)Activity).Parent, Activity)
             {
                 CancelPostBack = true, PageTitle = "File Name",
-                ExpressionFormat = SqExpressionFormat.CSharp,
+                ExpressionFormat = SqExpressionFormat.Object,
                 ValidateOnClose = true,
                 ClientValueControl = FileNameTextBox.ClientID, ExpressionType = TypeCode.String,
                 ValidateEmptyExpression = true, ExpressionClrType = typeof(string).FullName,

@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards
 		{
 			get
 			{
-				return WebDesignerWindowType.Wizard;
+				return WebDesignerWindowType.WizardWindow;
 			}
 		}
 

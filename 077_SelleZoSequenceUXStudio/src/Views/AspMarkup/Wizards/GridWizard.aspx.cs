@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards
         {
             get
             {
-                return WebDesignerWindowType.Modal;
+                return WebDesignerWindowType.WizardWindow;
             }
         }
 

@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard
                         {
                             // A Nop operator means there is no following operator to show, so only
                             // the expression is printed.
-                            if (rule.BusinessRules[e.Row.RowIndex].OperatorType != BusinessRuleOperatorType.Nop)
+                            if (rule.BusinessRules[e.Row.RowIndex].OperatorType != BusinessRuleOperatorType.None)
                             {
                                 e.Row.Cells[0].Text = AntiXss.HtmlEncode(string.Format("{0} {1}", rule.BusinessRules[e.Row.RowIndex].Expression, rule.BusinessRules[e.Row.RowIndex].OperatorType));
                             }

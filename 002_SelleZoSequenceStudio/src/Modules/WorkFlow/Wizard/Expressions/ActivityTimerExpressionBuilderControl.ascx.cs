@@ -93,7 +93,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
             // selection.
             if (!Initialized)
             {
-                CurrentType = ActivityTimerExpressionExpressionType.User;
+                CurrentType = ActivityTimerExpressionExpressionType.Users;
                 return;
             }
 
@@ -187,12 +187,12 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
             // Panel visibility is set on the server each time to match CurrentType and the check
             // box. The client script registered below toggles the same controls without a
             // postback.
-            UserPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.User ? "Block" : "None";
-            DepartmentPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Department ? "Block" : "None";
-            FieldsPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Field ? "Block" : "None";
-            RolesPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Role ? "Block" : "None";
-            CalendarsPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Calendar ? "Block" : "None";
-            SqlFunctionsPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.SqlFunction ? "Block" : "None";
+            UserPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Users ? "Block" : "None";
+            DepartmentPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Departments ? "Block" : "None";
+            FieldsPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Fields ? "Block" : "None";
+            RolesPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Roles ? "Block" : "None";
+            CalendarsPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.Calendars ? "Block" : "None";
+            SqlFunctionsPanel.Style["display"] = CurrentType == ActivityTimerExpressionExpressionType.SqlFunctions ? "Block" : "None";
             WorkingTimeTable.Style["display"] = CheckWorkingTime.Checked ? "Block" : "None";
         }
 
@@ -232,7 +232,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
             // working time
             expression.UseWorkingTime = CheckWorkingTime.Checked;
             // Working time is kept only when a calendar source has been added. Otherwise the flag
-            // is cleared and the fields are reset to empty / NoExpr, so a ticked box with no
+            // is cleared and the fields are reset to empty / None, so a ticked box with no
             // source is saved as not using working time.
             if (CheckWorkingTime.Checked)
             {
@@ -248,7 +248,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                 {
                     expression.WorkingTimeExpression = string.Empty;
                     expression.WorkingTimeExpressionName = string.Empty;
-                    expression.WorkingTimeExpressionType = ActivityTimerExpressionExpressionType.NoExpr;
+                    expression.WorkingTimeExpressionType = ActivityTimerExpressionExpressionType.None;
                     expression.UseWorkingTime = false;
                 }
             }
@@ -271,15 +271,15 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
         {
             FilterDropDownList.Items.Clear();
 
-            // NoExpr, Field and SqlFunction are left out of the filter, so only User, Department,
-            // Role and Calendar can be chosen there.
+            // None, Fields and SqlFunctions are left out of the filter, so only Users, Departments,
+            // Roles and Calendars can be chosen there.
             foreach (ActivityTimerExpressionExpressionType item in Enum.GetValues(typeof(ActivityTimerExpressionExpressionType)))
             {
                 switch (item)
                 {
-                    case ActivityTimerExpressionExpressionType.NoExpr:
-                    case ActivityTimerExpressionExpressionType.Field:
-                    case ActivityTimerExpressionExpressionType.SqlFunction:
+                    case ActivityTimerExpressionExpressionType.None:
+                    case ActivityTimerExpressionExpressionType.Fields:
+                    case ActivityTimerExpressionExpressionType.SqlFunctions:
                         break;
                     default:
                         FilterDropDownList.Items.Add(new ListItem(item.ToString(), ((int)item).ToString()));
@@ -389,7 +389,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
         protected void OnAddCalendarExpressionButton(object sender, EventArgs e)
         {
             ListItem li = null;
-            if (CurrentType == ActivityTimerExpressionExpressionType.User)
+            if (CurrentType == ActivityTimerExpressionExpressionType.Users)
             {
                 // "-99" is the paging item added by FillUserListBox, so it must never become a
                 // calendar entry.
@@ -406,7 +406,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                 }
             }
 
-            if (CurrentType == ActivityTimerExpressionExpressionType.Department)
+            if (CurrentType == ActivityTimerExpressionExpressionType.Departments)
             {
                 if (DepartmentListBox.SelectedIndex != -1
                     && (DepartmentListBox.SelectedValue != "-99"))
@@ -419,25 +419,25 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                 }
             }
 
-            if (CurrentType == ActivityTimerExpressionExpressionType.Field)
+            if (CurrentType == ActivityTimerExpressionExpressionType.Fields)
             {
                 if (FieldsListBox.SelectedIndex != -1)
                     li = new ListItem(FieldsListBox.SelectedItem.Text, FieldsListBox.SelectedValue);
             }
 
-            if (CurrentType == ActivityTimerExpressionExpressionType.Role)
+            if (CurrentType == ActivityTimerExpressionExpressionType.Roles)
             {
                 if (RolesListBox.SelectedIndex != -1)
                     li = new ListItem(RolesListBox.SelectedItem.Text, RolesListBox.SelectedValue);
             }
 
-            if (CurrentType == ActivityTimerExpressionExpressionType.Calendar)
+            if (CurrentType == ActivityTimerExpressionExpressionType.Calendars)
             {
                 if (CalendarsListBox.SelectedIndex != -1)
                     li = new ListItem(CalendarsListBox.SelectedItem.Text, CalendarsListBox.SelectedValue);
             }
 
-            if (CurrentType == ActivityTimerExpressionExpressionType.SqlFunction)
+            if (CurrentType == ActivityTimerExpressionExpressionType.SqlFunctions)
             {
                 if (SqlFunctionsListBox.SelectedIndex != -1)
                     li = new ListItem(SqlFunctionsListBox.SelectedItem.Text, SqlFunctionsListBox.SelectedValue);

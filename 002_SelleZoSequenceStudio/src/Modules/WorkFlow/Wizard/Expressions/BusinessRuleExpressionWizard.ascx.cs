@@ -328,9 +328,9 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                 bre.Type = BusinessRuleType.ActivityTimer;
                 bre.Expression = FindWizardStepChildControl<ActivityTimerExpressionBuilder>("ActivityTimerExpressionBuilder").Expression;
             }
-            else if (ActiveBusinessRuleType == BusinessRuleType.TimeBased)
+            else if (ActiveBusinessRuleType == BusinessRuleType.StandardTimer)
             {
-                bre.Type = BusinessRuleType.TimeBased;
+                bre.Type = BusinessRuleType.StandardTimer;
 
                 var timerBasedControl = FindWizardStepChildControl<TimerBasedExpressionBuilder>("TimerBasedExpressionBuilder");
                 timerBasedControl.Body =
@@ -498,7 +498,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                                         FindWizardStepChildControl<RadioButton>("CondType3").Checked = false;
                                     }
                                     break;
-                                case BusinessRuleType.TimeBased:
+                                case BusinessRuleType.StandardTimer:
                                     {
                                         FindWizardStepChildControl<RadioButton>("CondType1").Checked = false;
                                         FindWizardStepChildControl<RadioButton>("CondType2").Checked = false;
@@ -529,17 +529,17 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                         }
                         else if (FindWizardStepChildControl<RadioButton>("CondType2").Checked)
                         {
-                            ActiveBusinessRuleType = BusinessRuleType.TimeBased;
+                            ActiveBusinessRuleType = BusinessRuleType.StandardTimer;
                             BreWizard.ActiveStep.Title += "Activity Timer";
                         }
                         else if (FindWizardStepChildControl<RadioButton>("CondType3").Checked)
                         {
-                            ActiveBusinessRuleType = BusinessRuleType.TimeBased;
+                            ActiveBusinessRuleType = BusinessRuleType.StandardTimer;
                             BreWizard.ActiveStep.Title += "Time Based";
                         }
                         else
                         {
-                            ActiveBusinessRuleType = BusinessRuleType.TimeBased;
+                            ActiveBusinessRuleType = BusinessRuleType.StandardTimer;
                             BreWizard.ActiveStep.Title += "User Defined Stored Procedure";
                         }
 
@@ -566,7 +566,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                             timerBasedControl.Expression = null;
                         }
 
-                        expressionBuilder.ExpressionFormat = SqExpressionFormat.UserFriendly;
+                        expressionBuilder.ExpressionFormat = SqExpressionFormat.String;
                         FindWizardStepChildControl<Label>("MessageText").Visible = false;
                     }
                     break;
@@ -671,7 +671,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
                 breList.Items.Add(new ListItem(br.Name, br.Name));
 
                 string brExpression = br.Expression == null ? string.Empty : br.Expression.ToString(WorkflowEngineHttpModule.Engine);
-                if (br.OperatorType != BusinessRuleOperatorType.Default)
+                if (br.OperatorType != BusinessRuleOperatorType.None)
                 {
                     brExpression += " " + br.OperatorType.ToString().ToUpper();
                 }

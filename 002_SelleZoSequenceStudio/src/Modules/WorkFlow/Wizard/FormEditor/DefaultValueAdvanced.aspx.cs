@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                 this.workflowExpressionBuilder.Expression = strConstValue;
                 // The hidden field keeps the expression as first loaded.
                 this.hdOldExpression.Value = this.workflowExpressionBuilder.Expression;
-                this.workflowExpressionBuilder.ExpressionFormat = SqExpressionFormat.Sequence;
+                this.workflowExpressionBuilder.ExpressionFormat = SqExpressionFormat.String;
             }
         }
 

@@ -114,7 +114,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             WFExpOptions.PageTitle = "Form Activity";
             WFExpOptions.WizardTitle = "Key Value Expression";
             WFExpOptions.ClientValueControl = "txtFieldValue";
-            WFExpOptions.ExpressionFormat = SqExpressionFormat.Text;
+            WFExpOptions.ExpressionFormat = SqExpressionFormat.String;
             
 
             KeyValueButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(WFExpOptions);
@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             WFExpOptions2.PageTitle = "Form Activity";
             WFExpOptions2.WizardTitle = "Secondary Key Value Expression";
             WFExpOptions2.ClientValueControl = "txtSecondaryFieldValue";
-            WFExpOptions2.ExpressionFormat = SqExpressionFormat.Text;
+            WFExpOptions2.ExpressionFormat = SqExpressionFormat.String;
 
             SecondaryKeyValueButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(WFExpOptions2);
 

@@ -56,11 +56,11 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
         {
             if (rdSystem.Checked)
             {
-                FillValidatorsList(FormFieldValidationRuleType.Standard);
+                FillValidatorsList(FormFieldValidationRuleType.SystemDefined);
             }
             else
             {
-                FillValidatorsList(FormFieldValidationRuleType.User);
+                FillValidatorsList(FormFieldValidationRuleType.UserDefined);
             }
         }
 
@@ -80,7 +80,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 
             foreach (FormFieldValidationRule rule in validationRules)
             {
-                if (rule.RuleType == FormFieldValidationRuleType.Standard)
+                if (rule.RuleType == FormFieldValidationRuleType.SystemDefined)
                 {
                     this.rdSystem.Checked = true;
                 }
@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                     Form form = formEditor.Form;
                     InputField inpField = (InputField)form.GetField(this.FormDesigner.Field.Id);
                     inpField.ValidationRules.Clear();
-                    RegularExpressionValidationRule rule = new RegularExpressionValidationRule() { Id = new Guid(this.lstValidationName.SelectedValue), Name = this.txtValName.Text, Message = this.txtValMsg.Text, RegularExpression = this.txtValRegex.Text, RuleType = (this.rdSystem.Checked ? FormFieldValidationRuleType.Standard : FormFieldValidationRuleType.User) };
+                    RegularExpressionValidationRule rule = new RegularExpressionValidationRule() { Id = new Guid(this.lstValidationName.SelectedValue), Name = this.txtValName.Text, Message = this.txtValMsg.Text, RegularExpression = this.txtValRegex.Text, RuleType = (this.rdSystem.Checked ? FormFieldValidationRuleType.SystemDefined : FormFieldValidationRuleType.UserDefined) };
                     inpField.ValidationRules.Add(rule);
                     sb.Append(@"
 

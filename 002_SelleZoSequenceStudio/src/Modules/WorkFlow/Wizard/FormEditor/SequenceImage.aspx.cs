@@ -73,7 +73,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 				{
 					string contentType = MimeTypes.GetContentType(pf.FileName);
 
-					BlobResource pr = new BlobResource(BlobResourceType.Sequence, contentType, len, imgData);
+					BlobResource pr = new BlobResource(BlobResourceType.Image, contentType, len, imgData);
 					IBlobResourceService pres = WorkflowEngineExtensions.GetServiceWithCheck<IBlobResourceService>(Global.Engine);
 					pres.AddResource(pr);
 

@@ -207,7 +207,7 @@ namespace SelleZo.Sequence.Client.Web
 			if (!rootController.Load(request))
 				return;
 
-			if (DisplayMode == WorkflowExplorerDisplayMode.Default)
+			if (DisplayMode == WorkflowExplorerDisplayMode.Normal)
 			{
 				DisplayMode = WorkflowExplorerDisplayMode.WorkflowInstance;
 			}

@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.List
         {
             get
             {
-                return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.Modal;
+                return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.WizardWindow;
             }
         }
         #endregion

@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.List
         {
             get
             {
-                return WebDesignerWindowType.Modal;
+                return WebDesignerWindowType.WizardWindow;
             }
         }
         #endregion

@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Controls
 			options.PageTitle = "Source Stored Procedure Setting";
 			options.WizardTitle = "Source Stored Procedure Parameter Expression";
 			options.ClientValueControl = "ExprSource";
-			options.ExpressionFormat = SqExpressionFormat.CSharp;
+			options.ExpressionFormat = SqExpressionFormat.Object;
 			options.InputProvider = typeof(HtmlFormInputRuntimeExpressionInputProvider).AssemblyQualifiedName;
 			options.ClientCallback = "expressionCallback";
 
@@ -255,7 +255,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Controls
 					options.PageTitle = "Source Stored Procedure Setting";
 					options.WizardTitle = "Source Stored Procedure Parameter Expression";
 					options.ClientValueControl = txtValue.ClientID;
-					options.ExpressionFormat = SqExpressionFormat.CSharp;
+					options.ExpressionFormat = SqExpressionFormat.Object;
 					options.InputProvider = typeof(HtmlFormInputRuntimeExpressionInputProvider).AssemblyQualifiedName;
 
 					btn.Attributes["onclick"] = Page.ClientScript.GetShowModalDialogReference(options);

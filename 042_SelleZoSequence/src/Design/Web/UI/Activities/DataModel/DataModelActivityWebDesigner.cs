@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.DataModel
         public override object GetView(WebDesignerWindowType viewType)
         {
             // Only the Design window has a view. Any other window type gets null.
-            if (viewType == WebDesignerWindowType.Design)
+            if (viewType == WebDesignerWindowType.DesignerWindow)
             {
                 return Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/Extensions/Activities/DataModel/DataModelActivityWizard.ascx");
             }

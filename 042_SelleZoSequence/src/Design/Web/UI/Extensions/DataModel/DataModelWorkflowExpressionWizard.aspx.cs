@@ -273,7 +273,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             
                 // Braces are only remembered for the SqExpression format, and only when the opener
                 // asked for them.
-                if (expressionBuilder.ExpressionFormat == SqExpressionFormat.SqExpression && options.SurroundWithBraces)
+                if (expressionBuilder.ExpressionFormat == SqExpressionFormat.String && options.SurroundWithBraces)
                 {
                     SurroundWithBraces = true;
                 }

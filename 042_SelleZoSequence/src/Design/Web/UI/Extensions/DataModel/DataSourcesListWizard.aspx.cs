@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 {
 	public partial class DataSourcesListWizard : DataModelBasePage, IComponentWizardView, IComponentDesignerView
 	{
-		public override WebDesignerWindowType WindowType { get { return WebDesignerWindowType.Modal; } }
+		public override WebDesignerWindowType WindowType { get { return WebDesignerWindowType.WizardWindow; } }
 
 		private SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.DataSourcesList CurrentDataSourcesList
 		{

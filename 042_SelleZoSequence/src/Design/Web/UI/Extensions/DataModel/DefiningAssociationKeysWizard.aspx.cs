@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             get
             {
-                return WebDesignerWindowType.Wizard;
+                return WebDesignerWindowType.WizardWindow;
             }
         }
 

@@ -89,7 +89,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         /// </returns>
         public override WebDesignerWindowType WindowType
         {
-            get { return WebDesignerWindowType.Design; }
+            get { return WebDesignerWindowType.DesignerWindow; }
         }
 
         #endregion

@@ -82,7 +82,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
         public override WebDesignerWindowType WindowType
         {
-            get { return WebDesignerWindowType.Modal; }
+            get { return WebDesignerWindowType.WizardWindow; }
         }
 
         protected override IComponentResolutionService CreateComponentResolutionService()

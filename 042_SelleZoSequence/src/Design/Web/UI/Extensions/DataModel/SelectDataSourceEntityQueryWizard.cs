@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
         public override WebDesignerWindowType WindowType
         {
-            get { return WebDesignerWindowType.Modal; }
+            get { return WebDesignerWindowType.WizardWindow; }
         }
 
         private EntityQueryList QueryList

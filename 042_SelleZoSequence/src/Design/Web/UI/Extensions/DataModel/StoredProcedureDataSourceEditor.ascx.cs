@@ -183,7 +183,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 			wewOptions.PageTitle = "Source Stored Procedure Setting";
 			wewOptions.WizardTitle = "Source Stored Procedure Parameter Expression";
 			wewOptions.ClientValueControl = "ExprSource";
-			wewOptions.ExpressionFormat = SqExpressionFormat.SqExpression;
+			wewOptions.ExpressionFormat = SqExpressionFormat.String;
 			wewOptions.InputProvider = typeof(HtmlFormInputRuntimeExpressionInputProvider).AssemblyQualifiedName;
 			wewOptions.ClientCallback = "expressionCallback";
 			ExpressionButton.Attributes["onclick"] = Page.ClientScript.GetShowModalDialogReference(wewOptions);
@@ -458,7 +458,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 				wewOptions.PageTitle = "Source Stored Procedure Setting";
 				wewOptions.WizardTitle = "Source Stored Procedure Parameter Expression";
 				wewOptions.ClientValueControl = valueTextBox.ClientID;
-				wewOptions.ExpressionFormat = SqExpressionFormat.SqExpression;
+				wewOptions.ExpressionFormat = SqExpressionFormat.String;
 				wewOptions.InputProvider = typeof(HtmlFormInputRuntimeExpressionInputProvider).AssemblyQualifiedName;
 
 				dotsButton.Attributes["onclick"] = Page.ClientScript.GetShowModalDialogReference(wewOptions);

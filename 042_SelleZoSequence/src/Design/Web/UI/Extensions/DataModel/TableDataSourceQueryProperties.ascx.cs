@@ -308,14 +308,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             keyValueWizardShowModalDialogOptions.PageTitle = "Activity";
             keyValueWizardShowModalDialogOptions.WizardTitle = "Key Value Expression";
             keyValueWizardShowModalDialogOptions.ClientValueControl = this.FieldValueTextBox.ClientID;
-            keyValueWizardShowModalDialogOptions.ExpressionFormat = new SqExpressionFormat?(SqExpressionFormat.Expression);
+            keyValueWizardShowModalDialogOptions.ExpressionFormat = new SqExpressionFormat?(SqExpressionFormat.Object);
             this.KeyValueButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(keyValueWizardShowModalDialogOptions);
 
             var secondaryKeyValueWizardShowModalDialogOptions = new WorkflowExpressionWizardOptions(this, workflow, activity);
             secondaryKeyValueWizardShowModalDialogOptions.PageTitle = "Activity";
             secondaryKeyValueWizardShowModalDialogOptions.WizardTitle = "Secondary Key Value Expression";
             secondaryKeyValueWizardShowModalDialogOptions.ClientValueControl = this.SecondaryFieldValueTextBox.ClientID;
-            secondaryKeyValueWizardShowModalDialogOptions.ExpressionFormat = new SqExpressionFormat?(SqExpressionFormat.Expression);
+            secondaryKeyValueWizardShowModalDialogOptions.ExpressionFormat = new SqExpressionFormat?(SqExpressionFormat.Object);
             this.SecondaryKeyValueButton.OnClientClick = Page.ClientScript.GetShowModalDialogReference(secondaryKeyValueWizardShowModalDialogOptions);
             // The style block is added to the header only on full requests; a partial (async)
             // postback does not re-render the header.

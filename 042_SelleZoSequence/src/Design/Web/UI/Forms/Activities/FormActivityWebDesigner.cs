@@ -22,17 +22,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
         #region IActivityWebDesigner
 
         /// <summary>
-        /// Window opens the form definition editor, and DialogWindow opens the form activity
+        /// DesignerWindow opens the form definition editor, and WizardWindow opens the form activity
         /// wizard.
         /// </summary>
         public override object GetView(WebDesignerWindowType viewType)
         {
             switch (viewType)
             {
-                case WebDesignerWindowType.Window:
+                case WebDesignerWindowType.DesignerWindow:
                     return Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/UXStudio/FormDefinitionWindowView.ascx");
 
-                case WebDesignerWindowType.DialogWindow:
+                case WebDesignerWindowType.WizardWindow:
                     return Host.GetService<IControlLoaderService>().LoadControl("~/Web/UI/Extensions/Forms/Activities/FormActivityWizard.ascx");
 
                 default:

@@ -157,7 +157,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
             {
                 PageTitle = "Email Activity Wizard",
                 WizardTitle = "Customize Email Sender",
-                ExpressionFormat = SqExpressionFormat.Liquid,
+                ExpressionFormat = SqExpressionFormat.Object,
                 ClientValueControl = this.FromTextBox.ClientID,
                 ValidateEmptyExpression = false,
                 ExpressionType = TypeCode.String,
@@ -170,7 +170,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
             {
                 PageTitle = "Email Activity Wizard",
                 WizardTitle = "Customize Email Importance",
-                ExpressionFormat = SqExpressionFormat.Liquid,
+                ExpressionFormat = SqExpressionFormat.Object,
                 ClientValueControl = this.highPriorityTextBox.ClientID,
                 ValidateEmptyExpression = false,
                 ExpressionType = TypeCode.Boolean,

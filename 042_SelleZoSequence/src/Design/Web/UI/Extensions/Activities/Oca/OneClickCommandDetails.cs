@@ -178,7 +178,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Activities.Oca
             wordflowExpressionWizardOptions.CancelPostBack = false;
             wordflowExpressionWizardOptions.PageTitle = "One Click Action Activity";
             wordflowExpressionWizardOptions.WizardTitle = "Value Expression";
-            wordflowExpressionWizardOptions.ExpressionFormat = SqExpressionFormat.CSharp;
+            wordflowExpressionWizardOptions.ExpressionFormat = SqExpressionFormat.Object;
             wordflowExpressionWizardOptions.ValidateOnClose = true;
             wordflowExpressionWizardOptions.ClientValueControl = valueTextBox.ClientID;
             wordflowExpressionWizardOptions.ExpressionType = TypeCode.Object;
@@ -550,7 +550,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Activities.Oca
 
             public ReferenceExpression CreateExpression(string expression)
             {
-                return new FormFieldReferenceExpression() { Expression = SqExpression.Create(expression, SqExpressionFormat.CSharp) };
+                return new FormFieldReferenceExpression() { Expression = SqExpression.Create(expression, SqExpressionFormat.Object) };
             }
         }
         #endregion Strategy implementation for Form Field
@@ -617,7 +617,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Activities.Oca
 
             public ReferenceExpression CreateExpression(string expression)
             {
-                return new EntityPropertyReferenceExpression() { Expression = SqExpression.Create(expression, SqExpressionFormat.CSharp) };
+                return new EntityPropertyReferenceExpression() { Expression = SqExpression.Create(expression, SqExpressionFormat.Object) };
             }
 
             private static string GetPropertyValue(EntityQuery query, EntityProperty property, string ns)
