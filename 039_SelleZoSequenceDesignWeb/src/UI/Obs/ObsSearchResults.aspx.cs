@@ -161,7 +161,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
         /// <param name="e">The <see cref="Rad.Web.UI.GridItemEventArgs"/> instance containing the event data.</param>
         protected void SearchResultsGrid_ItemCreated(object sender, GridItemEventArgs e)
         {
-            if (e.Item.ItemType == GridItemType.NoRecordsTemplate)
+            if (e.Item.ItemType == GridItemType.NoRecordsItem)
             {
                 var label = (Label)e.Item.FindControl("lblNoRecords");
                 label.Text = RsText.NoItemsInView;
@@ -190,7 +190,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                         break;
                     }
 
-                case GridItemType.NoRecordsTemplate:
+                case GridItemType.NoRecordsItem:
                     var label = (Label)e.Item.FindControl("lblNoRecords");
                     label.Text = RsText.NoItemsInView;
                     break;

@@ -6,9 +6,7 @@ namespace SelleZo.Rad.Web.UI
     public enum GridItemType
     {
         Item, AlternatingItem, Header, Footer, Pager, CommandItem, FilteringItem, EditItem, EditFormItem,
-        GroupHeader, NoRecordsItem,
-        // The designer's names for the footer row and the row shown when there are no records.
-        FooterItem = Footer, NoRecordsTemplate = NoRecordsItem
+        GroupHeader, NoRecordsItem
     }
 
     public enum GridSortOrder { None, Ascending, Descending }
