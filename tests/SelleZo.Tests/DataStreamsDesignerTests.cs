@@ -21,52 +21,20 @@ namespace SelleZo.Tests
 	/// An ASP.NET application domain like <see cref="DataStreamsDomain"/> whose engine also lists the data streams
 	/// designer's engine service (035), over the same in-memory package store and the test's table of orders.
 	/// </summary>
-	public sealed class DataStreamsDesignerDomain : IDisposable
+	public sealed class DataStreamsDesignerDomain : DataStreamsSite<DataStreamsDesignerProbe>
 	{
-		readonly string site;
-
 		public DataStreamsDesignerDomain()
+			: base("sz-streams-design-",
+				"<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.DataStreams.Design.DataStreamDesigntimeService, SelleZo.Sequence.DataStreams.Design\" />")
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-streams-design-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(Path.Combine(site, "bin"));
-			string bin = Path.GetDirectoryName(typeof(DataStreamsDesignerProbe).Assembly.Location);
-			foreach (string file in Directory.GetFiles(bin, "*.dll"))
-				File.Copy(file, Path.Combine(site, "bin", Path.GetFileName(file)));
-
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"dataStreams\" type=\"SelleZo.Sequence.DataStreams.Configuration.DataStreamConfigurationSection, SelleZo.Sequence.DataStreams\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
-				+ "<services>"
-				+ "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamRuntime, SelleZo.Sequence.DataStreams\" />"
-				+ "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamDesignService, SelleZo.Sequence.DataStreams\" />"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.DataStreams.Design.DataStreamDesigntimeService, SelleZo.Sequence.DataStreams.Design\" />"
-				+ "</services>"
-				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
-				+ "<providers><add type=\"" + typeof(SelleZo.Tests.Persistence.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" /></providers></persistence>"
-				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamsProbe.PackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
-				+ "</sequence.engine></configuration>");
-
-			Probe = (DataStreamsDesignerProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(DataStreamsDesignerProbe), "/", site);
-		}
-
-		public DataStreamsDesignerProbe Probe { get; private set; }
-
-		public void Dispose()
-		{
-			Probe.Unload();
-			Directory.Delete(site, true);
 		}
 	}
 
 	/// <summary>
 	/// Runs inside <see cref="DataStreamsDesignerDomain"/>.
 	/// </summary>
-	public sealed class DataStreamsDesignerProbe : MarshalByRefObject
+	public sealed class DataStreamsDesignerProbe : MarshalByRefObject, IDomainProbe
 	{
 		sealed class Developer : IUserInfo
 		{

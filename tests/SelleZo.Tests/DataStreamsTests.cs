@@ -27,17 +27,18 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// An ASP.NET application domain over a temporary site whose web.config lists the data stream
 	/// runtime and design services, the persistence section with the probe's package store as data
-	/// provider, and the dataStreams section naming the probe's package provider.
+	/// provider, and the dataStreams section naming the probe's package provider; a derived domain
+	/// lists further engine services and hosts its own probe.
 	/// </summary>
-	public sealed class DataStreamsDomain : IDisposable
+	public abstract class DataStreamsSite<TProbe> : IDisposable where TProbe : MarshalByRefObject, IDomainProbe
 	{
 		readonly string site;
 
-		public DataStreamsDomain()
+		protected DataStreamsSite(string folderPrefix, string furtherServices)
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-streams-" + Guid.NewGuid().ToString("N"));
+			site = Path.Combine(Path.GetTempPath(), folderPrefix + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(site, "bin"));
-			string bin = Path.GetDirectoryName(typeof(DataStreamsProbe).Assembly.Location);
+			string bin = Path.GetDirectoryName(typeof(TProbe).Assembly.Location);
 			foreach (string file in Directory.GetFiles(bin, "*.dll"))
 				File.Copy(file, Path.Combine(site, "bin", Path.GetFileName(file)));
 
@@ -50,6 +51,7 @@ namespace SelleZo.Tests
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamRuntime, SelleZo.Sequence.DataStreams\" />"
 				+ "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamDesignService, SelleZo.Sequence.DataStreams\" />"
+				+ furtherServices
 				+ "</services>"
 				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
 				+ "<providers><add type=\"" + typeof(SelleZo.Tests.Persistence.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
@@ -57,10 +59,10 @@ namespace SelleZo.Tests
 				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamsProbe.PackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
 				+ "</sequence.engine></configuration>");
 
-			Probe = (DataStreamsProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(DataStreamsProbe), "/", site);
+			Probe = (TProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(TProbe), "/", site);
 		}
 
-		public DataStreamsProbe Probe { get; private set; }
+		public TProbe Probe { get; private set; }
 
 		public void Dispose()
 		{
@@ -70,10 +72,26 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
+	/// A probe that unloads the application domain it runs in.
+	/// </summary>
+	public interface IDomainProbe
+	{
+		void Unload();
+	}
+
+	/// <summary>
+	/// The data streams site with the runtime and design services only.
+	/// </summary>
+	public sealed class DataStreamsDomain : DataStreamsSite<DataStreamsProbe>
+	{
+		public DataStreamsDomain() : base("sz-streams-", string.Empty) { }
+	}
+
+	/// <summary>
 	/// Runs inside <see cref="DataStreamsDomain"/>. Packages live in memory for the life of the domain,
 	/// standing in for the database that stores them.
 	/// </summary>
-	public sealed class DataStreamsProbe : MarshalByRefObject
+	public sealed class DataStreamsProbe : MarshalByRefObject, IDomainProbe
 	{
 		const string OrdersModel =
 			"<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\">" +
