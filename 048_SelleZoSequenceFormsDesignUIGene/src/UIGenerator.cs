@@ -3,8 +3,10 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration
     using System;
     using System.Collections.Generic;
     using System.Globalization;
+    using System.Linq;
     using System.Text;
     using System.Web;
+    using SelleZo.Sequence.Data.Modeling;
 
     /// <summary>
     /// The base of the UI generation templates (text templates preprocessed to classes): a template's
@@ -156,6 +158,45 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration
         {
             this.indentLengths.Clear();
             this.currentIndent = string.Empty;
+        }
+
+        /// <summary>
+        /// The data key names of the query's rows: its element type's key members, comma separated.
+        /// </summary>
+        protected static string GetKeyFields(QueryUIBuilder query)
+        {
+            return string.Join(",", query.EntityQuery.ElementType.KeyMembers.Select(m => m.Name).ToArray());
+        }
+
+        /// <summary>
+        /// The name of another query of the model, in the namespace of the query being generated.
+        /// </summary>
+        protected static string GenerateQueryName(UIGenerationContext context, string localName)
+        {
+            return new EntityName(localName, new EntityName(context.Query.Name).Namespace).ToString();
+        }
+
+        /// <summary>
+        /// Writes, after a property's control, the validator of an updatable property that can't be
+        /// empty and the binding of the control to the property.
+        /// </summary>
+        protected void WriteBinding(PropertyUIBuilder property, string controlId)
+        {
+            if (property.EntityProperty.IsUpdatable && !property.EntityProperty.Nullable)
+            {
+                Write("<sq8:RequiredFieldValidator runat=\"server\" Display=\"Dynamic\" ErrorMessage=\"");
+                Write(ToStringHelper.ToStringWithCulture(property.EntityProperty.DisplayName));
+                Write(" must be filled\" ID=\"rfv");
+                Write(ToStringHelper.ToStringWithCulture(property.EntityProperty.Name));
+                Write("\" ControlToValidate=\"");
+                Write(ToStringHelper.ToStringWithCulture(controlId));
+                Write("\"></sq8:RequiredFieldValidator>\r\n");
+            }
+            Write("<sq:BindableControl runat=\"server\" TargetControlID=\"");
+            Write(ToStringHelper.ToStringWithCulture(controlId));
+            Write("\" DataField=\"");
+            Write(ToStringHelper.ToStringWithCulture(HtmlAttributeEncode(property.EntityProperty.Name)));
+            Write("\"></sq:BindableControl>");
         }
 
         /// <summary>

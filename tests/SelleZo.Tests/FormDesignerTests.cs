@@ -8,6 +8,8 @@ using SelleZo.Sequence.Forms.Core;
 using SelleZo.Sequence.Forms.Design;
 using SelleZo.Sequence.Forms.Design.Asp;
 using SelleZo.Sequence.Forms.Design.Html;
+using SelleZo.Sequence.Forms.Design.UIGeneration;
+using SelleZo.Sequence.Data.Modeling.Design;
 using SelleZo.Sequence.Forms.Web.Hosting;
 using Xunit;
 
@@ -47,8 +49,7 @@ namespace SelleZo.Tests
 			}
 		}
 
-		[Fact]
-		public void DesignedDataSourceMustNameAQueryOfTheFormsDataModel()
+		static EntityDataModel OrdersModel()
 		{
 			var model = new EntityDataModel();
 			model.EntityModelFragment =
@@ -57,10 +58,38 @@ namespace SelleZo.Tests
 				"<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" />" +
 				"<EntityType Name=\"OrderItem\" DataSource=\"Orders\">" +
 				"<EntityProperty Name=\"Id\" DataSourceName=\"fldId\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />" +
+				"<EntityProperty Name=\"Customer\" DataSourceName=\"fldCustomer\" TypeKind=\"String\" />" +
 				"</EntityType>" +
 				"<EntityQuery Name=\"Orders\" ElementType=\"OrderItem\" DataSource=\"Orders\" TypeKind=\"Table\" />" +
 				"</EntityContainer>" +
 				"</EntityModelFragment>";
+			return model;
+		}
+
+		/// <summary>
+		/// The form UI generation (048) found by name through 047's factory: a query's default form
+		/// is generated as the designer generates it, a form over a data source of the query with a
+		/// labelled, bound control for each of its columns.
+		/// </summary>
+		[Fact]
+		public void QueryOfTheDataModelGeneratesItsDefaultForm()
+		{
+			var factory = new DesigntimeEntityModelFactory(OrdersModel(), new IDesigntimeEntityModelInspector[] { new UIGenerationEntityModelInspector() }, new ServiceContainer());
+			QueryUIBuilder query = ModelUIBuilder.Create(factory, UIGenerationMetadataProviderFactory.GetProvider("V8")).GetQuery("Orders");
+
+			string markup = query.GeneratorInfo.CreateGenerator().Generate(new UIGenerationContext(new UIGenerationNamingContainer(), query, new ServiceContainer()));
+
+			Assert.Equal("Responsive Read-only Form", query.GeneratorInfo.DisplayName);
+			Assert.Contains("<sq8:Form runat=\"server\" ID=\"OrdersForm\" DataKeyNames=\"Id\" DataSourceID=\"OrdersDataSource\" RenderMode=\"PlaceHolder\">", markup);
+			Assert.Contains("<sq8:Label runat=\"server\" Text=\"Customer\" />", markup);
+			Assert.Contains("<sq:BindableControl runat=\"server\" TargetControlID=\"Customer\" DataField=\"Customer\">", markup);
+			Assert.DoesNotContain("Submit", markup);
+		}
+
+		[Fact]
+		public void DesignedDataSourceMustNameAQueryOfTheFormsDataModel()
+		{
+			var model = OrdersModel();
 			var dataSource = new SelleZo.Sequence.Forms.Web.UI.Controls.DataSource { ID = "OrdersSource", QueryName = "Orders" };
 			var context = new ValidationContext(new ServiceContainer());
 			context.State["FormDataModel"] = model;

@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
 
         public override Type ControlType
         {
-            get { return typeof(Web.UI.Controls.NumericTextBox); }
+            get { return typeof(SelleZo.Sequence.Forms.Web.UI.Controls.NumericTextBox); }
         }
 
         public override bool IsApplicable(EntityProperty property, ITemplateUIGeneratorInfo templateInfo)

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
 
         public override Type ControlType
         {
-            get { return typeof(Web.UI.Controls.RadioButtonList); }
+            get { return typeof(SelleZo.Sequence.Forms.Web.UI.Controls.RadioButtonList); }
         }
 
         public override bool IsApplicable(EntityProperty property, ITemplateUIGeneratorInfo templateInfo)

@@ -24,5 +24,10 @@ public enum EntityQueryTypeKind
 	List,
 	Upsert,
 	Source,
-	AppTask
+	AppTask,
+	// The form UI generation's (048) kinds: the query a form shows by default, a data query, a
+	// query whose rows a grid edits.
+	Default,
+	Data,
+	Normal
 }

@@ -121,5 +121,25 @@ public enum EntityTypeKind
 	[Browsable(false)]
 	Object = 43,
 	[Browsable(false)]
-	Set = 44
+	Set = 44,
+	// The form UI generation's (048) kinds: formatted memo, ANSI text, enumerations by their
+	// underlying type, a yes/no enumeration, a hyperlink and an association's value.
+	[Browsable(false)]
+	MemoFormatted = 45,
+	[Browsable(false)]
+	AnsiText = 46,
+	[Browsable(false)]
+	EnumByte = 47,
+	[Browsable(false)]
+	EnumInt16 = 48,
+	[Browsable(false)]
+	EnumInt32 = 49,
+	[Browsable(false)]
+	EnumInt64 = 50,
+	[Browsable(false)]
+	EnumBoolean = 51,
+	[Browsable(false)]
+	HyperLink = 52,
+	[Browsable(false)]
+	Value = 53
 }

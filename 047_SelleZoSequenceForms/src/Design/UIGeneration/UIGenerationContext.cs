@@ -41,6 +41,14 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration
 		/// <summary>
 		/// Creates the context of a property's generator, within its template's context.
 		/// </summary>
+		/// <summary>
+		/// A property's context in its parent's naming container.
+		/// </summary>
+		public UIGenerationContext(PropertyUIBuilder property, UIGenerationContext parent)
+			: this(parent == null ? null : parent.NamingContainer, property, parent)
+		{
+		}
+
 		public UIGenerationContext(UIGenerationNamingContainer namingContainer, PropertyUIBuilder property, UIGenerationContext parent)
 		{
 			this.namingContainer = namingContainer;

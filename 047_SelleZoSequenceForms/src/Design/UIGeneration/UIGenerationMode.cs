@@ -18,6 +18,15 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration
 		/// <summary>
 		/// Represents the insert query mode where the item inserted in the UI to be added to the entity.
 		/// </summary>
-		Insert
+		Insert,
+
+		/// <summary>
+		/// The form UI generation's (048) modes: a form's content that both shows and edits, a
+		/// template that shows, one that edits, and the details of a related query.
+		/// </summary>
+		Normal,
+		Read,
+		Write,
+		RelatedDetails
 	}
 }

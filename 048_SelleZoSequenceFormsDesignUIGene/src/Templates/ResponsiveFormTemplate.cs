@@ -1,0 +1,10 @@
+namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
+{
+    public class ResponsiveFormTemplate : FormTemplate
+    {
+        protected override bool IsResponsive
+        {
+            get { return true; }
+        }
+    }
+}
