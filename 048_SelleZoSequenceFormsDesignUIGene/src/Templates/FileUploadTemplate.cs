@@ -1,28 +1,10 @@
 namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
 {
-    /// <summary>
-    /// Writes a FileUpload bound to the property, disabled when the property can't be updated, with a
-    /// required field validator when it must be filled.
-    /// </summary>
-    public class FileUploadTemplate : UIGenerator
+    public class FileUploadTemplate : PropertyControlTemplate
     {
-        public override string TransformText()
+        protected override string TagName
         {
-            UIGenerationContext g = (UIGenerationContext)Session["UIGenerationContext"];
-            var property = g.Property;
-            var controlId = g.DefineControl(property.Name);
-            g.GeneratedControlID = controlId;
-
-            Write("<sq8:FileUpload runat=\"server\" ID=\"");
-            Write(ToStringHelper.ToStringWithCulture(controlId));
-            Write("\"");
-            if (!property.EntityProperty.IsUpdatable)
-            {
-                Write(" Enabled=\"false\"");
-            }
-            Write("></sq8:FileUpload>\r\n");
-            WriteBinding(property, controlId);
-            return this.GenerationEnvironment.ToString();
+            get { return "FileUpload"; }
         }
     }
 }
