@@ -55,7 +55,7 @@ namespace SelleZo.Sequence.Analytics.Design
 		}
 
 
-		void IDashboardManager.DeleteDashboard(Guid dashboardId)
+		public void DeleteDashboard(Guid dashboardId)
 		{
 			using (SelleZo.Sequence.Runtime.WorkflowEditContext context = engine.GetService<SelleZo.Sequence.Runtime.IWorkflowDesignService>().RequestEditContext(WorkflowSpace))
 			{
@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.Analytics.Design
 		}
 
 
-		System.Collections.Generic.IEnumerable<Dashboard> IDashboardManager.GetDashboards()
+		public System.Collections.Generic.IEnumerable<Dashboard> GetDashboards()
 		{
 			return WorkflowSpace.Extensions.Find<IWorkflowSpaceDashboardExtension>().Dashboards;
 		}

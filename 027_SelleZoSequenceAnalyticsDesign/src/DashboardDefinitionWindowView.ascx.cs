@@ -12,5 +12,9 @@ namespace SelleZo.Sequence.Analytics.Design
     {
 
         protected ApplicationWindow ApplicationWindow;
+
+        public override void SaveTo(Dashboard component)
+        {
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Analytics.Design
 		{
 			base.OnInit(e);
 			// Set during init, before load, so only set-kind entity queries are offered.
-			DataSourcesList.AllowedEntityQueryTypeKind = SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.EntityQueryAllowedTypeKind.Set;
+			DataSourcesList.AllowedEntityQueryTypeKind = SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.EntityQueryAllowedTypeKind.All;
 		}
 
 		/// <summary>

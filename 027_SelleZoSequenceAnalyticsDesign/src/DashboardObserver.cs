@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SelleZo.Sequence.Engine;
 using SelleZo.Sequence.Process;
-using SelleZo.Sequence.WorkflowSpace;
+using static SelleZo.Sequence.WorkflowSpace;
 
 namespace SelleZo.Sequence.Analytics.Design
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using SelleZo.Sequence.Engine;
 using SelleZo.Sequence.Process;
-using SelleZo.Sequence.WorkflowSpace;
+using static SelleZo.Sequence.WorkflowSpace;
 
 namespace SelleZo.Sequence.Analytics.Design
 {

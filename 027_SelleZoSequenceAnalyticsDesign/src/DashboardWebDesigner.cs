@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Analytics.Design
         {
             switch (viewType)
             {
-                case WebDesignerWindowType.Definition:
+                case WebDesignerWindowType.DesignerWindow:
                     return Host.GetService<IControlLoaderService>().LoadControl(
                         @"~/Web/UI/Analytics/DashboardDefinitionWindowView.ascx");
             }

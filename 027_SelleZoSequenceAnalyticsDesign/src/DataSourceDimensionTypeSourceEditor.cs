@@ -1,6 +1,6 @@
 using System;
-using SelleZo.Sequence.Analytics.Dashboard;
-using SelleZo.Sequence.Analytics.Dashboard.Presentation;
+using static SelleZo.Sequence.Analytics.Dashboard;
+// using SelleZo.Sequence.Analytics.Dashboard.Presentation; (Dashboard is the class SelleZo.Sequence.Analytics.Dashboard here, so no namespace can sit under it; nothing in this file comes from there)
 using SelleZo.Sequence.Analytics.DimensionValues;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
@@ -231,8 +231,8 @@ namespace SelleZo.Sequence.Analytics.Design
 			else
 			{
 				var entityModelWorkspace = GetService<IEntityModelWorkspace>();
-				IEntityModel model = DataModel.EntityModelFactory.GetModel(entityModelWorkspace);
-				var entityQuery = model.GetQuery(dimension.QueryName);
+				EntityModel model = DataModel.EntityModelFactory.GetModel(entityModelWorkspace);
+				var entityQuery = model.DefaultContainer.GetQuery(dimension.QueryName);
 
 				if (entityQuery != null)
 				{

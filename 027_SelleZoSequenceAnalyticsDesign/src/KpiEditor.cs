@@ -21,6 +21,15 @@ namespace SelleZo.Sequence.Analytics.Design
             this.form = kpiForm;
         }
 
+        public override void SaveTo(Dashboard dashboard)
+        {
+            dashboard.Kpis.Clear();
+            foreach (Kpi kpi in Dashboard.Kpis)
+            {
+                dashboard.Kpis.Add(kpi);
+            }
+        }
+
         internal Guid AddKpi()
         {
             Kpi kpi;

@@ -94,7 +94,7 @@ namespace SelleZo.Sequence.Analytics.Design.DesignerOptions
                     this.SharepointConnectionRemoteCheckbox.Checked = connection.Remote;
                     // An Undefined credential type leaves the drop-down at its first bound item
                     // and the credential name empty.
-                    if (this.Connection.CredentialType != CredentialType.Undefined)
+                    if (this.Connection.CredentialType != CredentialType.None)
                     {
                         this.CredentialTypeDropDownList.TrySetSelectedValue(this.Connection.CredentialType.ToString());
                         this.CredentialNameTextBox.Text = this.Connection.CredentialName;

@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions {
             : base("AnalyticsPublishDesigner") {
         }
         
-        protected override DesignerOptions CreateDesignerOption() {
+        protected override SelleZo.Sequence.Design.Services.DesignerOptions CreateDesignerOption() {
             return new PublishDesignerOptions();
         }
     }

@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions {
     /// <summary>
     /// Per-user publishing preferences stored under the option keys named in each property.
     /// </summary>
-    public class PublishDesignerOptions : DesignerOptions {
+    public class PublishDesignerOptions : SelleZo.Sequence.Design.Services.DesignerOptions {
 
         public string PageName {
             get { return Get<string>("PageName"); }
