@@ -159,7 +159,6 @@ namespace SelleZo.Sequence.Analytics
 	public enum ComparisonOperator
 	{
 		IsEqualTo,
-		IsNotEqualTo,
 		GreaterThan,
 		GreaterThanOrEqual,
 		LessThan,
@@ -332,6 +331,26 @@ namespace SelleZo.Sequence.Analytics
 	{
 		public DataColumnCollection(string qualifiedName, WorkflowElement owner) : base(qualifiedName, owner) { }
 		private DataColumnCollection(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
+		/// <summary>A column reads a source once: a column whose expression another column has is refused.</summary>
+		protected override void AddItem(DataColumn item)
+		{
+			if (item.Expression != null && this.Any(c => c.Expression != null && c.Expression.ToString() == item.Expression.ToString()))
+			{
+				throw new DuplicateDataColumnExpressionException(string.Format("A data column reading {0} already exists.", item.Expression));
+			}
+			base.AddItem(item);
+		}
+	}
+
+	/// <summary>A data column reading the same source as another one was added to a data view.</summary>
+	[Serializable]
+	public class DuplicateDataColumnExpressionException : Exception
+	{
+		public DuplicateDataColumnExpressionException() { }
+		public DuplicateDataColumnExpressionException(string message) : base(message) { }
+		public DuplicateDataColumnExpressionException(string message, Exception inner) : base(message, inner) { }
+		protected DuplicateDataColumnExpressionException(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	[Serializable]

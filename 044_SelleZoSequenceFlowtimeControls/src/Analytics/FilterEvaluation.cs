@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Analytics
 
 			if (isNull)
 			{
-				return Operator == ComparisonOperator.IsNotEqualTo || Operator == ComparisonOperator.NotIn
+				return Operator == ComparisonOperator.NotIn
 					|| Operator == ComparisonOperator.DoesNotContain || Operator == ComparisonOperator.NotContains;
 			}
 
@@ -77,7 +77,6 @@ namespace SelleZo.Sequence.Analytics
 			switch (Operator)
 			{
 				case ComparisonOperator.IsEqualTo: return comparison == 0;
-				case ComparisonOperator.IsNotEqualTo: return comparison != 0;
 				case ComparisonOperator.GreaterThan: return comparison > 0;
 				case ComparisonOperator.GreaterThanOrEqual: return comparison >= 0;
 				case ComparisonOperator.LessThan: return comparison < 0;

@@ -36,5 +36,11 @@ namespace SelleZo.Sequence.Data.Modeling
 		{
 			get { return this.UnderlinedDataSource as LinqDataSourceDefinition; }
 		}
+
+		/// <summary>The connection of the data source's table when it is not on the system database; null or empty when it is.</summary>
+		public string Database
+		{
+			get { return Table == null ? null : Table.ConnectionName; }
+		}
 	}
 }

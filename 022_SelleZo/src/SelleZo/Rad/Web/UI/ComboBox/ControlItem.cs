@@ -25,5 +25,9 @@ namespace SelleZo.Rad.Web.UI
             get { return value ?? string.Empty; }
             set { this.value = value; }
         }
+
+        /// <summary>The record the item was bound to; set during data binding only.</summary>
+        [Browsable(false)]
+        public object DataItem { get; set; }
     }
 }

@@ -43,10 +43,6 @@ namespace SelleZo.Rad.Web.UI
             get { return attributes; }
         }
 
-        /// <summary>The record the item was bound to; set during data binding only.</summary>
-        [System.ComponentModel.Browsable(false)]
-        public object DataItem { get; set; }
-
         /// <summary>The text shown when the pointer rests on the item (its title).</summary>
         public string ToolTip
         {

@@ -13,5 +13,14 @@ namespace SelleZo.Rad.Web.UI
         {
             Add(index.ToString(CultureInfo.InvariantCulture));
         }
+
+        /// <summary>Adds the rows of the master table with the given numbers.</summary>
+        public void Add(int[] indexes)
+        {
+            foreach (int index in indexes)
+            {
+                Add(index);
+            }
+        }
     }
 }

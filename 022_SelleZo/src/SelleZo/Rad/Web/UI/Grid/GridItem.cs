@@ -35,6 +35,9 @@ namespace SelleZo.Rad.Web.UI
         public bool Display { get; set; }
         public virtual bool Selected { get; set; }
 
+        /// <summary>Whether the row is being edited.</summary>
+        public bool Edit { get; set; }
+
         /// <summary>Index through the hierarchy: "2" in the master table, "2:0_1" below it.</summary>
         public string ItemIndexHierarchical
         {
@@ -115,6 +118,29 @@ namespace SelleZo.Rad.Web.UI
         {
             return DataItem != null ? DataBinder.Eval(DataItem, keyName) : null;
         }
+
+        /// <summary>The editors of the row's editable columns.</summary>
+        public GridEditManager EditManager
+        {
+            get { return new GridEditManager(this); }
+        }
+
+        /// <summary>
+        /// Puts the values the row's editable columns hold into <paramref name="newValues"/>, by
+        /// data field: the text of the cell's text box or the state of its check box.
+        /// </summary>
+        public void ExtractValues(System.Collections.IDictionary newValues)
+        {
+            foreach (GridColumn column in OwnerTableView.RenderColumns)
+            {
+                GridBoundColumn bound = column as GridBoundColumn;
+                if (bound == null || bound.ReadOnly || string.IsNullOrEmpty(bound.DataField) || this[bound.UniqueName] == null)
+                {
+                    continue;
+                }
+                newValues[bound.DataField] = EditManager.GetCellValue(this[bound.UniqueName]);
+            }
+        }
     }
 
     /// <summary>The row a view inserts its new record from.</summary>
@@ -132,9 +158,6 @@ namespace SelleZo.Rad.Web.UI
 
         /// <summary>The edit form row of this item; the item itself when editing in place.</summary>
         public GridEditableItem EditFormItem { get; internal set; }
-
-        /// <summary>Whether the row is being edited.</summary>
-        public bool Edit { get; set; }
 
         public override bool IsInEditMode
         {

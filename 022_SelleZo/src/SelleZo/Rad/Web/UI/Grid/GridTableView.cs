@@ -196,6 +196,19 @@ namespace SelleZo.Rad.Web.UI
             get { return items; }
         }
 
+        /// <summary>The data item of the current page whose data key <paramref name="keyName"/> equals the value, or null.</summary>
+        public GridDataItem FindItemByKeyValue(string keyName, object keyValue)
+        {
+            foreach (GridDataItem item in items)
+            {
+                if (Equals(item.GetDataKeyValue(keyName), keyValue))
+                {
+                    return item;
+                }
+            }
+            return null;
+        }
+
         /// <summary>Declared columns followed by the ones generated from the data.</summary>
         public GridColumn[] RenderColumns
         {

@@ -26,6 +26,14 @@ namespace SelleZo.Rad.Web.UI
         }
 
         [DefaultValue(false)]
+        /// <summary>The style of the box while it is read-only (its CSS class is added to the input's).</summary>
+        public System.Web.UI.WebControls.Style ReadOnlyStyle
+        {
+            get { return readOnlyStyle ?? (readOnlyStyle = new System.Web.UI.WebControls.Style()); }
+        }
+
+        private System.Web.UI.WebControls.Style readOnlyStyle;
+
         public virtual bool ReadOnly
         {
             get { return GetViewStateValue("ReadOnly", false); }
@@ -81,7 +89,7 @@ namespace SelleZo.Rad.Web.UI
         {
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_text");
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "riTextBox");
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, ReadOnly && !string.IsNullOrEmpty(ReadOnlyStyle.CssClass) ? "riTextBox " + ReadOnlyStyle.CssClass : "riTextBox");
             if (ReadOnly)
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "readonly");

@@ -352,6 +352,12 @@ namespace SelleZo.Rad.Web.UI
             return items.FirstOrDefault(i => i.Value == value);
         }
 
+        /// <summary>The first item that matches, or null.</summary>
+        public RadListBoxItem FindItem(System.Predicate<RadListBoxItem> match)
+        {
+            return items.FirstOrDefault(i => match(i));
+        }
+
         /// <summary>
         /// Replaces the items with one per data item (text and value read from the named fields,
         /// or the data item itself), raising ItemDataBound for each and DataBound at the end.
