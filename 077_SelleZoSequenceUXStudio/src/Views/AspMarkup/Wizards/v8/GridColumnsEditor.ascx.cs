@@ -25,12 +25,12 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
         protected ListBox lstAvailableColumns;
         protected ImageButton ibtnAdd;
         protected ListBox lstSelectedColumns;
-        protected Button btnSelectedColumnChanged;
+        protected System.Web.UI.WebControls.Button btnSelectedColumnChanged;
         protected ImageButton ibtnMoveUp;
         protected ImageButton ibtnMoveDown;
         protected ImageButton ibtnDelete;
         protected PropertyGrid propertyGrid;
-        protected Button btnConvertToTemplate;
+        protected System.Web.UI.WebControls.Button btnConvertToTemplate;
 
         private IGridWizardPage GridWizardPage
         {

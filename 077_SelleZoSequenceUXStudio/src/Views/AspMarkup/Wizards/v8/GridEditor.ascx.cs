@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
         protected Panel panelTabsHolder;
         protected TabStrip tabs;
         protected TabStripItem tabColumns;
-        protected Label Label1;
+        protected System.Web.UI.WebControls.Label Label1;
         protected MultiView GridView;
         protected View ColumnsStep;
         protected UserControl columnsEditor;
