@@ -18,6 +18,11 @@ namespace SelleZo.Sequence.Analytics
 		[field: NonSerialized]
 		public event EventHandler<DashboardElementPropertyChangedEventArgs> DashboardElementChanged;
 
+		public Dashboard()
+		{
+			Id = Guid.NewGuid();
+		}
+
 		public Guid Id
 		{
 			get { return Get<Guid>("Id"); }
