@@ -42,7 +42,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views
         private readonly string HotOpsTeamLeaderDefaultSuite = "TeamLeaderDashboard";
         private readonly string hotOperationsContainer = "HotOperations";
 
-        protected HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl HtmlTag;
         protected HtmlForm form;
         protected RadScriptManager RadScriptManager;
         protected Button ExportButton;

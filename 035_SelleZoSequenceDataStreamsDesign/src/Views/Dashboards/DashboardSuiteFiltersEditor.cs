@@ -348,7 +348,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 		private void AssignPropertiesModalScript(GridDataItem gridItem, FilterProperties filterProperty)
 		{
 			Button propertiesButton = gridItem.FindControl<Button>("PropertiesButton");
-			HiddenField propertiesObjectHiddenField = gridItem.FindControl<HiddenField>("propertiesObjectHiddenField");
+			HiddenField propertiesObjectHiddenField = gridItem.FindControl<HiddenField>("PropertiesObjectHiddenField");
 
 			var propertiesOptions = new FilterPropertiesWizardOptions(this);
 			// Set up option dialog to show.

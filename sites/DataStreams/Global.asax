@@ -1,0 +1,1 @@
+<%@ Application Language="C#" Inherits="SelleZo.Sequence.DataStreams.Design.Global" %>

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.DataStreams.Design.Views.DashboardCommonViews, SelleZo.Sequence.DataStreams.Design" %>

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.DataStreams.Design.Views.DashboardLayoutDesigner, SelleZo.Sequence.DataStreams.Design" %>

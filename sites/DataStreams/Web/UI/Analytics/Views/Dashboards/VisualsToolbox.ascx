@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.DataStreams.Design.Views.Dashboards.VisualsToolbox, SelleZo.Sequence.DataStreams.Design" %>
