@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.DataStreams
 			{
 				// Without a context the maps stay null, and both indexers fall back to a linear
 				// scan over the list.
-				if (owner.Context !=  null)
+				if (owner != null && owner.Context != null)
 				{
 					idToAuthorizationPolicyMap = new Dictionary<Guid, AuthorizationPolicy>();
 					nameToAuthorizationPolicyMap = new Dictionary<string, AuthorizationPolicy>();

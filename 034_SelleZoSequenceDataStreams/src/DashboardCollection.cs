@@ -9,7 +9,7 @@ using SelleZo.Sequence.Utility;
 namespace SelleZo.Sequence.DataStreams
 {
 	[Serializable]
-	public sealed class DashboardCollection : DataStreamElementCollection<Dashboard>
+	public sealed class DashboardCollection : DataStreamElementCollection<Dashboard>, IPersistedWorkflowElementCollection
 	{
 		public DashboardCollection(string qualifiedName, DataStream owner) : base(qualifiedName, owner) { }
 
@@ -76,7 +76,7 @@ namespace SelleZo.Sequence.DataStreams
 			{
 				// Without a context the maps stay null, and both indexers fall back to a linear
 				// scan over the list.
-				if (owner.Context !=  null)
+				if (owner != null && owner.Context != null)
 				{
 					idToDashboardMap = new Dictionary<Guid, Dashboard>();
 					nameToDashboardMap = new Dictionary<string, Dashboard>();

@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.DataStreams
 			{
 				// Without a context the maps stay null, and both indexers fall back to a linear
 				// scan over the list.
-				if (owner.Context !=  null)
+				if (owner != null && owner.Context != null)
 				{
 					idToFilterlMap = new Dictionary<Guid, DashboardFilter>();
 					nameToFilterMap = new Dictionary<string, DashboardFilter>();

@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.DataStreams
 
             public DataSourceCollectionInternal(DataStream owner)
             {
-                if (owner.Context != null)
+                if (owner != null && owner.Context != null)
                 {
                     idToDashboardMap = new Dictionary<Guid, DataSource>();
                     nameToDashboardMap = new Dictionary<string, DataSource>();

@@ -72,7 +72,7 @@ namespace SelleZo.Sequence.DataStreams
 
             public VisualCollectionInternal(DataStream owner)
             {
-                if (owner.Context != null)
+                if (owner != null && owner.Context != null)
                 {
                     this.idToVisualMap = new Dictionary<Guid, Visual>();
                     this.nameToVisualMap = new Dictionary<string, Visual>();

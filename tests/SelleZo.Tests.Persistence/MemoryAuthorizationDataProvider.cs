@@ -17,12 +17,14 @@ namespace SelleZo.Tests.Persistence
 	/// an instance, that of its workflow; to an activity, that of the activity's permissions, or
 	/// of its workflow's when the activity has none. Listed by name (the class is internal, as
 	/// the store contracts are): "SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider,
-	/// SelleZo.Tests.Persistence". Table permissions are not served.
+	/// SelleZo.Tests.Persistence". A user's access to a table is the highest its table permissions give the user
+	/// (by user id or to the entire organisation), none without one.
 	/// </summary>
 	internal sealed class MemoryAuthorizationDataProvider : IAuthorizationDataProvider
 	{
 		readonly List<Permission> workflowPermissions = new List<Permission>();
 		readonly List<Permission> activityPermissions = new List<Permission>();
+		readonly List<TablePermission> tablePermissions = new List<TablePermission>();
 
 		static Exception NotServed() { return new NotSupportedException("The tests' permissions store does not serve this."); }
 
@@ -143,10 +145,21 @@ namespace SelleZo.Tests.Persistence
 
 		public void InheritWorkflowPermissions(Guid activityId) { DeleteActivityPermissions(activityId); }
 
-		public IList<TablePermission> GetTablePermissions(Guid tableId) { throw NotServed(); }
-		public void AddTablePermission(TablePermission permission) { throw NotServed(); }
-		public void UpdateTablePermission(TablePermission permission) { throw NotServed(); }
-		public void DeleteTablePermission(TablePermission permission) { throw NotServed(); }
-		public TablePermissionAccess GetTablePermission(int userId, Guid tableId) { throw NotServed(); }
+		public IList<TablePermission> GetTablePermissions(Guid tableId) { lock (tablePermissions) return tablePermissions.Where(p => p.TableGuid == tableId).ToList(); }
+		public void AddTablePermission(TablePermission permission) { lock (tablePermissions) tablePermissions.Add(permission); }
+
+		public void UpdateTablePermission(TablePermission permission)
+		{
+			lock (tablePermissions) { tablePermissions.RemoveAll(p => p.Id == permission.Id); tablePermissions.Add(permission); }
+		}
+
+		public void DeleteTablePermission(TablePermission permission) { lock (tablePermissions) tablePermissions.RemoveAll(p => p.Id == permission.Id); }
+
+		public TablePermissionAccess GetTablePermission(int userId, Guid tableId)
+		{
+			lock (tablePermissions)
+				return tablePermissions.Where(p => p.TableGuid == tableId && (p.UserId == userId || p.IsEntireOrganization))
+					.Select(p => p.PermissionAccess).DefaultIfEmpty(TablePermissionAccess.None).Max();
+		}
 	}
 }

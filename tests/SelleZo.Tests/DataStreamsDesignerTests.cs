@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using SelleZo.Sequence;
@@ -9,6 +10,7 @@ using SelleZo.Sequence.DataStreams;
 using SelleZo.Sequence.DataStreams.Contracts;
 using SelleZo.Sequence.DataStreams.Design;
 using SelleZo.Sequence.DataStreams.Design.Contracts;
+using SelleZo.Sequence.DataStreams.Design.Runtime;
 using SelleZo.Sequence.DataStreams.Design.Views.Visuals;
 using SelleZo.Sequence.DataStreams.Runtime;
 using SelleZo.Sequence.Runtime;
@@ -19,14 +21,16 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// An ASP.NET application domain like <see cref="DataStreamsDomain"/> whose engine also lists the data streams
-	/// designer's engine service (035), over the same in-memory package store and the test's table of orders.
+	/// designer's engine service (035) and the authorization service over the tests' permissions store, with the
+	/// same in-memory package store and the test's table of orders.
 	/// </summary>
 	public sealed class DataStreamsDesignerDomain : DataStreamsSite<DataStreamsDesignerProbe>
 	{
 		public DataStreamsDesignerDomain()
 			: base("sz-streams-design-",
 				"<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.DataStreams.Design.DataStreamDesigntimeService, SelleZo.Sequence.DataStreams.Design\" />")
+				+ "<add type=\"SelleZo.Sequence.DataStreams.Design.DataStreamDesigntimeService, SelleZo.Sequence.DataStreams.Design\" />",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
 		}
 	}
@@ -36,10 +40,24 @@ namespace SelleZo.Tests
 	/// </summary>
 	public sealed class DataStreamsDesignerProbe : MarshalByRefObject, IDomainProbe
 	{
-		sealed class Developer : IUserInfo
+		/// <summary>
+		/// The table whose permissions open the data streams designer to a user who is neither administrator nor developer.
+		/// </summary>
+		static readonly Guid DesignerTable = new Guid("86093b5e-e112-481e-966a-49d536f9197e");
+
+		sealed class Person : IUserInfo
 		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "alice"; } }
+			readonly int id;
+			readonly bool developer;
+
+			public Person(int id, bool developer)
+			{
+				this.id = id;
+				this.developer = developer;
+			}
+
+			public int UserId { get { return id; } }
+			public string UserName { get { return developer ? "alice" : "bob"; } }
 			public string Domain { get { return null; } }
 			public string DisplayName { get { return UserName; } }
 			public string FirstName { get { return null; } }
@@ -52,41 +70,124 @@ namespace SelleZo.Tests
 			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
 			public bool Ltr { get { return true; } }
 			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return true; } }
+			public bool IsDeveloper { get { return developer; } }
 		}
 
 		/// <summary>
-		/// Saves the orders data stream through the design service (as DataStreamsProbe does), then, in a
-		/// new engine, lists the data streams and opens the stored stream in a designer session of the
-		/// designer's engine service (an edit context on it). Returns the names listed and the session's
-		/// data views.
+		/// Saves the orders data stream through the design service (as DataStreamsProbe does) with a grid visual over
+		/// its view and a dashboard "Overview" holding one tile of that visual. Returns the ids of the stream and view.
 		/// </summary>
-		public string[] SaveListAndOpen()
+		public Guid[] DefineSuite()
 		{
-			Guid[] ids = new DataStreamsProbe().DefineOrdersStream();
+			return new DataStreamsProbe().DefineOrdersStream(dataStream =>
+			{
+				var visual = new GridChartVisual { Name = "OrdersGrid", Title = "Orders", DataViewReference = new DataViewReference(dataStream.DataViews[0].Id) };
+				dataStream.Visuals.Add(visual);
+				var dashboard = new Dashboard { Name = "Overview" };
+				dashboard.Tiles.Add(new Tile { Name = "OrdersTile", Visual = visual.Id, SizeX = 2, SizeY = 2 });
+				dataStream.Dashboards.Add(dashboard);
+			});
+		}
 
+		/// <summary>
+		/// In a new engine, as <paramref name="user"/>, opens the stored stream in a designer session and returns what
+		/// <paramref name="run"/> gives.
+		/// </summary>
+		static T InSession<T>(Guid dataStreamId, Person user, Func<IWorkflowEngine, IDataStreamDesignerSession, T> run)
+		{
 			System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Default.aspx", "", new StringWriter()));
 			var runtime = new WorkflowRuntime();
 			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
 			try
 			{
-				var user = new Developer();
 				using (SecurityManager.CreateContext(new AuthenticatedUser(user, user, null)))
 				{
-					string listed = string.Join(",", engine.GetServiceWithCheck<IDataStreamDefinitionService>().DataStreams.Select(s => s.Name));
-
-					string sessionKey = ids[0].ToString("N");
-					var designtime = engine.GetServiceWithCheck<IDataStreamDesigntimeService>();
-					IDataStreamDesignerSession session = designtime.GetOrCreateDesignerSession(() => sessionKey, ids[0]);
-					Assert.Equal(ids[0], session.DataStream.Id);
-
-					return new[] { listed, string.Join(",", session.DataStream.DataViews.Select(v => v.Name)) };
+					string sessionKey = dataStreamId.ToString("N");
+					IDataStreamDesignerSession session = engine.GetServiceWithCheck<IDataStreamDesigntimeService>().GetOrCreateDesignerSession(() => sessionKey, dataStreamId);
+					return run(engine, session);
 				}
 			}
 			finally
 			{
 				runtime.Shutdown();
 			}
+		}
+
+		/// <summary>
+		/// Lists the data streams and opens the stored stream in a designer session of the designer's engine service
+		/// (an edit context on it). Returns the names listed and the session's data views.
+		/// </summary>
+		public string[] ListAndOpen(Guid[] ids)
+		{
+			return InSession(ids[0], new Person(7, true), (engine, session) =>
+			{
+				Assert.Equal(ids[0], session.DataStream.Id);
+				string listed = string.Join(",", engine.GetServiceWithCheck<IDataStreamDefinitionService>().DataStreams.Select(s => s.Name));
+				return new[] { listed, string.Join(",", session.DataStream.DataViews.Select(v => v.Name)) };
+			});
+		}
+
+		/// <summary>
+		/// Sends <paramref name="request"/> to the designer's session as the designer's web service
+		/// (<see cref="SelleZo.Sequence.DataStreams.Design.DataStreamDesignService"/>) serves its data and dashboard operations, and returns the JSON the
+		/// client receives. The operations themselves (GetDataAsync, GetDashboardLayoutAsync) can't be compiled under
+		/// Mono, which lacks the WebFaultException they throw for an error status, so their own steps run here: the
+		/// request handler of the session's stream with the designer's configuration (GetRequestHandler), the
+		/// request, and the response written as JSON (CreateResponse).
+		/// </summary>
+		static string Serve(IDataStreamDesignerSession session, IRequest request, bool designtime, out int status)
+		{
+			if (designtime)
+				request.Parameters[DataStreamDesigntimeParameterKeys.LoadDesigntimeConfiguration] = true;
+			const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+			var handler = (IRequestHandler)typeof(SelleZo.Sequence.DataStreams.Design.DataStreamDesignService).GetMethod("GetRequestHandler", flags)
+				.Invoke(null, new object[] { session.DataStream.Id.ToString("N"), request });
+			IResponse response = handler.ProcessRequestAsync(request, CancellationToken.None).Result;
+			status = response.Status;
+			object content = response.Status == 200 ? response.Content : (object)response;
+			var json = (Stream)typeof(SelleZo.Sequence.DataStreams.Design.DataStreamDesignService).GetMethod("CreateResponse", flags).Invoke(null, new[] { content });
+			return new StreamReader(json).ReadToEnd();
+		}
+
+		/// <summary>
+		/// Previews the stream's view (orders of at least <paramref name="min"/>) in the designer, as the user
+		/// <paramref name="userId"/> (a developer, or a user whose table permission on the designer is
+		/// <paramref name="access"/>). Returns the status and the JSON.
+		/// </summary>
+		public string[] Preview(Guid[] ids, string min, bool developer, TablePermissionAccess access)
+		{
+			var user = new Person(developer ? 7 : 8, developer);
+			return InSession(ids[0], user, (engine, session) =>
+			{
+				if (access != TablePermissionAccess.None)
+					engine.GetServiceWithCheck<IAuthorizationService>().AddTablePermission(new TablePermission { Id = Guid.NewGuid(), TableGuid = DesignerTable, UserId = user.UserId, PermissionAccess = access });
+				var request = new DataRequest();
+				var view = new DataViewRequest { Id = ids[1], Name = "LargeOrders" };
+				view.Parameters["min"] = min;
+				request.DataViews.Add(view);
+				int status;
+				string json = Serve(session, request, true, out status);
+				return new[] { status.ToString(CultureInfo.InvariantCulture), json };
+			});
+		}
+
+		/// <summary>
+		/// Renders the dashboard "Overview" as the designer's web service serves a dashboard (with the runtime's
+		/// configuration: the design-time bindings are named by 034 under the maker's signed assembly name, which
+		/// this build's assembly doesn't carry). Returns the status and the JSON.
+		/// </summary>
+		public string[] RenderDashboard(Guid[] ids)
+		{
+			// The site's default theme (its folder is not in the repository): the grid's skin, which the tile carries.
+			string skin = System.Web.Hosting.HostingEnvironment.MapPath("~/Shared Resources/Components/DataStreams/Themes/Default/Visuals/Grid.json");
+			Directory.CreateDirectory(Path.GetDirectoryName(skin));
+			File.WriteAllText(skin, "{ \"skin\": \"plain\" }");
+			return InSession(ids[0], new Person(7, true), (engine, session) =>
+			{
+				int status;
+				string json = Serve(session, new DashboardRequest { Name = "Overview" }, false, out status);
+				return new[] { status.ToString(CultureInfo.InvariantCulture), json };
+			});
 		}
 
 		public void Unload()
@@ -103,19 +204,61 @@ namespace SelleZo.Tests
 	public class DataStreamsDesignerTests : IClassFixture<DataStreamsDesignerDomain>
 	{
 		readonly DataStreamsDesignerProbe probe;
+		static Guid[] ids;
 
 		public DataStreamsDesignerTests(DataStreamsDesignerDomain domain)
 		{
 			probe = domain.Probe;
+			if (ids == null)
+				ids = probe.DefineSuite();
 		}
 
 		[Fact]
 		public void SavedDataStreamIsListedAndOpensInADesignerSession()
 		{
-			string[] result = probe.SaveListAndOpen();
+			string[] result = probe.ListAndOpen(ids);
 
 			Assert.Equal("Sales", result[0]);
 			Assert.Equal("LargeOrders", result[1]);
+		}
+
+		[Fact]
+		public void PreviewShowsTheViewsRowsFromTheTable()
+		{
+			string[] result = probe.Preview(ids, "100", true, TablePermissionAccess.None);
+
+			Assert.True(result[0] == "200", result[1]);
+			var view = (JObject)JArray.Parse(result[1]).Single();
+			Assert.Equal(200, (int)view["status"]);
+			var rows = (JArray)view["data"];
+			Assert.Equal(new[] { 7, 9 }, rows.Select(r => (int)r["Id"]));
+			Assert.Equal(new[] { "ACME", "Crane" }, rows.Select(r => (string)r["Customer"]));
+		}
+
+		[Fact]
+		public void PreviewNeedsWritePermissionOnTheDesignerTable()
+		{
+			string[] allowed = probe.Preview(ids, "100", false, TablePermissionAccess.Write);
+			Assert.True(allowed[0] == "200", allowed[1]);
+
+			string[] refused = probe.Preview(ids, "100", false, TablePermissionAccess.Read);
+			Assert.Equal("403", refused[0]);
+			Assert.Contains("permission", (string)JObject.Parse(refused[1])["statusDescription"], StringComparison.OrdinalIgnoreCase);
+		}
+
+		[Fact]
+		public void DashboardRendersItsVisualsTile()
+		{
+			string[] result = probe.RenderDashboard(ids);
+
+			Assert.True(result[0] == "200", result[1]);
+			var dashboard = JObject.Parse(result[1]);
+			Assert.Equal("Overview", (string)dashboard["name"]);
+			var tile = (JObject)dashboard["tiles"].Single();
+			Assert.Equal("OrdersTile", (string)tile["name"]);
+			Assert.Equal("OrdersGrid", (string)tile["visual"]["name"]);
+			Assert.Equal("Grid", (string)tile["visual"]["type"]);
+			Assert.Equal(ids[1], (Guid)tile["visual"]["dataView"]["id"]);
 		}
 
 		[Fact]

@@ -34,7 +34,7 @@ namespace SelleZo.Tests
 	{
 		readonly string site;
 
-		protected DataStreamsSite(string folderPrefix, string furtherServices)
+		protected DataStreamsSite(string folderPrefix, string furtherServices, string furtherProviders = "")
 		{
 			site = Path.Combine(Path.GetTempPath(), folderPrefix + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(site, "bin"));
@@ -55,7 +55,7 @@ namespace SelleZo.Tests
 				+ "</services>"
 				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
 				+ "<providers><add type=\"" + typeof(SelleZo.Tests.Persistence.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" /></providers></persistence>"
+				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />" + furtherProviders + "</providers></persistence>"
 				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamsProbe.PackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
 				+ "</sequence.engine></configuration>");
 
@@ -109,6 +109,7 @@ namespace SelleZo.Tests
 		/// <summary>
 		/// The test's table of orders, read through its executor.
 		/// </summary>
+		[Serializable]
 		public sealed class OrdersTable : DataSourceDefinition
 		{
 			public override IDataSourceExecutor GetExecutor()
@@ -345,9 +346,10 @@ namespace SelleZo.Tests
 		/// <summary>
 		/// Defines a data stream over the test's table (a data view of the orders whose amount is at
 		/// least the request's "min", largest first) and saves it through the design service.
-		/// Returns the ids of the data stream and of its data view.
+		/// Returns the ids of the data stream and of its data view. <paramref name="more"/> adds further elements
+		/// to the stream before it is saved.
 		/// </summary>
-		public Guid[] DefineOrdersStream()
+		public Guid[] DefineOrdersStream(Action<DataStream> more = null)
 		{
 			NewRequest();
 			var runtime = new WorkflowRuntime();
@@ -374,6 +376,8 @@ namespace SelleZo.Tests
 					var dataStream = new DataStream { Name = "Sales", Container = "Default" };
 					dataStream.DataSources.Add(dataSource);
 					dataStream.DataViews.Add(view);
+					if (more != null)
+						more(dataStream);
 
 					engine.GetServiceWithCheck<IDataStreamDesignService>().AddDataStream(dataStream);
 					return new[] { dataStream.Id, view.Id };
