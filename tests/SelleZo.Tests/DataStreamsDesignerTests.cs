@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Newtonsoft.Json.Linq;
 using SelleZo.Sequence;
@@ -190,6 +191,72 @@ namespace SelleZo.Tests
 			});
 		}
 
+		/// <summary>
+		/// A wizard window over the designer's session: the page holds the designer host of the stream named by
+		/// its query, as the designer's wizard pages do, and the dashboard filters editor of the site's markup.
+		/// (The designer's own wizard pages are studio pages: they open only in the studio's licensed application.)
+		/// </summary>
+		sealed class FiltersWindow : System.Web.UI.Page, SelleZo.Sequence.Design.Web.UI.IComponentPage
+		{
+			public const string EditorPath = "~/Web/UI/Analytics/Views/Dashboards/DashboardSuiteFiltersEditor.ascx";
+
+			public FiltersWindow(Guid dataStreamId)
+			{
+				// Where the designer's filters wizard stands (its page resolves its links from there).
+				AppRelativeVirtualPath = "~/Web/UI/Analytics/Views/Dashboards/DashboardSuiteFilters.aspx";
+				Host = new SelleZo.Sequence.Design.Web.ComponentDesignerHost(System.Web.HttpContext.Current, "dataStreamId=" + dataStreamId.ToString("N"), new System.ComponentModel.Design.ServiceContainer());
+			}
+
+			public SelleZo.Sequence.Design.Web.ComponentDesignerHost Host { get; private set; }
+			public SelleZo.Sequence.Design.Web.IComponentDesignerView View { get { return null; } }
+			public SelleZo.Sequence.ComponentModel.WebDesignerWindowType WindowType { get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.WizardWindow; } }
+			public System.Web.UI.Control Editor { get; private set; }
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				var form = new System.Web.UI.HtmlControls.HtmlForm();
+				Controls.Add(form);
+				form.Controls.Add(new System.Web.UI.ScriptManager());
+				Editor = LoadControl(EditorPath);
+				form.Controls.Add(Editor);
+			}
+		}
+
+		static string Repository([CallerFilePath] string file = null)
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+		}
+
+		/// <summary>
+		/// Adds two number filters to the stream in the designer's session, one named and one with no name, opens
+		/// the dashboard filters editor on it and checks each row's name as the page's validation does. Returns, a
+		/// row each, whether its name passed and the message given.
+		/// </summary>
+		public string[] CheckFilterNames(Guid[] ids)
+		{
+			string editor = System.Web.Hosting.HostingEnvironment.MapPath(FiltersWindow.EditorPath);
+			Directory.CreateDirectory(Path.GetDirectoryName(editor));
+			File.Copy(Path.Combine(Repository(), "sites", "DataStreams", "Web", "UI", "Analytics", "Views", "Dashboards", "DashboardSuiteFiltersEditor.ascx"), editor, true);
+
+			return InSession(ids[0], new Person(7, true), (engine, session) =>
+			{
+				session.DataStream.DashboardFilters.Add(new NumericDashboardFilter { Name = "MinAmount", Alias = "Minimum", Order = 0 });
+				session.DataStream.DashboardFilters.Add(new NumericDashboardFilter { Name = "", Alias = "Maximum", Order = 1 });
+
+				var window = new FiltersWindow(ids[0]);
+				((System.Web.IHttpHandler)window).ProcessRequest(System.Web.HttpContext.Current);
+
+				var grid = (SelleZo.Rad.Web.UI.RadGrid)window.Editor.FindControl("FiltersGrid");
+				return grid.MasterTableView.Items.Cast<System.Web.UI.Control>().Select(row =>
+				{
+					var validator = (System.Web.UI.WebControls.RequiredFieldValidator)row.FindControl("NameValidator");
+					validator.Validate();
+					return validator.IsValid + ": " + validator.ErrorMessage;
+				}).ToArray();
+			});
+		}
+
 		public void Unload()
 		{
 			System.Web.HttpRuntime.UnloadAppDomain();
@@ -259,6 +326,14 @@ namespace SelleZo.Tests
 			Assert.Equal("OrdersGrid", (string)tile["visual"]["name"]);
 			Assert.Equal("Grid", (string)tile["visual"]["type"]);
 			Assert.Equal(ids[1], (Guid)tile["visual"]["dataView"]["id"]);
+		}
+
+		[Fact]
+		public void FilterWithNoNameIsRefusedWithTheDesignersMessage()
+		{
+			string[] rows = probe.CheckFilterNames(ids);
+
+			Assert.Equal(new[] { "True: Filter name is required.", "False: Filter name is required." }, rows);
 		}
 
 		[Fact]
