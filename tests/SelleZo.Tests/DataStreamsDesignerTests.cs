@@ -130,8 +130,8 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// Sends <paramref name="request"/> to the designer's session as the designer's web service
-		/// (<see cref="SelleZo.Sequence.DataStreams.Design.DataStreamDesignService"/>) serves its data and dashboard operations, and returns the JSON the
-		/// client receives. The operations themselves (GetDataAsync, GetDashboardLayoutAsync) can't be compiled under
+		/// (<see cref="SelleZo.Sequence.DataStreams.Design.DataStreamDesignService"/>) serves its data and dashboard
+		/// operations, and returns the JSON the client receives. The operations themselves (GetDataAsync, GetDashboardLayoutAsync) can't be compiled under
 		/// Mono, which lacks the WebFaultException they throw for an error status, so their own steps run here: the
 		/// request handler of the session's stream with the designer's configuration (GetRequestHandler), the
 		/// request, and the response written as JSON (CreateResponse).
@@ -151,9 +151,9 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Previews the stream's view (orders of at least <paramref name="min"/>) in the designer, as the user
-		/// <paramref name="userId"/> (a developer, or a user whose table permission on the designer is
-		/// <paramref name="access"/>). Returns the status and the JSON.
+		/// Previews the stream's view (orders of at least <paramref name="min"/>) in the designer, as a developer or
+		/// as a user whose table permission on the designer is <paramref name="access"/>. Returns the status and the
+		/// JSON.
 		/// </summary>
 		public string[] Preview(Guid[] ids, string min, bool developer, TablePermissionAccess access)
 		{
