@@ -111,6 +111,9 @@ sealed class ExchangeWorkerRequest : SimpleWorkerRequest
     }
     public override void FlushResponse(bool finalFlush) { }
     public override void EndOfRequest() { Done.Set(); }
+    // ASP.NET ends a request that fails before the application runs (an application that can't be
+    // created) by closing the connection, without EndOfRequest.
+    public override void CloseConnection() { Done.Set(); }
 }
 
 static class XspLite

@@ -15,7 +15,8 @@ namespace SelleZo.Sequence.Studio.CustomError
         /// These fields are bound by name to controls in the page markup, so renaming one here
         /// without renaming it there leaves it null at load time.
         /// </summary>
-        protected HtmlElement				HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl				HtmlTag;
         protected System.Web.UI.HtmlControls.HtmlForm Form2;
         protected System.Web.UI.WebControls.Label lblTitle;
         protected System.Web.UI.WebControls.Label lblSubTitle;

@@ -11,7 +11,8 @@ namespace SelleZo.Sequence.Studio.CustomError
 	/// </summary>
 	public class LicenseValidationError : System.Web.UI.Page
 	{
-        protected HtmlElement				HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl				HtmlTag;
         protected System.Web.UI.HtmlControls.HtmlForm Form2;
         protected System.Web.UI.WebControls.Label lblTitle;
         protected System.Web.UI.WebControls.Label lblSubTitle;

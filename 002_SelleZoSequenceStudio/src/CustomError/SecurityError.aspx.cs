@@ -15,7 +15,8 @@ namespace SelleZo.Sequence.Studio.CustomError
         /// Only a title, a subtitle and a details heading are filled; this page shows no error
         /// details.
         /// </summary>
-        protected HtmlElement				HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl				HtmlTag;
         protected System.Web.UI.HtmlControls.HtmlForm Form2;
         protected System.Web.UI.WebControls.Label lblTitle;
         protected System.Web.UI.WebControls.Label lblSubTitle;

@@ -1,0 +1,11 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.CustomError.CheckoutExceptionPage, SelleZo.Sequence.Studio" %>
+<html id="HtmlTag" runat="server">
+<body>
+<form id="Form2" runat="server">
+<asp:Label ID="lblTitle" runat="server" />
+<asp:Label ID="lblSubTitle" runat="server" />
+<asp:Label ID="lblDetailsTitle" runat="server" />
+<asp:Label ID="lblDetails" runat="server" />
+</form>
+</body>
+</html>

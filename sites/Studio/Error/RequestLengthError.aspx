@@ -1,0 +1,12 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.CustomError.RequestLengthError, SelleZo.Sequence.Studio" %>
+<html id="HtmlTag" runat="server">
+<body>
+<form id="Form2" runat="server">
+<asp:Label ID="lblTitle" runat="server" />
+<asp:Label ID="lblSubTitle" runat="server" />
+<asp:Label ID="lblDetailsTitle" runat="server" />
+<asp:Label ID="lblDetails" runat="server" />
+<asp:Label ID="lblMoreDetails" runat="server" />
+</form>
+</body>
+</html>
