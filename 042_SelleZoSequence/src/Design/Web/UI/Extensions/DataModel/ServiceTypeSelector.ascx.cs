@@ -30,7 +30,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 	{
 		protected DropDownList ProvidersDropDownList;
 		protected PlaceHolder ProvidersPh;
-		protected HtmlIframe errorFrame;
+		// Declared as HtmlGenericControl: Mono's System.Web has no HtmlIframe (.NET 4.5's <iframe runat="server">).
+		protected HtmlGenericControl errorFrame;
 		protected Label nameLabel;
 		protected TextBox nameTextBox;
 		protected RequiredFieldValidator nameRequiredValidator;

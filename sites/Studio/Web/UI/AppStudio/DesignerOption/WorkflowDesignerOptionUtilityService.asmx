@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionUtilityService, SelleZo.Sequence.AppStudio" %>

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.AppStudio.Diagrams.WorkflowDiagrams, SelleZo.Sequence.AppStudio" %>

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.AppStudio.WorkflowDiagramControl, SelleZo.Sequence.AppStudio" %>

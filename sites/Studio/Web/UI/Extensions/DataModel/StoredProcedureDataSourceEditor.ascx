@@ -1,0 +1,23 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.StoredProcedureDataSourceEditor, SelleZo.Sequence.Extensions.Design" %>
+<asp:UpdatePanel ID="ConnectionStringRadioUpdatePanel" runat="server" />
+<asp:RadioButton ID="DefaultDataBaseRadioButton" runat="server" />
+<asp:RadioButton ID="ExternalDatabaseRadioButton" runat="server" />
+<asp:TextBox ID="ConnectionStringNameTextBox" runat="server" />
+<asp:Button ID="ConnectionStringButton" runat="server" />
+<asp:UpdatePanel ID="SearchBoxUpdatePanel" runat="server" />
+<asp:TextBox ID="StoredProceduresSearchBox" runat="server" />
+<asp:UpdatePanel ID="ListBoxUpdatePanel" runat="server" />
+<asp:ListBox ID="StoredProceduresListBox" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator3" runat="server" />
+<asp:UpdatePanel ID="StoredProcedureNameLabelUpdatePanel" runat="server" />
+<asp:Label ID="StoredProcedureNameLabel" runat="server" />
+<asp:UpdatePanel ID="ParametersGridViewUpdatePanel" runat="server" />
+<asp:DataGrid ID="ParametersGridView" runat="server"><Columns><asp:TemplateColumn><ItemTemplate><asp:Label ID="NameLabel" runat="server" /><asp:Label ID="TypeLabel" runat="server" /><asp:Label ID="SizeLabel" runat="server" /><asp:DropDownList ID="MaskDropDownList" runat="server" /><asp:HiddenField ID="IsNullableHiddenField" runat="server" /><asp:TextBox ID="ValueTextBox" runat="server" /><input type="button" id="DotsButton" runat="server" /></ItemTemplate></asp:TemplateColumn></Columns></asp:DataGrid>
+<asp:UpdatePanel ID="AliasUpdatePanel" runat="server" />
+<asp:TextBox ID="AliasTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" />
+<asp:CustomValidator ID="CustomValidator1" runat="server" />
+<asp:CustomValidator ID="CustomValidator2" runat="server" />
+<asp:UpdatePanel ID="HiddenFieldsUpdatePanel" runat="server" />
+<input type="hidden" id="ParametersHiddenField" runat="server" />
+<input type="button" id="ExpressionButton" runat="server" />

@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Net.Email.Design.Web.UI.EmailTemplateEditor, SelleZo.Sequence.Net.Email.Design" %>
+<asp:Label ID="NameLabel" runat="server" />
+<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:Label ID="TemplateLabel" runat="server" />
+<asp:TextBox ID="TemplateTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="TemplateRequiredFieldValidator" runat="server" />
