@@ -27,7 +27,8 @@ namespace SelleZo.Sequence.Studio.Administration
 {
     public class MainDashboard : AdministrationPage
     {
-        protected HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl HtmlTag;
         protected HtmlHead Head1;
         protected HtmlForm form1;
         protected Repeater commonTasksList;

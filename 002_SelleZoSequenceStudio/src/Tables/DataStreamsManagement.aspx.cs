@@ -26,7 +26,8 @@ namespace SelleZo.Sequence.Studio.Tables
     {
         #region Web Controls declarations
 
-        protected HtmlElement HtmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected HtmlControl HtmlTag;
         protected HtmlForm form;
         protected RadScriptManager RadScriptManager;
         protected Button ExportButton;

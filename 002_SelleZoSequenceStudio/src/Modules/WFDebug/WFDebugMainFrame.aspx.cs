@@ -15,10 +15,11 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
         protected HtmlHead Head1;
         protected ScriptManager PageScriptManager;
         protected SelleZo.Rad.Web.UI.RadWindowManager ModalWindowManager;
-        protected HtmlIframe frmToolbar;
+        // The frames are declared as HtmlGenericControl: Mono's System.Web has no HtmlIframe (.NET 4.5's <iframe runat="server">).
+        protected HtmlGenericControl frmToolbar;
         protected HtmlGenericControl debuggerFrameset;
-        protected HtmlIframe frmDiagram;
-        protected HtmlIframe frmProperties;
+        protected HtmlGenericControl frmDiagram;
+        protected HtmlGenericControl frmProperties;
 
         public Guid ActivityId
         {

@@ -8,7 +8,8 @@ namespace SelleZo.Sequence.Studio._layouts.Masters
     public class Runtime : System.Web.UI.MasterPage
     {
         protected System.Web.UI.WebControls.ContentPlaceHolder dth;
-        protected System.Web.UI.HtmlControls.HtmlElement htmlTag;
+        // Declared as the base HtmlControl: Mono's System.Web has no HtmlElement (.NET 4's <html runat="server">).
+        protected System.Web.UI.HtmlControls.HtmlControl htmlTag;
         protected System.Web.UI.WebControls.ContentPlaceHolder ieh;
         protected System.Web.UI.WebControls.ContentPlaceHolder lh;
         protected System.Web.UI.WebControls.ContentPlaceHolder rh;

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Studio.Administration.AdministrationService, SelleZo.Sequence.Studio" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="SelleZo.Sequence.Studio.Administration.LoadMoreItems, SelleZo.Sequence.Studio" %>

@@ -1,0 +1,39 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WFDebug.ErrorHandling, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
+<%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
+<html>
+<head id="Head1" runat="server"><title id="titlePage" runat="server"></title></head>
+<body>
+<form id="form1" runat="server">
+<rad:RadGrid ID="instancesGridView" runat="server" />
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<sx:DataManagerControlProxy ID="dataManager" runat="server" />
+<sd:HelpLinkButton ID="helpLinkButton" runat="server" />
+<asp:UpdatePanel ID="UpdatePanel1" runat="server" />
+<rad:RadComboBox ID="viewTypeDropDown" runat="server" />
+<rad:RadNumericTextBox ID="instanceIdTextBox" runat="server" />
+<sf:ComboBox ID="workflowSpaceDropDown" runat="server" />
+<sf:DataSource ID="dsWorkflowSpaces" runat="server" />
+<rad:RadDatePicker ID="CreatedFrom" runat="server" />
+<rad:RadDatePicker ID="CreatedTo" runat="server" />
+<rad:RadDatePicker ID="UpdatedFrom" runat="server" />
+<rad:RadDatePicker ID="UpdatedTo" runat="server" />
+<asp:LinkButton ID="btnReset" runat="server" />
+<asp:Button ID="btnFilter" runat="server" />
+<asp:CompareValidator ID="CreatedFromValidator" runat="server" />
+<asp:CompareValidator ID="CreatedToValidator" runat="server" />
+<asp:CompareValidator ID="UpdatedFromValidator" runat="server" />
+<asp:CompareValidator ID="UpdatedToValidator" runat="server" />
+<asp:LinkButton ID="imgRetry" runat="server" />
+<asp:LinkButton ID="imgResume" runat="server" />
+<asp:LinkButton ID="imgDelete" runat="server" />
+<asp:LinkButton ID="imgAbort" runat="server" />
+<asp:LinkButton ID="imgEvent" runat="server" />
+<asp:UpdatePanel ID="updatePanel" runat="server" />
+<asp:ObjectDataSource ID="dsInstances" runat="server" />
+<input type="hidden" id="instancesListHidden" runat="server" />
+</form>
+</body>
+</html>

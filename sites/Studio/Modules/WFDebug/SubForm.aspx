@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WFDebug.SubForm, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<asp:Literal ID="DocumentTypeLiteral" runat="server" />
+<asp:Literal ID="IECompatModeLiteral" runat="server" />
+</form>
+</body>
+</html>

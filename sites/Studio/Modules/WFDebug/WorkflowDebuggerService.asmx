@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Studio.Modules.WFDebug.WorkflowDebuggerService, SelleZo.Sequence.Studio" %>

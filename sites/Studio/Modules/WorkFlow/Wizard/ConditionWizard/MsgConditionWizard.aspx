@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard.MsgConditionWizard, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="uc" TagName="BusinessRuleExpressionWizard" Src="~/Modules/WorkFlow/Wizard/Expressions/BusinessRuleExpressionWizard.ascx" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<uc:BusinessRuleExpressionWizard ID="BreWizard" runat="server" />
+</form>
+</body>
+</html>

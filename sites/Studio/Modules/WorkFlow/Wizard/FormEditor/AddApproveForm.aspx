@@ -1,0 +1,14 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.AddApproveForm, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="f1" runat="server">
+<table>
+<tr><td id="Select" runat="server"></td><td id="NoSubTd" runat="server"></td><td id="subFormTd" runat="server"></td></tr>
+</table>
+<asp:DropDownList ID="FormsName" runat="server" />
+<input type="hidden" id="Twfid" runat="server" />
+<asp:Button ID="btnAdd" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,28 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.ChangeActivityForm, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head id="Head1" runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<asp:ScriptManager ID="PageScriptManager" runat="server" />
+<input type="text" id="txtText" runat="server" />
+<asp:RadioButton ID="radioType1" runat="server" />
+<asp:RadioButton ID="radioType2" runat="server" />
+<asp:RadioButton ID="radioType3" runat="server" />
+<asp:UpdatePanel ID="formPanel" runat="server" />
+<asp:Label ID="lblFormsListTitle" runat="server" />
+<asp:Panel ID="pnlNewForm" runat="server" />
+<asp:Panel ID="pnlDuplicateForm" runat="server" />
+<rad:RadComboBox ID="WorkflowSpaceListComboBox" runat="server" />
+<rad:RadComboBox ID="WorkflowListComboBox" runat="server" />
+<rad:RadComboBox ID="FormListComboBox" runat="server" />
+<asp:Panel ID="pnlUseExistingForm" runat="server" />
+<asp:DropDownList ID="ddlCurrentFormList" runat="server" />
+<input type="hidden" id="txtFormId" runat="server" />
+<input type="hidden" id="txtActivityId" runat="server" />
+<sd:WizardButton ID="btnNext" runat="server" />
+<sd:WizardButton ID="btnBack" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.DistibutionListPreview, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage ID="DistributionListPreviewPage" runat="server" />
+</sd:WizardForm>
+<asp:ListBox ID="lstResults" runat="server" />
+</form>
+</body>
+</html>

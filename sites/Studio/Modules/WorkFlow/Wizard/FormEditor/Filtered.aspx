@@ -1,0 +1,14 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Filtered, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="Form1" runat="server">
+<asp:Button ID="btnAction" runat="server" />
+<asp:DropDownList ID="drpComboList" runat="server" />
+<asp:TextBox ID="txtCurrentCombo" runat="server" />
+<asp:DropDownList ID="drpFieldsList" runat="server" />
+<asp:DropDownList ID="drpCurrentField" runat="server" />
+<asp:Button ID="Button1" runat="server" />
+</form>
+</body>
+</html>

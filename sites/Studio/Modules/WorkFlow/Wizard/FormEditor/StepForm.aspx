@@ -1,0 +1,30 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.StepForm, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<html>
+<head id="Head1" runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<table>
+<tr><td id="error_name" runat="server"></td></tr>
+</table>
+<input type="text" id="txtText" runat="server" />
+<input type="text" id="txtAlias" runat="server" />
+<textarea id="txtdesc" runat="server"></textarea>
+<asp:RadioButton ID="radioType1" runat="server" />
+<asp:RadioButton ID="radioType2" runat="server" />
+<asp:RadioButton ID="radioType3" runat="server" />
+<asp:UpdatePanel ID="formPanel" runat="server" />
+<asp:Label ID="lblFormsListTitle" runat="server" />
+<asp:Panel ID="pnlNewForm" runat="server" />
+<asp:Panel ID="pnlDuplicateForm" runat="server" />
+<rad:RadComboBox ID="WorkflowSpaceListComboBox" runat="server" />
+<rad:RadComboBox ID="WorkflowListComboBox" runat="server" />
+<rad:RadComboBox ID="FormListComboBox" runat="server" />
+<asp:Panel ID="pnlUseExistingForm" runat="server" />
+<asp:DropDownList ID="ddlCurrentFormList" runat="server" />
+<input type="hidden" id="txtFormId" runat="server" />
+<input type="hidden" id="txtActivityId" runat="server" />
+<asp:Button ID="btnNext" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.frmTollbar, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="Form1" runat="server">
+</form>
+</body>
+</html>

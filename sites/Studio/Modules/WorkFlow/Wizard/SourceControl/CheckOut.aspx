@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.SourceControl.CheckOut, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+</form>
+</body>
+</html>

@@ -1,0 +1,18 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.GroupPropertiesControl, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
+<%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
+<sx:DataManagerControl ID="dmDataManager" runat="server" />
+<asp:Label ID="NameLabel" runat="server" />
+<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:Label ID="MailboxLabel" runat="server" />
+<asp:TextBox ID="MailboxTextBox" runat="server" />
+<asp:Label ID="CalendarLabel" runat="server" />
+<sf:ComboBox ID="CalendarComboBox" runat="server" />
+<sf:DataSource ID="dsCalendars" runat="server" />
+<asp:Label ID="CostPerPersonLabel" runat="server" />
+<sf:NumericTextBox ID="CostPerPersonTextBox" runat="server" />
+<asp:Panel ID="InheritFromParentPanel" runat="server" />
+<asp:CheckBox ID="InheritPermissionsCheckBox" runat="server" />
+<sf:Button ID="SaveButton" runat="server" />
+<input type="button" id="btnClose" runat="server" />

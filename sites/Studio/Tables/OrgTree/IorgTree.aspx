@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.IorgTree, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body id="body" runat="server">
+<form id="Form1" runat="server">
+<table id="mainFrame" runat="server"></table>
+<asp:Table ID="CH0" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.AssignRoles, SelleZo.Sequence.Studio" %>
+<html>
+<head runat="server"></head>
+<body id="body" runat="server">
+<form id="Form1" runat="server">
+<table>
+<tr><td id="headerTable" runat="server"></td></tr>
+</table>
+<asp:DataGrid ID="groupRoles" runat="server"><Columns><asp:TemplateColumn><ItemTemplate><asp:PlaceHolder ID="update" runat="server" /></ItemTemplate></asp:TemplateColumn></Columns></asp:DataGrid>
+<asp:Button ID="addRole" runat="server" />
+</form>
+</body>
+</html>
