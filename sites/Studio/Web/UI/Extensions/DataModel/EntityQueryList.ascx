@@ -4,4 +4,4 @@
 <asp:TextBox ID="SearchQueryTextBox" runat="server" />
 <asp:UpdatePanel ID="EntityQueryListUpdatePanel" runat="server" />
 <asp:ListBox ID="QueryListBox" runat="server" />
-<asp:RequiredFieldValidator ID="QueryListBoxRequiredValidator" runat="server" />
+<asp:RequiredFieldValidator ID="QueryListBoxRequiredValidator" runat="server" ControlToValidate="QueryListBox" />

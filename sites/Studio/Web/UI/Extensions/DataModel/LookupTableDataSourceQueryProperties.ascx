@@ -8,9 +8,9 @@
 <asp:Button ID="EditButton" runat="server" />
 <asp:Button ID="ViewButton" runat="server" />
 <asp:TextBox ID="SelectedTableTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="SelectedTableTextBox" />
 <asp:TextBox ID="AliasTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="AliasTextBox" />
 <asp:CustomValidator ID="CustomValidator1" runat="server" />
 <asp:CustomValidator ID="CustomValidator2" runat="server" />
 <asp:TextBox ID="ConnectionStringTextBox" runat="server" />

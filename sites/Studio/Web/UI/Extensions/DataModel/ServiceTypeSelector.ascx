@@ -4,5 +4,5 @@
 <iframe id="errorFrame" runat="server"></iframe>
 <asp:Label ID="nameLabel" runat="server" />
 <asp:TextBox ID="nameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="nameRequiredValidator" runat="server" />
+<asp:RequiredFieldValidator ID="nameRequiredValidator" runat="server" ControlToValidate="nameTextBox" />
 <asp:CustomValidator ID="NameCustomValidator" runat="server" />

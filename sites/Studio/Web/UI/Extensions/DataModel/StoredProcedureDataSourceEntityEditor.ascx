@@ -5,4 +5,4 @@
 <asp:Button ID="ResultDblButton" runat="server" />
 <asp:Button ID="AddFieldButton" runat="server" />
 <asp:TextBox ID="GridRowsCountTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="GridRowsCountRequiredValidator" runat="server" />
+<asp:RequiredFieldValidator ID="GridRowsCountRequiredValidator" runat="server" ControlToValidate="GridRowsCountTextBox" />

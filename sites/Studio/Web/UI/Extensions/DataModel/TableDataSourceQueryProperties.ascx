@@ -5,9 +5,9 @@
 <asp:HiddenField ID="CurrentSelectedActivityQueryHiddenField" runat="server" />
 <asp:Button ID="RefreshCurrentSelectedActivityQueryButton" runat="server" />
 <asp:TextBox ID="SelectedTableTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="SelectedTableTextBox" />
 <asp:TextBox ID="AliasTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="AliasTextBox" />
 <asp:CustomValidator ID="CustomValidator1" runat="server" />
 <asp:CustomValidator ID="CustomValidator2" runat="server" />
 <asp:TextBox ID="FieldNameTextBox" runat="server" />

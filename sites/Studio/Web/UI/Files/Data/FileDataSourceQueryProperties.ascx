@@ -16,5 +16,5 @@
 <asp:Button ID="FileNameButton" runat="server" />
 <asp:Label ID="FileTypeLabel" runat="server" />
 <rad:RadComboBox ID="FileTypeComboBox" runat="server" />
-<asp:RequiredFieldValidator ID="FileTypeRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="FileTypeRequiredFieldValidator" runat="server" ControlToValidate="FileTypeComboBox" />
 <asp:Label ID="FileTypeValueLabel" runat="server" />

@@ -19,6 +19,7 @@ namespace SelleZo.Rad.Web.UI
     /// when a "more results" box or virtual scrolling is on).
     /// </summary>
     [EmbeddedSkin("ComboBox")]
+    [ValidationProperty("Text")]
     public partial class RadComboBox : ControlItemContainer, IPostBackDataHandler, ICallbackEventHandler
     {
         private static readonly object EventSelectedIndexChanged = new object();

@@ -9,6 +9,7 @@ namespace SelleZo.Rad.Web.UI
     /// Base of the text-entry controls: a span holding one input whose value is posted under the
     /// control's unique id. Derived controls decide how the text is shown and read back.
     /// </summary>
+    [ValidationProperty("Text")]
     public abstract partial class RadInputControl : RadWebControl, IPostBackDataHandler, IEditableTextControl
     {
         private static readonly object EventTextChanged = new object();
