@@ -60,10 +60,10 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         private int GetBit(string actionName)
         {
+            // An action the component doesn't hold (a virtual role's rule in a module without its
+            // component) has no bit: setting it changes nothing, reading it gives NotSpecified.
             var action = component.FindAction(actionName);
-            if (action == null)
-                throw new KeyNotFoundException(string.Format("The component '{0}' has no action '{1}'.", component.QualifiedName, actionName));
-            return action.Value;
+            return action == null ? 0 : action.Value;
         }
     }
 }

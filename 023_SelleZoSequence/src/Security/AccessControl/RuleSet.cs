@@ -26,7 +26,12 @@ namespace SelleZo.Sequence.Security.AccessControl
                 if (!rules.TryGetValue(componentId, out rule))
                 {
                     var entry = new RuleEntry { RoleInternalId = role.InternalId, ComponentId = componentId };
-                    rule = new AuthorizedComponentRule(module.Components[componentId], entry);
+                    // The workflow design-time module lists the virtual roles that rule the runtime
+                    // component; in a module without that component their rule holds no action.
+                    AuthorizedComponent component = module.Components.Contains(componentId)
+                        ? module.Components[componentId]
+                        : new AuthorizedComponent(componentId, null, new List<AuthorizedAction>(), new List<DefaultResourceAuthorizationPolicy>());
+                    rule = new AuthorizedComponentRule(component, entry);
                     rules.Add(componentId, rule);
                 }
                 return rule;

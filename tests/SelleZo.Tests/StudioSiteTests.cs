@@ -1,0 +1,268 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Web;
+using System.Web.Compilation;
+using System.Web.Hosting;
+using System.Web.UI;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The design studio's site (the repository's sites/Studio: Global.asax and the markup) in a
+	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, over the tests'
+	/// own stores: the engine's sign-in, organisation, authorization, definition and design services,
+	/// the tests' memory providers under persistence (the user alice/secret), forms sign-in at
+	/// ~/Login.aspx, the settings the studio's AppConfig reads, and the engine and sign-in modules.
+	/// A code editor's snippet file sits in the snippets folder the designer reads.
+	/// </summary>
+	public sealed class StudioSite : IDisposable
+	{
+		readonly string site;
+
+		public StudioSite()
+		{
+			site = Path.Combine(Path.GetTempPath(), "sz-studio-" + Guid.NewGuid().ToString("N"));
+			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
+			string binaries = Path.GetDirectoryName(typeof(StudioSite).Assembly.Location);
+			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
+				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+
+			string markup = Path.Combine(Repository(), "sites", "Studio");
+			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
+			{
+				string relative = file.Substring(markup.Length + 1);
+				if (relative.StartsWith("bin") || relative.StartsWith("obj") || Path.GetFileName(file) == "web.config" || file.EndsWith(".csproj"))
+					continue;
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
+				File.Copy(file, Path.Combine(site, relative));
+			}
+
+			string snippets = Directory.CreateDirectory(Path.Combine(site, "Shared Resources", "Components", "Forms", "Snippets")).FullName;
+			File.WriteAllText(Path.Combine(snippets, "table.sqsnippet"), "<CodeSnippets xmlns=\"http://schemas.sellezo.com/sequence/2014/10/codeeditor/snippets\">"
+				+ "<CodeSnippet><Language>html</Language><Title>Table</Title><Shortcut>tbl</Shortcut><Code>&lt;table&gt;&lt;/table&gt;</Code></CodeSnippet>"
+				+ "</CodeSnippets>");
+
+			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
+				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName;
+
+			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections>"
+				+ "<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
+				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" /></appSettings>"
+				+ "<sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "</persistence>"
+				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/Login.aspx\" defaultUrl=\"~/Default.aspx\" /></forms></authentication>"
+				+ "</sequence.engine>"
+				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" /><sessionState mode=\"InProc\" />"
+				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
+				+ "<add name=\"SequenceAuthentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
+				+ "</system.web></configuration>");
+
+			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
+			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+		}
+
+		static string Repository([CallerFilePath] string file = null)
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+		}
+
+		public StudioProbe Probe { get; private set; }
+
+		/// <summary>
+		/// A GET as a browser sends it; a user name and password ("alice:secret") sign it in.
+		/// </summary>
+		public Exchange Get(string pathAndQuery, string user)
+		{
+			int query = pathAndQuery.IndexOf('?');
+			var exchange = new Exchange
+			{
+				Verb = "GET",
+				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
+				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
+				RawUrl = pathAndQuery,
+				RemoteAddress = "127.0.0.1",
+				Protocol = "HTTP/1.1",
+			};
+			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			if (user != null)
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+			return Probe.Send(exchange);
+		}
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="StudioSite"/>'s domain: passes requests to ASP.NET as XspLite does, and
+	/// runs a page of the site as its class, with the request it expects, for a developer of the
+	/// studio, over the engine the web module started.
+	/// </summary>
+	public sealed class StudioProbe : MarshalByRefObject
+	{
+		sealed class Developer : IUserInfo
+		{
+			public int UserId { get { return 7; } }
+			public string UserName { get { return "alice"; } }
+			public string Domain { get { return null; } }
+			public string DisplayName { get { return "Alice Lee"; } }
+			public string FirstName { get { return "Alice"; } }
+			public string LastName { get { return "Lee"; } }
+			public string Email { get { return null; } }
+			public string DateFormat { get { return null; } }
+			public bool IsActive { get { return true; } }
+			public Guid CalendarId { get { return Guid.Empty; } }
+			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
+			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
+			public bool Ltr { get { return true; } }
+			public bool IsAdministrator { get { return true; } }
+			public bool IsDeveloper { get { return true; } }
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		public void Close()
+		{
+			HttpRuntime.UnloadAppDomain();
+		}
+
+		public Exchange Send(Exchange exchange)
+		{
+			return new Gateway().Process(exchange);
+		}
+
+		/// <summary>
+		/// Saves a workflow (Start, End) as the designer does; returns its id.
+		/// </summary>
+		public Guid AddWorkflow(string name)
+		{
+			var workflow = new Workflow { Name = name };
+			var start = new StartEventActivity { Name = "Start" };
+			var end = new EndEventActivity { Name = "End" };
+			workflow.Activities.Add(start);
+			workflow.Activities.Add(end);
+			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
+			using (SecurityManager.Impersonate(developer, true))
+				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+			return workflow.Id;
+		}
+
+		/// <summary>
+		/// Creates the page of the virtual path as the site builds it and processes it with a GET of
+		/// the query given, for the developer; returns what it wrote.
+		/// </summary>
+		public string ProcessPage(string virtualPath, string query)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
+			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
+			context.Items["AuthenticatedUser"] = developer;
+			// The designer's pages run only in the studio's application (its Global, the licence provider).
+			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
+			HttpContext.Current = context;
+			try
+			{
+				using (SecurityManager.Impersonate(developer, false))
+				{
+					var page = (IHttpHandler)BuildManager.CreateInstanceFromVirtualPath(virtualPath, typeof(Page));
+					page.ProcessRequest(context);
+					context.Response.Flush();
+				}
+				return output.ToString();
+			}
+			catch (HttpException ex)
+			{
+				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
+				throw new InvalidOperationException(ex.ToString());
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+	}
+
+	public class StudioSiteTests : IClassFixture<StudioSite>
+	{
+		readonly StudioSite site;
+
+		public StudioSiteTests(StudioSite site)
+		{
+			this.site = site;
+		}
+
+		static string Body(Exchange exchange)
+		{
+			return Encoding.UTF8.GetString(exchange.ResponseBody);
+		}
+
+		[Fact]
+		public void APageOfTheStudioEndsOnTheLicencePageWithItsMessage()
+		{
+			Exchange page = site.Get("/Web/UI/Deployment/DeploymentManagement.aspx?workflowId=" + Guid.NewGuid(), "alice:secret");
+
+			Assert.Equal(200, page.Status);
+			string body = Body(page);
+			Assert.Contains("<span id=\"lblDetails\">License validation failed.<br>The following error was thrown:<br>", body);
+			Assert.DoesNotContain("lbtnCreateNewVersion", body);
+		}
+
+		[Fact]
+		public void TheSnippetsHandlerAnswersARequestWithoutASession()
+		{
+			Exchange script = site.Get("/Web/UI/CodeEditor/SnippetsHttpHandler.ashx?n=Sequence.AspMarkupFormSnippets&l=html", "alice:secret");
+
+			Assert.Equal(200, script.Status);
+			Assert.DoesNotContain(script.ResponseHeaders, h => h.Value.Contains("ASP.NET_SessionId"));
+			string body = Body(script);
+			Assert.StartsWith("(function() {\n\nCodeMirror.registerHelper(\"snippets\", ", body);
+			Assert.Contains("\"tbl\":{", body);
+			Assert.Contains("\\u003ctable\\u003e\\u003c/table\\u003e", body);
+		}
+
+		[Fact]
+		public void TheDeploymentPageOffersTheStoredWorkflowsVersionCommands()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Leave request");
+
+			string page = site.Probe.ProcessPage("~/Web/UI/Deployment/DeploymentManagement.aspx", "workflowId=" + workflowId);
+
+			Assert.Contains("CreateNewVersion.aspx?workflowId=" + workflowId, page);
+		}
+	}
+}
