@@ -6,6 +6,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
 <sd:WizardTemplatedPage ID="BreEditorPage" runat="server"><ContentTemplate><sf:Grid ID="breGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="nameLabel" runat="server" /><asp:Label ID="descriptionLabel" runat="server" /><asp:ImageButton ID="editButton" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>

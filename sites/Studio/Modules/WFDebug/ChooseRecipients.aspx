@@ -4,6 +4,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
 <asp:Image ID="HeaderImage" runat="server" />
 <asp:Label ID="WindowTitleLabel" runat="server" />
 <asp:Panel ID="ChooseRecipientsContent" runat="server" />

@@ -5,6 +5,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
 <rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:Label ID="EmployeesSelectionLabel" runat="server" />

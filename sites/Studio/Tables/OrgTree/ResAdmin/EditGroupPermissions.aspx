@@ -4,6 +4,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:PlaceHolder ID="SelectWorkflowsPlaceHolder" runat="server" />
 <asp:Label ID="WorkflowsLabel" runat="server" />

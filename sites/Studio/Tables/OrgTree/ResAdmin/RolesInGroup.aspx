@@ -5,6 +5,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
 <sf:Grid ID="RolesInGroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /><asp:CustomValidator ID="cmbEmployeesCustomValidator" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <asp:Label ID="explanationLabel" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />

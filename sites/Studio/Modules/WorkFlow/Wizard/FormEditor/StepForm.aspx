@@ -4,6 +4,7 @@
 <head id="Head1" runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
 <table>
 <tr><td id="error_name" runat="server"></td></tr>
 </table>
