@@ -6,7 +6,7 @@
 <asp:ImageButton ID="ImageButton1" runat="server" />
 <asp:TextBox ID="txtUserName" runat="server" />
 <asp:Label ID="lblValidate" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="txtUserName" />
 <asp:TextBox ID="txtPassword" runat="server" />
 <asp:TextBox ID="txtResolution" runat="server" />
 <asp:TextBox ID="txtUserGMT" runat="server" />

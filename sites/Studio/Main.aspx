@@ -4,8 +4,8 @@
 <head id="Head1" runat="server"></head>
 <body>
 <form id="Form1" runat="server">
-<table id="mainTable" runat="server"></table>
 <asp:ScriptManager ID="scriptManager1" runat="server" />
+<table id="mainTable" runat="server"></table>
 <asp:Image ID="imgLogo" runat="server" />
 <rad:RadTextBox ID="userName" runat="server" />
 <div id="passwordLabel" runat="server"></div>

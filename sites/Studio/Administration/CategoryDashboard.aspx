@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<rad:RadListView ID="categoryItemsListView" runat="server" />
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
+<rad:RadListView ID="categoryItemsListView" runat="server" />
 <div id="mainBody" runat="server"></div>
 <asp:Label ID="categoryNameLabel" runat="server" />
 <asp:LinkButton ID="editCategoryNameImage" runat="server" />

@@ -4,15 +4,15 @@
 <head id="Head1" runat="server"></head>
 <body id="body" runat="server">
 <form id="form1" runat="server">
-<table id="mainTable" runat="server"></table>
 <asp:ScriptManager ID="ScriptManager" runat="server" />
+<table id="mainTable" runat="server"></table>
 <asp:Label ID="solutionNameLabel" runat="server" />
 <asp:Label ID="solutionLabel" runat="server" />
 <asp:LinkButton ID="editSolutionNameImage" runat="server" />
 <asp:LinkButton ID="saveSolutionNameImage" runat="server" />
 <rad:RadTextBox ID="solutionNameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="SoutionNameRequiredValidator" runat="server" />
-<asp:RegularExpressionValidator ID="SoutionNameRegularExpressionValidator" runat="server" />
+<asp:RequiredFieldValidator ID="SoutionNameRequiredValidator" runat="server" ControlToValidate="solutionNameTextBox" />
+<asp:RegularExpressionValidator ID="SoutionNameRegularExpressionValidator" runat="server" ControlToValidate="solutionNameTextBox" />
 <asp:CustomValidator ID="UniqueSolutionNameValidator" runat="server" />
 <asp:Label ID="NumberOfCasesLabel" runat="server" />
 <asp:Label ID="NumberOfCasesNoData" runat="server" />

@@ -3,8 +3,8 @@
 <head id="Head1" runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<table id="mainTable" runat="server"></table>
 <asp:ScriptManager ID="ScriptManager" runat="server" />
+<table id="mainTable" runat="server"></table>
 <asp:Label ID="workflowNameLabel" runat="server" />
 <asp:Label ID="versionDashboardLabel" runat="server" />
 <asp:Label ID="NumerOfInstancesLabel" runat="server" />

@@ -3,9 +3,9 @@
 <head id="Head1" runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager" runat="server" />
 <table id="mainTable" runat="server"></table>
 <asp:ListView ID="workflowTemplateList" runat="server"><LayoutTemplate><asp:Label ID="templateTitleLabel" runat="server" /><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><asp:Label ID="templateLabel" runat="server" /><asp:Label ID="countLabel" runat="server" /></ItemTemplate></asp:ListView>
-<asp:ScriptManager ID="ScriptManager" runat="server" />
 <asp:Label ID="spaceNameLabel" runat="server" />
 <asp:Label ID="dashboardLabel" runat="server" />
 <asp:Label ID="NumerOfInstancesLabel" runat="server" />

@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body id="body" runat="server">
 <form id="form1" runat="server">
-<rad:RadGrid ID="rolesTableGridView" runat="server" />
 <rad:RadScriptManager ID="RadScriptManager1" runat="server" />
+<rad:RadGrid ID="rolesTableGridView" runat="server" />
 <div id="mainContainer" runat="server"></div>
 <asp:Button ID="exportButton" runat="server" />
 <div id="gridTitle" runat="server"></div>

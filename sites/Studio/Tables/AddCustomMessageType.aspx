@@ -5,7 +5,7 @@
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator" runat="server" ControlToValidate="NameTextBox" />
 <asp:CustomValidator ID="CustomValidator1" runat="server" />
 <asp:Label ID="IconLabel" runat="server" />
 <asp:TextBox ID="IconTextBox" runat="server" />

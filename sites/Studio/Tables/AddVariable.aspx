@@ -4,11 +4,11 @@
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="Name" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequired" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequired" runat="server" ControlToValidate="Name" />
 <asp:CustomValidator ID="NameUnique" runat="server" />
 <asp:Label ID="AliasLabel" runat="server" />
 <asp:TextBox ID="Alias" runat="server" />
 <asp:Label ID="VariableTypesLable" runat="server" />
 <sf:ComboBox ID="VariableTypes" runat="server" />
-<asp:RequiredFieldValidator ID="VariableTypesRequired" runat="server" />
+<asp:RequiredFieldValidator ID="VariableTypesRequired" runat="server" ControlToValidate="VariableTypes" />
 </asp:Content>

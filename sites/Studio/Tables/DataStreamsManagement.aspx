@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body>
 <form id="form" runat="server">
-<rad:RadGrid ID="DataStreamsDefinitionRadGrid" runat="server" />
 <rad:RadScriptManager ID="RadScriptManager" runat="server" />
+<rad:RadGrid ID="DataStreamsDefinitionRadGrid" runat="server" />
 <asp:Button ID="ExportButton" runat="server" />
 <asp:UpdatePanel ID="DataStreamDefinitionUpdatePanel" runat="server" />
 <div id="gridTitle" runat="server"></div>

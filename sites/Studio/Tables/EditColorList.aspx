@@ -4,12 +4,12 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
 <table id="tblMain" runat="server">
 <tr><td id="TOPTitle" runat="server"></td><td id="table5" runat="server"></td><td id="tableBottomCell" runat="server"></td></tr>
 </table>
 <table id="tableBottom" runat="server"></table>
 <asp:GridView ID="colorGrid" runat="server"><Columns><asp:TemplateField><ItemTemplate><rad:RadColorPicker ID="colorPicker" runat="server" /><asp:ImageButton ID="btnDelete" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
-<asp:ScriptManager ID="ScriptManager1" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <asp:Button ID="btnAdd" runat="server" />
 <asp:Button ID="btnClose" runat="server" />

@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body id="body" runat="server">
 <form id="form1" runat="server">
-<rad:RadGrid ID="JobsDefinitionRadGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:LinkButton ID="EnableJobLinkButton" runat="server" /><asp:LinkButton ID="DisableJobLinkButton" runat="server" /><asp:LinkButton ID="StartJobLinkButton" runat="server" /><asp:LinkButton ID="StopJobLinkButton" runat="server" /><asp:LinkButton ID="StartJobDisableLinkButton" runat="server" /><asp:LinkButton ID="StopJobDisableLinkButton" runat="server" /><asp:LinkButton ID="DeleteJobLinkButton" runat="server" /><asp:LinkButton ID="DeleteJobDisableLinkButton" runat="server" /><asp:LinkButton ID="JobHistoryLinkButton" runat="server" /><asp:Image ID="StatusLoadingImage" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid>
 <rad:RadScriptManager ID="RadScriptManager2" runat="server" />
+<rad:RadGrid ID="JobsDefinitionRadGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:LinkButton ID="EnableJobLinkButton" runat="server" /><asp:LinkButton ID="DisableJobLinkButton" runat="server" /><asp:LinkButton ID="StartJobLinkButton" runat="server" /><asp:LinkButton ID="StopJobLinkButton" runat="server" /><asp:LinkButton ID="StartJobDisableLinkButton" runat="server" /><asp:LinkButton ID="StopJobDisableLinkButton" runat="server" /><asp:LinkButton ID="DeleteJobLinkButton" runat="server" /><asp:LinkButton ID="DeleteJobDisableLinkButton" runat="server" /><asp:LinkButton ID="JobHistoryLinkButton" runat="server" /><asp:Image ID="StatusLoadingImage" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid>
 <asp:Label ID="tableNameLabel" runat="server" />
 <asp:Label ID="JobsHostLabel" runat="server" />
 <sf:ComboBox ID="jobsHostComboBox" runat="server" />

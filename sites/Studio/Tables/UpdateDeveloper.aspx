@@ -10,6 +10,6 @@
 <asp:Label ID="lblDeveloper" runat="server" />
 <asp:Label ID="lblReq1" runat="server" />
 <sf:ComboBox ID="cmbDeveloper" runat="server" />
-<asp:RequiredFieldValidator ID="rfvDeveloper" runat="server" />
+<asp:RequiredFieldValidator ID="rfvDeveloper" runat="server" ControlToValidate="cmbDeveloper" />
 <sf:DataSource ID="dsDevelopers" runat="server" />
 </asp:Content>

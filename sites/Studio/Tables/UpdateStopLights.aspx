@@ -4,9 +4,9 @@
 <head runat="server"></head>
 <body id="body" runat="server">
 <form id="form1" runat="server">
+<asp:ScriptManager ID="scriptManager1" runat="server" />
 <table id="tblAddButtons" runat="server"></table>
 <table id="tblUpdateButtons" runat="server"></table>
-<asp:ScriptManager ID="scriptManager1" runat="server" />
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="lblIndicator" runat="server" />
 <asp:Label ID="lblReq1" runat="server" />

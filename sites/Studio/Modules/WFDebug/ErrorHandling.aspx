@@ -7,8 +7,8 @@
 <head id="Head1" runat="server"><title id="titlePage" runat="server"></title></head>
 <body>
 <form id="form1" runat="server">
-<rad:RadGrid ID="instancesGridView" runat="server" />
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
+<rad:RadGrid ID="instancesGridView" runat="server" />
 <sx:DataManagerControlProxy ID="dataManager" runat="server" />
 <sd:HelpLinkButton ID="helpLinkButton" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />

@@ -1,10 +1,10 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ExpressionFieldsWizardUserControl, SelleZo.Sequence.Studio" %>
 <%@ Register TagPrefix="expressi10" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="wizard11" Namespace="SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard" Assembly="SelleZo.Sequence.Studio" %>
+<asp:ScriptManager ID="ScriptManager2" runat="server" />
 <table>
 <tr><td id="tdText" runat="server"></td></tr>
 </table>
 <asp:Repeater ID="expFields" runat="server"><ItemTemplate><asp:TextBox ID="txtCaption" runat="server" /><asp:TextBox ID="txtField" runat="server" /></ItemTemplate></asp:Repeater>
-<asp:ScriptManager ID="ScriptManager2" runat="server" />
 <expressi10:ExpressionTreeView ID="WfExpTreeView" runat="server" />
 <wizard11:PostBackEventHandlerUpdatePanel ID="PostBackEventHandlerUpdatePanel1" runat="server" />

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <asp:ScriptManager runat="server" />
-<sf:Grid ID="RolesInGroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /><asp:CustomValidator ID="cmbEmployeesCustomValidator" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
+<sf:Grid ID="RolesInGroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn UniqueName="EmployeeNameColumn"><ItemTemplate><sf:Label ID="EmployeeName" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="RemoveColumn"><ItemTemplate><sf:Button ID="RemoveEmployee" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /><asp:CustomValidator ID="cmbEmployeesCustomValidator" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <asp:Label ID="explanationLabel" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <sf:DataSource ID="EmployeesNotInGroupDataSource" runat="server" />

@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body id="BodyTag" runat="server">
 <form id="form1" runat="server">
-<rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
+<rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:Label ID="HeaderLabel" runat="server" />
 <asp:Label ID="RolesSelectionLabel" runat="server" />
 <asp:UpdatePanel ID="ButtonsUpdatePanel" runat="server" />
