@@ -1,4 +1,5 @@
 using System;
+using SelleZo.Rad.Web.UI;
 
 namespace SelleZo.Rad.Web.Design
 {

@@ -1,0 +1,7 @@
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>The direction a drop-down list opens.</summary>
+    public enum DropDownListExpandDirection
+    {
+    }
+}

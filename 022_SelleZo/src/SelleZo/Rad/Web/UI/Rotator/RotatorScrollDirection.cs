@@ -1,0 +1,7 @@
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>The directions a rotator scrolls its items in.</summary>
+    public enum RotatorScrollDirection
+    {
+    }
+}
