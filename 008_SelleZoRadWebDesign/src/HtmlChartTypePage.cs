@@ -12,7 +12,7 @@ namespace SelleZo.Rad.Web.Design
         HtmlChartTypePreviewCollection previewCollection;
         RadHtmlChart chart;
         internal RadHtmlChartType? InitialRadHtmlChartType;
-        internal HtmlChart.ChartLayout InitialChartLayout;
+        internal UI.HtmlChart.ChartLayout InitialChartLayout;
 
         public HtmlChartTypePage()
         {
@@ -21,7 +21,7 @@ namespace SelleZo.Rad.Web.Design
 
         public void Save()
         {
-            chart.Layout = (HtmlChart.ChartLayout)Enum.Parse(typeof(HtmlChart.ChartLayout), cbLayout.Text);
+            chart.Layout = (UI.HtmlChart.ChartLayout)Enum.Parse(typeof(UI.HtmlChart.ChartLayout), cbLayout.Text);
         }
 
         public void Initialize()
@@ -64,11 +64,11 @@ namespace SelleZo.Rad.Web.Design
         {
             cbLayout.Items.Clear();
 
-            var values = Enum.GetValues(typeof(HtmlChart.ChartLayout));
+            var values = Enum.GetValues(typeof(UI.HtmlChart.ChartLayout));
             foreach (var val in values)
             {
                 cbLayout.Items.Add(val);
-                if (chart.Layout == (HtmlChart.ChartLayout)val)
+                if (chart.Layout == (UI.HtmlChart.ChartLayout)val)
                 {
                     // Setting Text on a DropDownList selects the matching item, which raises
                     // SelectedIndexChanged. That handler can run before the preview collection
@@ -149,7 +149,7 @@ namespace SelleZo.Rad.Web.Design
         private bool PreviewCanBeAdded(HtmlChartTypePreview chartTypePreview)
         {
             RadHtmlChartType type;
-            if (chart.Layout == HtmlChart.ChartLayout.Bar)
+            if (chart.Layout == UI.HtmlChart.ChartLayout.Bar)
             {
                 type = chartTypePreview.ChartType;
                 if (type == RadHtmlChartType.StackedBar ||
@@ -163,7 +163,7 @@ namespace SelleZo.Rad.Web.Design
                 return false;
             }
 
-            if (chart.Layout == HtmlChart.ChartLayout.Pie)
+            if (chart.Layout == UI.HtmlChart.ChartLayout.Pie)
             {
                 type = chartTypePreview.ChartType;
                 if (type == RadHtmlChartType.Bar ||
@@ -183,7 +183,7 @@ namespace SelleZo.Rad.Web.Design
         {
             // The text is always an enum name, because the combo is a DropDownList filled from the
             // enum values.
-            chart.Layout = (HtmlChart.ChartLayout)Enum.Parse(typeof(HtmlChart.ChartLayout), cbLayout.Text);
+            chart.Layout = (UI.HtmlChart.ChartLayout)Enum.Parse(typeof(UI.HtmlChart.ChartLayout), cbLayout.Text);
             PopulateTypesPreviewPanel();
             // Move focus to the auto-scrolling panel so it receives input after a layout change.
             panelTypesPreview.Focus();                                  

@@ -40,7 +40,7 @@ namespace SelleZo.Rad.Charting.Design.Wizard
         /// </summary>
         private void ddl_LLT_Title_Aligment_DropDownClosed(object sender, System.EventArgs e)
         {
-            ((LayoutStyle)((ChartLabel)ChartControlWorking.Chart.ChartTitle).Appearance).Position.AlignedPosition = (AlignedPositions)this.GetEnumValue(typeof(AlignedPositions), this.ddl_LLT_Title_Aligment.SelectedIndex);
+            ((LayoutStyle)((ChartLabel)ChartControlWorking.Chart.ChartTitle).Appearance).Position.AlignedPosition = (AlignedPositions)GetEnumValue(typeof(AlignedPositions), this.ddl_LLT_Title_Aligment.SelectedIndex);
         }
 
         private void cb_LLT_Title_Visible_CheckedChanged(object sender, System.EventArgs e)

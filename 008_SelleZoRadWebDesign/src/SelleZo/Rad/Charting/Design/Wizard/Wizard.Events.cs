@@ -15,7 +15,7 @@ using SelleZo.Rad.Charting.Data;
 
 namespace SelleZo.Rad.Charting.Design.Wizard
 {
-    [ToolboxItem(false)]
+    // [ToolboxItem(false)] stands once, on the part in Wizard.cs: a partial class takes it only once.
     internal partial class Wizard : UserControl
     {
 		#region Fields

@@ -15,5 +15,16 @@ namespace SelleZo.Rad.Web.UI.Common
         {
             generator.GetBytes(data);
         }
+
+        /// <summary>A number from minValue up to, not including, maxValue (the chart wizard's sample values).</summary>
+        public int GetInt(int minValue, int maxValue)
+        {
+            if (maxValue <= minValue)
+                return minValue;
+            byte[] data = new byte[4];
+            generator.GetBytes(data);
+            uint range = (uint)(maxValue - minValue);
+            return minValue + (int)(BitConverter.ToUInt32(data, 0) % range);
+        }
     }
 }

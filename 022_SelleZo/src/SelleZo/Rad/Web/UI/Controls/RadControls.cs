@@ -52,7 +52,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("HtmlChart")]
-    public class RadHtmlChart : RadWebControl
+    public partial class RadHtmlChart : RadWebControl
     {
     }
 
