@@ -4,6 +4,8 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Rad.Web.UI.Gauge;
+// The wizards' number box is the one of the HTML chart wizard.
+using SelleZo.Rad.Web.Design.HtmlChart.WizardForm;
 
 namespace SelleZo.Rad.Web.Design.Gauge.WizardForm
 {

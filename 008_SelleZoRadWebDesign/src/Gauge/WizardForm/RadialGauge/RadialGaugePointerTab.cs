@@ -2,6 +2,8 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using SelleZo.Rad.Web.UI.Gauge;
+// The wizards' number box is the one of the HTML chart wizard.
+using SelleZo.Rad.Web.Design.HtmlChart.WizardForm;
 using SelleZo.Rad.Web.UI;
 using System.Drawing;
 
