@@ -132,7 +132,7 @@ namespace SelleZo.Rad.Web.Design
         /// <summary>
         /// Builds one top-level node per button, in collection order, each tagged with its button.
         /// </summary>
-        private void FillTreeNodes(SocialShare.GenericSocialButtonsCollection<RadSocialButtonBase> mainButtons)
+        private void FillTreeNodes(UI.SocialShare.GenericSocialButtonsCollection<RadSocialButtonBase> mainButtons)
         {
             treeViewItems.Nodes.Clear();
 

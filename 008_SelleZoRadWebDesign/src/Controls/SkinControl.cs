@@ -80,7 +80,7 @@ namespace SelleZo.Rad.Web.Design
                 {
                     continue;
                 }
-                Assembly assembly = attribute.Type != null ? attribute.Type.Assembly : typeof(RadControl).Assembly;
+                Assembly assembly = attribute.Type != null ? attribute.Type.Assembly : typeof(EmbeddedSkinAttribute).Assembly;
                 Stream stream = assembly.GetManifestResourceStream(string.Format("SelleZo.Rad.Web.UI.Skins.{0}.{1}.{0}.gif", attribute.Skin, attribute.ShortControlName));
                 if (stream != null)
                 {

@@ -55,16 +55,16 @@ namespace SelleZo.Rad.Web.Design
             object instance = context.Instance;
             DesignerActionList actionList = instance as DesignerActionList;
             IComponent component = actionList != null ? actionList.Component : instance as IComponent;
-            IDataSourceViewSchemaAccessor accessor = instance as IDataSourceViewSchemaAccessor;
-            if (accessor == null && component != null && component.Site != null)
+            IDataBindingSchemaProvider provider = instance as IDataBindingSchemaProvider;
+            if (provider == null && component != null && component.Site != null)
             {
                 IDesignerHost host = (IDesignerHost)component.Site.GetService(typeof(IDesignerHost));
                 if (host != null)
                 {
-                    accessor = host.GetDesigner(component) as IDataSourceViewSchemaAccessor;
+                    provider = host.GetDesigner(component) as IDataBindingSchemaProvider;
                 }
             }
-            return accessor != null ? accessor.DataSourceViewSchema as IDataSourceViewSchema : null;
+            return provider != null ? provider.Schema : null;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
+using System.Drawing;
 
 namespace SelleZo.Rad.Web.Design
 {
@@ -8,12 +9,16 @@ namespace SelleZo.Rad.Web.Design
     /// Base of the controls' collection editors (grid and tree list columns, data pager fields,
     /// mask parts, ...): the collection editor of the given collection type whose dialog is
     /// titled after the control ("RadGrid Collection Editor"). The derived editor lists the item
-    /// types to add and wraps EditValue in a designer transaction.
+    /// types to add and wraps EditValue in a designer transaction. The dialog's header (its title
+    /// and the control's toolbox picture) is set once from a control of the edited kind
+    /// (<see cref="SetHeaderProperties"/>).
     /// </summary>
     public class TelerikCollectionEditor : CollectionEditor
     {
         private readonly IComponent component;
-        private readonly string title;
+        private string title;
+        private Image headerImage;
+        private bool headerSet;
 
         public TelerikCollectionEditor(Type type)
             : base(type)
@@ -33,12 +38,33 @@ namespace SelleZo.Rad.Web.Design
             get { return component; }
         }
 
+        /// <summary>Whether the dialog's header was set.</summary>
+        protected bool IsHeaderSet()
+        {
+            return headerSet;
+        }
+
+        /// <summary>Sets the dialog's header: the title and the toolbox picture of the control's type.</summary>
+        protected void SetHeaderProperties(System.Web.UI.Control control, string headerTitle)
+        {
+            title = headerTitle;
+            ToolboxBitmapAttribute bitmap = control == null ? null : DesignTimeHelper.GetAttribute<ToolboxBitmapAttribute>(control);
+            headerImage = bitmap != null ? bitmap.GetImage(control) : null;
+            headerSet = true;
+        }
+
         protected override CollectionForm CreateCollectionForm()
         {
             CollectionForm form = base.CreateCollectionForm();
             if (!string.IsNullOrEmpty(title))
             {
                 form.Text = title + " Collection Editor";
+            }
+            Bitmap bitmap = headerImage as Bitmap;
+            if (bitmap != null)
+            {
+                form.ShowIcon = true;
+                form.Icon = Icon.FromHandle(bitmap.GetHicon());
             }
             return form;
         }

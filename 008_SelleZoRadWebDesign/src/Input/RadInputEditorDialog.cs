@@ -5,7 +5,7 @@ namespace SelleZo.Rad.Web.Design
 {
     /// <summary>
     /// Base of the input controls' editor dialogs (mask editors): holds a preview copy of the
-    /// control the dialog works on and is titled after the control.
+    /// control the dialog works on (Component) and is titled after the control.
     /// </summary>
     public class RadInputEditorDialog : Form
     {
@@ -18,7 +18,7 @@ namespace SelleZo.Rad.Web.Design
         }
 
         /// <summary>The copy of the control the dialog previews its settings on.</summary>
-        protected Control PreviewControl
+        protected Control Component
         {
             get { return previewControl; }
         }

@@ -56,6 +56,22 @@ namespace SelleZo.Rad.Web.Design
             }
         }
 
+        /// <summary>Whether the control's data source (its DataSourceID) is an OData data source on the page.</summary>
+        protected bool IsBoundToODataSource
+        {
+            get
+            {
+                PropertyDescriptor idProperty = TypeDescriptor.GetProperties(Component)["DataSourceID"];
+                string id = idProperty == null ? null : idProperty.GetValue(Component) as string;
+                if (string.IsNullOrEmpty(id) || Component.Site == null || Component.Site.Container == null)
+                {
+                    return false;
+                }
+                System.Web.UI.Control dataSource = Component.Site.Container.Components[id] as System.Web.UI.Control;
+                return dataSource is SelleZo.Rad.Web.UI.RadODataDataSource;
+            }
+        }
+
         public override DesignerActionItemCollection GetSortedActionItems()
         {
             DesignerActionItemCollection items = ActionItems;

@@ -79,10 +79,10 @@ namespace SelleZo.Rad.Web.Design
             get { return RootDesigner; }
         }
 
-        /// <summary>The design surface's view of the control.</summary>
-        protected internal IControlDesignerView DesignerView
+        /// <summary>The design surface's services for the control (those of its site).</summary>
+        protected internal IServiceProvider DesignerView
         {
-            get { return View; }
+            get { return Component.Site; }
         }
 
         /// <summary>The container's items (its Items, Nodes or Tabs property after <see cref="ItemPropertyName"/>), or null.</summary>

@@ -15,7 +15,7 @@ namespace SelleZo.Rad.Web.Design
     /// </summary>
     public class ControlItemContainerEditor : Form
     {
-        private readonly ControlItemContainer container;
+        private readonly System.Web.UI.Control container;
         private readonly ControlItemContainerDesigner designer;
 
         protected TreeView itemsTree;
@@ -24,7 +24,7 @@ namespace SelleZo.Rad.Web.Design
         protected Button removeButton;
         protected Button okButton;
 
-        public ControlItemContainerEditor(ControlItemContainer container, ControlItemContainerDesigner designer)
+        public ControlItemContainerEditor(System.Web.UI.Control container, ControlItemContainerDesigner designer)
         {
             this.container = container;
             this.designer = designer;
@@ -32,7 +32,7 @@ namespace SelleZo.Rad.Web.Design
             Text = designer.ControlItemContainerTitle + " Item Builder";
         }
 
-        protected ControlItemContainer Container
+        protected System.Web.UI.Control Container
         {
             get { return container; }
         }

@@ -103,7 +103,7 @@ namespace SelleZo.Rad.Web.Design
         {
             if (ApplyChanges())
             {
-                DialogResult = DialogResult.OK;
+                DialogResult = AcceptResult;
                 Close();
             }
         }

@@ -56,6 +56,12 @@ namespace SelleZo.Rad.Web.Design
             get { return string.Empty; }
         }
 
+        /// <summary>The dialog result OK gives (OK; a wizard whose caller asks for Yes gives Yes).</summary>
+        protected virtual DialogResult AcceptResult
+        {
+            get { return DialogResult.OK; }
+        }
+
         /// <summary>Asked before the pages are saved; false keeps the control as it is.</summary>
         protected virtual bool ShouldAcceptChanges()
         {
@@ -147,7 +153,7 @@ namespace SelleZo.Rad.Web.Design
         {
             if (ApplyChanges())
             {
-                DialogResult = DialogResult.OK;
+                DialogResult = AcceptResult;
                 Close();
             }
         }
