@@ -7,9 +7,39 @@ using System.Xml;
 
 namespace SelleZo.Rad.Web.UI
 {
-    /// <summary>A tool (button, drop-down) of the editor's tool bar, by name ("Bold", "Copy"...).</summary>
-    public class EditorTool
+    /// <summary>The kinds of entries of a tool group.</summary>
+    public enum EditorToolType
     {
+        Button,
+        Separator,
+        DropDown,
+        SplitButton,
+        ToolStrip
+    }
+
+    /// <summary>An entry of a tool group: a tool or a separator.</summary>
+    public abstract class EditorToolBase
+    {
+        public abstract EditorToolType Type { get; }
+    }
+
+    /// <summary>The line between two tools of a group.</summary>
+    public class EditorSeparator : EditorToolBase
+    {
+        public override EditorToolType Type
+        {
+            get { return EditorToolType.Separator; }
+        }
+    }
+
+    /// <summary>A tool (button, drop-down) of the editor's tool bar, by name ("Bold", "Copy"...).</summary>
+    public class EditorTool : EditorToolBase
+    {
+        public override EditorToolType Type
+        {
+            get { return EditorToolType.Button; }
+        }
+
         public EditorTool()
         {
         }
@@ -22,7 +52,41 @@ namespace SelleZo.Rad.Web.UI
         public string Name { get; set; }
     }
 
-    public class EditorToolCollection : Collection<EditorTool>
+    /// <summary>A tool that opens a list to choose from (font name, paragraph format...).</summary>
+    public class EditorDropDown : EditorTool
+    {
+        public override EditorToolType Type
+        {
+            get { return EditorToolType.DropDown; }
+        }
+    }
+
+    /// <summary>A button with a list of further choices beside it (undo, fore colour...).</summary>
+    public class EditorSplitButton : EditorTool
+    {
+        public override EditorToolType Type
+        {
+            get { return EditorToolType.SplitButton; }
+        }
+    }
+
+    /// <summary>A tool that opens a strip of related tools (insert table, format stripper...).</summary>
+    public class EditorToolStrip : EditorTool
+    {
+        private readonly EditorToolCollection tools = new EditorToolCollection();
+
+        public override EditorToolType Type
+        {
+            get { return EditorToolType.ToolStrip; }
+        }
+
+        public EditorToolCollection Tools
+        {
+            get { return tools; }
+        }
+    }
+
+    public class EditorToolCollection : Collection<EditorToolBase>
     {
     }
 
@@ -39,7 +103,7 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>The tool of the name; null when the group has none.</summary>
         public EditorTool FindTool(string name)
         {
-            return tools.FirstOrDefault(t => t.Name == name);
+            return tools.OfType<EditorTool>().FirstOrDefault(t => t.Name == name);
         }
     }
 
@@ -66,6 +130,17 @@ namespace SelleZo.Rad.Web.UI
             get { return tools; }
         }
 
+        /// <summary>Set once the tools come from a tools file; the designer clears it when it empties the tools.</summary>
+        internal bool _toolsFileLoaded;
+
+        /// <summary>The address of the tools file the tool bar is loaded from; empty for the tools given in markup.</summary>
+        [DefaultValue("")]
+        public virtual string ToolsFile
+        {
+            get { return GetViewStateValue("ToolsFile", string.Empty); }
+            set { ViewState["ToolsFile"] = value; }
+        }
+
         /// <summary>The user can resize the editor.</summary>
         [DefaultValue(true)]
         public virtual bool EnableResize
@@ -88,6 +163,7 @@ namespace SelleZo.Rad.Web.UI
         /// </summary>
         public void LoadToolsFile(XmlDocument document)
         {
+            _toolsFileLoaded = true;
             tools.Clear();
             foreach (XmlElement groupElement in document.GetElementsByTagName("tools"))
             {
@@ -102,6 +178,12 @@ namespace SelleZo.Rad.Web.UI
 
         protected override void Render(HtmlTextWriter writer)
         {
+            if (!_toolsFileLoaded && ToolsFile.Length > 0 && Context != null)
+            {
+                var document = new XmlDocument();
+                document.Load(MapPathSecure(ToolsFile));
+                LoadToolsFile(document);
+            }
             RenderBeginTag(writer);
             RenderToolBar(writer);
             RenderContents(writer);
@@ -120,8 +202,16 @@ namespace SelleZo.Rad.Web.UI
             {
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "reToolGroup");
                 writer.RenderBeginTag(HtmlTextWriterTag.Span);
-                foreach (EditorTool tool in group.Tools)
+                foreach (EditorToolBase entry in group.Tools)
                 {
+                    EditorTool tool = entry as EditorTool;
+                    if (tool == null)
+                    {
+                        writer.AddAttribute(HtmlTextWriterAttribute.Class, "reSeparator");
+                        writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                        writer.RenderEndTag();
+                        continue;
+                    }
                     writer.AddAttribute(HtmlTextWriterAttribute.Class, "reTool re" + tool.Name);
                     writer.AddAttribute(HtmlTextWriterAttribute.Title, tool.Name);
                     writer.AddAttribute("data-tool", tool.Name);

@@ -46,7 +46,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>Stylesheets the content area uses.</summary>
-    public class EditorCssFileCollection : Collection<string>
+    public class EditorCssFileCollection : Collection<EditorCssFile>
     {
     }
 
