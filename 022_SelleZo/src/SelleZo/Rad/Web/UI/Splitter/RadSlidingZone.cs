@@ -1,0 +1,7 @@
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>The zone of a splitter pane that holds sliding panes.</summary>
+    public class RadSlidingZone : RadWebControl
+    {
+    }
+}
