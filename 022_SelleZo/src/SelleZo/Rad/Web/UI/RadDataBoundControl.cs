@@ -10,7 +10,7 @@ namespace SelleZo.Rad.Web.UI
     /// Base of the library's data-bound controls: ASP.NET data binding plus a named skin, a render
     /// mode and the client state the browser posts back.
     /// </summary>
-    public abstract class RadDataBoundControl : DataBoundControl, ISkinnableControl
+    public abstract partial class RadDataBoundControl : DataBoundControl, ISkinnableControl
     {
         [DefaultValue("")]
         public virtual string Skin

@@ -13,6 +13,16 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>Raised when the page's script posts back to the manager with an argument.</summary>
         public event AjaxRequestEventHandler AjaxRequest;
 
+        private readonly AjaxSettingsCollection ajaxSettings = new AjaxSettingsCollection();
+
+        /// <summary>Which controls' postbacks become AJAX requests, and the controls each updates.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public AjaxSettingsCollection AjaxSettings
+        {
+            get { return ajaxSettings; }
+        }
+
         void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
         {
             if (AjaxRequest != null)
@@ -42,7 +52,7 @@ namespace SelleZo.Rad.Web.UI
 
     /// <summary>Shows the tooltips of the page's elements; the browser's own tooltips stand in for it.</summary>
     [EmbeddedSkin("ToolTip")]
-    public class RadToolTipManager : RadWebControl
+    public partial class RadToolTipManager : RadWebControl
     {
         protected override void Render(HtmlTextWriter writer)
         {

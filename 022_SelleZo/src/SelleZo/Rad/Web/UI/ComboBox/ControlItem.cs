@@ -18,6 +18,10 @@ namespace SelleZo.Rad.Web.UI
             set { text = value; }
         }
 
+        /// <summary>The control or item whose Items hold this item; null while it is in none.</summary>
+        [Browsable(false)]
+        public IControlItemContainer ItemContainer { get; internal set; }
+
         /// <summary>The value as set; empty when none was set.</summary>
         [DefaultValue("")]
         public virtual string Value

@@ -7,17 +7,17 @@ namespace SelleZo.Rad.Web.UI
 
     /// <summary>Panel shown over an area while an AJAX request runs.</summary>
     [EmbeddedSkin("Ajax")]
-    public class RadAjaxLoadingPanel : RadWebControl
+    public partial class RadAjaxLoadingPanel : RadWebControl
     {
     }
 
     [EmbeddedSkin("Dock")]
-    public class RadDock : RadWebControl
+    public partial class RadDock : RadWebControl
     {
     }
 
     [EmbeddedSkin("DropDownList")]
-    public class RadDropDownList : RadWebControl
+    public partial class RadDropDownList : RadWebControl
     {
     }
 
@@ -37,12 +37,12 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("Filter")]
-    public class RadFilter : RadWebControl
+    public partial class RadFilter : RadWebControl
     {
     }
 
     [EmbeddedSkin("FormDecorator")]
-    public class RadFormDecorator : RadWebControl
+    public partial class RadFormDecorator : RadWebControl
     {
     }
 
@@ -80,7 +80,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("TreeList")]
-    public partial class RadTreeList : RadWebControl
+    public partial class RadTreeList : RadDataBoundControl
     {
     }
 
@@ -105,7 +105,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("Wizard")]
-    public class RadWizard : RadWebControl
+    public partial class RadWizard : RadWebControl
     {
     }
 

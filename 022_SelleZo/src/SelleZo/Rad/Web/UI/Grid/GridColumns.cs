@@ -15,6 +15,11 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>A column whose cells can be edited.</summary>
     public abstract class GridEditableColumn : GridColumn
     {
+        public string ColumnEditorID { get; set; }
+        public bool ConvertEmptyStringToNull { get; set; }
+        public int EditFormColumnIndex { get; set; }
+        public string EditFormHeaderTextFormat { get; set; }
+        public GridForceExtractValues ForceExtractValue { get; set; }
         public bool ReadOnly { get; set; }
         public GridInsertVisiblityMode InsertVisiblityMode { get; set; }
         public string DefaultInsertValue { get; set; }
@@ -95,6 +100,11 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridRatingColumn : GridEditableColumn
     {
+        public bool AllowRatingInViewMode { get; set; }
+        public bool IsDirectionReversed { get; set; }
+        public int ItemCount { get; set; } = 5;
+        public RatingPrecision Precision { get; set; }
+        public RatingSelectionMode SelectionMode { get; set; }
         public string DataField { get; set; }
         internal bool IsBetweenFilter { get; set; }
     }
@@ -106,6 +116,10 @@ namespace SelleZo.Rad.Web.UI
 
     public partial class GridDropDownColumn : GridEditableColumn
     {
+        public GridDropDownColumnControlType DropDownControlType { get; set; }
+        public string ListTextField { get; set; }
+        public string ListValueField { get; set; }
+        public string DataSourceID { get; set; }
         public string DataField { get; set; }
         public bool EnableEmptyListItem { get; set; }
     }
@@ -117,6 +131,7 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridTemplateColumn : GridEditableColumn
     {
+        public ITemplate EditItemTemplate { get; set; }
         public string DataField { get; set; }
         public string ClientItemTemplate { get; set; }
         public ITemplate ItemTemplate { get; set; }
@@ -133,6 +148,8 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridCalculatedColumn : GridColumn
     {
+        public GridAggregateFunction Aggregate { get; set; }
+        public string FooterAggregateFormatString { get; set; }
         public string[] DataFields { get; set; }
         public string Expression { get; set; }
         public string DataFormatString { get; set; }
@@ -160,6 +177,8 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridEditCommandColumn : GridColumn
     {
+        public string CancelText { get; set; }
+        public string UpdateText { get; set; }
         public GridEditCommandColumn()
         {
             EditText = "Edit";
@@ -185,6 +204,7 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridImageColumn : GridColumn
     {
+        public ImageAlign ImageAlign { get; set; }
         public string DataAlternateTextField { get; set; }
         public string DataAlternateTextFormatString { get; set; }
         public string[] DataImageUrlFields { get; set; }
@@ -197,12 +217,29 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridBinaryImageColumn : GridEditableColumn
     {
+        public string AlternateText { get; set; }
+        public string DataField { get; set; }
+        public ImageAlign ImageAlign { get; set; }
+        public Unit ImageHeight { get; set; }
+        public Unit ImageWidth { get; set; }
+        public BinaryImageResizeMode ResizeMode { get; set; }
         public string DataAlternateTextField { get; set; }
         public string DataAlternateTextFormatString { get; set; }
     }
 
     public class GridAttachmentColumn : GridEditableColumn
     {
+        public string AllowedFileExtensions { get; set; }
+        public string AttachmentDataField { get; set; }
+        public string[] AttachmentKeyFields { get; set; }
+        public string ButtonCssClass { get; set; }
+        public GridButtonColumnType ButtonType { get; set; }
+        public string DataSourceID { get; set; }
+        public string DataTextFormatString { get; set; }
+        public string FileName { get; set; }
+        public string ImageUrl { get; set; }
+        public int MaxFileSize { get; set; }
+        public string Text { get; set; }
         public string DataTextField { get; set; }
         public string FileNameTextField { get; set; }
         public string FileNameTextFormatString { get; set; }

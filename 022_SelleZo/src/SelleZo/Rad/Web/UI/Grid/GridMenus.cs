@@ -94,9 +94,17 @@ namespace SelleZo.Rad.Web.UI
     public delegate void RadMenuEventHandler(object sender, RadMenuEventArgs e);
 
     /// <summary>A menu shown on demand next to an element, rendered as nested lists.</summary>
-    public class RadContextMenu : RadWebControl
+    public class RadContextMenu : RadMenu
     {
         private readonly RadMenuItemCollection items = new RadMenuItemCollection();
+        private readonly ContextMenuTargetCollection targets = new ContextMenuTargetCollection();
+
+        /// <summary>The elements the menu opens on.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ContextMenuTargetCollection Targets
+        {
+            get { return targets; }
+        }
 
         public RadMenuItemCollection Items
         {

@@ -223,7 +223,7 @@ namespace SelleZo.Rad.Web.UI
     /// Transfer calls the Transferring and Transferred events of this list.
     /// </summary>
     [EmbeddedSkin("ListBox")]
-    public class RadListBox : RadWebControl
+    public partial class RadListBox : RadWebControl
     {
         private readonly RadListBoxItemCollection items = new RadListBoxItemCollection();
         private readonly ListBoxButtonSettings buttonSettings = new ListBoxButtonSettings();

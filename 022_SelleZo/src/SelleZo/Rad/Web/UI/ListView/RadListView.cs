@@ -94,7 +94,7 @@ namespace SelleZo.Rad.Web.UI
     /// </summary>
     [ParseChildren(true)]
     [PersistChildren(false)]
-    public class RadListView : RadDataBoundControl, INamingContainer
+    public partial class RadListView : RadDataBoundControl, INamingContainer
     {
         private static readonly object ItemDataBoundEvent = new object();
         private static readonly object ItemCommandEvent = new object();

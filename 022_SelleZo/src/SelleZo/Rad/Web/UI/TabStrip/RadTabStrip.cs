@@ -1,8 +1,89 @@
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Web.UI;
+
 namespace SelleZo.Rad.Web.UI
 {
     /// <summary>A strip of tabs, optionally switching the page views of a multi page.</summary>
     [EmbeddedSkin("TabStrip")]
+    [ParseChildren(true)]
+    [PersistChildren(false)]
     public class RadTabStrip : RadWebControl
     {
+        private RadTabCollection tabs;
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public RadTabCollection Tabs
+        {
+            get { return tabs ?? (tabs = new RadTabCollection(this, null)); }
+        }
+
+        /// <summary>All tabs, each followed by its child tabs.</summary>
+        public IList<RadTab> GetAllTabs()
+        {
+            List<RadTab> all = new List<RadTab>();
+            AddTabs(Tabs, all);
+            return all;
+        }
+
+        private static void AddTabs(IEnumerable<RadTab> tabs, List<RadTab> all)
+        {
+            foreach (RadTab tab in tabs)
+            {
+                all.Add(tab);
+                AddTabs(tab.Tabs, all);
+            }
+        }
+
+        /// <summary>The multi page MultiPageID names, found in the strip's naming container; null when there is none.</summary>
+        [Browsable(false)]
+        public RadMultiPage MultiPage
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(MultiPageID) || NamingContainer == null)
+                {
+                    return null;
+                }
+                return NamingContainer.FindControl(MultiPageID) as RadMultiPage;
+            }
+        }
+
+        public virtual string MultiPageID
+        {
+            get { return GetViewStateValue("MultiPageID", string.Empty); }
+            set { ViewState["MultiPageID"] = value; }
+        }
+
+        public virtual TabStripAlign Align
+        {
+            get { return GetViewStateValue("Align", default(TabStripAlign)); }
+            set { ViewState["Align"] = value; }
+        }
+
+        public virtual TabStripOrientation Orientation
+        {
+            get { return GetViewStateValue("Orientation", default(TabStripOrientation)); }
+            set { ViewState["Orientation"] = value; }
+        }
+
+        public virtual TabStripScrollButtonsPosition ScrollButtonsPosition
+        {
+            get { return GetViewStateValue("ScrollButtonsPosition", default(TabStripScrollButtonsPosition)); }
+            set { ViewState["ScrollButtonsPosition"] = value; }
+        }
+
+        public virtual bool PerTabScrolling
+        {
+            get { return GetViewStateValue("PerTabScrolling", false); }
+            set { ViewState["PerTabScrolling"] = value; }
+        }
+
+        public virtual bool ReorderTabsOnSelect
+        {
+            get { return GetViewStateValue("ReorderTabsOnSelect", false); }
+            set { ViewState["ReorderTabsOnSelect"] = value; }
+        }
     }
 }

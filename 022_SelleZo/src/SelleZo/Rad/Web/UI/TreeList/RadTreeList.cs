@@ -23,13 +23,13 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object ItemDataBoundEvent = new object();
         private static readonly object ChildItemsDataBindEvent = new object();
 
-        private readonly TreeListColumnCollection columns = new TreeListColumnCollection();
+        private readonly TreeListColumnsCollection columns = new TreeListColumnsCollection();
         private readonly List<TreeListDataItem> items = new List<TreeListDataItem>();
         private Table table;
         private bool boundThisRequest;
 
         [PersistenceMode(PersistenceMode.InnerProperty)]
-        public TreeListColumnCollection Columns
+        public TreeListColumnsCollection Columns
         {
             get { return columns; }
         }
@@ -42,7 +42,7 @@ namespace SelleZo.Rad.Web.UI
         }
 
         [Browsable(false)]
-        public object DataSource { get; set; }
+        public override object DataSource { get; set; }
 
         [Browsable(false)]
         public IList<TreeListDataItem> Items
@@ -347,7 +347,7 @@ namespace SelleZo.Rad.Web.UI
         }
     }
 
-    public class TreeListColumnCollection : Collection<TreeListColumn>
+    public class TreeListColumnsCollection : Collection<TreeListColumn>
     {
     }
 

@@ -82,7 +82,7 @@ namespace SelleZo.Rad.Web.UI
     /// attributes for the client script; VisibleOnPageLoad writes it shown.
     /// </summary>
     [ParseChildren(true)]
-    public class RadWindow : RadWindowBase
+    public partial class RadWindow : RadWindowBase
     {
         public virtual string NavigateUrl
         {

@@ -1,0 +1,27 @@
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>What a column's header shows and how it sorts, filters and groups.</summary>
+    public abstract partial class GridColumn
+    {
+        public string HeaderImageUrl { get; set; }
+        public GridHeaderButtonType HeaderButtonType { get; set; }
+        public bool ShowSortIcon { get; set; } = true;
+        public string SortAscImageUrl { get; set; }
+        public string SortDescImageUrl { get; set; }
+        public string FilterImageUrl { get; set; }
+        public bool AutoPostBackOnFilter { get; set; }
+        public string GroupByExpression { get; set; }
+        /// <summary>The column's place among the table view's columns.</summary>
+        public int OrderIndex { get; set; }
+    }
+
+    /// <summary>The kind of button a column's header sorts by; callers copy it from column to column.</summary>
+    public enum GridHeaderButtonType
+    {
+    }
+
+    /// <summary>Whether a column's value is read from its cells although the column is read-only or hidden; callers copy it from column to column.</summary>
+    public enum GridForceExtractValues
+    {
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Web.UI;
+
+namespace SelleZo.Rad.Web.UI
+{
+    /// <summary>A set of page views of which one is shown at a time.</summary>
+    [ParseChildren(true)]
+    [PersistChildren(false)]
+    public class RadMultiPage : RadWebControl
+    {
+        private RadPageViewCollection pageViews;
+
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public RadPageViewCollection PageViews
+        {
+            get { return pageViews ?? (pageViews = new RadPageViewCollection(this)); }
+        }
+
+        /// <summary>The index of the page view shown; -1: none.</summary>
+        [DefaultValue(-1)]
+        public virtual int SelectedIndex
+        {
+            get { return GetViewStateValue("SelectedIndex", -1); }
+            set { ViewState["SelectedIndex"] = value; }
+        }
+    }
+
+    /// <summary>The page views of a multi page; a page view added to them belongs to it.</summary>
+    public class RadPageViewCollection : Collection<RadPageView>
+    {
+        private readonly RadMultiPage owner;
+
+        public RadPageViewCollection(RadMultiPage owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, RadPageView item)
+        {
+            item.MultiPage = owner;
+            base.InsertItem(index, item);
+        }
+
+        protected override void SetItem(int index, RadPageView item)
+        {
+            item.MultiPage = owner;
+            base.SetItem(index, item);
+        }
+    }
+}

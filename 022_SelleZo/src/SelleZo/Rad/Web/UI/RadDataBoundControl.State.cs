@@ -1,0 +1,27 @@
+using System.ComponentModel;
+
+namespace SelleZo.Rad.Web.UI
+{
+    public abstract partial class RadDataBoundControl
+    {
+        /// <summary>
+        /// The ID of the OData data source (RadODataDataSource) the control reads its records from,
+        /// instead of DataSourceID.
+        /// </summary>
+        [DefaultValue("")]
+        public virtual string ODataDataSourceID
+        {
+            get { return GetViewStateValue("ODataDataSourceID", string.Empty); }
+            set { ViewState["ODataDataSourceID"] = value; }
+        }
+
+        /// <summary>
+        /// The value stored in view state under the key, or the default when nothing is stored.
+        /// </summary>
+        protected internal T GetViewStateValue<T>(string key, T defaultValue)
+        {
+            object value = ViewState[key];
+            return value == null ? defaultValue : (T)value;
+        }
+    }
+}
