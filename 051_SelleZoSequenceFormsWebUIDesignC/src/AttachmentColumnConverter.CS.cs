@@ -3,6 +3,8 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
     using SelleZo.Rad.Web.UI;
     using SelleZo.Sequence.Web.UI;
     using Sequence.Forms.Web.UI.Controls;
+    // The forms grid's attachment column, as 039's callers name it (the Rad grid has one too).
+    using GridAttachmentColumn = SelleZo.Sequence.Forms.Web.UI.Controls.GridAttachmentColumn;
     using System;
     using System.ComponentModel.Design;
     using System.Linq;

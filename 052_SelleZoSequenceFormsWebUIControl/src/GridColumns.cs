@@ -1,6 +1,7 @@
 namespace SelleZo.Sequence.Forms.Web.UI.Controls
 {
-    // The forms grid's columns, as GridCheckBoxColumn is: written from their callers (039's table views).
+    // The forms grid's columns, as GridCheckBoxColumn is: written from their callers (039's table views;
+    // the drop-down and masked columns from 051's column converters).
 
     public class GridBoundColumn : SelleZo.Rad.Web.UI.GridBoundColumn
     {
@@ -15,6 +16,14 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
     }
 
     public class GridDateTimeColumn : SelleZo.Rad.Web.UI.GridDateTimeColumn
+    {
+    }
+
+    public class GridDropDownColumn : SelleZo.Rad.Web.UI.GridDropDownColumn
+    {
+    }
+
+    public class GridMaskedColumn : SelleZo.Rad.Web.UI.GridMaskedColumn
     {
     }
 

@@ -12,4 +12,6 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.UXStudio")]
 // The Rad controls' form designer adapters (080) read data keys through the designer helper.
 [assembly: InternalsVisibleTo("SelleZo.Rad.Web.Design.v8")]
+// The forms controls' designers (051) derive from the adapters and override their internal members.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Web.UI.Design.v8")]
 [assembly: InternalsVisibleTo("SelleZo.Tests")]

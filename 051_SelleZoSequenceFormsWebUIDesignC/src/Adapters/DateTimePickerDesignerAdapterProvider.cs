@@ -1,10 +1,10 @@
-using SelleZo.Rad.Texts;
+// using SelleZo.Rad.Texts; -- no part declares this namespace and the file uses none of its types
 using SelleZo.Rad.Web.Design.Adapters;
 using System.Web.UI;
 using System.ComponentModel.Design;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Forms.Design;
-using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+// using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources; -- no part declares this class and the file does not use it
 using SelleZo.Sequence.Forms.Design.Adapters;
 using System.Web.UI.Design.WebControls;
 

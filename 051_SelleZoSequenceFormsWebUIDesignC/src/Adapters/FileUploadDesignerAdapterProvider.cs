@@ -5,7 +5,7 @@ using System.Web.UI;
 using System.Web.UI.Design;
 using System.Web.UI.Design.WebControls;
 using System.Web.UI.WebControls;
-using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+// using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources; -- no part declares this class and the file does not use it
 
 namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
 {

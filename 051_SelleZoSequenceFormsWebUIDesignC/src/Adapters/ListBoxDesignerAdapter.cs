@@ -3,7 +3,7 @@ using SelleZo.Rad.Web.Design.Adapters;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Forms.Design;
 using SelleZo.Sequence.Forms.Design.Adapters;
-using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources;
+// using Resources = SelleZo.Sequence.Web.UI.Design.Properties.Resources; -- no part declares this class and the file does not use it
 using System.Web.UI;
 using System.Web.UI.Design;
 

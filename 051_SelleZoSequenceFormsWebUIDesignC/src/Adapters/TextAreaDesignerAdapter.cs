@@ -1,7 +1,7 @@
-using SelleZo.Rad.Texts;
+// using SelleZo.Rad.Texts; -- no part declares this namespace and the file uses none of its types
 using SelleZo.Rad.Web.Design.Adapters;
 using SelleZo.Rad.Web.UI;
-using SelleZo.Rad.Web.UI.Texts;
+// using SelleZo.Rad.Web.UI.Texts; -- no part declares this namespace and the file uses none of its types
 using SelleZo.Sequence.Forms.Design;
 
 namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
