@@ -80,8 +80,43 @@ namespace SelleZo.Rad.Web.UI
         private readonly GridSelectingSettings selecting = new GridSelectingSettings();
         private readonly GridScrollingSettings scrolling = new GridScrollingSettings();
 
+        private readonly GridAnimationSettings animation = new GridAnimationSettings();
+        private readonly GridClientMessages clientMessages = new GridClientMessages();
+        private readonly GridClientDataBinding dataBinding = new GridClientDataBinding();
+        private readonly GridKeyboardNavigationSettings keyboardNavigationSettings = new GridKeyboardNavigationSettings();
+        private readonly GridResizingSettings resizing = new GridResizingSettings();
+
         public string ActiveRowIndex { get; set; }
         public bool AllowKeyboardNavigation { get; set; }
+        /// <summary>Whether the user can reorder the columns by dragging their headers.</summary>
+        public bool AllowColumnsReorder { get; set; }
+        /// <summary>Whether a reorder stays in the browser (true) or posts back to the server (false).</summary>
+        public bool ReorderColumnsOnClient { get; set; }
+
+        public GridAnimationSettings Animation
+        {
+            get { return animation; }
+        }
+
+        public GridClientMessages ClientMessages
+        {
+            get { return clientMessages; }
+        }
+
+        public GridClientDataBinding DataBinding
+        {
+            get { return dataBinding; }
+        }
+
+        public GridKeyboardNavigationSettings KeyboardNavigationSettings
+        {
+            get { return keyboardNavigationSettings; }
+        }
+
+        public GridResizingSettings Resizing
+        {
+            get { return resizing; }
+        }
         /// <summary>Whether a column header can be dragged onto the group panel to group by it (set by 080's grid smart tag).</summary>
         public bool AllowDragToGroup { get; set; }
         public GridColumnsReorderMethod ColumnsReorderMethod { get; set; }
@@ -130,11 +165,50 @@ namespace SelleZo.Rad.Web.UI
     public class GridSelectingSettings
     {
         public GridCellSelectionMode CellSelectionMode { get; set; }
+        /// <summary>Whether clicking a row selects it.</summary>
+        public bool AllowRowSelect { get; set; }
+    }
+
+    /// <summary>The grid's client-side animations.</summary>
+    public class GridAnimationSettings
+    {
+    }
+
+    /// <summary>The texts the grid's script shows (tooltips and drag hints).</summary>
+    public class GridClientMessages
+    {
+    }
+
+    /// <summary>Client-side data binding: the grid fetches its rows from a data service.</summary>
+    public class GridClientDataBinding
+    {
+        private readonly GridClientDataService dataService = new GridClientDataService();
+
+        public GridClientDataService DataService
+        {
+            get { return dataService; }
+        }
+    }
+
+    /// <summary>The data service a client-bound grid fetches its rows from.</summary>
+    public class GridClientDataService
+    {
+    }
+
+    public class GridKeyboardNavigationSettings
+    {
+    }
+
+    /// <summary>Resizing of the grid's columns and rows in the browser.</summary>
+    public class GridResizingSettings
+    {
     }
 
     public class GridScrollingSettings
     {
         public bool AllowScroll { get; set; }
+        /// <summary>Whether the headers stay in place while the data area scrolls.</summary>
+        public bool UseStaticHeaders { get; set; }
         public string ScrollTop { get; set; }
         public string ScrollLeft { get; set; }
         /// <summary>Height of the scrolled data area.</summary>
