@@ -6,6 +6,7 @@ using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.Design;
 using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.ODataSource;
 using SelleZo.Rad.Web.UI.ODataSource.Filters;
 using System.Windows.Forms.Design;
 

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Collections.Generic;
 using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.ODataSource;
 
 namespace SelleZo.Rad.Web.Design
 {

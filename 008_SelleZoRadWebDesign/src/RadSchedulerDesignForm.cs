@@ -8,6 +8,7 @@ using System.Web.UI;
 using System.ComponentModel.Design;
 using System.Collections;
 using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.ODataSource;
 using System.Linq;
 
 namespace SelleZo.Rad.Web.Design

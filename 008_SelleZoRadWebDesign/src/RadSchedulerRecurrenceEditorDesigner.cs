@@ -5,6 +5,7 @@ using System.ComponentModel.Design;
 using System.Threading;
 using System.Web.UI.Design;
 using SelleZo.Rad.Web.UI;
+using SelleZo.Rad.Web.UI.Scheduler;
 
 namespace SelleZo.Rad.Web.Design
 {
