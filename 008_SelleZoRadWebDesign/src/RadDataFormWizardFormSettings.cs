@@ -1,5 +1,4 @@
 using System;
-using SelleZo.Rad.Web.UI;
 
 namespace SelleZo.Rad.Web.Design
 {

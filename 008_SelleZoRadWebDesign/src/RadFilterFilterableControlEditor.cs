@@ -19,7 +19,7 @@ namespace SelleZo.Rad.Web.Design
         /// Returns the control's ID when the control is a filterable container with a non-empty ID,
         /// and null otherwise; a null ID is not excluded by this check.
         /// </summary>
-        private readonly Functions.TFunc<System.Web.UI.Control, object> isValidFilterableContainer = control =>
+        private readonly UI.Functions.TFunc<System.Web.UI.Control, object> isValidFilterableContainer = control =>
         {        //empty IDs are not allowed and controls that are not filterable containers are not legal
             if (control.ID == String.Empty)
             {

@@ -315,10 +315,10 @@ namespace SelleZo.Rad.Web.Design
             // The fallback order is DataMember (no prefix), DataSourceID, HierarchyIndex, then the
             // computed index path. An example result is "Details, bound to SqlDataSource2".
             string prefix = "";
-            string tableName = ((DataBoundControl)tableView).DataMember;
+            string tableName = tableView.DataMember;
             if (string.IsNullOrEmpty(tableName))
             {
-                tableName = ((BaseDataBoundControl)tableView).DataSourceID;
+                tableName = tableView.DataSourceID;
                 prefix = "Details, bound to ";
             }
             if (string.IsNullOrEmpty(tableName))

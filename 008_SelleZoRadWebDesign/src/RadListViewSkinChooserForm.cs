@@ -73,7 +73,7 @@ namespace SelleZo.Rad.Web.Design
 			skinListView.LargeImageList = new ImageList() { ColorDepth = ColorDepth.Depth24Bit };
 
 			string currentSkin = Component.Skin;
-			Assembly assembly = typeof( RadControl ).Assembly;
+			Assembly assembly = typeof( RadWebControl ).Assembly;
 			bool firstImageLoaded = false;
 			foreach( EmbeddedSkinAttribute al in DesignTimeHelper.GetAttributes<EmbeddedSkinAttribute>( Component ) )
 			{

@@ -17,7 +17,7 @@ namespace SelleZo.Rad.Web.UI
     }
 
     [EmbeddedSkin("DropDownList")]
-    public partial class RadDropDownList : RadWebControl
+    public partial class RadDropDownList : ControlItemContainer
     {
     }
 

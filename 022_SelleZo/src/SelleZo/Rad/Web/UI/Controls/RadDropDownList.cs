@@ -8,6 +8,20 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>The size and opening direction of the drop-down list's drop-down.</summary>
     public partial class RadDropDownList
     {
+        [DefaultValue("")]
+        public override string DataTextField
+        {
+            get { return GetViewStateValue("DataTextField", string.Empty); }
+            set { ViewState["DataTextField"] = value; }
+        }
+
+        [DefaultValue("")]
+        public override string DataValueField
+        {
+            get { return GetViewStateValue("DataValueField", string.Empty); }
+            set { ViewState["DataValueField"] = value; }
+        }
+
         public virtual Unit DropDownHeight
         {
             get { return GetViewStateValue("DropDownHeight", Unit.Empty); }

@@ -7,7 +7,7 @@ namespace SelleZo.Rad.Web.UI
     [EmbeddedSkin("DataForm")]
     [ParseChildren(true)]
     [PersistChildren(false)]
-    public class RadDataForm : RadDataBoundControl
+    public class RadDataForm : RadDataBoundControl, IRadPageableItemContainer
     {
         [Browsable(false)]
         [PersistenceMode(PersistenceMode.InnerProperty)]

@@ -17,5 +17,24 @@ namespace SelleZo.Rad.Web.UI
         {
             get { return fields ?? (fields = new RadDataPagerFieldCollection(this)); }
         }
+
+        /// <summary>The ID of the control the pager pages; PagedControlID names a pageable item container.</summary>
+        public virtual string PagedControlID
+        {
+            get { return GetViewStateValue("PagedControlID", string.Empty); }
+            set { ViewState["PagedControlID"] = value; }
+        }
+
+        public virtual bool AllowSEOPaging
+        {
+            get { return GetViewStateValue("AllowSEOPaging", false); }
+            set { ViewState["AllowSEOPaging"] = value; }
+        }
+
+        public virtual string SEOPagingQueryPageKey
+        {
+            get { return GetViewStateValue("SEOPagingQueryPageKey", string.Empty); }
+            set { ViewState["SEOPagingQueryPageKey"] = value; }
+        }
     }
 }

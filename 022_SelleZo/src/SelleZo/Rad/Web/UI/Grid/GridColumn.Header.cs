@@ -11,6 +11,9 @@ namespace SelleZo.Rad.Web.UI
         public string FilterImageUrl { get; set; }
         public bool AutoPostBackOnFilter { get; set; }
         public string GroupByExpression { get; set; }
+        /// <summary>The column of the edit form the column's editor stands in, and the format of its label there.</summary>
+        public int EditFormColumnIndex { get; set; }
+        public string EditFormHeaderTextFormat { get; set; }
         /// <summary>The column's place among the table view's columns.</summary>
         public int OrderIndex { get; set; }
     }

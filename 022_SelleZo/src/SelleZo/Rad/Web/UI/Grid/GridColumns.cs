@@ -17,8 +17,6 @@ namespace SelleZo.Rad.Web.UI
     {
         public string ColumnEditorID { get; set; }
         public bool ConvertEmptyStringToNull { get; set; }
-        public int EditFormColumnIndex { get; set; }
-        public string EditFormHeaderTextFormat { get; set; }
         public GridForceExtractValues ForceExtractValue { get; set; }
         public bool ReadOnly { get; set; }
         public GridInsertVisiblityMode InsertVisiblityMode { get; set; }

@@ -24,7 +24,7 @@ namespace SelleZo.Rad.Web.UI
     /// MaxValue, clears the value.
     /// </summary>
     [EmbeddedSkin("Input")]
-    public class RadNumericTextBox : RadInputControl
+    public partial class RadNumericTextBox : RadInputControl
     {
         private NumberFormat numberFormat;
 
@@ -47,7 +47,7 @@ namespace SelleZo.Rad.Web.UI
         }
 
         /// <summary>The type DbValue gives the number as; double unless set.</summary>
-        public virtual Type DataType
+        public virtual System.Type DataType
         {
             get { return GetViewStateValue("DataType", typeof(double)); }
             set { ViewState["DataType"] = value; }

@@ -223,7 +223,7 @@ namespace SelleZo.Rad.Web.UI
     /// Transfer calls the Transferring and Transferred events of this list.
     /// </summary>
     [EmbeddedSkin("ListBox")]
-    public partial class RadListBox : RadWebControl
+    public partial class RadListBox : ControlItemContainer
     {
         private readonly RadListBoxItemCollection items = new RadListBoxItemCollection();
         private readonly ListBoxButtonSettings buttonSettings = new ListBoxButtonSettings();
@@ -244,11 +244,11 @@ namespace SelleZo.Rad.Web.UI
             get { return localization; }
         }
 
-        public object DataSource { get; set; }
+        public override object DataSource { get; set; }
 
-        public string DataTextField { get; set; }
+        public override string DataTextField { get; set; }
 
-        public string DataValueField { get; set; }
+        public override string DataValueField { get; set; }
 
         /// <summary>The data source field that keys each item (set by 080's list box designer).</summary>
         public string DataKeyField { get; set; }

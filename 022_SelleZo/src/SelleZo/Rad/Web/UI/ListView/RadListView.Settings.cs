@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 namespace SelleZo.Rad.Web.UI
 {
     /// <summary>The list view's paging, keys, client data source, validation and its separator and selected-item templates.</summary>
-    public partial class RadListView
+    public partial class RadListView : IRadPageableItemContainer
     {
         private readonly RadListViewValidationSettings validationSettings = new RadListViewValidationSettings();
 

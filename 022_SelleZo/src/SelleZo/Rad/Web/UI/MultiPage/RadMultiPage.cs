@@ -18,6 +18,14 @@ namespace SelleZo.Rad.Web.UI
             get { return pageViews ?? (pageViews = new RadPageViewCollection(this)); }
         }
 
+        /// <summary>Whether only the selected page view is written to the page.</summary>
+        [DefaultValue(false)]
+        public virtual bool RenderSelectedPageOnly
+        {
+            get { return GetViewStateValue("RenderSelectedPageOnly", false); }
+            set { ViewState["RenderSelectedPageOnly"] = value; }
+        }
+
         /// <summary>The index of the page view shown; -1: none.</summary>
         [DefaultValue(-1)]
         public virtual int SelectedIndex

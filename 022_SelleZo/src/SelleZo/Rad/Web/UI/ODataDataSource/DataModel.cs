@@ -14,6 +14,10 @@ namespace SelleZo.Rad.Web.UI.ODataSource
         [DefaultValue("")]
         public string ModelID { get; set; } = string.Empty;
 
+        /// <summary>The entity set of the service the model is read from.</summary>
+        [DefaultValue("")]
+        public string Set { get; set; } = string.Empty;
+
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public List<DataModelField> Fields
         {

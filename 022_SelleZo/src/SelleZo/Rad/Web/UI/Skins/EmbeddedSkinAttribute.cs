@@ -36,6 +36,12 @@ namespace SelleZo.Rad.Web.UI
 
         public Type Type { get; private set; }
 
+        /// <summary>Whether the attribute names the control's common stylesheet (no skin) rather than a skin's.</summary>
+        public bool IsCommonCss
+        {
+            get { return string.IsNullOrEmpty(Skin); }
+        }
+
         /// <summary>A type of the assembly whose resources hold the stylesheet; set by SkinRegistrar.</summary>
         internal Type ResourceType { get; set; }
 
