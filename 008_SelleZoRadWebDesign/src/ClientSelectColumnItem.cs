@@ -7,9 +7,11 @@ namespace SelleZo.Rad.Web.Design
 	/// List entry for a client select column; reuses the button column settings but cannot be
 	/// templated.
 	/// </summary>
-	internal class ClientSelectColumnItem : ButtonColumnItem
+	// The client select column is a plain grid column (not a button column), so its item is a plain
+	// column item, with the client select node's picture (13).
+	internal class ClientSelectColumnItem : ColumnItem
 	{
-		public ClientSelectColumnItem(GridClientSelectColumn runtimeColumn) : base(runtimeColumn)
+		public ClientSelectColumnItem(GridClientSelectColumn runtimeColumn) : base(runtimeColumn, 13)
 		{
 		}
 

@@ -110,10 +110,10 @@ namespace SelleZo.Rad.Web.Design
 			{
 				switch(_dropDownType)
 				{
-					case GridDropDownColumnControlType.DropDownListControl:
+					case GridDropDownColumnControlType.DropDownList:
 						controlType = "DropDownList";
 						break;
-					case GridDropDownColumnControlType.ComboBoxControl:
+					case GridDropDownColumnControlType.RadComboBox:
 						controlType = "RadComboBox";
 						controlPrefix = "telerik";
 						break;
@@ -157,7 +157,7 @@ namespace SelleZo.Rad.Web.Design
 					sb.Append(this._dataSourceID);
 					sb.Append("\"");
 
-					if(_dropDownType == GridDropDownColumnControlType.ComboBoxControl)
+					if(_dropDownType == GridDropDownColumnControlType.RadComboBox)
 					{
 						sb.Append(" DataTextField=\"");
 						sb.Append(_listTextField);

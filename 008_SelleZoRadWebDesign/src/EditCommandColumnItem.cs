@@ -57,7 +57,7 @@ namespace SelleZo.Rad.Web.Design
 		{
 			StringBuilder sb = new StringBuilder();
 
-			string controlType = (ButtonType == GridButtonColumnType.LinkButtonColumn) ? "LinkButton" : "Button";
+			string controlType = (ButtonType == GridButtonColumnType.LinkButton) ? "LinkButton" : "Button";
 
 			sb.Append("<asp:");
 			sb.Append(controlType);

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using Padding = System.Windows.Forms.Padding;
 
 namespace SelleZo.Rad.Web.Design
 {
@@ -9,6 +10,12 @@ namespace SelleZo.Rad.Web.Design
     /// </summary>
     public class RadTabControl : TabControl
     {
+        /// <summary>
+        /// The margins of the pages' area (the wizards leave the left one for the column of tabs);
+        /// a plain tab control's Padding is only the space around a tab's text.
+        /// </summary>
+        public new Padding Padding { get; set; }
+
         public new RadTabPageCollection TabPages
         {
             get { return new RadTabPageCollection(base.TabPages); }
