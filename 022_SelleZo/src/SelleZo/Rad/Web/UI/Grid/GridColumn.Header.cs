@@ -1,9 +1,26 @@
+using System.Drawing;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
 namespace SelleZo.Rad.Web.UI
 {
     /// <summary>What a column's header shows and how it sorts, filters and groups.</summary>
     public abstract partial class GridColumn
     {
         public string HeaderImageUrl { get; set; }
+        /// <summary>The header cell's abbr and axis attributes.</summary>
+        public string HeaderAbbr { get; set; }
+        public string HeaderAxis { get; set; }
+        /// <summary>The background of the column's cells while the table is sorted by it.</summary>
+        public Color SortedBackColor { get; set; }
+        /// <summary>The tooltip of the filter button, and the tooltip, width and alternate text of the filter box.</summary>
+        public string FilterImageToolTip { get; set; }
+        public string FilterControlToolTip { get; set; }
+        public Unit FilterControlWidth { get; set; }
+        public string FilterControlAltText { get; set; }
+        /// <summary>What the filter cell shows instead of the filter box.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        public ITemplate FilterTemplate { get; set; }
         public GridHeaderButtonType HeaderButtonType { get; set; }
         public bool ShowSortIcon { get; set; } = true;
         public string SortAscImageUrl { get; set; }

@@ -129,6 +129,8 @@ namespace SelleZo.Rad.Web.UI
 
     public class GridTemplateColumn : GridEditableColumn
     {
+        public GridAggregateFunction Aggregate { get; set; }
+        public string FooterAggregateFormatString { get; set; }
         public ITemplate EditItemTemplate { get; set; }
         public string DataField { get; set; }
         public string ClientItemTemplate { get; set; }
@@ -221,13 +223,17 @@ namespace SelleZo.Rad.Web.UI
         public Unit ImageHeight { get; set; }
         public Unit ImageWidth { get; set; }
         public BinaryImageResizeMode ResizeMode { get; set; }
+        /// <summary>Whether the image control takes the size of the resized image.</summary>
+        public bool AutoAdjustImageControlSize { get; set; }
+        /// <summary>The file name the image is offered under when saved.</summary>
+        public string SavedImageName { get; set; }
         public string DataAlternateTextField { get; set; }
         public string DataAlternateTextFormatString { get; set; }
     }
 
     public class GridAttachmentColumn : GridEditableColumn
     {
-        public string AllowedFileExtensions { get; set; }
+        public string[] AllowedFileExtensions { get; set; }
         public string AttachmentDataField { get; set; }
         public string[] AttachmentKeyFields { get; set; }
         public string ButtonCssClass { get; set; }
