@@ -48,6 +48,14 @@ namespace SelleZo.Rad.Web.UI
             get { return ViewState["EnableStyleSheetCombine"] != null && (bool)ViewState["EnableStyleSheetCombine"]; }
             set { ViewState["EnableStyleSheetCombine"] = value; }
         }
+
+        /// <summary>The address of the web resource handler that serves the combined stylesheets.</summary>
+        [DefaultValue("~/SelleZo.Rad.Web.UI.WebResource.axd")]
+        public virtual string HttpHandlerUrl
+        {
+            get { return (string)ViewState["HttpHandlerUrl"] ?? "~/SelleZo.Rad.Web.UI.WebResource.axd"; }
+            set { ViewState["HttpHandlerUrl"] = value; }
+        }
     }
 
     /// <summary>Shows the tooltips of the page's elements; the browser's own tooltips stand in for it.</summary>

@@ -66,6 +66,8 @@ namespace SelleZo.Rad.Web.UI
     public class GridMaskedColumn : GridBoundColumn
     {
         public string Mask { get; set; }
+        /// <summary>The mask the value is shown with outside edit mode; empty shows it with Mask.</summary>
+        public string DisplayMask { get; set; }
     }
 
     /// <summary>

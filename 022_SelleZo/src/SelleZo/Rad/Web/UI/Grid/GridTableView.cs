@@ -16,7 +16,7 @@ namespace SelleZo.Rad.Web.UI
     /// One table of the grid (the master table or a detail table): binds its data source and
     /// renders a header row and one row per record of the current page.
     /// </summary>
-    public partial class GridTableView : WebControl, INamingContainer
+    public partial class GridTableView : GridTableViewBase
     {
         private GridColumnCollection columns;
         private GridTableViewCollection detailTables;
@@ -57,9 +57,6 @@ namespace SelleZo.Rad.Web.UI
             EnableGroupsExpandAll = true;
             NoRecordsText = "No records to display.";
         }
-
-        [Browsable(false)]
-        public RadGrid OwnerGrid { get; internal set; }
 
         [Browsable(false)]
         public GridTableView ParentTableView { get; internal set; }
