@@ -1,3 +1,5 @@
+extern alias RadWebDesign008;
+
 namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
 {
     using Rad.Web.Design;
@@ -7,7 +9,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
     /// <summary>
     /// Designer for the AjaxLoadingPanel control.
     /// </summary>
-    public class AjaxLoadingPanelDesigner : RadAjaxLoadingPanelDesigner
+    public class AjaxLoadingPanelDesigner : RadWebDesign008::SelleZo.Rad.Web.Design.RadAjaxLoadingPanelDesigner
     {
     }
 }

@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
             {
                 switch (this.DropDownColumn.DropDownControlType)
                 {
-                    case Rad.Web.UI.GridDropDownColumnControlType.ComboBox:
+                    case Rad.Web.UI.GridDropDownColumnControlType.RadComboBox:
                         {
                             controlTypeName = "ComboBox";
                             // Only ComboBox switches to the sq prefix; DropDownList stays
@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
                     builder.AppendFormat(" DataTextField=\"{0}\"", this.DropDownColumn.ListTextField);
                     builder.AppendFormat(" DataValueField=\"{0}\"", this.DropDownColumn.ListValueField);
 
-                    if (this.DropDownColumn.DropDownControlType == Rad.Web.UI.GridDropDownColumnControlType.ComboBox)
+                    if (this.DropDownColumn.DropDownControlType == Rad.Web.UI.GridDropDownColumnControlType.RadComboBox)
                     {
                         // -1 means ItemsPerRequest is not set, so the combo box keeps its own
                         // default.

@@ -6,3 +6,5 @@ using System.Runtime.CompilerServices;
 // The design library (part 008) uses the controls' internal helpers (the chart wizard's random sample
 // values).
 [assembly: InternalsVisibleTo("SelleZo.Rad.Web.Design")]
+// The forms controls' designers (051) read the grid's runtime skin, as 008's column converters do.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.Web.UI.Design.v8")]

@@ -335,7 +335,8 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
 				// data source.
 				var associationProperties = fieldsSchema.GetProperties().Where(p =>
 					p.Property.IsAssociation &&
-					!(p.Property.TypeKind == EntityTypeKind.Table)
+					// The model names an association to a table's rows (to many) Set.
+					!(p.Property.TypeKind == EntityTypeKind.Set)
 				);
 				int associationPropertiesCount = 0;
 				int optionFieldsCount = 0;

@@ -19,6 +19,31 @@ namespace SelleZo.Rad.Web.Design.Adapters
             base(control, element, regionAdapter)
         { }
 
+        /// <summary>
+        /// Removes the container's static items, as the list controls' adapter does when a data
+        /// source is bound: fixed and bound items are never mixed.
+        /// </summary>
+        protected void ClearChoices()
+        {
+            IList items = System.ComponentModel.TypeDescriptor.GetProperties(Control)["Items"].GetValue(Control) as IList;
+            if (items != null)
+            {
+                items.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Run as a designer transaction when the data source is removed: the text and value fields
+        /// named the removed source's fields, so they are cleared.
+        /// </summary>
+        protected bool DataSourceClearedCallback(object context)
+        {
+            UI.ControlItemContainer container = (UI.ControlItemContainer)this.Control;
+            container.DataTextField = string.Empty;
+            container.DataValueField = string.Empty;
+            return true;
+        }
+
         protected override void FilterBasicProperties(IDictionary properties)
         {
             base.FilterBasicProperties(properties);
