@@ -1,34 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
+using System.ComponentModel;
 using System.Web.UI;
 
 namespace SelleZo.Rad.Web.UI
 {
-    /// <summary>A strip of tabs; each tab shows a page view of the multi page the strip names.</summary>
+    /// <summary>A strip of tabs, optionally switching the page views of a multi page.</summary>
+    [EmbeddedSkin("TabStrip")]
+    [ParseChildren(true)]
+    [PersistChildren(false)]
     public class RadTabStrip : RadWebControl
     {
         private static readonly object EventTabClick = new object();
-        private readonly List<RadTab> tabs = new List<RadTab>();
-
-        public IList<RadTab> Tabs
-        {
-            get { return new TabList(this); }
-        }
-
-        /// <summary>The index of the selected tab.</summary>
-        public int SelectedIndex
-        {
-            get { return (int)(ViewState["SelectedIndex"] ?? 0); }
-            set { ViewState["SelectedIndex"] = value; }
-        }
-
-        /// <summary>The id of the multi page whose page views the tabs show.</summary>
-        public string MultiPageID
-        {
-            get { return (string)ViewState["MultiPageID"]; }
-            set { ViewState["MultiPageID"] = value; }
-        }
+        private RadTabCollection tabs;
 
         public event RadTabStripEventHandler TabClick
         {
@@ -36,10 +20,9 @@ namespace SelleZo.Rad.Web.UI
             remove { Events.RemoveHandler(EventTabClick, value); }
         }
 
-        /// <summary>Selects the tab and tells the handlers of TabClick.</summary>
+        /// <summary>Tells the handlers of TabClick.</summary>
         protected internal virtual void OnTabClick(RadTabStripEventArgs e)
         {
-            SelectedIndex = e.Tab.TabIndex;
             RadTabStripEventHandler handler = (RadTabStripEventHandler)Events[EventTabClick];
             if (handler != null)
             {
@@ -47,61 +30,85 @@ namespace SelleZo.Rad.Web.UI
             }
         }
 
-        internal RadMultiPage MultiPage
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
+        public RadTabCollection Tabs
         {
-            get { return string.IsNullOrEmpty(MultiPageID) ? null : NamingContainer.FindControl(MultiPageID) as RadMultiPage; }
+            get { return tabs ?? (tabs = new RadTabCollection(this, null)); }
         }
 
-        private sealed class TabList : System.Collections.ObjectModel.Collection<RadTab>
+        /// <summary>All tabs, each followed by its child tabs.</summary>
+        public IList<RadTab> GetAllTabs()
         {
-            private readonly RadTabStrip strip;
+            List<RadTab> all = new List<RadTab>();
+            AddTabs(Tabs, all);
+            return all;
+        }
 
-            internal TabList(RadTabStrip strip)
-                : base(strip.tabs)
+        private static void AddTabs(IEnumerable<RadTab> tabs, List<RadTab> all)
+        {
+            foreach (RadTab tab in tabs)
             {
-                this.strip = strip;
-            }
-
-            protected override void InsertItem(int index, RadTab item)
-            {
-                item.TabStrip = strip;
-                base.InsertItem(index, item);
+                all.Add(tab);
+                AddTabs(tab.Tabs, all);
             }
         }
-    }
 
-    /// <summary>A tab of a tab strip.</summary>
-    public class RadTab
-    {
-        public string Text { get; set; }
-
-        public bool Enabled { get; set; } = true;
-
-        /// <summary>The id of the page view the tab shows; without one, the page view at the tab's index.</summary>
-        public string PageViewID { get; set; }
-
-        public RadTabStrip TabStrip { get; internal set; }
-
-        /// <summary>The tab's index in its strip.</summary>
-        public int TabIndex
-        {
-            get { return TabStrip == null ? -1 : TabStrip.Tabs.IndexOf(this); }
-        }
-
-        /// <summary>The page view the tab shows.</summary>
-        public RadPageView PageView
+        /// <summary>The multi page MultiPageID names, found in the strip's naming container; null when there is none.</summary>
+        [Browsable(false)]
+        public RadMultiPage MultiPage
         {
             get
             {
-                RadMultiPage multiPage = TabStrip == null ? null : TabStrip.MultiPage;
-                if (multiPage == null)
+                if (string.IsNullOrEmpty(MultiPageID) || NamingContainer == null)
                 {
                     return null;
                 }
-                return string.IsNullOrEmpty(PageViewID)
-                    ? multiPage.PageViews.ElementAtOrDefault(TabIndex)
-                    : multiPage.PageViews.FirstOrDefault(p => p.ID == PageViewID);
+                return NamingContainer.FindControl(MultiPageID) as RadMultiPage;
             }
+        }
+
+        /// <summary>The index of the selected tab.</summary>
+        public virtual int SelectedIndex
+        {
+            get { return GetViewStateValue("SelectedIndex", 0); }
+            set { ViewState["SelectedIndex"] = value; }
+        }
+
+        public virtual string MultiPageID
+        {
+            get { return GetViewStateValue("MultiPageID", string.Empty); }
+            set { ViewState["MultiPageID"] = value; }
+        }
+
+        public virtual TabStripAlign Align
+        {
+            get { return GetViewStateValue("Align", default(TabStripAlign)); }
+            set { ViewState["Align"] = value; }
+        }
+
+        public virtual TabStripOrientation Orientation
+        {
+            get { return GetViewStateValue("Orientation", default(TabStripOrientation)); }
+            set { ViewState["Orientation"] = value; }
+        }
+
+        public virtual TabStripScrollButtonsPosition ScrollButtonsPosition
+        {
+            get { return GetViewStateValue("ScrollButtonsPosition", default(TabStripScrollButtonsPosition)); }
+            set { ViewState["ScrollButtonsPosition"] = value; }
+        }
+
+        public virtual bool PerTabScrolling
+        {
+            get { return GetViewStateValue("PerTabScrolling", false); }
+            set { ViewState["PerTabScrolling"] = value; }
+        }
+
+        public virtual bool ReorderTabsOnSelect
+        {
+            get { return GetViewStateValue("ReorderTabsOnSelect", false); }
+            set { ViewState["ReorderTabsOnSelect"] = value; }
         }
     }
 
@@ -116,19 +123,5 @@ namespace SelleZo.Rad.Web.UI
         }
 
         public RadTab Tab { get; private set; }
-    }
-
-    /// <summary>The page views a tab strip switches between; one shows at a time.</summary>
-    public class RadMultiPage : RadWebControl
-    {
-        public IList<RadPageView> PageViews
-        {
-            get { return Controls.OfType<RadPageView>().ToList(); }
-        }
-    }
-
-    /// <summary>A page of a multi page: the controls a tab shows.</summary>
-    public class RadPageView : Control
-    {
     }
 }
