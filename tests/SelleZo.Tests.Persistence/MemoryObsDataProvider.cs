@@ -14,7 +14,9 @@ namespace SelleZo.Tests.Persistence
 	/// The tests' organisation store and sign-in check, kept in memory: the users of its "users"
 	/// setting ("id:user name:password:first name:last name", separated by ';'), their passwords
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
-	/// user. It is listed by name (the class is internal, as the store contracts are):
+	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
+	/// holds the organisation tree: "TOP" names its top groups, "a" and a group's id that group's
+	/// children. It is listed by name (the class is internal, as the store contracts are):
 	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
 	/// jobs don't reach are not served.
 	/// </summary>
@@ -22,6 +24,7 @@ namespace SelleZo.Tests.Persistence
 	{
 		readonly List<User> users = new List<User>();
 		readonly Dictionary<int, string> passwords = new Dictionary<int, string>();
+		readonly List<KeyValuePair<int, Group>> groups = new List<KeyValuePair<int, Group>>();
 
 		static Exception NotServed() { return new NotSupportedException("The tests' organisation store does not serve this."); }
 
@@ -34,6 +37,11 @@ namespace SelleZo.Tests.Persistence
 				users.Add(user);
 				passwords[user.UserId] = parts[2];
 			}
+			foreach (string entry in (config["groups"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] parts = entry.Split(':');
+				groups.Add(new KeyValuePair<int, Group>(int.Parse(parts[2]), new Group { GroupId = int.Parse(parts[0]), DisplayName = parts[1] }));
+			}
 		}
 
 		public void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Clear; }
@@ -43,7 +51,7 @@ namespace SelleZo.Tests.Persistence
 		public IEnumerable<Group> GetMemberOf(int userId) { return new Group[0]; }
 		public UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 		public IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
-		public Group GetGroupByGroupId(int id) { return null; }
+		public Group GetGroupByGroupId(int id) { return groups.Select(g => g.Value).FirstOrDefault(g => g.GroupId == id); }
 		public IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
 		public bool IsUserGroupManager(int userId) { return false; }
 		public bool IsUserGroupManager(int userId, int groupId) { return false; }
@@ -120,7 +128,11 @@ namespace SelleZo.Tests.Persistence
 		public bool IsUserMemberInObsSubTree(int groupId, int userId) { throw NotServed(); }
 		public bool IsUserInRoleForSolutionAndGroup(int userId, int groupId, int rootGroupId, string roleName) { throw NotServed(); }
 		public OrganizationRole CreateOrganizationRole(string roleName, string roleAlias, string roleDescription, bool isDistinct) { throw NotServed(); }
-		public IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly) { throw NotServed(); }
+		public IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly)
+		{
+			int parentId = parent == "TOP" ? 0 : int.Parse(parent.Substring(1));
+			return groups.Where(g => g.Key == parentId).Select(g => g.Value).ToList();
+		}
 		public IEnumerable<Group> GetGroupObsSubTree(int groupId) { throw NotServed(); }
 		public IDictionary<string, object> GetGroupExtendedProperties(int groupId) { throw NotServed(); }
 		public void GroupSchemaChanged() { throw NotServed(); }

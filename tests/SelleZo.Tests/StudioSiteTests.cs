@@ -21,8 +21,9 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The design studio's site (the repository's sites/Studio: Global.asax and the markup) in a
 	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, over the tests'
-	/// own stores: the engine's sign-in, organisation, authorization, definition and design services,
-	/// the tests' memory providers under persistence (the user alice/secret), forms sign-in at
+	/// own stores: the engine's sign-in, organisation, authorization, definition, design and designer
+	/// options services, the tests' memory providers under persistence (the user alice/secret, the
+	/// group Head office with its Sales, the workflow designer's options), forms sign-in at
 	/// ~/Login.aspx, the settings the studio's AppConfig reads, and the engine and sign-in modules.
 	/// A code editor's snippet file sits in the snippets folder the designer reads.
 	/// </summary>
@@ -71,12 +72,14 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/Login.aspx\" defaultUrl=\"~/Default.aspx\" /></forms></authentication>"
 				+ "</sequence.engine>"
@@ -166,7 +169,7 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Saves a workflow (Start, End) as the designer does; returns its id.
+		/// Saves a workflow (Start, End, its diagram) as the designer's new-workflow wizard does; returns its id.
 		/// </summary>
 		public Guid AddWorkflow(string name)
 		{
@@ -176,10 +179,23 @@ namespace SelleZo.Tests
 			workflow.Activities.Add(start);
 			workflow.Activities.Add(end);
 			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			workflow.Diagrams.Add(new WorkflowDiagram());
 			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
 			using (SecurityManager.Impersonate(developer, true))
 				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 			return workflow.Id;
+		}
+
+		/// <summary>
+		/// Saves a solution as the studio's wizard does; returns its id.
+		/// </summary>
+		public Guid AddSolution(string name)
+		{
+			var solution = new Solution { Name = name };
+			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
+			using (SecurityManager.Impersonate(developer, true))
+				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddSolution(solution);
+			return solution.Id;
 		}
 
 		/// <summary>
@@ -263,6 +279,38 @@ namespace SelleZo.Tests
 			string page = site.Probe.ProcessPage("~/Web/UI/Deployment/DeploymentManagement.aspx", "workflowId=" + workflowId);
 
 			Assert.Contains("CreateNewVersion.aspx?workflowId=" + workflowId, page);
+		}
+
+		[Fact]
+		public void TheWorkflowDesignersDiagramWindowOpensTheStoredWorkflow()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Expense claim");
+
+			string page = site.Probe.ProcessPage("~/Web/UI/AppStudio/Default.aspx", "workflowId=" + workflowId + "&dtewindow=DiagramWindow");
+
+			Assert.Contains("Expense claim - App Studio @127.0.0.1", page);
+			Assert.Contains("var workflowId = '" + workflowId + "';", page);
+			Assert.Contains("var diagramName = 'Expense claim';", page);
+		}
+
+		[Fact]
+		public void TheOrganisationTreeShowsTheTopGroupOfTheStoreWithItsSubgroupsLeftToExpand()
+		{
+			string page = site.Probe.ProcessPage("~/OrganizationDefault.aspx", "");
+
+			Assert.Contains("<span class=\"rtIn\">Head office</span>", page);
+			Assert.DoesNotContain("Sales", page);
+		}
+
+		[Fact]
+		public void TheSolutionDashboardNamesTheStoredSolution()
+		{
+			Guid solutionId = site.Probe.AddSolution("Customer onboarding");
+
+			string page = site.Probe.ProcessPage("~/Administration/SolutionDashboard.aspx", "SolutionId=" + solutionId);
+
+			Assert.Contains("<span id=\"solutionNameLabel\" title=\"Customer onboarding\">Customer onboarding</span>", page);
+			Assert.Contains("<span id=\"SolutionIdLabel\">ID: " + solutionId + "</span>", page);
 		}
 	}
 }
