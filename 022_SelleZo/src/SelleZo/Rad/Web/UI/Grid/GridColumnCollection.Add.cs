@@ -11,7 +11,7 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>Adds a column given as an object (a designer's list entry); anything but a column is an error.</summary>
         public void Add(object column)
         {
-            Add((GridColumn)column);
+            base.Add((GridColumn)column);
         }
     }
 }
