@@ -9,6 +9,10 @@ namespace SelleZo.Sequence.ComponentModel
 		DesignerWindow,
 		WizardWindow,
 		/// <summary>The view an item's designer shows to edit the item (a credential's editor).</summary>
-		View
+		View,
+		/// <summary>A page shown in the designer's tool pane (the data source order-by and where wizards).</summary>
+		Toolbox,
+		/// <summary>A page opened in a browser window of its own (the v8 grid wizard).</summary>
+		Browser
 	}
 }

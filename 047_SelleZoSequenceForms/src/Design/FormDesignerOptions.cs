@@ -179,6 +179,16 @@ namespace SelleZo.Sequence.Forms.Design {
         }
 
         /// <summary>
+        /// The values of DisplayMode: the Basic and Advanced presets, and Custom, which reads the
+        /// stored values (the settings page lists them in this order).
+        /// </summary>
+        public static class DisplayModeKind {
+            public const byte Basic = 0;
+            public const byte Advanced = 1;
+            public const byte Custom = 2;
+        }
+
+        /// <summary>
         /// Instances used for the static Basic and Advanced presets, built with display modes 0 and
         /// 1.
         /// </summary>

@@ -154,6 +154,8 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup
         /// </summary>
         private partial class RadRadStyleSheetManagerAdapterV7 : Control
         {
+            private RadStyleSheetManager styleSheetManager;
+
             protected override void CreateChildControls()
             {
                 this.styleSheetManager = new RadStyleSheetManager();
@@ -189,6 +191,8 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup
         /// </summary>
         private partial class RadRadStyleSheetManagerAdapterV8 : Control
         {
+            private RadStyleSheetManager styleSheetManager;
+
             protected override void CreateChildControls()
             {
                 this.styleSheetManager = new RadStyleSheetManager();

@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspUrl
 		{
 			if(viewType == WebDesignerWindowType.View)
 			{
-				return Host.GetService<IControlLoaderService>().LoadControl(typeof(AspUrlFormViewTemplateWindowView), WebExtensions.DesignTimeWebFormFolder + "/AspUrl/AspUrlFormViewTemplateWindowView.ascx");
+				return Host.GetService<IControlLoaderService>().LoadControl(WebExtensions.DesignTimeWebFormFolder + "/AspUrl/AspUrlFormViewTemplateWindowView.ascx");
 			}
 			else
 			{

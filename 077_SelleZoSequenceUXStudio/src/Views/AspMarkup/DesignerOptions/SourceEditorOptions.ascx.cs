@@ -20,6 +20,8 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.DesignerOptions
 		protected CheckBox InsertAttributeValuesQuotesWhenTypingCheckBox;
 		protected CheckBox CompletionEnabledCheckBox;
 		protected CheckBox AutoListMembersCheckBox;
+		protected RadComboBox FontComboBox;
+		protected RadComboBox FontSizeComboBox;
 
 		public void SaveSettings()
 		{

@@ -444,7 +444,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards
 				{
 					// The converter may decline to produce a template column; in that case the
 					// original column is left in place.
-					GridTemplateColumn templateColumn = columnConverter.GetTemplateColumn();
+					SelleZo.Sequence.Forms.Web.UI.Controls.GridTemplateColumn templateColumn = columnConverter.GetTemplateColumn();
 					if (templateColumn != null)
 					{
 						GridWizardPage.Grid.Columns.Remove(originalColumn);

@@ -26,6 +26,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards
         protected SelleZo.Sequence.Design.Web.UI.WebControls.ValidationSummary PageValidationSummary;
         protected SelleZo.Sequence.Design.Web.UI.WebControls.WizardForm WizardForm;
         protected SelleZo.Sequence.Design.Web.UI.WebControls.WizardTemplatedPage WizardTemplatedPage;
+        private Grid grid;
 
         #endregion
 

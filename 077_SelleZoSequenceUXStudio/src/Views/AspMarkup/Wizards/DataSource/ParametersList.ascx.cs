@@ -22,7 +22,9 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource {
         protected PlaceHolder AvailableParametersPlaceHolder;
         protected Label AvailableParametersLabel;
         protected UpdatePanel AvailableParametersUpdatePanel;
+        protected RadListBox AvailableParametersListBox;
         protected Label ParametersLabel;
+        protected RadListBox ParametersListBox;
         protected UpdatePanel ParametersListBoxUpdatePanel;
         protected Button AddParameterButton;
         protected UpdatePanel ParameterEditorsUpdatePanel;

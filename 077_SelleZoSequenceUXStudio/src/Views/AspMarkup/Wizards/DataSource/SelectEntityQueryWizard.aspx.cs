@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource {
 
         public override WebDesignerWindowType WindowType {
             get {
-                return WebDesignerWindowType.WizardForm;
+                return WebDesignerWindowType.WizardWindow;
             }
         }
 

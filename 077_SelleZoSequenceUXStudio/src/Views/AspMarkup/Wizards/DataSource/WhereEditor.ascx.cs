@@ -30,7 +30,11 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
 
         protected Label WhereFieldsLabel;
 
+        protected RadComboBox WhereFieldsComboBox;
+
         protected Label WhereOperatorLabel;
+
+        protected RadComboBox WhereOperatorComboBox;
 
         protected UpdatePanel ParameterEditorUpdatePanel;
 
@@ -39,6 +43,8 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
         protected WhereExpression WhereExpression;
 
         protected UpdatePanel WhereStatementUpdatePanel;
+
+        protected RadGrid WhereStatementGrid;
 
         protected Label PreviewLabel;
 

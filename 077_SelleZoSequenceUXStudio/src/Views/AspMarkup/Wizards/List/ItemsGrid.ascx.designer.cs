@@ -19,6 +19,11 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.List {
         protected global::System.Web.UI.UpdatePanel ItemUpdatePanel;
         
         /// <summary>
+        /// OptionsGrid control.
+        /// </summary>
+        protected global::SelleZo.Rad.Web.UI.RadGrid OptionsGrid;
+        
+        /// <summary>
         /// UpImageButton control.
         /// </summary>
         /// <remarks>

@@ -16,6 +16,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
     using Rad.Web.UI.Clientside;
     using SelleZo.Sequence.Design.Web.UI;
     using System.Web.UI.WebControls.WebParts;
+    using ListBox = System.Web.UI.WebControls.ListBox;
     using SelleZo.Sequence.Design.Web.UI.WebControls;
 
     public partial class GridColumnsEditor : UserControl

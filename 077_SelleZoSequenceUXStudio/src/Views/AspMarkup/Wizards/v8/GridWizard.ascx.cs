@@ -10,6 +10,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
     using SelleZo.Sequence.Design.Web.UI.WebControls;
     using SelleZo.Sequence.Forms.Design;
     using SelleZo.Sequence.Forms.Design.Services;
+    using SelleZo.Sequence.Forms.Design.Utility;
     using SelleZo.Sequence.Forms.Design.Web;
     using SelleZo.Sequence.Forms.Web.UI.Controls;
     using System.Web.UI;
@@ -20,6 +21,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
 
         protected WizardForm WizardForm;
         protected WizardTemplatedPage WizardTemplatedPage;
+        private Grid grid;
 
         public GridWizard() { }
 

@@ -6,5 +6,6 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8 {
     /// </summary>
     public interface IGridWizardPage {
       DesignSurfacePage DesignSurfacePage { get; }
+      SelleZo.Sequence.Forms.Web.UI.Controls.Grid Grid { get; }
     }
 }

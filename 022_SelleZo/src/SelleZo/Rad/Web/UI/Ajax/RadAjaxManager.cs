@@ -56,6 +56,12 @@ namespace SelleZo.Rad.Web.UI
             get { return (string)ViewState["HttpHandlerUrl"] ?? "~/SelleZo.Rad.Web.UI.WebResource.axd"; }
             set { ViewState["HttpHandlerUrl"] = value; }
         }
+
+        /// <summary>Links the stylesheet of the control's skin in the page's header (once).</summary>
+        public void RegisterSkinnableControl(ISkinnableControl control)
+        {
+            SkinRegistrar.RegisterSkinStyleSheet((Control)control, control.Skin);
+        }
     }
 
     /// <summary>Shows the tooltips of the page's elements; the browser's own tooltips stand in for it.</summary>

@@ -5,9 +5,9 @@ namespace SelleZo.Rad.Web.UI
     public partial class GridTableView
     {
         /// <summary>The view's selected rows, in their order.</summary>
-        public GridItem[] GetSelectedItems()
+        public GridDataItem[] GetSelectedItems()
         {
-            List<GridItem> selected = new List<GridItem>();
+            List<GridDataItem> selected = new List<GridDataItem>();
             foreach (GridDataItem item in Items)
             {
                 if (item.Selected)

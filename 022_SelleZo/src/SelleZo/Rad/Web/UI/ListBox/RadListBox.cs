@@ -112,8 +112,11 @@ namespace SelleZo.Rad.Web.UI
         public string ToLeft { get; set; }
     }
 
-    /// <summary>An item of a list box; DataItem is the data item it was bound from.</summary>
-    public class RadListBoxItem
+    /// <summary>
+    /// An item of a list box; DataItem is the data item it was bound from. The list's ItemTemplate
+    /// is instantiated in it, so FindControl finds the template's controls.
+    /// </summary>
+    public class RadListBoxItem : Control, INamingContainer
     {
         private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
@@ -281,6 +284,11 @@ namespace SelleZo.Rad.Web.UI
         [TemplateContainer(typeof(RadListBoxHeader))]
         public ITemplate HeaderTemplate { get; set; }
 
+        /// <summary>The template of each bound item, instantiated in the item before ItemDataBound.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty)]
+        [TemplateContainer(typeof(RadListBoxItem))]
+        public ITemplate ItemTemplate { get; set; }
+
         private RadListBoxHeader header;
 
         /// <summary>The controls of the HeaderTemplate (FindControl finds them by their IDs).</summary>
@@ -323,10 +331,15 @@ namespace SelleZo.Rad.Web.UI
             get { return items.FirstOrDefault(i => i.Selected); }
         }
 
-        /// <summary>The index of the first selected item; -1 when none is.</summary>
+        /// <summary>The index of the first selected item; -1 when none is. Setting it selects that item alone.</summary>
         public int SelectedIndex
         {
             get { return items.IndexOf(SelectedItem); }
+            set
+            {
+                for (int i = 0; i < items.Count; i++)
+                    items[i].Selected = i == value;
+            }
         }
 
         /// <summary>
@@ -373,6 +386,8 @@ namespace SelleZo.Rad.Web.UI
                 {
                     var item = new RadListBoxItem(GetField(dataItem, DataTextField), GetField(dataItem, DataValueField)) { DataItem = dataItem };
                     items.Add(item);
+                    if (ItemTemplate != null)
+                        ItemTemplate.InstantiateIn(item);
                     ItemDataBound?.Invoke(this, new RadListBoxItemEventArgs(item));
                 }
             }
@@ -460,7 +475,10 @@ namespace SelleZo.Rad.Web.UI
                 foreach (string key in item.Attributes.Keys)
                     writer.AddAttribute("data-" + key, item.Attributes[key]);
                 writer.RenderBeginTag(HtmlTextWriterTag.Li);
-                writer.WriteEncodedText(item.Text ?? string.Empty);
+                if (item.HasControls())
+                    item.RenderControl(writer);
+                else
+                    writer.WriteEncodedText(item.Text ?? string.Empty);
                 writer.RenderEndTag();
             }
             writer.RenderEndTag();

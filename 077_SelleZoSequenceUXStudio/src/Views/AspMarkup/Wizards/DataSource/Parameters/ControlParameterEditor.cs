@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameter
     /// Picking a control sets both ControlID and PropertyName.
     /// </summary>
     [SuppressMessage("Microsoft.Reliability", "CA2006:UseSafeHandleToEncapsulateNativeResources", Justification = "Implements IDisposable")]
-    public class ControlParameterEditor : StaticParameterEditor
+    public partial class ControlParameterEditor : StaticParameterEditor
     {
         private Label controlIdLabel;
 
@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameter
         /// </summary>
         private bool Initialized
         {
-            get => ViewState.Get("initialized", false);
+            get => SelleZo.Sequence.Web.UI.UIExtensions.Get(ViewState, "initialized", false);
             set => ViewState.Set<bool>("initialized", value);
         }
 

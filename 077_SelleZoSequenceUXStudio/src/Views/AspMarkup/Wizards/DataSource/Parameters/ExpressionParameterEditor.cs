@@ -107,7 +107,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameter
                         PageTitle = "Parameter",
                         WizardTitle = "Parameter Expression",
                         ClientValueControl = expressionTextBox.ClientID,
-                        ExpressionFormat = SqExpressionFormat.Abstract,
+                        ExpressionFormat = SqExpressionFormat.Object,
                         CancelPostBack = false
                     };
                 }

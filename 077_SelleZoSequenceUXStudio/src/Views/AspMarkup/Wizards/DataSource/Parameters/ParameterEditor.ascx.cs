@@ -31,6 +31,8 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameter
 
         protected Label ParametersTypeLabel;
 
+        protected RadComboBox ParametersTypeComboBox;
+
         protected Panel ParameterEditorPanel;
 
         protected StaticParameterEditor StaticParameterEditor;
