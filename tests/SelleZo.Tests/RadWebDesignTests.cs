@@ -155,5 +155,23 @@ namespace SelleZo.Tests
             public IProjectItem Parent { get { return null; } }
             public string PhysicalPath { get { return root; } }
         }
-    }
+    
+		/// <summary>
+		/// 051's column converter, as the forms grid's column editor turns a bound column into a template
+		/// column: the column's field, header, format and aggregate settings go with it. (Its templates
+		/// are parsed through the design host's ControlParser, which Mono's System.Design doesn't give.)
+		/// </summary>
+		[Fact]
+		public void BoundColumnOfTheFormsGridConvertsToATemplateColumnOnTheSameField()
+		{
+			var grid = new SelleZo.Sequence.Forms.Web.UI.Controls.Grid();
+			var column = new SelleZo.Sequence.Forms.Web.UI.Controls.GridBoundColumn { UniqueName = "PriceColumn", HeaderText = "Price", DataField = "Price", FooterAggregateFormatString = "{0:C}", Aggregate = GridAggregateFunction.Sum };
+			grid.MasterTableView.Columns.Add(column);
+
+			var converted = new SelleZo.Sequence.Forms.Web.UI.Design.Controls.BoundColumnConverter(column, null).GetTemplateColumn();
+
+			Assert.Equal(new object[] { "PriceColumn", "Price", "Price", "{0:C}", GridAggregateFunction.Sum },
+				new object[] { converted.UniqueName, converted.HeaderText, converted.DataField, converted.FooterAggregateFormatString, converted.Aggregate });
+		}
+	}
 }
