@@ -101,7 +101,7 @@ namespace SelleZo.Sequence.Analytics.Design
                                 c.Value == ComparisonOperator.GreaterThanOrEqual;
             // Ordering comparisons are allowed only for numeric and date columns; every other
             // operator is refused for them.
-            if (TypeUtil.IsNumeric(t) || TypeUtil.IsDateType(t))  //for numbers and date type
+            if (TypeUtil.IsNumericType(t) || TypeUtil.IsDateType(t))  //for numbers and date type
             {
                 if (isComparison)
                 {

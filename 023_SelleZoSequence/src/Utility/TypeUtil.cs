@@ -41,6 +41,15 @@ namespace SelleZo.Sequence.Utility
         }
 
         /// <summary>
+        /// A date: DateTime or DateTimeOffset, nullable or not (the dashboard designer's column checks).
+        /// </summary>
+        internal static bool IsDateType(Type type)
+        {
+            type = GetNonNullableType(type);
+            return type == typeof(DateTime) || type == typeof(DateTimeOffset);
+        }
+
+        /// <summary>
         /// Strings and value types are primitive here: they are values, not objects to walk.
         /// </summary>
         internal static bool IsPrimitiveType(this Type type)
