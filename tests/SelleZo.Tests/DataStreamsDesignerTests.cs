@@ -223,11 +223,6 @@ namespace SelleZo.Tests
 			}
 		}
 
-		static string Repository([CallerFilePath] string file = null)
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
-		}
-
 		/// <summary>
 		/// Adds two number filters to the stream in the designer's session, one named and one with no name, opens
 		/// the dashboard filters editor on it and checks each row's name as the page's validation does. Returns, a
@@ -237,7 +232,7 @@ namespace SelleZo.Tests
 		{
 			string editor = System.Web.Hosting.HostingEnvironment.MapPath(FiltersWindow.EditorPath);
 			Directory.CreateDirectory(Path.GetDirectoryName(editor));
-			File.Copy(Path.Combine(Repository(), "sites", "DataStreams", "Web", "UI", "Analytics", "Views", "Dashboards", "DashboardSuiteFiltersEditor.ascx"), editor, true);
+			File.Copy(Path.Combine(TestSites.Repository(), "sites", "DataStreams", "Web", "UI", "Analytics", "Views", "Dashboards", "DashboardSuiteFiltersEditor.ascx"), editor, true);
 
 			return InSession(ids[0], new Person(7, true), (engine, session) =>
 			{

@@ -32,21 +32,7 @@ namespace SelleZo.Tests
 
 		public PortalSite()
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-portal-" + Guid.NewGuid().ToString("N"));
-			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			string binaries = Path.GetDirectoryName(typeof(PortalSite).Assembly.Location);
-			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
-
-			string markup = Path.Combine(Repository(), "sites", "Portal");
-			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
-			{
-				string relative = file.Substring(markup.Length + 1);
-				if (relative.StartsWith("bin") || relative.StartsWith("obj") || Path.GetFileName(file) == "web.config" || file.EndsWith(".csproj"))
-					continue;
-				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
-				File.Copy(file, Path.Combine(site, relative));
-			}
+			site = TestSites.Copy("Portal");
 
 			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
 				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
@@ -88,11 +74,6 @@ namespace SelleZo.Tests
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site + Path.DirectorySeparatorChar);
-		}
-
-		static string Repository([CallerFilePath] string file = null)
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
 		}
 
 		public PortalProbe Probe { get; private set; }

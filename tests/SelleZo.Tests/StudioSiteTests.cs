@@ -33,21 +33,7 @@ namespace SelleZo.Tests
 
 		public StudioSite()
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-studio-" + Guid.NewGuid().ToString("N"));
-			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			string binaries = Path.GetDirectoryName(typeof(StudioSite).Assembly.Location);
-			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
-
-			string markup = Path.Combine(Repository(), "sites", "Studio");
-			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
-			{
-				string relative = file.Substring(markup.Length + 1);
-				if (relative.StartsWith("bin") || relative.StartsWith("obj") || Path.GetFileName(file) == "web.config" || file.EndsWith(".csproj"))
-					continue;
-				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
-				File.Copy(file, Path.Combine(site, relative));
-			}
+			site = TestSites.Copy("Studio");
 
 			string snippets = Directory.CreateDirectory(Path.Combine(site, "Shared Resources", "Components", "Forms", "Snippets")).FullName;
 			File.WriteAllText(Path.Combine(snippets, "table.sqsnippet"), "<CodeSnippets xmlns=\"http://schemas.sellezo.com/sequence/2014/10/codeeditor/snippets\">"
@@ -90,11 +76,6 @@ namespace SelleZo.Tests
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
-		}
-
-		static string Repository([CallerFilePath] string file = null)
-		{
-			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
 		}
 
 		public StudioProbe Probe { get; private set; }

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// A site of the repository (sites/&lt;name&gt;) copied to a temporary folder for a test's ASP.NET host: the
+	/// tests' binaries and XspLite in bin/, the site's markup and files beside them; the web.config is the test's.
+	/// </summary>
+	static class TestSites
+	{
+		internal static string Copy(string name)
+		{
+			string site = Path.Combine(Path.GetTempPath(), "sz-" + name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
+			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
+			string binaries = Path.GetDirectoryName(typeof(TestSites).Assembly.Location);
+			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
+				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+
+			string markup = Path.Combine(Repository(), "sites", name);
+			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
+			{
+				string relative = file.Substring(markup.Length + 1);
+				if (relative.StartsWith("bin") || relative.StartsWith("obj") || Path.GetFileName(file) == "web.config" || file.EndsWith(".csproj"))
+					continue;
+				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
+				File.Copy(file, Path.Combine(site, relative));
+			}
+			return site;
+		}
+
+		internal static string Repository([CallerFilePath] string file = null)
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+		}
+	}
+}
