@@ -49,6 +49,8 @@ namespace SelleZo.Rad.Web.UI
         {
             item.MultiPage = owner;
             base.InsertItem(index, item);
+            // a page view is one of the multi page's child controls (its controls live in the page)
+            owner.Controls.Add(item);
         }
 
         protected override void SetItem(int index, RadPageView item)

@@ -1,9 +1,12 @@
 using System.ComponentModel;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 
 namespace SelleZo.Rad.Web.UI
 {
     /// <summary>One page of a multi page, holding its own controls.</summary>
+    [ParseChildren(false)]
+    [PersistChildren(true)]
     public class RadPageView : WebControl
     {
         /// <summary>The multi page the page view belongs to.</summary>

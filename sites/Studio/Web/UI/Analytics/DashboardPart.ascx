@@ -1,0 +1,19 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.DashboardPart, SelleZo.Sequence.Analytics.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<asp:ListView ID="DashboardListView" runat="server"><LayoutTemplate><asp:Literal ID="DashboardsTitleLiteral" runat="server" /><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><asp:Label ID="ItemTemplateNameLabel" runat="server" /><asp:ImageButton ID="DeleteDashboardImageButton" runat="server" /><asp:ImageButton ID="EditDashboardImageButton" runat="server" /></ItemTemplate></asp:ListView>
+<rad:RadWindow ID="NewDashboardWindow" runat="server" />
+<asp:UpdatePanel ID="NewDashboardWindowUpdatePanel" runat="server" />
+<asp:Label ID="NewDashboardNameLabel" runat="server" />
+<asp:TextBox ID="NewDashboardNameTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="DashboardNameRequiredFieldValidator" runat="server" ControlToValidate="NewDashboardNameTextBox" />
+<asp:CustomValidator ID="NewLengthValidator" runat="server" ControlToValidate="NewDashboardNameTextBox" />
+<asp:CustomValidator ID="DashboardNameExistsValidator" runat="server" ControlToValidate="NewDashboardNameTextBox" />
+<asp:CustomValidator ID="DashboardNameRegExValidator" runat="server" ControlToValidate="NewDashboardNameTextBox" />
+<asp:Button ID="CreateDashboardButton" runat="server" />
+<asp:Button ID="CloseDialogButton" runat="server" />
+<div id="PartDiv" runat="server"></div>
+<asp:Label ID="ReportsLabel" runat="server" />
+<div id="spanImport" runat="server"></div>
+<asp:LinkButton ID="ImportDashboard" runat="server" />
+<asp:UpdatePanel ID="DashboardListUpdatePanel" runat="server" />
+<asp:LinkButton ID="NewDashboardLinkButton" runat="server" />

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.DashboardToolbox, SelleZo.Sequence.Analytics.Design" %>

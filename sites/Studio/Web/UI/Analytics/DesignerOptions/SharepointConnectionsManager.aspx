@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.DesignerOptions.SharepointConnectionsManager, SelleZo.Sequence.Analytics.Design" %>
+<%@ Register TagPrefix="uc" TagName="SharepointConnectionsList" Src="~/Web/UI/Analytics/DesignerOptions/SharepointConnectionsList.ascx" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="SharepointConnectionWizardForm" runat="server">
+<sd:WizardTemplatedPage ID="MainPage" runat="server"><ContentTemplate><uc:SharepointConnectionsList ID="ConnectionsList" runat="server" /><asp:Button ID="FinishButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+</form>
+</body>
+</html>

@@ -1,0 +1,13 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.DimensionTypeEditor, SelleZo.Sequence.Analytics.Design" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="uc" TagName="DataSourceDimensionTypeSourceEditor" Src="~/Web/UI/Analytics/DataSourceDimensionTypeSourceEditor.ascx" %>
+<%@ Register TagPrefix="uc" TagName="InputDimensionTypeSourceEditor" Src="~/Web/UI/Analytics/InputDimensionTypeSourceEditor.ascx" %>
+<asp:Label ID="DimensionCaptionLabel" runat="server" />
+<rad:RadTextBox ID="DimensionCaptionRadTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="CaptionRequiredValidator" runat="server" ControlToValidate="DimensionCaptionRadTextBox" />
+<asp:CustomValidator ID="DimensionCaptionRegExValidator" runat="server" ControlToValidate="DimensionCaptionRadTextBox" />
+<asp:Label ID="DimensionTypeLabel" runat="server" />
+<rad:RadComboBox ID="DimensionTypeComboBox" runat="server" />
+<asp:Panel ID="DimensionTypeEditorPanel" runat="server" />
+<uc:InputDimensionTypeSourceEditor ID="InputDimensionTypeSourceEditor" runat="server" />
+<uc:DataSourceDimensionTypeSourceEditor ID="DataSourceDimensionTypeSourceEditor" runat="server" />

@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.InputDimensionTypeSourceEditor, SelleZo.Sequence.Analytics.Design" %>

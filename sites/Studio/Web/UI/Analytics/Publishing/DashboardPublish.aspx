@@ -1,0 +1,16 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.Publishing.DashboardPublish, SelleZo.Sequence.Analytics.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="ChooseLayout" Src="~/Web/UI/Analytics/Publishing/ChooseLayout.ascx" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<asp:ScriptManager runat="server" />
+<sd:WizardForm ID="WizardForm" runat="server">
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ChooseLayout ID="chooseLayout" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+<asp:UpdatePanel ID="parentUpdatePanel" runat="server" />
+<asp:CustomValidator ID="PublishContextValidator" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,10 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.Publishing.DesignerOptions.DashboardDesignerOptionsWizard, SelleZo.Sequence.Analytics.Design" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="WizardForm" runat="server" />
+</form>
+</body>
+</html>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions.PublishDesignerOptionUtilityService, SelleZo.Sequence.Analytics.Design" %>
