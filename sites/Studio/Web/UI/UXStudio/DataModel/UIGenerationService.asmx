@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.Forms.Design.Web.UIGenerationService, SelleZo.Sequence.Forms.Design" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="SelleZo.Sequence.UXStudio.DataModel.UIGeneratorImageHandler, SelleZo.Sequence.UXStudio" %>

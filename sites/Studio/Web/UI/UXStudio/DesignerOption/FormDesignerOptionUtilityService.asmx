@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.UXStudio.DesignerOption.FormDesignerOptionUtilityService, SelleZo.Sequence.UXStudio" %>

@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" Class="SelleZo.Sequence.UXStudio.FormDefinitionService, SelleZo.Sequence.UXStudio" %>

@@ -1,0 +1,13 @@
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.UXStudio.Views.AspMarkup.DesignerOptions.CustomDesignerSettingsWizard, SelleZo.Sequence.UXStudio" %>
+<%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="uc" TagName="CustomDesignerSettings" Src="~/Web/UI/UXStudio/Views/AspMarkup/DesignerOptions/CustomDesignerSettings.ascx" %>
+<html>
+<head runat="server"></head>
+<body>
+<form id="form1" runat="server">
+<sd:WizardForm ID="DesignerSettingsUpdatePanelWizard" runat="server">
+<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><uc:CustomDesignerSettings ID="CustomSettings" runat="server" /><asp:DropDownList ID="SelectDesignerSettingsDropDownList" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+</sd:WizardForm>
+</form>
+</body>
+</html>

@@ -1,0 +1,9 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.WhereEditor, SelleZo.Sequence.UXStudio" %>
+<%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
+<%@ Register TagPrefix="uc" TagName="ParameterEditor" Src="~/Web/UI/UXStudio/Views/AspMarkup/Wizards/DataSource/Parameters/ParameterEditor.ascx" %>
+<%@ Register TagPrefix="uc" TagName="WhereExpression" Src="~/Web/UI/UXStudio/Views/AspMarkup/Wizards/DataSource/WhereExpression.ascx" %>
+<asp:Label ID="InstructionLabel" runat="server" />
+<asp:UpdatePanel ID="WhereFieldsUpdatePanel" runat="server" UpdateMode="Conditional"><ContentTemplate><asp:Label ID="WhereFieldsLabel" runat="server" /><rad:RadComboBox ID="WhereFieldsComboBox" runat="server" /><asp:Label ID="WhereOperatorLabel" runat="server" /><rad:RadComboBox ID="WhereOperatorComboBox" runat="server" /></ContentTemplate></asp:UpdatePanel>
+<asp:UpdatePanel ID="ParameterEditorUpdatePanel" runat="server" UpdateMode="Conditional"><ContentTemplate><uc:ParameterEditor ID="ParameterEditor" runat="server" /></ContentTemplate></asp:UpdatePanel>
+<uc:WhereExpression ID="WhereExpression" runat="server" />
+<asp:UpdatePanel ID="WhereStatementUpdatePanel" runat="server" UpdateMode="Conditional"><ContentTemplate><rad:RadGrid ID="WhereStatementGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn UniqueName="ExpressionColumn"><ItemTemplate><asp:Label ID="ExpressionLabel" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="ValueColumn"><ItemTemplate><asp:Label ID="ValueLabel" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid><asp:Label ID="PreviewLabel" runat="server" /><asp:Button ID="RemoveParameterButton" runat="server" /></ContentTemplate></asp:UpdatePanel>

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.WhereExpression, SelleZo.Sequence.UXStudio" %>
+<asp:UpdatePanel ID="ExpressionEditorUpdatePanel" runat="server" UpdateMode="Conditional"><ContentTemplate><asp:Label ID="ExpressionPreviewLabel" runat="server" /><asp:TextBox ID="ExpressionTextBox" runat="server" /><asp:Label ID="ValuePreviewLabel" runat="server" /><asp:TextBox ID="ValueTextBox" runat="server" /><asp:Button ID="AddExpressionButton" runat="server" /></ContentTemplate></asp:UpdatePanel>
