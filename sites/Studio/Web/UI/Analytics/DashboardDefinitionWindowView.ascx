@@ -1,3 +1,3 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.DashboardDefinitionWindowView, SelleZo.Sequence.Analytics.Design" %>
-<%@ Register TagPrefix="shell9" Namespace="SelleZo.Sequence.Design.Web.UI.Shell" Assembly="SelleZo.Sequence.Design" %>
-<shell9:ApplicationWindow ID="ApplicationWindow" runat="server" />
+<%@ Register TagPrefix="shell" Namespace="SelleZo.Sequence.Design.Web.UI.Shell" Assembly="SelleZo.Sequence.Design" %>
+<shell:ApplicationWindow ID="ApplicationWindow" runat="server" />

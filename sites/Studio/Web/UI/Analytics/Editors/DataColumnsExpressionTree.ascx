@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Analytics.Design.Editors.DataColumnsExpressionTree, SelleZo.Sequence.Analytics.Design" %>
-<%@ Register TagPrefix="expressi10" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="expr" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <asp:UpdatePanel ID="ExpressionTreeUpdatePanel" runat="server" />
 <rad:RadComboBox ID="WorkflowComboBox" runat="server" />
-<expressi10:ExpressionTreeView ID="ExpressionTreeView" runat="server" />
+<expr:ExpressionTreeView ID="ExpressionTreeView" runat="server" />
 <asp:HiddenField ID="ExpressionSelectedField" runat="server" />
