@@ -13,7 +13,7 @@
 <asp:Button ID="CloseDialogButton" runat="server" />
 <div id="PartDiv" runat="server"></div>
 <asp:Label ID="ReportsLabel" runat="server" />
-<div id="spanImport" runat="server"></div>
+<span id="spanImport" runat="server"></span>
 <asp:LinkButton ID="ImportDashboard" runat="server" />
 <asp:UpdatePanel ID="DashboardListUpdatePanel" runat="server" />
 <asp:LinkButton ID="NewDashboardLinkButton" runat="server" />
