@@ -9,45 +9,23 @@ namespace SelleZo.Rad.Web.UI.Design
     /// A tile of the HTML chart wizard's chart-type gallery: a sketch of the chart kind and its name.
     /// Clicking it makes it the chosen type of its collection.
     /// </summary>
-    public class HtmlChartTypePreview : Control
+    public class HtmlChartTypePreview : SelleZo.Rad.Charting.Design.ChartPreview
     {
-        private bool selected;
-
         public HtmlChartTypePreview(RadHtmlChartType chartType, int width, int height)
+            : base(width, height)
         {
-            SetStyle(ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw | ControlStyles.UserPaint, true);
             ChartType = chartType;
-            Size = new Size(width, height);
-            Cursor = Cursors.Hand;
         }
-
-        internal event EventHandler Chosen;
 
         public RadHtmlChartType ChartType { get; }
 
-        public bool Selected
+        protected override string Caption
         {
-            get { return selected; }
-            set
-            {
-                selected = value;
-                Invalidate();
-            }
+            get { return ChartType.ToString(); }
         }
 
-        protected override void OnClick(EventArgs e)
+        protected override void PaintPicture(Graphics g, Rectangle bounds)
         {
-            base.OnClick(e);
-            EventHandler handler = Chosen;
-            if (handler != null)
-                handler(this, EventArgs.Empty);
-        }
-
-        protected override void OnPaint(PaintEventArgs e)
-        {
-            base.OnPaint(e);
-            Graphics g = e.Graphics;
-            g.Clear(selected ? SystemColors.Highlight : SystemColors.Window);
             Rectangle area = new Rectangle(8, 6, Width - 16, Height - 30);
             using (Brush brush = new SolidBrush(Color.SteelBlue))
             using (Pen pen = new Pen(Color.SteelBlue, 2))
@@ -59,7 +37,7 @@ namespace SelleZo.Rad.Web.UI.Design
                     case RadHtmlChartType.Donut:
                         g.FillPie(brush, area.Left + (area.Width - area.Height) / 2, area.Top, area.Height, area.Height, 0, 270);
                         if (ChartType == RadHtmlChartType.Donut)
-                            g.FillEllipse(selected ? SystemBrushes.Highlight : SystemBrushes.Window, area.Left + (area.Width - area.Height / 2) / 2, area.Top + area.Height / 4, area.Height / 2, area.Height / 2);
+                            g.FillEllipse(Selected ? SystemBrushes.Highlight : SystemBrushes.Window, area.Left + (area.Width - area.Height / 2) / 2, area.Top + area.Height / 4, area.Height / 2, area.Height / 2);
                         break;
                     case RadHtmlChartType.HorizontalBar:
                     case RadHtmlChartType.HorizontalStackedBar:
@@ -100,9 +78,6 @@ namespace SelleZo.Rad.Web.UI.Design
                         break;
                 }
             }
-            TextRenderer.DrawText(g, ChartType.ToString(), Font, new Rectangle(0, Height - 22, Width, 22),
-                selected ? SystemColors.HighlightText : SystemColors.WindowText, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
-            g.DrawRectangle(selected ? SystemPens.HighlightText : SystemPens.ControlDark, 0, 0, Width - 1, Height - 1);
         }
     }
 
