@@ -14,7 +14,8 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
         public override string TransformText()
         {
             UIGenerationContext g = (UIGenerationContext)Session["UIGenerationContext"];
-            string row = IsResponsive ? "div class=\"sqf-row\"" : "tr";
+            string row = IsResponsive ? "div" : "tr";
+            string rowClass = IsResponsive ? " class=\"sqf-row\"" : string.Empty;
             string cell = IsResponsive ? "div" : "td";
 
             foreach (var property in g.Template.Properties)
@@ -29,7 +30,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
                         continue;
                     }
 
-                    Write("<" + row + ">\r\n");
+                    Write("<" + row + rowClass + ">\r\n");
                     PushIndent(space);
                     Write("<" + cell + " class=\"sqf-label\">");
                     if (!(property.GeneratorInfo is HiddenFieldTemplateInfo))
@@ -42,7 +43,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
                     Write(ToStringHelper.ToStringWithCulture(gc));
                     Write("\r\n</" + cell + ">\r\n");
                     PopIndent();
-                    Write("</" + row.Split(' ')[0] + ">\r\n");
+                    Write("</" + row + ">\r\n");
                 }
             }
 
