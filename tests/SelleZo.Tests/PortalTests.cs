@@ -170,23 +170,8 @@ namespace SelleZo.Tests
 	/// Runs inside <see cref="PortalSite"/>'s domain: passes requests to ASP.NET as XspLite does,
 	/// and reaches the engine the web module started, as a user of the organisation store.
 	/// </summary>
-	public sealed class PortalProbe : MarshalByRefObject
+	public sealed class PortalProbe : SiteProbe
 	{
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Close()
-		{
-			HttpRuntime.UnloadAppDomain();
-		}
-
-		public Exchange Send(Exchange exchange)
-		{
-			return new Gateway().Process(exchange);
-		}
-
 		static T As<T>(int userId, bool unrestricted, Func<IWorkflowEngine, T> action)
 		{
 			var engine = WorkflowEngineHttpModule.Engine;

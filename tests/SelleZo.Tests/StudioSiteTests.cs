@@ -113,7 +113,7 @@ namespace SelleZo.Tests
 	/// runs a page of the site as its class, with the request it expects, for a developer of the
 	/// studio, over the engine the web module started.
 	/// </summary>
-	public sealed class StudioProbe : MarshalByRefObject
+	public sealed class StudioProbe : SiteProbe
 	{
 		sealed class Developer : IUserInfo
 		{
@@ -132,21 +132,6 @@ namespace SelleZo.Tests
 			public bool Ltr { get { return true; } }
 			public bool IsAdministrator { get { return true; } }
 			public bool IsDeveloper { get { return true; } }
-		}
-
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Close()
-		{
-			HttpRuntime.UnloadAppDomain();
-		}
-
-		public Exchange Send(Exchange exchange)
-		{
-			return new Gateway().Process(exchange);
 		}
 
 		/// <summary>

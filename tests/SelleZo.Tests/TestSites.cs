@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Web;
 
 namespace SelleZo.Tests
 {
@@ -34,6 +35,28 @@ namespace SelleZo.Tests
 		internal static string Repository([CallerFilePath] string file = null)
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
+		}
+	}
+
+	/// <summary>
+	/// What the probe inside a copied site's ASP.NET domain (whose bin holds XspLite) does: lives as long as the
+	/// domain, unloads it, and passes a request to ASP.NET as XspLite does.
+	/// </summary>
+	public abstract class SiteProbe : MarshalByRefObject
+	{
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+
+		public void Close()
+		{
+			HttpRuntime.UnloadAppDomain();
+		}
+
+		public Exchange Send(Exchange exchange)
+		{
+			return new Gateway().Process(exchange);
 		}
 	}
 }
