@@ -14,9 +14,18 @@ using SelleZo.Sequence.Jobs.Listeners.Email.Activities.ComponentModel;
 using SelleZo.Sequence.Jobs.Listeners.Email.Activities.Resources;
 using SelleZo.Sequence.Jobs.Listeners.Email.ObjectModel;
 using SelleZo.Sequence.Linq;
+// The core's internals are visible to this assembly (for TypeUtil), so this assembly's Rs attributes
+// are named apart from the core's of the same names.
+using RsCategoryAttribute = SelleZo.Sequence.Jobs.Listeners.Email.Activities.ComponentModel.RsCategoryAttribute;
+using RsDescriptionAttribute = SelleZo.Sequence.Jobs.Listeners.Email.Activities.ComponentModel.RsDescriptionAttribute;
+using RsDisplayNameAttribute = SelleZo.Sequence.Jobs.Listeners.Email.Activities.ComponentModel.RsDisplayNameAttribute;
 
 namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities
 {
+    // The core's internals are visible to this assembly (for TypeUtil), so the core's own Rs would
+    // be found first: this assembly's Rs is named here.
+    using Rs = SelleZo.Sequence.Jobs.Listeners.Email.Activities.Resources.Rs;
+
     /// <summary>
     /// Serializable because the activity definition is persisted with the workflow; fields added
     /// here must stay serializable.
@@ -70,27 +79,27 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities
             return helper.GetPersistenceManagers();
         }
 
-        protected override IEnumerable<DbDataSourceDefinition> EnumerateDataSources()
+        protected internal override IEnumerable<DbDataSourceDefinition> EnumerateDataSources()
         {
             return new EmailListenerActivityHelper(this);
         }
 
         /// <summary>
-        /// Initialized only moves to Executing; the message is stored on a later call in Executing,
+        /// Created only moves to Pending; the message is stored on a later call in Pending,
         /// WaitingForInput or WaitingForReset, and Completed or Aborted do nothing.
         /// </summary>
-        protected override void Execute(ActivityExecutionContext ctx)
+        protected internal override void Execute(ActivityExecutionContext ctx)
         {
             ActivityInstance activityInstance = ctx.CurrentInstance;
 
             switch (activityInstance.Status)
             {
-                case ActivityInstanceStatus.Initialized:
+                case ActivityInstanceStatus.Created:
                     {
-                        activityInstance.SetStatus(ActivityInstanceStatus.Executing);
+                        activityInstance.SetStatus(ActivityInstanceStatus.Pending);
                         break;
                     }
-                case ActivityInstanceStatus.Executing:
+                case ActivityInstanceStatus.Pending:
                 case ActivityInstanceStatus.WaitingForInput:
                 case ActivityInstanceStatus.WaitingForReset:
                     {
@@ -201,7 +210,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities
 
                                 // Only the first stored message moves the instance to
                                 // WaitingForInput; later messages keep the current status.
-                                if (activityInstance.Status == ActivityInstanceStatus.Executing)
+                                if (activityInstance.Status == ActivityInstanceStatus.Pending)
                                 {
                                     activityInstance.SetStatus(ActivityInstanceStatus.WaitingForInput);
                                 }

@@ -57,7 +57,8 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities
                 return activityInstance.WorkflowInstance.Id;
             }
 
-            return Utility.TypeUtil.GetDefaultValue(member.ClrType);
+            // Named in full: for "Utility" 059's SelleZo.Sequence.Jobs.Utility namespace is found first.
+            return global::SelleZo.Sequence.Utility.TypeUtil.GetDefaultValue(member.ClrType);
         }
 
         #region ISystemValueProvider Members

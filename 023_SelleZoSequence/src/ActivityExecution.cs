@@ -38,7 +38,12 @@ namespace SelleZo.Sequence
 		Redirected = 4,
 		Completed = 5,
 		Deleted = 6,
-		RolledBack = 7
+		RolledBack = 7,
+		// A listener step (part 009's e-mail listener) that has stored its first message and keeps
+		// taking more; waiting to be reset; stopped without completing.
+		WaitingForInput = 8,
+		WaitingForReset = 9,
+		Aborted = 10
 	}
 
 	/// <summary>

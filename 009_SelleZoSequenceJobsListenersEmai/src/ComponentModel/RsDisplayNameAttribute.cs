@@ -6,6 +6,10 @@ using SelleZo.Sequence.Jobs.Listeners.Email.Activities.Resources;
 
 namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities.ComponentModel
 {
+    // The core's internals are visible to this assembly (for TypeUtil), so the core's own Rs would
+    // be found first: this assembly's Rs is named here.
+    using Rs = SelleZo.Sequence.Jobs.Listeners.Email.Activities.Resources.Rs;
+
     internal sealed class RsDisplayNameAttribute : DisplayNameAttribute
     {
         /// <summary>

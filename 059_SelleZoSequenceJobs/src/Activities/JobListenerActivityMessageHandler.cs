@@ -6,8 +6,8 @@ namespace SelleZo.Sequence.Jobs.Activities
     /// <summary>
     /// Takes the messages of a listener job to a listener step: each message runs through the steps
     /// that the settings' bindings register (acknowledgement, duplicate detection, ...) and then
-    /// reaches every instance of the step that is listening (pending), as the input of
-    /// its execution.
+    /// reaches every instance of the step that is listening (pending, or waiting for more input or
+    /// for a reset), as the input of its execution.
     /// </summary>
     public abstract class JobListenerActivityMessageHandler
     {
@@ -54,8 +54,11 @@ namespace SelleZo.Sequence.Jobs.Activities
 
             var arguments = new ActivityInstanceSelectArguments();
             arguments.ActivityId = activity.Id;
-            // A listening instance is one that has not completed: it waits (pending) for input.
+            // A listening instance is one that has not completed: it waits (pending) for input, or
+            // has taken a message already and waits for more (WaitingForInput) or for a reset.
             arguments.StatusFilter.Add(ActivityInstanceStatus.Pending);
+            arguments.StatusFilter.Add(ActivityInstanceStatus.WaitingForInput);
+            arguments.StatusFilter.Add(ActivityInstanceStatus.WaitingForReset);
 
             foreach (ActivityInstance instance in new List<ActivityInstance>(executionService.SelectActivityInstance(arguments)))
             {
