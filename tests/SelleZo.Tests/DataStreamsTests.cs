@@ -27,7 +27,7 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// An ASP.NET application domain over a temporary site whose web.config lists the data stream
 	/// runtime and design services, the persistence section with the probe's package store as data
-	/// provider, and the dataStreams section naming the probe's package provider; a derived domain
+	/// provider, and the dataStreams section naming 034's package provider; a derived domain
 	/// lists further engine services and hosts its own probe.
 	/// </summary>
 	public abstract class DataStreamsSite<TProbe> : IDisposable where TProbe : MarshalByRefObject, IDomainProbe
@@ -56,7 +56,7 @@ namespace SelleZo.Tests
 				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
 				+ "<providers><add type=\"" + typeof(SelleZo.Tests.Persistence.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />" + furtherProviders + "</providers></persistence>"
-				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamsProbe.PackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
+				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamPackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
 				+ "</sequence.engine></configuration>");
 
 			Probe = (TProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(TProbe), "/", site);
@@ -177,64 +177,13 @@ namespace SelleZo.Tests
 			}
 		}
 
-		sealed class Package : DataStreamPackage
-		{
-			readonly Guid id;
-			readonly string name;
-
-			public Package(Guid id, string name)
-			{
-				this.id = id;
-				this.name = name;
-			}
-
-			public override Guid Id { get { return id; } }
-			public override string Name { get { return name; } }
-			public DataStreamPackagePart Root { get; set; }
-			public override DataStreamPackagePart DataStream { get { return Root; } }
-			public override ICollection<DataStreamPackagePart> Dashboards { get { return Parts(DataStreamPackagePartKind.Dashboard); } }
-			public override ICollection<DataStreamPackagePart> Visuals { get { return Parts(DataStreamPackagePartKind.Visual); } }
-			public override ICollection<DataStreamPackagePart> DataSources { get { return Parts(DataStreamPackagePartKind.DataModel); } }
-			public override IDataStreamPackagePartSerializer Serializer { get { return null; } }
-
-			ICollection<DataStreamPackagePart> Parts(DataStreamPackagePartKind kind)
-			{
-				return PackageStore.PartsOf(id).Where(p => p.Kind == kind).ToList();
-			}
-
-			internal override IDataStreamPackagePart CreatePackagePart<T>()
-			{
-				return new Part(this);
-			}
-		}
-
-		sealed class Part : DataStreamPackagePart
-		{
-			readonly DataStreamPackage package;
-
-			public Part(DataStreamPackage package) { this.package = package; }
-
-			public override DataStreamPackage Package { get { return package; } }
-			public override Guid Id { get; set; }
-			public override string Name { get; set; }
-			public override string ContentType { get; set; }
-			public override DataStreamPackagePartKind Kind { get; set; }
-			internal override string Data { get; set; }
-			public override Stream Open() { return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(Data)); }
-		}
-
 		/// <summary>
 		/// The engine's data stream package data provider: packages and their parts, kept in memory.
 		/// </summary>
 		public sealed class PackageStore : IDataStreamPackageDataProvider, IRetryErrorDetectionPolicy
 		{
-			static readonly List<Package> packages = new List<Package>();
+			static readonly List<StoredDataStreamPackage> packages = new List<StoredDataStreamPackage>();
 			static readonly List<DataStreamPackagePart> parts = new List<DataStreamPackagePart>();
-
-			internal static IEnumerable<DataStreamPackagePart> PartsOf(Guid dataStreamId)
-			{
-				return parts.Where(p => p.Package.Id == dataStreamId);
-			}
 
 			public void Initialize(NameValueCollection config) { }
 
@@ -254,21 +203,21 @@ namespace SelleZo.Tests
 
 			public ICollection<DataStreamPackagePart> GetDataStreamPackageParts(DataStreamPackage package)
 			{
-				return PartsOf(package.Id).ToList();
+				return parts.Where(p => p.Package.Id == package.Id).ToList();
 			}
 
 			ICollection<IDataStreamPackagePart> IDataStreamPackageDataProvider.GetDataStreamPackageParts(Guid dataStreamId, DataStreamPackagePartKind kind)
 			{
-				return PartsOf(dataStreamId).Where(p => p.Kind == kind).Cast<IDataStreamPackagePart>().ToList();
+				return parts.Where(p => p.Package.Id == dataStreamId && p.Kind == kind).Cast<IDataStreamPackagePart>().ToList();
 			}
 
 			void IDataStreamPackageDataProvider.AddDataStreamPackage(IDataStreamPackage package, IEnumerable<IDataStreamPackagePart> added)
 			{
-				var stored = (Package)package;
+				var stored = (StoredDataStreamPackage)package;
 				foreach (DataStreamPackagePart part in added)
 				{
 					if (part.Kind == DataStreamPackagePartKind.DataStream)
-						stored.Root = part;
+						stored.DataStreamPart = part;
 					else
 						parts.Add(part);
 				}
@@ -284,30 +233,6 @@ namespace SelleZo.Tests
 			{
 				throw new NotSupportedException();
 			}
-		}
-
-		/// <summary>
-		/// The package provider the dataStreams section names: makes the package a data stream is
-		/// saved in, and reads packages from the store.
-		/// </summary>
-		public sealed class PackageProvider : IDataStreamPackageProvider
-		{
-			readonly PackageStore store = new PackageStore();
-
-			public IEnumerable<DataStreamPackage> GetDataStreamPackages() { return store.GetDataStreamsPackages(); }
-
-			public DataStreamPackage GetDataStreamPackage(string qualifiedName)
-			{
-				return store.GetDataStreamsPackages().SingleOrDefault(p => p.QualifiedName == qualifiedName);
-			}
-
-			public DataStreamPackage GetDataStreamPackage(Guid dataStreamId) { return store.GetDataStreamPackage(dataStreamId); }
-
-			public DataStreamPackage CreateDataStreamPackage(DataStream dataStream) { return new Package(dataStream.Id, dataStream.Name); }
-
-			public void AddDataStreamPackage(DataStreamPackage package) { throw new NotSupportedException(); }
-
-			public void UpdatePackage(DataStreamPackage package) { throw new NotSupportedException(); }
 		}
 
 		sealed class User : IUserInfo
@@ -422,6 +347,27 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// Starts an engine and looks a package up by qualified name through the dataStreams section's
+		/// package provider; returns the package's id and the names of its data source parts, or null.
+		/// </summary>
+		public string[] FindPackage(string qualifiedName)
+		{
+			NewRequest();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
+			try
+			{
+				var packages = engine.GetServiceWithCheck<IDataStreamRuntime>().Configuration.Services.GetService<IDataStreamPackageProvider>();
+				DataStreamPackage package = packages.GetDataStreamPackage(qualifiedName);
+				return package == null ? null : new[] { package.Id.ToString() }.Concat(package.DataSources.Select(p => p.Name)).ToArray();
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
 		public void Unload()
 		{
 			System.Web.HttpRuntime.UnloadAppDomain();
@@ -470,6 +416,13 @@ namespace SelleZo.Tests
 			// An error response names the view by its id.
 			Assert.Equal(ids[1].ToString(), (string)view["name"]);
 			Assert.Equal(JTokenType.Null, view["data"].Type);
+		}
+
+		[Fact]
+		public void PackageIsFoundByContainerAndName()
+		{
+			Assert.Equal(new[] { ids[0].ToString(), "Sales" }, probe.FindPackage("Default/Sales"));
+			Assert.Null(probe.FindPackage("Sales"));
 		}
 
 		[Fact]
