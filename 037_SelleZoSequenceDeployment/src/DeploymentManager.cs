@@ -7,7 +7,7 @@ using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Sequence.Deployment
 {
-    abstract class DeploymentManager
+    abstract class DeploymentManager<TService, TDefinition, TExportDefinition, TImportDefinition, TImportType>
     {
         #region Constructors
 
@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Deployment
         /// Init runs from this constructor before any derived constructor body, so an override must
         /// not rely on fields a subclass sets in its own constructor.
         /// </summary>
-        internal DeploymentManager(DeploymentService service)
+        internal DeploymentManager(TService service)
         {
             Guard.ArgumentNotNull("service", service);
             this.Service = service;
@@ -26,13 +26,13 @@ namespace SelleZo.Sequence.Deployment
 
         #region External Properties
 
-        protected DeploymentService Service { get; private set; }
+        protected TService Service { get; private set; }
 
         #endregion
 
         #region Internal Properties
 
-        internal DeploymentDefinition Definition { get; set; }
+        internal TDefinition Definition { get; set; }
 
         #endregion
 
@@ -59,15 +59,15 @@ namespace SelleZo.Sequence.Deployment
         /// Implementations should raise ExportStarted and ExportCompleted, and on failure raise
         /// ExportCompleted with a failure status before rethrowing.
         /// </summary>
-        internal abstract void Export(DeploymentPackage package, ExportDefinitions definition);
+        internal abstract void Export(DeploymentPackage package, TExportDefinition definition);
 
-        internal abstract void Import(DeploymentPackage package, ImportDefinitions definition);
+        internal abstract void Import(DeploymentPackage package, TImportDefinition definition);
 
         /// <summary>
         /// Writes this manager's section of the objects list that later drives GetItemsToImport;
         /// writing nothing means the manager offers no items.
         /// </summary>
-        internal abstract void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, ImportType importType);
+        internal abstract void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, TImportType importType);
 
         #endregion
 
@@ -252,9 +252,20 @@ namespace SelleZo.Sequence.Deployment
             return xpathIterator;
         }
 
-        protected abstract void SelectImportItems(XmlWriter writer, DeploymentPackage package, ImportDefinitions definition);
+        protected abstract void SelectImportItems(XmlWriter writer, DeploymentPackage package, TImportDefinition definition);
 
         #endregion
 
+    }
+
+    // The workflow managers' base: the manager above over the workflow deployment service and its
+    // definitions. The data stream managers' base (Analytics.DeploymentManagers.DeploymentManager) is the
+    // same manager over the data stream ones.
+    abstract class DeploymentManager : DeploymentManager<DeploymentService, DeploymentDefinition, ExportDefinitions, ImportDefinitions, ImportType>
+    {
+        internal DeploymentManager(DeploymentService service)
+            : base(service)
+        {
+        }
     }
 }

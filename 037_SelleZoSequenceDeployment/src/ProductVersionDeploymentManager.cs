@@ -6,15 +6,21 @@ using System.Xml.XPath;
 using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Sequence.Deployment {
+    // Generic over the deployment service and its definitions, so that the workflow and the data stream
+    // services share this step. Each service lists its managers under its own base (DeploymentManager,
+    // Analytics.DeploymentManagers.DeploymentManager), so each has a named manager of that base that runs
+    // this step: ProductVersionDeploymentManager below, ProductVersionDataStreamDeploymentManager.
     /// <summary>
     /// Product version deployment manager.
     /// </summary>
-    internal class ProductVersionDeploymentManager : DeploymentManager {
+    internal class ProductVersionDeploymentManager<TService, TDefinition, TExportDefinition, TImportDefinition, TImportType> : DeploymentManager<TService, TDefinition, TExportDefinition, TImportDefinition, TImportType>
+        where TExportDefinition : DeploymentDefinition
+        where TImportDefinition : DeploymentDefinition {
         /// <summary>
         /// Constructor
         /// </summary>
         /// <param name="service">The deployment service</param>
-        internal ProductVersionDeploymentManager(DeploymentService service)
+        internal ProductVersionDeploymentManager(TService service)
             : base(service) {
         }
 
@@ -23,7 +29,7 @@ namespace SelleZo.Sequence.Deployment {
         /// </summary>
         /// <param name="package">Deployment package, the method should write file(s) to</param>
         /// <param name="definition">Export definitions (all, incremental)</param>
-        internal override void Export(DeploymentPackage package, ExportDefinitions definition) {
+        internal override void Export(DeploymentPackage package, TExportDefinition definition) {
             Guard.ArgumentNotNull("package", package);
 
             // The count is reset here so that the progress reported in the events covers only this
@@ -62,7 +68,7 @@ namespace SelleZo.Sequence.Deployment {
         /// </summary>
         /// <param name="package">The deployment package</param>
         /// <param name="definition">Import definitions (all, incremental)</param>
-        internal override void Import(DeploymentPackage package, ImportDefinitions definition) {
+        internal override void Import(DeploymentPackage package, TImportDefinition definition) {
             // Failures are reported through the completion event but not rethrown. A bad or
             // missing version therefore never stops the rest of the deployment.
             Guard.ArgumentNotNull("package", package);
@@ -92,7 +98,7 @@ namespace SelleZo.Sequence.Deployment {
             }
         }
 
-        internal override void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, ImportType importType) { }
+        internal override void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, TImportType importType) { }
 
         /// <summary>
         /// Selects items to import from the deployment package based on deployment definition
@@ -100,7 +106,7 @@ namespace SelleZo.Sequence.Deployment {
         /// <param name="writer">The xml writer of the package</param>
         /// <param name="package">The deployment package</param>
         /// <param name="definition">The deployment definition</param>
-        protected override void SelectImportItems(XmlWriter writer, DeploymentPackage package, ImportDefinitions definition) {
+        protected override void SelectImportItems(XmlWriter writer, DeploymentPackage package, TImportDefinition definition) {
             Guard.ArgumentNotNull("writer", writer);
             Guard.ArgumentNotNull("package", package);
             Guard.ArgumentNotNull("definition", definition);
@@ -126,7 +132,7 @@ namespace SelleZo.Sequence.Deployment {
             writer.WriteEndElement();
         }
 
-        private void ExportDeploymentVersion(DeploymentPackage package, ExportDefinitions definition) {
+        private void ExportDeploymentVersion(DeploymentPackage package, TExportDefinition definition) {
             using (var stream = new MemoryStream()) {
                 // The writer must be disposed before the stream position is reset, so that the
                 // element is flushed into the stream.
@@ -146,7 +152,7 @@ namespace SelleZo.Sequence.Deployment {
             }
         }
 
-        private void ImportDeploymentVersion(DeploymentPackage package, ImportDefinitions definition) {
+        private void ImportDeploymentVersion(DeploymentPackage package, TImportDefinition definition) {
             using (var stream = new MemoryStream()) {
                 using (XmlWriter writer = XmlWriter.Create(stream)) {
                     SelectImportItems(writer, package, definition);
@@ -172,6 +178,46 @@ namespace SelleZo.Sequence.Deployment {
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Lets the named managers that run this step forward their own selection to it.
+        /// </summary>
+        internal void SelectItems(XmlWriter writer, DeploymentPackage package, TImportDefinition definition) {
+            SelectImportItems(writer, package, definition);
+        }
+    }
+
+    /// <summary>
+    /// The workflow deployment service's product version manager: runs the step above over the workflow
+    /// definitions and raises its events as its own, so the service sees this manager as the sender.
+    /// </summary>
+    internal class ProductVersionDeploymentManager : DeploymentManager {
+        private readonly ProductVersionDeploymentManager<DeploymentService, DeploymentDefinition, ExportDefinitions, ImportDefinitions, ImportType> step;
+
+        internal ProductVersionDeploymentManager(DeploymentService service)
+            : base(service) {
+            step = new ProductVersionDeploymentManager<DeploymentService, DeploymentDefinition, ExportDefinitions, ImportDefinitions, ImportType>(service);
+            step.ExportStarted += (sender, e) => OnExportStarted(e);
+            step.ExportCompleted += (sender, e) => OnExportCompleted(e);
+            step.ImportStarted += (sender, e) => OnImportStarted(e);
+            step.ImportCompleted += (sender, e) => OnImportCompleted(e);
+        }
+
+        internal override void Export(DeploymentPackage package, ExportDefinitions definition) {
+            step.Export(package, definition);
+        }
+
+        internal override void Import(DeploymentPackage package, ImportDefinitions definition) {
+            step.Import(package, definition);
+        }
+
+        internal override void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, ImportType importType) {
+            step.CreateDeploymentItemsList(writer, package, importType);
+        }
+
+        protected override void SelectImportItems(XmlWriter writer, DeploymentPackage package, ImportDefinitions definition) {
+            step.SelectItems(writer, package, definition);
         }
     }
 }
