@@ -7,7 +7,8 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect.Data
     /// <summary>
     /// The redirect job's store (written from SynchronizationTracker): the workflow instances to
     /// redirect, page by page, and the date of the last finished redirection of a work-batch
-    /// provider. No part in the repository implements it for this namespace; the engine's
+    /// provider. 082's SelleZo.Sequence.WindowsServices.BRS.Data.RedirectDataProvider implements it
+    /// (SQL Server: SqlRedirectDataProvider, the background runtime service's store); the engine's
     /// persistence section lists the provider.
     /// </summary>
     public interface IRedirectDataProvider : IDataProvider

@@ -11,8 +11,10 @@ namespace SelleZo.Sequence.WindowsServices.BRS.Data
 	/// <summary>
 	/// Base for redirect data access. The check for whether the redirect job is enabled is
 	/// reachable only through the internal interface.
+	/// It is also the store of the workflow redirect job (068), whose contract has the same members.
 	/// </summary>
-	public abstract class RedirectDataProvider : Providers.IRedirectDataProvider, Providers.IRedirectDataProviderInternal
+	public abstract class RedirectDataProvider : Providers.IRedirectDataProvider, Providers.IRedirectDataProviderInternal,
+		SelleZo.Sequence.Jobs.WorkflowRedirect.Data.IRedirectDataProvider
 	{
 		DataProvider provider;
 
