@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Jobs;
+using SelleZo.Sequence.Jobs.Data;
+using SelleZo.Sequence.Jobs.Distribution;
+using SelleZo.Sequence.Jobs.Distribution.Stations.Workers;
+using SelleZo.Sequence.Jobs.WorkflowRedirect;
+using SelleZo.Sequence.Jobs.WorkflowRedirect.Data;
+using SelleZo.Sequence.Logging;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.Tokens;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The workflow redirect job (068) over the distribution (064). The leader and worker stations
+	/// exchange their messages through the engine's notification service; the one a process has
+	/// here (SQL Server Service Broker in local-only mode) hands each station's messages back to
+	/// that station alone, so the tests make the stations' calls themselves: the leader's
+	/// work-batch provider (GetNextAsync, SetPending, SetFinished) and the worker's processor
+	/// (ProcessAsync with a WorkBatchProcessContext).
+	/// </summary>
+	public class WorkflowRedirectTests
+	{
+		/// <summary>
+		/// The redirect job's store: when each workflow instance was last marked for redirection,
+		/// and the last-redirect date of each work-batch provider.
+		/// </summary>
+		public sealed class MemoryRedirectStore : IRedirectDataProvider
+		{
+			public static readonly Dictionary<long, DateTime> Due = new Dictionary<long, DateTime>();
+			public static readonly List<string> Updates = new List<string>();
+			public static readonly List<long> Selected = new List<long>();
+
+			public void Initialize(NameValueCollection config) { }
+
+			public IEnumerable<long> SelectWorkflowInstances(int numOfServices, int modValue, int pageSize, long lastWorkflowInstanceId, DateTime lastRedirectDate, DateTime currentRedirectDate)
+			{
+				lock (Due)
+				{
+					List<long> ids = Due.Where(d => d.Key % numOfServices == modValue && d.Key > lastWorkflowInstanceId && d.Value > lastRedirectDate && d.Value <= currentRedirectDate)
+						.Select(d => d.Key).OrderBy(id => id).Take(pageSize).ToList();
+					lock (Selected)
+						Selected.AddRange(ids);
+					return ids;
+				}
+			}
+
+			public DateTime GetLastRedirectAt(Guid instanceId)
+			{
+				return new DateTime(1970, 1, 1);
+			}
+
+			public void UpdateLastRedirectAt(Guid instanceId, DateTime lastRedirectAt)
+			{
+				lock (Updates)
+					Updates.Add(instanceId.ToString().ToUpperInvariant() + " " + lastRedirectAt.ToString("o"));
+			}
+		}
+
+		/// <summary>
+		/// The redirect leader's component factory as the host builds it; it keeps its work-batch
+		/// provider and the host's context for the test instead of starting a leader station.
+		/// </summary>
+		public sealed class RedirectLeaderProbe : RedirectLeaderJobHostComponentFactory
+		{
+			public static JobHostContext Context;
+			public static IWorkBatchProvider Provider;
+
+			public override IJobHostComponent CreateComponent(JobHostContext context, NameValueCollection config)
+			{
+				var loggers = (ILoggerFactory)context.GetService(typeof(ILoggerFactory));
+				Context = context;
+				Provider = GetWorkBatchProvider(context, config, loggers.CreateLogger("SelleZo.Sequence.Jobs.Leader", new LoggerMetadata()));
+				return new JobHostComponent();
+			}
+		}
+
+		/// <summary>
+		/// The jobs' service account, signed in by the engine's authentication service.
+		/// </summary>
+		public sealed class ServiceAccountProvider : AuthenticationProvider
+		{
+			public override bool CanCreateToken() { return true; }
+			public override AuthenticationToken CreateToken() { return new UsernameAuthenticationToken("jobs", null, false); }
+			public override bool CanAuthenticate(AuthenticationToken token) { return token is UsernameAuthenticationToken; }
+			public override IUserInfo Authenticate(AuthenticationToken token) { return new ServiceAccount(); }
+		}
+
+		sealed class ServiceAccount : IUserInfo
+		{
+			public int UserId => 3;
+			public string UserName => "jobs";
+			public string Domain => null;
+			public string DisplayName => "Jobs";
+			public string FirstName => null;
+			public string LastName => null;
+			public string Email => null;
+			public string DateFormat => null;
+			public bool IsActive => true;
+			public Guid CalendarId => Guid.Empty;
+			public CultureInfo Culture => CultureInfo.InvariantCulture;
+			public TimeZoneInfo TimeZone => TimeZoneInfo.Utc;
+			public bool Ltr => true;
+			public bool IsAdministrator => false;
+			public bool IsDeveloper => false;
+		}
+
+		/// <summary>
+		/// Runs the job in a domain of its own, whose configuration lists the jobs engine service,
+		/// the workflow services, the loggers and the authentication service, the memory stores and
+		/// the redirect job's components (the worker's registers its command).
+		/// </summary>
+		static string[] RunInDomain(CrossAppDomainDelegate job)
+		{
+			const string start = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}", end = "{BA57F332-C038-49bd-A678-B071BD268206}";
+			string activityTypes = start + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";" + end + "=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
+				+ EngineServicesTests.WaitActivity.TypeId + "=" + typeof(EngineServicesTests.WaitActivity).AssemblyQualifiedName;
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
+				+ "</sectionGroup></configSections><sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Logging.TraceSourceLoggerFactory, SelleZo.Sequence.Jobs.Distribution\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(ServiceAccountProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" />"
+				+ "</services><persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(JobsEngineTests.LedgerJobsProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryRedirectStore).AssemblyQualifiedName + "\" />"
+				+ "</persistence><jobs hostId=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f\" maxConcurrencyLevel=\"2\"><components>"
+				+ "<add type=\"SelleZo.Sequence.Jobs.WorkflowRedirect.RedirectWorkerJobHostComponentFactory, SelleZo.Sequence.Jobs.WorkflowRedirect\" />"
+				+ "<add type=\"" + typeof(RedirectLeaderProbe).AssemblyQualifiedName + "\" />"
+				+ "</components></jobs></sequence.engine></configuration>");
+			var domain = AppDomain.CreateDomain("redirect", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.DoCallBack(job);
+				return (string[])domain.GetData("result");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+			}
+		}
+
+		/// <summary>
+		/// Starts an instance of a workflow that waits at its one task, as a signed-in user.
+		/// </summary>
+		static long StartWaitingInstance(IWorkflowEngine engine)
+		{
+			using (SecurityManager.Impersonate(new AuthenticatedUser(new ServiceAccount(), new ServiceAccount(), null), true))
+			{
+				var workflow = new Workflow { Name = "Approval" };
+				Activity[] steps = { new StartEventActivity { Name = "Start" }, new EngineServicesTests.WaitActivity { Name = "Approve" }, new EndEventActivity { Name = "End" } };
+				foreach (Activity step in steps)
+					workflow.Activities.Add(step);
+				workflow.Links.Add(new Link { SourceActivityId = steps[0].Id, TargetActivityId = steps[1].Id });
+				workflow.Links.Add(new Link { SourceActivityId = steps[1].Id, TargetActivityId = steps[2].Id });
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+				return engine.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(workflow.Id).Id;
+			}
+		}
+
+		static string Describe(WorkBatch batch)
+		{
+			return batch.Timestamp.ToString("o") + " [" + string.Join(",", batch.AddedItems.Keys) + "]";
+		}
+
+		/// <summary>
+		/// An instance marked for redirection before the leader's provider started (its window
+		/// since the stored last redirect) and one marked after it (the next window) go out in two
+		/// batches; the worker of the job redirects each, and once both batches are finished the
+		/// store's last-redirect date is the second window's start.
+		/// </summary>
+		static void RedirectTwoWindows()
+		{
+			var result = new List<string>();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run();
+			try
+			{
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				long early = StartWaitingInstance(engine), late = StartWaitingInstance(engine);
+				execution.WorkflowInstanceExecuting += (s, e) => { lock (result) result.Add("executing " + e.WorkflowInstance.Id); };
+				lock (MemoryRedirectStore.Due)
+				{
+					MemoryRedirectStore.Due[early] = new DateTime(1970, 1, 2);
+					MemoryRedirectStore.Due[late] = DateTime.UtcNow;
+				}
+				Thread.Sleep(50);
+
+				// The worker's processor, made by the handler the host resolves for the job's command.
+				var definition = new JobDefinition { Id = Guid.NewGuid(), Name = "Redirects", Command = new RedirectCommand() };
+				var job = new Job(RedirectLeaderProbe.Context, new JobMetadata { Id = definition.Id, Definition = definition },
+					new JobHistoryManager((IJobHostDataProvider)RedirectLeaderProbe.Context.GetService(typeof(IJobHostDataProvider))));
+				var jobContext = new JobExecutionContext(job, CancellationToken.None, null);
+				var handler = (WorkerStationJobHandler)jobContext.HandlerFactory.GetHandler(jobContext);
+				var createProcessor = (Func<JobExecutionContext, ILogger, IWorkBatchProcessor>)typeof(WorkerStationJobHandler)
+					.GetField("createWorkBatchProcessor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
+				IWorkBatchProcessor processor = createProcessor(jobContext, ((ILoggerFactory)jobContext.GetService(typeof(ILoggerFactory))).CreateLogger("SelleZo.Sequence.Jobs.Worker", new LoggerMetadata()));
+
+				IWorkBatchProvider provider = RedirectLeaderProbe.Provider;
+				// A call that finds nothing waits for more; the limit makes it hand back an empty batch.
+				var limit = new CancellationTokenSource(TimeSpan.FromSeconds(15));
+				for (int i = 0; i < 2; i++)
+				{
+					WorkBatch batch = provider.GetNextAsync(((RedirectCommand)definition.Command).WorkBatchSize, limit.Token).Result;
+					provider.SetPending(batch);
+					var context = new WorkBatchProcessContext(batch, jobContext, CancellationToken.None);
+					processor.ProcessAsync(context).Wait();
+					WorkBatchReport report = context.WorkBatchReportBuilder.WorkBatchReport;
+					lock (result)
+						result.Add("batch " + Describe(batch) + " succeeded [" + string.Join(",", report.SucceededItems.Select(item => item.Key)) + "] failed " + report.FailedItems.Count());
+					provider.SetFinished(report);
+				}
+
+				for (int wait = 0; wait < 50 && MemoryRedirectStore.Updates.Count == 0; wait++)
+					Thread.Sleep(100);
+				lock (MemoryRedirectStore.Updates)
+					result.AddRange(MemoryRedirectStore.Updates.Select(u => "stored " + u));
+				result.Add("early " + early + " late " + late);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+			AppDomain.CurrentDomain.SetData("result", result.ToArray());
+		}
+
+		[Fact]
+		public void TheLeadersProviderHandsDueInstancesToTheWorkerWhichRedirectsThemAndTheStoreKeepsTheFinishedWindow()
+		{
+			DateTime before = DateTime.UtcNow;
+			string[] result = RunInDomain(RedirectTwoWindows);
+			DateTime after = DateTime.UtcNow;
+
+			string[] ids = result.Last().Split(' ');
+			string early = ids[1], late = ids[3];
+			string[] batches = result.Where(r => r.StartsWith("batch ")).ToArray();
+			Assert.Equal(2, batches.Length);
+
+			// First the window since the stored date, then the one that began when the provider started.
+			Assert.Equal("batch 1970-01-01T00:00:00.0000000 [" + early + "] succeeded [" + early + "] failed 0", batches[0]);
+			string[] second = batches[1].Split(' ');
+			DateTime windowStart = DateTime.Parse(second[1], null, DateTimeStyles.RoundtripKind);
+			Assert.InRange(windowStart, before, after);
+			Assert.Equal("[" + late + "] succeeded [" + late + "] failed 0", string.Join(" ", second.Skip(2)));
+
+			// Each instance was run again by its redirect, in its batch's turn.
+			Assert.Equal(new[] { "executing " + early, "batch", "executing " + late, "batch" },
+				result.Where(r => r.StartsWith("executing") || r.StartsWith("batch")).Select(r => r.StartsWith("batch") ? "batch" : r));
+
+			// Only the second window's start is a new last-redirect date for the provider.
+			Assert.Equal("stored 05766FA7-9B56-4644-8DCF-4B47BF52E59F " + second[1], Assert.Single(result, r => r.StartsWith("stored")));
+		}
+
+		/// <summary>
+		/// An instance handed out and still pending is marked for redirection again: a later
+		/// window selects it, but the provider leaves it out of the batch.
+		/// </summary>
+		static void SelectAPendingInstanceAgain()
+		{
+			var result = new List<string>();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run();
+			try
+			{
+				long id = StartWaitingInstance(engine);
+				lock (MemoryRedirectStore.Due)
+					MemoryRedirectStore.Due[id] = new DateTime(1970, 1, 2);
+				IWorkBatchProvider provider = RedirectLeaderProbe.Provider;
+				WorkBatch first = provider.GetNextAsync(20, CancellationToken.None).Result;
+				provider.SetPending(first);
+				result.Add(Describe(first));
+
+				Thread.Sleep(50);
+				lock (MemoryRedirectStore.Due)
+					MemoryRedirectStore.Due[id] = DateTime.UtcNow;
+				Thread.Sleep(50);
+				// A cancelled call hands back what it found at once: the window up to the first
+				// call, then the one holding the new mark.
+				for (int i = 0; i < 2; i++)
+					result.Add(Describe(provider.GetNextAsync(20, new CancellationToken(true)).Result));
+				lock (MemoryRedirectStore.Selected)
+					result.AddRange(MemoryRedirectStore.Selected.Select(s => "selected " + s));
+				result.Add("id " + id);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+			AppDomain.CurrentDomain.SetData("result", result.ToArray());
+		}
+
+		[Fact]
+		public void AnInstanceStillPendingIsNotHandedOutAgain()
+		{
+			string[] result = RunInDomain(SelectAPendingInstanceAgain);
+			string id = result.Last().Substring(3);
+
+			Assert.Equal(new[] { "selected " + id, "selected " + id }, result.Where(r => r.StartsWith("selected")));
+			Assert.Equal("1970-01-01T00:00:00.0000000 [" + id + "]", result[0]);
+			Assert.EndsWith(" []", result[1]);
+			Assert.EndsWith(" []", result[2]);
+		}
+	}
+}
