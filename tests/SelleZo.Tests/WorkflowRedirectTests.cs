@@ -290,7 +290,7 @@ namespace SelleZo.Tests
 				lock (MemoryRedirectStore.Due)
 					MemoryRedirectStore.Due[id] = new DateTime(1970, 1, 2);
 				IWorkBatchProvider provider = RedirectLeaderProbe.Provider;
-				WorkBatch first = provider.GetNextAsync(20, CancellationToken.None).Result;
+				WorkBatch first = provider.GetNextAsync(20, new CancellationTokenSource(TimeSpan.FromSeconds(15)).Token).Result;
 				provider.SetPending(first);
 				result.Add(Describe(first));
 
