@@ -57,21 +57,12 @@ namespace SelleZo.Tests
 			DirectoryPropertiesProvider.Outcomes.Clear();
 			DirectoryPropertiesProvider.RefuseOrganizations = false;
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" /></services>"
 				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"1\" />"
 				+ "<add type=\"" + typeof(DirectoryPropertiesProvider).AssemblyQualifiedName + "\" /></persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			service = runtime.Run(setup).GetService<IActiveDirectoryAdministrationService>();
+				+ "</sequence.engine>");
+			service = runtime.Run(TestEngines.Setup(path)).GetService<IActiveDirectoryAdministrationService>();
 		}
 
 		public void Dispose()

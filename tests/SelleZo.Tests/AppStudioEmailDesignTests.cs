@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
@@ -23,24 +22,7 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class AppStudioEmailDesignTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "ann"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Ann"; } }
-			public string FirstName { get { return "Ann"; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser AnnUserInfo = new TestUser { UserId = 7, UserName = "ann", DisplayName = "Ann", FirstName = "Ann", IsDeveloper = true };
 
 		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
 		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
@@ -51,12 +33,7 @@ namespace SelleZo.Tests
 			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
 				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -65,17 +42,12 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		static AuthenticatedUser Ann()
 		{
-			return new AuthenticatedUser(new UserInfo(), new UserInfo(), null);
+			return new AuthenticatedUser(AnnUserInfo, AnnUserInfo, null);
 		}
 
 		[Fact]

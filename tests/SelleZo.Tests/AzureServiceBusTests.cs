@@ -116,12 +116,7 @@ namespace SelleZo.Tests
 
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" "
@@ -131,12 +126,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(ConsumerTableProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		static void AttachToEngine(Workflow workflow, IWorkflowEngine engine)

@@ -25,17 +25,8 @@ namespace SelleZo.Tests
 
 		static WorkflowEngineSetup SetupFromFile(string engineSection)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>" + engineSection + "</sequence.engine></configuration>");
-
 			// The setup's constructor is internal to the runtime; Run(Type) builds one without a file.
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return setup;
+			return TestEngines.Setup(TestEngines.WriteConfiguration(TestEngines.ServicesSection, "<sequence.engine>" + engineSection + "</sequence.engine>"));
 		}
 
 		[Fact]

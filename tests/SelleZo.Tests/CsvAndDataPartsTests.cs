@@ -91,24 +91,10 @@ namespace SelleZo.Tests
 		/// </summary>
 		static string RunInDomain(string engineSection, CrossAppDomainDelegate job)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"notifications\" type=\"SelleZo.Sequence.Configuration.NotificationServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>" + engineSection + "</sequence.engine></configuration>");
-			var domain = AppDomain.CreateDomain("notifications", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
-			try
-			{
-				domain.DoCallBack(job);
-				return (string)domain.GetData("result");
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-				File.Delete(path);
-			}
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"notifications\" type=\"SelleZo.Sequence.Configuration.NotificationServiceConfigurationSection, SelleZo.Sequence\" />",
+				"<sequence.engine>" + engineSection + "</sequence.engine>");
+			return TestEngines.RunInDomain<string>("notifications", path, job);
 		}
 
 		static void NotifyThroughTheEngine()

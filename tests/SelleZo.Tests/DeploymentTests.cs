@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -24,24 +23,7 @@ namespace SelleZo.Tests
 {
 	public class DeploymentTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "designer"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Designer"; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return true; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer", IsAdministrator = true, IsDeveloper = true };
 
 		/// <summary>
 		/// The system tables of the test's database: the extra-objects table, where a workflow's
@@ -131,12 +113,7 @@ namespace SelleZo.Tests
 				+ EmptyTypeId + "=" + typeof(EmptyActivity).AssemblyQualifiedName + ";"
 				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -150,17 +127,12 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(SystemTables).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		static SecurityContext SignIn()
 		{
-			return SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true);
+			return SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true);
 		}
 
 		/// <summary>

@@ -24,24 +24,7 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class DesignWebTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "ann"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Ann"; } }
-			public string FirstName { get { return "Ann"; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser Ann = new TestUser { UserId = 7, UserName = "ann", DisplayName = "Ann", FirstName = "Ann", IsDeveloper = true };
 
 		/// <summary>
 		/// The source control the test's engine lists among its services: it records the check-outs
@@ -76,12 +59,7 @@ namespace SelleZo.Tests
 			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
 				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -91,12 +69,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		/// <summary>The designer's XML posted to a handler, as a web server hands it to ASP.NET.</summary>
@@ -129,7 +102,7 @@ namespace SelleZo.Tests
 		{
 			var output = new StringWriter();
 			var context = new HttpContext(new Post(body, output));
-			context.Items["AuthenticatedUser"] = new AuthenticatedUser(new UserInfo(), new UserInfo(), null);
+			context.Items["AuthenticatedUser"] = new AuthenticatedUser(Ann, Ann, null);
 			handler.ProcessRequest(context);
 			context.Response.Flush();
 			return output.ToString();
@@ -149,7 +122,7 @@ namespace SelleZo.Tests
 
 		static void Save(IWorkflowEngine engine, Workflow workflow)
 		{
-			using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Ann, Ann, null), true))
 			{
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 			}
@@ -212,7 +185,7 @@ namespace SelleZo.Tests
 				workflow.Statistics.StatisticItems.Add(open);
 				Save(engine, workflow);
 
-				using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+				using (SecurityManager.Impersonate(new AuthenticatedUser(Ann, Ann, null), true))
 				{
 					Assert.True(new StatisticsWebService().DeleteStatistic(workflow.Id, late.Id));
 				}

@@ -36,7 +36,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		sealed class Pop3Server : IDisposable
 		{
-			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			readonly TcpListener listener;
 			internal readonly List<KeyValuePair<string, string>> Mailbox = new List<KeyValuePair<string, string>>();
 			readonly string user, password;
 
@@ -44,20 +44,7 @@ namespace SelleZo.Tests
 			{
 				this.user = user;
 				this.password = password;
-				listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-					catch (ObjectDisposedException) { }
-				}) { IsBackground = true }.Start();
+				listener = TestServers.Listen(Serve);
 			}
 
 			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -209,26 +196,13 @@ namespace SelleZo.Tests
 		/// </summary>
 		sealed class ImapServer : IDisposable
 		{
-			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			readonly TcpListener listener;
 			internal readonly Dictionary<string, List<KeyValuePair<int, string>>> Folders = new Dictionary<string, List<KeyValuePair<int, string>>>(StringComparer.OrdinalIgnoreCase);
 			int nextUid = 100;
 
 			internal ImapServer()
 			{
-				listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-					catch (ObjectDisposedException) { }
-				}) { IsBackground = true }.Start();
+				listener = TestServers.Listen(Serve);
 			}
 
 			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -420,13 +394,9 @@ namespace SelleZo.Tests
 
 		static string[] RunInDomain(CrossAppDomainDelegate job, string appSettings = "", int port = 0)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
-				+ "</sectionGroup></configSections><appSettings>" + appSettings + "</appSettings><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
+				"<appSettings>" + appSettings + "</appSettings><sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" /><providers>"
@@ -438,19 +408,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email\" />"
 				+ "<add type=\"" + typeof(ServiceBusCommandsComponentFactory).AssemblyQualifiedName + "\" />"
 				+ "</components></jobs>"
-				+ "</sequence.engine></configuration>");
-			var domain = AppDomain.CreateDomain("mail-jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
-			domain.SetData("port", port);
-			try
-			{
-				domain.DoCallBack(job);
-				return (string[])domain.GetData("result");
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-				File.Delete(path);
-			}
+				+ "</sequence.engine>");
+			return TestEngines.RunInDomain<string[]>("mail-jobs", path, job, domain => domain.SetData("port", port));
 		}
 
 		static readonly Guid Pop3Job = new Guid("5e4d3c2b-1a09-4f8e-a7d6-c5b4a3928170");

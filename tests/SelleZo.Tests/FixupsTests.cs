@@ -19,21 +19,11 @@ namespace SelleZo.Tests
 	{
 		static IWorkflowEngine Run(WorkflowRuntime runtime, string services)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>" + services + "</services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>" + services + "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "</persistence></sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</persistence></sequence.engine>");
 		}
 
 		[Fact]
@@ -89,18 +79,14 @@ namespace SelleZo.Tests
 				+ "<resheader name=\"reader\"><value>System.Resources.ResXResourceReader, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>"
 				+ "<resheader name=\"writer\"><value>System.Resources.ResXResourceWriter, System.Windows.Forms, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089</value></resheader>"
 				+ "<data name=\"Title\"><value>Hot operations</value></data></root>");
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><resources resXFilesLocation=\"" + resx + "\" /><services>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />",
+				"<sequence.engine><resources resXFilesLocation=\"" + resx + "\" /><services>"
 				+ "<add type=\"" + typeof(HotOperationsTests.SolutionStore).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
 				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
-				+ "</providers></persistence></sequence.engine></configuration>");
+				+ "</providers></persistence></sequence.engine>");
 			var domain = AppDomain.CreateDomain("resources", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
 			try
 			{
@@ -118,9 +104,7 @@ namespace SelleZo.Tests
 		static void ReadTheHotOperationsTitle()
 		{
 			var runtime = new WorkflowRuntime();
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			var setup = TestEngines.Setup(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
 			try
 			{
 				AppDomain.CurrentDomain.SetData("title", runtime.Run(setup).GetServiceWithCheck<IHotOperationRuntime>().ResourceManager.GetString("Title"));

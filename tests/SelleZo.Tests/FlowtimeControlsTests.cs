@@ -32,14 +32,12 @@ namespace SelleZo.Tests
 			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(FlowtimePortalProbe).Assembly.Location), "*.dll"))
 				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"web\" type=\"SelleZo.Sequence.Web.Configuration.WebConfigurationSection, SelleZo.Sequence.Web\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection
+				+ "<section name=\"web\" type=\"SelleZo.Sequence.Web.Configuration.WebConfigurationSection, SelleZo.Sequence.Web\" />",
+				"<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestTemplates).AssemblyQualifiedName + "\" /></services>"
 				+ "<web />"
-				+ "</sequence.engine></configuration>");
+				+ "</sequence.engine>");
 
 			var config = Directory.CreateDirectory(Path.Combine(site, "Shared Resources", "Components", "Flowtime", "Config")).FullName;
 			File.WriteAllText(Path.Combine(config, "Services.config"), "<?xml version=\"1.0\"?><configuration><configSections>"

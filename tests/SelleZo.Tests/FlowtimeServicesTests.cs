@@ -128,12 +128,9 @@ namespace SelleZo.Tests
 			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(FlowtimeProbe).Assembly.Location), "*.dll"))
 				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestTemplates).AssemblyQualifiedName + "\" /></services>"
-				+ "</sequence.engine></configuration>");
+				+ "</sequence.engine>");
 
 			var config = Directory.CreateDirectory(Path.Combine(site, "Shared Resources", "Components", "Flowtime", "Config")).FullName;
 			File.WriteAllText(Path.Combine(config, "Services.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
@@ -255,17 +252,10 @@ namespace SelleZo.Tests
 		public void UserInstancesAggregationComesFromTheEnginesViewService()
 		{
 			var runtime = new WorkflowRuntime();
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestAggregation).AssemblyQualifiedName + "\" /></services>"
-				+ "</sequence.engine></configuration>");
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			runtime.Run(setup);
+				+ "</sequence.engine>");
+			runtime.Run(TestEngines.Setup(path));
 			try
 			{
 				var response = new UserInstancesService().GetAggregatedData();

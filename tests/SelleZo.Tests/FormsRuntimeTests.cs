@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -71,28 +70,9 @@ namespace SelleZo.Tests
 			public string GetResourceString(string name) { return "[" + name + "]"; }
 		}
 
-		sealed class User : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "ann"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return UserName; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get; set; }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return false; } }
-		}
-
 		static IDisposable SignIn(TimeZoneInfo timeZone)
 		{
-			var user = new User { TimeZone = timeZone };
+			var user = new TestUser { UserId = 7, UserName = "ann", DisplayName = "ann", TimeZone = timeZone };
 			return SecurityManager.CreateContext(new AuthenticatedUser(user, user, null));
 		}
 

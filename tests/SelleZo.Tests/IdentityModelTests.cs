@@ -41,13 +41,10 @@ namespace SelleZo.Tests
 					File.Copy(file, Path.Combine(site, "bin", Path.GetFileName(file)));
 			}
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<sectionGroup name=\"identity\"><section name=\"" + sectionName + "\" type=\"" + sectionType + "\" /></sectionGroup>"
-				+ "</sectionGroup></configSections>"
-				+ "<sequence.engine><identity>" + section + "</identity></sequence.engine>"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), "<sectionGroup name=\"identity\"><section name=\"" + sectionName + "\" type=\"" + sectionType + "\" /></sectionGroup>",
+				"<sequence.engine><identity>" + section + "</identity></sequence.engine>"
 				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" />"
-				+ "<httpModules><add name=\"SignIn\" type=\"" + moduleType + "\" /></httpModules></system.web></configuration>");
+				+ "<httpModules><add name=\"SignIn\" type=\"" + moduleType + "\" /></httpModules></system.web>");
 
 			gateway = (Gateway)ApplicationHost.CreateApplicationHost(typeof(Gateway), "/", site);
 		}

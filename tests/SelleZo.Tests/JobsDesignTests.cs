@@ -149,24 +149,11 @@ namespace SelleZo.Tests
 		/// <summary>An IMAP server on 127.0.0.1 with an INBOX: LOGIN, LIST, LOGOUT.</summary>
 		sealed class ImapServer : IDisposable
 		{
-			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			readonly TcpListener listener;
 
 			internal ImapServer()
 			{
-				listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-					catch (ObjectDisposedException) { }
-				}) { IsBackground = true }.Start();
+				listener = TestServers.Listen(Serve);
 			}
 
 			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -203,13 +190,9 @@ namespace SelleZo.Tests
 
 		static string[] RunInDomain(CrossAppDomainDelegate job)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />",
+				"<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"" + typeof(DataModelRegistry).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(RecordingNotificationService).AssemblyQualifiedName + "\" />"
@@ -223,18 +206,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Jobs.BuiltInCommands.Design.BuiltInJobHostComponentFactory, SelleZo.Sequence.Jobs.BuiltInCommands.Design\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.Design.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email.Design\" />"
 				+ "</components></jobs.designtime>"
-				+ "</sequence.engine></configuration>");
-			var domain = AppDomain.CreateDomain("jobs-design", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
-			try
-			{
-				domain.DoCallBack(job);
-				return (string[])domain.GetData("result");
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-				File.Delete(path);
-			}
+				+ "</sequence.engine>");
+			return TestEngines.RunInDomain<string[]>("jobs-design", path, job);
 		}
 
 		static readonly Guid JobId = new Guid("0c1d2e3f-4a5b-4c6d-8e7f-901a2b3c4d5e");

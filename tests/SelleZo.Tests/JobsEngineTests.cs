@@ -151,30 +151,16 @@ namespace SelleZo.Tests
 		/// </summary>
 		static string[] RunInDomain(CrossAppDomainDelegate job)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
+				"<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
 				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"" + typeof(LedgerJobsProvider).AssemblyQualifiedName + "\" /></providers></persistence>"
 				+ "<jobs hostId=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f\" maxConcurrencyLevel=\"2\"><components>"
 				+ "<add type=\"" + typeof(LedgerCommandsComponentFactory).AssemblyQualifiedName + "\" />"
 				+ "</components></jobs>"
-				+ "</sequence.engine></configuration>");
-			var domain = AppDomain.CreateDomain("jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
-			try
-			{
-				domain.DoCallBack(job);
-				return (string[])domain.GetData("result");
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-				File.Delete(path);
-			}
+				+ "</sequence.engine>");
+			return TestEngines.RunInDomain<string[]>("jobs", path, job);
 		}
 
 		/// <summary>

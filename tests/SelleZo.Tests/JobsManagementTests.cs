@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -13,24 +12,7 @@ namespace SelleZo.Tests
 {
     public class JobsManagementTests
     {
-        sealed class UserInfo : IUserInfo
-        {
-            public int UserId { get { return 42; } }
-            public string UserName { get { return "ann"; } }
-            public string Domain { get { return null; } }
-            public string DisplayName { get { return "Ann"; } }
-            public string FirstName { get { return "Ann"; } }
-            public string LastName { get { return null; } }
-            public string Email { get { return null; } }
-            public string DateFormat { get { return null; } }
-            public bool IsActive { get { return true; } }
-            public Guid CalendarId { get { return Guid.Empty; } }
-            public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-            public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-            public bool Ltr { get { return true; } }
-            public bool IsAdministrator { get { return false; } }
-            public bool IsDeveloper { get { return false; } }
-        }
+        static readonly TestUser Ann = new TestUser { UserId = 42, UserName = "ann", DisplayName = "Ann", FirstName = "Ann" };
 
         static readonly byte[] Key = { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16 };
 
@@ -45,7 +27,7 @@ namespace SelleZo.Tests
         static Message SignedRequest(byte[] key)
         {
             var request = Message.CreateMessage(MessageVersion.Soap11, "GetJobs");
-            var user = new AuthenticatedUser(new UserInfo(), new UserInfo(), null);
+            var user = new AuthenticatedUser(Ann, Ann, null);
             using (SecurityManager.Impersonate(user))
             {
                 Inspector<IClientMessageInspector>("JobManagementEndPointBehavior", "JobManagementEndPointInspector", key)

@@ -216,19 +216,9 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime, string services, string providers)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>" + services + "</services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>" + services + "</services>"
 				+ "<persistence><database connectionString=\"none\" /><providers>" + providers + "</providers></persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";

@@ -23,12 +23,9 @@ namespace SelleZo.Tests
 			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(RuntimeWebUIProbe).Assembly.Location), "*.dll"))
 				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestTemplates).AssemblyQualifiedName + "\" /></services>"
-				+ "</sequence.engine></configuration>");
+				+ "</sequence.engine>");
 
 			var commands = Directory.CreateDirectory(Path.Combine(site, "Shared Resources", "Components", "Flowtime", "Config", "Portal", "Commands")).FullName;
 			File.WriteAllText(Path.Combine(commands, "Portal.Config"), "<?xml version=\"1.0\"?>"

@@ -60,20 +60,13 @@ namespace SelleZo.Tests
 		[Fact]
 		public void RfcConsumerCallsItsFunctionModuleThroughTheGeneratedContext()
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection, "<sequence.engine><services>"
 				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" "
 				+ "providers=\"SAPConsumerFactoryProvider=SelleZo.Sequence.SAPConnector.SAPConsumerProxyFactoryProvider, SelleZo.Sequence.SAPConnector\" />"
-				+ "</services></sequence.engine></configuration>");
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
+				+ "</services></sequence.engine>");
 
 			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = runtime.Run(setup);
+			IWorkflowEngine engine = runtime.Run(TestEngines.Setup(path));
 			try
 			{
 				// A consumer of SAP's connection test module: REQUTEXT goes to the system, ECHOTEXT comes back.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -43,13 +42,9 @@ namespace SelleZo.Tests
 			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
 				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName;
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections>"
-				+ "<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />",
+				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
 				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" /></appSettings>"
 				+ "<sequence.engine><services>"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
@@ -72,7 +67,7 @@ namespace SelleZo.Tests
 				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" /><sessionState mode=\"InProc\" />"
 				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
 				+ "<add name=\"SequenceAuthentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
-				+ "</system.web></configuration>");
+				+ "</system.web>");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
@@ -115,24 +110,7 @@ namespace SelleZo.Tests
 	/// </summary>
 	public sealed class StudioProbe : SiteProbe
 	{
-		sealed class Developer : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "alice"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Alice Lee"; } }
-			public string FirstName { get { return "Alice"; } }
-			public string LastName { get { return "Lee"; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return true; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
 
 		/// <summary>
 		/// Saves a workflow (Start, End, its diagram) as the designer's new-workflow wizard does; returns its id.
@@ -146,7 +124,7 @@ namespace SelleZo.Tests
 			workflow.Activities.Add(end);
 			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
 			workflow.Diagrams.Add(new WorkflowDiagram());
-			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
+			var developer = new AuthenticatedUser(Developer, Developer, null);
 			using (SecurityManager.Impersonate(developer, true))
 				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 			return workflow.Id;
@@ -158,7 +136,7 @@ namespace SelleZo.Tests
 		public Guid AddSolution(string name)
 		{
 			var solution = new Solution { Name = name };
-			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
+			var developer = new AuthenticatedUser(Developer, Developer, null);
 			using (SecurityManager.Impersonate(developer, true))
 				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddSolution(solution);
 			return solution.Id;
@@ -172,7 +150,7 @@ namespace SelleZo.Tests
 		{
 			var output = new StringWriter();
 			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
-			var developer = new AuthenticatedUser(new Developer(), new Developer(), null);
+			var developer = new AuthenticatedUser(Developer, Developer, null);
 			context.Items["AuthenticatedUser"] = developer;
 			// The designer's pages run only in the studio's application (its Global, the licence provider).
 			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();

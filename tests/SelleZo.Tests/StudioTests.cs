@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
@@ -17,40 +16,14 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class StudioTests
 	{
-		sealed class Developer : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "dev"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Dev"; } }
-			public string FirstName { get { return "Dev"; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "dev", DisplayName = "Dev", FirstName = "Dev", IsDeveloper = true };
 
 		/// <summary>An engine from a configuration that lists the core's debugging service.</summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggingService, SelleZo.Sequence\" /></services>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		/// <summary>
@@ -66,7 +39,7 @@ namespace SelleZo.Tests
 			{
 				var debugging = engine.GetServiceWithCheck<IWorkflowDebuggingService>();
 				Guid workflowId = Guid.NewGuid(), kept = Guid.NewGuid(), removed = Guid.NewGuid();
-				using (SecurityManager.Impersonate(new AuthenticatedUser(new Developer(), new Developer(), null), true))
+				using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
 				{
 					debugging.SetBreakPoint(workflowId, kept);
 					BreakPoint breakPoint = debugging.SetBreakPoint(workflowId, removed);

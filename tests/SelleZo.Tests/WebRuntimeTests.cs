@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Json;
@@ -35,19 +34,17 @@ namespace SelleZo.Tests
 			foreach (var assembly in new[] { typeof(WebRuntimeProbe).Assembly, typeof(AuthenticationService).Assembly, typeof(WorkflowEngineHttpModule).Assembly })
 				File.Copy(assembly.Location, Path.Combine(site, "bin", Path.GetFileName(assembly.Location)));
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"web\" type=\"SelleZo.Sequence.Web.Configuration.WebConfigurationSection, SelleZo.Sequence.Web\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<section name=\"web\" type=\"SelleZo.Sequence.Web.Configuration.WebConfigurationSection, SelleZo.Sequence.Web\" />",
+				"<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(WebRuntimeProbe.NamedUserProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" /><add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" /><add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" /></services>"
 				+ "<authentication enabled=\"true\" />"
 				+ "<web><security><xsrfProtection enabled=\"true\" /></security></web>"
-				+ "</sequence.engine></configuration>");
+				+ "</sequence.engine>");
 
 			Probe = (WebRuntimeProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(WebRuntimeProbe), "/", site);
 		}
@@ -74,27 +71,8 @@ namespace SelleZo.Tests
 
 			public override IUserInfo Authenticate(AuthenticationToken token)
 			{
-				return ((UsernameAuthenticationToken)token).Username == "alice" ? new User { UserId = 7, UserName = "alice" } : null;
+				return ((UsernameAuthenticationToken)token).Username == "alice" ? new TestUser { UserId = 7, UserName = "alice", DisplayName = "alice" } : null;
 			}
-		}
-
-		sealed class User : IUserInfo
-		{
-			public int UserId { get; set; }
-			public string UserName { get; set; }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return UserName; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return false; } }
 		}
 
 		public override object InitializeLifetimeService()

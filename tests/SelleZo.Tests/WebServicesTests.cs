@@ -108,19 +108,10 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine RunWithDynamicProxyRuntime(WorkflowRuntime runtime, string providers, params string[] services)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection, "<sequence.engine><services>"
 				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" providers=\"" + providers + "\" />"
 				+ string.Concat(services.Select(s => "<add type=\"" + s + "\" />"))
-				+ "</services></sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</services></sequence.engine>");
 		}
 
 		/// <summary>
