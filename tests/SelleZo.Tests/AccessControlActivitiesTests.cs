@@ -99,19 +99,13 @@ namespace SelleZo.Tests
 			}
 		}
 
-		static string TypeRow(Type type)
-		{
-			var metadata = (ActivityMetadataAttribute)Attribute.GetCustomAttribute(type, typeof(ActivityMetadataAttribute));
-			return metadata.Guid + "=" + type.AssemblyQualifiedName;
-		}
-
 		/// <summary>
 		/// An engine whose configuration lists the workflow services, the access control service and,
 		/// under persistence, the tests' memory providers (this file's access control store among them).
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = string.Join(";", new[] { typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(SharingActivity), typeof(StopSharingActivity) }.Select(TypeRow));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(SharingActivity), typeof(StopSharingActivity));
 
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
@@ -129,19 +123,6 @@ namespace SelleZo.Tests
 				+ "</sequence.engine>");
 		}
 
-		static Workflow Flow(params Activity[] steps)
-		{
-			var workflow = new Workflow { Name = "Shared" };
-			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
-			activities.AddRange(steps);
-			activities.Add(new EndEventActivity { Name = "End" });
-			foreach (Activity activity in activities)
-				workflow.Activities.Add(activity);
-			for (int i = 1; i < activities.Count; i++)
-				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
-			return workflow;
-		}
-
 		[Fact]
 		public void SharingGivesItsRolesOnTheInstanceAndStopSharingTakesThemBack()
 		{
@@ -157,7 +138,7 @@ namespace SelleZo.Tests
 					// A role no longer stored gives nothing.
 					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = Guid.NewGuid(), Everyone = true });
 					var stop = new StopSharingActivity { Name = "Stop", SharingActivity = new ActivityReference(sharing.Id) };
-					Workflow workflow = Flow(sharing, new WaitActivity { Name = "Wait" }, stop);
+					Workflow workflow = TestWorkflows.Flow("Shared", sharing, new WaitActivity { Name = "Wait" }, stop);
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();

@@ -24,14 +24,10 @@ namespace SelleZo.Tests
 	{
 		static readonly TestUser AnnUserInfo = new TestUser { UserId = 7, UserName = "ann", DisplayName = "Ann", FirstName = "Ann", IsDeveloper = true };
 
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
-
 		/// <summary>An engine from a configuration listing the definition services and the tests' memory providers.</summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"

@@ -99,19 +99,13 @@ namespace SelleZo.Tests
 			}
 		}
 
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EmptyTypeId = "{FBD51725-9583-4540-B56D-221BC957F93D}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
-
 		/// <summary>
 		/// An engine from configuration: the core's workflow services, the deployment service, and the
 		/// tests' memory providers in the persistence section.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EmptyTypeId + "=" + typeof(EmptyActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EmptyActivity), typeof(EndEventActivity));
 
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"

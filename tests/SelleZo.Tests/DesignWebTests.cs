@@ -47,17 +47,13 @@ namespace SelleZo.Tests
 			public void GetVersion(WorkflowElement workflowElement, int userId, int versionId, string labelName, bool recursive) { throw new NotSupportedException(); }
 		}
 
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
-
 		/// <summary>
 		/// An engine from a configuration listing the definition services, the test's source control
 		/// and, for persistence, the tests' memory providers.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"

@@ -326,62 +326,6 @@ namespace SelleZo.Tests
 			}
 		}
 
-		/// <summary>
-		/// The credentials system table with the test's one credential, its password stored encrypted.
-		/// </summary>
-		public sealed class CredentialTableProvider : IDbSystemDataSourceProvider
-		{
-			public void Initialize(NameValueCollection config) { }
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
-			{
-				return new[] { new CredentialTable() };
-			}
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
-			{
-				return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
-			}
-		}
-
-		sealed class CredentialTable : DbPredefinedDataSourceDefinition
-		{
-			public CredentialTable()
-				: base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
-			{
-				TableName = "tblCredentials";
-			}
-
-			public override IDataSourceExecutor GetExecutor()
-			{
-				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
-			}
-		}
-
-		/// <summary>
-		/// The credential rows: name, user name, password, credential string, credential type.
-		/// </summary>
-		static readonly List<string[]> Credentials = new List<string[]>();
-
-		sealed class TableLoader : RealProxy
-		{
-			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-
-				var table = (DataTable)call.Args[0];
-				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
-					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				foreach (string[] credential in Credentials)
-					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
-				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-			}
-		}
-
 		static string Serialize<T>(object value, params Type[] knownTypes)
 		{
 			var serializer = new DataContractSerializer(typeof(T), knownTypes);
@@ -501,7 +445,7 @@ namespace SelleZo.Tests
 			using (var server = new Pop3Server("support", "s3cret"))
 			{
 				server.Mailbox.Add(new KeyValuePair<string, string>("uid-7", Message));
-				Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
+				CredentialTableProvider.Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 				var command = new EmailListenerCommand
 				{
 					Protocol = EmailProtocol.Pop3,
@@ -549,7 +493,7 @@ namespace SelleZo.Tests
 			{
 				server.Folders.Add("inbox-1", "Inbox");
 				server.Messages.Add("AAMk-1", GraphMessage);
-				Credentials.Add(new[] { "Graph app", "app-1", "app-secret", "TokenEndpoint=http://127.0.0.1:" + port + "/token",
+				CredentialTableProvider.Credentials.Add(new[] { "Graph app", "app-1", "app-secret", "TokenEndpoint=http://127.0.0.1:" + port + "/token",
 					"SelleZo.Sequence.IdentityModel.OAuth.OAuth2ClientCredentialDefinition, SelleZo.Sequence.IdentityModel.OAuth, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1" });
 				var command = new EmailListenerCommand
 				{
@@ -589,7 +533,7 @@ namespace SelleZo.Tests
 			using (var server = new ImapServer())
 			{
 				server.Add("INBOX", Message);
-				Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
+				CredentialTableProvider.Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 				var command = new EmailListenerCommand
 				{
 					Protocol = EmailProtocol.Imap,

@@ -33,20 +33,13 @@ namespace SelleZo.Tests
 			}
 		}
 
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EmptyTypeId = "{FBD51725-9583-4540-B56D-221BC957F93D}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
-
 		/// <summary>
 		/// Runs an engine from a configuration that lists the workflow services and, in the
 		/// persistence section, the tests' own memory providers, as a host's configuration does.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EmptyTypeId + "=" + typeof(EmptyActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
-				+ WaitActivity.TypeId + "=" + typeof(WaitActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EmptyActivity), typeof(EndEventActivity), typeof(WaitActivity));
 
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
@@ -66,26 +59,6 @@ namespace SelleZo.Tests
 		static SecurityContext SignIn()
 		{
 			return SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true);
-		}
-
-		/// <summary>
-		/// Start, the given activities in a row, End; each link followed automatically.
-		/// </summary>
-		static Workflow Flow(string name, params Activity[] steps)
-		{
-			var workflow = new Workflow();
-			workflow.Name = name;
-
-			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
-			activities.AddRange(steps);
-			activities.Add(new EndEventActivity { Name = "End" });
-
-			foreach (Activity activity in activities)
-				workflow.Activities.Add(activity);
-			for (int i = 1; i < activities.Count; i++)
-				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
-
-			return workflow;
 		}
 
 		static List<string> RecordEvents(IWorkflowExecutionService execution)
@@ -108,7 +81,7 @@ namespace SelleZo.Tests
 				using (SignIn())
 				{
 					var step = new EmptyActivity { Name = "Step" };
-					Workflow workflow = Flow("Two steps", step);
+					Workflow workflow = TestWorkflows.Flow("Two steps", step);
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 					Assert.Equal(new[] { "Two steps" }, MemoryDefinitionDataProvider.StoredNames("Workflows"));
@@ -142,7 +115,7 @@ namespace SelleZo.Tests
 			{
 				using (SignIn())
 				{
-					Workflow workflow = Flow("Wait", new WaitActivity { Name = "Wait" });
+					Workflow workflow = TestWorkflows.Flow("Wait", new WaitActivity { Name = "Wait" });
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
@@ -202,7 +175,7 @@ namespace SelleZo.Tests
 				using (SignIn())
 				{
 					var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
-					Workflow workflow = Flow("Draft", new EmptyActivity { Name = "Step" });
+					Workflow workflow = TestWorkflows.Flow("Draft", new EmptyActivity { Name = "Step" });
 					design.AddWorkflow(workflow);
 					Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
 					Assert.True(stored.IsReadOnly);
@@ -239,7 +212,7 @@ namespace SelleZo.Tests
 			{
 				using (SignIn())
 				{
-					Workflow workflow = Flow("Wait", new WaitActivity { Name = "Wait" });
+					Workflow workflow = TestWorkflows.Flow("Wait", new WaitActivity { Name = "Wait" });
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
 					var aborted = new List<long>();
@@ -270,7 +243,7 @@ namespace SelleZo.Tests
 			{
 				using (SignIn())
 				{
-					Workflow workflow = Flow("Two waits", new WaitActivity { Name = "First" }, new WaitActivity { Name = "Second" });
+					Workflow workflow = TestWorkflows.Flow("Two waits", new WaitActivity { Name = "First" }, new WaitActivity { Name = "Second" });
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
 

@@ -51,17 +51,7 @@ namespace SelleZo.Tests
 
 		public Exchange Send(string verb, string pathAndQuery, string form)
 		{
-			int query = pathAndQuery.IndexOf('?');
-			var exchange = new Exchange
-			{
-				Verb = verb,
-				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
-				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
-				RawUrl = pathAndQuery,
-				RemoteAddress = "127.0.0.1",
-				Protocol = "HTTP/1.1",
-			};
-			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			var exchange = TestSites.Request(verb, pathAndQuery);
 			if (form != null)
 			{
 				exchange.RequestBody = Encoding.ASCII.GetBytes(form);
@@ -69,11 +59,6 @@ namespace SelleZo.Tests
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
 			}
 			return gateway.Process(exchange);
-		}
-
-		public static string Body(Exchange exchange)
-		{
-			return Encoding.UTF8.GetString(exchange.ResponseBody);
 		}
 
 		public void Dispose()
@@ -319,12 +304,12 @@ namespace SelleZo.Tests
 				Exchange refused = Post(site, altered);
 
 				Assert.Equal(500, refused.Status);
-				Assert.Contains("The SAML assertion signature failed to verify.", IdentitySite.Body(refused));
+				Assert.Contains("The SAML assertion signature failed to verify.", TestSites.Body(refused));
 
 				// The signed one passes every check and reaches the claims, which the framework's SAML 2.0
 				// token classes make: Mono has none of them, so the request ends there.
-				Assert.DoesNotContain("failed to verify", IdentitySite.Body(accepted));
-				Assert.Contains("System.IdentityModel.Tokens.Saml2SecurityToken", IdentitySite.Body(accepted));
+				Assert.DoesNotContain("failed to verify", TestSites.Body(accepted));
+				Assert.Contains("System.IdentityModel.Tokens.Saml2SecurityToken", TestSites.Body(accepted));
 			}
 			Directory.Delete(folder, true);
 		}
@@ -342,7 +327,7 @@ namespace SelleZo.Tests
 
 				Assert.Equal(200, response.Status);
 				var form = new XmlDocument();
-				form.LoadXml(IdentitySite.Body(response).Replace("<!DOCTYPE html>", ""));
+				form.LoadXml(TestSites.Body(response).Replace("<!DOCTYPE html>", ""));
 				Assert.Equal("https://idp.test/sso?binding=urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST", ((XmlElement)form.GetElementsByTagName("form")[0]).GetAttribute("action"));
 				var fields = form.GetElementsByTagName("input").Cast<XmlElement>().ToDictionary(input => input.GetAttribute("name"), input => input.GetAttribute("value"));
 				Assert.Equal("http://127.0.0.1/Default.aspx", fields["RelayState"]);

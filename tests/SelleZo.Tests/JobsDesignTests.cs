@@ -100,52 +100,6 @@ namespace SelleZo.Tests
 			public void ModifyDataModels(IEnumerable<EntityDataModel> dataModels) { throw new NotSupportedException(); }
 		}
 
-		/// <summary>The credentials system table with the test's one credential.</summary>
-		public sealed class CredentialTableProvider : IDbSystemDataSourceProvider
-		{
-			public void Initialize(NameValueCollection config) { }
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
-			{
-				return new[] { new CredentialTable() };
-			}
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
-			{
-				return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
-			}
-		}
-
-		sealed class CredentialTable : DbPredefinedDataSourceDefinition
-		{
-			public CredentialTable() : base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
-			{
-				TableName = "tblCredentials";
-			}
-
-			public override IDataSourceExecutor GetExecutor()
-			{
-				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
-			}
-		}
-
-		sealed class TableLoader : RealProxy
-		{
-			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-				var table = (DataTable)call.Args[0];
-				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
-					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				table.Rows.Add(Guid.NewGuid(), "Support mailbox", "support", Cryptography.Encrypt("s3cret"), null, null);
-				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-			}
-		}
-
 		/// <summary>An IMAP server on 127.0.0.1 with an INBOX: LOGIN, LIST, LOGOUT.</summary>
 		sealed class ImapServer : IDisposable
 		{
@@ -267,6 +221,7 @@ namespace SelleZo.Tests
 
 		static void CheckAnImapAccount()
 		{
+			CredentialTableProvider.Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 			var result = new List<string>();
 			var runtime = new WorkflowRuntime();
 			IWorkflowEngine engine = runtime.Run();

@@ -34,9 +34,7 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
-				+ EngineServicesTests.WaitActivity.TypeId + "=" + typeof(EngineServicesTests.WaitActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(EngineServicesTests.WaitActivity));
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
@@ -80,17 +78,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public Exchange Send(string verb, string pathAndQuery, string form, string user)
 		{
-			int query = pathAndQuery.IndexOf('?');
-			var exchange = new Exchange
-			{
-				Verb = verb,
-				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
-				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
-				RawUrl = pathAndQuery,
-				RemoteAddress = "127.0.0.1",
-				Protocol = "HTTP/1.1",
-			};
-			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			var exchange = TestSites.Request(verb, pathAndQuery);
 			if (user != null)
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
 			if (form != null)
@@ -100,11 +88,6 @@ namespace SelleZo.Tests
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
 			}
 			return Probe.Send(exchange);
-		}
-
-		public static string Body(Exchange exchange)
-		{
-			return Encoding.UTF8.GetString(exchange.ResponseBody);
 		}
 
 		public static string Header(Exchange exchange, string name)
@@ -117,7 +100,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public static string PostBack(Exchange page, params string[] fields)
 		{
-			var values = Regex.Matches(Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
+			var values = Regex.Matches(TestSites.Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
 				.Select(m => new { Name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
 				.Where(f => f.Name.StartsWith("__"))
 				.Select(f => f.Name + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Value)));
@@ -271,7 +254,7 @@ namespace SelleZo.Tests
 		Exchange SignIn(string user, string password)
 		{
 			Exchange page = site.Send("GET", "/_layouts/FormLogin.aspx", null, null);
-			Assert.True(page.Status == 200, PortalSite.Body(page));
+			Assert.True(page.Status == 200, TestSites.Body(page));
 			return site.Send("POST", "/_layouts/FormLogin.aspx", PortalSite.PostBack(page, "UserName=" + user, "Password=" + password, "txtUserGMT=", "SignInButton=Sign+in"), null);
 		}
 
@@ -280,8 +263,8 @@ namespace SelleZo.Tests
 		{
 			Exchange answer = SignIn("alice", "wrong");
 
-			Assert.True(answer.Status == 200, PortalSite.Body(answer));
-			Assert.True(PortalSite.Body(answer).Contains(WrongCredentials), PortalSite.Body(answer));
+			Assert.True(answer.Status == 200, TestSites.Body(answer));
+			Assert.True(TestSites.Body(answer).Contains(WrongCredentials), TestSites.Body(answer));
 		}
 
 		[Fact]
@@ -289,7 +272,7 @@ namespace SelleZo.Tests
 		{
 			Exchange answer = SignIn("alice", "secret");
 
-			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/RunTime.aspx", PortalSite.Header(answer, "Location"));
 		}
 
@@ -304,13 +287,13 @@ namespace SelleZo.Tests
 
 			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, "alice:secret");
 
-			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
 			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
 			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
 			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, "alice:secret");
-			Assert.True(instance.Status == 200, PortalSite.Body(instance));
-			Assert.Contains("class=\"weSideBarTitle\">Leave request<", PortalSite.Body(instance));
+			Assert.True(instance.Status == 200, TestSites.Body(instance));
+			Assert.Contains("class=\"weSideBarTitle\">Leave request<", TestSites.Body(instance));
 			Assert.Empty(site.Probe.Instances(8, WorkflowInstanceViewStatus.All));
 		}
 
@@ -321,8 +304,8 @@ namespace SelleZo.Tests
 
 			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, "alice:secret");
 
-			Assert.True(answer.Status == 500, PortalSite.Body(answer));
-			Assert.Contains("UnauthorizedAccessException", PortalSite.Body(answer));
+			Assert.True(answer.Status == 500, TestSites.Body(answer));
+			Assert.Contains("UnauthorizedAccessException", TestSites.Body(answer));
 			Assert.DoesNotContain(site.Probe.Instances(7, WorkflowInstanceViewStatus.All), row => row.Contains("Payroll close"));
 		}
 
@@ -331,7 +314,7 @@ namespace SelleZo.Tests
 		{
 			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx", null, null);
 
-			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(answer, "Location"));
 		}
 

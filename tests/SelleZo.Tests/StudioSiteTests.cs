@@ -39,8 +39,7 @@ namespace SelleZo.Tests
 				+ "<CodeSnippet><Language>html</Language><Title>Table</Title><Shortcut>tbl</Shortcut><Code>&lt;table&gt;&lt;/table&gt;</Code></CodeSnippet>"
 				+ "</CodeSnippets>");
 
-			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />",
@@ -80,17 +79,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public Exchange Get(string pathAndQuery, string user)
 		{
-			int query = pathAndQuery.IndexOf('?');
-			var exchange = new Exchange
-			{
-				Verb = "GET",
-				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
-				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
-				RawUrl = pathAndQuery,
-				RemoteAddress = "127.0.0.1",
-				Protocol = "HTTP/1.1",
-			};
-			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			var exchange = TestSites.Request("GET", pathAndQuery);
 			if (user != null)
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
 			return Probe.Send(exchange);
@@ -186,18 +175,13 @@ namespace SelleZo.Tests
 			this.site = site;
 		}
 
-		static string Body(Exchange exchange)
-		{
-			return Encoding.UTF8.GetString(exchange.ResponseBody);
-		}
-
 		[Fact]
 		public void APageOfTheStudioEndsOnTheLicencePageWithItsMessage()
 		{
 			Exchange page = site.Get("/Web/UI/Deployment/DeploymentManagement.aspx?workflowId=" + Guid.NewGuid(), "alice:secret");
 
 			Assert.Equal(200, page.Status);
-			string body = Body(page);
+			string body = TestSites.Body(page);
 			Assert.Contains("<span id=\"lblDetails\">License validation failed.<br>The following error was thrown:<br>", body);
 			Assert.DoesNotContain("lbtnCreateNewVersion", body);
 		}
@@ -209,7 +193,7 @@ namespace SelleZo.Tests
 
 			Assert.Equal(200, script.Status);
 			Assert.DoesNotContain(script.ResponseHeaders, h => h.Value.Contains("ASP.NET_SessionId"));
-			string body = Body(script);
+			string body = TestSites.Body(script);
 			Assert.StartsWith("(function() {\n\nCodeMirror.registerHelper(\"snippets\", ", body);
 			Assert.Contains("\"tbl\":{", body);
 			Assert.Contains("\\u003ctable\\u003e\\u003c/table\\u003e", body);

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Web;
 
 namespace SelleZo.Tests
@@ -30,6 +32,31 @@ namespace SelleZo.Tests
 				File.Copy(file, Path.Combine(site, relative));
 			}
 			return site;
+		}
+
+		/// <summary>
+		/// A request to a copied site as a browser on this machine sends it; the caller adds its own headers and body.
+		/// </summary>
+		internal static Exchange Request(string verb, string pathAndQuery)
+		{
+			int query = pathAndQuery.IndexOf('?');
+			var exchange = new Exchange
+			{
+				Verb = verb,
+				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
+				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
+				RawUrl = pathAndQuery,
+				RemoteAddress = "127.0.0.1",
+				Protocol = "HTTP/1.1",
+			};
+			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			return exchange;
+		}
+
+		/// <summary>The body of a site's answer.</summary>
+		internal static string Body(Exchange exchange)
+		{
+			return Encoding.UTF8.GetString(exchange.ResponseBody);
 		}
 
 		internal static string Repository([CallerFilePath] string file = null)

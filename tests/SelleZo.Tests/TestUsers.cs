@@ -1,11 +1,23 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.Threading;
 using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
 
 namespace SelleZo.Tests
 {
@@ -48,6 +60,15 @@ namespace SelleZo.Tests
 	{
 		internal const string ServicesSection = "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />";
 		internal const string PersistenceSection = "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />";
+
+		/// <summary>
+		/// The memory definition store's "activityTypes" ("typeId=type name;…") for the given activity classes,
+		/// each under the type id of its metadata.
+		/// </summary>
+		internal static string ActivityTypes(params Type[] types)
+		{
+			return string.Join(";", types.Select(type => ((ActivityMetadataAttribute)Attribute.GetCustomAttribute(type, typeof(ActivityMetadataAttribute))).Guid + "=" + type.AssemblyQualifiedName));
+		}
 
 		/// <summary>
 		/// Writes the configuration file at <paramref name="path"/>: the engine's section group declaring
@@ -102,6 +123,88 @@ namespace SelleZo.Tests
 			{
 				AppDomain.Unload(domain);
 				File.Delete(configurationFile);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The workflows of the tests.
+	/// </summary>
+	static class TestWorkflows
+	{
+		/// <summary>
+		/// Start, the given activities in a row, End; each link followed automatically.
+		/// </summary>
+		internal static Workflow Flow(string name, params Activity[] steps)
+		{
+			var workflow = new Workflow();
+			workflow.Name = name;
+
+			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
+			activities.AddRange(steps);
+			activities.Add(new EndEventActivity { Name = "End" });
+
+			foreach (Activity activity in activities)
+				workflow.Activities.Add(activity);
+			for (int i = 1; i < activities.Count; i++)
+				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+
+			return workflow;
+		}
+	}
+
+	/// <summary>
+	/// The credentials system table of the tests' engines: the credentials a test adds, each password stored encrypted.
+	/// </summary>
+	public sealed class CredentialTableProvider : IDbSystemDataSourceProvider
+	{
+		/// <summary>
+		/// The credential rows: name, user name, password, credential string, credential type.
+		/// </summary>
+		internal static readonly List<string[]> Credentials = new List<string[]>();
+
+		public void Initialize(NameValueCollection config) { }
+
+		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
+		{
+			return new[] { new CredentialTable() };
+		}
+
+		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
+		{
+			return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
+		}
+
+		sealed class CredentialTable : DbPredefinedDataSourceDefinition
+		{
+			public CredentialTable()
+				: base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
+			{
+				TableName = "tblCredentials";
+			}
+
+			public override IDataSourceExecutor GetExecutor()
+			{
+				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
+			}
+		}
+
+		sealed class TableLoader : RealProxy
+		{
+			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+
+				var table = (DataTable)call.Args[0];
+				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
+					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
+				foreach (string[] credential in Credentials)
+					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
+				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 			}
 		}
 	}
