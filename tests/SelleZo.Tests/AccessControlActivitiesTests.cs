@@ -84,22 +84,6 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Waits until it is run again with input.
-		/// </summary>
-		[Serializable]
-		[ActivityMetadata(WaitActivity.TypeId)]
-		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
-		public sealed class WaitActivity : Activity
-		{
-			public const string TypeId = "{2E7B9C14-5A3D-4F60-8B12-9D4C6E1F0A37}";
-
-			protected internal override void Execute(ActivityExecutionContext ctx)
-			{
-				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
-			}
-		}
-
-		/// <summary>
 		/// An engine whose configuration lists the workflow services, the access control service and,
 		/// under persistence, the tests' memory providers (this file's access control store among them).
 		/// </summary>

@@ -17,23 +17,6 @@ namespace SelleZo.Tests
 		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer" };
 
 		/// <summary>
-		/// Waits, as a task does, until it is run again with input: the first run leaves the
-		/// instance pending, a run with input data marks it executed.
-		/// </summary>
-		[Serializable]
-		[ActivityMetadata(WaitActivity.TypeId)]
-		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
-		public sealed class WaitActivity : Activity
-		{
-			public const string TypeId = "{5B1E4F0C-2D7A-4C36-9E1B-8A0F3C6D2E71}";
-
-			protected internal override void Execute(ActivityExecutionContext ctx)
-			{
-				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
-			}
-		}
-
-		/// <summary>
 		/// Runs an engine from a configuration that lists the workflow services and, in the
 		/// persistence section, the tests' own memory providers, as a host's configuration does.
 		/// </summary>

@@ -27,10 +27,7 @@ namespace SelleZo.Tests
 
 		public FlowtimePortalDomain()
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-ftc-" + Guid.NewGuid().ToString("N"));
-			var bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(FlowtimePortalProbe).Assembly.Location), "*.dll"))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			site = TestSites.New("ftc");
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection
 				+ "<section name=\"web\" type=\"SelleZo.Sequence.Web.Configuration.WebConfigurationSection, SelleZo.Sequence.Web\" />",
@@ -60,18 +57,8 @@ namespace SelleZo.Tests
 	/// Runs inside <see cref="FlowtimePortalDomain"/>: starts the engine as the web module does, opens
 	/// the host the portal's processes service activator makes on 127.0.0.1, and posts to it over HTTP.
 	/// </summary>
-	public sealed class FlowtimePortalProbe : MarshalByRefObject
+	public sealed class FlowtimePortalProbe : SiteProbe
 	{
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Close()
-		{
-			HttpRuntime.UnloadAppDomain();
-		}
-
 		/// <summary>
 		/// Renders the report widget for a report whose definition a report folder on 127.0.0.1
 		/// serves, with the widget's stored dimensions and the request's "parameter_rv_" values;

@@ -123,10 +123,7 @@ namespace SelleZo.Tests
 
 		public FlowtimeDomain()
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-ft-" + Guid.NewGuid().ToString("N"));
-			var bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(FlowtimeProbe).Assembly.Location), "*.dll"))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			site = TestSites.New("ft");
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestTemplates).AssemblyQualifiedName + "\" /></services>"
@@ -167,18 +164,8 @@ namespace SelleZo.Tests
 	/// activator creates, as that host's dispatcher makes it. (Mono's HostingEnvironment.MapPath
 	/// answers only inside a request, so the call is not sent through a self-hosted listener.)
 	/// </summary>
-	public sealed class FlowtimeProbe : MarshalByRefObject
+	public sealed class FlowtimeProbe : SiteProbe
 	{
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Close()
-		{
-			HttpRuntime.UnloadAppDomain();
-		}
-
 		/// <summary>
 		/// The workbook the service's Excel export answers with, and its content type.
 		/// </summary>

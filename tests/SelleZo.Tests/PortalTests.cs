@@ -34,7 +34,7 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(EngineServicesTests.WaitActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
@@ -179,7 +179,7 @@ namespace SelleZo.Tests
 			return As(7, true, engine =>
 			{
 				var workflow = new Workflow { Name = name };
-				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new EngineServicesTests.WaitActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
+				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new WaitActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
 				foreach (Activity activity in activities)
 					workflow.Activities.Add(activity);
 				for (int i = 1; i < activities.Length; i++)
@@ -233,7 +233,7 @@ namespace SelleZo.Tests
 			As(userId, false, engine =>
 			{
 				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
-				ActivityInstance waiting = execution.GetWorkflowInstance(workflowInstanceId).ActivityInstances.Single(a => a.Activity is EngineServicesTests.WaitActivity);
+				ActivityInstance waiting = execution.GetWorkflowInstance(workflowInstanceId).ActivityInstances.Single(a => a.Activity is WaitActivity);
 				execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
 				return 0;
 			});

@@ -18,10 +18,7 @@ namespace SelleZo.Tests
 
 		public RuntimeWebUIDomain()
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-rt-" + Guid.NewGuid().ToString("N"));
-			var bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(RuntimeWebUIProbe).Assembly.Location), "*.dll"))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			site = TestSites.New("rt");
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestTemplates).AssemblyQualifiedName + "\" /></services>"
@@ -51,18 +48,8 @@ namespace SelleZo.Tests
 	/// Runs inside <see cref="RuntimeWebUIDomain"/>: starts the engine as the web module does and
 	/// renders a master page's portal menu within a request.
 	/// </summary>
-	public sealed class RuntimeWebUIProbe : MarshalByRefObject
+	public sealed class RuntimeWebUIProbe : SiteProbe
 	{
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Close()
-		{
-			HttpRuntime.UnloadAppDomain();
-		}
-
 		public string RenderMenu(string menuId)
 		{
 			var engine = WorkflowEngineHttpModule.Engine;

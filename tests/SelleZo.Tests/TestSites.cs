@@ -16,11 +16,7 @@ namespace SelleZo.Tests
 	{
 		internal static string Copy(string name)
 		{
-			string site = Path.Combine(Path.GetTempPath(), "sz-" + name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
-			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			string binaries = Path.GetDirectoryName(typeof(TestSites).Assembly.Location);
-			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			string site = New(name);
 
 			string markup = Path.Combine(Repository(), "sites", name);
 			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
@@ -31,6 +27,19 @@ namespace SelleZo.Tests
 				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
 				File.Copy(file, Path.Combine(site, relative));
 			}
+			return site;
+		}
+
+		/// <summary>
+		/// A new site folder in the temporary folder whose bin holds the tests' binaries and XspLite.
+		/// </summary>
+		internal static string New(string name)
+		{
+			string site = Path.Combine(Path.GetTempPath(), "sz-" + name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
+			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
+			string binaries = Path.GetDirectoryName(typeof(TestSites).Assembly.Location);
+			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
+				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
 			return site;
 		}
 

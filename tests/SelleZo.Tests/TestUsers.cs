@@ -128,6 +128,23 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
+	/// Waits, as a task does, until it is run again with input: the first run leaves the
+	/// instance pending, a run with input data marks it executed.
+	/// </summary>
+	[Serializable]
+	[ActivityMetadata(WaitActivity.TypeId)]
+	[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+	public sealed class WaitActivity : Activity
+	{
+		public const string TypeId = "{5B1E4F0C-2D7A-4C36-9E1B-8A0F3C6D2E71}";
+
+		protected internal override void Execute(ActivityExecutionContext ctx)
+		{
+			ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
+		}
+	}
+
+	/// <summary>
 	/// The workflows of the tests.
 	/// </summary>
 	static class TestWorkflows
