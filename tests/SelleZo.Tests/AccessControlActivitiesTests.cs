@@ -110,9 +110,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SharingGivesItsRolesOnTheInstanceAndStopSharingTakesThemBack()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true))
 				{
@@ -142,11 +140,7 @@ namespace SelleZo.Tests
 					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(instance.Id));
 					Assert.Empty(MemoryAccessControlDataProvider.Assignments[instance.Workflow.Space.Id + "/" + instance.Id]);
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

@@ -49,9 +49,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void BuilderServiceLinksTheActivitiesDrawnOnTheDiagramWithALinkOfTheDefaultRedirectAndItsShape()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var workflow = new Workflow { Name = "Orders" };
 				var start = new StartEventActivity { Name = "Start" };
@@ -87,11 +85,7 @@ namespace SelleZo.Tests
 				Assert.Equal(1.0, linkShape.ExitX);
 				Assert.Equal(0.0, linkShape.EntryX);
 				Assert.Null(linkShape.ExitY);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		/// <summary>The expression tree the designer fills: its nodes, and the parameter nodes its factory makes.</summary>

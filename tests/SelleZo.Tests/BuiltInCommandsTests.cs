@@ -46,9 +46,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void EngineServiceListsTheCommandsWithTheirLocalizedMetadata()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = RunWithBuiltInCommandService(runtime);
-			try
+			TestEngines.WithEngine(RunWithBuiltInCommandService, engine =>
 			{
 				var service = engine.GetServiceWithCheck<IBuiltInCommandService>();
 
@@ -64,30 +62,20 @@ namespace SelleZo.Tests
 				Assert.Same(redirect, service.FindBuitInCommand(redirect.ServiceName, redirect.Signature));
 				Assert.Same(redirect, service.GetCommandDefinitionByFullName("SelleZo.Sequence.BuiltInCommands.Commands.RedirectProcessCommand.RedirectProcess"));
 				Assert.Null(service.FindBuitInCommand(redirect.ServiceName, "Void RedirectProcess(Int32)"));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void CommandCalledThroughItsDefinitionRejectsANonPositiveInstanceId()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = RunWithBuiltInCommandService(runtime);
-			try
+			TestEngines.WithEngine(RunWithBuiltInCommandService, engine =>
 			{
 				var definition = engine.GetService<IBuiltInCommandService>().GetCommandDefinitionByFullName(typeof(RedirectProcessCommand).FullName + ".RedirectProcess");
 
 				var ex = Assert.Throws<ArgumentOutOfRangeException>(() => Invoke(definition, -1L));
 				Assert.Equal("workflowInstanceId", ex.ParamName);
 				Assert.StartsWith("The target workflow instance id must be greater than zero.", ex.Message);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]

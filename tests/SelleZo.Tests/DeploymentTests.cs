@@ -136,15 +136,7 @@ namespace SelleZo.Tests
 		{
 			var space = new WorkflowSpace { Name = "Deployed" };
 			space.Authorization.AuthorizationMode = WorkflowSpaceAuthorizationMode.RoleBased;
-			var workflow = new Workflow { Name = "Leave request" };
-			var start = new StartEventActivity { Name = "Start" };
-			var review = new EmptyActivity { Name = "Review" };
-			var end = new EndEventActivity { Name = "End" };
-			workflow.Activities.Add(start);
-			workflow.Activities.Add(review);
-			workflow.Activities.Add(end);
-			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = review.Id });
-			workflow.Links.Add(new Link { SourceActivityId = review.Id, TargetActivityId = end.Id });
+			Workflow workflow = TestWorkflows.Flow("Leave request", new EmptyActivity { Name = "Review" });
 			var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
 			design.AddWorkflowSpace(space);
 			using (WorkflowEditContext context = design.RequestEditContext(design.GetWorkflowSpace(space.Id)))
@@ -175,9 +167,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ExportedWorkflowImportsBackAsTheSameWorkflow()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -208,19 +198,13 @@ namespace SelleZo.Tests
 					Assert.Equal(workflow.Links.Select(l => l.SourceActivityId + ">" + l.TargetActivityId),
 						imported.Links.Select(l => l.SourceActivityId + ">" + l.TargetActivityId));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void PackageWithoutItsWorkflowElementsIsRefused()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -239,11 +223,7 @@ namespace SelleZo.Tests
 					var ex = Assert.Throws<DeploymentException>(() => deployment.CreateImportDefinitions(string.Empty, packagePath, folder, ImportType.Import));
 					Assert.Equal("Deployment definitions file not found.", ex.Message);
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

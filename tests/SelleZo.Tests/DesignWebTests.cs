@@ -106,12 +106,7 @@ namespace SelleZo.Tests
 
 		static Workflow SavedWorkflow(IWorkflowEngine engine, string name)
 		{
-			var workflow = new Workflow { Name = name };
-			var start = new StartEventActivity { Name = "Start" };
-			var end = new EndEventActivity { Name = "End" };
-			workflow.Activities.Add(start);
-			workflow.Activities.Add(end);
-			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			Workflow workflow = TestWorkflows.Flow(name);
 			Save(engine, workflow);
 			return workflow;
 		}
@@ -128,9 +123,7 @@ namespace SelleZo.Tests
 		public void CheckOutHandlerChecksThePostedWorkflowOutToTheSignedInUser()
 		{
 			RecordingSourceControl.Calls.Clear();
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				Workflow workflow = SavedWorkflow(engine, "Leave request");
 
@@ -141,38 +134,26 @@ namespace SelleZo.Tests
 
 				Assert.Equal("", response);
 				Assert.Equal(new[] { "CheckOut Leave request 7 True" }, RecordingSourceControl.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void CheckOutHandlerAnswersARequestItCannotReadWithTheErrorAndChecksNothingOut()
 		{
 			RecordingSourceControl.Calls.Clear();
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				string response = Handle(new CheckOutHandler(), "<root><workflowId>not a guid</workflowId></root>");
 
 				Assert.NotEqual("", response);
 				Assert.Empty(RecordingSourceControl.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void StatisticsServiceDeletesTheStatisticFromTheStoredWorkflow()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var workflow = new Workflow { Name = "Claims" };
 				var late = new WorkflowStatisticItem { Name = "Late" };
@@ -188,11 +169,7 @@ namespace SelleZo.Tests
 
 				Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
 				Assert.Equal(new[] { "Open" }, stored.Statistics.StatisticItems.Select(i => i.Name));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

@@ -57,9 +57,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SavedWorkflowRunsToItsEndThroughTheExecutionService()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -82,19 +80,13 @@ namespace SelleZo.Tests
 						MemoryExecutionDataProvider.StoredActivityInstances(instance.Id).Select(a => instance.Workflow.GetActivity(a.Key).Name));
 					Assert.All(MemoryExecutionDataProvider.StoredActivityInstances(instance.Id), a => Assert.Equal(ActivityInstanceStatus.Completed, a.Value));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void InstanceIdlesOnAWaitingActivityAndResumesToCompletion()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -121,19 +113,13 @@ namespace SelleZo.Tests
 					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(id));
 					Assert.Equal(3, MemoryExecutionDataProvider.StoredActivityInstances(id).Count(a => a.Value == ActivityInstanceStatus.Completed));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void StartOfAWorkflowTheDefinitionsLackIsRefused()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -142,18 +128,12 @@ namespace SelleZo.Tests
 					Assert.StartsWith("Version '" + unknown + "' of workflow", ex.Message);
 					Assert.Empty(MemoryExecutionDataProvider.Writes);
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 			[Fact]
 		public void EditContextSavesAChangedCopyAndTheDefinitionsFollow()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -179,19 +159,13 @@ namespace SelleZo.Tests
 					Assert.Equal(new[] { "Start", "Review", "End" }, reloaded.Activities.Select(a => a.Name));
 					Assert.Equal(new[] { "Final" }, MemoryDefinitionDataProvider.StoredNames("Workflows"));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void AbortedInstanceIsStoredAsAbortedAndRefusesToResume()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -210,19 +184,13 @@ namespace SelleZo.Tests
 					Assert.Equal(WorkflowInstanceStatus.Aborted, MemoryExecutionDataProvider.StoredStatus(instance.Id));
 					Assert.Throws<InvalidOperationException>(() => execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void RollbackToAnActivityInstanceDropsTheInstancesAfterIt()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -241,11 +209,7 @@ namespace SelleZo.Tests
 						MemoryExecutionDataProvider.StoredActivityInstances(id).Select(a => workflow.Activities[a.Key].Name));
 					Assert.Equal(WorkflowInstanceStatus.Idle, MemoryExecutionDataProvider.StoredStatus(id));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

@@ -140,9 +140,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ADynamicTaskAddedByTheRuntimeIsListedThroughTheDynamicTasksView()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				var solution = new HotOperationSolution();
@@ -166,19 +164,13 @@ namespace SelleZo.Tests
 
 				Assert.Equal(new object[] { "Check order 42", "Call the customer" },
 					engine.GetServiceWithCheck<IDynamicTasksColumnValuesViewService>().GetColumnValues("Subject", settings));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void TheOpsManagersAggregatedTasksServiceAsksTheViewForItsGroupInTheSolutionsRootGroup()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var solution = new HotOperationSolution { RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
 				Definitions.Saved[solution.Id] = solution;
@@ -194,11 +186,7 @@ namespace SelleZo.Tests
 
 				// No solution asked for: no list.
 				Assert.Null(new OpsManagerAggregatedTasksService().GetColumnValues("Subject", new OpsManagerTasksViewRequest()));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

@@ -176,9 +176,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ASavedSolutionIsReadBackThroughTheHotOperationsRuntime()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var solution = new HotOperationSolution { Effort = 40, RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
 				// A new solution gets its default plan and its data model of case and task tables.
@@ -206,19 +204,13 @@ namespace SelleZo.Tests
 				// Its data model keeps one table a solution for its cases, tasks and allocations.
 				Assert.Equal(new[] { "Cases", "Tasks", "AllocatedTasks", "AllocatedCases" }.Select(t => "tblHotOps_" + solution.Id.ToString("N") + "_" + t),
 					((EntityDataModel)readBack.DataModel).DataSources.Cast<DbTableDataSourceDefinition>().Select(d => d.TableName));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void ADynamicTaskIsAddedAgainAfterATransientErrorAndOtherErrorsSurface()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				var provider = RecordingHotOperationProvider.Current;
@@ -233,19 +225,13 @@ namespace SelleZo.Tests
 				provider.Failure = new InvalidOperationException("no such solution");
 				Assert.Same(provider.Failure, Assert.Throws<InvalidOperationException>(() => hotOperations.AddSolutionTask(solution, task)));
 				Assert.Equal(new[] { "AddDynamicTask attempt" }, provider.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void ATeamLeadersReturnTakesTheTeamLeaderPath()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				Guid solutionId = Guid.NewGuid();
@@ -254,11 +240,7 @@ namespace SelleZo.Tests
 				hotOperations.ReturnActivityInstance(solutionId, 71, 6, false);
 
 				Assert.Equal(new[] { "ReturnTaskByTeamLeader 70 5", "ReturnTaskByUser 71 6" }, RecordingHotOperationProvider.Current.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	
 		static AllocationRule Rule(string name, params int[] groups)

@@ -80,9 +80,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void AChartsDataComesFromItsStoredProcedureThroughTheMonitoringService()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				// The chart control's way: a list on the engine, the chart by id, then its data.
 				Chart chart = new ChartList(engine)[OpenTasksChartId.ToString()];
@@ -92,19 +90,13 @@ namespace SelleZo.Tests
 				XmlElement set = (XmlElement)chart.Data.SelectSingleNode("/graph/set");
 				Assert.Equal("spCharts_OpenTasks", set.GetAttribute("name"));
 				Assert.Equal("30", set.SelectSingleNode("value[@parameter='@days']").InnerText);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void UpdatingChartsWritesOnlyTheChangedOnesAndTakesThemAsSaved()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				IMonitoringService monitoring = engine.GetServiceWithCheck<IMonitoringService>();
 				ChartList charts = monitoring.GetCharts();
@@ -123,19 +115,13 @@ namespace SelleZo.Tests
 				monitoring.UpdateCharts(charts);
 				row = Assert.Single(XDocument.Parse(StoreMonitoringProvider.Current.ChartUpdates[1]).Root.Elements("Chart"));
 				Assert.Equal(((int)ChartType.Pie).ToString(), row.Element("Type").Value);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void ADashboardFilterNameMayBeUsedOnce()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				IMonitoringDesignService design = engine.GetServiceWithCheck<IMonitoringDesignService>();
 				DashboardFilter regions = design.CreateDashboardFilter();
@@ -150,11 +136,7 @@ namespace SelleZo.Tests
 				// Saving a filter again under its own name is allowed.
 				design.UpdateDashboardFilter(regions);
 				Assert.Same(regions, engine.GetServiceWithCheck<IMonitoringService>().GetDashboardFilter(regions.Id));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

@@ -232,9 +232,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ObsServiceAnswersAUsersGroupsAndManagerFromTheProvidersRows()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\""));
-			try
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"")), engine =>
 			{
 				IObsService obs = engine.GetServiceWithCheck<IObsService>();
 
@@ -252,19 +250,13 @@ namespace SelleZo.Tests
 				Assert.True(managers.IsUserGroupManager(2, 10));
 				Assert.False(managers.IsUserGroupManager(2, 11));
 				Assert.False(managers.IsUserGroupManager(1));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void CreatingAUserStoresTheEncodedPasswordAndStopsAtTheLicensedNumber()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"3\""));
-			try
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"3\"")), engine =>
 			{
 				IObsService obs = engine.GetServiceWithCheck<IObsService>();
 				RowsObsProvider rows = RowsObsProvider.Current;
@@ -279,11 +271,7 @@ namespace SelleZo.Tests
 					obs.CreateUser("Dan", "Oak", "dan", "dan@example.org", "", "pw", "en-US", null, 0, false, false, true, Guid.Empty, 1));
 				Assert.Equal("LicensedUserNumberExceeded", refused.Message);
 				Assert.Equal(3, rows.Users.Count);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		static ActivityInstance NewActivityInstance(IWorkflowEngine engine, Activity activity, long workflowInstanceId, long activityInstanceId, int creatorId, DateTime createdAt)
@@ -301,9 +289,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SendingATaskGivesTheProviderOneTaskInstanceForTheRecipient()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(RecordingMessagingProvider)));
-			try
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(RecordingMessagingProvider))), engine =>
 			{
 				DateTime activityCreated = new DateTime(2026, 3, 2, 9, 0, 0);
 				var activity = new TaskActivity { Name = "Review" };
@@ -335,11 +321,7 @@ namespace SelleZo.Tests
 				Assert.Equal(received.Id, taskInstance.Id);
 				Assert.Same(sent, Assert.Single(activityInstance.MessagesInstances));
 				Assert.Same(activityInstance, taskInstance.ActivityInstance);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

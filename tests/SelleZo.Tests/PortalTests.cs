@@ -178,12 +178,7 @@ namespace SelleZo.Tests
 		{
 			return As(7, true, engine =>
 			{
-				var workflow = new Workflow { Name = name };
-				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new WaitActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
-				foreach (Activity activity in activities)
-					workflow.Activities.Add(activity);
-				for (int i = 1; i < activities.Length; i++)
-					workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+				Workflow workflow = TestWorkflows.Flow(name, new WaitActivity { Name = "Review" });
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 				foreach (int starter in starters)

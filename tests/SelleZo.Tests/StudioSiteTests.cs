@@ -106,12 +106,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public Guid AddWorkflow(string name)
 		{
-			var workflow = new Workflow { Name = name };
-			var start = new StartEventActivity { Name = "Start" };
-			var end = new EndEventActivity { Name = "End" };
-			workflow.Activities.Add(start);
-			workflow.Activities.Add(end);
-			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			Workflow workflow = TestWorkflows.Flow(name);
 			workflow.Diagrams.Add(new WorkflowDiagram());
 			var developer = new AuthenticatedUser(Developer, Developer, null);
 			using (SecurityManager.Impersonate(developer, true))

@@ -33,9 +33,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void DebuggerServiceRemovesTheLinksBreakPoint()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var debugging = engine.GetServiceWithCheck<IWorkflowDebuggingService>();
 				Guid workflowId = Guid.NewGuid(), kept = Guid.NewGuid(), removed = Guid.NewGuid();
@@ -50,11 +48,7 @@ namespace SelleZo.Tests
 
 				Assert.Equal(new[] { kept }, debugging.GetBreakPoints(workflowId).Select(b => b.LinkId));
 				Assert.Empty(debugging.GetBreakPoints(5L));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

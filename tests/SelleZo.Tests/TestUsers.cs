@@ -105,6 +105,24 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// Runs <paramref name="test"/> with the engine <paramref name="run"/> starts in a new runtime, and shuts
+		/// the runtime down afterwards.
+		/// </summary>
+		internal static void WithEngine(Func<WorkflowRuntime, IWorkflowEngine> run, Action<IWorkflowEngine> test)
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = run(runtime);
+			try
+			{
+				test(engine);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		/// <summary>
 		/// Runs <paramref name="job"/> in a new application domain whose configuration is the given file, as a
 		/// host's process reads its own; returns what the job left in the domain's "result". The domain is
 		/// unloaded and the file deleted afterwards.

@@ -130,9 +130,7 @@ namespace SelleZo.Tests
 		{
 			using (var service = new GreeterService())
 			{
-				var runtime = new WorkflowRuntime();
-				IWorkflowEngine engine = RunWithDynamicProxyRuntime(runtime, "WebServiceConsumerProvider=SelleZo.Sequence.Web.Services.WebServiceConsumerProxyFactoryProvider, SelleZo.Sequence.Web.Services");
-				try
+				TestEngines.WithEngine(runtime => RunWithDynamicProxyRuntime(runtime, "WebServiceConsumerProvider=SelleZo.Sequence.Web.Services.WebServiceConsumerProxyFactoryProvider, SelleZo.Sequence.Web.Services"), engine =>
 				{
 					// The consumer as the designer's wizard makes it: discovered from the service's description.
 					WebServiceConsumerDefinition consumer = new WebServiceDiscoverySession(engine).DiscoverUrl(service.Url + "?wsdl").CreateWebServiceConsumer();
@@ -174,11 +172,7 @@ namespace SelleZo.Tests
 						Assert.Same(method.Factory, method.Factory);
 						Assert.Throws<InvalidOperationException>(() => engine.GetService<IDynamicProxyRuntime>().CreateFactory("NoSuchProvider", "Greeter"));
 					}
-				}
-				finally
-				{
-					runtime.Shutdown();
-				}
+				});
 			}
 		}
 			[Fact]
