@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
-using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;

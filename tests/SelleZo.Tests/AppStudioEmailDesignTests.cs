@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;

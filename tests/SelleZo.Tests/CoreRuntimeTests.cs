@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.IO;
 using SelleZo.Sequence.Runtime;
 using Xunit;
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
-using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Tests.Persistence;

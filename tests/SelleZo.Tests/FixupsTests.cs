@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using SelleZo.Sequence;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.HotOperations;

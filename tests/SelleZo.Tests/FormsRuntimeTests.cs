@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Client;
 using SelleZo.Sequence.Client.Controllers;
-using SelleZo.Sequence.Client.Models;
 using SelleZo.Sequence.Client.UI;
 using SelleZo.Sequence.Client.Views;
 using SelleZo.Sequence.ComponentModel;

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Dispatcher;
-using SelleZo.Sequence;
 using SelleZo.Sequence.Jobs.Management;
 using SelleZo.Sequence.Security;
 using Xunit;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using SelleZo.Sequence;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.SAPConnector;

@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using SelleZo.Sequence;
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
