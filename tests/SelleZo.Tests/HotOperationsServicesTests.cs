@@ -109,16 +109,6 @@ namespace SelleZo.Tests
 			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { throw NotUsed(); }
 		}
 
-		sealed class TaskResult : IDynamicTaskActivityExecutionResult
-		{
-			public long ActivityInstanceId { get; set; }
-			public DateTime? DueDate { get; set; }
-			public int? Effort { get; set; }
-			public long MasterWorkflowInstanceId { get; set; }
-			public int Prioritization { get; set; }
-			public string Subject { get; set; }
-		}
-
 		/// <summary>
 		/// Runs an engine from a configuration file that lists the hot operations runtime and the
 		/// dynamic tasks view service, and the test's store in its persistence section.
@@ -142,9 +132,9 @@ namespace SelleZo.Tests
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				var solution = new HotOperationSolution();
-				hotOperations.AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
-				hotOperations.AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 8, ActivityInstanceId = 80, Subject = "Call the customer" });
-				hotOperations.AddSolutionTask(new HotOperationSolution(), new TaskResult { MasterWorkflowInstanceId = 9, ActivityInstanceId = 90, Subject = "Another solution" });
+				hotOperations.AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
+				hotOperations.AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 8, ActivityInstanceId = 80, Subject = "Call the customer" });
+				hotOperations.AddSolutionTask(new HotOperationSolution(), new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 9, ActivityInstanceId = 90, Subject = "Another solution" });
 
 				var view = engine.GetServiceWithCheck<IDynamicTasksViewService>();
 				var settings = (DynamicTasksViewSettings)view.CreateViewSettings();
@@ -172,7 +162,7 @@ namespace SelleZo.Tests
 			{
 				var solution = new HotOperationSolution { RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
 				Definitions.Saved[solution.Id] = solution;
-				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
+				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
 
 				var request = new OpsManagerTasksViewRequest { SolutionId = solution.Id, GroupId = 12 };
 				Assert.Equal(new object[] { "Check order 42" }, new OpsManagerAggregatedTasksService().GetColumnValues("Subject", request));

@@ -148,7 +148,7 @@ namespace SelleZo.Tests
 			public ResourceManager GetResourceManager(string baseName, string virtualPath) { return new ResourceManager(baseName, typeof(Resources).Assembly); }
 		}
 
-		sealed class TaskResult : IDynamicTaskActivityExecutionResult
+		internal sealed class TaskResult : IDynamicTaskActivityExecutionResult
 		{
 			public long ActivityInstanceId { get; set; }
 			public DateTime? DueDate { get; set; }
