@@ -1,3 +1,5 @@
+// What the tests share: the test user; engines from a configuration of the test's own; the waiting activity and
+// the Start-to-End workflow; the credentials table; servers on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
