@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
-using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
@@ -19,24 +16,7 @@ namespace SelleZo.Tests
 {
 	public class AccessControlActivitiesTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "designer"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Designer"; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return false; } }
-		}
+		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer" };
 
 		/// <summary>
 		/// The tests' access control store: one role ("Viewers", internal id 1) and the role
@@ -102,41 +82,14 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Waits until it is run again with input.
-		/// </summary>
-		[Serializable]
-		[ActivityMetadata(WaitActivity.TypeId)]
-		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
-		public sealed class WaitActivity : Activity
-		{
-			public const string TypeId = "{2E7B9C14-5A3D-4F60-8B12-9D4C6E1F0A37}";
-
-			protected internal override void Execute(ActivityExecutionContext ctx)
-			{
-				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
-			}
-		}
-
-		static string TypeRow(Type type)
-		{
-			var metadata = (ActivityMetadataAttribute)Attribute.GetCustomAttribute(type, typeof(ActivityMetadataAttribute));
-			return metadata.Guid + "=" + type.AssemblyQualifiedName;
-		}
-
-		/// <summary>
 		/// An engine whose configuration lists the workflow services, the access control service and,
 		/// under persistence, the tests' memory providers (this file's access control store among them).
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = string.Join(";", new[] { typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(SharingActivity), typeof(StopSharingActivity) }.Select(TypeRow));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(SharingActivity), typeof(StopSharingActivity));
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -149,35 +102,15 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryAccessControlDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
-		}
-
-		static Workflow Flow(params Activity[] steps)
-		{
-			var workflow = new Workflow { Name = "Shared" };
-			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
-			activities.AddRange(steps);
-			activities.Add(new EndEventActivity { Name = "End" });
-			foreach (Activity activity in activities)
-				workflow.Activities.Add(activity);
-			for (int i = 1; i < activities.Count; i++)
-				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
-			return workflow;
+				+ "</sequence.engine>");
 		}
 
 		[Fact]
 		public void SharingGivesItsRolesOnTheInstanceAndStopSharingTakesThemBack()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
-				using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+				using (SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true))
 				{
 					var sharing = new SharingActivity { Name = "Share" };
 					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = MemoryAccessControlDataProvider.ViewersId, UserId = 5 });
@@ -185,7 +118,7 @@ namespace SelleZo.Tests
 					// A role no longer stored gives nothing.
 					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = Guid.NewGuid(), Everyone = true });
 					var stop = new StopSharingActivity { Name = "Stop", SharingActivity = new ActivityReference(sharing.Id) };
-					Workflow workflow = Flow(sharing, new WaitActivity { Name = "Wait" }, stop);
+					Workflow workflow = TestWorkflows.Flow("Shared", sharing, new WaitActivity { Name = "Wait" }, stop);
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
@@ -205,11 +138,7 @@ namespace SelleZo.Tests
 					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(instance.Id));
 					Assert.Empty(MemoryAccessControlDataProvider.Assignments[instance.Workflow.Space.Id + "/" + instance.Id]);
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

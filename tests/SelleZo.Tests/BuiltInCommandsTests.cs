@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using SelleZo.Sequence.BuiltInCommands;
@@ -20,18 +19,9 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine RunWithBuiltInCommandService(WorkflowRuntime runtime)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.BuiltInCommands.BuiltInCommandService, SelleZo.Sequence.BuiltInCommands\" /></services>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		/// <summary>
@@ -55,9 +45,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void EngineServiceListsTheCommandsWithTheirLocalizedMetadata()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = RunWithBuiltInCommandService(runtime);
-			try
+			TestEngines.WithEngine(RunWithBuiltInCommandService, engine =>
 			{
 				var service = engine.GetServiceWithCheck<IBuiltInCommandService>();
 
@@ -73,30 +61,20 @@ namespace SelleZo.Tests
 				Assert.Same(redirect, service.FindBuitInCommand(redirect.ServiceName, redirect.Signature));
 				Assert.Same(redirect, service.GetCommandDefinitionByFullName("SelleZo.Sequence.BuiltInCommands.Commands.RedirectProcessCommand.RedirectProcess"));
 				Assert.Null(service.FindBuitInCommand(redirect.ServiceName, "Void RedirectProcess(Int32)"));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void CommandCalledThroughItsDefinitionRejectsANonPositiveInstanceId()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = RunWithBuiltInCommandService(runtime);
-			try
+			TestEngines.WithEngine(RunWithBuiltInCommandService, engine =>
 			{
 				var definition = engine.GetService<IBuiltInCommandService>().GetCommandDefinitionByFullName(typeof(RedirectProcessCommand).FullName + ".RedirectProcess");
 
 				var ex = Assert.Throws<ArgumentOutOfRangeException>(() => Invoke(definition, -1L));
 				Assert.Equal("workflowInstanceId", ex.ParamName);
 				Assert.StartsWith("The target workflow instance id must be greater than zero.", ex.Message);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
@@ -24,24 +23,7 @@ namespace SelleZo.Tests
 {
 	public class DeploymentTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "designer"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Designer"; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return true; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer", IsAdministrator = true, IsDeveloper = true };
 
 		/// <summary>
 		/// The system tables of the test's database: the extra-objects table, where a workflow's
@@ -117,26 +99,15 @@ namespace SelleZo.Tests
 			}
 		}
 
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EmptyTypeId = "{FBD51725-9583-4540-B56D-221BC957F93D}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
-
 		/// <summary>
 		/// An engine from configuration: the core's workflow services, the deployment service, and the
 		/// tests' memory providers in the persistence section.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EmptyTypeId + "=" + typeof(EmptyActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EmptyActivity), typeof(EndEventActivity));
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -150,17 +121,12 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(SystemTables).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		static SecurityContext SignIn()
 		{
-			return SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true);
+			return SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true);
 		}
 
 		/// <summary>
@@ -170,15 +136,7 @@ namespace SelleZo.Tests
 		{
 			var space = new WorkflowSpace { Name = "Deployed" };
 			space.Authorization.AuthorizationMode = WorkflowSpaceAuthorizationMode.RoleBased;
-			var workflow = new Workflow { Name = "Leave request" };
-			var start = new StartEventActivity { Name = "Start" };
-			var review = new EmptyActivity { Name = "Review" };
-			var end = new EndEventActivity { Name = "End" };
-			workflow.Activities.Add(start);
-			workflow.Activities.Add(review);
-			workflow.Activities.Add(end);
-			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = review.Id });
-			workflow.Links.Add(new Link { SourceActivityId = review.Id, TargetActivityId = end.Id });
+			Workflow workflow = TestWorkflows.Flow("Leave request", new EmptyActivity { Name = "Review" });
 			var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
 			design.AddWorkflowSpace(space);
 			using (WorkflowEditContext context = design.RequestEditContext(design.GetWorkflowSpace(space.Id)))
@@ -209,9 +167,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ExportedWorkflowImportsBackAsTheSameWorkflow()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -242,19 +198,13 @@ namespace SelleZo.Tests
 					Assert.Equal(workflow.Links.Select(l => l.SourceActivityId + ">" + l.TargetActivityId),
 						imported.Links.Select(l => l.SourceActivityId + ">" + l.TargetActivityId));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void PackageWithoutItsWorkflowElementsIsRefused()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -273,11 +223,7 @@ namespace SelleZo.Tests
 					var ex = Assert.Throws<DeploymentException>(() => deployment.CreateImportDefinitions(string.Empty, packagePath, folder, ImportType.Import));
 					Assert.Equal("Deployment definitions file not found.", ex.Message);
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

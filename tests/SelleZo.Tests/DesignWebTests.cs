@@ -24,24 +24,7 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class DesignWebTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "ann"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Ann"; } }
-			public string FirstName { get { return "Ann"; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return true; } }
-		}
+		static readonly TestUser Ann = new TestUser { UserId = 7, UserName = "ann", DisplayName = "Ann", FirstName = "Ann", IsDeveloper = true };
 
 		/// <summary>
 		/// The source control the test's engine lists among its services: it records the check-outs
@@ -64,24 +47,15 @@ namespace SelleZo.Tests
 			public void GetVersion(WorkflowElement workflowElement, int userId, int versionId, string labelName, bool recursive) { throw new NotSupportedException(); }
 		}
 
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
-
 		/// <summary>
 		/// An engine from a configuration listing the definition services, the test's source control
 		/// and, for persistence, the tests' memory providers.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -91,12 +65,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		/// <summary>The designer's XML posted to a handler, as a web server hands it to ASP.NET.</summary>
@@ -129,7 +98,7 @@ namespace SelleZo.Tests
 		{
 			var output = new StringWriter();
 			var context = new HttpContext(new Post(body, output));
-			context.Items["AuthenticatedUser"] = new AuthenticatedUser(new UserInfo(), new UserInfo(), null);
+			context.Items["AuthenticatedUser"] = new AuthenticatedUser(Ann, Ann, null);
 			handler.ProcessRequest(context);
 			context.Response.Flush();
 			return output.ToString();
@@ -137,19 +106,14 @@ namespace SelleZo.Tests
 
 		static Workflow SavedWorkflow(IWorkflowEngine engine, string name)
 		{
-			var workflow = new Workflow { Name = name };
-			var start = new StartEventActivity { Name = "Start" };
-			var end = new EndEventActivity { Name = "End" };
-			workflow.Activities.Add(start);
-			workflow.Activities.Add(end);
-			workflow.Links.Add(new Link { SourceActivityId = start.Id, TargetActivityId = end.Id });
+			Workflow workflow = TestWorkflows.Flow(name);
 			Save(engine, workflow);
 			return workflow;
 		}
 
 		static void Save(IWorkflowEngine engine, Workflow workflow)
 		{
-			using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Ann, Ann, null), true))
 			{
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 			}
@@ -159,9 +123,7 @@ namespace SelleZo.Tests
 		public void CheckOutHandlerChecksThePostedWorkflowOutToTheSignedInUser()
 		{
 			RecordingSourceControl.Calls.Clear();
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				Workflow workflow = SavedWorkflow(engine, "Leave request");
 
@@ -172,38 +134,26 @@ namespace SelleZo.Tests
 
 				Assert.Equal("", response);
 				Assert.Equal(new[] { "CheckOut Leave request 7 True" }, RecordingSourceControl.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void CheckOutHandlerAnswersARequestItCannotReadWithTheErrorAndChecksNothingOut()
 		{
 			RecordingSourceControl.Calls.Clear();
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				string response = Handle(new CheckOutHandler(), "<root><workflowId>not a guid</workflowId></root>");
 
 				Assert.NotEqual("", response);
 				Assert.Empty(RecordingSourceControl.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void StatisticsServiceDeletesTheStatisticFromTheStoredWorkflow()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var workflow = new Workflow { Name = "Claims" };
 				var late = new WorkflowStatisticItem { Name = "Late" };
@@ -212,18 +162,14 @@ namespace SelleZo.Tests
 				workflow.Statistics.StatisticItems.Add(open);
 				Save(engine, workflow);
 
-				using (SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true))
+				using (SecurityManager.Impersonate(new AuthenticatedUser(Ann, Ann, null), true))
 				{
 					Assert.True(new StatisticsWebService().DeleteStatistic(workflow.Id, late.Id));
 				}
 
 				Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
 				Assert.Equal(new[] { "Open" }, stored.Statistics.StatisticItems.Select(i => i.Name));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

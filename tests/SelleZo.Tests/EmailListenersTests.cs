@@ -6,23 +6,19 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using SelleZo.Sequence;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Jobs;
 using SelleZo.Sequence.Jobs.Data;
 using SelleZo.Sequence.Jobs.Listeners.Email;
 using SelleZo.Sequence.Jobs.Runtime;
 using SelleZo.Sequence.MBus;
-using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Sequence.Security;
 using SelleZo.Tests.Persistence;
 using Xunit;
 
@@ -36,7 +32,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		sealed class Pop3Server : IDisposable
 		{
-			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			readonly TcpListener listener;
 			internal readonly List<KeyValuePair<string, string>> Mailbox = new List<KeyValuePair<string, string>>();
 			readonly string user, password;
 
@@ -44,20 +40,7 @@ namespace SelleZo.Tests
 			{
 				this.user = user;
 				this.password = password;
-				listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-					catch (ObjectDisposedException) { }
-				}) { IsBackground = true }.Start();
+				listener = TestServers.Listen(Serve);
 			}
 
 			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -209,26 +192,13 @@ namespace SelleZo.Tests
 		/// </summary>
 		sealed class ImapServer : IDisposable
 		{
-			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			readonly TcpListener listener;
 			internal readonly Dictionary<string, List<KeyValuePair<int, string>>> Folders = new Dictionary<string, List<KeyValuePair<int, string>>>(StringComparer.OrdinalIgnoreCase);
 			int nextUid = 100;
 
 			internal ImapServer()
 			{
-				listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-					catch (ObjectDisposedException) { }
-				}) { IsBackground = true }.Start();
+				listener = TestServers.Listen(Serve);
 			}
 
 			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -352,62 +322,6 @@ namespace SelleZo.Tests
 			}
 		}
 
-		/// <summary>
-		/// The credentials system table with the test's one credential, its password stored encrypted.
-		/// </summary>
-		public sealed class CredentialTableProvider : IDbSystemDataSourceProvider
-		{
-			public void Initialize(NameValueCollection config) { }
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
-			{
-				return new[] { new CredentialTable() };
-			}
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
-			{
-				return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
-			}
-		}
-
-		sealed class CredentialTable : DbPredefinedDataSourceDefinition
-		{
-			public CredentialTable()
-				: base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
-			{
-				TableName = "tblCredentials";
-			}
-
-			public override IDataSourceExecutor GetExecutor()
-			{
-				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
-			}
-		}
-
-		/// <summary>
-		/// The credential rows: name, user name, password, credential string, credential type.
-		/// </summary>
-		static readonly List<string[]> Credentials = new List<string[]>();
-
-		sealed class TableLoader : RealProxy
-		{
-			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-
-				var table = (DataTable)call.Args[0];
-				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
-					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				foreach (string[] credential in Credentials)
-					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
-				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-			}
-		}
-
 		static string Serialize<T>(object value, params Type[] knownTypes)
 		{
 			var serializer = new DataContractSerializer(typeof(T), knownTypes);
@@ -420,13 +334,9 @@ namespace SelleZo.Tests
 
 		static string[] RunInDomain(CrossAppDomainDelegate job, string appSettings = "", int port = 0)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />"
-				+ "</sectionGroup></configSections><appSettings>" + appSettings + "</appSettings><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
+				"<appSettings>" + appSettings + "</appSettings><sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" /><providers>"
@@ -438,19 +348,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email\" />"
 				+ "<add type=\"" + typeof(ServiceBusCommandsComponentFactory).AssemblyQualifiedName + "\" />"
 				+ "</components></jobs>"
-				+ "</sequence.engine></configuration>");
-			var domain = AppDomain.CreateDomain("mail-jobs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
-			domain.SetData("port", port);
-			try
-			{
-				domain.DoCallBack(job);
-				return (string[])domain.GetData("result");
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-				File.Delete(path);
-			}
+				+ "</sequence.engine>");
+			return TestEngines.RunInDomain<string[]>("mail-jobs", path, job, domain => domain.SetData("port", port));
 		}
 
 		static readonly Guid Pop3Job = new Guid("5e4d3c2b-1a09-4f8e-a7d6-c5b4a3928170");
@@ -542,7 +441,7 @@ namespace SelleZo.Tests
 			using (var server = new Pop3Server("support", "s3cret"))
 			{
 				server.Mailbox.Add(new KeyValuePair<string, string>("uid-7", Message));
-				Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
+				CredentialTableProvider.Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 				var command = new EmailListenerCommand
 				{
 					Protocol = EmailProtocol.Pop3,
@@ -590,7 +489,7 @@ namespace SelleZo.Tests
 			{
 				server.Folders.Add("inbox-1", "Inbox");
 				server.Messages.Add("AAMk-1", GraphMessage);
-				Credentials.Add(new[] { "Graph app", "app-1", "app-secret", "TokenEndpoint=http://127.0.0.1:" + port + "/token",
+				CredentialTableProvider.Credentials.Add(new[] { "Graph app", "app-1", "app-secret", "TokenEndpoint=http://127.0.0.1:" + port + "/token",
 					"SelleZo.Sequence.IdentityModel.OAuth.OAuth2ClientCredentialDefinition, SelleZo.Sequence.IdentityModel.OAuth, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1" });
 				var command = new EmailListenerCommand
 				{
@@ -630,7 +529,7 @@ namespace SelleZo.Tests
 			using (var server = new ImapServer())
 			{
 				server.Add("INBOX", Message);
-				Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
+				CredentialTableProvider.Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 				var command = new EmailListenerCommand
 				{
 					Protocol = EmailProtocol.Imap,

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
-using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Tests.Persistence;
@@ -15,45 +12,7 @@ namespace SelleZo.Tests
 {
 	public class EngineServicesTests
 	{
-		sealed class UserInfo : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "designer"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return "Designer"; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return false; } }
-		}
-
-		/// <summary>
-		/// Waits, as a task does, until it is run again with input: the first run leaves the
-		/// instance pending, a run with input data marks it executed.
-		/// </summary>
-		[Serializable]
-		[ActivityMetadata(WaitActivity.TypeId)]
-		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
-		public sealed class WaitActivity : Activity
-		{
-			public const string TypeId = "{5B1E4F0C-2D7A-4C36-9E1B-8A0F3C6D2E71}";
-
-			protected internal override void Execute(ActivityExecutionContext ctx)
-			{
-				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
-			}
-		}
-
-		const string StartTypeId = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}";
-		const string EmptyTypeId = "{FBD51725-9583-4540-B56D-221BC957F93D}";
-		const string EndTypeId = "{BA57F332-C038-49bd-A678-B071BD268206}";
+		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer" };
 
 		/// <summary>
 		/// Runs an engine from a configuration that lists the workflow services and, in the
@@ -61,17 +20,9 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = StartTypeId + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ EmptyTypeId + "=" + typeof(EmptyActivity).AssemblyQualifiedName + ";"
-				+ EndTypeId + "=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
-				+ WaitActivity.TypeId + "=" + typeof(WaitActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EmptyActivity), typeof(EndEventActivity), typeof(WaitActivity));
 
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
@@ -83,37 +34,12 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		static SecurityContext SignIn()
 		{
-			return SecurityManager.Impersonate(new AuthenticatedUser(new UserInfo(), new UserInfo(), null), true);
-		}
-
-		/// <summary>
-		/// Start, the given activities in a row, End; each link followed automatically.
-		/// </summary>
-		static Workflow Flow(string name, params Activity[] steps)
-		{
-			var workflow = new Workflow();
-			workflow.Name = name;
-
-			var activities = new List<Activity> { new StartEventActivity { Name = "Start" } };
-			activities.AddRange(steps);
-			activities.Add(new EndEventActivity { Name = "End" });
-
-			foreach (Activity activity in activities)
-				workflow.Activities.Add(activity);
-			for (int i = 1; i < activities.Count; i++)
-				workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
-
-			return workflow;
+			return SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true);
 		}
 
 		static List<string> RecordEvents(IWorkflowExecutionService execution)
@@ -129,14 +55,12 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SavedWorkflowRunsToItsEndThroughTheExecutionService()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
 					var step = new EmptyActivity { Name = "Step" };
-					Workflow workflow = Flow("Two steps", step);
+					Workflow workflow = TestWorkflows.Flow("Two steps", step);
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 					Assert.Equal(new[] { "Two steps" }, MemoryDefinitionDataProvider.StoredNames("Workflows"));
@@ -154,23 +78,17 @@ namespace SelleZo.Tests
 						MemoryExecutionDataProvider.StoredActivityInstances(instance.Id).Select(a => instance.Workflow.GetActivity(a.Key).Name));
 					Assert.All(MemoryExecutionDataProvider.StoredActivityInstances(instance.Id), a => Assert.Equal(ActivityInstanceStatus.Completed, a.Value));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void InstanceIdlesOnAWaitingActivityAndResumesToCompletion()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
-					Workflow workflow = Flow("Wait", new WaitActivity { Name = "Wait" });
+					Workflow workflow = TestWorkflows.Flow("Wait", new WaitActivity { Name = "Wait" });
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
@@ -193,19 +111,13 @@ namespace SelleZo.Tests
 					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(id));
 					Assert.Equal(3, MemoryExecutionDataProvider.StoredActivityInstances(id).Count(a => a.Value == ActivityInstanceStatus.Completed));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void StartOfAWorkflowTheDefinitionsLackIsRefused()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
@@ -214,23 +126,17 @@ namespace SelleZo.Tests
 					Assert.StartsWith("Version '" + unknown + "' of workflow", ex.Message);
 					Assert.Empty(MemoryExecutionDataProvider.Writes);
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 			[Fact]
 		public void EditContextSavesAChangedCopyAndTheDefinitionsFollow()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
 					var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
-					Workflow workflow = Flow("Draft", new EmptyActivity { Name = "Step" });
+					Workflow workflow = TestWorkflows.Flow("Draft", new EmptyActivity { Name = "Step" });
 					design.AddWorkflow(workflow);
 					Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
 					Assert.True(stored.IsReadOnly);
@@ -251,23 +157,17 @@ namespace SelleZo.Tests
 					Assert.Equal(new[] { "Start", "Review", "End" }, reloaded.Activities.Select(a => a.Name));
 					Assert.Equal(new[] { "Final" }, MemoryDefinitionDataProvider.StoredNames("Workflows"));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void AbortedInstanceIsStoredAsAbortedAndRefusesToResume()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
-					Workflow workflow = Flow("Wait", new WaitActivity { Name = "Wait" });
+					Workflow workflow = TestWorkflows.Flow("Wait", new WaitActivity { Name = "Wait" });
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
 					var aborted = new List<long>();
@@ -282,23 +182,17 @@ namespace SelleZo.Tests
 					Assert.Equal(WorkflowInstanceStatus.Aborted, MemoryExecutionDataProvider.StoredStatus(instance.Id));
 					Assert.Throws<InvalidOperationException>(() => execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void RollbackToAnActivityInstanceDropsTheInstancesAfterIt()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				using (SignIn())
 				{
-					Workflow workflow = Flow("Two waits", new WaitActivity { Name = "First" }, new WaitActivity { Name = "Second" });
+					Workflow workflow = TestWorkflows.Flow("Two waits", new WaitActivity { Name = "First" }, new WaitActivity { Name = "Second" });
 					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
 
@@ -313,11 +207,7 @@ namespace SelleZo.Tests
 						MemoryExecutionDataProvider.StoredActivityInstances(id).Select(a => workflow.Activities[a.Key].Name));
 					Assert.Equal(WorkflowInstanceStatus.Idle, MemoryExecutionDataProvider.StoredStatus(id));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

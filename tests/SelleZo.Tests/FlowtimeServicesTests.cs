@@ -123,17 +123,11 @@ namespace SelleZo.Tests
 
 		public FlowtimeDomain()
 		{
-			site = Path.Combine(Path.GetTempPath(), "sz-ft-" + Guid.NewGuid().ToString("N"));
-			var bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			foreach (var file in Directory.GetFiles(Path.GetDirectoryName(typeof(FlowtimeProbe).Assembly.Location), "*.dll"))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			site = TestSites.New("ft");
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestTemplates).AssemblyQualifiedName + "\" /></services>"
-				+ "</sequence.engine></configuration>");
+				+ "</sequence.engine>");
 
 			var config = Directory.CreateDirectory(Path.Combine(site, "Shared Resources", "Components", "Flowtime", "Config")).FullName;
 			File.WriteAllText(Path.Combine(config, "Services.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
@@ -170,18 +164,8 @@ namespace SelleZo.Tests
 	/// activator creates, as that host's dispatcher makes it. (Mono's HostingEnvironment.MapPath
 	/// answers only inside a request, so the call is not sent through a self-hosted listener.)
 	/// </summary>
-	public sealed class FlowtimeProbe : MarshalByRefObject
+	public sealed class FlowtimeProbe : SiteProbe
 	{
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Close()
-		{
-			HttpRuntime.UnloadAppDomain();
-		}
-
 		/// <summary>
 		/// The workbook the service's Excel export answers with, and its content type.
 		/// </summary>
@@ -255,17 +239,10 @@ namespace SelleZo.Tests
 		public void UserInstancesAggregationComesFromTheEnginesViewService()
 		{
 			var runtime = new WorkflowRuntime();
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection, "<sequence.engine>"
 				+ "<services><add type=\"" + typeof(FlowtimeTestAggregation).AssemblyQualifiedName + "\" /></services>"
-				+ "</sequence.engine></configuration>");
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			runtime.Run(setup);
+				+ "</sequence.engine>");
+			runtime.Run(TestEngines.Setup(path));
 			try
 			{
 				var response = new UserInstancesService().GetAggregatedData();

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
-using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
-using SelleZo.Sequence.Data;
 using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.HotOperations.Activities;
 using SelleZo.Sequence.HotOperations.Data;
@@ -111,54 +109,32 @@ namespace SelleZo.Tests
 			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { throw NotUsed(); }
 		}
 
-		sealed class TaskResult : IDynamicTaskActivityExecutionResult
-		{
-			public long ActivityInstanceId { get; set; }
-			public DateTime? DueDate { get; set; }
-			public int? Effort { get; set; }
-			public long MasterWorkflowInstanceId { get; set; }
-			public int Prioritization { get; set; }
-			public string Subject { get; set; }
-		}
-
 		/// <summary>
 		/// Runs an engine from a configuration file that lists the hot operations runtime and the
 		/// dynamic tasks view service, and the test's store in its persistence section.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>"
 				+ "<add type=\"" + typeof(HotOperationsTests.Resources).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(Definitions).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.Views.DynamicTasksViewService, SelleZo.Sequence.HotOperations.Services\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
 				+ "<add type=\"" + typeof(TaskStore).AssemblyQualifiedName + "\" />"
-				+ "</providers></persistence></sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</providers></persistence></sequence.engine>");
 		}
 
 		[Fact]
 		public void ADynamicTaskAddedByTheRuntimeIsListedThroughTheDynamicTasksView()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				var solution = new HotOperationSolution();
-				hotOperations.AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
-				hotOperations.AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 8, ActivityInstanceId = 80, Subject = "Call the customer" });
-				hotOperations.AddSolutionTask(new HotOperationSolution(), new TaskResult { MasterWorkflowInstanceId = 9, ActivityInstanceId = 90, Subject = "Another solution" });
+				hotOperations.AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
+				hotOperations.AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 8, ActivityInstanceId = 80, Subject = "Call the customer" });
+				hotOperations.AddSolutionTask(new HotOperationSolution(), new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 9, ActivityInstanceId = 90, Subject = "Another solution" });
 
 				var view = engine.GetServiceWithCheck<IDynamicTasksViewService>();
 				var settings = (DynamicTasksViewSettings)view.CreateViewSettings();
@@ -176,23 +152,17 @@ namespace SelleZo.Tests
 
 				Assert.Equal(new object[] { "Check order 42", "Call the customer" },
 					engine.GetServiceWithCheck<IDynamicTasksColumnValuesViewService>().GetColumnValues("Subject", settings));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void TheOpsManagersAggregatedTasksServiceAsksTheViewForItsGroupInTheSolutionsRootGroup()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var solution = new HotOperationSolution { RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
 				Definitions.Saved[solution.Id] = solution;
-				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
+				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
 
 				var request = new OpsManagerTasksViewRequest { SolutionId = solution.Id, GroupId = 12 };
 				Assert.Equal(new object[] { "Check order 42" }, new OpsManagerAggregatedTasksService().GetColumnValues("Subject", request));
@@ -204,11 +174,7 @@ namespace SelleZo.Tests
 
 				// No solution asked for: no list.
 				Assert.Null(new OpsManagerAggregatedTasksService().GetColumnValues("Subject", new OpsManagerTasksViewRequest()));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

@@ -148,7 +148,7 @@ namespace SelleZo.Tests
 			public ResourceManager GetResourceManager(string baseName, string virtualPath) { return new ResourceManager(baseName, typeof(Resources).Assembly); }
 		}
 
-		sealed class TaskResult : IDynamicTaskActivityExecutionResult
+		internal sealed class TaskResult : IDynamicTaskActivityExecutionResult
 		{
 			public long ActivityInstanceId { get; set; }
 			public DateTime? DueDate { get; set; }
@@ -164,31 +164,19 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>"
 				+ "<add type=\"" + typeof(Resources).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(SolutionStore).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
 				+ "<add type=\"" + typeof(RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
-				+ "</providers></persistence></sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</providers></persistence></sequence.engine>");
 		}
 
 		[Fact]
 		public void ASavedSolutionIsReadBackThroughTheHotOperationsRuntime()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var solution = new HotOperationSolution { Effort = 40, RootResourceGroup = new ObsResourceGroup { GroupId = 10 } };
 				// A new solution gets its default plan and its data model of case and task tables.
@@ -216,19 +204,13 @@ namespace SelleZo.Tests
 				// Its data model keeps one table a solution for its cases, tasks and allocations.
 				Assert.Equal(new[] { "Cases", "Tasks", "AllocatedTasks", "AllocatedCases" }.Select(t => "tblHotOps_" + solution.Id.ToString("N") + "_" + t),
 					((EntityDataModel)readBack.DataModel).DataSources.Cast<DbTableDataSourceDefinition>().Select(d => d.TableName));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void ADynamicTaskIsAddedAgainAfterATransientErrorAndOtherErrorsSurface()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				var provider = RecordingHotOperationProvider.Current;
@@ -243,19 +225,13 @@ namespace SelleZo.Tests
 				provider.Failure = new InvalidOperationException("no such solution");
 				Assert.Same(provider.Failure, Assert.Throws<InvalidOperationException>(() => hotOperations.AddSolutionTask(solution, task)));
 				Assert.Equal(new[] { "AddDynamicTask attempt" }, provider.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void ATeamLeadersReturnTakesTheTeamLeaderPath()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				Guid solutionId = Guid.NewGuid();
@@ -264,11 +240,7 @@ namespace SelleZo.Tests
 				hotOperations.ReturnActivityInstance(solutionId, 71, 6, false);
 
 				Assert.Equal(new[] { "ReturnTaskByTeamLeader 70 5", "ReturnTaskByUser 71 6" }, RecordingHotOperationProvider.Current.Calls);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	
 		static AllocationRule Rule(string name, params int[] groups)

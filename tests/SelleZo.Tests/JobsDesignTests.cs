@@ -7,10 +7,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Text;
-using System.Threading;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Jobs.BuiltInCommands;
@@ -20,9 +18,7 @@ using SelleZo.Sequence.Jobs.Listeners.Email;
 using SelleZo.Sequence.Jobs.Listeners.Email.Design;
 using SelleZo.Sequence.Jobs.Listeners.Email.Design.Services;
 using SelleZo.Sequence.Jobs.Notifications;
-using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Sequence.Security;
 using SelleZo.Tests.Persistence;
 using Xunit;
 using JobDefinition = SelleZo.Sequence.Jobs.JobDefinition;
@@ -100,73 +96,14 @@ namespace SelleZo.Tests
 			public void ModifyDataModels(IEnumerable<EntityDataModel> dataModels) { throw new NotSupportedException(); }
 		}
 
-		/// <summary>The credentials system table with the test's one credential.</summary>
-		public sealed class CredentialTableProvider : IDbSystemDataSourceProvider
-		{
-			public void Initialize(NameValueCollection config) { }
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
-			{
-				return new[] { new CredentialTable() };
-			}
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
-			{
-				return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
-			}
-		}
-
-		sealed class CredentialTable : DbPredefinedDataSourceDefinition
-		{
-			public CredentialTable() : base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
-			{
-				TableName = "tblCredentials";
-			}
-
-			public override IDataSourceExecutor GetExecutor()
-			{
-				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
-			}
-		}
-
-		sealed class TableLoader : RealProxy
-		{
-			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-				var table = (DataTable)call.Args[0];
-				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
-					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				table.Rows.Add(Guid.NewGuid(), "Support mailbox", "support", Cryptography.Encrypt("s3cret"), null, null);
-				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-			}
-		}
-
 		/// <summary>An IMAP server on 127.0.0.1 with an INBOX: LOGIN, LIST, LOGOUT.</summary>
 		sealed class ImapServer : IDisposable
 		{
-			readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			readonly TcpListener listener;
 
 			internal ImapServer()
 			{
-				listener.Start();
-				new Thread(() =>
-				{
-					try
-					{
-						while (true)
-						{
-							TcpClient client = listener.AcceptTcpClient();
-							new Thread(() => Serve(client)) { IsBackground = true }.Start();
-						}
-					}
-					catch (SocketException) { }
-					catch (ObjectDisposedException) { }
-				}) { IsBackground = true }.Start();
+				listener = TestServers.Listen(Serve);
 			}
 
 			internal int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -203,13 +140,9 @@ namespace SelleZo.Tests
 
 		static string[] RunInDomain(CrossAppDomainDelegate job)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />",
+				"<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"" + typeof(DataModelRegistry).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(RecordingNotificationService).AssemblyQualifiedName + "\" />"
@@ -223,18 +156,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Jobs.BuiltInCommands.Design.BuiltInJobHostComponentFactory, SelleZo.Sequence.Jobs.BuiltInCommands.Design\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.Design.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email.Design\" />"
 				+ "</components></jobs.designtime>"
-				+ "</sequence.engine></configuration>");
-			var domain = AppDomain.CreateDomain("jobs-design", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
-			try
-			{
-				domain.DoCallBack(job);
-				return (string[])domain.GetData("result");
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-				File.Delete(path);
-			}
+				+ "</sequence.engine>");
+			return TestEngines.RunInDomain<string[]>("jobs-design", path, job);
 		}
 
 		static readonly Guid JobId = new Guid("0c1d2e3f-4a5b-4c6d-8e7f-901a2b3c4d5e");
@@ -294,6 +217,7 @@ namespace SelleZo.Tests
 
 		static void CheckAnImapAccount()
 		{
+			CredentialTableProvider.Credentials.Add(new[] { "Support mailbox", "support", "s3cret", null, null });
 			var result = new List<string>();
 			var runtime = new WorkflowRuntime();
 			IWorkflowEngine engine = runtime.Run();

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
@@ -71,28 +70,16 @@ namespace SelleZo.Tests
 
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" /></services>"
 				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"" + typeof(StoreMonitoringProvider).AssemblyQualifiedName + "\" /></providers></persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		[Fact]
 		public void AChartsDataComesFromItsStoredProcedureThroughTheMonitoringService()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				// The chart control's way: a list on the engine, the chart by id, then its data.
 				Chart chart = new ChartList(engine)[OpenTasksChartId.ToString()];
@@ -102,19 +89,13 @@ namespace SelleZo.Tests
 				XmlElement set = (XmlElement)chart.Data.SelectSingleNode("/graph/set");
 				Assert.Equal("spCharts_OpenTasks", set.GetAttribute("name"));
 				Assert.Equal("30", set.SelectSingleNode("value[@parameter='@days']").InnerText);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void UpdatingChartsWritesOnlyTheChangedOnesAndTakesThemAsSaved()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				IMonitoringService monitoring = engine.GetServiceWithCheck<IMonitoringService>();
 				ChartList charts = monitoring.GetCharts();
@@ -133,19 +114,13 @@ namespace SelleZo.Tests
 				monitoring.UpdateCharts(charts);
 				row = Assert.Single(XDocument.Parse(StoreMonitoringProvider.Current.ChartUpdates[1]).Root.Elements("Chart"));
 				Assert.Equal(((int)ChartType.Pie).ToString(), row.Element("Type").Value);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void ADashboardFilterNameMayBeUsedOnce()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				IMonitoringDesignService design = engine.GetServiceWithCheck<IMonitoringDesignService>();
 				DashboardFilter regions = design.CreateDashboardFilter();
@@ -160,11 +135,7 @@ namespace SelleZo.Tests
 				// Saving a filter again under its own name is allowed.
 				design.UpdateDashboardFilter(regions);
 				Assert.Same(regions, engine.GetServiceWithCheck<IMonitoringService>().GetDashboardFilter(regions.Id));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

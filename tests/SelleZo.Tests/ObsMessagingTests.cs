@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -216,19 +215,9 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime, string services, string providers)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>" + services + "</services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>" + services + "</services>"
 				+ "<persistence><database connectionString=\"none\" /><providers>" + providers + "</providers></persistence>"
-				+ "</sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</sequence.engine>");
 		}
 
 		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";
@@ -242,9 +231,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ObsServiceAnswersAUsersGroupsAndManagerFromTheProvidersRows()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\""));
-			try
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"")), engine =>
 			{
 				IObsService obs = engine.GetServiceWithCheck<IObsService>();
 
@@ -262,19 +249,13 @@ namespace SelleZo.Tests
 				Assert.True(managers.IsUserGroupManager(2, 10));
 				Assert.False(managers.IsUserGroupManager(2, 11));
 				Assert.False(managers.IsUserGroupManager(1));
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		[Fact]
 		public void CreatingAUserStoresTheEncodedPasswordAndStopsAtTheLicensedNumber()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"3\""));
-			try
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"3\"")), engine =>
 			{
 				IObsService obs = engine.GetServiceWithCheck<IObsService>();
 				RowsObsProvider rows = RowsObsProvider.Current;
@@ -289,11 +270,7 @@ namespace SelleZo.Tests
 					obs.CreateUser("Dan", "Oak", "dan", "dan@example.org", "", "pw", "en-US", null, 0, false, false, true, Guid.Empty, 1));
 				Assert.Equal("LicensedUserNumberExceeded", refused.Message);
 				Assert.Equal(3, rows.Users.Count);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		static ActivityInstance NewActivityInstance(IWorkflowEngine engine, Activity activity, long workflowInstanceId, long activityInstanceId, int creatorId, DateTime createdAt)
@@ -311,9 +288,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SendingATaskGivesTheProviderOneTaskInstanceForTheRecipient()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(RecordingMessagingProvider)));
-			try
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(RecordingMessagingProvider))), engine =>
 			{
 				DateTime activityCreated = new DateTime(2026, 3, 2, 9, 0, 0);
 				var activity = new TaskActivity { Name = "Review" };
@@ -345,11 +320,7 @@ namespace SelleZo.Tests
 				Assert.Equal(received.Id, taskInstance.Id);
 				Assert.Same(sent, Assert.Single(activityInstance.MessagesInstances));
 				Assert.Same(activityInstance, taskInstance.ActivityInstance);
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 	}
 }

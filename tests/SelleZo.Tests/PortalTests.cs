@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -34,17 +33,12 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
-				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
-				+ EngineServicesTests.WaitActivity.TypeId + "=" + typeof(EngineServicesTests.WaitActivity).AssemblyQualifiedName;
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
 
-			File.WriteAllText(Path.Combine(site, "web.config"), "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine>"
+				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />",
+				"<sequence.engine>"
 				+ "<resources resXFilesLocation=\"App_Data/Resources/\" />"
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
@@ -70,7 +64,7 @@ namespace SelleZo.Tests
 				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
 				+ "<add name=\"Authentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
 				+ "<pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35\" /></controls></pages>"
-				+ "</system.web></configuration>");
+				+ "</system.web>");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site + Path.DirectorySeparatorChar);
@@ -83,17 +77,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public Exchange Send(string verb, string pathAndQuery, string form, string user)
 		{
-			int query = pathAndQuery.IndexOf('?');
-			var exchange = new Exchange
-			{
-				Verb = verb,
-				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
-				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
-				RawUrl = pathAndQuery,
-				RemoteAddress = "127.0.0.1",
-				Protocol = "HTTP/1.1",
-			};
-			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			var exchange = TestSites.Request(verb, pathAndQuery);
 			if (user != null)
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
 			if (form != null)
@@ -103,11 +87,6 @@ namespace SelleZo.Tests
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
 			}
 			return Probe.Send(exchange);
-		}
-
-		public static string Body(Exchange exchange)
-		{
-			return Encoding.UTF8.GetString(exchange.ResponseBody);
 		}
 
 		public static string Header(Exchange exchange, string name)
@@ -120,7 +99,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public static string PostBack(Exchange page, params string[] fields)
 		{
-			var values = Regex.Matches(Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
+			var values = Regex.Matches(TestSites.Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
 				.Select(m => new { Name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
 				.Where(f => f.Name.StartsWith("__"))
 				.Select(f => f.Name + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Value)));
@@ -198,12 +177,7 @@ namespace SelleZo.Tests
 		{
 			return As(7, true, engine =>
 			{
-				var workflow = new Workflow { Name = name };
-				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new EngineServicesTests.WaitActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
-				foreach (Activity activity in activities)
-					workflow.Activities.Add(activity);
-				for (int i = 1; i < activities.Length; i++)
-					workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+				Workflow workflow = TestWorkflows.Flow(name, new WaitActivity { Name = "Review" });
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 				foreach (int starter in starters)
@@ -253,7 +227,7 @@ namespace SelleZo.Tests
 			As(userId, false, engine =>
 			{
 				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
-				ActivityInstance waiting = execution.GetWorkflowInstance(workflowInstanceId).ActivityInstances.Single(a => a.Activity is EngineServicesTests.WaitActivity);
+				ActivityInstance waiting = execution.GetWorkflowInstance(workflowInstanceId).ActivityInstances.Single(a => a.Activity is WaitActivity);
 				execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
 				return 0;
 			});
@@ -274,7 +248,7 @@ namespace SelleZo.Tests
 		Exchange SignIn(string user, string password)
 		{
 			Exchange page = site.Send("GET", "/_layouts/FormLogin.aspx", null, null);
-			Assert.True(page.Status == 200, PortalSite.Body(page));
+			Assert.True(page.Status == 200, TestSites.Body(page));
 			return site.Send("POST", "/_layouts/FormLogin.aspx", PortalSite.PostBack(page, "UserName=" + user, "Password=" + password, "txtUserGMT=", "SignInButton=Sign+in"), null);
 		}
 
@@ -283,8 +257,8 @@ namespace SelleZo.Tests
 		{
 			Exchange answer = SignIn("alice", "wrong");
 
-			Assert.True(answer.Status == 200, PortalSite.Body(answer));
-			Assert.True(PortalSite.Body(answer).Contains(WrongCredentials), PortalSite.Body(answer));
+			Assert.True(answer.Status == 200, TestSites.Body(answer));
+			Assert.True(TestSites.Body(answer).Contains(WrongCredentials), TestSites.Body(answer));
 		}
 
 		[Fact]
@@ -292,7 +266,7 @@ namespace SelleZo.Tests
 		{
 			Exchange answer = SignIn("alice", "secret");
 
-			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/RunTime.aspx", PortalSite.Header(answer, "Location"));
 		}
 
@@ -307,13 +281,13 @@ namespace SelleZo.Tests
 
 			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, "alice:secret");
 
-			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
 			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
 			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
 			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, "alice:secret");
-			Assert.True(instance.Status == 200, PortalSite.Body(instance));
-			Assert.Contains("class=\"weSideBarTitle\">Leave request<", PortalSite.Body(instance));
+			Assert.True(instance.Status == 200, TestSites.Body(instance));
+			Assert.Contains("class=\"weSideBarTitle\">Leave request<", TestSites.Body(instance));
 			Assert.Empty(site.Probe.Instances(8, WorkflowInstanceViewStatus.All));
 		}
 
@@ -324,8 +298,8 @@ namespace SelleZo.Tests
 
 			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, "alice:secret");
 
-			Assert.True(answer.Status == 500, PortalSite.Body(answer));
-			Assert.Contains("UnauthorizedAccessException", PortalSite.Body(answer));
+			Assert.True(answer.Status == 500, TestSites.Body(answer));
+			Assert.Contains("UnauthorizedAccessException", TestSites.Body(answer));
 			Assert.DoesNotContain(site.Probe.Instances(7, WorkflowInstanceViewStatus.All), row => row.Contains("Payroll close"));
 		}
 
@@ -334,7 +308,7 @@ namespace SelleZo.Tests
 		{
 			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx", null, null);
 
-			Assert.True(answer.Status == 302, PortalSite.Body(answer));
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(answer, "Location"));
 		}
 

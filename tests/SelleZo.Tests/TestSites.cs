@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Web;
 
 namespace SelleZo.Tests
@@ -14,11 +16,7 @@ namespace SelleZo.Tests
 	{
 		internal static string Copy(string name)
 		{
-			string site = Path.Combine(Path.GetTempPath(), "sz-" + name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
-			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
-			string binaries = Path.GetDirectoryName(typeof(TestSites).Assembly.Location);
-			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
-				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			string site = New(name);
 
 			string markup = Path.Combine(Repository(), "sites", name);
 			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
@@ -30,6 +28,44 @@ namespace SelleZo.Tests
 				File.Copy(file, Path.Combine(site, relative));
 			}
 			return site;
+		}
+
+		/// <summary>
+		/// A new site folder in the temporary folder whose bin holds the tests' binaries and XspLite.
+		/// </summary>
+		internal static string New(string name)
+		{
+			string site = Path.Combine(Path.GetTempPath(), "sz-" + name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
+			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
+			string binaries = Path.GetDirectoryName(typeof(TestSites).Assembly.Location);
+			foreach (string file in Directory.GetFiles(binaries, "*.dll").Concat(Directory.GetFiles(binaries, "XspLite.exe")))
+				File.Copy(file, Path.Combine(bin, Path.GetFileName(file)));
+			return site;
+		}
+
+		/// <summary>
+		/// A request to a copied site as a browser on this machine sends it; the caller adds its own headers and body.
+		/// </summary>
+		internal static Exchange Request(string verb, string pathAndQuery)
+		{
+			int query = pathAndQuery.IndexOf('?');
+			var exchange = new Exchange
+			{
+				Verb = verb,
+				Path = query < 0 ? pathAndQuery : pathAndQuery.Substring(0, query),
+				Query = query < 0 ? "" : pathAndQuery.Substring(query + 1),
+				RawUrl = pathAndQuery,
+				RemoteAddress = "127.0.0.1",
+				Protocol = "HTTP/1.1",
+			};
+			exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Host", "127.0.0.1"));
+			return exchange;
+		}
+
+		/// <summary>The body of a site's answer.</summary>
+		internal static string Body(Exchange exchange)
+		{
+			return Encoding.UTF8.GetString(exchange.ResponseBody);
 		}
 
 		internal static string Repository([CallerFilePath] string file = null)

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -108,19 +107,10 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine RunWithDynamicProxyRuntime(WorkflowRuntime runtime, string providers, params string[] services)
 		{
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
-			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
-				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
-				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
-				+ "</sectionGroup></configSections><sequence.engine><services>"
+			return TestEngines.Run(runtime, TestEngines.ServicesSection, "<sequence.engine><services>"
 				+ "<add type=\"SelleZo.Sequence.Dynamic.DynamicProxyRuntimeService, SelleZo.Sequence\" providers=\"" + providers + "\" />"
 				+ string.Concat(services.Select(s => "<add type=\"" + s + "\" />"))
-				+ "</services></sequence.engine></configuration>");
-
-			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
-			setup.EngineType = typeof(WorkflowEngine);
-			setup.ConfigurationFile = path;
-			return runtime.Run(setup);
+				+ "</services></sequence.engine>");
 		}
 
 		/// <summary>
@@ -139,9 +129,7 @@ namespace SelleZo.Tests
 		{
 			using (var service = new GreeterService())
 			{
-				var runtime = new WorkflowRuntime();
-				IWorkflowEngine engine = RunWithDynamicProxyRuntime(runtime, "WebServiceConsumerProvider=SelleZo.Sequence.Web.Services.WebServiceConsumerProxyFactoryProvider, SelleZo.Sequence.Web.Services");
-				try
+				TestEngines.WithEngine(runtime => RunWithDynamicProxyRuntime(runtime, "WebServiceConsumerProvider=SelleZo.Sequence.Web.Services.WebServiceConsumerProxyFactoryProvider, SelleZo.Sequence.Web.Services"), engine =>
 				{
 					// The consumer as the designer's wizard makes it: discovered from the service's description.
 					WebServiceConsumerDefinition consumer = new WebServiceDiscoverySession(engine).DiscoverUrl(service.Url + "?wsdl").CreateWebServiceConsumer();
@@ -183,11 +171,7 @@ namespace SelleZo.Tests
 						Assert.Same(method.Factory, method.Factory);
 						Assert.Throws<InvalidOperationException>(() => engine.GetService<IDynamicProxyRuntime>().CreateFactory("NoSuchProvider", "Greeter"));
 					}
-				}
-				finally
-				{
-					runtime.Shutdown();
-				}
+				});
 			}
 		}
 			[Fact]
