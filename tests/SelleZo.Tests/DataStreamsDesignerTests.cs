@@ -46,32 +46,9 @@ namespace SelleZo.Tests
 		/// </summary>
 		static readonly Guid DesignerTable = new Guid("86093b5e-e112-481e-966a-49d536f9197e");
 
-		sealed class Person : IUserInfo
+		static TestUser Person(int id, bool developer)
 		{
-			readonly int id;
-			readonly bool developer;
-
-			public Person(int id, bool developer)
-			{
-				this.id = id;
-				this.developer = developer;
-			}
-
-			public int UserId { get { return id; } }
-			public string UserName { get { return developer ? "alice" : "bob"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return UserName; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return developer; } }
+			return new TestUser { UserId = id, UserName = developer ? "alice" : "bob", DisplayName = developer ? "alice" : "bob", IsDeveloper = developer };
 		}
 
 		/// <summary>
@@ -94,7 +71,7 @@ namespace SelleZo.Tests
 		/// In a new engine, as <paramref name="user"/>, opens the stored stream in a designer session and returns what
 		/// <paramref name="run"/> gives.
 		/// </summary>
-		static T InSession<T>(Guid dataStreamId, Person user, Func<IWorkflowEngine, IDataStreamDesignerSession, T> run)
+		static T InSession<T>(Guid dataStreamId, TestUser user, Func<IWorkflowEngine, IDataStreamDesignerSession, T> run)
 		{
 			System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Default.aspx", "", new StringWriter()));
 			var runtime = new WorkflowRuntime();
@@ -120,7 +97,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public string[] ListAndOpen(Guid[] ids)
 		{
-			return InSession(ids[0], new Person(7, true), (engine, session) =>
+			return InSession(ids[0], Person(7, true), (engine, session) =>
 			{
 				Assert.Equal(ids[0], session.DataStream.Id);
 				string listed = string.Join(",", engine.GetServiceWithCheck<IDataStreamDefinitionService>().DataStreams.Select(s => s.Name));
@@ -157,7 +134,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public string[] Preview(Guid[] ids, string min, bool developer, TablePermissionAccess access)
 		{
-			var user = new Person(developer ? 7 : 8, developer);
+			var user = Person(developer ? 7 : 8, developer);
 			return InSession(ids[0], user, (engine, session) =>
 			{
 				if (access != TablePermissionAccess.None)
@@ -183,7 +160,7 @@ namespace SelleZo.Tests
 			string skin = System.Web.Hosting.HostingEnvironment.MapPath("~/Shared Resources/Components/DataStreams/Themes/Default/Visuals/Grid.json");
 			Directory.CreateDirectory(Path.GetDirectoryName(skin));
 			File.WriteAllText(skin, "{ \"skin\": \"plain\" }");
-			return InSession(ids[0], new Person(7, true), (engine, session) =>
+			return InSession(ids[0], Person(7, true), (engine, session) =>
 			{
 				int status;
 				string json = Serve(session, new DashboardRequest { Name = "Overview" }, false, out status);
@@ -234,7 +211,7 @@ namespace SelleZo.Tests
 			Directory.CreateDirectory(Path.GetDirectoryName(editor));
 			File.Copy(Path.Combine(TestSites.Repository(), "sites", "DataStreams", "Web", "UI", "Analytics", "Views", "Dashboards", "DashboardSuiteFiltersEditor.ascx"), editor, true);
 
-			return InSession(ids[0], new Person(7, true), (engine, session) =>
+			return InSession(ids[0], Person(7, true), (engine, session) =>
 			{
 				session.DataStream.DashboardFilters.Add(new NumericDashboardFilter { Name = "MinAmount", Alias = "Minimum", Order = 0 });
 				session.DataStream.DashboardFilters.Add(new NumericDashboardFilter { Name = "", Alias = "Maximum", Order = 1 });

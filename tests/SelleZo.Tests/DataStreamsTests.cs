@@ -235,25 +235,6 @@ namespace SelleZo.Tests
 			}
 		}
 
-		sealed class User : IUserInfo
-		{
-			public int UserId { get { return 7; } }
-			public string UserName { get { return "alice"; } }
-			public string Domain { get { return null; } }
-			public string DisplayName { get { return UserName; } }
-			public string FirstName { get { return null; } }
-			public string LastName { get { return null; } }
-			public string Email { get { return null; } }
-			public string DateFormat { get { return null; } }
-			public bool IsActive { get { return true; } }
-			public Guid CalendarId { get { return Guid.Empty; } }
-			public CultureInfo Culture { get { return CultureInfo.InvariantCulture; } }
-			public TimeZoneInfo TimeZone { get { return TimeZoneInfo.Utc; } }
-			public bool Ltr { get { return true; } }
-			public bool IsAdministrator { get { return false; } }
-			public bool IsDeveloper { get { return false; } }
-		}
-
 		/// <summary>
 		/// Each call acts within a request of its own, as the web application serves data streams.
 		/// </summary>
@@ -264,7 +245,7 @@ namespace SelleZo.Tests
 
 		static IDisposable SignIn()
 		{
-			var user = new User();
+			var user = new TestUser { UserId = 7, UserName = "alice", DisplayName = "alice" };
 			return SecurityManager.CreateContext(new AuthenticatedUser(user, user, null));
 		}
 

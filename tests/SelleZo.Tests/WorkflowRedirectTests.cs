@@ -95,26 +95,9 @@ namespace SelleZo.Tests
 			public override bool CanCreateToken() { return true; }
 			public override AuthenticationToken CreateToken() { return new UsernameAuthenticationToken("jobs", null, false); }
 			public override bool CanAuthenticate(AuthenticationToken token) { return token is UsernameAuthenticationToken; }
-			public override IUserInfo Authenticate(AuthenticationToken token) { return new ServiceAccount(); }
-		}
+			public override IUserInfo Authenticate(AuthenticationToken token) { return ServiceAccount(); }
 
-		sealed class ServiceAccount : IUserInfo
-		{
-			public int UserId => 3;
-			public string UserName => "jobs";
-			public string Domain => null;
-			public string DisplayName => "Jobs";
-			public string FirstName => null;
-			public string LastName => null;
-			public string Email => null;
-			public string DateFormat => null;
-			public bool IsActive => true;
-			public Guid CalendarId => Guid.Empty;
-			public CultureInfo Culture => CultureInfo.InvariantCulture;
-			public TimeZoneInfo TimeZone => TimeZoneInfo.Utc;
-			public bool Ltr => true;
-			public bool IsAdministrator => false;
-			public bool IsDeveloper => false;
+			internal static TestUser ServiceAccount() { return new TestUser { UserId = 3, UserName = "jobs", DisplayName = "Jobs" }; }
 		}
 
 		/// <summary>
@@ -126,7 +109,7 @@ namespace SelleZo.Tests
 		{
 			const string start = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}", end = "{BA57F332-C038-49bd-A678-B071BD268206}";
 			string activityTypes = start + "=" + typeof(StartEventActivity).AssemblyQualifiedName + ";" + end + "=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
-				+ EngineServicesTests.WaitActivity.TypeId + "=" + typeof(EngineServicesTests.WaitActivity).AssemblyQualifiedName;
+				+ WaitActivity.TypeId + "=" + typeof(WaitActivity).AssemblyQualifiedName;
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
 				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
@@ -169,10 +152,10 @@ namespace SelleZo.Tests
 		/// </summary>
 		static long StartWaitingInstance(IWorkflowEngine engine)
 		{
-			using (SecurityManager.Impersonate(new AuthenticatedUser(new ServiceAccount(), new ServiceAccount(), null), true))
+			using (SecurityManager.Impersonate(new AuthenticatedUser(ServiceAccountProvider.ServiceAccount(), ServiceAccountProvider.ServiceAccount(), null), true))
 			{
 				var workflow = new Workflow { Name = "Approval" };
-				Activity[] steps = { new StartEventActivity { Name = "Start" }, new EngineServicesTests.WaitActivity { Name = "Approve" }, new EndEventActivity { Name = "End" } };
+				Activity[] steps = { new StartEventActivity { Name = "Start" }, new WaitActivity { Name = "Approve" }, new EndEventActivity { Name = "End" } };
 				foreach (Activity step in steps)
 					workflow.Activities.Add(step);
 				workflow.Links.Add(new Link { SourceActivityId = steps[0].Id, TargetActivityId = steps[1].Id });
