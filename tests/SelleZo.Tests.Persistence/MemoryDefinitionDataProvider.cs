@@ -8,6 +8,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using SelleZo.Sequence.Internal;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Utility;
 
 namespace SelleZo.Tests.Persistence
 {
@@ -54,6 +55,14 @@ namespace SelleZo.Tests.Persistence
 						row.Set("TypeName", entry.Substring(separator + 1).Trim());
 						ActivityTypeRows.Add(row);
 					}
+				}
+
+				// globalVariables="true": the store holds the global variables' definition (no variables), as the system database does.
+				if (config["globalVariables"] == "true")
+				{
+					var globals = new MemoryBag { Key = WfUtil.GlobalWorkflowVariablesTypeId };
+					globals.Set("Id", WfUtil.GlobalWorkflowVariablesTypeId);
+					Tables.Add("GlobalWorkflowDefinitions", new List<Row> { new Row { ParentId = Guid.Empty, Bag = globals } });
 				}
 			}
 		}

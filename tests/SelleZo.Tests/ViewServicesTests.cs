@@ -1,0 +1,323 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Json;
+using System.Text;
+using System.Xml.Linq;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Flowtime.Services.Delegation;
+using SelleZo.Sequence.Flowtime.Services.Delegators;
+using SelleZo.Sequence.Flowtime.Services.Messages;
+using SelleZo.Sequence.Flowtime.Services.Views;
+using SelleZo.Sequence.Flowtime.Services.Views.Delegation;
+using SelleZo.Sequence.Flowtime.Services.Views.Messages;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Providers;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Views;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The engine's message, delegation and delegator views, listed in an engine's configuration
+	/// over the tests' memory stores, read as the portal's services (012) read them.
+	/// </summary>
+	public class ViewServicesTests
+	{
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+
+		/// <summary>
+		/// A step that sends messages: it waits, as a task does, until it is run again with input.
+		/// </summary>
+		[Serializable]
+		[ActivityMetadata(ReviewActivity.TypeId)]
+		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+		public sealed class ReviewActivity : Activity, IMessageActivity
+		{
+			public const string TypeId = "{3C2B7E51-6A0D-4F1E-9B47-0D5E8A1C2F63}";
+
+			public Message Message { get { return null; } }
+
+			protected internal override void Execute(ActivityExecutionContext ctx)
+			{
+				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
+			}
+		}
+
+		/// <summary>
+		/// The tests' message store: it numbers the message instances it receives and keeps their
+		/// read and closed state.
+		/// </summary>
+		internal sealed class MemoryMessagingProvider : IMessagingDataProvider
+		{
+			readonly List<MessageInstanceMetadata> messages = new List<MessageInstanceMetadata>();
+
+			public void Initialize(NameValueCollection config) { }
+
+			public void CreateMessageInstance(MessageInstanceMetadata data) { data.Id = 900 + messages.Count; messages.Add(data); }
+			public MessageInstanceMetadata GetMessageInstance(long messageInstanceId) { return messages.FirstOrDefault(m => m.Id == messageInstanceId); }
+			public IEnumerable<MessageInstanceMetadata> GetMessageInstances(long activityInstanceId) { return messages.Where(m => m.ActivityInstanceId == activityInstanceId).ToList(); }
+			public void UpdateReadStatus(long messageInstanceId, bool isRead) { GetMessageInstance(messageInstanceId).IsRead = isRead; }
+			public void CloseMessageInstance(long messageInstanceId, DateTime completionDate) { GetMessageInstance(messageInstanceId).CompletedAt = completionDate; }
+
+			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
+			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
+			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }
+			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
+			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { throw NotUsed(); }
+			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
+			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { throw NotUsed(); }
+			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
+			public void ClearRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
+			public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source) { throw NotUsed(); }
+			public IEnumerable<RecipientCreationResult> GetRecipientsFromRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
+			public void FetchTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
+			public void ReturnTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
+			public void UpdateReturnedTaskInstances(long taskInstanceId) { throw NotUsed(); }
+			public IEnumerable<MessageAttachmentInstanceMetadata> GetMessageAttachmentInstances(MessageInstance messageInstance) { throw NotUsed(); }
+			public void LoadMessageAttachmentInstanceContent(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetTaskReminderInstanceByMessageInstance(long messageInstanceId, int userId) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetLastDefinedTaskReminderInstanceOfUser(int userId) { throw NotUsed(); }
+			public void UpdateTaskReminderInstance(TaskReminderInstanceMetadata data) { throw NotUsed(); }
+			public void DeleteTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
+			public void AddTaskReminderInstanceBreadCrumbs(long workflowInstanceId, long activityInstanceId, TaskReminderInstanceMetadata data) { throw NotUsed(); }
+			public void DeleteTaskReminderInstanceBreadCrumbs(long activityInstanceId, int userId) { throw NotUsed(); }
+			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesFromBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
+			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesForBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The tests' delegation store: a delegation table with the columns the portal reads
+		/// (fldId, fldOrgEmp, fldReplaceEmp, fldStartDate, fldEndDate, fldEndDelegation); a user's
+		/// delegations are those the user gives or takes, the current ones those started and not
+		/// ended.
+		/// </summary>
+		internal sealed class MemoryDelegationProvider : IDelegationDataProvider
+		{
+			readonly DataTable delegations = new DataTable("Delegation");
+
+			public void Initialize(NameValueCollection config)
+			{
+				delegations.Columns.Add("fldId", typeof(int));
+				delegations.Columns.Add("fldOrgEmp", typeof(int));
+				delegations.Columns.Add("fldReplaceEmp", typeof(int));
+				delegations.Columns.Add("fldStartDate", typeof(DateTime));
+				delegations.Columns.Add("fldEndDate", typeof(DateTime));
+				delegations.Columns.Add("fldEndDelegation", typeof(bool));
+			}
+
+			public int UpdateDelegation(string xmlDelegation, int id, int userId, int replaceUserId, DateTime startDate, DateTime? endDate)
+			{
+				int newId = delegations.Rows.Count + 1;
+				delegations.Rows.Add(newId, userId, replaceUserId, startDate, endDate.HasValue ? (object)endDate.Value : DBNull.Value, false);
+				return newId;
+			}
+
+			public DataSet GetDelegationItemsByUserId(int id, bool showHistory, DateTime now)
+			{
+				DataTable table = delegations.Clone();
+				foreach (DataRow row in delegations.Rows)
+				{
+					bool current = !(bool)row["fldEndDelegation"] && (DateTime)row["fldStartDate"] <= now && (row.IsNull("fldEndDate") || (DateTime)row["fldEndDate"] >= now);
+					if (((int)row["fldOrgEmp"] == id || (int)row["fldReplaceEmp"] == id) && (showHistory || current))
+						table.ImportRow(row);
+				}
+				var set = new DataSet();
+				set.Tables.Add(table);
+				set.Tables.Add(new DataTable("Item"));
+				return set;
+			}
+
+			public void UpdateDelegation(string xmlDelegation) { throw NotUsed(); }
+			public void EndDelegation(int id, DateTime completionDate) { throw NotUsed(); }
+			public DataSet SelectItemByDelegationId(int id) { throw NotUsed(); }
+			public DataTable GetDelegationById(int id) { throw NotUsed(); }
+			public DelegationRights GetDelegationRights(int originalUserId, int currentUserId, Guid workflowSpaceId, DateTime now) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// An engine as the portal's configuration lists it: the workflow, Obs and messaging services
+		/// and the view services, over the tests' memory stores (the users alice, 7, and bob, 8).
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string activityTypes = "{9E5CEE45-8B08-4f48-A766-B7DF2EC844B4}=" + typeof(StartEventActivity).AssemblyQualifiedName + ";"
+				+ "{BA57F332-C038-49bd-A678-B071BD268206}=" + typeof(EndEventActivity).AssemblyQualifiedName + ";"
+				+ ReviewActivity.TypeId + "=" + typeof(ReviewActivity).AssemblyQualifiedName;
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, "<?xml version=\"1.0\"?><configuration><configSections>"
+				+ "<sectionGroup name=\"sequence.engine\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineConfigurationSectionGroup, SelleZo.Sequence\">"
+				+ "<section name=\"services\" type=\"SelleZo.Sequence.Configuration.WorkflowEngineServiceConfigurationSection, SelleZo.Sequence\" />"
+				+ "<section name=\"persistence\" type=\"SelleZo.Sequence.Configuration.WorkflowEnginePersistenceConfigurationSection, SelleZo.Sequence\" />"
+				+ "</sectionGroup></configSections><sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.MessagesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.DelegationsViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.UserDelegatorsViewService, SelleZo.Sequence\" />"
+				+ "</services><persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
+				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
+				+ "<add type=\"" + typeof(MemoryMessagingProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryDelegationProvider).AssemblyQualifiedName + "\" />"
+				+ "</persistence></sequence.engine></configuration>");
+
+			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
+			setup.EngineType = typeof(WorkflowEngine);
+			setup.ConfigurationFile = path;
+			return runtime.Run(setup);
+		}
+
+		static SecurityContext As(IWorkflowEngine engine, int userId)
+		{
+			IUserInfo user = engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
+			return SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), true);
+		}
+
+		/// <summary>
+		/// Alice starts a process (Start, a waiting step, End); its waiting step sends a task to
+		/// alice and a notification to bob through the messaging service; returns the task's id.
+		/// </summary>
+		static long SendToAliceAndBob(IWorkflowEngine engine)
+		{
+			using (As(engine, 7))
+			{
+				var workflow = new Workflow { Name = "Order review" };
+				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new ReviewActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
+				foreach (Activity activity in activities)
+					workflow.Activities.Add(activity);
+				for (int i = 1; i < activities.Length; i++)
+					workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflow.Id).Id);
+				ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ReviewActivity);
+
+				var messaging = engine.GetServiceWithCheck<IMessagingService>();
+				var task = new Task { Subject = SqExpression.String("Review order 42"), Body = SqExpression.String("Please review the order.") };
+				MessageInstance sent = messaging.AddMessageInstance(instance, waiting, Recipient(7), task);
+				messaging.AddMessageInstance(instance, waiting, Recipient(8), new Message { Subject = SqExpression.String("Order 42 is in review"), Body = SqExpression.String("FYI") });
+				return sent.Id;
+			}
+		}
+
+		static RecipientCreationResult Recipient(int userId)
+		{
+			return new RecipientCreationResult(userId, "", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 7, 7, MessageSource.User);
+		}
+
+		[Fact]
+		public void PortalsMessagesListShowsTheTaskSentToTheUserAndNotAnothersMessage()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				long taskId = SendToAliceAndBob(engine);
+
+				using (As(engine, 7))
+				{
+					var request = new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Inbox, MessageInstanceViewItemType = MessageInstanceViewItemType.Inbox };
+					ViewResponse response = new UserMessagesService().GetData(request);
+
+					Assert.Equal(1, response.TotalRows);
+					Assert.Equal(1, response.CurrentRows);
+					Assert.Equal(new object[] { taskId }, new UserMessagesService().GetColumnValues("Id", request));
+					Assert.Equal(new object[] { "Review order 42" }, new UserMessagesService().GetColumnValues("Subject", request));
+					Assert.Equal(new object[] { "Order review" }, new UserMessagesService().GetColumnValues("WorkflowName", request));
+				}
+				using (As(engine, 8))
+				{
+					Assert.Equal(new object[] { "Order 42 is in review" }, new UserMessagesService().GetColumnValues("Subject", new MessagesViewRequest()));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void AClosedTaskLeavesTheInboxForTheCompletedMessages()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				long taskId = SendToAliceAndBob(engine);
+
+				using (As(engine, 7))
+				{
+					new UserMessagesService().MoveMessageToClose(taskId);
+
+					Assert.Equal(0, new UserMessagesService().GetData(new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Inbox }).TotalRows);
+					Assert.Equal(new object[] { taskId }, new UserMessagesService().GetColumnValues("Id", new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Completed }));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// The delegators list's request as the portal sends it.
+		/// </summary>
+		static ListViewRequest DelegatorsRequest()
+		{
+			return (ListViewRequest)new DataContractJsonSerializer(typeof(ListViewRequest)).ReadObject(new MemoryStream(Encoding.UTF8.GetBytes("{\"PageNum\":1,\"PageSize\":25}")));
+		}
+
+		[Fact]
+		public void PortalsDelegationListShowsTheDelegationAndTheReplacementSeesItsDelegator()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				engine.GetDataProviderWithCheck<IDelegationDataProvider>().UpdateDelegation("<DelegationsToUpdate />", 0, 7, 8, DateTime.Now.AddDays(-1), DateTime.Now.AddDays(5));
+
+				using (As(engine, 7))
+				{
+					Assert.Equal(1, new DelegationService().GetData(new DelegationViewRequest { UserId = 7 }).TotalRows);
+
+					var view = engine.GetServiceWithCheck<IDelegationsViewService>();
+					ObjectDataRecord delegation = Assert.Single(view.GetView(view.CreateViewSettings()).Cast<ObjectDataRecord>());
+					Assert.Equal(new object[] { "Alice Lee", "Bob Ray" }, new[] { delegation["OriginalUser"], delegation["ReplaceUser"] });
+
+					Assert.Equal(0, new DelegatorsService().GetData(DelegatorsRequest()).TotalRows);
+				}
+				using (As(engine, 8))
+				{
+					var delegators = engine.GetServiceWithCheck<IDelegatorsViewService>();
+					ObjectDataRecord delegator = Assert.Single(delegators.GetView(delegators.CreateViewSettings()).Cast<ObjectDataRecord>());
+					Assert.Equal(new object[] { 7, "Alice Lee" }, new[] { delegator["UserId"], delegator["DisplayName"] });
+					Assert.Equal(1, new DelegatorsService().GetData(DelegatorsRequest()).TotalRows);
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+	}
+}
