@@ -22,10 +22,10 @@
 <rad:RadDatePicker ID="UpdatedTo" runat="server" />
 <asp:LinkButton ID="btnReset" runat="server" />
 <asp:Button ID="btnFilter" runat="server" />
-<asp:CompareValidator ID="CreatedFromValidator" runat="server" />
-<asp:CompareValidator ID="CreatedToValidator" runat="server" />
-<asp:CompareValidator ID="UpdatedFromValidator" runat="server" />
-<asp:CompareValidator ID="UpdatedToValidator" runat="server" />
+<asp:CompareValidator ID="CreatedFromValidator" ControlToValidate="CreatedFrom" runat="server" />
+<asp:CompareValidator ID="CreatedToValidator" ControlToValidate="CreatedTo" runat="server" />
+<asp:CompareValidator ID="UpdatedFromValidator" ControlToValidate="UpdatedFrom" runat="server" />
+<asp:CompareValidator ID="UpdatedToValidator" ControlToValidate="UpdatedTo" runat="server" />
 <asp:LinkButton ID="imgRetry" runat="server" />
 <asp:LinkButton ID="imgResume" runat="server" />
 <asp:LinkButton ID="imgDelete" runat="server" />

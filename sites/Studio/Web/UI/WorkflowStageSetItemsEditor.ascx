@@ -4,7 +4,7 @@
 <asp:UpdatePanel ID="ItemUpdatePanel" runat="server" />
 <asp:Label ID="SetNameLabel" runat="server" />
 <asp:TextBox ID="SetNameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="SetNameRequired" runat="server" />
+<asp:RequiredFieldValidator ID="SetNameRequired" ControlToValidate="SetNameTextBox" runat="server" />
 <asp:CustomValidator ID="SetNameUnique" runat="server" />
 <asp:CustomValidator ID="UniqueStageNameValidator" runat="server" />
 <asp:Button ID="UpButton" runat="server" />

@@ -4,7 +4,7 @@
 <asp:UpdatePanel ID="CommandsListUpdatePanel" runat="server" />
 <asp:Label ID="CommandsLabel" runat="server" />
 <asp:ListBox ID="CommandsListBox" runat="server" />
-<asp:RequiredFieldValidator ID="CommandRequiredValidator" runat="server" />
+<asp:RequiredFieldValidator ID="CommandRequiredValidator" ControlToValidate="CommandsListBox" runat="server" />
 <asp:Label ID="CommandNameHeaderLabel" runat="server" />
 <asp:Label ID="CommandNameLabel" runat="server" />
 <asp:Label ID="CommandDescriptionHeaderLabel" runat="server" />

@@ -8,6 +8,6 @@
 <asp:Panel ID="panelStoredProcedure" runat="server" />
 <sd:ValidationSummary ID="validationSummary" runat="server" />
 <asp:TextBox ID="txtStoredProcedure" runat="server" />
-<asp:RequiredFieldValidator ID="rfvStoredProcedure" runat="server" />
+<asp:RequiredFieldValidator ID="rfvStoredProcedure" ControlToValidate="txtStoredProcedure" runat="server" />
 <asp:CustomValidator ID="cvalStoredProcedure" runat="server" />
 <asp:CheckBox ID="chkIncludeDependencies" runat="server" />

@@ -7,7 +7,7 @@
 <sd:ValidationSummary ID="validationSummary" runat="server" />
 <asp:FileUpload ID="fileDashboardPackage" runat="server" />
 <input type="hidden" id="hFilePath" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator1" ControlToValidate="fileDashboardPackage" runat="server" />
 <asp:CustomValidator ID="cvalAttachment" runat="server" />
 <asp:Button ID="btnUpload" runat="server" />
 </form>

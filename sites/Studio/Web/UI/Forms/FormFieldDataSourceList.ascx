@@ -10,9 +10,9 @@
 <asp:Label ID="Label2" runat="server" />
 <asp:TextBox ID="TableAliasTextBox" runat="server" />
 <asp:Button ID="refreshMembersButton" runat="server" />
-<asp:RequiredFieldValidator ID="rfvTableAlias" runat="server" />
+<asp:RequiredFieldValidator ID="rfvTableAlias" ControlToValidate="TableAliasTextBox" runat="server" />
 <input type="text" id="TableIdTextBox" runat="server" />
 <asp:DropDownList ID="keyMembersDropDown" runat="server" />
-<asp:RequiredFieldValidator ID="rfvKeyName" runat="server" />
+<asp:RequiredFieldValidator ID="rfvKeyName" ControlToValidate="keyMembersDropDown" runat="server" />
 <asp:DropDownList ID="displayMembersDropDown" runat="server" />
-<asp:RequiredFieldValidator ID="rfvDisplayName" runat="server" />
+<asp:RequiredFieldValidator ID="rfvDisplayName" ControlToValidate="displayMembersDropDown" runat="server" />

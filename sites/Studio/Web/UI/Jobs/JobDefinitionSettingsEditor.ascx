@@ -6,10 +6,10 @@
 <sf:TimePicker ID="randomDelayedTriggerTimePicker" runat="server" />
 <asp:CheckBox ID="ActivateCheckbox" runat="server" />
 <sf:DateTimePicker ID="ActivateDatetimepicker" runat="server" />
-<asp:RequiredFieldValidator ID="rfvActivateDatetimepicker" runat="server" />
+<asp:RequiredFieldValidator ID="rfvActivateDatetimepicker" ControlToValidate="ActivateDatetimepicker" runat="server" />
 <asp:CheckBox ID="ExpireCheckbox" runat="server" />
 <sf:DateTimePicker ID="ExpireDatetimepicker" runat="server" />
-<asp:RequiredFieldValidator ID="rfvExpireDatetimepicker" runat="server" />
+<asp:RequiredFieldValidator ID="rfvExpireDatetimepicker" ControlToValidate="ExpireDatetimepicker" runat="server" />
 <asp:CustomValidator ID="cvActivateVsExpireDatetimepicker" runat="server" />
 <asp:DropDownList ID="DelayJobStartDropdownlist" runat="server" />
 <asp:DropDownList ID="StopJobDropdownlist" runat="server" />

@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="uc" TagName="WorkflowCodeExpressionBuilder" Src="~/Web/UI/Expressions/WorkflowCodeExpressionBuilder.ascx" %>
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="NameTextBox" runat="server" />
 <asp:Label ID="CultureLabel" runat="server" />
 <asp:DropDownList ID="CultureDropDownList" runat="server" />
 <asp:Label ID="TemplateLabel" runat="server" />

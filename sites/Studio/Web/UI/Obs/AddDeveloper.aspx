@@ -6,6 +6,6 @@
 <sx:DataManagerControl ID="dmDataManager" runat="server" />
 <asp:Label ID="lblDeveloper" runat="server" />
 <sf:ComboBox ID="cmbDeveloper" runat="server" />
-<asp:RequiredFieldValidator ID="rfvDeveloper" runat="server" />
+<asp:RequiredFieldValidator ID="rfvDeveloper" ControlToValidate="cmbDeveloper" runat="server" />
 <sf:DataSource ID="dsDevelopers" runat="server" />
 </asp:Content>

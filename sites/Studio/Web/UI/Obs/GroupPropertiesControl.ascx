@@ -4,7 +4,7 @@
 <sx:DataManagerControl ID="dmDataManager" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="NameTextBox" runat="server" />
 <asp:Label ID="MailboxLabel" runat="server" />
 <asp:TextBox ID="MailboxTextBox" runat="server" />
 <asp:Label ID="CalendarLabel" runat="server" />

@@ -3,11 +3,11 @@
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="lblName" runat="server" />
 <asp:TextBox ID="txtName" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
-<asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="txtName" runat="server" />
+<asp:RegularExpressionValidator ID="NameSpecialCharacter" ControlToValidate="txtName" runat="server" />
 <asp:Label ID="lblRoleDescription" runat="server" />
 <asp:TextBox ID="txtRoleDescription" runat="server" />
-<asp:RequiredFieldValidator ID="RoleDescriptionRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="RoleDescriptionRequiredFieldValidator" ControlToValidate="txtRoleDescription" runat="server" />
 <asp:Label ID="lblRemarks" runat="server" />
 <asp:TextBox ID="txtRemarks" runat="server" />
 <asp:Label ID="lblIsDistinct" runat="server" />

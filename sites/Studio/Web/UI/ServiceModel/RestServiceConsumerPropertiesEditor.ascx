@@ -2,7 +2,7 @@
 <asp:Repeater ID="SchemasRepeater" runat="server" />
 <asp:Label ID="BaseUrlLabel" runat="server" />
 <asp:TextBox ID="BaseUrlTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="BaseUrlTextBoxRequiredValidator" runat="server" />
+<asp:RequiredFieldValidator ID="BaseUrlTextBoxRequiredValidator" ControlToValidate="BaseUrlTextBox" runat="server" />
 <asp:Label ID="UseCredentialLabel" runat="server" />
 <asp:CheckBox ID="UseCredentialsCheckBox" runat="server" />
 <asp:Label ID="CredentialTypeLabel" runat="server" />
@@ -18,9 +18,9 @@
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
 <asp:HiddenField ID="CurrentNameHidden" runat="server" />
-<asp:RequiredFieldValidator ID="NameTextBoxRequiredValidator" runat="server" />
+<asp:RequiredFieldValidator ID="NameTextBoxRequiredValidator" ControlToValidate="NameTextBox" runat="server" />
 <asp:CustomValidator ID="NameTextBoxNameExistsValidator" runat="server" />
-<asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
+<asp:RegularExpressionValidator ID="NameSpecialCharacter" ControlToValidate="NameTextBox" runat="server" />
 <asp:Label ID="SchemasLabel" runat="server" />
 <asp:HiddenField ID="AddNewSchemaHidden" runat="server" />
 <asp:LinkButton ID="AddNewEmptySchemaLinkButton" runat="server" />

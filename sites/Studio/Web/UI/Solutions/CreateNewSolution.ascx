@@ -3,6 +3,6 @@
 <asp:Label ID="NameSolutionType" runat="server" />
 <asp:Label ID="DescriptionSolutionType" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
-<asp:RegularExpressionValidator ID="Regularexpressionvalidator1" runat="server" />
+<asp:RegularExpressionValidator ID="Regularexpressionvalidator1" ControlToValidate="NameTextBox" runat="server" />
 <asp:CustomValidator ID="UniqueSolutionNameValidator" runat="server" />
 <asp:CheckBox ID="openWizardChk" runat="server" />

@@ -6,8 +6,8 @@
 <asp:RadioButton ID="NoDefine" runat="server" />
 <asp:Panel ID="workflowNamePanel" runat="server" />
 <asp:TextBox ID="NewWorkflowNameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="NewWorkflowNameRfv" runat="server" />
-<asp:RegularExpressionValidator ID="Regularexpressionvalidator1" runat="server" />
+<asp:RequiredFieldValidator ID="NewWorkflowNameRfv" ControlToValidate="NewWorkflowNameTextBox" runat="server" />
+<asp:RegularExpressionValidator ID="Regularexpressionvalidator1" ControlToValidate="NewWorkflowNameTextBox" runat="server" />
 <asp:CustomValidator ID="UniqueWorkflowNameValidator" runat="server" />
 <asp:Panel ID="workflowSelectionPanel" runat="server" />
 <rad:RadComboBox ID="workspaceComboBox" runat="server" />

@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Statistics.StatisticDetails, SelleZo.Sequence.Design" %>
 <asp:Label ID="lblName" runat="server" />
 <asp:TextBox ID="txtName" runat="server" />
-<asp:RequiredFieldValidator ID="rfvName" runat="server" />
+<asp:RequiredFieldValidator ID="rfvName" ControlToValidate="txtName" runat="server" />
 <asp:CustomValidator ID="cvName" runat="server" />
 <asp:Label ID="lblDescription" runat="server" />
 <asp:Label ID="lblDescriptionInstruction" runat="server" />

@@ -2,9 +2,9 @@
 <asp:RadioButton ID="SetFromListRadioButton" runat="server" />
 <asp:Label ID="SetFromListLabel" runat="server" />
 <asp:DropDownList ID="SharingActiviesDropDownList" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredSharingActivies" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredSharingActivies" ControlToValidate="SharingActiviesDropDownList" runat="server" />
 <asp:RadioButton ID="SetDynamicRadioButton" runat="server" />
 <asp:Label ID="SetDynamicLabel" runat="server" />
 <asp:TextBox ID="DynamicExpression" runat="server" />
 <asp:Button ID="DynamicExpressionButton" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredDynamicExpression" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredDynamicExpression" ControlToValidate="DynamicExpression" runat="server" />

@@ -6,7 +6,7 @@
 <asp:TextBox ID="TransactionTimeoutTextBox" runat="server" />
 <asp:TextBox ID="MaximumRowsToProcessTextBox" runat="server" />
 <asp:CheckBox ID="FailOnMaximumRowsCheckBox" runat="server" />
-<asp:RequiredFieldValidator ID="TransactionTimeoutRequiredValidator" runat="server" />
-<asp:RegularExpressionValidator ID="TransactionTimeoutRegExValidator" runat="server" />
-<asp:RegularExpressionValidator ID="MaximumRowsRegExValidator" runat="server" />
-<asp:RequiredFieldValidator ID="MaximumRowsToProcessTextBoxReqFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="TransactionTimeoutRequiredValidator" ControlToValidate="TransactionTimeoutTextBox" runat="server" />
+<asp:RegularExpressionValidator ID="TransactionTimeoutRegExValidator" ControlToValidate="TransactionTimeoutTextBox" runat="server" />
+<asp:RegularExpressionValidator ID="MaximumRowsRegExValidator" ControlToValidate="MaximumRowsToProcessTextBox" runat="server" />
+<asp:RequiredFieldValidator ID="MaximumRowsToProcessTextBoxReqFieldValidator" ControlToValidate="MaximumRowsToProcessTextBox" runat="server" />

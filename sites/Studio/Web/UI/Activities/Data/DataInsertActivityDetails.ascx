@@ -5,7 +5,7 @@
 <asp:DropDownList ID="TargetQueryDropDownList" runat="server" />
 <asp:TextBox ID="SourceQueryTextBox" runat="server" />
 <asp:Button ID="SourceQueryExpressionButton" runat="server" />
-<asp:RequiredFieldValidator ID="SourceQueryRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="SourceQueryRequiredFieldValidator" ControlToValidate="SourceQueryTextBox" runat="server" />
 <asp:CustomValidator ID="SourceQueryValidator" runat="server" />
 <asp:LinkButton ID="AddRowButton" runat="server" />
 <asp:CustomValidator ID="QueryFieldNonEmptyExpressionsValidator" runat="server" />

@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="recipien14" Namespace="SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker" Assembly="SelleZo.Sequence.Design" %>
 <asp:Label ID="ListNameLabel" runat="server" />
 <asp:TextBox ID="ListNameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="ListNameRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="ListNameRequiredFieldValidator" ControlToValidate="ListNameTextBox" runat="server" />
 <asp:Label ID="ListTypeLabel" runat="server" />
 <asp:DropDownList ID="ListTypeDropDownList" runat="server" />
 <asp:Panel ID="ListEditorPanel" runat="server" />

@@ -5,9 +5,9 @@
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="NameTextBox" runat="server" />
 <asp:CustomValidator ID="NameCustomValidator" runat="server" />
-<asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
+<asp:RegularExpressionValidator ID="NameSpecialCharacter" ControlToValidate="NameTextBox" runat="server" />
 <asp:Label ID="IdLabel" runat="server" />
 <asp:TextBox ID="IdTextBox" runat="server" />
 <asp:Label ID="IconLabel" runat="server" />

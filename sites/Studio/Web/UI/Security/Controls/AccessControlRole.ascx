@@ -4,7 +4,7 @@
 <asp:HiddenField ID="HasChanges" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequired" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequired" ControlToValidate="NameTextBox" runat="server" />
 <asp:CustomValidator ID="NameUnique" runat="server" />
 <asp:Label ID="DescriptionLable" runat="server" />
 <asp:TextBox ID="DescriptionTextBox" runat="server" />

@@ -5,18 +5,18 @@
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="Name" runat="server" />
-<asp:RequiredFieldValidator ID="NameRequired" runat="server" />
+<asp:RequiredFieldValidator ID="NameRequired" ControlToValidate="Name" runat="server" />
 <asp:CustomValidator ID="NameUnique" runat="server" />
-<asp:RegularExpressionValidator ID="NameSpecialCharacter" runat="server" />
+<asp:RegularExpressionValidator ID="NameSpecialCharacter" ControlToValidate="Name" runat="server" />
 <asp:Label ID="AliasLabel" runat="server" />
 <asp:TextBox ID="Alias" runat="server" />
 <asp:Label ID="VariableTypesLable" runat="server" />
 <sf:ComboBox ID="VariableTypes" runat="server" />
-<asp:RequiredFieldValidator ID="VariableTypesRequired" runat="server" />
+<asp:RequiredFieldValidator ID="VariableTypesRequired" ControlToValidate="VariableTypes" runat="server" />
 <asp:Panel ID="StringLengthPanel" runat="server" />
 <asp:Label ID="LengthLabel" runat="server" />
 <rad:RadNumericTextBox ID="StringLength" runat="server" />
-<asp:RequiredFieldValidator ID="StringSizeRequired" runat="server" />
+<asp:RequiredFieldValidator ID="StringSizeRequired" ControlToValidate="StringLength" runat="server" />
 <asp:CheckBox ID="UsingMaxLength" runat="server" />
 <asp:Label ID="UsingMaxLengthLabel" runat="server" />
 <asp:Label ID="VisibleLabel" runat="server" />

@@ -3,11 +3,11 @@
 <%@ Register TagPrefix="uc" TagName="VisualPreviewView" Src="~/Web/UI/Analytics/Views/Visuals/VisualPreviewView.ascx" %>
 <asp:TextBox ID="VisualName" runat="server" />
 <sd:WorkflowElementMemberValidator ID="VisualUniqueNameValidator" runat="server" />
-<asp:RegularExpressionValidator ID="VisualNameRegularExpressionValidator" runat="server" />
+<asp:RegularExpressionValidator ID="VisualNameRegularExpressionValidator" ControlToValidate="VisualName" runat="server" />
 <asp:TextBox ID="VisualTitle" runat="server" />
-<asp:RegularExpressionValidator ID="VisualTitleRegularExpressionValidator" runat="server" />
+<asp:RegularExpressionValidator ID="VisualTitleRegularExpressionValidator" ControlToValidate="VisualTitle" runat="server" />
 <asp:TextBox ID="VisualDescription" runat="server" />
-<asp:RegularExpressionValidator ID="VisualDescriptionRegularExpressionValidator" runat="server" />
+<asp:RegularExpressionValidator ID="VisualDescriptionRegularExpressionValidator" ControlToValidate="VisualDescription" runat="server" />
 <asp:Image ID="VisualTypeImage" runat="server" />
 <asp:Label ID="VisualTypeLabel" runat="server" />
 <asp:Panel ID="PreviewPanel" runat="server" />

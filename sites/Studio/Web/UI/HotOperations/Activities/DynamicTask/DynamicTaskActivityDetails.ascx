@@ -2,9 +2,9 @@
 <asp:Label ID="SubjectLabel" runat="server" />
 <asp:TextBox ID="SubjectTextBox" runat="server" />
 <asp:Button ID="SubjectExpressionButton" runat="server" />
-<asp:RequiredFieldValidator ID="subjectRequired" runat="server" />
+<asp:RequiredFieldValidator ID="subjectRequired" ControlToValidate="SubjectTextBox" runat="server" />
 <asp:Label ID="DueDateLabel" runat="server" />
-<asp:RequiredFieldValidator ID="dueDateRequired" runat="server" />
+<asp:RequiredFieldValidator ID="dueDateRequired" ControlToValidate="DueDateTextBox" runat="server" />
 <asp:TextBox ID="DueDateTextBox" runat="server" />
 <asp:Button ID="DueDateExpressionButton" runat="server" />
 <asp:Label ID="TimeUnitLabel" runat="server" />
