@@ -11,6 +11,7 @@ namespace SelleZo.Rad.Web.UI
     /// yyyy-MM-dd and keeps the choice between MinDate and MaxDate.
     /// </summary>
     [EmbeddedSkin("Calendar")]
+    [ValidationProperty("SelectedDate")]
     public partial class RadDatePicker : RadWebControl, IPostBackDataHandler
     {
         private static readonly object EventSelectedDateChanged = new object();
