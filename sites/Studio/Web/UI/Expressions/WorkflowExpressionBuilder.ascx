@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Expressions.WorkflowExpressionBuilder, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="expressi9" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
 <expressi9:ExpressionTextBox ID="ExpressionTextBox" runat="server" />
-<expressi9:ExpressionTextBoxValidator ID="ExpressionTextBoxValidator" runat="server" />
+<expressi9:ExpressionTextBoxValidator ID="ExpressionTextBoxValidator" runat="server" ControlToValidate="ExpressionTextBox" />
 <expressi9:ExpressionTextBoxToolbar ID="ExpressionTextBoxToolbar" runat="server" />
 <asp:Label ID="ExpressionTreeViewHeader" runat="server" />
 <asp:Label ID="FunctionsHeader" runat="server" />

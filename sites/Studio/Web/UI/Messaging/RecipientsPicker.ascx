@@ -15,7 +15,7 @@
 <div id="TRTextBox" runat="server"></div>
 <asp:TextBox ID="recipientTextBox" runat="server" />
 <asp:Button ID="ExpressionFieldButton" runat="server" />
-<expressi9:ExpressionTextBoxValidator ID="RecipientTextBoxValidator" runat="server" />
+<expressi9:ExpressionTextBoxValidator ID="RecipientTextBoxValidator" runat="server" ControlToValidate="recipientTextBox" />
 <asp:Button ID="addRecipientButton" runat="server" />
 <input type="hidden" id="hiddenRecipientValue" runat="server" />
 <asp:CustomValidator ID="cvGvRecipients" runat="server" />

@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="VisualPreviewView" Src="~/Web/UI/Analytics/Views/Visuals/VisualPreviewView.ascx" %>
 <asp:TextBox ID="VisualName" runat="server" />
-<sd:WorkflowElementMemberValidator ID="VisualUniqueNameValidator" runat="server" />
+<sd:WorkflowElementMemberValidator ID="VisualUniqueNameValidator" runat="server" ControlToValidate="VisualName" />
 <asp:RegularExpressionValidator ID="VisualNameRegularExpressionValidator" ControlToValidate="VisualName" runat="server" />
 <asp:TextBox ID="VisualTitle" runat="server" />
 <asp:RegularExpressionValidator ID="VisualTitleRegularExpressionValidator" ControlToValidate="VisualTitle" runat="server" />
