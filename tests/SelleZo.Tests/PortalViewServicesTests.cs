@@ -1,0 +1,253 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Data;
+using System.Data.Common;
+using System.Globalization;
+using System.Linq;
+using System.Resources;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Flowtime.Services.Instances;
+using SelleZo.Sequence.Flowtime.Services.Messages;
+using SelleZo.Sequence.Flowtime.Services.Processes;
+using SelleZo.Sequence.Flowtime.Services.Views;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The portal's summaries (processes started and owned, the inbox) and its category tree, read
+	/// through the portal's services (012) from the engine's view services, listed in an engine's
+	/// configuration over the tests' memory stores (the users alice, 7, and bob, 8).
+	/// </summary>
+	public class PortalViewServicesTests
+	{
+		/// <summary>
+		/// The tests' administration store: its category tree (id, name, parent) as the category
+		/// sub-tree reads it, a level's categories (fldType 1) beside a workflow space (fldType 2).
+		/// </summary>
+		internal sealed class MemoryCategoriesProvider : IAdministrationDataProvider
+		{
+			internal static readonly List<Tuple<Guid, string, Guid>> Categories = new List<Tuple<Guid, string, Guid>>();
+
+			public void Initialize(NameValueCollection config) { }
+
+			public IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
+			{
+				var table = new DataTable();
+				table.Columns.Add("fldNumber", typeof(Guid));
+				table.Columns.Add("fldName", typeof(string));
+				table.Columns.Add("fldType", typeof(int));
+				foreach (var category in Categories.Where(c => c.Item3 == parentId))
+					table.Rows.Add(category.Item1, category.Item2, 1);
+				table.Rows.Add(Guid.NewGuid(), "Order review", 2);
+				return table.CreateDataReader();
+			}
+
+			static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+			public MoveResult MoveCategory(Guid categoryId, Guid newParentId) { throw NotUsed(); }
+			public MoveResult MoveWorkflowSpaceToCategory(Guid workflowSpaceId, Guid oldCategoryId, Guid newCategoryId) { throw NotUsed(); }
+			public IDataReader GetStartPage(string culture) { throw NotUsed(); }
+			public IDataReader GetFormatDate() { throw NotUsed(); }
+			public string GetLanguageName(string language) { throw NotUsed(); }
+			public IDataReader GetDataForFilteredCombo(string filterValue, string filterColumn, int colOrder, string tableName, int pageSize, int pageNum, string searchValue) { throw NotUsed(); }
+			public IDataReader GetDataForCombo(int pageSize, int pageNum, string tableName, string columnName, string columnValue, string searchValue, int empId, int IactId) { throw NotUsed(); }
+			public IDataReader GetStoredProcedures() { throw NotUsed(); }
+			public IDataReader GetFunctions() { throw NotUsed(); }
+			public IDataReader GetOrganizationRoles() { throw NotUsed(); }
+			public DbParameterCollection GetSpParameters(string spName, out string xmlParameters) { throw NotUsed(); }
+			public IDataReader GetComboFilter(string tableName, string fieldName, string sourceCombo, string sourceFldName, string fldValue, string dataTextField, string dataValueField) { throw NotUsed(); }
+			public IDataReader GetAdvancedComboData(string tableName, string textFieldName, string valueFieldName, string searchValue, int numberOfResults) { throw NotUsed(); }
+			public IDataReader GetTableDefinition(string tableName) { throw NotUsed(); }
+			public IDataReader GetUserTables(string culture) { throw NotUsed(); }
+			public IDataReader GetGeneralTables(string culture) { throw NotUsed(); }
+			public IDataReader GetExternalTables() { throw NotUsed(); }
+			public IDataReader GetTableSyscolumns(string tableName) { throw NotUsed(); }
+			public IDataReader GetTableFields(string tableName) { throw NotUsed(); }
+			public IDataReader GetTableFields(string tableName, string culture) { throw NotUsed(); }
+			public IDataReader GetTableFields(Guid tableId, string culture) { throw NotUsed(); }
+			public IDataReader GetTableSearchableFields(string tableName) { throw NotUsed(); }
+			public IDataReader GetTableSearchableFields(string tableName, string culture) { throw NotUsed(); }
+			public IDataReader GetTableSearchableFields(Guid tableId, string culture) { throw NotUsed(); }
+			public DataSet GetTableRows(string tableName, string culture, string searchCriteria, string dateFormat, string keyField) { throw NotUsed(); }
+			public DataSet GetTableRows(Guid tableId, string tableName, string culture, string searchCriteria, string dateFormat, string keyField) { throw NotUsed(); }
+			public DataSet GetEmployees(string searchCriteria) { throw NotUsed(); }
+			public string[] GetTableName(Guid tableId, string culture) { throw NotUsed(); }
+			public string[] GetTableName(string tableName, string culture, ref Guid tableId) { throw NotUsed(); }
+			public string UpdateTableFields(string tableName, string tableAlias, string fieldsList, Guid tableId, string culture) { throw NotUsed(); }
+			public string RemoveTableFields(string tableName, string fieldName) { throw NotUsed(); }
+			public byte GetColumnType(string tableName, string columnName) { throw NotUsed(); }
+			public IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, int startIndex, int count, string filter) { throw NotUsed(); }
+			public IDataReader GetAllWorkflows(int userId, bool isAdministrator, bool isDeveloper) { throw NotUsed(); }
+			public IDataReader GetAllWorkflowsDashboard(int userId, bool isAdministrator, bool isDeveloper, int startIndex, int count, string filter) { throw NotUsed(); }
+			public IDataReader CheckAccessCategoriesAndWorkflows(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly) { throw NotUsed(); }
+			public IDataReader GetCategory(Guid id) { throw NotUsed(); }
+			public void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { throw NotUsed(); }
+			public Guid UpdateCategory(Guid id, string name) { throw NotUsed(); }
+			public void DeleteCategory(Guid id) { throw NotUsed(); }
+			public void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { throw NotUsed(); }
+			public void DeleteWorkflowSpaceFromCategory(Guid workflowSpaceId, Guid categoryId) { throw NotUsed(); }
+			public IDataReader GetSolutions(int startIndex, int count, string filter) { throw NotUsed(); }
+			public IDataReader GetWorkflowTables(Guid workflowSpaceId, IEnumerable<string> tableNames, int userId, string culture, bool isGlobalAdmin) { throw NotUsed(); }
+			public IDataReader GetEmployeeTitles() { throw NotUsed(); }
+			public IDataReader GetCalendars() { throw NotUsed(); }
+			public IDataReader GetLabels(int prmGroupId, string prmEmpLng) { throw NotUsed(); }
+			public string IsGlobalAdmin(int userId) { throw NotUsed(); }
+			public IDataReader GetEmployeeData(int userId) { throw NotUsed(); }
+			public void GetGlobalPageTexts(string[] texts, string[] buttons, string[] messages, string culture, string pageName) { throw NotUsed(); }
+			public string[] GetGlobalSystemText(string[] texts, string culture, string pageName, string xmlText) { throw NotUsed(); }
+			public IDataReader GetAggregateFunctions() { throw NotUsed(); }
+			public void ValidateStatisticExpression(Guid workflowId, string expression) { throw NotUsed(); }
+			public IDataReader GetMenu(int pageNumber, string culture) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The portal's texts (the services' resource manager): each text is its key.
+		/// </summary>
+		public sealed class KeyTexts : WorkflowEngineService, IResourceManagerProvider
+		{
+			sealed class Keys : ResourceManager
+			{
+				public override string GetString(string name) { return name; }
+				public override string GetString(string name, CultureInfo culture) { return name; }
+			}
+
+			public ResourceManager GetGlobalResourceManager() { return new Keys(); }
+			public ResourceManager GetResourceManager(string baseName, string virtualPath) { return new Keys(); }
+		}
+
+		/// <summary>
+		/// An engine as the portal's configuration lists it: the workflow, Obs, messaging and
+		/// administration services, the lists' view services and the summaries' and categories'.
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string services = string.Concat(new[] { "Runtime.ObsService", "Runtime.WorkflowDefinitionService", "Runtime.WorkflowDesignService",
+				"Runtime.WorkflowExecutionService", "Security.AccessControl.AccessControlService", "Runtime.MessagingService",
+				"Views.WorkflowInstancesViewService", "Views.MessagesViewService", "Views.WorkflowInstancesAggregationViewService",
+				"Views.WorkflowInstancesAggregationByOwnerViewService", "Views.MessagesAggregationViewService" }
+				.Select(s => "<add type=\"SelleZo.Sequence." + s + ", SelleZo.Sequence\" />"))
+				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
+				+ "<add type=\"SelleZo.Sequence.Administration.Views.WorkflowCategoriesViewService, SelleZo.Sequence.Administration\" />"
+				+ "<add type=\"" + typeof(KeyTexts).AssemblyQualifiedName + "\" />";
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>" + services
+				+ "</services><persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\""
+				+ TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(ViewServicesTests.ReviewActivity)) + "\" globalVariables=\"true\" />"
+				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
+				+ "<add type=\"" + typeof(ViewServicesTests.MemoryMessagingProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
+				+ "</persistence></sequence.engine>");
+		}
+
+		static SecurityContext As(IWorkflowEngine engine, int userId)
+		{
+			IUserInfo user = engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
+			return SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), true);
+		}
+
+		/// <summary>
+		/// Alice's process "Order review" (Start, a waiting step, End), started the given number of
+		/// times: each instance waits at its step. Returns the instances.
+		/// </summary>
+		static List<WorkflowInstance> StartOrderReviews(IWorkflowEngine engine, int count)
+		{
+			using (As(engine, 7))
+			{
+				var workflow = new Workflow { Name = "Order review" };
+				var activities = new Activity[] { new StartEventActivity { Name = "Start" }, new ViewServicesTests.ReviewActivity { Name = "Review" }, new EndEventActivity { Name = "End" } };
+				foreach (Activity activity in activities)
+					workflow.Activities.Add(activity);
+				for (int i = 1; i < activities.Length; i++)
+					workflow.Links.Add(new Link { SourceActivityId = activities[i - 1].Id, TargetActivityId = activities[i].Id });
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				return Enumerable.Range(0, count).Select(i => execution.GetWorkflowInstance(execution.StartWorkflow(workflow.Id).Id)).ToList();
+			}
+		}
+
+		[Fact]
+		public void PortalsProcessSummariesCountTheUsersRunningInstancesPerProcess()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				StartOrderReviews(engine, 2);
+
+				using (As(engine, 7))
+				{
+					foreach (ViewResponse response in new[] { new UserInstancesService().GetAggregatedData(), new UserInstancesService().GetAggregatedDataByOwner() })
+					{
+						Assert.Equal(1, response.TotalRows);
+						Assert.Equal(new object[] { "Order review", 2 }, new[] { response.Items.Single()["WorkflowName"], response.Items.Single()["Count"] });
+					}
+				}
+				using (As(engine, 8))
+				{
+					Assert.Equal(0, new UserInstancesService().GetAggregatedData().TotalRows);
+				}
+			});
+		}
+
+		[Fact]
+		public void InboxSummaryCountsTheUsersOpenAndUnreadMessagesPerProcess()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				List<WorkflowInstance> instances = StartOrderReviews(engine, 2);
+				var messaging = engine.GetServiceWithCheck<IMessagingService>();
+				var sent = new List<MessageInstance>();
+				using (As(engine, 7))
+				{
+					foreach (WorkflowInstance instance in instances)
+					{
+						ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ViewServicesTests.ReviewActivity);
+						sent.Add(messaging.AddMessageInstance(instance, waiting, new RecipientCreationResult(7, "", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 7, 7, MessageSource.User),
+							new Task { Subject = SqExpression.String("Review order"), Body = SqExpression.String("Please review.") }));
+					}
+					messaging.MarkAsRead(sent[0].Id);
+
+					ViewResponse response = new UserMessagesService().GetAggregatedData();
+
+					Assert.Equal(1, response.TotalRows);
+					ViewDataItem summary = response.Items.Single();
+					Assert.Equal(new object[] { "Order review", 2, 1 }, new[] { summary["WorkflowName"], summary["Count"], summary["Unread"] });
+				}
+			});
+		}
+
+		[Fact]
+		public void ProcessesServiceBuildsTheCategoryTreeFromTheAdministrationStore()
+		{
+			Guid sales = Guid.NewGuid(), orders = Guid.NewGuid(), hr = Guid.NewGuid();
+			MemoryCategoriesProvider.Categories.Clear();
+			MemoryCategoriesProvider.Categories.Add(Tuple.Create(sales, "Sales", Guid.Empty));
+			MemoryCategoriesProvider.Categories.Add(Tuple.Create(orders, "Orders", sales));
+			MemoryCategoriesProvider.Categories.Add(Tuple.Create(hr, "HR", Guid.Empty));
+
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (As(engine, 7))
+				{
+					CategoryItem all = new ProcessesService().GetCategories().Single();
+
+					Assert.Equal(Guid.Empty, all.Id);
+					Assert.Equal(new[] { "Sales", "HR" }, all.Items.Select(i => i.Text));
+					CategoryItem child = all.Items[0].Items.Single();
+					Assert.Equal(new object[] { orders, "Orders" }, new object[] { child.Id, child.Text });
+					Assert.Null(all.Items[1].Items);
+				}
+			});
+		}
+	}
+}
