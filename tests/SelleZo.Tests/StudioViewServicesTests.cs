@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Hosting;
+using System.Web.SessionState;
+using SelleZo.Sequence.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using SelleZo.Sequence;
@@ -27,9 +29,12 @@ using Xunit;
 namespace SelleZo.Tests
 {
 	/// <summary>
-	/// The studio's view services (stuck instances, a group's members, the roles in a group), listed in
-	/// an engine's configuration over the tests' memory stores and read as the studio's pages read
-	/// them, and the portal's data stream dashboards view as 044's data stream selector reads it.
+	/// The studio's view services listed in an engine's configuration over the tests' memory stores: the
+	/// abandoned instances rule, and the roles in a group read as the roles-in-group pages read them
+	/// (their markup has no Obs master, which the pages' code casts their master to, so they can't run);
+	/// and the portal's data stream dashboards view as 044's data stream selector reads it. The
+	/// studio's pages that read the stuck instances and a group's members run in
+	/// <see cref="StudioViewPagesTests"/>.
 	/// </summary>
 	public class StudioViewServicesTests
 	{
@@ -82,7 +87,8 @@ namespace SelleZo.Tests
 			public IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
 			public UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 
-			public Group GetGroupByGroupId(int id) { throw NotUsed(); }
+			public Group GetGroupByGroupId(int id) { return id == 2 ? new Group { GroupId = 2, DisplayName = "Sales" } : null; }
+			public bool IsExistsUsersWithoutRole(int groupId) { return GetMembers(groupId).OfType<User>().Any(u => !assignments.Any(a => a.UserId == u.UserId && a.TitleId != 0)); }
 			public IEnumerable<Group> GetMemberOf(int userId) { throw NotUsed(); }
 			public bool IsUserGroupManager(int userId) { throw NotUsed(); }
 			public bool IsUserGroupManager(int userId, int groupId) { throw NotUsed(); }
@@ -121,7 +127,6 @@ namespace SelleZo.Tests
 			public Group GetParentGroup(int childGroupId) { throw NotUsed(); }
 			public IEnumerable<User> GetUsersInRole(int groupId, int roleId) { throw NotUsed(); }
 			public IDictionary<string, int> GetProductValues() { throw NotUsed(); }
-			public bool IsExistsUsersWithoutRole(int groupId) { throw NotUsed(); }
 			public IEnumerable<RoleAssignment> GetUserRoleAssignmentsForGroup(int groupId, int userId) { throw NotUsed(); }
 			public bool IsGroupManagerOfGroupInObsHierarchy(int userId, int groupId) { throw NotUsed(); }
 			public bool IsGroupManagerOfUserInObsHierarchy(int managerId, int userId) { throw NotUsed(); }
@@ -159,7 +164,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(FailingActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
@@ -167,7 +172,6 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Diagnostics.Views.StuckWorkflowInstancesViewService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Obs.Views.Users.MembersOfGroupViewService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />"
 				+ "</services><persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
@@ -190,73 +194,35 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void StuckInstancesViewListsTheFailedInstanceWithItsFailedStep()
+		public void AbandonedInstancesAreTheRunningOnesNotUpdatedSinceTheBound()
 		{
 			TestEngines.WithEngine(Run, engine =>
 			{
-				long failed, waiting;
 				using (AsAlice(engine))
 				{
-					var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
 					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
-					Workflow failing = TestWorkflows.Flow("Order intake", new FailingActivity { Name = "Call order service" });
 					Workflow waits = TestWorkflows.Flow("Approval", new WaitActivity { Name = "Approve" });
-					design.AddWorkflow(failing);
-					design.AddWorkflow(waits);
-					failed = execution.StartWorkflow(failing.Id).Id;
-					waiting = execution.StartWorkflow(waits.Id).Id;
+					Workflow done = TestWorkflows.Flow("Notice");
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(waits);
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(done);
+					long waiting = execution.StartWorkflow(waits.Id).Id;
+					execution.StartWorkflow(done.Id);
+
+					// As the error handling page asks for the abandoned processes.
+					var view = engine.GetServiceWithCheck<IStuckWorkflowInstancesViewService>();
+					var settings = (StuckWorkflowInstancesViewSettings)view.CreateViewSettings();
+					settings.StuckWorkflowInstanceViewType = StuckWorkflowInstanceViewType.AbandonedProcess;
+					settings.SortField = "fldLastUpdated";
+					settings.SortDirection = SortDirection.Descending;
+					settings.UpdatedTo = DateTime.Now.AddMinutes(1);
+					ObjectDataRecord row = Assert.Single(Read(view, settings));
+					Assert.Equal(waiting, row["fldId"]);
+					Assert.Equal("Approve", row["fldPending"]);
+
+					// The page's default bound: not updated in the last six months.
+					settings.UpdatedTo = DateTime.Now.AddMonths(-6);
+					Assert.Empty(Read(view, settings));
 				}
-
-				// As the error handling page asks, for its signed-in user: the view type, its sort and the grid's page.
-				using (AsAlice(engine))
-				{
-				var view = engine.GetServiceWithCheck<IStuckWorkflowInstancesViewService>();
-				var settings = (StuckWorkflowInstancesViewSettings)view.CreateViewSettings();
-				settings.PageNum = 1;
-				settings.PageSize = 10;
-				settings.SortField = "fldid";
-				settings.SortDirection = SortDirection.Descending;
-				settings.StuckWorkflowInstanceViewType = StuckWorkflowInstanceViewType.Failed;
-				ObjectDataRecord row = Assert.Single(Read(view, settings));
-				Assert.Equal(failed, row["fldid"]);
-				Assert.Equal("Call order service", row["fldPending"]);
-				Assert.Equal(1, settings.TotalRows);
-
-				// Both instances are still running, so both are abandoned when not updated since.
-				settings.StuckWorkflowInstanceViewType = StuckWorkflowInstanceViewType.AbandonedProcess;
-				settings.UpdatedTo = DateTime.Now.AddMinutes(1);
-				Assert.Equal(new object[] { waiting, failed }, Read(view, settings).Select(r => r["fldId"]));
-				settings.UpdatedTo = DateTime.Now.AddMonths(-6);
-				Assert.Empty(Read(view, settings));
-				}
-			});
-		}
-
-		[Fact]
-		public void MembersOfGroupViewGivesTheAssignRolesPageTheMembersWithARole()
-		{
-			TestEngines.WithEngine(Run, engine =>
-			{
-				// As the assign-roles page asks: the members of the group that hold a role there.
-				var view = engine.GetServiceWithCheck<IMembersOfGroupViewService>();
-				var settings = (MembersOfGroupViewSettings)view.CreateViewSettings();
-				settings.PageSize = 10;
-				settings.PageNum = 1;
-				settings.GroupId = 2;
-				settings.SortField = "DisplayName";
-				settings.MembersAssignedRole = true;
-				List<ObjectDataRecord> rows = Read(view, settings);
-				Assert.Equal(new object[] { "Bob Ray", "Carol Diaz" }, rows.Select(r => r["DisplayName"]));
-				Assert.Equal(new object[] { "Clerk", "Buyer" }, rows.Select(r => r["RoleInGroup"]));
-				Assert.Equal(new object[] { 8, 9 }, rows.Select(r => r["Id"]));
-
-				// As the employees page filters them: the group's manager, with the title of her role.
-				settings = (MembersOfGroupViewSettings)view.CreateViewSettings();
-				settings.GroupId = 2;
-				settings.GroupManager = true;
-				ObjectDataRecord alice = Assert.Single(Read(view, settings));
-				Assert.Equal(new object[] { "Lee", "Alice", "alice@example.com", "Buyer", true, "" },
-					new[] { alice["LastName"], alice["FirstName"], alice["EmailAddress"], alice["Title"], alice["GroupManager"], alice["RoleInGroup"] });
 			});
 		}
 
@@ -265,7 +231,7 @@ namespace SelleZo.Tests
 		{
 			TestEngines.WithEngine(Run, engine =>
 			{
-				// As the roles-in-group page asks, its name search URL-encoded.
+				// As the roles-in-group pages ask, 039's name search URL-encoded.
 				var view = engine.GetServiceWithCheck<IEmployeesRolesInGroupViewService>();
 				var settings = (GroupViewSettings)view.CreateViewSettings();
 				settings.PageSize = 2;
@@ -385,6 +351,162 @@ namespace SelleZo.Tests
 		public override object InitializeLifetimeService()
 		{
 			return null;
+		}
+	}
+
+	/// <summary>
+	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/>
+	/// hosts it, over an engine whose configuration lists the studio's view services beside the
+	/// services its pages read, over the tests' memory stores and the Sales organisation.
+	/// </summary>
+	public sealed class StudioViewsSite : IDisposable
+	{
+		readonly string site;
+
+		public StudioViewsSite()
+		{
+			site = TestSites.Copy("Studio");
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity));
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />",
+				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
+				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" /></appSettings>"
+				+ "<sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Diagnostics.Views.StuckWorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Obs.Views.Users.MembersOfGroupViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(StudioViewServicesTests.SalesObsProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "</persistence>"
+				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/Login.aspx\" defaultUrl=\"~/Default.aspx\" /></forms></authentication>"
+				+ "</sequence.engine>"
+				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" /><sessionState mode=\"InProc\" />"
+				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
+				+ "<add name=\"SequenceAuthentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
+				+ "</system.web>");
+
+			Probe = (StudioViewsProbe)ApplicationHost.CreateApplicationHost(typeof(StudioViewsProbe), "/", site + Path.DirectorySeparatorChar);
+			// A first request starts the site's engine.
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
+		}
+
+		public StudioViewsProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="StudioViewsSite"/>'s domain: runs a page of the site as its class, for an
+	/// administrator (alice) signed in to the studio's session, over the engine the web module started.
+	/// </summary>
+	public sealed class StudioViewsProbe : SiteProbe
+	{
+		static readonly TestUser Administrator = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+
+		/// <summary>
+		/// Starts the workflows (Start, a failing step, End) and (Start, a waiting step, End) as alice;
+		/// returns the ids of the two instances.
+		/// </summary>
+		public long[] StartFailedAndWaitingInstances()
+		{
+			var user = new AuthenticatedUser(Administrator, Administrator, null);
+			IWorkflowEngine engine = WorkflowEngineHttpModule.Engine;
+			using (SecurityManager.Impersonate(user, true))
+			{
+				var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				Workflow failing = TestWorkflows.Flow("Order intake", new StudioViewServicesTests.FailingActivity { Name = "Call order service" });
+				Workflow waits = TestWorkflows.Flow("Approval", new WaitActivity { Name = "Approve" });
+				design.AddWorkflow(failing);
+				design.AddWorkflow(waits);
+				return new[] { execution.StartWorkflow(failing.Id).Id, execution.StartWorkflow(waits.Id).Id };
+			}
+		}
+
+		/// <summary>
+		/// Creates the page of the virtual path as the site builds it and processes it with a GET of
+		/// the query given, in a session that holds the signed-in user; returns what it wrote.
+		/// </summary>
+		public string ProcessPage(string virtualPath, string query)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
+			var user = new AuthenticatedUser(Administrator, Administrator, null);
+			context.Items["AuthenticatedUser"] = user;
+			var items = new SessionStateItemCollection();
+			items["AuthenticatedUser"] = user;
+			SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", items, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+			// The studio's pages run only in the studio's application (its Global, the licence provider).
+			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
+			HttpContext.Current = context;
+			try
+			{
+				using (SecurityManager.Impersonate(user, false))
+				{
+					var page = (IHttpHandler)System.Web.Compilation.BuildManager.CreateInstanceFromVirtualPath(virtualPath, typeof(Page));
+					page.ProcessRequest(context);
+					context.Response.Flush();
+				}
+				return output.ToString();
+			}
+			catch (HttpException ex)
+			{
+				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
+				throw new InvalidOperationException(ex.ToString());
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+	}
+
+	public class StudioViewPagesTests : IClassFixture<StudioViewsSite>
+	{
+		readonly StudioViewsSite site;
+
+		public StudioViewPagesTests(StudioViewsSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void ErrorHandlingPageListsTheFailedInstanceWithTheStepItFailedOn()
+		{
+			long[] ids = site.Probe.StartFailedAndWaitingInstances();
+
+			string page = site.Probe.ProcessPage("~/Modules/WFDebug/ErrorHandling.aspx", "");
+
+			Assert.Contains("<td>" + ids[0] + "</td><td>Order intake</td>", page);
+			Assert.Contains("<td style=\"width:200px;\">Call order service</td>", page);
+			Assert.DoesNotContain("Approval", page);
+		}
+
+		[Fact]
+		public void AssignRolesPageListsTheGroupsMembersThatHoldARoleThere()
+		{
+			string page = site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/AssignRoles.aspx", "Key=a2");
+
+			Assert.Contains("<td>Bob Ray</td><td>Clerk</td>", page);
+			Assert.Contains("Update_onclick(&#39;8&#39;,&#39;a2&#39;,&#39;Sales&#39;,&#39;2&#39;)", page);
+			Assert.Contains("<td>Carol Diaz</td>", page);
+			Assert.DoesNotContain("Alice", page);
 		}
 	}
 }

@@ -8,7 +8,7 @@
 <body>
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
-<rad:RadGrid ID="instancesGridView" runat="server" />
+<rad:RadGrid ID="instancesGridView" runat="server" DataSourceID="dsInstances" />
 <sx:DataManagerControlProxy ID="dataManager" runat="server" />
 <sd:HelpLinkButton ID="helpLinkButton" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
