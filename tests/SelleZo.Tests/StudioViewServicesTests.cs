@@ -1,0 +1,512 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using SelleZo.Sequence.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.DataStreams;
+using SelleZo.Sequence.Diagnostics.Views;
+using SelleZo.Sequence.Flowtime.Controls;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Obs.Views.Groups;
+using SelleZo.Sequence.Obs.Views.Users;
+using SelleZo.Sequence.Providers;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Utility;
+using SelleZo.Sequence.Views;
+using SelleZo.Tests.Persistence;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The studio's view services listed in an engine's configuration over the tests' memory stores: the
+	/// abandoned instances rule, and the roles in a group read as the roles-in-group pages read them
+	/// (their markup has no Obs master, which the pages' code casts their master to, so they can't run);
+	/// and the portal's data stream dashboards view as 044's data stream selector reads it. The
+	/// studio's pages that read the stuck instances and a group's members run in
+	/// <see cref="StudioViewPagesTests"/>.
+	/// </summary>
+	public class StudioViewServicesTests
+	{
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+
+		/// <summary>
+		/// A step that fails when it runs.
+		/// </summary>
+		[Serializable]
+		[ActivityMetadata(FailingActivity.TypeId)]
+		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+		public sealed class FailingActivity : Activity
+		{
+			public const string TypeId = "{7D0C2E94-3B61-4A58-8F1E-52C9A0B7D413}";
+
+			protected internal override void Execute(ActivityExecutionContext ctx)
+			{
+				throw new InvalidOperationException("The order service is down.");
+			}
+		}
+
+		/// <summary>
+		/// The tests' organisation: alice (7), bob (8) and carol (9) in Sales (2); alice manages it, bob is
+		/// its Clerk (role 1), carol its Buyer (role 2); alice's title is Buyer.
+		/// </summary>
+		internal sealed class SalesObsProvider : IObsDataProvider
+		{
+			readonly List<User> users = new List<User>();
+			readonly List<OrganizationRole> roles = new List<OrganizationRole> { new OrganizationRole(1, "clerk", "Clerk", "", false), new OrganizationRole(2, "buyer", "Buyer", "", false) };
+			readonly List<RoleAssignment> assignments = new List<RoleAssignment>
+			{
+				new RoleAssignment { UserId = 8, TitleId = 1, Title = "Clerk" },
+				new RoleAssignment { UserId = 9, TitleId = 2, Title = "Buyer" },
+				new RoleAssignment { UserId = 7, TitleId = 0, IsGroupManager = true }
+			};
+
+			public void Initialize(NameValueCollection config)
+			{
+				users.Add(new User(7, new UserPreferences(1, "~/")) { UserName = "alice", FirstName = "Alice", LastName = "Lee", Email = "alice@example.com", Title = 2 });
+				users.Add(new User(8, new UserPreferences(1, "~/")) { UserName = "bob", FirstName = "Bob", LastName = "Ray", Email = "bob@example.com" });
+				users.Add(new User(9, new UserPreferences(1, "~/")) { UserName = "carol", FirstName = "Carol", LastName = "Diaz", Email = "carol@example.com" });
+			}
+
+			public void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Clear; }
+			public User GetUserByUserId(int userId) { return users.FirstOrDefault(u => u.UserId == userId); }
+			public IEnumerable<Member> GetMembers(int groupId) { return groupId == 2 ? users.Cast<Member>().ToList() : new List<Member>(); }
+			public IEnumerable<User> GetAdminsInGroup(int groupId) { return users.Where(u => groupId == 2 && u.UserId == 7).ToList(); }
+			public IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return groupId == 2 ? assignments : new List<RoleAssignment>(); }
+			public IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
+			public IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
+			public UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
+
+			public Group GetGroupByGroupId(int id) { return id == 2 ? new Group { GroupId = 2, DisplayName = "Sales" } : null; }
+			public bool IsExistsUsersWithoutRole(int groupId) { return GetMembers(groupId).OfType<User>().Any(u => !assignments.Any(a => a.UserId == u.UserId && a.TitleId != 0)); }
+			public IEnumerable<Group> GetMemberOf(int userId) { throw NotUsed(); }
+			public bool IsUserGroupManager(int userId) { throw NotUsed(); }
+			public bool IsUserGroupManager(int userId, int groupId) { throw NotUsed(); }
+			public IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId) { throw NotUsed(); }
+			public User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status) { throw NotUsed(); }
+			public Group CreateGroup(string name, int parentGroupId, bool isDepartment, bool isRelease, string email, bool inheritPermsFromParent, Guid calendarId, IDictionary<string, object> extendedProperties) { throw NotUsed(); }
+			public OrganizationRole CreateOrganizationRole(string roleName, string roleDescription) { throw NotUsed(); }
+			public MemberUpdateStatus UpdateUser(User user) { throw NotUsed(); }
+			public MemberUpdateStatus SetGlobalAdministrator(int userId, bool isGlobalAdmin) { throw NotUsed(); }
+			public MemberUpdateStatus SetDeveloper(int userId, bool isDeveloper) { throw NotUsed(); }
+			public bool UpdateGroup(Group group) { throw NotUsed(); }
+			public bool UpdateOrganizationRole(OrganizationRole organizationRole) { throw NotUsed(); }
+			public bool DeleteUser(int userId) { throw NotUsed(); }
+			public bool DeleteGroup(int groupId, bool checkSubgroups) { throw NotUsed(); }
+			public bool DeleteOrganizationRole(int organizationRoleId) { throw NotUsed(); }
+			public bool DeleteOrganizationRole(string name) { throw NotUsed(); }
+			public bool AddUserToGroup(int userId, int groupId, int organizationRoleId, bool isAdmin, bool preserveData) { throw NotUsed(); }
+			public bool RemoveUserFromGroup(int userId, int groupId) { throw NotUsed(); }
+			public bool MoveUser(int userId, int fromGroupId, int toGroupId, int organizationRoleId, bool isAdmin) { throw NotUsed(); }
+			public bool MoveGroup(int groupId, int toGroupId) { throw NotUsed(); }
+			public Group GetGroupByPath(string path) { throw NotUsed(); }
+			public string GetGroupNumberPath(int groupId) { throw NotUsed(); }
+			public OrganizationRole GetOrganizationRoleById(int organizationRoleId) { throw NotUsed(); }
+			public void SetUserPreferences(int userId, UserPreferences userPreferences) { throw NotUsed(); }
+			public void SetUserPassword(int userId, string password, UserPasswordFormat passwordFormat) { throw NotUsed(); }
+			public void UpdateUserGMT(int userId, double userGMT) { throw NotUsed(); }
+			public IEnumerable<int> GetUsersOfOUManager(int userId) { throw NotUsed(); }
+			public IEnumerable<OrganizationRole> GetGroupUserRoles(int groupId) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByDisplayName(string displayName, ObsSearchFilter filter) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByUserName(string userName) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByEmail(string email) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersByUserNameAndDomainName(string userName, string domainName) { throw NotUsed(); }
+			public IEnumerable<Group> GetGroupsByGroupName(string groupName, ObsSearchFilter filter) { throw NotUsed(); }
+			public IEnumerable<Group> GetUserParentGroups(int userId, int level) { throw NotUsed(); }
+			public Guid GetDefaultCalendar() { throw NotUsed(); }
+			public Group GetParentGroup(int childGroupId) { throw NotUsed(); }
+			public IEnumerable<User> GetUsersInRole(int groupId, int roleId) { throw NotUsed(); }
+			public IDictionary<string, int> GetProductValues() { throw NotUsed(); }
+			public IEnumerable<RoleAssignment> GetUserRoleAssignmentsForGroup(int groupId, int userId) { throw NotUsed(); }
+			public bool IsGroupManagerOfGroupInObsHierarchy(int userId, int groupId) { throw NotUsed(); }
+			public bool IsGroupManagerOfUserInObsHierarchy(int managerId, int userId) { throw NotUsed(); }
+			public ObsImage GetUserPicture(int userId) { throw NotUsed(); }
+			public DateTime GetUserPictureUpdatedAt(int userId) { throw NotUsed(); }
+			public void SetUserPicture(int userId, ObsImage image) { throw NotUsed(); }
+			public void SetUserCulture(int userId, string culture) { throw NotUsed(); }
+			public void SetUserProfileSettings(int userId, string key, string value) { throw NotUsed(); }
+			public string GetUserProfileSettings(int userId, string key) { throw NotUsed(); }
+			public void RemoveUserProfileSettings(int userId, string key) { throw NotUsed(); }
+			public void RemoveUserPicture(int userId) { throw NotUsed(); }
+			public void AddRoleAssigmentsToGroup(int groupId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
+			public void UpdateUserRoleAssigmentsInGroup(int groupId, int userId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
+			public void AddUserRoleToGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
+			public void DeleteUserRoleFromGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
+			public void SetUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
+			public void RevokeUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
+			public OrganizationRole GetOrganizationRoleByName(string name) { throw NotUsed(); }
+			public bool IsUserInRoleInGroup(int groupId, int userId, string name) { throw NotUsed(); }
+			public bool IsUserInRoleInObsSubTree(int groupId, int userId, string name) { throw NotUsed(); }
+			public bool IsUserMemberInObsSubTree(int groupId, int userId) { throw NotUsed(); }
+			public bool IsUserInRoleForSolutionAndGroup(int userId, int groupId, int rootGroupId, string roleName) { throw NotUsed(); }
+			public OrganizationRole CreateOrganizationRole(string roleName, string roleAlias, string roleDescription, bool isDistinct) { throw NotUsed(); }
+			public IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly) { throw NotUsed(); }
+			public IEnumerable<Group> GetGroupObsSubTree(int groupId) { throw NotUsed(); }
+			public IDictionary<string, object> GetGroupExtendedProperties(int groupId) { throw NotUsed(); }
+			public void GroupSchemaChanged() { throw NotUsed(); }
+			public void UserSchemaChanged() { throw NotUsed(); }
+			public IEnumerable<Group> GetGroupsInObsSubTreeByUserRole(int groupId, int userId, string roleName) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// An engine as the studio's configuration lists it: the workflow and Obs services and the
+		/// studio's view services, over the tests' memory stores and the Sales organisation.
+		/// </summary>
+		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
+			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Diagnostics.Views.StuckWorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />"
+				+ "</services><persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
+				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SalesObsProvider).AssemblyQualifiedName + "\" />"
+				+ "</persistence></sequence.engine>");
+		}
+
+		static SecurityContext AsAlice(IWorkflowEngine engine)
+		{
+			IUserInfo user = engine.GetServiceWithCheck<IObsService>().GetUserByUserId(7);
+			return SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), true);
+		}
+
+		static List<ObjectDataRecord> Read(IViewService view, ViewSettings settings)
+		{
+			using (ObjectDataReader reader = view.GetView(settings))
+				return reader.ToList();
+		}
+
+		[Fact]
+		public void AbandonedInstancesAreTheRunningOnesNotUpdatedSinceTheBound()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (AsAlice(engine))
+				{
+					var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+					Workflow waits = TestWorkflows.Flow("Approval", new WaitActivity { Name = "Approve" });
+					Workflow done = TestWorkflows.Flow("Notice");
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(waits);
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(done);
+					long waiting = execution.StartWorkflow(waits.Id).Id;
+					execution.StartWorkflow(done.Id);
+
+					// As the error handling page asks for the abandoned processes.
+					var view = engine.GetServiceWithCheck<IStuckWorkflowInstancesViewService>();
+					var settings = (StuckWorkflowInstancesViewSettings)view.CreateViewSettings();
+					settings.StuckWorkflowInstanceViewType = StuckWorkflowInstanceViewType.AbandonedProcess;
+					settings.SortField = "fldLastUpdated";
+					settings.SortDirection = SortDirection.Descending;
+					settings.UpdatedTo = DateTime.Now.AddMinutes(1);
+					ObjectDataRecord row = Assert.Single(Read(view, settings));
+					Assert.Equal(waiting, row["fldId"]);
+					Assert.Equal("Approve", row["fldPending"]);
+
+					// The page's default bound: not updated in the last six months.
+					settings.UpdatedTo = DateTime.Now.AddMonths(-6);
+					Assert.Empty(Read(view, settings));
+				}
+			});
+		}
+
+		[Fact]
+		public void RolesInGroupViewMarksEachEmployeesRolesAndTheGroupManager()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				// As the roles-in-group pages ask, 039's name search URL-encoded.
+				var view = engine.GetServiceWithCheck<IEmployeesRolesInGroupViewService>();
+				var settings = (GroupViewSettings)view.CreateViewSettings();
+				settings.PageSize = 2;
+				settings.PageNum = 1;
+				settings.GroupId = 2;
+				List<ObjectDataRecord> rows = Read(view, settings);
+				Assert.Equal(3, settings.TotalRows);
+				Assert.Equal(new[] { "Alice Lee", "Bob Ray" }, rows.Select(r => r.GetValue<string>("EmployeeName")));
+				Assert.Equal(new[] { 0, 1 }, rows.Select(r => r.GetValue<int>("Clerk")));
+				Assert.Equal(new[] { 1, 0 }, rows.Select(r => r.GetValue<int>("Group Manager")));
+
+				settings.PageNum = 1;
+				settings.EmployeeNameFilter = "Carol%20D";
+				ObjectDataRecord carol = Assert.Single(Read(view, settings));
+				Assert.Equal(9, carol.GetValue<int>("fldEmployeeId"));
+				Assert.Equal(1, carol.GetValue<int>("Buyer"));
+				Assert.Equal("carol@example.com", carol.GetValue<string>("Email"));
+			});
+		}
+
+		[Fact]
+		public void DataStreamSelectorListsTheDashboardsOfTheRoleAuthorizedDataStream()
+		{
+			using (var domain = new DashboardsDomain())
+			{
+				string page = domain.Probe.RenderSelector();
+
+				Assert.Contains("var allDashboards = [{\"ContainerName\":\"Default\",", page);
+				Assert.Contains("\"DataStreamName\":\"Sales\"", page);
+				Assert.Contains("\"DashboardName\":\"Overview\"", page);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The data streams site with the dashboards view service listed beside the runtime.
+	/// </summary>
+	public sealed class DashboardsDomain : DataStreamsSite<DashboardsProbe>
+	{
+		public DashboardsDomain() : base("sz-dashboards-", "<add type=\"SelleZo.Sequence.DataStreams.Runtime.DataStreamDashboardsViewService, SelleZo.Sequence.DataStreams\" />") { }
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="DashboardsDomain"/>: saves a data stream with a dashboard, then renders
+	/// 044's data stream selector over an engine that loads it.
+	/// </summary>
+	public sealed class DashboardsProbe : MarshalByRefObject, IDomainProbe
+	{
+		public string RenderSelector()
+		{
+			new DataStreamsProbe().DefineOrdersStream(dataStream =>
+			{
+				dataStream.Dashboards.Add(new Dashboard { Name = "Overview" });
+				dataStream.AuthorizationPolicies.Add(new RoleBasedAuthorizationPolicy());
+			});
+
+			var output = new StringWriter();
+			HttpContext.Current = new HttpContext(new SimpleWorkerRequest("Default.aspx", "", output));
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
+			try
+			{
+				using (new WorkflowEngineScope(runtime.CreateContext(engine)))
+				{
+					new SelectorPage().ProcessRequest(HttpContext.Current);
+					HttpContext.Current.Response.Flush();
+				}
+				return output.ToString();
+			}
+			catch (Exception ex)
+			{
+				// The domain's exceptions don't cross back to the test's domain; their text does.
+				return "error: " + ex;
+			}
+			finally
+			{
+				HttpContext.Current = null;
+				runtime.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// A page whose form holds a script manager, as the portal's masters do, and the selector. The data streams site declares no web section, which
+		/// the widget's token needs when it registers itself in its pre-render, so the page hides the
+		/// selector once it has loaded (and registered its dashboards).
+		/// </summary>
+		sealed class SelectorPage : Page
+		{
+			readonly DataStreamSelector selector = new DataStreamSelector { ID = "selector" };
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				// Mono fills the request's server variables into Params as they are first read.
+				foreach (string key in Request.Params.AllKeys)
+				{
+					var value = Request.Params[key];
+				}
+				var form = new HtmlForm { ID = "form" };
+				form.Controls.Add(new ScriptManager { ID = "scriptManager" });
+				form.Controls.Add(selector);
+				Controls.Add(form);
+			}
+
+			protected override void OnLoadComplete(EventArgs e)
+			{
+				base.OnLoadComplete(e);
+				selector.Visible = false;
+			}
+		}
+
+		public void Unload()
+		{
+			HttpRuntime.UnloadAppDomain();
+		}
+
+		public override object InitializeLifetimeService()
+		{
+			return null;
+		}
+	}
+
+	/// <summary>
+	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/>
+	/// hosts it, over an engine whose configuration lists the studio's view services beside the
+	/// services its pages read, over the tests' memory stores and the Sales organisation.
+	/// </summary>
+	public sealed class StudioViewsSite : IDisposable
+	{
+		readonly string site;
+
+		public StudioViewsSite()
+		{
+			site = TestSites.Copy("Studio");
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity));
+			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />",
+				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
+				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" /></appSettings>"
+				+ "<sequence.engine><services>"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Diagnostics.Views.StuckWorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Obs.Views.Users.MembersOfGroupViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />"
+				+ "</services>"
+				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(StudioViewServicesTests.SalesObsProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "</persistence>"
+				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/Login.aspx\" defaultUrl=\"~/Default.aspx\" /></forms></authentication>"
+				+ "</sequence.engine>"
+				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" /><sessionState mode=\"InProc\" />"
+				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
+				+ "<add name=\"SequenceAuthentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
+				+ "</system.web>");
+
+			Probe = (StudioViewsProbe)ApplicationHost.CreateApplicationHost(typeof(StudioViewsProbe), "/", site + Path.DirectorySeparatorChar);
+			// A first request starts the site's engine.
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
+		}
+
+		public StudioViewsProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="StudioViewsSite"/>'s domain: runs a page of the site as its class, for an
+	/// administrator (alice) signed in to the studio's session, over the engine the web module started.
+	/// </summary>
+	public sealed class StudioViewsProbe : SiteProbe
+	{
+		static readonly TestUser Administrator = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+
+		/// <summary>
+		/// Starts the workflows (Start, a failing step, End) and (Start, a waiting step, End) as alice;
+		/// returns the ids of the two instances.
+		/// </summary>
+		public long[] StartFailedAndWaitingInstances()
+		{
+			var user = new AuthenticatedUser(Administrator, Administrator, null);
+			IWorkflowEngine engine = WorkflowEngineHttpModule.Engine;
+			using (SecurityManager.Impersonate(user, true))
+			{
+				var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				Workflow failing = TestWorkflows.Flow("Order intake", new StudioViewServicesTests.FailingActivity { Name = "Call order service" });
+				Workflow waits = TestWorkflows.Flow("Approval", new WaitActivity { Name = "Approve" });
+				design.AddWorkflow(failing);
+				design.AddWorkflow(waits);
+				return new[] { execution.StartWorkflow(failing.Id).Id, execution.StartWorkflow(waits.Id).Id };
+			}
+		}
+
+		/// <summary>
+		/// Creates the page of the virtual path as the site builds it and processes it with a GET of
+		/// the query given, in a session that holds the signed-in user; returns what it wrote.
+		/// </summary>
+		public string ProcessPage(string virtualPath, string query)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
+			var user = new AuthenticatedUser(Administrator, Administrator, null);
+			context.Items["AuthenticatedUser"] = user;
+			var items = new SessionStateItemCollection();
+			items["AuthenticatedUser"] = user;
+			SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", items, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+			// The studio's pages run only in the studio's application (its Global, the licence provider).
+			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
+			HttpContext.Current = context;
+			try
+			{
+				using (SecurityManager.Impersonate(user, false))
+				{
+					var page = (IHttpHandler)System.Web.Compilation.BuildManager.CreateInstanceFromVirtualPath(virtualPath, typeof(Page));
+					page.ProcessRequest(context);
+					context.Response.Flush();
+				}
+				return output.ToString();
+			}
+			catch (HttpException ex)
+			{
+				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
+				throw new InvalidOperationException(ex.ToString());
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+	}
+
+	public class StudioViewPagesTests : IClassFixture<StudioViewsSite>
+	{
+		readonly StudioViewsSite site;
+
+		public StudioViewPagesTests(StudioViewsSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void ErrorHandlingPageListsTheFailedInstanceWithTheStepItFailedOn()
+		{
+			long[] ids = site.Probe.StartFailedAndWaitingInstances();
+
+			string page = site.Probe.ProcessPage("~/Modules/WFDebug/ErrorHandling.aspx", "");
+
+			Assert.Contains("<td>" + ids[0] + "</td><td>Order intake</td>", page);
+			Assert.Contains("<td style=\"width:200px;\">Call order service</td>", page);
+			Assert.DoesNotContain("Approval", page);
+		}
+
+		[Fact]
+		public void AssignRolesPageListsTheGroupsMembersThatHoldARoleThere()
+		{
+			string page = site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/AssignRoles.aspx", "Key=a2");
+
+			Assert.Contains("<td>Bob Ray</td><td>Clerk</td>", page);
+			Assert.Contains("Update_onclick(&#39;8&#39;,&#39;a2&#39;,&#39;Sales&#39;,&#39;2&#39;)", page);
+			Assert.Contains("<td>Carol Diaz</td>", page);
+			Assert.DoesNotContain("Alice", page);
+		}
+	}
+}
