@@ -150,7 +150,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"" + typeof(ViewServicesTests.MemoryMessagingProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryDelegationStore).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine>");
 		}

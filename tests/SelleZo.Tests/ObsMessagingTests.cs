@@ -180,8 +180,8 @@ namespace SelleZo.Tests
 			public MessageInstanceMetadata GetMessageInstance(long messageInstanceId) { return Created.FirstOrDefault(m => m.Id == messageInstanceId); }
 			public IEnumerable<MessageInstanceMetadata> GetMessageInstances(long activityInstanceId) { return Created.Where(m => m.ActivityInstanceId == activityInstanceId).ToList(); }
 
-			public void UpdateReadStatus(long messageInstanceId, bool isRead) { throw NotUsed(); }
-			public void CloseMessageInstance(long messageInstanceId, DateTime completionDate) { throw NotUsed(); }
+			public void UpdateReadStatus(long messageInstanceId, bool isRead) { GetMessageInstance(messageInstanceId).IsRead = isRead; }
+			public void CloseMessageInstance(long messageInstanceId, DateTime completionDate) { GetMessageInstance(messageInstanceId).CompletedAt = completionDate; }
 			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
 			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
 			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }

@@ -145,7 +145,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
-				+ "<add type=\"" + typeof(ViewServicesTests.MemoryMessagingProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine>");
 		}

@@ -56,49 +56,6 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The tests' message store: it numbers the message instances it receives and keeps their
-		/// read and closed state.
-		/// </summary>
-		internal sealed class MemoryMessagingProvider : IMessagingDataProvider
-		{
-			readonly List<MessageInstanceMetadata> messages = new List<MessageInstanceMetadata>();
-
-			public void Initialize(NameValueCollection config) { }
-
-			public void CreateMessageInstance(MessageInstanceMetadata data) { data.Id = 900 + messages.Count; messages.Add(data); }
-			public MessageInstanceMetadata GetMessageInstance(long messageInstanceId) { return messages.FirstOrDefault(m => m.Id == messageInstanceId); }
-			public IEnumerable<MessageInstanceMetadata> GetMessageInstances(long activityInstanceId) { return messages.Where(m => m.ActivityInstanceId == activityInstanceId).ToList(); }
-			public void UpdateReadStatus(long messageInstanceId, bool isRead) { GetMessageInstance(messageInstanceId).IsRead = isRead; }
-			public void CloseMessageInstance(long messageInstanceId, DateTime completionDate) { GetMessageInstance(messageInstanceId).CompletedAt = completionDate; }
-
-			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
-			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
-			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }
-			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
-			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { throw NotUsed(); }
-			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
-			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { throw NotUsed(); }
-			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
-			public void ClearRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
-			public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source) { throw NotUsed(); }
-			public IEnumerable<RecipientCreationResult> GetRecipientsFromRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
-			public void FetchTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
-			public void ReturnTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
-			public void UpdateReturnedTaskInstances(long taskInstanceId) { throw NotUsed(); }
-			public IEnumerable<MessageAttachmentInstanceMetadata> GetMessageAttachmentInstances(MessageInstance messageInstance) { throw NotUsed(); }
-			public void LoadMessageAttachmentInstanceContent(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetTaskReminderInstanceByMessageInstance(long messageInstanceId, int userId) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetLastDefinedTaskReminderInstanceOfUser(int userId) { throw NotUsed(); }
-			public void UpdateTaskReminderInstance(TaskReminderInstanceMetadata data) { throw NotUsed(); }
-			public void DeleteTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
-			public void AddTaskReminderInstanceBreadCrumbs(long workflowInstanceId, long activityInstanceId, TaskReminderInstanceMetadata data) { throw NotUsed(); }
-			public void DeleteTaskReminderInstanceBreadCrumbs(long activityInstanceId, int userId) { throw NotUsed(); }
-			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesFromBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
-			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesForBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
-		}
-
-		/// <summary>
 		/// The tests' delegation store: a delegation table with the columns the portal reads
 		/// (fldId, fldOrgEmp, fldReplaceEmp, fldStartDate, fldEndDate, fldEndDelegation); a user's
 		/// delegations are those the user gives or takes, the current ones those started and not
@@ -176,7 +133,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
-				+ "<add type=\"" + typeof(MemoryMessagingProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryDelegationProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine></configuration>");
 
