@@ -16,6 +16,7 @@ using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Utility;
+using SelleZo.Tests.Persistence;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -28,7 +29,7 @@ namespace SelleZo.Tests
 		/// The organization store of the tests: users, groups and memberships held as rows, and a
 		/// licensed number of users taken from its configuration element.
 		/// </summary>
-		internal sealed class RowsObsProvider : IObsDataProvider
+		internal sealed class RowsObsProvider : ObsDataProviderBase
 		{
 			public static RowsObsProvider Current;
 			public readonly List<User> Users = new List<User>();
@@ -38,7 +39,7 @@ namespace SelleZo.Tests
 			public readonly Dictionary<int, string> Passwords = new Dictionary<int, string>();
 			int maxUsers;
 
-			public void Initialize(NameValueCollection config)
+			public override void Initialize(NameValueCollection config)
 			{
 				maxUsers = int.Parse(config["maxUsers"]);
 				Users.Add(NewUser(1, "Ann", "Lee"));
@@ -56,9 +57,9 @@ namespace SelleZo.Tests
 				return new User(id, new UserPreferences(1, "~/")) { FirstName = first, LastName = last, UserName = first.ToLowerInvariant() };
 			}
 
-			public void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Encrypted; }
+			public override void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Encrypted; }
 
-			public User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status)
+			public override User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status)
 			{
 				if (Users.Count >= maxUsers)
 				{
@@ -72,16 +73,16 @@ namespace SelleZo.Tests
 				return user;
 			}
 
-			public User GetUserByUserId(int userId) { return Users.FirstOrDefault(u => u.UserId == userId); }
-			public Group GetGroupByGroupId(int id) { return Groups.FirstOrDefault(g => g.GroupId == id); }
-			public IEnumerable<Group> GetMemberOf(int userId) { return Memberships.Where(m => m.Item1 == userId).Select(m => GetGroupByGroupId(m.Item2)); }
-			public IEnumerable<Member> GetMembers(int groupId) { return Memberships.Where(m => m.Item2 == groupId).Select(m => (Member)GetUserByUserId(m.Item1)); }
-			public bool IsUserGroupManager(int userId) { return Memberships.Any(m => m.Item1 == userId && m.Item3); }
-			public bool IsUserGroupManager(int userId, int groupId) { return Memberships.Any(m => m.Item1 == userId && m.Item2 == groupId && m.Item3); }
+			public override User GetUserByUserId(int userId) { return Users.FirstOrDefault(u => u.UserId == userId); }
+			public override Group GetGroupByGroupId(int id) { return Groups.FirstOrDefault(g => g.GroupId == id); }
+			public override IEnumerable<Group> GetMemberOf(int userId) { return Memberships.Where(m => m.Item1 == userId).Select(m => GetGroupByGroupId(m.Item2)); }
+			public override IEnumerable<Member> GetMembers(int groupId) { return Memberships.Where(m => m.Item2 == groupId).Select(m => (Member)GetUserByUserId(m.Item1)); }
+			public override bool IsUserGroupManager(int userId) { return Memberships.Any(m => m.Item1 == userId && m.Item3); }
+			public override bool IsUserGroupManager(int userId, int groupId) { return Memberships.Any(m => m.Item1 == userId && m.Item2 == groupId && m.Item3); }
 
 			// The direct managers of a user: the managers of the groups the user belongs to, each
 			// with the calendar of the group.
-			public IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId)
+			public override IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId)
 			{
 				return from own in Memberships
 					   where own.Item1 == userId
@@ -90,74 +91,6 @@ namespace SelleZo.Tests
 					   select new Pair<int, Guid>(manager.Item1, GetGroupByGroupId(own.Item2).CalendarId);
 			}
 
-			public Group CreateGroup(string name, int parentGroupId, bool isDepartment, bool isRelease, string email, bool inheritPermsFromParent, Guid calendarId, IDictionary<string, object> extendedProperties) { throw NotUsed(); }
-			public OrganizationRole CreateOrganizationRole(string roleName, string roleDescription) { throw NotUsed(); }
-			public MemberUpdateStatus UpdateUser(User user) { throw NotUsed(); }
-			public MemberUpdateStatus SetGlobalAdministrator(int userId, bool isGlobalAdmin) { throw NotUsed(); }
-			public MemberUpdateStatus SetDeveloper(int userId, bool isDeveloper) { throw NotUsed(); }
-			public bool UpdateGroup(Group group) { throw NotUsed(); }
-			public bool UpdateOrganizationRole(OrganizationRole organizationRole) { throw NotUsed(); }
-			public bool DeleteUser(int userId) { throw NotUsed(); }
-			public bool DeleteGroup(int groupId, bool checkSubgroups) { throw NotUsed(); }
-			public bool DeleteOrganizationRole(int organizationRoleId) { throw NotUsed(); }
-			public bool DeleteOrganizationRole(string name) { throw NotUsed(); }
-			public bool AddUserToGroup(int userId, int groupId, int organizationRoleId, bool isAdmin, bool preserveData) { throw NotUsed(); }
-			public bool RemoveUserFromGroup(int userId, int groupId) { throw NotUsed(); }
-			public bool MoveUser(int userId, int fromGroupId, int toGroupId, int organizationRoleId, bool isAdmin) { throw NotUsed(); }
-			public bool MoveGroup(int groupId, int toGroupId) { throw NotUsed(); }
-			public Group GetGroupByPath(string path) { throw NotUsed(); }
-			public string GetGroupNumberPath(int groupId) { throw NotUsed(); }
-			public OrganizationRole GetOrganizationRoleById(int organizationRoleId) { throw NotUsed(); }
-			public UserPreferences GetUserPreferences(int userId) { throw NotUsed(); }
-			public void SetUserPreferences(int userId, UserPreferences userPreferences) { throw NotUsed(); }
-			public void SetUserPassword(int userId, string password, UserPasswordFormat passwordFormat) { throw NotUsed(); }
-			public void UpdateUserGMT(int userId, double userGMT) { throw NotUsed(); }
-			public IEnumerable<int> GetUsersOfOUManager(int userId) { throw NotUsed(); }
-			public IEnumerable<OrganizationRole> GetOrganizationRoles() { throw NotUsed(); }
-			public IEnumerable<OrganizationRole> GetGroupUserRoles(int groupId) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByDisplayName(string displayName, ObsSearchFilter filter) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByUserName(string userName) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByEmail(string email) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByUserNameAndDomainName(string userName, string domainName) { throw NotUsed(); }
-			public IEnumerable<Group> GetGroupsByGroupName(string groupName, ObsSearchFilter filter) { throw NotUsed(); }
-			public IEnumerable<Group> GetUserParentGroups(int userId, int level) { throw NotUsed(); }
-			public Guid GetDefaultCalendar() { throw NotUsed(); }
-			public Group GetParentGroup(int childGroupId) { throw NotUsed(); }
-			public IEnumerable<User> GetAdminsInGroup(int groupId) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersInRole(int groupId, int roleId) { throw NotUsed(); }
-			public IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { throw NotUsed(); }
-			public IDictionary<string, int> GetProductValues() { throw NotUsed(); }
-			public bool IsExistsUsersWithoutRole(int groupId) { throw NotUsed(); }
-			public IEnumerable<RoleAssignment> GetUserRoleAssignmentsForGroup(int groupId, int userId) { throw NotUsed(); }
-			public bool IsGroupManagerOfGroupInObsHierarchy(int userId, int groupId) { throw NotUsed(); }
-			public bool IsGroupManagerOfUserInObsHierarchy(int managerId, int userId) { throw NotUsed(); }
-			public ObsImage GetUserPicture(int userId) { throw NotUsed(); }
-			public DateTime GetUserPictureUpdatedAt(int userId) { throw NotUsed(); }
-			public void SetUserPicture(int userId, ObsImage image) { throw NotUsed(); }
-			public void SetUserCulture(int userId, string culture) { throw NotUsed(); }
-			public void SetUserProfileSettings(int userId, string key, string value) { throw NotUsed(); }
-			public string GetUserProfileSettings(int userId, string key) { throw NotUsed(); }
-			public void RemoveUserProfileSettings(int userId, string key) { throw NotUsed(); }
-			public void RemoveUserPicture(int userId) { throw NotUsed(); }
-			public void AddRoleAssigmentsToGroup(int groupId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
-			public void UpdateUserRoleAssigmentsInGroup(int groupId, int userId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
-			public void AddUserRoleToGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
-			public void DeleteUserRoleFromGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
-			public void SetUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
-			public void RevokeUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
-			public OrganizationRole GetOrganizationRoleByName(string name) { throw NotUsed(); }
-			public bool IsUserInRoleInGroup(int groupId, int userId, string name) { throw NotUsed(); }
-			public bool IsUserInRoleInObsSubTree(int groupId, int userId, string name) { throw NotUsed(); }
-			public bool IsUserMemberInObsSubTree(int groupId, int userId) { throw NotUsed(); }
-			public bool IsUserInRoleForSolutionAndGroup(int userId, int groupId, int rootGroupId, string roleName) { throw NotUsed(); }
-			public OrganizationRole CreateOrganizationRole(string roleName, string roleAlias, string roleDescription, bool isDistinct) { throw NotUsed(); }
-			public IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly) { throw NotUsed(); }
-			public IEnumerable<Group> GetGroupObsSubTree(int groupId) { throw NotUsed(); }
-			public IDictionary<string, object> GetGroupExtendedProperties(int groupId) { throw NotUsed(); }
-			public void GroupSchemaChanged() { throw NotUsed(); }
-			public IDictionary<string, object> GetUserExtendedProperties(int userId) { throw NotUsed(); }
-			public void UserSchemaChanged() { throw NotUsed(); }
-			public IEnumerable<Group> GetGroupsInObsSubTreeByUserRole(int groupId, int userId, string roleName) { throw NotUsed(); }
 		}
 
 		/// <summary>

@@ -4,9 +4,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web;
-using System.Web.Compilation;
 using System.Web.Hosting;
-using System.Web.UI;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Runtime;
@@ -131,32 +129,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public string ProcessPage(string virtualPath, string query)
 		{
-			var output = new StringWriter();
-			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
-			var developer = new AuthenticatedUser(Developer, Developer, null);
-			context.Items["AuthenticatedUser"] = developer;
-			// The designer's pages run only in the studio's application (its Global, the licence provider).
-			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
-			HttpContext.Current = context;
-			try
-			{
-				using (SecurityManager.Impersonate(developer, false))
-				{
-					var page = (IHttpHandler)BuildManager.CreateInstanceFromVirtualPath(virtualPath, typeof(Page));
-					page.ProcessRequest(context);
-					context.Response.Flush();
-				}
-				return output.ToString();
-			}
-			catch (HttpException ex)
-			{
-				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
-				throw new InvalidOperationException(ex.ToString());
-			}
-			finally
-			{
-				HttpContext.Current = null;
-			}
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false);
 		}
 	}
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Hosting;
-using System.Web.SessionState;
 using SelleZo.Sequence.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -38,8 +37,6 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class StudioViewServicesTests
 	{
-		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
-
 		/// <summary>
 		/// A step that fails when it runs.
 		/// </summary>
@@ -60,7 +57,7 @@ namespace SelleZo.Tests
 		/// The tests' organisation: alice (7), bob (8) and carol (9) in Sales (2); alice manages it, bob is
 		/// its Clerk (role 1), carol its Buyer (role 2); alice's title is Buyer.
 		/// </summary>
-		internal sealed class SalesObsProvider : IObsDataProvider
+		internal sealed class SalesObsProvider : ObsDataProviderBase
 		{
 			readonly List<User> users = new List<User>();
 			readonly List<OrganizationRole> roles = new List<OrganizationRole> { new OrganizationRole(1, "clerk", "Clerk", "", false), new OrganizationRole(2, "buyer", "Buyer", "", false) };
@@ -71,91 +68,24 @@ namespace SelleZo.Tests
 				new RoleAssignment { UserId = 7, TitleId = 0, IsGroupManager = true }
 			};
 
-			public void Initialize(NameValueCollection config)
+			public override void Initialize(NameValueCollection config)
 			{
 				users.Add(new User(7, new UserPreferences(1, "~/")) { UserName = "alice", FirstName = "Alice", LastName = "Lee", Email = "alice@example.com", Title = 2 });
 				users.Add(new User(8, new UserPreferences(1, "~/")) { UserName = "bob", FirstName = "Bob", LastName = "Ray", Email = "bob@example.com" });
 				users.Add(new User(9, new UserPreferences(1, "~/")) { UserName = "carol", FirstName = "Carol", LastName = "Diaz", Email = "carol@example.com" });
 			}
 
-			public void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Clear; }
-			public User GetUserByUserId(int userId) { return users.FirstOrDefault(u => u.UserId == userId); }
-			public IEnumerable<Member> GetMembers(int groupId) { return groupId == 2 ? users.Cast<Member>().ToList() : new List<Member>(); }
-			public IEnumerable<User> GetAdminsInGroup(int groupId) { return users.Where(u => groupId == 2 && u.UserId == 7).ToList(); }
-			public IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return groupId == 2 ? assignments : new List<RoleAssignment>(); }
-			public IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
-			public IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
-			public UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
+			public override void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Clear; }
+			public override User GetUserByUserId(int userId) { return users.FirstOrDefault(u => u.UserId == userId); }
+			public override IEnumerable<Member> GetMembers(int groupId) { return groupId == 2 ? users.Cast<Member>().ToList() : new List<Member>(); }
+			public override IEnumerable<User> GetAdminsInGroup(int groupId) { return users.Where(u => groupId == 2 && u.UserId == 7).ToList(); }
+			public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return groupId == 2 ? assignments : new List<RoleAssignment>(); }
+			public override IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
+			public override IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
+			public override UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 
-			public Group GetGroupByGroupId(int id) { return id == 2 ? new Group { GroupId = 2, DisplayName = "Sales" } : null; }
-			public bool IsExistsUsersWithoutRole(int groupId) { return GetMembers(groupId).OfType<User>().Any(u => !assignments.Any(a => a.UserId == u.UserId && a.TitleId != 0)); }
-			public IEnumerable<Group> GetMemberOf(int userId) { throw NotUsed(); }
-			public bool IsUserGroupManager(int userId) { throw NotUsed(); }
-			public bool IsUserGroupManager(int userId, int groupId) { throw NotUsed(); }
-			public IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId) { throw NotUsed(); }
-			public User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status) { throw NotUsed(); }
-			public Group CreateGroup(string name, int parentGroupId, bool isDepartment, bool isRelease, string email, bool inheritPermsFromParent, Guid calendarId, IDictionary<string, object> extendedProperties) { throw NotUsed(); }
-			public OrganizationRole CreateOrganizationRole(string roleName, string roleDescription) { throw NotUsed(); }
-			public MemberUpdateStatus UpdateUser(User user) { throw NotUsed(); }
-			public MemberUpdateStatus SetGlobalAdministrator(int userId, bool isGlobalAdmin) { throw NotUsed(); }
-			public MemberUpdateStatus SetDeveloper(int userId, bool isDeveloper) { throw NotUsed(); }
-			public bool UpdateGroup(Group group) { throw NotUsed(); }
-			public bool UpdateOrganizationRole(OrganizationRole organizationRole) { throw NotUsed(); }
-			public bool DeleteUser(int userId) { throw NotUsed(); }
-			public bool DeleteGroup(int groupId, bool checkSubgroups) { throw NotUsed(); }
-			public bool DeleteOrganizationRole(int organizationRoleId) { throw NotUsed(); }
-			public bool DeleteOrganizationRole(string name) { throw NotUsed(); }
-			public bool AddUserToGroup(int userId, int groupId, int organizationRoleId, bool isAdmin, bool preserveData) { throw NotUsed(); }
-			public bool RemoveUserFromGroup(int userId, int groupId) { throw NotUsed(); }
-			public bool MoveUser(int userId, int fromGroupId, int toGroupId, int organizationRoleId, bool isAdmin) { throw NotUsed(); }
-			public bool MoveGroup(int groupId, int toGroupId) { throw NotUsed(); }
-			public Group GetGroupByPath(string path) { throw NotUsed(); }
-			public string GetGroupNumberPath(int groupId) { throw NotUsed(); }
-			public OrganizationRole GetOrganizationRoleById(int organizationRoleId) { throw NotUsed(); }
-			public void SetUserPreferences(int userId, UserPreferences userPreferences) { throw NotUsed(); }
-			public void SetUserPassword(int userId, string password, UserPasswordFormat passwordFormat) { throw NotUsed(); }
-			public void UpdateUserGMT(int userId, double userGMT) { throw NotUsed(); }
-			public IEnumerable<int> GetUsersOfOUManager(int userId) { throw NotUsed(); }
-			public IEnumerable<OrganizationRole> GetGroupUserRoles(int groupId) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByDisplayName(string displayName, ObsSearchFilter filter) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByUserName(string userName) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByEmail(string email) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersByUserNameAndDomainName(string userName, string domainName) { throw NotUsed(); }
-			public IEnumerable<Group> GetGroupsByGroupName(string groupName, ObsSearchFilter filter) { throw NotUsed(); }
-			public IEnumerable<Group> GetUserParentGroups(int userId, int level) { throw NotUsed(); }
-			public Guid GetDefaultCalendar() { throw NotUsed(); }
-			public Group GetParentGroup(int childGroupId) { throw NotUsed(); }
-			public IEnumerable<User> GetUsersInRole(int groupId, int roleId) { throw NotUsed(); }
-			public IDictionary<string, int> GetProductValues() { throw NotUsed(); }
-			public IEnumerable<RoleAssignment> GetUserRoleAssignmentsForGroup(int groupId, int userId) { throw NotUsed(); }
-			public bool IsGroupManagerOfGroupInObsHierarchy(int userId, int groupId) { throw NotUsed(); }
-			public bool IsGroupManagerOfUserInObsHierarchy(int managerId, int userId) { throw NotUsed(); }
-			public ObsImage GetUserPicture(int userId) { throw NotUsed(); }
-			public DateTime GetUserPictureUpdatedAt(int userId) { throw NotUsed(); }
-			public void SetUserPicture(int userId, ObsImage image) { throw NotUsed(); }
-			public void SetUserCulture(int userId, string culture) { throw NotUsed(); }
-			public void SetUserProfileSettings(int userId, string key, string value) { throw NotUsed(); }
-			public string GetUserProfileSettings(int userId, string key) { throw NotUsed(); }
-			public void RemoveUserProfileSettings(int userId, string key) { throw NotUsed(); }
-			public void RemoveUserPicture(int userId) { throw NotUsed(); }
-			public void AddRoleAssigmentsToGroup(int groupId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
-			public void UpdateUserRoleAssigmentsInGroup(int groupId, int userId, IEnumerable<RoleAssignment> roleAssignments) { throw NotUsed(); }
-			public void AddUserRoleToGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
-			public void DeleteUserRoleFromGroup(int groupId, int userId, int roleId) { throw NotUsed(); }
-			public void SetUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
-			public void RevokeUserAsGroupManager(int groupId, int userId) { throw NotUsed(); }
-			public OrganizationRole GetOrganizationRoleByName(string name) { throw NotUsed(); }
-			public bool IsUserInRoleInGroup(int groupId, int userId, string name) { throw NotUsed(); }
-			public bool IsUserInRoleInObsSubTree(int groupId, int userId, string name) { throw NotUsed(); }
-			public bool IsUserMemberInObsSubTree(int groupId, int userId) { throw NotUsed(); }
-			public bool IsUserInRoleForSolutionAndGroup(int userId, int groupId, int rootGroupId, string roleName) { throw NotUsed(); }
-			public OrganizationRole CreateOrganizationRole(string roleName, string roleAlias, string roleDescription, bool isDistinct) { throw NotUsed(); }
-			public IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly) { throw NotUsed(); }
-			public IEnumerable<Group> GetGroupObsSubTree(int groupId) { throw NotUsed(); }
-			public IDictionary<string, object> GetGroupExtendedProperties(int groupId) { throw NotUsed(); }
-			public void GroupSchemaChanged() { throw NotUsed(); }
-			public void UserSchemaChanged() { throw NotUsed(); }
-			public IEnumerable<Group> GetGroupsInObsSubTreeByUserRole(int groupId, int userId, string roleName) { throw NotUsed(); }
+			public override Group GetGroupByGroupId(int id) { return id == 2 ? new Group { GroupId = 2, DisplayName = "Sales" } : null; }
+			public override bool IsExistsUsersWithoutRole(int groupId) { return GetMembers(groupId).OfType<User>().Any(u => !assignments.Any(a => a.UserId == u.UserId && a.TitleId != 0)); }
 		}
 
 		/// <summary>
@@ -445,35 +375,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public string ProcessPage(string virtualPath, string query)
 		{
-			var output = new StringWriter();
-			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
-			var user = new AuthenticatedUser(Administrator, Administrator, null);
-			context.Items["AuthenticatedUser"] = user;
-			var items = new SessionStateItemCollection();
-			items["AuthenticatedUser"] = user;
-			SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", items, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-			// The studio's pages run only in the studio's application (its Global, the licence provider).
-			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
-			HttpContext.Current = context;
-			try
-			{
-				using (SecurityManager.Impersonate(user, false))
-				{
-					var page = (IHttpHandler)System.Web.Compilation.BuildManager.CreateInstanceFromVirtualPath(virtualPath, typeof(Page));
-					page.ProcessRequest(context);
-					context.Response.Flush();
-				}
-				return output.ToString();
-			}
-			catch (HttpException ex)
-			{
-				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
-				throw new InvalidOperationException(ex.ToString());
-			}
-			finally
-			{
-				HttpContext.Current = null;
-			}
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Administrator, Administrator, null), true);
 		}
 	}
 

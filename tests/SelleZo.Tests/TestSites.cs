@@ -5,6 +5,11 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web;
+using System.Web.Compilation;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using System.Web.UI;
+using SelleZo.Sequence.Security;
 
 namespace SelleZo.Tests
 {
@@ -93,6 +98,45 @@ namespace SelleZo.Tests
 		public Exchange Send(Exchange exchange)
 		{
 			return new Gateway().Process(exchange);
+		}
+
+		/// <summary>
+		/// Creates the page of the virtual path as the site builds it and processes it with a GET of the query given, for
+		/// the user (held in a session too where session is set); returns what it wrote. The studio's pages run only in
+		/// the studio's application (its Global, the licence provider).
+		/// </summary>
+		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
+			context.Items["AuthenticatedUser"] = user;
+			if (session)
+			{
+				var items = new SessionStateItemCollection();
+				items["AuthenticatedUser"] = user;
+				SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", items, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+			}
+			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
+			HttpContext.Current = context;
+			try
+			{
+				using (SecurityManager.Impersonate(user, false))
+				{
+					var page = (IHttpHandler)BuildManager.CreateInstanceFromVirtualPath(virtualPath, typeof(Page));
+					page.ProcessRequest(context);
+					context.Response.Flush();
+				}
+				return output.ToString();
+			}
+			catch (HttpException ex)
+			{
+				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
+				throw new InvalidOperationException(ex.ToString());
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
 		}
 	}
 }
