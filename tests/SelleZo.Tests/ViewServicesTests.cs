@@ -35,8 +35,6 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class ViewServicesTests
 	{
-		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
-
 		/// <summary>
 		/// A step that sends messages: it waits, as a task does, until it is run again with input.
 		/// </summary>
@@ -53,55 +51,6 @@ namespace SelleZo.Tests
 			{
 				ctx.CurrentInstance.SetStatus(ctx.InputData == null ? ActivityInstanceStatus.Pending : ActivityInstanceStatus.Executed);
 			}
-		}
-
-		/// <summary>
-		/// The tests' delegation store: a delegation table with the columns the portal reads
-		/// (fldId, fldOrgEmp, fldReplaceEmp, fldStartDate, fldEndDate, fldEndDelegation); a user's
-		/// delegations are those the user gives or takes, the current ones those started and not
-		/// ended.
-		/// </summary>
-		internal sealed class MemoryDelegationProvider : IDelegationDataProvider
-		{
-			readonly DataTable delegations = new DataTable("Delegation");
-
-			public void Initialize(NameValueCollection config)
-			{
-				delegations.Columns.Add("fldId", typeof(int));
-				delegations.Columns.Add("fldOrgEmp", typeof(int));
-				delegations.Columns.Add("fldReplaceEmp", typeof(int));
-				delegations.Columns.Add("fldStartDate", typeof(DateTime));
-				delegations.Columns.Add("fldEndDate", typeof(DateTime));
-				delegations.Columns.Add("fldEndDelegation", typeof(bool));
-			}
-
-			public int UpdateDelegation(string xmlDelegation, int id, int userId, int replaceUserId, DateTime startDate, DateTime? endDate)
-			{
-				int newId = delegations.Rows.Count + 1;
-				delegations.Rows.Add(newId, userId, replaceUserId, startDate, endDate.HasValue ? (object)endDate.Value : DBNull.Value, false);
-				return newId;
-			}
-
-			public DataSet GetDelegationItemsByUserId(int id, bool showHistory, DateTime now)
-			{
-				DataTable table = delegations.Clone();
-				foreach (DataRow row in delegations.Rows)
-				{
-					bool current = !(bool)row["fldEndDelegation"] && (DateTime)row["fldStartDate"] <= now && (row.IsNull("fldEndDate") || (DateTime)row["fldEndDate"] >= now);
-					if (((int)row["fldOrgEmp"] == id || (int)row["fldReplaceEmp"] == id) && (showHistory || current))
-						table.ImportRow(row);
-				}
-				var set = new DataSet();
-				set.Tables.Add(table);
-				set.Tables.Add(new DataTable("Item"));
-				return set;
-			}
-
-			public void UpdateDelegation(string xmlDelegation) { throw NotUsed(); }
-			public void EndDelegation(int id, DateTime completionDate) { throw NotUsed(); }
-			public DataSet SelectItemByDelegationId(int id) { throw NotUsed(); }
-			public DataTable GetDelegationById(int id) { throw NotUsed(); }
-			public DelegationRights GetDelegationRights(int originalUserId, int currentUserId, Guid workflowSpaceId, DateTime now) { throw NotUsed(); }
 		}
 
 		/// <summary>
@@ -134,7 +83,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MemoryDelegationProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(DelegationServiceTests.MemoryDelegationStore).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine></configuration>");
 
 			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
