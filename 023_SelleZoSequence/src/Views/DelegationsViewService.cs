@@ -11,8 +11,8 @@ namespace SelleZo.Sequence.Views
 	/// <summary>
 	/// A user's delegations (the portal's delegation list): the delegations the engine's delegation
 	/// store gives for the user (ViewUserIdDelegations, 0 for the current user), with past ones when
-	/// ShowHistory is set, as of the engine's time. No engine service reads delegations, so it reads
-	/// through the <see cref="IDelegationDataProvider"/> of the persistence section. Each row holds
+	/// ShowHistory is set, as of the engine's time. It reads the <see cref="IDelegationDataProvider"/> of
+	/// the persistence section itself, as the delegation service does. Each row holds
 	/// the columns of the store's delegation table (fldOrgEmp, fldReplaceEmp, fldStartDate,
 	/// fldEndDate...), and OriginalUser and ReplaceUser, the display names of fldOrgEmp and
 	/// fldReplaceEmp; in the store's order unless the settings say otherwise. A host lists it
@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Views
 		/// <summary>
 		/// The rows of the store's delegation table (its first), with the two users' names.
 		/// </summary>
-		internal static List<Dictionary<string, object>> Rows(IWorkflowEngine engine, DataSet store)
+		private static List<Dictionary<string, object>> Rows(IWorkflowEngine engine, DataSet store)
 		{
 			var rows = new List<Dictionary<string, object>>();
 			if (store == null || store.Tables.Count == 0)

@@ -29,34 +29,21 @@ namespace SelleZo.Sequence.Views
 			messages.PageSize = 0;
 			DateTime now = Engine.GetEngineTime();
 
-			var rows = new List<Dictionary<string, object>>();
-			var processes = new Dictionary<string, Dictionary<string, object>>();
+			List<Dictionary<string, object>> rows;
 			using (ObjectDataReader reader = view.GetView(messages))
 			{
-				foreach (ObjectDataRecord record in reader)
+				rows = ViewRows.PerProcess(reader, (row, record, first) =>
 				{
-					string key = Convert.ToString(record["WorkflowSpaceId"]) + "|" + Convert.ToString(record["WorkflowName"]);
-					Dictionary<string, object> row;
-					if (!processes.TryGetValue(key, out row))
+					if (first)
 					{
-						row = new Dictionary<string, object>
-						{
-							{ "WorkflowSpaceId", record["WorkflowSpaceId"] },
-							{ "WorkflowName", record["WorkflowName"] },
-							{ "Count", 0 },
-							{ "Unread", 0 },
-							{ "Overdue", 0 }
-						};
-						processes.Add(key, row);
-						rows.Add(row);
+						row["Unread"] = 0;
+						row["Overdue"] = 0;
 					}
-
-					row["Count"] = (int)row["Count"] + 1;
 					if (!(record["IsRead"] is bool && (bool)record["IsRead"]))
 						row["Unread"] = (int)row["Unread"] + 1;
 					if (record["DueDate"] is DateTime && (DateTime)record["DueDate"] < now)
 						row["Overdue"] = (int)row["Overdue"] + 1;
-				}
+				});
 			}
 
 			return ViewRows.Page(rows, settings, "WorkflowName", ListSortDirection.Ascending);

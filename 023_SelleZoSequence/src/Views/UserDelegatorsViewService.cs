@@ -12,8 +12,8 @@ namespace SelleZo.Sequence.Views
 	/// The users the current user may act for (the portal's delegators, whom the user logs on as):
 	/// the original users (fldOrgEmp) of the current delegations that the engine's delegation store
 	/// gives for the current user and that name the current user as the replacement
-	/// (fldReplaceEmp), each once. No engine service reads delegations, so it reads through the
-	/// <see cref="IDelegationDataProvider"/> of the persistence section. Each row holds UserId,
+	/// (fldReplaceEmp), each once. It reads the <see cref="IDelegationDataProvider"/> of the
+	/// persistence section itself, as the delegation service does. Each row holds UserId,
 	/// UserName and DisplayName; ordered by DisplayName unless the settings say otherwise. A host
 	/// lists it under sequence.engine/services.
 	/// </summary>
@@ -31,10 +31,12 @@ namespace SelleZo.Sequence.Views
 			var obs = Engine.GetServiceWithCheck<IObsService>();
 
 			var rows = new List<Dictionary<string, object>>();
-			var delegators = DelegationsViewService.Rows(Engine, store)
-				.Where(r => r.ContainsKey("fldReplaceEmp") && !Convert.IsDBNull(r["fldReplaceEmp"]) && Convert.ToInt32(r["fldReplaceEmp"]) == userId
-					&& r.ContainsKey("fldOrgEmp") && !Convert.IsDBNull(r["fldOrgEmp"]))
-				.Select(r => Convert.ToInt32(r["fldOrgEmp"])).Distinct();
+			DataTable table = store != null && store.Tables.Count > 0 ? store.Tables[0] : null;
+			var delegators = table == null || !table.Columns.Contains("fldReplaceEmp") || !table.Columns.Contains("fldOrgEmp")
+				? Enumerable.Empty<int>()
+				: table.Rows.Cast<DataRow>()
+					.Where(r => !Convert.IsDBNull(r["fldReplaceEmp"]) && Convert.ToInt32(r["fldReplaceEmp"]) == userId && !Convert.IsDBNull(r["fldOrgEmp"]))
+					.Select(r => Convert.ToInt32(r["fldOrgEmp"])).Distinct();
 			foreach (int delegatorId in delegators)
 			{
 				IUserInfo user = obs.GetUserByUserId(delegatorId);

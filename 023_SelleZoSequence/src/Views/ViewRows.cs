@@ -51,6 +51,38 @@ namespace SelleZo.Sequence.Views
 		}
 
 		/// <summary>
+		/// Counts a view's records per process (WorkflowSpaceId and WorkflowName): one row per
+		/// process, in the order first met, with its Count; add sets the row's other values from
+		/// each record (first: the process's first record).
+		/// </summary>
+		internal static List<Dictionary<string, object>> PerProcess(ObjectDataReader reader, Action<Dictionary<string, object>, ObjectDataRecord, bool> add)
+		{
+			var rows = new List<Dictionary<string, object>>();
+			var processes = new Dictionary<string, Dictionary<string, object>>();
+			foreach (ObjectDataRecord record in reader)
+			{
+				string key = Convert.ToString(record["WorkflowSpaceId"]) + "|" + Convert.ToString(record["WorkflowName"]);
+				Dictionary<string, object> row;
+				bool first = !processes.TryGetValue(key, out row);
+				if (first)
+				{
+					row = new Dictionary<string, object>
+					{
+						{ "WorkflowSpaceId", record["WorkflowSpaceId"] },
+						{ "WorkflowName", record["WorkflowName"] },
+						{ "Count", 0 }
+					};
+					processes.Add(key, row);
+					rows.Add(row);
+				}
+
+				row["Count"] = (int)row["Count"] + 1;
+				add(row, record, first);
+			}
+			return rows;
+		}
+
+		/// <summary>
 		/// A filtered view keeps the rows that hold each filter field's value.
 		/// </summary>
 		internal static bool MatchesFilterFields(Dictionary<string, object> row, Dictionary<string, object> filterFields)

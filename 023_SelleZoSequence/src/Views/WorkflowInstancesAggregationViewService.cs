@@ -37,31 +37,14 @@ namespace SelleZo.Sequence.Views
 			instances.WorkflowInstanceState = WorkflowInstanceViewStatus.Open;
 			instances.PageSize = 0;
 
-			var rows = new List<Dictionary<string, object>>();
-			var processes = new Dictionary<string, Dictionary<string, object>>();
+			List<Dictionary<string, object>> rows;
 			using (ObjectDataReader reader = view.GetView(instances))
 			{
-				foreach (ObjectDataRecord record in reader)
+				rows = ViewRows.PerProcess(reader, (row, record, first) =>
 				{
-					string key = Convert.ToString(record["WorkflowSpaceId"]) + "|" + Convert.ToString(record["WorkflowName"]);
-					Dictionary<string, object> row;
-					if (!processes.TryGetValue(key, out row))
-					{
-						row = new Dictionary<string, object>
-						{
-							{ "WorkflowSpaceId", record["WorkflowSpaceId"] },
-							{ "WorkflowName", record["WorkflowName"] },
-							{ "Count", 0 },
-							{ "LastStarted", record["CreatedAt"] }
-						};
-						processes.Add(key, row);
-						rows.Add(row);
-					}
-
-					row["Count"] = (int)row["Count"] + 1;
-					if (ViewValueComparer.Default.Compare(record["CreatedAt"], row["LastStarted"]) > 0)
+					if (first || ViewValueComparer.Default.Compare(record["CreatedAt"], row["LastStarted"]) > 0)
 						row["LastStarted"] = record["CreatedAt"];
-				}
+				});
 			}
 
 			return ViewRows.Page(rows, settings, "WorkflowName", ListSortDirection.Ascending);
