@@ -34,6 +34,8 @@ namespace SelleZo.Sequence.Client.Web
 			{ "MessageRecipientsTreeView", typeof(MessageRecipientsTreeView) },
 			{ "ActivityRollbackConfirmationView", typeof(ActivityRollbackConfirmationView) },
 			{ "DelegationStartConfirmationView", typeof(DelegationStartConfirmationView) },
+			{ "AspFormView", typeof(SelleZo.Sequence.Forms.Client.Web.UI.Views.AspFormView) },
+			{ "AspTaskView", typeof(SelleZo.Sequence.Forms.Client.Web.UI.Views.AspTaskView) },
 		};
 
 		public IUIView CreateView(string viewName)

@@ -64,11 +64,11 @@ namespace SelleZo.Sequence.Client.Web
 			}
 			else if (view is ITabsUIView)
 			{
-				new TabsViewModel((ITabsUIView)view);
+				CreateTabsViewModel((ITabsUIView)view);
 			}
 			else if (view is IToolBarUIView)
 			{
-				new ToolBarViewModel((IToolBarUIView)view);
+				CreateToolBarViewModel((IToolBarUIView)view);
 			}
 			else if (view is IExternalLinksUIView)
 			{
@@ -118,6 +118,10 @@ namespace SelleZo.Sequence.Client.Web
 			else if (view is IFormUIView)
 			{
 				CreateFormViewModel((IFormUIView)view, activityController, messageController);
+			}
+			else
+			{
+				CreateDialogViewModel(view, activityController, messageController);
 			}
 		}
 
@@ -171,7 +175,7 @@ namespace SelleZo.Sequence.Client.Web
 				root = new HierarchyItem { Title = instance.Workflow.Name, Value = "0", Tag = instance };
 				foreach (ActivityInstance activityInstance in instance.ActivityInstances)
 				{
-					new ActivityController(activityInstance, this).HierarchyProvider.Populate(root, activityInstance);
+					CreateActivityController(activityInstance).HierarchyProvider.Populate(root, activityInstance);
 				}
 			}
 
@@ -185,21 +189,8 @@ namespace SelleZo.Sequence.Client.Web
 			model.NavigateToContentCommand = commands.CreateCommand(p =>
 			{
 				long id;
-				if (!long.TryParse(model.SelectedValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out id) || id == 0)
-				{
-					SetActiveController(rootController);
-					ShowView("WorkflowPropertiesView");
-					return;
-				}
-
-				ActivityInstance selected = rootController.WorkflowInstance.GetActivityInstance(id);
-				var controller = new ActivityController(selected, this);
-				SetActiveController(controller);
-				IDelegateCommand<bool> command = controller.DefaultViewCommand;
-				if (command != null && command.CanExecute(false))
-					command.Execute(false);
-				else
-					ShowView("ActivityPropertiesView");
+				long.TryParse(model.SelectedValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out id);
+				OpenActivityInstance(id);
 			}, null);
 			model.ExecuteContextMenuCommand = commands.CreateCommand(p =>
 			{

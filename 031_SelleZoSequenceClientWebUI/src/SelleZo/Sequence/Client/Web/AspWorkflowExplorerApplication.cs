@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Client.Web
 	/// state (what is open and which view shows) goes into the page's control state, so a
 	/// postback shows the same again.
 	/// </summary>
-	public partial class AspWorkflowExplorerApplication : IWorkflowExplorer, INavigationService
+	public partial class AspWorkflowExplorerApplication : IWorkflowExplorer, INavigationService, IWorkflowExplorerConfiguration
 	{
 		private const string ContentRegionName = "Content";
 
@@ -32,6 +32,7 @@ namespace SelleZo.Sequence.Client.Web
 
 			services.AddService(typeof(IWorkflowExplorer), this);
 			services.AddService(typeof(INavigationService), this);
+			services.AddService(typeof(IWorkflowExplorerConfiguration), this);
 			services.AddService(typeof(IUIViewFactory), new AspUIViewFactory());
 			services.AddService(typeof(IDelegateCommandFactory), new DelegateCommandFactory());
 			services.AddService(typeof(IGlobalResourceProvider), AspGlobalResourceProvider.Instance);
@@ -52,6 +53,11 @@ namespace SelleZo.Sequence.Client.Web
 		}
 
 		public string ConfigName { get; }
+
+		string IWorkflowExplorerConfiguration.Name
+		{
+			get { return ConfigName; }
+		}
 
 		public WorkflowExplorerDisplayMode DisplayMode { get; set; }
 
@@ -125,11 +131,16 @@ namespace SelleZo.Sequence.Client.Web
 		}
 
 		/// <summary>
-		/// Shows the view in the "Content" region; without such a region it is only remembered as
-		/// the active view.
+		/// Shows the view in the "Content" region (a view that comes without a model gets the one
+		/// this application gives it); without such a region it is only remembered as the active
+		/// view.
 		/// </summary>
 		public void Navigate(UIViewContext context)
 		{
+			if (context.View.DataContext == null)
+			{
+				CreateViewModel(context.View);
+			}
 			activeView = context;
 			IRegion region = RootView.RegionManager[ContentRegionName];
 			if (region != null)
@@ -154,9 +165,7 @@ namespace SelleZo.Sequence.Client.Web
 				return;
 			}
 
-			IUIView view = this.CreateView<IUIView>(viewName);
-			CreateViewModel(view);
-			Navigate(new UIViewContext(viewName, view, activeController));
+			Navigate(new UIViewContext(viewName, this.CreateView<IUIView>(viewName), activeController));
 		}
 
 		/// <summary>
@@ -218,22 +227,25 @@ namespace SelleZo.Sequence.Client.Web
 
 		private Controller CreateController(IWorkflowRequest request)
 		{
-			var execution = WorkflowRuntime.Engine.GetService<IWorkflowExecutionService>();
 			if (request.MessageInstanceId > 0)
 			{
-				return new MessageController(WorkflowRuntime.Engine.GetService<IMessagingService>().GetMessageInstance(request.MessageInstanceId), this);
+				return CreateMessageController(WorkflowRuntime.Engine.GetService<IMessagingService>().GetMessageInstance(request.MessageInstanceId));
 			}
 			if (request.ActivityInstanceId > 0)
 			{
-				return new ActivityController(execution.GetActivityInstance(request.ActivityInstanceId), this);
+				return CreateActivityController(WorkflowRuntime.Engine.GetService<IWorkflowExecutionService>().GetActivityInstance(request.ActivityInstanceId));
 			}
 			return rootController;
 		}
 
+		/// <summary>
+		/// Makes the controller the active one; the tool bar and the tabs show what it offers.
+		/// </summary>
 		private void SetActiveController(Controller controller)
 		{
 			activeController = controller;
 			controller.Activate();
+			BindCommandViewModels();
 			ActiveControllerChanged?.Invoke(this, EventArgs.Empty);
 		}
 
