@@ -152,6 +152,27 @@ namespace SelleZo.Sequence
         }
 
         /// <summary>
+        /// Makes a copy of an element of a read-only definition a tree of its own: no parent,
+        /// owning its children and collections, and writable with its loaded children.
+        /// </summary>
+        internal void Detach()
+        {
+            parent = null;
+            SetAsOwner();
+            FixUpParentChildRelationship();
+            SetWritable();
+        }
+
+        private void SetWritable()
+        {
+            isReadOnly = false;
+            foreach (WorkflowElement child in EnumerateChildWorkflowElements(false))
+            {
+                child.SetWritable();
+            }
+        }
+
+        /// <summary>
         /// A detached copy of this element: of its own values only, or (deep) of its children too.
         /// </summary>
         public WorkflowElement Clone(bool deep)

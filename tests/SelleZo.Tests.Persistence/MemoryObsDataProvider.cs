@@ -53,7 +53,11 @@ namespace SelleZo.Tests.Persistence
 		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
 		public override bool IsUserGroupManager(int userId) { return false; }
 		public override bool IsUserGroupManager(int userId, int groupId) { return false; }
-		public override IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId) { return new Pair<int, Guid>[0]; }
+		// A user is its own recipient at no escalation; no user has a manager.
+		public override IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId)
+		{
+			return escalationLevel == EscalationLevel.NotSet && GetUserByUserId(userId) != null ? new[] { new Pair<int, Guid>(userId, Guid.Empty) } : new Pair<int, Guid>[0];
+		}
 
 		public IUserInfo Authenticate(UsernameAuthenticationToken token)
 		{

@@ -121,7 +121,7 @@ namespace SelleZo.Tests
 			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
 			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { throw NotUsed(); }
 			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
-			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { throw NotUsed(); }
+			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { Created.Remove(GetMessageInstance(messageInstanceId)); }
 			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
 			public void ClearRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
 			public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source) { throw NotUsed(); }

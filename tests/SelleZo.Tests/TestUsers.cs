@@ -222,27 +222,45 @@ namespace SelleZo.Tests
 
 			public override IDataSourceExecutor GetExecutor()
 			{
-				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
+				return new TableLoader(new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" },
+					() => Credentials.Select(c => new object[] { Guid.NewGuid(), c[0], c[1], Cryptography.Encrypt(c[2]), c[3], c[4] })).Executor;
 			}
 		}
+	}
 
-		sealed class TableLoader : RealProxy
+	/// <summary>
+	/// The executor of a system table of the tests: its columns (fldGuid a Guid, the others strings) filled with the rows
+	/// given when the table is loaded.
+	/// </summary>
+	sealed class TableLoader : RealProxy
+	{
+		readonly string[] columns;
+		readonly Func<IEnumerable<object[]>> rows;
+
+		public TableLoader(string[] columns, Func<IEnumerable<object[]>> rows)
+			: base(typeof(IDbTableDataSourceExecutor))
 		{
-			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
+			this.columns = columns;
+			this.rows = rows;
+		}
 
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+		public IDataSourceExecutor Executor
+		{
+			get { return (IDataSourceExecutor)GetTransparentProxy(); }
+		}
 
-				var table = (DataTable)call.Args[0];
-				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
-					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				foreach (string[] credential in Credentials)
-					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
-				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-			}
+		public override IMessage Invoke(IMessage msg)
+		{
+			var call = (IMethodCallMessage)msg;
+			if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
+				return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+
+			var table = (DataTable)call.Args[0];
+			foreach (string column in columns)
+				table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
+			foreach (object[] row in rows())
+				table.Rows.Add(row);
+			return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 		}
 	}
 

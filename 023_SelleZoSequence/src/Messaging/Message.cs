@@ -286,11 +286,14 @@ namespace SelleZo.Sequence.Messaging
 
         /// <summary>
         /// A detached copy of this message to send from the activity instance, so that changes
-        /// to it (recipients, content) leave the definition untouched.
+        /// to it (recipients, content) leave the definition untouched; the copy owns its children
+        /// and collections, and is writable.
         /// </summary>
         public Message CreatePopupMessageFromCurrent(ActivityInstance activityInstance)
         {
-            return (Message)new WorkflowElementCloner(this).Clone(true);
+            var message = (Message)new WorkflowElementCloner(this).Clone(true);
+            message.Detach();
+            return message;
         }
 
         #endregion
