@@ -158,7 +158,7 @@ namespace SelleZo.Sequence.Client.Web
 					if (model.Tabs.Count == 0)
 						model.Tabs.Add(new TabData { LocalizedName = current.Activity.Name, Tag = current.Id.ToString(CultureInfo.InvariantCulture), Selected = true });
 
-					ActivityInstance instance = current.WorkflowInstance.ActivityInstances.Where(a => a.Activity == tab.Activity).OrderByDescending(a => a.Id).FirstOrDefault();
+					ActivityInstance instance = tab.Activity == null ? null : current.WorkflowInstance.ActivityInstances.Where(a => a.Activity.Id == tab.Activity.Id).OrderByDescending(a => a.Id).FirstOrDefault();
 					if (instance != null && instance.Id != current.Id)
 						model.Tabs.Add(new TabData { LocalizedName = instance.Activity.Name, Tag = instance.Id.ToString(CultureInfo.InvariantCulture) });
 				}
