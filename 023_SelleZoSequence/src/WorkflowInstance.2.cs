@@ -947,6 +947,9 @@ namespace SelleZo.Sequence
             // activity runs find this same object.
             WorkflowInstanceSynchronizationContext.AddWorkflowInstance(workflowInstance, engine);
 
+            // The start is the first action of the instance's activity log, credited to its creator.
+            workflowInstance.LogAction("WorkflowInstanceStarted", userId, originalUserId, workflowInstanceMetadata.CreatedAt, workflow.Name);
+
             workflowInstance.Start(namedVariableValues);
 
             return workflowInstance;

@@ -214,6 +214,13 @@ namespace SelleZo.Sequence.Data
 
         protected abstract void LogWorkflowInstanceAction(long workflowInstanceId, long? activityInstanceId, string actionKey, int performedById, int performedByOriginalId, DateTime date, params object[] args);
 
+        IEnumerable<WorkflowInstanceLogEntry> IWorkflowExecutionDataProvider.GetWorkflowInstanceLog(long workflowInstanceId)
+        {
+            return this.GetWorkflowInstanceLog(workflowInstanceId);
+        }
+
+        protected abstract IEnumerable<WorkflowInstanceLogEntry> GetWorkflowInstanceLog(long workflowInstanceId);
+
         // Lock Workflow Instance
         bool IWorkflowExecutionDataProvider.LockWorkflowInstance(long workflowInstanceId, DateTime lockedUntil, DateTime now)
         {

@@ -21,6 +21,7 @@ namespace SelleZo.Tests.Persistence
 		static readonly Dictionary<long, WorkflowInstanceMetadata> workflowInstances = new Dictionary<long, WorkflowInstanceMetadata>();
 		static readonly Dictionary<long, ActivityInstanceMetadata> activityInstances = new Dictionary<long, ActivityInstanceMetadata>();
 		static readonly List<string> writes = new List<string>();
+		static readonly List<Tuple<long, WorkflowInstanceLogEntry>> log = new List<Tuple<long, WorkflowInstanceLogEntry>>();
 		static long lastWorkflowInstanceId;
 		static long lastActivityInstanceId;
 
@@ -64,6 +65,7 @@ namespace SelleZo.Tests.Persistence
 				workflowInstances.Clear();
 				activityInstances.Clear();
 				writes.Clear();
+				log.Clear();
 				lastWorkflowInstanceId = 0;
 				lastActivityInstanceId = 0;
 			}
@@ -265,6 +267,37 @@ namespace SelleZo.Tests.Persistence
 			lock (SyncRoot)
 			{
 				Write("LogWorkflowInstanceAction", workflowInstanceId, actionKey);
+				log.Add(Tuple.Create(workflowInstanceId, new WorkflowInstanceLogEntry
+				{
+					ActivityInstanceId = activityInstanceId,
+					ActionKey = actionKey,
+					Arguments = (object[])(args ?? new object[0]).Clone(),
+					PerformedById = performedById,
+					PerformedByOriginalId = performedByOriginalId,
+					Date = date
+				}));
+			}
+		}
+
+		/// <summary>
+		/// The instance's logged actions in the order logged, each with the workflow instance that
+		/// its activity instance started, as the database joins them.
+		/// </summary>
+		IEnumerable<WorkflowInstanceLogEntry> IWorkflowExecutionDataProvider.GetWorkflowInstanceLog(long workflowInstanceId)
+		{
+			lock (SyncRoot)
+			{
+				return log.Where(l => l.Item1 == workflowInstanceId).Select(l => new WorkflowInstanceLogEntry
+				{
+					ActivityInstanceId = l.Item2.ActivityInstanceId,
+					SubflowId = workflowInstances.Values.Where(w => l.Item2.ActivityInstanceId.HasValue && w.SourceActivityInstanceId == l.Item2.ActivityInstanceId)
+						.Select(w => (long?)w.Id).FirstOrDefault(),
+					ActionKey = l.Item2.ActionKey,
+					Arguments = l.Item2.Arguments,
+					PerformedById = l.Item2.PerformedById,
+					PerformedByOriginalId = l.Item2.PerformedByOriginalId,
+					Date = l.Item2.Date
+				}).ToList();
 			}
 		}
 

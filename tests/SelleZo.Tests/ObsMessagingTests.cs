@@ -94,12 +94,15 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The message store of the tests: it numbers and keeps the message instances it receives.
+		/// The message store of the tests: it numbers and keeps the message instances it receives,
+		/// their attachments, and the task reminders (by task instance and user) it is given.
 		/// </summary>
 		internal sealed class RecordingMessagingProvider : IMessagingDataProvider
 		{
 			public static RecordingMessagingProvider Current;
 			public readonly List<MessageInstanceMetadata> Created = new List<MessageInstanceMetadata>();
+			public readonly List<MessageAttachmentInstanceMetadata> Attachments = new List<MessageAttachmentInstanceMetadata>();
+			public readonly Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata> Reminders = new Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata>();
 
 			public void Initialize(NameValueCollection config) { Current = this; }
 
@@ -118,8 +121,9 @@ namespace SelleZo.Tests
 			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
 			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
 			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }
-			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
-			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { throw NotUsed(); }
+			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { Attachments.Add(data); }
+			// The task instance saves the metadata object the store holds.
+			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { }
 			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
 			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { throw NotUsed(); }
 			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
@@ -132,7 +136,7 @@ namespace SelleZo.Tests
 			public IEnumerable<MessageAttachmentInstanceMetadata> GetMessageAttachmentInstances(MessageInstance messageInstance) { throw NotUsed(); }
 			public void LoadMessageAttachmentInstanceContent(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
 			public TaskReminderInstanceMetadata GetTaskReminderInstanceByMessageInstance(long messageInstanceId, int userId) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { TaskReminderInstanceMetadata reminder; return Reminders.TryGetValue(Tuple.Create(taskInstanceId, userId), out reminder) ? reminder : null; }
 			public TaskReminderInstanceMetadata GetLastDefinedTaskReminderInstanceOfUser(int userId) { throw NotUsed(); }
 			public void UpdateTaskReminderInstance(TaskReminderInstanceMetadata data) { throw NotUsed(); }
 			public void DeleteTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }

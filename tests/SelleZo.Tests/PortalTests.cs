@@ -6,8 +6,15 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Client.ViewModels;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Runtime.Web.UI.UserControls;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Tokens;
@@ -33,7 +40,7 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity));
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
@@ -50,6 +57,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Views.WorkflowTemplatesViewService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Views.WorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.WorkflowActivityLogViewService, SelleZo.Sequence\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
@@ -57,6 +66,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" /></forms></authentication>"
 				+ "</sequence.engine>"
@@ -175,9 +185,22 @@ namespace SelleZo.Tests
 		/// </summary>
 		public Guid AddProcess(string name, params int[] starters)
 		{
+			return AddProcess(name, new WaitActivity { Name = "Review" }, starters);
+		}
+
+		/// <summary>
+		/// As <see cref="AddProcess(string, int[])"/>, with a step that sends messages and waits.
+		/// </summary>
+		public Guid AddTaskProcess(string name, int starter)
+		{
+			return AddProcess(name, new ViewServicesTests.ReviewActivity { Name = "Review" }, new[] { starter });
+		}
+
+		static Guid AddProcess(string name, Activity step, int[] starters)
+		{
 			return As(7, true, engine =>
 			{
-				Workflow workflow = TestWorkflows.Flow(name, new WaitActivity { Name = "Review" });
+				Workflow workflow = TestWorkflows.Flow(name, step);
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 				foreach (int starter in starters)
@@ -216,6 +239,91 @@ namespace SelleZo.Tests
 				var settings = (WorkflowInstancesViewSettings)view.CreateViewSettings();
 				settings.WorkflowInstanceState = state;
 				return Rows(view.GetView(settings), "WorkflowInstanceId", "WorkflowName", "Status").ToArray();
+			});
+		}
+
+		/// <summary>
+		/// Alice starts the process; its waiting step sends bob a task, which bob completes.
+		/// Returns the instance's id.
+		/// </summary>
+		public long RunTask(Guid workflowId)
+		{
+			long taskId = 0;
+			long id = As(7, true, engine =>
+			{
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflowId).Id);
+				ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ViewServicesTests.ReviewActivity);
+				taskId = new Task { Subject = SqExpression.String("Review") }.CreateMessageInstance(instance, waiting,
+					new RecipientCreationResult(8, "", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 7, 7, MessageSource.User)).Id;
+				return instance.Id;
+			});
+			As(8, true, engine =>
+			{
+				engine.GetServiceWithCheck<IMessagingService>().GetMessageInstance<TaskInstance>(taskId).Complete();
+				return 0;
+			});
+			return id;
+		}
+
+		/// <summary>
+		/// A page of the site holding the portal's log control for a workflow instance.
+		/// </summary>
+		sealed class LogPage : Page
+		{
+			readonly long workflowInstanceId;
+
+			public LogPage(long workflowInstanceId)
+			{
+				this.workflowInstanceId = workflowInstanceId;
+				AppRelativeVirtualPath = "~/Log.aspx";
+			}
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				var form = new HtmlForm();
+				Controls.Add(form);
+				var log = (LogControl)LoadControl("~/UserControls/LogControl.ascx");
+				log.WorkflowInstanceId = workflowInstanceId;
+				form.Controls.Add(log);
+			}
+		}
+
+		/// <summary>
+		/// The log control's page for the instance, processed as the user: "user: action" a row.
+		/// </summary>
+		public string[] Log(int userId, long workflowInstanceId)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new SimpleWorkerRequest("Log.aspx", "", output));
+			HttpContext.Current = context;
+			try
+			{
+				IUserInfo user = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
+				using (SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), false))
+				{
+					((IHttpHandler)new LogPage(workflowInstanceId)).ProcessRequest(context);
+					context.Response.Flush();
+				}
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+			return Regex.Matches(output.ToString(), "class=\"sqpwUserCell\">([^<]*)</span>.*?<a[^>]*>([^<]*)</a>", RegexOptions.Singleline).Cast<Match>()
+				.Select(m => HttpUtility.HtmlDecode(m.Groups[1].Value) + ": " + HttpUtility.HtmlDecode(m.Groups[2].Value)).ToArray();
+		}
+
+		/// <summary>
+		/// The explorer's process wall of the instance: "action executor" a row.
+		/// </summary>
+		public string[] ProcessWall(long workflowInstanceId)
+		{
+			return As(7, true, engine =>
+			{
+				WorkflowInstance instance = engine.GetServiceWithCheck<IWorkflowExecutionService>().GetWorkflowInstance(workflowInstanceId);
+				return Rows(new ProcessWallViewModel(null, instance, null).GetProcessWallData(workflowInstanceId), "ActionKey", "ActionExecutorId").ToArray();
 			});
 		}
 
@@ -310,6 +418,17 @@ namespace SelleZo.Tests
 
 			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(answer, "Location"));
+		}
+
+		[Fact]
+		public void LogControlAndProcessWallShowTheInstancesActionsInOrderWithWhoDidThem()
+		{
+			Guid review = site.Probe.AddTaskProcess("Invoice review", 7);
+			long id = site.Probe.RunTask(review);
+
+			Assert.Equal(new[] { "Alice Lee: started Invoice review", "Alice Lee: sent the task of Review to Bob Ray", "Bob Ray: completed the task of Review" },
+				site.Probe.Log(7, id));
+			Assert.Equal(new[] { "WorkflowInstanceStarted 7", "TaskSent 7", "TaskCompleted 8" }, site.Probe.ProcessWall(id));
 		}
 
 		[Fact]

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
 using System.IO;
+using System.IO.Packaging;
 using System.Linq;
 using System.Runtime.Serialization.Json;
 using System.Text;
@@ -24,6 +25,7 @@ using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Views;
+using SelleZo.Sequence.Views.Query;
 using SelleZo.Tests.Persistence;
 using Xunit;
 
@@ -99,10 +101,9 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Alice starts a process (Start, a waiting step, End); its waiting step sends a task to
-		/// alice and a notification to bob through the messaging service; returns the task's id.
+		/// Alice starts a process (Start, a waiting step, End); returns its waiting step.
 		/// </summary>
-		static long SendToAliceAndBob(IWorkflowEngine engine)
+		static ActivityInstance StartReview(IWorkflowEngine engine)
 		{
 			using (As(engine, 7))
 			{
@@ -116,12 +117,23 @@ namespace SelleZo.Tests
 
 				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
 				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflow.Id).Id);
-				ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ReviewActivity);
+				return instance.ActivityInstances.Single(a => a.Activity is ReviewActivity);
+			}
+		}
 
+		/// <summary>
+		/// The waiting step of a started process sends a task to alice and a notification to bob
+		/// through the messaging service; returns the task's id.
+		/// </summary>
+		static long SendToAliceAndBob(IWorkflowEngine engine)
+		{
+			ActivityInstance waiting = StartReview(engine);
+			using (As(engine, 7))
+			{
 				var messaging = engine.GetServiceWithCheck<IMessagingService>();
 				var task = new Task { Subject = SqExpression.String("Review order 42"), Body = SqExpression.String("Please review the order.") };
-				MessageInstance sent = messaging.AddMessageInstance(instance, waiting, Recipient(7), task);
-				messaging.AddMessageInstance(instance, waiting, Recipient(8), new Message { Subject = SqExpression.String("Order 42 is in review"), Body = SqExpression.String("FYI") });
+				MessageInstance sent = messaging.AddMessageInstance(waiting.WorkflowInstance, waiting, Recipient(7), task);
+				messaging.AddMessageInstance(waiting.WorkflowInstance, waiting, Recipient(8), new Message { Subject = SqExpression.String("Order 42 is in review"), Body = SqExpression.String("FYI") });
 				return sent.Id;
 			}
 		}
@@ -177,6 +189,87 @@ namespace SelleZo.Tests
 
 					Assert.Equal(0, new UserMessagesService().GetData(new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Inbox }).TotalRows);
 					Assert.Equal(new object[] { taskId }, new UserMessagesService().GetColumnValues("Id", new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Completed }));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void InboxKeepsTheTasksItsColumnFilterHoldsForAndTheRemindersOnlyWhenIncluded()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				long reviewId = SendToAliceAndBob(engine);
+				using (As(engine, 7))
+				{
+					var messaging = engine.GetServiceWithCheck<IMessagingService>();
+					ActivityInstance step = messaging.GetMessageInstance<TaskInstance>(reviewId).ActivityInstance;
+					long approveId = messaging.AddMessageInstance(step.WorkflowInstance, step, Recipient(7), new Task { Subject = SqExpression.String("Approve order 43") }).Id;
+
+					var filter = new FilterExpression();
+					filter.AddCondition("Subject", ConditionOperator.Like, "review%");
+					Assert.Equal(new object[] { reviewId }, new UserMessagesService().GetColumnValues("Id", new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Inbox, FilterExpression = filter }));
+
+					// The reminder the background service sends for alice's reminder of the review task.
+					long reminderId = engine.GetServiceWithCheck<IMessagingInternalService>().AddMessageInstance(new RecipientCreationResult(7, Guid.Empty), 7, new ReminderMessage()).Id;
+					ObsMessagingTests.RecordingMessagingProvider.Current.Reminders[Tuple.Create(reviewId, 7)] = new TaskReminderInstanceMetadata { RelatedTaskInstanceId = reviewId, UserId = 7, MessageInstanceId = reminderId, Status = TaskReminderStatus.Created };
+
+					Assert.Equal(new object[] { reminderId, approveId, reviewId }, new UserMessagesService().GetColumnValues("Id", new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Inbox }).OrderByDescending(id => id));
+					var view = engine.GetServiceWithCheck<IMessageViewService>();
+					var settings = (MessagesViewSettings)view.CreateViewSettings();
+					Assert.Equal(new object[] { approveId, reviewId }, view.GetView(settings).Cast<ObjectDataRecord>().Select(r => r["Id"]));
+				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		/// <summary>
+		/// Two files a message step attaches.
+		/// </summary>
+		[Serializable]
+		public sealed class TwoFilesAttachment : MessageAttachment
+		{
+			protected internal override IEnumerable<IMessageAttachmentInfo> CreateAttachments(WorkflowInstance workflowInstance, ActivityInstance activityInstance)
+			{
+				return new[] { "order 42.txt", "invoice.txt" }.Select(name => (IMessageAttachmentInfo)new ExpressionMessageAttachment.MessageAttachmentInfo
+					{ FileName = name, ContentType = "text/plain", Content = Encoding.UTF8.GetBytes("text of " + name) });
+			}
+
+			protected internal override IEnumerable<IMessageAttachmentInfo> CreateAttachments(WorkflowInstance workflowInstance, ActivityInstance activityInstance, MessageInstance messageInstance)
+			{
+				return CreateAttachments(workflowInstance, activityInstance);
+			}
+		}
+
+		[Fact]
+		public void AMessageStepThatCompressesItsAttachmentsSendsOneArchiveOfTheGivenName()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				ActivityInstance step = StartReview(engine);
+				using (As(engine, 7))
+				{
+					var message = new Message { Subject = SqExpression.String("Order 42 papers"), CompressAttachments = true, CompressedFileName = "order 42" };
+					message.Attachments.Add(new TwoFilesAttachment());
+					message.CreateMessageInstance(step.WorkflowInstance, step, Recipient(8));
+				}
+
+				MessageAttachmentInstanceMetadata archive = Assert.Single(ObsMessagingTests.RecordingMessagingProvider.Current.Attachments);
+				Assert.Equal(new object[] { "order 42.zip", "application/zip", archive.Content.Length }, new object[] { archive.FileName, archive.ContentType, archive.ContentLength });
+				using (Package package = Package.Open(new MemoryStream(archive.Content), FileMode.Open, FileAccess.Read))
+				{
+					Assert.Equal(new[] { "/invoice.txt: text of invoice.txt", "/order_42.txt: text of order 42.txt" }, package.GetParts().OrderBy(p => p.Uri.ToString())
+						.Select(p => p.Uri + ": " + new StreamReader(p.GetStream()).ReadToEnd()));
 				}
 			}
 			finally

@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.Messaging
         /// <summary>
         /// Holds a snapshot of the attachment's name, type, length and content for the message.
         /// </summary>
-        private class MessageAttachmentInfo : IMessageAttachmentInfo
+        internal class MessageAttachmentInfo : IMessageAttachmentInfo
         {
             public string FileName { get; set; }
             public string ContentType { get; set; }

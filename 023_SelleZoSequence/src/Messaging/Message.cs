@@ -255,7 +255,23 @@ namespace SelleZo.Sequence.Messaging
 
         public MessageInstance CreateMessageInstance(WorkflowInstance workflowInstance, ActivityInstance activityInstance, RecipientCreationResult recipient)
         {
-            return workflowInstance.Engine.GetServiceWithCheck<IMessagingService>().AddMessageInstance(workflowInstance, activityInstance, recipient, this);
+            MessageInstance messageInstance = workflowInstance.Engine.GetServiceWithCheck<IMessagingService>().AddMessageInstance(workflowInstance, activityInstance, recipient, this);
+            LogSent(activityInstance, messageInstance);
+            return messageInstance;
+        }
+
+        /// <summary>
+        /// Logs a step's message in its instance's activity log (TaskSent or MessageSent, with the
+        /// step's activity id and the recipient's user id), credited to the user who sent it.
+        /// </summary>
+        static void LogSent(ActivityInstance activityInstance, MessageInstance messageInstance)
+        {
+            if (activityInstance != null)
+            {
+                activityInstance.LogAction(messageInstance.MessageType == MessageType.Task ? "TaskSent" : "MessageSent",
+                    messageInstance.CreatedById, messageInstance.Metadata.CreatedByOriginalId, messageInstance.CreatedAt,
+                    activityInstance.ActivityId, messageInstance.ToId);
+            }
         }
 
         /// <summary>
@@ -267,7 +283,10 @@ namespace SelleZo.Sequence.Messaging
             var recipients = CalculateRuntimeRecipients(workflowInstance, activityInstance);
             if (recipients.Count > 0)
             {
-                workflowInstance.Engine.GetServiceWithCheck<IMessagingService>().AddMessageInstances(workflowInstance, activityInstance, recipients, this);
+                foreach (MessageInstance messageInstance in workflowInstance.Engine.GetServiceWithCheck<IMessagingService>().AddMessageInstances(workflowInstance, activityInstance, recipients, this))
+                {
+                    LogSent(activityInstance, messageInstance);
+                }
             }
         }
 

@@ -204,12 +204,19 @@ namespace SelleZo.Sequence.Messaging
             Metadata.UpdatedAt = Engine.GetEngineTime();
             // Completion time is set only once, so saving a completed task again keeps its first
             // completion time.
-            if (setCompleted && !IsCompleted)
+            bool completing = setCompleted && !IsCompleted;
+            if (completing)
             {
                 Metadata.CompletedAt = Engine.GetEngineTime();
             }
             var service = Engine.GetServiceWithCheck<IMessagingInternalService>();
             service.UpdateTaskInstance(Metadata);
+
+            // The completion goes to the instance's activity log, credited to the user completing it.
+            if (completing && ActivityInstance != null)
+            {
+                ActivityInstance.LogAction("TaskCompleted", user.UserId, user.OriginalUserId, Metadata.CompletedAt.Value, ActivityInstance.ActivityId);
+            }
         }
 
         private void EnsureContext()

@@ -68,6 +68,11 @@ namespace SelleZo.Sequence.Providers
         /// </summary>
         void LogWorkflowInstanceAction(long workflowInstanceId, long? activityInstanceId, string actionKey, int performedById, int performedByOriginalId, DateTime date, params object[] args);
         /// <summary>
+        /// The actions logged for the workflow instance, in the order they were logged, each with
+        /// the sub-workflow instance its activity instance started.
+        /// </summary>
+        IEnumerable<WorkflowInstanceLogEntry> GetWorkflowInstanceLog(long workflowInstanceId);
+        /// <summary>
         /// The current time is supplied by the caller together with the lock expiry. The bool
         /// return reports whether the lock was taken.
         /// </summary>

@@ -10,6 +10,8 @@ namespace SelleZo.Sequence.Runtime
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Globalization;
+    using System.IO;
+    using System.IO.Packaging;
     using System.Linq;
     using System.Threading;
     using System.Xml.Linq;
@@ -147,6 +149,8 @@ namespace SelleZo.Sequence.Runtime
             {
                 foreach (MessageAttachment attachment in message.Attachments)
                     attachments.AddRange(attachment.CreateAttachments(workflowInstance, activityInstance) ?? Enumerable.Empty<IMessageAttachmentInfo>());
+                if (message.CompressAttachments)
+                    attachments = new List<IMessageAttachmentInfo> { Compress(message.CompressedFileName, attachments) };
             }
             Guid attachmentGroupId = attachments.Count > 0 ? Guid.NewGuid() : Guid.Empty;
 
@@ -269,6 +273,36 @@ namespace SelleZo.Sequence.Runtime
             if (expression == null || expression.ToString().Length == 0)
                 return default(T);
             return expression.Invoke<T>(workflowInstance, activityInstance);
+        }
+
+        /// <summary>
+        /// The attachments as one zip file named after the message's compressed file name (with
+        /// ".zip"), as the e-mail activity sends them: each attachment is a part named by its file
+        /// name, spaces as underscores.
+        /// </summary>
+        static IMessageAttachmentInfo Compress(string compressedFileName, IEnumerable<IMessageAttachmentInfo> attachments)
+        {
+            using (var zip = new MemoryStream())
+            {
+                using (Package package = Package.Open(zip, FileMode.Create))
+                {
+                    foreach (IMessageAttachmentInfo attachment in attachments)
+                    {
+                        Uri partUri = PackUriHelper.CreatePartUri(new Uri(attachment.FileName.Replace(" ", "_"), UriKind.Relative));
+                        using (Stream part = package.CreatePart(partUri, "application/octet-stream", CompressionOption.Normal).GetStream())
+                            part.Write(attachment.Content, 0, attachment.Content.Length);
+                    }
+                }
+
+                byte[] content = zip.ToArray();
+                return new ExpressionMessageAttachment.MessageAttachmentInfo
+                {
+                    FileName = compressedFileName + ".zip",
+                    ContentType = "application/zip",
+                    ContentLength = content.Length,
+                    Content = content
+                };
+            }
         }
 
         /// <summary>

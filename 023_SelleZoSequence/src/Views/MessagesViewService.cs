@@ -22,7 +22,9 @@ namespace SelleZo.Sequence.Views
 	/// names. The search string keeps the rows whose subject, body or sender contains it, SearchFrom,
 	/// SearchSubject and SearchBody the rows whose sender, subject or body contains theirs, the
 	/// period the messages created in it (Custom: from FromDate to ToDate), the filter fields the
-	/// rows holding their values; newest first unless the settings say otherwise. A message sent
+	/// rows holding their values, the filter expression the rows it holds for
+	/// (<see cref="ViewRows.MatchesFilter"/>); with IncludeReminders a task's reminder message is
+	/// listed after it (see <see cref="WithReminder"/>); newest first unless the settings say otherwise. A message sent
 	/// outside a workflow instance belongs to no activity instance, so no list reads it.
 	/// A host lists it under sequence.engine/services.
 	/// </summary>
@@ -72,7 +74,7 @@ namespace SelleZo.Sequence.Views
 					if (!activityInstance.IsMessageOwner)
 						continue;
 
-					foreach (MessageInstance message in activityInstance.MessagesInstances)
+					foreach (MessageInstance message in activityInstance.MessagesInstances.SelectMany(m => WithReminder(m, messages.IncludeReminders)))
 					{
 						if (!isRecipient(message) || !IsOfView(message, instance, messages.MessageInstanceViewType, userId)
 							|| !IsOfItemType(message.MessageType, messages.MessageInstanceViewItemType)
@@ -121,12 +123,35 @@ namespace SelleZo.Sequence.Views
 							}
 						}
 
-						if (ViewRows.MatchesFilterFields(row, messages.FilterFields))
+						if (ViewRows.MatchesFilterFields(row, messages.FilterFields) && ViewRows.MatchesFilter(row, messages.FilterExpression))
 							rows.Add(row);
 					}
 				}
 			}
 			return rows;
+		}
+
+		static readonly Guid ReminderType = new ReminderMessage().CustomType;
+
+		/// <summary>
+		/// A step's message as a list reads it: with reminders, a task is followed by the reminder
+		/// message of its recipient's reminder (once one was sent); without, a reminder message is
+		/// left out.
+		/// </summary>
+		private static IEnumerable<MessageInstance> WithReminder(MessageInstance message, bool includeReminders)
+		{
+			if (!includeReminders)
+			{
+				if (message.CustomType != ReminderType)
+					yield return message;
+				yield break;
+			}
+
+			yield return message;
+			var task = message as TaskInstance;
+			TaskReminderInstance reminder = task != null ? TaskReminderInstance.GetInstance(task, task.ToId) : null;
+			if (reminder != null && reminder.MessageInstance != null)
+				yield return reminder.MessageInstance;
 		}
 
 		private static bool IsOfView(MessageInstance message, WorkflowInstance instance, MessageInstanceViewType viewType, int userId)

@@ -2,7 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
+using SelleZo.Sequence.Views.Query;
 
 namespace SelleZo.Sequence.Views
 {
@@ -97,6 +100,99 @@ namespace SelleZo.Sequence.Views
 					return false;
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// A view keeps the rows its filter expression (a grid column's filter, a service's default
+		/// filter) holds for: each condition names a row field, compared as the database compares
+		/// (a value is read as the field's type; text without regard to case; Like takes % and _
+		/// wildcards; a missing value meets only Null, Equal to nothing and NotEqual to something);
+		/// the conditions and the nested filters are joined by the filter's operator.
+		/// </summary>
+		internal static bool MatchesFilter(Dictionary<string, object> row, FilterExpression filter)
+		{
+			if (filter == null)
+				return true;
+
+			var results = filter.Conditions.Select(c => Matches(row, c))
+				.Concat(filter.Filters.Where(f => f != null).Select(f => MatchesFilter(row, f))).ToList();
+			return filter.FilterOperator == LogicalOperator.Or ? results.Count == 0 || results.Contains(true) : !results.Contains(false);
+		}
+
+		static bool Matches(Dictionary<string, object> row, ConditionExpression condition)
+		{
+			object value;
+			if (!row.TryGetValue(condition.AttributeName, out value) || value == DBNull.Value)
+				value = null;
+			List<object> values = condition.Values.Where(v => v != null && v != DBNull.Value).ToList();
+			object first = values.FirstOrDefault();
+
+			switch (condition.Operator)
+			{
+				case ConditionOperator.Null:
+					return value == null;
+				case ConditionOperator.NotNull:
+					return value != null;
+				case ConditionOperator.Equal:
+					return first == null ? value == null : value != null && CompareValues(value, first) == 0;
+				case ConditionOperator.NotEqual:
+					return value != null && (first == null || CompareValues(value, first) != 0);
+			}
+
+			if (value == null || first == null)
+				return false;
+
+			switch (condition.Operator)
+			{
+				case ConditionOperator.GreaterThan:
+					return CompareValues(value, first) > 0;
+				case ConditionOperator.GreaterThanOrEqual:
+					return CompareValues(value, first) >= 0;
+				case ConditionOperator.LessThan:
+					return CompareValues(value, first) < 0;
+				case ConditionOperator.LessThanOrEqual:
+					return CompareValues(value, first) <= 0;
+				case ConditionOperator.Like:
+				case ConditionOperator.NotLike:
+					string pattern = "^" + Regex.Escape(Convert.ToString(first, CultureInfo.InvariantCulture)).Replace("%", ".*").Replace("_", ".") + "$";
+					return Regex.IsMatch(Convert.ToString(value, CultureInfo.InvariantCulture), pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline)
+						== (condition.Operator == ConditionOperator.Like);
+				case ConditionOperator.In:
+				case ConditionOperator.NotIn:
+					return values.Any(v => CompareValues(value, v) == 0) == (condition.Operator == ConditionOperator.In);
+				case ConditionOperator.Between:
+					return values.Count > 1 && CompareValues(value, values[0]) >= 0 && CompareValues(value, values[1]) <= 0;
+				default:
+					return false;
+			}
+		}
+
+		/// <summary>
+		/// Compares a row's value with a filter's value read as the row value's type (an enum by
+		/// name or number); text, and values that can't be read so, compare as text without case.
+		/// </summary>
+		static int CompareValues(object value, object other)
+		{
+			Type type = value.GetType();
+			object converted = null;
+			try
+			{
+				if (other.GetType() == type)
+					converted = other;
+				else if (type.IsEnum)
+					converted = other is string ? Enum.Parse(type, (string)other, true) : Enum.ToObject(type, other);
+				else if (type == typeof(Guid))
+					converted = new Guid(Convert.ToString(other, CultureInfo.InvariantCulture));
+				else if (value is IConvertible && other is IConvertible)
+					converted = Convert.ChangeType(other, type, CultureInfo.InvariantCulture);
+			}
+			catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException || ex is ArgumentException)
+			{
+			}
+
+			if (converted != null && !(value is string) && value is IComparable)
+				return ((IComparable)value).CompareTo(converted);
+			return string.Compare(Convert.ToString(value, CultureInfo.InvariantCulture), Convert.ToString(other, CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
 		}
 
 		internal static bool Contains(string text, string search)

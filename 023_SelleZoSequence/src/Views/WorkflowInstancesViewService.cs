@@ -16,7 +16,8 @@ namespace SelleZo.Sequence.Views
 	/// CreatedAt, CreatedById, CreatedBy, OwnedById, OwnedBy and CompletedAt (the users by display
 	/// name), and the values of the propagation fields under their names. The search string keeps
 	/// the rows whose name or display field contains it, the filter fields the rows holding their
-	/// values; newest first unless the settings say otherwise. A host lists it under
+	/// values, the filter expression (<see cref="ViewRows.MatchesFilter"/>) the rows it holds for;
+	/// newest first unless the settings say otherwise. A host lists it under
 	/// sequence.engine/services.
 	/// </summary>
 	public class WorkflowInstancesViewService : WorkflowEngineService, IWorkflowInstancesViewService, IWorkflowInstancesColumnValuesViewService
@@ -84,7 +85,7 @@ namespace SelleZo.Sequence.Views
 					}
 				}
 
-				if (ViewRows.MatchesFilterFields(row, instances.FilterFields))
+				if (ViewRows.MatchesFilterFields(row, instances.FilterFields) && ViewRows.MatchesFilter(row, instances.FilterExpression))
 					rows.Add(row);
 			}
 			return rows;

@@ -454,6 +454,35 @@ namespace SelleZo.Sequence.Data.Sql
 		}
 
 		/// <summary>
+		/// The rows spRT_AddWorkflowLogRow wrote for the instance, in the order they were written,
+		/// each with the workflow instance its activity instance started (fldSubflowId, or NULL);
+		/// the arguments are read back with PrimitiveArgumentXmlSerializer.
+		/// </summary>
+		protected override IEnumerable<WorkflowInstanceLogEntry> GetWorkflowInstanceLog(long workflowInstanceId)
+		{
+			var argsSerializer = new PrimitiveArgumentXmlSerializer();
+			var entries = new List<WorkflowInstanceLogEntry>();
+			using (IDataReader reader = Provider.ExecuteReader(CommandType.StoredProcedure, "spRT_GetWorkflowLogRows",
+				Provider.CreateInParameter("@workflowInstanceId", DbType.Int64, workflowInstanceId)))
+			{
+				while (reader.Read())
+				{
+					entries.Add(new WorkflowInstanceLogEntry
+					{
+						ActivityInstanceId = reader.GetNullable<long>("fldActivityInstanceId"),
+						SubflowId = reader.GetNullable<long>("fldSubflowId"),
+						ActionKey = reader.Get<string>("fldActionKey"),
+						Arguments = argsSerializer.Deserialize(reader.Get<string>("fldArguments")),
+						PerformedById = reader.Get<int>("fldPerformedBy"),
+						PerformedByOriginalId = reader.Get<int>("fldPerformedByOriginalId"),
+						Date = reader.Get<DateTime>("fldDate")
+					});
+				}
+			}
+			return entries;
+		}
+
+		/// <summary>
 		/// Returns true only when the procedure reports at least one affected row, that is when the
 		/// lock was taken; zero rows means another holder kept it.
 		/// </summary>
