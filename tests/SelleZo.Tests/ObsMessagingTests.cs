@@ -214,8 +214,11 @@ namespace SelleZo.Tests
 		{
 			var workflowInstance = (WorkflowInstance)FormatterServices.GetUninitializedObject(typeof(WorkflowInstance));
 			typeof(WorkflowInstance).GetField("engine", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(workflowInstance, engine);
-			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(workflowInstance, new WorkflowInstanceMetadata { Id = workflowInstanceId, CreatedById = creatorId, OwnedById = creatorId });
+			var workflowMetadata = new WorkflowInstanceMetadata { Id = workflowInstanceId, CreatedById = creatorId, OwnedById = creatorId };
+			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(workflowInstance, workflowMetadata);
+			// The instance's store, where its steps log their actions.
+			typeof(WorkflowInstance).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(workflowInstance, new DataWorkflowInstanceStore(engine, new MemoryExecutionDataProvider(), null, workflowMetadata));
 			var metadata = new ActivityInstanceMetadata { Id = activityInstanceId, CreatedById = creatorId, CreatedAt = createdAt };
 			var constructor = typeof(ActivityInstance).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null,
 				new[] { typeof(Activity), typeof(ActivityInstanceMetadata), typeof(WorkflowInstance) }, null);

@@ -200,9 +200,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void InboxKeepsTheTasksItsColumnFilterHoldsForAndTheRemindersOnlyWhenIncluded()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				long reviewId = SendToAliceAndBob(engine);
 				using (As(engine, 7))
@@ -224,11 +222,35 @@ namespace SelleZo.Tests
 					var settings = (MessagesViewSettings)view.CreateViewSettings();
 					Assert.Equal(new object[] { approveId, reviewId }, view.GetView(settings).Cast<ObjectDataRecord>().Select(r => r["Id"]));
 				}
-			}
-			finally
+			});
+		}
+
+		static ConditionExpression Condition(string field, ConditionOperator op, params object[] values)
+		{
+			return new ConditionExpression(field, op, values);
+		}
+
+		/// <summary>
+		/// A list's filter reads its values as the row's field types (an enum by name, a date from
+		/// its text, a number from a string), a missing value meets only Null, and its conditions
+		/// join by its operator.
+		/// </summary>
+		[Fact]
+		public void AListsFilterComparesAsTheRowsFieldsAndJoinsByItsOperator()
+		{
+			var row = new Dictionary<string, object> { { "Id", 42L }, { "Status", WorkflowInstanceStatus.Idle }, { "CreatedAt", new DateTime(2026, 3, 2) }, { "CompletedAt", null } };
+			Func<LogicalOperator, ConditionExpression[], bool> holds = (op, conditions) =>
 			{
-				runtime.Shutdown();
-			}
+				var filter = new FilterExpression(op);
+				filter.Conditions.AddRange(conditions);
+				return ViewRows.MatchesFilter(row, filter);
+			};
+
+			Assert.True(holds(LogicalOperator.And, new[] { Condition("Id", ConditionOperator.In, 7, 42), Condition("Status", ConditionOperator.Equal, "idle"),
+				Condition("CreatedAt", ConditionOperator.Between, new DateTime(2026, 3, 1), "2026-03-31"), Condition("CompletedAt", ConditionOperator.Null) }));
+			Assert.False(holds(LogicalOperator.And, new[] { Condition("Id", ConditionOperator.GreaterThan, "42") }));
+			Assert.False(holds(LogicalOperator.And, new[] { Condition("CompletedAt", ConditionOperator.NotEqual, 1) }));
+			Assert.True(holds(LogicalOperator.Or, new[] { Condition("Id", ConditionOperator.LessThan, 10), Condition("Status", ConditionOperator.NotIn, WorkflowInstanceStatus.Completed) }));
 		}
 
 		/// <summary>
@@ -252,9 +274,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void AMessageStepThatCompressesItsAttachmentsSendsOneArchiveOfTheGivenName()
 		{
-			var runtime = new WorkflowRuntime();
-			IWorkflowEngine engine = Run(runtime);
-			try
+			TestEngines.WithEngine(Run, engine =>
 			{
 				ActivityInstance step = StartReview(engine);
 				using (As(engine, 7))
@@ -271,11 +291,7 @@ namespace SelleZo.Tests
 					Assert.Equal(new[] { "/invoice.txt: text of invoice.txt", "/order_42.txt: text of order 42.txt" }, package.GetParts().OrderBy(p => p.Uri.ToString())
 						.Select(p => p.Uri + ": " + new StreamReader(p.GetStream()).ReadToEnd()));
 				}
-			}
-			finally
-			{
-				runtime.Shutdown();
-			}
+			});
 		}
 
 		/// <summary>
