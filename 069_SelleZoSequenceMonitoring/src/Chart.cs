@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using SelleZo.Sequence.Globalization;
@@ -289,6 +291,50 @@ namespace SelleZo.Sequence.Monitoring
         internal Chart NewLoadedChart(Guid id)
         {
             return new Chart(id, Engine);
+        }
+
+        /// <summary>
+        /// Adds the stored charts of the reader, a record each, whose fields are named as the
+        /// elements of <see cref="CreateXmlString"/> (those it leaves out may be missing or null),
+        /// and FlashName where the store keeps it.
+        /// </summary>
+        internal void LoadCharts(IDataReader reader)
+        {
+            while (reader.Read())
+            {
+                var fields = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    if (!reader.IsDBNull(i))
+                        fields[reader.GetName(i)] = Convert.ToString(reader.GetValue(i), CultureInfo.InvariantCulture);
+                }
+                Func<string, string> text = name => fields.TryGetValue(name, out var value) ? value : null;
+                Func<string, Guid> guid = name => text(name) == null ? Guid.Empty : new Guid(text(name));
+
+                Chart chart = NewLoadedChart(guid("Id"));
+                chart.TextList.CovertXmlToTextList(text("Texts"));
+                chart.SPParameters.CovertXmlToParameterList(text("Parameters"));
+                chart.Type = (ChartType)int.Parse(text("Type"), CultureInfo.InvariantCulture);
+                chart.SpName = text("SpName");
+                if (text("DisplayParameters") != null)
+                {
+                    XmlDocument display = new XmlDocument();
+                    display.LoadXml(text("DisplayParameters"));
+                    foreach (XmlNode parameter in display.SelectNodes("/DisplayParameters/DisplayParameter"))
+                        chart.SetDisplayParameter(parameter.SelectSingleNode("Name").InnerText, parameter.SelectSingleNode("Value").InnerText);
+                }
+                chart.XmlStructureText = text("XmlStructure");
+                chart.ShowDesc = text("ShowDesc") != null && Convert.ToBoolean(text("ShowDesc"), CultureInfo.InvariantCulture);
+                chart.InvetigateLink = text("InvestigateLink");
+                chart.TrendLink = text("TrendLink");
+                chart.DrillDownLink = text("DrillDownLink");
+                chart.PaletteId = guid("PaletteId");
+                chart.WorkflowId = guid("WorkflowId");
+                chart.StatisticId = guid("StatisticId");
+                chart.IndicatorId = guid("IndicatorId");
+                chart.FlashName = text("FlashName");
+                Load(chart);
+            }
         }
 
         /// <summary>

@@ -109,7 +109,7 @@ namespace SelleZo.Sequence.Monitoring
 
 		#region "SqlDAAB"
 
-		private static DbType GetDbType( string type )
+		internal static DbType GetDbType( string type )
 		{
 			string extractedType = type.ToLower();
 

@@ -200,7 +200,7 @@ namespace SelleZo.Sequence.Runtime
                     DateTime from = task.DueDateCalculationOptions == TaskDueDateCalculationOptions.FromActivityInstanceCreationDate && activityInstance != null
                         ? activityInstance.CreatedAt
                         : now;
-                    data.DueDate = CalculateDueDate(task, from, workflowInstance, activityInstance);
+                    data.DueDate = CalculateDueDate(task, from, workflowInstance, activityInstance, recipient);
                     data.HasReminder = task.HasReminder;
                     data.RemindBefore = task.RemindBefore;
                 }
@@ -237,10 +237,12 @@ namespace SelleZo.Sequence.Runtime
 
         /// <summary>
         /// The due date is the task's due date expression read as a count of its time unit after
-        /// <paramref name="from"/>, or the date the expression gives. Counting in working time
-        /// needs a business calendar, which is not available, and is refused.
+        /// <paramref name="from"/>, or the date the expression gives. Counted in working time, the
+        /// hours and minutes are those of the recipient's business calendar and the days and weeks
+        /// its working days; months and years, and a recipient without a calendar, are counted
+        /// on the plain dates.
         /// </summary>
-        static DateTime? CalculateDueDate(Task task, DateTime from, WorkflowInstance workflowInstance, ActivityInstance activityInstance)
+        DateTime? CalculateDueDate(Task task, DateTime from, WorkflowInstance workflowInstance, ActivityInstance activityInstance, RecipientCreationResult recipient)
         {
             object value = task.DueDate == null ? null : task.DueDate.Invoke(workflowInstance, activityInstance);
             if (value == null || value is DBNull)
@@ -248,10 +250,19 @@ namespace SelleZo.Sequence.Runtime
             if (value is DateTime)
                 return (DateTime)value;
 
-            if (task.UseWorkingTime)
-                throw new NotSupportedException("Working-time due dates need a business calendar service.");
-
             double count = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            SelleZo.Sequence.Globalization.BusinessCalendar calendar = task.UseWorkingTime ? GetCalendar(recipient) : null;
+            if (calendar != null)
+            {
+                switch (task.DueDateTimeUnit)
+                {
+                    case TimeUnit.Day: return calendar.AddWorkingDays(from, (int)count);
+                    case TimeUnit.Week: return calendar.AddWorkingDays(from, (int)count * calendar.WorkingDaysInWeek);
+                    case TimeUnit.Hour: return calendar.AddWorkingTime(from, TimeSpan.FromHours(count));
+                    case TimeUnit.Minute: return calendar.AddWorkingTime(from, TimeSpan.FromMinutes(count));
+                }
+            }
+
             switch (task.DueDateTimeUnit)
             {
                 case TimeUnit.Day: return from.AddDays(count);
@@ -262,6 +273,22 @@ namespace SelleZo.Sequence.Runtime
                 case TimeUnit.Minute: return from.AddMinutes(count);
                 default: return null;
             }
+        }
+
+        /// <summary>
+        /// The business calendar of the person a task's due date is counted for: the one the
+        /// recipient comes with, else the user's own; null when there is none.
+        /// </summary>
+        SelleZo.Sequence.Globalization.BusinessCalendar GetCalendar(RecipientCreationResult recipient)
+        {
+            Guid calendarId = recipient.CalendarId;
+            if (calendarId == Guid.Empty && recipient.UserId != 0)
+            {
+                User user = this.Engine.GetServiceWithCheck<IObsService>().GetUserByUserId(recipient.UserId);
+                if (user != null)
+                    calendarId = user.CalendarId;
+            }
+            return calendarId == Guid.Empty ? null : SelleZo.Sequence.Globalization.BusinessCalendar.GetCalendar(calendarId, this.Engine);
         }
 
         static T Evaluate<T>(Expressions.SqExpression expression, WorkflowInstance workflowInstance, ActivityInstance activityInstance)
