@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -10,12 +11,15 @@ using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Expressions.Built_in;
+using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Utility;
+using System.Xml.Serialization;
 using SelleZo.Tests.Persistence;
 using Xunit;
 
@@ -143,6 +147,43 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// The business calendars table of the tests' engines, as the studio's calendar pages store it (working days
+		/// and rules as XML): Monday to Friday, 09:00 to 17:00, with Monday 9 March 2026 off by a rule.
+		/// </summary>
+		public sealed class WorkingWeekCalendars : IDbSystemDataSourceProvider
+		{
+			internal static readonly Guid CalendarId = new Guid("3c1e7b2a-5d4f-4e8a-9b6c-0f2d1a3e5c77");
+
+			public void Initialize(NameValueCollection config) { }
+
+			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources() { return new[] { Table() }; }
+			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly) { return new[] { Table() }; }
+
+			static MemorySystemTable Table()
+			{
+				return new MemorySystemTable(new Guid("79792E57-6205-4617-9C92-3807122765EA"), "tblCalendars", table =>
+				{
+					var days = new WorkingDayCollection();
+					foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+						days.Add(day, TimeSpan.FromHours(9), TimeSpan.FromHours(17), day != DayOfWeek.Saturday && day != DayOfWeek.Sunday);
+					var dayOff = new DateTime(2026, 3, 9);
+					var rules = new RecurrenceRuleCollection { new DailyRecurrenceRule("Founders' day", dayOff, dayOff) };
+
+					foreach (string column in new[] { "fldGuid", "fldName", "fldDescription", "fldFirstDayOfWeek", "fldWorkingDays", "fldRecurrenceRules" })
+						table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : column == "fldFirstDayOfWeek" ? typeof(int) : typeof(string));
+					table.Rows.Add(CalendarId, "Office", "", 1, Xml(days), Xml(rules));
+				});
+			}
+
+			static string Xml(object value)
+			{
+				var text = new StringWriter();
+				new XmlSerializer(value.GetType()).Serialize(text, value);
+				return text.ToString();
+			}
+		}
+
+		/// <summary>
 		/// Runs an engine from a configuration file that lists the services and, in its
 		/// persistence section, the test's provider, as a host's configuration does.
 		/// </summary>
@@ -155,6 +196,8 @@ namespace SelleZo.Tests
 
 		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";
 		const string MessagingServiceLine = "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />";
+		const string CalendarServiceLine = "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />";
+		static readonly string CalendarProviderLines = "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />" + ProviderLine(typeof(WorkingWeekCalendars));
 
 		static string ProviderLine(Type type, string attributes = "")
 		{
@@ -253,6 +296,43 @@ namespace SelleZo.Tests
 				Assert.Equal(received.Id, taskInstance.Id);
 				Assert.Same(sent, Assert.Single(activityInstance.MessagesInstances));
 				Assert.Same(activityInstance, taskInstance.ActivityInstance);
+			});
+		}
+
+		[Fact]
+		public void AWorkingTimeTimerCountsTheCalendarsHoursPastTheWeekendAndTheDayOff()
+		{
+			TestEngines.WithEngine(runtime => Run(runtime, CalendarServiceLine, CalendarProviderLines), engine =>
+			{
+				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
+
+				TimeSpan interval = BuiltInFunctions.TimerInterval(RuntimeExpression.Create(engine), friday, 10, (byte)TimerExpressionUnits.Hours, WorkingWeekCalendars.CalendarId);
+
+				// Two hours on Friday, none at the weekend or on Monday, the day off, eight on Tuesday.
+				Assert.Equal(new DateTime(2026, 3, 10, 17, 0, 0), friday + interval);
+				Assert.Equal(TimeSpan.FromHours(10), BuiltInFunctions.TimerInterval(RuntimeExpression.Create(engine), friday, 10, (byte)TimerExpressionUnits.Hours, null));
+			});
+		}
+
+		[Fact]
+		public void AWorkingTimeTaskIsDueAfterItsRecipientsWorkingDays()
+		{
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine + CalendarServiceLine,
+				ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"") + ProviderLine(typeof(RecordingMessagingProvider)) + CalendarProviderLines), engine =>
+			{
+				RowsObsProvider.Current.Users[0].CalendarId = WorkingWeekCalendars.CalendarId;
+				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
+				var activity = new TaskActivity { Name = "Review" };
+				activity.Task.DueDate = SqExpression.Object("2");
+				activity.Task.DueDateTimeUnit = TimeUnit.Day;
+				activity.Task.UseWorkingTime = true;
+				activity.Task.DueDateCalculationOptions = TaskDueDateCalculationOptions.FromActivityInstanceCreationDate;
+				ActivityInstance activityInstance = NewActivityInstance(engine, activity, 7, 70, 2, friday);
+
+				activity.Task.CreateMessageInstance(activityInstance.WorkflowInstance, activityInstance, new RecipientCreationResult(1, "ann@example.org", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 2, 2, MessageSource.User));
+
+				// Tuesday and Wednesday: the weekend and Monday, the day off, don't count.
+				Assert.Equal(new DateTime(2026, 3, 11, 15, 0, 0), Assert.Single(RecordingMessagingProvider.Current.Created).DueDate);
 			});
 		}
 	}

@@ -204,31 +204,51 @@ namespace SelleZo.Tests
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
 		{
-			return new[] { new CredentialTable() };
+			return new[] { CredentialTable() };
 		}
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
 		{
-			return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
+			return assembly == null ? new[] { CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
 		}
 
-		sealed class CredentialTable : DbPredefinedDataSourceDefinition
+		static MemorySystemTable CredentialTable()
 		{
-			public CredentialTable()
-				: base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
+			return new MemorySystemTable(CredentialDefinition.TableDataSourceGuid, "tblCredentials", table =>
 			{
-				TableName = "tblCredentials";
-			}
+				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
+					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
+				foreach (string[] credential in Credentials)
+					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
+			});
+		}
+	}
 
-			public override IDataSourceExecutor GetExecutor()
-			{
-				return (IDataSourceExecutor)new TableLoader().GetTransparentProxy();
-			}
+	/// <summary>
+	/// A system table of the tests' engines, keyed by fldGuid: the data manager reads it afresh each time, as the
+	/// fill gives its columns and rows.
+	/// </summary>
+	sealed class MemorySystemTable : DbPredefinedDataSourceDefinition
+	{
+		readonly Action<DataTable> fill;
+
+		public MemorySystemTable(Guid id, string tableName, Action<DataTable> fill)
+			: base(new[] { "fldGuid" }, id, false, true)
+		{
+			TableName = tableName;
+			this.fill = fill;
+		}
+
+		public override IDataSourceExecutor GetExecutor()
+		{
+			return (IDataSourceExecutor)new TableLoader(fill).GetTransparentProxy();
 		}
 
 		sealed class TableLoader : RealProxy
 		{
-			public TableLoader() : base(typeof(IDbTableDataSourceExecutor)) { }
+			readonly Action<DataTable> fill;
+
+			public TableLoader(Action<DataTable> fill) : base(typeof(IDbTableDataSourceExecutor)) { this.fill = fill; }
 
 			public override IMessage Invoke(IMessage msg)
 			{
@@ -236,11 +256,7 @@ namespace SelleZo.Tests
 				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
 					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
 
-				var table = (DataTable)call.Args[0];
-				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
-					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-				foreach (string[] credential in Credentials)
-					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
+				fill((DataTable)call.Args[0]);
 				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 			}
 		}
