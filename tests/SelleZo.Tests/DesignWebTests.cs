@@ -68,36 +68,10 @@ namespace SelleZo.Tests
 				+ "</sequence.engine>");
 		}
 
-		/// <summary>The designer's XML posted to a handler, as a web server hands it to ASP.NET.</summary>
-		sealed class Post : System.Web.Hosting.SimpleWorkerRequest
-		{
-			readonly byte[] body;
-
-			public Post(string body, TextWriter output)
-				: base("/", Path.GetTempPath(), "CheckOutHandler.asmx", "", output)
-			{
-				this.body = Encoding.UTF8.GetBytes(body);
-			}
-
-			public override string GetHttpVerbName() { return "POST"; }
-
-			public override string GetKnownRequestHeader(int index)
-			{
-				if (index == HeaderContentType) return "text/xml";
-				if (index == HeaderContentLength) return body.Length.ToString(CultureInfo.InvariantCulture);
-				return base.GetKnownRequestHeader(index);
-			}
-
-			public override byte[] GetPreloadedEntityBody() { return body; }
-			public override int GetPreloadedEntityBodyLength() { return body.Length; }
-			public override int GetTotalEntityBodyLength() { return body.Length; }
-			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-		}
-
 		static string Handle(IHttpHandler handler, string body)
 		{
 			var output = new StringWriter();
-			var context = new HttpContext(new Post(body, output));
+			var context = new HttpContext(new FormPost("CheckOutHandler.asmx", "", "text/xml", body, output));
 			context.Items["AuthenticatedUser"] = new AuthenticatedUser(Ann, Ann, null);
 			handler.ProcessRequest(context);
 			context.Response.Flush();

@@ -339,39 +339,11 @@ namespace SelleZo.Tests
 			return view;
 		}
 
-		/// <summary>
-		/// The dialog's form posted back, as a web server hands it to ASP.NET.
-		/// </summary>
-		sealed class PostBack : System.Web.Hosting.SimpleWorkerRequest
-		{
-			readonly byte[] body;
-
-			public PostBack(string query, string body, TextWriter output)
-				: base("/", Path.GetTempPath(), "RuntimeDialog.aspx", query, output)
-			{
-				this.body = Encoding.UTF8.GetBytes(body);
-			}
-
-			public override string GetHttpVerbName() { return "POST"; }
-
-			public override string GetKnownRequestHeader(int index)
-			{
-				if (index == HeaderContentType) return "application/x-www-form-urlencoded";
-				if (index == HeaderContentLength) return body.Length.ToString();
-				return base.GetKnownRequestHeader(index);
-			}
-
-			public override byte[] GetPreloadedEntityBody() { return body; }
-			public override int GetPreloadedEntityBodyLength() { return body.Length; }
-			public override int GetTotalEntityBodyLength() { return body.Length; }
-			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-		}
-
 		[Fact]
 		public void SubmitSendsTheEnteredValuesToTheOpener()
 		{
 			var output = new StringWriter();
-			var context = new HttpContext(new PostBack("clientCorrelationId=c7",
+			var context = new HttpContext(new FormPost("RuntimeDialog.aspx", "clientCorrelationId=c7", "application/x-www-form-urlencoded",
 				"__EVENTTARGET=&props%24Title=Found+luggage&props%24Amount=17&props%24SubmitButton=Save", output));
 			try
 			{

@@ -17,26 +17,55 @@ namespace SelleZo.Tests
 		static readonly Guid OpenTasksChartId = new Guid("5d0c1f6e-8a43-4c0e-9f0d-2b1a7f3e6c11");
 
 		/// <summary>
-		/// The monitoring store of the tests: one stored chart, stored procedures that answer with
-		/// the parameters they were given, and the chart and filter updates it receives.
+		/// The monitoring store of the tests: one stored chart, the charts written since as their
+		/// XML rows, stored procedures that answer with the parameters they were given, palettes, and
+		/// the chart and filter updates it receives.
 		/// </summary>
 		internal sealed class StoreMonitoringProvider : IMonitoringDataProvider
 		{
 			public static StoreMonitoringProvider Current;
 			public readonly List<string> ChartUpdates = new List<string>();
 			public readonly Dictionary<Guid, DashboardFilter> Filters = new Dictionary<Guid, DashboardFilter>();
+			readonly Dictionary<Guid, XElement> charts = new Dictionary<Guid, XElement>();
+			readonly Dictionary<Guid, Palette> palettes = new Dictionary<Guid, Palette>();
 
 			public void Initialize(NameValueCollection config) { Current = this; }
 
 			public void GetCharts(ChartList chartList)
 			{
-				Chart chart = chartList.NewLoadedChart(OpenTasksChartId);
-				chart.TextList.Add("Open tasks", "Tasks not completed", "en-US");
-				chart.Type = ChartType.Bars;
-				chart.SpName = "spCharts_OpenTasks";
-				chart.SPParameters.Add("@days", "int", "7", 0, string.Empty, "@days", true, new CaptionParameterList());
-				chartList.Load(chart);
+				if (!charts.ContainsKey(OpenTasksChartId))
+				{
+					Chart chart = chartList.NewLoadedChart(OpenTasksChartId);
+					chart.TextList.Add("Open tasks", "Tasks not completed", "en-US");
+					chart.Type = ChartType.Bars;
+					chart.SpName = "spCharts_OpenTasks";
+					chart.SPParameters.Add("@days", "int", "7", 0, string.Empty, "@days", true, new CaptionParameterList());
+					chartList.Load(chart);
+				}
+				if (charts.Count > 0)
+				{
+					var rows = new DataSet();
+					rows.ReadXml(new XDocument(new XElement("Charts", charts.Values)).CreateReader());
+					chartList.LoadCharts(rows.Tables["Chart"].CreateDataReader());
+				}
 			}
+
+			public void UpdateCharts(string chartList, DateTime updateDate)
+			{
+				ChartUpdates.Add(chartList);
+				foreach (XElement chart in XDocument.Parse(chartList).Root.Elements("Chart"))
+				{
+					if (chart.Element("Status").Value == "Deleted")
+						charts.Remove(new Guid(chart.Element("Id").Value));
+					else
+						charts[new Guid(chart.Element("Id").Value)] = chart;
+				}
+			}
+
+			public IEnumerable<Palette> GetPalettes() { return palettes.Values.ToList(); }
+			public Palette GetPalette(Guid paletteId) { Palette p; return palettes.TryGetValue(paletteId, out p) ? new Palette(p.Id, p.Name, p.Description, p.ColorList) : null; }
+			public void AddPalette(Palette palette) { palettes.Add(palette.Id, new Palette(palette.Id, palette.Name, palette.Description, palette.ColorList)); }
+			public void UpdatePalette(Palette palette) { palettes[palette.Id] = new Palette(palette.Id, palette.Name, palette.Description, palette.ColorList); }
 
 			// The data a procedure gives: one set named after it, with a value for each parameter.
 			public XmlDocument CalculateDataBySP(string spName, ParameterList parameterList, string dateFormat)
@@ -47,7 +76,6 @@ namespace SelleZo.Tests
 				return doc;
 			}
 
-			public void UpdateCharts(string chartList, DateTime updateDate) { ChartUpdates.Add(chartList); }
 
 			public IEnumerable<DashboardFilter> GetDashboardFilters() { return Filters.Values.ToList(); }
 			public DashboardFilter GetDashboardFilter(Guid filterId) { DashboardFilter f; return Filters.TryGetValue(filterId, out f) ? f : null; }
@@ -60,10 +88,6 @@ namespace SelleZo.Tests
 			public IDataReader ReturnDataTable(string tableName) { throw NotUsed(); }
 			public IEnumerable<int> GetChartTypes(int sourceType) { throw NotUsed(); }
 			public IndicatorCollection GetIndicators() { throw NotUsed(); }
-			public IEnumerable<Palette> GetPalettes() { throw NotUsed(); }
-			public Palette GetPalette(Guid paletteId) { throw NotUsed(); }
-			public void AddPalette(Palette palette) { throw NotUsed(); }
-			public void UpdatePalette(Palette palette) { throw NotUsed(); }
 			public void DeletePalette(Palette palette) { throw NotUsed(); }
 			public void DeleteDashboardFilter(Guid filterId) { throw NotUsed(); }
 		}

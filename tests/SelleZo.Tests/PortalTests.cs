@@ -99,11 +99,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		public static string PostBack(Exchange page, params string[] fields)
 		{
-			var values = Regex.Matches(TestSites.Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
-				.Select(m => new { Name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
-				.Where(f => f.Name.StartsWith("__"))
-				.Select(f => f.Name + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Value)));
-			return string.Join("&", values.Concat(fields));
+			return TestSites.PostBack(TestSites.Body(page), fields);
 		}
 
 		public void Dispose()

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Monitoring;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
@@ -38,12 +40,14 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
+				+ "<add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />");
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
@@ -142,6 +146,22 @@ namespace SelleZo.Tests
 		{
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false);
 		}
+
+		/// <summary>
+		/// The same with a POST of the form given.
+		/// </summary>
+		public string PostPage(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
+		}
+
+		/// <summary>
+		/// The stored palettes, as "id name colours", through the engine's monitoring service.
+		/// </summary>
+		public string[] Palettes()
+		{
+			return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IMonitoringService>().GetPalettes().Select(p => p.Id + " " + p.Name + " " + p.ColorList).ToArray();
+		}
 	}
 
 	public class StudioSiteTests : IClassFixture<StudioSite>
@@ -217,6 +237,21 @@ namespace SelleZo.Tests
 
 			Assert.Contains("<span id=\"solutionNameLabel\" title=\"Customer onboarding\">Customer onboarding</span>", page);
 			Assert.Contains("<span id=\"SolutionIdLabel\">ID: " + solutionId + "</span>", page);
+		}
+
+		[Fact]
+		public void ThePalettePageAddsAPaletteThenStoresItsNewColours()
+		{
+			const string page = "~/Tables/UpdatePalette.aspx", palettes = "queryPath=sys:Monitoring/Palettes";
+			string added = site.Probe.ProcessPage(page, palettes);
+			site.Probe.PostPage(page, palettes, TestSites.PostBack(added, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=FF0000%2CFF8000", "UpdateButton=Update"));
+			string id = Assert.Single(site.Probe.Palettes(), p => p.EndsWith(" Warm FF0000,FF8000")).Split(' ')[0];
+
+			string update = site.Probe.ProcessPage(page, palettes + "&Id=" + id);
+			Assert.Contains("value=\"FF0000,FF8000\"", update);
+			site.Probe.PostPage(page, palettes + "&Id=" + id, TestSites.PostBack(update, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=800000%2CFFFF00", "UpdateButton=Update"));
+
+			Assert.Contains(id + " Warm 800000,FFFF00", site.Probe.Palettes());
 		}
 	}
 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Compilation;
 using System.Web.Hosting;
@@ -73,6 +74,18 @@ namespace SelleZo.Tests
 			return Encoding.UTF8.GetString(exchange.ResponseBody);
 		}
 
+		/// <summary>
+		/// A postback of a page as its form rendered it (its hidden state fields), with the fields given.
+		/// </summary>
+		internal static string PostBack(string html, params string[] fields)
+		{
+			var values = Regex.Matches(html, "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
+				.Select(m => new { Name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
+				.Where(f => f.Name.StartsWith("__"))
+				.Select(f => f.Name + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Value)));
+			return string.Join("&", values.Concat(fields));
+		}
+
 		internal static string Repository([CallerFilePath] string file = null)
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
@@ -101,18 +114,21 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Creates the page of the virtual path as the site builds it and processes it with a GET of the query given, for
-		/// the user (held in a session too where session is set); returns what it wrote. The studio's pages run only in
-		/// the studio's application (its Global, the licence provider).
+		/// Creates the page of the virtual path as the site builds it and processes it with a GET of the query given, or
+		/// a POST of the form given, for the user (held in a session too where session is set; the session's items are
+		/// those given, else new ones); returns what it wrote. The studio's pages run only in the studio's application
+		/// (its Global, the licence provider).
 		/// </summary>
-		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session)
+		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session, string form = null, SessionStateItemCollection items = null)
 		{
 			var output = new StringWriter();
-			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
+			string path = virtualPath.TrimStart('~', '/');
+			var context = new HttpContext(form == null ? new SimpleWorkerRequest(path, query, output)
+				: new FormPost(path, query, form, output));
 			context.Items["AuthenticatedUser"] = user;
 			if (session)
 			{
-				var items = new SessionStateItemCollection();
+				items = items ?? new SessionStateItemCollection();
 				items["AuthenticatedUser"] = user;
 				SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", items, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
 			}
@@ -138,5 +154,45 @@ namespace SelleZo.Tests
 				HttpContext.Current = null;
 			}
 		}
+	}
+
+	/// <summary>
+	/// A POST as a web server hands it to ASP.NET: the page of the application, the query, and a body of the content
+	/// type given.
+	/// </summary>
+	sealed class FormPost : SimpleWorkerRequest
+	{
+		readonly byte[] body;
+		readonly string contentType;
+
+		/// <summary>For an application at "/" in the temporary folder, outside a site's domain.</summary>
+		public FormPost(string page, string query, string contentType, string body, TextWriter output)
+			: base("/", Path.GetTempPath(), page, query, output)
+		{
+			this.body = Encoding.UTF8.GetBytes(body);
+			this.contentType = contentType;
+		}
+
+		/// <summary>Inside a site's domain, for its application.</summary>
+		public FormPost(string page, string query, string body, TextWriter output)
+			: base(page, query, output)
+		{
+			this.body = Encoding.UTF8.GetBytes(body);
+			this.contentType = "application/x-www-form-urlencoded";
+		}
+
+		public override string GetHttpVerbName() { return "POST"; }
+
+		public override string GetKnownRequestHeader(int index)
+		{
+			if (index == HeaderContentType) return contentType;
+			if (index == HeaderContentLength) return body.Length.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			return base.GetKnownRequestHeader(index);
+		}
+
+		public override byte[] GetPreloadedEntityBody() { return body; }
+		public override int GetPreloadedEntityBodyLength() { return body.Length; }
+		public override int GetTotalEntityBodyLength() { return body.Length; }
+		public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 	}
 }
