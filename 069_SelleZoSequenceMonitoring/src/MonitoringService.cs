@@ -23,6 +23,20 @@ namespace SelleZo.Sequence.Monitoring
             get { return this.Engine.GetDataProviderWithCheck<IMonitoringDataProvider>(); }
         }
 
+        /// <summary>
+        /// Registers the system data model of the monitoring tables (sys:Monitoring), whose queries
+        /// the studio's chart and palette pages name, with the engine's entity model workspace when
+        /// it has one.
+        /// </summary>
+        protected override void OnStarted()
+        {
+            base.OnStarted();
+
+            SelleZo.Sequence.Data.IEntityDataModelService dataModels = this.Engine.GetService<SelleZo.Sequence.Data.IEntityDataModelService>();
+            if (dataModels != null)
+                dataModels.RegisterDataModel(this.GetType().Assembly);
+        }
+
         #region Chart data
 
         /// <summary>

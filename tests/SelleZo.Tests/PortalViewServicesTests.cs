@@ -52,6 +52,9 @@ namespace SelleZo.Tests
 				return table.CreateDataReader();
 			}
 
+			// The store keeps no page texts: a page's text ids stay as they are.
+			public void GetGlobalPageTexts(string[] texts, string[] buttons, string[] messages, string culture, string pageName) { }
+
 			static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
 			public MoveResult MoveCategory(Guid categoryId, Guid newParentId) { throw NotUsed(); }
 			public MoveResult MoveWorkflowSpaceToCategory(Guid workflowSpaceId, Guid oldCategoryId, Guid newCategoryId) { throw NotUsed(); }
@@ -102,7 +105,6 @@ namespace SelleZo.Tests
 			public IDataReader GetLabels(int prmGroupId, string prmEmpLng) { throw NotUsed(); }
 			public string IsGlobalAdmin(int userId) { throw NotUsed(); }
 			public IDataReader GetEmployeeData(int userId) { throw NotUsed(); }
-			public void GetGlobalPageTexts(string[] texts, string[] buttons, string[] messages, string culture, string pageName) { throw NotUsed(); }
 			public string[] GetGlobalSystemText(string[] texts, string culture, string pageName, string xmlText) { throw NotUsed(); }
 			public IDataReader GetAggregateFunctions() { throw NotUsed(); }
 			public void ValidateStatisticExpression(Guid workflowId, string expression) { throw NotUsed(); }

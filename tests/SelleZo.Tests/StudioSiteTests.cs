@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
@@ -41,12 +42,15 @@ namespace SelleZo.Tests
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
 			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
+				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
+				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
 				+ "<add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(PortalViewServicesTests.MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
@@ -155,6 +159,26 @@ namespace SelleZo.Tests
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
 		}
 
+		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
+
+		/// <summary>
+		/// The same in the developer's session, one for the probe's requests, with a GET of the query given or a POST of
+		/// the form given.
+		/// </summary>
+		public string ProcessPageInSession(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, form, session);
+		}
+
+		/// <summary>
+		/// The stored chart, as "type show-description investigate-link drill-down-link", read back through GetCharts.
+		/// </summary>
+		public string Chart(Guid id)
+		{
+			Chart chart = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IMonitoringService>().GetCharts()[id];
+			return chart.Type + " " + chart.ShowDesc + " " + chart.InvetigateLink + " " + chart.DrillDownLink;
+		}
+
 		/// <summary>
 		/// The stored palettes, as "id name colours", through the engine's monitoring service.
 		/// </summary>
@@ -252,6 +276,20 @@ namespace SelleZo.Tests
 			site.Probe.PostPage(page, palettes + "&Id=" + id, TestSites.PostBack(update, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=800000%2CFFFF00", "UpdateButton=Update"));
 
 			Assert.Contains(id + " Warm 800000,FFFF00", site.Probe.Palettes());
+		}
+
+		[Fact]
+		public void TheMonitorWizardSavesANewChartThatGetChartsReadsBack()
+		{
+			const string page = "~/Tables/MonitorWizardNew.aspx", query = "queryPath=sys:Monitoring/Charts&CreateNew=1";
+			string wizard = site.Probe.ProcessPageInSession(page, query, null);
+			string id = Regex.Match(wizard, "var RecID = \"([^\"]*)\"").Groups[1].Value;
+
+			site.Probe.ProcessPageInSession(page, query, TestSites.PostBack(wizard, "ddlMonitor=" + Guid.Empty, "ddlIndicators=" + Guid.Empty,
+				"hStatistic=" + Guid.Empty, "hType=" + (int)ChartType.Pie, "hiddenRbstatistic=0", "CkbShowDesc=on",
+				"txtInvestigate=Late.aspx", "txtTrends=", "txtDrillDown=Orders.aspx", "btnCreate=Add"));
+
+			Assert.Equal("Pie True Late.aspx Orders.aspx", site.Probe.Chart(new Guid(id)));
 		}
 	}
 }

@@ -39,9 +39,9 @@
 <asp:Label ID="lblDrillDown" runat="server" />
 <asp:TextBox ID="txtDrillDown" runat="server" />
 <asp:Label ID="lblPalette" runat="server" />
-<asp:DropDownList ID="ddlPalettes" runat="server" />
+<asp:DropDownList ID="ddlPalettes" runat="server" DataTextField="Name" DataValueField="Id" />
 <sd:HelpLinkButton ID="helpLinkButton" runat="server" />
-<asp:Button ID="btnCreate" runat="server" />
+<asp:Button ID="btnCreate" runat="server" OnClick="Save" />
 <input type="button" id="btnCancel" runat="server" />
 <input type="reset" id="btnReset" runat="server" />
 <input type="hidden" id="hStatistic" runat="server" />
