@@ -20,9 +20,10 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The design studio's site (the repository's sites/Studio: Global.asax and the markup) in a
 	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, over the tests'
-	/// own stores: the engine's sign-in, organisation, authorization, definition, design and designer
-	/// options services, the tests' memory providers under persistence (the user alice/secret, the
-	/// group Head office with its Sales, the workflow designer's options), forms sign-in at
+	/// own stores: the engine's sign-in, organisation, authorization, definition, design, designer
+	/// options, administration, entity model workspace and monitoring services, the tests' memory
+	/// providers under persistence (the user alice/secret, the group Head office with its Sales, the
+	/// workflow designer's options, the administration and monitoring stores), forms sign-in at
 	/// ~/Login.aspx, the settings the studio's AppConfig reads, and the engine and sign-in modules.
 	/// A code editor's snippet file sits in the snippets folder the designer reads.
 	/// </summary>
@@ -116,6 +117,7 @@ namespace SelleZo.Tests
 	public sealed class StudioProbe : SiteProbe
 	{
 		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
 
 		/// <summary>
 		/// Saves a workflow (Start, End, its diagram) as the designer's new-workflow wizard does; returns its id.
@@ -158,8 +160,6 @@ namespace SelleZo.Tests
 		{
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
 		}
-
-		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
 
 		/// <summary>
 		/// The same in the developer's session, one for the probe's requests, with a GET of the query given or a POST of
