@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Monitoring;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
@@ -17,9 +20,10 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The design studio's site (the repository's sites/Studio: Global.asax and the markup) in a
 	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, over the tests'
-	/// own stores: the engine's sign-in, organisation, authorization, definition, design and designer
-	/// options services, the tests' memory providers under persistence (the user alice/secret, the
-	/// group Head office with its Sales, the workflow designer's options), forms sign-in at
+	/// own stores: the engine's sign-in, organisation, authorization, definition, design, designer
+	/// options, administration, entity model workspace and monitoring services, the tests' memory
+	/// providers under persistence (the user alice/secret, the group Head office with its Sales, the
+	/// workflow designer's options, the administration and monitoring stores), forms sign-in at
 	/// ~/Login.aspx, the settings the studio's AppConfig reads, and the engine and sign-in modules.
 	/// A code editor's snippet file sits in the snippets folder the designer reads.
 	/// </summary>
@@ -38,12 +42,17 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
+				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
+				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
+				+ "<add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />");
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(PortalViewServicesTests.MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
@@ -108,6 +117,7 @@ namespace SelleZo.Tests
 	public sealed class StudioProbe : SiteProbe
 	{
 		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
 
 		/// <summary>
 		/// Saves a workflow (Start, End, its diagram) as the designer's new-workflow wizard does; returns its id.
@@ -141,6 +151,40 @@ namespace SelleZo.Tests
 		public string ProcessPage(string virtualPath, string query)
 		{
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false);
+		}
+
+		/// <summary>
+		/// The same with a POST of the form given.
+		/// </summary>
+		public string PostPage(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
+		}
+
+		/// <summary>
+		/// The same in the developer's session, one for the probe's requests, with a GET of the query given or a POST of
+		/// the form given.
+		/// </summary>
+		public string ProcessPageInSession(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, form, session);
+		}
+
+		/// <summary>
+		/// The stored chart, as "type show-description investigate-link drill-down-link", read back through GetCharts.
+		/// </summary>
+		public string Chart(Guid id)
+		{
+			Chart chart = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IMonitoringService>().GetCharts()[id];
+			return chart.Type + " " + chart.ShowDesc + " " + chart.InvetigateLink + " " + chart.DrillDownLink;
+		}
+
+		/// <summary>
+		/// The stored palettes, as "id name colours", through the engine's monitoring service.
+		/// </summary>
+		public string[] Palettes()
+		{
+			return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IMonitoringService>().GetPalettes().Select(p => p.Id + " " + p.Name + " " + p.ColorList).ToArray();
 		}
 	}
 
@@ -217,6 +261,35 @@ namespace SelleZo.Tests
 
 			Assert.Contains("<span id=\"solutionNameLabel\" title=\"Customer onboarding\">Customer onboarding</span>", page);
 			Assert.Contains("<span id=\"SolutionIdLabel\">ID: " + solutionId + "</span>", page);
+		}
+
+		[Fact]
+		public void ThePalettePageAddsAPaletteThenStoresItsNewColours()
+		{
+			const string page = "~/Tables/UpdatePalette.aspx", palettes = "queryPath=sys:Monitoring/Palettes";
+			string added = site.Probe.ProcessPage(page, palettes);
+			site.Probe.PostPage(page, palettes, TestSites.PostBack(added, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=FF0000%2CFF8000", "UpdateButton=Update"));
+			string id = Assert.Single(site.Probe.Palettes(), p => p.EndsWith(" Warm FF0000,FF8000")).Split(' ')[0];
+
+			string update = site.Probe.ProcessPage(page, palettes + "&Id=" + id);
+			Assert.Contains("value=\"FF0000,FF8000\"", update);
+			site.Probe.PostPage(page, palettes + "&Id=" + id, TestSites.PostBack(update, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=800000%2CFFFF00", "UpdateButton=Update"));
+
+			Assert.Contains(id + " Warm 800000,FFFF00", site.Probe.Palettes());
+		}
+
+		[Fact]
+		public void TheMonitorWizardSavesANewChartThatGetChartsReadsBack()
+		{
+			const string page = "~/Tables/MonitorWizardNew.aspx", query = "queryPath=sys:Monitoring/Charts&CreateNew=1";
+			string wizard = site.Probe.ProcessPageInSession(page, query, null);
+			string id = Regex.Match(wizard, "var RecID = \"([^\"]*)\"").Groups[1].Value;
+
+			site.Probe.ProcessPageInSession(page, query, TestSites.PostBack(wizard, "ddlMonitor=" + Guid.Empty, "ddlIndicators=" + Guid.Empty,
+				"hStatistic=" + Guid.Empty, "hType=" + (int)ChartType.Pie, "hiddenRbstatistic=0", "CkbShowDesc=on",
+				"txtInvestigate=Late.aspx", "txtTrends=", "txtDrillDown=Orders.aspx", "btnCreate=Add"));
+
+			Assert.Equal("Pie True Late.aspx Orders.aspx", site.Probe.Chart(new Guid(id)));
 		}
 	}
 }
