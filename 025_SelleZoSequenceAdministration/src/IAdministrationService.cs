@@ -12,7 +12,10 @@ namespace SelleZo.Sequence.Administration
 	public enum MoveResult
 	{
 		Failure = -1,
-		Success = 0
+		Success = 0,
+		// The administration tree's: a name already taken where the item was moved to, and a move it doesn't make.
+		NameConflict = 1,
+		Unsupported = 2
 	}
 
 	/// <summary>

@@ -34,7 +34,7 @@ namespace SelleZo.Tests
 		/// The tests' administration store: its category tree (id, name, parent) as the category
 		/// sub-tree reads it, a level's categories (fldType 1) beside a workflow space (fldType 2).
 		/// </summary>
-		internal sealed class MemoryCategoriesProvider : IAdministrationDataProvider
+		internal class MemoryCategoriesProvider : IAdministrationDataProvider
 		{
 			internal static readonly List<Tuple<Guid, string, Guid>> Categories = new List<Tuple<Guid, string, Guid>>();
 

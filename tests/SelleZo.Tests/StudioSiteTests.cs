@@ -1,15 +1,20 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
+using SelleZo.Sequence.Data;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -38,11 +43,13 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
+				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(StudioAdministrationProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
@@ -101,6 +108,45 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
+	/// The studio's administration store: the categories the administration service adds, the workflow
+	/// spaces it puts in them (fldType 2 beside a level's categories), and no tables.
+	/// </summary>
+	internal sealed class StudioAdministrationProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider, IAdministrationDataProviderEx
+	{
+		static readonly List<Tuple<Guid, Guid>> Spaces = new List<Tuple<Guid, Guid>>();
+
+		public new void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { Categories.Add(Tuple.Create(id, name, parentId)); }
+		public new void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { Spaces.Add(Tuple.Create(workflowSpaceId, categoryId)); }
+
+		public new IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
+		{
+			var table = new DataTable();
+			table.Columns.Add("fldNumber", typeof(Guid));
+			table.Columns.Add("fldName", typeof(string));
+			table.Columns.Add("fldType", typeof(int));
+			foreach (var category in Categories.Where(c => c.Item3 == parentId))
+				table.Rows.Add(category.Item1, category.Item2, 1);
+			foreach (var space in Spaces.Where(s => s.Item2 == parentId))
+				table.Rows.Add(space.Item1, "", 2);
+			return table.CreateDataReader();
+		}
+
+		public IDataReader GetTablesAdministartionTree(int userId, Guid parentTableId) { return new DataTable().CreateDataReader(); }
+		public bool UserHasPermissionsOnTables(int userId) { return false; }
+
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+		public System.Data.Common.DbCommand BuildCommand(string connectionString, string commandText, CommandType commandType) { throw NotUsed(); }
+		public IDataReader GetUserStoredProcedures() { throw NotUsed(); }
+		public IEnumerable<string> GetUserStoredProcedures(DbConnectionDefinition connection) { throw NotUsed(); }
+		public DataTable GetQuerySchema(string connectionString, string query, CommandType commandType) { throw NotUsed(); }
+		public IDataReader GetWorkspacesWithTables(int userId) { throw NotUsed(); }
+		public IDataReader GetTablesByWorkspace(int userId, Guid workspaceId) { throw NotUsed(); }
+		public IDataReader GetProductInformation() { throw NotUsed(); }
+		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { throw NotUsed(); }
+		public IDataReader GetWorkflowVersionDetails(Guid workflowId) { throw NotUsed(); }
+	}
+
+	/// <summary>
 	/// Runs inside <see cref="StudioSite"/>'s domain: passes requests to ASP.NET as XspLite does, and
 	/// runs a page of the site as its class, with the request it expects, for a developer of the
 	/// studio, over the engine the web module started.
@@ -132,6 +178,18 @@ namespace SelleZo.Tests
 			using (SecurityManager.Impersonate(developer, true))
 				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddSolution(solution);
 			return solution.Id;
+		}
+
+		/// <summary>
+		/// Adds a top workflow category through the administration service and puts the workflow's space in it.
+		/// </summary>
+		public void AddCategory(string name, Guid workflowId)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			var administration = engine.GetServiceWithCheck<IAdministrationService>();
+			Guid categoryId = Guid.NewGuid();
+			administration.AddCategory(categoryId, name, "", Guid.Empty, 1);
+			administration.AddWorkflowSpaceToCategory(engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Space.Id, categoryId);
 		}
 
 		/// <summary>
@@ -206,6 +264,32 @@ namespace SelleZo.Tests
 
 			Assert.Contains("<span class=\"rtIn\">Head office</span>", page);
 			Assert.DoesNotContain("Sales", page);
+		}
+
+		[Fact]
+		public void TheStartScreensTreeOpensTheStoredCategoryOnItsWorkflow()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Travel request");
+			site.Probe.AddCategory("Finance", workflowId);
+
+			string page = site.Probe.ProcessPage("~/Default.aspx", "");
+
+			string[] tops = Regex.Matches(page, "<li class=\"rtLI rtLIRoot\"[^>]*>.*?<span class=\"rtIn\"[^>]*>([^<]*)</span>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+			Assert.Equal(new[] { "Administration", "Solutions", "Workflows" }, tops);
+			Assert.Contains(">Finance</span>", page);
+			Assert.DoesNotContain("Travel request", page);
+
+			// The category's expand, posted back as the client does, with the page's view state and the tree's client state.
+			string expanded = site.Probe.ProcessPage("~/Default.aspx", "__EVENTTARGET=administrationTree&__EVENTARGUMENT=Expand:2_0"
+				+ "&__VIEWSTATE=" + Uri.EscapeDataString(Field(page, "__VIEWSTATE"))
+				+ "&administrationTree_ClientState=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(Field(page, "administrationTree_ClientState"))));
+
+			Assert.Contains(">Travel request</span>", expanded);
+		}
+
+		static string Field(string page, string name)
+		{
+			return Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
 		}
 
 		[Fact]

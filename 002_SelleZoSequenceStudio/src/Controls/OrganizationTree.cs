@@ -94,7 +94,7 @@ namespace SelleZo.Sequence.Studio.Controls
             EnableNodeTextHtmlEncoding = true;
 
             NodeExpand += OrganizationTree_NodeExpand;
-            NodeDrop += new RadTreeNodeDragDropEventHandler(OrganizationTree_NodeDrop);
+            NodeDrop += new RadTreeViewDragDropEventHandler(OrganizationTree_NodeDrop);
             ContextMenuItemClick += new RadTreeViewContextMenuEventHandler(OrganizationTree_ContextMenuItemClick);
             EnableEmbeddedSkins = false;
 

@@ -298,7 +298,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 				var container = EntityModelWorkspace.GetContainer(ns);
 				if (container != null)
 				{
-					var ds = container.DataSources.FirstOrDefault(d => string.Equals(d.Table?.TableName, tableName, StringComparison.OrdinalIgnoreCase));
+					var ds = container.DataSources.FirstOrDefault(d => string.Equals(d.Table, tableName, StringComparison.OrdinalIgnoreCase));
 					if (ds != null)
 						return ds;
 				}

@@ -10,6 +10,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
     {
         Contribute = 1,
         FullControl = 2,
-        LimitedAccess = 0
+        LimitedAccess = 0,
+        ReadOnly = 3,
+        ReadWrite = 4
     }
 }

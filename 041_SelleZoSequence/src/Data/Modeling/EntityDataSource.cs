@@ -32,15 +32,23 @@ namespace SelleZo.Sequence.Data.Modeling
 		/// <summary>
 		/// The underlined definition when it is a LINQ table, else null.
 		/// </summary>
-		public LinqDataSourceDefinition Table
+		public LinqDataSourceDefinition TableDefinition
 		{
 			get { return this.UnderlinedDataSource as LinqDataSourceDefinition; }
+		}
+
+		/// <summary>
+		/// The name of the LINQ table the data source reads, else null.
+		/// </summary>
+		public string Table
+		{
+			get { return TableDefinition == null ? null : TableDefinition.TableName; }
 		}
 
 		/// <summary>The connection of the data source's table when it is not on the system database; null or empty when it is.</summary>
 		public string Database
 		{
-			get { return Table == null ? null : Table.ConnectionName; }
+			get { return TableDefinition == null ? null : TableDefinition.ConnectionName; }
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Design.Utils
         /// </summary>
         public static Guid GetTableId(this EntityQuery query)
         {
-            var table = query.DataSource == null ? null : query.DataSource.Table;
+            var table = query.DataSource == null ? null : query.DataSource.TableDefinition;
             return table == null ? Guid.Empty : table.Id;
         }
 

@@ -1,8 +1,10 @@
 using System;
+using System.Web.UI;
+using System.Web.UI.WebControls;
 
 namespace SelleZo.Rad.Web.UI
 {
-    public partial class RadTreeNode
+    public partial class RadTreeNode : ICloneable
     {
         /// <summary>How the node's children are loaded.</summary>
         public TreeNodeExpandMode ExpandMode { get; set; }
@@ -15,10 +17,72 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>Whether the node shows the tree's context menu.</summary>
         public bool EnableContextMenu { get; set; }
 
-        /// <summary>The record the node was made from; not kept across postbacks.</summary>
-        public object DataItem { get; set; }
+        /// <summary>Whether the client lets other nodes be dropped on this one; true unless set otherwise.</summary>
+        public bool AllowDrop { get; set; }
+
+        /// <summary>A class added to the node's item.</summary>
+        public string ContentCssClass { get; set; }
+
+        /// <summary>The text shown when the pointer rests on the node.</summary>
+        public virtual string ToolTip { get; set; }
+
+        private Style style;
+
+        /// <summary>The font of the node's text.</summary>
+        public FontInfo Font
+        {
+            get { return (style ?? (style = new Style())).Font; }
+        }
 
         internal RadTreeNodeCollection OwnerCollection { get; set; }
+
+        /// <summary>The tree the node is in; null while it is in none.</summary>
+        public RadTreeView TreeView
+        {
+            get { return OwnerCollection == null ? null : OwnerCollection.TreeView; }
+        }
+
+        /// <summary>The parent node, or the tree for a top node.</summary>
+        public IRadTreeNodeContainer Owner
+        {
+            get { return ParentNode ?? (IRadTreeNodeContainer)TreeView; }
+        }
+
+        /// <summary>The node's indexes from the tree's top joined by "_", as the client posts them back.</summary>
+        internal string Path
+        {
+            get { return (ParentNode == null ? string.Empty : ParentNode.Path + "_") + Index.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>Whether the node given is below this one.</summary>
+        public bool IsAncestorOf(RadTreeNode node)
+        {
+            for (RadTreeNode parent = node == null ? null : node.ParentNode; parent != null; parent = parent.ParentNode)
+            {
+                if (parent == this)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>Writes the node's item; a derived node sets its attributes first.</summary>
+        protected internal virtual void RenderContents(HtmlTextWriter writer)
+        {
+            TreeView.RenderNode(writer, this);
+        }
+
+        /// <summary>A plain node with this one's state and copies of its children.</summary>
+        object ICloneable.Clone()
+        {
+            return Load(Save());
+        }
+
+        internal void RaisePreRender()
+        {
+            OnPreRender(EventArgs.Empty);
+        }
 
         /// <summary>The node's position among its siblings; -1 when it is in no collection.</summary>
         public int Index
@@ -34,6 +98,12 @@ namespace SelleZo.Rad.Web.UI
                 OwnerCollection.Remove(this);
             }
         }
+    }
+
+    /// <summary>What holds nodes: a tree or a node.</summary>
+    public interface IRadTreeNodeContainer
+    {
+        RadTreeNodeCollection Nodes { get; }
     }
 
     public partial class RadTreeNodeCollection

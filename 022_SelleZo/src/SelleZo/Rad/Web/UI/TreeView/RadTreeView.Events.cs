@@ -26,23 +26,34 @@ namespace SelleZo.Rad.Web.UI
         public RadTreeNode Node { get; private set; }
     }
 
-    public delegate void RadTreeNodeEventHandler(object sender, RadTreeNodeEventArgs e);
+    public delegate void RadTreeViewEventHandler(object sender, RadTreeNodeEventArgs e);
+
+    /// <summary>Where a dragged node was dropped: on the destination node, or just above or below it.</summary>
+    public enum RadTreeViewDropPosition
+    {
+        Over = 0,
+        Above = 1,
+        Below = 2
+    }
 
     /// <summary>A node dragged onto another.</summary>
     public class RadTreeNodeDragDropEventArgs : EventArgs
     {
-        public RadTreeNodeDragDropEventArgs(RadTreeNode sourceDragNode, RadTreeNode destDragNode)
+        public RadTreeNodeDragDropEventArgs(RadTreeNode sourceDragNode, RadTreeNode destDragNode, RadTreeViewDropPosition dropPosition = RadTreeViewDropPosition.Over)
         {
             SourceDragNode = sourceDragNode;
             DestDragNode = destDragNode;
+            DropPosition = dropPosition;
         }
 
         public RadTreeNode SourceDragNode { get; private set; }
 
         public RadTreeNode DestDragNode { get; private set; }
+
+        public RadTreeViewDropPosition DropPosition { get; private set; }
     }
 
-    public delegate void RadTreeNodeDragDropEventHandler(object sender, RadTreeNodeDragDropEventArgs e);
+    public delegate void RadTreeViewDragDropEventHandler(object sender, RadTreeNodeDragDropEventArgs e);
 
     /// <summary>An item of a node's context menu clicked.</summary>
     public class RadTreeViewContextMenuEventArgs : EventArgs
@@ -67,17 +78,21 @@ namespace SelleZo.Rad.Web.UI
 
     /// <summary>
     /// The tree's server events. The client posts back "Click:path", "Expand:path", "Drop:path:path"
-    /// or "Menu:path:menu id:item index", a path being the node's indexes from the root joined by "_".
+    /// (with ":Above" or ":Below" when not dropped over the node) or "Menu:path:menu id:item index",
+    /// a path being the node's indexes from the root joined by "_".
     /// </summary>
     public partial class RadTreeView : IPostBackEventHandler
     {
         private List<RadTreeViewContextMenu> contextMenus;
 
-        public event RadTreeNodeEventHandler NodeClick;
+        public event RadTreeViewEventHandler NodeClick;
 
-        public event RadTreeNodeEventHandler NodeExpand;
+        public event RadTreeViewEventHandler NodeExpand;
 
-        public event RadTreeNodeDragDropEventHandler NodeDrop;
+        /// <summary>Raised for each node that joins the tree, with the nodes below it.</summary>
+        public event RadTreeViewEventHandler NodeCreated;
+
+        public event RadTreeViewDragDropEventHandler NodeDrop;
 
         public event RadTreeViewContextMenuEventHandler ContextMenuItemClick;
 
@@ -91,6 +106,23 @@ namespace SelleZo.Rad.Web.UI
         {
             get { return GetViewStateValue("EnableNodeTextHtmlEncoding", false); }
             set { ViewState["EnableNodeTextHtmlEncoding"] = value; }
+        }
+
+        protected virtual void OnNodeCreated(RadTreeNodeEventArgs e)
+        {
+            if (NodeCreated != null)
+            {
+                NodeCreated(this, e);
+            }
+        }
+
+        internal void RaiseNodeCreated(RadTreeNode node)
+        {
+            OnNodeCreated(new RadTreeNodeEventArgs(node));
+            foreach (RadTreeNode child in node.GetAllNodes())
+            {
+                OnNodeCreated(new RadTreeNodeEventArgs(child));
+            }
         }
 
         /// <summary>The node at a path of indexes ("0_2_1"), or null.</summary>
@@ -137,9 +169,14 @@ namespace SelleZo.Rad.Web.UI
                     break;
                 case "Drop":
                     RadTreeNode destination = parts.Length > 2 ? FindNodeByPath(parts[2]) : null;
+                    RadTreeViewDropPosition position;
+                    if (parts.Length < 4 || !Enum.TryParse(parts[3], out position))
+                    {
+                        position = RadTreeViewDropPosition.Over;
+                    }
                     if (destination != null && NodeDrop != null)
                     {
-                        NodeDrop(this, new RadTreeNodeDragDropEventArgs(node, destination));
+                        NodeDrop(this, new RadTreeNodeDragDropEventArgs(node, destination, position));
                     }
                     break;
                 case "Menu":

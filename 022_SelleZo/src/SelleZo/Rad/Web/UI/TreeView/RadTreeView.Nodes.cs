@@ -12,13 +12,13 @@ namespace SelleZo.Rad.Web.UI
     /// The tree's nodes, written as nested lists; with CheckBoxes each checkable node gets a check
     /// box whose state comes back with the postback. The nodes are kept in view state.
     /// </summary>
-    public partial class RadTreeView : IPostBackDataHandler
+    public partial class RadTreeView : IPostBackDataHandler, IRadTreeNodeContainer
     {
         private RadTreeNodeCollection nodes;
 
         public RadTreeNodeCollection Nodes
         {
-            get { return nodes ?? (nodes = new RadTreeNodeCollection(null)); }
+            get { return nodes ?? (nodes = new RadTreeNodeCollection(null, this)); }
         }
 
         public virtual bool CheckBoxes
@@ -93,61 +93,70 @@ namespace SelleZo.Rad.Web.UI
         {
             base.AddAttributesToRender(writer);
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "RadTreeView RadTreeView_" + RuntimeSkin);
-            if (!string.IsNullOrEmpty(OnClientLoad))
-                writer.AddAttribute("data-onclientload", OnClientLoad);
-            if (!string.IsNullOrEmpty(OnClientNodeChecked))
-                writer.AddAttribute("data-onclientnodechecked", OnClientNodeChecked);
+            foreach (string name in ClientEvents)
+            {
+                string handler = GetViewStateValue(name, string.Empty);
+                if (!string.IsNullOrEmpty(handler))
+                    writer.AddAttribute("data-" + name.ToLowerInvariant(), handler);
+            }
         }
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
-            RenderNodes(writer, Nodes, string.Empty);
+            RenderNodes(writer, Nodes);
+            RenderClientStateField(writer);
         }
 
-        private void RenderNodes(HtmlTextWriter writer, RadTreeNodeCollection list, string prefix)
+        /// <summary>The nodes of a list, each written by its own RenderContents.</summary>
+        internal void RenderNodes(HtmlTextWriter writer, RadTreeNodeCollection list)
         {
             if (list.Count == 0)
                 return;
 
             writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtUL");
             writer.RenderBeginTag(HtmlTextWriterTag.Ul);
-            for (int i = 0; i < list.Count; i++)
+            foreach (RadTreeNode node in list)
+                node.RenderContents(writer);
+            writer.RenderEndTag();
+        }
+
+        /// <summary>A node's item: its check box, image and text, and its child nodes when it is expanded.</summary>
+        internal void RenderNode(HtmlTextWriter writer, RadTreeNode node)
+        {
+            string path = node.Path;
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, string.IsNullOrEmpty(node.ContentCssClass) ? "rtLI" : "rtLI " + node.ContentCssClass);
+            foreach (string key in node.Attributes.Keys)
+                writer.AddAttribute("data-" + key, node.Attributes[key]);
+            if (!string.IsNullOrEmpty(node.Value))
+                writer.AddAttribute("data-value", node.Value);
+            if (!node.AllowDrag)
+                writer.AddAttribute("data-allowdrag", "false");
+            writer.RenderBeginTag(HtmlTextWriterTag.Li);
+            if (CheckBoxes && node.Checkable)
             {
-                RadTreeNode node = list[i];
-                string path = prefix + i.ToString(CultureInfo.InvariantCulture);
-                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtLI");
-                foreach (string key in node.Attributes.Keys)
-                    writer.AddAttribute("data-" + key, node.Attributes[key]);
-                if (!string.IsNullOrEmpty(node.Value))
-                    writer.AddAttribute("data-value", node.Value);
-                if (!node.AllowDrag)
-                    writer.AddAttribute("data-allowdrag", "false");
-                writer.RenderBeginTag(HtmlTextWriterTag.Li);
-                if (CheckBoxes && node.Checkable)
-                {
-                    writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
-                    writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
-                    writer.AddAttribute(HtmlTextWriterAttribute.Value, path);
-                    if (node.Checked)
-                        writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
-                    writer.RenderBeginTag(HtmlTextWriterTag.Input);
-                    writer.RenderEndTag();
-                }
-                if (!string.IsNullOrEmpty(node.ImageUrl))
-                {
-                    writer.AddAttribute(HtmlTextWriterAttribute.Src, ResolveClientUrl(node.ImageUrl));
-                    writer.AddAttribute(HtmlTextWriterAttribute.Alt, string.Empty);
-                    writer.RenderBeginTag(HtmlTextWriterTag.Img);
-                    writer.RenderEndTag();
-                }
-                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtIn");
-                writer.RenderBeginTag(HtmlTextWriterTag.Span);
-                writer.Write(EnableNodeTextHtmlEncoding ? System.Web.HttpUtility.HtmlEncode(node.Text) : node.Text);
-                writer.RenderEndTag();
-                if (node.Expanded)
-                    RenderNodes(writer, node.Nodes, path + "_");
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+                writer.AddAttribute(HtmlTextWriterAttribute.Value, path);
+                if (node.Checked)
+                    writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
                 writer.RenderEndTag();
             }
+            if (!string.IsNullOrEmpty(node.ImageUrl))
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Src, ResolveClientUrl(node.ImageUrl));
+                writer.AddAttribute(HtmlTextWriterAttribute.Alt, string.Empty);
+                writer.RenderBeginTag(HtmlTextWriterTag.Img);
+                writer.RenderEndTag();
+            }
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtIn");
+            if (!string.IsNullOrEmpty(node.ToolTip))
+                writer.AddAttribute(HtmlTextWriterAttribute.Title, node.ToolTip);
+            writer.RenderBeginTag(HtmlTextWriterTag.Span);
+            writer.Write(EnableNodeTextHtmlEncoding ? System.Web.HttpUtility.HtmlEncode(node.Text) : node.Text);
+            writer.RenderEndTag();
+            if (node.Expanded)
+                RenderNodes(writer, node.Nodes);
             writer.RenderEndTag();
         }
 
@@ -156,6 +165,7 @@ namespace SelleZo.Rad.Web.UI
         /// </summary>
         bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
+            LoadClientState(postCollection[ClientID + "_ClientState"]);
             if (!CheckBoxes || !IsEnabled)
                 return false;
 
@@ -187,16 +197,17 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>A node of a tree: its text (written as it is), value, image and child nodes.</summary>
-    public partial class RadTreeNode
+    public partial class RadTreeNode : ControlItem, IRadTreeNodeContainer
     {
         private readonly RadTreeNodeCollection nodes;
         private readonly Dictionary<string, string> attributes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public RadTreeNode()
         {
-            nodes = new RadTreeNodeCollection(this);
+            nodes = new RadTreeNodeCollection(this, null);
             Checkable = true;
             AllowDrag = true;
+            AllowDrop = true;
         }
 
         public RadTreeNode(string text, string value)
@@ -205,10 +216,6 @@ namespace SelleZo.Rad.Web.UI
             Text = text;
             Value = value;
         }
-
-        public string Text { get; set; }
-
-        public string Value { get; set; }
 
         public string ImageUrl { get; set; }
 
@@ -248,7 +255,7 @@ namespace SelleZo.Rad.Web.UI
 
         internal object[] Save()
         {
-            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu, ContextMenuID, AllowDrag };
+            return new object[] { Text, Value, ImageUrl, Checkable, Checked, Expanded, attributes.Keys.ToArray(), attributes.Values.ToArray(), nodes.Select(n => n.Save()).ToArray(), ExpandMode, Selected, EnableContextMenu, ContextMenuID, AllowDrag, AllowDrop, ToolTip, ContentCssClass };
         }
 
         internal static RadTreeNode Load(object[] state)
@@ -264,8 +271,7 @@ namespace SelleZo.Rad.Web.UI
             var values = (string[])state[7];
             for (int i = 0; i < keys.Length; i++)
                 node.attributes[keys[i]] = values[i];
-            foreach (object[] child in (object[])state[8])
-                node.Nodes.Add(Load(child));
+            node.LoadChildViewState(state[8]);
             if (state.Length > 11)
             {
                 node.ExpandMode = (TreeNodeExpandMode)state[9];
@@ -274,7 +280,46 @@ namespace SelleZo.Rad.Web.UI
                 node.ContextMenuID = state.Length > 12 ? (string)state[12] : null;
                 node.AllowDrag = state.Length > 13 ? (bool)state[13] : true;
             }
+            if (state.Length > 16)
+            {
+                node.AllowDrop = (bool)state[14];
+                node.ToolTip = (string)state[15];
+                node.ContentCssClass = (string)state[16];
+            }
             return node;
+        }
+
+        /// <summary>Restores the child nodes from their saved states.</summary>
+        protected virtual void LoadChildViewState(object viewState)
+        {
+            foreach (object[] child in (object[])viewState)
+                Nodes.Add(Load(child));
+        }
+
+        /// <summary>Takes this node's state and children over from another (a node rebuilt in its place).</summary>
+        internal void TakeOver(RadTreeNode node)
+        {
+            Text = node.Text;
+            Value = node.Value;
+            ImageUrl = node.ImageUrl;
+            Checkable = node.Checkable;
+            Checked = node.Checked;
+            Expanded = node.Expanded;
+            ExpandMode = node.ExpandMode;
+            Selected = node.Selected;
+            EnableContextMenu = node.EnableContextMenu;
+            ContextMenuID = node.ContextMenuID;
+            AllowDrag = node.AllowDrag;
+            AllowDrop = node.AllowDrop;
+            ContentCssClass = node.ContentCssClass;
+            foreach (var pair in node.attributes)
+                attributes[pair.Key] = pair.Value;
+            while (node.Nodes.Count > 0)
+            {
+                RadTreeNode child = node.Nodes[0];
+                node.Nodes.RemoveAt(0);
+                Nodes.Add(child);
+            }
         }
 
         public sealed class NodeAttributes
@@ -307,10 +352,18 @@ namespace SelleZo.Rad.Web.UI
     public partial class RadTreeNodeCollection : Collection<RadTreeNode>
     {
         private readonly RadTreeNode owner;
+        private readonly RadTreeView treeView;
 
-        internal RadTreeNodeCollection(RadTreeNode owner)
+        internal RadTreeNodeCollection(RadTreeNode owner, RadTreeView treeView)
         {
             this.owner = owner;
+            this.treeView = treeView;
+        }
+
+        /// <summary>The tree the collection is in; null while its node is in none.</summary>
+        internal RadTreeView TreeView
+        {
+            get { return owner != null ? owner.TreeView : treeView; }
         }
 
         protected override void InsertItem(int index, RadTreeNode item)
@@ -318,6 +371,8 @@ namespace SelleZo.Rad.Web.UI
             item.ParentNode = owner;
             item.OwnerCollection = this;
             base.InsertItem(index, item);
+            if (TreeView != null)
+                TreeView.RaiseNodeCreated(item);
         }
 
         protected override void SetItem(int index, RadTreeNode item)
@@ -325,6 +380,8 @@ namespace SelleZo.Rad.Web.UI
             item.ParentNode = owner;
             item.OwnerCollection = this;
             base.SetItem(index, item);
+            if (TreeView != null)
+                TreeView.RaiseNodeCreated(item);
         }
     }
 }
