@@ -10,6 +10,7 @@ namespace SelleZo.Sequence.Studio
 
         protected global::System.Web.UI.WebControls.Panel framePanel;
 
-        protected global::System.Web.UI.HtmlControls.HtmlIframe administrationFrame;
+        // Declared as HtmlGenericControl: Mono's System.Web has no HtmlIframe (.NET 4.5's <iframe runat="server">).
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl administrationFrame;
     }
 }

@@ -20,8 +20,8 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>
     /// The tree's client state, the hidden field "{ClientID}_ClientState": each node's attributes as
     /// it rendered them, by the node's path. On a postback the nodes come back from view state as
-    /// plain nodes; each one whose entry CreateItem turns into a node takes that node's place, so a
-    /// derived tree gets its own kind of node back. The tree also raises its nodes' PreRender, the
+    /// plain nodes with those attributes; each one whose entry CreateItem turns into a node takes that
+    /// node's place, so a derived tree gets its own kind of node back. The tree also raises its nodes' PreRender, the
     /// client's handler names and the nodes selected.
     /// </summary>
     public partial class RadTreeView
@@ -153,6 +153,8 @@ namespace SelleZo.Rad.Web.UI
                 var attributes = entry.Value as Dictionary<string, object>;
                 if (node == null || attributes == null)
                     continue;
+                foreach (var attribute in attributes)
+                    node.Attributes[attribute.Key] = attribute.Value as string;
                 var item = CreateItem(new ClientStateLogEntry(new Dictionary<string, object> { { "attributes", attributes } })) as RadTreeNode;
                 if (item != null)
                 {

@@ -312,6 +312,7 @@ namespace SelleZo.Rad.Web.UI
             AllowDrag = node.AllowDrag;
             AllowDrop = node.AllowDrop;
             ContentCssClass = node.ContentCssClass;
+            ToolTip = node.ToolTip;
             foreach (var pair in node.attributes)
                 attributes[pair.Key] = pair.Value;
             while (node.Nodes.Count > 0)
