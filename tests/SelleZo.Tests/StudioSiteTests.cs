@@ -109,7 +109,7 @@ namespace SelleZo.Tests
 
 	/// <summary>
 	/// The studio's administration store: the categories the administration service adds, the workflow
-	/// spaces it puts in them (fldType 2 beside a level's categories), and no tables.
+	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), and no tables.
 	/// </summary>
 	internal sealed class StudioAdministrationProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider, IAdministrationDataProviderEx
 	{
@@ -121,11 +121,7 @@ namespace SelleZo.Tests
 		public new IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
 		{
 			var table = new DataTable();
-			table.Columns.Add("fldNumber", typeof(Guid));
-			table.Columns.Add("fldName", typeof(string));
-			table.Columns.Add("fldType", typeof(int));
-			foreach (var category in Categories.Where(c => c.Item3 == parentId))
-				table.Rows.Add(category.Item1, category.Item2, 1);
+			table.Load(base.GetCategorySubTree(userId, parentId, isAdministrator, isDeveloper, readOnly));
 			foreach (var space in Spaces.Where(s => s.Item2 == parentId))
 				table.Rows.Add(space.Item1, "", 2);
 			return table.CreateDataReader();

@@ -87,13 +87,7 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>All nodes of the tree, depth first.</summary>
         public IList<RadTreeNode> GetAllNodes()
         {
-            var all = new List<RadTreeNode>();
-            foreach (RadTreeNode node in Nodes)
-            {
-                all.Add(node);
-                all.AddRange(node.GetAllNodes());
-            }
-            return all;
+            return Nodes.SelectMany(n => new[] { n }.Concat(n.GetAllNodes())).ToList();
         }
 
         public IList<RadTreeNode> SelectedNodes
