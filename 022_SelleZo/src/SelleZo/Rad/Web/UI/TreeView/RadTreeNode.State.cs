@@ -54,10 +54,10 @@ namespace SelleZo.Rad.Web.UI
             get { return (ParentNode == null ? string.Empty : ParentNode.Path + "_") + Index.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         }
 
-        /// <summary>Whether the node given is below this one.</summary>
+        /// <summary>Whether the node given is this one or below it (the tree drops a node on neither).</summary>
         public bool IsAncestorOf(RadTreeNode node)
         {
-            for (RadTreeNode parent = node == null ? null : node.ParentNode; parent != null; parent = parent.ParentNode)
+            for (RadTreeNode parent = node; parent != null; parent = parent.ParentNode)
             {
                 if (parent == this)
                 {

@@ -161,7 +161,8 @@ namespace SelleZo.Rad.Web.UI
         }
 
         /// <summary>
-        /// Every checkable node is checked exactly when its check box was posted checked.
+        /// The nodes of the client state take their own kind first; then every checkable node is
+        /// checked exactly when its check box was posted checked.
         /// </summary>
         bool IPostBackDataHandler.LoadPostData(string postDataKey, NameValueCollection postCollection)
         {
@@ -378,6 +379,7 @@ namespace SelleZo.Rad.Web.UI
 
         protected override void SetItem(int index, RadTreeNode item)
         {
+            this[index].OwnerCollection = null;
             item.ParentNode = owner;
             item.OwnerCollection = this;
             base.SetItem(index, item);
