@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -10,9 +11,11 @@ using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Monitoring;
+using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
+using SelleZo.Sequence.Data;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -51,7 +54,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(PortalViewServicesTests.MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(StudioAdministrationProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
@@ -110,6 +113,41 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
+	/// The studio's administration store: the categories the administration service adds, the workflow
+	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), and no tables.
+	/// </summary>
+	internal sealed class StudioAdministrationProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider, IAdministrationDataProviderEx
+	{
+		static readonly List<Tuple<Guid, Guid>> Spaces = new List<Tuple<Guid, Guid>>();
+
+		public new void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { Categories.Add(Tuple.Create(id, name, parentId)); }
+		public new void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { Spaces.Add(Tuple.Create(workflowSpaceId, categoryId)); }
+
+		public new IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
+		{
+			var table = new DataTable();
+			table.Load(base.GetCategorySubTree(userId, parentId, isAdministrator, isDeveloper, readOnly));
+			foreach (var space in Spaces.Where(s => s.Item2 == parentId))
+				table.Rows.Add(space.Item1, "", 2);
+			return table.CreateDataReader();
+		}
+
+		public IDataReader GetTablesAdministartionTree(int userId, Guid parentTableId) { return new DataTable().CreateDataReader(); }
+		public bool UserHasPermissionsOnTables(int userId) { return false; }
+
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+		public System.Data.Common.DbCommand BuildCommand(string connectionString, string commandText, CommandType commandType) { throw NotUsed(); }
+		public IDataReader GetUserStoredProcedures() { throw NotUsed(); }
+		public IEnumerable<string> GetUserStoredProcedures(DbConnectionDefinition connection) { throw NotUsed(); }
+		public DataTable GetQuerySchema(string connectionString, string query, CommandType commandType) { throw NotUsed(); }
+		public IDataReader GetWorkspacesWithTables(int userId) { throw NotUsed(); }
+		public IDataReader GetTablesByWorkspace(int userId, Guid workspaceId) { throw NotUsed(); }
+		public IDataReader GetProductInformation() { throw NotUsed(); }
+		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { throw NotUsed(); }
+		public IDataReader GetWorkflowVersionDetails(Guid workflowId) { throw NotUsed(); }
+	}
+
+	/// <summary>
 	/// Runs inside <see cref="StudioSite"/>'s domain: passes requests to ASP.NET as XspLite does, and
 	/// runs a page of the site as its class, with the request it expects, for a developer of the
 	/// studio, over the engine the web module started.
@@ -142,6 +180,18 @@ namespace SelleZo.Tests
 			using (SecurityManager.Impersonate(developer, true))
 				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddSolution(solution);
 			return solution.Id;
+		}
+
+		/// <summary>
+		/// Adds a top workflow category through the administration service and puts the workflow's space in it.
+		/// </summary>
+		public void AddCategory(string name, Guid workflowId)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			var administration = engine.GetServiceWithCheck<IAdministrationService>();
+			Guid categoryId = Guid.NewGuid();
+			administration.AddCategory(categoryId, name, "", Guid.Empty, 1);
+			administration.AddWorkflowSpaceToCategory(engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Space.Id, categoryId);
 		}
 
 		/// <summary>
@@ -250,6 +300,32 @@ namespace SelleZo.Tests
 
 			Assert.Contains("<span class=\"rtIn\">Head office</span>", page);
 			Assert.DoesNotContain("Sales", page);
+		}
+
+		[Fact]
+		public void TheStartScreensTreeOpensTheStoredCategoryOnItsWorkflow()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Travel request");
+			site.Probe.AddCategory("Finance", workflowId);
+
+			string page = site.Probe.ProcessPage("~/Default.aspx", "");
+
+			string[] tops = Regex.Matches(page, "<li class=\"rtLI rtLIRoot\"[^>]*>.*?<span class=\"rtIn\"[^>]*>([^<]*)</span>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+			Assert.Equal(new[] { "Administration", "Solutions", "Workflows" }, tops);
+			Assert.Contains(">Finance</span>", page);
+			Assert.DoesNotContain("Travel request", page);
+
+			// The category's expand, posted back as the client does, with the page's view state and the tree's client state.
+			string expanded = site.Probe.ProcessPage("~/Default.aspx", "__EVENTTARGET=administrationTree&__EVENTARGUMENT=Expand:2_0"
+				+ "&__VIEWSTATE=" + Uri.EscapeDataString(Field(page, "__VIEWSTATE"))
+				+ "&administrationTree_ClientState=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(Field(page, "administrationTree_ClientState"))));
+
+			Assert.Contains(">Travel request</span>", expanded);
+		}
+
+		static string Field(string page, string name)
+		{
+			return Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
 		}
 
 		[Fact]
