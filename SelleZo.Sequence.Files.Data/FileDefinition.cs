@@ -23,12 +23,17 @@ namespace SelleZo.Sequence.Files.Data
         }
 
         /// <summary>
-        /// The culture values are converted in; the invariant culture until set.
+        /// The culture values are converted in; the invariant culture until set. It is kept by name, so a
+        /// definition read back from the workflow store gives the shared culture of that name.
         /// </summary>
         public CultureInfo Culture
         {
-            get { return Get<CultureInfo>(nameof(Culture), null) ?? CultureInfo.InvariantCulture; }
-            set { Set(nameof(Culture), value); }
+            get
+            {
+                var name = Get<string>(nameof(Culture), null);
+                return name == null ? CultureInfo.InvariantCulture : CultureInfo.GetCultureInfo(name);
+            }
+            set { Set(nameof(Culture), value == null ? null : value.Name); }
         }
 
         internal abstract FileDataReader GetDataReader(Stream stream);

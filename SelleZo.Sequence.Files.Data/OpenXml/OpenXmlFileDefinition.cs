@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using SelleZo.Sequence.ComponentModel;
 
 namespace SelleZo.Sequence.Files.Data.OpenXml
@@ -18,8 +19,7 @@ namespace SelleZo.Sequence.Files.Data.OpenXml
     /// <summary>
     /// The definition of a spreadsheet (Open XML) file: the sheet, whether the first row holds the
     /// headers, what is done with characters a cell cannot hold, and the fields. Written from the file
-    /// data designer's callers (043), which only edit these settings; no part holds the spreadsheet
-    /// reader or writer, so reading or writing through this definition is refused.
+    /// data designer's callers (043); it reads and writes workbooks through DocumentFormat.OpenXml.
     /// </summary>
     [Serializable]
     public class OpenXmlFileDefinition : FileDefinition
@@ -58,12 +58,38 @@ namespace SelleZo.Sequence.Files.Data.OpenXml
 
         internal override FileDataReader GetDataReader(Stream stream)
         {
-            throw new NotSupportedException("No spreadsheet reader is in the build.");
+            return new OpenXmlFileDataReader(this, stream);
         }
 
         internal override IDataWriter GetDataWriter(Stream stream)
         {
-            throw new NotSupportedException("No spreadsheet writer is in the build.");
+            return new OpenXmlWriter(stream, this);
+        }
+
+        /// <summary>
+        /// The letters of a column from its index: 0 is A, 26 is AA.
+        /// </summary>
+        internal static string ColumnName(int index)
+        {
+            var name = string.Empty;
+            for (index++; index > 0; index = (index - 1) / 26)
+            {
+                name = (char)('A' + (index - 1) % 26) + name;
+            }
+            return name;
+        }
+
+        /// <summary>
+        /// The column index of a cell reference such as "B7".
+        /// </summary>
+        internal static int ColumnIndex(string cellReference)
+        {
+            var index = 0;
+            foreach (var c in cellReference.TakeWhile(char.IsLetter))
+            {
+                index = index * 26 + (char.ToUpperInvariant(c) - 'A' + 1);
+            }
+            return index - 1;
         }
 
         internal override void ValidateInstance(ValidationContext context)

@@ -5,9 +5,13 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using SelleZo.Sequence;
 using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Files.Data;
+using SelleZo.Sequence.Files.Data.Activities;
 using SelleZo.Sequence.Files.Data.Csv;
+using SelleZo.Sequence.Files.Data.OpenXml;
 using SelleZo.Sequence.Runtime;
 using Xunit;
 
@@ -80,6 +84,138 @@ namespace SelleZo.Tests
 			var error = Assert.Single(context.Errors.Cast<ValidationError>());
 			Assert.Equal(ValidationErrorLevel.Error, error.Level);
 			Assert.Equal("Two or more fields have the same source index.", error.ErrorText);
+		}
+
+		[Serializable]
+		public sealed class Order
+		{
+			public string Customer { get; set; }
+			public int Count { get; set; }
+			public decimal Amount { get; set; }
+			public DateTime Due { get; set; }
+		}
+
+		/// <summary>
+		/// A step whose view shows the test's orders to the steps after it (act.SourceActivity("Orders").Orders).
+		/// </summary>
+		[Serializable]
+		[ActivityMetadata("{6E0D3A52-91B4-4F7C-8C2E-5D1A7B9F0E34}")]
+		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+		public sealed class OrdersActivity : Activity
+		{
+			public Order[] Orders
+			{
+				get { return Get<Order[]>("Orders"); }
+				set { Set("Orders", value); }
+			}
+
+			public override ActivityView GetView()
+			{
+				return new OrdersView(this);
+			}
+		}
+
+		public sealed class OrdersView : ActivityView
+		{
+			public OrdersView(OrdersActivity activity) : base(activity) { }
+
+			public Order[] Orders { get { return ((OrdersActivity)Activity).Orders; } }
+		}
+
+		[Fact]
+		public void FileWriterStepWritesTheRowsOfItsSourceQueryToItsCsvFile()
+		{
+			string path = Path.GetTempFileName();
+			var orders = new OrdersActivity { Name = "Orders", Orders = new[]
+			{
+				new Order { Customer = "ACME", Count = 3, Amount = 250m, Due = new DateTime(2024, 2, 29) },
+				new Order { Customer = "Smith, John", Count = 0, Amount = 7.5m, Due = new DateTime(2023, 12, 1) },
+				new Order { Customer = "Doe", Count = 1, Amount = 9m, Due = new DateTime(2023, 1, 2) },
+			} };
+			var step = new FileWriterActivity { Name = "Export", SourceQuery = SqExpression.Object("act.SourceActivity(\"Orders\").Orders.Where(it.Count > 0)") };
+			step.FileDataSourceDefinition.FileDefinition = Definition();
+			step.FileDataSourceDefinition.FileName = SqExpression.Object("\"" + path + "\"");
+			// One assignment a field, in the fields' order, as the designer makes them.
+			foreach (var column in new[] { "Name=Customer", "Quantity=Count", "Price=Amount", "Day=Due" })
+				step.QueryFieldAssignments.Add(new FileFieldAssignment { FieldName = column.Split('=')[0], Value = SqExpression.Object("ds.Item." + column.Split('=')[1]) });
+
+			try
+			{
+				TestEngines.WithEngine(runtime => EngineServicesTests.Run(runtime, typeof(OrdersActivity), typeof(FileWriterActivity)), engine =>
+				{
+					using (EngineServicesTests.SignIn())
+					{
+						Workflow workflow = TestWorkflows.Flow("Export orders", orders, step);
+						engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+						WorkflowInstance instance = engine.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(workflow.Id);
+						Assert.Equal(WorkflowInstanceStatus.Completed, instance.Status);
+					}
+				});
+
+				Assert.Equal(new[] { "Name,Quantity,Price,Day", "ACME,3,250,2/29/2024", "Doe,1,9,1/2/2023" }, File.ReadAllText(path).TrimStart('\uFEFF').Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		static OpenXmlFileDefinition Spreadsheet(InvalidCharacterHandlingMethod handling)
+		{
+			var definition = new OpenXmlFileDefinition { SheetName = "Orders", FirstRowContainsHeaders = true, InvalidCharacterHandling = handling, Culture = CultureInfo.GetCultureInfo("en-US") };
+			definition.Fields.Add(new OpenXmlFieldDefinition("Name") { SourceIndex = 0 });
+			definition.Fields.Add(new OpenXmlFieldDefinition("Quantity") { SourceIndex = 2, FieldType = FieldTypeKind.Int32 });
+			return definition;
+		}
+
+		static MemoryStream Write(FileDefinition definition, params object[][] rows)
+		{
+			var stream = new MemoryStream();
+			using (var writer = definition.GetDataWriter(stream))
+			{
+				writer.BeginPage();
+				foreach (var row in rows)
+				{
+					writer.BeginRow();
+					writer.Write("Name", row[0]);
+					writer.Write("Quantity", row[1]);
+					writer.EndRow();
+				}
+				writer.EndPage();
+			}
+			return new MemoryStream(stream.ToArray());
+		}
+
+		[Fact]
+		public void SpreadsheetWrittenThroughItsDefinitionReadsBackWithTheSameRows()
+		{
+			var definition = Spreadsheet(InvalidCharacterHandlingMethod.Throw);
+
+			using (IDataReader reader = definition.GetDataReader(Write(definition, new object[] { "ACME", 3 }, new object[] { "Doe", null })))
+			{
+				Assert.True(reader.Read());
+				Assert.Equal("ACME", reader["Name"]);
+				Assert.Equal(3, reader["Quantity"]);
+				Assert.True(reader.Read());
+				Assert.Equal("Doe", reader["Name"]);
+				Assert.True(reader.IsDBNull(reader.GetOrdinal("Quantity")));
+				Assert.False(reader.Read());
+			}
+		}
+
+		[Fact]
+		public void CharacterASpreadsheetCellCantHoldIsHandledAsTheDefinitionSays()
+		{
+			foreach (var handling in new[] { InvalidCharacterHandlingMethod.Remove, InvalidCharacterHandlingMethod.Replace })
+			{
+				var definition = Spreadsheet(handling);
+				using (IDataReader reader = definition.GetDataReader(Write(definition, new object[] { "AC\u0001ME", 1 })))
+				{
+					Assert.True(reader.Read());
+					Assert.Equal(handling == InvalidCharacterHandlingMethod.Remove ? "ACME" : "AC?ME", reader["Name"]);
+				}
+			}
+			Assert.Throws<ArgumentException>(() => Write(Spreadsheet(InvalidCharacterHandlingMethod.Throw), new object[] { "AC\u0001ME", 1 }));
 		}
 	}
 

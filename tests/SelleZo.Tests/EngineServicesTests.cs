@@ -20,7 +20,15 @@ namespace SelleZo.Tests
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EmptyActivity), typeof(EndEventActivity), typeof(WaitActivity));
+			return Run(runtime, typeof(WaitActivity));
+		}
+
+		/// <summary>
+		/// The same, with the given activity types besides start, empty and end.
+		/// </summary>
+		internal static IWorkflowEngine Run(WorkflowRuntime runtime, params Type[] activities)
+		{
+			string activityTypes = TestEngines.ActivityTypes(new[] { typeof(StartEventActivity), typeof(EmptyActivity), typeof(EndEventActivity) }.Concat(activities).ToArray());
 
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine>"
 				+ "<services>"
@@ -37,7 +45,7 @@ namespace SelleZo.Tests
 				+ "</sequence.engine>");
 		}
 
-		static SecurityContext SignIn()
+		internal static SecurityContext SignIn()
 		{
 			return SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true);
 		}

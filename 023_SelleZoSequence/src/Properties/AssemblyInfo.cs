@@ -18,3 +18,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices")]
 // Part 084 (SelleZo.Sequence.WindowsServices.BRS) sends the messages through the core's internal messaging service, template invoker and helpers.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices.BRS")]
+// The file writer step (SelleZo.Sequence.Files.Data) hands its source rows to expressions through the core's method data reader.
+[assembly: InternalsVisibleTo("SelleZo.Sequence.Files.Data")]
