@@ -143,19 +143,18 @@ namespace SelleZo.Tests
 		public void EmailSenderThreadSendsTheQueuedMessageThroughTheConfiguredSmtpServer()
 		{
 			var smtp = new SmtpReceiver();
-			string xslt = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(Path.Combine(xslt, "en-US"));
-			File.WriteAllText(Path.Combine(xslt, "en-US", "MessageBody.xslt"), "<xsl:stylesheet version=\"1.0\" xmlns:xsl=\"http://www.w3.org/1999/XSL/Transform\">"
-				+ "<xsl:template match=\"/message\"><html><body><p><xsl:value-of select=\"body\" /></p></body></html></xsl:template></xsl:stylesheet>");
 
 			// The service's own App.config, with only the e-mail sender and the subscriber running,
-			// the test's queue and definition service, and the test's SMTP server and XSLT folder.
+			// the test's queue and definition service (the data models, which only the attachments
+			// cleaner reads, left out), and the test's SMTP server; the message body template is the
+			// one the service ships (Xslt beside the executable).
 			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.BRS.exe.config"))
 				.Replace("interval=\"1\"", "interval=\"0\"")
 				.Replace("<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"0\"", "<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"10\"")
 				.Replace("smtpPort=\"25\"", "smtpPort=\"" + smtp.Port + "\"")
-				.Replace("messageXsltFolder=\"Xslt\"", "messageXsltFolder=\"" + xslt + "\"")
-				.Replace("<services>", "<services><add type=\"" + typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName + "\" />");
+				.Replace("messageXsltFolder=\"Xslt\"", "messageXsltFolder=\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Xslt") + "\"")
+				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName)
+				.Replace("<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />", "");
 			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
 			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(MessageQueueProvider).AssemblyQualifiedName + "\" />" + config.Substring(end);
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
@@ -171,13 +170,15 @@ namespace SelleZo.Tests
 			{
 				AppDomain.Unload(domain);
 				File.Delete(path);
-				Directory.Delete(xslt, true);
 			}
 
 			Assert.True(smtp.Received.Wait(10000));
 			Assert.Equal("<asmith@toolkit.local>", smtp.RcptTo);
 			Assert.Contains("Subject: Invoice 42 approved", smtp.Data);
 			Assert.Equal("42 Sent 1", status);
+			// The body is the shipped template's, around the message's text.
+			Assert.Contains("Dear Ann Smith,", smtp.Data);
+			Assert.Contains("Your invoice was approved.", smtp.Data);
 		}
 	}
 
