@@ -26,7 +26,7 @@ namespace SelleZo.Tests
 		/// A page that runs a whole request (init, load, pre-render, render) over one control; the
 		/// control goes straight onto the page, which accepts controls outside a server form.
 		/// </summary>
-		private sealed class HostPage : Page
+		internal sealed class HostPage : Page
 		{
 			private readonly Control control;
 			private readonly Action onLoad;

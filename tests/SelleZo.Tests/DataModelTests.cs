@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using SelleZo.Sequence.Data;
@@ -30,9 +31,10 @@ namespace SelleZo.Tests
 			"</EntityModelFragment>";
 
 		/// <summary>
-		/// Table executor that records each call and answers every select with the same rows.
+		/// Table executor that records each call and answers every select with the same rows; it takes
+		/// any executor interface the core casts it to.
 		/// </summary>
-		sealed class RecordingExecutor : RealProxy
+		internal sealed class RecordingExecutor : RealProxy, IRemotingTypeInfo
 		{
 			public readonly List<IMethodCallMessage> Calls = new List<IMethodCallMessage>();
 			public readonly DataTable Rows = new DataTable();
@@ -43,6 +45,13 @@ namespace SelleZo.Tests
 				Rows.Columns.Add("fldCustomer", typeof(string));
 				Rows.Columns.Add("fldAmount", typeof(decimal));
 				Rows.Rows.Add(7, "ACME", 250m);
+			}
+
+			public string TypeName { get; set; }
+
+			public bool CanCastTo(Type fromType, object o)
+			{
+				return fromType.IsInterface;
 			}
 
 			public override IMessage Invoke(IMessage msg)
@@ -58,7 +67,7 @@ namespace SelleZo.Tests
 			}
 		}
 
-		sealed class RecordedTable : LinqDataSourceDefinition
+		internal sealed class RecordedTable : LinqDataSourceDefinition
 		{
 			public readonly RecordingExecutor Executor = new RecordingExecutor();
 

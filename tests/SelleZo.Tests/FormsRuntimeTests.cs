@@ -80,7 +80,7 @@ namespace SelleZo.Tests
 			public object DataContext { get; set; }
 		}
 
-		static ActivityInstance NewInstance(Activity activity, long id, ActivityInstanceStatus status)
+		internal static ActivityInstance NewInstance(Activity activity, long id, ActivityInstanceStatus status)
 		{
 			var workflow = new Workflow();
 			workflow.Activities.Add(activity);

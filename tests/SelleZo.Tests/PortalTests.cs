@@ -2,12 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Client.ViewModels;
+using SelleZo.Sequence.Client.Views;
+using SelleZo.Sequence.Client.Web.UI.Views;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Forms;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Tokens;
@@ -232,6 +238,83 @@ namespace SelleZo.Tests
 				return 0;
 			});
 		}
+
+		/// <summary>
+		/// A form's rows as a data source that reads them through the data model tests' table executor
+		/// (one row: fldId 7, fldCustomer "ACME", fldAmount 250).
+		/// </summary>
+		sealed class RecordedFormDataSource : FormDataSource
+		{
+			readonly DbTableDataSourceDefinition table = new DataModelTests.RecordedTable { Name = "Orders", TableName = "tblOrders" };
+			readonly Form form;
+
+			public RecordedFormDataSource(Form form) { this.form = form; }
+
+			public override FormDataView GetFormDataView(FormDataSourceSelectArguments arguments) { return CreateView(form, table, arguments ?? new FormDataSourceSelectArguments(1, 0)); }
+			public override FormDataView GetSubformDataView(SubformField subform, FormDataSourceSelectArguments arguments) { throw new NotSupportedException(); }
+			public override void Update(FormDataSourceUpdateArguments arguments) { throw new NotSupportedException(); }
+			protected override DataKey GetDataKey(Form form, DbTableDataSourceDefinition ds) { return null; }
+		}
+
+		/// <summary>A request of the site as a browser sends it (with its user agent).</summary>
+		sealed class BrowserRequest : SimpleWorkerRequest
+		{
+			public BrowserRequest(string page, TextWriter output) : base(page, "", output) { }
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				return index == HeaderUserAgent ? "Mozilla/5.0" : base.GetKnownRequestHeader(index);
+			}
+		}
+
+		sealed class FullAccessFormViewModel : FormViewModel
+		{
+			public FullAccessFormViewModel(IFormUIView view) : base(view) { }
+
+			public override FormPermissionAccess PermissionAccess { get { return FormPermissionAccess.FullControl; } }
+		}
+
+		/// <summary>
+		/// An HTML-view form of a form step (customer and amount fields) rendered through 031's FormView
+		/// in a page of the site, with the site's style sheet for a single or a multiple form.
+		/// </summary>
+		public string RenderForm(bool multiple)
+		{
+			var form = new Form { IsMultiple = multiple };
+			form.Fields.Add(new TextBoxField { Name = "Customer", DbFieldName = "fldCustomer" });
+			form.Fields.Add(new TextBoxField { Name = "Amount", DbFieldName = "fldAmount" });
+			if (multiple)
+				form.Style.Xslt = "AddFormContinous.xslt";
+			var activity = new FormActivity { Name = "Order" };
+			ActivityInstance instance = FormsRuntimeTests.NewInstance(activity, 5, ActivityInstanceStatus.Pending);
+			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(instance.WorkflowInstance,
+				new SelleZo.Sequence.Data.WorkflowInstanceMetadata { Id = 11, Status = WorkflowInstanceStatus.Idle });
+			activity.Workflow.Forms.Add(form);
+			activity.FormRef = new FormReference(form.Id);
+
+			var view = new FormView();
+			view.DataContext = new FullAccessFormViewModel(view) { ActivityInstance = instance };
+			view.DataBinding += (sender, e) => view.Data = new RecordedFormDataSource(form).GetFormDataView();
+			var output = new StringWriter();
+			HttpContext.Current = new HttpContext(new BrowserRequest("Form.aspx", output));
+			var user = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice" };
+			try
+			{
+				using (SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), false))
+					new ClientWebUITests.HostPage(view, null).ProcessRequest(HttpContext.Current);
+				HttpContext.Current.Response.Flush();
+				return output.ToString();
+			}
+			catch (HttpException ex)
+			{
+				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
+				throw new InvalidOperationException(ex.ToString());
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
 	}
 
 	public class PortalTests : IClassFixture<PortalSite>
@@ -323,6 +406,20 @@ namespace SelleZo.Tests
 
 			Assert.DoesNotContain(id + " Trip approval Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
 			Assert.Contains(id + " Trip approval Completed", site.Probe.Instances(7, WorkflowInstanceViewStatus.Close));
+		}
+
+		[Fact]
+		public void FormViewRendersAFormStepsFieldsAndValuesWithTheSitesStyleSheets()
+		{
+			string single = site.Probe.RenderForm(false);
+			Assert.Contains("class=\"formViewContainer\"", single);
+			Assert.Matches("<input type=\"text\" id=\"Customer\" name=\"Customer\"[^>]* value=\"ACME\"", single);
+			Assert.Matches("<input type=\"text\" id=\"Amount\" name=\"Amount\"[^>]* value=\"250", single);
+
+			// A multiple form's row names its inputs <field>_<row id>.
+			string multiple = site.Probe.RenderForm(true);
+			Assert.Contains("<th style=\"\">Customer</th>", multiple);
+			Assert.Matches("<input type=\"text\" id=\"Customer_1\" name=\"Customer_1\"[^>]* value=\"ACME\"", multiple);
 		}
 	}
 }
