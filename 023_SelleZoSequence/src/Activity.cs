@@ -11,6 +11,7 @@ namespace SelleZo.Sequence
     /// its outgoing links; each stage has a virtual hook that derived activities override.
     /// </summary>
     [Serializable]
+    [DebuggingTypeDescriptionProvider(Cm.ActivityDebuggingTypeDescriptionProvider)]
     public abstract class Activity : WorkflowElement, INamedWorkflowElement, IExtensibleWorkflowElement
     {
         [NonSerialized]

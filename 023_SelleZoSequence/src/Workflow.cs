@@ -12,6 +12,7 @@ namespace SelleZo.Sequence
     /// groups. Each collection is a value of the property bag named after the property.
     /// </summary>
     [Serializable]
+    [DebuggingTypeDescriptionProvider(Cm.WorkflowDebuggingTypeDescriptionProvider)]
     public class Workflow : WorkflowElement, INamedWorkflowElement, IExtensibleWorkflowElement
     {
         [NonSerialized]

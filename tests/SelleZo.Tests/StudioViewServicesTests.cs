@@ -298,6 +298,7 @@ namespace SelleZo.Tests
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity));
 			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggingService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Diagnostics.Views.StuckWorkflowInstancesViewService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Obs.Views.Users.MembersOfGroupViewService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />",
@@ -325,7 +326,7 @@ namespace SelleZo.Tests
 	/// Runs inside <see cref="StudioViewsSite"/>'s domain: runs a page of the site as its class, for an
 	/// administrator (alice) signed in to the studio's session, over the engine the web module started.
 	/// </summary>
-	public sealed class StudioViewsProbe : SiteProbe
+	public sealed partial class StudioViewsProbe : SiteProbe
 	{
 		static readonly TestUser Administrator = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
 

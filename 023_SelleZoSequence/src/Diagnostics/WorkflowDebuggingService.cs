@@ -11,7 +11,9 @@ namespace SelleZo.Sequence.Diagnostics
 	/// and attached, by id, to the instances being debugged, where they can be switched on and
 	/// off; they live as long as the engine. Attaching a debugger puts the instance in debug mode
 	/// in the store (the debug data provider of the "persistence" section); continuing redirects
-	/// the instance through the execution service.
+	/// the instance through the execution service. A run stops before a link that holds an
+	/// enabled break point attached to it: the link is not followed, so its source keeps the
+	/// link's redirect mode and the redirect that Continue makes follows it.
 	/// </summary>
 	public sealed class WorkflowDebuggingService : WorkflowEngineService, IWorkflowDebuggingService
 	{
@@ -19,6 +21,34 @@ namespace SelleZo.Sequence.Diagnostics
 		readonly List<TemplateBreakPoint> templateBreakPoints = new List<TemplateBreakPoint>();
 		readonly List<InstanceBreakPoint> instanceBreakPoints = new List<InstanceBreakPoint>();
 		int lastBreakPointId;
+
+		protected internal override void OnStarted()
+		{
+			var execution = GetService<IWorkflowExecutionService>();
+			if (execution != null)
+			{
+				execution.WorkflowInstanceExecuting += OnWorkflowInstanceExecuting;
+			}
+			base.OnStarted();
+		}
+
+		void OnWorkflowInstanceExecuting(object sender, WorkflowInstanceEventArgs e)
+		{
+			e.WorkflowInstance.Redirecting -= OnRedirecting;
+			e.WorkflowInstance.Redirecting += OnRedirecting;
+		}
+
+		void OnRedirecting(object sender, WorkflowInstanceRedirectingEventArgs e)
+		{
+			long workflowInstanceId = ((WorkflowInstance)sender).Id;
+			lock (this.syncRoot)
+			{
+				if (this.instanceBreakPoints.Any(b => b.WorkflowInstanceId == workflowInstanceId && b.LinkId == e.Link.Id && b.Enabled))
+				{
+					e.Cancel = true;
+				}
+			}
+		}
 
 		public IEnumerable<TemplateBreakPoint> GetBreakPoints(Guid workflowId)
 		{

@@ -8,6 +8,7 @@ namespace SelleZo.Sequence.Diagrams
     /// it refers to.
     /// </summary>
     [Serializable]
+    [SelleZo.Sequence.ComponentModel.DebuggingTypeDescriptionProvider(SelleZo.Sequence.ComponentModel.Cm.ContainerWorkflowDiagramElementDebuggingTypeDescriptionProvider)]
     public sealed class ContainerWorkflowDiagramElement : WorkflowDiagramElement
     {
         public override WorkflowDiagramElementType Type
