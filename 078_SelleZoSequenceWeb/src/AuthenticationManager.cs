@@ -9,6 +9,7 @@ using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Configuration;
 using SelleZo.Sequence.Security.Tokens;
 using SelleZo.Sequence.Utility;
+using SelleZo.Sequence.Web.Configuration;
 using SelleZo.Sequence.Web.Utility;
 using SelleZo.Sequence.Runtime;
 
@@ -495,13 +496,15 @@ namespace SelleZo.Sequence.Web
         }
 
         /// <summary>
-        /// A request that skips authentication on the logout page is still signed out after
+        /// A request that carries the session cookie is first signed in with its kept session. A
+        /// request that skips authentication on the logout page is still signed out after
         /// re-creating the user's context. Other skipped requests restore the context and may renew
         /// the token. All remaining requests go through Login.
         /// </summary>
         internal static void OnAuthenticateRequest(AuthenticationContext context)
         {
             HttpSecurityContextStore.EnsureInitialized();
+            ResumeSession(context);
 
             if (ShouldSkipAuthentication(context))
             {
@@ -540,6 +543,79 @@ namespace SelleZo.Sequence.Web
         internal static void OnEndRequest(AuthenticationContext context)
         {
             UndoImpersonation();
+            WriteSessionCookie(context);
+        }
+
+        /// <summary>
+        /// The web section's session settings; their defaults when the section isn't declared.
+        /// </summary>
+        static SessionConfigurationElement SessionConfiguration
+        {
+            get { return WebConfigurationSection.Current != null ? WebConfigurationSection.Current.Session : new SessionConfigurationElement(); }
+        }
+
+        /// <summary>
+        /// Signs the request in with the session its cookie names, through a
+        /// <see cref="SessionAuthenticationToken"/>. A session the service refuses (ended, expired
+        /// or unknown) marks the request to expire the cookie.
+        /// </summary>
+        static void ResumeSession(AuthenticationContext context)
+        {
+            SessionConfigurationElement config = SessionConfiguration;
+            HttpCookie cookie = config.Enabled ? context.HttpRequest.Cookies[config.SessionCookieName] : null;
+            if (cookie == null || string.IsNullOrEmpty(cookie.Value))
+            {
+                return;
+            }
+
+            AuthenticatedUser user = GetAuthenticationService().Authenticate(new SessionAuthenticationToken(new SessionAuthenticationTokenData { Id = cookie.Value }));
+            if (user != null)
+            {
+                context.HttpContext.Items["AuthenticatedUser"] = user;
+            }
+            else
+            {
+                context.HttpContext.Items["SequenceSessionActionState"] = SequenceSessionActionState.Expire;
+            }
+        }
+
+        /// <summary>
+        /// Reads the request's session mark: Issue sends the signed-in user's session id in the
+        /// cookie the web section names, Expire sends that cookie expired.
+        /// </summary>
+        static void WriteSessionCookie(AuthenticationContext context)
+        {
+            object state = context.HttpContext.Items["SequenceSessionActionState"];
+            SessionConfigurationElement config = SessionConfiguration;
+            if (state == null || !config.Enabled)
+            {
+                return;
+            }
+
+            HttpCookie cookie = new HttpCookie(config.SessionCookieName, string.Empty) { Path = config.SessionCookiePath, Secure = config.SessionCookieSecure, HttpOnly = true };
+            if (!string.IsNullOrEmpty(config.SessionCookieDomain))
+            {
+                cookie.Domain = config.SessionCookieDomain;
+            }
+
+            switch ((SequenceSessionActionState)state)
+            {
+                case SequenceSessionActionState.Issue:
+                    var session = LoggedInUser != null ? LoggedInUser.TokenInfo as SessionAuthenticationTokenData : null;
+                    if (session == null)
+                    {
+                        return;
+                    }
+                    cookie.Value = session.Id;
+                    break;
+                case SequenceSessionActionState.Expire:
+                    cookie.Expires = DateTime.UtcNow.AddYears(-1);
+                    break;
+                default:
+                    return;
+            }
+
+            context.HttpResponse.Cookies.Set(cookie);
         }
 
         /// <summary>
@@ -895,8 +971,8 @@ namespace SelleZo.Sequence.Web
         }
 
         /// <summary>
-        /// The session is logged out before the per-request user is removed. LoggedOut fires even
-        /// if no user was signed in.
+        /// The session is logged out before the per-request user is removed, and the request is
+        /// marked to expire the session cookie. LoggedOut fires even if no user was signed in.
         /// </summary>
         static void RemoveLoggedInUser(AuthenticationContext context)
         {
@@ -908,6 +984,7 @@ namespace SelleZo.Sequence.Web
             }
 
             context.HttpContext.Items.Remove("AuthenticatedUser");
+            context.HttpContext.Items["SequenceSessionActionState"] = SequenceSessionActionState.Expire;
             
             UndoImpersonation();
 

@@ -16,15 +16,17 @@ namespace SelleZo.Tests.Persistence
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
 	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
 	/// holds the organisation tree: "TOP" names its top groups, "a" and a group's id that group's
-	/// children. It is listed by name (the class is internal, as the store contracts are):
+	/// children. It keeps sign-in sessions as the database does: by id and application id, each
+	/// read or write on a copy, a session signing in its original user. It is listed by name (the class is internal, as the store contracts are):
 	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
 	/// jobs don't reach are not served.
 	/// </summary>
-	internal sealed class MemoryObsDataProvider : ObsDataProviderBase, IAuthenticationDataProvider
+	internal sealed class MemoryObsDataProvider : ObsDataProviderBase, IAuthenticationDataProvider, ISessionAuthenticationDataProvider
 	{
 		readonly List<User> users = new List<User>();
 		readonly Dictionary<int, string> passwords = new Dictionary<int, string>();
 		readonly List<KeyValuePair<int, Group>> groups = new List<KeyValuePair<int, Group>>();
+		readonly Dictionary<string, SessionAuthenticationTokenData> sessions = new Dictionary<string, SessionAuthenticationTokenData>();
 
 		public override void Initialize(NameValueCollection config)
 		{
@@ -64,7 +66,55 @@ namespace SelleZo.Tests.Persistence
 
 		public IUserInfo Authenticate(IdentityAuthenticationToken token) { return null; }
 
-		public IUserInfo Authenticate(SessionAuthenticationToken token) { return null; }
+		public IUserInfo Authenticate(SessionAuthenticationToken token) { return GetUserByUserId(token.OriginalUserId); }
+
+		static SessionAuthenticationTokenData Copy(SessionAuthenticationTokenData session)
+		{
+			return session == null ? null : new SessionAuthenticationTokenData
+			{
+				Id = session.Id, ApplicationId = session.ApplicationId, AuthenticationType = session.AuthenticationType, ValidFrom = session.ValidFrom, ValidTo = session.ValidTo,
+				UserId = session.UserId, OriginalUserId = session.OriginalUserId, IsActive = session.IsActive, LogoutDate = session.LogoutDate,
+			};
+		}
+
+		public SessionAuthenticationTokenData GetAuthenticationToken(string id, string appId)
+		{
+			lock (sessions)
+			{
+				SessionAuthenticationTokenData session;
+				return Copy(sessions.TryGetValue(id + "|" + appId, out session) ? session : null);
+			}
+		}
+
+		public SessionAuthenticationTokenData RenewAuthenticationToken(string id, string appId, DateTime validTo)
+		{
+			lock (sessions)
+			{
+				SessionAuthenticationTokenData session;
+				if (!sessions.TryGetValue(id + "|" + appId, out session))
+					return null;
+				session.ValidTo = validTo;
+				return Copy(session);
+			}
+		}
+
+		public void AddAuthenticationToken(SessionAuthenticationTokenData token)
+		{
+			lock (sessions)
+				sessions.Add(token.Id + "|" + token.ApplicationId, Copy(token));
+		}
+
+		public void UpdateAuthenticationToken(SessionAuthenticationTokenData token)
+		{
+			lock (sessions)
+				sessions[token.Id + "|" + token.ApplicationId] = Copy(token);
+		}
+
+		public void RemoveAuthenticationToken(string id, string appId)
+		{
+			lock (sessions)
+				sessions.Remove(id + "|" + appId);
+		}
 
 		public override IEnumerable<Group> GetObsSubTree(int userId, string parent, bool readOnly)
 		{

@@ -70,6 +70,8 @@ namespace SelleZo.Tests
 			return table.CreateDataReader();
 		}
 
+		public ICollection<Guid> GetWorkflowSpaceIds(Guid categoryId) { throw new NotSupportedException(); }
+
 		sealed class Strings : ResourceManager
 		{
 			public override string GetString(string name) { return GetString(name, null); }

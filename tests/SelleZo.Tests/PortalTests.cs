@@ -2,12 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Flowtime.Services.Messages;
+using SelleZo.Sequence.Flowtime.Services.Views.Messages;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Tokens;
@@ -21,9 +29,10 @@ namespace SelleZo.Tests
 	/// The runtime portal's site (the repository's sites/Portal markup) in a temporary folder,
 	/// hosted in an ASP.NET application domain as XspLite hosts it, over the tests' own stores: its
 	/// web.config lists the engine's authentication, organisation, authorization, workflow and view
-	/// services, the tests' memory providers under persistence (the users alice/secret and
-	/// bob/pw), forms sign-in at _layouts/FormLogin.aspx, the site's global texts, and the engine
-	/// and sign-in modules.
+	/// services, the messaging and inbox services, the tests' memory providers under persistence
+	/// (the users alice/secret and bob/pw, their sessions, the messages), forms sign-in at
+	/// _layouts/FormLogin.aspx with the portal's log-off and access-denied pages, the site's global
+	/// texts, and the engine and sign-in modules.
 	/// </summary>
 	public sealed class PortalSite : IDisposable
 	{
@@ -33,7 +42,7 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity));
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
@@ -41,7 +50,7 @@ namespace SelleZo.Tests
 				"<sequence.engine>"
 				+ "<resources resXFilesLocation=\"App_Data/Resources/\" />"
 				+ "<services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
@@ -50,19 +59,23 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Views.WorkflowTemplatesViewService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Views.WorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.MessagesViewService, SelleZo.Sequence\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" /></forms></authentication>"
+				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" logoutUrl=\"~/Logoff.aspx\" accessDeniedUrl=\"~/AccessDenied.aspx\" /></forms></authentication>"
 				+ "</sequence.engine>"
 				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" />"
 				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
 				+ "<add name=\"Authentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
+				+ "<httpHandlers><add verb=\"POST\" path=\"MessagesService.svc\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" /></httpHandlers>"
 				+ "<pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35\" /></controls></pages>"
 				+ "</system.web>");
 
@@ -73,17 +86,18 @@ namespace SelleZo.Tests
 		public PortalProbe Probe { get; private set; }
 
 		/// <summary>
-		/// Sends a request as a browser would; a user name and password ("alice:secret") sign it in.
+		/// Sends a request as a browser would, with the cookie given ("name=value"); a form body is
+		/// form-encoded, another body JSON.
 		/// </summary>
-		public Exchange Send(string verb, string pathAndQuery, string form, string user)
+		public Exchange Send(string verb, string pathAndQuery, string form, string cookie)
 		{
 			var exchange = TestSites.Request(verb, pathAndQuery);
-			if (user != null)
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+			if (cookie != null)
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Cookie", cookie));
 			if (form != null)
 			{
 				exchange.RequestBody = Encoding.UTF8.GetBytes(form);
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Type", "application/x-www-form-urlencoded"));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Type", form.StartsWith("{") ? "application/json" : "application/x-www-form-urlencoded"));
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
 			}
 			return Probe.Send(exchange);
@@ -92,6 +106,19 @@ namespace SelleZo.Tests
 		public static string Header(Exchange exchange, string name)
 		{
 			return exchange.ResponseHeaders.Where(h => string.Equals(h.Key, name, StringComparison.OrdinalIgnoreCase)).Select(h => h.Value).FirstOrDefault();
+		}
+
+		/// <summary>
+		/// The session cookie an answer sets, as the browser sends it back ("SQSession=id"), and
+		/// whether it expires it; null when the answer sets none.
+		/// </summary>
+		public static string SessionCookie(Exchange exchange, out bool expired)
+		{
+			string cookie = exchange.ResponseHeaders.Where(h => string.Equals(h.Key, "Set-Cookie", StringComparison.OrdinalIgnoreCase) && h.Value.StartsWith("SQSession="))
+				.Select(h => h.Value).FirstOrDefault();
+			Match expires = Regex.Match(cookie ?? "", "expires=([^;]+)", RegexOptions.IgnoreCase);
+			expired = expires.Success && DateTime.Parse(expires.Groups[1].Value).ToUniversalTime() < DateTime.UtcNow;
+			return cookie != null ? cookie.Split(';')[0] : null;
 		}
 
 		/// <summary>
@@ -114,34 +141,35 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
-	/// Signs a request's user in through the authentication service: the request names the user
-	/// and password in the header <see cref="Header"/> ("name:password"), which the service hands
-	/// to the organisation store as a user name token. No part issues the session that a sign-in
-	/// marks to be issued (SequenceSessionActionState.Issue), so a test's later requests sign in so.
+	/// Answers the portal's inbox grid's call for a column's values as WCF's dispatcher would
+	/// answer it from the messages service (POST _vti_bin/flowtime/MessagesService.svc/GetColumnValues,
+	/// {"columnName":…,"request":{…}}), inside the request: Mono's .svc handler takes only a
+	/// ServiceHostFactory as a factory, and 045's activators derive from ServiceHostFactoryBase.
 	/// </summary>
-	public sealed class PortalRequestUserProvider : AuthenticationProvider
+	public sealed class PortalMessagesServiceCall : IHttpHandler
 	{
-		public const string Header = "X-Portal-User";
-
-		public override bool CanCreateToken()
+		[DataContract(Namespace = "")]
+		sealed class ColumnValuesCall
 		{
-			return HttpContext.Current != null && HttpContext.Current.Request.Headers[Header] != null;
+			[DataMember(Name = "columnName")]
+			public string ColumnName { get; set; }
+
+			[DataMember(Name = "request")]
+			public MessagesViewRequest Request { get; set; }
 		}
 
-		public override AuthenticationToken CreateToken()
+		public bool IsReusable
 		{
-			string[] user = HttpContext.Current.Request.Headers[Header].Split(':');
-			return new UsernameAuthenticationToken(user[0], user[1], false);
+			get { return false; }
 		}
 
-		public override bool CanAuthenticate(AuthenticationToken token)
+		public void ProcessRequest(HttpContext context)
 		{
-			return false;
-		}
+			var call = (ColumnValuesCall)new DataContractJsonSerializer(typeof(ColumnValuesCall)).ReadObject(context.Request.InputStream);
+			List<object> values = new UserMessagesService().GetColumnValues(call.ColumnName, call.Request);
 
-		public override IUserInfo Authenticate(AuthenticationToken token)
-		{
-			return null;
+			context.Response.ContentType = "application/json";
+			new DataContractJsonSerializer(typeof(List<object>), new[] { typeof(string) }).WriteObject(context.Response.OutputStream, values);
 		}
 	}
 
@@ -185,6 +213,46 @@ namespace SelleZo.Tests
 						new Permission(workflow.Id, starter, null, ActivityPermissionAccess.Resubmit, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
 				return workflow.Id;
 			});
+		}
+
+		/// <summary>
+		/// Sends the user a task of a process that alice starts ("Order review": a step that waits).
+		/// </summary>
+		public void SendTask(int userId, string subject)
+		{
+			As(7, true, engine =>
+			{
+				Workflow workflow = TestWorkflows.Flow("Order review", new ViewServicesTests.ReviewActivity { Name = "Review" });
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflow.Id).Id);
+				ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ViewServicesTests.ReviewActivity);
+				return engine.GetServiceWithCheck<IMessagingService>().AddMessageInstance(instance, waiting,
+					new RecipientCreationResult(userId, "", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, userId, userId, MessageSource.User),
+					new SelleZo.Sequence.Messaging.Task { Subject = SqExpression.String(subject), Body = SqExpression.String(subject) });
+			});
+		}
+
+		/// <summary>
+		/// Moves the kept session of the cookie ("SQSession=id") in the store, as time would: it
+		/// began the minutes given ago and ends the minutes given from now; returns when the store
+		/// has it end then.
+		/// </summary>
+		public DateTime AgeSession(string cookie, int beganMinutesAgo, int endsInMinutes)
+		{
+			var sessions = WorkflowEngineHttpModule.Engine.GetDataProvider<ISessionAuthenticationDataProvider>();
+			// The application id the authentication service keeps this site's sessions under.
+			string id = cookie.Substring(cookie.IndexOf('=') + 1), application = AppDomain.CurrentDomain.BaseDirectory;
+			SessionAuthenticationTokenData session = sessions.GetAuthenticationToken(id, application);
+			session.ValidFrom = DateTime.UtcNow.AddMinutes(-beganMinutesAgo);
+			session.ValidTo = DateTime.UtcNow.AddMinutes(endsInMinutes);
+			sessions.UpdateAuthenticationToken(session);
+			return sessions.GetAuthenticationToken(id, application).ValidTo;
+		}
+
+		public DateTime SessionEnd(string cookie)
+		{
+			return WorkflowEngineHttpModule.Engine.GetDataProvider<ISessionAuthenticationDataProvider>().GetAuthenticationToken(cookie.Substring(cookie.IndexOf('=') + 1), AppDomain.CurrentDomain.BaseDirectory).ValidTo;
 		}
 
 		static List<string> Rows(ObjectDataReader reader, params string[] fields)
@@ -252,6 +320,25 @@ namespace SelleZo.Tests
 			return site.Send("POST", "/_layouts/FormLogin.aspx", PortalSite.PostBack(page, "UserName=" + user, "Password=" + password, "txtUserGMT=", "SignInButton=Sign+in"), null);
 		}
 
+		/// <summary>
+		/// Signs alice in through the sign-in page; returns the session cookie it sets.
+		/// </summary>
+		string Alice()
+		{
+			bool expired;
+			string cookie = PortalSite.SessionCookie(SignIn("alice", "secret"), out expired);
+			Assert.False(cookie == null || expired, cookie);
+			return cookie;
+		}
+
+		/// <summary>
+		/// The subjects of the user's inbox, as the portal's inbox grid asks its messages service.
+		/// </summary>
+		Exchange Inbox(string cookie)
+		{
+			return site.Send("POST", "/_vti_bin/flowtime/MessagesService.svc/GetColumnValues", "{\"columnName\":\"Subject\",\"request\":{\"PageNum\":1,\"PageSize\":25}}", cookie);
+		}
+
 		[Fact]
 		public void SignInPageRefusesAWrongPassword()
 		{
@@ -262,12 +349,56 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void SignInPageLetsTheUserInWithTheRightPassword()
+		public void SignInPageLetsTheUserInForTheNextRequestsWhichListTheUsersInbox()
 		{
+			site.Probe.SendTask(7, "Review order 42");
+			site.Probe.SendTask(8, "Pay invoice 7");
 			Exchange answer = SignIn("alice", "secret");
-
 			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/RunTime.aspx", PortalSite.Header(answer, "Location"));
+			bool expired;
+			string cookie = PortalSite.SessionCookie(answer, out expired);
+
+			Exchange inbox = Inbox(cookie);
+
+			Assert.True(inbox.Status == 200, TestSites.Body(inbox));
+			Assert.Equal("[\"Review order 42\"]", TestSites.Body(inbox));
+		}
+
+		[Fact]
+		public void LogOffEndsTheSessionSoItsCookieIsAnonymousAgain()
+		{
+			string cookie = Alice();
+
+			Exchange logoff = site.Send("GET", "/Logoff.aspx", null, cookie);
+
+			Assert.True(logoff.Status == 200, TestSites.Body(logoff));
+			Assert.Contains(">You have been logged off.<", TestSites.Body(logoff));
+			bool expired;
+			Assert.Equal("SQSession=", PortalSite.SessionCookie(logoff, out expired));
+			Assert.True(expired);
+			Exchange again = site.Send("GET", "/_layouts/RunTime.aspx", null, cookie);
+			Assert.True(again.Status == 302, TestSites.Body(again));
+			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(again, "Location"));
+		}
+
+		[Fact]
+		public void ASessionPastHalfItsTimeIsRenewedAndOnePastItsTimeIsRefused()
+		{
+			string cookie = Alice();
+			site.Probe.AgeSession(cookie, 15, 5);
+
+			Assert.Equal(200, site.Send("GET", "/_layouts/RunTime.aspx", null, cookie).Status);
+			Assert.True(site.Probe.SessionEnd(cookie) > DateTime.UtcNow.AddMinutes(15));
+
+			site.Probe.AgeSession(cookie, 25, -1);
+			Exchange refused = site.Send("GET", "/_layouts/RunTime.aspx", null, cookie);
+
+			Assert.True(refused.Status == 302, TestSites.Body(refused));
+			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(refused, "Location"));
+			bool expired;
+			Assert.Equal("SQSession=", PortalSite.SessionCookie(refused, out expired));
+			Assert.True(expired);
 		}
 
 		[Fact]
@@ -279,13 +410,14 @@ namespace SelleZo.Tests
 			Assert.Contains("Leave request", site.Probe.StartableProcesses(7));
 			Assert.DoesNotContain("Payroll run", site.Probe.StartableProcesses(7));
 
-			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, "alice:secret");
+			string alice = Alice();
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, alice);
 
 			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
 			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
 			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
-			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, "alice:secret");
+			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, alice);
 			Assert.True(instance.Status == 200, TestSites.Body(instance));
 			Assert.Contains("class=\"weSideBarTitle\">Leave request<", TestSites.Body(instance));
 			Assert.Empty(site.Probe.Instances(8, WorkflowInstanceViewStatus.All));
@@ -296,7 +428,7 @@ namespace SelleZo.Tests
 		{
 			Guid payroll = site.Probe.AddProcess("Payroll close", 8);
 
-			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, "alice:secret");
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, Alice());
 
 			Assert.True(answer.Status == 500, TestSites.Body(answer));
 			Assert.Contains("UnauthorizedAccessException", TestSites.Body(answer));
@@ -316,7 +448,7 @@ namespace SelleZo.Tests
 		public void ACompletedInstanceLeavesTheUsersOpenInstancesForTheClosedOnes()
 		{
 			Guid trip = site.Probe.AddProcess("Trip approval", 7);
-			string location = PortalSite.Header(site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + trip, null, "alice:secret"), "Location");
+			string location = PortalSite.Header(site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + trip, null, Alice()), "Location");
 			long id = long.Parse(location.Substring(location.IndexOf('=') + 1));
 
 			site.Probe.Resume(7, id);

@@ -18,6 +18,7 @@ using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Views;
 using SelleZo.Tests.Persistence;
 using Xunit;
 
@@ -32,11 +33,13 @@ namespace SelleZo.Tests
 	{
 		/// <summary>
 		/// The tests' administration store: its category tree (id, name, parent) as the category
-		/// sub-tree reads it, a level's categories (fldType 1) beside a workflow space (fldType 2).
+		/// sub-tree reads it, a level's categories (fldType 1) beside a workflow space (fldType 2),
+		/// and the workflow spaces added to a category.
 		/// </summary>
 		internal sealed class MemoryCategoriesProvider : IAdministrationDataProvider
 		{
 			internal static readonly List<Tuple<Guid, string, Guid>> Categories = new List<Tuple<Guid, string, Guid>>();
+			static readonly List<Tuple<Guid, Guid>> spaces = new List<Tuple<Guid, Guid>>();
 
 			public void Initialize(NameValueCollection config) { }
 
@@ -49,6 +52,8 @@ namespace SelleZo.Tests
 				foreach (var category in Categories.Where(c => c.Item3 == parentId))
 					table.Rows.Add(category.Item1, category.Item2, 1);
 				table.Rows.Add(Guid.NewGuid(), "Order review", 2);
+				foreach (var space in spaces.Where(s => s.Item2 == parentId))
+					table.Rows.Add(space.Item1, "", 2);
 				return table.CreateDataReader();
 			}
 
@@ -93,7 +98,7 @@ namespace SelleZo.Tests
 			public void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { throw NotUsed(); }
 			public Guid UpdateCategory(Guid id, string name) { throw NotUsed(); }
 			public void DeleteCategory(Guid id) { throw NotUsed(); }
-			public void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { throw NotUsed(); }
+			public void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { spaces.Add(Tuple.Create(workflowSpaceId, categoryId)); }
 			public void DeleteWorkflowSpaceFromCategory(Guid workflowSpaceId, Guid categoryId) { throw NotUsed(); }
 			public IDataReader GetSolutions(int startIndex, int count, string filter) { throw NotUsed(); }
 			public IDataReader GetWorkflowTables(Guid workflowSpaceId, IEnumerable<string> tableNames, int userId, string culture, bool isGlobalAdmin) { throw NotUsed(); }
@@ -132,7 +137,7 @@ namespace SelleZo.Tests
 		{
 			string services = string.Concat(new[] { "Runtime.ObsService", "Runtime.WorkflowDefinitionService", "Runtime.WorkflowDesignService",
 				"Runtime.WorkflowExecutionService", "Security.AccessControl.AccessControlService", "Runtime.MessagingService",
-				"Views.WorkflowInstancesViewService", "Views.MessagesViewService", "Views.WorkflowInstancesAggregationViewService",
+				"Views.WorkflowTemplatesViewService", "Views.WorkflowInstancesViewService", "Views.MessagesViewService", "Views.WorkflowInstancesAggregationViewService",
 				"Views.WorkflowInstancesAggregationByOwnerViewService", "Views.MessagesAggregationViewService" }
 				.Select(s => "<add type=\"SelleZo.Sequence." + s + ", SelleZo.Sequence\" />"))
 				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
@@ -246,6 +251,30 @@ namespace SelleZo.Tests
 					CategoryItem child = all.Items[0].Items.Single();
 					Assert.Equal(new object[] { orders, "Orders" }, new object[] { child.Id, child.Text });
 					Assert.Null(all.Items[1].Items);
+				}
+			});
+		}
+
+		[Fact]
+		public void ProcessesOfACategoryAreTheWorkflowsTheAdministrationServicePutsInIt()
+		{
+			Guid travel = Guid.NewGuid();
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (As(engine, 7))
+				{
+					Workflow leave = TestWorkflows.Flow("Leave request"), trip = TestWorkflows.Flow("Trip approval");
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(leave);
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(trip);
+					engine.GetServiceWithCheck<IAdministrationService>().AddWorkflowSpaceToCategory(trip.Space.Id, travel);
+
+					var view = engine.GetServiceWithCheck<IWorkflowTemplatesViewService>();
+					var inTravel = (WorkflowTemplatesViewSettings)view.CreateViewSettings();
+					inTravel.CategoryId = travel;
+					using (ObjectDataReader rows = view.GetView(inTravel))
+						Assert.Equal(new object[] { "Trip approval" }, rows.Cast<ObjectDataRecord>().Select(r => r["WorkflowName"]));
+					using (ObjectDataReader rows = view.GetView(view.CreateViewSettings()))
+						Assert.Equal(2, rows.Cast<ObjectDataRecord>().Count());
 				}
 			});
 		}

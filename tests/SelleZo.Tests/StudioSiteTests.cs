@@ -9,6 +9,7 @@ using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.Tokens;
 using SelleZo.Sequence.Web;
 using Xunit;
 
@@ -63,7 +64,7 @@ namespace SelleZo.Tests
 				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
 				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" /></appSettings>"
 				+ "<sequence.engine><services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(StudioRequestUserProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
@@ -89,7 +90,7 @@ namespace SelleZo.Tests
 		{
 			var exchange = TestSites.Request("GET", pathAndQuery);
 			if (user != null)
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(StudioRequestUserProvider.Header, user));
 			return Probe.Send(exchange);
 		}
 
@@ -97,6 +98,38 @@ namespace SelleZo.Tests
 		{
 			Probe.Close();
 			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Signs a request's user in through the authentication service: the request names the user
+	/// and password in the header <see cref="Header"/> ("name:password"), which the service hands
+	/// to the organisation store as a user name token. The studio's sign-in page runs behind its
+	/// licence check, so the studio tests' requests sign in so.
+	/// </summary>
+	public sealed class StudioRequestUserProvider : AuthenticationProvider
+	{
+		public const string Header = "X-Studio-User";
+
+		public override bool CanCreateToken()
+		{
+			return HttpContext.Current != null && HttpContext.Current.Request.Headers[Header] != null;
+		}
+
+		public override AuthenticationToken CreateToken()
+		{
+			string[] user = HttpContext.Current.Request.Headers[Header].Split(':');
+			return new UsernameAuthenticationToken(user[0], user[1], false);
+		}
+
+		public override bool CanAuthenticate(AuthenticationToken token)
+		{
+			return false;
+		}
+
+		public override IUserInfo Authenticate(AuthenticationToken token)
+		{
+			return null;
 		}
 	}
 

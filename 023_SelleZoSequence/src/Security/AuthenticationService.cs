@@ -11,7 +11,11 @@ namespace SelleZo.Sequence.Security
     /// Signs users in through the authentication providers named in the service's "providers"
     /// parameter (type names separated by ';', asked in that order); tokens no provider takes go to
     /// the engine's authentication data provider, and a <see cref="UserAuthenticationToken"/> to
-    /// the user directory. Each sign-in opens a session of "sessionTimeout" (default 20 minutes).
+    /// the user directory. Each sign-in opens a session of "sessionTimeout" (default 20 minutes),
+    /// kept through the session data provider of the engine's persistence section, if it lists
+    /// one, under the application's folder as the application id; a
+    /// <see cref="SessionAuthenticationToken"/> signs in again with a kept session that is still
+    /// active and valid.
     /// </summary>
     public class AuthenticationService : WorkflowEngineService, IAuthenticationService, ISessionAuthenticationService
     {
@@ -47,14 +51,29 @@ namespace SelleZo.Sequence.Security
 
         public AuthenticatedUser Authenticate(AuthenticationToken token)
         {
+            var now = DateTime.UtcNow;
+            SessionAuthenticationTokenData kept = null;
+            if (token is SessionAuthenticationToken)
+            {
+                var sessions = Sessions;
+                kept = sessions != null ? sessions.GetAuthenticationToken(((SessionAuthenticationToken)token).Id, ApplicationId) : null;
+                if (kept == null || !kept.IsActive || kept.ValidTo <= now)
+                    return null;
+                token = new SessionAuthenticationToken(kept);
+            }
+
             var user = token != null ? FindUser(token) : null;
             if (user == null)
                 return null;
 
-            var now = DateTime.UtcNow;
+            // A kept session signs in as the user who signed in, acting for the user it names.
+            if (kept != null)
+                return new AuthenticatedUser(kept.UserId == user.UserId ? user : GetService<IObsService>().GetUserByUserId(kept.UserId), user, kept);
+
             var session = new SessionAuthenticationTokenData
             {
                 Id = Guid.NewGuid().ToString("N"),
+                ApplicationId = ApplicationId,
                 AuthenticationType = token.AuthenticationType,
                 ValidFrom = now,
                 ValidTo = now + sessionTimeout,
@@ -62,6 +81,8 @@ namespace SelleZo.Sequence.Security
                 OriginalUserId = user.UserId,
                 IsActive = true,
             };
+            if (Sessions != null)
+                Sessions.AddAuthenticationToken(session);
             return new AuthenticatedUser(user, null, session);
         }
 
@@ -87,6 +108,8 @@ namespace SelleZo.Sequence.Security
             {
                 session.IsActive = false;
                 session.LogoutDate = DateTime.UtcNow;
+                if (Sessions != null)
+                    Sessions.RemoveAuthenticationToken(session.Id, session.ApplicationId);
             }
         }
 
@@ -97,8 +120,34 @@ namespace SelleZo.Sequence.Security
         {
             var user = SecurityManager.CurrentAuthenticatedUser;
             var session = user != null ? user.TokenInfo as SessionAuthenticationTokenData : null;
-            if (session != null && session.IsActive)
-                session.ValidTo = DateTime.UtcNow + sessionTimeout;
+            if (session == null || !session.IsActive)
+                return;
+
+            session.ValidTo = DateTime.UtcNow + sessionTimeout;
+            var renewed = Sessions != null ? Sessions.RenewAuthenticationToken(session.Id, session.ApplicationId, session.ValidTo) : null;
+            if (renewed != null)
+                session.ValidTo = renewed.ValidTo;
+        }
+
+        /// <summary>
+        /// The store of sessions: the session data provider of the persistence section; null when
+        /// the engine has no persistence section or the section lists none.
+        /// </summary>
+        private ISessionAuthenticationDataProvider Sessions
+        {
+            get
+            {
+                var persistence = GetService<IWorkflowPersistenceService>();
+                return persistence != null ? persistence.GetProvider<ISessionAuthenticationDataProvider>() : null;
+            }
+        }
+
+        /// <summary>
+        /// Sessions are kept per application: the folder the application runs from.
+        /// </summary>
+        private static string ApplicationId
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
         }
 
         private IUserInfo FindUser(AuthenticationToken token)

@@ -233,11 +233,14 @@ namespace SelleZo.Sequence.Views
 	public interface IDelegationsViewService : IViewService { }
 
 	/// <summary>
-	/// The workflow categories: CategoryId, CategoryName and ParentId (Guid.Empty for a root).
+	/// The workflow categories: CategoryId, CategoryName and ParentId (Guid.Empty for a root); and
+	/// the ids of the workflow spaces that a category holds.
 	/// </summary>
 	public interface IWorkflowCategoriesViewService
 	{
 		IDataReader GetAllCategories();
+
+		ICollection<Guid> GetWorkflowSpaceIds(Guid categoryId);
 	}
 
 	/// <summary>

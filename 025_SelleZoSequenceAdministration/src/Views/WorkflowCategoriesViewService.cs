@@ -13,7 +13,8 @@ namespace SelleZo.Sequence.Administration.Views
 	/// from the root through its read-only category sub-tree (rows of fldType 1 are categories,
 	/// fldNumber their id, fldName their name). One record per category with CategoryId,
 	/// CategoryName and ParentId (Guid.Empty for a root), each level after the one above it. A
-	/// host lists it under sequence.engine/services beside the administration service.
+	/// category's workflow spaces are the rows of fldType 2 of its sub-tree. A host lists it under
+	/// sequence.engine/services beside the administration service.
 	/// </summary>
 	public class WorkflowCategoriesViewService : WorkflowEngineService, IWorkflowCategoriesViewService
 	{
@@ -47,6 +48,21 @@ namespace SelleZo.Sequence.Administration.Views
 			}
 
 			return categories.CreateDataReader();
+		}
+
+		public ICollection<Guid> GetWorkflowSpaceIds(Guid categoryId)
+		{
+			var administration = Engine.GetServiceWithCheck<IAdministrationService>();
+			var spaces = new HashSet<Guid>();
+			using (IDataReader reader = administration.GetCategorySubTree(Engine.GetCurrentUserWithCheck().UserId, categoryId, true))
+			{
+				while (reader.Read())
+				{
+					if (reader.Get<int>("fldType") == 2)
+						spaces.Add(reader.Get<Guid>("fldNumber"));
+				}
+			}
+			return spaces;
 		}
 	}
 }

@@ -6,7 +6,7 @@
 <asp:ScriptManager ID="scriptManager1" runat="server" />
 <table id="mainTable" runat="server">
 <tr><td>
-<asp:Image ID="imgLogo" runat="server" />
+<asp:Image ID="imgLogo" runat="server" ImageUrl="data:image/gif;base64,R0lGODlhAQABAIAAAAAAAP///yH5BAEAAAAALAAAAAABAAEAAAIBRAA7" AlternateText="" />
 <asp:TextBox ID="UserName" runat="server" />
 <asp:RequiredFieldValidator ID="UserNameReqFieldValidator" runat="server" ControlToValidate="UserName" />
 <asp:TextBox ID="Password" runat="server" TextMode="Password" />
