@@ -52,10 +52,10 @@ namespace SelleZo.Sequence.Security
         public AuthenticatedUser Authenticate(AuthenticationToken token)
         {
             var now = DateTime.UtcNow;
+            var sessions = Sessions;
             SessionAuthenticationTokenData kept = null;
             if (token is SessionAuthenticationToken)
             {
-                var sessions = Sessions;
                 kept = sessions != null ? sessions.GetAuthenticationToken(((SessionAuthenticationToken)token).Id, ApplicationId) : null;
                 if (kept == null || !kept.IsActive || kept.ValidTo <= now)
                     return null;
@@ -81,8 +81,8 @@ namespace SelleZo.Sequence.Security
                 OriginalUserId = user.UserId,
                 IsActive = true,
             };
-            if (Sessions != null)
-                Sessions.AddAuthenticationToken(session);
+            if (sessions != null)
+                sessions.AddAuthenticationToken(session);
             return new AuthenticatedUser(user, null, session);
         }
 
@@ -104,12 +104,13 @@ namespace SelleZo.Sequence.Security
             }
 
             var session = user.TokenInfo as SessionAuthenticationTokenData;
+            var sessions = Sessions;
             if (session != null)
             {
                 session.IsActive = false;
                 session.LogoutDate = DateTime.UtcNow;
-                if (Sessions != null)
-                    Sessions.RemoveAuthenticationToken(session.Id, session.ApplicationId);
+                if (sessions != null)
+                    sessions.RemoveAuthenticationToken(session.Id, session.ApplicationId);
             }
         }
 
@@ -124,7 +125,8 @@ namespace SelleZo.Sequence.Security
                 return;
 
             session.ValidTo = DateTime.UtcNow + sessionTimeout;
-            var renewed = Sessions != null ? Sessions.RenewAuthenticationToken(session.Id, session.ApplicationId, session.ValidTo) : null;
+            var sessions = Sessions;
+            var renewed = sessions != null ? sessions.RenewAuthenticationToken(session.Id, session.ApplicationId, session.ValidTo) : null;
             if (renewed != null)
                 session.ValidTo = renewed.ValidTo;
         }
