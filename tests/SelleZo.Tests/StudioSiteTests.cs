@@ -14,6 +14,7 @@ using SelleZo.Sequence.Monitoring;
 using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.Tokens;
 using SelleZo.Sequence.Web;
 using SelleZo.Sequence.Data;
 using Xunit;
@@ -76,7 +77,7 @@ namespace SelleZo.Tests
 				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" />"
 				+ "<add key=\"DebuggerVisualizers.Factory.WorkflowDebugger\" value=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggerVisualizerServiceProviderFactory, SelleZo.Sequence.Debugger\" /></appSettings>"
 				+ "<sequence.engine><services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(StudioRequestUserProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
@@ -102,7 +103,7 @@ namespace SelleZo.Tests
 		{
 			var exchange = TestSites.Request("GET", pathAndQuery);
 			if (user != null)
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(StudioRequestUserProvider.Header, user));
 			return Probe.Send(exchange);
 		}
 
@@ -146,6 +147,38 @@ namespace SelleZo.Tests
 		public IDataReader GetProductInformation() { throw NotUsed(); }
 		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { throw NotUsed(); }
 		public IDataReader GetWorkflowVersionDetails(Guid workflowId) { throw NotUsed(); }
+	}
+
+	/// <summary>
+	/// Signs a request's user in through the authentication service: the request names the user
+	/// and password in the header <see cref="Header"/> ("name:password"), which the service hands
+	/// to the organisation store as a user name token. The studio's sign-in page runs behind its
+	/// licence check, so the studio tests' requests sign in so.
+	/// </summary>
+	public sealed class StudioRequestUserProvider : AuthenticationProvider
+	{
+		public const string Header = "X-Studio-User";
+
+		public override bool CanCreateToken()
+		{
+			return HttpContext.Current != null && HttpContext.Current.Request.Headers[Header] != null;
+		}
+
+		public override AuthenticationToken CreateToken()
+		{
+			string[] user = HttpContext.Current.Request.Headers[Header].Split(':');
+			return new UsernameAuthenticationToken(user[0], user[1], false);
+		}
+
+		public override bool CanAuthenticate(AuthenticationToken token)
+		{
+			return false;
+		}
+
+		public override IUserInfo Authenticate(AuthenticationToken token)
+		{
+			return null;
+		}
 	}
 
 	/// <summary>
