@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -10,12 +11,15 @@ using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Expressions.Built_in;
+using SelleZo.Sequence.Globalization;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Utility;
+using System.Xml.Serialization;
 using SelleZo.Tests.Persistence;
 using Xunit;
 
@@ -94,12 +98,15 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The message store of the tests: it numbers and keeps the message instances it receives.
+		/// The message store of the tests: it numbers and keeps the message instances it receives,
+		/// their attachments, and the task reminders (by task instance and user) it is given.
 		/// </summary>
 		internal sealed class RecordingMessagingProvider : IMessagingDataProvider
 		{
 			public static RecordingMessagingProvider Current;
 			public readonly List<MessageInstanceMetadata> Created = new List<MessageInstanceMetadata>();
+			public readonly List<MessageAttachmentInstanceMetadata> Attachments = new List<MessageAttachmentInstanceMetadata>();
+			public readonly Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata> Reminders = new Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata>();
 
 			public void Initialize(NameValueCollection config) { Current = this; }
 
@@ -118,8 +125,9 @@ namespace SelleZo.Tests
 			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
 			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
 			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }
-			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
-			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { throw NotUsed(); }
+			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { Attachments.Add(data); }
+			// The task instance saves the metadata object the store holds.
+			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { }
 			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
 			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { Created.Remove(GetMessageInstance(messageInstanceId)); }
 			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
@@ -132,7 +140,7 @@ namespace SelleZo.Tests
 			public IEnumerable<MessageAttachmentInstanceMetadata> GetMessageAttachmentInstances(MessageInstance messageInstance) { throw NotUsed(); }
 			public void LoadMessageAttachmentInstanceContent(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
 			public TaskReminderInstanceMetadata GetTaskReminderInstanceByMessageInstance(long messageInstanceId, int userId) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
+			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { TaskReminderInstanceMetadata reminder; return Reminders.TryGetValue(Tuple.Create(taskInstanceId, userId), out reminder) ? reminder : null; }
 			public TaskReminderInstanceMetadata GetLastDefinedTaskReminderInstanceOfUser(int userId) { throw NotUsed(); }
 			public void UpdateTaskReminderInstance(TaskReminderInstanceMetadata data) { throw NotUsed(); }
 			public void DeleteTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
@@ -140,6 +148,43 @@ namespace SelleZo.Tests
 			public void DeleteTaskReminderInstanceBreadCrumbs(long activityInstanceId, int userId) { throw NotUsed(); }
 			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesFromBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
 			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesForBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
+		}
+
+		/// <summary>
+		/// The business calendars table of the tests' engines, as the studio's calendar pages store it (working days
+		/// and rules as XML): Monday to Friday, 09:00 to 17:00, with Monday 9 March 2026 off by a rule.
+		/// </summary>
+		public sealed class WorkingWeekCalendars : IDbSystemDataSourceProvider
+		{
+			internal static readonly Guid CalendarId = new Guid("3c1e7b2a-5d4f-4e8a-9b6c-0f2d1a3e5c77");
+
+			public void Initialize(NameValueCollection config) { }
+
+			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources() { return new[] { Table() }; }
+			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly) { return new[] { Table() }; }
+
+			static MemorySystemTable Table()
+			{
+				return new MemorySystemTable(new Guid("79792E57-6205-4617-9C92-3807122765EA"), "tblCalendars", table =>
+				{
+					var days = new WorkingDayCollection();
+					foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+						days.Add(day, TimeSpan.FromHours(9), TimeSpan.FromHours(17), day != DayOfWeek.Saturday && day != DayOfWeek.Sunday);
+					var dayOff = new DateTime(2026, 3, 9);
+					var rules = new RecurrenceRuleCollection { new DailyRecurrenceRule("Founders' day", dayOff, dayOff) };
+
+					foreach (string column in new[] { "fldGuid", "fldName", "fldDescription", "fldFirstDayOfWeek", "fldWorkingDays", "fldRecurrenceRules" })
+						table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : column == "fldFirstDayOfWeek" ? typeof(int) : typeof(string));
+					table.Rows.Add(CalendarId, "Office", "", 1, Xml(days), Xml(rules));
+				});
+			}
+
+			static string Xml(object value)
+			{
+				var text = new StringWriter();
+				new XmlSerializer(value.GetType()).Serialize(text, value);
+				return text.ToString();
+			}
 		}
 
 		/// <summary>
@@ -155,6 +200,8 @@ namespace SelleZo.Tests
 
 		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";
 		const string MessagingServiceLine = "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />";
+		const string CalendarServiceLine = "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />";
+		static readonly string CalendarProviderLines = "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />" + ProviderLine(typeof(WorkingWeekCalendars));
 
 		static string ProviderLine(Type type, string attributes = "")
 		{
@@ -210,8 +257,11 @@ namespace SelleZo.Tests
 		{
 			var workflowInstance = (WorkflowInstance)FormatterServices.GetUninitializedObject(typeof(WorkflowInstance));
 			typeof(WorkflowInstance).GetField("engine", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(workflowInstance, engine);
-			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(workflowInstance, new WorkflowInstanceMetadata { Id = workflowInstanceId, CreatedById = creatorId, OwnedById = creatorId });
+			var workflowMetadata = new WorkflowInstanceMetadata { Id = workflowInstanceId, CreatedById = creatorId, OwnedById = creatorId };
+			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(workflowInstance, workflowMetadata);
+			// The instance's store, where its steps log their actions.
+			typeof(WorkflowInstance).GetField("store", BindingFlags.Instance | BindingFlags.NonPublic)
+				.SetValue(workflowInstance, new DataWorkflowInstanceStore(engine, new MemoryExecutionDataProvider(), null, workflowMetadata));
 			var metadata = new ActivityInstanceMetadata { Id = activityInstanceId, CreatedById = creatorId, CreatedAt = createdAt };
 			var constructor = typeof(ActivityInstance).GetConstructor(BindingFlags.Instance | BindingFlags.NonPublic, null,
 				new[] { typeof(Activity), typeof(ActivityInstanceMetadata), typeof(WorkflowInstance) }, null);
@@ -253,6 +303,43 @@ namespace SelleZo.Tests
 				Assert.Equal(received.Id, taskInstance.Id);
 				Assert.Same(sent, Assert.Single(activityInstance.MessagesInstances));
 				Assert.Same(activityInstance, taskInstance.ActivityInstance);
+			});
+		}
+
+		[Fact]
+		public void AWorkingTimeTimerCountsTheCalendarsHoursPastTheWeekendAndTheDayOff()
+		{
+			TestEngines.WithEngine(runtime => Run(runtime, CalendarServiceLine, CalendarProviderLines), engine =>
+			{
+				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
+
+				TimeSpan interval = BuiltInFunctions.TimerInterval(RuntimeExpression.Create(engine), friday, 10, (byte)TimerExpressionUnits.Hours, WorkingWeekCalendars.CalendarId);
+
+				// Two hours on Friday, none at the weekend or on Monday, the day off, eight on Tuesday.
+				Assert.Equal(new DateTime(2026, 3, 10, 17, 0, 0), friday + interval);
+				Assert.Equal(TimeSpan.FromHours(10), BuiltInFunctions.TimerInterval(RuntimeExpression.Create(engine), friday, 10, (byte)TimerExpressionUnits.Hours, null));
+			});
+		}
+
+		[Fact]
+		public void AWorkingTimeTaskIsDueAfterItsRecipientsWorkingDays()
+		{
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine + CalendarServiceLine,
+				ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"") + ProviderLine(typeof(RecordingMessagingProvider)) + CalendarProviderLines), engine =>
+			{
+				RowsObsProvider.Current.Users[0].CalendarId = WorkingWeekCalendars.CalendarId;
+				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
+				var activity = new TaskActivity { Name = "Review" };
+				activity.Task.DueDate = SqExpression.Object("2");
+				activity.Task.DueDateTimeUnit = TimeUnit.Day;
+				activity.Task.UseWorkingTime = true;
+				activity.Task.DueDateCalculationOptions = TaskDueDateCalculationOptions.FromActivityInstanceCreationDate;
+				ActivityInstance activityInstance = NewActivityInstance(engine, activity, 7, 70, 2, friday);
+
+				activity.Task.CreateMessageInstance(activityInstance.WorkflowInstance, activityInstance, new RecipientCreationResult(1, "ann@example.org", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 2, 2, MessageSource.User));
+
+				// Tuesday and Wednesday: the weekend and Monday, the day off, don't count.
+				Assert.Equal(new DateTime(2026, 3, 11, 15, 0, 0), Assert.Single(RecordingMessagingProvider.Current.Created).DueDate);
 			});
 		}
 	}

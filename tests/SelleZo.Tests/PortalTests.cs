@@ -2,12 +2,29 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Client.ViewModels;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Flowtime.Services.Messages;
+using SelleZo.Sequence.Flowtime.Services.Views.Messages;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Obs;
+using SelleZo.Sequence.Providers;
+using SelleZo.Sequence.Runtime.Web.UI.UserControls;
+using SelleZo.Sequence.Client.Views;
+using SelleZo.Sequence.Client.Web.UI.Views;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Forms;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Tokens;
@@ -21,9 +38,10 @@ namespace SelleZo.Tests
 	/// The runtime portal's site (the repository's sites/Portal markup) in a temporary folder,
 	/// hosted in an ASP.NET application domain as XspLite hosts it, over the tests' own stores: its
 	/// web.config lists the engine's authentication, organisation, authorization, workflow and view
-	/// services, the tests' memory providers under persistence (the users alice/secret and
-	/// bob/pw), forms sign-in at _layouts/FormLogin.aspx, the site's global texts, and the engine
-	/// and sign-in modules.
+	/// services, the messaging and inbox services, the tests' memory providers under persistence
+	/// (the users alice/secret and bob/pw, their sessions, the messages), forms sign-in at
+	/// _layouts/FormLogin.aspx with the portal's log-off and access-denied pages, the site's global
+	/// texts, and the engine and sign-in modules.
 	/// </summary>
 	public sealed class PortalSite : IDisposable
 	{
@@ -33,7 +51,7 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity));
 
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
@@ -41,7 +59,7 @@ namespace SelleZo.Tests
 				"<sequence.engine>"
 				+ "<resources resXFilesLocation=\"App_Data/Resources/\" />"
 				+ "<services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
@@ -50,19 +68,24 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Views.WorkflowTemplatesViewService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Views.WorkflowInstancesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.MessagesViewService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Views.WorkflowActivityLogViewService, SelleZo.Sequence\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
-				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" /></forms></authentication>"
+				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" logoutUrl=\"~/Logoff.aspx\" accessDeniedUrl=\"~/AccessDenied.aspx\" /></forms></authentication>"
 				+ "</sequence.engine>"
 				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" />"
 				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
 				+ "<add name=\"Authentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
+				+ "<httpHandlers><add verb=\"POST\" path=\"MessagesService.svc\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" /></httpHandlers>"
 				+ "<pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35\" /></controls></pages>"
 				+ "</system.web>");
 
@@ -73,17 +96,18 @@ namespace SelleZo.Tests
 		public PortalProbe Probe { get; private set; }
 
 		/// <summary>
-		/// Sends a request as a browser would; a user name and password ("alice:secret") sign it in.
+		/// Sends a request as a browser would, with the cookie given ("name=value"); a form body is
+		/// form-encoded, another body JSON.
 		/// </summary>
-		public Exchange Send(string verb, string pathAndQuery, string form, string user)
+		public Exchange Send(string verb, string pathAndQuery, string form, string cookie)
 		{
 			var exchange = TestSites.Request(verb, pathAndQuery);
-			if (user != null)
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+			if (cookie != null)
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Cookie", cookie));
 			if (form != null)
 			{
 				exchange.RequestBody = Encoding.UTF8.GetBytes(form);
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Type", "application/x-www-form-urlencoded"));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Type", form.StartsWith("{") ? "application/json" : "application/x-www-form-urlencoded"));
 				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
 			}
 			return Probe.Send(exchange);
@@ -95,15 +119,24 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// The session cookie an answer sets, as the browser sends it back ("SQSession=id"), and
+		/// whether it expires it; null when the answer sets none.
+		/// </summary>
+		public static string SessionCookie(Exchange exchange, out bool expired)
+		{
+			string cookie = exchange.ResponseHeaders.Where(h => string.Equals(h.Key, "Set-Cookie", StringComparison.OrdinalIgnoreCase) && h.Value.StartsWith("SQSession="))
+				.Select(h => h.Value).FirstOrDefault();
+			Match expires = Regex.Match(cookie ?? "", "expires=([^;]+)", RegexOptions.IgnoreCase);
+			expired = expires.Success && DateTime.Parse(expires.Groups[1].Value).ToUniversalTime() < DateTime.UtcNow;
+			return cookie != null ? cookie.Split(';')[0] : null;
+		}
+
+		/// <summary>
 		/// A postback of a page as its form rendered it (its hidden state fields), with the fields given.
 		/// </summary>
 		public static string PostBack(Exchange page, params string[] fields)
 		{
-			var values = Regex.Matches(TestSites.Body(page), "<input[^>]*type=\"hidden\"[^>]*>").Cast<Match>()
-				.Select(m => new { Name = Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Value = Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
-				.Where(f => f.Name.StartsWith("__"))
-				.Select(f => f.Name + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Value)));
-			return string.Join("&", values.Concat(fields));
+			return TestSites.PostBack(TestSites.Body(page), fields);
 		}
 
 		public void Dispose()
@@ -114,34 +147,35 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
-	/// Signs a request's user in through the authentication service: the request names the user
-	/// and password in the header <see cref="Header"/> ("name:password"), which the service hands
-	/// to the organisation store as a user name token. No part issues the session that a sign-in
-	/// marks to be issued (SequenceSessionActionState.Issue), so a test's later requests sign in so.
+	/// Answers the portal's inbox grid's call for a column's values as WCF's dispatcher would
+	/// answer it from the messages service (POST _vti_bin/flowtime/MessagesService.svc/GetColumnValues,
+	/// {"columnName":…,"request":{…}}), inside the request: Mono's .svc handler takes only a
+	/// ServiceHostFactory as a factory, and 045's activators derive from ServiceHostFactoryBase.
 	/// </summary>
-	public sealed class PortalRequestUserProvider : AuthenticationProvider
+	public sealed class PortalMessagesServiceCall : IHttpHandler
 	{
-		public const string Header = "X-Portal-User";
-
-		public override bool CanCreateToken()
+		[DataContract(Namespace = "")]
+		sealed class ColumnValuesCall
 		{
-			return HttpContext.Current != null && HttpContext.Current.Request.Headers[Header] != null;
+			[DataMember(Name = "columnName")]
+			public string ColumnName { get; set; }
+
+			[DataMember(Name = "request")]
+			public MessagesViewRequest Request { get; set; }
 		}
 
-		public override AuthenticationToken CreateToken()
+		public bool IsReusable
 		{
-			string[] user = HttpContext.Current.Request.Headers[Header].Split(':');
-			return new UsernameAuthenticationToken(user[0], user[1], false);
+			get { return false; }
 		}
 
-		public override bool CanAuthenticate(AuthenticationToken token)
+		public void ProcessRequest(HttpContext context)
 		{
-			return false;
-		}
+			var call = (ColumnValuesCall)new DataContractJsonSerializer(typeof(ColumnValuesCall)).ReadObject(context.Request.InputStream);
+			List<object> values = new UserMessagesService().GetColumnValues(call.ColumnName, call.Request);
 
-		public override IUserInfo Authenticate(AuthenticationToken token)
-		{
-			return null;
+			context.Response.ContentType = "application/json";
+			new DataContractJsonSerializer(typeof(List<object>), new[] { typeof(string) }).WriteObject(context.Response.OutputStream, values);
 		}
 	}
 
@@ -175,9 +209,22 @@ namespace SelleZo.Tests
 		/// </summary>
 		public Guid AddProcess(string name, params int[] starters)
 		{
+			return AddProcess(name, new WaitActivity { Name = "Review" }, starters);
+		}
+
+		/// <summary>
+		/// As <see cref="AddProcess(string, int[])"/>, with a step that sends messages and waits.
+		/// </summary>
+		public Guid AddTaskProcess(string name, int starter)
+		{
+			return AddProcess(name, new ViewServicesTests.ReviewActivity { Name = "Review" }, new[] { starter });
+		}
+
+		static Guid AddProcess(string name, Activity step, int[] starters)
+		{
 			return As(7, true, engine =>
 			{
-				Workflow workflow = TestWorkflows.Flow(name, new WaitActivity { Name = "Review" });
+				Workflow workflow = TestWorkflows.Flow(name, step);
 				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 
 				foreach (int starter in starters)
@@ -185,6 +232,44 @@ namespace SelleZo.Tests
 						new Permission(workflow.Id, starter, null, ActivityPermissionAccess.Resubmit, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
 				return workflow.Id;
 			});
+		}
+
+		/// <summary>
+		/// Alice starts a process of her own ("Order review"), whose waiting step sends the user a task.
+		/// </summary>
+		public void SendTask(int userId, string subject)
+		{
+			Guid workflowId = AddTaskProcess("Order review", 7);
+			As(7, true, engine =>
+			{
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflowId).Id);
+				ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ViewServicesTests.ReviewActivity);
+				return new Task { Subject = SqExpression.String(subject) }.CreateMessageInstance(instance, waiting,
+					new RecipientCreationResult(userId, "", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 7, 7, MessageSource.User)).Id;
+			});
+		}
+
+		/// <summary>
+		/// Moves the kept session of the cookie ("SQSession=id") in the store, as time would: it
+		/// began the minutes given ago and ends the minutes given from now; returns when the store
+		/// has it end then.
+		/// </summary>
+		public DateTime AgeSession(string cookie, int beganMinutesAgo, int endsInMinutes)
+		{
+			var sessions = WorkflowEngineHttpModule.Engine.GetDataProvider<ISessionAuthenticationDataProvider>();
+			// The application id the authentication service keeps this site's sessions under.
+			string id = cookie.Substring(cookie.IndexOf('=') + 1), application = AppDomain.CurrentDomain.BaseDirectory;
+			SessionAuthenticationTokenData session = sessions.GetAuthenticationToken(id, application);
+			session.ValidFrom = DateTime.UtcNow.AddMinutes(-beganMinutesAgo);
+			session.ValidTo = DateTime.UtcNow.AddMinutes(endsInMinutes);
+			sessions.UpdateAuthenticationToken(session);
+			return sessions.GetAuthenticationToken(id, application).ValidTo;
+		}
+
+		public DateTime SessionEnd(string cookie)
+		{
+			return WorkflowEngineHttpModule.Engine.GetDataProvider<ISessionAuthenticationDataProvider>().GetAuthenticationToken(cookie.Substring(cookie.IndexOf('=') + 1), AppDomain.CurrentDomain.BaseDirectory).ValidTo;
 		}
 
 		static List<string> Rows(ObjectDataReader reader, params string[] fields)
@@ -220,6 +305,91 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// Alice starts the process; its waiting step sends bob a task, which bob completes.
+		/// Returns the instance's id.
+		/// </summary>
+		public long RunTask(Guid workflowId)
+		{
+			long taskId = 0;
+			long id = As(7, true, engine =>
+			{
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflowId).Id);
+				ActivityInstance waiting = instance.ActivityInstances.Single(a => a.Activity is ViewServicesTests.ReviewActivity);
+				taskId = new Task { Subject = SqExpression.String("Review") }.CreateMessageInstance(instance, waiting,
+					new RecipientCreationResult(8, "", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 7, 7, MessageSource.User)).Id;
+				return instance.Id;
+			});
+			As(8, true, engine =>
+			{
+				engine.GetServiceWithCheck<IMessagingService>().GetMessageInstance<TaskInstance>(taskId).Complete();
+				return 0;
+			});
+			return id;
+		}
+
+		/// <summary>
+		/// A page of the site holding the portal's log control for a workflow instance.
+		/// </summary>
+		sealed class LogPage : Page
+		{
+			readonly long workflowInstanceId;
+
+			public LogPage(long workflowInstanceId)
+			{
+				this.workflowInstanceId = workflowInstanceId;
+				AppRelativeVirtualPath = "~/Log.aspx";
+			}
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				var form = new HtmlForm();
+				Controls.Add(form);
+				var log = (LogControl)LoadControl("~/UserControls/LogControl.ascx");
+				log.WorkflowInstanceId = workflowInstanceId;
+				form.Controls.Add(log);
+			}
+		}
+
+		/// <summary>
+		/// The log control's page for the instance, processed as the user: "user: action" a row.
+		/// </summary>
+		public string[] Log(int userId, long workflowInstanceId)
+		{
+			var output = new StringWriter();
+			var context = new HttpContext(new SimpleWorkerRequest("Log.aspx", "", output));
+			HttpContext.Current = context;
+			try
+			{
+				IUserInfo user = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IObsService>().GetUserByUserId(userId);
+				using (SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), false))
+				{
+					((IHttpHandler)new LogPage(workflowInstanceId)).ProcessRequest(context);
+					context.Response.Flush();
+				}
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+			return Regex.Matches(output.ToString(), "class=\"sqpwUserCell\">([^<]*)</span>.*?<a[^>]*>([^<]*)</a>", RegexOptions.Singleline).Cast<Match>()
+				.Select(m => HttpUtility.HtmlDecode(m.Groups[1].Value) + ": " + HttpUtility.HtmlDecode(m.Groups[2].Value)).ToArray();
+		}
+
+		/// <summary>
+		/// The explorer's process wall of the instance: "action executor" a row.
+		/// </summary>
+		public string[] ProcessWall(long workflowInstanceId)
+		{
+			return As(7, true, engine =>
+			{
+				WorkflowInstance instance = engine.GetServiceWithCheck<IWorkflowExecutionService>().GetWorkflowInstance(workflowInstanceId);
+				return Rows(new ProcessWallViewModel(null, instance, null).GetProcessWallData(workflowInstanceId), "ActionKey", "ActionExecutorId").ToArray();
+			});
+		}
+
+		/// <summary>
 		/// Runs the instance's waiting step again with input, as the user, which completes it.
 		/// </summary>
 		public void Resume(int userId, long workflowInstanceId)
@@ -231,6 +401,83 @@ namespace SelleZo.Tests
 				execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
 				return 0;
 			});
+		}
+
+		/// <summary>
+		/// A form's rows as a data source that reads them through the data model tests' table executor
+		/// (one row: fldId 7, fldCustomer "ACME", fldAmount 250).
+		/// </summary>
+		sealed class RecordedFormDataSource : FormDataSource
+		{
+			readonly DbTableDataSourceDefinition table = new DataModelTests.RecordedTable { Name = "Orders", TableName = "tblOrders" };
+			readonly Form form;
+
+			public RecordedFormDataSource(Form form) { this.form = form; }
+
+			public override FormDataView GetFormDataView(FormDataSourceSelectArguments arguments) { return CreateView(form, table, arguments ?? new FormDataSourceSelectArguments(1, 0)); }
+			public override FormDataView GetSubformDataView(SubformField subform, FormDataSourceSelectArguments arguments) { throw new NotSupportedException(); }
+			public override void Update(FormDataSourceUpdateArguments arguments) { throw new NotSupportedException(); }
+			protected override DataKey GetDataKey(Form form, DbTableDataSourceDefinition ds) { return null; }
+		}
+
+		/// <summary>A request of the site as a browser sends it (with its user agent).</summary>
+		sealed class BrowserRequest : SimpleWorkerRequest
+		{
+			public BrowserRequest(string page, TextWriter output) : base(page, "", output) { }
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				return index == HeaderUserAgent ? "Mozilla/5.0" : base.GetKnownRequestHeader(index);
+			}
+		}
+
+		sealed class FullAccessFormViewModel : FormViewModel
+		{
+			public FullAccessFormViewModel(IFormUIView view) : base(view) { }
+
+			public override FormPermissionAccess PermissionAccess { get { return FormPermissionAccess.FullControl; } }
+		}
+
+		/// <summary>
+		/// An HTML-view form of a form step (customer and amount fields) rendered through 031's FormView
+		/// in a page of the site, with the site's style sheet for a single or a multiple form.
+		/// </summary>
+		public string RenderForm(bool multiple)
+		{
+			var form = new Form { IsMultiple = multiple };
+			form.Fields.Add(new TextBoxField { Name = "Customer", DbFieldName = "fldCustomer" });
+			form.Fields.Add(new TextBoxField { Name = "Amount", DbFieldName = "fldAmount" });
+			if (multiple)
+				form.Style.Xslt = "AddFormContinous.xslt";
+			var activity = new FormActivity { Name = "Order" };
+			ActivityInstance instance = FormsRuntimeTests.NewInstance(activity, 5, ActivityInstanceStatus.Pending);
+			typeof(WorkflowInstance).GetField("metadata", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(instance.WorkflowInstance,
+				new SelleZo.Sequence.Data.WorkflowInstanceMetadata { Id = 11, Status = WorkflowInstanceStatus.Idle });
+			activity.Workflow.Forms.Add(form);
+			activity.FormRef = new FormReference(form.Id);
+
+			var view = new FormView();
+			view.DataContext = new FullAccessFormViewModel(view) { ActivityInstance = instance };
+			view.DataBinding += (sender, e) => view.Data = new RecordedFormDataSource(form).GetFormDataView();
+			var output = new StringWriter();
+			HttpContext.Current = new HttpContext(new BrowserRequest("Form.aspx", output));
+			var user = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice" };
+			try
+			{
+				using (SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), false))
+					new ClientWebUITests.HostPage(view, null).ProcessRequest(HttpContext.Current);
+				HttpContext.Current.Response.Flush();
+				return output.ToString();
+			}
+			catch (HttpException ex)
+			{
+				// ASP.NET's exceptions don't cross back to the test's domain; their text does.
+				throw new InvalidOperationException(ex.ToString());
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
 		}
 	}
 
@@ -252,6 +499,25 @@ namespace SelleZo.Tests
 			return site.Send("POST", "/_layouts/FormLogin.aspx", PortalSite.PostBack(page, "UserName=" + user, "Password=" + password, "txtUserGMT=", "SignInButton=Sign+in"), null);
 		}
 
+		/// <summary>
+		/// Signs alice in through the sign-in page; returns the session cookie it sets.
+		/// </summary>
+		string Alice()
+		{
+			bool expired;
+			string cookie = PortalSite.SessionCookie(SignIn("alice", "secret"), out expired);
+			Assert.False(cookie == null || expired, cookie);
+			return cookie;
+		}
+
+		/// <summary>
+		/// The subjects of the user's inbox, as the portal's inbox grid asks its messages service.
+		/// </summary>
+		Exchange Inbox(string cookie)
+		{
+			return site.Send("POST", "/_vti_bin/flowtime/MessagesService.svc/GetColumnValues", "{\"columnName\":\"Subject\",\"request\":{\"PageNum\":1,\"PageSize\":25}}", cookie);
+		}
+
 		[Fact]
 		public void SignInPageRefusesAWrongPassword()
 		{
@@ -262,12 +528,56 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void SignInPageLetsTheUserInWithTheRightPassword()
+		public void SignInPageLetsTheUserInForTheNextRequestsWhichListTheUsersInbox()
 		{
+			site.Probe.SendTask(7, "Review order 42");
+			site.Probe.SendTask(8, "Pay invoice 7");
 			Exchange answer = SignIn("alice", "secret");
-
 			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/RunTime.aspx", PortalSite.Header(answer, "Location"));
+			bool expired;
+			string cookie = PortalSite.SessionCookie(answer, out expired);
+
+			Exchange inbox = Inbox(cookie);
+
+			Assert.True(inbox.Status == 200, TestSites.Body(inbox));
+			Assert.Equal("[\"Review order 42\"]", TestSites.Body(inbox));
+		}
+
+		[Fact]
+		public void LogOffEndsTheSessionSoItsCookieIsAnonymousAgain()
+		{
+			string cookie = Alice();
+
+			Exchange logoff = site.Send("GET", "/Logoff.aspx", null, cookie);
+
+			Assert.True(logoff.Status == 200, TestSites.Body(logoff));
+			Assert.Contains(">You have been logged off.<", TestSites.Body(logoff));
+			bool expired;
+			Assert.Equal("SQSession=", PortalSite.SessionCookie(logoff, out expired));
+			Assert.True(expired);
+			Exchange again = site.Send("GET", "/_layouts/RunTime.aspx", null, cookie);
+			Assert.True(again.Status == 302, TestSites.Body(again));
+			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(again, "Location"));
+		}
+
+		[Fact]
+		public void ASessionPastHalfItsTimeIsRenewedAndOnePastItsTimeIsRefused()
+		{
+			string cookie = Alice();
+			site.Probe.AgeSession(cookie, 15, 5);
+
+			Assert.Equal(200, site.Send("GET", "/_layouts/RunTime.aspx", null, cookie).Status);
+			Assert.True(site.Probe.SessionEnd(cookie) > DateTime.UtcNow.AddMinutes(15));
+
+			site.Probe.AgeSession(cookie, 25, -1);
+			Exchange refused = site.Send("GET", "/_layouts/RunTime.aspx", null, cookie);
+
+			Assert.True(refused.Status == 302, TestSites.Body(refused));
+			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(refused, "Location"));
+			bool expired;
+			Assert.Equal("SQSession=", PortalSite.SessionCookie(refused, out expired));
+			Assert.True(expired);
 		}
 
 		[Fact]
@@ -279,13 +589,14 @@ namespace SelleZo.Tests
 			Assert.Contains("Leave request", site.Probe.StartableProcesses(7));
 			Assert.DoesNotContain("Payroll run", site.Probe.StartableProcesses(7));
 
-			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, "alice:secret");
+			string alice = Alice();
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + leave, null, alice);
 
 			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Match started = Regex.Match(PortalSite.Header(answer, "Location"), "^/_layouts/RunTime.aspx\\?workflowInstanceId=(\\d+)$");
 			Assert.True(started.Success, PortalSite.Header(answer, "Location"));
 			Assert.Contains(started.Groups[1].Value + " Leave request Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
-			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, "alice:secret");
+			Exchange instance = site.Send("GET", PortalSite.Header(answer, "Location"), null, alice);
 			Assert.True(instance.Status == 200, TestSites.Body(instance));
 			Assert.Contains("class=\"weSideBarTitle\">Leave request<", TestSites.Body(instance));
 			Assert.Empty(site.Probe.Instances(8, WorkflowInstanceViewStatus.All));
@@ -296,7 +607,7 @@ namespace SelleZo.Tests
 		{
 			Guid payroll = site.Probe.AddProcess("Payroll close", 8);
 
-			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, "alice:secret");
+			Exchange answer = site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + payroll, null, Alice());
 
 			Assert.True(answer.Status == 500, TestSites.Body(answer));
 			Assert.Contains("UnauthorizedAccessException", TestSites.Body(answer));
@@ -313,16 +624,41 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void LogControlAndProcessWallShowTheInstancesActionsInOrderWithWhoDidThem()
+		{
+			Guid review = site.Probe.AddTaskProcess("Invoice review", 7);
+			long id = site.Probe.RunTask(review);
+
+			Assert.Equal(new[] { "Alice Lee: started Invoice review", "Alice Lee: sent the task of Review to Bob Ray", "Bob Ray: completed the task of Review" },
+				site.Probe.Log(7, id));
+			Assert.Equal(new[] { "WorkflowInstanceStarted 7", "TaskSent 7", "TaskCompleted 8" }, site.Probe.ProcessWall(id));
+		}
+
+		[Fact]
 		public void ACompletedInstanceLeavesTheUsersOpenInstancesForTheClosedOnes()
 		{
 			Guid trip = site.Probe.AddProcess("Trip approval", 7);
-			string location = PortalSite.Header(site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + trip, null, "alice:secret"), "Location");
+			string location = PortalSite.Header(site.Send("GET", "/_layouts/RunTime.aspx?workflowId=" + trip, null, Alice()), "Location");
 			long id = long.Parse(location.Substring(location.IndexOf('=') + 1));
 
 			site.Probe.Resume(7, id);
 
 			Assert.DoesNotContain(id + " Trip approval Idle", site.Probe.Instances(7, WorkflowInstanceViewStatus.Open));
 			Assert.Contains(id + " Trip approval Completed", site.Probe.Instances(7, WorkflowInstanceViewStatus.Close));
+		}
+
+		[Fact]
+		public void FormViewRendersAFormStepsFieldsAndValuesWithTheSitesStyleSheets()
+		{
+			string single = site.Probe.RenderForm(false);
+			Assert.Contains("class=\"formViewContainer\"", single);
+			Assert.Matches("<input type=\"text\" id=\"Customer\" name=\"Customer\"[^>]* value=\"ACME\"", single);
+			Assert.Matches("<input type=\"text\" id=\"Amount\" name=\"Amount\"[^>]* value=\"250", single);
+
+			// A multiple form's row names its inputs <field>_<row id>.
+			string multiple = site.Probe.RenderForm(true);
+			Assert.Contains("<th style=\"\">Customer</th>", multiple);
+			Assert.Matches("<input type=\"text\" id=\"Customer_1\" name=\"Customer_1\"[^>]* value=\"ACME\"", multiple);
 		}
 	}
 }

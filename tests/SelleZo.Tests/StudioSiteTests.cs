@@ -1,15 +1,22 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Monitoring;
+using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.Tokens;
 using SelleZo.Sequence.Web;
+using SelleZo.Sequence.Data;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -17,9 +24,10 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The design studio's site (the repository's sites/Studio: Global.asax and the markup) in a
 	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, over the tests'
-	/// own stores: the engine's sign-in, organisation, authorization, definition, design and designer
-	/// options services, the tests' memory providers under persistence (the user alice/secret, the
-	/// group Head office with its Sales, the workflow designer's options), forms sign-in at
+	/// own stores: the engine's sign-in, organisation, authorization, definition, design, designer
+	/// options, administration, entity model workspace and monitoring services, the tests' memory
+	/// providers under persistence (the user alice/secret, the group Head office with its Sales, the
+	/// workflow designer's options, the administration and monitoring stores), forms sign-in at
 	/// ~/Login.aspx, the settings the studio's AppConfig reads, and the engine and sign-in modules.
 	/// A code editor's snippet file sits in the snippets folder the designer reads.
 	/// </summary>
@@ -38,12 +46,17 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
+				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
+				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
+				+ "<add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />");
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(StudioAdministrationProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
@@ -61,9 +74,10 @@ namespace SelleZo.Tests
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />",
 				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
-				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" /></appSettings>"
+				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" />"
+				+ "<add key=\"DebuggerVisualizers.Factory.WorkflowDebugger\" value=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggerVisualizerServiceProviderFactory, SelleZo.Sequence.Debugger\" /></appSettings>"
 				+ "<sequence.engine><services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(PortalRequestUserProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(StudioRequestUserProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
@@ -89,7 +103,7 @@ namespace SelleZo.Tests
 		{
 			var exchange = TestSites.Request("GET", pathAndQuery);
 			if (user != null)
-				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(PortalRequestUserProvider.Header, user));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>(StudioRequestUserProvider.Header, user));
 			return Probe.Send(exchange);
 		}
 
@@ -101,6 +115,73 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
+	/// The studio's administration store: the categories the administration service adds, the workflow
+	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), and no tables.
+	/// </summary>
+	internal sealed class StudioAdministrationProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider, IAdministrationDataProviderEx
+	{
+		static readonly List<Tuple<Guid, Guid>> Spaces = new List<Tuple<Guid, Guid>>();
+
+		public new void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { Categories.Add(Tuple.Create(id, name, parentId)); }
+		public new void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { Spaces.Add(Tuple.Create(workflowSpaceId, categoryId)); }
+
+		public new IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
+		{
+			var table = new DataTable();
+			table.Load(base.GetCategorySubTree(userId, parentId, isAdministrator, isDeveloper, readOnly));
+			foreach (var space in Spaces.Where(s => s.Item2 == parentId))
+				table.Rows.Add(space.Item1, "", 2);
+			return table.CreateDataReader();
+		}
+
+		public IDataReader GetTablesAdministartionTree(int userId, Guid parentTableId) { return new DataTable().CreateDataReader(); }
+		public bool UserHasPermissionsOnTables(int userId) { return false; }
+
+		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
+		public System.Data.Common.DbCommand BuildCommand(string connectionString, string commandText, CommandType commandType) { throw NotUsed(); }
+		public IDataReader GetUserStoredProcedures() { throw NotUsed(); }
+		public IEnumerable<string> GetUserStoredProcedures(DbConnectionDefinition connection) { throw NotUsed(); }
+		public DataTable GetQuerySchema(string connectionString, string query, CommandType commandType) { throw NotUsed(); }
+		public IDataReader GetWorkspacesWithTables(int userId) { throw NotUsed(); }
+		public IDataReader GetTablesByWorkspace(int userId, Guid workspaceId) { throw NotUsed(); }
+		public IDataReader GetProductInformation() { throw NotUsed(); }
+		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { throw NotUsed(); }
+		public IDataReader GetWorkflowVersionDetails(Guid workflowId) { throw NotUsed(); }
+	}
+
+	/// <summary>
+	/// Signs a request's user in through the authentication service: the request names the user
+	/// and password in the header <see cref="Header"/> ("name:password"), which the service hands
+	/// to the organisation store as a user name token. The studio's sign-in page runs behind its
+	/// licence check, so the studio tests' requests sign in so.
+	/// </summary>
+	public sealed class StudioRequestUserProvider : AuthenticationProvider
+	{
+		public const string Header = "X-Studio-User";
+
+		public override bool CanCreateToken()
+		{
+			return HttpContext.Current != null && HttpContext.Current.Request.Headers[Header] != null;
+		}
+
+		public override AuthenticationToken CreateToken()
+		{
+			string[] user = HttpContext.Current.Request.Headers[Header].Split(':');
+			return new UsernameAuthenticationToken(user[0], user[1], false);
+		}
+
+		public override bool CanAuthenticate(AuthenticationToken token)
+		{
+			return false;
+		}
+
+		public override IUserInfo Authenticate(AuthenticationToken token)
+		{
+			return null;
+		}
+	}
+
+	/// <summary>
 	/// Runs inside <see cref="StudioSite"/>'s domain: passes requests to ASP.NET as XspLite does, and
 	/// runs a page of the site as its class, with the request it expects, for a developer of the
 	/// studio, over the engine the web module started.
@@ -108,6 +189,7 @@ namespace SelleZo.Tests
 	public sealed class StudioProbe : SiteProbe
 	{
 		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
 
 		/// <summary>
 		/// Saves a workflow (Start, End, its diagram) as the designer's new-workflow wizard does; returns its id.
@@ -135,12 +217,58 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// Adds a top workflow category through the administration service and puts the workflow's space in it.
+		/// </summary>
+		public void AddCategory(string name, Guid workflowId)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			var administration = engine.GetServiceWithCheck<IAdministrationService>();
+			Guid categoryId = Guid.NewGuid();
+			administration.AddCategory(categoryId, name, "", Guid.Empty, 1);
+			administration.AddWorkflowSpaceToCategory(engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Space.Id, categoryId);
+		}
+
+		/// <summary>
 		/// Creates the page of the virtual path as the site builds it and processes it with a GET of
 		/// the query given, for the developer; returns what it wrote.
 		/// </summary>
 		public string ProcessPage(string virtualPath, string query)
 		{
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false);
+		}
+
+		/// <summary>
+		/// The same with a POST of the form given.
+		/// </summary>
+		public string PostPage(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
+		}
+
+		/// <summary>
+		/// The same in the developer's session, one for the probe's requests, with a GET of the query given or a POST of
+		/// the form given.
+		/// </summary>
+		public string ProcessPageInSession(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, form, session);
+		}
+
+		/// <summary>
+		/// The stored chart, as "type show-description investigate-link drill-down-link", read back through GetCharts.
+		/// </summary>
+		public string Chart(Guid id)
+		{
+			Chart chart = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IMonitoringService>().GetCharts()[id];
+			return chart.Type + " " + chart.ShowDesc + " " + chart.InvetigateLink + " " + chart.DrillDownLink;
+		}
+
+		/// <summary>
+		/// The stored palettes, as "id name colours", through the engine's monitoring service.
+		/// </summary>
+		public string[] Palettes()
+		{
+			return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IMonitoringService>().GetPalettes().Select(p => p.Id + " " + p.Name + " " + p.ColorList).ToArray();
 		}
 	}
 
@@ -209,6 +337,32 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void TheStartScreensTreeOpensTheStoredCategoryOnItsWorkflow()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Travel request");
+			site.Probe.AddCategory("Finance", workflowId);
+
+			string page = site.Probe.ProcessPage("~/Default.aspx", "");
+
+			string[] tops = Regex.Matches(page, "<li class=\"rtLI rtLIRoot\"[^>]*>.*?<span class=\"rtIn\"[^>]*>([^<]*)</span>", RegexOptions.Singleline).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+			Assert.Equal(new[] { "Administration", "Solutions", "Workflows" }, tops);
+			Assert.Contains(">Finance</span>", page);
+			Assert.DoesNotContain("Travel request", page);
+
+			// The category's expand, posted back as the client does, with the page's view state and the tree's client state.
+			string expanded = site.Probe.ProcessPage("~/Default.aspx", "__EVENTTARGET=administrationTree&__EVENTARGUMENT=Expand:2_0"
+				+ "&__VIEWSTATE=" + Uri.EscapeDataString(Field(page, "__VIEWSTATE"))
+				+ "&administrationTree_ClientState=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(Field(page, "administrationTree_ClientState"))));
+
+			Assert.Contains(">Travel request</span>", expanded);
+		}
+
+		static string Field(string page, string name)
+		{
+			return Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+		}
+
+		[Fact]
 		public void TheSolutionDashboardNamesTheStoredSolution()
 		{
 			Guid solutionId = site.Probe.AddSolution("Customer onboarding");
@@ -217,6 +371,35 @@ namespace SelleZo.Tests
 
 			Assert.Contains("<span id=\"solutionNameLabel\" title=\"Customer onboarding\">Customer onboarding</span>", page);
 			Assert.Contains("<span id=\"SolutionIdLabel\">ID: " + solutionId + "</span>", page);
+		}
+
+		[Fact]
+		public void ThePalettePageAddsAPaletteThenStoresItsNewColours()
+		{
+			const string page = "~/Tables/UpdatePalette.aspx", palettes = "queryPath=sys:Monitoring/Palettes";
+			string added = site.Probe.ProcessPage(page, palettes);
+			site.Probe.PostPage(page, palettes, TestSites.PostBack(added, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=FF0000%2CFF8000", "UpdateButton=Update"));
+			string id = Assert.Single(site.Probe.Palettes(), p => p.EndsWith(" Warm FF0000,FF8000")).Split(' ')[0];
+
+			string update = site.Probe.ProcessPage(page, palettes + "&Id=" + id);
+			Assert.Contains("value=\"FF0000,FF8000\"", update);
+			site.Probe.PostPage(page, palettes + "&Id=" + id, TestSites.PostBack(update, "NameTextBox=Warm", "DescriptionTextBox=Reds", "ColorListHiddenField=800000%2CFFFF00", "UpdateButton=Update"));
+
+			Assert.Contains(id + " Warm 800000,FFFF00", site.Probe.Palettes());
+		}
+
+		[Fact]
+		public void TheMonitorWizardSavesANewChartThatGetChartsReadsBack()
+		{
+			const string page = "~/Tables/MonitorWizardNew.aspx", query = "queryPath=sys:Monitoring/Charts&CreateNew=1";
+			string wizard = site.Probe.ProcessPageInSession(page, query, null);
+			string id = Regex.Match(wizard, "var RecID = \"([^\"]*)\"").Groups[1].Value;
+
+			site.Probe.ProcessPageInSession(page, query, TestSites.PostBack(wizard, "ddlMonitor=" + Guid.Empty, "ddlIndicators=" + Guid.Empty,
+				"hStatistic=" + Guid.Empty, "hType=" + (int)ChartType.Pie, "hiddenRbstatistic=0", "CkbShowDesc=on",
+				"txtInvestigate=Late.aspx", "txtTrends=", "txtDrillDown=Orders.aspx", "btnCreate=Add"));
+
+			Assert.Equal("Pie True Late.aspx Orders.aspx", site.Probe.Chart(new Guid(id)));
 		}
 	}
 }

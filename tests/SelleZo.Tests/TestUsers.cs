@@ -204,63 +204,61 @@ namespace SelleZo.Tests
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
 		{
-			return new[] { new CredentialTable() };
+			return new[] { CredentialTable() };
 		}
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
 		{
-			return assembly == null ? new[] { new CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
+			return assembly == null ? new[] { CredentialTable() } : new DbPredefinedDataSourceDefinition[0];
 		}
 
-		sealed class CredentialTable : DbPredefinedDataSourceDefinition
+		static MemorySystemTable CredentialTable()
 		{
-			public CredentialTable()
-				: base(new[] { "fldGuid" }, CredentialDefinition.TableDataSourceGuid, false, true)
+			return new MemorySystemTable(CredentialDefinition.TableDataSourceGuid, "tblCredentials", table =>
 			{
-				TableName = "tblCredentials";
-			}
-
-			public override IDataSourceExecutor GetExecutor()
-			{
-				return new TableLoader(new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" },
-					() => Credentials.Select(c => new object[] { Guid.NewGuid(), c[0], c[1], Cryptography.Encrypt(c[2]), c[3], c[4] })).Executor;
-			}
+				foreach (string column in new[] { "fldGuid", "fldName", "fldUserName", "fldPassword", "fldCredentialString", "fldCredentialType" })
+					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
+				foreach (string[] credential in Credentials)
+					table.Rows.Add(Guid.NewGuid(), credential[0], credential[1], Cryptography.Encrypt(credential[2]), credential[3], credential[4]);
+			});
 		}
 	}
 
 	/// <summary>
-	/// The executor of a system table of the tests: its columns (fldGuid a Guid, the others strings) filled with the rows
-	/// given when the table is loaded.
+	/// A system table of the tests' engines, keyed by fldGuid: the data manager reads it afresh each time, as the
+	/// fill gives its columns and rows.
 	/// </summary>
-	sealed class TableLoader : RealProxy
+	sealed class MemorySystemTable : DbPredefinedDataSourceDefinition
 	{
-		readonly string[] columns;
-		readonly Func<IEnumerable<object[]>> rows;
+		readonly Action<DataTable> fill;
 
-		public TableLoader(string[] columns, Func<IEnumerable<object[]>> rows)
-			: base(typeof(IDbTableDataSourceExecutor))
+		public MemorySystemTable(Guid id, string tableName, Action<DataTable> fill)
+			: base(new[] { "fldGuid" }, id, false, true)
 		{
-			this.columns = columns;
-			this.rows = rows;
+			TableName = tableName;
+			this.fill = fill;
 		}
 
-		public IDataSourceExecutor Executor
+		public override IDataSourceExecutor GetExecutor()
 		{
-			get { return (IDataSourceExecutor)GetTransparentProxy(); }
+			return (IDataSourceExecutor)new TableLoader(fill).GetTransparentProxy();
 		}
 
-		public override IMessage Invoke(IMessage msg)
+		sealed class TableLoader : RealProxy
 		{
-			var call = (IMethodCallMessage)msg;
-			if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
-				return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+			readonly Action<DataTable> fill;
 
-			var table = (DataTable)call.Args[0];
-			foreach (string column in columns)
-				table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
-			foreach (object[] row in rows())
-				table.Rows.Add(row);
-			return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+			public TableLoader(Action<DataTable> fill) : base(typeof(IDbTableDataSourceExecutor)) { this.fill = fill; }
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				if (call.MethodName != "LoadDataTable" || call.ArgCount != 2)
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+
+				fill((DataTable)call.Args[0]);
+				return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+			}
 		}
 	}
 

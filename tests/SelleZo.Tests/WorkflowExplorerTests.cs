@@ -149,26 +149,21 @@ namespace SelleZo.Tests
 
 			System.Collections.Generic.IEnumerable<SelleZo.Sequence.Data.DbPredefinedDataSourceDefinition> SelleZo.Sequence.Providers.IDbSystemDataSourceProvider.GetSystemTablesDataSources()
 			{
-				return new[] { new BehaviorTypesTable() };
+				return new[] { Table() };
 			}
 
 			System.Collections.Generic.IEnumerable<SelleZo.Sequence.Data.DbPredefinedDataSourceDefinition> SelleZo.Sequence.Providers.IDbSystemDataSourceProvider.GetSystemTablesDataSources(System.Reflection.Assembly assembly)
 			{
-				return assembly == null ? new[] { new BehaviorTypesTable() } : new BehaviorTypesTable[0];
+				return assembly == null ? new[] { Table() } : new MemorySystemTable[0];
 			}
 
-			sealed class BehaviorTypesTable : SelleZo.Sequence.Data.DbPredefinedDataSourceDefinition
+			static MemorySystemTable Table()
 			{
-				public BehaviorTypesTable()
-					: base(new[] { "fldGuid" }, MessageBehaviorType.TableDataSourceGuid, false, true)
+				return new MemorySystemTable(MessageBehaviorType.TableDataSourceGuid, "tblMessageBehaviorTypes", table =>
 				{
-					TableName = "tblMessageBehaviorTypes";
-				}
-
-				public override SelleZo.Sequence.Data.IDataSourceExecutor GetExecutor()
-				{
-					return new TableLoader(new[] { "fldGuid", "fldName", "fldType" }, () => new object[0][]).Executor;
-				}
+					foreach (string column in new[] { "fldGuid", "fldName", "fldType" })
+						table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : typeof(string));
+				});
 			}
 		}
 

@@ -10,6 +10,8 @@ namespace SelleZo.Sequence.Runtime
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Globalization;
+    using System.IO;
+    using System.IO.Packaging;
     using System.Linq;
     using System.Threading;
     using System.Xml.Linq;
@@ -147,6 +149,8 @@ namespace SelleZo.Sequence.Runtime
             {
                 foreach (MessageAttachment attachment in message.Attachments)
                     attachments.AddRange(attachment.CreateAttachments(workflowInstance, activityInstance) ?? Enumerable.Empty<IMessageAttachmentInfo>());
+                if (message.CompressAttachments)
+                    attachments = new List<IMessageAttachmentInfo> { Compress(message.CompressedFileName, attachments) };
             }
             Guid attachmentGroupId = attachments.Count > 0 ? Guid.NewGuid() : Guid.Empty;
 
@@ -200,7 +204,7 @@ namespace SelleZo.Sequence.Runtime
                     DateTime from = task.DueDateCalculationOptions == TaskDueDateCalculationOptions.FromActivityInstanceCreationDate && activityInstance != null
                         ? activityInstance.CreatedAt
                         : now;
-                    data.DueDate = CalculateDueDate(task, from, workflowInstance, activityInstance);
+                    data.DueDate = CalculateDueDate(task, from, workflowInstance, activityInstance, recipient);
                     data.HasReminder = task.HasReminder;
                     data.RemindBefore = task.RemindBefore;
                 }
@@ -237,10 +241,12 @@ namespace SelleZo.Sequence.Runtime
 
         /// <summary>
         /// The due date is the task's due date expression read as a count of its time unit after
-        /// <paramref name="from"/>, or the date the expression gives. Counting in working time
-        /// needs a business calendar, which is not available, and is refused.
+        /// <paramref name="from"/>, or the date the expression gives. Counted in working time, the
+        /// hours and minutes are those of the recipient's business calendar and the days and weeks
+        /// its working days; months and years, and a recipient without a calendar, are counted
+        /// on the plain dates.
         /// </summary>
-        static DateTime? CalculateDueDate(Task task, DateTime from, WorkflowInstance workflowInstance, ActivityInstance activityInstance)
+        DateTime? CalculateDueDate(Task task, DateTime from, WorkflowInstance workflowInstance, ActivityInstance activityInstance, RecipientCreationResult recipient)
         {
             object value = task.DueDate == null ? null : task.DueDate.Invoke(workflowInstance, activityInstance);
             if (value == null || value is DBNull)
@@ -248,10 +254,19 @@ namespace SelleZo.Sequence.Runtime
             if (value is DateTime)
                 return (DateTime)value;
 
-            if (task.UseWorkingTime)
-                throw new NotSupportedException("Working-time due dates need a business calendar service.");
-
             double count = Convert.ToDouble(value, CultureInfo.InvariantCulture);
+            SelleZo.Sequence.Globalization.BusinessCalendar calendar = task.UseWorkingTime ? GetCalendar(recipient) : null;
+            if (calendar != null)
+            {
+                switch (task.DueDateTimeUnit)
+                {
+                    case TimeUnit.Day: return calendar.AddWorkingDays(from, (int)count);
+                    case TimeUnit.Week: return calendar.AddWorkingDays(from, (int)count * calendar.WorkingDaysInWeek);
+                    case TimeUnit.Hour: return calendar.AddWorkingTime(from, TimeSpan.FromHours(count));
+                    case TimeUnit.Minute: return calendar.AddWorkingTime(from, TimeSpan.FromMinutes(count));
+                }
+            }
+
             switch (task.DueDateTimeUnit)
             {
                 case TimeUnit.Day: return from.AddDays(count);
@@ -264,11 +279,57 @@ namespace SelleZo.Sequence.Runtime
             }
         }
 
+        /// <summary>
+        /// The business calendar of the person a task's due date is counted for: the one the
+        /// recipient comes with, else the user's own; null when there is none.
+        /// </summary>
+        SelleZo.Sequence.Globalization.BusinessCalendar GetCalendar(RecipientCreationResult recipient)
+        {
+            Guid calendarId = recipient.CalendarId;
+            if (calendarId == Guid.Empty && recipient.UserId != 0)
+            {
+                User user = this.Engine.GetServiceWithCheck<IObsService>().GetUserByUserId(recipient.UserId);
+                if (user != null)
+                    calendarId = user.CalendarId;
+            }
+            return calendarId == Guid.Empty ? null : SelleZo.Sequence.Globalization.BusinessCalendar.GetCalendar(calendarId, this.Engine);
+        }
+
         static T Evaluate<T>(Expressions.SqExpression expression, WorkflowInstance workflowInstance, ActivityInstance activityInstance)
         {
             if (expression == null || expression.ToString().Length == 0)
                 return default(T);
             return expression.Invoke<T>(workflowInstance, activityInstance);
+        }
+
+        /// <summary>
+        /// The attachments as one zip file named after the message's compressed file name (with
+        /// ".zip"), as the e-mail activity sends them: each attachment is a part named by its file
+        /// name, spaces as underscores.
+        /// </summary>
+        static IMessageAttachmentInfo Compress(string compressedFileName, IEnumerable<IMessageAttachmentInfo> attachments)
+        {
+            using (var zip = new MemoryStream())
+            {
+                using (Package package = Package.Open(zip, FileMode.Create))
+                {
+                    foreach (IMessageAttachmentInfo attachment in attachments)
+                    {
+                        Uri partUri = PackUriHelper.CreatePartUri(new Uri(attachment.FileName.Replace(" ", "_"), UriKind.Relative));
+                        using (Stream part = package.CreatePart(partUri, "application/octet-stream", CompressionOption.Normal).GetStream())
+                            part.Write(attachment.Content, 0, attachment.Content.Length);
+                    }
+                }
+
+                byte[] content = zip.ToArray();
+                return new ExpressionMessageAttachment.MessageAttachmentInfo
+                {
+                    FileName = compressedFileName + ".zip",
+                    ContentType = "application/zip",
+                    ContentLength = content.Length,
+                    Content = content
+                };
+            }
         }
 
         /// <summary>
