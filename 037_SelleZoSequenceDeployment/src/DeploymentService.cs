@@ -86,7 +86,6 @@ namespace SelleZo.Sequence.Deployment
         /// Creates the deployment managers for the purpose of packaging.
         /// </summary>
         /// <returns></returns>
-        // ACCESS_CONTROL_MANAGERS: the role, role-based permission and OBS mapping managers are written against an access-control model this build lacks (see the project file); they stay out until it exists.
         private DeploymentManager[] CreateDeploymentManagers()
         {
             return new DeploymentManager[]
@@ -100,9 +99,7 @@ namespace SelleZo.Sequence.Deployment
 				new DatabaseObjectsDeploymentManager(this),
 				new DatabaseObjectsWithDependenciesDeploymentManager(this),
 				new PermissionsDeploymentManager(this),
-#if ACCESS_CONTROL_MANAGERS
 				new RoleBasedPermissionsDeploymentManager(this),
-#endif
 				new ExternalFilesDeploymentManager(this)
 			};
         }
@@ -140,12 +137,8 @@ namespace SelleZo.Sequence.Deployment
 				    new DatabaseObjectsDeploymentManager(this) { Definition = definition },
 				    new DatabaseObjectsWithDependenciesDeploymentManager(this) { Definition = definition },
 				    new PermissionsDeploymentManager(this) { Definition = definition },
-#if ACCESS_CONTROL_MANAGERS
 				    new RoleDeploymentManager(this) { Definition = definition },
-#endif
-#if ACCESS_CONTROL_MANAGERS
 				    new RoleBasedPermissionsDeploymentManager(this) { Definition = definition },
-#endif
 				    new ExternalFilesDeploymentManager(this) { Definition = definition }
 			    };
             }
@@ -163,16 +156,10 @@ namespace SelleZo.Sequence.Deployment
 				    new WorkflowElementsDeploymentManager(this) { Definition = definition },
 				    new DatabaseObjectsWithDependenciesDeploymentManager(this) { Definition = definition },
 				    new PermissionsDeploymentManager(this) { Definition = definition },
-#if ACCESS_CONTROL_MANAGERS
 				    new RoleDeploymentManager(this) { Definition = definition },
-#endif
-#if ACCESS_CONTROL_MANAGERS
 				    new RoleBasedPermissionsDeploymentManager(this) { Definition = definition },
-#endif
 				    new ExternalFilesDeploymentManager(this) { Definition = definition },
-#if ACCESS_CONTROL_MANAGERS
 				    new ObsMappingsDeploymentManager(this) { Definition = definition }
-#endif
 			    };
             }
 
@@ -211,15 +198,11 @@ namespace SelleZo.Sequence.Deployment
             if (manager is DataModelsDeploymentManager) type = "data models";
             if (manager is ExternalFilesDeploymentManager) type = "external files";
             if (manager is PermissionsDeploymentManager) type = "permissions";
-#if ACCESS_CONTROL_MANAGERS
             if (manager is RoleBasedPermissionsDeploymentManager) type = "role-based permissions";
-#endif
             if (manager is StatisticsDeploymentManager) type = "statistics";
             if (manager is SystemTablesDeploymentManager) type = "system tables";
             if (manager is GlobalWorkflowVariablesDeploymentManager) type = "global variables";
-#if ACCESS_CONTROL_MANAGERS
             if (manager is ObsMappingsDeploymentManager) type = "OBS mappings";
-#endif
             if (manager is JobsDeploymentManager) type = "jobs and hosts";
 
             return type;
@@ -1002,15 +985,11 @@ namespace SelleZo.Sequence.Deployment
         /// </returns>
         public MemberMappingCollection GetMappings(ImportDefinitions definition, bool withPermissions)
         {
-#if ACCESS_CONTROL_MANAGERS
             ObsMappingsDeploymentManager manager = new ObsMappingsDeploymentManager(this) { Definition = definition };
 
             DeploymentPackage package = GetDeploymentPackage(definition);
 
             return manager.GetMappings(package, withPermissions);
-#else
-            throw DeploymentThrowUtil.DeploymentException("The OBS mappings deployment manager is not in this build.");
-#endif
         }
 
         /// <summary>

@@ -114,17 +114,17 @@ namespace SelleZo.Sequence.Deployment
 			{
 				// When a permission carries both a user id and an org id, the user wins and the
 				// group is ignored.
-				if (wfPerm.UserId.HasValue && wfPerm.UserId.Value > 0)
+				if (wfPerm.UserId > 0)
 				{
-					var user = obsSvc.GetUserByUserId(wfPerm.UserId.Value);
+					var user = obsSvc.GetUserByUserId(wfPerm.UserId);
 					var userInfo = new UserInfo(user.UserId, user.Domain, user.UserName, user.DisplayName);
 					MemberMapping mapping = new MemberMapping();
 					mapping.SourceMemberInfo = userInfo;
 					memberMappings.Add(mapping);
 				}
-				else if (wfPerm.OrgId.HasValue && wfPerm.OrgId.Value > 0)
+				else if (wfPerm.OrgId > 0)
 				{
-					var group = obsSvc.GetGroupById(wfPerm.OrgId.Value);
+					var group = obsSvc.GetGroupById(wfPerm.OrgId);
 					var groupInfo = new GroupInfo(group.GroupId, group.DisplayName, group.Path);
 					MemberMapping mapping = new MemberMapping();
 					mapping.SourceMemberInfo = groupInfo;
@@ -149,18 +149,18 @@ namespace SelleZo.Sequence.Deployment
 						// Activity permissions accept any non-zero user id, while workflow
 						// permissions require a positive one. Users or groups that no longer
 						// resolve are skipped here.
-						if (actPerm.UserId.HasValue && actPerm.UserId.Value != 0)
+						if (actPerm.UserId != 0)
 						{
-							var user = obsSvc.GetUserByUserId(actPerm.UserId.Value);
+							var user = obsSvc.GetUserByUserId(actPerm.UserId);
 							if (user == null) continue;
 							var userInfo = new UserInfo(user.UserId, user.Domain, user.UserName, user.DisplayName);
 							MemberMapping mapping = new MemberMapping();
 							mapping.SourceMemberInfo = userInfo;
 							memberMappings.Add(mapping);
 						}
-						else if (actPerm.OrgId.HasValue && actPerm.OrgId.Value > 0)
+						else if (actPerm.OrgId > 0)
 						{
-							var group = obsSvc.GetGroupById(actPerm.OrgId.Value);
+							var group = obsSvc.GetGroupById(actPerm.OrgId);
 							if (group != null)
 							{
 								var groupInfo = new GroupInfo(group.GroupId, group.DisplayName, group.Path);
@@ -176,15 +176,14 @@ namespace SelleZo.Sequence.Deployment
 		}	// GetOrganizationBasedPermissionMappings()
 
 		/// <summary>
-		/// Collects members from the space's role assignments and from every sharing activity's
-		/// role assignments. As with organization-based permissions, repeats are not removed.
+		/// Collects members from the space's role assignments. As with organization-based
+		/// permissions, repeats are not removed.
 		/// </summary>
 		private void GetRoleBasedPermissionMappings(ExportDefinitions definition, Workflow workflow, MemberMappingCollection memberMappings)
 		{
 			var iSecSvc = ((IServiceProviderEx)Service.Engine).GetService<IAccessControlService>();
 			var obsSvc = ((IServiceProviderEx)Service.Engine).GetService<IObsService>();
-			// The role manager and the resource security are disposable. Both are released before
-			// the sharing activities are read.
+			// The role manager and the resource security are disposable.
 			using (var roleMgr = iSecSvc.GetWorkflowRoleManager())
 			{
 				// Role assignments are read for the workflow's space, not for the workflow, so
@@ -218,36 +217,6 @@ namespace SelleZo.Sequence.Deployment
 				}	// using (resourceSecurity)
 			}	// using (roleMgr)
 
-			#region SharingActivities
-
-			// check SharingActivities
-			foreach (SharingActivity sharingActivity in workflow.Activities.OfType<SharingActivity>())
-			{
-				var activityRoleAssignments = sharingActivity.RoleAssignments
-												.Where(ra => ra.GroupId.HasValue || ra.UserId.HasValue);
-
-				foreach (var roleAssignmentElement in activityRoleAssignments)
-				{
-					if (roleAssignmentElement.UserId.HasValue && roleAssignmentElement.UserId.Value > 0)
-					{
-						var user = obsSvc.GetUserByUserId(roleAssignmentElement.UserId.Value);
-						var userInfo = new UserInfo(user.UserId, user.Domain, user.UserName, user.DisplayName);
-						MemberMapping mapping = new MemberMapping();
-						mapping.SourceMemberInfo = userInfo;
-						memberMappings.Add(mapping);
-					}
-					else if (roleAssignmentElement.GroupId.HasValue && roleAssignmentElement.GroupId.Value > 0)
-					{
-						var group = obsSvc.GetGroupById(roleAssignmentElement.GroupId.Value);
-						var groupInfo = new GroupInfo(group.GroupId, group.DisplayName, group.Path);
-						MemberMapping mapping = new MemberMapping();
-						mapping.SourceMemberInfo = groupInfo;
-						memberMappings.Add(mapping);
-					}
-				}	// foreach (roleAssignment)
-			}	// foreach (sharingActivity)
-
-			#endregion
 		}	// GetRoleBasedPermissionMappings()
 
 		/// <summary>

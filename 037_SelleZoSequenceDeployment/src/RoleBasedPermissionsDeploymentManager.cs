@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Deployment
                     {
                         itemsToImportDoc = new XPathDocument(reader);
                     }
-                    NodeIteratorResult itemsToImport = GetItemsToImport(itemsToImportDoc, Rs.XmlElementRoleAssignments);
+                    XPathNodeIterator itemsToImport = GetItemsToImport(itemsToImportDoc, Rs.XmlElementRoleAssignments);
                     if (itemsToImport.Count > 0)
                     {
                         doc.WriteTo(writer);
@@ -190,7 +190,7 @@ namespace SelleZo.Sequence.Deployment
                     using (var roleManager = accessControlService.GetWorkflowRoleManager())
                     using (var resourceSecurity = roleManager.Module.GetResourceSecurity(new ResourceId<Guid>(workflowSpaceId)))
                     {
-                        foreach (RoleAssignment roleAssignment in resourceSecurity.RoleAssignments)
+                        foreach (var roleAssignment in resourceSecurity.RoleAssignments)
                         {
                             Guid roleId = roleAssignment.Role.Id;
                             // The role-in-group is exported by name, not by id, so that import can
@@ -315,7 +315,7 @@ namespace SelleZo.Sequence.Deployment
                                             // Anonymous needs neither. A member zeroed by
                                             // ApplyPermissionMappings is dropped here.
                                             if ((roleAssignmentEntry.Type == RoleAssignmentEntryType.User && roleAssignmentEntry.UserId > 0)
-                                                || ((roleAssignmentEntry.Type == RoleAssignmentEntryType.Group || roleAssignmentEntry.Type == RoleAssignmentEntryType.Position || roleAssignmentEntry.Type == RoleAssignmentEntryType.Role || roleAssignmentEntry.Type == RoleAssignmentEntryType.RoleInGroup) && roleAssignmentEntry.GroupId > 0)
+                                                || ((roleAssignmentEntry.Type == RoleAssignmentEntryType.Group || roleAssignmentEntry.Type == RoleAssignmentEntryType.GroupWithChildren || roleAssignmentEntry.Type == RoleAssignmentEntryType.GroupCompositeRole || roleAssignmentEntry.Type == RoleAssignmentEntryType.GroupWithChildrenCompositeRole) && roleAssignmentEntry.GroupId > 0)
                                                 || roleAssignmentEntry.Type == RoleAssignmentEntryType.Anonymous)
                                             {
                                                 roleAssignmentEntries.Add(roleAssignmentEntry);
@@ -337,7 +337,7 @@ namespace SelleZo.Sequence.Deployment
                                                     workflowSpaceId, roleAssignmentEntry.RoleInternalId, roleAssignmentEntry.Type, roleAssignmentEntry.GroupId, roleAssignmentEntry.RoleInGroupId, roleAssignmentEntry.UserId)
                                         });
 
-                                        resourceSecurity.RoleBindings[roleAssignmentEntry.RoleInternalId].Add(PrincipalReference.FromRoleAssignment(roleAssignmentEntry));
+                                        resourceSecurity.RoleBindings[roleAssignmentEntry.RoleInternalId].Add(PrincipalReference.FromEntry(roleAssignmentEntry));
 
                                         OnItemImported(new DeploymentProcessItemEventArgs(DeploymentProcessItemStatus.Success)
                                         {

@@ -30,6 +30,18 @@ namespace SelleZo.Sequence.Monitoring
         /// </summary>
         public Guid FormId { get; set; }
 
+        [NonSerialized]
+        private SelleZo.Sequence.Forms.DashboardFilterForm form;
+
+        /// <summary>
+        /// The form of <see cref="FormId"/>, as the monitoring service hands the filter out.
+        /// </summary>
+        public SelleZo.Sequence.Forms.DashboardFilterForm Form
+        {
+            get { return form; }
+            set { form = value; }
+        }
+
         public DashboardFilterFormDataMappingCollection Mappings
         {
             get { return mappings; }

@@ -170,7 +170,11 @@ namespace SelleZo.Sequence.Monitoring
 
         public DashboardFilter GetDashboardFilter(Guid filterId)
         {
-            return this.Provider.GetDashboardFilter(filterId);
+            DashboardFilter filter = this.Provider.GetDashboardFilter(filterId);
+            SelleZo.Sequence.Forms.DashboardFilterForm form;
+            if (filter != null && this.Engine.GetServiceWithCheck<IFormDefinitionService>().TryGetForm(filter.FormId, out form))
+                filter.Form = form;
+            return filter;
         }
 
         /// <summary>

@@ -25,9 +25,11 @@ namespace SelleZo.Sequence.Deployment.Dashboard
             // NOTE: the order of the managers is the order in which they run.
             DashboardDeploymentManager[] managers = new DashboardDeploymentManager[]
             {
-                // The database objects and dashboard filter form managers need the filter's form,
-                // which no part holds (see the project file).
+                // As in the other services: the product version first, the data models and
+                // database objects before the workflow elements (the filters' forms) that use them.
                 new ProductVersionDashboardDeploymentManager(this) { Definition = definition },
+                new DatabaseObjectsDashboardDeploymentManager(this) { Definition = definition },
+                new WorkflowElementsDashboardDeploymentManager(this) { Definition = definition },
                 new TablesDashboardDeploymentManager(this) { Definition = definition }
             };
 

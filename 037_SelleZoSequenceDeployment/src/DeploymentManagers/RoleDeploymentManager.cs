@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
+using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Utility;
 
@@ -92,25 +93,13 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
 					using (var rm = service.GetWorkflowRoleManager())
 					using (var security = rm.Module.GetResourceSecurity(new ResourceId<Guid>(spaceId)))
 					{
-						// A set, so a role found both in a binding and in an activity is exported
-						// once.
+						// A set, so a role bound more than once is exported once.
 						var roleIds = new HashSet<Guid>();
 
 						//Find roles with role bindings
-						foreach (var roleBinding in security.RoleBindings.Where(rb => !rb.Role.IsSystem && rb.Any()))
+						foreach (var roleBinding in security.Roles.Select(r => security.RoleBindings[r.Id]).Where(rb => !rb.Role.IsSystem && rb.Any()))
 						{
 							roleIds.Add(roleBinding.Role.Id);
-						}
-
-						//Find all roles used in activities
-						foreach (var actSharing in workflow.Activities.OfType<SharingActivity>())
-						{
-							// A role id that does not resolve to a Role, or resolves to a system
-							// role, is skipped.
-							foreach (var roleAssignment in actSharing.RoleAssignments.Where(ra => rm.Roles[ra.RoleId] is Role r && !r.IsSystem))
-							{
-								roleIds.Add(roleAssignment.RoleId);
-							}
 						}
 
 						foreach (var roleId in roleIds)
@@ -258,7 +247,7 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
 													{
 														var actionName = action.Attribute(Rs.XmlAttributeNameFirstCapital).Value;
 														OnItemImporting(new DeploymentProcessItemEventArgs(DeploymentProcessItemStatus.Success) { Definition = definition, CustomMessage = string.Format("Importing '{0}' action for '{1}' role.", actionName, roleName) });
-														if (runtimeComponentRule.Actions.Contains(actionName))
+														if (runtimeComponentRule.Actions.Any(a => a.QualifiedName.Name == actionName))
 														{
 															AuthorizedActionAccessType actionAccessType;
 															if (Enum.TryParse<AuthorizedActionAccessType>(action.Attribute(Rs.XmlAttributeAccessType).Value, out actionAccessType))

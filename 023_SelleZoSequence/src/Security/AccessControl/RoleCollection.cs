@@ -35,6 +35,21 @@ namespace SelleZo.Sequence.Security.AccessControl
             get { return roles.FirstOrDefault(r => r.InternalId == internalId); }
         }
 
+        public Role this[Guid id]
+        {
+            get { return roles.FirstOrDefault(r => r.Id == id); }
+        }
+
+        /// <summary>
+        /// Adds a new role under a given id, as a deployment package carries it.
+        /// </summary>
+        public Role Add(Guid id, string name, string description)
+        {
+            var role = Add(name, description);
+            role.Entry.Id = id;
+            return role;
+        }
+
         public Role Add(string name)
         {
             var entry = new RoleEntry { InternalId = -(roles.Count + 1), Id = Guid.NewGuid(), Name = name, IsSytem = true };

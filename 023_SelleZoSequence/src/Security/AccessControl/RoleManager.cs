@@ -38,6 +38,14 @@ namespace SelleZo.Sequence.Security.AccessControl
 
         public bool Editable { get; private set; }
 
+        /// <summary>
+        /// The module whose roles this manager holds.
+        /// </summary>
+        public AccessControlModule Module
+        {
+            get { return module; }
+        }
+
         public RoleCollection Roles
         {
             get { return roles; }

@@ -7,6 +7,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
     using System.Xml;
     using System.Xml.Linq;
     using Deployment.Serialization;
+    using Forms;
     using Monitoring;
     using SelleZo.Sequence.Utility;
     using Runtime;
@@ -202,7 +203,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                                         // Overwrite copies the package form onto the stored one
                                         // and submits it inside an edit context, so the stored
                                         // form keeps its identity.
-                                        frmCtx.OverrideFrom(dashFilterForm);
+                                        ((FormEditContext<DashboardFilterForm>)frmCtx).OverrideFrom(dashFilterForm);
                                         frmCtx.SubmitChanges();
 
                                         ++this.CountProcessedItems;
