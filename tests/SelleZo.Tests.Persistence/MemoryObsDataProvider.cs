@@ -50,6 +50,7 @@ namespace SelleZo.Tests.Persistence
 		public override UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 		public override IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
 		public override Group GetGroupByGroupId(int id) { return groups.Select(g => g.Value).FirstOrDefault(g => g.GroupId == id); }
+		public override Group GetGroupByPath(string path) { return groups.Select(g => g.Value).FirstOrDefault(g => g.Path == path); }
 		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
 		public override bool IsUserGroupManager(int userId) { return false; }
 		public override bool IsUserGroupManager(int userId, int groupId) { return false; }

@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Data;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Providers;
 
@@ -9,22 +13,84 @@ namespace SelleZo.Tests.Persistence
 {
 	/// <summary>
 	/// The tests' list of system tables, which the engine's system data manager reads when it is
-	/// created: the memory store keeps none.
+	/// created: the tables a test puts in <see cref="Tables"/> under their data source ids (each
+	/// keyed by its primary key columns), read and written in memory.
 	/// </summary>
 	public sealed class MemorySystemDataSourceProvider : IDbSystemDataSourceProvider
 	{
+		public static readonly Dictionary<Guid, DataTable> Tables = new Dictionary<Guid, DataTable>();
+
 		public void Initialize(NameValueCollection config)
 		{
 		}
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()
 		{
-			return Enumerable.Empty<DbPredefinedDataSourceDefinition>();
+			return Tables.Select(table => (DbPredefinedDataSourceDefinition)new MemoryTable(table.Key, table.Value)).ToList();
 		}
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly)
 		{
-			return Enumerable.Empty<DbPredefinedDataSourceDefinition>();
+			return assembly == null ? ((IDbSystemDataSourceProvider)this).GetSystemTablesDataSources() : Enumerable.Empty<DbPredefinedDataSourceDefinition>();
+		}
+
+		sealed class MemoryTable : DbPredefinedDataSourceDefinition
+		{
+			readonly DataTable rows;
+
+			public MemoryTable(Guid id, DataTable rows)
+				: base(rows.PrimaryKey.Select(c => c.ColumnName).ToArray(), id, true, true)
+			{
+				TableName = rows.TableName;
+				this.rows = rows;
+			}
+
+			public override IDataSourceExecutor GetExecutor()
+			{
+				return (IDataSourceExecutor)new Executor(rows).GetTransparentProxy();
+			}
+		}
+
+		/// <summary>
+		/// Loads the rows that match a filter, and inserts or updates a row by its key.
+		/// </summary>
+		sealed class Executor : RealProxy
+		{
+			readonly DataTable rows;
+
+			public Executor(DataTable rows) : base(typeof(IDbTableDataSourceExecutor))
+			{
+				this.rows = rows;
+			}
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				var filter = call.ArgCount == 2 ? call.Args[1] as IDictionary<string, object> : null;
+				if (filter == null)
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+				Func<DataRow, bool> matches = row => filter.All(f => rows.Columns.Contains(f.Key) && Equals(row[f.Key], f.Value));
+				if (call.MethodName == "LoadDataTable" && call.ArgCount == 2)
+				{
+					var table = (DataTable)call.Args[0];
+					foreach (DataColumn column in rows.Columns)
+						table.Columns.Add(column.ColumnName, column.DataType);
+					foreach (DataRow row in rows.Rows.Cast<DataRow>().Where(matches))
+						table.Rows.Add(row.ItemArray);
+					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+				}
+				if (call.MethodName == "ExecuteInsertOrUpdate")
+				{
+					DataRow row = rows.Rows.Cast<DataRow>().FirstOrDefault(matches);
+					DataRow written = row ?? rows.NewRow();
+					foreach (var value in ((IDictionary<string, object>)call.Args[0]).Concat(filter))
+						written[value.Key] = value.Value;
+					if (row == null)
+						rows.Rows.Add(written);
+					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+				}
+				return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+			}
 		}
 	}
 }

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Data;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
@@ -21,55 +18,37 @@ using Xunit;
 
 namespace SelleZo.Tests
 {
-	public class DeploymentTests
+	public class DeploymentTests : IDisposable
 	{
 		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer", IsAdministrator = true, IsDeveloper = true };
 
+		static readonly Guid ConsumersTable = new Guid("e1e33b70-8261-441f-af3a-f3597cf9308a");
+		static readonly Guid HostsTable = new Guid("578BFAA1-B813-4224-B8A4-473784EA514A");
+
 		/// <summary>
-		/// The system tables of the test's database: the extra-objects table, where a workflow's
-		/// external files are listed; the test's workflows have none, so it reads empty.
+		/// The system tables of the test's database: the extra-objects table, where a workflow's external files are
+		/// listed (the test's workflows have none), and those a test adds.
 		/// </summary>
-		public sealed class SystemTables : IDbSystemDataSourceProvider
+		public DeploymentTests()
 		{
-			sealed class ExtraObjectsTable : DbPredefinedDataSourceDefinition
-			{
-				public ExtraObjectsTable()
-					: base(new[] { "Context", "IWfId", "IActId" }, new Guid(DbSystemTableDataSourceDefinition.TableExtraObjects), false, false)
-				{
-				}
+			Table("tblExtraObjects", new Guid(DbSystemTableDataSourceDefinition.TableExtraObjects));
+		}
 
-				public override IDataSourceExecutor GetExecutor()
-				{
-					return (IDataSourceExecutor)new EmptyTable().GetTransparentProxy();
-				}
-			}
+		public void Dispose()
+		{
+			MemorySystemDataSourceProvider.Tables.Clear();
+		}
 
-			sealed class EmptyTable : RealProxy
-			{
-				public EmptyTable() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-				public override IMessage Invoke(IMessage msg)
-				{
-					var call = (IMethodCallMessage)msg;
-					var method = (MethodInfo)call.MethodBase;
-					object value = method.ReturnType == typeof(int) ? (object)0 : method.ReturnType == typeof(DataTable) ? new DataTable() : null;
-					return new ReturnMessage(value, call.Args, call.Args.Length, call.LogicalCallContext, call);
-				}
-			}
-
-			public void Initialize(NameValueCollection config)
-			{
-			}
-
-			public IEnumerable<DbPredefinedDataSourceDefinition> GetSystemTablesDataSources()
-			{
-				return new DbPredefinedDataSourceDefinition[] { new ExtraObjectsTable() };
-			}
-
-			public IEnumerable<DbPredefinedDataSourceDefinition> GetSystemTablesDataSources(Assembly assembly)
-			{
-				return GetSystemTablesDataSources();
-			}
+		/// <summary>A system table keyed by fldGuid, with a name column and the rows of the given names.</summary>
+		static DataTable Table(string name, Guid id, params string[] rows)
+		{
+			var table = new DataTable(name);
+			table.PrimaryKey = new[] { table.Columns.Add("fldGuid", typeof(Guid)) };
+			table.Columns.Add("fldName", typeof(string));
+			foreach (string row in rows)
+				table.Rows.Add(Guid.NewGuid(), row);
+			MemorySystemDataSourceProvider.Tables[id] = table;
+			return table;
 		}
 
 		/// <summary>
@@ -113,13 +92,17 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
 				+ "<add type=\"" + typeof(NoDataModels).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Deployment.DeploymentService, SelleZo.Sequence.Deployment\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(SystemTables).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"8:bob:pw:Bob:Ray\" groups=\"3:Sales:0\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "</persistence>"
 				+ "</sequence.engine>");
 		}
@@ -132,10 +115,10 @@ namespace SelleZo.Tests
 		/// <summary>
 		/// A workflow (Start, Review, End) in its own space, stored through the design service.
 		/// </summary>
-		static Workflow AddWorkflow(IWorkflowEngine engine)
+		static Workflow AddWorkflow(IWorkflowEngine engine, WorkflowSpaceAuthorizationMode mode = WorkflowSpaceAuthorizationMode.RoleBased)
 		{
 			var space = new WorkflowSpace { Name = "Deployed" };
-			space.Authorization.AuthorizationMode = WorkflowSpaceAuthorizationMode.RoleBased;
+			space.Authorization.AuthorizationMode = mode;
 			Workflow workflow = TestWorkflows.Flow("Leave request", new EmptyActivity { Name = "Review" });
 			var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
 			design.AddWorkflowSpace(space);
@@ -222,6 +205,63 @@ namespace SelleZo.Tests
 					var deployment = engine.GetServiceWithCheck<IDeploymentService>();
 					var ex = Assert.Throws<DeploymentException>(() => deployment.CreateImportDefinitions(string.Empty, packagePath, folder, ImportType.Import));
 					Assert.Equal("Deployment definitions file not found.", ex.Message);
+				}
+			});
+		}
+	
+		static ImportDefinitions ImportDefinitions(IWorkflowEngine engine, string packagePath, string folder)
+		{
+			return (ImportDefinitions)engine.GetServiceWithCheck<IDeploymentService>().CreateImportDefinitions(string.Empty, packagePath, folder, ImportType.Import);
+		}
+
+		[Fact]
+		public void SystemTableRowsTravelWithTheWorkflowButNotThoseOfTheNonDeploymentList()
+		{
+			DataTable consumers = Table("tblWebServiceConsumers", ConsumersTable, "Orders");
+			Table("tblJobHosts", HostsTable, "host-1");
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (SignIn())
+				{
+					string folder = NewFolder();
+					string packagePath = Export(engine, AddWorkflow(engine).Id, folder);
+					var service = (DeploymentService)engine.GetServiceWithCheck<IDeploymentService>();
+					ImportDefinitions definition = ImportDefinitions(engine, packagePath, folder);
+					SystemDataManager data = engine.GetServiceWithCheck<IWorkflowDefinitionService>().DataManager;
+					using (DeploymentPackage package = service.GetDeploymentPackage(definition))
+					{
+						Assert.True(package.FileExists("SystemTables\\tblWebServiceConsumers.xml"));
+						// The job hosts are an engine's own (the jobs step maps them): on the non-deployment list.
+						Assert.False(package.FileExists("SystemTables\\tblJobHosts.xml"));
+
+						// An engine whose store lacks the consumer: the import's system tables step adds it.
+						consumers.Rows.Clear();
+						data.RefreshAll();
+						new SelleZo.Sequence.Deployment.DeploymentManagers.SystemTablesDeploymentManager(service).Import(package, definition);
+					}
+					Assert.Equal(new[] { "Orders" }, data.GetData(ConsumersTable).Tables[0].AsEnumerable().Select(r => r.Field<string>("fldName")));
+				}
+			});
+		}
+
+		[Fact]
+		public void ImportsMappingsStepListsThePackagesUsersAndGroups()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (SignIn())
+				{
+					Workflow workflow = AddWorkflow(engine, WorkflowSpaceAuthorizationMode.OrganizationBased);
+					var authorization = engine.GetServiceWithCheck<IAuthorizationService>();
+					authorization.AddWorkflowPermission(new Permission(workflow.Id, 8, null, ActivityPermissionAccess.Resubmit, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
+					authorization.AddWorkflowPermission(new Permission(workflow.Id, null, 3, ActivityPermissionAccess.Resubmit, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
+					string folder = NewFolder();
+					string packagePath = Export(engine, workflow.Id, folder);
+
+					var mappings = ((DeploymentService)engine.GetServiceWithCheck<IDeploymentService>()).GetMappings(ImportDefinitions(engine, packagePath, folder), true);
+					Assert.Equal(new[] { "bob" }, mappings.Select(m => m.SourceMemberInfo).OfType<SelleZo.Sequence.Deployment.Mappings.UserInfo>().Select(u => u.UserName));
+					Assert.Equal(new[] { "Sales" }, mappings.Select(m => m.SourceMemberInfo).OfType<SelleZo.Sequence.Deployment.Mappings.GroupInfo>().Select(g => g.DisplayName));
+					Assert.Equal(8, ((SelleZo.Sequence.Deployment.Mappings.UserInfo)mappings.First().TargetMemberInfo).Id);
 				}
 			});
 		}

@@ -55,6 +55,15 @@ namespace SelleZo.Sequence.Runtime
 			get { return this.engine; }
 		}
 
+		/// <summary>
+		/// The registered data source definitions, those of the core and of each part (the deployment's system
+		/// tables step lists them).
+		/// </summary>
+		internal IEnumerable<DbPredefinedDataSourceDefinition> DataSourceDefinitions
+		{
+			get { return this.dbDataSourceDefinitionCache.Values; }
+		}
+
 		#endregion
 
 		#region Methods

@@ -1,10 +1,10 @@
 // Written from its callers (DataStreamDeploymentService's manager lists): the first commit has no file for
-// this manager. INCOMPLETE: the system tables (connection strings, credentials, consumers, listeners) live in the system database (SQL Server), whose tables no part
-// describes here; this manager reports its step and moves nothing yet.
+// this manager. It moves the system tables as the workflow service's manager does, in one pass.
 using System;
 using System.Xml;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Deployment.Analytics;
+using SelleZo.Sequence.Deployment.DeploymentManagers;
 
 namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 {
@@ -18,19 +18,43 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         internal override void Export(DeploymentPackage package, DataStreamExportDefinition definition)
         {
             Guard.ArgumentNotNull("package", package);
-            OnExportStarted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = 0, Definition = definition, Status = DeploymentProcessItemStatus.Success });
-            OnExportCompleted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = 0, Definition = definition, Status = DeploymentProcessItemStatus.Success });
+            CountProcessedItems = 0;
+
+            try
+            {
+                OnExportStarted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = CountProcessedItems, Definition = definition, Status = DeploymentProcessItemStatus.Success });
+                CountProcessedItems = SystemTablesDeploymentManager.ExportSystemTables(Service.Engine, package);
+                OnExportCompleted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = CountProcessedItems, Definition = definition, Status = DeploymentProcessItemStatus.Success });
+            }
+            catch (Exception ex)
+            {
+                OnExportCompleted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = CountProcessedItems, Definition = definition, Status = DeploymentProcessItemStatus.Failure, Error = ex });
+                throw;
+            }
         }
 
         internal override void Import(DeploymentPackage package, DataStreamImportDefinition definition)
         {
             Guard.ArgumentNotNull("package", package);
-            OnImportStarted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = 0, Definition = definition, Status = DeploymentProcessItemStatus.Success });
-            OnImportCompleted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = 0, Definition = definition, Status = DeploymentProcessItemStatus.Success });
+            CountProcessedItems = 0;
+
+            try
+            {
+                OnImportStarted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = CountProcessedItems, Definition = definition, Status = DeploymentProcessItemStatus.Success });
+                CountProcessedItems = SystemTablesDeploymentManager.ImportSystemTables(Service.Engine, package,
+                    SystemTablesDeploymentManager.SelectedTables(package, definition.ObjectsXml), table => true);
+                OnImportCompleted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = CountProcessedItems, Definition = definition, Status = DeploymentProcessItemStatus.Success });
+            }
+            catch (Exception ex)
+            {
+                OnImportCompleted(new DeploymentProcessManagerEventArgs { ItemsProcessedCount = CountProcessedItems, Definition = definition, Status = DeploymentProcessItemStatus.Failure, Error = ex });
+                throw;
+            }
         }
 
         internal override void CreateDeploymentItemsList(XmlWriter writer, DeploymentPackage package, DataStreamImportType importType)
         {
+            SystemTablesDeploymentManager.WriteDeploymentItemsList(writer, package);
         }
 
         protected override void SelectImportItems(XmlWriter writer, DeploymentPackage package, DataStreamImportDefinition definition)
