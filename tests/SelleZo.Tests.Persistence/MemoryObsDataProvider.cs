@@ -16,7 +16,7 @@ namespace SelleZo.Tests.Persistence
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
 	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
 	/// holds the organisation tree: "TOP" names its top groups, "a" and a group's id that group's
-	/// children. It is listed by name (the class is internal, as the store contracts are):
+	/// children; its "roles" setting ("id:title", separated by ';') the organisation's roles. It is listed by name (the class is internal, as the store contracts are):
 	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
 	/// jobs don't reach are not served.
 	/// </summary>
@@ -25,6 +25,7 @@ namespace SelleZo.Tests.Persistence
 		readonly List<User> users = new List<User>();
 		readonly Dictionary<int, string> passwords = new Dictionary<int, string>();
 		readonly List<KeyValuePair<int, Group>> groups = new List<KeyValuePair<int, Group>>();
+		readonly List<OrganizationRole> roles = new List<OrganizationRole>();
 
 		public override void Initialize(NameValueCollection config)
 		{
@@ -40,6 +41,11 @@ namespace SelleZo.Tests.Persistence
 				string[] parts = entry.Split(':');
 				groups.Add(new KeyValuePair<int, Group>(int.Parse(parts[2]), new Group { GroupId = int.Parse(parts[0]), DisplayName = parts[1] }));
 			}
+			foreach (string entry in (config["roles"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] parts = entry.Split(':');
+				roles.Add(new OrganizationRole(int.Parse(parts[0]), parts[1], parts[1], string.Empty, false));
+			}
 		}
 
 		public override void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Clear; }
@@ -50,8 +56,12 @@ namespace SelleZo.Tests.Persistence
 		public override UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 		public override IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
 		public override Group GetGroupByGroupId(int id) { return groups.Select(g => g.Value).FirstOrDefault(g => g.GroupId == id); }
+		public override IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
+		public override DateTime GetUserPictureUpdatedAt(int userId) { return DateTime.MinValue; }
 		public override Group GetGroupByPath(string path) { return groups.Select(g => g.Value).FirstOrDefault(g => g.Path == path); }
 		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
+		public override IEnumerable<User> GetAdminsInGroup(int groupId) { return new User[0]; }
+		public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return new RoleAssignment[0]; }
 		public override bool IsUserGroupManager(int userId) { return false; }
 		public override bool IsUserGroupManager(int userId, int groupId) { return false; }
 		public override IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId) { return new Pair<int, Guid>[0]; }

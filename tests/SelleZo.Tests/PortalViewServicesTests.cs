@@ -102,7 +102,8 @@ namespace SelleZo.Tests
 			public IDataReader GetLabels(int prmGroupId, string prmEmpLng) { throw NotUsed(); }
 			public string IsGlobalAdmin(int userId) { throw NotUsed(); }
 			public IDataReader GetEmployeeData(int userId) { throw NotUsed(); }
-			public void GetGlobalPageTexts(string[] texts, string[] buttons, string[] messages, string culture, string pageName) { throw NotUsed(); }
+			// The store holds no page texts: the codes asked for stay as they are.
+			public void GetGlobalPageTexts(string[] texts, string[] buttons, string[] messages, string culture, string pageName) { }
 			public string[] GetGlobalSystemText(string[] texts, string culture, string pageName, string xmlText) { throw NotUsed(); }
 			public IDataReader GetAggregateFunctions() { throw NotUsed(); }
 			public void ValidateStatisticExpression(Guid workflowId, string expression) { throw NotUsed(); }

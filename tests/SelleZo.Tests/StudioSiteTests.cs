@@ -38,10 +38,13 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
+				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
+				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" roles=\"1:Approver\" />"
+				+ "<add type=\"" + typeof(PortalViewServicesTests.MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />");
 
@@ -136,11 +139,12 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// Creates the page of the virtual path as the site builds it and processes it with a GET of
-		/// the query given, for the developer; returns what it wrote.
+		/// the query given, for the developer (in a session of the developer's where the page reads one);
+		/// returns what it wrote.
 		/// </summary>
-		public string ProcessPage(string virtualPath, string query)
+		public string ProcessPage(string virtualPath, string query, bool session = false)
 		{
-			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false);
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), session);
 		}
 	}
 
@@ -217,6 +221,24 @@ namespace SelleZo.Tests
 
 			Assert.Contains("<span id=\"solutionNameLabel\" title=\"Customer onboarding\">Customer onboarding</span>", page);
 			Assert.Contains("<span id=\"SolutionIdLabel\">ID: " + solutionId + "</span>", page);
+		}
+	
+		[Fact]
+		public void TheEmployeePageThatTheOrganisationsLinksReachShowsTheStoredUser()
+		{
+			string page = site.Probe.ProcessPage("~/Tables/UpdateEmployee.aspx", "Id=7&PageNum=&StartFrom=&opener=orgTree&groupID=2&tableId=&queryPath=sys:Employees/Employees");
+
+			Assert.Contains("value=\"Alice\"", page);
+			Assert.Contains("value=\"alice\"", page);
+		}
+
+		[Fact]
+		public void TheRolesInGroupPageShowsTheGroupsRolesUnderTheMastersTitle()
+		{
+			string page = site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/RolesInGroup.aspx", "GroupId=2", true);
+
+			Assert.Contains("TableTitleLabel\">Roles in Group Sales</span>", page);
+			Assert.Contains(">Approver<", page);
 		}
 	}
 }

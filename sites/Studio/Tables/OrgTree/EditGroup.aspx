@@ -1,10 +1,5 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.EditGroup, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.EditGroup, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="uc" TagName="GroupPropertiesControl" Src="~/Tables/OrgTree/GroupPropertiesControl.ascx" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <uc:GroupPropertiesControl ID="GroupProperties" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

@@ -1,14 +1,9 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.MoveGroupToGroup, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.MoveGroupToGroup, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <%@ Register TagPrefix="st" Namespace="SelleZo.Sequence.Studio.Controls" Assembly="SelleZo.Sequence.Studio" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <st:OrganizationTree ID="organizationTree" runat="server" />
 <sf:Button ID="OkButton" runat="server" />
 <input type="button" id="btnCancel" runat="server" />
 <asp:HiddenField ID="SelectedOrganizationIdHiddenField" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

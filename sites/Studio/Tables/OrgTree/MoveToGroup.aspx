@@ -1,11 +1,8 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.MoveToGroupForm, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.MoveToGroupForm, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <%@ Register TagPrefix="st" Namespace="SelleZo.Sequence.Studio.Controls" Assembly="SelleZo.Sequence.Studio" %>
 <%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <sx:DataManagerControl ID="dmDataManager" runat="server" />
 <st:OrganizationTree ID="organizationTree" runat="server" />
 <asp:TextBox ID="OrganizationNameTextBox" runat="server" />
@@ -18,6 +15,4 @@
 <asp:HiddenField ID="SelectedOrganizationIdHiddenField" runat="server" />
 <asp:HiddenField ID="EmployeeIdHiddenField" runat="server" />
 <asp:HiddenField ID="OldOrganizationIdHiddenField" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

@@ -1,11 +1,7 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.AddRolesInGroup, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.AddRolesInGroup, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
-<asp:ScriptManager runat="server" />
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:Label ID="EmployeesSelectionLabel" runat="server" />
@@ -20,6 +16,4 @@
 <asp:UpdatePanel ID="ButtonsUpdatePanel" runat="server" />
 <sf:Button ID="SaveRolesButton" runat="server" /><asp:Label ID="SaveRolesButtonLabel" runat="server" />
 <sf:Button ID="BackButton" runat="server" /><asp:Label ID="BackButtonLabel" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

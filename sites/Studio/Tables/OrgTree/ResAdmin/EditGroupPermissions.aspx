@@ -1,10 +1,6 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.EditGroupPermissions, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.EditGroupPermissions, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
-<asp:ScriptManager runat="server" />
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:PlaceHolder ID="SelectWorkflowsPlaceHolder" runat="server" />
 <asp:Label ID="WorkflowsLabel" runat="server" />
@@ -19,6 +15,4 @@
 <asp:CheckBox ID="PropegateToSubGroupsCheckBox" runat="server" />
 <rad:RadButton ID="SaveButton" runat="server" />
 <input type="button" id="btnClose" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

@@ -1,17 +1,11 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.RolesInGroup, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin.RolesInGroup, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
-<asp:ScriptManager runat="server" />
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <sf:Grid ID="RolesInGroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn UniqueName="EmployeeNameColumn"><ItemTemplate><sf:Label ID="EmployeeName" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="RemoveColumn"><ItemTemplate><sf:Button ID="RemoveEmployee" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /><asp:CustomValidator ID="cmbEmployeesCustomValidator" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <asp:Label ID="explanationLabel" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
 <sf:DataSource ID="EmployeesNotInGroupDataSource" runat="server" />
 <asp:LinkButton ID="addEmployeeLink" runat="server" />
 <sf:Button ID="closeButton" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

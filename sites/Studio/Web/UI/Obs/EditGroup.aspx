@@ -1,10 +1,5 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.EditGroup, SelleZo.Sequence.Design" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.EditGroup, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Masters/ObsMaster.master" %>
 <%@ Register TagPrefix="uc" TagName="GroupPropertiesControl" Src="~/Web/UI/Obs/GroupPropertiesControl.ascx" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <uc:GroupPropertiesControl ID="GroupProperties" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

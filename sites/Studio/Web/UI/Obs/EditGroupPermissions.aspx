@@ -1,9 +1,6 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.EditGroupPermissions, SelleZo.Sequence.Design" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.EditGroupPermissions, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Masters/ObsMaster.master" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:PlaceHolder ID="SelectWorkflowsPlaceHolder" runat="server" />
 <asp:Label ID="WorkflowsLabel" runat="server" />
@@ -18,6 +15,4 @@
 <asp:CheckBox ID="PropegateToSubGroupsCheckBox" runat="server" />
 <rad:RadButton ID="SaveButton" runat="server" />
 <input type="button" id="btnClose" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

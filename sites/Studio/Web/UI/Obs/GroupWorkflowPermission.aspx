@@ -1,11 +1,6 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.GroupWorkflowPermission, SelleZo.Sequence.Design" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.GroupWorkflowPermission, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Masters/ObsMaster.master" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <rad:RadGrid ID="GroupPermissionsGrid" runat="server" />
 <rad:RadButton ID="CloseButton" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

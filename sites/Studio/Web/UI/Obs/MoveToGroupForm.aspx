@@ -1,11 +1,8 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.MoveToGroupForm, SelleZo.Sequence.Design" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.MoveToGroupForm, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Masters/ObsMaster.master" %>
 <%@ Register TagPrefix="obs12" Namespace="SelleZo.Sequence.Design.Web.UI.Obs" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <sx:DataManagerControl ID="dmDataManager" runat="server" />
 <obs12:OrganizationTree ID="organizationTree" runat="server" />
 <asp:TextBox ID="OrganizationNameTextBox" runat="server" />
@@ -18,6 +15,4 @@
 <asp:HiddenField ID="SelectedOrganizationIdHiddenField" runat="server" />
 <asp:HiddenField ID="EmployeeIdHiddenField" runat="server" />
 <asp:HiddenField ID="OldOrganizationIdHiddenField" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>

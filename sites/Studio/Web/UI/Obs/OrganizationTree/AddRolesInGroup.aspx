@@ -1,10 +1,7 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.AddRolesInGroup, SelleZo.Sequence.Design" %>
+<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Obs.AddRolesInGroup, SelleZo.Sequence.Design" MasterPageFile="~/Web/UI/Masters/ObsMaster.master" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
-<html>
-<head runat="server"></head>
-<body>
-<form id="form1" runat="server">
+<asp:Content ContentPlaceHolderID="content" runat="server">
 <rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:Literal ID="PageDescriptionLiteral" runat="server" />
 <asp:Label ID="EmployeesSelectionLabel" runat="server" />
@@ -18,6 +15,4 @@
 <asp:UpdatePanel ID="ButtonsUpdatePanel" runat="server" />
 <sf:Button ID="SaveRolesButton" runat="server" />
 <sf:Button ID="BackButton" runat="server" />
-</form>
-</body>
-</html>
+</asp:Content>
