@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Web;
@@ -138,6 +139,67 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// The KPI range editor of the site (its markup, ~/Web/UI/Analytics/KpiRangeEditorForm.ascx) on a page
+		/// that serves the dashboard's state, editing a KPI over the dashboard's numeric column: clicks the grid's
+		/// "add range" link and returns the names of the KPI's ranges.
+		/// </summary>
+		public string[] AddKpiRangeThroughTheGridsLink()
+		{
+			var dashboard = new SelleZo.Sequence.Analytics.Dashboard { Name = "Orders" };
+			var amount = new SelleZo.Sequence.Analytics.DataColumn { Name = "Amount", Type = System.Data.DbType.Decimal, Visible = true };
+			dashboard.DataView.Columns.Add(amount);
+			var kpi = new SelleZo.Sequence.Analytics.Kpi { Name = "Volume", DataColumn = new SelleZo.Sequence.Analytics.DataColumnReference(amount.Id) };
+			dashboard.Kpis.Add(kpi);
+
+			HttpContext.Current = new HttpContext(new SimpleWorkerRequest("Default.aspx", "", new StringWriter()));
+			try
+			{
+				var page = new DashboardPage(new SelleZo.Sequence.Analytics.Design.DashboardState(new SelleZo.Sequence.Analytics.Design.DashboardObserver()) { Dashboard = dashboard });
+				var editor = (SelleZo.Sequence.Analytics.Design.KpiRangeEditorForm)page.LoadControl("~/Web/UI/Analytics/KpiRangeEditorForm.ascx");
+				page.Controls.Add(editor);
+				editor.CurrentKpi = kpi;
+
+				// The grid takes in its table as the page's rendering has it do.
+				editor.FindControl("KpiRangesGrid").FindControl("ctl00");
+				var link = (System.Web.UI.WebControls.LinkButton)Find(editor, "AddNewRangeLinkButton");
+				((System.Web.UI.IPostBackEventHandler)link).RaisePostBackEvent(null);
+				return kpi.Ranges.Select(r => r.Name).ToArray();
+			}
+			finally
+			{
+				HttpContext.Current = null;
+			}
+		}
+
+		static System.Web.UI.Control Find(System.Web.UI.Control parent, string id)
+		{
+			if (parent.ID == id)
+				return parent;
+			foreach (System.Web.UI.Control child in parent.Controls)
+			{
+				System.Web.UI.Control found = Find(child, id);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		/// <summary>A page that serves the dashboard designer's state to its controls.</summary>
+		sealed class DashboardPage : System.Web.UI.Page, IServiceProviderEx
+		{
+			readonly SelleZo.Sequence.Analytics.Design.IDashboardState state;
+
+			public DashboardPage(SelleZo.Sequence.Analytics.Design.IDashboardState state)
+			{
+				this.state = state;
+				EnableEventValidation = false;
+			}
+
+			public object GetService(Type serviceType) { return serviceType == typeof(SelleZo.Sequence.Analytics.Design.IDashboardState) ? state : null; }
+			public T GetService<T>() { return (T)GetService(typeof(T)); }
+		}
+
+		/// <summary>
 		/// Creates the page of the virtual path as the site builds it and processes it with a GET of
 		/// the query given, for the developer (in a session of the developer's where the page reads one);
 		/// returns what it wrote.
@@ -239,6 +301,12 @@ namespace SelleZo.Tests
 
 			Assert.Contains("TableTitleLabel\">Roles in Group Sales</span>", page);
 			Assert.Contains(">Approver<", page);
+		}
+	
+		[Fact]
+		public void AKpiRangeIsAddedThroughTheRangeGridsLink()
+		{
+			Assert.Equal(new[] { "Level1" }, site.Probe.AddKpiRangeThroughTheGridsLink());
 		}
 	}
 }

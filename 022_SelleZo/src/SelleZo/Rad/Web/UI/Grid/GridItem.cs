@@ -88,6 +88,20 @@ namespace SelleZo.Rad.Web.UI
             RaiseBubbleEvent(this, args);
         }
 
+        /// <summary>
+        /// A command of a control in the item (a button's or a link's) goes on to the grid as the item's command.
+        /// </summary>
+        protected override bool OnBubbleEvent(object source, EventArgs args)
+        {
+            CommandEventArgs command = args as CommandEventArgs;
+            if (command == null || args is GridCommandEventArgs)
+            {
+                return false;
+            }
+            RaiseBubbleEvent(this, new GridCommandEventArgs(this, source, command));
+            return true;
+        }
+
         protected override void Render(HtmlTextWriter writer)
         {
             if (!Display)

@@ -104,6 +104,13 @@ namespace SelleZo.Rad.Web.UI
         public ITemplate ItemTemplate { get; set; }
         public ITemplate EditItemTemplate { get; set; }
         public ITemplate DetailItemTemplate { get; set; }
+
+        /// <summary>
+        /// The content of the pager item, a row below the items (the KPI range editor keeps its "add range"
+        /// link there).
+        /// </summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridPagerItem))]
+        public ITemplate PagerTemplate { get; set; }
         internal bool IsClone { get; set; }
         internal GridPagingManager PagingManager { get; private set; }
 
@@ -513,6 +520,20 @@ namespace SelleZo.Rad.Web.UI
             List<object> records = dataSource.Cast<object>().ToList();
             ControlState = records;
             CreateItems(records.GetEnumerator(), columnsToRender, gridTable.Controls);
+            if (PagerTemplate != null)
+            {
+                GridPagerItem pager = new GridPagerItem(this);
+                pager.TableSection = TableRowSection.TableFooter;
+                TableCell cell = new TableCell { ColumnSpan = Math.Max(1, columnsToRender.Length) };
+                PagerTemplate.InstantiateIn(cell);
+                pager.Cells.Add(cell);
+                gridTable.Rows.Add(pager);
+                allItems.Add(pager);
+                if (OwnerGrid != null)
+                {
+                    OwnerGrid.OnItemCreated(new GridItemEventArgs(pager));
+                }
+            }
             if (records.Count == 0)
             {
                 GridItem noRecords = new GridItem(this, -1, GridItemType.NoRecordsItem);
