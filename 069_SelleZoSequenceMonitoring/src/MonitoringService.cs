@@ -170,9 +170,11 @@ namespace SelleZo.Sequence.Monitoring
 
         public DashboardFilter GetDashboardFilter(Guid filterId)
         {
+            // The filter is handed on with its form where the engine keeps forms.
             DashboardFilter filter = this.Provider.GetDashboardFilter(filterId);
+            IFormDefinitionService forms = this.Engine.GetService<IFormDefinitionService>();
             SelleZo.Sequence.Forms.DashboardFilterForm form;
-            if (filter != null && this.Engine.GetServiceWithCheck<IFormDefinitionService>().TryGetForm(filter.FormId, out form))
+            if (filter != null && forms != null && forms.TryGetForm(filter.FormId, out form))
                 filter.Form = form;
             return filter;
         }

@@ -17,13 +17,14 @@ namespace SelleZo.Tests.Persistence
 	/// table of rows a kind of element, each row a property bag under its parent's id. A row is
 	/// stored and read as a serialized copy, as a database would, so no element object is shared
 	/// between what is written and what is read. The registered activity types come from the
-	/// provider's "activityTypes" attribute ("typeId=type name;…"). Each engine start (Initialize)
+	/// provider's "activityTypes" attribute ("typeId=type name;…"), the form field types its "fieldTypes". Each engine start (Initialize)
 	/// starts from an empty store.
 	/// </summary>
 	public sealed class MemoryDefinitionDataProvider : IWorkflowDefinitionDataProvider
 	{
 		internal static readonly Dictionary<string, List<Row>> Tables = new Dictionary<string, List<Row>>();
 		internal static readonly List<MemoryBag> ActivityTypeRows = new List<MemoryBag>();
+		internal static readonly List<MemoryBag> FieldTypeRows = new List<MemoryBag>();
 
 		/// <summary>
 		/// The names of the elements stored in a table ("Workflows", "Activities", …).
@@ -44,16 +45,16 @@ namespace SelleZo.Tests.Persistence
 				Tables.Clear();
 				ActivityTypeRows.Clear();
 
-				string types = config["activityTypes"];
-				if (!string.IsNullOrEmpty(types))
+				FieldTypeRows.Clear();
+				foreach (var types in new[] { Tuple.Create(ActivityTypeRows, config["activityTypes"]), Tuple.Create(FieldTypeRows, config["fieldTypes"]) })
 				{
-					foreach (string entry in types.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+					foreach (string entry in (types.Item2 ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 					{
 						int separator = entry.IndexOf('=');
 						var row = new MemoryBag();
 						row.Set("TypeId", new Guid(entry.Substring(0, separator).Trim()));
 						row.Set("TypeName", entry.Substring(separator + 1).Trim());
-						ActivityTypeRows.Add(row);
+						types.Item1.Add(row);
 					}
 				}
 
@@ -125,7 +126,7 @@ namespace SelleZo.Tests.Persistence
 			foreach (string name in source.PropertyGetters.ToList())
 			{
 				object value = source.Get(name);
-				if (!(value is IPersistedPropertyBag || value is IPersistedWorkflowElement || value is IPersistedWorkflowElementCollection))
+				if (!(value is IPersistedPropertyBag || value is IPersistedWorkflowElement || value is IPersistedWorkflowElementCollection || value is SelleZo.Sequence.WorkflowElement))
 				{
 					bag.Set(name, value);
 				}
@@ -213,7 +214,13 @@ namespace SelleZo.Tests.Persistence
 			}
 		}
 
-		public IEnumerable<IPersistedPropertyBag> GetFormFieldTypes() { return Enumerable.Empty<IPersistedPropertyBag>(); }
+		public IEnumerable<IPersistedPropertyBag> GetFormFieldTypes()
+		{
+			lock (MemoryDefinitionDataProvider.Tables)
+			{
+				return MemoryDefinitionDataProvider.FieldTypeRows.Cast<IPersistedPropertyBag>().ToList();
+			}
+		}
 
 		public IEnumerable<IPersistedPropertyBag> GetWorkflowExtensionTypes() { return Enumerable.Empty<IPersistedPropertyBag>(); }
 

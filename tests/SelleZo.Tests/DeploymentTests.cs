@@ -96,13 +96,18 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
 				+ "<add type=\"" + typeof(NoDataModels).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Deployment.DeploymentService, SelleZo.Sequence.Deployment\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.FormDefinitionService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Runtime.FormDesignService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" />"
+				+ "<add type=\"SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentService, SelleZo.Sequence.Deployment\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
-				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" fieldTypes=\"b4d0488d-e0ff-4d72-b935-c42d2a733973=" + typeof(SelleZo.Sequence.Forms.ButtonField).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"8:bob:pw:Bob:Ray\" groups=\"3:Sales:0\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "</sequence.engine>");
 		}
@@ -262,6 +267,50 @@ namespace SelleZo.Tests
 					Assert.Equal(new[] { "bob" }, mappings.Select(m => m.SourceMemberInfo).OfType<SelleZo.Sequence.Deployment.Mappings.UserInfo>().Select(u => u.UserName));
 					Assert.Equal(new[] { "Sales" }, mappings.Select(m => m.SourceMemberInfo).OfType<SelleZo.Sequence.Deployment.Mappings.GroupInfo>().Select(g => g.DisplayName));
 					Assert.Equal(8, ((SelleZo.Sequence.Deployment.Mappings.UserInfo)mappings.First().TargetMemberInfo).Id);
+				}
+			});
+		}
+	
+		[Fact]
+		public void ADashboardFiltersFormTravelsWithItsDatabaseObjectsAndImportsBack()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (SignIn())
+				{
+					var form = new SelleZo.Sequence.Forms.DashboardFilterForm { Title = "Regions" };
+					var forms = engine.GetServiceWithCheck<IFormDesignService>();
+					forms.AddForm(form);
+					var monitoring = engine.GetServiceWithCheck<SelleZo.Sequence.Monitoring.IMonitoringDesignService>();
+					var filter = monitoring.CreateDashboardFilter();
+					filter.Name = "Regions";
+					filter.FormId = form.Id;
+					monitoring.UpdateDashboardFilter(filter);
+
+					// The service's database-objects and filter-form steps (its tables step reads the list of the
+					// monitoring tables, DashboardTables.xml, which the repository lacks).
+					var dashboards = engine.GetServiceWithCheck<SelleZo.Sequence.Deployment.Dashboard.IDashboardDeploymentService>();
+					var service = (SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentService)dashboards;
+					string folder = NewFolder();
+					var items = new SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentItemCollection { new SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentItem(filter.Id, "Regions", "Dashboard Filter") };
+					var export = (SelleZo.Sequence.Deployment.Dashboard.DashboardExportDefinition)dashboards.CreateExportDefinitions(Path.Combine(folder, "dashboard.pkg"), folder, items);
+					byte[] bytes;
+					using (var package = new DeploymentPackage(export.PackagePath, false))
+					{
+						new SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers.DatabaseObjectsDashboardDeploymentManager(service).Export(package, export);
+						new SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers.WorkflowElementsDashboardDeploymentManager(service).Export(package, export);
+						bytes = package.ToByteArray();
+					}
+
+					forms.DeleteForm(form);
+					var import = (SelleZo.Sequence.Deployment.Dashboard.DashboardImportDefinition)dashboards.CreateImportDefinitions(bytes, false, folder);
+					using (var package = new DeploymentPackage(bytes, true))
+					{
+						// The database objects' import opens the SQL Server system database, which the tests lack.
+						Assert.True(package.FileExists("DatabaseObjects.xml"));
+						new SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers.WorkflowElementsDashboardDeploymentManager(service).Import(package, import);
+					}
+					Assert.Equal("Regions", engine.GetServiceWithCheck<IFormDefinitionService>().GetForm<SelleZo.Sequence.Forms.DashboardFilterForm>(form.Id).Title);
 				}
 			});
 		}

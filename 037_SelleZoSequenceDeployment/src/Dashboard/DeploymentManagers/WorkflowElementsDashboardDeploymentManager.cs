@@ -164,9 +164,9 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                 if (package.FileExists(Rs.FileNameWorkflowElements))
                 {
                     XDocument doc = null;
-                    // Forms are matched by this namespace and the "DashboardFilterForm" element
-                    // name. Elements under any other name are ignored.
-                    XNamespace ns = "http://pmnsoft.com/sequence/2008/03/metadata";
+                    // Forms are matched by the namespace the serializer writes and the
+                    // "DashboardFilterForm" element name. Elements under any other name are ignored.
+                    XNamespace ns = SelleZo.Sequence.Serialization.XmlWorkflowElementSerializerInternal.NamespaceURI;
 
                     using (var r = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameWorkflowElements)))
                     {
