@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Deployment
         /// The member names are written to and parsed from the package by name, so renaming a
         /// member breaks existing packages.
         /// </summary>
-        private enum DatabaseObjectType
+        internal enum DatabaseObjectType
         {
             Table,
             View,
@@ -229,7 +229,7 @@ namespace SelleZo.Sequence.Deployment
             }
         }
 
-        private void ImportDbObjectStructure(XPathNodeIterator dbObjectsNodes, DatabaseObjectType dbObjectType, DatabaseObjectsManager manager)
+        internal static void ImportDbObjectStructure(XPathNodeIterator dbObjectsNodes, DatabaseObjectType dbObjectType, DatabaseObjectsManager manager)
         {
             XPathNodeIterator scriptsNodes = dbObjectsNodes.Current.Select("./CreateScript/*");
             IList<string> scripts = new List<string>();
@@ -633,7 +633,7 @@ namespace SelleZo.Sequence.Deployment
             }
         }
 
-        private void WriteTableScript(XmlWriter writer, DbTableDataSourceDefinition datasource)
+        internal static void WriteTableScript(XmlWriter writer, DbTableDataSourceDefinition datasource)
         {
             using (DbTableManager manager = datasource.CreateTableManager())
             {

@@ -15,6 +15,7 @@ namespace SelleZo.Sequence.Deployment
         internal const string ExResourceFileDoesNotExist = "The resource {0} does not exist in assembly {1}.";
         internal const string ExUserHasNoPermission = "The user {0} has no permission to deploy.";
         internal const string ExternalFilesFolder = "ExternalFiles\\";
+        internal const string FileNameAddRecordTables = "AddRecordTables.xml";
         internal const string FileNameDashboardTables = "DashboardTables.xml";
         internal const string FileNameDataBoundFields = "DataBoundFields.xml";
         internal const string FileNameDatabaseObjects = "DatabaseObjects.xml";

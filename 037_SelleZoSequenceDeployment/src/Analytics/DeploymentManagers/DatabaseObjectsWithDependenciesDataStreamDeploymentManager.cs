@@ -140,7 +140,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         private void ExportDataStreamDatabaseObjects(WorkflowElement workflowElement, EnumerableRowCollection<DataRow> allDbObjects, List<DatabaseObject> dbObjects)
         {
             Type type = workflowElement.GetType();
-            this.GetWorkflowElementDbObjects(workflowElement, type, dbObjects, allDbObjects);
+            GetWorkflowElementDbObjects(workflowElement, type, dbObjects, allDbObjects);
 
             if (workflowElement is DataStreams.EntityModelDataSource)
             {
@@ -156,7 +156,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         /// <param name="type">The type.</param>
         /// <param name="databaseObjects">The database objects.</param>
         /// <param name="allDbObjects">All database objects.</param>
-        private void GetWorkflowElementDbObjects(WorkflowElement workflowElement, Type type, List<DatabaseObject> databaseObjects, EnumerableRowCollection<DataRow> allDbObjects)
+        internal static void GetWorkflowElementDbObjects(WorkflowElement workflowElement, Type type, List<DatabaseObject> databaseObjects, EnumerableRowCollection<DataRow> allDbObjects)
         {
             // Attributes are read including inherited ones, so a subclass reports the database
             // objects of its base as well.
@@ -256,7 +256,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         /// Gets the database objects list.
         /// </summary>
         /// <returns></returns>
-        private static DataTable GetDatabaseObjectsList()
+        internal static DataTable GetDatabaseObjectsList()
         {
             using (DatabaseObjectsManager manager = DbExtensions.CreateDataObjectManager(DbConnectionDefinition.GetDefaultConnection()))
             {
@@ -448,7 +448,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
                                         ItemType = dbObjectType.ToString()
                                     });
 
-                                    this.ImportDbObjectStructure(dbObjectsNodes, dbObjectType, dbObjectManager);
+                                    ImportDbObjectStructure(dbObjectsNodes, dbObjectType, dbObjectManager);
 
                                     OnItemImported(new DeploymentProcessItemEventArgs(DeploymentProcessItemStatus.Success)
                                     {
@@ -512,7 +512,7 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
         /// <param name="dbObjectsNodes">The database objects nodes.</param>
         /// <param name="dbObjectType">The database object type.</param>
         /// <param name="manager">The manager.</param>
-        private void ImportDbObjectStructure(XPathNodeIterator dbObjectsNodes, DatabaseObjectType dbObjectType, DatabaseObjectsManager manager)
+        internal static void ImportDbObjectStructure(XPathNodeIterator dbObjectsNodes, DatabaseObjectType dbObjectType, DatabaseObjectsManager manager)
         {
             // An object may carry several script fragments. They are passed in document order, as
             // one array, to the create call.
