@@ -1,6 +1,6 @@
 // Stands in for the index and foreign key objects of SQL Server Management Objects (SMO), which no
 // package serves with the System.Data.SqlClient API part 033 calls. A table's existing indexes are
-// read from sys.indexes; dropping an index and creating a foreign key run their DDL at once.
+// read from sys.indexes and script as their DDL; dropping an index and creating a foreign key run their DDL at once.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -71,9 +71,31 @@ namespace Microsoft.SqlServer.Management.Smo
             Parent.Indexes.Remove(this);
         }
 
+        /// <summary>
+        /// The index's CREATE INDEX (key columns, included columns, filter), or for a primary or unique key the
+        /// ALTER TABLE that adds its constraint.
+        /// </summary>
         public System.Collections.Specialized.StringCollection Script(ScriptingOptions scriptingOptions)
         {
-            throw new NotSupportedException("Scripting an index needs SQL Server Management Objects.");
+            var key = new List<string>();
+            var included = new List<string>();
+            foreach (IndexedColumn column in IndexedColumns)
+            {
+                string name = "[" + column.Name.Replace("]", "]]") + "]";
+                if (column.IsIncluded)
+                    included.Add(name);
+                else
+                    key.Add(name + (column.Descending ? " DESC" : " ASC"));
+            }
+
+            string index = "[" + Name.Replace("]", "]]") + "]";
+            string kind = IsClustered ? "CLUSTERED" : "NONCLUSTERED";
+            string script = IndexKeyType == IndexKeyType.None
+                ? "CREATE " + kind + " INDEX " + index + " ON " + Parent.QuotedName + " (" + string.Join(", ", key) + ")"
+                    + (included.Count > 0 ? " INCLUDE (" + string.Join(", ", included) + ")" : string.Empty)
+                    + (string.IsNullOrEmpty(FilterDefinition) ? string.Empty : " WHERE " + FilterDefinition)
+                : "ALTER TABLE " + Parent.QuotedName + " ADD CONSTRAINT " + index + (IndexKeyType == IndexKeyType.DriPrimaryKey ? " PRIMARY KEY " : " UNIQUE ") + kind + " (" + string.Join(", ", key) + ")";
+            return new System.Collections.Specialized.StringCollection { script };
         }
     }
 

@@ -1,7 +1,6 @@
 // Stands in for the schema objects of SQL Server Management Objects (SMO), which no package serves
 // with the System.Data.SqlClient API part 033 calls. A module (procedure, view, function, trigger)
-// scripts from its stored definition; a table's own script needs its column model, which this
-// stand-in does not have.
+// scripts from its stored definition; a table from its columns in the database's catalog.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -78,11 +77,60 @@ namespace Microsoft.SqlServer.Management.Smo
 
         internal override string DropKeyword { get { return "TABLE"; } }
 
+        /// <summary>
+        /// The drop script, or the CREATE TABLE of the columns the catalog lists (type with its length, precision
+        /// and scale, identity, nullability); keys and indexes script from the table's indexes.
+        /// </summary>
         public override StringCollection Script(ScriptingOptions scriptingOptions)
         {
             if (scriptingOptions != null && scriptingOptions.ScriptDrops)
                 return base.Script(scriptingOptions);
-            throw new NotSupportedException("Scripting a table needs SQL Server Management Objects.");
+
+            var columns = new List<string>();
+            using (SqlCommand command = Database.CreateCommand(
+                @"SELECT c.name, t.name, c.max_length, c.precision, c.scale, c.is_nullable, c.is_identity, ic.seed_value, ic.increment_value
+FROM sys.columns c
+INNER JOIN sys.types t ON t.user_type_id = c.user_type_id
+LEFT JOIN sys.identity_columns ic ON ic.object_id = c.object_id AND ic.column_id = c.column_id
+WHERE c.object_id = OBJECT_ID(@table)
+ORDER BY c.column_id"))
+            {
+                command.Parameters.AddWithValue("@table", QuotedName);
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        columns.Add("[" + reader.GetString(0).Replace("]", "]]") + "] " + TypeName(reader.GetString(1), reader.GetInt16(2), reader.GetByte(3), reader.GetByte(4))
+                            + (reader.GetBoolean(6) ? " IDENTITY(" + reader.GetValue(7) + ", " + reader.GetValue(8) + ")" : string.Empty)
+                            + (reader.GetBoolean(5) ? " NULL" : " NOT NULL"));
+                    }
+                }
+            }
+            return new StringCollection { "CREATE TABLE " + QuotedName + " (" + string.Join(", ", columns) + ")" };
+        }
+
+        private static string TypeName(string type, short length, byte precision, byte scale)
+        {
+            switch (type)
+            {
+                case "char":
+                case "varchar":
+                case "binary":
+                case "varbinary":
+                    return type + "(" + (length == -1 ? "max" : length.ToString()) + ")";
+                case "nchar":
+                case "nvarchar":
+                    return type + "(" + (length == -1 ? "max" : (length / 2).ToString()) + ")";
+                case "decimal":
+                case "numeric":
+                    return type + "(" + precision + ", " + scale + ")";
+                case "time":
+                case "datetime2":
+                case "datetimeoffset":
+                    return type + "(" + scale + ")";
+                default:
+                    return type;
+            }
         }
     }
 
@@ -221,7 +269,7 @@ namespace Microsoft.SqlServer.Management.Smo
     /// <summary>
     /// The DML triggers of one table.
     /// </summary>
-    public sealed class TriggerCollection
+    public sealed class TriggerCollection : IEnumerable
     {
         private readonly Table table;
 
@@ -241,6 +289,24 @@ namespace Microsoft.SqlServer.Management.Smo
                     return Convert.ToInt32(command.ExecuteScalar()) > 0 ? new Trigger(table.Database, name, table.Schema) : null;
                 }
             }
+        }
+
+        /// <summary>
+        /// The table's triggers as the catalog lists them.
+        /// </summary>
+        public IEnumerator GetEnumerator()
+        {
+            var triggers = new List<Trigger>();
+            using (SqlCommand command = table.Database.CreateCommand("SELECT name FROM sys.triggers WHERE parent_id = OBJECT_ID(@table)"))
+            {
+                command.Parameters.AddWithValue("@table", table.QuotedName);
+                using (SqlDataReader reader = command.ExecuteReader())
+                {
+                    while (reader.Read())
+                        triggers.Add(new Trigger(table.Database, reader.GetString(0), table.Schema));
+                }
+            }
+            return triggers.GetEnumerator();
         }
     }
 

@@ -120,13 +120,29 @@ namespace SelleZo.Tests.Persistence
 		/// A serialized copy of the element values of <paramref name="source"/>: the stored children
 		/// (persisted collections and elements) are rows of their own and are left out.
 		/// </summary>
+		/// <summary>
+		/// Whether a value can be stored: a value that holds an element (a standalone form's) can't be, and isn't.
+		/// </summary>
+		static bool Copies(object value)
+		{
+			try
+			{
+				new BinaryFormatter().Serialize(Stream.Null, value ?? string.Empty);
+				return true;
+			}
+			catch (SerializationException)
+			{
+				return false;
+			}
+		}
+
 		internal static MemoryBag CopyOf(IPropertyBag source)
 		{
 			var bag = new MemoryBag();
 			foreach (string name in source.PropertyGetters.ToList())
 			{
 				object value = source.Get(name);
-				if (!(value is IPersistedPropertyBag || value is IPersistedWorkflowElement || value is IPersistedWorkflowElementCollection || value is SelleZo.Sequence.WorkflowElement))
+				if (!(value is IPersistedPropertyBag || value is IPersistedWorkflowElement || value is IPersistedWorkflowElementCollection || !Copies(value)))
 				{
 					bag.Set(name, value);
 				}

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using System.Linq;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 using SelleZo.Sequence.Diagnostics;
@@ -72,6 +73,24 @@ namespace SelleZo.Sequence.Data.Sql
 				throw;
 			}
 			DiagnosticUtility.Designtime.TraceInformation(string.Format(Rs.InfAlteringOfTableCompleted, Definition.FullName));
+		}
+
+		/// <summary>
+		/// The table's script, as SMO writes it from the database's catalog.
+		/// </summary>
+		public override string[] GetTableScripts()
+		{
+			return GetTable().Script().Cast<string>().ToArray();
+		}
+
+		public override string[] GetIndexesScripts()
+		{
+			return GetTable().Indexes.Cast<Index>().SelectMany(index => index.Script(new ScriptingOptions()).Cast<string>()).ToArray();
+		}
+
+		public override string[] GetTriggersScripts()
+		{
+			return GetTable().Triggers.Cast<Trigger>().SelectMany(trigger => trigger.Script().Cast<string>()).ToArray();
 		}
 
 		/// <summary>
