@@ -7,6 +7,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
     using System.Xml;
     using System.Xml.Linq;
     using Deployment.Serialization;
+    using Forms;
     using Monitoring;
     using SelleZo.Sequence.Utility;
     using Runtime;
@@ -163,9 +164,9 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                 if (package.FileExists(Rs.FileNameWorkflowElements))
                 {
                     XDocument doc = null;
-                    // Forms are matched by this namespace and the "DashboardFilterForm" element
-                    // name. Elements under any other name are ignored.
-                    XNamespace ns = "http://pmnsoft.com/sequence/2008/03/metadata";
+                    // Forms are matched by the namespace the serializer writes and the
+                    // "DashboardFilterForm" element name. Elements under any other name are ignored.
+                    XNamespace ns = SelleZo.Sequence.Serialization.XmlWorkflowElementSerializerInternal.NamespaceURI;
 
                     using (var r = XmlReaderUtil.CreateSafeXmlReader(package.GetFileStream(Rs.FileNameWorkflowElements)))
                     {
@@ -202,7 +203,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                                         // Overwrite copies the package form onto the stored one
                                         // and submits it inside an edit context, so the stored
                                         // form keeps its identity.
-                                        frmCtx.OverrideFrom(dashFilterForm);
+                                        ((FormEditContext<DashboardFilterForm>)frmCtx).OverrideFrom(dashFilterForm);
                                         frmCtx.SubmitChanges();
 
                                         ++this.CountProcessedItems;
