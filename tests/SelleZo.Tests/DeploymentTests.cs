@@ -60,7 +60,7 @@ namespace SelleZo.Tests
 			public IEnumerable<EntityNamespace> GetSystemNamespaces() { return Enumerable.Empty<EntityNamespace>(); }
 			public IEnumerable<EntityNamespace> GetUserNamespaces() { return Enumerable.Empty<EntityNamespace>(); }
 			public IEnumerable<EntityNamespace> GetExternalNamespaces() { return Enumerable.Empty<EntityNamespace>(); }
-			public void RegisterDataModel(Assembly assembly) { throw new NotSupportedException(); }
+			public void RegisterDataModel(Assembly assembly) { }
 			public EntityDataModel GetDataModel(EntityNamespace ns) { throw new NotSupportedException(); }
 			public EntityDataModel CreateUserDataModel(EntityNamespace ns) { throw new NotSupportedException(); }
 			public void AddUserDataModel(EntityDataModel dataModel) { throw new NotSupportedException(); }
