@@ -18,9 +18,10 @@ namespace SelleZo.Tests.Persistence
 	/// of its workflow's when the activity has none. Listed by name (the class is internal, as
 	/// the store contracts are): "SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider,
 	/// SelleZo.Tests.Persistence". A user's access to a table is the highest its table permissions give the user
-	/// (by user id or to the entire organisation), none without one.
+	/// (by user id or to the entire organisation), none without one. A permission is also read and
+	/// deleted by its id.
 	/// </summary>
-	internal sealed class MemoryAuthorizationDataProvider : IAuthorizationDataProvider
+	internal sealed class MemoryAuthorizationDataProvider : IAuthorizationDataProvider, IAuthorizationDataProvider2
 	{
 		readonly List<Permission> workflowPermissions = new List<Permission>();
 		readonly List<Permission> activityPermissions = new List<Permission>();
@@ -161,5 +162,12 @@ namespace SelleZo.Tests.Persistence
 				return tablePermissions.Where(p => p.TableGuid == tableId && (p.UserId == userId || p.IsEntireOrganization))
 					.Select(p => p.PermissionAccess).DefaultIfEmpty(TablePermissionAccess.None).Max();
 		}
+
+		public Permission GetWorkflowPermission(Guid permissionId) { lock (workflowPermissions) return workflowPermissions.FirstOrDefault(p => p.Id == permissionId); }
+		public Permission GetActivityPermission(Guid permissionId) { lock (activityPermissions) return activityPermissions.FirstOrDefault(p => p.Id == permissionId); }
+		public TablePermission GetTablePermission(Guid permissionId) { lock (tablePermissions) return tablePermissions.FirstOrDefault(p => p.Id == permissionId); }
+		public void DeleteWorkflowPermission(Guid permissionId) { lock (workflowPermissions) workflowPermissions.RemoveAll(p => p.Id == permissionId); }
+		public void DeleteActivityPermission(Guid permissionId) { lock (activityPermissions) activityPermissions.RemoveAll(p => p.Id == permissionId); }
+		public void DeleteTablePermission(Guid permissionId) { lock (tablePermissions) tablePermissions.RemoveAll(p => p.Id == permissionId); }
 	}
 }

@@ -16,7 +16,8 @@ namespace SelleZo.Tests.Persistence
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
 	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
 	/// holds the organisation tree: "TOP" names its top groups, "a" and a group's id that group's
-	/// children. It is listed by name (the class is internal, as the store contracts are):
+	/// children; a group's path is its parent's path and its name, separated by '\', its number path
+	/// the ids so joined, and its name is searched as the Obs search filter says. It is listed by name (the class is internal, as the store contracts are):
 	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
 	/// jobs don't reach are not served.
 	/// </summary>
@@ -38,7 +39,9 @@ namespace SelleZo.Tests.Persistence
 			foreach (string entry in (config["groups"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				string[] parts = entry.Split(':');
-				groups.Add(new KeyValuePair<int, Group>(int.Parse(parts[2]), new Group { GroupId = int.Parse(parts[0]), DisplayName = parts[1] }));
+				int parent = int.Parse(parts[2]);
+				Group parentGroup = GetGroupByGroupId(parent);
+				groups.Add(new KeyValuePair<int, Group>(parent, new Group { GroupId = int.Parse(parts[0]), DisplayName = parts[1], Path = (parentGroup == null ? "" : parentGroup.Path + "\\") + parts[1] }));
 			}
 		}
 
@@ -50,6 +53,21 @@ namespace SelleZo.Tests.Persistence
 		public override UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 		public override IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
 		public override Group GetGroupByGroupId(int id) { return groups.Select(g => g.Value).FirstOrDefault(g => g.GroupId == id); }
+		public override string GetGroupNumberPath(int groupId)
+		{
+			var entry = groups.First(g => g.Value.GroupId == groupId);
+			return (entry.Key == 0 ? "" : GetGroupNumberPath(entry.Key) + "\\") + groupId;
+		}
+
+		public override IEnumerable<Group> GetGroupsByGroupName(string groupName, ObsSearchFilter filter)
+		{
+			Func<string, bool> match = filter == ObsSearchFilter.Exact ? n => string.Equals(n, groupName, StringComparison.OrdinalIgnoreCase)
+				: filter == ObsSearchFilter.StartsWith ? n => n.StartsWith(groupName, StringComparison.OrdinalIgnoreCase)
+				: filter == ObsSearchFilter.EndsWith ? (Func<string, bool>)(n => n.EndsWith(groupName, StringComparison.OrdinalIgnoreCase))
+				: n => n.IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0;
+			return groups.Select(g => g.Value).Where(g => match(g.DisplayName)).ToList();
+		}
+
 		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
 		public override bool IsUserGroupManager(int userId) { return false; }
 		public override bool IsUserGroupManager(int userId, int groupId) { return false; }

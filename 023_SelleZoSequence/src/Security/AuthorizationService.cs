@@ -6,13 +6,49 @@ using SelleZo.Sequence.Runtime;
 namespace SelleZo.Sequence.Security
 {
     /// <summary>
-    /// Reads the organization-based permissions from the engine's authorization data provider.
+    /// Reads the organization-based permissions from the engine's authorization data provider, and
+    /// one stored permission by its id from the provider's by-id calls.
     /// </summary>
-    public class AuthorizationService : WorkflowEngineService, IAuthorizationService
+    public class AuthorizationService : WorkflowEngineService, IAuthorizationService, IAuthorizationService2
     {
         private IAuthorizationDataProvider Provider
         {
             get { return Engine.GetDataProviderWithCheck<IAuthorizationDataProvider>(); }
+        }
+
+        private IAuthorizationDataProvider2 ProviderById
+        {
+            get { return Engine.GetDataProviderWithCheck<IAuthorizationDataProvider2>(); }
+        }
+
+        public Permission GetWorkflowPermission(Guid permissionId)
+        {
+            return ProviderById.GetWorkflowPermission(permissionId);
+        }
+
+        public Permission GetActivityPermission(Guid permissionId)
+        {
+            return ProviderById.GetActivityPermission(permissionId);
+        }
+
+        public TablePermission GetTablePermission(Guid permissionId)
+        {
+            return ProviderById.GetTablePermission(permissionId);
+        }
+
+        public void DeleteWorkflowPermission(Guid permissionId)
+        {
+            ProviderById.DeleteWorkflowPermission(permissionId);
+        }
+
+        public void DeleteActivityPermission(Guid permissionId)
+        {
+            ProviderById.DeleteActivityPermission(permissionId);
+        }
+
+        public void DeleteTablePermission(Guid permissionId)
+        {
+            ProviderById.DeleteTablePermission(permissionId);
         }
 
         public ActivityPermissionAccess GetWorkflowPermission(int userId, Guid workflowId)
