@@ -103,12 +103,14 @@ namespace SelleZo.Tests
 		/// <summary>
 		/// Creates the page of the virtual path as the site builds it and processes it with a GET of the query given, for
 		/// the user (held in a session too where session is set); returns what it wrote. The studio's pages run only in
-		/// the studio's application (its Global, the licence provider).
+		/// the studio's application (its Global, the licence provider). A body given is posted, as the designer's client
+		/// posts its XML.
 		/// </summary>
-		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session)
+		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session, string body = null)
 		{
 			var output = new StringWriter();
-			var context = new HttpContext(new SimpleWorkerRequest(virtualPath.TrimStart('~', '/'), query, output));
+			string file = virtualPath.TrimStart('~', '/');
+			var context = new HttpContext(body == null ? new SimpleWorkerRequest(file, query, output) : new PostedRequest(file, query, body, output));
 			context.Items["AuthenticatedUser"] = user;
 			if (session)
 			{
@@ -138,5 +140,31 @@ namespace SelleZo.Tests
 				HttpContext.Current = null;
 			}
 		}
+	}
+
+	/// <summary>The XML a client posts to a page, as a web server hands it to ASP.NET.</summary>
+	sealed class PostedRequest : SimpleWorkerRequest
+	{
+		readonly byte[] body;
+
+		public PostedRequest(string page, string query, string body, TextWriter output)
+			: base(page, query, output)
+		{
+			this.body = Encoding.UTF8.GetBytes(body);
+		}
+
+		public override string GetHttpVerbName() { return "POST"; }
+
+		public override string GetKnownRequestHeader(int index)
+		{
+			if (index == HeaderContentType) return "text/xml";
+			if (index == HeaderContentLength) return body.Length.ToString(System.Globalization.CultureInfo.InvariantCulture);
+			return base.GetKnownRequestHeader(index);
+		}
+
+		public override byte[] GetPreloadedEntityBody() { return body; }
+		public override int GetPreloadedEntityBodyLength() { return body.Length; }
+		public override int GetTotalEntityBodyLength() { return body.Length; }
+		public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 	}
 }

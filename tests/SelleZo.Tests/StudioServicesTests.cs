@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web.Hosting;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/> hosts it,
+	/// over an engine whose configuration lists the studio's group search and source control services, over
+	/// the tests' memory stores (alice in the group Head office with its Sales and Sales support).
+	/// </summary>
+	public sealed class StudioServicesSite : IDisposable
+	{
+		readonly string site;
+
+		public StudioServicesSite()
+		{
+			site = TestSites.Copy("Studio");
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
+			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Obs.Views.Groups.GroupSearchService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1;3:Sales support:2\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />");
+
+			Probe = (StudioServicesProbe)ApplicationHost.CreateApplicationHost(typeof(StudioServicesProbe), "/", site + Path.DirectorySeparatorChar);
+			// A first request starts the site's engine.
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
+		}
+
+		public StudioServicesProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// Runs inside <see cref="StudioServicesSite"/>'s domain: saves and changes workflows and permissions as a
+	/// developer (alice), and runs the site's pages as their classes for her.
+	/// </summary>
+	public sealed class StudioServicesProbe : SiteProbe
+	{
+		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+
+		static T As<T>(Func<IWorkflowEngine, T> job)
+		{
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+				return job(WorkflowEngineHttpModule.Engine);
+		}
+
+		public Guid AddWorkflow(string name)
+		{
+			Workflow workflow = TestWorkflows.Flow(name);
+			return As(engine => { engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow); return workflow.Id; });
+		}
+
+		/// <summary>Renames the stored workflow as the designer saves a change.</summary>
+		public void Rename(Guid workflowId, string name)
+		{
+			As(engine =>
+			{
+				var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
+				using (WorkflowEditContext context = design.RequestEditContext(design.GetWorkflow(workflowId)))
+				{
+					((Workflow)context.RootWorkflowElement).Name = name;
+					context.SubmitChanges();
+				}
+				return 0;
+			});
+		}
+
+		public string WorkflowName(Guid workflowId)
+		{
+			return As(engine => engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Name);
+		}
+
+		/// <summary>Gives the group read access to the workflow, as the group's permission editor adds one; returns its id.</summary>
+		public Guid AddGroupPermission(Guid workflowId, int groupId)
+		{
+			var permission = new Permission(workflowId, 0, groupId, ActivityPermissionAccess.Read, Guid.Empty, ProcessRole.Requestor, false, CascadeType.None, false);
+			return As(engine => { engine.GetServiceWithCheck<IAuthorizationService>().AddWorkflowPermission(permission); return permission.Id; });
+		}
+
+		/// <summary>
+		/// Reads the permission by its id as the permission editors do, then deletes it as the group's permission grid
+		/// deletes a row; returns the access read.
+		/// </summary>
+		public ActivityPermissionAccess ReadAndDeletePermission(Guid permissionId)
+		{
+			return As(engine =>
+			{
+				IAuthorizationService2 permissions = SelleZo.Sequence.Design.Web.UI.WorkflowElementHelper.AuthorizationService2;
+				ActivityPermissionAccess access = permissions.GetWorkflowPermission(permissionId).PermissionAccess;
+				permissions.DeleteWorkflowPermission(permissionId);
+				return access;
+			});
+		}
+
+		public int CountWorkflowPermissions(Guid workflowId)
+		{
+			return As(engine => engine.GetServiceWithCheck<IAuthorizationService>().GetWorkflowPermissions(workflowId).Count);
+		}
+
+		/// <summary>
+		/// Creates the page of the virtual path as the site builds it and processes it with the query given, and the
+		/// body posted where one is, for the developer; returns what it wrote.
+		/// </summary>
+		public string ProcessPage(string virtualPath, string query, string body = null)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, body);
+		}
+	}
+
+	/// <summary>
+	/// The studio's services that its pages ask the engine for: a workflow's permissions by id, source control,
+	/// the group search.
+	/// </summary>
+	public class StudioServicesTests : IClassFixture<StudioServicesSite>
+	{
+		readonly StudioServicesSite site;
+
+		public StudioServicesTests(StudioServicesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void AWorkflowPermissionIsReadByItsIdAndDeleted()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Purchase order");
+			Guid permissionId = site.Probe.AddGroupPermission(workflowId, 2);
+
+			Assert.Equal(ActivityPermissionAccess.Read, site.Probe.ReadAndDeletePermission(permissionId));
+			Assert.Equal(0, site.Probe.CountWorkflowPermissions(workflowId));
+		}
+
+		[Fact]
+		public void AWorkflowCheckedOutChangedAndCheckedInListsItsVersions()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Travel request");
+			string element = "<workflowId>" + workflowId + "</workflowId><workflowElementId>" + workflowId + "</workflowElementId>"
+				+ "<workflowElementType>" + SelleZo.Sequence.Utility.WfUtil.GetWorkflowTypeId(typeof(Workflow)) + "</workflowElementType>";
+			foreach (string name in new[] { "Travel request v1", "Travel request v2" })
+			{
+				// Each page writes its error, none on success, before its markup.
+				Assert.StartsWith("<html>", site.Probe.ProcessPage("~/Modules/WorkFlow/Wizard/SourceControl/CheckOut.aspx", "", "<root>" + element + "<recursive>true</recursive></root>"));
+				site.Probe.Rename(workflowId, name);
+				Assert.StartsWith("<html>", site.Probe.ProcessPage("~/Modules/WorkFlow/Wizard/SourceControl/CheckIn.aspx", "", "<root>" + element
+					+ "<labelName>" + name + "</labelName><labelDescription /><mode>0</mode><recursive>true</recursive><futureInstancesOnly>false</futureInstancesOnly></root>"));
+			}
+
+			string versions = site.Probe.ProcessPage("~/Modules/WorkFlow/Wizard/SourceControl/ListVersions.aspx",
+				"workflowId=" + workflowId + "&workflowElementId=" + workflowId + "&workflowElementType=" + SelleZo.Sequence.Utility.WfUtil.GetWorkflowTypeId(typeof(Workflow)));
+
+			Assert.Contains("Travel request v1", versions);
+			Assert.Contains("Travel request v2", versions);
+			Assert.Contains("Alice Lee", versions);
+		}
+
+		[Fact]
+		public void AGroupIsFoundByPartOfItsName()
+		{
+			string page = site.Probe.ProcessPage("~/Tables/OrgTree/SearchResults.aspx", "Mode=0&SearchStr=suppo");
+
+			Assert.Contains("return open_node(&quot;1\\2\\3&quot;)", page);
+			Assert.Contains("Head office\\Sales\\Sales support", page);
+			Assert.DoesNotContain(">Head office\\Sales<", page);
+		}
+	}
+}
