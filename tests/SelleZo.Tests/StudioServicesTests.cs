@@ -114,6 +114,20 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// Validates a text box of the form "Leave form" mapped to the field, updatable or not, as the designer
+		/// validates a form; returns the errors' texts.
+		/// </summary>
+		public string[] ValidateFormField(string dbFieldName, bool updatable)
+		{
+			var form = new SelleZo.Sequence.Forms.Form { Title = "Leave form" };
+			var field = new SelleZo.Sequence.Forms.TextBoxField { DbFieldName = dbFieldName, IsUpdatable = updatable };
+			form.Fields.Add(field);
+			var context = new SelleZo.Sequence.ComponentModel.ValidationContext(WorkflowEngineHttpModule.Engine);
+			SelleZo.Sequence.ComponentModel.Validator.GetValidator(field, WorkflowEngineHttpModule.Engine).Validate(context);
+			return context.Errors.Cast<SelleZo.Sequence.ComponentModel.ValidationError>().Select(e => e.ErrorText).ToArray();
+		}
+
+		/// <summary>
 		/// Creates the page of the virtual path as the site builds it and processes it with the query given, and the
 		/// body posted where one is, for the developer; returns what it wrote.
 		/// </summary>
@@ -177,6 +191,14 @@ namespace SelleZo.Tests
 			Assert.Contains("return open_node(&quot;1\\2\\3&quot;)", page);
 			Assert.Contains("Head office\\Sales\\Sales support", page);
 			Assert.DoesNotContain(">Head office\\Sales<", page);
+		}
+
+		[Fact]
+		public void AnUpdatableFieldMappedToASystemKeyIsReported()
+		{
+			Assert.Equal(new[] { "System key field 'fldAIId' in form 'Leave form' mapping has updateable flag enabled. Set it to false." }, site.Probe.ValidateFormField("fldAIId", true));
+			Assert.Empty(site.Probe.ValidateFormField("fldAIId", false));
+			Assert.Empty(site.Probe.ValidateFormField("Reason", true));
 		}
 	}
 }
