@@ -34,3 +34,15 @@ CREATE TABLE dbo.tblJobHosts (
 
 IF COL_LENGTH(N'dbo.tblJobHosts', N'fldServerName') IS NULL
 ALTER TABLE dbo.tblJobHosts ADD fldServerName nvarchar(255) NULL;
+
+-- The jobs' run history that the JobRunHistory query of sys.internal:Jobs reads: spJobs_UpdateJobStarted adds a row
+-- (@jobId, @runTime) and returns its fldId as @historyId; spJobs_UpdateJobCompleted completes the row of @historyId.
+IF OBJECT_ID(N'dbo.tblJobHistory', N'U') IS NULL
+CREATE TABLE dbo.tblJobHistory (
+    fldId int IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    fldJobGuid uniqueidentifier NOT NULL,
+    fldStartTime datetime NOT NULL,
+    fldDuration time NULL,
+    fldResult nvarchar(50) NULL,
+    fldError nvarchar(max) NULL
+);
