@@ -27,29 +27,8 @@ namespace SelleZo.Tests
 		static readonly TestUser Ann = new TestUser { UserId = 7, UserName = "ann", DisplayName = "Ann", FirstName = "Ann", IsDeveloper = true };
 
 		/// <summary>
-		/// The source control the test's engine lists among its services: it records the check-outs
-		/// it is asked for.
-		/// </summary>
-		public sealed class RecordingSourceControl : WorkflowEngineService, ISourceControlService
-		{
-			public static readonly List<string> Calls = new List<string>();
-
-			public void CheckOut(WorkflowElement workflowElement, int userId, bool recursive)
-			{
-				Calls.Add("CheckOut " + workflowElement + " " + userId + " " + recursive);
-			}
-
-			public void CheckIn(WorkflowElement workflowElement, int userId, string labelName, string labelDescription, bool recursive) { throw new NotSupportedException(); }
-			public void UndoCheckOut(WorkflowElement workflowElement, int userId, bool recursive) { throw new NotSupportedException(); }
-			public WorkflowElementSourceControlStatus IsCheckedOut(WorkflowElement workflowElement) { throw new NotSupportedException(); }
-			public IDictionary<WorkflowElement, WorkflowElementSourceControlStatus> GetWorkflowElementsStatus(Workflow workflow) { throw new NotSupportedException(); }
-			public IEnumerable<SourceControlVersion> GetVersions(Guid workflowId, WorkflowElement workflowElement) { throw new NotSupportedException(); }
-			public void GetVersion(WorkflowElement workflowElement, int userId, int versionId, string labelName, bool recursive) { throw new NotSupportedException(); }
-		}
-
-		/// <summary>
-		/// An engine from a configuration listing the definition services, the test's source control
-		/// and, for persistence, the tests' memory providers.
+		/// An engine from a configuration listing the definition services, source control and, for
+		/// persistence, the tests' memory providers.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
@@ -59,45 +38,20 @@ namespace SelleZo.Tests
 				+ "<services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
-				+ "<add type=\"" + typeof(RecordingSourceControl).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />"
 				+ "</services>"
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemorySourceControlDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "</sequence.engine>");
-		}
-
-		/// <summary>The designer's XML posted to a handler, as a web server hands it to ASP.NET.</summary>
-		sealed class Post : System.Web.Hosting.SimpleWorkerRequest
-		{
-			readonly byte[] body;
-
-			public Post(string body, TextWriter output)
-				: base("/", Path.GetTempPath(), "CheckOutHandler.asmx", "", output)
-			{
-				this.body = Encoding.UTF8.GetBytes(body);
-			}
-
-			public override string GetHttpVerbName() { return "POST"; }
-
-			public override string GetKnownRequestHeader(int index)
-			{
-				if (index == HeaderContentType) return "text/xml";
-				if (index == HeaderContentLength) return body.Length.ToString(CultureInfo.InvariantCulture);
-				return base.GetKnownRequestHeader(index);
-			}
-
-			public override byte[] GetPreloadedEntityBody() { return body; }
-			public override int GetPreloadedEntityBodyLength() { return body.Length; }
-			public override int GetTotalEntityBodyLength() { return body.Length; }
-			public override bool IsEntireEntityBodyIsPreloaded() { return true; }
 		}
 
 		static string Handle(IHttpHandler handler, string body)
 		{
 			var output = new StringWriter();
-			var context = new HttpContext(new Post(body, output));
+			var context = new HttpContext(new PostedRequest(Path.GetTempPath(), "CheckOutHandler.asmx", body, output, true));
 			context.Items["AuthenticatedUser"] = new AuthenticatedUser(Ann, Ann, null);
 			handler.ProcessRequest(context);
 			context.Response.Flush();
@@ -122,7 +76,6 @@ namespace SelleZo.Tests
 		[Fact]
 		public void CheckOutHandlerChecksThePostedWorkflowOutToTheSignedInUser()
 		{
-			RecordingSourceControl.Calls.Clear();
 			TestEngines.WithEngine(Run, engine =>
 			{
 				Workflow workflow = SavedWorkflow(engine, "Leave request");
@@ -133,20 +86,21 @@ namespace SelleZo.Tests
 					+ "<recursive>true</recursive></root>");
 
 				Assert.Equal("", response);
-				Assert.Equal(new[] { "CheckOut Leave request 7 True" }, RecordingSourceControl.Calls);
+				Assert.Equal(7, engine.GetServiceWithCheck<ISourceControlService>().IsCheckedOut(workflow).CheckedOutByUserId);
 			});
 		}
 
 		[Fact]
 		public void CheckOutHandlerAnswersARequestItCannotReadWithTheErrorAndChecksNothingOut()
 		{
-			RecordingSourceControl.Calls.Clear();
 			TestEngines.WithEngine(Run, engine =>
 			{
-				string response = Handle(new CheckOutHandler(), "<root><workflowId>not a guid</workflowId></root>");
+				Workflow workflow = SavedWorkflow(engine, "Leave request");
+
+				string response = Handle(new CheckOutHandler(), "<root><workflowId>" + workflow.Id + "</workflowId></root>");
 
 				Assert.NotEqual("", response);
-				Assert.Empty(RecordingSourceControl.Calls);
+				Assert.False(engine.GetServiceWithCheck<ISourceControlService>().IsCheckedOut(workflow).IsCheckedOut);
 			});
 		}
 

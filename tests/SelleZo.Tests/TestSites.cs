@@ -142,13 +142,22 @@ namespace SelleZo.Tests
 		}
 	}
 
-	/// <summary>The XML a client posts to a page, as a web server hands it to ASP.NET.</summary>
+	/// <summary>
+	/// The XML a client posts to a page, as a web server hands it to ASP.NET: in a hosted site, or to a handler
+	/// run outside one (its application in the folder given).
+	/// </summary>
 	sealed class PostedRequest : SimpleWorkerRequest
 	{
 		readonly byte[] body;
 
 		public PostedRequest(string page, string query, string body, TextWriter output)
 			: base(page, query, output)
+		{
+			this.body = Encoding.UTF8.GetBytes(body);
+		}
+
+		public PostedRequest(string folder, string page, string body, TextWriter output, bool unhosted)
+			: base("/", folder, page, "", output)
 		{
 			this.body = Encoding.UTF8.GetBytes(body);
 		}
