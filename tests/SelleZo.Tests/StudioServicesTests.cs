@@ -161,7 +161,7 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void AWorkflowCheckedOutChangedAndCheckedInListsItsVersions()
+		public void AWorkflowCheckedOutChangedAndCheckedInListsItsVersionsAndGetsOneBack()
 		{
 			Guid workflowId = site.Probe.AddWorkflow("Travel request");
 			string element = "<workflowId>" + workflowId + "</workflowId><workflowElementId>" + workflowId + "</workflowElementId>"
@@ -181,6 +181,10 @@ namespace SelleZo.Tests
 			Assert.Contains("Travel request v1", versions);
 			Assert.Contains("Travel request v2", versions);
 			Assert.Contains("Alice Lee", versions);
+
+			Assert.StartsWith("<html>", site.Probe.ProcessPage("~/Modules/WorkFlow/Wizard/SourceControl/GetVersion.aspx", "", "<root>" + element
+				+ "<versionId>1</versionId><recursive>true</recursive><labelName>Travel request v1</labelName></root>"));
+			Assert.Equal("Travel request v1", site.Probe.WorkflowName(workflowId));
 		}
 
 		[Fact]
