@@ -16,7 +16,8 @@ namespace SelleZo.Tests.Persistence
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
 	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
 	/// holds the organisation tree: "TOP" names its top groups, "a" and a group's id that group's
-	/// children; its "roles" setting ("id:title", separated by ';') the organisation's roles. It keeps sign-in sessions as the database does: by id and application id, each
+	/// children; its "roles" setting ("id:title", separated by ';') the organisation's roles. A group's path is its parent's path and its name, separated by '\', its number path
+	/// the ids so joined, and its name is searched as the Obs search filter says. It keeps sign-in sessions as the database does: by id and application id, each
 	/// read or write on a copy, a session signing in its original user. It is listed by name (the class is internal, as the store contracts are):
 	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
 	/// jobs don't reach are not served.
@@ -41,7 +42,9 @@ namespace SelleZo.Tests.Persistence
 			foreach (string entry in (config["groups"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				string[] parts = entry.Split(':');
-				groups.Add(new KeyValuePair<int, Group>(int.Parse(parts[2]), new Group { GroupId = int.Parse(parts[0]), DisplayName = parts[1] }));
+				int parent = int.Parse(parts[2]);
+				Group parentGroup = GetGroupByGroupId(parent);
+				groups.Add(new KeyValuePair<int, Group>(parent, new Group { GroupId = int.Parse(parts[0]), DisplayName = parts[1], Path = (parentGroup == null ? "" : parentGroup.Path + "\\") + parts[1] }));
 			}
 			foreach (string entry in (config["roles"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
 			{
@@ -61,6 +64,21 @@ namespace SelleZo.Tests.Persistence
 		public override IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
 		public override DateTime GetUserPictureUpdatedAt(int userId) { return DateTime.MinValue; }
 		public override Group GetGroupByPath(string path) { return groups.Select(g => g.Value).FirstOrDefault(g => g.Path == path); }
+		public override string GetGroupNumberPath(int groupId)
+		{
+			var entry = groups.First(g => g.Value.GroupId == groupId);
+			return (entry.Key == 0 ? "" : GetGroupNumberPath(entry.Key) + "\\") + groupId;
+		}
+
+		public override IEnumerable<Group> GetGroupsByGroupName(string groupName, ObsSearchFilter filter)
+		{
+			Func<string, bool> match = filter == ObsSearchFilter.Exact ? n => string.Equals(n, groupName, StringComparison.OrdinalIgnoreCase)
+				: filter == ObsSearchFilter.StartsWith ? n => n.StartsWith(groupName, StringComparison.OrdinalIgnoreCase)
+				: filter == ObsSearchFilter.EndsWith ? (Func<string, bool>)(n => n.EndsWith(groupName, StringComparison.OrdinalIgnoreCase))
+				: n => n.IndexOf(groupName, StringComparison.OrdinalIgnoreCase) >= 0;
+			return groups.Select(g => g.Value).Where(g => match(g.DisplayName)).ToList();
+		}
+
 		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
 		public override IEnumerable<User> GetAdminsInGroup(int groupId) { return new User[0]; }
 		public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return new RoleAssignment[0]; }

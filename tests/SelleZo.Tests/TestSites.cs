@@ -119,12 +119,12 @@ namespace SelleZo.Tests
 		/// those given, else new ones); returns what it wrote. The studio's pages run only in the studio's application
 		/// (its Global, the licence provider).
 		/// </summary>
-		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session, string form = null, SessionStateItemCollection items = null)
+		protected static string ProcessStudioPage(string virtualPath, string query, AuthenticatedUser user, bool session, string form = null, SessionStateItemCollection items = null, string contentType = "application/x-www-form-urlencoded")
 		{
 			var output = new StringWriter();
 			string path = virtualPath.TrimStart('~', '/');
 			var context = new HttpContext(form == null ? new SimpleWorkerRequest(path, query, output)
-				: new FormPost(path, query, form, output));
+				: new FormPost(path, query, form, output, contentType));
 			context.Items["AuthenticatedUser"] = user;
 			if (session)
 			{
@@ -174,11 +174,11 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>Inside a site's domain, for its application.</summary>
-		public FormPost(string page, string query, string body, TextWriter output)
+		public FormPost(string page, string query, string body, TextWriter output, string contentType = "application/x-www-form-urlencoded")
 			: base(page, query, output)
 		{
 			this.body = Encoding.UTF8.GetBytes(body);
-			this.contentType = "application/x-www-form-urlencoded";
+			this.contentType = contentType;
 		}
 
 		public override string GetHttpVerbName() { return "POST"; }
