@@ -2,11 +2,15 @@ using System;
 using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
+using System.Data.EntityClient;
+using System.Data.Metadata.Edm;
+using System.Data.Objects;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Transactions;
 using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Providers;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -134,6 +138,35 @@ namespace SelleZo.Tests
 			Assert.Throws<NotSupportedException>(() => odbc.BeginExecuteScalar(CommandType.Text, "SELECT 1", null, null));
 			Assert.Throws<NotSupportedException>(() => odbc.ExecuteXmlReader(odbc.CreateSqlStringCommand("SELECT 1")));
 			Assert.Throws<ArgumentNullException>(() => DataProviderExtensions.BeginExecuteNonQuery(null, CommandType.Text, "SELECT 1", null, null));
+		}
+
+		/// <summary>
+		/// The definition provider reads through the entity model embedded in 033: every set the context queries is
+		/// mapped to a table, and reading the definitions gets as far as the SQL Server connection.
+		/// </summary>
+		[Fact]
+		public void DefinitionProviderReadsThroughTheEmbeddedModelUpToTheConnection()
+		{
+			const string connectionString = "Data Source=127.0.0.1,1;Initial Catalog=Sequence;User ID=sequence;Password=sequence;Connect Timeout=2";
+			var provider = (IWorkflowDefinitionDataProvider)Activator.CreateInstance(
+				Type.GetType("SelleZo.Sequence.Data.WorkflowDefinitionDataProvider, SelleZo.Sequence.Data", true), true);
+			provider.Initialize(new NameValueCollection { { "providerName", "System.Data.SqlClient" }, { "connectionString", connectionString } });
+
+			var workspace = new MetadataWorkspace(new[] { "res://*/" }, new[] { typeof(DataProviderFactory).Assembly });
+			using (var context = new ObjectContext(new EntityConnection(workspace, new SqlConnection(connectionString))))
+			{
+				context.DefaultContainerName = "WorkflowEntities";
+				foreach (var set in new[] { "SolutionTypes", "ActivityTypes", "FormFieldTypes", "WorkflowExtensionTypes", "GlobalWorkflowDefinitions", "Solutions",
+					"WorkflowSpaces", "Workflows", "Activities", "Links", "Forms", "FormFields", "WorkflowDiagrams", "WorkflowDiagramElements" })
+				{
+					Assert.Contains("FROM [dbo].[tbl", context.CreateQuery<int>("SELECT VALUE 1 FROM [" + set + "] AS x").ToTraceString());
+				}
+			}
+			using (var definitions = provider.CreateContext())
+			{
+				var error = Assert.Throws<EntityException>(() => definitions.GetActivityTypes().ToList());
+				Assert.IsType<SqlException>(error.InnerException);
+			}
 		}
 
 		[Fact]

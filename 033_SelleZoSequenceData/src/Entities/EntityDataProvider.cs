@@ -13,6 +13,9 @@ namespace SelleZo.Sequence.Data.Entities
 		/// </summary>
 		static EntityDataProvider()
 		{
+			// Under Mono, System.Data.Entity reads the model files' schemas and SQL Server's provider manifest
+			// from the stand-in (stubs/); .NET Framework's holds its own.
+			System.Data.Entity.Resources.EntityResources.Register();
 			workspace = new MetadataWorkspace(
 				new[] { "res://*/" }, 
 				new[] { Assembly.GetExecutingAssembly() });
