@@ -40,15 +40,11 @@ namespace SelleZo.Sequence
             this.IsAuthorizationExtension = typeof(IActivityAuthorizationExtension).IsAssignableFrom(type);
 
     		ActivityExecutionPersistenceModeAttribute attribute = AttributeUtil.GetAttribute<ActivityExecutionPersistenceModeAttribute>(type, true);
-			// Without the attribute the mode stays at its default and all three Supports flags
-			// stay false.
-			if (attribute != null)
-			{
-				PersistenceMode = attribute.Mode;
-				SupportsDefaultPersistence = ((attribute.Mode & ActivityExecutionPersistenceMode.Default) == ActivityExecutionPersistenceMode.Default);
-				SupportsInMemoryPersistence = ((attribute.Mode & ActivityExecutionPersistenceMode.InMemory) == ActivityExecutionPersistenceMode.InMemory);
-				SupportsExternalPersistence = ((attribute.Mode & ActivityExecutionPersistenceMode.External) == ActivityExecutionPersistenceMode.External);
-			}
+			// Without the attribute an activity runs in the default store only.
+			PersistenceMode = attribute != null ? attribute.Mode : ActivityExecutionPersistenceMode.Default;
+			SupportsDefaultPersistence = ((PersistenceMode & ActivityExecutionPersistenceMode.Default) == ActivityExecutionPersistenceMode.Default);
+			SupportsInMemoryPersistence = ((PersistenceMode & ActivityExecutionPersistenceMode.InMemory) == ActivityExecutionPersistenceMode.InMemory);
+			SupportsExternalPersistence = ((PersistenceMode & ActivityExecutionPersistenceMode.External) == ActivityExecutionPersistenceMode.External);
 		}
 
 		internal static ActivityMetadataFields GetFields(Type type)

@@ -169,7 +169,7 @@ namespace SelleZo.Tests
 
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(RequestActivity), typeof(GuardedActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(RequestActivity), typeof(GuardedActivity), typeof(SelleZo.Sequence.Forms.Activities.FormActivity));
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>"
 				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
@@ -376,6 +376,35 @@ namespace SelleZo.Tests
 
 				Assert.DoesNotContain(WorkflowRuntime.Engine.GetServiceWithCheck<IWorkflowExecutionService>().GetWorkflowInstance(instance.Id).ActivityInstances, a => a.Activity.Name == "Check");
 			}, new WaitActivity { Name = "Draft" }, new GuardedActivity { Name = "Check" });
+		}
+
+		[Fact]
+		public void AFormTaskOpensInItsOwnControllersDefaultView()
+		{
+			InSite(nameof(AFormTaskOpensInItsOwnControllersDefaultViewJob));
+		}
+
+		static void AFormTaskOpensInItsOwnControllersDefaultViewJob()
+		{
+			// Mono writes its line pragmas for a template from a virtual path provider as "#line 0", which
+			// its compiler refuses; the template's markup turns them off.
+			var form = new SelleZo.Sequence.Forms.Activities.FormActivity { Name = "Approve" };
+			foreach (string name in new[] { "Summary", "DefaultView" })
+				form.FormTemplate.Views.Add(new SelleZo.Sequence.Forms.Core.AspMarkupFormViewTemplate { Name = name, Markup = "<%@ Control Language=\"C#\" LinePragmas=\"false\" %>\r\n<p>" + name + " of the order</p>" });
+			WithInstance(instance =>
+			{
+				ActivityInstance step = Step(instance, "Approve");
+				Assert.Equal(ActivityInstanceStatus.Pending, step.Status);
+
+				new SelleZo.Sequence.Forms.Web.AspFormsHttpModule().Init(null); // as the portal's web.config starts it
+				var explorer = AspWorkflowExplorerApplication.CreateApplication(null);
+				string page = Show(explorer, new Open { ActivityInstanceId = step.Id });
+
+				Assert.Equal("DefaultView", explorer.ActiveView.Name);
+				Assert.IsType<SelleZo.Sequence.Forms.Client.Controllers.FormController>(explorer.ActiveView.Controller);
+				Assert.Equal(step.Id, ((SelleZo.Sequence.Forms.Client.ViewModels.FormViewModel)explorer.ActiveView.View.DataContext).ActivityInstance.Id);
+				Assert.Contains("<p>DefaultView of the order</p>", page);
+			}, form);
 		}
 	}
 }

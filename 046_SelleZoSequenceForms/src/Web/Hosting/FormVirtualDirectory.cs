@@ -13,8 +13,12 @@ namespace SelleZo.Sequence.Forms.Web.Hosting
     /// </summary>
     abstract class FormVirtualDirectory : VirtualDirectory
     {
+        /// <summary>
+        /// A directory's path ends with a slash, as its children's paths are combined from it
+        /// (Mono's VirtualDirectory keeps the path as it is given).
+        /// </summary>
         internal FormVirtualDirectory(string virtualPath)
-            : base(virtualPath)
+            : base(System.Web.VirtualPathUtility.AppendTrailingSlash(virtualPath))
         {
         }
 

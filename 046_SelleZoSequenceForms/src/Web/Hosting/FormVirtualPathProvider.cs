@@ -139,7 +139,8 @@ namespace SelleZo.Sequence.Forms.Web.Hosting
 
         private VirtualFileBase GetCombinedVirtualPath(string basePath, string relativePath)
         {
-            return GetVirtualPath(VirtualPathUtilityEx.Combine(basePath, relativePath));
+            // An application-relative path is made absolute, as .NET's Combine does and Mono's doesn't.
+            return GetVirtualPath(VirtualPathUtilityEx.ToAbsolute(VirtualPathUtilityEx.Combine(basePath, relativePath)));
         }
 
         private VirtualFileBase GetVirtualPath(string virtualPath)
