@@ -287,20 +287,13 @@ namespace SelleZo.Tests
 					filter.FormId = form.Id;
 					monitoring.UpdateDashboardFilter(filter);
 
-					// The service's database-objects and filter-form steps (its tables step reads the list of the
-					// monitoring tables, DashboardTables.xml, which the repository lacks).
+					// The service's whole export: its database-objects, filter-form and tables steps (the tables step reads the
+					// monitoring tables from the system database, which the tests lack, and reports each as failed).
 					var dashboards = engine.GetServiceWithCheck<SelleZo.Sequence.Deployment.Dashboard.IDashboardDeploymentService>();
 					var service = (SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentService)dashboards;
 					string folder = NewFolder();
 					var items = new SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentItemCollection { new SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentItem(filter.Id, "Regions", "Dashboard Filter") };
-					var export = (SelleZo.Sequence.Deployment.Dashboard.DashboardExportDefinition)dashboards.CreateExportDefinitions(Path.Combine(folder, "dashboard.pkg"), folder, items);
-					byte[] bytes;
-					using (var package = new DeploymentPackage(export.PackagePath, false))
-					{
-						new SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers.DatabaseObjectsDashboardDeploymentManager(service).Export(package, export);
-						new SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers.WorkflowElementsDashboardDeploymentManager(service).Export(package, export);
-						bytes = package.ToByteArray();
-					}
+					byte[] bytes = dashboards.Export(dashboards.CreateExportDefinitions(Path.Combine(folder, "dashboard.pkg"), folder, items));
 
 					forms.DeleteForm(form);
 					var import = (SelleZo.Sequence.Deployment.Dashboard.DashboardImportDefinition)dashboards.CreateImportDefinitions(bytes, false, folder);
