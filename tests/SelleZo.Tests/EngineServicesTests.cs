@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
@@ -120,6 +122,40 @@ namespace SelleZo.Tests
 					Assert.Equal(3, MemoryExecutionDataProvider.StoredActivityInstances(id).Count(a => a.Value == ActivityInstanceStatus.Completed));
 				}
 			});
+		}
+
+		[Fact]
+		public void RunWithTheRuntimeTraceOnWritesItsStartsAndEnds()
+		{
+			var trace = SelleZo.Sequence.Diagnostics.DiagnosticUtility.Runtime;
+			var written = new StringWriter();
+			var listener = new TextWriterTraceListener(written);
+			SourceLevels level = trace.TraceSource.Switch.Level;
+			trace.TraceSource.Listeners.Add(listener);
+			// As a configured switch does: the source and the engine's trace both read the level.
+			trace.TraceSource.Switch.Level = trace.Level = SourceLevels.All;
+			try
+			{
+				TestEngines.WithEngine(Run, engine =>
+				{
+					using (SignIn())
+					{
+						Workflow workflow = TestWorkflows.Flow("Traced", new EmptyActivity { Name = "Step" });
+						engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+						WorkflowInstance instance = engine.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(workflow.Id);
+
+						Assert.Equal(WorkflowInstanceStatus.Completed, instance.Status);
+						listener.Flush();
+						Assert.Contains("Starting execution of workflow 'Traced' instance '" + instance.Id + "'", written.ToString());
+						Assert.Contains("of activity 'Step'", written.ToString());
+					}
+				});
+			}
+			finally
+			{
+				trace.TraceSource.Switch.Level = trace.Level = level;
+				trace.TraceSource.Listeners.Remove(listener);
+			}
 		}
 
 		[Fact]

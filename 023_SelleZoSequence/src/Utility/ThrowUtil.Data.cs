@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Utility
 
         internal static Exception UnknownPropertyOrField(string name)
         {
-            return new MissingMemberException(Rs.ExUnknownPropertyOrField.Replace("{Definition name|Property}", "property").Replace("{property}", name));
+            return new MissingMemberException(RsUtil.Format(Rs.ExUnknownPropertyOrField, name));
         }
 
         internal static Exception FormDataSourceInvalidDataKey(params object[] args)
