@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
@@ -25,12 +26,18 @@ namespace SelleZo.Tests
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Obs.Views.Groups.GroupSearchService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />",
+				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"" + typeof(JobsDesignTests.DataModelRegistry).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(JobsDesignTests.RecordingNotificationService).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Jobs.Design.Services.DesigntimeJobsHostManagementService, SelleZo.Sequence.Jobs.Design\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1;3:Sales support:2\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />");
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(JobsDesignTests.MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />",
+				"<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />",
+				"<jobs.designtime><components><add type=\"SelleZo.Sequence.Jobs.BuiltInCommands.Design.BuiltInJobHostComponentFactory, SelleZo.Sequence.Jobs.BuiltInCommands.Design\" /></components></jobs.designtime>");
 
 			Probe = (StudioServicesProbe)ApplicationHost.CreateApplicationHost(typeof(StudioServicesProbe), "/", site + Path.DirectorySeparatorChar);
 			// A first request starts the site's engine.
@@ -108,6 +115,13 @@ namespace SelleZo.Tests
 			});
 		}
 
+		/// <summary>The jobs designer's job definitions of the host: name and command type of each.</summary>
+		public string[] JobDefinitions(string hostName)
+		{
+			return As(engine => engine.GetServiceWithCheck<SelleZo.Sequence.Jobs.Design.Services.IDesigntimeJobHostManagementService>()
+				.GetJobDefinitions(hostName).Select(j => j.Name + " " + j.Command.GetType().Name).ToArray());
+		}
+
 		public int CountWorkflowPermissions(Guid workflowId)
 		{
 			return As(engine => engine.GetServiceWithCheck<IAuthorizationService>().GetWorkflowPermissions(workflowId).Count);
@@ -131,9 +145,9 @@ namespace SelleZo.Tests
 		/// Creates the page of the virtual path as the site builds it and processes it with the query given, and the
 		/// body posted where one is, for the developer; returns what it wrote.
 		/// </summary>
-		public string ProcessPage(string virtualPath, string query, string body = null)
+		public string ProcessPage(string virtualPath, string query, string body = null, string contentType = "text/xml")
 		{
-			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, body, null, "text/xml");
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, body, null, contentType);
 		}
 	}
 
@@ -195,6 +209,28 @@ namespace SelleZo.Tests
 			Assert.Contains("return open_node(&quot;1\\2\\3&quot;)", page);
 			Assert.Contains("Head office\\Sales\\Sales support", page);
 			Assert.DoesNotContain(">Head office\\Sales<", page);
+		}
+
+		[Fact]
+		public void AJobDefinitionCreatedThroughTheWizardIsListed()
+		{
+			string page = site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1");
+			Assert.Contains("StartWorkflowCommand</option>", page);
+
+			// The wizard's Finish, posted back with the page's view state and the job's name.
+			Assert.Contains("WorkflowSpacesComboBox", page);
+			string done = site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1", "__EVENTTARGET="
+				+ string.Concat(new[] { "__VIEWSTATE", "__EVENTVALIDATION" }.Select(f => "&" + f + "=" + Uri.EscapeDataString(Regex.Match(page, "name=\"" + f + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value)))
+				+ "&" + NameOf(page, "JobNameTextBox") + "=Nightly+start&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}")
+				+ "&" + NameOf(page, "Finish") + "=Finish", "application/x-www-form-urlencoded");
+
+			Assert.Contains("top.closeDialog(window)", done);
+			Assert.Equal(new[] { "Nightly start StartWorkflowCommand" }, site.Probe.JobDefinitions("host-1"));
+		}
+
+		static string NameOf(string page, string id)
+		{
+			return Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
 		}
 
 		[Fact]

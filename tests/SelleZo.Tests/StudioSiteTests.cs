@@ -68,12 +68,13 @@ namespace SelleZo.Tests
 		/// <summary>
 		/// Writes the studio's web.config into a copied site: the settings the studio's AppConfig reads, the sign-in,
 		/// authorization, organisation, definition and design services and the services given, the providers given
-		/// under persistence, forms sign-in at ~/Login.aspx, and the engine and sign-in modules.
+		/// under persistence, forms sign-in at ~/Login.aspx, and the engine and sign-in modules; the engine's other
+		/// sections given are declared and written after them.
 		/// </summary>
-		internal static void Configure(string site, string services, string providers)
+		internal static void Configure(string site, string services, string providers, string sections = "", string engine = "")
 		{
 			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
-				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />",
+				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />" + sections,
 				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
 				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" />"
 				+ "<add key=\"DebuggerVisualizers.Factory.WorkflowDebugger\" value=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggerVisualizerServiceProviderFactory, SelleZo.Sequence.Debugger\" /></appSettings>"
@@ -90,6 +91,7 @@ namespace SelleZo.Tests
 				+ providers
 				+ "</persistence>"
 				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/Login.aspx\" defaultUrl=\"~/Default.aspx\" /></forms></authentication>"
+				+ engine
 				+ "</sequence.engine>"
 				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" /><sessionState mode=\"InProc\" />"
 				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
