@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
@@ -27,7 +28,7 @@ namespace SelleZo.Tests
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Obs.Views.Groups.GroupSearchService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />"
-				+ "<add type=\"" + typeof(JobsDesignTests.DataModelRegistry).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
 				+ "<add type=\"" + typeof(JobsDesignTests.RecordingNotificationService).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Design.Services.DesigntimeJobsHostManagementService, SelleZo.Sequence.Jobs.Design\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
@@ -122,6 +123,27 @@ namespace SelleZo.Tests
 				.GetJobDefinitions(hostName).Select(j => j.Name + " " + j.Command.GetType().Name).ToArray());
 		}
 
+		/// <summary>
+		/// Builds a data context over the jobs model that the jobs designer registered, as the run-history page does,
+		/// and counts the job's runs; returns the error's type and message where the query fails.
+		/// </summary>
+		public string CountJobRuns(Guid jobId)
+		{
+			try
+			{
+				return As(engine =>
+				{
+					var model = engine.GetServiceWithCheck<SelleZo.Sequence.Data.IEntityDataModelService>().GetDataModel((SelleZo.Sequence.Data.Modeling.EntityNamespace)"sys.internal:Jobs");
+					var context = SelleZo.Sequence.Data.DataContextManager.CreateDataContext(model, engine);
+					return context.GetDataQuery("JobRunHistory").Where(r => r.Field<Guid>("JobId") == jobId).Count().ToString();
+				});
+			}
+			catch (Exception e)
+			{
+				return e.GetType().Name + ": " + e.Message;
+			}
+		}
+
 		public int CountWorkflowPermissions(Guid workflowId)
 		{
 			return As(engine => engine.GetServiceWithCheck<IAuthorizationService>().GetWorkflowPermissions(workflowId).Count);
@@ -170,6 +192,8 @@ namespace SelleZo.Tests
 			Guid workflowId = site.Probe.AddWorkflow("Purchase order");
 			Guid permissionId = site.Probe.AddGroupPermission(workflowId, 2);
 
+			// The group's permission editor opens it by its id (an unknown id fails), to update it.
+			Assert.Contains("value=\"Update\"", site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/EditGroupPermissions.aspx", "GroupId=2&permissionId=" + permissionId));
 			Assert.Equal(ActivityPermissionAccess.Read, site.Probe.ReadAndDeletePermission(permissionId));
 			Assert.Equal(0, site.Probe.CountWorkflowPermissions(workflowId));
 		}
@@ -226,6 +250,16 @@ namespace SelleZo.Tests
 
 			Assert.Contains("top.closeDialog(window)", done);
 			Assert.Equal(new[] { "Nightly start StartWorkflowCommand" }, site.Probe.JobDefinitions("host-1"));
+		}
+
+		/// <summary>
+		/// The run history's query is built over the registered jobs model and sent to the system database's
+		/// provider, which is SQL Server's alone (the tests' memory database has none).
+		/// </summary>
+		[Fact]
+		public void TheRunHistoryQueryGoesToTheSystemDatabase()
+		{
+			Assert.Equal("KeyNotFoundException: The given key 'memory' was not present in the dictionary.", site.Probe.CountJobRuns(Guid.NewGuid()));
 		}
 
 		static string NameOf(string page, string id)
