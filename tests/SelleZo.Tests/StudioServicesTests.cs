@@ -116,11 +116,11 @@ namespace SelleZo.Tests
 			});
 		}
 
-		/// <summary>The jobs designer's job definitions of the host: name and command type of each.</summary>
+		/// <summary>The jobs designer's job definitions of the host: name, command type, time limit and repetition of each.</summary>
 		public string[] JobDefinitions(string hostName)
 		{
 			return As(engine => engine.GetServiceWithCheck<SelleZo.Sequence.Jobs.Design.Services.IDesigntimeJobHostManagementService>()
-				.GetJobDefinitions(hostName).Select(j => j.Name + " " + j.Command.GetType().Name).ToArray());
+				.GetJobDefinitions(hostName).Select(j => string.Join(" ", j.Name, j.Command.GetType().Name, j.ExecutionTimeLimit, j.Trigger.Repetition.Interval)).ToArray());
 		}
 
 		/// <summary>
@@ -240,16 +240,26 @@ namespace SelleZo.Tests
 		{
 			string page = site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1");
 			Assert.Contains("StartWorkflowCommand</option>", page);
-
-			// The wizard's Finish, posted back with the page's view state and the job's name.
 			Assert.Contains("WorkflowSpacesComboBox", page);
-			string done = site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1", "__EVENTTARGET="
-				+ string.Concat(new[] { "__VIEWSTATE", "__EVENTVALIDATION" }.Select(f => "&" + f + "=" + Uri.EscapeDataString(Regex.Match(page, "name=\"" + f + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value)))
-				+ "&" + NameOf(page, "JobNameTextBox") + "=Nightly+start&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}")
-				+ "&" + NameOf(page, "Finish") + "=Finish", "application/x-www-form-urlencoded");
+
+			// The job's name and a repetition in hours, posted back as the unit list does, shows the repetition's number box.
+			page = PostBack(page, "__EVENTTARGET=" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "&" + NameOf(page, "JobNameTextBox") + "=Nightly+start"
+				+ "&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}") + "&" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "=2");
+			// The wizard's Finish with a repetition every 2 hours and a time limit of an hour.
+			string done = PostBack(page, "__EVENTTARGET=&" + NameOf(page, "JobNameTextBox") + "=Nightly+start&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}")
+				+ "&" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "=2&" + NameOf(page, "RepeatJobTextBox") + "=2&" + NameOf(page, "StopJobDropdownlist") + "=01:00:00"
+				+ "&" + NameOf(page, "DelayJobStartDropdownlist") + "=00:00:00&" + NameOf(page, "Finish") + "=Finish");
 
 			Assert.Contains("top.closeDialog(window)", done);
-			Assert.Equal(new[] { "Nightly start StartWorkflowCommand" }, site.Probe.JobDefinitions("host-1"));
+			Assert.Equal(new[] { "Nightly start StartWorkflowCommand 01:00:00 02:00:00" }, site.Probe.JobDefinitions("host-1"));
+		}
+
+		/// <summary>Posts the wizard's form back with the page's view state and the fields given.</summary>
+		string PostBack(string page, string fields)
+		{
+			return site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1", fields
+				+ string.Concat(new[] { "__VIEWSTATE", "__EVENTVALIDATION" }.Select(f => "&" + f + "=" + Uri.EscapeDataString(Regex.Match(page, "name=\"" + f + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value))),
+				"application/x-www-form-urlencoded");
 		}
 
 		/// <summary>
