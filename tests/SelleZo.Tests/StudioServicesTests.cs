@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
@@ -25,12 +27,18 @@ namespace SelleZo.Tests
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Obs.Views.Groups.GroupSearchService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />",
+				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />"
+				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
+				+ "<add type=\"" + typeof(JobsDesignTests.RecordingNotificationService).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Jobs.Design.Services.DesigntimeJobsHostManagementService, SelleZo.Sequence.Jobs.Design\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1;3:Sales support:2\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />");
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(JobsDesignTests.MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />",
+				"<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />",
+				"<jobs.designtime><components><add type=\"SelleZo.Sequence.Jobs.BuiltInCommands.Design.BuiltInJobHostComponentFactory, SelleZo.Sequence.Jobs.BuiltInCommands.Design\" /></components></jobs.designtime>");
 
 			Probe = (StudioServicesProbe)ApplicationHost.CreateApplicationHost(typeof(StudioServicesProbe), "/", site + Path.DirectorySeparatorChar);
 			// A first request starts the site's engine.
@@ -108,6 +116,34 @@ namespace SelleZo.Tests
 			});
 		}
 
+		/// <summary>The jobs designer's job definitions of the host: name, command type, time limit and repetition of each.</summary>
+		public string[] JobDefinitions(string hostName)
+		{
+			return As(engine => engine.GetServiceWithCheck<SelleZo.Sequence.Jobs.Design.Services.IDesigntimeJobHostManagementService>()
+				.GetJobDefinitions(hostName).Select(j => string.Join(" ", j.Name, j.Command.GetType().Name, j.ExecutionTimeLimit, j.Trigger.Repetition.Interval)).ToArray());
+		}
+
+		/// <summary>
+		/// Builds a data context over the jobs model that the jobs designer registered, as the run-history page does,
+		/// and counts the job's runs; returns the error's type and message where the query fails.
+		/// </summary>
+		public string CountJobRuns(Guid jobId)
+		{
+			try
+			{
+				return As(engine =>
+				{
+					var model = engine.GetServiceWithCheck<SelleZo.Sequence.Data.IEntityDataModelService>().GetDataModel((SelleZo.Sequence.Data.Modeling.EntityNamespace)"sys.internal:Jobs");
+					var context = SelleZo.Sequence.Data.DataContextManager.CreateDataContext(model, engine);
+					return context.GetDataQuery("JobRunHistory").Where(r => r.Field<Guid>("JobId") == jobId).Count().ToString();
+				});
+			}
+			catch (Exception e)
+			{
+				return e.GetType().Name + ": " + e.Message;
+			}
+		}
+
 		public int CountWorkflowPermissions(Guid workflowId)
 		{
 			return As(engine => engine.GetServiceWithCheck<IAuthorizationService>().GetWorkflowPermissions(workflowId).Count);
@@ -131,9 +167,9 @@ namespace SelleZo.Tests
 		/// Creates the page of the virtual path as the site builds it and processes it with the query given, and the
 		/// body posted where one is, for the developer; returns what it wrote.
 		/// </summary>
-		public string ProcessPage(string virtualPath, string query, string body = null)
+		public string ProcessPage(string virtualPath, string query, string body = null, string contentType = "text/xml")
 		{
-			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, body, null, "text/xml");
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, body, null, contentType);
 		}
 	}
 
@@ -156,6 +192,8 @@ namespace SelleZo.Tests
 			Guid workflowId = site.Probe.AddWorkflow("Purchase order");
 			Guid permissionId = site.Probe.AddGroupPermission(workflowId, 2);
 
+			// The group's permission editor opens it by its id (an unknown id fails), to update it.
+			Assert.Contains("value=\"Update\"", site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/EditGroupPermissions.aspx", "GroupId=2&permissionId=" + permissionId));
 			Assert.Equal(ActivityPermissionAccess.Read, site.Probe.ReadAndDeletePermission(permissionId));
 			Assert.Equal(0, site.Probe.CountWorkflowPermissions(workflowId));
 		}
@@ -195,6 +233,48 @@ namespace SelleZo.Tests
 			Assert.Contains("return open_node(&quot;1\\2\\3&quot;)", page);
 			Assert.Contains("Head office\\Sales\\Sales support", page);
 			Assert.DoesNotContain(">Head office\\Sales<", page);
+		}
+
+		[Fact]
+		public void AJobDefinitionCreatedThroughTheWizardIsListed()
+		{
+			string page = site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1");
+			Assert.Contains("StartWorkflowCommand</option>", page);
+			Assert.Contains("WorkflowSpacesComboBox", page);
+
+			// The job's name and a repetition in hours, posted back as the unit list does, shows the repetition's number box.
+			page = PostBack(page, "__EVENTTARGET=" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "&" + NameOf(page, "JobNameTextBox") + "=Nightly+start"
+				+ "&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}") + "&" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "=2");
+			// The wizard's Finish with a repetition every 2 hours and a time limit of an hour.
+			string done = PostBack(page, "__EVENTTARGET=&" + NameOf(page, "JobNameTextBox") + "=Nightly+start&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}")
+				+ "&" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "=2&" + NameOf(page, "RepeatJobTextBox") + "=2&" + NameOf(page, "StopJobDropdownlist") + "=01:00:00"
+				+ "&" + NameOf(page, "DelayJobStartDropdownlist") + "=00:00:00&" + NameOf(page, "Finish") + "=Finish");
+
+			Assert.Contains("top.closeDialog(window)", done);
+			Assert.Equal(new[] { "Nightly start StartWorkflowCommand 01:00:00 02:00:00" }, site.Probe.JobDefinitions("host-1"));
+		}
+
+		/// <summary>Posts the wizard's form back with the page's view state and the fields given.</summary>
+		string PostBack(string page, string fields)
+		{
+			return site.Probe.ProcessPage("~/Web/UI/Jobs/AddJobDefinitionWizard.aspx", "hostName=host-1", fields
+				+ string.Concat(new[] { "__VIEWSTATE", "__EVENTVALIDATION" }.Select(f => "&" + f + "=" + Uri.EscapeDataString(Regex.Match(page, "name=\"" + f + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value))),
+				"application/x-www-form-urlencoded");
+		}
+
+		/// <summary>
+		/// The run history's query is built over the registered jobs model and sent to the system database's
+		/// provider, which is SQL Server's alone (the tests' memory database has none).
+		/// </summary>
+		[Fact]
+		public void TheRunHistoryQueryGoesToTheSystemDatabase()
+		{
+			Assert.Equal("KeyNotFoundException: The given key 'memory' was not present in the dictionary.", site.Probe.CountJobRuns(Guid.NewGuid()));
+		}
+
+		static string NameOf(string page, string id)
+		{
+			return Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
 		}
 
 		[Fact]
