@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.IO;
 using System.Web;
-using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
-using SelleZo.Sequence.DebuggerVisualizers;
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
@@ -19,25 +16,11 @@ namespace SelleZo.Tests
 	public sealed partial class StudioViewsProbe
 	{
 		/// <summary>
-		/// What the quick watch, opened from the debugger on the run (its query), shows for the expression: the
-		/// result's type and value, as its object view lists them.
+		/// Processes the page of the virtual path with a POST of the form given, as the administrator; returns what it wrote.
 		/// </summary>
-		public string QuickWatch(string query, string expression)
+		public string PostPage(string virtualPath, string query, string form)
 		{
-			HttpContext.Current = new HttpContext(new SimpleWorkerRequest("Debugger/Visualizers/QuickWatch.aspx", query, new StringWriter()));
-			try
-			{
-				using (SecurityManager.Impersonate(new AuthenticatedUser(Administrator, Administrator, null), true))
-				{
-					var host = new WebVisualizerHost(expression, HttpContext.Current, null, null);
-					DebuggeeObjectView result = new DebuggeeObjectViewManager(host).GetMember(host.DebuggeeObjectSource, "", "(result)");
-					return result.Type + "=" + result.Value;
-				}
-			}
-			finally
-			{
-				HttpContext.Current = null;
-			}
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Administrator, Administrator, null), true, form);
 		}
 
 		/// <summary>
@@ -120,8 +103,8 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// The properties window lists the workflow's, the activity's and the link's properties through their
-		/// debugging type description providers, with the paused run's values; the quick watch evaluates in the
-		/// paused run; continuing past the break point lets the run end.
+		/// debugging type description providers, with the paused run's values; the quick watch page shows an expression
+		/// evaluated in the paused run; continuing past the break point lets the run end.
 		/// </summary>
 		[Fact]
 		public void PropertiesWindowAndQuickWatchShowThePausedRun()
@@ -144,7 +127,11 @@ namespace SelleZo.Tests
 			Assert.Contains("Link/Joins=Start -> End", link);
 			Assert.Contains("Break points/Break point=True", link);
 
-			Assert.Equal(typeof(ActivityInstanceStatus).FullName + "=Executed", site.Probe.QuickWatch("vis.f=WorkflowDebugger&workflowInstanceId=" + run[0], "rt.WorkflowInstance.Activity(\"Start\").Status"));
+			string expression = Uri.EscapeDataString("rt.WorkflowInstance.Activity(\"Start\").Status");
+			string watch = "vis.f=WorkflowDebugger&workflowInstanceId=" + run[0] + "&vis.e=" + expression;
+			string opened = site.Probe.ProcessPage("~/Debugger/Visualizers/QuickWatch.aspx", watch);
+			string evaluated = site.Probe.PostPage("~/Debugger/Visualizers/QuickWatch.aspx", watch, TestSites.PostBack(opened, "ObjectView%24__EXPRESSIONVALUE=" + expression, "ObjectView%24EvaluateButton=Evaluate"));
+			Assert.Contains(">Executed</span>", evaluated);
 
 			Assert.True(site.Probe.Continue(long.Parse(run[0]), new Guid(run[3])));
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -133,6 +134,8 @@ namespace SelleZo.Tests
 				SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("session", items, new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
 			}
 			context.ApplicationInstance = new SelleZo.Sequence.Studio.Global();
+			// The application serves this request, as ASP.NET hands it its context (Mono keeps it in a private field).
+			typeof(HttpApplication).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context.ApplicationInstance, context);
 			HttpContext.Current = context;
 			try
 			{
