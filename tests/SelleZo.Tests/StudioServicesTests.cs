@@ -58,7 +58,7 @@ namespace SelleZo.Tests
 	/// Runs inside <see cref="StudioServicesSite"/>'s domain: saves and changes workflows and permissions as a
 	/// developer (alice), and runs the site's pages as their classes for her.
 	/// </summary>
-	public sealed class StudioServicesProbe : SiteProbe
+	public sealed partial class StudioServicesProbe : SiteProbe
 	{
 		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
 

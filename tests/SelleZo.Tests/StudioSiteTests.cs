@@ -189,7 +189,7 @@ namespace SelleZo.Tests
 	/// runs a page of the site as its class, with the request it expects, for a developer of the
 	/// studio, over the engine the web module started.
 	/// </summary>
-	public sealed class StudioProbe : SiteProbe
+	public sealed partial class StudioProbe : SiteProbe
 	{
 		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
 		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
