@@ -11,6 +11,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using System.Xml.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Client.ViewModels;
@@ -35,13 +36,10 @@ using Xunit;
 namespace SelleZo.Tests
 {
 	/// <summary>
-	/// The runtime portal's site (the repository's sites/Portal markup) in a temporary folder,
-	/// hosted in an ASP.NET application domain as XspLite hosts it, over the tests' own stores: its
-	/// web.config lists the engine's authentication, organisation, authorization, workflow and view
-	/// services, the messaging and inbox services, the tests' memory providers under persistence
-	/// (the users alice/secret and bob/pw, their sessions, the messages), forms sign-in at
-	/// _layouts/FormLogin.aspx with the portal's log-off and access-denied pages, the site's global
-	/// texts, and the engine and sign-in modules.
+	/// The runtime portal's site (the repository's sites/Portal) in a temporary folder, hosted in an
+	/// ASP.NET application domain as XspLite hosts it, on the site's own web.config over the tests'
+	/// memory stores (the users alice/secret and bob/pw, their sessions, the messages), with the
+	/// tests' handler of the inbox grid's call to the messages service.
 	/// </summary>
 	public sealed class PortalSite : IDisposable
 	{
@@ -53,41 +51,15 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity));
 
-			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
-				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />"
-				+ "<section name=\"resources\" type=\"SelleZo.Sequence.Configuration.ResourcesConfigurationSection, SelleZo.Sequence\" />",
-				"<sequence.engine>"
-				+ "<resources resXFilesLocation=\"App_Data/Resources/\" />"
-				+ "<services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Views.WorkflowTemplatesViewService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Views.WorkflowInstancesViewService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Views.MessagesViewService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Views.WorkflowActivityLogViewService, SelleZo.Sequence\" />"
-				+ "</services>"
-				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
+			TestSites.Configure(site, "", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
-				+ "</persistence>"
-				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/_layouts/FormLogin.aspx\" defaultUrl=\"~/_layouts/RunTime.aspx\" logoutUrl=\"~/Logoff.aspx\" accessDeniedUrl=\"~/AccessDenied.aspx\" /></forms></authentication>"
-				+ "</sequence.engine>"
-				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" />"
-				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
-				+ "<add name=\"Authentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
-				+ "<httpHandlers><add verb=\"POST\" path=\"MessagesService.svc\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" /></httpHandlers>"
-				+ "<pages><controls><add tagPrefix=\"asp\" namespace=\"System.Web.UI\" assembly=\"System.Web.Extensions, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35\" /></controls></pages>"
-				+ "</system.web>");
+				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />",
+				change: config => config.Element("system.web").Element("httpHandlers").Add(XElement.Parse("<add verb=\"POST\" path=\"MessagesService.svc\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" />")));
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site + Path.DirectorySeparatorChar);

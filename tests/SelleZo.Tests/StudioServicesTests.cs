@@ -15,8 +15,8 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/> hosts it,
-	/// over an engine whose configuration lists the studio's group search and source control services, over
-	/// the tests' memory stores (alice in the group Head office with its Sales and Sales support).
+	/// over the tests' memory stores (alice in the group Head office with its Sales and Sales support, the source
+	/// control store).
 	/// </summary>
 	public sealed class StudioServicesSite : IDisposable
 	{
@@ -26,19 +26,11 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
-			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Obs.Views.Groups.GroupSearchService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.SourceControl.SourceControlService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
-				+ "<add type=\"" + typeof(JobsDesignTests.RecordingNotificationService).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"SelleZo.Sequence.Jobs.Design.Services.DesigntimeJobsHostManagementService, SelleZo.Sequence.Jobs.Design\" />",
+			StudioSite.Configure(site, "",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1;3:Sales support:2\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"" + typeof(JobsDesignTests.MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />",
-				"<section name=\"jobs.designtime\" type=\"SelleZo.Sequence.Jobs.Design.Configuration.DesigntimeJobHostConfigurationSection, SelleZo.Sequence.Jobs.Design\" />",
-				"<jobs.designtime><components><add type=\"SelleZo.Sequence.Jobs.BuiltInCommands.Design.BuiltInJobHostComponentFactory, SelleZo.Sequence.Jobs.BuiltInCommands.Design\" /></components></jobs.designtime>");
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />");
 
 			Probe = (StudioServicesProbe)ApplicationHost.CreateApplicationHost(typeof(StudioServicesProbe), "/", site + Path.DirectorySeparatorChar);
 			// A first request starts the site's engine.

@@ -23,13 +23,10 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site (the repository's sites/Studio: Global.asax and the markup) in a
-	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, over the tests'
-	/// own stores: the engine's sign-in, organisation, authorization, definition, design, designer
-	/// options, administration, entity model workspace and monitoring services, the tests' memory
-	/// providers under persistence (the user alice/secret, the group Head office with its Sales, the
-	/// workflow designer's options, the administration and monitoring stores), forms sign-in at
-	/// ~/Login.aspx, the settings the studio's AppConfig reads, and the engine and sign-in modules.
-	/// A code editor's snippet file sits in the snippets folder the designer reads.
+	/// temporary folder, hosted in an ASP.NET application domain as XspLite hosts it, on the site's own
+	/// web.config over the tests' memory stores (the user alice/secret, the group Head office with its
+	/// Sales, the workflow designer's options, the administration and monitoring stores). A code
+	/// editor's snippet file sits in the snippets folder the designer reads.
 	/// </summary>
 	public sealed class StudioSite : IDisposable
 	{
@@ -46,13 +43,8 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
 
-			Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />"
-				+ "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />"
-				+ "<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />"
-				+ "<add type=\"SelleZo.Sequence.Monitoring.MonitoringService, SelleZo.Sequence.Monitoring\" />"
-				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />",
+			Configure(site, "",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" roles=\"1:Approver\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
@@ -61,42 +53,31 @@ namespace SelleZo.Tests
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+			// A first request starts the site's engine (the data stream runtime finds its themes' folder in a request only).
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
 		}
 
 		public StudioProbe Probe { get; private set; }
 
 		/// <summary>
-		/// Writes the studio's web.config into a copied site: the settings the studio's AppConfig reads, the sign-in,
-		/// authorization, organisation, definition and design services and the services given, the providers given
-		/// under persistence, forms sign-in at ~/Login.aspx, and the engine and sign-in modules; the engine's other
-		/// sections given are declared and written after them.
+		/// The tests' memory stores that the studio's engine reads when it starts: the system tables, the data stream
+		/// packages, the hot operations store and the job definitions.
+		/// </summary>
+		internal static readonly string Stores = "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+			+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />"
+			+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
+			+ "<add type=\"" + typeof(JobsDesignTests.MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />";
+
+		/// <summary>
+		/// Builds a copied studio's web.config from the site's own (<see cref="TestSites.Configure"/>): the providers
+		/// given and <see cref="Stores"/> under persistence, the stand-in services given, the engine's sections and
+		/// elements given; the authentication service signs a request in by its header (<see cref="StudioRequestUserProvider"/>).
 		/// </summary>
 		internal static void Configure(string site, string services, string providers, string sections = "", string engine = "")
 		{
-			TestEngines.WriteConfiguration(Path.Combine(site, "web.config"), TestEngines.ServicesSection + TestEngines.PersistenceSection
-				+ "<section name=\"authentication\" type=\"SelleZo.Sequence.Security.Configuration.AuthenticationConfigurationSection, SelleZo.Sequence\" />" + sections,
-				"<appSettings><add key=\"DataBaseName\" value=\"Sequence\" /><add key=\"TreeQuota\" value=\"500\" /><add key=\"LoginPage\" value=\"Login.aspx\" />"
-				+ "<add key=\"EventSourceName\" value=\"SelleZo Sequence Studio\" /><add key=\"EventLogName\" value=\"Application\" />"
-				+ "<add key=\"DebuggerVisualizers.Factory.WorkflowDebugger\" value=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggerVisualizerServiceProviderFactory, SelleZo.Sequence.Debugger\" /></appSettings>"
-				+ "<sequence.engine><services>"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthenticationService, SelleZo.Sequence\" providers=\"" + typeof(StudioRequestUserProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Runtime.WorkflowDesignService, SelleZo.Sequence\" />"
-				+ services
-				+ "</services>"
-				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
-				+ providers
-				+ "</persistence>"
-				+ "<authentication enabled=\"true\"><forms enabled=\"true\"><web loginUrl=\"~/Login.aspx\" defaultUrl=\"~/Default.aspx\" /></forms></authentication>"
-				+ engine
-				+ "</sequence.engine>"
-				+ "<system.web><authentication mode=\"None\" /><customErrors mode=\"Off\" /><compilation debug=\"true\" batch=\"false\" /><sessionState mode=\"InProc\" />"
-				+ "<httpModules><add name=\"WorkflowEngine\" type=\"SelleZo.Sequence.Web.WorkflowEngineHttpModule, SelleZo.Sequence.Web\" />"
-				+ "<add name=\"SequenceAuthentication\" type=\"SelleZo.Sequence.Web.AuthenticationModule, SelleZo.Sequence.Web\" /></httpModules>"
-				+ "</system.web>");
+			TestSites.Configure(site, services, providers + Stores, sections, engine, config => config.Element("sequence.engine").Element("services").Elements()
+				.Single(s => ((string)s.Attribute("type")).StartsWith("SelleZo.Sequence.Security.AuthenticationService,"))
+				.SetAttributeValue("providers", typeof(StudioRequestUserProvider).AssemblyQualifiedName));
 		}
 
 		/// <summary>

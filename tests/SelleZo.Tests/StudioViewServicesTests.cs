@@ -286,8 +286,7 @@ namespace SelleZo.Tests
 
 	/// <summary>
 	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/>
-	/// hosts it, over an engine whose configuration lists the studio's view services beside the
-	/// services its pages read, over the tests' memory stores and the Sales organisation.
+	/// hosts it, over the tests' memory stores and the Sales organisation.
 	/// </summary>
 	public sealed class StudioViewsSite : IDisposable
 	{
@@ -297,14 +296,9 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity));
-			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Runtime.WorkflowExecutionService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Diagnostics.WorkflowDebuggingService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Diagnostics.Views.StuckWorkflowInstancesViewService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Obs.Views.Users.MembersOfGroupViewService, SelleZo.Sequence\" />"
-				+ "<add type=\"SelleZo.Sequence.Obs.Views.Groups.EmployeesRolesInGroupViewService, SelleZo.Sequence\" />",
+			StudioSite.Configure(site, "",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"" + typeof(StudioViewServicesTests.SalesObsProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />");
 

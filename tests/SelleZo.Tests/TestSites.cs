@@ -11,13 +11,14 @@ using System.Web.Compilation;
 using System.Web.Hosting;
 using System.Web.SessionState;
 using System.Web.UI;
+using System.Xml.Linq;
 using SelleZo.Sequence.Security;
 
 namespace SelleZo.Tests
 {
 	/// <summary>
 	/// A site of the repository (sites/&lt;name&gt;) copied to a temporary folder for a test's ASP.NET host: the
-	/// tests' binaries and XspLite in bin/, the site's markup and files beside them; the web.config is the test's.
+	/// tests' binaries and XspLite in bin/, the site's markup, web.config and files beside them.
 	/// </summary>
 	static class TestSites
 	{
@@ -29,12 +30,52 @@ namespace SelleZo.Tests
 			foreach (string file in Directory.GetFiles(markup, "*", SearchOption.AllDirectories))
 			{
 				string relative = file.Substring(markup.Length + 1);
-				if (relative.StartsWith("bin") || relative.StartsWith("obj") || Path.GetFileName(file) == "web.config" || file.EndsWith(".csproj"))
+				if (relative.StartsWith("bin") || relative.StartsWith("obj") || file.EndsWith(".csproj"))
 					continue;
 				Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(site, relative)));
 				File.Copy(file, Path.Combine(site, relative));
 			}
 			return site;
+		}
+
+		/// <summary>
+		/// Rewrites a copied site's own web.config for a test's host, changing only what stands in for what can't be had
+		/// here: the persistence section's database and SQL Server providers become the memory database and the
+		/// providers given (a type given twice is kept once, the first), the SQL Server notification service becomes the
+		/// tests' recording one, and the stand-in services given that the site doesn't list come before the site's. The
+		/// engine's sections given are declared, the engine's elements given replace those of their names, and the
+		/// change given is made last.
+		/// </summary>
+		internal static void Configure(string site, string standIns, string providers, string sections = "", string engine = "", Action<XElement> change = null)
+		{
+			string path = Path.Combine(site, "web.config");
+			XElement config = XElement.Load(path), sequence = config.Element("sequence.engine"), services = sequence.Element("services"), persistence = sequence.Element("persistence");
+			Func<XElement, string> type = e => (string)e.Attribute("type");
+			persistence.ReplaceNodes(new XElement("database", new XAttribute("provider", "memory"), new XAttribute("connectionString", "memory")), Fragment(providers));
+			persistence.Elements().GroupBy(type).SelectMany(g => g.Skip(1)).Remove();
+			services.Elements().Where(e => type(e).StartsWith("SelleZo.Sequence.Notifications.Sql.")).ToList()
+				.ForEach(e => e.SetAttributeValue("type", typeof(JobsDesignTests.RecordingNotificationService).AssemblyQualifiedName));
+			services.AddFirst(Fragment(standIns).Where(s => !services.Elements().Any(e => type(e) == type(s))).ToList());
+			Merge(config.Element("configSections").Element("sectionGroup"), sections);
+			Merge(sequence, engine);
+			if (change != null)
+				change(config);
+			config.Save(path);
+		}
+
+		/// <summary>Adds the elements given, each in place of the element of its name (and name attribute).</summary>
+		static void Merge(XElement parent, string elements)
+		{
+			foreach (XElement element in Fragment(elements))
+			{
+				parent.Elements(element.Name).Where(e => (string)e.Attribute("name") == (string)element.Attribute("name")).Remove();
+				parent.Add(element);
+			}
+		}
+
+		static IEnumerable<XElement> Fragment(string xml)
+		{
+			return XElement.Parse("<fragment>" + xml + "</fragment>").Elements().ToList();
 		}
 
 		/// <summary>
