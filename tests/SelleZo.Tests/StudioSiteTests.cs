@@ -72,6 +72,7 @@ namespace SelleZo.Tests
 		/// Builds a copied studio's web.config from the site's own (<see cref="TestSites.Configure"/>): the providers
 		/// given and <see cref="Stores"/> under persistence, the stand-in services given, the engine's sections and
 		/// elements given; the authentication service signs a request in by its header (<see cref="StudioRequestUserProvider"/>).
+		/// The host's first request starts the engine (the data stream runtime maps its themes' folder in a request only).
 		/// </summary>
 		internal static void Configure(string site, string services, string providers, string sections = "", string engine = "")
 		{
