@@ -1,13 +1,9 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.AddDashboardDeploymentItem, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
-<sd:GridView ID="gvItems" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:CheckBox ID="chkSelectAll" runat="server" /><asp:CheckBox ID="chkExport" runat="server" /><asp:Label ID="lblName" runat="server" /><asp:Label ID="lblDescription" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView>
 <asp:Label ID="lblItemType" runat="server" />
-<asp:DropDownList ID="cmbItemTypes" runat="server" />
+<asp:DropDownList ID="cmbItemTypes" runat="server" AutoPostBack="true" OnSelectedIndexChanged="cmbItemTypes_SelectedIndexChanged" />
 <asp:UpdatePanel ID="updatePanel" runat="server" />
-<asp:Panel ID="panelGrid" runat="server" />
-<asp:Panel ID="panelStoredProcedure" runat="server" />
+<asp:Panel ID="panelGrid" runat="server"><sd:GridView ID="gvItems" runat="server" AutoGenerateColumns="false" AllowPaging="true" OnRowDataBound="gvItems_RowDatabound" OnPageIndexChanging="gvItems_PageIndexChanging"><Columns><asp:TemplateField><HeaderTemplate><asp:CheckBox ID="chkSelectAll" runat="server" AutoPostBack="true" OnCheckedChanged="chkSelectAll_CheckedChanged" /></HeaderTemplate><ItemTemplate><asp:CheckBox ID="chkExport" runat="server" /></ItemTemplate></asp:TemplateField><asp:TemplateField HeaderText="Name"><ItemTemplate><asp:Label ID="lblName" runat="server" /></ItemTemplate></asp:TemplateField><asp:TemplateField HeaderText="Description"><ItemTemplate><asp:Label ID="lblDescription" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView></asp:Panel>
+<asp:Panel ID="panelStoredProcedure" runat="server"><asp:TextBox ID="txtStoredProcedure" runat="server" /><asp:RequiredFieldValidator ID="rfvStoredProcedure" ControlToValidate="txtStoredProcedure" runat="server" ErrorMessage="Enter the stored procedure's name." /><asp:CustomValidator ID="cvalStoredProcedure" ControlToValidate="txtStoredProcedure" runat="server" OnServerValidate="cvalStoredProcedure_ServerValidate" ErrorMessage="The stored procedure was not found." /></asp:Panel>
 <sd:ValidationSummary ID="validationSummary" runat="server" />
-<asp:TextBox ID="txtStoredProcedure" runat="server" />
-<asp:RequiredFieldValidator ID="rfvStoredProcedure" ControlToValidate="txtStoredProcedure" runat="server" />
-<asp:CustomValidator ID="cvalStoredProcedure" runat="server" />
 <asp:CheckBox ID="chkIncludeDependencies" runat="server" />

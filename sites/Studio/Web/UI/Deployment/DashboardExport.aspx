@@ -6,10 +6,14 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage1" runat="server"><ContentTemplate><uc:DashboardExportGrid ID="dashboardExportGrid" runat="server" /><sd:WizardButton ID="btnExport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><sd:WizardButton ID="btnNext" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:AddDashboardDeploymentItem ID="addDashboardDeploymentItem" runat="server" /><sd:WizardButton ID="btnAddItems" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><asp:Panel ID="pnlSuccesMessage" runat="server" /><asp:Panel ID="pnlErrorMessage" runat="server" /><asp:Label ID="lblErrorMessage" runat="server" /><asp:LinkButton ID="lbtnDownload" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WizardTemplatedPage1" runat="server"><ContentTemplate>
+<uc:DashboardExportGrid ID="dashboardExportGrid" runat="server" OnAddItem="dashboardExportGrid_AddItem" /><sd:WizardButton ID="btnExport" runat="server" Text="Export" OnClick="btnExport_Click" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /><sd:WizardButton ID="btnNext" runat="server" Text="Next" OnClick="btnNext_Click" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<uc:AddDashboardDeploymentItem ID="addDashboardDeploymentItem" runat="server" /><sd:WizardButton ID="btnAddItems" runat="server" Text="Add" OnClick="btnAddItems_Click" /><asp:Button ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_Click" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<asp:Panel ID="pnlSuccesMessage" runat="server"><asp:LinkButton ID="lbtnDownload" runat="server" Text="Download the package" OnClick="lbtnDownload_Click" /></asp:Panel><asp:Panel ID="pnlErrorMessage" runat="server"><asp:Label ID="lblErrorMessage" runat="server" /></asp:Panel></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

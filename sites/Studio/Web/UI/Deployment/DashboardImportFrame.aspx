@@ -7,9 +7,9 @@
 <sd:ValidationSummary ID="validationSummary" runat="server" />
 <asp:FileUpload ID="fileDashboardPackage" runat="server" />
 <input type="hidden" id="hFilePath" runat="server" />
-<asp:RequiredFieldValidator ID="RequiredFieldValidator1" ControlToValidate="fileDashboardPackage" runat="server" />
-<asp:CustomValidator ID="cvalAttachment" runat="server" />
-<asp:Button ID="btnUpload" runat="server" />
+<asp:RequiredFieldValidator ID="RequiredFieldValidator1" ControlToValidate="fileDashboardPackage" runat="server" ErrorMessage="Select a package." />
+<asp:CustomValidator ID="cvalAttachment" runat="server" OnServerValidate="cvalAttachment_ServerValidate" />
+<asp:Button ID="btnUpload" runat="server" Text="Upload" OnClick="btnUpload_Click" />
 </form>
 </body>
 </html>

@@ -6,10 +6,14 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:DataStreamObjectsTreeCtrl ID="importElementsTree" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnOpenDashboardSuite" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<sd:WizardForm ID="WizardForm" runat="server" OnActivePageChanged="WizardForm_ActivePageChanged">
+<sd:WizardTemplatedPage runat="server" Title="Dashboard Suite Restore - Elements"><ContentTemplate>
+<uc:DataStreamObjectsTreeCtrl ID="importElementsTree" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" Text="Validate" /><sd:WizardButton ID="btnNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /><sd:WizardButton ID="btnTreeCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server" Title="Dashboard Suite Restore - Confirmation"><ContentTemplate>
+<sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server" Title="Dashboard Suite Restore"><ContentTemplate>
+<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenDashboardSuite" runat="server" Text="Open dashboard suite" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -6,11 +6,16 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:PlanMappingsWizard ID="rootMappingWizard" runat="server" /><asp:Label ID="lblClickBackStart" runat="server" /><asp:Label ID="lblClickBackEnd" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:PlanMappingsWizard ID="planMappingsWizard" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="WizardButtonImport" runat="server" /><sd:WizardButton ID="btnBack" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
+<sd:WizardForm ID="WizardForm" runat="server" OnActivePageChanged="WizardForm_ActivePageChanged">
+<sd:WizardTemplatedPage runat="server" Title="Solution Restore - Root Group"><ContentTemplate>
+<uc:PlanMappingsWizard ID="rootMappingWizard" runat="server" /><sd:WizardButton ID="btnRootNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /><sd:WizardButton ID="btnRootCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server" Title="Solution Restore - Mappings"><ContentTemplate>
+<uc:PlanMappingsWizard ID="planMappingsWizard" runat="server" /><sd:WizardButton ID="btnPlanBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnPlanNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server" Title="Solution Restore - Confirmation"><ContentTemplate>
+<asp:Label ID="lblClickBackStart" runat="server" Text="Click Back to review the mappings, " /><asp:Label ID="lblClickBackEnd" runat="server" Text="or Import to restore the solution." /><sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /><sd:WizardButton ID="btnValidate" runat="server" Text="Validate" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server" Title="Solution Restore"><ContentTemplate>
+<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -5,8 +5,10 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:VersionManagementControl ID="versionManagementControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<uc:VersionManagementControl ID="versionManagementControl" runat="server" OnItemDataBound="versionManagementControl_ItemDataBound" OnItemCommand="versionManagementControl_ItemCommand" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

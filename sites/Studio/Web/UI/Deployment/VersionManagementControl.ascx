@@ -1,9 +1,8 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Deployment.VersionManagementControl, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<rad:RadGrid ID="rgVersions" runat="server" />
-<asp:Panel ID="pnlGridView" runat="server" />
 <asp:Label ID="lblTitle" runat="server" />
 <asp:Label ID="lblElementName" runat="server" />
 <asp:Label ID="lblElementType" runat="server" />
 <asp:Label ID="lblDescription" runat="server" />
-<rad:RadButton ID="lbtnCreatePackage" runat="server" />
+<rad:RadButton ID="lbtnCreatePackage" runat="server" Text="Create package" />
+<asp:Panel ID="pnlGridView" runat="server"><rad:RadGrid ID="rgVersions" runat="server" AutoGenerateColumns="false"><MasterTableView><Columns><rad:GridTemplateColumn UniqueName="NameColumn" HeaderText="Name"><ItemTemplate><asp:Label ID="lblName" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="CommentsColumn" HeaderText="Comments"><ItemTemplate><asp:Label ID="lblComments" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="ArchivedByColumn" HeaderText="Archived by"><ItemTemplate><asp:Label ID="lblArchivedBy" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="StoredDateColumn" HeaderText="Stored"><ItemTemplate><asp:Label ID="lblStoredDate" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="CommandsColumn"><ItemTemplate><asp:LinkButton ID="lbtnDownload" runat="server" CommandName="DownloadVersion" Text="Download" /><asp:LinkButton ID="lbtnRestore" runat="server" Text="Restore" /><asp:ImageButton ID="ibtnDeleteButton" runat="server" CommandName="DeleteVersion" AlternateText="Delete" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></rad:RadGrid></asp:Panel>
