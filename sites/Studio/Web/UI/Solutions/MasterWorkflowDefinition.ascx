@@ -1,15 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Solutions.MasterWorkflowDefinition, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
-<asp:RadioButton ID="NewWorkflow" runat="server" />
-<asp:RadioButton ID="ExistingWorkflow" runat="server" />
-<asp:Panel ID="noDefinePanel" runat="server" />
-<asp:RadioButton ID="NoDefine" runat="server" />
-<asp:Panel ID="workflowNamePanel" runat="server" />
-<asp:TextBox ID="NewWorkflowNameTextBox" runat="server" />
-<asp:RequiredFieldValidator ID="NewWorkflowNameRfv" ControlToValidate="NewWorkflowNameTextBox" runat="server" />
-<asp:RegularExpressionValidator ID="Regularexpressionvalidator1" ControlToValidate="NewWorkflowNameTextBox" runat="server" />
-<asp:CustomValidator ID="UniqueWorkflowNameValidator" runat="server" />
-<asp:Panel ID="workflowSelectionPanel" runat="server" />
-<rad:RadComboBox ID="workspaceComboBox" runat="server" />
-<asp:CustomValidator ID="exsitingWorkflowValidator" runat="server" />
-<asp:CustomValidator ID="uniqueMasterWorkflowValidator" runat="server" />
+<asp:RadioButton ID="NewWorkflow" runat="server" GroupName="MasterWorkflow" Text="Create a new workflow" AutoPostBack="true" OnCheckedChanged="OnMasterWorkflowCreationCheckedChanged" />
+<asp:Panel ID="workflowNamePanel" runat="server"><asp:TextBox ID="NewWorkflowNameTextBox" runat="server" /><asp:RequiredFieldValidator ID="NewWorkflowNameRfv" ControlToValidate="NewWorkflowNameTextBox" runat="server" ErrorMessage="Enter the workflow's name." /><asp:RegularExpressionValidator ID="Regularexpressionvalidator1" ControlToValidate="NewWorkflowNameTextBox" runat="server" /><asp:CustomValidator ID="UniqueWorkflowNameValidator" runat="server" ControlToValidate="NewWorkflowNameTextBox" ErrorMessage="A workflow of this name exists." OnServerValidate="OnUniqueWorkflowNameValidatorValidate" /></asp:Panel>
+<asp:RadioButton ID="ExistingWorkflow" runat="server" GroupName="MasterWorkflow" Text="Use an existing workflow" AutoPostBack="true" OnCheckedChanged="OnMasterWorkflowCreationCheckedChanged" />
+<asp:Panel ID="workflowSelectionPanel" runat="server"><rad:RadComboBox ID="workspaceComboBox" runat="server" EnableLoadOnDemand="true" ItemsPerRequest="10" AutoPostBack="true" OnItemsRequested="OnWorkspaceComboBoxItemsRequested" OnSelectedIndexChanged="OnWorkspaceChanged" /><asp:CustomValidator ID="exsitingWorkflowValidator" runat="server" ErrorMessage="Select an existing workflow." OnServerValidate="OnExsitingWorkflowValidate" /><asp:CustomValidator ID="uniqueMasterWorkflowValidator" runat="server" ErrorMessage="This workflow is already the master workflow of another solution." OnServerValidate="OnUniqueMasterWorkflowValidate" /></asp:Panel>
+<asp:Panel ID="noDefinePanel" runat="server"><asp:RadioButton ID="NoDefine" runat="server" GroupName="MasterWorkflow" Text="Define the master workflow later" AutoPostBack="true" OnCheckedChanged="OnMasterWorkflowCreationCheckedChanged" /></asp:Panel>
