@@ -2,7 +2,7 @@
 <asp:Label ID="lblName" runat="server" />
 <asp:TextBox ID="txtName" runat="server" />
 <asp:RequiredFieldValidator ID="rfvName" ControlToValidate="txtName" runat="server" />
-<asp:CustomValidator ID="cvName" runat="server" />
+<asp:CustomValidator ID="cvName" runat="server" ControlToValidate="txtName" ErrorMessage="The workflow has a statistic of this name." OnServerValidate="cvName_ServerValidate" />
 <asp:Label ID="lblDescription" runat="server" />
 <asp:Label ID="lblDescriptionInstruction" runat="server" />
 <asp:TextBox ID="txtDescription" runat="server" />
