@@ -11,5 +11,5 @@
 <asp:Label ID="lblConnectionString" runat="server" />
 <asp:TextBox ID="txtConnectionString" runat="server" />
 <asp:RequiredFieldValidator ID="ConnectionStringRequiredFieldValidator" ControlToValidate="txtConnectionString" runat="server" />
-<asp:Button ID="btnTest" runat="server" />
+<asp:Button ID="btnTest" runat="server" Text="Test connection" CausesValidation="false" OnClick="btnTest_Click" />
 </asp:Content>
