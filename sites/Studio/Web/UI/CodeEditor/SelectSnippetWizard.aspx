@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><asp:Button ID="Ok" runat="server" /><asp:Button ID="Cancel" runat="server" /><uc:SelectSnippet ID="SelectSnippet" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardForm ID="WizardForm" runat="server" OnOkButtonClick="OnWizardFormOkButtonClick">
+<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><asp:Button ID="Ok" runat="server" Text="OK" /><asp:Button ID="Cancel" runat="server" Text="Cancel" CausesValidation="false" /><uc:SelectSnippet ID="SelectSnippet" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>
