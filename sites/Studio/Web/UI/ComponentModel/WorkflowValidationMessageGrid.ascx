@@ -1,7 +1,3 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ComponentModel.WorkflowValidationMessageGrid, SelleZo.Sequence.Design" %>
-<asp:GridView ID="ValidationMessagesGridView" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:Image ID="IconImage" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
-<asp:Panel ID="ValidationSuccessPanel" runat="server" />
-<asp:Image ID="Image1" runat="server" />
-<asp:Literal ID="ValidationSuccessText" runat="server" />
-<asp:Panel ID="ValidationMessagesGridPanel" runat="server" />
-<asp:Label ID="lblValidationFailedHeader" runat="server" />
+<asp:Panel ID="ValidationSuccessPanel" runat="server" Visible="false"><asp:Image ID="Image1" runat="server" /><asp:Literal ID="ValidationSuccessText" runat="server" Text="The Process is valid." /></asp:Panel>
+<asp:Panel ID="ValidationMessagesGridPanel" runat="server"><asp:Label ID="lblValidationFailedHeader" runat="server" Text="The Process has the following validation messages:" /><asp:GridView ID="ValidationMessagesGridView" runat="server" AutoGenerateColumns="false" OnRowDataBound="ValidationMessagesGridView_RowDataBound"><Columns><asp:TemplateField><ItemTemplate><asp:Image ID="IconImage" runat="server" /></ItemTemplate></asp:TemplateField><asp:BoundField DataField="Source" HeaderText="Source" /><asp:BoundField DataField="ErrorText" HeaderText="Message" /></Columns></asp:GridView></asp:Panel>
