@@ -3,7 +3,7 @@
 <tr id="keyMembersRow" runat="server"><td></td></tr>
 <tr id="displayMembersRow" runat="server"><td></td></tr>
 </table>
-<asp:RadioButtonList ID="TableTypeRadioButtonList" runat="server" />
+<asp:RadioButtonList ID="TableTypeRadioButtonList" runat="server" AutoPostBack="true" OnSelectedIndexChanged="OnRadioButtonListSelectedIndexChanged"><asp:ListItem Text="User tables" Value="1" Selected="True" /><asp:ListItem Text="System tables" Value="2" /><asp:ListItem Text="External tables" Value="3" /></asp:RadioButtonList>
 <asp:ListBox ID="UserTablesList" runat="server" />
 <asp:ListBox ID="SystemTablesList" runat="server" />
 <div id="EmptyPanel" runat="server"></div>
