@@ -6,7 +6,8 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:OpenFile ID="WorkflowOpenFile" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate>
+<uc:OpenFile ID="WorkflowOpenFile" runat="server" OnFileSelected="OnFileSelected" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

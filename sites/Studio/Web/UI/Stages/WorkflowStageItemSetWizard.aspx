@@ -5,8 +5,9 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WorkflowStagesPage" runat="server"><ContentTemplate><uc:WorkflowStageSetItemsEditor ID="WorkflowStageItemSetEditor" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardForm ID="WizardForm" runat="server" OnOkButtonClick="OnOkButtonClick">
+<sd:WizardTemplatedPage ID="WorkflowStagesPage" runat="server"><ContentTemplate>
+<uc:WorkflowStageSetItemsEditor ID="WorkflowStageItemSetEditor" runat="server" /><sd:WizardButton ID="OkButton" runat="server" ButtonType="Ok" /><sd:WizardButton ID="CancelButton" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 </form>
