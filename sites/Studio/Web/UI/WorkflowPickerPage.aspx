@@ -5,6 +5,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
 <sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate>
 <uc:OpenFile ID="WorkflowOpenFile" runat="server" OnFileSelected="OnFileSelected" /></ContentTemplate></sd:WizardTemplatedPage>

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server"><ContentTemplate>
 <expressi9:ExpressionTreeView ID="WfExpTreeView" runat="server" OnPopulating="OnWfExpTreeViewPopulating" OnRetrieveRuntime="OnWfExpTreeViewRetrieveRuntime" /><sd:WizardButton ID="ModifyButton" runat="server" /><sd:WizardButton ID="RemoveButton" runat="server" /><sd:WizardButton ID="AddButton" runat="server" /><asp:TextBox ID="txtExpression" runat="server" /><asp:Button ID="btnRemove" runat="server" Text="Remove" /><sd:WizardButton ID="FinishButton" runat="server" ButtonType="Finish" OnClick="FinishButton_Click" /><sd:WizardButton ID="CancelButton" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>

@@ -5,8 +5,10 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WorkflowVariablesPage" runat="server"><ContentTemplate><uc:WorkflowVariablesEditor ID="WorkflowVariablesEditor" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WorkflowVariablesPage" runat="server"><ContentTemplate>
+<uc:WorkflowVariablesEditor ID="WorkflowVariablesEditor" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

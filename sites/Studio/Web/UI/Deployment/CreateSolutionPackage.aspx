@@ -9,7 +9,7 @@
 <sd:WizardForm ID="WizardForm" runat="server">
 <sd:WizardTemplatedPage ID="wizardTemplatedPage" runat="server" Title="Solution Export - {0}"><ContentTemplate>
 <asp:TextBox ID="txtName" runat="server" /><asp:RequiredFieldValidator ID="rfvName" runat="server" ControlToValidate="txtName" ErrorMessage="Enter a version name." /><asp:CustomValidator ID="valVersionName" runat="server" ControlToValidate="txtName" ErrorMessage="The version name holds a character a file name can't hold." OnServerValidate="ValidateVersionName" /><asp:CustomValidator ID="valUniqueName" runat="server" ControlToValidate="txtName" ErrorMessage="A version of the solution has this name." OnServerValidate="valUniqueName_ServerValidate" /><asp:TextBox ID="txtComments" runat="server" TextMode="MultiLine" /><sd:WizardButton ID="btnExport" runat="server" Text="Export" OnClick="btnExport_OnClick" /><sd:WizardButton ID="WizardButtonCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Solution Export - {0}"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server" Title="Solution Export - {0}"><ContentTemplate>
 <uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />

@@ -7,9 +7,9 @@
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server"><ContentTemplate>
 <asp:TextBox ID="txtFilePath" runat="server" /><asp:CheckBox ID="chkOverwrite" runat="server" /><sd:WizardButton ID="btnImportHidden" runat="server" /><sd:WizardButton ID="btnImport" runat="server" Text="Import" OnClick="btnImport_Click" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage2" runat="server"><ContentTemplate>
 <uc:ActionStatus ID="actionStatus" runat="server" /><asp:Button ID="btnBack" runat="server" Text="Back" OnClick="btnBack_Click" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="updatePanel" runat="server" />

@@ -9,15 +9,15 @@
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server" OnActivePageChanged="WizardForm_ActivePageChanged">
-<sd:WizardTemplatedPage runat="server" Title="Solution Import"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server" Title="Solution Import"><ContentTemplate>
 <rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><asp:CustomValidator ID="cvalAttachment" runat="server" OnServerValidate="cvalAttachment_ServerValidate" /><asp:Label ID="lblMessage" runat="server" /><sd:WizardButton ID="btnUploadNext" runat="server" Text="Next" OnClick="OnNextClick" /><sd:WizardButton ID="btnUploadCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Solution Import - Root Group"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage2" runat="server" Title="Solution Import - Root Group"><ContentTemplate>
 <uc:PlanMappingsWizard ID="rootMappingWizard" runat="server" /><sd:WizardButton ID="btnRootBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnRootNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Solution Import - Mappings"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage3" runat="server" Title="Solution Import - Mappings"><ContentTemplate>
 <uc:PlanMappingsWizard ID="planMappingsWizard" runat="server" /><sd:WizardButton ID="btnPlanBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnPlanNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Solution Import - Confirmation"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage4" runat="server" Title="Solution Import - Confirmation"><ContentTemplate>
 <sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /><sd:WizardButton ID="btnValidate" runat="server" Text="Validate" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Solution Import"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage5" runat="server" Title="Solution Import"><ContentTemplate>
 <uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />

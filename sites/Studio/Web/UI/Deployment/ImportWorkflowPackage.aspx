@@ -11,21 +11,21 @@
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server" OnActivePageChanged="WizardForm_ActivePageChanged">
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server" Title="Workflow Import"><ContentTemplate>
 <rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><asp:CustomValidator ID="cvalAttachment" runat="server" OnServerValidate="cvalAttachment_ServerValidate" /><asp:Label ID="lblMessage" runat="server" /><sd:WizardButton ID="btnUploadNext" runat="server" Text="Next" OnClick="OnNextClick" /><sd:WizardButton ID="btnUploadCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import - Elements"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage2" runat="server" Title="Workflow Import - Elements"><ContentTemplate>
 <uc:ObjectsTreeCtrl ID="importElementsTree" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" Text="Validate" /><sd:WizardButton ID="btnTreeBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnTreeNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import - Missing Extensions"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage3" runat="server" Title="Workflow Import - Missing Extensions"><ContentTemplate>
 <asp:RadioButton ID="rbCancel" runat="server" GroupName="MissingExtensions" Text="Cancel the import" Checked="true" /><asp:RadioButton ID="rbIgnore" runat="server" GroupName="MissingExtensions" Text="Ignore the missing extensions" /><sd:WizardButton ID="btnExtensionsBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnExtensionsNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import - Mappings"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage4" runat="server" Title="Workflow Import - Mappings"><ContentTemplate>
 <uc:MappingsWizard ID="mappingsWizard" runat="server" /><sd:WizardButton ID="btnMappingsBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnMappingsNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import - Matched Mappings"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage5" runat="server" Title="Workflow Import - Matched Mappings"><ContentTemplate>
 <asp:Label ID="lblMatchedMappings" runat="server" Text="The members that match keep their mappings." /><sd:WizardButton ID="btnMatchedBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnMatchedNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import - Job Hosts"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage6" runat="server" Title="Workflow Import - Job Hosts"><ContentTemplate>
 <uc:JobHostMappingsWizard ID="mwJobs" runat="server" /><sd:WizardButton ID="btnJobsBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnJobsNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import - Confirmation"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage7" runat="server" Title="Workflow Import - Confirmation"><ContentTemplate>
 <sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="Workflow Import"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage8" runat="server" Title="Workflow Import"><ContentTemplate>
 <uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenWorkflow" runat="server" Text="Open workflow" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />

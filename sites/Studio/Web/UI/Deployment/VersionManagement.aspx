@@ -7,7 +7,7 @@
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server"><ContentTemplate>
 <uc:VersionManagementControl ID="versionManagementControl" runat="server" OnItemDataBound="versionManagementControl_ItemDataBound" OnItemCommand="versionManagementControl_ItemCommand" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>

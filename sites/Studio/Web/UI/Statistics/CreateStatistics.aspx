@@ -7,15 +7,15 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="PageScriptManager" runat="server" />
 <sd:WizardForm ID="wizardForm" runat="server" OnNextButtonClick="NextButton_Click" OnFinishButtonClick="FinishButton_Click">
-<sd:WizardTemplatedPage runat="server" Title="New statistic"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage1" runat="server" Title="New statistic"><ContentTemplate>
 <uc:StatisticCreationMethod ID="statisticCreationMethod" runat="server" /><sd:WizardButton ID="MethodNextButton" runat="server" ButtonType="Next" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server" Title="New statistic - Details"><ContentTemplate>
+<sd:WizardTemplatedPage ID="WizardPage2" runat="server" Title="New statistic - Details"><ContentTemplate>
 <uc:StatisticDetails ID="statisticDetails" runat="server" /><sd:WizardButton ID="DetailsBackButton" runat="server" ButtonType="Back" CausesValidation="false" /><sd:WizardButton ID="DetailsNextButton" runat="server" ButtonType="Next" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="editStatisticPage" runat="server" Title="New statistic - Expression"><ContentTemplate>
 <uc:EditStatisticExpression ID="createStatistic" runat="server" /><sd:WizardButton ID="ExpressionBackButton" runat="server" ButtonType="Back" CausesValidation="false" /><sd:WizardButton ID="Finish" runat="server" ButtonType="Finish" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
-<asp:ScriptManager ID="PageScriptManager" runat="server" />
 <asp:UpdatePanel ID="statisticsPanel" runat="server" />
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 </form>
