@@ -20,8 +20,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/> hosts it,
-	/// over an engine whose configuration lists the workflow and solution deployment services, over the tests'
-	/// memory stores and the deployment versions store below.
+	/// over the tests' memory stores and the deployment versions store below.
 	/// </summary>
 	public sealed class DeploymentPagesSite : IDisposable
 	{
@@ -31,20 +30,14 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
-			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Deployment.DeploymentService, SelleZo.Sequence.Deployment\" />"
-				+ "<add type=\"SelleZo.Sequence.Deployment.Solutions.SolutionDeploymentService, SelleZo.Sequence.Deployment\" />",
+			StudioSite.Configure(site, "",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"" + typeof(MemoryDeploymentVersions).AssemblyQualifiedName + "\" />",
-				"<section name=\"mimeTypes\" type=\"SelleZo.Sequence.Configuration.MimeTypesConfigurationSection, SelleZo.Sequence\" />",
-				"<mimeTypes fileLocation=\"Configuration/MimeTypes.config\" />");
-			// The content types the version stores read a package's by (the site ships no list of its own).
-			Directory.CreateDirectory(Path.Combine(site, "Configuration"));
-			File.WriteAllText(Path.Combine(site, "Configuration", "MimeTypes.config"), "<mimeTypes xmlns=\"http://galvirix.com/sequence/2008/03/mimetypes\">"
-				+ "<allowedTypes><add extension=\".zip\" contentType=\"application/zip\" /></allowedTypes></mimeTypes>");
+				+ "<add type=\"" + typeof(MemoryDeploymentVersions).AssemblyQualifiedName + "\" />");
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
 		}
 
 		public StudioProbe Probe { get; private set; }
