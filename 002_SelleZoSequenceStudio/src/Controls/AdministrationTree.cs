@@ -248,6 +248,10 @@ namespace SelleZo.Sequence.Studio.Controls
             {
                 return new SolutionNode(GetAttributeValue<string>(attributes, "Name"), GetAttributeValue<Guid>(attributes, "SolutionId"));
             }
+            else if (nodeType == Cm.SolutionsNodeTypeId)
+            {
+                return new SolutionsNode();
+            }
             return null;
         }
 

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="AddWorkflowToCategoryWizardPage" runat="server"><ContentTemplate><uc:WorkflowSpaceSelector ID="WorkflowSpaceSelector" runat="server" /><asp:Button ID="btnApply" runat="server" /><asp:Button ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="AddWorkflowToCategoryWizardPage" runat="server"><ContentTemplate><uc:WorkflowSpaceSelector ID="WorkflowSpaceSelector" runat="server" /><asp:Button ID="btnApply" runat="server" OnClick="OnApplyButtonClick" /><asp:Button ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -12,6 +12,7 @@
 <asp:LinkButton ID="editCategoryNameImage" runat="server" />
 <asp:LinkButton ID="closeEditCategoryNameImage" runat="server" />
 <rad:RadTextBox ID="categoryNameTextBox" runat="server" />
+<asp:CustomValidator ID="NewLengthValidator" runat="server" ControlToValidate="categoryNameTextBox" ErrorMessage="The name can have at most 255 characters." OnServerValidate="OnNewLengthValidatorServerValidate" />
 <st:HelpLinkButton ID="helpLinkButton" runat="server" />
 <asp:LinkButton ID="addProcessImage" runat="server" />
 <div id="addProcessImageDiv" runat="server"></div>

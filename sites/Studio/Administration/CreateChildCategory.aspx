@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="CategoryNameWizardPage" runat="server"><ContentTemplate><asp:TextBox ID="NewCategoryNameTextBox" runat="server" /><asp:Button ID="btnCreateChildCategory" runat="server" /><asp:Button ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="CategoryNameWizardPage" runat="server"><ContentTemplate><asp:TextBox ID="NewCategoryNameTextBox" runat="server" /><asp:Button ID="btnCreateChildCategory" runat="server" OnClick="OnCreateChildCategoryClick" /><asp:Button ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

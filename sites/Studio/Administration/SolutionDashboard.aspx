@@ -20,8 +20,8 @@
 <asp:Label ID="SolutionIdLabel" runat="server" />
 <asp:LinkButton ID="editDetailsLink" runat="server" />
 <asp:LinkButton ID="exportPackageLink" runat="server" />
-<asp:LinkButton ID="deleteSolutionLink" runat="server" />
-<asp:LinkButton ID="validateSolutionLink" runat="server" />
+<asp:LinkButton ID="deleteSolutionLink" runat="server" OnClick="OnDeleteSolutionLinkClick" />
+<asp:LinkButton ID="validateSolutionLink" runat="server" OnClick="OnValidateSolution" />
 <asp:Label ID="masterWorkflowCommonTasksLabel" runat="server" />
 <div id="existMasterWorkflowTasks" runat="server"></div>
 <asp:Panel ID="masterWorkflowManage" runat="server" />

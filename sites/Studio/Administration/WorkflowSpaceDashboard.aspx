@@ -5,7 +5,7 @@
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager" runat="server" />
 <table id="mainTable" runat="server"></table>
-<asp:ListView ID="workflowTemplateList" runat="server"><LayoutTemplate><asp:Label ID="templateTitleLabel" runat="server" /><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><asp:Label ID="templateLabel" runat="server" /><asp:Label ID="countLabel" runat="server" /></ItemTemplate></asp:ListView>
+<asp:ListView ID="workflowTemplateList" runat="server" OnItemDataBound="OnWorkflowTemplateItemDataBound"><LayoutTemplate><asp:Label ID="templateTitleLabel" runat="server" /><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><asp:Label ID="templateLabel" runat="server" /><asp:Label ID="countLabel" runat="server" /></ItemTemplate></asp:ListView>
 <asp:Label ID="spaceNameLabel" runat="server" />
 <asp:Label ID="dashboardLabel" runat="server" />
 <asp:Label ID="NumerOfInstancesLabel" runat="server" />
