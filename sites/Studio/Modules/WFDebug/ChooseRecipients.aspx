@@ -12,7 +12,7 @@
 <sq:RecipientPicker ID="RecipientPicker" runat="server" />
 <asp:UpdatePanel ID="RecipientsFieldUpdatePanel" runat="server" />
 <asp:HiddenField ID="RecHidden" runat="server" />
-<asp:Button ID="SaveAndCloseButton" runat="server" />
+<asp:Button ID="SaveAndCloseButton" runat="server" OnClick="SaveAndCloseButton_Click" />
 <asp:UpdateProgress ID="UpdateProgress1" runat="server" />
 </form>
 </body>

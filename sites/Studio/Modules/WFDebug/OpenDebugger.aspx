@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="ProcessLabPage" runat="server"><ContentTemplate><asp:TextBox ID="txtWorkflowInstanceId" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="ProcessLabPage" runat="server"><ContentTemplate><asp:TextBox ID="txtWorkflowInstanceId" runat="server" /><asp:Button ID="btnContinue" runat="server" Text="Continue" OnClick="btnContinue_Click" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>
