@@ -12,8 +12,8 @@
 <asp:Label ID="lblTitle" runat="server" />
 <asp:Label ID="Label2" runat="server" />
 <asp:TextBox ID="txtTitle" runat="server" />
-<asp:Button ID="btnSave" runat="server" />
-<asp:Button ID="btnSaveAndNew" runat="server" />
+<asp:Button ID="btnSave" runat="server" OnClick="btnSave_Click" />
+<asp:Button ID="btnSaveAndNew" runat="server" OnClick="btnSaveAndNew_Click" />
 <input type="button" id="btnCancel" runat="server" />
 </form>
 </body>

@@ -7,14 +7,14 @@
 <table>
 <tr><td id="spSetting" runat="server"></td><td id="selectSp" runat="server"></td><td id="prmSp" runat="server"></td><td id="ExprErr" runat="server"></td><td id="tableBottom" runat="server"></td></tr>
 </table>
-<sd:GridView ID="gvParameters" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:Label ID="lblName" runat="server" /><asp:Label ID="lblType" runat="server" /><asp:DropDownList ID="ddFieldType" runat="server" /><asp:Label ID="lblSource" runat="server" /><asp:Label ID="lblDisplay" runat="server" /><asp:TextBox ID="txtDefault" runat="server" /><asp:DropDownList ID="ddDefault" runat="server" /><asp:CheckBox ID="chkDefault" runat="server" /><asp:CheckBox ID="chkShow" runat="server" /><asp:TextBox ID="txtCaption" runat="server" /><input type="button" id="btnCaption" runat="server" /><input type="button" id="btnChangeSource" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView>
+<sd:GridView ID="gvParameters" runat="server" OnRowDataBound="gvParameters_OnRowDataBound"><Columns><asp:TemplateField><ItemTemplate><asp:Label ID="lblName" runat="server" /><asp:Label ID="lblType" runat="server" /><asp:DropDownList ID="ddFieldType" runat="server" /><asp:Label ID="lblSource" runat="server" /><asp:Label ID="lblDisplay" runat="server" /><asp:TextBox ID="txtDefault" runat="server" /><asp:DropDownList ID="ddDefault" runat="server" /><asp:CheckBox ID="chkDefault" runat="server" /><asp:CheckBox ID="chkShow" runat="server" /><asp:TextBox ID="txtCaption" runat="server" /><input type="button" id="btnCaption" runat="server" /><input type="button" id="btnChangeSource" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView>
 <asp:HiddenField ID="captionHiddenField" runat="server" />
 <asp:ListBox ID="lstStoredProcedures" runat="server" />
 <div id="divScroll" runat="server"></div>
 <input type="button" id="btnRef" runat="server" />
-<asp:Button ID="btnValidation" runat="server" />
+<asp:Button ID="btnValidation" runat="server" OnClick="btnValidation_Click" />
 <input type="button" id="btnCancel" runat="server" />
-<asp:Button ID="btnNext" runat="server" />
+<asp:Button ID="btnNext" runat="server" OnClick="btnNext_Click" />
 <input type="hidden" id="hParameters" runat="server" />
 <input type="hidden" id="hParam" runat="server" />
 <input type="hidden" id="hType" runat="server" />

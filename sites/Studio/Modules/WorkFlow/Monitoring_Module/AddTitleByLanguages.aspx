@@ -14,8 +14,8 @@
 <asp:TextBox ID="txtTitle" runat="server" />
 <asp:Label ID="lblDesc" runat="server" />
 <textarea id="txtDescription" runat="server"></textarea>
-<asp:Button ID="btnSave" runat="server" />
-<asp:Button ID="btnSaveAndNew" runat="server" />
+<asp:Button ID="btnSave" runat="server" OnClick="btnSave_Click" />
+<asp:Button ID="btnSaveAndNew" runat="server" OnClick="btnSaveAndNew_Click" />
 <input type="button" id="btnCancel" runat="server" />
 </form>
 </body>
