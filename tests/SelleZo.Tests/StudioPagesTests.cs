@@ -1,0 +1,185 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The design studio's site hosted as <see cref="StudioSite"/> hosts it, over an administration store that
+	/// keeps the categories' names and levels (<see cref="StudioCategoriesProvider"/>).
+	/// </summary>
+	public sealed class StudioCategoriesSite : IDisposable
+	{
+		readonly string site;
+
+		public StudioCategoriesSite()
+		{
+			site = TestSites.Copy("Studio");
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
+			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(StudioCategoriesProvider).AssemblyQualifiedName + "\" />");
+			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+		}
+
+		public StudioProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
+	/// The portal tests' category store, which also reads a category back with its level and renames it.
+	/// </summary>
+	internal sealed class StudioCategoriesProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider
+	{
+		static readonly Dictionary<Guid, byte> Levels = new Dictionary<Guid, byte>();
+
+		public new void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId)
+		{
+			Categories.Add(Tuple.Create(id, name, parentId));
+			Levels[id] = levelId;
+		}
+
+		public new IDataReader GetCategory(Guid id)
+		{
+			var table = new DataTable();
+			table.Columns.Add("fldNumber", typeof(Guid));
+			table.Columns.Add("fldName", typeof(string));
+			table.Columns.Add("fldLevelId", typeof(byte));
+			foreach (var category in Categories.Where(c => c.Item1 == id))
+				table.Rows.Add(category.Item1, category.Item2, Levels[id]);
+			return table.CreateDataReader();
+		}
+
+		public new Guid UpdateCategory(Guid id, string name)
+		{
+			int index = Categories.FindIndex(c => c.Item1 == id);
+			Categories[index] = Tuple.Create(id, name, Categories[index].Item3);
+			return id;
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>Adds a top category through the administration service; returns its id.</summary>
+		public Guid AddTopCategory(string name)
+		{
+			Guid id = Guid.NewGuid();
+			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IAdministrationService>().AddCategory(id, name, "", Guid.Empty, 1);
+			return id;
+		}
+
+		/// <summary>The names of the categories the administration service lists under the parent given.</summary>
+		public string[] ChildCategories(Guid parentId)
+		{
+			var names = new List<string>();
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+			using (IDataReader reader = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IAdministrationService>().GetCategorySubTree(Developer.UserId, parentId, true))
+				while (reader.Read())
+					if ((int)reader["fldType"] == 1)
+						names.Add((string)reader["fldName"]);
+			return names.ToArray();
+		}
+
+		/// <summary>The category's stored name.</summary>
+		public string CategoryName(Guid id)
+		{
+			using (IDataReader reader = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IAdministrationService>().GetCategory(id))
+				return reader.Read() ? (string)reader["fldName"] : null;
+		}
+	}
+
+	public class StudioCategoryPagesTests : IClassFixture<StudioCategoriesSite>
+	{
+		readonly StudioCategoriesSite site;
+
+		public StudioCategoryPagesTests(StudioCategoriesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void TheCreateButtonAddsAChildCategoryUnderTheStoredOne()
+		{
+			Guid parentId = site.Probe.AddTopCategory("Finance");
+			const string page = "~/Administration/CreateChildCategory.aspx";
+			string query = "categoryId=" + parentId;
+			string form = site.Probe.ProcessPage(page, query);
+
+			site.Probe.PostPage(page, query, TestSites.PostBack(form, Name(form, "NewCategoryNameTextBox") + "=Invoices", Name(form, "btnCreateChildCategory") + "=Create"));
+
+			Assert.Equal(new[] { "Invoices" }, site.Probe.ChildCategories(parentId));
+		}
+
+		[Fact]
+		public void TheCategoryDashboardsLengthValidatorRefusesANameOfMoreThan255Characters()
+		{
+			Guid id = site.Probe.AddTopCategory("Purchasing");
+			const string page = "~/Administration/CategoryDashboard.aspx";
+			string query = "categoryId=" + id;
+			string dashboard = site.Probe.ProcessPageInSession(page, query, null);
+
+			// The rename link's postback, as its href sends it.
+			string form = TestSites.PostBack(dashboard, Name(dashboard, "categoryNameTextBox") + "=" + new string('x', 256));
+			string posted = site.Probe.ProcessPageInSession(page, query, form.Replace("__EVENTTARGET=&", "__EVENTTARGET=closeEditCategoryNameImage&"));
+
+			Assert.Contains("<span id=\"NewLengthValidator\" style=\"color:Red;\">The name can have at most 255 characters.</span>", posted);
+			Assert.Equal("Purchasing", site.Probe.CategoryName(id));
+		}
+
+		/// <summary>The name a rendered input whose id ends with the id given posts under.</summary>
+		static string Name(string page, string id)
+		{
+			return Regex.Match(page, "<input[^>]*name=\"([^\"]*" + id + ")\"").Groups[1].Value;
+		}
+	}
+
+	public class StudioStartScreenTests : IClassFixture<StudioSite>
+	{
+		readonly StudioSite site;
+
+		public StudioStartScreenTests(StudioSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void TheStartScreensSolutionsRootListsTheStoredSolutionOnItsExpandAfterAPostback()
+		{
+			site.Probe.AddSolution("Vendor onboarding");
+			string page = site.Probe.ProcessPage("~/Default.aspx", "");
+			Assert.DoesNotContain("Vendor onboarding", page);
+
+			// The Solutions root's expand, posted back as the client does, with the page's view state and the tree's client state.
+			string expanded = site.Probe.ProcessPage("~/Default.aspx", "__EVENTTARGET=administrationTree&__EVENTARGUMENT=Expand:1"
+				+ "&__VIEWSTATE=" + Uri.EscapeDataString(Field(page, "__VIEWSTATE"))
+				+ "&administrationTree_ClientState=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(Field(page, "administrationTree_ClientState"))));
+
+			Assert.Contains(">Vendor onboarding</span>", expanded);
+		}
+
+		static string Field(string page, string name)
+		{
+			return Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
+		}
+	}
+}
