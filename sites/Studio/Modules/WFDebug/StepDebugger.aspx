@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="ProcessLabPage" runat="server"><ContentTemplate><asp:Button ID="btnContinue" runat="server" /><asp:TextBox ID="txtWorkflowInstanceId" runat="server" /><asp:RadioButton ID="rdConnect" runat="server" /><asp:RadioButton ID="rdLastInstance" runat="server" /><asp:RadioButton ID="rdNew" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="ProcessLabPage" runat="server"><ContentTemplate><asp:Button ID="btnContinue" runat="server" OnClick="btnContinue_Click" /><asp:TextBox ID="txtWorkflowInstanceId" runat="server" /><asp:RadioButton ID="rdConnect" runat="server" /><asp:RadioButton ID="rdLastInstance" runat="server" /><asp:RadioButton ID="rdNew" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>
