@@ -6,5 +6,5 @@
 <tr><td id="tdText" runat="server"></td></tr>
 </table>
 <asp:Repeater ID="expFields" runat="server"><ItemTemplate><asp:TextBox ID="txtCaption" runat="server" /><asp:TextBox ID="txtField" runat="server" /></ItemTemplate></asp:Repeater>
-<expressi10:ExpressionTreeView ID="WfExpTreeView" runat="server" />
+<expressi10:ExpressionTreeView ID="WfExpTreeView" runat="server" OnRetrieveRuntime="OnWfExpTreeViewRetrieveRuntime" />
 <wizard11:PostBackEventHandlerUpdatePanel ID="PostBackEventHandlerUpdatePanel1" runat="server" />

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="DisplayFieldsPage" runat="server"><ContentTemplate><expressi10:ExpressionTreeView ID="WfExpTreeView" runat="server" /><sd:WizardButton ID="AddButton" runat="server" /><sd:WizardButton ID="ModifyButton" runat="server" /><sd:WizardButton ID="RemoveButton" runat="server" /><asp:TextBox ID="DisplayFieldTextBox" runat="server" /><asp:TextBox ID="DisplayFieldNameTextBox" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="DisplayFieldsPage" runat="server"><ContentTemplate><expressi10:ExpressionTreeView ID="WfExpTreeView" runat="server" OnPopulating="OnWfExpTreeViewPopulating" OnRetrieveRuntime="OnWfExpTreeViewRetrieveRuntime" /><sd:WizardButton ID="AddButton" runat="server" /><sd:WizardButton ID="ModifyButton" runat="server" /><sd:WizardButton ID="RemoveButton" runat="server" OnClick="RemoveButton_Click" /><asp:TextBox ID="DisplayFieldTextBox" runat="server" /><asp:TextBox ID="DisplayFieldNameTextBox" runat="server" /><sd:WizardButton ID="FinishButton" runat="server" ButtonType="Finish" OnClick="FinishButton_Click" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

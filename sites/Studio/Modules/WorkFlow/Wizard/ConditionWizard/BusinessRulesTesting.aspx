@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="BusinessRulesTestingPage" runat="server"><ContentTemplate><asp:Label ID="lblListTitle" runat="server" /><sd:GridView ID="gridConditionList" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="BusinessRulesTestingPage" runat="server"><ContentTemplate><asp:Label ID="lblListTitle" runat="server" /><sd:GridView ID="gridConditionList" runat="server" AutoGenerateColumns="false" OnRowDataBound="gridConditionList_RowDataBound"><Columns><asp:TemplateField /><asp:TemplateField /></Columns></sd:GridView></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

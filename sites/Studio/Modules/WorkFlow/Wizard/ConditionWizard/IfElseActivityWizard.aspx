@@ -4,7 +4,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<uc:BusinessRuleExpressionWizard ID="BreWizard" runat="server" />
+<uc:BusinessRuleExpressionWizard ID="BreWizard" runat="server" OnRetrieveExpressionArguments="OnBreWizardRetrieveExpressionArguments" />
 </form>
 </body>
 </html>

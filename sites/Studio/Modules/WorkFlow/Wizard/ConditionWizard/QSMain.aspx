@@ -7,7 +7,7 @@
 <form id="Form1" runat="server">
 <sd:HelpLinkButton ID="helpLinkButton" runat="server" />
 <uc:QuickSearchFieldsWizardUserControl ID="ExpFields" runat="server" />
-<sd:WizardButton ID="BtnOk" runat="server" />
+<sd:WizardButton ID="BtnOk" runat="server" OnClick="BtnOk_Click" />
 <sd:WizardButton ID="btnCancel" runat="server" />
 </form>
 </body>

@@ -9,11 +9,11 @@
 <div id="UserPanel" runat="server"></div>
 <div id="combo" runat="server"></div>
 <asp:TextBox ID="SearchUserTextBox" runat="server" />
-<asp:ImageButton ID="SearchUserImageButton" runat="server" />
+<asp:ImageButton ID="SearchUserImageButton" runat="server" OnClick="OnSearchUserImageButtonClick" />
 <asp:ListBox ID="UserListBox" runat="server" />
 <div id="DepartmentPanel" runat="server"></div>
 <asp:TextBox ID="txtSearchDepartment" runat="server" />
-<asp:ImageButton ID="ibtnSearchDepartment" runat="server" />
+<asp:ImageButton ID="ibtnSearchDepartment" runat="server" OnClick="OnSearchDepartmentImageButtonClick" />
 <asp:ListBox ID="DepartmentListBox" runat="server" />
 <div id="FieldsPanel" runat="server"></div>
 <asp:ListBox ID="FieldsListBox" runat="server" />
@@ -23,5 +23,5 @@
 <asp:ListBox ID="CalendarsListBox" runat="server" />
 <div id="SqlFunctionsPanel" runat="server"></div>
 <asp:ListBox ID="SqlFunctionsListBox" runat="server" />
-<asp:Button ID="AddCalendarExpressionButton" runat="server" />
+<asp:Button ID="AddCalendarExpressionButton" runat="server" OnClick="OnAddCalendarExpressionButton" />
 <asp:ListBox ID="CalendarExpressionListBox" runat="server" />

@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="FilesTreeViewPage" runat="server"><ContentTemplate><asp:TreeView ID="treeView" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="FilesTreeViewPage" runat="server"><ContentTemplate><asp:TreeView ID="treeView" runat="server" OnTreeNodePopulate="treeView_TreeNodePopulate"><Nodes><asp:TreeNode Text="Shared Resources" /></Nodes></asp:TreeView></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -8,7 +8,7 @@
 </table>
 <asp:DropDownList ID="FormsName" runat="server" />
 <input type="hidden" id="Twfid" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 </form>
 </body>
 </html>

@@ -7,7 +7,7 @@
 <tr><td id="Select" runat="server"></td><td id="NoSubTd" runat="server"></td><td id="subFormTd" runat="server"></td></tr>
 </table>
 <asp:DropDownList ID="FormsName" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 </form>
 </body>
 </html>

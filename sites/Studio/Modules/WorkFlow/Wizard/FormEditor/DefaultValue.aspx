@@ -12,7 +12,7 @@
 <asp:ListBox ID="listbox6" runat="server" />
 <input type="text" id="constValue" runat="server" />
 <input type="button" id="AdvancedBtn" runat="server" />
-<asp:Button ID="BtnUpdate" runat="server" />
+<asp:Button ID="BtnUpdate" runat="server" OnClick="BtnUpdate_Click" />
 </form>
 </body>
 </html>

@@ -9,9 +9,9 @@
 </table>
 <input type="hidden" id="hdOldExpression" runat="server" />
 <asp:Label ID="lblSuccess" runat="server" />
-<asp:Button ID="btnValidate" runat="server" />
-<asp:Button ID="next" runat="server" />
-<uc:WorkflowExpressionBuilder ID="workflowExpressionBuilder" runat="server" />
+<asp:Button ID="btnValidate" runat="server" OnClick="btnValidate_Click" />
+<asp:Button ID="next" runat="server" OnClick="next_Click" />
+<uc:WorkflowExpressionBuilder ID="workflowExpressionBuilder" runat="server" OnRetrieveRuntime="OnWorkflowExpressionBuilderRetrieveRuntime" />
 <input type="text" id="lastActivityId" runat="server" />
 </form>
 </body>

@@ -4,11 +4,11 @@
 <body>
 <form id="Form1" runat="server">
 <asp:Button ID="btnAction" runat="server" />
-<asp:DropDownList ID="drpComboList" runat="server" />
+<asp:DropDownList ID="drpComboList" runat="server" AutoPostBack="true" OnSelectedIndexChanged="drpComboList_SelectedIndexChanged" />
 <asp:TextBox ID="txtCurrentCombo" runat="server" />
 <asp:DropDownList ID="drpFieldsList" runat="server" />
 <asp:DropDownList ID="drpCurrentField" runat="server" />
-<asp:Button ID="Button1" runat="server" />
+<asp:Button ID="Button1" runat="server" OnClick="Button1_Click" />
 </form>
 </body>
 </html>

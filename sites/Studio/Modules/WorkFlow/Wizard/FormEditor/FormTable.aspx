@@ -23,8 +23,8 @@
 <asp:Button ID="btnConnectionString" runat="server" />
 <input type="checkbox" id="chkDuplicatable" runat="server" />
 <input type="checkbox" id="chkCustView" runat="server" />
-<sd:WizardButton ID="btnNew" runat="server" />
-<sd:WizardButton ID="btnNext" runat="server" />
+<sd:WizardButton ID="btnNew" runat="server" OnClick="btnNew_Click" />
+<sd:WizardButton ID="btnNext" runat="server" OnClick="btnNext_Click" />
 <sd:WizardButton ID="btnBack" runat="server" />
 <input type="hidden" id="HidTableName" runat="server" />
 <input type="hidden" id="HidTableLink" runat="server" />

@@ -6,7 +6,7 @@
 <asp:Label ID="Label1" runat="server" />
 <asp:Label ID="lblWebServiceFile" runat="server" />
 <asp:TextBox ID="txtWebServiceFile" runat="server" />
-<asp:Button ID="BtnPublish" runat="server" />
+<asp:Button ID="BtnPublish" runat="server" OnClick="BtnPublish_Click" />
 </form>
 </body>
 </html>

@@ -5,15 +5,15 @@
 <form id="Form1" runat="server">
 <asp:ScriptManager ID="sm1" runat="server" />
 <asp:UpdatePanel ID="pan1" runat="server" />
-<asp:RadioButton ID="rdSystem" runat="server" />
-<asp:RadioButton ID="rdUser" runat="server" />
-<asp:ListBox ID="lstValidationName" runat="server" />
+<asp:RadioButton ID="rdSystem" runat="server" GroupName="ValidationType" AutoPostBack="true" OnCheckedChanged="rdUser_CheckedChanged" />
+<asp:RadioButton ID="rdUser" runat="server" GroupName="ValidationType" AutoPostBack="true" OnCheckedChanged="rdUser_CheckedChanged" />
+<asp:ListBox ID="lstValidationName" runat="server" AutoPostBack="true" OnSelectedIndexChanged="lstValidationName_SelectedIndexChanged" />
 <asp:TextBox ID="txtValName" runat="server" />
 <asp:TextBox ID="txtValRegex" runat="server" />
 <asp:TextBox ID="txtValMsg" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
-<asp:Button ID="btnOkay" runat="server" />
-<asp:Button ID="btnClear" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
+<asp:Button ID="btnOkay" runat="server" OnClick="btnOkay_Click" />
+<asp:Button ID="btnClear" runat="server" OnClick="btnClear_Click" />
 </form>
 </body>
 </html>

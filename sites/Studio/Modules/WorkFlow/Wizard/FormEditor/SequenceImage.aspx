@@ -10,8 +10,8 @@
 <input type="text" id="TargetURL" runat="server" />
 <input type="text" id="txtWidth" runat="server" />
 <input type="text" id="txtHeight" runat="server" />
-<asp:Button ID="CancelBtn" runat="server" />
-<asp:Button ID="NextBtn" runat="server" />
+<asp:Button ID="CancelBtn" runat="server" OnClick="CancelBtn_Click" />
+<asp:Button ID="NextBtn" runat="server" OnClick="NextBtn_Click" />
 </form>
 </body>
 </html>

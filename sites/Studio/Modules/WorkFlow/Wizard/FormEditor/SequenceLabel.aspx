@@ -7,7 +7,7 @@
 <tr><td id="tdTitle" runat="server"></td></tr>
 </table>
 <textarea id="txtLabel" runat="server"></textarea>
-<asp:Button ID="btnNext" runat="server" />
+<asp:Button ID="btnNext" runat="server" OnClick="btnNext_Click" />
 <div id="HtmlEditor" runat="server"></div>
 </form>
 </body>

@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="ListVersionsPage" runat="server"><ContentTemplate><asp:Button ID="btnRestore" runat="server" /><sd:GridView ID="gvVersions" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:Label ID="lblLabelName" runat="server" /><asp:Button ID="btnViewDescription" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="ListVersionsPage" runat="server"><ContentTemplate><asp:Button ID="btnRestore" runat="server" /><sd:GridView ID="gvVersions" runat="server" AutoGenerateColumns="false" OnRowDataBound="gvVersions_RowDataBound"><Columns><asp:TemplateField HeaderText="Version" /><asp:TemplateField HeaderText="Checked In" /><asp:TemplateField HeaderText="User" /><asp:TemplateField HeaderText="Label"><ItemTemplate><asp:Label ID="lblLabelName" runat="server" /><asp:Button ID="btnViewDescription" runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:Button ID="btnCancel" runat="server" />
 </form>

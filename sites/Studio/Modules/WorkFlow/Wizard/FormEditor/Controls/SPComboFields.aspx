@@ -5,7 +5,7 @@
 <form id="Form1" runat="server">
 <asp:ListBox ID="lstSPFields" runat="server" />
 <asp:TextBox ID="txtSelectedField" runat="server" />
-<asp:Button ID="btnFinish" runat="server" />
+<asp:Button ID="btnFinish" runat="server" OnClick="btnFinish_Click" />
 </form>
 </body>
 </html>

@@ -6,7 +6,7 @@
 <asp:DataGrid ID="dgParameters" runat="server"><Columns><asp:TemplateColumn><ItemTemplate><asp:Label ID="lblName" runat="server" /><asp:Label ID="lblType" runat="server" /><asp:Label ID="lblSize" runat="server" /><asp:TextBox ID="txtValue" runat="server" /><input type="button" id="btn3Dots" runat="server" /></ItemTemplate></asp:TemplateColumn></Columns></asp:DataGrid>
 <asp:ListBox ID="lstStoredProcedures" runat="server" />
 <div id="divScroll" runat="server"></div>
-<asp:Button ID="btnNext" runat="server" />
+<asp:Button ID="btnNext" runat="server" OnClick="btnNext_Click" />
 <input type="hidden" id="hParameters" runat="server" />
 <input type="button" id="ExprButton" runat="server" />
 </form>

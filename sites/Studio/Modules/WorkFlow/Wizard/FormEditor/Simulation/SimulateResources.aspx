@@ -7,7 +7,7 @@
 <asp:TextBox ID="txtDefaultAllocation" runat="server" />
 <asp:Label ID="lblDuration" runat="server" />
 <asp:TextBox ID="txtDuration" runat="server" />
-<asp:Button ID="btnUpdate" runat="server" />
+<asp:Button ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
 </form>
 </body>
 </html>
