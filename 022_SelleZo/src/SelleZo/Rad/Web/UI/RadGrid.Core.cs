@@ -53,6 +53,8 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object EventItemCommand = new object();
         private static readonly object EventDeleteCommand = new object();
         private static readonly object EventInsertCommand = new object();
+        private static readonly object EventUpdateCommand = new object();
+        private static readonly object EventItemDeleted = new object();
         private static readonly object EventRowDrop = new object();
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -273,6 +275,20 @@ namespace SelleZo.Rad.Web.UI
         {
             add { Events.AddHandler(EventInsertCommand, value); }
             remove { Events.RemoveHandler(EventInsertCommand, value); }
+        }
+
+        /// <summary>An edited row's Update command, raised after ItemCommand unless that canceled it.</summary>
+        public event GridCommandEventHandler UpdateCommand
+        {
+            add { Events.AddHandler(EventUpdateCommand, value); }
+            remove { Events.RemoveHandler(EventUpdateCommand, value); }
+        }
+
+        /// <summary>A row the grid's automatic delete (AllowAutomaticDeletes) removed through its data source.</summary>
+        public event GridDeletedEventHandler ItemDeleted
+        {
+            add { Events.AddHandler(EventItemDeleted, value); }
+            remove { Events.RemoveHandler(EventItemDeleted, value); }
         }
 
         /// <summary>The selected rows of the master table, in order.</summary>
@@ -538,6 +554,7 @@ namespace SelleZo.Rad.Web.UI
                         view.SortExpressions.Clear();
                     }
                     view.SortExpressions.AddSortExpression(new GridSortExpression { FieldName = field, SortOrder = next });
+                    CallOnSortCommand(new GridSortCommandEventArgs(e.Item, e.CommandSource, field, existing == null ? GridSortOrder.None : existing.SortOrder, next));
                     view.Rebind();
                     break;
                 case RebindGridCommandName:
@@ -548,6 +565,32 @@ namespace SelleZo.Rad.Web.UI
                     if (deleteHandler != null)
                     {
                         deleteHandler(this, e);
+                    }
+                    DataSourceView dataSource = AllowAutomaticDeletes && !e.Canceled && e.Item is GridDataItem ? GetDataSourceView() : null;
+                    if (dataSource != null)
+                    {
+                        OrderedDictionary keys = new OrderedDictionary();
+                        foreach (string key in view.DataKeyNames ?? new string[0])
+                        {
+                            keys[key] = ((GridDataItem)e.Item).GetDataKeyValue(key);
+                        }
+                        dataSource.Delete(keys, null, (affected, error) =>
+                        {
+                            GridDeletedEventHandler deleted = (GridDeletedEventHandler)Events[EventItemDeleted];
+                            if (deleted != null)
+                            {
+                                deleted(this, new GridDeletedEventArgs((GridDataItem)e.Item));
+                            }
+                            view.Rebind();
+                            return error == null;
+                        });
+                    }
+                    break;
+                case UpdateCommandName:
+                    GridCommandEventHandler updateHandler = (GridCommandEventHandler)Events[EventUpdateCommand];
+                    if (updateHandler != null)
+                    {
+                        updateHandler(this, e);
                     }
                     break;
                 case PerformInsertCommandName:

@@ -19,6 +19,7 @@ namespace SelleZo.Rad.Web.UI
             base.InitializeCell(cell, columnIndex, inItem);
             if (inItem is GridDataItem)
             {
+                cell.Controls.Clear();
                 var link = new HyperLink { ID = UniqueName + "DeleteLink", Text = Text, NavigateUrl = "javascript:void(0)" };
                 string remove = "var r=this.parentNode;while(r&&r.tagName!='TR'){r=r.parentNode;}if(r){r.parentNode.removeChild(r);}return false;";
                 link.Attributes["onclick"] = string.IsNullOrEmpty(ConfirmText)

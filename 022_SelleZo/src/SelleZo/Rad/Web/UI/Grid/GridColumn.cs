@@ -124,7 +124,10 @@ namespace SelleZo.Rad.Web.UI
         {
             if (inItem is GridHeaderItem)
             {
-                cell.Text = HttpUtility.HtmlEncode(HeaderText ?? string.Empty);
+                // The header's text is the cell's first control: a link that sends the grid's Sort command where the table sorts by the column.
+                string text = HttpUtility.HtmlEncode(HeaderText ?? string.Empty);
+                cell.Controls.Add(Owner != null && Owner.AllowSorting && AllowSorting && !string.IsNullOrEmpty(GetSortExpression())
+                    ? new LinkButton { Text = text, CommandName = RadGrid.SortCommandName, CommandArgument = GetSortExpression() } : (Control)new LiteralControl(text));
                 cell.ToolTip = HeaderTooltip ?? string.Empty;
                 cell.MergeStyle(HeaderStyle);
             }

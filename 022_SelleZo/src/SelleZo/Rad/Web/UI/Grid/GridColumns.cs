@@ -173,6 +173,23 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>How the question is asked (the browser's dialog or the page's window), and the window's title.</summary>
         public GridConfirmDialogType ConfirmDialogType { get; set; }
         public string ConfirmTitle { get; set; }
+
+        /// <summary>A data row's cell holds the column's button (a link, push or image button), which sends its command.</summary>
+        public override void InitializeCell(TableCell cell, int columnIndex, GridItem inItem)
+        {
+            base.InitializeCell(cell, columnIndex, inItem);
+            if (inItem is GridDataItem)
+            {
+                IButtonControl button = ButtonType == GridButtonColumnType.ImageButton ? new ImageButton { ImageUrl = ImageUrl, AlternateText = Text }
+                    : ButtonType == GridButtonColumnType.PushButton ? (IButtonControl)new Button { Text = Text } : new LinkButton { Text = Text };
+                button.CommandName = CommandName;
+                button.CommandArgument = CommandArgument;
+                ((WebControl)button).CssClass = ButtonCssClass;
+                if (!string.IsNullOrEmpty(ConfirmText))
+                    ((WebControl)button).Attributes["onclick"] = "if(!confirm(" + HttpUtility.JavaScriptStringEncode(ConfirmText, true) + ")){return false;}";
+                cell.Controls.Add((Control)button);
+            }
+        }
     }
 
     public class GridEditCommandColumn : GridColumn
