@@ -6,9 +6,9 @@
 <body id="body" runat="server">
 <form id="form1" runat="server">
 <rad:RadScriptManager ID="RadScriptManager1" runat="server" />
-<rad:RadGrid ID="rolesTableGridView" runat="server" />
+<rad:RadGrid ID="rolesTableGridView" runat="server" OnItemDataBound="OnLookUpTableGridViewItemDataBound" OnItemCommand="OnLookUpTableGridViewItemCommand" OnDeleteCommand="OnLookUpTableGridViewDeleteCommand"><MasterTableView DataKeyNames="UniqueId"><Columns><rad:GridBoundColumn DataField="Name" HeaderText="Name" /><rad:GridBoundColumn DataField="Allowed" HeaderText="Allowed" /><rad:GridBoundColumn DataField="Denied" HeaderText="Denied" /><rad:GridButtonColumn UniqueName="Edit" ButtonType="ImageButton" /><rad:GridButtonColumn UniqueName="Duplicate" ButtonType="ImageButton" CommandName="Duplicate" /><rad:GridButtonColumn UniqueName="Delete" ButtonType="ImageButton" CommandName="Delete" /></Columns></MasterTableView></rad:RadGrid>
 <div id="mainContainer" runat="server"></div>
-<asp:Button ID="exportButton" runat="server" />
+<asp:Button ID="exportButton" runat="server" OnClick="OnExportButtonClick" />
 <div id="gridTitle" runat="server"></div>
 <asp:Label ID="tableNameLabel" runat="server" />
 <asp:Image ID="exportImage" runat="server" />

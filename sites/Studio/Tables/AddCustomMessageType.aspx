@@ -6,7 +6,7 @@
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="RequiredFieldValidator" runat="server" ControlToValidate="NameTextBox" />
-<asp:CustomValidator ID="CustomValidator1" runat="server" />
+<asp:CustomValidator ID="CustomValidator1" runat="server" ControlToValidate="NameTextBox" OnServerValidate="OnNameServerValidate" />
 <asp:Label ID="IconLabel" runat="server" />
 <asp:TextBox ID="IconTextBox" runat="server" />
 <asp:Label ID="UrlLabel" runat="server" />

@@ -5,7 +5,7 @@
 <asp:ScriptManager ID="PageScriptManager" runat="server" />
 <div id="body" runat="server"></div>
 <form id="AddForm" runat="server"></form>
-<sx:DataManagerControl ID="dmDataManager" runat="server" />
+<sx:DataManagerControl ID="dmDataManager" runat="server" OnDataContextManagerCreating="OnDataContextManagerCreating" />
 <asp:Label ID="lblTableName" runat="server" />
 <asp:Label ID="lblDeveloper" runat="server" />
 <asp:Label ID="lblReq1" runat="server" />

@@ -16,7 +16,7 @@
 <asp:Label ID="lblLanguage" runat="server" />
 <asp:Label ID="lblReq4" runat="server" />
 <asp:DropDownList ID="cmbLanguage" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 <input type="button" id="btnCancel" runat="server" />
 <input type="reset" id="btnReset" runat="server" />
 </form>

@@ -7,7 +7,7 @@
 <asp:TextBox ID="PasswordTextBox" runat="server" />
 <asp:Label ID="ConfirmPasswordLabel" runat="server" />
 <asp:TextBox ID="ConfirmPasswordTextBox" runat="server" />
-<asp:Button ID="btnUpdate" runat="server" />
+<asp:Button ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
 <input type="submit" id="btnCancel" runat="server" />
 </form>
 </body>

@@ -6,8 +6,8 @@
 <body>
 <form id="form" runat="server">
 <rad:RadScriptManager ID="RadScriptManager" runat="server" />
-<rad:RadGrid ID="DataStreamsDefinitionRadGrid" runat="server" />
-<asp:Button ID="ExportButton" runat="server" />
+<rad:RadGrid ID="DataStreamsDefinitionRadGrid" runat="server" OnNeedDataSource="OnDataStreamsDefinitionRadGridNeedDataSource" OnItemDataBound="OnDataStreamsDefinitionRadGridItemDataBound"><MasterTableView DataKeyNames="Id"><Columns><rad:GridButtonColumn UniqueName="Edit" ButtonType="ImageButton" /><rad:GridBoundColumn DataField="Name" /><rad:GridBoundColumn DataField="Description" /><rad:GridButtonColumn UniqueName="ManageVersions" ButtonType="ImageButton" /><rad:GridButtonColumn UniqueName="Delete" ButtonType="ImageButton" /></Columns></MasterTableView></rad:RadGrid>
+<asp:Button ID="ExportButton" runat="server" OnClick="OnExportButtonClick" />
 <asp:UpdatePanel ID="DataStreamDefinitionUpdatePanel" runat="server" />
 <div id="gridTitle" runat="server"></div>
 <asp:Label ID="DataStreamsTitleLabel" runat="server" />

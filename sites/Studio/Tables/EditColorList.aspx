@@ -9,9 +9,9 @@
 <tr><td id="TOPTitle" runat="server"></td><td id="table5" runat="server"></td><td id="tableBottomCell" runat="server"></td></tr>
 </table>
 <table id="tableBottom" runat="server"></table>
-<asp:GridView ID="colorGrid" runat="server"><Columns><asp:TemplateField><ItemTemplate><rad:RadColorPicker ID="colorPicker" runat="server" /><asp:ImageButton ID="btnDelete" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
+<asp:GridView ID="colorGrid" runat="server" AutoGenerateColumns="false" OnRowDeleting="OnColorGridRowDeleting"><Columns><asp:TemplateField><ItemTemplate><rad:RadColorPicker ID="colorPicker" runat="server" /></ItemTemplate></asp:TemplateField><asp:TemplateField><ItemTemplate><asp:ImageButton ID="btnDelete" runat="server" CommandName="Delete" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="OnAddClick" />
 <asp:Button ID="btnClose" runat="server" />
 </form>
 </body>

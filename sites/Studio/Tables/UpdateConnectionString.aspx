@@ -10,5 +10,5 @@
 <asp:Label ID="lblConnectionString" runat="server" />
 <asp:TextBox ID="txtConnectionString" runat="server" />
 <asp:Label ID="lblReq3" runat="server" />
-<asp:Button ID="btnTest" runat="server" />
+<asp:Button ID="btnTest" runat="server" OnClick="btnTest_Click" />
 </asp:Content>

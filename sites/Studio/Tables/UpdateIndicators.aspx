@@ -11,10 +11,11 @@
 <asp:TextBox ID="txtName" runat="server" />
 <asp:Label ID="lblDescription" runat="server" />
 <asp:TextBox ID="txtDescription" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 <input type="button" id="btnCancel" runat="server" />
 <input type="reset" id="btnReset" runat="server" />
-<asp:Button ID="btnUpdate" runat="server" />
+<asp:Button ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
+<asp:Button ID="btnDelete" runat="server" Text="Delete" OnClick="btnDelete_Click" />
 <input type="button" id="btnClose" runat="server" />
 <input type="reset" id="btnResetU" runat="server" />
 </form>

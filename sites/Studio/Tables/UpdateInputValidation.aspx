@@ -16,7 +16,7 @@
 <asp:Label ID="lblLanguage" runat="server" />
 <asp:Label ID="lblReq4" runat="server" />
 <asp:DropDownList ID="cmbLanguage" runat="server" />
-<asp:Button ID="btnUpdate" runat="server" />
+<asp:Button ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
 <input type="button" id="btnClose" runat="server" />
 <input type="reset" id="btnReset" runat="server" />
 </form>

@@ -20,10 +20,10 @@
 <asp:Label ID="lblColor" runat="server" />
 <asp:Label ID="lblReq4" runat="server" />
 <rad:RadColorPicker ID="cpCoclor" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 <input type="button" id="btnCancel" runat="server" />
 <input type="button" id="btnReset" runat="server" />
-<asp:Button ID="btnUpdate" runat="server" />
+<asp:Button ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
 <input type="button" id="btnClose" runat="server" />
 <input type="button" id="btnResetU" runat="server" />
 </form>

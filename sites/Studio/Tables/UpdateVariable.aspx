@@ -5,7 +5,7 @@
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="Name" runat="server" />
 <asp:RequiredFieldValidator ID="NameRequired" runat="server" ControlToValidate="Name" />
-<asp:CustomValidator ID="NameUnique" runat="server" />
+<asp:CustomValidator ID="NameUnique" runat="server" ControlToValidate="Name" OnServerValidate="OnNameUniqueServerValidate" />
 <asp:Label ID="AliasLabel" runat="server" />
 <asp:TextBox ID="Alias" runat="server" />
 <asp:Label ID="VariableTypesLable" runat="server" />

@@ -25,7 +25,7 @@
 <asp:CheckBox ID="chkInheritPerms" runat="server" />
 <asp:Label ID="lblCalendar" runat="server" />
 <asp:DropDownList ID="cmbCalendar" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 <input type="reset" id="btnReset" runat="server" />
 </form>
 </body>

@@ -9,7 +9,7 @@
 <asp:Label ID="lblTitle" runat="server" />
 <asp:TextBox ID="txtSearchCrt" runat="server" />
 <asp:TextBox ID="txtSearchField" runat="server" />
-<asp:Button ID="btnPostSearch" runat="server" />
+<asp:Button ID="btnPostSearch" runat="server" OnClick="btnPostSearch_Click" />
 <input type="hidden" id="txtOrgNum" runat="server" />
 <input type="hidden" id="txtOrgId" runat="server" />
 <input type="hidden" id="txtEmpId" runat="server" />

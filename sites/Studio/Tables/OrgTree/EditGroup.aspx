@@ -1,5 +1,5 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Tables.OrgTree.EditGroup, SelleZo.Sequence.Studio" MasterPageFile="~/ObsMaster.Master" %>
 <%@ Register TagPrefix="uc" TagName="GroupPropertiesControl" Src="~/Tables/OrgTree/GroupPropertiesControl.ascx" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
-<uc:GroupPropertiesControl ID="GroupProperties" runat="server" />
+<uc:GroupPropertiesControl ID="GroupProperties" runat="server" OnSave="GroupProperties_Save" />
 </asp:Content>

@@ -22,7 +22,7 @@
 <asp:TextBox ID="txtMailbox" runat="server" />
 <asp:Label ID="lblCalendar" runat="server" />
 <asp:DropDownList ID="cmbCalendar" runat="server" />
-<asp:Button ID="btnUpdate" runat="server" />
+<asp:Button ID="btnUpdate" runat="server" OnClick="btnUpdate_Click" />
 <input type="reset" id="btnReset" runat="server" />
 </form>
 </body>

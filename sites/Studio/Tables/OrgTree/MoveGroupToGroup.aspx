@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="st" Namespace="SelleZo.Sequence.Studio.Controls" Assembly="SelleZo.Sequence.Studio" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
 <st:OrganizationTree ID="organizationTree" runat="server" />
-<sf:Button ID="OkButton" runat="server" />
+<sf:Button ID="OkButton" runat="server" OnClick="OkButton_Click" />
 <input type="button" id="btnCancel" runat="server" />
 <asp:HiddenField ID="SelectedOrganizationIdHiddenField" runat="server" />
 </asp:Content>

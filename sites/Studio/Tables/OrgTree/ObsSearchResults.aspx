@@ -2,6 +2,6 @@
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
-<sf:Grid ID="SearchResultsGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="lblNoRecords" runat="server" /><asp:LinkButton ID="lbtnGoToGroup" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
-<asp:ObjectDataSource ID="dataSource" runat="server" />
+<sf:Grid ID="SearchResultsGrid" runat="server" DataSourceID="dataSource" OnItemCreated="SearchResultsGrid_ItemCreated" OnItemDataBound="SearchResultsGrid_ItemDataBound"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="lblNoRecords" runat="server" /><asp:LinkButton ID="lbtnGoToGroup" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
+<asp:ObjectDataSource ID="dataSource" runat="server" TypeName="SelleZo.Sequence.Studio.Tables.OrgTree.ObsSearchResults+ObsSearchResultsDataSource, SelleZo.Sequence.Studio" SelectMethod="GetView" SelectCountMethod="GetRowsCount" EnablePaging="true" StartRowIndexParameterName="startIndex" MaximumRowsParameterName="pageSize" OnObjectCreating="dataSource_ObjectCreating"><SelectParameters><asp:QueryStringParameter Name="search" QueryStringField="search" Type="String" /><asp:QueryStringParameter Name="mode" QueryStringField="mode" Type="Int32" DefaultValue="0" /></SelectParameters></asp:ObjectDataSource>
 </asp:Content>

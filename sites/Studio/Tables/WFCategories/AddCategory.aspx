@@ -6,7 +6,7 @@
 <asp:Label ID="lblTitle" runat="server" />
 <asp:Label ID="lblName" runat="server" />
 <asp:TextBox ID="txt0" runat="server" />
-<asp:Button ID="Add" runat="server" />
+<asp:Button ID="Add" runat="server" OnClick="Add_Click" />
 <input type="button" id="reset1" runat="server" />
 </form>
 </body>

@@ -5,7 +5,7 @@
 <form id="frmAddEmp" runat="server">
 <asp:Label ID="lblTitle" runat="server" />
 <asp:ListBox ID="lstWorkflows" runat="server" />
-<asp:Button ID="btnAdd" runat="server" />
+<asp:Button ID="btnAdd" runat="server" OnClick="btnAdd_Click" />
 <input type="button" id="btnClose" runat="server" />
 </form>
 </body>

@@ -10,7 +10,7 @@
 <input type="checkbox" id="chkSub" runat="server" />
 <asp:DropDownList ID="Cascade" runat="server" />
 <input type="hidden" id="Update" runat="server" />
-<asp:Button ID="ContinueBtn" runat="server" />
+<asp:Button ID="ContinueBtn" runat="server" OnClick="ContinueBtn_Click" />
 <input type="button" id="CancelBtn" runat="server" />
 </form>
 </body>

@@ -6,7 +6,7 @@
 <table>
 <tr><td id="headerTable" runat="server"></td></tr>
 </table>
-<asp:DataGrid ID="groupRoles" runat="server"><Columns><asp:TemplateColumn><ItemTemplate><img id="update" runat="server" /></ItemTemplate></asp:TemplateColumn></Columns></asp:DataGrid>
+<asp:DataGrid ID="groupRoles" runat="server" AutoGenerateColumns="false"><Columns><asp:BoundColumn DataField="Id" /><asp:BoundColumn DataField="DisplayName" /><asp:BoundColumn DataField="RoleInGroup" /><asp:TemplateColumn><ItemTemplate><img id="update" runat="server" /></ItemTemplate></asp:TemplateColumn><asp:TemplateColumn><ItemTemplate><asp:ImageButton ID="removeRole" runat="server" OnClick="OnDeleteButtonClick" /></ItemTemplate></asp:TemplateColumn></Columns></asp:DataGrid>
 <asp:Button ID="addRole" runat="server" />
 </form>
 </body>

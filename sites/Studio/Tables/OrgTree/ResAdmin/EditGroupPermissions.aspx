@@ -5,14 +5,14 @@
 <asp:PlaceHolder ID="SelectWorkflowsPlaceHolder" runat="server" />
 <asp:Label ID="WorkflowsLabel" runat="server" />
 <asp:UpdatePanel ID="SelectWorkflowUpdatePanel" runat="server" />
-<rad:RadListBox ID="AvailableWorkflowsListBox" runat="server"><HeaderTemplate><asp:Label ID="AvailableWorkflowLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
+<rad:RadListBox ID="AvailableWorkflowsListBox" runat="server" AllowTransfer="true" TransferToID="SelectedWorkflowsListBox"><HeaderTemplate><asp:Label ID="AvailableWorkflowLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
 <rad:RadListBox ID="SelectedWorkflowsListBox" runat="server"><HeaderTemplate><asp:Label ID="SelectedWorkflowsLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
 <asp:Label ID="AccessTypeLabel" runat="server" />
-<rad:RadComboBox ID="AccessTypeComboBox" runat="server" />
-<asp:CheckBox ID="PublicCheckBox" runat="server" />
+<rad:RadComboBox ID="AccessTypeComboBox" runat="server"><Items><rad:RadComboBoxItem Text="Read" Value="Read" /><rad:RadComboBoxItem Text="Resubmit" Value="Resubmit" /><rad:RadComboBoxItem Text="Full Control" Value="FullControl" /><rad:RadComboBoxItem Text="None" Value="None" /></Items></rad:RadComboBox>
+<asp:CheckBox ID="PublicCheckBox" runat="server" AutoPostBack="true" OnCheckedChanged="PublicCheckBoxCheckedChanged" />
 <asp:Label ID="CascadeLabel" runat="server" />
-<rad:RadComboBox ID="CascadeComboBox" runat="server" />
+<rad:RadComboBox ID="CascadeComboBox" runat="server"><Items><rad:RadComboBoxItem Text="None" Value="None" /><rad:RadComboBoxItem Text="Lower" Value="Lower" /><rad:RadComboBoxItem Text="Upper" Value="Upper" /><rad:RadComboBoxItem Text="Upper and Lower" Value="UpperAndLower" /><rad:RadComboBoxItem Text="This Table" Value="ThisTable" /></Items></rad:RadComboBox>
 <asp:CheckBox ID="PropegateToSubGroupsCheckBox" runat="server" />
-<rad:RadButton ID="SaveButton" runat="server" />
+<rad:RadButton ID="SaveButton" runat="server" OnClick="SaveButtonClick" />
 <input type="button" id="btnClose" runat="server" />
 </asp:Content>

@@ -13,7 +13,7 @@
 <asp:TextBox ID="something2" runat="server" />
 <asp:TextBox ID="pagen" runat="server" />
 <asp:TextBox ID="txtHidden" runat="server" />
-<asp:Button ID="AddEmp" runat="server" />
+<asp:Button ID="AddEmp" runat="server" OnClick="AddEmp_Click" />
 </form>
 </body>
 </html>

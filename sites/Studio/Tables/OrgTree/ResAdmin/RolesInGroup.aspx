@@ -2,10 +2,10 @@
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
-<sf:Grid ID="RolesInGroupGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn UniqueName="EmployeeNameColumn"><ItemTemplate><sf:Label ID="EmployeeName" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="RemoveColumn"><ItemTemplate><sf:Button ID="RemoveEmployee" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /><asp:CustomValidator ID="cmbEmployeesCustomValidator" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
+<sf:Grid ID="RolesInGroupGrid" runat="server" OnItemDataBound="RolesInGroupGridItemDataBound"><MasterTableView><Columns><rad:GridTemplateColumn UniqueName="EmployeeNameColumn"><ItemTemplate><sf:Label ID="EmployeeName" runat="server" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn UniqueName="RemoveColumn"><ItemTemplate><sf:Button ID="RemoveEmployee" runat="server" OnClick="OnRemoveButtonClick" /></ItemTemplate></rad:GridTemplateColumn><rad:GridTemplateColumn><ItemTemplate><sf:ComboBox ID="cmbEmployees" runat="server" /><asp:CustomValidator ID="cmbEmployeesCustomValidator" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <asp:Label ID="explanationLabel" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
-<sf:DataSource ID="EmployeesNotInGroupDataSource" runat="server" />
-<asp:LinkButton ID="addEmployeeLink" runat="server" />
+<sf:DataSource ID="EmployeesNotInGroupDataSource" runat="server" OnContextCreating="EmployessDataSourceContextCreating" OnSelecting="EmployessDataSourceSelecting" />
+<asp:LinkButton ID="addEmployeeLink" runat="server" OnClick="AddEmployeeLinkClick" />
 <sf:Button ID="closeButton" runat="server" />
 </asp:Content>

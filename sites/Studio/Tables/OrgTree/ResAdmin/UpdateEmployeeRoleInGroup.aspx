@@ -6,11 +6,11 @@
 <body id="BodyTag" runat="server">
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
-<rad:RadListView ID="RolesListView" runat="server"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
+<rad:RadListView ID="RolesListView" runat="server" OnItemDataBound="RolesListViewItemDataBound"><ItemTemplate><asp:CheckBox ID="RoleCheckBox" runat="server" /><asp:HiddenField ID="RoleIdHidden" runat="server" /><asp:Panel ID="RoleWrapper" runat="server" /></ItemTemplate></rad:RadListView>
 <asp:Label ID="HeaderLabel" runat="server" />
 <asp:Label ID="RolesSelectionLabel" runat="server" />
 <asp:UpdatePanel ID="ButtonsUpdatePanel" runat="server" />
-<sf:Button ID="SaveRolesButton" runat="server" /><asp:Label ID="SaveRolesButtonLabel" runat="server" />
+<sf:Button ID="SaveRolesButton" runat="server" OnClick="SaveRolesButtonClick" /><asp:Label ID="SaveRolesButtonLabel" runat="server" />
 <sf:Button ID="BackButton" runat="server" /><asp:Label ID="BackButtonLabel" runat="server" />
 </form>
 </body>

@@ -11,7 +11,7 @@
 <select id="Perm" runat="server"></select>
 <select id="Cascade" runat="server"></select>
 <input type="checkbox" id="chkSub" runat="server" />
-<asp:Button ID="ButUpdate" runat="server" />
+<asp:Button ID="ButUpdate" runat="server" OnClick="ButUpdate_Click" />
 <input type="button" id="ButCancel" runat="server" />
 <input type="hidden" id="EntireOrg" runat="server" />
 <input type="hidden" id="selectedWf" runat="server" />
