@@ -91,6 +91,17 @@ namespace SelleZo.Rad.Web.UI
             }
         }
 
+        /// <summary>A grid whose page answers NeedDataSource binds itself before it renders when it still needs its records.</summary>
+        protected override void EnsureDataBound()
+        {
+            if (RequiresDataBinding && !IsBoundUsingDataSourceID && HasNeedDataSourceHandler)
+            {
+                DataBind();
+                return;
+            }
+            base.EnsureDataBound();
+        }
+
         /// <summary>A grid bound through NeedDataSource asks for its records before it binds.</summary>
         protected override void PerformSelect()
         {
