@@ -8,7 +8,7 @@
 <body>
 <form id="form1" runat="server">
 <asp:ScriptManager ID="ScriptManager1" runat="server" OnAsyncPostBackError="Unnamed_AsyncPostBackError" />
-<rad:RadGrid ID="instancesGridView" runat="server" DataSourceID="dsInstances" OnItemDataBound="instancesGridView_ItemDataBound" OnItemCommand="instancesGridView_ItemCommand" OnSortCommand="instancesGridView_SortCommand" OnPageIndexChanged="instancesGridView_PageIndexChanged"><MasterTableView DataKeyNames="fldId" /></rad:RadGrid>
+<rad:RadGrid ID="instancesGridView" runat="server" DataSourceID="dsInstances" OnItemDataBound="instancesGridView_ItemDataBound" OnItemCommand="instancesGridView_ItemCommand" OnSortCommand="instancesGridView_SortCommand" OnPageIndexChanged="instancesGridView_PageIndexChanged"><MasterTableView DataKeyNames="fldId" AllowSorting="true" /></rad:RadGrid>
 <sx:DataManagerControlProxy ID="dataManager" runat="server" />
 <sd:HelpLinkButton ID="helpLinkButton" runat="server" />
 <asp:UpdatePanel ID="UpdatePanel1" runat="server" />
