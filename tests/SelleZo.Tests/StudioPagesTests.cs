@@ -28,13 +28,14 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Studio");
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
-			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Administration.AdministrationService, SelleZo.Sequence.Administration\" />",
+			StudioSite.Configure(site, "",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"" + typeof(StudioCategoriesProvider).AssemblyQualifiedName + "\" />");
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
 		}
 
 		public StudioProbe Probe { get; private set; }
