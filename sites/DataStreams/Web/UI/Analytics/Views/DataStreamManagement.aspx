@@ -14,7 +14,7 @@
 <rad:GridButtonColumn UniqueName="Delete" ButtonType="ImageButton" />
 </Columns></MasterTableView></rad:RadGrid>
 <rad:RadScriptManager ID="RadScriptManager" runat="server" />
-<asp:Button ID="ExportButton" runat="server" />
+<asp:Button ID="ExportButton" runat="server" OnClick="OnExportButtonClick" />
 <asp:UpdatePanel ID="DataStreamDefinitionUpdatePanel" runat="server" />
 <div id="gridTitle" runat="server"></div>
 <asp:Label ID="DataStreamsTitleLabel" runat="server" />

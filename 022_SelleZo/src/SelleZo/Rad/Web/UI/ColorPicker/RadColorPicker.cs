@@ -28,6 +28,14 @@ namespace SelleZo.Rad.Web.UI
     public class RadColorPicker : RadWebControl, IPostBackDataHandler
     {
         private static readonly string[] WebSafeSteps = { "00", "33", "66", "99", "CC", "FF" };
+        private static readonly object EventColorChanged = new object();
+
+        /// <summary>Raised after a postback changed <see cref="SelectedColor"/>.</summary>
+        public event EventHandler ColorChanged
+        {
+            add { Events.AddHandler(EventColorChanged, value); }
+            remove { Events.RemoveHandler(EventColorChanged, value); }
+        }
 
         /// <summary>The chosen color; Color.Empty when none is.</summary>
         [Browsable(false)]
@@ -135,6 +143,11 @@ namespace SelleZo.Rad.Web.UI
 
         void IPostBackDataHandler.RaisePostDataChangedEvent()
         {
+            EventHandler handler = (EventHandler)Events[EventColorChanged];
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
         }
     }
 }

@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.DataStreams.Design.Views.Dashboards.DashboardSuitePropertiesEditor, SelleZo.Sequence.DataStreams.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <asp:TextBox ID="DashboardSuiteNameTextBox" runat="server" />
-<asp:CustomValidator ID="CustomValidatorExistingDashboardSuiteName" runat="server" />
+<asp:CustomValidator ID="CustomValidatorExistingDashboardSuiteName" ControlToValidate="DashboardSuiteNameTextBox" runat="server" OnServerValidate="ValidateExistingDashboardSuiteName" />
 <asp:TextBox ID="DashboardSuiteAliasTextBox" runat="server" />
 <asp:Label ID="ContainerPanelMainLabel" runat="server" />
 <asp:Label ID="ContainerPanelSecLabel" runat="server" />

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="PermissionsGridPage" runat="server"><ContentTemplate><controls10:SecurityRolesList ID="SecurityRolesList" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="PermissionsGridPage" runat="server"><ContentTemplate><controls10:SecurityRolesList ID="SecurityRolesList" runat="server" OnNeedDataSource="OnSecurityRolesListNeedDataSource" OnEveryoneCheckedChanged="OnSecurityRolesListEveryoneCheckedChanged" OnRoleAssignmentsOptionsItemDataBinding="OnSecurityRolesListRoleAssignmentsOptionsItemDataBinding" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

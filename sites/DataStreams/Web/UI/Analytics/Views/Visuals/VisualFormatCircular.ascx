@@ -4,18 +4,20 @@
 <%@ Register TagPrefix="uc" TagName="VisualFormatAdvanced" Src="~/Web/UI/Analytics/Views/Visuals/VisualFormatAdvanced.ascx" %>
 <%@ Register TagPrefix="uc" TagName="VisualPreviewView" Src="~/Web/UI/Analytics/Views/Visuals/VisualPreviewView.ascx" %>
 <asp:Panel ID="BasicFormatterPanel" runat="server" />
-<rad:RadCheckBox ID="ShowLabelsCheckBox" runat="server" />
-<rad:RadCheckBox ID="ShowValueCheckbox" runat="server" />
-<rad:RadCheckBox ID="AddValuePrefixCheckbox" runat="server" />
-<asp:TextBox ID="AddValuePrefixTextBox" runat="server" />
-<rad:RadCheckBox ID="AddValueSuffixCheckbox" runat="server" />
-<asp:TextBox ID="AddValueSuffixTextBox" runat="server" />
-<rad:RadCheckBox ID="ShowValuesByPrcCheckBox" runat="server" />
-<rad:RadCheckBox ID="ShowTooltipsByPrcCheckBox" runat="server" />
-<rad:RadComboBox ID="LegendComboBox" runat="server" />
+<rad:RadCheckBox ID="ShowLabelsCheckBox" runat="server" OnCheckedChanged="OnShowLabelsCheckBoxCheckedChanged" />
+<rad:RadCheckBox ID="ShowValueCheckbox" runat="server" OnCheckedChanged="OnShowValueCheckboxCheckedChanged" />
+<rad:RadCheckBox ID="AddValuePrefixCheckbox" runat="server" AutoPostBack="true" OnCheckedChanged="OnAddValuePrefixCheckboxCheckedChanged" />
+<asp:TextBox ID="AddValuePrefixTextBox" runat="server" OnTextChanged="OnAddValuePrefixTextBoxTextChanged" />
+<rad:RadCheckBox ID="AddValueSuffixCheckbox" runat="server" AutoPostBack="true" OnCheckedChanged="OnAddValueSuffixCheckboxCheckedChanged" />
+<asp:TextBox ID="AddValueSuffixTextBox" runat="server" OnTextChanged="OnAddValueSuffixTextBoxTextChanged" />
+<rad:RadCheckBox ID="ShowValuesByPrcCheckBox" runat="server" OnCheckedChanged="OnShowValuesByPrcCheckBoxCheckedChanged" />
+<rad:RadCheckBox ID="ShowTooltipsByPrcCheckBox" runat="server" OnCheckedChanged="OnShowTooltipsByPrcCheckBoxCheckedChanged" />
+<rad:RadComboBox ID="LegendComboBox" runat="server" OnSelectedIndexChanged="OnLegendComboBoxSelectedIndexChanged"><Items><rad:RadComboBoxItem Text="None" Value="" /><rad:RadComboBoxItem Text="Bottom" Value="bottom" /><rad:RadComboBoxItem Text="Right" Value="right" /></Items></rad:RadComboBox>
 <visuals11:ColorPalettePicker ID="ColorPalettePickerControl" runat="server" />
 <asp:Panel ID="AdvancedFormatterPanel" runat="server" />
 <uc:VisualFormatAdvanced ID="AdvancedFormatControl" runat="server" />
 <asp:Panel ID="FormatOptionsPanel" runat="server" />
-<asp:LinkButton ID="OptionsTypeButton" runat="server" />
+<asp:LinkButton ID="OptionsTypeButton" runat="server" OnClick="OnOptionsTypeButtonClicked" />
+<asp:Button ID="PreviewButton" runat="server" Text="Preview" OnClick="OnPreviewButtonClick" />
+<asp:Button ID="ResetButton" runat="server" Text="Reset" OnClick="OnResetButtonClick" />
 <uc:VisualPreviewView ID="VisualPreview" runat="server" />
