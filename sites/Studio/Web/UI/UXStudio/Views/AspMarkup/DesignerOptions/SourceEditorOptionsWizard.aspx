@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="SourceEditorWizard" runat="server">
-<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><uc:SourceEditorOptions ID="SourceEditorOptions" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardForm ID="SourceEditorWizard" runat="server" OnFinishButtonClick="OnFinishButtonClick">
+<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><uc:SourceEditorOptions ID="SourceEditorOptions" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="Finish" ButtonType="Finish" runat="server" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:EntityQueryList ID="QueryList" runat="server" /><asp:TextBox ID="DataSourceIdTextBox" runat="server" /><sd:WizardButton ID="OkButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:EntityQueryList ID="QueryList" runat="server" /><asp:TextBox ID="DataSourceIdTextBox" runat="server" /><asp:Button ID="btnEditQuery" runat="server" Text="Edit query" OnClick="btnEditQuery_Click" /><sd:WizardButton ID="OkButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 </form>

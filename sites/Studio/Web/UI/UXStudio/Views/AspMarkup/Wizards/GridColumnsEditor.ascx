@@ -1,11 +1,11 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.GridColumnsEditor, SelleZo.Sequence.UXStudio" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
-<asp:ListBox ID="lstAvailableColumns" runat="server" />
-<asp:ImageButton ID="ibtnAdd" runat="server" />
+<asp:ListBox ID="lstAvailableColumns" runat="server"><asp:ListItem Text="Bound" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridBoundColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Numeric" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridNumericColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Date and time" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridDateTimeColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Check box" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridCheckBoxColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Drop-down" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridDropDownColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Masked" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridMaskedColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Attachment" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridAttachmentColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Button" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridButtonColumn, SelleZo.Sequence.Forms.Web.v8" /><asp:ListItem Text="Template" Value="SelleZo.Sequence.Forms.Web.UI.Controls.GridTemplateColumn, SelleZo.Sequence.Forms.Web.v8" /></asp:ListBox>
+<asp:ImageButton ID="ibtnAdd" runat="server" AlternateText="Add" OnClick="ibtnAdd_Click" />
 <asp:ListBox ID="lstSelectedColumns" runat="server" />
-<asp:Button ID="btnSelectedColumnChanged" runat="server" />
-<asp:ImageButton ID="ibtnMoveUp" runat="server" />
-<asp:ImageButton ID="ibtnMoveDown" runat="server" />
-<asp:ImageButton ID="ibtnDelete" runat="server" />
+<asp:Button ID="btnSelectedColumnChanged" runat="server" OnClick="btnSelectedColumnChanged_Click" />
+<asp:ImageButton ID="ibtnMoveUp" runat="server" AlternateText="Move up" OnClick="ibtnMoveUp_Click" />
+<asp:ImageButton ID="ibtnMoveDown" runat="server" AlternateText="Move down" OnClick="ibtnMoveDown_Click" />
+<asp:ImageButton ID="ibtnDelete" runat="server" AlternateText="Delete" OnClick="ibtnDelete_Click" />
 <sd:PropertyGrid ID="propertyGrid" runat="server" />
-<asp:Button ID="btnConvertToTemplate" runat="server" />
+<asp:Button ID="btnConvertToTemplate" runat="server" Text="Convert to template" OnClick="btnConvertToTemplate_Click" />

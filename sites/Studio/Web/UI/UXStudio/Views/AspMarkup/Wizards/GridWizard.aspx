@@ -5,8 +5,9 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:GridEditor ID="gridEditor" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:GridEditor ID="gridEditor" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="btnFinish" ButtonType="Finish" runat="server" OnClick="btnFinish_Click" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 </form>

@@ -6,8 +6,9 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="DataSourceWizardForm" runat="server">
-<sd:WizardTemplatedPage ID="DataSourceWizardTemplatePage" runat="server"><ContentTemplate><asp:MultiView ID="OrderByMultiView" runat="server" ActiveViewIndex="0"><asp:View runat="server"><uc:OrderByEditor ID="OrderByEditor" runat="server" /></asp:View><asp:View runat="server"><uc:EntityDataSourceStatementEditor ID="OrderByStatementEditor" runat="server" /></asp:View></asp:MultiView><asp:LinkButton ID="AdvancedModeLinkButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<asp:ScriptManager ID="ScriptManager" runat="server" />
+<sd:WizardForm ID="DataSourceWizardForm" runat="server" OnFinishButtonClick="OnWizardFinishClick" OnCancelButtonClick="OnWizardCancelButtonClick">
+<sd:WizardTemplatedPage ID="DataSourceWizardTemplatePage" runat="server"><ContentTemplate><asp:MultiView ID="OrderByMultiView" runat="server" ActiveViewIndex="0"><asp:View runat="server"><uc:OrderByEditor ID="OrderByEditor" runat="server" /></asp:View><asp:View runat="server"><uc:EntityDataSourceStatementEditor ID="OrderByStatementEditor" runat="server" /></asp:View></asp:MultiView><asp:LinkButton ID="AdvancedModeLinkButton" runat="server" Text="Advanced mode" OnClick="OnAdvancedModeClick" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="Finish" ButtonType="Finish" runat="server" /><sd:WizardButton ID="Cancel" ButtonType="Cancel" runat="server" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -5,8 +5,9 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:EntityQueryList ID="QueryList" runat="server" /><sd:WizardButton ID="EditModelButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:EntityQueryList ID="QueryList" runat="server" /><sd:WizardButton ID="EditModelButton" runat="server" Text="Edit model" OnClick="EditModelButtonClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 </form>

@@ -5,8 +5,9 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager" runat="server" />
 <sd:WizardForm ID="ChoicesWizard" runat="server">
-<sd:WizardTemplatedPage ID="ItemsPage" runat="server"><ContentTemplate><uc:ItemsGrid ID="ItemsGrid" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="ItemsPage" runat="server"><ContentTemplate><uc:ItemsGrid ID="ItemsGrid" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="FinishButton" ButtonType="Finish" runat="server" OnClick="FinishButton_Click" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -2,9 +2,9 @@
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="uxp" Namespace="SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameters" Assembly="SelleZo.Sequence.UXStudio" %>
 <asp:Label ID="ParameterNameLabel" runat="server" />
-<asp:TextBox ID="ParameterNameTextBox" runat="server" />
+<asp:TextBox ID="ParameterNameTextBox" runat="server" AutoPostBack="true" OnTextChanged="OnParameterNameTextBoxTextChanged" />
 <asp:Label ID="ParametersTypeLabel" runat="server" />
-<rad:RadComboBox ID="ParametersTypeComboBox" runat="server" />
+<rad:RadComboBox ID="ParametersTypeComboBox" runat="server" AutoPostBack="true" OnSelectedIndexChanged="OnParametersTypeComboBoxSelectedIndexChanged" />
 <asp:XmlDataSource ID="ParametersDataSource" runat="server" />
 <asp:Panel ID="ParameterEditorPanel" runat="server">
 <uxp:StaticParameterEditor ID="StaticParameterEditor" runat="server" />
