@@ -39,7 +39,7 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// Runs inside <see cref="DataStreamsDesignerDomain"/>.
 	/// </summary>
-	public sealed class DataStreamsDesignerProbe : MarshalByRefObject, IDomainProbe
+	public sealed partial class DataStreamsDesignerProbe : MarshalByRefObject, IDomainProbe
 	{
 		/// <summary>
 		/// The table whose permissions open the data streams designer to a user who is neither administrator nor developer.

@@ -219,6 +219,11 @@ namespace SelleZo.Rad.Web.UI
                 return false;
             switch (ToggleType)
             {
+                case ButtonToggleType.None:
+                    // A push button posts its name only when it was pressed; its click is raised then.
+                    if (postCollection[UniqueID] != null)
+                        Page.RegisterRequiresRaiseEvent(this);
+                    return false;
                 case ButtonToggleType.CheckBox:
                     bool posted = postCollection[UniqueID] != null;
                     if (posted == Checked)
