@@ -6,10 +6,14 @@ using System.Web;
 using System.Web.Compilation;
 using System.Web.Hosting;
 using System.Web.UI;
+using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.DataStreams.Design.Views.Dashboards;
+using SelleZo.Sequence.Design.Services;
 using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -138,6 +142,87 @@ namespace SelleZo.Tests
 			// editor; the stored KPI "Volume" holds two segments named "Low".
 			string volume = "value=" + ids[2];
 			Assert.Contains(refused, AddSegment(ids, volume, streams.KpiWindow(ids, volume, null)));
+		}
+	}
+
+	/// <summary>
+	/// The studio's site (its markup and Global) over the tests' memory stores with the form designer's options (077's
+	/// FormDesignerOptionService as the "UXStudio" page's) kept per user.
+	/// </summary>
+	public sealed class UXStudioSite : IDisposable
+	{
+		readonly string site;
+
+		public UXStudioSite()
+		{
+			site = TestSites.Copy("Studio");
+			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"UXStudio="
+				+ typeof(SelleZo.Sequence.UXStudio.DesignerOption.FormDesignerOptionService).AssemblyQualifiedName + "\" />");
+			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+			// A first request starts the site's engine.
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
+		}
+
+		public StudioProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>The developer's form designer options named, as "name=value".</summary>
+		public string[] FormDesignerOptions(params string[] names)
+		{
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+			{
+				DesignerOptionServiceBase options = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IDesignerOptionServiceWrapper>().GetFormDesigner();
+				return names.Select(name => name + "=" + options.GetOptionValue(name)).ToArray();
+			}
+		}
+	}
+
+	public class UXStudioPagesTests : IClassFixture<UXStudioSite>
+	{
+		readonly StudioProbe studio;
+
+		public UXStudioPagesTests(UXStudioSite site)
+		{
+			studio = site.Probe;
+		}
+
+		static string Name(string page, string id)
+		{
+			return Uri.EscapeDataString(Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value);
+		}
+
+		/// <summary>
+		/// 077's grid wizard can't be finished here: its page keeps the grid as markup through the design surface, which Mono's
+		/// System.Design can't set up (ControlPersister, ControlParser and ControlDesigner.InvokeTransactedChange throw
+		/// NotImplementedException). The form designer's settings wizard shows its Finish button, wired in the same way.
+		/// </summary>
+		[Fact]
+		public void TheDesignerSettingsWizardsFinishButtonStoresTheCustomModeWithItsSettings()
+		{
+			const string wizard = "~/Web/UI/UXStudio/Views/AspMarkup/DesignerOptions/CustomDesignerSettingsWizard.aspx";
+			string page = studio.ProcessPage(wizard, "");
+			string list = Name(page, "SelectDesignerSettingsDropDownList");
+
+			// The list posts back when the mode changes, and the custom settings open with the stored options.
+			string custom = studio.PostPage(wizard, "", TestSites.PostBack(page, "__EVENTTARGET=" + list, list + "=2"));
+			studio.PostPage(wizard, "", TestSites.PostBack(custom, list + "=2", Name(custom, "AutoRegDataManagerCheckBox") + "=on",
+				Name(custom, "DisplayNonVisualControlsCheckBox") + "=on", Name(custom, "FinishButton") + "=Finish"));
+
+			Assert.Equal(new[] { "DisplayMode=2", "AutoRegisterWithDataManager=True", "DisplayNonVisualControls=True", "AutoManageDataSource=False" },
+				studio.FormDesignerOptions("DisplayMode", "AutoRegisterWithDataManager", "DisplayNonVisualControls", "AutoManageDataSource"));
 		}
 	}
 }
