@@ -1,0 +1,228 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Compilation;
+using System.Web.Hosting;
+using System.Web.UI;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.DataStreams.Design.Views.Dashboards;
+using SelleZo.Sequence.Design.Services;
+using SelleZo.Sequence.Design.Web;
+using SelleZo.Sequence.Design.Web.UI;
+using SelleZo.Sequence.Design.Web.UI.WebControls;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The KPI window of the data streams designer's site (DashboardSuiteKPI.aspx's markup: its wizard form and page holding
+	/// DashboardSuiteKPIEditor.ascx) on a page class that serves the designer's host of the stream its query names and opens
+	/// the editor on the KPI its query names, or on a new one, as the designer's own KPI page does. (The designer's own
+	/// wizard pages are studio pages: they open only in the studio's licensed application.)
+	/// </summary>
+	public class DashboardSuiteKpiWindow : Page, IComponentPage
+	{
+		ComponentDesignerHost host;
+
+		public ComponentDesignerHost Host
+		{
+			get { return host ?? (host = new ComponentDesignerHost(Context, "dataStreamId=" + Request.QueryString["dataStreamId"], new System.ComponentModel.Design.ServiceContainer())); }
+		}
+
+		public IComponentDesignerView View { get { return null; } }
+		public SelleZo.Sequence.ComponentModel.WebDesignerWindowType WindowType { get { return SelleZo.Sequence.ComponentModel.WebDesignerWindowType.WizardWindow; } }
+
+		protected override void OnLoad(EventArgs e)
+		{
+			if (!IsPostBack)
+			{
+				var options = new DashboardSuiteKPIWizardOptions(this, Request.Url.Query);
+				var editor = ((WizardForm)FindControl("WizardForm")).ActivePage.FindControl<DashboardSuiteKPIEditor>("DashboardSuiteKPIEditor");
+				if (!options.IsNew)
+					editor.KPI = editor.Component.Kpis.FirstOrDefault(k => k.Id == options.KPIId);
+				editor.IsNew = options.IsNew;
+			}
+			base.OnLoad(e);
+		}
+	}
+
+	public sealed partial class DataStreamsDesignerProbe
+	{
+		const string KpiWindowPath = "~/Web/UI/Analytics/Views/Dashboards/DashboardSuiteKPI.aspx";
+
+		/// <summary>
+		/// Saves the orders data stream (as DataStreamsProbe does) with a KPI "Volume" whose two segments (ending at 10 and
+		/// 20) share the name "Low". Returns the ids of the stream, its view and the KPI.
+		/// </summary>
+		public Guid[] DefineVolume()
+		{
+			var volume = new SelleZo.Sequence.DataStreams.Kpi { Name = "Volume" };
+			volume.Segments.Add(new SelleZo.Sequence.DataStreams.KpiSegment { Name = "Low", MaximumValue = 10 });
+			volume.Segments.Add(new SelleZo.Sequence.DataStreams.KpiSegment { Name = "Low", MaximumValue = 20 });
+			return new DataStreamsProbe().DefineOrdersStream(dataStream => dataStream.Kpis.Add(volume)).Concat(new[] { volume.Id }).ToArray();
+		}
+
+		/// <summary>
+		/// Processes the KPI window of the site's markup with the query given, over the stored stream, with a GET or a
+		/// POST of the form given, as a developer; returns what it wrote.
+		/// </summary>
+		public string KpiWindow(Guid[] ids, string query, string form)
+		{
+			string window = HostingEnvironment.MapPath(KpiWindowPath);
+			if (!File.Exists(window))
+			{
+				string markup = Path.Combine(TestSites.Repository(), "sites", "DataStreams", "Web", "UI", "Analytics", "Views", "Dashboards");
+				Directory.CreateDirectory(Path.GetDirectoryName(window));
+				File.Copy(Path.Combine(markup, "DashboardSuiteKPIEditor.ascx"), Path.Combine(Path.GetDirectoryName(window), "DashboardSuiteKPIEditor.ascx"));
+				File.WriteAllText(window, Regex.Replace(File.ReadAllText(Path.Combine(markup, "DashboardSuiteKPI.aspx")), "Inherits=\"[^\"]*\"", "Inherits=\"" + typeof(DashboardSuiteKpiWindow).FullName + ", SelleZo.Tests\""));
+			}
+			return InSession(ids[0], Person(7, true), (engine, session) =>
+			{
+				var output = new StringWriter();
+				string path = KpiWindowPath.Substring(2);
+				query = "dataStreamId=" + ids[0].ToString("N") + "&" + query;
+				var context = new HttpContext(form == null ? new SimpleWorkerRequest(path, query, output) : new FormPost(path, query, form, output));
+				HttpContext.Current = context;
+				try
+				{
+					((IHttpHandler)BuildManager.CreateInstanceFromVirtualPath(KpiWindowPath, typeof(Page))).ProcessRequest(context);
+					context.Response.Flush();
+					return output.ToString();
+				}
+				catch (HttpException ex)
+				{
+					throw new InvalidOperationException(ex.ToString());
+				}
+			});
+		}
+	}
+
+	public class DataStreamsAndUXStudioPagesTests : IClassFixture<DataStreamsDesignerDomain>
+	{
+		readonly DataStreamsDesignerProbe streams;
+
+		public DataStreamsAndUXStudioPagesTests(DataStreamsDesignerDomain domain)
+		{
+			streams = domain.Probe;
+		}
+
+		static string Name(string page, string id)
+		{
+			return Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
+		}
+
+		static string[] Values(string page, string id)
+		{
+			return Regex.Matches(page, "<input[^>]*name=\"[^\"]*\\$" + id + "\"[^>]*>").Cast<Match>().Select(m => HttpUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value)).ToArray();
+		}
+
+		/// <summary>The KPI window of the query posted back by its add link.</summary>
+		string AddSegment(Guid[] ids, string query, string page)
+		{
+			return streams.KpiWindow(ids, query, TestSites.PostBack(page, Uri.EscapeDataString(Name(page, "AddSegment")) + "=Add+segment"));
+		}
+
+		[Fact]
+		public void TheKpiEditorsAddLinkAddsASegmentAndItsValidatorRefusesTwoSegmentsOfOneName()
+		{
+			const string refused = "Segment names must be unique.";
+			Guid[] ids = streams.DefineVolume();
+
+			string added = AddSegment(ids, "isNew=1", streams.KpiWindow(ids, "isNew=1", null));
+			Assert.Equal(new[] { "Segment 1" }, Values(added, "nameTextBox"));
+			added = AddSegment(ids, "isNew=1", added);
+			Assert.Equal(new[] { "Segment 1", "Segment 2" }, Values(added, "nameTextBox"));
+			Assert.DoesNotContain(refused, added);
+
+			// 022's grid doesn't build its rows again on a postback, so a name typed into a row doesn't reach the
+			// editor; the stored KPI "Volume" holds two segments named "Low".
+			string volume = "value=" + ids[2];
+			Assert.Contains(refused, AddSegment(ids, volume, streams.KpiWindow(ids, volume, null)));
+		}
+	}
+
+	/// <summary>
+	/// The studio's site (its markup and Global) over the tests' memory stores with the form designer's options (077's
+	/// FormDesignerOptionService as the "UXStudio" page's) kept per user.
+	/// </summary>
+	public sealed class UXStudioSite : IDisposable
+	{
+		readonly string site;
+
+		public UXStudioSite()
+		{
+			site = TestSites.Copy("Studio");
+			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"UXStudio="
+				+ typeof(SelleZo.Sequence.UXStudio.DesignerOption.FormDesignerOptionService).AssemblyQualifiedName + "\" />");
+			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+			// A first request starts the site's engine.
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
+		}
+
+		public StudioProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>The developer's form designer options named, as "name=value".</summary>
+		public string[] FormDesignerOptions(params string[] names)
+		{
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+			{
+				DesignerOptionServiceBase options = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IDesignerOptionServiceWrapper>().GetFormDesigner();
+				return names.Select(name => name + "=" + options.GetOptionValue(name)).ToArray();
+			}
+		}
+	}
+
+	public class UXStudioPagesTests : IClassFixture<UXStudioSite>
+	{
+		readonly StudioProbe studio;
+
+		public UXStudioPagesTests(UXStudioSite site)
+		{
+			studio = site.Probe;
+		}
+
+		static string Name(string page, string id)
+		{
+			return Uri.EscapeDataString(Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value);
+		}
+
+		/// <summary>
+		/// 077's grid wizard can't be finished here: its page keeps the grid as markup through the design surface, which Mono's
+		/// System.Design can't set up (ControlPersister, ControlParser and ControlDesigner.InvokeTransactedChange throw
+		/// NotImplementedException). The form designer's settings wizard shows its Finish button, wired in the same way.
+		/// </summary>
+		[Fact]
+		public void TheDesignerSettingsWizardsFinishButtonStoresTheCustomModeWithItsSettings()
+		{
+			const string wizard = "~/Web/UI/UXStudio/Views/AspMarkup/DesignerOptions/CustomDesignerSettingsWizard.aspx";
+			string page = studio.ProcessPage(wizard, "");
+			string list = Name(page, "SelectDesignerSettingsDropDownList");
+
+			// The list posts back when the mode changes, and the custom settings open with the stored options.
+			string custom = studio.PostPage(wizard, "", TestSites.PostBack(page, "__EVENTTARGET=" + list, list + "=2"));
+			studio.PostPage(wizard, "", TestSites.PostBack(custom, list + "=2", Name(custom, "AutoRegDataManagerCheckBox") + "=on",
+				Name(custom, "DisplayNonVisualControlsCheckBox") + "=on", Name(custom, "FinishButton") + "=Finish"));
+
+			Assert.Equal(new[] { "DisplayMode=2", "AutoRegisterWithDataManager=True", "DisplayNonVisualControls=True", "AutoManageDataSource=False" },
+				studio.FormDesignerOptions("DisplayMode", "AutoRegisterWithDataManager", "DisplayNonVisualControls", "AutoManageDataSource"));
+		}
+	}
+}
