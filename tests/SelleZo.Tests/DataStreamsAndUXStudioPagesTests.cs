@@ -156,7 +156,7 @@ namespace SelleZo.Tests
 		public UXStudioSite()
 		{
 			site = TestSites.Copy("Studio");
-			StudioSite.Configure(site, "<add type=\"SelleZo.Sequence.Design.Services.DesginerOptionServiceWrapper, SelleZo.Sequence.Design\" />",
+			StudioSite.Configure(site, "",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
