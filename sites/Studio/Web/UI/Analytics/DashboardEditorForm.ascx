@@ -7,7 +7,7 @@
 <%@ Register TagPrefix="uc" TagName="VisualsEditorForm" Src="~/Web/UI/Analytics/VisualsEditorForm.ascx" %>
 <asp:UpdatePanel ID="TabsUpdatePanel" runat="server" />
 <asp:Label ID="TabStripTitleLabel" runat="server" />
-<rad:RadTabStrip ID="DashboardMenuTabStrip" runat="server" />
+<rad:RadTabStrip ID="DashboardMenuTabStrip" runat="server" MultiPageID="EditorsMultiPage" OnTabClick="OnDashboardMenuTabStripTabClick"><Tabs><rad:RadTab Text="Data View" PageViewID="DataViewPage" /><rad:RadTab Text="Filters" PageViewID="FiltersPage" /><rad:RadTab Text="Dimensions" PageViewID="DimensionsPage" /><rad:RadTab Text="KPIs" PageViewID="KpiPage" /><rad:RadTab Text="Visuals" PageViewID="VisualsPage" /></Tabs></rad:RadTabStrip>
 <rad:RadMultiPage ID="EditorsMultiPage" runat="server"><PageViews>
 <rad:RadPageView ID="DataViewPage" runat="server"><uc:DataColumnsEditorForm ID="DataViewEditor" runat="server" /></rad:RadPageView>
 <rad:RadPageView ID="FiltersPage" runat="server"><uc:FiltersEditorForm ID="FiltersEditor" runat="server" /></rad:RadPageView>
@@ -15,11 +15,11 @@
 <rad:RadPageView ID="KpiPage" runat="server"><uc:KpiEditorForm ID="KpiEditor" runat="server" /></rad:RadPageView>
 <rad:RadPageView ID="VisualsPage" runat="server"><uc:VisualsEditorForm ID="VisualsEditor" runat="server" /></rad:RadPageView>
 </PageViews></rad:RadMultiPage>
-<asp:Button ID="DeleteButton" runat="server" />
-<asp:Button ID="RenameButton" runat="server" />
-<asp:Button ID="SaveButton" runat="server" />
-<asp:Button ID="PublishButton" runat="server" />
-<asp:Button ID="PublishMRSButton" runat="server" />
+<asp:Button ID="DeleteButton" runat="server" Text="Delete" />
+<asp:Button ID="RenameButton" runat="server" Text="Rename" OnClick="OnRenameButtonClick" />
+<asp:Button ID="SaveButton" runat="server" Text="Save" OnClick="OnSaveButtonClick" />
+<asp:Button ID="PublishButton" runat="server" Text="Publish" OnClick="OnPublishButtonClick" />
+<asp:Button ID="PublishMRSButton" runat="server" Text="Publish to Reporting Services" OnClick="OnPublishMRSButtonClick" />
 <asp:HiddenField ID="DashboardNameHidden" runat="server" />
-<asp:Button ID="SaveAndExportButton" runat="server" />
-<asp:Button ID="ExportButton" runat="server" />
+<asp:Button ID="SaveAndExportButton" runat="server" Text="Save and Export" OnClick="OnSaveAndExportClick" />
+<asp:Button ID="ExportButton" runat="server" Text="Export" OnClick="OnExportButtonClick" />

@@ -7,7 +7,7 @@
 <form id="form1" runat="server">
 <asp:ScriptManager runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="DataSourcesListPage" runat="server"><ContentTemplate><uc:DataSourcesList ID="DataSourcesListControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="DataSourcesListPage" runat="server"><ContentTemplate><uc:DataSourcesList ID="DataSourcesListControl" runat="server" /><asp:CustomValidator ID="QuerySelectedValidator" runat="server" ErrorMessage="Select a query." OnServerValidate="OnQuerySelectedValidatorServerValidate" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdateProgress ID="UpdateProgress1" runat="server" />
 <sd:ValidationSummary ID="ValidationSummary1" runat="server" />

@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="RenameWizard" runat="server">
-<sd:WizardTemplatedPage ID="RenamePage" runat="server"><ContentTemplate><uc:DashboardRenameForm ID="RenameForm" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardForm ID="RenameWizard" runat="server" OnOkButtonClick="OnOkButtonClick">
+<sd:WizardTemplatedPage ID="RenamePage" runat="server"><ContentTemplate><uc:DashboardRenameForm ID="RenameForm" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="OkButton" runat="server" ButtonType="Ok" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -7,7 +7,7 @@
 <asp:ScriptManager runat="server" />
 <asp:PlaceHolder ID="WindowPlaceHolder" runat="server" />
 <asp:UpdatePanel ID="EntityDataModelUpdatePanel" runat="server" />
-<asp:HiddenField ID="EntityDataModelHidden" runat="server" />
+<asp:HiddenField ID="EntityDataModelHidden" runat="server" OnValueChanged="OnEntityDataModelHiddenValueChanged" />
 <sd:ValidationSummary ID="ValidationSummary" runat="server" />
 </form>
 </body>

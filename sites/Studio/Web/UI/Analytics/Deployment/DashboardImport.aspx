@@ -8,8 +8,8 @@
 <form id="form1" runat="server">
 <asp:ScriptManager runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><sd:WizardButton ID="btnImport" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /><asp:LinkButton ID="lbtnClickHere" runat="server" /><asp:Label ID="lblClickHere" runat="server" /><asp:Button ID="btnBack" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><asp:CustomValidator ID="cvalAttachment" runat="server" OnServerValidate="cvalAttachment_ServerValidate" /><sd:WizardButton ID="btnImport" runat="server" Text="Import" OnClick="btnImport_Click" /><sd:WizardButton ID="btnCancel" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><uc:ActionStatus ID="actionStatus" runat="server" /><asp:LinkButton ID="lbtnClickHere" runat="server" /><asp:Label ID="lblClickHere" runat="server" /><asp:Button ID="btnBack" runat="server" Text="Back" OnClick="btnBack_Click" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="updatePanel" runat="server" />
 <asp:UpdateProgress ID="UpdateProgress1" runat="server" />

@@ -8,8 +8,8 @@
 <asp:FileUpload ID="fileDashboardPackage" runat="server" />
 <input type="hidden" id="hFilePath" runat="server" />
 <asp:RequiredFieldValidator ID="RequiredFieldValidator1" runat="server" ControlToValidate="fileDashboardPackage" />
-<asp:CustomValidator ID="cvalAttachment" runat="server" ControlToValidate="fileDashboardPackage" />
-<asp:Button ID="btnUpload" runat="server" />
+<asp:CustomValidator ID="cvalAttachment" runat="server" ControlToValidate="fileDashboardPackage" OnServerValidate="cvalAttachment_ServerValidate" />
+<asp:Button ID="btnUpload" runat="server" Text="Upload" OnClick="btnUpload_Click" />
 </form>
 </body>
 </html>

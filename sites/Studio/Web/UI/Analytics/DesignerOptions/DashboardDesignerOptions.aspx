@@ -5,8 +5,8 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sd:WizardForm ID="DesignerOptionsWizardForm" runat="server">
-<sd:WizardTemplatedPage ID="ConnectionSettingsPage" runat="server"><ContentTemplate><uc:ConnectionSettings ID="ConnectionsSettings" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardForm ID="DesignerOptionsWizardForm" runat="server" OnFinishButtonClick="OnFinishButtonClick">
+<sd:WizardTemplatedPage ID="ConnectionSettingsPage" runat="server"><ContentTemplate><uc:ConnectionSettings ID="ConnectionsSettings" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="FinishButton" runat="server" ButtonType="Finish" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

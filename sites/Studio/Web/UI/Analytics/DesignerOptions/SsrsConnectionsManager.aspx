@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="SSRSConnectionWizardForm" runat="server">
-<sd:WizardTemplatedPage ID="MainPage" runat="server"><ContentTemplate><uc:SsrsConnectionsList ID="ConnectionsList" runat="server" /><asp:Button ID="FinishButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="MainPage" runat="server"><ContentTemplate><uc:SsrsConnectionsList ID="ConnectionsList" runat="server" /><asp:Button ID="FinishButton" runat="server" Text="Finish" OnClick="OnFinishButtonClick" /><asp:Button ID="CancelButton" runat="server" Text="Cancel" CausesValidation="false" OnClick="OnCancelButtonClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -490,7 +490,7 @@ namespace SelleZo.Rad.Web.UI
             var saved = new List<object>();
             foreach (RadComboBoxItem item in Items)
             {
-                saved.Add(new Triplet(item.Text, item.Value, item.Selected));
+                saved.Add(new object[] { item.Text, item.Value, item.Selected, item.Checked });
             }
             return new Pair(base.SaveViewState(), saved.ToArray());
         }
@@ -505,13 +505,14 @@ namespace SelleZo.Rad.Web.UI
             }
             base.LoadViewState(pair.First);
             Items.Clear();
-            foreach (Triplet saved in (object[])pair.Second)
+            foreach (object[] saved in (object[])pair.Second)
             {
                 RadComboBoxItem item = (RadComboBoxItem)CreateItem();
-                item.Text = (string)saved.First;
-                item.Value = (string)saved.Second;
+                item.Text = (string)saved[0];
+                item.Value = (string)saved[1];
                 Items.Add(item);
-                item.Selected = (bool)saved.Third;
+                item.Selected = (bool)saved[2];
+                item.Checked = (bool)saved[3];
             }
         }
 
@@ -542,6 +543,10 @@ namespace SelleZo.Rad.Web.UI
 
         protected override void RenderContents(HtmlTextWriter writer)
         {
+            if (CheckBoxes)
+            {
+                RenderCheckBoxes(writer);
+            }
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_Input");
             if (!IsEnabled)
@@ -626,13 +631,18 @@ namespace SelleZo.Rad.Web.UI
                 }
                 Text = posted;
             }
-            pendingChange = new RadComboBoxSelectedIndexChangedEventArgs(Text, beforeText, SelectedValue, before);
-            return before != SelectedValue;
+            pendingChange = before != SelectedValue ? new RadComboBoxSelectedIndexChangedEventArgs(Text, beforeText, SelectedValue, before) : null;
+            bool checkedChanged = CheckBoxes && LoadCheckedItems(postCollection);
+            return pendingChange != null || checkedChanged;
         }
 
         void IPostBackDataHandler.RaisePostDataChangedEvent()
         {
-            OnSelectedIndexChanged(pendingChange);
+            if (pendingChange != null)
+            {
+                OnSelectedIndexChanged(pendingChange);
+            }
+            RaiseItemChecked();
         }
 
         #endregion

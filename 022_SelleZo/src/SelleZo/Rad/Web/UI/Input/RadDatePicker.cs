@@ -16,6 +16,7 @@ namespace SelleZo.Rad.Web.UI
     {
         private static readonly object EventSelectedDateChanged = new object();
         private RadDateInput dateInput;
+        private DateTime? previousDate;
 
         /// <summary>The picker's text box: the style set on it is given to the input the picker renders.</summary>
         [Browsable(false)]
@@ -52,7 +53,7 @@ namespace SelleZo.Rad.Web.UI
             set { ViewState["AutoPostBack"] = value; }
         }
 
-        public event EventHandler SelectedDateChanged
+        public event EventHandler<Calendar.SelectedDateChangedEventArgs> SelectedDateChanged
         {
             add { Events.AddHandler(EventSelectedDateChanged, value); }
             remove { Events.RemoveHandler(EventSelectedDateChanged, value); }
@@ -70,9 +71,9 @@ namespace SelleZo.Rad.Web.UI
             get { return "yyyy-MM-dd"; }
         }
 
-        protected virtual void OnSelectedDateChanged(EventArgs e)
+        protected virtual void OnSelectedDateChanged(Calendar.SelectedDateChangedEventArgs e)
         {
-            EventHandler handler = (EventHandler)Events[EventSelectedDateChanged];
+            var handler = (EventHandler<Calendar.SelectedDateChangedEventArgs>)Events[EventSelectedDateChanged];
             if (handler != null)
             {
                 handler(this, e);
@@ -148,13 +149,14 @@ namespace SelleZo.Rad.Web.UI
             {
                 return false;
             }
+            previousDate = SelectedDate;
             SelectedDate = date;
             return true;
         }
 
         void IPostBackDataHandler.RaisePostDataChangedEvent()
         {
-            OnSelectedDateChanged(EventArgs.Empty);
+            OnSelectedDateChanged(new Calendar.SelectedDateChangedEventArgs(previousDate, SelectedDate));
         }
     }
 

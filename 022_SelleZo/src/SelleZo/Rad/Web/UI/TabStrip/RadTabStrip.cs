@@ -9,7 +9,7 @@ namespace SelleZo.Rad.Web.UI
     [EmbeddedSkin("TabStrip")]
     [ParseChildren(true)]
     [PersistChildren(false)]
-    public class RadTabStrip : RadWebControl
+    public class RadTabStrip : RadWebControl, IPostBackEventHandler
     {
         private static readonly object EventTabClick = new object();
         private RadTabCollection tabs;
@@ -28,6 +28,14 @@ namespace SelleZo.Rad.Web.UI
             {
                 handler(this, e);
             }
+        }
+
+        /// <summary>A tab's click posts back its index: the tab is selected and TabClick is told.</summary>
+        void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
+        {
+            RadTab tab = Tabs[int.Parse(eventArgument, System.Globalization.CultureInfo.InvariantCulture)];
+            SelectedIndex = tab.TabIndex;
+            OnTabClick(new RadTabStripEventArgs(tab));
         }
 
         [PersistenceMode(PersistenceMode.InnerProperty)]

@@ -5,6 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server" />
+<asp:Button ID="btnSave" runat="server" Text="Save" OnClick="btnSave_Click" />
 </form>
 </body>
 </html>
