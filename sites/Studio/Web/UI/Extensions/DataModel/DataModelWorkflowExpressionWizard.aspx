@@ -7,7 +7,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WorkflowExpressionBuilder" runat="server"><ContentTemplate><uc:WorkflowExpressionBuilder ID="ExpressionBuilder" runat="server" /><expr:ExpressionTextBoxValidator ID="ExpressionValidator" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WorkflowExpressionBuilder" runat="server"><ContentTemplate><uc:WorkflowExpressionBuilder ID="ExpressionBuilder" runat="server" /><expr:ExpressionTextBoxValidator ID="ExpressionValidator" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="ValidateButton" runat="server" ButtonType="Validate" OnClick="OnValidateButtonClick" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

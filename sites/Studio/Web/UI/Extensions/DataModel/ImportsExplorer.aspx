@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:OpenFile ID="openFile" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="WizardTemplatedPage" runat="server"><ContentTemplate><uc:OpenFile ID="openFile" runat="server" OnFileSelected="OnFileSelected" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

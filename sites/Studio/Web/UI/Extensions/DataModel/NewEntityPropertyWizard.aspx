@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="NewFieldWizard" runat="server">
-<sd:WizardTemplatedPage ID="EntityEditorPage" runat="server"><ContentTemplate><uc:TableDataSourceEntityEditor ID="TableDataSourceEntityEditorControl" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="EntityEditorPage" runat="server"><ContentTemplate><uc:TableDataSourceEntityEditor ID="TableDataSourceEntityEditorControl" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="OkButton" runat="server" ButtonType="Ok" OnClick="OkButtonOnClick" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
 <asp:UpdateProgress ID="UpdateProgress1" runat="server" />

@@ -1,13 +1,13 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.StoredProcedureDataSourceEditor, SelleZo.Sequence.Extensions.Design" %>
 <asp:UpdatePanel ID="ConnectionStringRadioUpdatePanel" runat="server" />
-<asp:RadioButton ID="DefaultDataBaseRadioButton" runat="server" />
-<asp:RadioButton ID="ExternalDatabaseRadioButton" runat="server" />
-<asp:TextBox ID="ConnectionStringNameTextBox" runat="server" />
+<asp:RadioButton ID="DefaultDataBaseRadioButton" runat="server" GroupName="ConnectionStringType" AutoPostBack="true" OnCheckedChanged="ConnectionStringTypeCheckedChanged" />
+<asp:RadioButton ID="ExternalDatabaseRadioButton" runat="server" GroupName="ConnectionStringType" AutoPostBack="true" OnCheckedChanged="ConnectionStringTypeCheckedChanged" />
+<asp:TextBox ID="ConnectionStringNameTextBox" runat="server" AutoPostBack="true" OnTextChanged="OnStoredProceduresConnectionStringNameChanged" />
 <asp:Button ID="ConnectionStringButton" runat="server" />
 <asp:UpdatePanel ID="SearchBoxUpdatePanel" runat="server" />
 <asp:TextBox ID="StoredProceduresSearchBox" runat="server" />
 <asp:UpdatePanel ID="ListBoxUpdatePanel" runat="server" />
-<asp:ListBox ID="StoredProceduresListBox" runat="server" />
+<asp:ListBox ID="StoredProceduresListBox" runat="server" AutoPostBack="true" OnSelectedIndexChanged="OnStoredProceduresListBoxSelectedIndexChanged" />
 <asp:RequiredFieldValidator ID="RequiredFieldValidator3" runat="server" ControlToValidate="StoredProceduresListBox" />
 <asp:UpdatePanel ID="StoredProcedureNameLabelUpdatePanel" runat="server" />
 <asp:Label ID="StoredProcedureNameLabel" runat="server" />
@@ -16,8 +16,8 @@
 <asp:UpdatePanel ID="AliasUpdatePanel" runat="server" />
 <asp:TextBox ID="AliasTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="AliasTextBox" />
-<asp:CustomValidator ID="CustomValidator1" runat="server" />
-<asp:CustomValidator ID="CustomValidator2" runat="server" />
+<asp:CustomValidator ID="CustomValidator1" runat="server" ControlToValidate="AliasTextBox" ErrorMessage="A query with this name already exists." OnServerValidate="CheckQueryName" />
+<asp:CustomValidator ID="CustomValidator2" runat="server" ControlToValidate="AliasTextBox" ErrorMessage="The name holds characters a query name cannot." OnServerValidate="CheckCharacters" />
 <asp:UpdatePanel ID="HiddenFieldsUpdatePanel" runat="server" />
 <input type="hidden" id="ParametersHiddenField" runat="server" />
 <input type="button" id="ExpressionButton" runat="server" />

@@ -226,7 +226,7 @@ namespace SelleZo.Rad.Web.UI
     /// Transfer calls the Transferring and Transferred events of this list.
     /// </summary>
     [EmbeddedSkin("ListBox")]
-    public partial class RadListBox : ControlItemContainer
+    public partial class RadListBox : ControlItemContainer, IPostBackEventHandler
     {
         private readonly RadListBoxItemCollection items = new RadListBoxItemCollection();
         private readonly ListBoxButtonSettings buttonSettings = new ListBoxButtonSettings();
@@ -323,6 +323,21 @@ namespace SelleZo.Rad.Web.UI
         public event RadListBoxTransferringEventHandler Transferring;
 
         public event RadListBoxTransferredEventHandler Transferred;
+
+        public event EventHandler SelectedIndexChanged;
+
+        /// <summary>Whether a click on an item posts back its index, which selects it and raises SelectedIndexChanged.</summary>
+        public bool AutoPostBack
+        {
+            get { return GetViewStateValue("AutoPostBack", false); }
+            set { ViewState["AutoPostBack"] = value; }
+        }
+
+        void IPostBackEventHandler.RaisePostBackEvent(string eventArgument)
+        {
+            SelectedIndex = int.Parse(eventArgument, System.Globalization.CultureInfo.InvariantCulture);
+            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         /// <summary>The first item of the value; null when none has it.</summary>
         /// <summary>The first selected item; null when none is.</summary>
@@ -474,6 +489,8 @@ namespace SelleZo.Rad.Web.UI
                     writer.AddAttribute(HtmlTextWriterAttribute.Title, item.ToolTip);
                 foreach (string key in item.Attributes.Keys)
                     writer.AddAttribute("data-" + key, item.Attributes[key]);
+                if (AutoPostBack && Page != null)
+                    writer.AddAttribute(HtmlTextWriterAttribute.Onclick, Page.ClientScript.GetPostBackEventReference(this, items.IndexOf(item).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 writer.RenderBeginTag(HtmlTextWriterTag.Li);
                 if (item.HasControls())
                     item.RenderControl(writer);

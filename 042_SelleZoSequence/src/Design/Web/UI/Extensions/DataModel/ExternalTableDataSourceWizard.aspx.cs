@@ -116,7 +116,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             Response.End();
         }
 
-        private void OnTableButtonClick(object sender, ImageClickEventArgs e)
+        protected void OnTableButtonClick(object sender, ImageClickEventArgs e)
         {
             TextBox tableTextBox = ExternalDataSourcePage.FindControl<TextBox>("TableTextBox");
             Button continueButton = ExternalDataSourcePage.FindControl<Button>("ContinueButton");

@@ -280,7 +280,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 			if (name.Substring(0, 1) == "@")
 				name = name.Substring(1);
 			
-			args.IsValid = CodeGenerator.IsValidLanguageIndependentIdentifier(name);
+			args.IsValid = CodeGenerator.IsValidLanguageIndependentIdentifier(name)
+				&& this.ParametersState.Count(p => String.Equals(p.Name, args.Value, StringComparison.OrdinalIgnoreCase)) < 2;
 		}
 
 		protected void OnDeleteParameterButtonCommand(object sender, CommandEventArgs e)

@@ -4,5 +4,5 @@
 <%@ Register TagPrefix="uc" TagName="DataSourcesList" Src="~/Web/UI/Extensions/DataModel/DataSourcesList.ascx" %>
 <sd:WizardForm ID="WizardForm" runat="server">
 <sd:WizardTemplatedPage ID="ActivityDetailsPage" runat="server"><ContentTemplate><uc:ActivityDetails ID="ActivityDetails" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
-<sd:WizardTemplatedPage ID="DataModelSettingsPage" runat="server"><ContentTemplate><uc:DataSourcesList ID="DataSourcesListControl" runat="server" /><sd:WizardButton ID="ManageImportsButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="DataModelSettingsPage" runat="server"><ContentTemplate><uc:DataSourcesList ID="DataSourcesListControl" runat="server" OnLoad="OnDataSourcesListControlLoad" /><sd:WizardButton ID="ManageImportsButton" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
