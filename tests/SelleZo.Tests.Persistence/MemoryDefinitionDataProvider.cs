@@ -17,7 +17,8 @@ namespace SelleZo.Tests.Persistence
 	/// table of rows a kind of element, each row a property bag under its parent's id. A row is
 	/// stored and read as a serialized copy, as a database would, so no element object is shared
 	/// between what is written and what is read. The registered activity types come from the
-	/// provider's "activityTypes" attribute ("typeId=type name;…"), the form field types its "fieldTypes". Each engine start (Initialize)
+	/// provider's "activityTypes" attribute ("typeId=type name;…"), the form field types its "fieldTypes", the workflow
+	/// element extension types its "extensionTypes" ("type name;…"). Each engine start (Initialize)
 	/// starts from an empty store.
 	/// </summary>
 	public sealed class MemoryDefinitionDataProvider : IWorkflowDefinitionDataProvider
@@ -25,6 +26,7 @@ namespace SelleZo.Tests.Persistence
 		internal static readonly Dictionary<string, List<Row>> Tables = new Dictionary<string, List<Row>>();
 		internal static readonly List<MemoryBag> ActivityTypeRows = new List<MemoryBag>();
 		internal static readonly List<MemoryBag> FieldTypeRows = new List<MemoryBag>();
+		internal static readonly List<MemoryBag> ExtensionTypeRows = new List<MemoryBag>();
 
 		/// <summary>
 		/// The names of the elements stored in a table ("Workflows", "Activities", …).
@@ -46,6 +48,13 @@ namespace SelleZo.Tests.Persistence
 				ActivityTypeRows.Clear();
 
 				FieldTypeRows.Clear();
+				ExtensionTypeRows.Clear();
+				foreach (string typeName in (config["extensionTypes"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+				{
+					var row = new MemoryBag();
+					row.Set("TypeName", typeName.Trim());
+					ExtensionTypeRows.Add(row);
+				}
 				foreach (var types in new[] { Tuple.Create(ActivityTypeRows, config["activityTypes"]), Tuple.Create(FieldTypeRows, config["fieldTypes"]) })
 				{
 					foreach (string entry in (types.Item2 ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
@@ -238,7 +247,13 @@ namespace SelleZo.Tests.Persistence
 			}
 		}
 
-		public IEnumerable<IPersistedPropertyBag> GetWorkflowExtensionTypes() { return Enumerable.Empty<IPersistedPropertyBag>(); }
+		public IEnumerable<IPersistedPropertyBag> GetWorkflowExtensionTypes()
+		{
+			lock (MemoryDefinitionDataProvider.Tables)
+			{
+				return MemoryDefinitionDataProvider.ExtensionTypeRows.Cast<IPersistedPropertyBag>().ToList();
+			}
+		}
 
 		public bool IsAttached(IPersistedPropertyBag bag) { return true; }
 

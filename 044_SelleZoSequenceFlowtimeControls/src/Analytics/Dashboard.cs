@@ -242,16 +242,24 @@ namespace SelleZo.Sequence.Analytics
 	/// <summary>The dashboards of a workflow space, as the dashboard designer finds them among the space's extensions.</summary>
 	public interface IWorkflowSpaceDashboardExtension : IWorkflowElementExtension
 	{
-		List<Dashboard> Dashboards { get; }
+		DashboardCollection Dashboards { get; }
+	}
+
+	/// <summary>The dashboards of a workflow space: adding or removing one in an edit context modifies the space, which is saved with them.</summary>
+	[Serializable]
+	public sealed class DashboardCollection : WorkflowElementCollection<Dashboard>
+	{
+		public DashboardCollection(string qualifiedName, WorkflowElement owner) : base(qualifiedName, owner) { }
+		private DashboardCollection(SerializationInfo info, StreamingContext context) : base(info, context) { }
 	}
 
 	/// <summary>The dashboards a workflow space holds.</summary>
 	[WorkflowElementExtension("3d0f6c52-8a1e-4b7d-9c25-61e4a0b8f7d3", DisplayName = "Dashboards")]
 	public sealed class WorkflowSpaceDashboardExtension : WorkflowElementExtension<WorkflowSpace>, IWorkflowSpaceDashboardExtension
 	{
-		public List<Dashboard> Dashboards
+		public DashboardCollection Dashboards
 		{
-			get { return GetOrCreate<List<Dashboard>>("Dashboards", () => new List<Dashboard>()); }
+			get { return GetOrCreate<DashboardCollection>("Dashboards"); }
 		}
 	}
 }

@@ -15,5 +15,5 @@
 <asp:Label ID="ReportsLabel" runat="server" />
 <span id="spanImport" runat="server"></span>
 <asp:LinkButton ID="ImportDashboard" runat="server" />
-<asp:UpdatePanel ID="DashboardListUpdatePanel" runat="server" />
+<asp:UpdatePanel ID="DashboardListUpdatePanel" runat="server" UpdateMode="Conditional" />
 <asp:LinkButton ID="NewDashboardLinkButton" runat="server" />

@@ -2,6 +2,6 @@
 <asp:Panel ID="Wrapper" runat="server" />
 <asp:Label ID="SearchQueryLabel" runat="server" />
 <asp:TextBox ID="SearchQueryTextBox" runat="server" OnTextChanged="SearchQueryTextBoxTextChanged" />
-<asp:UpdatePanel ID="EntityQueryListUpdatePanel" runat="server" />
+<asp:UpdatePanel ID="EntityQueryListUpdatePanel" runat="server" UpdateMode="Conditional" />
 <asp:ListBox ID="QueryListBox" runat="server" />
 <asp:RequiredFieldValidator ID="QueryListBoxRequiredValidator" runat="server" ControlToValidate="QueryListBox" />

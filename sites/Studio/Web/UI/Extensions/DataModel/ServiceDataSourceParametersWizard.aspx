@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.ServiceDataSourceParametersWizard, SelleZo.Sequence.Extensions.Design" %>
+<%@ Page Language="C#" EnableEventValidation="false" Inherits="SelleZo.Sequence.Design.Web.UI.Extensions.DataModel.ServiceDataSourceParametersWizard, SelleZo.Sequence.Extensions.Design" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="ServiceDataSourceParametersEditor" Src="~/Web/UI/Extensions/DataModel/ServiceDataSourceParametersEditor.ascx" %>
 <html>

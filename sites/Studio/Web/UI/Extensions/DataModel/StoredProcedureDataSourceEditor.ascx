@@ -4,16 +4,16 @@
 <asp:RadioButton ID="ExternalDatabaseRadioButton" runat="server" GroupName="ConnectionStringType" AutoPostBack="true" OnCheckedChanged="ConnectionStringTypeCheckedChanged" />
 <asp:TextBox ID="ConnectionStringNameTextBox" runat="server" AutoPostBack="true" OnTextChanged="OnStoredProceduresConnectionStringNameChanged" />
 <asp:Button ID="ConnectionStringButton" runat="server" />
-<asp:UpdatePanel ID="SearchBoxUpdatePanel" runat="server" />
+<asp:UpdatePanel ID="SearchBoxUpdatePanel" runat="server" UpdateMode="Conditional" />
 <asp:TextBox ID="StoredProceduresSearchBox" runat="server" />
-<asp:UpdatePanel ID="ListBoxUpdatePanel" runat="server" />
+<asp:UpdatePanel ID="ListBoxUpdatePanel" runat="server" UpdateMode="Conditional" />
 <asp:ListBox ID="StoredProceduresListBox" runat="server" AutoPostBack="true" OnSelectedIndexChanged="OnStoredProceduresListBoxSelectedIndexChanged" />
 <asp:RequiredFieldValidator ID="RequiredFieldValidator3" runat="server" ControlToValidate="StoredProceduresListBox" />
-<asp:UpdatePanel ID="StoredProcedureNameLabelUpdatePanel" runat="server" />
+<asp:UpdatePanel ID="StoredProcedureNameLabelUpdatePanel" runat="server" UpdateMode="Conditional" />
 <asp:Label ID="StoredProcedureNameLabel" runat="server" />
 <asp:UpdatePanel ID="ParametersGridViewUpdatePanel" runat="server" />
 <asp:DataGrid ID="ParametersGridView" runat="server"><Columns><asp:TemplateColumn><ItemTemplate><asp:Label ID="NameLabel" runat="server" /><asp:Label ID="TypeLabel" runat="server" /><asp:Label ID="SizeLabel" runat="server" /><asp:DropDownList ID="MaskDropDownList" runat="server" /><asp:HiddenField ID="IsNullableHiddenField" runat="server" /><asp:TextBox ID="ValueTextBox" runat="server" /><input type="button" id="DotsButton" runat="server" /></ItemTemplate></asp:TemplateColumn></Columns></asp:DataGrid>
-<asp:UpdatePanel ID="AliasUpdatePanel" runat="server" />
+<asp:UpdatePanel ID="AliasUpdatePanel" runat="server" UpdateMode="Conditional" />
 <asp:TextBox ID="AliasTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="RequiredFieldValidator2" runat="server" ControlToValidate="AliasTextBox" />
 <asp:CustomValidator ID="CustomValidator1" runat="server" ControlToValidate="AliasTextBox" ErrorMessage="A query with this name already exists." OnServerValidate="CheckQueryName" />
