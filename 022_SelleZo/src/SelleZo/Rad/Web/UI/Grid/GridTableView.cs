@@ -520,6 +520,16 @@ namespace SelleZo.Rad.Web.UI
             List<object> records = dataSource.Cast<object>().ToList();
             ControlState = records;
             CreateItems(records.GetEnumerator(), columnsToRender, gridTable.Controls);
+            if (records.Count == 0)
+            {
+                GridItem noRecords = new GridItem(this, -1, GridItemType.NoRecordsItem);
+                noRecords.CssClass = "rgNoRecords";
+                noRecords.TableSection = TableRowSection.TableBody;
+                TableCell cell = new TableCell { Text = HttpUtility.HtmlEncode(NoRecordsText), ColumnSpan = Math.Max(1, columnsToRender.Length) };
+                noRecords.Cells.Add(cell);
+                gridTable.Rows.Add(noRecords);
+                allItems.Add(noRecords);
+            }
             if (PagerTemplate != null)
             {
                 GridPagerItem pager = new GridPagerItem(this);
@@ -533,16 +543,6 @@ namespace SelleZo.Rad.Web.UI
                 {
                     OwnerGrid.OnItemCreated(new GridItemEventArgs(pager));
                 }
-            }
-            if (records.Count == 0)
-            {
-                GridItem noRecords = new GridItem(this, -1, GridItemType.NoRecordsItem);
-                noRecords.CssClass = "rgNoRecords";
-                noRecords.TableSection = TableRowSection.TableBody;
-                TableCell cell = new TableCell { Text = HttpUtility.HtmlEncode(NoRecordsText), ColumnSpan = Math.Max(1, columnsToRender.Length) };
-                noRecords.Cells.Add(cell);
-                gridTable.Rows.Add(noRecords);
-                allItems.Add(noRecords);
             }
             return records.Count;
         }
