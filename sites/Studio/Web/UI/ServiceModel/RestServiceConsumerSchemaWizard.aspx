@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="SchemaPage" runat="server"><ContentTemplate><asp:TextBox ID="SchemaTextBox" runat="server" /><rad:RadAsyncUpload ID="AsyncSchemaUpload" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="SchemaPage" runat="server"><ContentTemplate><asp:TextBox ID="SchemaTextBox" TextMode="MultiLine" runat="server" /><asp:CustomValidator ID="SchemaValidator" ControlToValidate="SchemaTextBox" OnServerValidate="OnSchemaValidatorServerValidate" runat="server" /><rad:RadAsyncUpload ID="AsyncSchemaUpload" OnFileUploaded="OnAsyncSchemaUploadFileUploaded" runat="server" /><asp:Button ID="UploadFileButton" Text="Upload" CausesValidation="false" OnClick="OnUploadFileButtonClick" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

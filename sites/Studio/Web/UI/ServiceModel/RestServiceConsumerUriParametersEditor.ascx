@@ -1,2 +1,2 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.ServiceModel.RestServiceConsumerUriParametersEditor, SelleZo.Sequence.Design" %>
-<asp:GridView ID="UriParametersGridView" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:TextBox ID="UriParameterNameTextBox" runat="server" /><asp:DropDownList ID="UriParamterTypeDropDownList" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
+<asp:GridView ID="UriParametersGridView" OnRowDataBound="OnUriParametersGridViewRowDataBound" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:TextBox ID="UriParameterNameTextBox" runat="server" /><asp:DropDownList ID="UriParamterTypeDropDownList" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
