@@ -1,6 +1,6 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.Data.DataActivityTransactionDetails, SelleZo.Sequence.Design" %>
 <asp:Label ID="Label2" runat="server" />
-<asp:CheckBox ID="EnableTransactionCheckBox" runat="server" />
+<asp:CheckBox ID="EnableTransactionCheckBox" AutoPostBack="true" OnCheckedChanged="OnEnableTransactionCheckBoxCheckedChanged" runat="server" />
 <asp:Label ID="TransactionTimeoutLabel" runat="server" />
 <asp:Label ID="Label1" runat="server" />
 <asp:TextBox ID="TransactionTimeoutTextBox" runat="server" />

@@ -1,8 +1,8 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Activities.Data.DataUpdateActivityDetails, SelleZo.Sequence.Design" %>
-<asp:GridView ID="AssignmentsGrid" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:DropDownList ID="QueryFieldsDropDown" runat="server" /><asp:TextBox ID="ValueExpressionTextBox" runat="server" /><asp:Button ID="ValueExpressionButton" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
-<asp:TextBox ID="TargetQueryTextBox" runat="server" />
-<asp:CustomValidator ID="TargetQueryCustomValidator" runat="server" />
+<asp:GridView ID="AssignmentsGrid" DataKeyNames="FieldName" OnRowDataBound="OnAssignmentsGridRowDataBound" OnPreRender="OnAssignmentsGridPreRender" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:DropDownList ID="QueryFieldsDropDown" DataTextField="Name" DataValueField="DataSourceName" AutoPostBack="true" OnSelectedIndexChanged="OnQueryFieldsDropDownSelectedIndexChanged" runat="server" /><asp:TextBox ID="ValueExpressionTextBox" OnTextChanged="OnValueExpressionTextBoxTextChanged" runat="server" /><asp:Button ID="ValueExpressionButton" Text="..." OnClick="OnValueExpressionButtonClick" runat="server" /><asp:ImageButton ID="DeleteButton" AlternateText="Delete" CausesValidation="false" OnClick="OnDeleteButtonClick" runat="server" /></ItemTemplate></asp:TemplateField></Columns></asp:GridView>
+<asp:TextBox ID="TargetQueryTextBox" AutoPostBack="true" OnTextChanged="OnTargetQueryTextBoxTextChanged" runat="server" />
+<asp:CustomValidator ID="TargetQueryCustomValidator" ControlToValidate="TargetQueryTextBox" OnServerValidate="OnTargetQueryCustomValidatorServerValidate" runat="server" />
 <asp:RequiredFieldValidator ID="TargetQueryRequiredFieldValidator" ControlToValidate="TargetQueryTextBox" runat="server" />
-<asp:Button ID="TargetQueryExpressionButton" runat="server" />
-<asp:LinkButton ID="AddRowButton" runat="server" />
-<asp:CustomValidator ID="QueryFieldsEmptyValidator" runat="server" />
+<asp:Button ID="TargetQueryExpressionButton" OnClick="OnTargetQueryExpressionButtonClick" runat="server" />
+<asp:LinkButton ID="AddRowButton" Text="Add row" CausesValidation="false" OnClick="OnAddRowButtonClick" runat="server" />
+<asp:CustomValidator ID="QueryFieldsEmptyValidator" OnServerValidate="OnQueryFieldsEmptyValidatorServerValidate" runat="server" />
