@@ -95,6 +95,7 @@ namespace SelleZo.Rad.Web.UI
         public void Rebind()
         {
             MasterTableView.Rebind();
+            OnDataBound(EventArgs.Empty);
         }
 
         public GridTableView MasterTableView
@@ -556,6 +557,16 @@ namespace SelleZo.Rad.Web.UI
                     {
                         insertHandler(this, e);
                     }
+                    if (!e.Canceled)
+                    {
+                        view.IsItemInserted = false;
+                        view.Rebind();
+                    }
+                    break;
+                case EditCommandName:
+                case UpdateCommandName:
+                case CancelCommandName:
+                    OnEditCommand(e, view);
                     break;
                 case BatchEditCommandName:
                     OnBatchEditCommand(CreateGridBatchEditingEventArgs(e.Item, Convert.ToString(e.CommandArgument, CultureInfo.InvariantCulture), false));

@@ -139,9 +139,10 @@ namespace SelleZo.Rad.Web.UI
         public override void InitializeCell(TableCell cell, int columnIndex, GridItem inItem)
         {
             base.InitializeCell(cell, columnIndex, inItem);
-            if (inItem is GridDataItem && ItemTemplate != null)
+            ITemplate template = inItem.IsInEditMode && EditItemTemplate != null ? EditItemTemplate : ItemTemplate;
+            if (inItem is GridDataItem && template != null)
             {
-                ItemTemplate.InstantiateIn(cell);
+                template.InstantiateIn(cell);
             }
         }
     }

@@ -91,7 +91,17 @@ namespace SelleZo.Rad.Web.UI
         public bool EnableHeaderContextFilterMenu { get; set; }
         public bool EnableHeaderContextAggregatesMenu { get; set; }
         public bool SuppressRebindOnUpdate { get; set; }
-        public bool IsItemInserted { get; set; }
+        /// <summary>Whether the view shows its insert row; kept across postbacks.</summary>
+        public bool IsItemInserted
+        {
+            get { return ViewState["IsItemInserted"] != null && (bool)ViewState["IsItemInserted"]; }
+            set
+            {
+                // Set before the view is its grid's child (its state not yet tracked), the value is still kept.
+                ViewState["IsItemInserted"] = value;
+                ViewState.SetItemDirty("IsItemInserted", true);
+            }
+        }
         public bool IsFilterItemExpanded { get; set; }
         public bool EnableGroupsExpandAll { get; set; }
         public bool EnableHierarchyExpandAll { get; set; }
@@ -470,8 +480,14 @@ namespace SelleZo.Rad.Web.UI
         public override void DataBind()
         {
             OnDataBinding(EventArgs.Empty);
-            EnsureChildControls();
-            gridTable.Rows.Clear();
+            if (OwnerGrid != null && ParentTableView == null)
+            {
+                // The master table binds inside its grid (the items' controls reach the page).
+                OwnerGrid.EnsureTableViews();
+            }
+            // A new table each binding: its items are named from the first again, as a postback makes them.
+            CreateChildControls();
+            ChildControlsCreated = true;
             items.Clear();
             allItems.Clear();
 
@@ -518,8 +534,14 @@ namespace SelleZo.Rad.Web.UI
                 AddItem(header, columnsToRender);
             }
             List<object> records = dataSource.Cast<object>().ToList();
-            ControlState = records;
+            ControlState = useDataSource ? records : null;
+            bindItems = useDataSource;
             CreateItems(records.GetEnumerator(), columnsToRender, gridTable.Controls);
+            ViewState["ItemCount"] = records.Count;
+            if (IsItemInserted)
+            {
+                AddInsertItem(columnsToRender);
+            }
             if (PagerTemplate != null)
             {
                 GridPagerItem pager = new GridPagerItem(this);
@@ -550,6 +572,7 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>Adds a data item the item builder made to the table and binds it.</summary>
         internal void AddDataItem(GridDataItem item, GridColumn[] columnsToRender, ControlCollection controls)
         {
+            item.Edit = OwnerGrid != null && ParentTableView == null && OwnerGrid.EditIndexes.Contains(item.ItemIndexHierarchical);
             item.Initialize(columnsToRender);
             controls.Add(item);
             allItems.Add(item);
@@ -557,6 +580,10 @@ namespace SelleZo.Rad.Web.UI
             if (OwnerGrid != null)
             {
                 OwnerGrid.OnItemCreated(new GridItemEventArgs(item));
+            }
+            if (!bindItems)
+            {
+                return;
             }
             item.DataBind();
             if (OwnerGrid != null)
