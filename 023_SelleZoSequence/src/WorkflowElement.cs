@@ -19,6 +19,11 @@ namespace SelleZo.Sequence
         private IPropertyBag propertyBag;
         private WorkflowElement parent;
         private bool isOwner;
+
+        /// <summary>
+        /// Not serialized: a serialized copy (a clone, an element kept in view state) is writable.
+        /// </summary>
+        [NonSerialized]
         private bool isReadOnly;
 
         [NonSerialized]
@@ -34,6 +39,24 @@ namespace SelleZo.Sequence
         {
             this.propertyBag = new PropertyBag();
             Init();
+        }
+
+        /// <summary>
+        /// A collection's owner is not serialized: a deserialized element (the designer keeps
+        /// elements in view state) points its collections back at itself, its bag's values read first.
+        /// </summary>
+        [System.Runtime.Serialization.OnDeserialized]
+        private void OnDeserialized(System.Runtime.Serialization.StreamingContext streamingContext)
+        {
+            propertyBag.OnDeserialization(this);
+            foreach (string name in new List<string>(propertyBag.PropertyGetters))
+            {
+                IWorkflowElementCollection collection = propertyBag.Get(name) as IWorkflowElementCollection;
+                if (collection != null)
+                {
+                    collection.SetOwner(this);
+                }
+            }
         }
 
         #region Properties

@@ -147,7 +147,7 @@ namespace SelleZo.Sequence.Messaging
 
             // If other is not this type, recipient is null and base.Equals is relied on to return
             // false before Expression is read.
-            return base.Equals(recipient) && this.Expression == recipient.Expression;
+            return base.Equals(recipient) && Convert.ToString(this.Expression) == Convert.ToString(recipient.Expression);
         }
     }
 }

@@ -76,7 +76,7 @@ namespace SelleZo.Sequence.Messaging
         public override bool Equals(Recipient other)
         {
             var recipient = other as ExpressionUserRecipient;
-            return base.Equals(recipient) && this.Expression == recipient.Expression;
+            return base.Equals(recipient) && Convert.ToString(this.Expression) == Convert.ToString(recipient.Expression);
         }
     }
 }

@@ -57,7 +57,8 @@ namespace SelleZo.Sequence.Messaging
         public override bool Equals(Recipient other)
         {
             ExternalRecipient recipient = other as ExternalRecipient;
-            return base.Equals(recipient) && ExternalEmail == recipient.ExternalEmail;
+            // The addresses are compared by their expressions' text (two expressions are two objects).
+            return base.Equals(recipient) && Convert.ToString(ExternalEmail) == Convert.ToString(recipient.ExternalEmail);
         }
     }
 }

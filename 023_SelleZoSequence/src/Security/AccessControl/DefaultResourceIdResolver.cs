@@ -4,12 +4,16 @@ namespace SelleZo.Sequence.Security.AccessControl
 {
     /// <summary>
     /// Turns a resource into its <see cref="ResourceId"/>; modules derive from it for their own
-    /// resources. The default takes a resource that already is a <see cref="ResourceId"/>.
+    /// resources. The default takes a resource that already is a <see cref="ResourceId"/>, and a
+    /// workflow's step as its workflow (the design-time step pages check the step).
     /// </summary>
     public class DefaultResourceIdResolver
     {
         public virtual ResourceId Resolve(object resource)
         {
+            var activity = resource as Activity;
+            if (activity != null && activity.Workflow != null)
+                return Resolve(activity.Workflow);
             var resourceId = resource as ResourceId;
             if (resourceId == null)
                 throw new NotSupportedException(string.Format("No resource id is known for '{0}'.", resource));
