@@ -14,7 +14,7 @@
 <asp:Button ID="headerMessageButton" runat="server" />
 <asp:TextBox ID="hyperlinkTextBox" runat="server" />
 <asp:Button ID="hyperlinkExpressionButton" runat="server" />
-<asp:DropDownList ID="cmbLocalizationMode" runat="server" />
-<asp:Button ID="refreshHeaderButton" runat="server" />
+<asp:DropDownList ID="cmbLocalizationMode" OnSelectedIndexChanged="OncmbLocalizationModeSelectedIndexChanged" runat="server"><asp:ListItem Value="0" Text="Message" /><asp:ListItem Value="1" Text="Workflow" /><asp:ListItem Value="2" Text="Recipient" /></asp:DropDownList>
+<asp:Button ID="refreshHeaderButton" CausesValidation="false" OnClick="OnRefreshHeaderButtonClick" runat="server" />
 <input type="hidden" id="hedaerValueHidden" runat="server" />
-<asp:CustomValidator ID="cvCustomSender" runat="server" />
+<asp:CustomValidator ID="cvCustomSender" OnServerValidate="OnCustomSenderValidate" runat="server" />

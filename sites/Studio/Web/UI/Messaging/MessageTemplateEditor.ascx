@@ -4,7 +4,7 @@
 <asp:TextBox ID="NameTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="NameTextBox" runat="server" />
 <asp:Label ID="CultureLabel" runat="server" />
-<asp:DropDownList ID="CultureDropDownList" runat="server" />
+<asp:DropDownList ID="CultureDropDownList" AutoPostBack="true" OnSelectedIndexChanged="OnCultureDropDownListSelectedIndexChanged" runat="server" />
 <asp:Label ID="TemplateLabel" runat="server" />
-<uc:WorkflowCodeExpressionBuilder ID="ExpressionBuilder" runat="server" />
+<uc:WorkflowCodeExpressionBuilder ID="ExpressionBuilder" OnRetrieveRuntime="OnExpressionBuilderRetrieveRuntime" runat="server" />
 <asp:PlaceHolder ID="WorkflowCodeExpressionBuilderPlaceHolder" runat="server" />

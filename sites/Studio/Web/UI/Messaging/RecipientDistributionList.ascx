@@ -1,6 +1,4 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.Design.Web.UI.Messaging.RecipientDistributionList, SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="uc" TagName="RecipientGrid" Src="~/Web/UI/Messaging/RecipientGrid.ascx" %>
-<asp:ListView ID="RecipientGridControls" runat="server"><LayoutTemplate><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><uc:RecipientGrid ID="RecipientGridControl" runat="server" /></ItemTemplate></asp:ListView>
-<asp:UpdatePanel ID="RecipientGridControlsUpdatePanel" runat="server" />
-<asp:Panel ID="AddDistributionListPanel" runat="server" />
-<asp:LinkButton ID="AddDistributionListButton" runat="server" />
+<asp:UpdatePanel ID="RecipientGridControlsUpdatePanel" UpdateMode="Conditional" runat="server"><ContentTemplate><asp:ListView ID="RecipientGridControls" OnItemCreated="OnItemCreated" OnItemDataBound="OnItemDataBound" OnItemDeleting="OnItemDeleting" runat="server"><LayoutTemplate><asp:PlaceHolder ID="itemPlaceholder" runat="server" /></LayoutTemplate><ItemTemplate><uc:RecipientGrid ID="RecipientGridControl" OnNeedDataSource="OnRecipientGridNeedDataSource" runat="server" /></ItemTemplate></asp:ListView></ContentTemplate></asp:UpdatePanel>
+<asp:Panel ID="AddDistributionListPanel" runat="server"><asp:LinkButton ID="AddDistributionListButton" Text="Add distribution list" OnClick="AddDistributionListButton_Click" runat="server" /></asp:Panel>

@@ -2,6 +2,6 @@
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <asp:Content ContentPlaceHolderID="wh" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="recipientsWizard" runat="server" />
+<sd:WizardTemplatedPage ID="recipientsWizard" runat="server"><ContentTemplate><asp:Button ID="UpdateButton" Text="Update" OnClick="OnUpdateButtonClick" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </asp:Content>

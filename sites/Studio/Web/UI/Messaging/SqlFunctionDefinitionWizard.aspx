@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="sqlFunctionDefinitionWizard" runat="server"><ContentTemplate><sd:GridView ID="parametersGrid" runat="server" /><asp:Label ID="functionName" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="sqlFunctionDefinitionWizard" runat="server"><ContentTemplate><asp:Label ID="functionName" runat="server" /><sd:GridView ID="parametersGrid" AutoGenerateColumns="false" runat="server"><Columns><asp:TemplateField><ItemTemplate><asp:Label ID="lblName" runat="server" /><asp:Label ID="lblType" runat="server" /><asp:TextBox ID="txtValue" runat="server" /><asp:Button ID="btnValueExpression" Text="..." runat="server" /></ItemTemplate></asp:TemplateField></Columns></sd:GridView><asp:Button ID="UpdateButton" Text="Update" OnClick="OnUpdateButtonClick" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

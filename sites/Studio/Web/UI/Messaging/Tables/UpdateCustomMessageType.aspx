@@ -6,7 +6,7 @@
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="NameTextBox" runat="server" />
-<asp:CustomValidator ID="NameCustomValidator" runat="server" />
+<asp:CustomValidator ID="NameCustomValidator" ControlToValidate="NameTextBox" OnServerValidate="OnNameServerValidate" runat="server" />
 <asp:RegularExpressionValidator ID="NameSpecialCharacter" ControlToValidate="NameTextBox" runat="server" />
 <asp:Label ID="IdLabel" runat="server" />
 <asp:TextBox ID="IdTextBox" runat="server" />
