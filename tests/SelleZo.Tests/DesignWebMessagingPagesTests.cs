@@ -1,0 +1,159 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.Web.Hosting;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Expressions;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The design studio's site hosted as <see cref="StudioSite"/> hosts it, over a definition store that knows the
+	/// message step and an empty message behaviour types table, so the message wizard opens a stored message step.
+	/// </summary>
+	public sealed class MessagingStudioSite : IDisposable
+	{
+		readonly string site;
+
+		public MessagingStudioSite()
+		{
+			site = TestSites.Copy("Studio");
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity));
+			StudioSite.Configure(site, "",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+				+ "<add type=\"" + typeof(WorkflowExplorerTests.BehaviorTypesTableProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />");
+			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
+		}
+
+		public StudioProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			Probe.Close();
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>
+		/// Saves a workflow whose step "Notify" sends a message, to the external address given where one is; returns
+		/// the message wizard's query for the step.
+		/// </summary>
+		public string AddMessageWorkflow(string name, string externalEmail)
+		{
+			var step = new MessageActivity { Name = "Notify" };
+			if (externalEmail != null)
+			{
+				var set = new RecipientSet();
+				set.Recipients.Add(new ExternalRecipient { ExternalEmail = SqExpression.String(externalEmail) });
+				step.Message.Recipients.Add(set);
+			}
+			Workflow workflow = TestWorkflows.Flow(name, step);
+			workflow.Diagrams.Add(new WorkflowDiagram());
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+			return "workflowId=" + workflow.Id + "&activityId=" + step.Id;
+		}
+
+		/// <summary>The external addresses the stored workflow's message step sends to, list by list.</summary>
+		public string[] StoredExternalRecipients(string query)
+		{
+			Guid workflowId = new Guid(HttpUtility.ParseQueryString(query)["workflowId"]);
+			Workflow workflow = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId);
+			return workflow.Activities.OfType<MessageActivity>().Single().Message.Recipients
+				.SelectMany(set => set.Recipients.OfType<ExternalRecipient>()).Select(r => r.ExternalEmail.ToString()).ToArray();
+		}
+	}
+
+	public class DesignWebMessagingPagesTests : IClassFixture<MessagingStudioSite>
+	{
+		const string Wizard = "~/Web/UI/Messaging/MessageWizard.aspx";
+		readonly StudioProbe probe;
+
+		public DesignWebMessagingPagesTests(MessagingStudioSite site)
+		{
+			probe = site.Probe;
+		}
+
+		/// <summary>
+		/// A postback of the page as a browser sends its form: every input and text area as rendered, changed by the
+		/// fields given ("name-ending=value"; the control is found by the end of its name).
+		/// </summary>
+		static string Post(string html, params string[] fields)
+		{
+			var values = Regex.Matches(html, "<input[^>]*>").Cast<Match>()
+				.Where(m => !Regex.IsMatch(m.Value, "type=\"(submit|image|button|checkbox|radio)\""))
+				.Select(m => new[] { Attribute(m.Value, "name"), HttpUtility.HtmlDecode(Attribute(m.Value, "value")) })
+				.Concat(Regex.Matches(html, "<textarea[^>]*name=\"([^\"]*)\"[^>]*>([^<]*)</textarea>").Cast<Match>()
+					.Select(m => new[] { m.Groups[1].Value, HttpUtility.HtmlDecode(m.Groups[2].Value) }))
+				.Where(f => f[0].Length > 0).ToList();
+			foreach (string field in fields)
+			{
+				int separator = field.IndexOf('=');
+				string end = field.Substring(0, separator), name = Name(html, end);
+				values.RemoveAll(f => f[0] == name);
+				values.Add(new[] { name + Path.GetExtension(end), field.Substring(separator + 1) });
+			}
+			return string.Join("&", values.Select(f => Uri.EscapeDataString(f[0]) + "=" + Uri.EscapeDataString(f[1])));
+		}
+
+		/// <summary>The full name of the page's control whose name ends with the given end (less an image button's ".x" or ".y").</summary>
+		static string Name(string html, string end)
+		{
+			string id = Path.GetFileNameWithoutExtension(end);
+			if (id == "__EVENTTARGET" || id == "__EVENTARGUMENT")
+				return id;
+			string name = Regex.Match(html, "name=\"([^\"]*\\$" + Regex.Escape(id) + ")\"").Groups[1].Value;
+			return name.Length > 0 ? name : Regex.Match(html, "__doPostBack\\((?:&#39;|')([^'&]*\\$" + Regex.Escape(id) + ")").Groups[1].Value;
+		}
+
+		static string Attribute(string tag, string name)
+		{
+			return Regex.Match(tag, "\\b" + name + "=\"([^\"]*)\"").Groups[1].Value;
+		}
+
+		/// <summary>Opens the step's message wizard, adds an external recipient through the recipient grid's insert row.</summary>
+		string AddExternalRecipient(string query, string email)
+		{
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			// The add button's menu item, posted as its client script does (marking the add, which the empty-list check skips).
+			page = probe.ProcessPageInSession(Wizard, query, Post(page, "__EVENTTARGET=" + Name(page, "ExtrenalUserRecipientItem"), "AddRecipientButtonId=1"));
+			// The insert row's button, with the mark its client script sets for an insert.
+			return probe.ProcessPageInSession(Wizard, query, Post(page, "ExpressionPickerTextBox=" + email, "PostBackSourceId=1", "PerformInsertButton.x=5", "PerformInsertButton.y=5"));
+		}
+
+		[Fact]
+		public void ARecipientAddedThroughTheRecipientGridsInsertRowIsStoredWithTheMessageStep()
+		{
+			string query = probe.AddMessageWorkflow("Order notice", null);
+
+			string page = AddExternalRecipient(query, "ann@example.org");
+			probe.ProcessPageInSession(Wizard, query, Post(page, "Ok=OK"));
+
+			Assert.Equal(new[] { "ann@example.org" }, probe.StoredExternalRecipients(query));
+		}
+
+		[Fact]
+		public void TheSameRecipientAddedAgainIsRefusedAndTheStepKeepsOne()
+		{
+			string query = probe.AddMessageWorkflow("Order reminder", "ann@example.org");
+
+			string page = AddExternalRecipient(query, "ann@example.org");
+			Assert.Contains("The recipient is already in the list.", page);
+			probe.ProcessPageInSession(Wizard, query, Post(page, "Ok=OK"));
+
+			Assert.Equal(new[] { "ann@example.org" }, probe.StoredExternalRecipients(query));
+		}
+	}
+}
