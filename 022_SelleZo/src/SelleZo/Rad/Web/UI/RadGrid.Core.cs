@@ -53,7 +53,6 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object EventItemCommand = new object();
         private static readonly object EventDeleteCommand = new object();
         private static readonly object EventInsertCommand = new object();
-        private static readonly object EventUpdateCommand = new object();
         private static readonly object EventItemDeleted = new object();
         private static readonly object EventRowDrop = new object();
         private static readonly object EventSelectedIndexChanged = new object();
@@ -97,6 +96,7 @@ namespace SelleZo.Rad.Web.UI
         public void Rebind()
         {
             MasterTableView.Rebind();
+            OnDataBound(EventArgs.Empty);
         }
 
         public GridTableView MasterTableView
@@ -275,13 +275,6 @@ namespace SelleZo.Rad.Web.UI
         {
             add { Events.AddHandler(EventInsertCommand, value); }
             remove { Events.RemoveHandler(EventInsertCommand, value); }
-        }
-
-        /// <summary>An edited row's Update command, raised after ItemCommand unless that canceled it.</summary>
-        public event GridCommandEventHandler UpdateCommand
-        {
-            add { Events.AddHandler(EventUpdateCommand, value); }
-            remove { Events.RemoveHandler(EventUpdateCommand, value); }
         }
 
         /// <summary>A row the grid's automatic delete (AllowAutomaticDeletes) removed through its data source.</summary>
@@ -586,19 +579,22 @@ namespace SelleZo.Rad.Web.UI
                         });
                     }
                     break;
-                case UpdateCommandName:
-                    GridCommandEventHandler updateHandler = (GridCommandEventHandler)Events[EventUpdateCommand];
-                    if (updateHandler != null)
-                    {
-                        updateHandler(this, e);
-                    }
-                    break;
                 case PerformInsertCommandName:
                     GridCommandEventHandler insertHandler = (GridCommandEventHandler)Events[EventInsertCommand];
                     if (insertHandler != null)
                     {
                         insertHandler(this, e);
                     }
+                    if (!e.Canceled)
+                    {
+                        view.IsItemInserted = false;
+                        view.Rebind();
+                    }
+                    break;
+                case EditCommandName:
+                case UpdateCommandName:
+                case CancelCommandName:
+                    OnEditCommand(e, view);
                     break;
                 case BatchEditCommandName:
                     OnBatchEditCommand(CreateGridBatchEditingEventArgs(e.Item, Convert.ToString(e.CommandArgument, CultureInfo.InvariantCulture), false));
