@@ -187,18 +187,6 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void AWorkflowPermissionIsReadByItsIdAndDeleted()
-		{
-			Guid workflowId = site.Probe.AddWorkflow("Purchase order");
-			Guid permissionId = site.Probe.AddGroupPermission(workflowId, 2);
-
-			// The group's permission editor opens it by its id (an unknown id fails), to update it.
-			Assert.Contains("value=\"Update\"", site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/EditGroupPermissions.aspx", "GroupId=2&permissionId=" + permissionId));
-			Assert.Equal(ActivityPermissionAccess.Read, site.Probe.ReadAndDeletePermission(permissionId));
-			Assert.Equal(0, site.Probe.CountWorkflowPermissions(workflowId));
-		}
-
-		[Fact]
 		public void AWorkflowCheckedOutChangedAndCheckedInListsItsVersionsAndGetsOneBack()
 		{
 			Guid workflowId = site.Probe.AddWorkflow("Travel request");

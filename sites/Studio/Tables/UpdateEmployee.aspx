@@ -2,7 +2,7 @@
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
-<sx:DataManagerControl ID="dmDataManager" runat="server" />
+<sx:DataManagerControl ID="dmDataManager" runat="server" OnDataContextManagerCreating="dmDataManager_DataContextManagerCreating" />
 <asp:Label ID="FirstNameLabel" runat="server" />
 <asp:TextBox ID="FirstNameTextBox" runat="server" />
 <asp:Label ID="LastNameLabel" runat="server" />

@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
 <obs12:OrganizationTree ID="organizationTree" runat="server" />
-<sf:Button ID="OkButton" runat="server" />
+<sf:Button ID="OkButton" runat="server" OnClick="OkButton_Click" />
 <input type="button" id="btnCancel" runat="server" />
 <asp:HiddenField ID="SelectedOrganizationIdHiddenField" runat="server" />
 </asp:Content>

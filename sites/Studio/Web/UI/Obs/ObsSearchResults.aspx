@@ -2,6 +2,6 @@
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
 <asp:Content ContentPlaceHolderID="content" runat="server">
-<sf:Grid ID="SearchResultsGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="lblNoRecords" runat="server" /><asp:LinkButton ID="lbtnGoToGroup" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
-<asp:ObjectDataSource ID="dataSource" runat="server" />
+<sf:Grid ID="SearchResultsGrid" runat="server" DataSourceID="dataSource" AutoGenerateColumns="false" OnItemCreated="SearchResultsGrid_ItemCreated" OnItemDataBound="SearchResultsGrid_ItemDataBound"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><asp:Label ID="lblNoRecords" runat="server" /><asp:LinkButton ID="lbtnGoToGroup" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
+<asp:ObjectDataSource ID="dataSource" runat="server" TypeName="SelleZo.Sequence.Design.Web.UI.Obs.ObsSearchResults+ObsSearchResultsDataSource, SelleZo.Sequence.Design" SelectMethod="GetView" OnObjectCreating="dataSource_ObjectCreating"><SelectParameters><asp:QueryStringParameter Name="search" QueryStringField="SearchStr" Type="String" DefaultValue="" /><asp:QueryStringParameter Name="mode" QueryStringField="Mode" Type="Int32" DefaultValue="0" /><asp:Parameter Name="startIndex" Type="Int32" DefaultValue="0" /><asp:Parameter Name="pageSize" Type="Int32" DefaultValue="20" /></SelectParameters></asp:ObjectDataSource>
 </asp:Content>

@@ -3,7 +3,7 @@
 <%@ Register TagPrefix="sx" Namespace="SelleZo.Sequence.Web.UI" Assembly="SelleZo.Sequence.Extensions" %>
 <asp:Content ContentPlaceHolderID="titleHolder" runat="server">
 <asp:Label ID="lblTableName" runat="server" />
-<sx:DataManagerControl ID="dmDataManager" runat="server" />
+<sx:DataManagerControl ID="dmDataManager" runat="server" OnDataContextManagerCreating="OnDataContextManagerCreating" />
 <asp:Label ID="lblDeveloper" runat="server" />
 <sf:ComboBox ID="cmbDeveloper" runat="server" />
 <asp:RequiredFieldValidator ID="rfvDeveloper" ControlToValidate="cmbDeveloper" runat="server" />

@@ -5,7 +5,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
-<sx:DataManagerControl ID="dmDataManager" runat="server" />
+<sx:DataManagerControl ID="dmDataManager" runat="server" OnDataContextManagerCreating="dmDataManager_DataContextManagerCreating" />
 <asp:Label ID="FirstNameLabel" runat="server" />
 <asp:TextBox ID="FirstNameTextBox" runat="server" />
 <asp:Label ID="LastNameLabel" runat="server" />

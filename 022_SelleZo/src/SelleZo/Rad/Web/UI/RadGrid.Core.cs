@@ -549,6 +549,11 @@ namespace SelleZo.Rad.Web.UI
                     {
                         deleteHandler(this, e);
                     }
+                    // A grid bound through NeedDataSource reads its records again after a delete.
+                    if (HasNeedDataSourceHandler)
+                    {
+                        view.Rebind();
+                    }
                     break;
                 case PerformInsertCommandName:
                     GridCommandEventHandler insertHandler = (GridCommandEventHandler)Events[EventInsertCommand];

@@ -34,6 +34,12 @@ namespace SelleZo.Rad.Web.UI
             set { uniqueName = value; }
         }
 
+        /// <summary>The header's text when no HeaderText is set: bound columns show their data field.</summary>
+        protected virtual string GetDefaultHeaderText()
+        {
+            return string.Empty;
+        }
+
         /// <summary>Name used when none is set: bound columns use their data field.</summary>
         protected virtual string GetDefaultUniqueName()
         {
@@ -124,7 +130,13 @@ namespace SelleZo.Rad.Web.UI
         {
             if (inItem is GridHeaderItem)
             {
-                cell.Text = HttpUtility.HtmlEncode(HeaderText ?? string.Empty);
+                // The header's text is its first control: a link that sorts by the column where the grid sorts, else a literal.
+                string text = HttpUtility.HtmlEncode(HeaderText ?? GetDefaultHeaderText());
+                string sortExpression = GetSortExpression();
+                RadGrid grid = Owner == null ? null : Owner.OwnerGrid;
+                cell.Controls.Add(grid != null && grid.AllowSorting && AllowSorting && !string.IsNullOrEmpty(sortExpression)
+                    ? (Control)new LinkButton { Text = text, CommandName = RadGrid.SortCommandName, CommandArgument = sortExpression }
+                    : new LiteralControl(text));
                 cell.ToolTip = HeaderTooltip ?? string.Empty;
                 cell.MergeStyle(HeaderStyle);
             }

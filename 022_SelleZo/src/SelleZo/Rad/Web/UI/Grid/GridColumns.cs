@@ -50,14 +50,15 @@ namespace SelleZo.Rad.Web.UI
             return string.IsNullOrEmpty(SortExpression) ? DataField : SortExpression;
         }
 
+        protected override string GetDefaultHeaderText()
+        {
+            return DataField ?? string.Empty;
+        }
+
         public override void InitializeCell(TableCell cell, int columnIndex, GridItem inItem)
         {
             base.InitializeCell(cell, columnIndex, inItem);
-            if (inItem is GridHeaderItem && HeaderText == null)
-            {
-                cell.Text = HttpUtility.HtmlEncode(DataField ?? string.Empty);
-            }
-            else if (inItem is GridDataItem && inItem.DataItem != null && !string.IsNullOrEmpty(DataField))
+            if (inItem is GridDataItem && inItem.DataItem != null && !string.IsNullOrEmpty(DataField))
             {
                 object value = DataBinder.GetPropertyValue(inItem.DataItem, DataField);
                 cell.Text = HtmlEncode ? HttpUtility.HtmlEncode(FormatDataValue(value)) : FormatDataValue(value);

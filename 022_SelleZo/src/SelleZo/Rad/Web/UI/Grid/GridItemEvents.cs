@@ -100,6 +100,29 @@ namespace SelleZo.Rad.Web.UI
             }
             base.PerformSelect();
         }
+
+        /// <summary>A grid bound through NeedDataSource binds when it requires binding, as one bound to a data source control does.</summary>
+        protected override void EnsureDataBound()
+        {
+            if (RequiresDataBinding && !IsBoundUsingDataSourceID && HasNeedDataSourceHandler)
+            {
+                DataBind();
+            }
+            base.EnsureDataBound();
+        }
+
+        /// <summary>
+        /// On a postback a grid bound through NeedDataSource makes its items again from its records, so the commands of
+        /// their controls reach the grid.
+        /// </summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (Page != null && Page.IsPostBack && !IsBoundUsingDataSourceID && HasNeedDataSourceHandler)
+            {
+                DataBind();
+            }
+        }
     }
 }
 

@@ -226,7 +226,7 @@ namespace SelleZo.Rad.Web.UI
     /// Transfer calls the Transferring and Transferred events of this list.
     /// </summary>
     [EmbeddedSkin("ListBox")]
-    public partial class RadListBox : ControlItemContainer
+    public partial class RadListBox : ControlItemContainer, IPostBackEventHandler, INamingContainer
     {
         private readonly RadListBoxItemCollection items = new RadListBoxItemCollection();
         private readonly ListBoxButtonSettings buttonSettings = new ListBoxButtonSettings();
@@ -400,7 +400,16 @@ namespace SelleZo.Rad.Web.UI
         /// </summary>
         public bool Transfer(IList<RadListBoxItem> transferred, RadListBox destination)
         {
-            var transferring = new RadListBoxTransferringEventArgs(transferred, this, destination);
+            return Transfer(transferred, this, destination);
+        }
+
+        /// <summary>
+        /// Sends the items of the source list to the destination list; this list (the one whose buttons transfer)
+        /// raises Transferring and Transferred.
+        /// </summary>
+        public bool Transfer(IList<RadListBoxItem> transferred, RadListBox source, RadListBox destination)
+        {
+            var transferring = new RadListBoxTransferringEventArgs(transferred, source, destination);
             Transferring?.Invoke(this, transferring);
             if (transferring.Cancel)
                 return false;
@@ -409,10 +418,23 @@ namespace SelleZo.Rad.Web.UI
             {
                 destination.Items.Add(TransferMode == ListBoxTransferMode.Copy ? RadListBoxItem.Load(item.Save()) : item);
                 if (TransferMode == ListBoxTransferMode.Move)
-                    items.Remove(item);
+                    source.Items.Remove(item);
             }
-            Transferred?.Invoke(this, new RadListBoxTransferredEventArgs(transferred, this, destination));
+            Transferred?.Invoke(this, new RadListBoxTransferredEventArgs(transferred, source, destination));
             return true;
+        }
+
+        /// <summary>
+        /// A transfer the client posts back (AutoPostBackOnTransfer): "Transfer:i" sends this list's item i to the
+        /// list TransferToID names, "TransferBack:i" that list's item i to this one; the item is selected first.
+        /// </summary>
+        public void RaisePostBackEvent(string eventArgument)
+        {
+            string[] command = eventArgument.Split(':');
+            var other = (RadListBox)NamingContainer.FindControl(TransferToID);
+            RadListBox source = command[0] == "TransferBack" ? other : this;
+            source.SelectedIndex = int.Parse(command[1]);
+            Transfer(new[] { source.SelectedItem }, source, source == this ? other : this);
         }
 
         private static string GetField(object dataItem, string field)
