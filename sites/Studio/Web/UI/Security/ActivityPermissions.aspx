@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="PermissionsGridPage" runat="server"><ContentTemplate><uc:PermissionGrid ID="PermissionGridControl" runat="server" /><asp:LinkButton ID="AddUsersPermissions" runat="server" /><asp:LinkButton ID="AddGroupsPermissions" runat="server" /><asp:LinkButton ID="AddProcessRolePermissions" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="PermissionsGridPage" runat="server"><ContentTemplate><uc:PermissionGrid ID="PermissionGridControl" runat="server" /><asp:LinkButton ID="AddUsersPermissions" runat="server" /><asp:LinkButton ID="AddGroupsPermissions" runat="server" /><asp:LinkButton ID="AddProcessRolePermissions" runat="server" /><asp:LinkButton ID="ClearAllPermissions" runat="server" Text="Clear all permissions" OnClick="OnClearAllPermissions" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

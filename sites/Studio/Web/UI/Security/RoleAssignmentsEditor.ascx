@@ -10,16 +10,16 @@
 <asp:View ID="GroupExpressionsStep" runat="server" />
 <asp:View ID="UserExpressionsStep" runat="server" />
 </asp:MultiView>
-<sd:TabStrip ID="Tabs" runat="server">
+<sd:TabStrip ID="Tabs" runat="server" OnSelectedIndexChanging="Tabs_SelectedIndexChanging" OnSelectedIndexChanged="Tabs_SelectedIndexChanged">
 <sd:TabStripItem ID="GroupsTab" runat="server" />
 <sd:TabStripItem ID="UsersTab" runat="server" />
 <sd:TabStripItem ID="GroupExpressionsTab" runat="server" />
 <sd:TabStripItem ID="UserExpressionsTab" runat="server" />
 </sd:TabStrip>
 <asp:UpdatePanel ID="updatePanel" runat="server" />
-<uc:GroupRoleAssignments ID="GroupPickerControl" runat="server" />
-<uc:UserRoleAssignments ID="UserPickerControl" runat="server" />
-<uc:GroupExpressionRoleAssignments ID="GroupExpressionsControl" runat="server" />
-<uc:UserExpressionRoleAssignments ID="UserExpressionsControl" runat="server" />
-<asp:CustomValidator ID="RoleAssignmentsCustomValidator" runat="server" />
+<uc:GroupRoleAssignments ID="GroupPickerControl" runat="server" OnRoleAssignmentsLoaded="GroupPickerControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />
+<uc:UserRoleAssignments ID="UserPickerControl" runat="server" OnRoleAssignmentsLoaded="UserPickerControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />
+<uc:GroupExpressionRoleAssignments ID="GroupExpressionsControl" runat="server" OnRoleAssignmentsLoaded="GroupExpressionsControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />
+<uc:UserExpressionRoleAssignments ID="UserExpressionsControl" runat="server" OnRoleAssignmentsLoaded="UserExpressionsControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />
+<asp:CustomValidator ID="RoleAssignmentsCustomValidator" runat="server" OnServerValidate="RoleAssignmentsCustomValidator_ServerValidate" />
 <sd:ValidationSummary ID="RoleAssignmentsValidationSummary" runat="server" />

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="PermissionsGridPage" runat="server"><ContentTemplate><uc:SecurityRolesList ID="SecurityRolesList" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="PermissionsGridPage" runat="server"><ContentTemplate><uc:SecurityRolesList ID="SecurityRolesList" runat="server" OnNeedDataSource="SecurityRolesList_NeedDataSource" OnEveryoneCheckedChanged="SecurityRolesList_EveryoneCheckedChanged" OnRoleAssignmentsOptionsItemDataBinding="SecurityRolesList_RoleAssignmentsOptionsItemDataBinding" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

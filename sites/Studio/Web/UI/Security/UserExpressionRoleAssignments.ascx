@@ -2,6 +2,6 @@
 <%@ Register TagPrefix="expressi9" Namespace="SelleZo.Sequence.Design.Web.UI.Expressions" Assembly="SelleZo.Sequence.Design" %>
 <%@ Register TagPrefix="rad" Namespace="SelleZo.Rad.Web.UI" Assembly="SelleZo.Rad.Web.UI" %>
 <%@ Register TagPrefix="sf" Namespace="SelleZo.Sequence.Forms.Web.UI.Controls" Assembly="SelleZo.Sequence.Forms.Web.v8" %>
-<sf:Grid ID="UserExpressionGrid" runat="server"><MasterTableView><Columns><rad:GridTemplateColumn><ItemTemplate><expressi9:ExpressionPickerTextBox ID="ExpressionTextbox" runat="server" /><asp:ImageButton ID="DeleteImageButton" runat="server" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
+<sf:Grid ID="UserExpressionGrid" runat="server" OnItemDataBound="UserExpressionGrid_ItemDataBound" OnDataBound="UserExpressionGrid_DataBound" OnDeleteCommand="UserExpressionGrid_DeleteCommand"><MasterTableView DataKeyNames="Id"><Columns><rad:GridTemplateColumn><ItemTemplate><expressi9:ExpressionPickerTextBox ID="ExpressionTextbox" runat="server" AutoPostBack="true" OnTextChanged="ExpressionTextbox_TextChanged" /><asp:CustomValidator ID="ExpressionCustomValidator" ControlToValidate="ExpressionTextbox" ValidationGroup="UserExpressionTextbox" ValidateEmptyText="true" runat="server" OnServerValidate="ExpressionCustomValidator_ServerValidate" /><asp:ImageButton ID="DeleteImageButton" runat="server" CommandName="Delete" /></ItemTemplate></rad:GridTemplateColumn></Columns></MasterTableView></sf:Grid>
 <asp:UpdatePanel ID="updatePanel" runat="server" />
-<rad:RadButton ID="AddUserExpressionButton" runat="server" />
+<rad:RadButton ID="AddUserExpressionButton" runat="server" OnClick="AddUserExpressionButton_Click" />

@@ -9,7 +9,7 @@
 <asp:TextBox ID="EmployeeSearchTextBox" runat="server" OnTextChanged="EmployeeSearchTextBoxTextChanged" />
 <sf:DataSource ID="EmployeesDataSource" runat="server" QueryName="Employees" OnContextCreating="EmployeesDataSourceContextCreating" OnSelecting="EmployeesDataSourceSelecting" />
 <asp:UpdatePanel ID="EmployeesUpdatePanel" runat="server" />
-<rad:RadListBox ID="AvailableEmployeesListBox" runat="server" DataTextField="Name" DataValueField="Id" AllowTransfer="true" AutoPostBackOnTransfer="true" TransferToID="SelectedEmployeesListBox" OnItemDataBound="AvailableEmployeesListBoxItemDataBound" OnDataBound="OnAvailableMembersDataBound" OnTransferring="SourceRadListBox_Transferring"><HeaderTemplate><asp:Label ID="AvailableEmployeesLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
+<rad:RadListBox ID="AvailableEmployeesListBox" runat="server" DataTextField="Name" DataValueField="EmployeeId" AllowTransfer="true" AutoPostBackOnTransfer="true" TransferToID="SelectedEmployeesListBox" OnItemDataBound="AvailableEmployeesListBoxItemDataBound" OnDataBound="OnAvailableMembersDataBound" OnTransferring="SourceRadListBox_Transferring"><HeaderTemplate><asp:Label ID="AvailableEmployeesLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
 <rad:RadListBox ID="SelectedEmployeesListBox" runat="server"><HeaderTemplate><asp:Label ID="SelectedEmployeesLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
 <asp:CustomValidator ID="SelectedEmployeesValidator" runat="server" OnServerValidate="SelectedEmployeesValidatorServerValidate" />
 <asp:Label ID="RolesSelectionLabel" runat="server" />

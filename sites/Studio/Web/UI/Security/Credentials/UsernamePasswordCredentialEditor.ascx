@@ -2,7 +2,7 @@
 <asp:Label ID="NameLabel" runat="server" />
 <asp:TextBox ID="NameTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="NameRequiredFieldValidator" ControlToValidate="NameTextBox" runat="server" />
-<asp:CustomValidator ID="NameCustomValidator" runat="server" />
+<asp:CustomValidator ID="NameCustomValidator" ControlToValidate="NameTextBox" runat="server" OnServerValidate="OnNameServerValidate" />
 <asp:Label ID="UsernameLabel" runat="server" />
 <asp:TextBox ID="UserNameTextBox" runat="server" />
 <asp:RequiredFieldValidator ID="UsernameRequiredFieldValidator" ControlToValidate="UserNameTextBox" runat="server" />
