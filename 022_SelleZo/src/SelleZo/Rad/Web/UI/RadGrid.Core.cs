@@ -53,6 +53,7 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object EventItemCommand = new object();
         private static readonly object EventDeleteCommand = new object();
         private static readonly object EventInsertCommand = new object();
+        private static readonly object EventUpdateCommand = new object();
         private static readonly object EventRowDrop = new object();
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -273,6 +274,13 @@ namespace SelleZo.Rad.Web.UI
         {
             add { Events.AddHandler(EventInsertCommand, value); }
             remove { Events.RemoveHandler(EventInsertCommand, value); }
+        }
+
+        /// <summary>An edited row's Update command, raised after ItemCommand unless that canceled it.</summary>
+        public event GridCommandEventHandler UpdateCommand
+        {
+            add { Events.AddHandler(EventUpdateCommand, value); }
+            remove { Events.RemoveHandler(EventUpdateCommand, value); }
         }
 
         /// <summary>The selected rows of the master table, in order.</summary>
@@ -549,10 +557,21 @@ namespace SelleZo.Rad.Web.UI
                     {
                         deleteHandler(this, e);
                     }
+                    if (!e.Canceled && AllowAutomaticDeletes && IsBoundUsingDataSourceID && e.Item is GridDataItem)
+                    {
+                        DeleteAutomatically((GridDataItem)e.Item);
+                    }
                     // A grid bound through NeedDataSource reads its records again after a delete.
-                    if (HasNeedDataSourceHandler)
+                    else if (HasNeedDataSourceHandler)
                     {
                         view.Rebind();
+                    }
+                    break;
+                case UpdateCommandName:
+                    GridCommandEventHandler updateHandler = (GridCommandEventHandler)Events[EventUpdateCommand];
+                    if (updateHandler != null)
+                    {
+                        updateHandler(this, e);
                     }
                     break;
                 case PerformInsertCommandName:

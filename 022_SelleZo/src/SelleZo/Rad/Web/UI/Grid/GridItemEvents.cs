@@ -112,13 +112,13 @@ namespace SelleZo.Rad.Web.UI
         }
 
         /// <summary>
-        /// On a postback a grid bound through NeedDataSource makes its items again from its records, so the commands of
-        /// their controls reach the grid.
+        /// On a postback a grid bound through NeedDataSource or a data source control makes its items again from its
+        /// records, so the commands of their controls reach the grid.
         /// </summary>
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            if (Page != null && Page.IsPostBack && !IsBoundUsingDataSourceID && HasNeedDataSourceHandler)
+            if (Page != null && Page.IsPostBack && (IsBoundUsingDataSourceID || HasNeedDataSourceHandler))
             {
                 DataBind();
             }

@@ -69,6 +69,10 @@ namespace SelleZo.Rad.Web.UI
     public class GridEditFormSettings
     {
         public GridEditFormType EditFormType { get; set; }
+
+        /// <summary>The edit form of a template edit form type: its controls, in the edit form item of the row edited.</summary>
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(GridEditFormItem))]
+        public ITemplate FormTemplate { get; set; }
     }
 
     /// <summary>How the grid behaves in the browser.</summary>
