@@ -16,7 +16,7 @@ namespace SelleZo.Tests.Persistence
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
 	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
 	/// holds the organisation tree: "TOP" names its top groups, "a" and a group's id that group's
-	/// children; its "roles" setting ("id:title", separated by ';') the organisation's roles. A group's path is its parent's path and its name, separated by '\', its number path
+	/// children; its "roles" setting ("id:title", separated by ';') the organisation's roles, and it keeps the roles given to users in a group. A group's path is its parent's path and its name, separated by '\', its number path
 	/// the ids so joined, and its name is searched as the Obs search filter says. It keeps sign-in sessions as the database does: by id and application id, each
 	/// read or write on a copy, a session signing in its original user. It is listed by name (the class is internal, as the store contracts are):
 	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
@@ -29,6 +29,7 @@ namespace SelleZo.Tests.Persistence
 		readonly List<KeyValuePair<int, Group>> groups = new List<KeyValuePair<int, Group>>();
 		readonly Dictionary<string, SessionAuthenticationTokenData> sessions = new Dictionary<string, SessionAuthenticationTokenData>();
 		readonly List<OrganizationRole> roles = new List<OrganizationRole>();
+		readonly List<KeyValuePair<int, RoleAssignment>> assignments = new List<KeyValuePair<int, RoleAssignment>>();
 
 		public override void Initialize(NameValueCollection config)
 		{
@@ -81,7 +82,8 @@ namespace SelleZo.Tests.Persistence
 
 		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
 		public override IEnumerable<User> GetAdminsInGroup(int groupId) { return new User[0]; }
-		public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return new RoleAssignment[0]; }
+		public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return assignments.Where(a => a.Key == groupId).Select(a => a.Value).ToList(); }
+		public override void AddRoleAssigmentsToGroup(int groupId, IEnumerable<RoleAssignment> roleAssignments) { assignments.AddRange(roleAssignments.Select(a => new KeyValuePair<int, RoleAssignment>(groupId, a))); }
 		public override bool IsUserGroupManager(int userId) { return false; }
 		public override bool IsUserGroupManager(int userId, int groupId) { return false; }
 		// A user is its own recipient at no escalation; no user has a manager.

@@ -11,7 +11,7 @@
 <asp:UpdatePanel ID="EmployeesUpdatePanel" runat="server" />
 <rad:RadListBox ID="AvailableEmployeesListBox" runat="server" DataTextField="Name" DataValueField="EmployeeId" AllowTransfer="true" AutoPostBackOnTransfer="true" TransferToID="SelectedEmployeesListBox" OnItemDataBound="AvailableEmployeesListBoxItemDataBound" OnDataBound="OnAvailableMembersDataBound" OnTransferring="SourceRadListBox_Transferring"><HeaderTemplate><asp:Label ID="AvailableEmployeesLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
 <rad:RadListBox ID="SelectedEmployeesListBox" runat="server"><HeaderTemplate><asp:Label ID="SelectedEmployeesLabel" runat="server" /></HeaderTemplate></rad:RadListBox>
-<asp:CustomValidator ID="SelectedEmployeesValidator" runat="server" OnServerValidate="SelectedEmployeesValidatorServerValidate" />
+<asp:CustomValidator ID="SelectedEmployeesValidator" ErrorMessage="Select at least one employee." runat="server" OnServerValidate="SelectedEmployeesValidatorServerValidate" />
 <asp:Label ID="RolesSelectionLabel" runat="server" />
 <asp:UpdatePanel ID="ButtonsUpdatePanel" runat="server" />
 <sf:Button ID="SaveRolesButton" runat="server" OnClick="SaveRolesButtonClick"><ContentTemplate><asp:Label ID="SaveRolesButtonLabel" runat="server" /></ContentTemplate></sf:Button>
