@@ -53,7 +53,6 @@ namespace SelleZo.Rad.Web.UI
         private static readonly object EventItemCommand = new object();
         private static readonly object EventDeleteCommand = new object();
         private static readonly object EventInsertCommand = new object();
-        private static readonly object EventItemDeleted = new object();
         private static readonly object EventRowDrop = new object();
         private static readonly object EventSelectedIndexChanged = new object();
 
@@ -275,13 +274,6 @@ namespace SelleZo.Rad.Web.UI
         {
             add { Events.AddHandler(EventInsertCommand, value); }
             remove { Events.RemoveHandler(EventInsertCommand, value); }
-        }
-
-        /// <summary>A row the grid's automatic delete (AllowAutomaticDeletes) removed through its data source.</summary>
-        public event GridDeletedEventHandler ItemDeleted
-        {
-            add { Events.AddHandler(EventItemDeleted, value); }
-            remove { Events.RemoveHandler(EventItemDeleted, value); }
         }
 
         /// <summary>The selected rows of the master table, in order.</summary>
@@ -559,24 +551,14 @@ namespace SelleZo.Rad.Web.UI
                     {
                         deleteHandler(this, e);
                     }
-                    DataSourceView dataSource = AllowAutomaticDeletes && !e.Canceled && e.Item is GridDataItem ? GetDataSourceView() : null;
-                    if (dataSource != null)
+                    if (!e.Canceled && AllowAutomaticDeletes && IsBoundUsingDataSourceID && e.Item is GridDataItem)
                     {
-                        OrderedDictionary keys = new OrderedDictionary();
-                        foreach (string key in view.DataKeyNames ?? new string[0])
-                        {
-                            keys[key] = ((GridDataItem)e.Item).GetDataKeyValue(key);
-                        }
-                        dataSource.Delete(keys, null, (affected, error) =>
-                        {
-                            GridDeletedEventHandler deleted = (GridDeletedEventHandler)Events[EventItemDeleted];
-                            if (deleted != null)
-                            {
-                                deleted(this, new GridDeletedEventArgs((GridDataItem)e.Item));
-                            }
-                            view.Rebind();
-                            return error == null;
-                        });
+                        DeleteAutomatically((GridDataItem)e.Item);
+                    }
+                    // A grid bound through NeedDataSource reads its records again after a delete.
+                    else if (HasNeedDataSourceHandler)
+                    {
+                        view.Rebind();
                     }
                     break;
                 case PerformInsertCommandName:

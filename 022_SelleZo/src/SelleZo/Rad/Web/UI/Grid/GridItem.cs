@@ -130,7 +130,12 @@ namespace SelleZo.Rad.Web.UI
         /// </summary>
         public object GetDataKeyValue(string keyName)
         {
-            return DataItem != null ? DataBinder.Eval(DataItem, keyName) : null;
+            if (DataItem != null)
+            {
+                return DataBinder.Eval(DataItem, keyName);
+            }
+            GridDataItem item = this as GridDataItem;
+            return item != null && OwnerTableView != null ? OwnerTableView.GetSavedDataKeyValue(item, keyName) : null;
         }
 
         /// <summary>The editors of the row's editable columns.</summary>

@@ -91,17 +91,6 @@ namespace SelleZo.Rad.Web.UI
             }
         }
 
-        /// <summary>A grid whose page answers NeedDataSource binds itself before it renders when it still needs its records.</summary>
-        protected override void EnsureDataBound()
-        {
-            if (RequiresDataBinding && !IsBoundUsingDataSourceID && HasNeedDataSourceHandler)
-            {
-                DataBind();
-                return;
-            }
-            base.EnsureDataBound();
-        }
-
         /// <summary>A grid bound through NeedDataSource asks for its records before it binds.</summary>
         protected override void PerformSelect()
         {
@@ -110,6 +99,16 @@ namespace SelleZo.Rad.Web.UI
                 OnNeedDataSource(new GridNeedDataSourceEventArgs(Page != null && Page.IsPostBack ? GridRebindReason.PostBackEvent : GridRebindReason.InitialLoad));
             }
             base.PerformSelect();
+        }
+
+        /// <summary>A grid bound through NeedDataSource binds when it requires binding, as one bound to a data source control does.</summary>
+        protected override void EnsureDataBound()
+        {
+            if (RequiresDataBinding && !IsBoundUsingDataSourceID && HasNeedDataSourceHandler)
+            {
+                DataBind();
+            }
+            base.EnsureDataBound();
         }
     }
 }

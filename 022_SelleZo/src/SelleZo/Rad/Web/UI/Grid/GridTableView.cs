@@ -538,6 +538,11 @@ namespace SelleZo.Rad.Web.UI
             bindItems = useDataSource;
             CreateItems(records.GetEnumerator(), columnsToRender, gridTable.Controls);
             ViewState["ItemCount"] = records.Count;
+            if (useDataSource && DataKeyNames != null)
+            {
+                // The rows' data key values, which the rows made again on a postback answer.
+                ViewState["DataKeyValues"] = items.Select(i => DataKeyNames.Select(i.GetDataKeyValue).ToArray()).ToArray();
+            }
             if (IsItemInserted)
             {
                 AddInsertItem(columnsToRender);
@@ -567,6 +572,14 @@ namespace SelleZo.Rad.Web.UI
                 }
             }
             return records.Count;
+        }
+
+        /// <summary>The data key value of a row made again on a postback, as its binding saved it; null when none was saved.</summary>
+        internal object GetSavedDataKeyValue(GridDataItem item, string keyName)
+        {
+            object[][] saved = ViewState["DataKeyValues"] as object[][];
+            int row = items.ToList().IndexOf(item), key = Array.IndexOf(DataKeyNames ?? new string[0], keyName);
+            return saved != null && row >= 0 && row < saved.Length && key >= 0 ? saved[row][key] : null;
         }
 
         /// <summary>Adds a data item the item builder made to the table and binds it.</summary>
