@@ -4,4 +4,4 @@
 <asp:TextBox ID="groupNameTextBox" runat="server" />
 <asp:HiddenField ID="groupIdHidden" runat="server" />
 <asp:HiddenField ID="GroupNameHidden" runat="server" />
-<asp:CustomValidator ID="GroupSelectedValidator" runat="server" />
+<asp:CustomValidator ID="GroupSelectedValidator" runat="server" OnServerValidate="GroupSelectedValidatorServerValidate" />
