@@ -5,7 +5,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="btnDelete" runat="server" /><sd:WizardButton ID="btnCancel" runat="server" /><asp:RadioButton ID="rdDelete2" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage runat="server"><ContentTemplate><sd:WizardButton ID="btnDelete" runat="server" Text="Delete" OnClick="btnDelete_Click" /><sd:WizardButton ID="btnCancel" runat="server" /><asp:RadioButton ID="rdDelete2" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

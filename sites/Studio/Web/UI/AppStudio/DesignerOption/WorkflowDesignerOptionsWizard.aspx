@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="DesignerSettingsUpdatePanelWizard" runat="server">
-<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><uc:WorkflowDesignerSettings ID="WorkflowSettings" runat="server" /><asp:DropDownList ID="SelectDesignerSettingsDropDownList" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="CustomSettingsPage" runat="server"><ContentTemplate><uc:WorkflowDesignerSettings ID="WorkflowSettings" runat="server" /><asp:DropDownList ID="SelectDesignerSettingsDropDownList" runat="server" AutoPostBack="true"><asp:ListItem Text="Basic" Value="0" /><asp:ListItem Text="Advanced" Value="1" /><asp:ListItem Text="Custom" Value="2" /></asp:DropDownList></ContentTemplate><FooterTemplate><sd:WizardButton ID="FinishButton" ButtonType="Finish" runat="server" OnClick="FinishButton_Click" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="wizardForm" runat="server">
-<sd:WizardTemplatedPage ID="LinkPropertiesPage" runat="server"><ContentTemplate><uc:LinkPropertiesDetails ID="linkPropertiesDetails" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="LinkPropertiesPage" runat="server"><ContentTemplate><uc:LinkPropertiesDetails ID="linkPropertiesDetails" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="Update" ButtonType="Update" runat="server" OnClick="Update_Click" /></FooterTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>
