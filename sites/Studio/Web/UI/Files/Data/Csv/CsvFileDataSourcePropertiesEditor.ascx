@@ -6,7 +6,7 @@
 <uc:FileDataSourceFormat ID="FileFormatEditor" runat="server" />
 <uc:FileDataSourceEncoding ID="FileEncodingEditor" runat="server" />
 <asp:Label ID="FieldTypeLabel" runat="server" />
-<asp:RadioButtonList ID="FieldTypeRadioButtonList" runat="server" />
+<asp:RadioButtonList ID="FieldTypeRadioButtonList" runat="server" AutoPostBack="true" OnSelectedIndexChanged="OnFieldTypeRadioButtonListSelectedIndexChanged"><asp:ListItem Text="Delimited" Value="Delimited" /><asp:ListItem Text="Fixed width" Value="FixedWidth" /></asp:RadioButtonList>
 <uc:CsvFileDataSourceFieldDelimiters ID="FileDelimitersEditor" runat="server" />
 <asp:Label ID="CommentTokensLabel" runat="server" />
 <asp:Label ID="CommentTokensDescription" runat="server" />
