@@ -471,7 +471,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
         /// This writes a bare page that closes the window and ends the response, so nothing else is
         /// rendered after it.
         /// </summary>
-        private void OCancelButtonClick(object sender, EventArgs e)
+        protected void OCancelButtonClick(object sender, EventArgs e)
         {
             Response.Write("<html><head><script type=\"text/javascript\"><!--//\n");
             Response.Write("window.close()\n");

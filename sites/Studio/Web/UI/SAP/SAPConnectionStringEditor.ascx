@@ -1,7 +1,7 @@
 <%@ Control Language="C#" Inherits="SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.SAPConnectionStringEditor, SelleZo.Sequence.SAPConnector.Design" %>
 <asp:TextBox ID="ClientTextBox" runat="server" />
 <asp:TextBox ID="UsernameTextBox" runat="server" />
-<asp:TextBox ID="PasswordTextBox" runat="server" />
+<asp:TextBox ID="PasswordTextBox" runat="server" AutoPostBack="true" OnTextChanged="OnPasswordTextBoxTextChanged" />
 <asp:PlaceHolder ID="NewPasswordPlaceHolder" runat="server"><asp:TextBox ID="NewPasswordTextBox" runat="server" /></asp:PlaceHolder>
 <asp:TextBox ID="LanguageTextBox" runat="server" />
 <asp:TextBox ID="ExtensionsTextBox" runat="server" />

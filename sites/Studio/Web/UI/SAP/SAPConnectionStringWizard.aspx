@@ -6,7 +6,7 @@
 <body>
 <form id="form1" runat="server">
 <sd:WizardForm ID="WizardForm" runat="server">
-<sd:WizardTemplatedPage ID="ConnectionStringPage" runat="server"><ContentTemplate><asp:TextBox ID="NameTextBox" runat="server" /><uc:SAPConnectionStringEditor ID="Editor" runat="server" /></ContentTemplate></sd:WizardTemplatedPage>
+<sd:WizardTemplatedPage ID="ConnectionStringPage" runat="server"><ContentTemplate><asp:TextBox ID="NameTextBox" runat="server" /><asp:CustomValidator ID="NameValidator" runat="server" ControlToValidate="NameTextBox" OnServerValidate="OnNameServerValidate" /><uc:SAPConnectionStringEditor ID="Editor" runat="server" /><asp:Button ID="TestConnectionButton" runat="server" Text="Test Connection" OnClick="OnTestConnectionClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 </form>
 </body>

@@ -3,7 +3,7 @@
 <asp:HiddenField ID="NewDefinitionTypeHiddenField" runat="server" />
 <asp:HiddenField ID="NewDefinitionNameHiddenField" runat="server" />
 <asp:HiddenField ID="NewDefinitionDescriptionHiddenField" runat="server" />
-<asp:TextBox ID="NameTextBox" runat="server" />
+<asp:TextBox ID="NameTextBox" runat="server" /><asp:CustomValidator ID="NameValidator" runat="server" ControlToValidate="NameTextBox" OnServerValidate="OnNameServerValidate" />
 <asp:TextBox ID="ConnectionStringTextBox" runat="server" />
 <asp:Button ID="ConnectionStringButton" runat="server" />
 <asp:ObjectDataSource ID="DefinitionsGridViewDs" runat="server" />
