@@ -609,6 +609,12 @@ namespace SelleZo.Rad.Web.UI
             }
             string before = SelectedValue;
             string beforeText = Text;
+            // A list that loads its items on demand has them on the client: the item chosen there comes in the client state.
+            RadComboBoxClientState chosen = LoadOnDemandIsEnabled ? new JavaScriptSerializer().Deserialize<RadComboBoxClientState>(postCollection[ClientID + "_ClientState"] ?? "{}") : null;
+            if (chosen != null && !string.IsNullOrEmpty(chosen.Value) && Items.FindItemByValue(chosen.Value) == null)
+            {
+                Items.Add(new RadComboBoxItem(chosen.Text, chosen.Value));
+            }
             if (UIReadOnly)
             {
                 SelectedValue = posted;

@@ -470,8 +470,9 @@ namespace SelleZo.Rad.Web.UI
         public override void DataBind()
         {
             OnDataBinding(EventArgs.Empty);
-            EnsureChildControls();
-            gridTable.Rows.Clear();
+            // A new table each binding, so the items' ids start again as they do when a postback makes them again.
+            CreateChildControls();
+            ChildControlsCreated = true;
             items.Clear();
             allItems.Clear();
 
