@@ -93,18 +93,13 @@ namespace SelleZo.Tests
 			return As(engine => { engine.GetServiceWithCheck<IAuthorizationService>().AddWorkflowPermission(permission); return permission.Id; });
 		}
 
-		/// <summary>
-		/// Reads the permission by its id as the permission editors do, then deletes it as the group's permission grid
-		/// deletes a row; returns the access read.
-		/// </summary>
-		public ActivityPermissionAccess ReadAndDeletePermission(Guid permissionId)
+		/// <summary>The id and alias of the stored workflow's space, as the start-workflow command's space list gives them.</summary>
+		public string[] Space(Guid workflowId)
 		{
 			return As(engine =>
 			{
-				IAuthorizationService2 permissions = SelleZo.Sequence.Design.Web.UI.WorkflowElementHelper.AuthorizationService2;
-				ActivityPermissionAccess access = permissions.GetWorkflowPermission(permissionId).PermissionAccess;
-				permissions.DeleteWorkflowPermission(permissionId);
-				return access;
+				var space = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Space;
+				return new[] { space.Id.ToString("N"), space.Alias ?? "" };
 			});
 		}
 
@@ -225,8 +220,12 @@ namespace SelleZo.Tests
 			// The job's name and a repetition in hours, posted back as the unit list does, shows the repetition's number box.
 			page = PostBack(page, "__EVENTTARGET=" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "&" + NameOf(page, "JobNameTextBox") + "=Nightly+start"
 				+ "&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}") + "&" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "=2");
-			// The wizard's Finish with a repetition every 2 hours and a time limit of an hour.
+			// The wizard's Finish with a stored workflow's space chosen in the space list (which loads on demand, so the
+			// client posts the item chosen in its state), a repetition every 2 hours and a time limit of an hour.
+			string[] space = site.Probe.Space(site.Probe.AddWorkflow("Nightly import"));
+			string spaces = NameOf(page, "WorkflowSpacesComboBox");
 			string done = PostBack(page, "__EVENTTARGET=&" + NameOf(page, "JobNameTextBox") + "=Nightly+start&" + NameOf(page, "CommandTypeDropDownList") + "=" + Uri.EscapeDataString("{B25B1602-FFB0-4258-9311-042FC68667AB}")
+				+ "&" + spaces + "=" + Uri.EscapeDataString(space[1]) + "&" + spaces.Replace('$', '_') + "_ClientState=" + Uri.EscapeDataString("{\"Value\":\"" + space[0] + "\",\"Text\":\"" + space[1] + "\"}")
 				+ "&" + NameOf(page, "RepeatJobTimeUnitDropDownList") + "=2&" + NameOf(page, "RepeatJobTextBox") + "=2&" + NameOf(page, "StopJobDropdownlist") + "=01:00:00"
 				+ "&" + NameOf(page, "DelayJobStartDropdownlist") + "=00:00:00&" + NameOf(page, "Finish") + "=Finish");
 
