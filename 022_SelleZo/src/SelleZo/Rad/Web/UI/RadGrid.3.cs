@@ -479,8 +479,6 @@ namespace SelleZo.Rad.Web.UI
                     selItem.SetSelected(true);
                 }
             }
-            // The grid has items to make again on a postback (OnLoad), with the columns it hid.
-            ViewState["BoundHiddenColumns"] = MasterTableView.RenderColumns.Where(c => !c.Visible).Select(c => c.UniqueName).ToArray();
             if (this.MasterTableView != null)
             {
                 PrepareRowsVisibility(this.MasterTableView);

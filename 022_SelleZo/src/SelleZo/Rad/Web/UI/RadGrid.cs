@@ -38,24 +38,6 @@ namespace SelleZo.Rad.Web.UI
                 SetHierarchyIndexes(gridTableView);
             }
         }
-        /// <summary>
-        /// On a postback, a grid bound through NeedDataSource on the request before makes its items again (its
-        /// hidden columns hidden), so the controls of its rows take their posted values and raise their events and
-        /// commands.
-        /// </summary>
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            string[] hidden = ViewState["BoundHiddenColumns"] as string[];
-            if (Page != null && Page.IsPostBack && hidden != null && HasNeedDataSourceHandler && !IsBoundUsingDataSourceID && Items.Count == 0)
-            {
-                foreach (GridColumn column in MasterTableView.RenderColumns.Where(c => hidden.Contains(c.UniqueName)))
-                {
-                    column.Visible = false;
-                }
-                MasterTableView.Rebind();
-            }
-        }
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
