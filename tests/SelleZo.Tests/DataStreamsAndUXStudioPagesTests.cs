@@ -55,15 +55,20 @@ namespace SelleZo.Tests
 		const string KpiWindowPath = "~/Web/UI/Analytics/Views/Dashboards/DashboardSuiteKPI.aspx";
 
 		/// <summary>
-		/// Saves the orders data stream (as DataStreamsProbe does) with a KPI "Volume" whose two segments (ending at 10 and
-		/// 20) share the name "Low". Returns the ids of the stream, its view and the KPI.
+		/// Saves the orders data stream (as DataStreamsProbe does) with a KPI "Volume" of one segment "Low" (ending at 10).
+		/// Returns the ids of the stream, its view and the KPI.
 		/// </summary>
 		public Guid[] DefineVolume()
 		{
 			var volume = new SelleZo.Sequence.DataStreams.Kpi { Name = "Volume" };
 			volume.Segments.Add(new SelleZo.Sequence.DataStreams.KpiSegment { Name = "Low", MaximumValue = 10 });
-			volume.Segments.Add(new SelleZo.Sequence.DataStreams.KpiSegment { Name = "Low", MaximumValue = 20 });
 			return new DataStreamsProbe().DefineOrdersStream(dataStream => dataStream.Kpis.Add(volume)).Concat(new[] { volume.Id }).ToArray();
+		}
+
+		/// <summary>The names of the stored KPI's segments.</summary>
+		public string[] StoredSegments(Guid[] ids)
+		{
+			return InSession(ids[0], Person(7, true), (engine, session) => session.DataStream.Kpis[ids[2]].Segments.Select(s => s.Name).ToArray());
 		}
 
 		/// <summary>
@@ -120,10 +125,17 @@ namespace SelleZo.Tests
 			return Regex.Matches(page, "<input[^>]*name=\"[^\"]*\\$" + id + "\"[^>]*>").Cast<Match>().Select(m => HttpUtility.HtmlDecode(Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value)).ToArray();
 		}
 
-		/// <summary>The KPI window of the query posted back by its add link.</summary>
-		string AddSegment(Guid[] ids, string query, string page)
+		/// <summary>
+		/// The KPI window of the query posted back by its add link, with the page's text boxes as it wrote them but for the
+		/// fields given ("name=value").
+		/// </summary>
+		string AddSegment(Guid[] ids, string query, string page, params string[] fields)
 		{
-			return streams.KpiWindow(ids, query, TestSites.PostBack(page, Uri.EscapeDataString(Name(page, "AddSegment")) + "=Add+segment"));
+			var boxes = Regex.Matches(page, "<input[^>]*type=\"text\"[^>]*>").Cast<Match>()
+				.Select(m => new[] { Regex.Match(m.Value, "name=\"([^\"]*)\"").Groups[1].Value, Regex.Match(m.Value, "value=\"([^\"]*)\"").Groups[1].Value })
+				.Concat(fields.Select(f => f.Split('='))).GroupBy(f => f[0])
+				.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(HttpUtility.HtmlDecode(f.Last()[1])));
+			return streams.KpiWindow(ids, query, TestSites.PostBack(page, boxes.Concat(new[] { Uri.EscapeDataString(Name(page, "AddSegment")) + "=Add+segment" }).ToArray()));
 		}
 
 		[Fact]
@@ -131,17 +143,18 @@ namespace SelleZo.Tests
 		{
 			const string refused = "Segment names must be unique.";
 			Guid[] ids = streams.DefineVolume();
+			string volume = "value=" + ids[2];
 
-			string added = AddSegment(ids, "isNew=1", streams.KpiWindow(ids, "isNew=1", null));
-			Assert.Equal(new[] { "Segment 1" }, Values(added, "nameTextBox"));
-			added = AddSegment(ids, "isNew=1", added);
-			Assert.Equal(new[] { "Segment 1", "Segment 2" }, Values(added, "nameTextBox"));
+			string added = AddSegment(ids, volume, streams.KpiWindow(ids, volume, null));
+			Assert.Equal(new[] { "Low", "Segment 1" }, Values(added, "nameTextBox"));
 			Assert.DoesNotContain(refused, added);
 
-			// 022's grid doesn't build its rows again on a postback, so a name typed into a row doesn't reach the
-			// editor; the stored KPI "Volume" holds two segments named "Low".
-			string volume = "value=" + ids[2];
-			Assert.Contains(refused, AddSegment(ids, volume, streams.KpiWindow(ids, volume, null)));
+			// The added segment renamed "Low" (ending at 20) in its row's boxes.
+			string[] row = Regex.Matches(added, "name=\"([^\"]*\\$)nameTextBox\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+			string renamed = AddSegment(ids, volume, added, row[1] + "nameTextBox=Low", row[1] + "maximumValueTextBox=20");
+			Assert.Contains(refused, renamed);
+			Assert.Equal(new[] { "Low", "Low", "Segment 1" }, Values(renamed, "nameTextBox"));
+			Assert.Equal(new[] { "Low" }, streams.StoredSegments(ids));
 		}
 	}
 
