@@ -48,7 +48,7 @@ namespace SelleZo.Tests
 
 		public void Dispose()
 		{
-			Probe.Close();
+			TestSites.Close(Probe);
 			Directory.Delete(site, true);
 		}
 	}

@@ -155,7 +155,7 @@ namespace SelleZo.Tests
 
 		public void Dispose()
 		{
-			Probe.Close();
+			TestSites.Close(Probe);
 			Directory.Delete(site, true);
 		}
 	}

@@ -39,7 +39,7 @@ namespace SelleZo.Tests
 
 		public void Dispose()
 		{
-			Probe.Close();
+			TestSites.Close(Probe);
 			Directory.Delete(site, true);
 		}
 	}

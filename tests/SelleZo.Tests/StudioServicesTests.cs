@@ -41,7 +41,7 @@ namespace SelleZo.Tests
 
 		public void Dispose()
 		{
-			Probe.Close();
+			TestSites.Close(Probe);
 			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}

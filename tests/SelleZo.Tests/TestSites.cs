@@ -78,6 +78,12 @@ namespace SelleZo.Tests
 			return XElement.Parse("<fragment>" + xml + "</fragment>").Elements().ToList();
 		}
 
+		/// <summary>Unloads a site's domain; a domain that ASP.NET already unloaded (its application restarted) is left as it is.</summary>
+		internal static void Close(SiteProbe probe)
+		{
+			try { probe.Close(); } catch (AppDomainUnloadedException) { }
+		}
+
 		/// <summary>
 		/// A new site folder in the temporary folder whose bin holds the tests' binaries and XspLite.
 		/// </summary>

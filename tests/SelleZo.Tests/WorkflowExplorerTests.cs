@@ -35,7 +35,7 @@ namespace SelleZo.Tests
 
 		public void Dispose()
 		{
-			Probe.Close();
+			TestSites.Close(Probe);
 			try { System.IO.Directory.Delete(site, true); } catch (System.IO.IOException) { }
 		}
 	}
