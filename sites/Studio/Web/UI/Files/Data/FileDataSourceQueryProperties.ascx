@@ -15,6 +15,6 @@
 <asp:TextBox ID="FileNameTextBox" runat="server" />
 <asp:Button ID="FileNameButton" runat="server" />
 <asp:Label ID="FileTypeLabel" runat="server" />
-<rad:RadComboBox ID="FileTypeComboBox" runat="server" />
+<rad:RadComboBox ID="FileTypeComboBox" runat="server"><Items><rad:RadComboBoxItem Text="CSV" Value="Csv" /><rad:RadComboBoxItem Text="Open Xml" Value="OpenXml" /></Items></rad:RadComboBox>
 <asp:RequiredFieldValidator ID="FileTypeRequiredFieldValidator" runat="server" ControlToValidate="FileTypeComboBox" />
 <asp:Label ID="FileTypeValueLabel" runat="server" />
