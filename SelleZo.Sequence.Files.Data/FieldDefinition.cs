@@ -39,9 +39,12 @@ namespace SelleZo.Sequence.Files.Data
             set { Set(nameof(DisplayOrder), value); }
         }
 
+        /// <summary>
+        /// The field's type; a field given none is text (read as Auto is), a kind the file data designer (043) maps.
+        /// </summary>
         public FieldTypeKind FieldType
         {
-            get { return Get<FieldTypeKind>(nameof(FieldType)); }
+            get { return Get(nameof(FieldType), FieldTypeKind.String); }
             set { Set(nameof(FieldType), value); }
         }
 

@@ -21,8 +21,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The studio's site over the jobs designer's service and the tests' job store, with the test's job host "host-1"
-	/// (<see cref="TestJobHost"/>) in place of the hosts the designer reads from the SQL Server system database, and
-	/// a page of its own for 043's CSV fields editor (see <see cref="StudioServicesProbe.ProcessCsvFieldsEditor"/>).
+	/// (<see cref="TestJobHost"/>) in place of the hosts the designer reads from the SQL Server system database.
 	/// </summary>
 	public sealed class DesignPartsSite : IDisposable
 	{
@@ -97,43 +96,30 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// Saves a workflow whose one step is a data model step, as the designer does; returns the query of the step's
-		/// data model for the studio's component pages (the workflow and the property path to the model).
+		/// data model for the studio's component pages (the workflow, the step and the step's property of the model).
 		/// </summary>
 		public string AddDataModelWorkflow(string name)
 		{
 			var step = new DataModelActivity { Name = "Orders" };
 			Workflow workflow = TestWorkflows.Flow(name, step);
 			As(engine => { engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow); return 0; });
-			return "workflowId=" + workflow.Id + "&property=" + Uri.EscapeDataString("Activities[1].DataModel");
+			return "workflowId=" + workflow.Id + "&activityId=" + step.Id + "&property=DataModel";
 		}
 
-		const string CsvFieldsPage = "~/CsvFieldsEditorHost.aspx";
-
 		/// <summary>
-		/// Processes a page of the site's file data source wizard class (043's only file data source editor) whose one
-		/// wizard page holds 043's fields editor, which loads the CSV fields editor (its markup in the site) for the
-		/// wizard's data source: "Orders", a CSV file with no fields yet, handed to the wizard in the session as the
-		/// data sources list does. The wizard's own markup has no step that holds the fields editor, so the probe
-		/// writes this page into the site. A GET with no form, else a POST of the form with the data model posted back.
+		/// Processes the site's file data source wizard (043) for a new data source of a data model that has none yet (its
+		/// entity model empty, as the data model step's wizard saves it), handed to the wizard in the session as the data
+		/// sources list does: a GET with no form, else a POST of the form.
 		/// </summary>
-		public string ProcessCsvFieldsEditor(string query, string form)
+		public string ProcessFileDataSourceWizard(string query, string form)
 		{
-			var model = new SelleZo.Sequence.Data.EntityDataModel();
-			model.DataSources.Add(new SelleZo.Sequence.Files.Data.FileDataSourceDefinition { Name = "Orders", FileDefinition = new SelleZo.Sequence.Files.Data.Csv.CsvFileDefinition() });
-			string state = SelleZo.Sequence.Design.Web.UI.Utils.DataModelSerializer(model);
-			string host = Path.Combine(System.Web.HttpRuntime.AppDomainAppPath, "CsvFieldsEditorHost.aspx");
-			if (!File.Exists(host))
-				File.WriteAllText(host,
-					"<%@ Page Language=\"C#\" Inherits=\"SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.FileDataSourceEditorWizard, SelleZo.Sequence.Files.Data.Design\" %>"
-					+ "<%@ Register TagPrefix=\"sd\" Namespace=\"SelleZo.Sequence.Design.Web.UI.WebControls\" Assembly=\"SelleZo.Sequence.Design\" %>"
-					+ "<%@ Register TagPrefix=\"uc\" TagName=\"FileDataSourceFieldsEditor\" Src=\"~/Web/UI/Files/Data/FileDataSourceFieldsEditor.ascx\" %>"
-					+ "<html><head runat=\"server\"></head><body><form id=\"form1\" runat=\"server\"><asp:ScriptManager ID=\"ScriptManager\" runat=\"server\" />"
-					+ "<sd:WizardForm ID=\"WizardForm\" runat=\"server\"><sd:WizardTemplatedPage ID=\"FileFieldsDefinition\" runat=\"server\"><ContentTemplate>"
-					+ "<uc:FileDataSourceFieldsEditor ID=\"FieldsEditor\" runat=\"server\" /></ContentTemplate></sd:WizardTemplatedPage></sd:WizardForm></form></body></html>");
 			var session = new System.Web.SessionState.SessionStateItemCollection();
-			session["orders_nonSerialized"] = state;
-			return ProcessStudioPage(CsvFieldsPage, query + "&object=orders_nonSerialized&q=Orders&isnew=1", new AuthenticatedUser(Developer, Developer, null), true,
-				form == null ? null : form + "&__EntityModelBuilder=" + Uri.EscapeDataString(state), session);
+			session["model_nonSerialized"] = SelleZo.Sequence.Design.Web.UI.Utils.DataModelSerializer(new SelleZo.Sequence.Data.EntityDataModel
+			{
+				EntityModelFragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\" /></EntityModelFragment>",
+			});
+			return ProcessStudioPage("~/Web/UI/Files/Data/FileDataSourceEditorWizard.aspx", query + "&object=model_nonSerialized&isnew=1",
+				new AuthenticatedUser(Developer, Developer, null), true, form, session);
 		}
 	}
 
@@ -164,21 +150,31 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The CSV fields editor starts with one field; its Add button, posted back, adds a second; the second named as
-		/// the first, posted back, is refused by the editor's unique field validator.
+		/// The file data source wizard, stepped through as a browser posts its Next buttons (a query "Orders" of type
+		/// CSV, its properties as they are), shows the CSV fields editor with one field; its Add button adds a second;
+		/// the second named as the first, posted back, is refused by the editor's unique field validator.
 		/// </summary>
 		[Fact]
-		public void TheCsvFieldsEditorAddsAFieldAndRefusesADuplicateName()
+		public void TheFileDataSourceWizardsCsvFieldsEditorAddsAFieldAndRefusesADuplicateName()
 		{
 			string query = site.Probe.AddDataModelWorkflow("Order import");
-			string opened = site.Probe.ProcessCsvFieldsEditor(query, null);
-			string added = site.Probe.ProcessCsvFieldsEditor(query, PostBack(opened, NameOf(opened, "AddFieldButton")));
+			string page = Post(query, site.Probe.ProcessFileDataSourceWizard(query, null), "ListNextButton");
+			page = Post(query, page, "QueryNextButton", NameOf(page, "QueryNameTextBox") + "=Orders", NameOf(page, "FileTypeComboBox") + "=Csv");
+			page = Post(query, page, "PropertiesNextButton");
+			string added = Post(query, page, "AddFieldButton");
 
 			Assert.Equal(new[] { "Field1", "Field2" }, Names(added));
 			Assert.DoesNotContain("Field names must be unique", added);
 
-			string refused = site.Probe.ProcessCsvFieldsEditor(query, PostBack(added, NameOf(added, "AddFieldButton"), Regex.Matches(added, "name=\"([^\"]*NameTextBox)\"").Cast<Match>().Last().Groups[1].Value + "=Field1"));
+			string refused = Post(query, added, "AddFieldButton", Regex.Matches(added, "name=\"([^\"]*NameTextBox)\"").Cast<Match>().Last().Groups[1].Value + "=Field1");
 			Assert.Contains("Field names must be unique", refused);
+		}
+
+		/// <summary>The wizard's page posted back on a click of the control named, with the data model its script posts.</summary>
+		string Post(string query, string page, string id, params string[] fields)
+		{
+			string model = Regex.Unescape(Regex.Match(page, "\\$\\(\"#__EntityModelBuilder\"\\)\\.val\\(\"((?:[^\"\\\\]|\\\\.)*)\"\\);").Groups[1].Value);
+			return site.Probe.ProcessFileDataSourceWizard(query, PostBack(page, NameOf(page, id), fields) + "&__EntityModelBuilder=" + Uri.EscapeDataString(model));
 		}
 
 		static string[] Names(string page)

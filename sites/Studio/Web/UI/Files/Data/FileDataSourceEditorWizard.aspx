@@ -8,6 +8,7 @@
 <head runat="server"></head>
 <body>
 <form id="form1" runat="server">
+<asp:ScriptManager ID="ScriptManager" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server">
 <sd:WizardTemplatedPage ID="FileDataSourceList" runat="server"><ContentTemplate><ft:FileTransferConnectionsList ID="FileConnectionsList" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="ListNextButton" runat="server" ButtonType="Next" /><sd:WizardButton ID="ListCancelButton" runat="server" ButtonType="Cancel" /></FooterTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="FileQueryProperties" runat="server"><ContentTemplate><uc:FileDataSourceQueryProperties ID="QueryProperties" runat="server" /></ContentTemplate><FooterTemplate><sd:WizardButton ID="QueryBackButton" runat="server" ButtonType="Back" CausesValidation="false" /><sd:WizardButton ID="QueryNextButton" runat="server" ButtonType="Next" /><sd:WizardButton ID="QueryCancelButton" runat="server" ButtonType="Cancel" /></FooterTemplate></sd:WizardTemplatedPage>
@@ -16,7 +17,7 @@
 </sd:WizardForm>
 <asp:Button ID="preventDefaultFocus" runat="server" />
 <sd:ValidationSummary ID="PageValidationSummary" runat="server" />
-<asp:UpdateProgress ID="UpdateProgress1" runat="server" />
+<asp:UpdateProgress ID="UpdateProgress1" runat="server"><ProgressTemplate>Loading...</ProgressTemplate></asp:UpdateProgress>
 </form>
 </body>
 </html>
