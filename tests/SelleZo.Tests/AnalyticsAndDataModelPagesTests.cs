@@ -24,31 +24,16 @@ namespace SelleZo.Tests
 	/// The studio's site (<see cref="StudioSite.Configure"/>) whose definition store registers the dashboards a
 	/// workflow space holds (044's extension, which the analytics designer's dashboard part lists and adds to).
 	/// </summary>
-	public sealed class AnalyticsStudioSite : IDisposable
+	public sealed class AnalyticsStudioSite : StudioTestSite<StudioProbe>
 	{
-		readonly string site;
-
 		public AnalyticsStudioSite()
-		{
-			site = TestSites.Copy("Studio");
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
-			StudioSite.Configure(site, "",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity))
 				+ "\" extensionTypes=\"" + typeof(WorkflowSpaceDashboardExtension).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />");
-			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
-			// A first request starts the site's engine.
-			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
-		}
-
-		public StudioProbe Probe { get; private set; }
-
-		public void Dispose()
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			TestSites.Close(Probe);
-			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
 
@@ -193,8 +178,8 @@ namespace SelleZo.Tests
 			var model = new EntityDataModel
 			{
 				EntityModelFragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\">"
-					+ "<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" /><EntityType Name=\"Order\" DataSource=\"Orders\"><EntityProperty Name=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" /></EntityType>"
-					+ "<EntityQuery Name=\"Orders\" ElementType=\"Order\" DataSource=\"Orders\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>"
+				+ "<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" /><EntityType Name=\"Order\" DataSource=\"Orders\"><EntityProperty Name=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" /></EntityType>"
+				+ "<EntityQuery Name=\"Orders\" ElementType=\"Order\" DataSource=\"Orders\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>"
 			};
 			var results = new List<string>();
 			string html = Run(new ControlPage(path, model), "", null);

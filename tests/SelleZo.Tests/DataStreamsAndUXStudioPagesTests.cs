@@ -162,31 +162,17 @@ namespace SelleZo.Tests
 	/// The studio's site (its markup and Global) over the tests' memory stores with the form designer's options (077's
 	/// FormDesignerOptionService as the "UXStudio" page's) kept per user.
 	/// </summary>
-	public sealed class UXStudioSite : IDisposable
+	public sealed class UXStudioSite : StudioTestSite<StudioProbe>
 	{
-		readonly string site;
-
 		public UXStudioSite()
-		{
-			site = TestSites.Copy("Studio");
-			StudioSite.Configure(site, "",
+			: base("",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"UXStudio="
-				+ typeof(SelleZo.Sequence.UXStudio.DesignerOption.FormDesignerOptionService).AssemblyQualifiedName + "\" />");
-			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
-			// A first request starts the site's engine.
-			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
-		}
-
-		public StudioProbe Probe { get; private set; }
-
-		public void Dispose()
+				+ typeof(SelleZo.Sequence.UXStudio.DesignerOption.FormDesignerOptionService).AssemblyQualifiedName + "\" />")
 		{
-			TestSites.Close(Probe);
-			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
 

@@ -23,27 +23,14 @@ namespace SelleZo.Tests
 	/// The studio's site over the jobs designer's service and the tests' job store, with the test's job host "host-1"
 	/// (<see cref="TestJobHost"/>) in place of the hosts the designer reads from the SQL Server system database.
 	/// </summary>
-	public sealed class DesignPartsSite : IDisposable
+	public sealed class DesignPartsSite : StudioTestSite<StudioServicesProbe>
 	{
-		readonly string site;
-
 		public DesignPartsSite()
-		{
-			site = TestSites.Copy("Studio");
-			StudioSite.Configure(site, "<add type=\"" + typeof(TestJobHost).AssemblyQualifiedName + "\" />",
+			: base("<add type=\"" + typeof(TestJobHost).AssemblyQualifiedName + "\" />",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(DataModelActivity)) + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />");
-			Probe = (StudioServicesProbe)ApplicationHost.CreateApplicationHost(typeof(StudioServicesProbe), "/", site + Path.DirectorySeparatorChar);
-			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
-		}
-
-		public StudioServicesProbe Probe { get; private set; }
-
-		public void Dispose()
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			TestSites.Close(Probe);
-			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
 

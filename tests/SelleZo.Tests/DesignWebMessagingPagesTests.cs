@@ -19,29 +19,15 @@ namespace SelleZo.Tests
 	/// The design studio's site hosted as <see cref="StudioSite"/> hosts it, over a definition store that knows the
 	/// message step and an empty message behaviour types table, so the message wizard opens a stored message step.
 	/// </summary>
-	public sealed class MessagingStudioSite : IDisposable
+	public sealed class MessagingStudioSite : StudioTestSite<StudioProbe>
 	{
-		readonly string site;
-
 		public MessagingStudioSite()
-		{
-			site = TestSites.Copy("Studio");
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity));
-			StudioSite.Configure(site, "",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
 				+ "<add type=\"" + typeof(WorkflowExplorerTests.BehaviorTypesTableProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />");
-			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
-			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
-		}
-
-		public StudioProbe Probe { get; private set; }
-
-		public void Dispose()
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			TestSites.Close(Probe);
-			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
 

@@ -100,6 +100,32 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
+	/// A copied studio site hosted as <see cref="StudioSite"/> hosts it, on the configuration that
+	/// <see cref="StudioSite.Configure"/> builds from the shipped one with the stand-ins and memory providers given; its
+	/// first request starts the engine.
+	/// </summary>
+	public abstract class StudioTestSite<TProbe> : IDisposable where TProbe : SiteProbe
+	{
+		readonly string site;
+
+		protected StudioTestSite(string standIns, string providers)
+		{
+			site = TestSites.Copy("Studio");
+			StudioSite.Configure(site, standIns, providers);
+			Probe = (TProbe)ApplicationHost.CreateApplicationHost(typeof(TProbe), "/", site + Path.DirectorySeparatorChar);
+			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
+		}
+
+		public TProbe Probe { get; private set; }
+
+		public void Dispose()
+		{
+			TestSites.Close(Probe);
+			try { Directory.Delete(site, true); } catch (IOException) { }
+		}
+	}
+
+	/// <summary>
 	/// The studio's administration store: the categories the administration service adds, the workflow
 	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), and no tables.
 	/// </summary>
