@@ -18,31 +18,15 @@ namespace SelleZo.Tests
 	/// over the tests' memory stores (alice in the group Head office with its Sales and Sales support, the source
 	/// control store).
 	/// </summary>
-	public sealed class StudioServicesSite : IDisposable
+	public sealed class StudioServicesSite : StudioTestSite<StudioServicesProbe>
 	{
-		readonly string site;
-
 		public StudioServicesSite()
-		{
-			site = TestSites.Copy("Studio");
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity));
-			StudioSite.Configure(site, "",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1;3:Sales support:2\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />");
-
-			Probe = (StudioServicesProbe)ApplicationHost.CreateApplicationHost(typeof(StudioServicesProbe), "/", site + Path.DirectorySeparatorChar);
-			// A first request starts the site's engine.
-			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
-		}
-
-		public StudioServicesProbe Probe { get; private set; }
-
-		public void Dispose()
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			TestSites.Close(Probe);
-			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
 

@@ -288,31 +288,15 @@ namespace SelleZo.Tests
 	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/>
 	/// hosts it, over the tests' memory stores and the Sales organisation.
 	/// </summary>
-	public sealed class StudioViewsSite : IDisposable
+	public sealed class StudioViewsSite : StudioTestSite<StudioViewsProbe>
 	{
-		readonly string site;
-
 		public StudioViewsSite()
-		{
-			site = TestSites.Copy("Studio");
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity));
-			StudioSite.Configure(site, "",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" />"
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity)) + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"" + typeof(StudioViewServicesTests.SalesObsProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />");
-
-			Probe = (StudioViewsProbe)ApplicationHost.CreateApplicationHost(typeof(StudioViewsProbe), "/", site + Path.DirectorySeparatorChar);
-			// A first request starts the site's engine.
-			TestSites.Body(Probe.Send(TestSites.Request("GET", "/Login.aspx")));
-		}
-
-		public StudioViewsProbe Probe { get; private set; }
-
-		public void Dispose()
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			TestSites.Close(Probe);
-			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
 

@@ -243,9 +243,6 @@ namespace SelleZo.Rad.Web.UI
                     state.Selected = true;
                     return true;
             }
-            // A push button posts its name when it submits the form: the page raises its click.
-            if (postCollection[postDataKey] != null && Page != null)
-                Page.RegisterRequiresRaiseEvent(this);
             return false;
         }
 

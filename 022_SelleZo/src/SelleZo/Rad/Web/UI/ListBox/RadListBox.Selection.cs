@@ -43,10 +43,15 @@ namespace SelleZo.Rad.Web.UI
 
         void IPostBackDataHandler.RaisePostDataChangedEvent()
         {
+            OnSelectedIndexChanged(EventArgs.Empty);
+        }
+
+        protected virtual void OnSelectedIndexChanged(EventArgs e)
+        {
             EventHandler handler = (EventHandler)Events[EventSelectedIndexChanged];
             if (handler != null)
             {
-                handler(this, EventArgs.Empty);
+                handler(this, e);
             }
         }
     }

@@ -442,7 +442,7 @@ namespace SelleZo.Rad.Web.UI
             if (command.Length == 1)
             {
                 SelectedIndex = int.Parse(eventArgument, System.Globalization.CultureInfo.InvariantCulture);
-                ((IPostBackDataHandler)this).RaisePostDataChangedEvent();
+                OnSelectedIndexChanged(EventArgs.Empty);
                 return;
             }
             var other = (RadListBox)NamingContainer.FindControl(TransferToID);
