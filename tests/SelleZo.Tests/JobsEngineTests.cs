@@ -84,9 +84,12 @@ namespace SelleZo.Tests
 
 			public bool IsTransient(Exception ex) { return false; }
 
+			/// <summary>The host's management service address and secret key (Base64), which a test gives.</summary>
+			public static string ManagementServiceUri, SecretKey;
+
 			public Task<JobHostData> GetJobHostAsync(Guid id)
 			{
-				return Task.FromResult(new JobHostData { Id = id, Name = "ledger-host", DisplayName = "Ledger host", HostGroupName = "Default" });
+				return Task.FromResult(new JobHostData { Id = id, Name = "ledger-host", DisplayName = "Ledger host", HostGroupName = "Default", ManagementServiceUri = ManagementServiceUri, SecretKey = SecretKey });
 			}
 
 			public Task<IEnumerable<JobData>> GetJobsAsync(string hostName)
@@ -128,10 +131,11 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// A stored job row: enabled, run once at the given time on this host.
+		/// A stored job row: enabled, run once at the given time on this host; its command closes the ledger, or is the one given.
 		/// </summary>
-		static JobData Row(Guid id, string ledger, DateTime runAt)
+		internal static JobData Row(Guid id, string ledger, DateTime runAt, Command command = null)
 		{
+			command = command ?? new CloseLedgerCommand { Ledger = ledger };
 			return new JobData
 			{
 				Id = id,
@@ -139,7 +143,7 @@ namespace SelleZo.Tests
 				HostName = "ledger-host",
 				HostGroupName = "Default",
 				SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromMinutes(1) }),
-				CommandXml = Serialize<Command>(new CloseLedgerCommand { Ledger = ledger }, typeof(CloseLedgerCommand)),
+				CommandXml = Serialize<Command>(command, command.GetType()),
 				TriggerXml = Serialize<Trigger>(new TimeTrigger { StartBoundary = runAt }, typeof(TimeTrigger)),
 			};
 		}
