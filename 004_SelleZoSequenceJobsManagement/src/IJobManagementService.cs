@@ -7,7 +7,13 @@ namespace SelleZo.Sequence.Jobs.Management
     /// <summary>
     /// A service used to manage Sequence jobs.
     /// </summary>
-    [ServiceContract(Namespace = Constants.JobManagementServiceAccessTokenHeaderNs)]
+    /// <remarks>
+    /// A client endpoint names the contract by its configuration name, which is assembly-qualified:
+    /// Mono's WCF takes that name for a type name, and otherwise looks through the types of every
+    /// loaded assembly, which fails where one derives from a designer that Mono lacks (the studio's
+    /// form designer).
+    /// </remarks>
+    [ServiceContract(Namespace = Constants.JobManagementServiceAccessTokenHeaderNs, ConfigurationName = "SelleZo.Sequence.Jobs.Management.IJobManagementService, SelleZo.Sequence.Jobs.Management")]
     public interface IJobManagementService
     {
         /// <summary>

@@ -30,7 +30,8 @@ namespace SelleZo.Tests
 
 		public JobsManagementSite()
 			: base("<add type=\"" + typeof(ManagedJobHosts).AssemblyQualifiedName + "\" />",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(SelleZo.Sequence.Activities.StartEventActivity), typeof(SelleZo.Sequence.Activities.EndEventActivity)) + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
