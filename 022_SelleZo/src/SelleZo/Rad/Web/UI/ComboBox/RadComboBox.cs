@@ -345,12 +345,12 @@ namespace SelleZo.Rad.Web.UI
         protected override void PerformDataBinding(IEnumerable data)
         {
             base.PerformDataBinding(data);
-            if (!AppendDataBoundItems && !IsCallback)
-            {
-                Items.Clear();
-            }
             if (data != null)
             {
+                if (!AppendDataBoundItems && !IsCallback)
+                {
+                    Items.Clear();
+                }
                 foreach (object record in data)
                 {
                     RadComboBoxItem item = (RadComboBoxItem)CreateItem();

@@ -60,8 +60,12 @@ namespace SelleZo.Rad.Web.UI
             base.InitializeCell(cell, columnIndex, inItem);
             if (inItem is GridDataItem && inItem.DataItem != null && !string.IsNullOrEmpty(DataField))
             {
-                object value = DataBinder.GetPropertyValue(inItem.DataItem, DataField);
-                cell.Text = HtmlEncode ? HttpUtility.HtmlEncode(FormatDataValue(value)) : FormatDataValue(value);
+                // The text is set as the row binds, once it is in the page, so that the cell's view state keeps it.
+                cell.DataBinding += delegate
+                {
+                    object value = DataBinder.GetPropertyValue(inItem.DataItem, DataField);
+                    cell.Text = HtmlEncode ? HttpUtility.HtmlEncode(FormatDataValue(value)) : FormatDataValue(value);
+                };
             }
         }
 

@@ -14,8 +14,8 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameter
         #region Private Fields
 
         /// <summary>
-        /// Read once per AppDomain. If the resource is missing, StreamReader receives null and the
-        /// type initializer fails on first use.
+        /// Read once per AppDomain from the embedded ParameterTypes.xml: one entry per parameter
+        /// type the editor offers, its value the type's assembly-qualified name.
         /// </summary>
         private static readonly string parameterTypesXml = LoadFromResource();
 

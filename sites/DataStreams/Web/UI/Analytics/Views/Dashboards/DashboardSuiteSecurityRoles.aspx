@@ -1,5 +1,5 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.DataStreams.Design.Views.Dashboards.DashboardSuiteSecurityRoles, SelleZo.Sequence.DataStreams.Design" %>
-<%@ Register TagPrefix="controls10" Namespace="SelleZo.Sequence.Design.Web.UI.Security.Controls" Assembly="SelleZo.Sequence.Design" %>
+<%@ Register TagPrefix="controls10" TagName="SecurityRolesList" Src="~/Web/UI/Security/Controls/SecurityRolesList.ascx" %>
 <%@ Register TagPrefix="sd" Namespace="SelleZo.Sequence.Design.Web.UI.WebControls" Assembly="SelleZo.Sequence.Design" %>
 <html>
 <head runat="server"></head>

@@ -4,8 +4,8 @@
 <asp:Label ID="ParameterNameLabel" runat="server" />
 <asp:TextBox ID="ParameterNameTextBox" runat="server" AutoPostBack="true" OnTextChanged="OnParameterNameTextBoxTextChanged" />
 <asp:Label ID="ParametersTypeLabel" runat="server" />
-<rad:RadComboBox ID="ParametersTypeComboBox" runat="server" AutoPostBack="true" OnSelectedIndexChanged="OnParametersTypeComboBoxSelectedIndexChanged" />
-<asp:XmlDataSource ID="ParametersDataSource" runat="server" />
+<rad:RadComboBox ID="ParametersTypeComboBox" runat="server" DataSourceID="ParametersDataSource" DataTextField="Name" DataValueField="Type" AutoPostBack="true" OnSelectedIndexChanged="OnParametersTypeComboBoxSelectedIndexChanged" />
+<asp:XmlDataSource ID="ParametersDataSource" runat="server" XPath="ParameterTypes/ParameterType" />
 <asp:Panel ID="ParameterEditorPanel" runat="server">
 <uxp:StaticParameterEditor ID="StaticParameterEditor" runat="server" />
 <uxp:ProfileParameterEditor ID="ProfileParameterEditor" runat="server" />
