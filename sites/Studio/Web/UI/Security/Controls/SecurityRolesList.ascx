@@ -6,5 +6,5 @@
 <rad:GridTemplateColumn UniqueName="AssignEveryone" HeaderText="Everyone"><ItemTemplate><asp:CheckBox ID="EveryOneChk" runat="server" AutoPostBack="true" OnCheckedChanged="EveryOneChk_CheckedChanged" /></ItemTemplate></rad:GridTemplateColumn>
 <rad:GridTemplateColumn UniqueName="Allowed" HeaderText="Allowed"><ItemTemplate><asp:Label ID="Allowed" runat="server" /></ItemTemplate></rad:GridTemplateColumn>
 <rad:GridTemplateColumn UniqueName="Denied" HeaderText="Denied"><ItemTemplate><asp:Label ID="Denied" runat="server" /></ItemTemplate></rad:GridTemplateColumn>
-<rad:GridButtonColumn UniqueName="Edit" ButtonType="ImageButton" ImageUrl="~/Web/UI/Resources/Images/Security/Assign.png" Text="Assign" />
+<rad:GridTemplateColumn UniqueName="Edit" HeaderText="Assign"><ItemTemplate><asp:ImageButton ID="EditButton" runat="server" ImageUrl="~/Web/UI/Resources/Images/Security/Assign.png" AlternateText="Assign" /></ItemTemplate></rad:GridTemplateColumn>
 </Columns></MasterTableView></rad:RadGrid>

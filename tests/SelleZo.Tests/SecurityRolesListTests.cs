@@ -1,0 +1,88 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security.AccessControl;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The studio's site over the tests' stores of <see cref="StudioServicesSite"/> and the access control store of
+	/// <see cref="AccessControlActivitiesTests.MemoryAccessControlDataProvider"/> (the role Viewers).
+	/// </summary>
+	public sealed class SecurityRolesSite : StudioTestSite<StudioServicesProbe>
+	{
+		public SecurityRolesSite()
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(AccessControlActivitiesTests.MemoryAccessControlDataProvider).AssemblyQualifiedName + "\" />")
+		{
+		}
+	}
+
+	public sealed partial class StudioServicesProbe
+	{
+		/// <summary>The names of the workflow space's roles (workflow runtime module) given to everyone, read through the access control service.</summary>
+		public string[] EveryoneRoles(Guid spaceId)
+		{
+			return As(engine =>
+			{
+				ResourceSecurity resource = engine.GetServiceWithCheck<IAccessControlService>().GetResourceSecurity(SecurityRolesListTests.WorkflowModule, new ResourceId<Guid>(spaceId));
+				return resource.Roles.Where(r => resource.RoleBindings[r.InternalId].Any(b => b is EveryonePrincipalReference)).Select(r => r.Name).ToArray();
+			});
+		}
+	}
+
+	/// <summary>
+	/// 039's security roles list (its markup in the studio's site) on a workflow's security roles page, and 022's
+	/// grid's bound columns after a postback that doesn't rebind the grid.
+	/// </summary>
+	public class SecurityRolesListTests : IClassFixture<SecurityRolesSite>
+	{
+		internal static readonly Guid WorkflowModule = new Guid("c1f6a78e-2004-4001-a7dd-c5e5ff315d9b");
+		const string Roles = "~/Web/UI/Security/SecurityWorkflowRoles.aspx";
+		const string Form = "application/x-www-form-urlencoded";
+		readonly SecurityRolesSite site;
+
+		public SecurityRolesListTests(SecurityRolesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void AWorkflowsRolesPageListsItsRolesWithTheEveryoneBoxAndTheAssignButtonAndTickingEveryoneStoresIt()
+		{
+			Guid spaceId = Guid.Parse(site.Probe.Space(site.Probe.AddWorkflow("Holiday request"))[0]);
+			string query = "ModuleId=" + WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime&workflowSpaceId=" + spaceId;
+
+			string page = site.Probe.ProcessPage(Roles, query);
+			Assert.Contains("<td>Viewers</td><td class=\"noPopulated\">No</td>", page);
+			// The row's assign button opens the role's assignments.
+			Assert.Matches("<input type=\"image\" name=\"[^\"]*EditButton\"[^>]*RoleAssignmentsContainer.aspx", page);
+
+			// The row's Everyone box ticked, as its automatic postback sends it.
+			string box = Regex.Match(page, "<input id=\"[^\"]*\" type=\"checkbox\" name=\"([^\"]*EveryOneChk)\"").Groups[1].Value;
+			string ticked = site.Probe.ProcessPage(Roles, query, DesignWebPages.PostBack(page, "__EVENTTARGET=" + Uri.EscapeDataString(box), Uri.EscapeDataString(box) + "=on"), Form);
+
+			Assert.Equal(new[] { "Viewers" }, site.Probe.EveryoneRoles(spaceId));
+			Assert.Contains("<td>Viewers</td><td>Yes</td>", ticked);
+		}
+
+		[Fact]
+		public void AGridsBoundColumnsShowTheirTextAgainAfterAPostBackThatDoesNotRebindIt()
+		{
+			const string grid = "~/Web/UI/Obs/GroupWorkflowPermission.aspx";
+			site.Probe.AddGroupPermission(site.Probe.AddWorkflow("Expense claim"), 2);
+			string page = site.Probe.ProcessPage(grid, "GroupId=2");
+
+			string after = site.Probe.ProcessPage(grid, "GroupId=2", DesignWebPages.PostBack(page), Form);
+
+			Assert.Contains("<td>Expense claim</td><td>Read</td>", after);
+		}
+	}
+}
