@@ -38,6 +38,19 @@ namespace SelleZo.Tests
 		}
 	}
 
+	public sealed partial class StudioProbe
+	{
+		/// <summary>
+		/// 077's parameter editor (its markup) on a page of its own, editing a query string parameter; returns what it wrote.
+		/// </summary>
+		public string EditAQueryStringParameter()
+		{
+			var page = new ControlPage("~/Web/UI/UXStudio/Views/AspMarkup/Wizards/DataSource/Parameters/ParameterEditor.ascx", null);
+			page.InitComplete += delegate { ((SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource.Parameters.ParameterEditor)page.Part).Parameter = new System.Web.UI.WebControls.QueryStringParameter("id", "id"); };
+			return Run(page, "", null);
+		}
+	}
+
 	/// <summary>
 	/// 039's security roles list (its markup in the studio's site) on a workflow's security roles page, and 022's
 	/// grid's bound columns after a postback that doesn't rebind the grid.
@@ -83,6 +96,28 @@ namespace SelleZo.Tests
 			string after = site.Probe.ProcessPage(grid, "GroupId=2", DesignWebPages.PostBack(page), Form);
 
 			Assert.Contains("<td>Expense claim</td><td>Read</td>", after);
+		}
+	}
+
+	/// <summary>077's parameter editor, whose type combo lists the types of its embedded ParameterTypes.xml.</summary>
+	public class ParameterEditorTests : IClassFixture<AnalyticsStudioSite>
+	{
+		readonly AnalyticsStudioSite site;
+
+		public ParameterEditorTests(AnalyticsStudioSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void TheEditorsComboListsTheParameterTypesAndSelectsTheEditedOnes()
+		{
+			string html = site.Probe.EditAQueryStringParameter();
+
+			string[] types = Regex.Matches(html, "<option value=\"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+			Assert.Equal(new[] { "Parameter", "ControlParameter", "FormParameter", "QueryStringParameter", "CookieParameter", "SessionParameter", "ProfileParameter", "ExpressionParameter", "TemplateControlParameter" },
+				types.Select(t => Type.GetType(t, true).Name));
+			Assert.Contains(typeof(System.Web.UI.WebControls.QueryStringParameter).AssemblyQualifiedName + "\" selected=\"selected\">", html);
 		}
 	}
 }
