@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 				{
 					// Loaded once per request and reused by every role row; set to null to force a
 					// reload.
-					this.resource = Engine.GetService<IAccessControlService>().GetResourceSecurity(ModuleId, new ResourceId<Guid>(WorkflowSpaceId));
+					this.resource = Engine.GetService<IAccessControlService>().GetResourceSecurity(ModuleId, WorkflowSpaceId);
 				}
 				return this.resource;
 			}

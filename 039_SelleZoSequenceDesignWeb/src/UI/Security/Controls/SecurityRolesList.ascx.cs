@@ -96,7 +96,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Controls
             {
                 if (resource == null)
                 {
-                    resource = SequencePage.Engine.GetService<IAccessControlService>().GetResourceSecurity(ModuleId, new ResourceId<Guid>(ResourceId));
+                    resource = SequencePage.Engine.GetService<IAccessControlService>().GetResourceSecurity(ModuleId, ResourceId);
                 }
 
                 return resource;
