@@ -162,7 +162,7 @@ namespace SelleZo.Tests
 
 			string refused = Export(solutionId, page, "v1");
 
-			Assert.Matches("<span id=\"WizardForm_valUniqueName\"[^>]*>A version of the solution has this name.</span>", refused);
+			Assert.Matches("<span id=\"WizardForm_wizardTemplatedPage_valUniqueName\"[^>]*>A version of the solution has this name.</span>", refused);
 			Assert.Equal(new[] { "v1" }, site.Probe.SolutionVersions(solutionId));
 		}
 

@@ -7,10 +7,11 @@ using System.Drawing.Design;
 namespace SelleZo.Sequence.Design.Web.UI.WebControls
 {
     /// <summary>
-    /// Base for one wizard step. Owner stays null until SetOwner is called.
+    /// Base for one wizard step. Owner stays null until SetOwner is called. Each step is its own
+    /// naming container, so the ids of its content may repeat on other steps.
     /// </summary>
     [Bindable(false)]
-    public abstract class WizardPage : View
+    public abstract class WizardPage : View, INamingContainer
     {
         #region Fields
 
@@ -120,7 +121,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         PersistenceMode(PersistenceMode.InnerProperty),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
         Browsable(false),
-        TemplateContainer(typeof(WizardForm), BindingDirection.OneWay),
+        TemplateContainer(typeof(WizardTemplatedPage), BindingDirection.OneWay),
         DefaultValue(null)]
         public ITemplate ContentTemplate
         {
@@ -138,7 +139,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         PersistenceMode(PersistenceMode.InnerProperty),
         DesignerSerializationVisibility(DesignerSerializationVisibility.Content),
         Browsable(false),
-        TemplateContainer(typeof(WizardForm), BindingDirection.OneWay),
+        TemplateContainer(typeof(WizardTemplatedPage), BindingDirection.OneWay),
         DefaultValue(null)]
         public ITemplate FooterTemplate
         {

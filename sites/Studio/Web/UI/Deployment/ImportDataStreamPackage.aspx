@@ -16,7 +16,7 @@
 <sd:WizardTemplatedPage ID="WizardPage3" runat="server" Title="Dashboard Suite Import - Confirmation"><ContentTemplate>
 <sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage4" runat="server" Title="Dashboard Suite Import"><ContentTemplate>
-<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenDashboardSuite" runat="server" Text="Open dashboard suite" /><asp:Button ID="WizardButtonFinish" runat="server" Text="Finish" /></ContentTemplate></sd:WizardTemplatedPage>
+<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenDashboardSuite" runat="server" Text="Open dashboard suite" /><asp:Button ID="WizardButtonFinish" runat="server" Text="Finish" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -20,13 +20,13 @@
 <sd:WizardTemplatedPage ID="WizardPage4" runat="server" Title="Workflow Import - Mappings"><ContentTemplate>
 <uc:MappingsWizard ID="mappingsWizard" runat="server" /><sd:WizardButton ID="btnMappingsBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnMappingsNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage5" runat="server" Title="Workflow Import - Matched Mappings"><ContentTemplate>
-<asp:Label ID="lblMatchedMappings" runat="server" Text="The members that match keep their mappings." /><sd:WizardButton ID="btnMatchedBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnMatchedNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
+<uc:MappingsWizard ID="mappingsWizard" runat="server" DisplayMatchedItems="true" /><sd:WizardButton ID="btnMatchedBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnMatchedNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage6" runat="server" Title="Workflow Import - Job Hosts"><ContentTemplate>
 <uc:JobHostMappingsWizard ID="mwJobs" runat="server" /><sd:WizardButton ID="btnJobsBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnJobsNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage7" runat="server" Title="Workflow Import - Confirmation"><ContentTemplate>
 <sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage8" runat="server" Title="Workflow Import"><ContentTemplate>
-<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenWorkflow" runat="server" Text="Open workflow" /></ContentTemplate></sd:WizardTemplatedPage>
+<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenWorkflow" runat="server" Text="Open workflow" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -13,7 +13,7 @@
 <sd:WizardTemplatedPage ID="WizardPage2" runat="server" Title="Dashboard Suite Restore - Confirmation"><ContentTemplate>
 <sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage3" runat="server" Title="Dashboard Suite Restore"><ContentTemplate>
-<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenDashboardSuite" runat="server" Text="Open dashboard suite" /></ContentTemplate></sd:WizardTemplatedPage>
+<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><asp:Button ID="btnOpenDashboardSuite" runat="server" Text="Open dashboard suite" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>

@@ -18,7 +18,7 @@
 <sd:WizardTemplatedPage ID="WizardPage4" runat="server" Title="Solution Restore - Confirmation"><ContentTemplate>
 <sd:WizardButton ID="WizardButtonImport" runat="server" Text="Import" OnClick="WizardButtonImport_OnClick" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnCancel" runat="server" ButtonType="Cancel" /><sd:WizardButton ID="btnValidate" runat="server" Text="Validate" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage5" runat="server" Title="Solution Restore"><ContentTemplate>
-<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /></ContentTemplate></sd:WizardTemplatedPage>
+<uc:ActionStatus ID="actionStatus" runat="server" OnViewLogClick="lbtnDownloadLog_Click" /><sd:WizardButton ID="btnBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 </sd:WizardForm>
 <asp:UpdatePanel ID="propertiesPanel" runat="server" />
 </form>
