@@ -1,11 +1,17 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
@@ -28,6 +34,51 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
+			Probe.RegisterIntegrationModel();
+		}
+	}
+
+	/// <summary>
+	/// Stands in for the system data model sys:Integration, which the repository doesn't hold (its tables are the system
+	/// database's): its MessageTemplates query (Id, Name) over an empty table, given to the entity model workspace as an
+	/// assembly's model resources are.
+	/// </summary>
+	sealed class IntegrationModelAssembly : Assembly
+	{
+		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
+			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.NoMessageTemplates, SelleZo.Tests\"><Name>MessageTemplates</Name><TableName>tblMessageTemplates</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
+			+ "<EntityModelNamespace>sys:Integration</EntityModelNamespace></EntityModelWorkspaceDataModel>";
+		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"MessageTemplates\" TypeKind=\"Table\" />"
+			+ "<EntityType Name=\"MessageTemplate\" DataSource=\"MessageTemplates\"><EntityProperty Name=\"Id\" DataSourceName=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />"
+			+ "<EntityProperty Name=\"Name\" DataSourceName=\"Name\" TypeKind=\"String\" /></EntityType>"
+			+ "<EntityQuery Name=\"MessageTemplates\" ElementType=\"MessageTemplate\" DataSource=\"MessageTemplates\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
+
+		public override string[] GetManifestResourceNames() { return new[] { "Integration.sqdml", "Integration.sqeml" }; }
+		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
+	}
+
+	/// <summary>The message templates table of the stand-in sys:Integration model: it holds no template.</summary>
+	public sealed class NoMessageTemplates : SelleZo.Sequence.Linq.LinqDataSourceDefinition
+	{
+		public override IDataSourceExecutor GetExecutor()
+		{
+			return (IDataSourceExecutor)new Reader().GetTransparentProxy();
+		}
+
+		sealed class Reader : RealProxy
+		{
+			public Reader() : base(typeof(IDbTableDataSourceExecutor)) { }
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				if (call.MethodName != "Execute")
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+				object[] args = call.Args.ToArray();
+				if (call.MethodBase.GetParameters().Last().IsOut)
+					args[args.Length - 1] = 0;
+				return new ReturnMessage(new DataTable { Columns = { { "Id", typeof(int) }, { "Name", typeof(string) } } }, args, args.Length, call.LogicalCallContext, call);
+			}
 		}
 	}
 
@@ -51,6 +102,20 @@ namespace SelleZo.Tests
 			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
 				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
 			return "workflowId=" + workflow.Id + "&activityId=" + step.Id;
+		}
+
+		/// <summary>Registers the stand-in sys:Integration data model, whose message templates the message details list.</summary>
+		public void RegisterIntegrationModel()
+		{
+			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new IntegrationModelAssembly());
+		}
+
+		/// <summary>The stored workflow's message step's subject and body.</summary>
+		public string[] StoredSubjectAndBody(string query)
+		{
+			Guid workflowId = new Guid(HttpUtility.ParseQueryString(query)["workflowId"]);
+			Message message = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Activities.OfType<MessageActivity>().Single().Message;
+			return new[] { message.Subject.ToString(), message.Body.ToString() };
 		}
 
 		/// <summary>The external addresses the stored workflow's message step sends to, list by list.</summary>
@@ -141,6 +206,17 @@ namespace SelleZo.Tests
 			probe.ProcessPageInSession(Wizard, query, Post(page, "Ok=OK"));
 
 			Assert.Equal(new[] { "ann@example.org" }, probe.StoredExternalRecipients(query));
+		}
+
+		[Fact]
+		public void TheSubjectAndBodyEnteredAreStoredWithTheMessageStep()
+		{
+			string query = probe.AddMessageWorkflow("Order shipped", "ann@example.org");
+
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			probe.ProcessPageInSession(Wizard, query, Post(page, "subjectTextBox=Your order is on its way", "MessageBodyEditorEx=It left our store today.", "Ok=OK"));
+
+			Assert.Equal(new[] { "Your order is on its way", "It left our store today." }, probe.StoredSubjectAndBody(query));
 		}
 	}
 }

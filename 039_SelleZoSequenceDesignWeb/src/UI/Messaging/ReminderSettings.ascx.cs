@@ -18,6 +18,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
+            // Reminders are a task's: the view is shown only for a task.
+            Visible = Message is Task;
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -29,7 +31,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             // typed or selected, so postbacks do not overwrite unsaved edits.
             if (!Initialized)
             {
-                // The cast is not checked, so this control assumes its message is always a Task.
+                // The view is shown only for a task (OnInit), so its message is a Task here.
                 var message = Message as Task;
 
                 addReminderCheckBox.Checked = message.EnabledReminder;
