@@ -14,7 +14,9 @@ namespace SelleZo.Tests.Persistence
 	/// <summary>
 	/// The tests' list of system tables, which the engine's system data manager reads when it is
 	/// created: the tables a test puts in <see cref="Tables"/> under their data source ids (each
-	/// keyed by its primary key columns), read and written in memory.
+	/// keyed by its primary key columns), read and written in memory. A site's configuration names
+	/// empty tables to add ("tables": "name:data source id;..."), each keyed by fldGuid with a name
+	/// column fldName.
 	/// </summary>
 	public sealed class MemorySystemDataSourceProvider : IDbSystemDataSourceProvider
 	{
@@ -22,6 +24,13 @@ namespace SelleZo.Tests.Persistence
 
 		public void Initialize(NameValueCollection config)
 		{
+			foreach (string[] table in (config["tables"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(':')))
+			{
+				var rows = new DataTable(table[0]);
+				rows.PrimaryKey = new[] { rows.Columns.Add("fldGuid", typeof(Guid)) };
+				rows.Columns.Add("fldName", typeof(string));
+				Tables[new Guid(table[1])] = rows;
+			}
 		}
 
 		IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources()

@@ -4,6 +4,7 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Web;
 using System.Web.Hosting;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
@@ -20,14 +21,15 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/> hosts it,
-	/// over the tests' memory stores and the deployment versions store below.
+	/// over the tests' memory stores (the system tables with the extra-objects one, empty) and the deployment versions
+	/// store below.
 	/// </summary>
 	public sealed class DeploymentPagesSite : StudioTestSite<StudioProbe>
 	{
 		public DeploymentPagesSite()
 			: base("",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" tables=\"tblExtraObjects:" + SelleZo.Sequence.Data.DbSystemTableDataSourceDefinition.TableExtraObjects + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
 				+ "<add type=\"" + typeof(MemoryDeploymentVersions).AssemblyQualifiedName + "\" />")
@@ -110,6 +112,44 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// Exports a workflow of an organisation-based space that gives alice (a member of this installation) the access
+		/// to resubmit, into the upload's temporary folder under the name given, as the upload's handler keeps a file;
+		/// then deletes the workflow. Returns its id.
+		/// </summary>
+		public Guid ExportForImport(string workflowName, string upload)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+			{
+				var design = engine.GetServiceWithCheck<IWorkflowDesignService>();
+				var space = new WorkflowSpace { Name = workflowName };
+				space.Authorization.AuthorizationMode = WorkflowSpaceAuthorizationMode.OrganizationBased;
+				Workflow workflow = TestWorkflows.Flow(workflowName);
+				workflow.Diagrams.Add(new WorkflowDiagram());
+				design.AddWorkflowSpace(space);
+				using (WorkflowEditContext context = design.RequestEditContext(design.GetWorkflowSpace(space.Id)))
+				{
+					((WorkflowSpace)context.RootWorkflowElement).Workflows.Add(workflow);
+					context.SubmitChanges();
+				}
+				engine.GetServiceWithCheck<IAuthorizationService>().AddWorkflowPermission(new Permission(workflow.Id, 7, null, ActivityPermissionAccess.Resubmit, Guid.Empty, ProcessRole.None, false, CascadeType.None, false));
+
+				var deployment = engine.GetServiceWithCheck<IDeploymentService>();
+				string folder = Directory.CreateDirectory(Path.Combine(HttpRuntime.AppDomainAppPath, "App_Data", "RadUploadTemp")).FullName;
+				string packagePath = Path.Combine(folder, upload);
+				File.WriteAllBytes(packagePath, deployment.Export(deployment.CreateExportDefinitions(packagePath, folder, workflow.Id)));
+				design.DeleteWorkflow(engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id));
+				return workflow.Id;
+			}
+		}
+
+		/// <summary>The stored workflow's permissions, as "user id:access".</summary>
+		public string[] WorkflowPermissions(Guid workflowId)
+		{
+			return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IAuthorizationService>().GetWorkflowPermissions(workflowId).Select(p => p.UserId + ":" + p.PermissionAccess).ToArray();
+		}
+
 		/// <summary>Stores a deployment version of the workflow, as the workflow's package page stores one.</summary>
 		public void AddWorkflowVersion(Guid workflowId, string name, string comments)
 		{
@@ -164,6 +204,40 @@ namespace SelleZo.Tests
 
 			Assert.Matches("<span id=\"WizardForm_wizardTemplatedPage_valUniqueName\"[^>]*>A version of the solution has this name.</span>", refused);
 			Assert.Equal(new[] { "v1" }, site.Probe.SolutionVersions(solutionId));
+		}
+
+		/// <summary>
+		/// The page's form as a browser posts it: its inputs as rendered (a check box or radio button when checked), less
+		/// the buttons, with the fields given.
+		/// </summary>
+		static string Form(string page, params string[] fields)
+		{
+			var names = fields.Select(f => f.Split('=')[0]).ToList();
+			var inputs = Regex.Matches(page, "<input[^>]*>").Cast<Match>().Select(m => m.Value)
+				.Where(i => !Regex.IsMatch(i, "type=\"(submit|image|button)\"") && (!Regex.IsMatch(i, "type=\"(checkbox|radio)\"") || i.Contains("checked=\"checked\"")))
+				.Select(i => new[] { Regex.Match(i, "name=\"([^\"]*)\"").Groups[1].Value, Regex.Match(i, "value=\"([^\"]*)\"").Success ? HttpUtility.HtmlDecode(Regex.Match(i, "value=\"([^\"]*)\"").Groups[1].Value) : "on" })
+				.Where(f => f[0].Length > 0 && !names.Contains(f[0]));
+			return string.Join("&", inputs.Select(f => f[0] + "=" + Uri.EscapeDataString(f[1])).Concat(fields));
+		}
+
+		[Fact]
+		public void AnImportedPackageKeepsTheMatchedMembersPermission()
+		{
+			const string Import = "~/Web/UI/Deployment/ImportWorkflowPackage.aspx";
+			Guid workflowId = site.Probe.ExportForImport("Travel request", "travel.tmp");
+			string page = site.Probe.ProcessPageInSession(Import, "importType=Import", null);
+			string upload = Regex.Match(page, "name=\"([^\"]*rauPackageUpload_ClientState)\"").Groups[1].Value;
+
+			// The upload as its client reports the file its handler keeps, then the elements, the matched members and the import.
+			page = site.Probe.ProcessPageInSession(Import, "importType=Import", Form(page, upload + "=" + Uri.EscapeDataString("{\"UploadedFiles\":[{\"FileName\":\"travel.zip\",\"ContentType\":\"application/zip\",\"ContentLength\":1,\"TempFileName\":\"travel.tmp\"}]}"), NameOf(page, "btnUploadNext") + "=Next"));
+			// The package's workflow permissions, which the elements tree leaves out until they are checked, go too.
+			string[] permissions = Regex.Matches(page, "name=\"([^\"]*)\" type=\"checkbox\" /><span[^>]*>WorkflowPermissions").Cast<Match>().Select(m => m.Groups[1].Value + "=on").ToArray();
+			page = site.Probe.ProcessPageInSession(Import, "importType=Import", Form(page, permissions.Concat(new[] { NameOf(page, "btnTreeNext") + "=Next" }).ToArray()));
+			Assert.Contains("Alice", page);
+			page = site.Probe.ProcessPageInSession(Import, "importType=Import", Form(page, NameOf(page, "btnMatchedNext") + "=Next"));
+			site.Probe.ProcessPageInSession(Import, "importType=Import", Form(page, NameOf(page, "WizardButtonImport") + "=Import"));
+
+			Assert.Equal(new[] { "7:Resubmit" }, site.Probe.WorkflowPermissions(workflowId));
 		}
 
 		[Fact]

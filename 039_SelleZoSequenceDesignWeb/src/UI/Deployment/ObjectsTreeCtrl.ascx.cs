@@ -221,6 +221,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 				{
 					e.Node.Value = xmlNode.Attributes["typeId"].Value;
 				}
+				else
+				{
+					// The value path of a node is its texts' path (FindNode), whatever value the
+					// binding gave it.
+					e.Node.Value = e.Node.Text;
+				}
 
 				// Nodes act only as checkboxes; clicking the text does not post back a selection.
 				e.Node.SelectAction = TreeNodeSelectAction.None;

@@ -12,7 +12,7 @@
 <asp:ScriptManager ID="ScriptManager1" runat="server" />
 <sd:WizardForm ID="WizardForm" runat="server" OnActivePageChanged="WizardForm_ActivePageChanged">
 <sd:WizardTemplatedPage ID="WizardPage1" runat="server" Title="Workflow Import"><ContentTemplate>
-<rad:RadAsyncUpload ID="rauPackageUpload" runat="server" /><asp:CustomValidator ID="cvalAttachment" runat="server" OnServerValidate="cvalAttachment_ServerValidate" /><asp:Label ID="lblMessage" runat="server" /><sd:WizardButton ID="btnUploadNext" runat="server" Text="Next" OnClick="OnNextClick" /><sd:WizardButton ID="btnUploadCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
+<rad:RadAsyncUpload ID="rauPackageUpload" runat="server" TargetFolder="~/App_Data/Packages" /><asp:CustomValidator ID="cvalAttachment" runat="server" OnServerValidate="cvalAttachment_ServerValidate" /><asp:Label ID="lblMessage" runat="server" /><sd:WizardButton ID="btnUploadNext" runat="server" Text="Next" OnClick="OnNextClick" /><sd:WizardButton ID="btnUploadCancel" runat="server" ButtonType="Cancel" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage2" runat="server" Title="Workflow Import - Elements"><ContentTemplate>
 <uc:ObjectsTreeCtrl ID="importElementsTree" runat="server" /><sd:WizardButton ID="btnValidate" runat="server" Text="Validate" /><sd:WizardButton ID="btnTreeBack" runat="server" Text="Back" CausesValidation="false" OnClick="btnBack_OnClick" /><sd:WizardButton ID="btnTreeNext" runat="server" Text="Next" OnClick="btnNext_OnClick" /></ContentTemplate></sd:WizardTemplatedPage>
 <sd:WizardTemplatedPage ID="WizardPage3" runat="server" Title="Workflow Import - Missing Extensions"><ContentTemplate>
