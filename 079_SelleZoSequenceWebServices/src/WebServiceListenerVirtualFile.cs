@@ -18,8 +18,8 @@ namespace SelleZo.Sequence.Web.Services
 
 		public override Stream Open()
 		{
-			// No stream is given; the listener page is expected to be served without reading this
-			// file.
+			// No stream is given; the build provider of the listeners' paths
+			// (WebServiceListenerBuildProvider) gives the listener's type without reading this file.
 			return null;
 		}
 

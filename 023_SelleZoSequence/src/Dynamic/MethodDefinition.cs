@@ -64,38 +64,16 @@ namespace SelleZo.Sequence.Dynamic
 		}
 
 		/// <summary>
-		/// A proxy of the method that runs on the given object (the target a call arrived at, e.g.
-		/// the service object of a listener) with the call's inputs; null keeps the proxy's own
-		/// instance creation.
+		/// A proxy of the method as a listener's call reached it: the object the call arrived at (the
+		/// service object of a listener) and the call's inputs stand in for the bindings' instance and
+		/// inputs, and the target is not called again (<see cref="ListenerDynamicProxyBindingBehavior"/>);
+		/// the bindings' output gives the answer.
 		/// </summary>
 		public DynamicMethodProxy CreateProxy(object instance, object[] inputs, params object[] proxyArguments)
 		{
 			DynamicProxy proxy = CreateProxy(proxyArguments);
-			if (instance != null)
-				proxy.InstanceProvider = new TargetInstanceProvider(instance);
+			proxy.Behaviors.Add(new ListenerDynamicProxyBindingBehavior(instance, inputs));
 			return new DynamicMethodProxy(this, proxy, inputs);
-		}
-
-		/// <summary>
-		/// Hands out one given object and leaves its lifetime to its owner.
-		/// </summary>
-		private sealed class TargetInstanceProvider : IDynamicProxyInstanceProvider
-		{
-			private readonly object instance;
-
-			internal TargetInstanceProvider(object instance)
-			{
-				this.instance = instance;
-			}
-
-			public object CreateInstance(DynamicProxy proxy)
-			{
-				return instance;
-			}
-
-			public void ReleaseInstance(object instance)
-			{
-			}
 		}
 
 		/// <summary>

@@ -7,10 +7,12 @@ using SelleZo.Sequence.Web.Services;
 namespace SelleZo.Sequence.Design.Web.UI.Web.Services
 {
     /// <summary>
-    /// Editor of one web service listener: its name, the URL it listens at and the service
-    /// description it offers, read from a discovery URL (through the web services part's discovery
-    /// session) into the definition; Save stores it in the listeners table. Its state lives in
-    /// ViewState. Written from the pages that host it, after <see cref="WsConsumerDisco"/>.
+    /// Editor of one web service listener: its name, the URL it listens at (the application path
+    /// "~/….asmx" that the listener handler factory compares), who may call it (this machine, other
+    /// machines) and the service description it offers, read from a discovery URL (through the web
+    /// services part's discovery session) into the definition; Save stores it in the listeners
+    /// table. Its state lives in ViewState. Written from the pages that host it, after
+    /// <see cref="WsConsumerDisco"/>.
     /// </summary>
     public class WsListenerEditor : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>
     {
@@ -21,6 +23,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
         protected DropDownList CredentialTypeDropDownList;
         protected TextBox CredentialNameTextBox;
         protected TextBox UrlTextBox;
+        protected CheckBox LocalServerCheckBox;
+        protected CheckBox RemoteServerCheckBox;
 
         public override Guid SystemTableId
         {
@@ -64,6 +68,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
                 {
                     UrlTextBox.Text = Definition.Url;
                 }
+                LocalServerCheckBox.Checked = (Definition.AccessFlags & WebServiceListenerAccessFlags.LocalServer) != 0;
+                RemoteServerCheckBox.Checked = (Definition.AccessFlags & WebServiceListenerAccessFlags.RemoteServer) != 0;
             }
 
             base.OnPreRender(e);
@@ -118,8 +124,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
                 throw new InvalidOperationException("No service description was found at " + DiscoveryUrlTextBox.Text);
             }
             definition.Name = NameTextBox.Text.Trim();
-            // The listener answers at its own URL; without one given, at the URL its description came from.
-            definition.Url = UrlTextBox != null && UrlTextBox.Text.Trim().Length > 0 ? UrlTextBox.Text.Trim() : definition.DiscoveryUrl;
+            // The listener answers at its own path of the application; without one given, at "~/<name>.asmx".
+            definition.Url = UrlTextBox != null && UrlTextBox.Text.Trim().Length > 0 ? UrlTextBox.Text.Trim() : "~/" + definition.Name + ".asmx";
+            // The callers chosen; an in-process proxy's access is kept as the definition holds it.
+            definition.AccessFlags = (definition.AccessFlags & WebServiceListenerAccessFlags.InProcess)
+                | (LocalServerCheckBox.Checked ? WebServiceListenerAccessFlags.LocalServer : WebServiceListenerAccessFlags.None)
+                | (RemoteServerCheckBox.Checked ? WebServiceListenerAccessFlags.RemoteServer : WebServiceListenerAccessFlags.None);
             Definition = definition;
 
             ISystemDefinitionObject definitionObject = ((ISystemDefinitionObjectConverter)definition).ToSystemDefinitionObject();

@@ -6,3 +6,5 @@
 <asp:DropDownList ID="CredentialTypeDropDownList" runat="server" />
 <asp:TextBox ID="CredentialNameTextBox" runat="server" />
 <asp:TextBox ID="UrlTextBox" runat="server" />
+<asp:CheckBox ID="LocalServerCheckBox" runat="server" />
+<asp:CheckBox ID="RemoteServerCheckBox" runat="server" />
