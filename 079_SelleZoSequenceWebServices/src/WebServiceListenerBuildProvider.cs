@@ -5,6 +5,7 @@ namespace SelleZo.Sequence.Web.Services
 	using System.Linq;
 	using System.Web.Compilation;
 	using SelleZo.Sequence.Dynamic;
+	using SelleZo.Sequence.Runtime;
 	using SelleZo.Sequence.Web.Services.Utility;
 
 	/// <summary>

@@ -52,7 +52,7 @@ namespace SelleZo.Tests.Persistence
 		}
 
 		/// <summary>
-		/// Loads the rows that match a filter, and inserts or updates a row by its key.
+		/// Loads the rows that match a filter, inserts a row, and inserts or updates a row by its key.
 		/// </summary>
 		sealed class Executor : RealProxy
 		{
@@ -66,6 +66,14 @@ namespace SelleZo.Tests.Persistence
 			public override IMessage Invoke(IMessage msg)
 			{
 				var call = (IMethodCallMessage)msg;
+				if (call.MethodName == "ExecuteInsert" && call.ArgCount == 1)
+				{
+					DataRow added = rows.NewRow();
+					foreach (var value in (IDictionary<string, object>)call.Args[0])
+						added[value.Key] = value.Value ?? DBNull.Value;
+					rows.Rows.Add(added);
+					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
+				}
 				var filter = call.ArgCount == 2 ? call.Args[1] as IDictionary<string, object> : null;
 				if (filter == null)
 					return new ReturnMessage(new NotSupportedException(call.MethodName), call);

@@ -50,6 +50,9 @@ namespace SelleZo.Sequence.Dynamic
 		public MethodInstance Invoke(MethodInvocationOptions invocationOptions)
 		{
 			MethodInstance instance = null;
+			// As for a call the definition makes (MethodDefinition.CreateInstance): the options' formatting switch
+			// (on unless turned off) lets the proxy's formatters log the request and response XML the step stores.
+			proxy.Settings.FormattingEnabled = invocationOptions == null || invocationOptions.FormattingEnabled;
 
 			try
 			{

@@ -246,9 +246,11 @@ namespace SelleZo.Sequence.Dynamic
             foreach (ParameterBinding parameterBinding in binding.Parameters)
             {
                 ParameterInfo parameterInfo = parameterBinding.ParameterInfo;
-                // The return value shares the parameter list. It is compiled only when the
-                // definition includes Out and is never put in the parameters dictionary.
-                if (parameterInfo == holder.method.ReturnParameter)
+                // The return value shares the parameter list (at position -1: Mono gives a new
+                // ReturnParameter object on each read, so it is not compared by reference). It is
+                // compiled only when the definition includes Out and is never put in the parameters
+                // dictionary.
+                if (parameterInfo.Position < 0)
                 {
                     if ((definition.ParameterDirection & ParameterDirection.Out) != 0)
                     {
