@@ -95,6 +95,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
             if (definition == null)
             {
                 definition = result.CreateWebServiceListener();
+                // A listener read for the first time (the add page's) is added when saved.
+                IsNew = true;
             }
             else
             {
