@@ -36,17 +36,6 @@ namespace SelleZo.Sequence.Web.Services
 			return Previous.FileExists(virtualPath);
 		}
 
-		public override Boolean DirectoryExists(String virtualDir)
-		{
-			if (GetWebServiceListenerDefinition() != null)
-			{
-				// The listener's file stands in no folder, so the build manager builds it alone (through its
-				// build provider) instead of batching the files of the folder its URL names.
-				return false;
-			}
-			return Previous.DirectoryExists(virtualDir);
-		}
-
 		public override VirtualFile GetFile(String virtualPath)
 		{
 			WebServiceListenerDefinition definition = GetWebServiceListenerDefinition();

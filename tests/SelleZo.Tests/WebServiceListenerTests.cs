@@ -407,11 +407,11 @@ namespace SelleZo.Tests
 		{
 			using (var description = new OrdersDescription())
 			{
-				portal.Probe.AddListener(description.Url, "~/Services/Orders.asmx");
+				portal.Probe.AddListener(description.Url, "~/Orders.asmx");
 				long instanceId = portal.Probe.StartOrderIntake();
 				Assert.Contains("Receive:Pending", portal.Probe.State(instanceId));
 
-				Exchange answer = portal.Send("POST", "/Services/Orders.asmx", portal.Alice(), "text/xml; charset=utf-8", string.Format(Soap, instanceId), "SOAPAction", "\"urn:orders/Submit\"");
+				Exchange answer = portal.Send("POST", "/Orders.asmx", portal.Alice(), "text/xml; charset=utf-8", string.Format(Soap, instanceId), "SOAPAction", "\"urn:orders/Submit\"");
 
 				Assert.True(answer.Status == 200, TestSites.Body(answer));
 				Assert.Equal("Received", (string)XDocument.Parse(TestSites.Body(answer)).Descendants(XName.Get("SubmitResult", "urn:orders")).Single());
