@@ -4,6 +4,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using System.Web;
 using SelleZo.Sequence.Flowtime.Services.Configuration;
 using SelleZo.Sequence.Flowtime.Services.Utility;
 
@@ -48,13 +49,44 @@ namespace SelleZo.Sequence.Flowtime.Services
 				foreach (EndpointDispatcher endpoint in channelDispatcher.Endpoints)
 				{
 					if (!endpoint.IsSystemEndpoint)
+					{
 						endpoint.DispatchRuntime.InstanceProvider = provider;
+						endpoint.DispatchRuntime.MessageInspectors.Add(new RequestHttpContextInspector());
+					}
 				}
 			}
 		}
 
 		public void Validate(ServiceDescription serviceDescription, ServiceHostBase serviceHostBase)
 		{
+		}
+	}
+
+	/// <summary>
+	/// Gives a call the HttpContext of the request that carries it (the services run in ASP.NET
+	/// compatibility mode, which names the signed-in user). Mono's .svc handler hands the request
+	/// to the dispatcher's own thread without it, so it is taken from the call's request context
+	/// (Mono's, whose Context holds the request's as Source) for the call and dropped after it.
+	/// </summary>
+	class RequestHttpContextInspector : IDispatchMessageInspector
+	{
+		public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+		{
+			RequestContext requestContext = OperationContext.Current != null ? OperationContext.Current.RequestContext : null;
+			if (HttpContext.Current != null || requestContext == null)
+				return null;
+
+			var info = requestContext.GetType().GetProperty("Context");
+			object context = info != null ? info.GetValue(requestContext, null) : null;
+			var source = context != null ? context.GetType().GetProperty("Source") : null;
+			HttpContext.Current = source != null ? source.GetValue(context, null) as HttpContext : null;
+			return HttpContext.Current;
+		}
+
+		public void BeforeSendReply(ref Message reply, object correlationState)
+		{
+			if (correlationState != null)
+				HttpContext.Current = null;
 		}
 	}
 

@@ -13,9 +13,9 @@ namespace SelleZo.Sequence.Flowtime.Services.Activators
 	/// Base for host factories: each subclass names a config section whose ServiceType selects the
 	/// WCF service class.
 	/// </summary>
-	public abstract class FlowtimeServiceActivator : System.ServiceModel.Activation.ServiceHostFactoryBase
+	public abstract class FlowtimeServiceActivator : System.ServiceModel.Activation.ServiceHostFactory
 	{
-		// A .svc names the activator as its Factory; the service type comes from the activator's configuration.
+		// A .svc names the activator as its Factory (Mono's .svc handler takes only a ServiceHostFactory); the service type comes from the activator's configuration.
 		public override ServiceHostBase CreateServiceHost(string constructorString, Uri[] baseAddresses)
 		{
 			return CreateServiceHost(baseAddresses);
@@ -81,7 +81,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Activators
 			}
 		}
 
-		protected virtual ServiceHost CreateServiceHost(Type type, Uri[] baseAddresses)
+		protected override ServiceHost CreateServiceHost(Type type, Uri[] baseAddresses)
 		{
 			return new WebServiceHost(type, baseAddresses);
 		}

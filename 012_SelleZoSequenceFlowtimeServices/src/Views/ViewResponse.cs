@@ -5,7 +5,11 @@ using System.Runtime.Serialization;
 
 namespace SelleZo.Sequence.Flowtime.Services.Views
 {
+    // Mono's web formatter writes a reply by its declared type alone, without the contract's known
+    // types, so the responses the lists answer with are known to this type too.
     [DataContract()]
+    [KnownType(typeof(BasedColumnsViewResponse))]
+    [KnownType(typeof(Instances.ProcessInstancesViewResponse))]
     public class ViewResponse
     {
         protected ConfigurableService owner;
