@@ -73,14 +73,15 @@ namespace SelleZo.Sequence.Flowtime.Services
 		public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
 		{
 			RequestContext requestContext = OperationContext.Current != null ? OperationContext.Current.RequestContext : null;
-			if (HttpContext.Current != null || requestContext == null)
-				return null;
-
-			var info = requestContext.GetType().GetProperty("Context");
+			var info = requestContext != null ? requestContext.GetType().GetProperty("Context") : null;
 			object context = info != null ? info.GetValue(requestContext, null) : null;
 			var source = context != null ? context.GetType().GetProperty("Source") : null;
-			HttpContext.Current = source != null ? source.GetValue(context, null) as HttpContext : null;
-			return HttpContext.Current;
+			var httpContext = source != null ? source.GetValue(context, null) as HttpContext : null;
+
+			// Elsewhere (ASP.NET's own WCF hosting) the call already has it.
+			if (httpContext != null)
+				HttpContext.Current = httpContext;
+			return httpContext;
 		}
 
 		public void BeforeSendReply(ref Message reply, object correlationState)
