@@ -89,7 +89,6 @@ namespace SelleZo.Tests
 		/// </summary>
 		internal static string New(string name)
 		{
-			WcfKeeper.Ensure();
 			string site = Path.Combine(Path.GetTempPath(), "sz-" + name.ToLowerInvariant() + "-" + Guid.NewGuid().ToString("N"));
 			string bin = Directory.CreateDirectory(Path.Combine(site, "bin")).FullName;
 			string binaries = Path.GetDirectoryName(typeof(TestSites).Assembly.Location);
@@ -145,57 +144,6 @@ namespace SelleZo.Tests
 	/// What the probe inside a copied site's ASP.NET domain (whose bin holds XspLite) does: lives as long as the
 	/// domain, unloads it, and passes a request to ASP.NET as XspLite does.
 	/// </summary>
-	/// <summary>
-	/// Opens a WCF web host and calls it once in an application domain that lives as long as the tests' process,
-	/// before any site opens one (the portal's .svc files, the Flowtime controls' listener). Mono keeps the code it
-	/// makes for a host's listener (its async delegate calls) for the whole process but frees it with the domain
-	/// that made it, so a host opened after that domain unloaded crashes the process (SIGSEGV in
-	/// InternalChannelListenerBase.OnBeginAcceptChannel).
-	/// </summary>
-	public sealed class WcfKeeper : MarshalByRefObject
-	{
-		[System.ServiceModel.ServiceContract]
-		public interface IPing
-		{
-			[System.ServiceModel.OperationContract, System.ServiceModel.Web.WebGet]
-			string Ping();
-		}
-
-		public sealed class Ping : IPing
-		{
-			string IPing.Ping() { return "pong"; }
-		}
-
-		static bool kept;
-
-		internal static void Ensure()
-		{
-			if (kept)
-				return;
-			kept = true;
-			AppDomain domain = AppDomain.CreateDomain("wcf-keeper", null, AppDomain.CurrentDomain.SetupInformation);
-			((WcfKeeper)domain.CreateInstanceAndUnwrap(typeof(WcfKeeper).Assembly.FullName, typeof(WcfKeeper).FullName)).Call();
-		}
-
-		public override object InitializeLifetimeService()
-		{
-			return null;
-		}
-
-		public void Call()
-		{
-			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-			listener.Start();
-			string address = "http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/keeper";
-			listener.Stop();
-			var host = new System.ServiceModel.Web.WebServiceHost(typeof(Ping), new Uri(address));
-			host.Open();
-			using (var client = new System.Net.WebClient())
-				client.DownloadString(address + "/Ping");
-			host.Close();
-		}
-	}
-
 	public abstract class SiteProbe : MarshalByRefObject
 	{
 		public override object InitializeLifetimeService()
