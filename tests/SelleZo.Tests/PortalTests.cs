@@ -121,8 +121,9 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// Answers the portal's inbox grid's call for a column's values as WCF's dispatcher would
 	/// answer it from the messages service (POST _vti_bin/flowtime/MessagesService.svc/GetColumnValues,
-	/// {"columnName":…,"request":{…}}), inside the request: Mono's .svc handler takes only a
-	/// ServiceHostFactory as a factory, and 045's activators derive from ServiceHostFactoryBase.
+	/// {"columnName":…,"request":{…}}), inside the request: the call has two wrapped parameters,
+	/// which Mono's web formatter can't dispatch, and a WCF host opened in this site's domain
+	/// crashes Mono alongside another test's host once either domain has unloaded.
 	/// </summary>
 	public sealed class PortalMessagesServiceCall : IHttpHandler
 	{
