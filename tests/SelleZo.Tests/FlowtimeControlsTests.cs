@@ -46,9 +46,12 @@ namespace SelleZo.Tests
 
 		public FlowtimePortalProbe Probe { get; private set; }
 
+		/// <summary>
+		/// The domain stays: it opened a WCF service host, and Mono frees the code it made for the host's listener with
+		/// the domain that made it, so a host opened after that (the jobs management test's) would crash the process.
+		/// </summary>
 		public void Dispose()
 		{
-			TestSites.Close(Probe);
 			Directory.Delete(site, true);
 		}
 	}

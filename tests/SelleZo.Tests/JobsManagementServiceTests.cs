@@ -184,7 +184,7 @@ namespace SelleZo.Tests
 			{
 				domain.SetData("studio", site.Probe);
 				domain.SetData("uri", site.ManagementServiceUri);
-			});
+			}, keep: true);
 
 			// Ready before the start; queued or running after it (the job then ran); ready again after the stop, its run
 			// recorded in the host's history as started and then canceled; a call signed with another key is refused.

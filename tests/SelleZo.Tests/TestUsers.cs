@@ -129,7 +129,11 @@ namespace SelleZo.Tests
 		/// host's process reads its own; returns what the job left in the domain's "result". The domain is
 		/// unloaded and the file deleted afterwards.
 		/// </summary>
-		internal static T RunInDomain<T>(string name, string configurationFile, CrossAppDomainDelegate job, Action<AppDomain> prepare = null)
+		/// <remarks>
+		/// A domain that opened a WCF service host is kept (<paramref name="keep"/>): Mono frees the code it made for the
+		/// host's listener with the domain that made it, and a host opened after that crashes the process.
+		/// </remarks>
+		internal static T RunInDomain<T>(string name, string configurationFile, CrossAppDomainDelegate job, Action<AppDomain> prepare = null, bool keep = false)
 		{
 			var domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = configurationFile });
 			if (prepare != null)
@@ -141,7 +145,8 @@ namespace SelleZo.Tests
 			}
 			finally
 			{
-				AppDomain.Unload(domain);
+				if (!keep)
+					AppDomain.Unload(domain);
 				File.Delete(configurationFile);
 			}
 		}
