@@ -39,7 +39,7 @@ namespace SelleZo.Tests
 	/// The runtime portal's site (the repository's sites/Portal) in a temporary folder, hosted in an
 	/// ASP.NET application domain as XspLite hosts it, on the site's own web.config over the tests'
 	/// memory stores (the users alice/secret and bob/pw, their sessions, the messages), with the
-	/// tests' handler of the inbox grid's call to the messages service.
+	/// tests' handler of the inbox grid's two-parameter call to the messages service.
 	/// </summary>
 	public sealed class PortalSite : IDisposable
 	{
@@ -59,7 +59,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />",
-				change: config => config.Element("system.web").Element("httpHandlers").Add(XElement.Parse("<add verb=\"POST\" path=\"MessagesService.svc\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" />")));
+				change: config => config.Element("system.web").Element("httpModules").Add(XElement.Parse("<add name=\"ColumnValuesCall\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" />")));
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (PortalProbe)ApplicationHost.CreateApplicationHost(typeof(PortalProbe), "/", site + Path.DirectorySeparatorChar);
@@ -111,9 +111,11 @@ namespace SelleZo.Tests
 			return TestSites.PostBack(TestSites.Body(page), fields);
 		}
 
+		/// <summary>
+		/// The domain stays: its .svc files opened WCF hosts (see <see cref="FlowtimePortalDomain.Dispose"/>).
+		/// </summary>
 		public void Dispose()
 		{
-			TestSites.Close(Probe);
 			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
 	}
@@ -121,11 +123,11 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// Answers the portal's inbox grid's call for a column's values as WCF's dispatcher would
 	/// answer it from the messages service (POST _vti_bin/flowtime/MessagesService.svc/GetColumnValues,
-	/// {"columnName":…,"request":{…}}), inside the request: the call has two wrapped parameters,
-	/// which Mono's web formatter can't dispatch, and a WCF host opened in this site's domain
-	/// crashes Mono alongside another test's host once either domain has unloaded.
+	/// {"columnName":…,"request":{…}}), inside the request. Only this call: it has two wrapped
+	/// parameters, and Mono's web formatter reads only the first, so the service never gets it;
+	/// every other call goes to the site's .svc file.
 	/// </summary>
-	public sealed class PortalMessagesServiceCall : IHttpHandler
+	public sealed class PortalMessagesServiceCall : IHttpHandler, IHttpModule
 	{
 		[DataContract(Namespace = "")]
 		sealed class ColumnValuesCall
@@ -141,6 +143,19 @@ namespace SelleZo.Tests
 		{
 			get { return false; }
 		}
+
+		public void Init(HttpApplication application)
+		{
+			// Mono takes the handler a module sets before the request's handler runs.
+			application.PostMapRequestHandler += (sender, e) =>
+			{
+				HttpContext context = application.Context;
+				if (context.Request.FilePath.EndsWith("/MessagesService.svc") && context.Request.PathInfo == "/GetColumnValues")
+					context.Handler = new PortalMessagesServiceCall();
+			};
+		}
+
+		public void Dispose() { }
 
 		public void ProcessRequest(HttpContext context)
 		{
@@ -484,9 +499,17 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The subjects of the user's inbox, as the portal's inbox grid asks its messages service.
+		/// The user's inbox, as the portal's inbox grid asks its messages service.
 		/// </summary>
 		Exchange Inbox(string cookie)
+		{
+			return site.Send("POST", "/_vti_bin/flowtime/MessagesService.svc/GetData", "{\"request\":{\"PageNum\":1,\"PageSize\":25}}", cookie);
+		}
+
+		/// <summary>
+		/// The subjects of the user's inbox, as the inbox grid's filter asks them (the tests' handler answers).
+		/// </summary>
+		Exchange Subjects(string cookie)
 		{
 			return site.Send("POST", "/_vti_bin/flowtime/MessagesService.svc/GetColumnValues", "{\"columnName\":\"Subject\",\"request\":{\"PageNum\":1,\"PageSize\":25}}", cookie);
 		}
@@ -503,18 +526,28 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SignInPageLetsTheUserInForTheNextRequestsWhichListTheUsersInbox()
 		{
-			site.Probe.SendTask(7, "Review order 42");
-			site.Probe.SendTask(8, "Pay invoice 7");
 			Exchange answer = SignIn("alice", "secret");
 			Assert.True(answer.Status == 302, TestSites.Body(answer));
 			Assert.Equal("/_layouts/RunTime.aspx", PortalSite.Header(answer, "Location"));
 			bool expired;
 			string cookie = PortalSite.SessionCookie(answer, out expired);
+			// The site's first request started the engine the messages are sent through.
+			site.Probe.SendTask(7, "Review order 42");
+			site.Probe.SendTask(8, "Pay invoice 7");
 
 			Exchange inbox = Inbox(cookie);
 
 			Assert.True(inbox.Status == 200, TestSites.Body(inbox));
-			Assert.Equal("[\"Review order 42\"]", TestSites.Body(inbox));
+			Assert.Matches("\"CurrentRows\":1,\"Items\":\\[\\{\"Id\":\\d+,\"Subject\":\"Review order 42\"\\}\\],\"TotalRows\":1\\}$", TestSites.Body(inbox));
+			Assert.Equal("[\"Review order 42\"]", TestSites.Body(Subjects(cookie)));
+		}
+
+		[Fact]
+		public void MessagesServiceAnswersAnOperationItDoesNotHaveWith404()
+		{
+			Exchange answer = site.Send("POST", "/_vti_bin/flowtime/MessagesService.svc/GetMessages", "{}", Alice());
+
+			Assert.True(answer.Status == 404, TestSites.Body(answer));
 		}
 
 		[Fact]
