@@ -83,6 +83,15 @@ namespace SelleZo.Tests.Persistence
 					rows.Rows.Add(added);
 					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 				}
+				if (call.MethodName == "Execute" && call.Args[0] is DbDataSourceExecutionFilter)
+					return Select(call, (DbDataSourceExecutionFilter)call.Args[0]);
+				if (call.MethodName == "ExecuteDelete" && call.ArgCount == 1)
+				{
+					var key = (IDictionary<string, object>)call.Args[0];
+					List<DataRow> deleted = rows.Rows.Cast<DataRow>().Where(row => key.All(f => Equals(row[f.Key], f.Value))).ToList();
+					deleted.ForEach(rows.Rows.Remove);
+					return new ReturnMessage(deleted.Count, null, 0, call.LogicalCallContext, call);
+				}
 				var filter = call.ArgCount == 2 ? call.Args[1] as IDictionary<string, object> : null;
 				if (filter == null)
 					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
@@ -107,6 +116,55 @@ namespace SelleZo.Tests.Persistence
 					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 				}
 				return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+			}
+
+			/// <summary>
+			/// A table query of a data model (filter; filter, order; filter, page size, page number[, order][, out total]):
+			/// the rows that meet every condition (a LIKE only as "text%"), in the order asked, the page asked.
+			/// </summary>
+			IMessage Select(IMethodCallMessage call, DbDataSourceExecutionFilter conditions)
+			{
+				DataTable found = rows.Clone();
+				foreach (DataRow row in rows.Rows.Cast<DataRow>().Where(r => conditions.All(c => Meets(r[c.ColumnName], c))))
+					found.ImportRow(row);
+				string orderBy = call.Args.OfType<string>().FirstOrDefault();
+				if (!string.IsNullOrEmpty(orderBy))
+					found = new DataView(found) { Sort = orderBy }.ToTable();
+				object[] args = call.Args.ToArray();
+				if (call.MethodBase.GetParameters().Last().IsOut)
+					args[args.Length - 1] = found.Rows.Count;
+				if (call.ArgCount >= 3)
+				{
+					int size = (int)call.Args[1], skip = ((int)call.Args[2] - 1) * size;
+					DataTable page = found.Clone();
+					foreach (DataRow row in found.Rows.Cast<DataRow>().Skip(skip).Take(size))
+						page.ImportRow(row);
+					found = page;
+				}
+				return new ReturnMessage(found, args, args.Length, call.LogicalCallContext, call);
+			}
+
+			static bool Meets(object value, DbDataSourceExecutionFilterItem condition)
+			{
+				switch (condition.ComparisonOperator)
+				{
+					case DbComparisonOperator.IsNull: return value == DBNull.Value;
+					case DbComparisonOperator.IsNotNull: return value != DBNull.Value;
+					case DbComparisonOperator.Like: return value is string && ((string)value).StartsWith(((string)condition.ColumnValue).TrimEnd('%'), StringComparison.OrdinalIgnoreCase);
+				}
+				if (value == DBNull.Value || condition.ColumnValue == null)
+					return false;
+				object wanted = condition.ColumnValue.GetType() == value.GetType() ? condition.ColumnValue : Convert.ChangeType(condition.ColumnValue, value.GetType());
+				int order = System.Collections.Comparer.Default.Compare(value, wanted);
+				switch (condition.ComparisonOperator)
+				{
+					case DbComparisonOperator.Less: return order < 0;
+					case DbComparisonOperator.Greater: return order > 0;
+					case DbComparisonOperator.LessOrEqual: return order <= 0;
+					case DbComparisonOperator.GreaterOrEqual: return order >= 0;
+					case DbComparisonOperator.NotEqual: return order != 0;
+					default: return order == 0;
+				}
 			}
 		}
 	}

@@ -33,5 +33,19 @@ namespace SelleZo.Sequence.Linq
 			get { return Get<LinqDataSourceDefinitionType>("TableType"); }
 			set { Set("TableType", value); }
 		}
+
+		/// <summary>
+		/// A table of the default database that the engine's system data manager registers under this
+		/// definition's id (a system data model's table) is read and written through that registration.
+		/// </summary>
+		public override IDataSourceExecutor GetExecutor()
+		{
+			DbPredefinedDataSourceDefinition systemTable;
+			var manager = Context == null ? null : Context.SystemDataManager;
+			if (UseDefaultConnection && Id != Guid.Empty && manager != null && manager.TryGetDataSourceDefinition(Id, out systemTable))
+				return systemTable.GetExecutor();
+
+			return base.GetExecutor();
+		}
 	}
 }
