@@ -23,63 +23,22 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site hosted as <see cref="StudioSite"/> hosts it, over a definition store that knows the
-	/// message step and an empty message behaviour types table, so the message wizard opens a stored message step.
+	/// message step, an empty message behaviour types table, so the message wizard opens a stored message step, and the
+	/// message templates table that the shipped sys:Integration model reads, in the tests' memory system tables.
 	/// </summary>
 	public sealed class MessagingStudioSite : StudioTestSite<StudioProbe>
 	{
 		public MessagingStudioSite()
 			: base("",
 				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
-				+ "<add type=\"" + typeof(WorkflowExplorerTests.BehaviorTypesTableProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" tables=\"tblMessageBehaviorTypes:" + MessageBehaviorType.TableDataSourceGuid + ";tblMessageTemplates:" + MessageTemplatesTable + "\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			Probe.RegisterIntegrationModel();
-		}
-	}
-
-	/// <summary>
-	/// Stands in for the system data model sys:Integration, which the repository doesn't hold (its tables are the system
-	/// database's): its MessageTemplates query (Id, Name) over an empty table, given to the entity model workspace as an
-	/// assembly's model resources are.
-	/// </summary>
-	sealed class IntegrationModelAssembly : Assembly
-	{
-		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
-			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.NoMessageTemplates, SelleZo.Tests\"><Name>MessageTemplates</Name><TableName>tblMessageTemplates</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
-			+ "<EntityModelNamespace>sys:Integration</EntityModelNamespace></EntityModelWorkspaceDataModel>";
-		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"MessageTemplates\" TypeKind=\"Table\" />"
-			+ "<EntityType Name=\"MessageTemplate\" DataSource=\"MessageTemplates\"><EntityProperty Name=\"Id\" DataSourceName=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />"
-			+ "<EntityProperty Name=\"Name\" DataSourceName=\"Name\" TypeKind=\"String\" /></EntityType>"
-			+ "<EntityQuery Name=\"MessageTemplates\" ElementType=\"MessageTemplate\" DataSource=\"MessageTemplates\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
-
-		public override string[] GetManifestResourceNames() { return new[] { "Integration.sqdml", "Integration.sqeml" }; }
-		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
-	}
-
-	/// <summary>The message templates table of the stand-in sys:Integration model: it holds no template.</summary>
-	public sealed class NoMessageTemplates : SelleZo.Sequence.Linq.LinqDataSourceDefinition
-	{
-		public override IDataSourceExecutor GetExecutor()
-		{
-			return (IDataSourceExecutor)new Reader().GetTransparentProxy();
 		}
 
-		sealed class Reader : RealProxy
-		{
-			public Reader() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "Execute")
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-				object[] args = call.Args.ToArray();
-				if (call.MethodBase.GetParameters().Last().IsOut)
-					args[args.Length - 1] = 0;
-				return new ReturnMessage(new DataTable { Columns = { { "Id", typeof(int) }, { "Name", typeof(string) } } }, args, args.Length, call.LogicalCallContext, call);
-			}
-		}
+		/// <summary>The message templates' system table (tblMessageTemplates).</summary>
+		internal static readonly Guid MessageTemplatesTable = new Guid("7cea03cd-a117-4de0-98cd-0dcf24c9ea67");
 	}
 
 	public sealed partial class StudioProbe
@@ -104,10 +63,17 @@ namespace SelleZo.Tests
 			return "workflowId=" + workflow.Id + "&activityId=" + step.Id;
 		}
 
-		/// <summary>Registers the stand-in sys:Integration data model, whose message templates the message details list.</summary>
-		public void RegisterIntegrationModel()
+		/// <summary>Stores a message template of the name given in the message templates' system table.</summary>
+		public void StoreMessageTemplate(string name)
 		{
-			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new IntegrationModelAssembly());
+			SelleZo.Tests.Persistence.MemorySystemDataSourceProvider.Tables[MessagingStudioSite.MessageTemplatesTable].Rows.Add(Guid.NewGuid(), name);
+		}
+
+		/// <summary>The message template the stored workflow's message step names.</summary>
+		public string StoredMessageTemplate(string query)
+		{
+			Guid workflowId = new Guid(HttpUtility.ParseQueryString(query)["workflowId"]);
+			return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflowId).Activities.OfType<MessageActivity>().Single().Message.MessageTemplate;
 		}
 
 		/// <summary>The stored workflow's message step's subject and body.</summary>
@@ -217,6 +183,20 @@ namespace SelleZo.Tests
 			probe.ProcessPageInSession(Wizard, query, Post(page, "subjectTextBox=Your order is on its way", "MessageBodyEditorEx=It left our store today.", "Ok=OK"));
 
 			Assert.Equal(new[] { "Your order is on its way", "It left our store today." }, probe.StoredSubjectAndBody(query));
+		}
+
+		[Fact]
+		public void TheWizardListsAStoredMessageTemplateAndStoresTheMessageStepWithTheOneChosen()
+		{
+			probe.StoreMessageTemplate("Order letter");
+			string query = probe.AddMessageWorkflow("Order letter notice", "ann@example.org");
+
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			string option = Regex.Match(page, "<option[^>]*value=\"([^\"]*)\"[^>]*>Order letter</option>").Groups[1].Value;
+			Assert.True(option.Length > 0, page);
+			probe.ProcessPageInSession(Wizard, query, Post(page, "MessageTemplates=" + option, "Ok=OK"));
+
+			Assert.Equal("Order letter", probe.StoredMessageTemplate(query));
 		}
 	}
 }

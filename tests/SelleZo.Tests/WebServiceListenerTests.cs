@@ -127,27 +127,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
-			Probe.RegisterListenersModel();
 		}
-	}
-
-	/// <summary>
-	/// Stands in for the studio's system data model of the listeners' table (sys:WebServices), which the repository
-	/// doesn't hold (the system database's): its WebServiceListeners query, which the table pages name in their
-	/// query path, given to the entity model workspace as an assembly's model resources are.
-	/// </summary>
-	sealed class ListenersModelAssembly : Assembly
-	{
-		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
-			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Sequence.Linq.LinqDataSourceDefinition, SelleZo.Sequence.Extensions\"><Name>WebServiceListeners</Name><TableName>tblWebServiceListeners</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
-			+ "<EntityModelNamespace>sys:WebServices</EntityModelNamespace></EntityModelWorkspaceDataModel>";
-		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"WebServiceListeners\" TypeKind=\"Table\" />"
-			+ "<EntityType Name=\"Listener\" DataSource=\"WebServiceListeners\"><EntityProperty Name=\"Id\" DataSourceName=\"fldGuid\" TypeKind=\"Guid\" IsPrimaryKey=\"true\" />"
-			+ "<EntityProperty Name=\"Name\" DataSourceName=\"fldName\" TypeKind=\"String\" /></EntityType>"
-			+ "<EntityQuery Name=\"WebServiceListeners\" ElementType=\"Listener\" DataSource=\"WebServiceListeners\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
-
-		public override string[] GetManifestResourceNames() { return new[] { "WebServices.sqdml", "WebServices.sqeml" }; }
-		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
 	}
 
 	/// <summary>Runs inside <see cref="ListenerStudioSite"/>'s domain: the studio's pages for a developer, in a session.</summary>
@@ -159,11 +139,6 @@ namespace SelleZo.Tests
 		public ListenerStudioProbe()
 		{
 			ListenersTable.Add();
-		}
-
-		public void RegisterListenersModel()
-		{
-			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new ListenersModelAssembly());
 		}
 
 		public string ProcessPage(string virtualPath, string query, string form)
