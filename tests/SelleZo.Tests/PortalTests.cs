@@ -49,7 +49,7 @@ namespace SelleZo.Tests
 		{
 			site = TestSites.Copy("Portal");
 
-			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity));
+			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity), typeof(RecipientsTables.MessageStep));
 
 			TestSites.Configure(site, "", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
@@ -173,6 +173,11 @@ namespace SelleZo.Tests
 	/// </summary>
 	public sealed class PortalProbe : SiteProbe
 	{
+		public PortalProbe()
+		{
+			RecipientsTables.Add();
+		}
+
 		static T As<T>(int userId, bool unrestricted, Func<IWorkflowEngine, T> action)
 		{
 			var engine = WorkflowEngineHttpModule.Engine;
@@ -198,6 +203,28 @@ namespace SelleZo.Tests
 		public Guid AddProcess(string name, params int[] starters)
 		{
 			return AddProcess(name, new WaitActivity { Name = "Review" }, starters);
+		}
+
+		/// <summary>
+		/// Alice starts a process whose step sends a message and waits, its recipient picker with the default lists, or
+		/// with the list of all departments alone; returns the query of the waiting step, as the runtime's recipient
+		/// picker is opened with it.
+		/// </summary>
+		public string StartMessageProcess(bool departments)
+		{
+			var step = new RecipientsTables.MessageStep { Name = "Notify" };
+			if (departments)
+			{
+				step.Message.RecipientPicker.UseDefault = false;
+				step.Message.RecipientPicker.RecipientPickerLists.Add(new AllDepartmentsRecipientPickerList { Name = "Departments" });
+			}
+			Guid workflowId = AddProcess("Order notice", step, new[] { 7 });
+			return As(7, true, engine =>
+			{
+				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
+				WorkflowInstance instance = execution.GetWorkflowInstance(execution.StartWorkflow(workflowId).Id);
+				return "activityInstanceId=" + instance.ActivityInstances.Single(a => a.Activity is RecipientsTables.MessageStep).Id + "&workflowInstanceId=" + instance.Id;
+			});
 		}
 
 		/// <summary>
@@ -665,6 +692,22 @@ namespace SelleZo.Tests
 			string multiple = site.Probe.RenderForm(true);
 			Assert.Contains("<th style=\"\">Customer</th>", multiple);
 			Assert.Matches("<input type=\"text\" id=\"Customer_1\" name=\"Customer_1\"[^>]* value=\"ACME\"", multiple);
+		}
+
+		[Fact]
+		public void ChooseRecipientsListsTheUsersOfTheDefaultListAndTheDepartmentsOfAStepsOwnList()
+		{
+			string cookie = Alice(), page = "/_layouts/ChooseRecipients.aspx?";
+
+			Exchange users = site.Send("GET", page + site.Probe.StartMessageProcess(false), null, cookie);
+			Exchange departments = site.Send("GET", page + site.Probe.StartMessageProcess(true), null, cookie);
+
+			Assert.True(users.Status == 200, TestSites.Body(users));
+			Assert.Contains(">Alice Lee (alice@example.org)</li>", TestSites.Body(users));
+			Assert.Contains(">Bob Ray (bob@example.org)</li>", TestSites.Body(users));
+			Assert.True(departments.Status == 200, TestSites.Body(departments));
+			Assert.Contains(">Head office</li>", TestSites.Body(departments));
+			Assert.Contains(">Sales</li>", TestSites.Body(departments));
 		}
 	}
 }

@@ -2,6 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.ComponentModel;
+using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads;
 using SelleZo.Tests.Persistence;
@@ -56,6 +59,49 @@ namespace SelleZo.Tests
 			});
 
 			Assert.Equal(new[] { "new.txt" }, uploads.Rows.Cast<DataRow>().Select(r => (string)r["fldFileName"]).ToArray());
+		}
+	}
+
+	/// <summary>
+	/// The employees' and the departments' views of the shipped sys.internal:Recipients model, in the tests' memory
+	/// system tables under the ids the model gives them: the users alice (7) and bob (8), the departments Head office (1)
+	/// and Sales (3).
+	/// </summary>
+	static class RecipientsTables
+	{
+		/// <summary>A step that sends a message and waits; its message's recipient picker has the default lists.</summary>
+		[Serializable]
+		[ActivityMetadata(MessageStep.TypeId)]
+		[ActivityExecutionPersistenceMode(ActivityExecutionPersistenceMode.All)]
+		public sealed class MessageStep : Activity, IMessageActivity
+		{
+			public const string TypeId = "{8E41C0A7-2B5D-4F93-A6C1-5D0E7B3F9A24}";
+
+			public Message Message { get { return GetOrCreate<Message>("Message"); } }
+
+			protected internal override void Execute(ActivityExecutionContext ctx)
+			{
+				ctx.CurrentInstance.SetStatus(ActivityInstanceStatus.Pending);
+			}
+		}
+
+		internal static void Add()
+		{
+			var users = new DataTable("ViewComboEmpNew");
+			users.PrimaryKey = new[] { users.Columns.Add("fldid", typeof(string)) };
+			users.Columns.Add("EmpId", typeof(int));
+			users.Columns.Add("EmpName", typeof(string));
+			users.Columns.Add("Email", typeof(string));
+			users.Rows.Add("7", 7, "Alice Lee", "alice@example.org");
+			users.Rows.Add("8", 8, "Bob Ray", "bob@example.org");
+			MemorySystemDataSourceProvider.Tables[new Guid("06e91e23-eecc-4d7e-bd2d-1b5653b7312a")] = users;
+
+			var departments = new DataTable("ViewDepartmentsWithoutQueue");
+			departments.PrimaryKey = new[] { departments.Columns.Add("fldid", typeof(int)) };
+			departments.Columns.Add("fldName", typeof(string));
+			departments.Rows.Add(1, "Head office");
+			departments.Rows.Add(3, "Sales");
+			MemorySystemDataSourceProvider.Tables[new Guid("bc746e44-809c-4f39-85af-b29598dd4419")] = departments;
 		}
 	}
 }

@@ -559,6 +559,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
                         this.filterCombo.Items.Add(new RadComboBoxItem(recipientPickerDefinition.RecipientPickerLists[j].Name, j.ToString()));
                     }
                 }
+
+                // The picker opens on its first list.
+                this.filterCombo.SelectedIndex = 0;
             }
         }
 
