@@ -62,6 +62,8 @@ namespace SelleZo.Tests.Persistence
 		public override UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
 		public override IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
 		public override Group GetGroupByGroupId(int id) { return groups.Select(g => g.Value).FirstOrDefault(g => g.GroupId == id); }
+		public override IDictionary<string, object> GetGroupExtendedProperties(int groupId) { return new Dictionary<string, object>(); }
+		public override bool UpdateGroup(Group group) { int i = groups.FindIndex(g => g.Value.GroupId == group.GroupId); groups[i] = new KeyValuePair<int, Group>(groups[i].Key, group); return true; }
 		public override IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
 		public override DateTime GetUserPictureUpdatedAt(int userId) { return DateTime.MinValue; }
 		public override Group GetGroupByPath(string path) { return groups.Select(g => g.Value).FirstOrDefault(g => g.Path == path); }

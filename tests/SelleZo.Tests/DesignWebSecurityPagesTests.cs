@@ -16,74 +16,6 @@ using Xunit;
 
 namespace SelleZo.Tests
 {
-	public sealed partial class StudioProbe
-	{
-		/// <summary>
-		/// Registers the employees data model (sys:Employees) that the organisation pages list employees through, over the
-		/// employees given ("id:name:e-mail").
-		/// </summary>
-		public void RegisterEmployees(params string[] employees)
-		{
-			if (MemoryEmployeesTable.Rows.Rows.Count > 0)
-				return;
-			foreach (string[] employee in employees.Select(e => e.Split(':')))
-				MemoryEmployeesTable.Rows.Rows.Add(int.Parse(employee[0]), employee[1], employee[2]);
-			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new EmployeesModelAssembly());
-		}
-
-		/// <summary>The roles given in the group, as "user id:role id", read through the organisation service.</summary>
-		public string[] RoleAssignments(int groupId)
-		{
-			return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IObsService>().GetRoleAssignmentsForGroup(groupId).Select(a => a.UserId + ":" + a.TitleId).ToArray();
-		}
-	}
-
-	/// <summary>
-	/// Stands in for the system data model sys:Employees, which the repository doesn't hold (its tables are the system
-	/// database's): its Employees query (EmployeeId, Name, Email) over <see cref="MemoryEmployeesTable"/>, given to the
-	/// entity model workspace as an assembly's model resources are.
-	/// </summary>
-	sealed class EmployeesModelAssembly : Assembly
-	{
-		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
-			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.MemoryEmployeesTable, SelleZo.Tests\"><Name>Employees</Name><TableName>tblEmployees</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
-			+ "<EntityModelNamespace>sys:Employees</EntityModelNamespace></EntityModelWorkspaceDataModel>";
-		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"Employees\" TypeKind=\"Table\" />"
-			+ "<EntityType Name=\"Employee\" DataSource=\"Employees\"><EntityProperty Name=\"EmployeeId\" DataSourceName=\"EmployeeId\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />"
-			+ "<EntityProperty Name=\"Name\" DataSourceName=\"Name\" TypeKind=\"String\" /><EntityProperty Name=\"Email\" DataSourceName=\"Email\" TypeKind=\"String\" /></EntityType>"
-			+ "<EntityQuery Name=\"Employees\" ElementType=\"Employee\" DataSource=\"Employees\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
-
-		public override string[] GetManifestResourceNames() { return new[] { "Employees.sqdml", "Employees.sqeml" }; }
-		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
-	}
-
-	/// <summary>The employees table of the stand-in sys:Employees model, kept in memory: every read gets all its rows.</summary>
-	public sealed class MemoryEmployeesTable : SelleZo.Sequence.Linq.LinqDataSourceDefinition
-	{
-		internal static readonly DataTable Rows = new DataTable { Columns = { { "EmployeeId", typeof(int) }, { "Name", typeof(string) }, { "Email", typeof(string) } } };
-
-		public override IDataSourceExecutor GetExecutor()
-		{
-			return (IDataSourceExecutor)new Reader().GetTransparentProxy();
-		}
-
-		sealed class Reader : RealProxy
-		{
-			public Reader() : base(typeof(IDbTableDataSourceExecutor)) { }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "Execute")
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-				object[] args = call.Args.ToArray();
-				if (call.MethodBase.GetParameters().Last().IsOut)
-					args[args.Length - 1] = Rows.Rows.Count;
-				return new ReturnMessage(Rows.Copy(), args, args.Length, call.LogicalCallContext, call);
-			}
-		}
-	}
-
 	static class DesignWebPages
 	{
 		/// <summary>
@@ -142,17 +74,16 @@ namespace SelleZo.Tests
 
 	/// <summary>
 	/// 039's organisation pages of the design web in the studio's site, over the tests' organisation store (the group
-	/// Sales, the role Approver) and a stand-in employees model holding alice.
+	/// Sales, the role Approver) and the shipped employees model (sys:Employees) over the tests' rows, alice first.
 	/// </summary>
-	public class DesignWebOrganizationPagesTests : IClassFixture<StudioSite>
+	public class DesignWebOrganizationPagesTests : IClassFixture<OrganizationStudioSite>
 	{
 		const string AddRoles = "~/Web/UI/Obs/OrganizationTree/AddRolesInGroup.aspx";
-		readonly StudioSite site;
+		readonly OrganizationStudioSite site;
 
-		public DesignWebOrganizationPagesTests(StudioSite site)
+		public DesignWebOrganizationPagesTests(OrganizationStudioSite site)
 		{
 			this.site = site;
-			site.Probe.RegisterEmployees("7:Alice Lee:alice@example.com");
 		}
 
 		[Fact]

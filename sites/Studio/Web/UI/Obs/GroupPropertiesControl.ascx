@@ -8,8 +8,8 @@
 <asp:Label ID="MailboxLabel" runat="server" />
 <asp:TextBox ID="MailboxTextBox" runat="server" />
 <asp:Label ID="CalendarLabel" runat="server" />
-<sf:ComboBox ID="CalendarComboBox" runat="server" />
-<sf:DataSource ID="dsCalendars" runat="server" />
+<sf:ComboBox ID="CalendarComboBox" runat="server" DataSourceID="dsCalendars" DataValueField="Id" DataTextField="Name" />
+<sf:DataSource ID="dsCalendars" runat="server" QueryName="Calendars" />
 <asp:Label ID="CostPerPersonLabel" runat="server" />
 <sf:NumericTextBox ID="CostPerPersonTextBox" runat="server" />
 <asp:Panel ID="InheritFromParentPanel" runat="server" />

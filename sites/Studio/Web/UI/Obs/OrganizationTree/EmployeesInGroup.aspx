@@ -12,5 +12,5 @@
 <rad:GridTemplateColumn UniqueName="EditUserColumn"><ItemTemplate><sf:Button ID="EditEmployeeButton" runat="server" /></ItemTemplate></rad:GridTemplateColumn>
 <rad:GridTemplateColumn UniqueName="DeleteEmployeeColumn"><ItemTemplate><asp:ImageButton ID="RemoveFromGroupButton" runat="server" CommandName="RemoveFromGroup" /></ItemTemplate></rad:GridTemplateColumn>
 </Columns></MasterTableView></sf:Grid>
-<sf:DataSource ID="EmployeesInGroupDataSource" runat="server" QueryName="Employees" OnContextCreating="EmployeesInGroupDataSourceContextCreating" OnSelecting="EmployeesInGroupDataSourceSelecting" />
+<sf:DataSource ID="EmployeesInGroupDataSource" runat="server" QueryName="Employees" AutoGenerateWhereClause="true" OnContextCreating="EmployeesInGroupDataSourceContextCreating" OnSelecting="EmployeesInGroupDataSourceSelecting" />
 </asp:Content>
