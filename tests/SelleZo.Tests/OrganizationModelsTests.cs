@@ -107,7 +107,7 @@ namespace SelleZo.Tests
 		{
 			const string Edit = "~/Web/UI/Obs/EditGroup.aspx";
 			string page = probe.ProcessPage(Edit, "GroupId=2");
-			Assert.Contains(">Office<", page);
+			Assert.Contains("<option value=\"" + OrganizationStudioProbe.OfficeCalendarId + "\">", page);
 
 			string combo = Regex.Match(page, "name=\"([^\"]*CalendarComboBox)\"").Groups[1].Value;
 			string save = Regex.Match(page, "name=\"([^\"]*SaveButton)\"").Groups[1].Value;
