@@ -16,8 +16,7 @@ namespace SelleZo.Tests.Persistence
 	/// created: the tables a test puts in <see cref="Tables"/> under their data source ids (each
 	/// keyed by its primary key columns), read and written in memory. A site's configuration names
 	/// empty tables to add ("tables": "name:data source id;..."), each keyed by fldGuid with a name
-	/// column fldName. A system data model's table that the engine reads through a system table's id
-	/// is queried here too (equal values, order, page).
+	/// column fldName.
 	/// </summary>
 	public sealed class MemorySystemDataSourceProvider : IDbSystemDataSourceProvider
 	{
@@ -25,7 +24,6 @@ namespace SelleZo.Tests.Persistence
 
 		public void Initialize(NameValueCollection config)
 		{
-			MemoryTableManagerFactory.Register();
 			foreach (string[] table in (config["tables"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(':')))
 			{
 				var rows = new DataTable(table[0]);
@@ -84,24 +82,6 @@ namespace SelleZo.Tests.Persistence
 						added[value.Key] = value.Value ?? DBNull.Value;
 					rows.Rows.Add(added);
 					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
-				}
-				var conditions = call.ArgCount > 0 ? call.Args[0] as DbDataSourceExecutionFilter : null;
-				if (call.MethodName == "Execute" && conditions != null)
-				{
-					// A system data model's query: the rows equal to the filter's values, in the order given, a page of them.
-					DataTable found = rows.Clone();
-					foreach (DataRow row in rows.Rows.Cast<DataRow>().Where(r => conditions.All(c => Equals(r[c.ColumnName], c.ColumnValue))))
-						found.ImportRow(row);
-					string orderBy = call.Args.OfType<string>().FirstOrDefault();
-					if (!string.IsNullOrEmpty(orderBy))
-						found = new DataView(found) { Sort = orderBy }.ToTable();
-					int[] page = call.Args.Skip(1).Take(2).OfType<int>().ToArray();
-					object[] args = call.Args.ToArray();
-					if (call.MethodBase.GetParameters().Last().IsOut)
-						args[args.Length - 1] = found.Rows.Count;
-					if (page.Length == 2)
-						found = found.Rows.Cast<DataRow>().Skip(page[0] * (page[1] - 1)).Take(page[0]).Aggregate(found.Clone(), (t, r) => { t.ImportRow(r); return t; });
-					return new ReturnMessage(found, args, args.Length, call.LogicalCallContext, call);
 				}
 				var filter = call.ArgCount == 2 ? call.Args[1] as IDictionary<string, object> : null;
 				if (filter == null)

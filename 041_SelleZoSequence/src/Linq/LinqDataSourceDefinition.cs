@@ -33,17 +33,5 @@ namespace SelleZo.Sequence.Linq
 			get { return Get<LinqDataSourceDefinitionType>("TableType"); }
 			set { Set("TableType", value); }
 		}
-
-		/// <summary>
-		/// A table that the engine lists among its system tables under this definition's <see cref="Id"/> (a system data
-		/// model's table) is read and written through that system table's definition; any other through its connection.
-		/// </summary>
-		public override IDataSourceExecutor GetExecutor()
-		{
-			DbPredefinedDataSourceDefinition systemTable;
-			if (Id != Guid.Empty && Context != null && Context.SystemDataManager != null && Context.SystemDataManager.TryGetDataSourceDefinition(Id, out systemTable))
-				return systemTable.GetExecutor();
-			return base.GetExecutor();
-		}
 	}
 }
