@@ -24,6 +24,7 @@ namespace SelleZo.Tests.Persistence
 
 		public void Initialize(NameValueCollection config)
 		{
+			MemoryTableManagerFactory.Register();
 			foreach (string[] table in (config["tables"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(':')))
 			{
 				var rows = new DataTable(table[0]);
