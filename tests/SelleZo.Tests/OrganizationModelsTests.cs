@@ -2,7 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
+using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
@@ -20,7 +22,8 @@ namespace SelleZo.Tests
 	public sealed class OrganizationStudioSite : StudioTestSite<OrganizationStudioProbe>
 	{
 		public OrganizationStudioSite()
-			: base("", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
+			: base("", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" tables=\"tblMessageBehaviorTypes:" + MessageBehaviorType.TableDataSourceGuid + ";tblMessageTemplates:7cea03cd-a117-4de0-98cd-0dcf24c9ea67\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:secret:Bob:Ray\" groups=\"1:Head office:0;2:Sales:1\" roles=\"1:Approver\" />"
 				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
 		{
@@ -32,6 +35,7 @@ namespace SelleZo.Tests
 	{
 		internal static readonly Guid OfficeCalendarId = new Guid("3c1e7b2a-5d4f-4e8a-9b6c-0f2d1a3e5c77");
 		static readonly TestUser Developer = new TestUser { UserId = 7, UserName = "alice", DisplayName = "Alice Lee", FirstName = "Alice", LastName = "Lee", IsAdministrator = true, IsDeveloper = true };
+		readonly System.Web.SessionState.SessionStateItemCollection session = new System.Web.SessionState.SessionStateItemCollection();
 
 		/// <summary>The models' tables, under the data sources' ids, before the site's engine starts (and reads them).</summary>
 		public OrganizationStudioProbe()
@@ -41,6 +45,7 @@ namespace SelleZo.Tests
 				new object[] { 8, "Bob", "Ray", "Bob Ray", "bob@example.com", 1, true, "" });
 			Add("ea431d66-c1e9-43b1-b5e1-009ad26f6a54", "ViewActiveEmployees", "fldEmployeeId:int fldFullName fldEmail",
 				new object[] { 7, "Alice Lee", "alice@example.com" }, new object[] { 8, "Bob Ray", "bob@example.com" });
+			Add("e25efe56-2d25-4188-93dc-be0056eeeddb", "tblEmployeeTitle", "fldID:int fldTitleDesc", new object[] { 1, "Approver" });
 			Add("358ff7c6-325b-4865-a699-794a9c072ea7", "ViewOrganizations", "fldId:int fldName fldPath",
 				new object[] { 1, "Head office", "Head office" }, new object[] { 2, "Sales", "Head office/Sales" });
 			Add("79792e57-6205-4617-9c92-3807122765ea", "tblCalendars", "fldGuid:guid fldName",
@@ -66,6 +71,23 @@ namespace SelleZo.Tests
 		public string PostPage(string virtualPath, string query, string form)
 		{
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
+		}
+
+		/// <summary>The page in the developer's session, with a GET of the query given or a POST of the form given.</summary>
+		public string ProcessPageInSession(string virtualPath, string query, string form)
+		{
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, form, session);
+		}
+
+		/// <summary>Saves a workflow whose step "Notify" sends a message; returns the message wizard's query for the step.</summary>
+		public string AddMessageWorkflow(string name)
+		{
+			var step = new MessageActivity { Name = "Notify" };
+			Workflow workflow = TestWorkflows.Flow(name, step);
+			workflow.Diagrams.Add(new WorkflowDiagram());
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+			return "workflowId=" + workflow.Id + "&activityId=" + step.Id;
 		}
 
 		/// <summary>The roles given in the group, as "user id:role id", read through the organisation service.</summary>
@@ -114,6 +136,26 @@ namespace SelleZo.Tests
 			probe.PostPage(Edit, "GroupId=2", DesignWebPages.PostBack(page, Uri.EscapeDataString(combo) + "=" + OrganizationStudioProbe.OfficeCalendarId, Uri.EscapeDataString(save) + "=Save"));
 
 			Assert.Equal(OrganizationStudioProbe.OfficeCalendarId, probe.GroupCalendar(2));
+		}
+
+		[Fact]
+		public void TheMessageWizardsUserEditorListsTheActiveEmployeesAndItsGroupEditorTheOrganisations()
+		{
+			const string Wizard = "~/Web/UI/Messaging/MessageWizard.aspx";
+			string query = probe.AddMessageWorkflow("Order notice");
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+
+			// The add button's menu items, posted as their client script does: each opens the grid's insert row with its editor.
+			string users = probe.ProcessPageInSession(Wizard, query, DesignWebPages.PostBack(page, "__EVENTTARGET=" + Uri.EscapeDataString(Name(page, "UserRecipientItem")), Uri.EscapeDataString(Name(page, "AddRecipientButtonId")) + "=1"));
+			Assert.Contains("<option value=\"Bob Ray\">", users);
+			string groups = probe.ProcessPageInSession(Wizard, query, DesignWebPages.PostBack(page, "__EVENTTARGET=" + Uri.EscapeDataString(Name(page, "GroupRecipientItem")), Uri.EscapeDataString(Name(page, "AddRecipientButtonId")) + "=1"));
+			Assert.Contains("<option value=\"Sales\">", groups);
+		}
+
+		/// <summary>The full name of the page's field, or of the link it posts back, that ends with the id given.</summary>
+		static string Name(string page, string id)
+		{
+			return Regex.Match(page, "(?:name=\"|__doPostBack\\(&#39;)([^\"&]*\\$" + id + ")[\"&]").Groups[1].Value;
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace SelleZo.Rad.Web.UI
     /// An item of a combo box. Selecting one item of a combo box clears the selection of the
     /// others.
     /// </summary>
-    public class RadComboBoxItem : ControlItem
+    public class RadComboBoxItem : ControlItem, System.Web.UI.INamingContainer
     {
         private bool selected;
         private readonly System.Web.UI.AttributeCollection attributes = new System.Web.UI.AttributeCollection(new System.Web.UI.StateBag(true));
