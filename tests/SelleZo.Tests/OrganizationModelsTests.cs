@@ -48,6 +48,10 @@ namespace SelleZo.Tests
 			Add("e25efe56-2d25-4188-93dc-be0056eeeddb", "tblEmployeeTitle", "fldID:int fldTitleDesc", new object[] { 1, "Approver" });
 			Add("358ff7c6-325b-4865-a699-794a9c072ea7", "ViewOrganizations", "fldId:int fldName fldPath",
 				new object[] { 1, "Head office", "Head office" }, new object[] { 2, "Sales", "Head office/Sales" });
+			Add("80cabd56-6bcc-4c16-82b3-225748e88bf3", "tblADDomains", "fldId:guid fldDomainName fldIsAzureDomain:bool",
+				new object[] { new Guid("0d5e2f61-7a3c-4b8e-9f14-2c6a8b0e4d37"), "corp.example", false });
+			Add("515c3182-c489-45ad-891b-0277262fe635", "tblADFilters", "fldId:int fldADDomainId:guid fldLDAPPath fldFilter fldAzureUserFilter fldAzureGroupFilter fldAzureParentGroupId:guid",
+				new object[] { 1, new Guid("0d5e2f61-7a3c-4b8e-9f14-2c6a8b0e4d37"), "LDAP://dc1.corp.example/OU=Staff", "(objectClass=user)", null, null, null });
 			Add("79792e57-6205-4617-9c92-3807122765ea", "tblCalendars", "fldGuid:guid fldName",
 				new object[] { new Guid("64671F30-5B21-4DC2-A897-CA381063803F"), "Default" }, new object[] { OfficeCalendarId, "Office" });
 		}
@@ -150,6 +154,15 @@ namespace SelleZo.Tests
 			Assert.Contains("<option value=\"Bob Ray\">", users);
 			string groups = probe.ProcessPageInSession(Wizard, query, DesignWebPages.PostBack(page, "__EVENTTARGET=" + Uri.EscapeDataString(Name(page, "GroupRecipientItem")), Uri.EscapeDataString(Name(page, "AddRecipientButtonId")) + "=1"));
 			Assert.Contains("<option value=\"Sales\">", groups);
+		}
+
+		[Fact]
+		public void TheDirectoryConnectionWizardListsTheStoredDomains()
+		{
+			string page = probe.ProcessPage("~/Web/UI/ActiveDirectory/ADConnectionWizard.aspx", "");
+
+			Assert.Contains("<td>corp.example</td>", page);
+			Assert.Contains("On Premises", page);
 		}
 
 		/// <summary>The full name of the page's field, or of the link it posts back, that ends with the id given.</summary>
