@@ -10,6 +10,7 @@ namespace SelleZo.Sequence
     /// versions share (alias, authorization, quick search fields, extensions).
     /// </summary>
     [Serializable]
+    [Designer(SelleZo.Sequence.ComponentModel.Cm.WorkflowSpaceWebRootDesigner, typeof(SelleZo.Sequence.ComponentModel.IWebRootDesigner))]
     public class WorkflowSpace : WorkflowElement, INamedWorkflowElement, IExtensibleWorkflowElement
     {
         [NonSerialized]

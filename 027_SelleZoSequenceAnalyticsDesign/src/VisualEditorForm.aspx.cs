@@ -18,8 +18,8 @@ namespace SelleZo.Sequence.Analytics.Design
 			get
 			{
 				// Each view holds at most one specific-type editor; SingleOrDefault throws if a
-				// view holds more. This is null when no view is active.
-				return this.VisualTypeEditorMultiView.GetActiveView()
+				// view holds more. This is null when no view is active (Mono's GetActiveView throws then).
+				return this.VisualTypeEditorMultiView.ActiveViewIndex < 0 ? null : this.VisualTypeEditorMultiView.GetActiveView()
                     ?.Controls.OfType<SpecificTypeVisualEditorFormBase>().SingleOrDefault();
 			}
 		}

@@ -127,7 +127,7 @@ namespace SelleZo.Tests
 
 	/// <summary>
 	/// The studio's administration store: the categories the administration service adds, the workflow
-	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), and no tables.
+	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), no tables, and no open instances of a space's workflows.
 	/// </summary>
 	internal sealed class StudioAdministrationProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider, IAdministrationDataProviderEx
 	{
@@ -156,7 +156,7 @@ namespace SelleZo.Tests
 		public IDataReader GetWorkspacesWithTables(int userId) { throw NotUsed(); }
 		public IDataReader GetTablesByWorkspace(int userId, Guid workspaceId) { throw NotUsed(); }
 		public IDataReader GetProductInformation() { throw NotUsed(); }
-		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { throw NotUsed(); }
+		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflowSpace(workspaceId).Workflows.ToDictionary(w => w.Name, w => 0); }
 		public IDataReader GetWorkflowVersionDetails(Guid workflowId) { throw NotUsed(); }
 	}
 

@@ -37,7 +37,8 @@ namespace SelleZo.Sequence.Analytics.Design.Editors
 
 		protected void OnExpressionTreeViewRetrieveRuntime(object sender, RetrieveExpressionArgumentsEventArgs e)
 		{
-			e.RuntimeArguments = new object[] { Workflows[WorkflowComboBox.SelectedIndex] };
+			// With no item picked yet the list shows its first workflow.
+			e.RuntimeArguments = new object[] { Workflows[Math.Max(WorkflowComboBox.SelectedIndex, 0)] };
 		}
 
 		protected override void OnPreRender(EventArgs e)

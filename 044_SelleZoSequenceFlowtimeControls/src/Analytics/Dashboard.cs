@@ -12,6 +12,7 @@ namespace SelleZo.Sequence.Analytics
 	/// dimensions to list the values a user picks; the dashboard designer (027) edits the rest.
 	/// </summary>
 	[Serializable]
+	[Designer("SelleZo.Sequence.Analytics.Design.DashboardWebDesigner, SelleZo.Sequence.Analytics.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1", typeof(SelleZo.Sequence.ComponentModel.IWebDesigner))]
 	public class Dashboard : WorkflowElement
 	{
 		/// <summary>Raised when a property of any element under the dashboard changes.</summary>
@@ -35,10 +36,10 @@ namespace SelleZo.Sequence.Analytics
 			set { Set("Name", value); }
 		}
 
-		/// <summary>The data model the dashboard's queries run against.</summary>
+		/// <summary>The data model the dashboard's queries run against (its own entity data model, which the designer's data model wizard fills).</summary>
 		public DataModel DataModel
 		{
-			get { return Get<DataModel>("DataModel"); }
+			get { return GetOrCreate<DataModel>("DataModel", () => new SelleZo.Sequence.Data.EntityDataModel()); }
 			set { Set("DataModel", value); }
 		}
 

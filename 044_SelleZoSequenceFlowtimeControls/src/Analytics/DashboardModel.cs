@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Drawing;
@@ -156,6 +157,7 @@ namespace SelleZo.Sequence.Analytics
 	}
 
 	/// <summary>How a filter condition compares a column with its value.</summary>
+	[TypeConverter(typeof(ComparisonOperatorConverter))]
 	public enum ComparisonOperator
 	{
 		IsEqualTo,
@@ -177,6 +179,50 @@ namespace SelleZo.Sequence.Analytics
 		NotIn,
 		IsEqualToOtherColumn,
 		IsGreaterThenOtherColumn
+	}
+
+	/// <summary>
+	/// The operators as the dashboard designer lists them: its standard values are (name, operator) pairs, and a name
+	/// converts back to its operator.
+	/// </summary>
+	public sealed class ComparisonOperatorConverter : EnumConverter
+	{
+		static readonly KeyValuePair<string, ComparisonOperator>[] Names =
+		{
+			Name("Is equal to", ComparisonOperator.IsEqualTo), Name("Is greater than", ComparisonOperator.GreaterThan),
+			Name("Is greater than or equal to", ComparisonOperator.GreaterThanOrEqual), Name("Is less than", ComparisonOperator.LessThan),
+			Name("Is less than or equal to", ComparisonOperator.LessThanOrEqual), Name("Contains", ComparisonOperator.Contains),
+			Name("Does not contain", ComparisonOperator.DoesNotContain), Name("Not contains", ComparisonOperator.NotContains),
+			Name("Starts with", ComparisonOperator.StartsWith), Name("Ends with", ComparisonOperator.EndsWith),
+			Name("Is empty", ComparisonOperator.IsEmpty), Name("Is not empty", ComparisonOperator.IsNotEmpty),
+			Name("Is null", ComparisonOperator.IsNull), Name("Is not null", ComparisonOperator.IsNotNull), Name("Has no null", ComparisonOperator.IsNoNull),
+			Name("Is any of", ComparisonOperator.In), Name("Is none of", ComparisonOperator.NotIn),
+			Name("Is equal to other column", ComparisonOperator.IsEqualToOtherColumn), Name("Is greater than other column", ComparisonOperator.IsGreaterThenOtherColumn)
+		};
+
+		public ComparisonOperatorConverter() : base(typeof(ComparisonOperator)) { }
+
+		static KeyValuePair<string, ComparisonOperator> Name(string name, ComparisonOperator op)
+		{
+			return new KeyValuePair<string, ComparisonOperator>(name, op);
+		}
+
+		public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+		{
+			return new StandardValuesCollection(Names);
+		}
+
+		public override object ConvertFrom(ITypeDescriptorContext context, System.Globalization.CultureInfo culture, object value)
+		{
+			foreach (KeyValuePair<string, ComparisonOperator> name in Names)
+			{
+				if (name.Key == value as string)
+				{
+					return name.Value;
+				}
+			}
+			return base.ConvertFrom(context, culture, value);
+		}
 	}
 
 	/// <summary>How the conditions of a filter are joined.</summary>

@@ -1,4 +1,5 @@
 <%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Administration.WorkflowSpaceDashboard, SelleZo.Sequence.Studio" %>
+<%@ Register TagPrefix="uc" TagName="DashboardPart" Src="~/Web/UI/Analytics/DashboardPart.ascx" %>
 <html>
 <head id="Head1" runat="server"></head>
 <body>
@@ -23,7 +24,7 @@
 <asp:LinkButton ID="manageAccessDesigntimePermissionLink" runat="server" />
 <div id="convertToRoleBasedPermissionsAction" runat="server"></div>
 <asp:LinkButton ID="convertToRoleBasedPermissionsLink" runat="server" />
-<asp:PlaceHolder ID="AnalyticsPartPlaceHolder" runat="server" />
+<asp:PlaceHolder ID="AnalyticsPartPlaceHolder" runat="server"><uc:DashboardPart ID="DashboardPart" runat="server" /></asp:PlaceHolder>
 <asp:Label ID="workflowVersionsLabel" runat="server" />
 <asp:Label ID="averageWorkflowDurationTitle" runat="server" />
 <asp:Label ID="openInstancesByIntervalTitle" runat="server" />

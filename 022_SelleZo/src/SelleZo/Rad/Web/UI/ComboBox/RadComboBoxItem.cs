@@ -6,7 +6,7 @@ namespace SelleZo.Rad.Web.UI
     /// An item of a combo box. Selecting one item of a combo box clears the selection of the
     /// others.
     /// </summary>
-    public class RadComboBoxItem : ControlItem
+    public class RadComboBoxItem : ControlItem, System.Web.UI.INamingContainer
     {
         private bool selected;
         private readonly System.Web.UI.AttributeCollection attributes = new System.Web.UI.AttributeCollection(new System.Web.UI.StateBag(true));
@@ -168,6 +168,11 @@ namespace SelleZo.Rad.Web.UI
         {
             item.ComboBoxOwner = owner;
             base.InsertItem(index, item);
+            // An item added by code gets the owner's item template too; a bound item gets it as it is bound.
+            if (owner != null && owner.ItemTemplate != null && item.DataItem == null && item.Controls.Count == 0)
+            {
+                owner.ItemTemplate.InstantiateIn(item);
+            }
         }
 
         protected override void SetItem(int index, RadComboBoxItem item)

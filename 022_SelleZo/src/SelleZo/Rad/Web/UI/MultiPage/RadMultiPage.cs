@@ -33,6 +33,25 @@ namespace SelleZo.Rad.Web.UI
             get { return GetViewStateValue("SelectedIndex", -1); }
             set { ViewState["SelectedIndex"] = value; }
         }
+
+        /// <summary>The selected page view is shown; the others are hidden, or left out where only the selected one is written.</summary>
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            foreach (RadPageView pageView in PageViews)
+            {
+                if (pageView.Index == SelectedIndex)
+                {
+                    pageView.RenderControl(writer);
+                }
+                else if (!RenderSelectedPageOnly)
+                {
+                    writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+                    writer.RenderBeginTag(HtmlTextWriterTag.Div);
+                    pageView.RenderControl(writer);
+                    writer.RenderEndTag();
+                }
+            }
+        }
     }
 
     /// <summary>The page views of a multi page; a page view added to them belongs to it.</summary>

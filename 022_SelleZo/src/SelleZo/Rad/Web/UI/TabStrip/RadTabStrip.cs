@@ -38,6 +38,36 @@ namespace SelleZo.Rad.Web.UI
             OnTabClick(new RadTabStripEventArgs(tab));
         }
 
+        /// <summary>The multi page shows the page view of the selected tab.</summary>
+        protected override void OnPreRender(EventArgs e)
+        {
+            base.OnPreRender(e);
+            RadMultiPage multiPage = MultiPage;
+            if (multiPage != null && SelectedIndex >= 0 && SelectedIndex < Tabs.Count)
+            {
+                RadPageView pageView = Tabs[SelectedIndex].PageView;
+                multiPage.SelectedIndex = pageView == null ? SelectedIndex : pageView.Index;
+            }
+        }
+
+        /// <summary>One link a tab, which posts the tab's index; a disabled tab has no link.</summary>
+        protected override void RenderContents(HtmlTextWriter writer)
+        {
+            for (int i = 0; i < Tabs.Count; i++)
+            {
+                RadTab tab = Tabs[i];
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "rtsLink" + (i == SelectedIndex ? " rtsSelected" : "") + (tab.Enabled ? "" : " rtsDisabled"));
+                if (tab.Enabled && IsEnabled && Page != null)
+                {
+                    writer.AddAttribute(HtmlTextWriterAttribute.Href, Page.ClientScript.GetPostBackClientHyperlink(this, i.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                }
+                tab.Attributes.AddAttributes(writer);
+                writer.RenderBeginTag(HtmlTextWriterTag.A);
+                writer.Write(System.Web.HttpUtility.HtmlEncode(tab.Text));
+                writer.RenderEndTag();
+            }
+        }
+
         [PersistenceMode(PersistenceMode.InnerProperty)]
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Content)]
         public RadTabCollection Tabs
