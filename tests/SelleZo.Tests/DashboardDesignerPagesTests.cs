@@ -90,7 +90,7 @@ namespace SelleZo.Tests
 		{
 			string target = Regex.Match(html, "__doPostBack\\((?:'|&#39;)([^'&]*DashboardMenuTabStrip)(?:'|&#39;),(?:'|&#39;)" + index).Groups[1].Value;
 			Assert.NotEqual("", target);
-			return TestSites.PostBack(html, "__EVENTTARGET=" + Uri.EscapeDataString(target), "__EVENTARGUMENT=" + index);
+			return Regex.Replace(TestSites.PostBack(html), "(^|&)__EVENT(TARGET|ARGUMENT)=[^&]*", "") + "&__EVENTTARGET=" + Uri.EscapeDataString(target) + "&__EVENTARGUMENT=" + index;
 		}
 
 		/// <summary>Whether the multi page writes the page view of the ID hidden.</summary>
