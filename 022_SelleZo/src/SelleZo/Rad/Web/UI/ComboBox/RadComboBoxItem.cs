@@ -168,6 +168,11 @@ namespace SelleZo.Rad.Web.UI
         {
             item.ComboBoxOwner = owner;
             base.InsertItem(index, item);
+            // An item added by code gets the owner's item template too; a bound item gets it as it is bound.
+            if (owner != null && owner.ItemTemplate != null && item.DataItem == null && item.Controls.Count == 0)
+            {
+                owner.ItemTemplate.InstantiateIn(item);
+            }
         }
 
         protected override void SetItem(int index, RadComboBoxItem item)
