@@ -68,6 +68,7 @@ namespace SelleZo.Tests
 		SolutionDeploymentVersion ISolutionDeploymentDataProvider.GetDeploymentVersion(int versionId, Guid solutionId) { throw NotUsed(); }
 		public void UpdateDeploymentVersion(int versionId, string comments, string remarks) { throw NotUsed(); }
 		public void DeleteDeploymentVersion(int versionId) { throw NotUsed(); }
+		byte[] IDeploymentDataProvider.GetDeploymentVersionPackage(int versionId, out string contentType) { contentType = "application/zip"; return Workflows.Single(v => v.Item1.Id == versionId).Item2; }
 		public byte[] GetDeploymentVersionPackage(int versionId, out string contentType) { throw NotUsed(); }
 	}
 

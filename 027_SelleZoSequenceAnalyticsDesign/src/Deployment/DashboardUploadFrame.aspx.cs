@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Analytics.Design.Deployment
             if (fileDashboardPackage.HasFile)
             {
                 string path = Path.Combine(
-                    Path.Combine(Request.PhysicalApplicationPath, @"Templates\VersionManagement\TempVersions\"),
+                    Path.Combine(Request.PhysicalApplicationPath, "Templates", "VersionManagement", "TempVersions"),
                         string.Format("{0}_{1}.zip", fileDashboardPackage.FileName, Guid.NewGuid()));
 
                 fileDashboardPackage.SaveAs(path);

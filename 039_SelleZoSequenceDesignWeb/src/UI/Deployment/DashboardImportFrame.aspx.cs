@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
             if (fileDashboardPackage.HasFile)
             {
-                string tempPath = Path.Combine(Path.Combine(Request.PhysicalApplicationPath, "Templates\\VersionManagement\\TempVersions\\"), string.Format("{0}_{1}.zip", fileDashboardPackage.FileName, Guid.NewGuid()));
+                string tempPath = Path.Combine(Path.Combine(Request.PhysicalApplicationPath, "Templates", "VersionManagement", "TempVersions"), string.Format("{0}_{1}.zip", fileDashboardPackage.FileName, Guid.NewGuid()));
                 fileDashboardPackage.SaveAs(tempPath);
                 hFilePath.Value = tempPath;
             }

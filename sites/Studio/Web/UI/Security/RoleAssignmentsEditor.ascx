@@ -16,7 +16,7 @@
 <sd:TabStripItem ID="GroupExpressionsTab" runat="server" />
 <sd:TabStripItem ID="UserExpressionsTab" runat="server" />
 </sd:TabStrip>
-<asp:UpdatePanel ID="updatePanel" runat="server" />
+<asp:UpdatePanel ID="updatePanel" runat="server" UpdateMode="Conditional" />
 <uc:GroupRoleAssignments ID="GroupPickerControl" runat="server" OnRoleAssignmentsLoaded="GroupPickerControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />
 <uc:UserRoleAssignments ID="UserPickerControl" runat="server" OnRoleAssignmentsLoaded="UserPickerControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />
 <uc:GroupExpressionRoleAssignments ID="GroupExpressionsControl" runat="server" OnRoleAssignmentsLoaded="GroupExpressionsControl_RoleAssignmentsLoaded" OnNeedDataSource="AssignmentPickerControl_NeedDataSource" OnRetrieveRuntime="AssignmentPickerControl_RetrieveRuntime" />

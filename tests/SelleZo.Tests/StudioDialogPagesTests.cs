@@ -1,0 +1,180 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
+using System.Web;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Deployment;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.AccessControl;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The design studio's site as <see cref="MessagingStudioSite"/> hosts it (a definition store that knows the message
+	/// step), with an administration store that lists the organisation's roles, which a recipient's row offers.
+	/// </summary>
+	public sealed class RecipientsStudioSite : StudioTestSite<StudioProbe>
+	{
+		public RecipientsStudioSite()
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(OrganizationRolesProvider).AssemblyQualifiedName + "\" />")
+		{
+		}
+	}
+
+	/// <summary>The portal tests' administration store, which also lists the organisation's roles (the role Manager).</summary>
+	internal sealed class OrganizationRolesProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider
+	{
+		public new IDataReader GetOrganizationRoles()
+		{
+			var table = new DataTable { Columns = { { "fldName", typeof(string) }, { "fldTitleDesc", typeof(string) } } };
+			table.Rows.Add("Manager", "Manager");
+			return table.CreateDataReader();
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>
+		/// Stores a version of the workflow through the deployment service, its package exported as the workflow's
+		/// package page exports one; returns the version's id.
+		/// </summary>
+		public int StoreWorkflowVersion(Guid workflowId, string name)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+			{
+				var deployment = engine.GetServiceWithCheck<IDeploymentService>();
+				string packageName = "WF_" + workflowId + "_Ver_" + name + ".zip";
+				string folder = Directory.CreateDirectory(Path.Combine(HttpRuntime.AppDomainAppPath, "Shared Resources")).FullName;
+				byte[] package = deployment.Export(deployment.CreateExportDefinitions(packageName, folder, workflowId));
+				var version = new DeploymentVersion(name, workflowId, "", "", "", DateTime.Now, Developer.UserId, Developer.DisplayName);
+				deployment.AddDeploymentVersion(version, package, packageName);
+				return version.Id;
+			}
+		}
+
+		/// <summary>The user ids of the recipients that a recipients wizard's closing script hands back (base64 of the list).</summary>
+		public int[] PickedUsers(string serialized)
+		{
+			using (var stream = new MemoryStream(Convert.FromBase64String(serialized)))
+				return ((System.Collections.IEnumerable)new BinaryFormatter().Deserialize(stream)).OfType<UserRecipient>().Select(r => r.UserId).ToArray();
+		}
+	}
+
+	public sealed partial class StudioServicesProbe
+	{
+		/// <summary>Gives the user and the group the role of the workflow space's security (workflow runtime module), as the role assignments dialog saves them.</summary>
+		public void AssignRole(Guid spaceId, int roleId, int userId, int groupId)
+		{
+			As(engine =>
+			{
+				using (ResourceSecurity resource = engine.GetServiceWithCheck<IAccessControlService>().GetResourceSecurity(SecurityRolesListTests.WorkflowModule, new ResourceId<Guid>(spaceId)))
+				{
+					resource.RoleBindings[roleId].Add(new UserPrincipalReference(userId));
+					resource.RoleBindings[roleId].Add(new GroupPrincipalReference(groupId, false, null));
+					resource.AcceptChanges();
+				}
+				return 0;
+			});
+		}
+	}
+
+	/// <summary>
+	/// The studio's dialogs that open from another page: a stored version's restore, a role's assignments, a message
+	/// step's recipients.
+	/// </summary>
+	public class RestoreFromDatabasePageTests : IClassFixture<DeploymentPagesSite>
+	{
+		readonly DeploymentPagesSite site;
+
+		public RestoreFromDatabasePageTests(DeploymentPagesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void RestoringAStoredVersionListsItsPackagesElements()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Travel claim");
+			int versionId = site.Probe.StoreWorkflowVersion(workflowId, "Release 2");
+
+			string page = site.Probe.ProcessPage("~/Web/UI/Deployment/RestoreFromDatabase.aspx", "importType=RestoreFrom&workflowId=" + workflowId + "&versionId=" + versionId);
+
+			File.WriteAllText("/tmp/restore.html", page);
+			Assert.Contains("Travel claim", page);
+		}
+	}
+
+	public class RoleAssignmentsContainerPageTests : IClassFixture<SecurityRolesSite>
+	{
+		readonly SecurityRolesSite site;
+
+		public RoleAssignmentsContainerPageTests(SecurityRolesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void TheRolesEditLinkOpensTheRolesAssignments()
+		{
+			Guid spaceId = Guid.Parse(site.Probe.Space(site.Probe.AddWorkflow("Holiday booking"))[0]);
+			site.Probe.AssignRole(spaceId, 1, 7, 2);
+			string roles = site.Probe.ProcessPage("~/Web/UI/Security/SecurityWorkflowRoles.aspx", "ModuleId=" + SecurityRolesListTests.WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime&workflowSpaceId=" + spaceId);
+			File.WriteAllText("/tmp/roles.html", roles);
+			string url = Regex.Match(HttpUtility.HtmlDecode(roles), "RoleAssignmentsContainer\\.aspx\\?([^'\"]*)").Groups[1].Value;
+
+			string page = site.Probe.ProcessPage("~/Web/UI/Security/RoleAssignmentsContainer.aspx", url);
+
+			File.WriteAllText("/tmp/container.html", page);
+			Assert.Contains("Sales", page);
+			Assert.Contains("Alice Lee", page);
+		}
+	}
+
+	public class RecipientsWizardPageTests : IClassFixture<RecipientsStudioSite>
+	{
+		const string Wizard = "~/Web/UI/Messaging/RecipientsWizard.aspx";
+		readonly StudioProbe probe;
+
+		public RecipientsWizardPageTests(RecipientsStudioSite site)
+		{
+			probe = site.Probe;
+		}
+
+		static string NameOf(string page, string id)
+		{
+			return Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void TheUpdateHandsThePickedRecipientsBackWithTheListsIndex()
+		{
+			string query = probe.AddMessageWorkflow("Leave approved", null) + "&index=2";
+
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			File.WriteAllText("/tmp/recipients.html", page);
+			Assert.Contains(NameOf(page, "SelectClass"), page);
+			page = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "hiddenRecipientValue") + "=7", NameOf(page, "addRecipientButton") + "=Add"));
+			File.WriteAllText("/tmp/recipients2.html", page);
+			string closed = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "UpdateButton") + "=Update"));
+			File.WriteAllText("/tmp/recipients3.html", closed);
+
+			Match script = Regex.Match(closed, "window.returnValue = \"(\\d+),([^\"]*)\"; window.close\\(\\);");
+			Assert.Equal("2", script.Groups[1].Value);
+			Assert.Equal(new[] { 7 }, probe.PickedUsers(script.Groups[2].Value));
+		}
+	}
+}
