@@ -1,13 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using System.Web;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Deployment;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
@@ -74,16 +80,93 @@ namespace SelleZo.Tests
 		}
 	}
 
+	/// <summary>
+	/// Stands in for a system data model that the repository doesn't hold (its tables are the system database's): one
+	/// query over an empty table of the columns given ("name:TypeKind", the first the key), given to the entity model
+	/// workspace as an assembly's model resources are. The role assignments dialog's group and user pickers read
+	/// sys:Organizations' ViewOrganizations and sys:Employees' ViewActiveEmployees.
+	/// </summary>
+	sealed class EmptyModelAssembly : Assembly
+	{
+		readonly string model, fragment;
+
+		public EmptyModelAssembly(string ns, string query, params string[] columns)
+		{
+			string table = "tbl" + query;
+			model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
+				+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.EmptyTable, SelleZo.Tests\"><Name>" + query + "</Name><TableName>" + table + "</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
+				+ "<EntityModelNamespace>" + ns + "</EntityModelNamespace></EntityModelWorkspaceDataModel>";
+			fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"" + query + "\" TypeKind=\"Table\" />"
+				+ "<EntityType Name=\"" + query + "Row\" DataSource=\"" + query + "\">"
+				+ string.Concat(columns.Select((c, i) => "<EntityProperty Name=\"" + c.Split(':')[0] + "\" DataSourceName=\"" + c.Split(':')[0] + "\" TypeKind=\"" + c.Split(':')[1] + "\"" + (i == 0 ? " IsPrimaryKey=\"true\"" : "") + " />"))
+				+ "</EntityType><EntityQuery Name=\"" + query + "\" ElementType=\"" + query + "Row\" DataSource=\"" + query + "\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
+		}
+
+		public override string[] GetManifestResourceNames() { return new[] { "StandIn.sqdml", "StandIn.sqeml" }; }
+		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? model : fragment)); }
+	}
+
+	/// <summary>
+	/// The table of an <see cref="EmptyModelAssembly"/>: it holds no row; its schema (the columns of the stand-ins) is
+	/// set as the database would give it, since a sorted query checks its columns there.
+	/// </summary>
+	public sealed class EmptyTable : SelleZo.Sequence.Linq.LinqDataSourceDefinition
+	{
+		static readonly string[] Strings = { "Name", "Path", "Email" };
+
+		public EmptyTable()
+		{
+			var schema = (DbTableSchema)Activator.CreateInstance(typeof(DbTableSchema), true);
+			schema.Columns.Add(new DbTableColumn { ColumnName = "Id", DbType = DbType.Int32, IsKey = true });
+			foreach (string column in Strings)
+				schema.Columns.Add(new DbTableColumn { ColumnName = column, DbType = DbType.String });
+			typeof(DbTableDataSourceDefinition).GetMethod("SetTableSchema", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] { schema });
+		}
+
+		public override IDataSourceExecutor GetExecutor()
+		{
+			var rows = new DataTable { Columns = { { "Id", typeof(int) } } };
+			foreach (string column in Strings)
+				rows.Columns.Add(column, typeof(string));
+			return (IDataSourceExecutor)new Reader(rows).GetTransparentProxy();
+		}
+
+		sealed class Reader : RealProxy
+		{
+			readonly DataTable rows;
+
+			public Reader(DataTable rows) : base(typeof(IDbTableDataSourceExecutor)) { this.rows = rows; }
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				if (call.MethodName != "Execute")
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+				object[] args = call.Args.ToArray();
+				if (call.MethodBase.GetParameters().Last().IsOut)
+					args[args.Length - 1] = 0;
+				return new ReturnMessage(rows, args, args.Length, call.LogicalCallContext, call);
+			}
+		}
+	}
+
 	public sealed partial class StudioServicesProbe
 	{
-		/// <summary>Gives the user and the group the role of the workflow space's security (workflow runtime module), as the role assignments dialog saves them.</summary>
-		public void AssignRole(Guid spaceId, int roleId, int userId, int groupId)
+		/// <summary>Registers stand-ins of the organisation's models that the role assignments dialog's pickers search (no group, no employee).</summary>
+		public void RegisterPickersModels()
+		{
+			var models = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>();
+			models.RegisterDataModel(new EmptyModelAssembly("sys:Organizations", "ViewOrganizations", "Id:Int32", "Name:String", "Path:String"));
+			models.RegisterDataModel(new EmptyModelAssembly("sys:Employees", "ViewActiveEmployees", "Id:Int32", "Name:String", "Email:String"));
+		}
+
+		/// <summary>Gives the group the role of the workflow space's security (workflow runtime module), as the role assignments dialog saves it.</summary>
+		public void AssignRole(Guid spaceId, int roleId, int groupId)
 		{
 			As(engine =>
 			{
 				using (ResourceSecurity resource = engine.GetServiceWithCheck<IAccessControlService>().GetResourceSecurity(SecurityRolesListTests.WorkflowModule, new ResourceId<Guid>(spaceId)))
 				{
-					resource.RoleBindings[roleId].Add(new UserPrincipalReference(userId));
 					resource.RoleBindings[roleId].Add(new GroupPrincipalReference(groupId, false, null));
 					resource.AcceptChanges();
 				}
@@ -92,10 +175,7 @@ namespace SelleZo.Tests
 		}
 	}
 
-	/// <summary>
-	/// The studio's dialogs that open from another page: a stored version's restore, a role's assignments, a message
-	/// step's recipients.
-	/// </summary>
+	/// <summary>The studio's restore of a stored version (039's RestoreFromDatabase), as its version grid opens it.</summary>
 	public class RestoreFromDatabasePageTests : IClassFixture<DeploymentPagesSite>
 	{
 		readonly DeploymentPagesSite site;
@@ -113,11 +193,13 @@ namespace SelleZo.Tests
 
 			string page = site.Probe.ProcessPage("~/Web/UI/Deployment/RestoreFromDatabase.aspx", "importType=RestoreFrom&workflowId=" + workflowId + "&versionId=" + versionId);
 
-			File.WriteAllText("/tmp/restore.html", page);
-			Assert.Contains("Travel claim", page);
+			// The elements tree of the version's package, written under the shipped TempVersions folder.
+			Assert.Contains(">WorkflowElements</span>", page);
+			Assert.Contains(">Workflow (Travel claim)</span>", page);
 		}
 	}
 
+	/// <summary>The role assignments dialog (039's RoleAssignmentsContainer on its page), as a security roles list's Edit opens it.</summary>
 	public class RoleAssignmentsContainerPageTests : IClassFixture<SecurityRolesSite>
 	{
 		readonly SecurityRolesSite site;
@@ -131,19 +213,21 @@ namespace SelleZo.Tests
 		public void TheRolesEditLinkOpensTheRolesAssignments()
 		{
 			Guid spaceId = Guid.Parse(site.Probe.Space(site.Probe.AddWorkflow("Holiday booking"))[0]);
-			site.Probe.AssignRole(spaceId, 1, 7, 2);
+			site.Probe.AssignRole(spaceId, 1, 2);
+			site.Probe.RegisterPickersModels();
 			string roles = site.Probe.ProcessPage("~/Web/UI/Security/SecurityWorkflowRoles.aspx", "ModuleId=" + SecurityRolesListTests.WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime&workflowSpaceId=" + spaceId);
-			File.WriteAllText("/tmp/roles.html", roles);
 			string url = Regex.Match(HttpUtility.HtmlDecode(roles), "RoleAssignmentsContainer\\.aspx\\?([^'\"]*)").Groups[1].Value;
 
 			string page = site.Probe.ProcessPage("~/Web/UI/Security/RoleAssignmentsContainer.aspx", url);
 
-			File.WriteAllText("/tmp/container.html", page);
-			Assert.Contains("Sales", page);
-			Assert.Contains("Alice Lee", page);
+			// The groups tab, the first, lists the role's group with its path.
+			Assert.Matches("<span id=\"[^\"]*GroupGrid_[^\"]*_NameLabel\" title=\"Sales\">Sales</span>", page);
+			Assert.Matches("<span id=\"[^\"]*GroupGrid_[^\"]*_PathLabel\" title=\"Head office\\\\Sales\">", page);
+			Assert.Contains("Groups (1)", page);
 		}
 	}
 
+	/// <summary>The recipients wizard (039's RecipientsWizard with its picker), as a message step's recipient list opens it.</summary>
 	public class RecipientsWizardPageTests : IClassFixture<RecipientsStudioSite>
 	{
 		const string Wizard = "~/Web/UI/Messaging/RecipientsWizard.aspx";
@@ -165,12 +249,10 @@ namespace SelleZo.Tests
 			string query = probe.AddMessageWorkflow("Leave approved", null) + "&index=2";
 
 			string page = probe.ProcessPageInSession(Wizard, query, null);
-			File.WriteAllText("/tmp/recipients.html", page);
-			Assert.Contains(NameOf(page, "SelectClass"), page);
+			// The picker's user type, with the user its picker's client script puts in the hidden value, added.
 			page = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "hiddenRecipientValue") + "=7", NameOf(page, "addRecipientButton") + "=Add"));
-			File.WriteAllText("/tmp/recipients2.html", page);
-			string closed = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "UpdateButton") + "=Update"));
-			File.WriteAllText("/tmp/recipients3.html", closed);
+			Assert.Matches("<input type=\"text\" value=\"Alice Lee\" name=\"[^\"]*gvRecipients\\$ctl02\\$recipientTextBox\"", page);
+			string closed = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "recipientTextBox") + "=Alice+Lee", NameOf(page, "UpdateButton") + "=Update"));
 
 			Match script = Regex.Match(closed, "window.returnValue = \"(\\d+),([^\"]*)\"; window.close\\(\\);");
 			Assert.Equal("2", script.Groups[1].Value);

@@ -206,11 +206,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             dmDataManager = new SelleZo.Sequence.Web.UI.DataManagerControlProxy();
             dmDataManager.ID = "dmDataManager";
 
-            // Add order is render order: search box, a space, then the button.
+            // Add order is render order: search box, a space, then the button. The data source
+            // (it renders nothing) comes first, as the search box finds it when it loads.
+            Controls.Add(dsGroupsDataSource);
             Controls.Add(searchBox);
             Controls.Add(separator);
             Controls.Add(findInTreeViewButton);
-            Controls.Add(dsGroupsDataSource);
             Controls.Add(dmDataManager);
         }
         protected override void OnPreRender(EventArgs e)
