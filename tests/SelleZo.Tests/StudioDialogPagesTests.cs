@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -81,40 +80,34 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
-	/// Stands in for a system data model that the repository doesn't hold (its tables are the system database's): one
-	/// query over an empty table of the columns given ("name:TypeKind", the first the key), given to the entity model
-	/// workspace as an assembly's model resources are. The role assignments dialog's group and user pickers read
-	/// sys:Organizations' ViewOrganizations and sys:Employees' ViewActiveEmployees.
+	/// Stands in for the system data model sys:Organizations, which the repository doesn't hold (its tables are the
+	/// system database's): its ViewOrganizations query (Id, Name, Path), which the role assignments dialog's group
+	/// picker searches, over <see cref="NoOrganizations"/>, given to the entity model workspace as an assembly's model
+	/// resources are.
 	/// </summary>
-	sealed class EmptyModelAssembly : Assembly
+	sealed class OrganizationsModelAssembly : Assembly
 	{
-		readonly string model, fragment;
+		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
+			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.NoOrganizations, SelleZo.Tests\"><Name>ViewOrganizations</Name><TableName>ViewOrganizations</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
+			+ "<EntityModelNamespace>sys:Organizations</EntityModelNamespace></EntityModelWorkspaceDataModel>";
+		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"ViewOrganizations\" TypeKind=\"Table\" />"
+			+ "<EntityType Name=\"Organization\" DataSource=\"ViewOrganizations\"><EntityProperty Name=\"Id\" DataSourceName=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />"
+			+ "<EntityProperty Name=\"Name\" DataSourceName=\"Name\" TypeKind=\"String\" /><EntityProperty Name=\"Path\" DataSourceName=\"Path\" TypeKind=\"String\" /></EntityType>"
+			+ "<EntityQuery Name=\"ViewOrganizations\" ElementType=\"Organization\" DataSource=\"ViewOrganizations\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
 
-		public EmptyModelAssembly(string ns, string query, params string[] columns)
-		{
-			string table = "tbl" + query;
-			model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
-				+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.EmptyTable, SelleZo.Tests\"><Name>" + query + "</Name><TableName>" + table + "</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
-				+ "<EntityModelNamespace>" + ns + "</EntityModelNamespace></EntityModelWorkspaceDataModel>";
-			fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"" + query + "\" TypeKind=\"Table\" />"
-				+ "<EntityType Name=\"" + query + "Row\" DataSource=\"" + query + "\">"
-				+ string.Concat(columns.Select((c, i) => "<EntityProperty Name=\"" + c.Split(':')[0] + "\" DataSourceName=\"" + c.Split(':')[0] + "\" TypeKind=\"" + c.Split(':')[1] + "\"" + (i == 0 ? " IsPrimaryKey=\"true\"" : "") + " />"))
-				+ "</EntityType><EntityQuery Name=\"" + query + "\" ElementType=\"" + query + "Row\" DataSource=\"" + query + "\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
-		}
-
-		public override string[] GetManifestResourceNames() { return new[] { "StandIn.sqdml", "StandIn.sqeml" }; }
-		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? model : fragment)); }
+		public override string[] GetManifestResourceNames() { return new[] { "Organizations.sqdml", "Organizations.sqeml" }; }
+		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
 	}
 
 	/// <summary>
-	/// The table of an <see cref="EmptyModelAssembly"/>: it holds no row; its schema (the columns of the stand-ins) is
-	/// set as the database would give it, since a sorted query checks its columns there.
+	/// The organisations view of the stand-in sys:Organizations model: it holds no row; its schema is set as the
+	/// database would give it, since the picker's sorted query checks its columns there.
 	/// </summary>
-	public sealed class EmptyTable : SelleZo.Sequence.Linq.LinqDataSourceDefinition
+	public sealed class NoOrganizations : SelleZo.Sequence.Linq.LinqDataSourceDefinition
 	{
-		static readonly string[] Strings = { "Name", "Path", "Email" };
+		static readonly string[] Strings = { "Name", "Path" };
 
-		public EmptyTable()
+		public NoOrganizations()
 		{
 			var schema = (DbTableSchema)Activator.CreateInstance(typeof(DbTableSchema), true);
 			schema.Columns.Add(new DbTableColumn { ColumnName = "Id", DbType = DbType.Int32, IsKey = true });
@@ -152,12 +145,10 @@ namespace SelleZo.Tests
 
 	public sealed partial class StudioServicesProbe
 	{
-		/// <summary>Registers stand-ins of the organisation's models that the role assignments dialog's pickers search (no group, no employee).</summary>
-		public void RegisterPickersModels()
+		/// <summary>Registers a stand-in of the organisation's model that the role assignments dialog's group picker searches (no group).</summary>
+		public void RegisterGroupPickerModel()
 		{
-			var models = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>();
-			models.RegisterDataModel(new EmptyModelAssembly("sys:Organizations", "ViewOrganizations", "Id:Int32", "Name:String", "Path:String"));
-			models.RegisterDataModel(new EmptyModelAssembly("sys:Employees", "ViewActiveEmployees", "Id:Int32", "Name:String", "Email:String"));
+			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new OrganizationsModelAssembly());
 		}
 
 		/// <summary>Gives the group the role of the workflow space's security (workflow runtime module), as the role assignments dialog saves it.</summary>
@@ -214,7 +205,7 @@ namespace SelleZo.Tests
 		{
 			Guid spaceId = Guid.Parse(site.Probe.Space(site.Probe.AddWorkflow("Holiday booking"))[0]);
 			site.Probe.AssignRole(spaceId, 1, 2);
-			site.Probe.RegisterPickersModels();
+			site.Probe.RegisterGroupPickerModel();
 			string roles = site.Probe.ProcessPage("~/Web/UI/Security/SecurityWorkflowRoles.aspx", "ModuleId=" + SecurityRolesListTests.WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime&workflowSpaceId=" + spaceId);
 			string url = Regex.Match(HttpUtility.HtmlDecode(roles), "RoleAssignmentsContainer\\.aspx\\?([^'\"]*)").Groups[1].Value;
 

@@ -165,8 +165,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             dmDataManager = new DataManagerControlProxy();
             dmDataManager.ID = "dmDataManager";
 
-            Controls.Add(dsUsersDataSource);
             Controls.Add(searchBox);
+            Controls.Add(dsUsersDataSource);
             Controls.Add(dmDataManager);
 
         }
