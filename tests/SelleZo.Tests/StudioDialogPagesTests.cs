@@ -1,0 +1,253 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Text;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
+using System.Web;
+using SelleZo.Sequence;
+using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Deployment;
+using SelleZo.Sequence.Messaging;
+using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
+using SelleZo.Sequence.Security.AccessControl;
+using SelleZo.Sequence.Web;
+using Xunit;
+
+namespace SelleZo.Tests
+{
+	/// <summary>
+	/// The design studio's site as <see cref="MessagingStudioSite"/> hosts it (a definition store that knows the message
+	/// step), with an administration store that lists the organisation's roles, which a recipient's row offers.
+	/// </summary>
+	public sealed class RecipientsStudioSite : StudioTestSite<StudioProbe>
+	{
+		public RecipientsStudioSite()
+			: base("",
+				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
+				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"" + typeof(OrganizationRolesProvider).AssemblyQualifiedName + "\" />")
+		{
+		}
+	}
+
+	/// <summary>The portal tests' administration store, which also lists the organisation's roles (the role Manager).</summary>
+	internal sealed class OrganizationRolesProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider
+	{
+		public new IDataReader GetOrganizationRoles()
+		{
+			var table = new DataTable { Columns = { { "fldName", typeof(string) }, { "fldTitleDesc", typeof(string) } } };
+			table.Rows.Add("Manager", "Manager");
+			return table.CreateDataReader();
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>
+		/// Stores a version of the workflow through the deployment service, its package exported as the workflow's
+		/// package page exports one; returns the version's id.
+		/// </summary>
+		public int StoreWorkflowVersion(Guid workflowId, string name)
+		{
+			var engine = WorkflowEngineHttpModule.Engine;
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+			{
+				var deployment = engine.GetServiceWithCheck<IDeploymentService>();
+				string packageName = "WF_" + workflowId + "_Ver_" + name + ".zip";
+				string folder = Directory.CreateDirectory(Path.Combine(HttpRuntime.AppDomainAppPath, "Shared Resources")).FullName;
+				byte[] package = deployment.Export(deployment.CreateExportDefinitions(packageName, folder, workflowId));
+				var version = new DeploymentVersion(name, workflowId, "", "", "", DateTime.Now, Developer.UserId, Developer.DisplayName);
+				deployment.AddDeploymentVersion(version, package, packageName);
+				return version.Id;
+			}
+		}
+
+		/// <summary>The user ids of the recipients that a recipients wizard's closing script hands back (base64 of the list).</summary>
+		public int[] PickedUsers(string serialized)
+		{
+			using (var stream = new MemoryStream(Convert.FromBase64String(serialized)))
+				return ((System.Collections.IEnumerable)new BinaryFormatter().Deserialize(stream)).OfType<UserRecipient>().Select(r => r.UserId).ToArray();
+		}
+	}
+
+	/// <summary>
+	/// Stands in for the system data model sys:Organizations, which the repository doesn't hold (its tables are the
+	/// system database's): its ViewOrganizations query (Id, Name, Path), which the role assignments dialog's group
+	/// picker searches, over <see cref="NoOrganizations"/>, given to the entity model workspace as an assembly's model
+	/// resources are.
+	/// </summary>
+	sealed class OrganizationsModelAssembly : Assembly
+	{
+		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
+			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.NoOrganizations, SelleZo.Tests\"><Name>ViewOrganizations</Name><TableName>ViewOrganizations</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
+			+ "<EntityModelNamespace>sys:Organizations</EntityModelNamespace></EntityModelWorkspaceDataModel>";
+		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"ViewOrganizations\" TypeKind=\"Table\" />"
+			+ "<EntityType Name=\"Organization\" DataSource=\"ViewOrganizations\"><EntityProperty Name=\"Id\" DataSourceName=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />"
+			+ "<EntityProperty Name=\"Name\" DataSourceName=\"Name\" TypeKind=\"String\" /><EntityProperty Name=\"Path\" DataSourceName=\"Path\" TypeKind=\"String\" /></EntityType>"
+			+ "<EntityQuery Name=\"ViewOrganizations\" ElementType=\"Organization\" DataSource=\"ViewOrganizations\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
+
+		public override string[] GetManifestResourceNames() { return new[] { "Organizations.sqdml", "Organizations.sqeml" }; }
+		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
+	}
+
+	/// <summary>
+	/// The organisations view of the stand-in sys:Organizations model: it holds no row; its schema is set as the
+	/// database would give it, since the picker's sorted query checks its columns there.
+	/// </summary>
+	public sealed class NoOrganizations : SelleZo.Sequence.Linq.LinqDataSourceDefinition
+	{
+		static readonly string[] Strings = { "Name", "Path" };
+
+		public NoOrganizations()
+		{
+			var schema = (DbTableSchema)Activator.CreateInstance(typeof(DbTableSchema), true);
+			schema.Columns.Add(new DbTableColumn { ColumnName = "Id", DbType = DbType.Int32, IsKey = true });
+			foreach (string column in Strings)
+				schema.Columns.Add(new DbTableColumn { ColumnName = column, DbType = DbType.String });
+			typeof(DbTableDataSourceDefinition).GetMethod("SetTableSchema", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] { schema });
+		}
+
+		public override IDataSourceExecutor GetExecutor()
+		{
+			var rows = new DataTable { Columns = { { "Id", typeof(int) } } };
+			foreach (string column in Strings)
+				rows.Columns.Add(column, typeof(string));
+			return (IDataSourceExecutor)new Reader(rows).GetTransparentProxy();
+		}
+
+		sealed class Reader : RealProxy
+		{
+			readonly DataTable rows;
+
+			public Reader(DataTable rows) : base(typeof(IDbTableDataSourceExecutor)) { this.rows = rows; }
+
+			public override IMessage Invoke(IMessage msg)
+			{
+				var call = (IMethodCallMessage)msg;
+				if (call.MethodName != "Execute")
+					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+				object[] args = call.Args.ToArray();
+				if (call.MethodBase.GetParameters().Last().IsOut)
+					args[args.Length - 1] = 0;
+				return new ReturnMessage(rows, args, args.Length, call.LogicalCallContext, call);
+			}
+		}
+	}
+
+	public sealed partial class StudioServicesProbe
+	{
+		/// <summary>Registers a stand-in of the organisation's model that the role assignments dialog's group picker searches (no group).</summary>
+		public void RegisterGroupPickerModel()
+		{
+			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new OrganizationsModelAssembly());
+		}
+
+		/// <summary>Gives the group the role of the workflow space's security (workflow runtime module), as the role assignments dialog saves it.</summary>
+		public void AssignRole(Guid spaceId, int roleId, int groupId)
+		{
+			As(engine =>
+			{
+				using (ResourceSecurity resource = engine.GetServiceWithCheck<IAccessControlService>().GetResourceSecurity(SecurityRolesListTests.WorkflowModule, new ResourceId<Guid>(spaceId)))
+				{
+					resource.RoleBindings[roleId].Add(new GroupPrincipalReference(groupId, false, null));
+					resource.AcceptChanges();
+				}
+				return 0;
+			});
+		}
+	}
+
+	/// <summary>The studio's restore of a stored version (039's RestoreFromDatabase), as its version grid opens it.</summary>
+	public class RestoreFromDatabasePageTests : IClassFixture<DeploymentPagesSite>
+	{
+		readonly DeploymentPagesSite site;
+
+		public RestoreFromDatabasePageTests(DeploymentPagesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void RestoringAStoredVersionListsItsPackagesElements()
+		{
+			Guid workflowId = site.Probe.AddWorkflow("Travel claim");
+			int versionId = site.Probe.StoreWorkflowVersion(workflowId, "Release 2");
+
+			string page = site.Probe.ProcessPage("~/Web/UI/Deployment/RestoreFromDatabase.aspx", "importType=RestoreFrom&workflowId=" + workflowId + "&versionId=" + versionId);
+
+			// The elements tree of the version's package, written under the shipped TempVersions folder.
+			Assert.Contains(">WorkflowElements</span>", page);
+			Assert.Contains(">Workflow (Travel claim)</span>", page);
+		}
+	}
+
+	/// <summary>The role assignments dialog (039's RoleAssignmentsContainer on its page), as a security roles list's Edit opens it.</summary>
+	public class RoleAssignmentsContainerPageTests : IClassFixture<SecurityRolesSite>
+	{
+		readonly SecurityRolesSite site;
+
+		public RoleAssignmentsContainerPageTests(SecurityRolesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void TheRolesEditLinkOpensTheRolesAssignments()
+		{
+			Guid spaceId = Guid.Parse(site.Probe.Space(site.Probe.AddWorkflow("Holiday booking"))[0]);
+			site.Probe.AssignRole(spaceId, 1, 2);
+			site.Probe.RegisterGroupPickerModel();
+			string roles = site.Probe.ProcessPage("~/Web/UI/Security/SecurityWorkflowRoles.aspx", "ModuleId=" + SecurityRolesListTests.WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime&workflowSpaceId=" + spaceId);
+			string url = Regex.Match(HttpUtility.HtmlDecode(roles), "RoleAssignmentsContainer\\.aspx\\?([^'\"]*)").Groups[1].Value;
+
+			string page = site.Probe.ProcessPage("~/Web/UI/Security/RoleAssignmentsContainer.aspx", url);
+
+			// The groups tab, the first, lists the role's group with its path.
+			Assert.Matches("<span id=\"[^\"]*GroupGrid_[^\"]*_NameLabel\" title=\"Sales\">Sales</span>", page);
+			Assert.Matches("<span id=\"[^\"]*GroupGrid_[^\"]*_PathLabel\" title=\"Head office\\\\Sales\">", page);
+			Assert.Contains("Groups (1)", page);
+		}
+	}
+
+	/// <summary>The recipients wizard (039's RecipientsWizard with its picker), as a message step's recipient list opens it.</summary>
+	public class RecipientsWizardPageTests : IClassFixture<RecipientsStudioSite>
+	{
+		const string Wizard = "~/Web/UI/Messaging/RecipientsWizard.aspx";
+		readonly StudioProbe probe;
+
+		public RecipientsWizardPageTests(RecipientsStudioSite site)
+		{
+			probe = site.Probe;
+		}
+
+		static string NameOf(string page, string id)
+		{
+			return Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
+		}
+
+		[Fact]
+		public void TheUpdateHandsThePickedRecipientsBackWithTheListsIndex()
+		{
+			string query = probe.AddMessageWorkflow("Leave approved", null) + "&index=2";
+
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			// The picker's user type, with the user its picker's client script puts in the hidden value, added.
+			page = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "hiddenRecipientValue") + "=7", NameOf(page, "addRecipientButton") + "=Add"));
+			Assert.Matches("<input type=\"text\" value=\"Alice Lee\" name=\"[^\"]*gvRecipients\\$ctl02\\$recipientTextBox\"", page);
+			string closed = probe.ProcessPageInSession(Wizard, query, TestSites.PostBack(page, NameOf(page, "SelectClass") + "=1", NameOf(page, "recipientTextBox") + "=Alice+Lee", NameOf(page, "UpdateButton") + "=Update"));
+
+			Match script = Regex.Match(closed, "window.returnValue = \"(\\d+),([^\"]*)\"; window.close\\(\\);");
+			Assert.Equal("2", script.Groups[1].Value);
+			Assert.Equal(new[] { 7 }, probe.PickedUsers(script.Groups[2].Value));
+		}
+	}
+}
