@@ -115,7 +115,11 @@ namespace SelleZo.Rad.Web.UI
         [Browsable(false)]
         public GridDataItemCollection Items
         {
-            get { return MasterTableView.Items; }
+            get
+            {
+                EnsureChildControls();
+                return MasterTableView.Items;
+            }
         }
 
         public GridClientSettings ClientSettings

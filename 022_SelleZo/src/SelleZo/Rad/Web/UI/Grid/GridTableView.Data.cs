@@ -231,6 +231,11 @@ namespace SelleZo.Rad.Web.UI
             : base(ownerTableView, itemIndex, itemType)
         {
         }
+
+        public override bool IsInEditMode
+        {
+            get { return true; }
+        }
     }
 
     public class GridEditFormInsertItem : GridEditFormItem, IGridInsertItem

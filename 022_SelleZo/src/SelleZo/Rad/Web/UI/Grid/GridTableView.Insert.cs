@@ -31,9 +31,19 @@ namespace SelleZo.Rad.Web.UI
         /// <summary>The record the insert row was opened for; null when none was given.</summary>
         internal object InsertDataItem { get; private set; }
 
-        /// <summary>Adds the insert row below the items, made (and bound to the new record) as a data item is.</summary>
+        /// <summary>
+        /// Adds the insert row below the items, made (and bound to the new record) as a data item is; where the view edits
+        /// in a form template, the insert form.
+        /// </summary>
         private void AddInsertItem(GridColumn[] columnsToRender)
         {
+            if (HasFormTemplate)
+            {
+                GridEditFormInsertItem form = CreateGridEditFormInsertItem(this);
+                form.DataItem = InsertDataItem;
+                AddFormItem(form, columnsToRender, gridTable.Controls);
+                return;
+            }
             GridDataInsertItem item = new GridDataInsertItem(this);
             item.DataItem = InsertDataItem;
             item.EditFormItem = item;

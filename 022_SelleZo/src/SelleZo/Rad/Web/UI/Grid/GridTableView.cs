@@ -305,7 +305,7 @@ namespace SelleZo.Rad.Web.UI
 
         public GridEditableItem GetInsertItem()
         {
-            return GetItems(GridItemType.EditItem).OfType<GridEditableItem>().FirstOrDefault(i => i.ItemIndex < 0);
+            return allItems.OfType<GridEditableItem>().FirstOrDefault(i => i is IGridInsertItem);
         }
 
         internal void TrackSelection(GridItem item, bool selected)
@@ -387,7 +387,7 @@ namespace SelleZo.Rad.Web.UI
             {
                 OwnerGrid.OnDetailTableDataBind(new GridDetailTableDataBindEventArgs(this, ParentTableView));
             }
-            _currentDataSource = DataSource;
+            _currentDataSource = DataSource ?? (OwnerGrid != null && ParentTableView == null ? OwnerGrid.DataSource : null);
             if (OwnerGrid != null && ParentTableView == null && OwnerGrid.HasNeedDataSourceHandler && !OwnerGrid.IsBoundUsingDataSourceIDInternal)
             {
                 OwnerGrid.OnNeedDataSource(new GridNeedDataSourceEventArgs(reason));
@@ -594,14 +594,49 @@ namespace SelleZo.Rad.Web.UI
             {
                 OwnerGrid.OnItemCreated(new GridItemEventArgs(item));
             }
-            if (!bindItems)
+            if (bindItems)
             {
-                return;
+                item.DataBind();
+                if (OwnerGrid != null)
+                {
+                    OwnerGrid.OnItemDataBound(new GridItemEventArgs(item));
+                }
             }
-            item.DataBind();
+            if (item.IsInEditMode && HasFormTemplate)
+            {
+                item.EditFormItem = new GridEditFormItem(this, item.ItemIndex, GridItemType.EditFormItem) { DataItem = item.DataItem };
+                AddFormItem(item.EditFormItem, columnsToRender, controls);
+            }
+        }
+
+        /// <summary>Whether edited and inserted rows are edited in a form made from EditFormSettings.FormTemplate.</summary>
+        private bool HasFormTemplate
+        {
+            get { return EditFormSettings.EditFormType == GridEditFormType.Template && EditFormSettings.FormTemplate != null; }
+        }
+
+        /// <summary>
+        /// Adds an edit form row: the form template in one cell across the columns, made and bound as the other rows are.
+        /// </summary>
+        private void AddFormItem(GridEditableItem form, GridColumn[] columnsToRender, ControlCollection controls)
+        {
+            form.TableSection = TableRowSection.TableBody;
+            TableCell cell = new TableCell { ColumnSpan = Math.Max(1, columnsToRender.Length) };
+            EditFormSettings.FormTemplate.InstantiateIn(cell);
+            form.Cells.Add(cell);
+            controls.Add(form);
+            allItems.Add(form);
             if (OwnerGrid != null)
             {
-                OwnerGrid.OnItemDataBound(new GridItemEventArgs(item));
+                OwnerGrid.OnItemCreated(new GridItemEventArgs(form));
+            }
+            if (bindItems)
+            {
+                form.DataBind();
+                if (OwnerGrid != null)
+                {
+                    OwnerGrid.OnItemDataBound(new GridItemEventArgs(form));
+                }
             }
         }
 
