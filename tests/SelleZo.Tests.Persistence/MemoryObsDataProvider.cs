@@ -30,6 +30,7 @@ namespace SelleZo.Tests.Persistence
 		readonly Dictionary<string, SessionAuthenticationTokenData> sessions = new Dictionary<string, SessionAuthenticationTokenData>();
 		readonly List<OrganizationRole> roles = new List<OrganizationRole>();
 		readonly List<KeyValuePair<int, RoleAssignment>> assignments = new List<KeyValuePair<int, RoleAssignment>>();
+		readonly List<KeyValuePair<int, User>> members = new List<KeyValuePair<int, User>>();
 
 		public override void Initialize(NameValueCollection config)
 		{
@@ -82,7 +83,8 @@ namespace SelleZo.Tests.Persistence
 			return groups.Select(g => g.Value).Where(g => match(g.DisplayName)).ToList();
 		}
 
-		public override IEnumerable<Member> GetMembers(int groupId) { return new Member[0]; }
+		public override IEnumerable<Member> GetMembers(int groupId) { return members.Where(m => m.Key == groupId).Select(m => m.Value).ToList(); }
+		public override bool AddUserToGroup(int userId, int groupId, int organizationRoleId, bool isAdmin, bool preserveData) { members.Add(new KeyValuePair<int, User>(groupId, GetUserByUserId(userId))); return true; }
 		public override IEnumerable<User> GetAdminsInGroup(int groupId) { return new User[0]; }
 		public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return assignments.Where(a => a.Key == groupId).Select(a => a.Value).ToList(); }
 		public override void AddRoleAssigmentsToGroup(int groupId, IEnumerable<RoleAssignment> roleAssignments) { assignments.AddRange(roleAssignments.Select(a => new KeyValuePair<int, RoleAssignment>(groupId, a))); }
