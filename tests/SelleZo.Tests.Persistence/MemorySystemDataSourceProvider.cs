@@ -16,8 +16,7 @@ namespace SelleZo.Tests.Persistence
 	/// created: the tables a test puts in <see cref="Tables"/> under their data source ids (each
 	/// keyed by its primary key columns), read and written in memory. A site's configuration names
 	/// empty tables to add ("tables": "name:data source id;..."), each keyed by fldGuid with a name
-	/// column fldName. A system data model's table that the engine reads through a system table's id
-	/// is queried here too (equal values, order, page).
+	/// column fldName.
 	/// </summary>
 	public sealed class MemorySystemDataSourceProvider : IDbSystemDataSourceProvider
 	{
@@ -25,6 +24,7 @@ namespace SelleZo.Tests.Persistence
 
 		public void Initialize(NameValueCollection config)
 		{
+			MemoryTableManagerFactory.Register();
 			foreach (string[] table in (config["tables"] ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(':')))
 			{
 				var rows = new DataTable(table[0]);
@@ -84,23 +84,14 @@ namespace SelleZo.Tests.Persistence
 					rows.Rows.Add(added);
 					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 				}
-				var conditions = call.ArgCount > 0 ? call.Args[0] as DbDataSourceExecutionFilter : null;
-				if (call.MethodName == "Execute" && conditions != null)
+				if (call.MethodName == "Execute" && call.Args[0] is DbDataSourceExecutionFilter)
+					return Select(call, (DbDataSourceExecutionFilter)call.Args[0]);
+				if (call.MethodName == "ExecuteDelete" && call.ArgCount == 1)
 				{
-					// A system data model's query: the rows equal to the filter's values, in the order given, a page of them.
-					DataTable found = rows.Clone();
-					foreach (DataRow row in rows.Rows.Cast<DataRow>().Where(r => conditions.All(c => Equals(r[c.ColumnName], c.ColumnValue))))
-						found.ImportRow(row);
-					string orderBy = call.Args.OfType<string>().FirstOrDefault();
-					if (!string.IsNullOrEmpty(orderBy))
-						found = new DataView(found) { Sort = orderBy }.ToTable();
-					int[] page = call.Args.Skip(1).Take(2).OfType<int>().ToArray();
-					object[] args = call.Args.ToArray();
-					if (call.MethodBase.GetParameters().Last().IsOut)
-						args[args.Length - 1] = found.Rows.Count;
-					if (page.Length == 2)
-						found = found.Rows.Cast<DataRow>().Skip(page[0] * (page[1] - 1)).Take(page[0]).Aggregate(found.Clone(), (t, r) => { t.ImportRow(r); return t; });
-					return new ReturnMessage(found, args, args.Length, call.LogicalCallContext, call);
+					var key = (IDictionary<string, object>)call.Args[0];
+					List<DataRow> deleted = rows.Rows.Cast<DataRow>().Where(row => key.All(f => Equals(row[f.Key], f.Value))).ToList();
+					deleted.ForEach(rows.Rows.Remove);
+					return new ReturnMessage(deleted.Count, null, 0, call.LogicalCallContext, call);
 				}
 				var filter = call.ArgCount == 2 ? call.Args[1] as IDictionary<string, object> : null;
 				if (filter == null)
@@ -126,6 +117,55 @@ namespace SelleZo.Tests.Persistence
 					return new ReturnMessage(null, null, 0, call.LogicalCallContext, call);
 				}
 				return new ReturnMessage(new NotSupportedException(call.MethodName), call);
+			}
+
+			/// <summary>
+			/// A table query of a data model (filter; filter, order; filter, page size, page number[, order][, out total]):
+			/// the rows that meet every condition (a LIKE only as "text%"), in the order asked, the page asked.
+			/// </summary>
+			IMessage Select(IMethodCallMessage call, DbDataSourceExecutionFilter conditions)
+			{
+				DataTable found = rows.Clone();
+				foreach (DataRow row in rows.Rows.Cast<DataRow>().Where(r => conditions.All(c => Meets(r[c.ColumnName], c))))
+					found.ImportRow(row);
+				string orderBy = call.Args.OfType<string>().FirstOrDefault();
+				if (!string.IsNullOrEmpty(orderBy))
+					found = new DataView(found) { Sort = orderBy }.ToTable();
+				object[] args = call.Args.ToArray();
+				if (call.MethodBase.GetParameters().Last().IsOut)
+					args[args.Length - 1] = found.Rows.Count;
+				if (call.ArgCount >= 3)
+				{
+					int size = (int)call.Args[1], skip = ((int)call.Args[2] - 1) * size;
+					DataTable page = found.Clone();
+					foreach (DataRow row in found.Rows.Cast<DataRow>().Skip(skip).Take(size))
+						page.ImportRow(row);
+					found = page;
+				}
+				return new ReturnMessage(found, args, args.Length, call.LogicalCallContext, call);
+			}
+
+			static bool Meets(object value, DbDataSourceExecutionFilterItem condition)
+			{
+				switch (condition.ComparisonOperator)
+				{
+					case DbComparisonOperator.IsNull: return value == DBNull.Value;
+					case DbComparisonOperator.IsNotNull: return value != DBNull.Value;
+					case DbComparisonOperator.Like: return value is string && ((string)value).StartsWith(((string)condition.ColumnValue).TrimEnd('%'), StringComparison.OrdinalIgnoreCase);
+				}
+				if (value == DBNull.Value || condition.ColumnValue == null)
+					return false;
+				object wanted = condition.ColumnValue.GetType() == value.GetType() ? condition.ColumnValue : Convert.ChangeType(condition.ColumnValue, value.GetType());
+				int order = System.Collections.Comparer.Default.Compare(value, wanted);
+				switch (condition.ComparisonOperator)
+				{
+					case DbComparisonOperator.Less: return order < 0;
+					case DbComparisonOperator.Greater: return order > 0;
+					case DbComparisonOperator.LessOrEqual: return order <= 0;
+					case DbComparisonOperator.GreaterOrEqual: return order >= 0;
+					case DbComparisonOperator.NotEqual: return order != 0;
+					default: return order == 0;
+				}
 			}
 		}
 	}

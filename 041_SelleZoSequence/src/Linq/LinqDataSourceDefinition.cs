@@ -35,14 +35,16 @@ namespace SelleZo.Sequence.Linq
 		}
 
 		/// <summary>
-		/// A table that the engine lists among its system tables under this definition's <see cref="Id"/> (a system data
-		/// model's table) is read and written through that system table's definition; any other through its connection.
+		/// A table of the default database that the engine's system data manager registers under this
+		/// definition's id (a system data model's table) is read and written through that registration.
 		/// </summary>
 		public override IDataSourceExecutor GetExecutor()
 		{
 			DbPredefinedDataSourceDefinition systemTable;
-			if (Id != Guid.Empty && Context != null && Context.SystemDataManager != null && Context.SystemDataManager.TryGetDataSourceDefinition(Id, out systemTable))
+			var manager = Context == null ? null : Context.SystemDataManager;
+			if (UseDefaultConnection && Id != Guid.Empty && manager != null && manager.TryGetDataSourceDefinition(Id, out systemTable))
 				return systemTable.GetExecutor();
+
 			return base.GetExecutor();
 		}
 	}
