@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using SelleZo.Sequence;
@@ -67,10 +66,10 @@ namespace SelleZo.Tests
 			return As(engine => engine.GetServiceWithCheck<IObsService>().GetMembers(groupId).OfType<User>().Select(u => u.UserName).ToArray());
 		}
 
-		/// <summary>The page of the virtual path processed for the developer with a GET of the query, or a POST of the form given.</summary>
+		/// <summary>The page of the virtual path processed for the developer, in a session, with a GET of the query or a POST of the form given.</summary>
 		public string ProcessPage(string virtualPath, string query, string form = null)
 		{
-			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), false, form);
+			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Developer, Developer, null), true, form);
 		}
 	}
 
@@ -89,21 +88,53 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void Scratch()
+		public void AUserAddedBesideAnotherThroughThePickerShowsBothInItsGridAndRemovingOneLeavesTheOther()
 		{
-			Guid workflowId = site.Probe.AddWorkflow("Leave request");
-			string query = "workflowId=" + workflowId + "&EntityType=User";
+			string query = "workflowId=" + site.Probe.AddWorkflow("Leave request") + "&EntityType=User";
 			string page = site.Probe.ProcessPage(Editor, query);
-			File.WriteAllText("/tmp/i60/p1.html", page);
+
+			// Each user chosen in the search box as the browser posts its choice.
+			page = site.Probe.ProcessPage(Editor, query, Choose(page, "Alice Lee", "alice@example.com"));
+			page = site.Probe.ProcessPage(Editor, query, Choose(page, "Bob Ray", "bob@example.com"));
+			Assert.Equal(new[] { "Alice Lee", "Bob Ray" }, Users(page));
+
+			// Alice's remove image clicked.
+			string remove = Regex.Matches(page, "name=\"([^\"]*DeleteImageButton)\"").Cast<Match>().First().Groups[1].Value;
+			page = site.Probe.ProcessPage(Editor, query, DesignWebPages.PostBack(page, remove + ".x=4", remove + ".y=4"));
+			Assert.Equal(new[] { "Bob Ray" }, Users(page));
 		}
 
-		[Fact]
-		public void Scratch2()
+		/// <summary>The page posted back with the user chosen in the picker's search box.</summary>
+		static string Choose(string page, string name, string email)
 		{
-			string page = site.Probe.ProcessPage("~/Web/UI/Obs/OrganizationTree/RolesInGroup.aspx", "GroupId=2");
-			File.WriteAllText("/tmp/i60/r1.html", page);
-			page = site.Probe.ProcessPage("~/Web/UI/Obs/OrganizationTree/RolesInGroup.aspx", "GroupId=2", DesignWebPages.PostBack(page, "__EVENTTARGET=ctl00%24content%24addEmployeeLink", "__EVENTARGUMENT="));
-			File.WriteAllText("/tmp/i60/r2.html", page);
+			string box = Regex.Match(page, "name=\"([^\"]*UserSearchBox)\"").Groups[1].Value;
+			return DesignWebPages.PostBack(page, "__EVENTTARGET=" + Uri.EscapeDataString(box), "__EVENTARGUMENT=", Uri.EscapeDataString(box) + "=" + Uri.EscapeDataString(name),
+				box.Replace('$', '_') + "_SelectedItemDescription=" + Uri.EscapeDataString(email));
+		}
+
+		/// <summary>The names in the picker's grid.</summary>
+		static string[] Users(string page)
+		{
+			return Regex.Matches(page, "<span id=\"[^\"]*UserGrid[^\"]*_NameLabel\"[^>]*>([^<]*)</span>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+		}
+
+		/// <summary>Both studios' roles pages: 039's for Sales (bob, in Head office, is not in it), 002's for Head office (alice, in Sales, is not).</summary>
+		[Theory]
+		[InlineData("~/Web/UI/Obs/OrganizationTree/RolesInGroup.aspx", 2, 8, "bob")]
+		[InlineData("~/Tables/OrgTree/ResAdmin/RolesInGroup.aspx", 1, 7, "alice")]
+		public void AnEmployeeNotInTheGroupIsChosenInTheInsertFormAndAddedToTheGroup(string roles, int groupId, int employeeId, string userName)
+		{
+			string query = "GroupId=" + groupId;
+			string page = site.Probe.ProcessPage(roles, query);
+
+			page = site.Probe.ProcessPage(roles, query, DesignWebPages.PostBack(page, "__EVENTTARGET=ctl00%24content%24addEmployeeLink", "__EVENTARGUMENT="));
+			string combo = Regex.Match(page, "<select name=\"([^\"]*cmbEmployees)\"").Groups[1].Value;
+			Assert.Equal(new[] { employeeId.ToString() }, Regex.Matches(page, "<option value=\"(\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+
+			string insert = Regex.Match(page, "name=\"([^\"]*InsertButton)\"").Groups[1].Value;
+			site.Probe.ProcessPage(roles, query, DesignWebPages.PostBack(page, Uri.EscapeDataString(combo) + "=" + employeeId, Uri.EscapeDataString(insert) + "=Insert"));
+
+			Assert.Equal(new[] { userName }, site.Probe.Members(groupId));
 		}
 	}
 }
