@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.BuiltInCommands.Commands
 
 		/// <summary>
 		/// Gets the global variables of the engine's global variables definition; none when the
-		/// store holds no definition.
+		/// store holds no definition. Static: the data source binds no instance of the class.
 		/// </summary>
 		[Category("Global Variables"), DisplayName("Get Global Variables"), Description("Lists the global workflow variables.")]
 		[BuiltInCommandOperation()]
