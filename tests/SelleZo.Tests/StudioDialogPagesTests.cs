@@ -3,8 +3,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Text;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
@@ -79,78 +77,8 @@ namespace SelleZo.Tests
 		}
 	}
 
-	/// <summary>
-	/// Stands in for the system data model sys:Organizations, which the repository doesn't hold (its tables are the
-	/// system database's): its ViewOrganizations query (Id, Name, Path), which the role assignments dialog's group
-	/// picker searches, over <see cref="NoOrganizations"/>, given to the entity model workspace as an assembly's model
-	/// resources are.
-	/// </summary>
-	sealed class OrganizationsModelAssembly : Assembly
-	{
-		const string Model = "<EntityModelWorkspaceDataModel type=\"SelleZo.Sequence.Data.EntityModelWorkspaceDataModel, SelleZo.Sequence.Extensions\" xmlns=\"http://workflow-schema.example/sequence/2008/03/metadata\">"
-			+ "<DataSources><LinqDataSourceDefinition type=\"SelleZo.Tests.NoOrganizations, SelleZo.Tests\"><Name>ViewOrganizations</Name><TableName>ViewOrganizations</TableName><UseDefaultConnection>true</UseDefaultConnection></LinqDataSourceDefinition></DataSources>"
-			+ "<EntityModelNamespace>sys:Organizations</EntityModelNamespace></EntityModelWorkspaceDataModel>";
-		const string Fragment = "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\"><EntityContainer Namespace=\"ref:Self\"><EntityDataSource Name=\"ViewOrganizations\" TypeKind=\"Table\" />"
-			+ "<EntityType Name=\"Organization\" DataSource=\"ViewOrganizations\"><EntityProperty Name=\"Id\" DataSourceName=\"Id\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />"
-			+ "<EntityProperty Name=\"Name\" DataSourceName=\"Name\" TypeKind=\"String\" /><EntityProperty Name=\"Path\" DataSourceName=\"Path\" TypeKind=\"String\" /></EntityType>"
-			+ "<EntityQuery Name=\"ViewOrganizations\" ElementType=\"Organization\" DataSource=\"ViewOrganizations\" TypeKind=\"Table\" /></EntityContainer></EntityModelFragment>";
-
-		public override string[] GetManifestResourceNames() { return new[] { "Organizations.sqdml", "Organizations.sqeml" }; }
-		public override Stream GetManifestResourceStream(string name) { return new MemoryStream(Encoding.UTF8.GetBytes(name.EndsWith(".sqdml") ? Model : Fragment)); }
-	}
-
-	/// <summary>
-	/// The organisations view of the stand-in sys:Organizations model: it holds no row; its schema is set as the
-	/// database would give it, since the picker's sorted query checks its columns there.
-	/// </summary>
-	public sealed class NoOrganizations : SelleZo.Sequence.Linq.LinqDataSourceDefinition
-	{
-		static readonly string[] Strings = { "Name", "Path" };
-
-		public NoOrganizations()
-		{
-			var schema = (DbTableSchema)Activator.CreateInstance(typeof(DbTableSchema), true);
-			schema.Columns.Add(new DbTableColumn { ColumnName = "Id", DbType = DbType.Int32, IsKey = true });
-			foreach (string column in Strings)
-				schema.Columns.Add(new DbTableColumn { ColumnName = column, DbType = DbType.String });
-			typeof(DbTableDataSourceDefinition).GetMethod("SetTableSchema", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(this, new object[] { schema });
-		}
-
-		public override IDataSourceExecutor GetExecutor()
-		{
-			var rows = new DataTable { Columns = { { "Id", typeof(int) } } };
-			foreach (string column in Strings)
-				rows.Columns.Add(column, typeof(string));
-			return (IDataSourceExecutor)new Reader(rows).GetTransparentProxy();
-		}
-
-		sealed class Reader : RealProxy
-		{
-			readonly DataTable rows;
-
-			public Reader(DataTable rows) : base(typeof(IDbTableDataSourceExecutor)) { this.rows = rows; }
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				if (call.MethodName != "Execute")
-					return new ReturnMessage(new NotSupportedException(call.MethodName), call);
-				object[] args = call.Args.ToArray();
-				if (call.MethodBase.GetParameters().Last().IsOut)
-					args[args.Length - 1] = 0;
-				return new ReturnMessage(rows, args, args.Length, call.LogicalCallContext, call);
-			}
-		}
-	}
-
 	public sealed partial class StudioServicesProbe
 	{
-		/// <summary>Registers a stand-in of the organisation's model that the role assignments dialog's group picker searches (no group).</summary>
-		public void RegisterGroupPickerModel()
-		{
-			WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IEntityDataModelService>().RegisterDataModel(new OrganizationsModelAssembly());
-		}
-
 		/// <summary>Gives the group the role of the workflow space's security (workflow runtime module), as the role assignments dialog saves it.</summary>
 		public void AssignRole(Guid spaceId, int roleId, int groupId)
 		{
@@ -205,7 +133,6 @@ namespace SelleZo.Tests
 		{
 			Guid spaceId = Guid.Parse(site.Probe.Space(site.Probe.AddWorkflow("Holiday booking"))[0]);
 			site.Probe.AssignRole(spaceId, 1, 2);
-			site.Probe.RegisterGroupPickerModel();
 			string roles = site.Probe.ProcessPage("~/Web/UI/Security/SecurityWorkflowRoles.aspx", "ModuleId=" + SecurityRolesListTests.WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime&workflowSpaceId=" + spaceId);
 			string url = Regex.Match(HttpUtility.HtmlDecode(roles), "RoleAssignmentsContainer\\.aspx\\?([^'\"]*)").Groups[1].Value;
 
