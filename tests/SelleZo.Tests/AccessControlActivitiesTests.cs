@@ -9,7 +9,7 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Security.AccessControl.Activities;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

@@ -10,7 +10,7 @@ using SelleZo.Sequence.Diagrams;
 using SelleZo.Sequence.Net.Email;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

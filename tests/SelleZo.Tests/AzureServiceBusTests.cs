@@ -17,7 +17,7 @@ using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.Jobs.AzureServiceBus;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 using BusMessage = Microsoft.ServiceBus.Messaging.BrokeredMessage;
 

@@ -166,11 +166,11 @@ namespace SelleZo.Tests
 	{
 		public UXStudioSite()
 			: base("",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence\" designers=\"UXStudio="
+				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemoryDesignerOptionDataProvider, SystemDatabase\" designers=\"UXStudio="
 				+ typeof(SelleZo.Sequence.UXStudio.DesignerOption.FormDesignerOptionService).AssemblyQualifiedName + "\" />")
 		{
 		}

@@ -31,7 +31,7 @@ namespace SelleZo.Tests
 			: base("sz-streams-design-",
 				"<add type=\"SelleZo.Sequence.Security.AuthorizationService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.DataStreams.Design.DataStreamDesigntimeService, SelleZo.Sequence.DataStreams.Design\" />",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
+				"<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
 		{
 		}
 	}

@@ -54,7 +54,7 @@ namespace SelleZo.Tests
 				+ furtherServices
 				+ "</services>"
 				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
-				+ "<providers><add type=\"" + typeof(SelleZo.Tests.Persistence.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
+				+ "<providers><add type=\"" + typeof(SystemDatabase.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />" + furtherProviders + "</providers></persistence>"
 				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamPackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
 				+ "</sequence.engine></configuration>");

@@ -13,7 +13,7 @@ using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Deployment;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -105,8 +105,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" fieldTypes=\"b4d0488d-e0ff-4d72-b935-c42d2a733973=" + typeof(SelleZo.Sequence.Forms.ButtonField).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"8:bob:pw:Bob:Ray\" groups=\"3:Sales:0\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"8:bob:pw:Bob:Ray\" groups=\"3:Sales:0\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
 				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "</sequence.engine>");

@@ -30,10 +30,10 @@ namespace SelleZo.Tests
 	{
 		public MessagingStudioSite()
 			: base("",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" tables=\"tblMessageBehaviorTypes:" + MessageBehaviorType.TableDataSourceGuid + ";tblMessageTemplates:" + MessageTemplatesTable + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
+				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
+				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" tables=\"tblMessageBehaviorTypes:" + MessageBehaviorType.TableDataSourceGuid + ";tblMessageTemplates:" + MessageTemplatesTable + "\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
 		{
 		}
 
@@ -66,7 +66,7 @@ namespace SelleZo.Tests
 		/// <summary>Stores a message template of the name given in the message templates' system table.</summary>
 		public void StoreMessageTemplate(string name)
 		{
-			SelleZo.Tests.Persistence.MemorySystemDataSourceProvider.Tables[MessagingStudioSite.MessageTemplatesTable].Rows.Add(Guid.NewGuid(), name);
+			SystemDatabase.MemorySystemDataSourceProvider.Tables[MessagingStudioSite.MessageTemplatesTable].Rows.Add(Guid.NewGuid(), name);
 		}
 
 		/// <summary>The message template the stored workflow's message step names.</summary>

@@ -19,7 +19,7 @@ using SelleZo.Sequence.Jobs.Listeners.Email;
 using SelleZo.Sequence.Jobs.Runtime;
 using SelleZo.Sequence.MBus;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

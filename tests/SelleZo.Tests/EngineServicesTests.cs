@@ -7,7 +7,7 @@ using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

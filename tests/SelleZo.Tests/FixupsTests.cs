@@ -4,7 +4,7 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.HotOperations;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

@@ -19,7 +19,7 @@ using SelleZo.Sequence.Jobs.Listeners.Email.Design;
 using SelleZo.Sequence.Jobs.Listeners.Email.Design.Services;
 using SelleZo.Sequence.Jobs.Notifications;
 using SelleZo.Sequence.Runtime;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 using JobDefinition = SelleZo.Sequence.Jobs.JobDefinition;
 

@@ -30,9 +30,9 @@ namespace SelleZo.Tests
 
 		public JobsManagementSite()
 			: base("<add type=\"" + typeof(ManagedJobHosts).AssemblyQualifiedName + "\" />",
-				"<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(SelleZo.Sequence.Activities.StartEventActivity), typeof(SelleZo.Sequence.Activities.EndEventActivity)) + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
+				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(SelleZo.Sequence.Activities.StartEventActivity), typeof(SelleZo.Sequence.Activities.EndEventActivity)) + "\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
 		{
 			var listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();

@@ -20,7 +20,7 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Utility;
 using System.Xml.Serialization;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -201,7 +201,7 @@ namespace SelleZo.Tests
 		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";
 		const string MessagingServiceLine = "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />";
 		const string CalendarServiceLine = "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />";
-		static readonly string CalendarProviderLines = "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" />" + ProviderLine(typeof(WorkingWeekCalendars));
+		static readonly string CalendarProviderLines = "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" />" + ProviderLine(typeof(WorkingWeekCalendars));
 
 		static string ProviderLine(Type type, string attributes = "")
 		{

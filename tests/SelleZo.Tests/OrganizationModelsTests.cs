@@ -8,7 +8,7 @@ using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -22,10 +22,10 @@ namespace SelleZo.Tests
 	public sealed class OrganizationStudioSite : StudioTestSite<OrganizationStudioProbe>
 	{
 		public OrganizationStudioSite()
-			: base("", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" tables=\"tblMessageBehaviorTypes:" + MessageBehaviorType.TableDataSourceGuid + ";tblMessageTemplates:7cea03cd-a117-4de0-98cd-0dcf24c9ea67\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:secret:Bob:Ray\" groups=\"1:Head office:0;2:Sales:1\" roles=\"1:Approver\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
+			: base("", "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
+				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" tables=\"tblMessageBehaviorTypes:" + MessageBehaviorType.TableDataSourceGuid + ";tblMessageTemplates:7cea03cd-a117-4de0-98cd-0dcf24c9ea67\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee;8:bob:secret:Bob:Ray\" groups=\"1:Head office:0;2:Sales:1\" roles=\"1:Approver\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
 		{
 		}
 	}

@@ -19,7 +19,7 @@ using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Views;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -151,7 +151,7 @@ namespace SelleZo.Tests
 				+ TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(ViewServicesTests.ReviewActivity)) + "\" globalVariables=\"true\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
 				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine>");

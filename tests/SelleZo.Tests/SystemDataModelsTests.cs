@@ -7,7 +7,7 @@ using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Messaging;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

@@ -22,7 +22,7 @@ using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Web;
 using SelleZo.Sequence.Web.Services;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -123,9 +123,9 @@ namespace SelleZo.Tests
 	public sealed class ListenerStudioSite : StudioTestSite<ListenerStudioProbe>
 	{
 		public ListenerStudioSite()
-			: base("", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />")
+			: base("", "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
 		{
 		}
 	}
@@ -200,12 +200,12 @@ namespace SelleZo.Tests
 		public ListenerPortalSite()
 		{
 			site = TestSites.Copy("Portal");
-			TestSites.Configure(site, "", "<add type=\"SelleZo.Tests.Persistence.MemoryDefinitionDataProvider, SelleZo.Tests.Persistence\" activityTypes=\""
+			TestSites.Configure(site, "", "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\""
 				+ TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(WebServiceListenerActivity)) + "\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryExecutionDataProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemorySystemDataSourceProvider, SelleZo.Tests.Persistence\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence\" users=\"7:alice:secret:Alice:Lee\" />"
-				+ "<add type=\"SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider, SelleZo.Tests.Persistence\" />"
+				+ "<add type=\"SystemDatabase.MemoryExecutionDataProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
 				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />");

@@ -18,7 +18,7 @@ using SelleZo.Sequence.Logging;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Tokens;
-using SelleZo.Tests.Persistence;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests

@@ -9,9 +9,9 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Diagrams")]
 // Part 049 (SelleZo.Sequence.Forms.HtmlView) reads the form field type ids (WfUtil.GetFormFieldTypeId).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Forms.HtmlView")]
-// The tests' own data providers (tests/SelleZo.Tests.Persistence, kept in memory) implement the internal provider
+// The system database's stand-in (stubs/SystemDatabase, kept in memory) implements the internal provider
 // contracts (IWorkflowDefinitionDataProvider, IWorkflowExecutionDataProvider) over the internal metadata types.
-[assembly: InternalsVisibleTo("SelleZo.Tests.Persistence")]
+[assembly: InternalsVisibleTo("SystemDatabase")]
 // Part 012 (SelleZo.Sequence.Flowtime.Services) asks which activities can start a workflow by hand (WfUtil).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Flowtime.Services")]
 // Part 082 (SelleZo.Sequence.WindowsServices) turns its reminders into the core's task reminder metadata.

@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
-// The tests' own store of designer options implements the internal store contract.
-[assembly: InternalsVisibleTo("SelleZo.Tests.Persistence")]
+// The system database's stand-in (stubs/SystemDatabase) implements the internal designer options store contract.
+[assembly: InternalsVisibleTo("SystemDatabase")]

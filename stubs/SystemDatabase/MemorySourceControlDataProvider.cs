@@ -5,12 +5,12 @@ using System.Linq;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.SourceControl;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' source control store, kept in memory: each element's check-out and its versions.
+	/// The system database's stand-in: its source control store, kept in memory: each element's check-out and its versions.
 	/// Listed by name (the class is internal, as the store contracts are):
-	/// "SelleZo.Tests.Persistence.MemorySourceControlDataProvider, SelleZo.Tests.Persistence".
+	/// "SystemDatabase.MemorySourceControlDataProvider, SystemDatabase".
 	/// </summary>
 	internal sealed class MemorySourceControlDataProvider : ISourceControlDataProvider
 	{

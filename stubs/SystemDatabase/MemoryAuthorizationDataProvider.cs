@@ -8,16 +8,16 @@ using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' permissions store, kept in memory: the workflow and activity permissions added
+	/// The system database's stand-in: its permissions store, kept in memory: the workflow and activity permissions added
 	/// through the authorization service. A user's access to a workflow is the highest its
 	/// permissions give the user (by user id or to the entire organisation), none without one; to
 	/// an instance, that of its workflow; to an activity, that of the activity's permissions, or
 	/// of its workflow's when the activity has none. Listed by name (the class is internal, as
-	/// the store contracts are): "SelleZo.Tests.Persistence.MemoryAuthorizationDataProvider,
-	/// SelleZo.Tests.Persistence". A user's access to a table is the highest its table permissions give the user
+	/// the store contracts are): "SystemDatabase.MemoryAuthorizationDataProvider,
+	/// SystemDatabase". A user's access to a table is the highest its table permissions give the user
 	/// (by user id or to the entire organisation), none without one. A permission is also read and
 	/// deleted by its id.
 	/// </summary>
@@ -27,7 +27,7 @@ namespace SelleZo.Tests.Persistence
 		readonly List<Permission> activityPermissions = new List<Permission>();
 		readonly List<TablePermission> tablePermissions = new List<TablePermission>();
 
-		static Exception NotServed() { return new NotSupportedException("The tests' permissions store does not serve this."); }
+		static Exception NotServed() { return new NotSupportedException("The system database's stand-in: its permissions store does not serve this."); }
 
 		public void Initialize(NameValueCollection config)
 		{

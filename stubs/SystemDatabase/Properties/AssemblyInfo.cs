@@ -1,4 +1,4 @@
 using System.Runtime.CompilerServices;
 
-// The tests' own stores derive from this assembly's store bases.
+// The system database's stand-in. The tests' own stores derive from its store bases.
 [assembly: InternalsVisibleTo("SelleZo.Tests")]

@@ -10,10 +10,10 @@ using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' workflow definition store, kept in memory for the life of the process: one
+	/// The system database's stand-in: its workflow definition store, kept in memory for the life of the process: one
 	/// table of rows a kind of element, each row a property bag under its parent's id. A row is
 	/// stored and read as a serialized copy, as a database would, so no element object is shared
 	/// between what is written and what is read. The registered activity types come from the

@@ -8,10 +8,10 @@ using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Security.Tokens;
 using SelleZo.Sequence.Utility;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' organisation store and sign-in check, kept in memory: the users of its "users"
+	/// The system database's stand-in: its organisation store and sign-in check, kept in memory: the users of its "users"
 	/// setting ("id:user name:password:first name:last name", separated by ';'), their passwords
 	/// kept clear. A user name and password sign in the user that has both; a user id finds its
 	/// user. Its "groups" setting ("id:name:parent id", a top group's parent 0, separated by ';')
@@ -19,7 +19,7 @@ namespace SelleZo.Tests.Persistence
 	/// children; its "roles" setting ("id:title", separated by ';') the organisation's roles, and it keeps the roles given to users in a group. A group's path is its parent's path and its name, separated by '\', its number path
 	/// the ids so joined, and its name is searched as the Obs search filter says. It keeps sign-in sessions as the database does: by id and application id, each
 	/// read or write on a copy, a session signing in its original user. It is listed by name (the class is internal, as the store contracts are):
-	/// "SelleZo.Tests.Persistence.MemoryObsDataProvider, SelleZo.Tests.Persistence". Members the tests'
+	/// "SystemDatabase.MemoryObsDataProvider, SystemDatabase". Members the tests'
 	/// jobs don't reach are not served.
 	/// </summary>
 	internal sealed class MemoryObsDataProvider : ObsDataProviderBase, IAuthenticationDataProvider, ISessionAuthenticationDataProvider

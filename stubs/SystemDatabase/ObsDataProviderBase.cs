@@ -6,10 +6,10 @@ using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Utility;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The base of the tests' organisation stores: each member of the store contract throws until a
+	/// The base of the stand-in's organisation stores: each member of the store contract throws until a
 	/// store that answers it overrides it, so a store holds only what its tests reach.
 	/// </summary>
 	internal abstract class ObsDataProviderBase : IObsDataProvider

@@ -4,10 +4,10 @@ using System.Linq;
 using System.Reflection;
 using SelleZo.Sequence.Data;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The engine's table manager for the tests' database provider ("memory"), which the core's fixed list of providers
+	/// The engine's table manager for the stand-in's database provider ("memory"), which the core's fixed list of providers
 	/// lacks: it gives the columns of a table held in <see cref="MemorySystemDataSourceProvider.Tables"/> (by its name),
 	/// as a system data model's query reads them to parse a where clause over its properties. A table not held there
 	/// has no manager, as before.

@@ -5,13 +5,13 @@ using System.Threading.Tasks;
 using SelleZo.Sequence.Design.Services;
 using SelleZo.Sequence.Design.Services.Providers;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' store of designer options, kept in memory: the options each user saved for a
+	/// The system database's stand-in: its store of designer options, kept in memory: the options each user saved for a
 	/// designer page. Its "designers" setting ("page name=options service type", separated by ';')
 	/// names the options service a page's designer starts from while the user has saved none.
-	/// It is listed by name: "SelleZo.Tests.Persistence.MemoryDesignerOptionDataProvider, SelleZo.Tests.Persistence".
+	/// It is listed by name: "SystemDatabase.MemoryDesignerOptionDataProvider, SystemDatabase".
 	/// </summary>
 	internal sealed class MemoryDesignerOptionDataProvider : IDesignerOptionDataProvider
 	{

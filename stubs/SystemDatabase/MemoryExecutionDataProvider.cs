@@ -7,10 +7,10 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' store of running workflow instances and their activity instances, kept in
+	/// The system database's stand-in: its store of running workflow instances and their activity instances, kept in
 	/// memory for the life of the process. It gives new instances their ids, keeps a copy of each
 	/// activity instance as written, and records every write (<see cref="Writes"/>) so a test can
 	/// see what the engine handed it. Each engine start (Initialize) starts from an empty store.

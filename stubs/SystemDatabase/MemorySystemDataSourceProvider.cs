@@ -9,10 +9,10 @@ using System.Runtime.Remoting.Proxies;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Providers;
 
-namespace SelleZo.Tests.Persistence
+namespace SystemDatabase
 {
 	/// <summary>
-	/// The tests' list of system tables, which the engine's system data manager reads when it is
+	/// The system database's stand-in: its list of system tables, which the engine's system data manager reads when it is
 	/// created: the tables a test puts in <see cref="Tables"/> under their data source ids (each
 	/// keyed by its primary key columns), read and written in memory. A site's configuration names
 	/// empty tables to add ("tables": "name:data source id;..."), each keyed by fldGuid with a name
