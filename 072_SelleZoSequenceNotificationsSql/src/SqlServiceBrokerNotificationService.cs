@@ -54,7 +54,9 @@ namespace SelleZo.Sequence.Notifications.Sql
             this.serviceBrokerOptions = serviceBrokerOptions;
             this.timingOptions = timingOptions;
 
-            serviceBroker = new ServiceBroker(serviceBrokerOptions, timingOptions, SqlConnectionProvider.DefaultConnection);
+            // In local-only mode the broker never connects, so the database's connection string (which may name no SQL
+            // Server database, e.g. the system database's stand-in) is not read.
+            serviceBroker = new ServiceBroker(serviceBrokerOptions, timingOptions, localOnly ? null : SqlConnectionProvider.DefaultConnection);
 
             switch (connectivityBehaviorType)
             {                

@@ -19,3 +19,6 @@ using System.Runtime.InteropServices;
 
 // The background runtime service (part 084) builds the delivery inspector and template provider and reads the internal message members.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.WindowsServices.BRS")]
+// The system database's stand-in (stubs/SystemDatabase): its redirect store serves the internal redirect-job check, its
+// message delivery store builds the delivery inspector.
+[assembly: InternalsVisibleTo("SystemDatabase")]

@@ -28,8 +28,8 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The background runtime service (084): its e-mail sender thread sends the queued messages
 	/// through the SMTP server its configuration names, here a small one of the test's own on a
-	/// loopback port. The queue is the test's provider below; the engine's definition service
-	/// (which no part implements yet) is the test's own, holding no workflow.
+	/// loopback port. The queue is the system database's stand-in's message delivery store, holding one
+	/// message; the engine's definition service is the test's own, holding no workflow.
 	/// </summary>
 	public class BackgroundRuntimeServiceTests
 	{
@@ -48,38 +48,6 @@ namespace SelleZo.Tests
 			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { workflowSpace = null; return false; }
 			public Workflow GetWorkflow(Guid workflowId) { return null; }
 			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = null; return false; }
-		}
-
-		/// <summary>
-		/// One system message queued for Ann Smith; records the send status the sender stores.
-		/// </summary>
-		public sealed class MessageQueueProvider : IMessageDeliveryDataProvider, ISubscriberDataProvider
-		{
-			public void Initialize(NameValueCollection config) { }
-
-			public MessageDeliveryItemCollection GetNotDeliveredMessages(int numOfServices, int modValue, int pageSize = 0)
-			{
-				var queue = new MessageDeliveryItemCollection();
-				if (AppDomain.CurrentDomain.GetData("status") == null)
-				{
-					queue.Add(new MessageDeliveryItem
-					{
-						Id = 42, ToName = "Ann Smith", Email = "asmith@toolkit.local", FromEmail = "sequence@127.0.0.1",
-						Subject = "Invoice 42 approved", Body = "Your invoice was approved.", Format = MessageFormat.Html,
-						Language = CultureInfo.GetCultureInfo("en-US"), TimeZone = TimeZoneInfo.Utc, Headers = new Dictionary<string, object>(),
-						Attachments = new List<MessageAttachmentDeliveryItem>(), MessageDeliveryItemType = MessageDeliveryItemType.EmailOnly,
-					});
-				}
-				return queue;
-			}
-
-			public MessageDelegateItemCollection GetDelegateEmails(long messageInstanceId) { return new MessageDelegateItemCollection(); }
-			public void UpdateSendStatus(long messageInstanceId, SendStatus status, int sendRetries) { AppDomain.CurrentDomain.SetData("status", messageInstanceId + " " + status + " " + sendRetries); }
-			public void UpdateSendStatusByActivityInstance(long activityInstanceId, SendStatus status, int sendRetries) { throw new NotSupportedException(); }
-			public string GetMessageTemplate(string name, CultureInfo culture) { return null; }
-
-			public void Subscribe(Guid instanceId, int timeout, out object[] output) { output = new object[] { 1, 0, DateTime.UtcNow }; }
-			public void Unsubscribe(Guid instanceId, out object[] output) { output = new object[] { DateTime.UtcNow }; }
 		}
 
 		/// <summary>
@@ -134,8 +102,10 @@ namespace SelleZo.Tests
 		{
 			var service = (ServiceBase)Activator.CreateInstance(Type.GetType("SelleZo.Sequence.WindowsServices.BRS.BackgroundRuntimeService, SelleZo.Sequence.WindowsServices.BRS", true), true);
 			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
-			for (int i = 0; i < 300 && AppDomain.CurrentDomain.GetData("status") == null; i++)
+			var queue = (SystemDatabase.MemoryMessageDeliveryDataProvider)WorkflowRuntime.Engine.GetDataProvider<IMessageDeliveryDataProvider>();
+			for (int i = 0; i < 300 && queue.Messages[0].SendStatus == SendStatus.NotSent; i++)
 				Thread.Sleep(100);
+			AppDomain.CurrentDomain.SetData("status", queue.Messages[0].Id + " " + queue.Messages[0].SendStatus + " " + queue.Messages[0].SendRetries);
 			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
 		}
 
@@ -145,9 +115,10 @@ namespace SelleZo.Tests
 			var smtp = new SmtpReceiver();
 
 			// The service's own App.config, with only the e-mail sender and the subscriber running,
-			// the test's queue and definition service (the data models, which only the attachments
-			// cleaner reads, left out), and the test's SMTP server; the message body template is the
-			// one the service ships (Xslt beside the executable).
+			// the stand-in's queue (one message) and subscriber stores, the test's definition service
+			// (the data models, which only the attachments cleaner reads, left out), and the test's
+			// SMTP server; the message body template is the one the service ships (Xslt beside the
+			// executable).
 			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.BRS.exe.config"))
 				.Replace("interval=\"1\"", "interval=\"0\"")
 				.Replace("<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"0\"", "<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"10\"")
@@ -156,7 +127,8 @@ namespace SelleZo.Tests
 				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName)
 				.Replace("<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />", "");
 			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
-			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(MessageQueueProvider).AssemblyQualifiedName + "\" />" + config.Substring(end);
+			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(SystemDatabase.MemoryMessageDeliveryDataProvider).AssemblyQualifiedName
+				+ "\" messages=\"42:Ann Smith:asmith@toolkit.local:Invoice 42 approved:Your invoice was approved.\" /><add type=\"SystemDatabase.MemorySubscriberDataProvider, SystemDatabase\" />" + config.Substring(end);
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, config);
 			var domain = AppDomain.CreateDomain("brs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Jobs;
 using SelleZo.Sequence.Jobs.Data;
 using SelleZo.Sequence.Jobs.Distribution;
@@ -15,6 +16,7 @@ using SelleZo.Sequence.Jobs.Distribution.Stations.Workers;
 using SelleZo.Sequence.Jobs.WorkflowRedirect;
 using SelleZo.Sequence.Jobs.WorkflowRedirect.Data;
 using SelleZo.Sequence.Logging;
+using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.Tokens;
@@ -33,42 +35,6 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class WorkflowRedirectTests
 	{
-		/// <summary>
-		/// The redirect job's store: when each workflow instance was last marked for redirection,
-		/// and the last-redirect date of each work-batch provider.
-		/// </summary>
-		public sealed class MemoryRedirectStore : IRedirectDataProvider
-		{
-			public static readonly Dictionary<long, DateTime> Due = new Dictionary<long, DateTime>();
-			public static readonly List<string> Updates = new List<string>();
-			public static readonly List<long> Selected = new List<long>();
-
-			public void Initialize(NameValueCollection config) { }
-
-			public IEnumerable<long> SelectWorkflowInstances(int numOfServices, int modValue, int pageSize, long lastWorkflowInstanceId, DateTime lastRedirectDate, DateTime currentRedirectDate)
-			{
-				lock (Due)
-				{
-					List<long> ids = Due.Where(d => d.Key % numOfServices == modValue && d.Key > lastWorkflowInstanceId && d.Value > lastRedirectDate && d.Value <= currentRedirectDate)
-						.Select(d => d.Key).OrderBy(id => id).Take(pageSize).ToList();
-					lock (Selected)
-						Selected.AddRange(ids);
-					return ids;
-				}
-			}
-
-			public DateTime GetLastRedirectAt(Guid instanceId)
-			{
-				return new DateTime(1970, 1, 1);
-			}
-
-			public void UpdateLastRedirectAt(Guid instanceId, DateTime lastRedirectAt)
-			{
-				lock (Updates)
-					Updates.Add(instanceId.ToString().ToUpperInvariant() + " " + lastRedirectAt.ToString("o"));
-			}
-		}
-
 		/// <summary>
 		/// The redirect leader's component factory as the host builds it; it keeps its work-batch
 		/// provider and the host's context for the test instead of starting a leader station.
@@ -129,7 +95,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MemoryRedirectStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryRedirectDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence><jobs hostId=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f\" maxConcurrencyLevel=\"2\"><components>"
 				+ "<add type=\"SelleZo.Sequence.Jobs.WorkflowRedirect.RedirectWorkerJobHostComponentFactory, SelleZo.Sequence.Jobs.WorkflowRedirect\" />"
 				+ "<add type=\"" + typeof(RedirectLeaderProbe).AssemblyQualifiedName + "\" />"
@@ -165,6 +131,18 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// Marks the stored instance for redirection at the given date, as the engine stores an
+		/// instance's next redirect.
+		/// </summary>
+		static void MarkForRedirection(IWorkflowEngine engine, long workflowInstanceId, DateTime nextRedirect)
+		{
+			var store = engine.GetDataProviderWithCheck<IWorkflowExecutionDataProvider>();
+			WorkflowInstanceMetadata instance = store.GetWorkflowInstance(workflowInstanceId);
+			instance.NextRedirect = nextRedirect;
+			store.UpdateWorkflowInstance(instance);
+		}
+
 		static string Describe(WorkBatch batch)
 		{
 			return batch.Timestamp.ToString("o") + " [" + string.Join(",", batch.AddedItems.Keys) + "]";
@@ -186,11 +164,8 @@ namespace SelleZo.Tests
 				var execution = engine.GetServiceWithCheck<IWorkflowExecutionService>();
 				long early = StartWaitingInstance(engine), late = StartWaitingInstance(engine);
 				execution.WorkflowInstanceExecuting += (s, e) => { lock (result) result.Add("executing " + e.WorkflowInstance.Id); };
-				lock (MemoryRedirectStore.Due)
-				{
-					MemoryRedirectStore.Due[early] = new DateTime(1970, 1, 2);
-					MemoryRedirectStore.Due[late] = DateTime.UtcNow;
-				}
+				MarkForRedirection(engine, early, new DateTime(1970, 1, 2));
+				MarkForRedirection(engine, late, DateTime.UtcNow);
 				Thread.Sleep(50);
 
 				// The worker's processor, made by the handler the host resolves for the job's command.
@@ -218,10 +193,11 @@ namespace SelleZo.Tests
 					provider.SetFinished(report);
 				}
 
-				for (int wait = 0; wait < 50 && MemoryRedirectStore.Updates.Count == 0; wait++)
+				var store = engine.GetDataProviderWithCheck<IRedirectDataProvider>();
+				var providerId = new Guid("05766FA7-9B56-4644-8DCF-4B47BF52E59F");
+				for (int wait = 0; wait < 50 && store.GetLastRedirectAt(providerId) == new DateTime(1970, 1, 1); wait++)
 					Thread.Sleep(100);
-				lock (MemoryRedirectStore.Updates)
-					result.AddRange(MemoryRedirectStore.Updates.Select(u => "stored " + u));
+				result.Add("stored " + providerId.ToString().ToUpperInvariant() + " " + store.GetLastRedirectAt(providerId).ToString("o"));
 				result.Add("early " + early + " late " + late);
 			}
 			finally
@@ -254,7 +230,7 @@ namespace SelleZo.Tests
 			Assert.Equal(new[] { "executing " + early, "batch", "executing " + late, "batch" },
 				result.Where(r => r.StartsWith("executing") || r.StartsWith("batch")).Select(r => r.StartsWith("batch") ? "batch" : r));
 
-			// Only the second window's start is a new last-redirect date for the provider.
+			// The provider's last-redirect date the store keeps is the second window's start.
 			Assert.Equal("stored 05766FA7-9B56-4644-8DCF-4B47BF52E59F " + second[1], Assert.Single(result, r => r.StartsWith("stored")));
 		}
 
@@ -270,23 +246,23 @@ namespace SelleZo.Tests
 			try
 			{
 				long id = StartWaitingInstance(engine);
-				lock (MemoryRedirectStore.Due)
-					MemoryRedirectStore.Due[id] = new DateTime(1970, 1, 2);
+				MarkForRedirection(engine, id, new DateTime(1970, 1, 2));
+				var store = engine.GetDataProviderWithCheck<IRedirectDataProvider>();
+				result.AddRange(store.SelectWorkflowInstances(1, 0, 20, 0, new DateTime(1970, 1, 1), DateTime.UtcNow).Select(due => "due " + due));
+				DateTime firstCall = DateTime.UtcNow;
 				IWorkBatchProvider provider = RedirectLeaderProbe.Provider;
 				WorkBatch first = provider.GetNextAsync(20, new CancellationTokenSource(TimeSpan.FromSeconds(15)).Token).Result;
 				provider.SetPending(first);
 				result.Add(Describe(first));
 
 				Thread.Sleep(50);
-				lock (MemoryRedirectStore.Due)
-					MemoryRedirectStore.Due[id] = DateTime.UtcNow;
+				MarkForRedirection(engine, id, DateTime.UtcNow);
 				Thread.Sleep(50);
 				// A cancelled call hands back what it found at once: the window up to the first
 				// call, then the one holding the new mark.
 				for (int i = 0; i < 2; i++)
 					result.Add(Describe(provider.GetNextAsync(20, new CancellationToken(true)).Result));
-				lock (MemoryRedirectStore.Selected)
-					result.AddRange(MemoryRedirectStore.Selected.Select(s => "selected " + s));
+				result.AddRange(store.SelectWorkflowInstances(1, 0, 20, 0, firstCall, DateTime.UtcNow).Select(due => "due " + due));
 				result.Add("id " + id);
 			}
 			finally
@@ -302,10 +278,12 @@ namespace SelleZo.Tests
 			string[] result = RunInDomain(SelectAPendingInstanceAgain);
 			string id = result.Last().Substring(3);
 
-			Assert.Equal(new[] { "selected " + id, "selected " + id }, result.Where(r => r.StartsWith("selected")));
-			Assert.Equal("1970-01-01T00:00:00.0000000 [" + id + "]", result[0]);
-			Assert.EndsWith(" []", result[1]);
-			Assert.EndsWith(" []", result[2]);
+			// The store holds it due in the first window, and again in the later ones.
+			Assert.Equal(new[] { "due " + id, "due " + id }, result.Where(r => r.StartsWith("due")));
+			string[] batches = result.Where(r => !r.StartsWith("due") && !r.StartsWith("id ")).ToArray();
+			Assert.Equal("1970-01-01T00:00:00.0000000 [" + id + "]", batches[0]);
+			Assert.EndsWith(" []", batches[1]);
+			Assert.EndsWith(" []", batches[2]);
 		}
 	}
 }
