@@ -7,6 +7,7 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.WindowsServices.BRS.Providers;
+using SelleZo.Sequence.WindowsServices.Subscription.Providers;
 
 namespace SystemDatabase
 {
@@ -16,9 +17,10 @@ namespace SystemDatabase
 	/// for redirection are those of the engine's execution store (read through its contract) that are not completed,
 	/// deleted or aborted and whose next redirect date lies after the last redirect date and not after the current one,
 	/// of the caller's share (id modulo the number of services), after the last id handed out, in id order, a page at
-	/// a time. It keeps the last redirect date of each service instance or work-batch provider (1970-01-01 until one is
-	/// written) in memory for the life of the engine. The redirect job is never found enabled: the stand-in keeps no
-	/// jobs table.
+	/// a time. The last redirect date of a service instance is a column of its row in the subscriber store
+	/// (<see cref="MemorySubscriberDataProvider"/>) when the engine lists one; otherwise (the redirect job's work-batch
+	/// providers) this store keeps the dates, 1970-01-01 until one is written, in memory for the life of the engine.
+	/// The redirect job is never found enabled: the stand-in keeps no jobs table.
 	/// </summary>
 	public sealed class MemoryRedirectDataProvider : IRedirectDataProvider, IRedirectDataProviderInternal,
 		SelleZo.Sequence.Jobs.WorkflowRedirect.Data.IRedirectDataProvider
@@ -39,8 +41,17 @@ namespace SystemDatabase
 				.Select(w => w.Id).OrderBy(id => id).Take(pageSize > 0 ? pageSize : int.MaxValue).ToList();
 		}
 
+		static MemorySubscriberDataProvider Subscribers
+		{
+			get { return WorkflowRuntime.Engine.GetDataProvider<ISubscriberDataProvider>() as MemorySubscriberDataProvider; }
+		}
+
 		public DateTime GetLastRedirectAt(Guid instanceId)
 		{
+			if (Subscribers != null)
+			{
+				return Subscribers.GetLastRedirectAt(instanceId);
+			}
 			lock (lastRedirects)
 			{
 				DateTime lastRedirectAt;
@@ -50,6 +61,11 @@ namespace SystemDatabase
 
 		public void UpdateLastRedirectAt(Guid instanceId, DateTime lastRedirectAt)
 		{
+			if (Subscribers != null)
+			{
+				Subscribers.UpdateLastRedirectAt(instanceId, lastRedirectAt);
+				return;
+			}
 			lock (lastRedirects)
 				lastRedirects[instanceId] = lastRedirectAt;
 		}

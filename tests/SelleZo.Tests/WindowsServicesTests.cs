@@ -128,7 +128,7 @@ namespace SelleZo.Tests
 				.Replace("<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />", "");
 			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
 			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(SystemDatabase.MemoryMessageDeliveryDataProvider).AssemblyQualifiedName
-				+ "\" messages=\"42:Ann Smith:asmith@toolkit.local:Invoice 42 approved:Your invoice was approved.\" /><add type=\"SystemDatabase.MemorySubscriberDataProvider, SystemDatabase\" />" + config.Substring(end);
+				+ "\" messages=\"42:Ann Smith:asmith@toolkit.local:Invoice 42 approved:Your invoice was approved.\" /><add type=\"SystemDatabase.MemorySubscriberDataProvider, SystemDatabase\" service=\"BRS\" />" + config.Substring(end);
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, config);
 			var domain = AppDomain.CreateDomain("brs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
