@@ -18,72 +18,12 @@ namespace SelleZo.Tests
 	{
 		static readonly TestUser Designer = new TestUser { UserId = 7, UserName = "designer", DisplayName = "Designer" };
 
-		/// <summary>
-		/// The tests' access control store: one role ("Viewers", internal id 1) and the role
-		/// assignments of each resource, kept in memory.
-		/// </summary>
-		public sealed class MemoryAccessControlDataProvider : IAccessControlDataProvider
-		{
-			public static readonly Guid ViewersId = new Guid("6D1F0A52-3B7C-4E28-9A41-0C5E8B2D7F13");
-			public static readonly Dictionary<string, List<RoleAssignmentEntry>> Assignments = new Dictionary<string, List<RoleAssignmentEntry>>();
-			private static long nextId;
-
-			public IRetryErrorDetectionPolicy ErrorDetection { get { return new Retry.RetryErrorDetectionPolicy(e => false); } }
-
-			public void Initialize(NameValueCollection config)
-			{
-				Assignments.Clear();
-			}
-
-			public IEnumerable<RoleEntry> GetRoles(Guid moduleId)
-			{
-				return new[] { new RoleEntry { InternalId = 1, Id = ViewersId, Name = "Viewers" } };
-			}
-
-			public int AddRole(Guid moduleId, Guid id, string roleName, string roleDescription) { throw new NotSupportedException(); }
-			public void UpdateRole(RoleEntry role) { throw new NotSupportedException(); }
-			public void DeleteRole(int roleId) { throw new NotSupportedException(); }
-			public RuleEntry GetRule(Guid moduleId, int roleId, Guid componentId) { return null; }
-			public IEnumerable<RuleEntry> GetRules(Guid moduleId, Guid componentId) { return Enumerable.Empty<RuleEntry>(); }
-			public void UpdateRule(RuleEntry rule) { throw new NotSupportedException(); }
-
-			static List<RoleAssignmentEntry> Of(ResourceId resourceId)
-			{
-				List<RoleAssignmentEntry> list;
-				if (!Assignments.TryGetValue(resourceId.ToString(), out list))
-					Assignments.Add(resourceId.ToString(), list = new List<RoleAssignmentEntry>());
-				return list;
-			}
-
-			public IEnumerable<RoleAssignmentEntry> GetRoleAssignments(Guid moduleId, ResourceId resourceId) { return Of(resourceId).ToList(); }
-
-			public long AddRoleAssignment(Guid moduleId, ResourceId resourceId, RoleAssignmentEntry entry)
-			{
-				entry.Id = ++nextId;
-				Of(resourceId).Add(entry);
-				return entry.Id;
-			}
-
-			public void DeleteRoleAssignment(Guid moduleId, ResourceId resourceId, long id) { Of(resourceId).RemoveAll(e => e.Id == id); }
-
-			public long DeleteRoleAssignment(Guid moduleId, ResourceId resourceId, RoleAssignmentEntry entry)
-			{
-				DeleteRoleAssignment(moduleId, resourceId, entry.Id);
-				return entry.Id;
-			}
-
-			public void DeleteAllRoleAssignments(Guid moduleId, ResourceId resourceId) { Of(resourceId).Clear(); }
-
-			public void GetAccessRights(Guid moduleId, Guid componentId, ResourceId resourceId, int userId, out int allowMask, out int denyMask)
-			{
-				allowMask = 0;
-				denyMask = 0;
-			}
-		}
+		/// <summary>The id of the role Viewers (internal id 1), which the access control store starts with.</summary>
+		internal static readonly Guid ViewersId = new Guid("6D1F0A52-3B7C-4E28-9A41-0C5E8B2D7F13");
 
 		/// <summary>
 		/// An engine whose configuration lists the workflow services, the access control service and,
-		/// under persistence, the tests' memory providers (this file's access control store among them).
+		/// under persistence, the system database's stand-in (its access control store starting with the role Viewers).
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
@@ -100,7 +40,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MemoryAccessControlDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SystemDatabase.MemoryAccessControlDataProvider, SystemDatabase\" roles=\"1:" + ViewersId + ":Viewers\" />"
 				+ "</persistence>"
 				+ "</sequence.engine>");
 		}
@@ -113,8 +53,8 @@ namespace SelleZo.Tests
 				using (SecurityManager.Impersonate(new AuthenticatedUser(Designer, Designer, null), true))
 				{
 					var sharing = new SharingActivity { Name = "Share" };
-					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = MemoryAccessControlDataProvider.ViewersId, UserId = 5 });
-					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = MemoryAccessControlDataProvider.ViewersId, GroupId = 3, IncludeChildren = true });
+					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = ViewersId, UserId = 5 });
+					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = ViewersId, GroupId = 3, IncludeChildren = true });
 					// A role no longer stored gives nothing.
 					sharing.RoleAssignments.Add(new RoleAssignmentElement { RoleId = Guid.NewGuid(), Everyone = true });
 					var stop = new StopSharingActivity { Name = "Stop", SharingActivity = new ActivityReference(sharing.Id) };
@@ -125,7 +65,7 @@ namespace SelleZo.Tests
 					WorkflowInstance instance = execution.StartWorkflow(workflow.Id);
 					long sharingRun = instance.ActivityInstances.Single(a => a.Activity is SharingActivity).Id;
 
-					List<RoleAssignmentEntry> given = MemoryAccessControlDataProvider.Assignments[instance.Workflow.Space.Id + "/" + instance.Id];
+					IList<RoleAssignmentEntry> given = SystemDatabase.MemoryAccessControlDataProvider.AssignmentsOf(instance.Workflow.Space.Id + "/" + instance.Id);
 					Assert.Equal(2, given.Count);
 					Assert.All(given, e => Assert.Equal(1, e.RoleInternalId));
 					Assert.All(given, e => Assert.Equal(sharingRun, e.AssignedByActivityInstanceId));
@@ -136,7 +76,7 @@ namespace SelleZo.Tests
 					execution.ExecuteActivity(ActivityExecutionContext.Create(waiting, "done"), true);
 
 					Assert.Equal(WorkflowInstanceStatus.Completed, MemoryExecutionDataProvider.StoredStatus(instance.Id));
-					Assert.Empty(MemoryAccessControlDataProvider.Assignments[instance.Workflow.Space.Id + "/" + instance.Id]);
+					Assert.Empty(SystemDatabase.MemoryAccessControlDataProvider.AssignmentsOf(instance.Workflow.Space.Id + "/" + instance.Id));
 				}
 			});
 		}

@@ -55,7 +55,7 @@ namespace SelleZo.Tests
 				+ "</services>"
 				+ "<persistence><database provider=\"System.Data.SqlClient\" connectionString=\"Data Source=127.0.0.1;Initial Catalog=Sequence\" commandTimeout=\"30\" />"
 				+ "<providers><add type=\"" + typeof(SystemDatabase.MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />" + furtherProviders + "</providers></persistence>"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryDataStreamPackageDataProvider).AssemblyQualifiedName + "\" />" + furtherProviders + "</providers></persistence>"
 				+ "<dataStreams><packageProvider type=\"" + typeof(DataStreamPackageProvider).AssemblyQualifiedName + "\" /></dataStreams>"
 				+ "</sequence.engine></configuration>");
 
@@ -174,64 +174,6 @@ namespace SelleZo.Tests
 					args[args.Length - 1] = result.Rows.Count;
 				object value = method.ReturnType == typeof(int) ? (object)result.Rows.Count : method.ReturnType == typeof(void) ? null : result;
 				return new ReturnMessage(value, args, args.Length, call.LogicalCallContext, call);
-			}
-		}
-
-		/// <summary>
-		/// The engine's data stream package data provider: packages and their parts, kept in memory.
-		/// </summary>
-		public sealed class PackageStore : IDataStreamPackageDataProvider, IRetryErrorDetectionPolicy
-		{
-			static readonly List<StoredDataStreamPackage> packages = new List<StoredDataStreamPackage>();
-			static readonly List<DataStreamPackagePart> parts = new List<DataStreamPackagePart>();
-
-			public void Initialize(NameValueCollection config) { }
-
-			public bool IsTransient(Exception error) { return false; }
-
-			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
-
-			public DataStreamPackage GetDataStreamPackage(Guid dataStreamId)
-			{
-				return packages.Single(p => p.Id == dataStreamId);
-			}
-
-			public ICollection<DataStreamPackage> GetDataStreamsPackages()
-			{
-				return packages.Cast<DataStreamPackage>().ToList();
-			}
-
-			public ICollection<DataStreamPackagePart> GetDataStreamPackageParts(DataStreamPackage package)
-			{
-				return parts.Where(p => p.Package.Id == package.Id).ToList();
-			}
-
-			ICollection<IDataStreamPackagePart> IDataStreamPackageDataProvider.GetDataStreamPackageParts(Guid dataStreamId, DataStreamPackagePartKind kind)
-			{
-				return parts.Where(p => p.Package.Id == dataStreamId && p.Kind == kind).Cast<IDataStreamPackagePart>().ToList();
-			}
-
-			void IDataStreamPackageDataProvider.AddDataStreamPackage(IDataStreamPackage package, IEnumerable<IDataStreamPackagePart> added)
-			{
-				var stored = (StoredDataStreamPackage)package;
-				foreach (DataStreamPackagePart part in added)
-				{
-					if (part.Kind == DataStreamPackagePartKind.DataStream)
-						stored.DataStreamPart = part;
-					else
-						parts.Add(part);
-				}
-				packages.Add(stored);
-			}
-
-			void IDataStreamPackageDataProvider.UpdateDataStreamPackage(IDataStreamPackage package, IEnumerable<IDataStreamPackagePart> added, IEnumerable<IDataStreamPackagePart> modified, IEnumerable<IDataStreamPackagePart> deleted)
-			{
-				throw new NotSupportedException();
-			}
-
-			void IDataStreamPackageDataProvider.DeleteDataStreamPackage(IDataStreamPackage package)
-			{
-				throw new NotSupportedException();
 			}
 		}
 

@@ -107,7 +107,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"8:bob:pw:Bob:Ray\" groups=\"3:Sales:0\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryMonitoringDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "</sequence.engine>");
 		}

@@ -84,7 +84,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(HotOperationsTests.SolutionStore).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
-				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryHotOperationDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</providers></persistence></sequence.engine>");
 			var domain = AppDomain.CreateDomain("resources", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
 			try

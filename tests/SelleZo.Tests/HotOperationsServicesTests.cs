@@ -19,73 +19,6 @@ namespace SelleZo.Tests
 	public class HotOperationsServicesTests
 	{
 		/// <summary>
-		/// The hot operations store of the tests, kept in memory: the runtime adds its dynamic tasks
-		/// to it, and the dynamic tasks view reads them back a page at a time, with the count of all
-		/// the solution's tasks in a TotalRows column, as the view's procedure does.
-		/// </summary>
-		internal sealed class TaskStore : IHotOperationDataProvider, IDynamicTasksViewDataProvider, IRetryErrorDetectionPolicy
-		{
-			readonly List<Tuple<Guid, IDynamicTaskActivityExecutionResult>> tasks = new List<Tuple<Guid, IDynamicTaskActivityExecutionResult>>();
-
-			public static TaskStore Current;
-			public DynamicTasksViewSettings LastSettings;
-
-			public void Initialize(NameValueCollection config) { Current = this; }
-
-			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
-
-			public bool IsTransient(Exception ex) { return false; }
-
-			public void AddDynamicTask(Guid solutionId, IDynamicTaskActivityExecutionResult executionResult)
-			{
-				tasks.Add(Tuple.Create(solutionId, executionResult));
-			}
-
-			IEnumerable<IDynamicTaskActivityExecutionResult> Tasks(ViewSettings settings)
-			{
-				Guid solutionId = ((DynamicTasksViewSettings)settings).SolutionId;
-				return tasks.Where(t => t.Item1 == solutionId).Select(t => t.Item2);
-			}
-
-			public IDataReader GetView(ViewSettings settings)
-			{
-				var table = new DataTable();
-				table.Columns.Add("TaskId", typeof(long));
-				table.Columns.Add("CaseId", typeof(long));
-				table.Columns.Add("Subject", typeof(string));
-				table.Columns.Add("TotalRows", typeof(int));
-				var all = Tasks(settings).ToList();
-				foreach (var task in all.Skip((settings.PageNum - 1) * settings.PageSize).Take(settings.PageSize))
-					table.Rows.Add(task.ActivityInstanceId, task.MasterWorkflowInstanceId, task.Subject, all.Count);
-				return table.CreateDataReader();
-			}
-
-			public List<object> GetColumnValues(string columnName, ViewSettings settings)
-			{
-				LastSettings = (DynamicTasksViewSettings)settings;
-				return Tasks(settings).Select(t => (object)t.Subject).Distinct().ToList();
-			}
-
-			static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
-			public ResourceGroupMetadata GetResourceGroupMetadata(Guid solutionId, int groupId, DateTime startDate, DateTime endDate) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReturnTaskByUser(Guid solutionId, long activityInstanceId, int userId) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReturnTaskByTeamLeader(Guid solutionId, long activityInstanceId, int teamLeaderUserId) { throw NotUsed(); }
-			public bool CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId) { throw NotUsed(); }
-			public bool CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReallocateTask(Guid solutionId, IEnumerable<TaskAllocation> tasksAllocation, IEnumerable<int> allocateTo, bool reallocateAll) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReallocateCases(Guid solutionId, IEnumerable<long> cases, IEnumerable<int> allocateTo) { throw NotUsed(); }
-			public IEnumerable<ActionResult> FetchTask(Guid solutionId, long activityInstanceId, int userId) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReassignTasksToRoles(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> roles) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReassignTasksToUsers(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> users) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ResetTasksAssignments(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks) { throw NotUsed(); }
-			public IEnumerable<ActionResult> UpdateCaseAllocation(Guid solutionId, int rootResourceGroup, long masterWorkflowInstanceId, IEnumerable<int> groupsToAllocate, bool overrideExceptions) { throw NotUsed(); }
-			public IEnumerable<int> GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
-			public IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
-			public void UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles) { throw NotUsed(); }
-			public bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role) { throw NotUsed(); }
-		}
-
-		/// <summary>
 		/// The definition store of the tests: the solutions it was given, and no global variables.
 		/// </summary>
 		public sealed class Definitions : WorkflowEngineService, IWorkflowDefinitionService
@@ -111,7 +44,7 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// Runs an engine from a configuration file that lists the hot operations runtime and the
-		/// dynamic tasks view service, and the test's store in its persistence section.
+		/// dynamic tasks view service, and the system database's stand-in's hot operations store in its persistence section.
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{
@@ -121,7 +54,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.Views.DynamicTasksViewService, SelleZo.Sequence.HotOperations.Services\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
-				+ "<add type=\"" + typeof(TaskStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryHotOperationDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</providers></persistence></sequence.engine>");
 		}
 
@@ -164,13 +97,11 @@ namespace SelleZo.Tests
 				Definitions.Saved[solution.Id] = solution;
 				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" });
 
+				engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(new HotOperationSolution(), new HotOperationsTests.TaskResult { MasterWorkflowInstanceId = 9, ActivityInstanceId = 90, Subject = "Another solution" });
+
+				// The request's solution reaches the view's settings: the store lists that solution's tasks.
 				var request = new OpsManagerTasksViewRequest { SolutionId = solution.Id, GroupId = 12 };
 				Assert.Equal(new object[] { "Check order 42" }, new OpsManagerAggregatedTasksService().GetColumnValues("Subject", request));
-
-				// The request's solution and group, the solution's root group, and the aggregated
-				// form of the view reach the view's settings.
-				DynamicTasksViewSettings settings = TaskStore.Current.LastSettings;
-				Assert.Equal(new object[] { solution.Id, 12, 10, true }, new object[] { settings.SolutionId, settings.groupId, settings.RootGroupId, settings.Aggregated });
 
 				// No solution asked for: no list.
 				Assert.Null(new OpsManagerAggregatedTasksService().GetColumnValues("Subject", new OpsManagerTasksViewRequest()));

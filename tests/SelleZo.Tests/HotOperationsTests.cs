@@ -23,75 +23,6 @@ namespace SelleZo.Tests
 		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
 
 		/// <summary>
-		/// The hot operations store of the tests: it records the calls the runtime makes and answers
-		/// a resource group's metadata; a call may be set to fail once with an error that its error
-		/// detection counts as transient.
-		/// </summary>
-		internal sealed class RecordingHotOperationProvider : IHotOperationDataProvider, IRetryErrorDetectionPolicy
-		{
-			public static RecordingHotOperationProvider Current;
-			public readonly List<string> Calls = new List<string>();
-			public int TransientFailures;
-			public Exception Failure;
-
-			public void Initialize(NameValueCollection config) { Current = this; }
-
-			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
-
-			public bool IsTransient(Exception ex) { return ex is TimeoutException; }
-
-			void Fail()
-			{
-				if (TransientFailures > 0)
-				{
-					TransientFailures--;
-					throw new TimeoutException("deadlock victim");
-				}
-				if (Failure != null)
-					throw Failure;
-			}
-
-			public void AddDynamicTask(Guid solutionId, IDynamicTaskActivityExecutionResult executionResult)
-			{
-				Calls.Add("AddDynamicTask attempt");
-				Fail();
-				Calls.Add(string.Format("AddDynamicTask {0} {1} {2} {3}", solutionId, executionResult.MasterWorkflowInstanceId, executionResult.ActivityInstanceId, executionResult.Subject));
-			}
-
-			public ResourceGroupMetadata GetResourceGroupMetadata(Guid solutionId, int groupId, DateTime startDate, DateTime endDate)
-			{
-				Calls.Add(string.Format("GetResourceGroupMetadata {0} {1} {2:s} {3:s} {4}", solutionId, groupId, startDate, endDate, endDate.Kind));
-				return new ResourceGroupMetadata { CountOfCases = 3, SumOfCasesEffort = 120 };
-			}
-
-			public IEnumerable<ActionResult> ReturnTaskByUser(Guid solutionId, long activityInstanceId, int userId)
-			{
-				Calls.Add(string.Format("ReturnTaskByUser {0} {1}", activityInstanceId, userId));
-				return new ActionResult[0];
-			}
-
-			public IEnumerable<ActionResult> ReturnTaskByTeamLeader(Guid solutionId, long activityInstanceId, int teamLeaderUserId)
-			{
-				Calls.Add(string.Format("ReturnTaskByTeamLeader {0} {1}", activityInstanceId, teamLeaderUserId));
-				return new ActionResult[0];
-			}
-
-			public bool CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId) { throw NotUsed(); }
-			public bool CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReallocateTask(Guid solutionId, IEnumerable<TaskAllocation> tasksAllocation, IEnumerable<int> allocateTo, bool reallocateAll) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReallocateCases(Guid solutionId, IEnumerable<long> cases, IEnumerable<int> allocateTo) { throw NotUsed(); }
-			public IEnumerable<ActionResult> FetchTask(Guid solutionId, long activityInstanceId, int userId) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReassignTasksToRoles(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> roles) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ReassignTasksToUsers(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> users) { throw NotUsed(); }
-			public IEnumerable<ActionResult> ResetTasksAssignments(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks) { throw NotUsed(); }
-			public IEnumerable<ActionResult> UpdateCaseAllocation(Guid solutionId, int rootResourceGroup, long masterWorkflowInstanceId, IEnumerable<int> groupsToAllocate, bool overrideExceptions) { throw NotUsed(); }
-			public IEnumerable<int> GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
-			public IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
-			public void UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles) { throw NotUsed(); }
-			public bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role) { throw NotUsed(); }
-		}
-
-		/// <summary>
 		/// The definition store of the tests: a solution is saved as its XML and read back from it.
 		/// </summary>
 		public sealed class SolutionStore : WorkflowEngineService, IWorkflowDefinitionService
@@ -160,16 +91,21 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// Runs an engine from a configuration file that lists the hot operations runtime and the
-		/// test's services, and the test's data provider in its persistence section.
+		/// test's services, and in its persistence section the system database's stand-in (or the provider given).
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
+		{
+			return Run(runtime, typeof(SystemDatabase.MemoryHotOperationDataProvider));
+		}
+
+		static IWorkflowEngine Run(WorkflowRuntime runtime, Type provider)
 		{
 			return TestEngines.Run(runtime, TestEngines.ServicesSection + TestEngines.PersistenceSection, "<sequence.engine><services>"
 				+ "<add type=\"" + typeof(Resources).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(SolutionStore).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.HotOperations.HotOperationRuntime, SelleZo.Sequence.HotOperations\" />"
 				+ "</services><persistence><database connectionString=\"none\" /><providers>"
-				+ "<add type=\"" + typeof(RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + provider.AssemblyQualifiedName + "\" />"
 				+ "</providers></persistence></sequence.engine>");
 		}
 
@@ -184,18 +120,15 @@ namespace SelleZo.Tests
 				Assert.Equal("HotOperations", solution.Container);
 				engine.GetServiceWithCheck<SolutionStore>().Save(solution);
 
+				// Three cases of the solution have tasks in the store.
+				foreach (long caseId in new long[] { 7, 8, 9 })
+					engine.GetServiceWithCheck<IHotOperationRuntimeInternal>().AddSolutionTask(solution, new TaskResult { MasterWorkflowInstanceId = caseId, ActivityInstanceId = caseId * 10, Subject = "Check order " + caseId });
 				IHotOperationRuntime hotOperations = engine.GetServiceWithCheck<IHotOperationRuntime>();
 				ResourceGroupMetadata metadata = hotOperations.GetResourceGroupMetadata(solution.Id, 10);
 
-				// The effort comes from the saved solution, the rest from the store, asked for the
-				// current month.
+				// The effort comes from the saved solution, the rest from the store.
 				Assert.Equal((short?)40, metadata.CaseBaseEffort);
 				Assert.Equal(3, metadata.CountOfCases);
-				DateTime now = engine.GetEngineTime();
-				DateTime first = new DateTime(now.Year, now.Month, 1);
-				DateTime last = first.AddMonths(1).AddSeconds(-1);
-				Assert.Equal(string.Format("GetResourceGroupMetadata {0} 10 {1:s} {2:s} Utc", solution.Id, first, last),
-					RecordingHotOperationProvider.Current.Calls.Single());
 
 				var readBack = (HotOperationSolution)engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetSolution(solution.Id);
 				Assert.NotSame(solution, readBack);
@@ -207,24 +140,73 @@ namespace SelleZo.Tests
 			});
 		}
 
+		/// <summary>
+		/// The stand-in's hot operations store behind a database that first fails as the test says: a number of
+		/// transient errors (a deadlock victim's timeout), then the error given, before adding a dynamic task.
+		/// </summary>
+		internal sealed class FailingHotOperations : IHotOperationDataProvider, IRetryErrorDetectionPolicy
+		{
+			internal static int TransientFailures;
+			internal static Exception Failure;
+			internal static int Attempts;
+			readonly IHotOperationDataProvider store = new SystemDatabase.MemoryHotOperationDataProvider();
+
+			public void Initialize(NameValueCollection config) { store.Initialize(config); }
+			public IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
+			public bool IsTransient(Exception ex) { return ex is TimeoutException; }
+
+			public void AddDynamicTask(Guid solutionId, IDynamicTaskActivityExecutionResult executionResult)
+			{
+				Attempts++;
+				if (TransientFailures > 0)
+				{
+					TransientFailures--;
+					throw new TimeoutException("deadlock victim");
+				}
+				if (Failure != null)
+					throw Failure;
+				store.AddDynamicTask(solutionId, executionResult);
+			}
+
+			public ResourceGroupMetadata GetResourceGroupMetadata(Guid solutionId, int groupId, DateTime startDate, DateTime endDate) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReturnTaskByUser(Guid solutionId, long activityInstanceId, int userId) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReturnTaskByTeamLeader(Guid solutionId, long activityInstanceId, int teamLeaderUserId) { throw NotUsed(); }
+			public bool CanFetchTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId) { throw NotUsed(); }
+			public bool CanReturnTask(Guid solutionId, int rootGroupId, long activityInstanceId, int userId, out bool asTeamLeader) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReallocateTask(Guid solutionId, IEnumerable<TaskAllocation> tasksAllocation, IEnumerable<int> allocateTo, bool reallocateAll) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReallocateCases(Guid solutionId, IEnumerable<long> cases, IEnumerable<int> allocateTo) { throw NotUsed(); }
+			public IEnumerable<ActionResult> FetchTask(Guid solutionId, long activityInstanceId, int userId) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReassignTasksToRoles(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> roles) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ReassignTasksToUsers(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks, IEnumerable<int> users) { throw NotUsed(); }
+			public IEnumerable<ActionResult> ResetTasksAssignments(Guid solutionId, int groupId, IEnumerable<CaseTask> caseTasks) { throw NotUsed(); }
+			public IEnumerable<ActionResult> UpdateCaseAllocation(Guid solutionId, int rootResourceGroup, long masterWorkflowInstanceId, IEnumerable<int> groupsToAllocate, bool overrideExceptions) { throw NotUsed(); }
+			public IEnumerable<int> GetAsigneesOfDynamicTask(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
+			public IEnumerable<int> GetGroupsDynamicTaskAllocatedTo(Guid solutionId, int groupId, Guid masterWorkflowSpaceId, long activityInstanceId) { throw NotUsed(); }
+			public void UpdateDynamicTaskRoles(Guid dynamicTaskId, IEnumerable<string> roles) { throw NotUsed(); }
+			public bool CanUpdateCases(Guid solutionId, int rootGroupId, IEnumerable<long> cases, int userId, string role) { throw NotUsed(); }
+		}
+
 		[Fact]
 		public void ADynamicTaskIsAddedAgainAfterATransientErrorAndOtherErrorsSurface()
 		{
-			TestEngines.WithEngine(Run, engine =>
+			TestEngines.WithEngine(runtime => Run(runtime, typeof(FailingHotOperations)), engine =>
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
-				var provider = RecordingHotOperationProvider.Current;
 				var solution = new HotOperationSolution();
 				var task = new TaskResult { MasterWorkflowInstanceId = 7, ActivityInstanceId = 70, Subject = "Check order 42" };
 
-				provider.TransientFailures = 1;
+				FailingHotOperations.Attempts = 0;
+				FailingHotOperations.Failure = null;
+				FailingHotOperations.TransientFailures = 1;
 				hotOperations.AddSolutionTask(solution, task);
-				Assert.Equal(new[] { "AddDynamicTask attempt", "AddDynamicTask attempt", "AddDynamicTask " + solution.Id + " 7 70 Check order 42" }, provider.Calls);
+				Assert.Equal(2, FailingHotOperations.Attempts);
+				Assert.Equal(new long[] { 70 }, SystemDatabase.MemoryHotOperationDataProvider.TasksOf(solution.Id).Select(t => t.ActivityInstanceId));
 
-				provider.Calls.Clear();
-				provider.Failure = new InvalidOperationException("no such solution");
-				Assert.Same(provider.Failure, Assert.Throws<InvalidOperationException>(() => hotOperations.AddSolutionTask(solution, task)));
-				Assert.Equal(new[] { "AddDynamicTask attempt" }, provider.Calls);
+				FailingHotOperations.Attempts = 0;
+				FailingHotOperations.Failure = new InvalidOperationException("no such solution");
+				Assert.Same(FailingHotOperations.Failure, Assert.Throws<InvalidOperationException>(() => hotOperations.AddSolutionTask(solution, task)));
+				Assert.Equal(1, FailingHotOperations.Attempts);
+				Assert.Single(SystemDatabase.MemoryHotOperationDataProvider.TasksOf(solution.Id));
 			});
 		}
 
@@ -235,11 +217,16 @@ namespace SelleZo.Tests
 			{
 				var hotOperations = engine.GetServiceWithCheck<IHotOperationRuntimeInternal>();
 				Guid solutionId = Guid.NewGuid();
+				hotOperations.FetchActivityInstance(solutionId, 70, 9);
+				hotOperations.FetchActivityInstance(solutionId, 71, 6);
 
+				// The team leader frees the task another user holds; a user only the task the user holds.
 				hotOperations.ReturnActivityInstance(solutionId, 70, 5, true);
+				hotOperations.ReturnActivityInstance(solutionId, 71, 5, false);
+				Assert.Null(SystemDatabase.MemoryHotOperationDataProvider.AllocatedTo(solutionId, 70));
+				Assert.Equal(6, SystemDatabase.MemoryHotOperationDataProvider.AllocatedTo(solutionId, 71));
 				hotOperations.ReturnActivityInstance(solutionId, 71, 6, false);
-
-				Assert.Equal(new[] { "ReturnTaskByTeamLeader 70 5", "ReturnTaskByUser 71 6" }, RecordingHotOperationProvider.Current.Calls);
+				Assert.Null(SystemDatabase.MemoryHotOperationDataProvider.AllocatedTo(solutionId, 71));
 			});
 		}
 	

@@ -98,59 +98,6 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The message store of the tests: it numbers and keeps the message instances it receives,
-		/// their attachments, and the task reminders (by task instance and user) it is given.
-		/// </summary>
-		internal sealed class RecordingMessagingProvider : IMessagingDataProvider
-		{
-			public static RecordingMessagingProvider Current;
-			public readonly List<MessageInstanceMetadata> Created = new List<MessageInstanceMetadata>();
-			public readonly List<MessageAttachmentInstanceMetadata> Attachments = new List<MessageAttachmentInstanceMetadata>();
-			public readonly Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata> Reminders = new Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata>();
-
-			public void Initialize(NameValueCollection config) { Current = this; }
-
-			public void CreateMessageInstance(MessageInstanceMetadata data)
-			{
-				data.Id = 500 + Created.Count;
-				data.SendStatus = SendStatus.NotSent;
-				Created.Add(data);
-			}
-
-			public MessageInstanceMetadata GetMessageInstance(long messageInstanceId) { return Created.FirstOrDefault(m => m.Id == messageInstanceId); }
-			public IEnumerable<MessageInstanceMetadata> GetMessageInstances(long activityInstanceId) { return Created.Where(m => m.ActivityInstanceId == activityInstanceId).ToList(); }
-
-			public void UpdateReadStatus(long messageInstanceId, bool isRead) { GetMessageInstance(messageInstanceId).IsRead = isRead; }
-			public void CloseMessageInstance(long messageInstanceId, DateTime completionDate) { GetMessageInstance(messageInstanceId).CompletedAt = completionDate; }
-			public void OpenMessageInstance(long messageInstanceId) { throw NotUsed(); }
-			public IEnumerable<RecipientCreationResult> CreateDepartmentRecipient(int departmentId, byte escalationLevel, int organizationRoleId, bool loadBalancing) { throw NotUsed(); }
-			public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotUsed(); }
-			public void CreateMessageAttachmentInstance(MessageAttachmentInstanceMetadata data) { Attachments.Add(data); }
-			// The task instance saves the metadata object the store holds.
-			public void UpdateTaskInstance(MessageInstanceMetadata metadata) { }
-			public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotUsed(); }
-			public void RecallMessageInstance(long messageInstanceId, int recallerId, string recallSubject, string recallBody, DateTime recallDate) { Created.Remove(GetMessageInstance(messageInstanceId)); }
-			public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotUsed(); }
-			public void ClearRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
-			public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source) { throw NotUsed(); }
-			public IEnumerable<RecipientCreationResult> GetRecipientsFromRecipientBreadCrumbs(long activityInstanceId) { throw NotUsed(); }
-			public void FetchTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
-			public void ReturnTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotUsed(); }
-			public void UpdateReturnedTaskInstances(long taskInstanceId) { throw NotUsed(); }
-			public IEnumerable<MessageAttachmentInstanceMetadata> GetMessageAttachmentInstances(MessageInstance messageInstance) { throw NotUsed(); }
-			public void LoadMessageAttachmentInstanceContent(MessageAttachmentInstanceMetadata data) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetTaskReminderInstanceByMessageInstance(long messageInstanceId, int userId) { throw NotUsed(); }
-			public TaskReminderInstanceMetadata GetTaskReminderInstance(long taskInstanceId, int userId) { TaskReminderInstanceMetadata reminder; return Reminders.TryGetValue(Tuple.Create(taskInstanceId, userId), out reminder) ? reminder : null; }
-			public TaskReminderInstanceMetadata GetLastDefinedTaskReminderInstanceOfUser(int userId) { throw NotUsed(); }
-			public void UpdateTaskReminderInstance(TaskReminderInstanceMetadata data) { throw NotUsed(); }
-			public void DeleteTaskReminderInstance(long taskInstanceId, int userId) { throw NotUsed(); }
-			public void AddTaskReminderInstanceBreadCrumbs(long workflowInstanceId, long activityInstanceId, TaskReminderInstanceMetadata data) { throw NotUsed(); }
-			public void DeleteTaskReminderInstanceBreadCrumbs(long activityInstanceId, int userId) { throw NotUsed(); }
-			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesFromBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
-			public IEnumerable<TaskReminderInstanceMetadata> GetTaskReminderInstancesForBreadCrumbs(long activityInstanceId, DateTime now) { throw NotUsed(); }
-		}
-
-		/// <summary>
 		/// The business calendars table of the tests' engines, as the studio's calendar pages store it (working days
 		/// and rules as XML): Monday to Friday, 09:00 to 17:00, with Monday 9 March 2026 off by a rule.
 		/// </summary>
@@ -271,7 +218,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void SendingATaskGivesTheProviderOneTaskInstanceForTheRecipient()
 		{
-			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(RecordingMessagingProvider))), engine =>
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine, ProviderLine(typeof(SystemDatabase.MemoryMessagingDataProvider))), engine =>
 			{
 				DateTime activityCreated = new DateTime(2026, 3, 2, 9, 0, 0);
 				var activity = new TaskActivity { Name = "Review" };
@@ -287,7 +234,7 @@ namespace SelleZo.Tests
 
 				MessageInstance sent = task.CreateMessageInstance(activityInstance.WorkflowInstance, activityInstance, recipient);
 
-				MessageInstanceMetadata received = Assert.Single(RecordingMessagingProvider.Current.Created);
+				MessageInstanceMetadata received = Assert.Single(MemoryMessagingDataProvider.Messages);
 				Assert.Equal(MessageType.Task, received.MessageType);
 				Assert.Equal(3, received.ToId);
 				Assert.Equal("ann@example.org", received.Email);
@@ -325,7 +272,7 @@ namespace SelleZo.Tests
 		public void AWorkingTimeTaskIsDueAfterItsRecipientsWorkingDays()
 		{
 			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine + CalendarServiceLine,
-				ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"") + ProviderLine(typeof(RecordingMessagingProvider)) + CalendarProviderLines), engine =>
+				ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"") + ProviderLine(typeof(SystemDatabase.MemoryMessagingDataProvider)) + CalendarProviderLines), engine =>
 			{
 				RowsObsProvider.Current.Users[0].CalendarId = WorkingWeekCalendars.CalendarId;
 				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
@@ -339,7 +286,7 @@ namespace SelleZo.Tests
 				activity.Task.CreateMessageInstance(activityInstance.WorkflowInstance, activityInstance, new RecipientCreationResult(1, "ann@example.org", Guid.Empty, 0, EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Utc, 2, 2, MessageSource.User));
 
 				// Tuesday and Wednesday: the weekend and Monday, the day off, don't count.
-				Assert.Equal(new DateTime(2026, 3, 11, 15, 0, 0), Assert.Single(RecordingMessagingProvider.Current.Created).DueDate);
+				Assert.Equal(new DateTime(2026, 3, 11, 15, 0, 0), Assert.Single(MemoryMessagingDataProvider.Messages).DueDate);
 			});
 		}
 	}

@@ -32,91 +32,6 @@ namespace SelleZo.Tests
 	public class PortalViewServicesTests
 	{
 		/// <summary>
-		/// The tests' administration store: its category tree (id, name, parent) as the category
-		/// sub-tree reads it, a level's categories (fldType 1) beside a workflow space (fldType 2),
-		/// and the workflow spaces added to a category.
-		/// </summary>
-		internal class MemoryCategoriesProvider : IAdministrationDataProvider
-		{
-			internal static readonly List<Tuple<Guid, string, Guid>> Categories = new List<Tuple<Guid, string, Guid>>();
-			static readonly List<Tuple<Guid, Guid>> spaces = new List<Tuple<Guid, Guid>>();
-
-			public void Initialize(NameValueCollection config) { }
-
-			public IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
-			{
-				var table = new DataTable();
-				table.Columns.Add("fldNumber", typeof(Guid));
-				table.Columns.Add("fldName", typeof(string));
-				table.Columns.Add("fldType", typeof(int));
-				foreach (var category in Categories.Where(c => c.Item3 == parentId))
-					table.Rows.Add(category.Item1, category.Item2, 1);
-				table.Rows.Add(Guid.NewGuid(), "Order review", 2);
-				foreach (var space in spaces.Where(s => s.Item2 == parentId))
-					table.Rows.Add(space.Item1, "", 2);
-				return table.CreateDataReader();
-			}
-
-			// The store keeps no page texts: a page's text ids stay as they are.
-			public void GetGlobalPageTexts(string[] texts, string[] buttons, string[] messages, string culture, string pageName) { }
-
-			static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
-			public MoveResult MoveCategory(Guid categoryId, Guid newParentId) { throw NotUsed(); }
-			public MoveResult MoveWorkflowSpaceToCategory(Guid workflowSpaceId, Guid oldCategoryId, Guid newCategoryId) { throw NotUsed(); }
-			public IDataReader GetStartPage(string culture) { throw NotUsed(); }
-			public IDataReader GetFormatDate() { throw NotUsed(); }
-			public string GetLanguageName(string language) { throw NotUsed(); }
-			public IDataReader GetDataForFilteredCombo(string filterValue, string filterColumn, int colOrder, string tableName, int pageSize, int pageNum, string searchValue) { throw NotUsed(); }
-			public IDataReader GetDataForCombo(int pageSize, int pageNum, string tableName, string columnName, string columnValue, string searchValue, int empId, int IactId) { throw NotUsed(); }
-			public IDataReader GetStoredProcedures() { throw NotUsed(); }
-			public IDataReader GetFunctions() { throw NotUsed(); }
-			public IDataReader GetOrganizationRoles() { throw NotUsed(); }
-			public DbParameterCollection GetSpParameters(string spName, out string xmlParameters) { throw NotUsed(); }
-			public IDataReader GetComboFilter(string tableName, string fieldName, string sourceCombo, string sourceFldName, string fldValue, string dataTextField, string dataValueField) { throw NotUsed(); }
-			public IDataReader GetAdvancedComboData(string tableName, string textFieldName, string valueFieldName, string searchValue, int numberOfResults) { throw NotUsed(); }
-			public IDataReader GetTableDefinition(string tableName) { throw NotUsed(); }
-			public IDataReader GetUserTables(string culture) { throw NotUsed(); }
-			public IDataReader GetGeneralTables(string culture) { throw NotUsed(); }
-			public IDataReader GetExternalTables() { throw NotUsed(); }
-			public IDataReader GetTableSyscolumns(string tableName) { throw NotUsed(); }
-			public IDataReader GetTableFields(string tableName) { throw NotUsed(); }
-			public IDataReader GetTableFields(string tableName, string culture) { throw NotUsed(); }
-			public IDataReader GetTableFields(Guid tableId, string culture) { throw NotUsed(); }
-			public IDataReader GetTableSearchableFields(string tableName) { throw NotUsed(); }
-			public IDataReader GetTableSearchableFields(string tableName, string culture) { throw NotUsed(); }
-			public IDataReader GetTableSearchableFields(Guid tableId, string culture) { throw NotUsed(); }
-			public DataSet GetTableRows(string tableName, string culture, string searchCriteria, string dateFormat, string keyField) { throw NotUsed(); }
-			public DataSet GetTableRows(Guid tableId, string tableName, string culture, string searchCriteria, string dateFormat, string keyField) { throw NotUsed(); }
-			public DataSet GetEmployees(string searchCriteria) { throw NotUsed(); }
-			public string[] GetTableName(Guid tableId, string culture) { throw NotUsed(); }
-			public string[] GetTableName(string tableName, string culture, ref Guid tableId) { throw NotUsed(); }
-			public string UpdateTableFields(string tableName, string tableAlias, string fieldsList, Guid tableId, string culture) { throw NotUsed(); }
-			public string RemoveTableFields(string tableName, string fieldName) { throw NotUsed(); }
-			public byte GetColumnType(string tableName, string columnName) { throw NotUsed(); }
-			public IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, int startIndex, int count, string filter) { throw NotUsed(); }
-			public IDataReader GetAllWorkflows(int userId, bool isAdministrator, bool isDeveloper) { throw NotUsed(); }
-			public IDataReader GetAllWorkflowsDashboard(int userId, bool isAdministrator, bool isDeveloper, int startIndex, int count, string filter) { throw NotUsed(); }
-			public IDataReader CheckAccessCategoriesAndWorkflows(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly) { throw NotUsed(); }
-			public IDataReader GetCategory(Guid id) { throw NotUsed(); }
-			public void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { throw NotUsed(); }
-			public Guid UpdateCategory(Guid id, string name) { throw NotUsed(); }
-			public void DeleteCategory(Guid id) { throw NotUsed(); }
-			public void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { spaces.Add(Tuple.Create(workflowSpaceId, categoryId)); }
-			public void DeleteWorkflowSpaceFromCategory(Guid workflowSpaceId, Guid categoryId) { throw NotUsed(); }
-			public IDataReader GetSolutions(int startIndex, int count, string filter) { throw NotUsed(); }
-			public IDataReader GetWorkflowTables(Guid workflowSpaceId, IEnumerable<string> tableNames, int userId, string culture, bool isGlobalAdmin) { throw NotUsed(); }
-			public IDataReader GetEmployeeTitles() { throw NotUsed(); }
-			public IDataReader GetCalendars() { throw NotUsed(); }
-			public IDataReader GetLabels(int prmGroupId, string prmEmpLng) { throw NotUsed(); }
-			public string IsGlobalAdmin(int userId) { throw NotUsed(); }
-			public IDataReader GetEmployeeData(int userId) { throw NotUsed(); }
-			public string[] GetGlobalSystemText(string[] texts, string culture, string pageName, string xmlText) { throw NotUsed(); }
-			public IDataReader GetAggregateFunctions() { throw NotUsed(); }
-			public void ValidateStatisticExpression(Guid workflowId, string expression) { throw NotUsed(); }
-			public IDataReader GetMenu(int pageNumber, string culture) { throw NotUsed(); }
-		}
-
-		/// <summary>
 		/// The portal's texts (the services' resource manager): each text is its key.
 		/// </summary>
 		public sealed class KeyTexts : WorkflowEngineService, IResourceManagerProvider
@@ -152,8 +67,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
-				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MemoryCategoriesProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryMessagingDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryAdministrationDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine>");
 		}
 
@@ -237,13 +152,13 @@ namespace SelleZo.Tests
 		public void ProcessesServiceBuildsTheCategoryTreeFromTheAdministrationStore()
 		{
 			Guid sales = Guid.NewGuid(), orders = Guid.NewGuid(), hr = Guid.NewGuid();
-			MemoryCategoriesProvider.Categories.Clear();
-			MemoryCategoriesProvider.Categories.Add(Tuple.Create(sales, "Sales", Guid.Empty));
-			MemoryCategoriesProvider.Categories.Add(Tuple.Create(orders, "Orders", sales));
-			MemoryCategoriesProvider.Categories.Add(Tuple.Create(hr, "HR", Guid.Empty));
 
 			TestEngines.WithEngine(Run, engine =>
 			{
+				var administration = engine.GetServiceWithCheck<IAdministrationService>();
+				administration.AddCategory(sales, "Sales", "", Guid.Empty, 1);
+				administration.AddCategory(orders, "Orders", "", sales, 2);
+				administration.AddCategory(hr, "HR", "", Guid.Empty, 1);
 				using (As(engine, 7))
 				{
 					CategoryItem all = new ProcessesService().GetCategories().Single();

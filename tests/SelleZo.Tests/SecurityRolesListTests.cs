@@ -10,8 +10,8 @@ using Xunit;
 namespace SelleZo.Tests
 {
 	/// <summary>
-	/// The studio's site over the tests' stores of <see cref="StudioServicesSite"/> and the access control store of
-	/// <see cref="AccessControlActivitiesTests.MemoryAccessControlDataProvider"/> (the role Viewers).
+	/// The studio's site over the tests' stores of <see cref="StudioServicesSite"/> and the system database stand-in's access control
+	/// store, which starts with the role Viewers.
 	/// </summary>
 	public sealed class SecurityRolesSite : StudioTestSite<StudioServicesProbe>
 	{
@@ -21,7 +21,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
 				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" tables=\"ViewOrganizations:358ff7c6-325b-4865-a699-794a9c072ea7\" />"
-				+ "<add type=\"" + typeof(AccessControlActivitiesTests.MemoryAccessControlDataProvider).AssemblyQualifiedName + "\" />")
+				+ "<add type=\"SystemDatabase.MemoryAccessControlDataProvider, SystemDatabase\" roles=\"1:" + AccessControlActivitiesTests.ViewersId + ":Viewers\" />")
 		{
 		}
 	}

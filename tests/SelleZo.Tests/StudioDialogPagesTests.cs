@@ -30,21 +30,10 @@ namespace SelleZo.Tests
 		public RecipientsStudioSite()
 			: base("",
 				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(MessageActivity)) + "\" />"
-				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" roles=\"1:Manager\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(OrganizationRolesProvider).AssemblyQualifiedName + "\" />")
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryAdministrationDataProvider).AssemblyQualifiedName + "\" />")
 		{
-		}
-	}
-
-	/// <summary>The portal tests' administration store, which also lists the organisation's roles (the role Manager).</summary>
-	internal sealed class OrganizationRolesProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider
-	{
-		public new IDataReader GetOrganizationRoles()
-		{
-			var table = new DataTable { Columns = { { "fldName", typeof(string) }, { "fldTitleDesc", typeof(string) } } };
-			table.Rows.Add("Manager", "Manager");
-			return table.CreateDataReader();
 		}
 	}
 

@@ -18,7 +18,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site hosted as <see cref="StudioSite"/> hosts it, over an administration store that
-	/// keeps the categories' names and levels (<see cref="StudioCategoriesProvider"/>).
+	/// keeps the categories' names and levels (the system database stand-in's administration store).
 	/// </summary>
 	public sealed class StudioCategoriesSite : StudioTestSite<StudioProbe>
 	{
@@ -28,40 +28,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(StudioCategoriesProvider).AssemblyQualifiedName + "\" />")
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryAdministrationDataProvider).AssemblyQualifiedName + "\" />")
 		{
-		}
-	}
-
-	/// <summary>
-	/// The portal tests' category store, which also reads a category back with its level and renames it.
-	/// </summary>
-	internal sealed class StudioCategoriesProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider
-	{
-		static readonly Dictionary<Guid, byte> Levels = new Dictionary<Guid, byte>();
-
-		public new void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId)
-		{
-			Categories.Add(Tuple.Create(id, name, parentId));
-			Levels[id] = levelId;
-		}
-
-		public new IDataReader GetCategory(Guid id)
-		{
-			var table = new DataTable();
-			table.Columns.Add("fldNumber", typeof(Guid));
-			table.Columns.Add("fldName", typeof(string));
-			table.Columns.Add("fldLevelId", typeof(byte));
-			foreach (var category in Categories.Where(c => c.Item1 == id))
-				table.Rows.Add(category.Item1, category.Item2, Levels[id]);
-			return table.CreateDataReader();
-		}
-
-		public new Guid UpdateCategory(Guid id, string name)
-		{
-			int index = Categories.FindIndex(c => c.Item1 == id);
-			Categories[index] = Tuple.Create(id, name, Categories[index].Item3);
-			return id;
 		}
 	}
 

@@ -48,8 +48,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" roles=\"1:Approver\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
 				+ "<add type=\"SystemDatabase.MemoryDesignerOptionDataProvider, SystemDatabase\" designers=\"AppStudio=" + typeof(SelleZo.Sequence.AppStudio.DesignerOption.WorkflowDesignerOptionService).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(StudioAdministrationProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MonitoringTests.StoreMonitoringProvider).AssemblyQualifiedName + "\" />");
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryAdministrationDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryMonitoringDataProvider).AssemblyQualifiedName + "\" />");
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
 			Probe = (StudioProbe)ApplicationHost.CreateApplicationHost(typeof(StudioProbe), "/", site + Path.DirectorySeparatorChar);
@@ -64,8 +64,8 @@ namespace SelleZo.Tests
 		/// packages, the hot operations store and the job definitions.
 		/// </summary>
 		internal static readonly string Stores = "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
-			+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />"
-			+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />"
+			+ "<add type=\"" + typeof(SystemDatabase.MemoryDataStreamPackageDataProvider).AssemblyQualifiedName + "\" />"
+			+ "<add type=\"" + typeof(SystemDatabase.MemoryHotOperationDataProvider).AssemblyQualifiedName + "\" />"
 			+ "<add type=\"" + typeof(JobsDesignTests.MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />";
 
 		/// <summary>
@@ -123,41 +123,6 @@ namespace SelleZo.Tests
 			TestSites.Close(Probe);
 			try { Directory.Delete(site, true); } catch (IOException) { }
 		}
-	}
-
-	/// <summary>
-	/// The studio's administration store: the categories the administration service adds, the workflow
-	/// spaces it puts in them (fldType 2, after the rows of the portal tests' store), no tables, and no open instances of a space's workflows.
-	/// </summary>
-	internal sealed class StudioAdministrationProvider : PortalViewServicesTests.MemoryCategoriesProvider, IAdministrationDataProvider, IAdministrationDataProviderEx
-	{
-		static readonly List<Tuple<Guid, Guid>> Spaces = new List<Tuple<Guid, Guid>>();
-
-		public new void AddCategory(Guid id, string name, string description, Guid parentId, byte levelId) { Categories.Add(Tuple.Create(id, name, parentId)); }
-		public new void AddWorkflowSpaceToCategory(Guid workflowSpaceId, Guid categoryId) { Spaces.Add(Tuple.Create(workflowSpaceId, categoryId)); }
-
-		public new IDataReader GetCategorySubTree(int userId, Guid parentId, bool isAdministrator, bool isDeveloper, bool readOnly)
-		{
-			var table = new DataTable();
-			table.Load(base.GetCategorySubTree(userId, parentId, isAdministrator, isDeveloper, readOnly));
-			foreach (var space in Spaces.Where(s => s.Item2 == parentId))
-				table.Rows.Add(space.Item1, "", 2);
-			return table.CreateDataReader();
-		}
-
-		public IDataReader GetTablesAdministartionTree(int userId, Guid parentTableId) { return new DataTable().CreateDataReader(); }
-		public bool UserHasPermissionsOnTables(int userId) { return false; }
-
-		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
-		public System.Data.Common.DbCommand BuildCommand(string connectionString, string commandText, CommandType commandType) { throw NotUsed(); }
-		public IDataReader GetUserStoredProcedures() { throw NotUsed(); }
-		public IEnumerable<string> GetUserStoredProcedures(DbConnectionDefinition connection) { throw NotUsed(); }
-		public DataTable GetQuerySchema(string connectionString, string query, CommandType commandType) { throw NotUsed(); }
-		public IDataReader GetWorkspacesWithTables(int userId) { throw NotUsed(); }
-		public IDataReader GetTablesByWorkspace(int userId, Guid workspaceId) { throw NotUsed(); }
-		public IDataReader GetProductInformation() { throw NotUsed(); }
-		public IDictionary<string, int> GetOpenInstancesCount(Guid workspaceId) { return WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflowSpace(workspaceId).Workflows.ToDictionary(w => w.Name, w => 0); }
-		public IDataReader GetWorkflowVersionDetails(Guid workflowId) { throw NotUsed(); }
 	}
 
 	/// <summary>

@@ -84,8 +84,8 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
-				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(DelegationServiceTests.MemoryDelegationStore).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryMessagingDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryDelegationDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine></configuration>");
 
 			var setup = (WorkflowEngineSetup)Activator.CreateInstance(typeof(WorkflowEngineSetup), true);
@@ -215,7 +215,7 @@ namespace SelleZo.Tests
 
 					// The reminder the background service sends for alice's reminder of the review task.
 					long reminderId = engine.GetServiceWithCheck<IMessagingInternalService>().AddMessageInstance(new RecipientCreationResult(7, Guid.Empty), 7, new ReminderMessage()).Id;
-					ObsMessagingTests.RecordingMessagingProvider.Current.Reminders[Tuple.Create(reviewId, 7)] = new TaskReminderInstanceMetadata { RelatedTaskInstanceId = reviewId, UserId = 7, MessageInstanceId = reminderId, Status = TaskReminderStatus.Created };
+					engine.GetDataProviderWithCheck<IMessagingDataProvider>().UpdateTaskReminderInstance(new TaskReminderInstanceMetadata { RelatedTaskInstanceId = reviewId, UserId = 7, MessageInstanceId = reminderId, Status = TaskReminderStatus.Created });
 
 					Assert.Equal(new object[] { reminderId, approveId, reviewId }, new UserMessagesService().GetColumnValues("Id", new MessagesViewRequest { MessageInstanceViewType = MessageInstanceViewType.Inbox }).OrderByDescending(id => id));
 					var view = engine.GetServiceWithCheck<IMessageViewService>();
@@ -284,7 +284,7 @@ namespace SelleZo.Tests
 					message.CreateMessageInstance(step.WorkflowInstance, step, Recipient(8));
 				}
 
-				MessageAttachmentInstanceMetadata archive = Assert.Single(ObsMessagingTests.RecordingMessagingProvider.Current.Attachments);
+				MessageAttachmentInstanceMetadata archive = Assert.Single(SystemDatabase.MemoryMessagingDataProvider.Attachments);
 				Assert.Equal(new object[] { "order 42.zip", "application/zip", archive.Content.Length }, new object[] { archive.FileName, archive.ContentType, archive.ContentLength });
 				using (Package package = Package.Open(new MemoryStream(archive.Content), FileMode.Open, FileAccess.Read))
 				{

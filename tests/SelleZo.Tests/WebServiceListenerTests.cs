@@ -206,9 +206,9 @@ namespace SelleZo.Tests
 				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(DataStreamsProbe.PackageStore).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(HotOperationsTests.RecordingHotOperationProvider).AssemblyQualifiedName + "\" />");
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryMessagingDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryDataStreamPackageDataProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryHotOperationDataProvider).AssemblyQualifiedName + "\" />");
 			// The probe adds the listeners' table before the engine starts.
 			Probe = (ListenerPortalProbe)ApplicationHost.CreateApplicationHost(typeof(ListenerPortalProbe), "/", site + Path.DirectorySeparatorChar);
 			// A first request starts the site's engine (the data stream runtime finds its themes' folder in a request only).

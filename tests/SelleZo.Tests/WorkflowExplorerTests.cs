@@ -183,7 +183,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(BehaviorTypesTableProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
-				+ "<add type=\"" + typeof(ObsMessagingTests.RecordingMessagingProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryMessagingDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence></sequence.engine>");
 		}
 
@@ -232,7 +232,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		static int[] Holders(ActivityInstance step)
 		{
-			return ObsMessagingTests.RecordingMessagingProvider.Current.GetMessageInstances(step.Id).Select(m => m.ToId).OrderBy(id => id).ToArray();
+			return SystemDatabase.MemoryMessagingDataProvider.Messages.Where(m => m.ActivityInstanceId == step.Id).Select(m => m.ToId).OrderBy(id => id).ToArray();
 		}
 
 		/// <summary>
@@ -292,7 +292,7 @@ namespace SelleZo.Tests
 			WithInstance(instance =>
 			{
 				ActivityInstance step = Step(instance, "Review");
-				long taskId = ObsMessagingTests.RecordingMessagingProvider.Current.GetMessageInstances(step.Id).Single().Id;
+				long taskId = SystemDatabase.MemoryMessagingDataProvider.Messages.Where(m => m.ActivityInstanceId == step.Id).Single().Id;
 
 				string page = Show(AspWorkflowExplorerApplication.CreateApplication(null), new Open { MessageInstanceId = taskId });
 				Assert.Contains(">Reassign<", page);
@@ -323,7 +323,7 @@ namespace SelleZo.Tests
 			WithInstance(instance =>
 			{
 				ActivityInstance step = Step(instance, "Review");
-				long taskId = ObsMessagingTests.RecordingMessagingProvider.Current.GetMessageInstances(step.Id).Single().Id;
+				long taskId = SystemDatabase.MemoryMessagingDataProvider.Messages.Where(m => m.ActivityInstanceId == step.Id).Single().Id;
 
 				var adding = AspWorkflowExplorerApplication.CreateApplication(null);
 				Show(adding, new Open { MessageInstanceId = taskId }, "AddMessageRecipientsView");

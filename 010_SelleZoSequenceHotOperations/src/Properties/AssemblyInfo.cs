@@ -7,3 +7,6 @@ using System.Runtime.CompilerServices;
 
 // The SQL Server hot operations data provider (006) implements the internal provider contract.
 [assembly: InternalsVisibleTo("SelleZo.Sequence.HotOperations.Data")]
+
+// The system database's stand-in (stubs/SystemDatabase) keeps dynamic tasks behind the internal provider contract.
+[assembly: InternalsVisibleTo("SystemDatabase")]

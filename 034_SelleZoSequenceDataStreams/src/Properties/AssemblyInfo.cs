@@ -7,3 +7,6 @@ using System.Runtime.CompilerServices;
 // The data streams designer (035) builds its design-time bindings on the runtime's internal binding contracts
 // (IDashboardBinding, TileBinding, DataBoundVisualBinding, the binding factories).
 [assembly: InternalsVisibleTo("SelleZo.Sequence.DataStreams.Design")]
+
+// The system database's stand-in (stubs/SystemDatabase) keeps data stream packages behind the internal package store contract.
+[assembly: InternalsVisibleTo("SystemDatabase")]
