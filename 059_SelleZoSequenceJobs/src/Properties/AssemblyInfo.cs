@@ -7,3 +7,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Jobs.Runtime")]
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Jobs.Data")]
 [assembly: InternalsVisibleTo("SelleZo.Tests")]
+// The system database's stand-in (stubs/SystemDatabase) implements the host data provider contract over its rows.
+[assembly: InternalsVisibleTo("SystemDatabase")]
