@@ -280,48 +280,6 @@ namespace SelleZo.Tests
 			[DataMember] public TimeSpan ExecutionTimeLimit { get; set; }
 		}
 
-		/// <summary>
-		/// The system database of the tests: one host, its jobs as stored rows, the history of their runs.
-		/// </summary>
-		internal sealed class MailJobsProvider : IJobHostDataProvider, IDataProvider, SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy
-		{
-			public static readonly List<JobData> Jobs = new List<JobData>();
-			public static readonly List<string> History = new List<string>();
-
-			public void Initialize(NameValueCollection config) { }
-
-			public SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
-
-			public bool IsTransient(Exception ex) { return false; }
-
-			public Task<JobHostData> GetJobHostAsync(Guid id)
-			{
-				return Task.FromResult(new JobHostData { Id = id, Name = "mail-host", DisplayName = "Mail host", HostGroupName = "Default" });
-			}
-
-			public Task<IEnumerable<JobData>> GetJobsAsync(string hostName)
-			{
-				return Task.FromResult<IEnumerable<JobData>>(Jobs.Where(j => j.HostName == hostName).ToList());
-			}
-
-			public Task<JobData> GetJobAsync(Guid id, string hostName)
-			{
-				return Task.FromResult(Jobs.FirstOrDefault(j => j.Id == id && j.HostName == hostName));
-			}
-
-			public Task<int> UpdateJobStartedAsync(JobData job)
-			{
-				lock (History) History.Add("started");
-				return Task.FromResult(1);
-			}
-
-			public Task UpdateJobCompletedAsync(JobData job)
-			{
-				lock (History) History.Add("completed " + job.LastRunResult + " " + job.LastRunError);
-				return Task.FromResult<object>(null);
-			}
-		}
-
 		static string Serialize<T>(object value, params Type[] knownTypes)
 		{
 			var serializer = new DataContractSerializer(typeof(T), knownTypes);
@@ -342,7 +300,7 @@ namespace SelleZo.Tests
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" /><providers>"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(CredentialTableProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MailJobsProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\"3d2c1b0a-9f8e-4d7c-8b6a-5f4e3d2c1b0a|mail-host||\" />"
 				+ "</providers></persistence>"
 				+ "<jobs hostId=\"3d2c1b0a-9f8e-4d7c-8b6a-5f4e3d2c1b0a\" maxConcurrencyLevel=\"2\"><components>"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Listeners.Email.EmailListenerJobHostComponentFactory, SelleZo.Sequence.Jobs.Listeners.Email\" />"
@@ -386,7 +344,7 @@ namespace SelleZo.Tests
 		static List<string> RunListenerJob(Guid jobId, Command command, Func<Message, string> describe, int timeLimitSeconds = 60)
 		{
 			var result = new List<string>();
-			MailJobsProvider.Jobs.Add(new JobData
+			MemoryJobHostDataProvider.Jobs.Add(new JobData
 			{
 				Id = jobId,
 				Name = "Mailbox",
@@ -416,8 +374,8 @@ namespace SelleZo.Tests
 				DateTime until = DateTime.Now.AddSeconds(20);
 				while (DateTime.Now < until)
 				{
-					lock (MailJobsProvider.History)
-						if (MailJobsProvider.History.Any(h => h.StartsWith("completed")))
+					lock (MemoryJobHostDataProvider.History)
+						if (MemoryJobHostDataProvider.History.Any(r => r.Completed))
 							break;
 					Thread.Sleep(100);
 				}
@@ -426,8 +384,8 @@ namespace SelleZo.Tests
 			{
 				runtime.Shutdown();
 			}
-			lock (MailJobsProvider.History)
-				result.AddRange(MailJobsProvider.History);
+			lock (MemoryJobHostDataProvider.History)
+				result.AddRange(MemoryJobHostDataProvider.History.Select(r => r.Completed ? "completed " + r.Result + " " + r.Error : "started"));
 			return result;
 		}
 

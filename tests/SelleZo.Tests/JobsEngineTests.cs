@@ -10,6 +10,7 @@ using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Jobs;
 using SelleZo.Sequence.Jobs.Data;
 using SelleZo.Sequence.Runtime;
+using SystemDatabase;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -69,55 +70,20 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The system database of the tests: one host, its jobs as stored rows, and the history
-		/// the job manager writes (started rows numbered from 41, completed rows).
+		/// The runs the system database's stand-in holds: "started job history-id run-time" for each, and
+		/// "completed job history-id result error has-duration" for each that completed.
 		/// </summary>
-		internal sealed class LedgerJobsProvider : IJobHostDataProvider, IDataProvider, SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy
+		internal static List<string> StoredRuns()
 		{
-			public static readonly List<JobData> Jobs = new List<JobData>();
-			public static readonly List<string> History = new List<string>();
-			static int nextHistoryId = 41;
-
-			public void Initialize(NameValueCollection config) { }
-
-			public SelleZo.Sequence.Jobs.IRetryErrorDetectionPolicy ErrorDetection { get { return this; } }
-
-			public bool IsTransient(Exception ex) { return false; }
-
-			/// <summary>The host's management service address and secret key (Base64), which a test gives.</summary>
-			public static string ManagementServiceUri, SecretKey;
-
-			public Task<JobHostData> GetJobHostAsync(Guid id)
-			{
-				return Task.FromResult(new JobHostData { Id = id, Name = "ledger-host", DisplayName = "Ledger host", HostGroupName = "Default", ManagementServiceUri = ManagementServiceUri, SecretKey = SecretKey });
-			}
-
-			public Task<IEnumerable<JobData>> GetJobsAsync(string hostName)
-			{
-				return Task.FromResult<IEnumerable<JobData>>(Jobs.Where(j => j.HostName == hostName).ToList());
-			}
-
-			public Task<JobData> GetJobAsync(Guid id, string hostName)
-			{
-				return Task.FromResult(Jobs.FirstOrDefault(j => j.Id == id && j.HostName == hostName));
-			}
-
-			public Task<int> UpdateJobStartedAsync(JobData job)
-			{
-				lock (History)
+			var runs = new List<string>();
+			lock (MemoryJobHostDataProvider.History)
+				foreach (MemoryJobHostDataProvider.HistoryRow row in MemoryJobHostDataProvider.History)
 				{
-					int id = nextHistoryId++;
-					History.Add("started " + job.Id + " " + id + " " + job.LastRunTime.Value.ToString("o"));
-					return Task.FromResult(id);
+					runs.Add("started " + row.JobId + " " + row.Id + " " + row.RunTime.Value.ToString("o"));
+					if (row.Completed)
+						runs.Add("completed " + row.JobId + " " + row.Id + " " + row.Result + " " + row.Error + " " + (row.Duration != null));
 				}
-			}
-
-			public Task UpdateJobCompletedAsync(JobData job)
-			{
-				lock (History)
-					History.Add("completed " + job.Id + " " + job.LastHistoryId + " " + job.LastRunResult + " " + job.LastRunError + " " + (job.LastRunDuration != null));
-				return Task.FromResult<object>(null);
-			}
+			return runs;
 		}
 
 		static string Serialize<T>(object value, params Type[] knownTypes)
@@ -159,7 +125,7 @@ namespace SelleZo.Tests
 				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
 				"<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
-				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"" + typeof(LedgerJobsProvider).AssemblyQualifiedName + "\" /></providers></persistence>"
+				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f|ledger-host||\" /></providers></persistence>"
 				+ "<jobs hostId=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f\" maxConcurrencyLevel=\"2\"><components>"
 				+ "<add type=\"" + typeof(LedgerCommandsComponentFactory).AssemblyQualifiedName + "\" />"
 				+ "</components></jobs>"
@@ -173,7 +139,7 @@ namespace SelleZo.Tests
 		/// </summary>
 		static void RunJobs(IEnumerable<JobData> rows, int completions)
 		{
-			LedgerJobsProvider.Jobs.AddRange(rows);
+			MemoryJobHostDataProvider.Jobs.AddRange(rows);
 			var runtime = new WorkflowRuntime();
 			runtime.Run();
 			try
@@ -181,8 +147,8 @@ namespace SelleZo.Tests
 				DateTime until = DateTime.Now.AddSeconds(20);
 				while (DateTime.Now < until)
 				{
-					lock (LedgerJobsProvider.History)
-						if (LedgerJobsProvider.History.Count(h => h.StartsWith("completed")) >= completions)
+					lock (MemoryJobHostDataProvider.History)
+						if (MemoryJobHostDataProvider.History.Count(r => r.Completed) >= completions)
 							break;
 					Thread.Sleep(100);
 				}
@@ -191,7 +157,7 @@ namespace SelleZo.Tests
 			{
 				runtime.Shutdown();
 			}
-			AppDomain.CurrentDomain.SetData("result", LedgerJobsProvider.History.Concat(CloseLedgerHandler.Closed.Select(c => "closed " + c)).ToArray());
+			AppDomain.CurrentDomain.SetData("result", StoredRuns().Concat(CloseLedgerHandler.Closed.Select(c => "closed " + c)).ToArray());
 		}
 
 		static readonly Guid MarchJob = new Guid("0b9f3c1e-7d2a-4e5b-8c6d-1a2b3c4d5e6f");
@@ -211,15 +177,15 @@ namespace SelleZo.Tests
 			DateTime runAt = before.AddSeconds(2);
 
 			// One run, started by the schedule (not at once when the host opened) and closed
-			// under the history id that the store gave the start.
+			// under the history id that the store gave the start (its first row).
 			string started = Assert.Single(result, r => r.StartsWith("started"));
 			string[] startedParts = started.Split(' ');
 			Assert.Equal(MarchJob.ToString(), startedParts[1]);
-			Assert.Equal("41", startedParts[2]);
+			Assert.Equal("1", startedParts[2]);
 			DateTime startedAt = DateTime.Parse(startedParts[3], null, System.Globalization.DateTimeStyles.RoundtripKind);
 			Assert.InRange(startedAt, runAt.AddMilliseconds(-300), runAt.AddSeconds(5));
 
-			Assert.Equal("completed " + MarchJob + " 41 Succeeded  True", Assert.Single(result, r => r.StartsWith("completed")));
+			Assert.Equal("completed " + MarchJob + " 1 Succeeded  True", Assert.Single(result, r => r.StartsWith("completed")));
 			Assert.StartsWith("closed march@", Assert.Single(result, r => r.StartsWith("closed")));
 		}
 
@@ -233,8 +199,8 @@ namespace SelleZo.Tests
 		{
 			string[] result = RunInDomain(RunTheLockedLedgerJob);
 
-			Assert.Single(result, r => r.StartsWith("started " + LockedJob + " 41 "));
-			Assert.Equal("completed " + LockedJob + " 41 Faulted The ledger is locked. True", Assert.Single(result, r => r.StartsWith("completed")));
+			Assert.Single(result, r => r.StartsWith("started " + LockedJob + " 1 "));
+			Assert.Equal("completed " + LockedJob + " 1 Faulted The ledger is locked. True", Assert.Single(result, r => r.StartsWith("completed")));
 			Assert.DoesNotContain(result, r => r.StartsWith("closed"));
 		}
 

@@ -123,7 +123,7 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
-	/// A jobs host (the jobs engine service with its management service component) over the jobs tests' host store, and
+	/// A jobs host (the jobs engine service with its management service component) over the system database's stand-in, and
 	/// the studio's jobs management page, which starts and stops the host's jobs through the host's management service.
 	/// </summary>
 	public class JobsManagementServiceTests : IClassFixture<JobsManagementSite>
@@ -173,18 +173,15 @@ namespace SelleZo.Tests
 				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
 				"<sequence.engine>"
 				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
-				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"" + typeof(JobsEngineTests.LedgerJobsProvider).AssemblyQualifiedName + "\" /></providers></persistence>"
+				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\""
+				+ ManagedJobHosts.LedgerHostId + "|ledger-host|" + site.ManagementServiceUri + "|" + Key + "\" /></providers></persistence>"
 				+ "<jobs hostId=\"" + ManagedJobHosts.LedgerHostId + "\"><components>"
 				+ "<add type=\"" + typeof(HoldBooksComponentFactory).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobManagementServiceJobHostComponentFactory, SelleZo.Sequence.Jobs.Runtime\" />"
 				+ "</components></jobs>"
 				+ "</sequence.engine>");
 
-			string[] result = TestEngines.RunInDomain<string[]>("jobs", path, RunTheHostAndItsPage, domain =>
-			{
-				domain.SetData("studio", site.Probe);
-				domain.SetData("uri", site.ManagementServiceUri);
-			}, keep: true);
+			string[] result = TestEngines.RunInDomain<string[]>("jobs", path, RunTheHostAndItsPage, domain => domain.SetData("studio", site.Probe), keep: true);
 
 			// Ready before the start; queued or running after it (the job then ran); ready again after the stop, its run
 			// recorded in the host's history as started and then canceled; a call signed with another key is refused.
@@ -193,16 +190,14 @@ namespace SelleZo.Tests
 			Assert.Equal("1 run", result[2]);
 			Assert.Equal("Ready", result[3]);
 			Assert.StartsWith("fault: No valid API key", result[4]);
-			Assert.StartsWith("started " + BooksJob + " 41 ", result[5]);
-			Assert.Equal("completed " + BooksJob + " 41 Canceled  True", result[6]);
+			Assert.StartsWith("started " + BooksJob + " 1 ", result[5]);
+			Assert.Equal("completed " + BooksJob + " 1 Canceled  True", result[6]);
 		}
 
 		static void RunTheHostAndItsPage()
 		{
 			var studio = (StudioServicesProbe)AppDomain.CurrentDomain.GetData("studio");
-			JobsEngineTests.LedgerJobsProvider.ManagementServiceUri = (string)AppDomain.CurrentDomain.GetData("uri");
-			JobsEngineTests.LedgerJobsProvider.SecretKey = Key;
-			JobsEngineTests.LedgerJobsProvider.Jobs.Add(JobsEngineTests.Row(BooksJob, "books", DateTime.Now.AddDays(1), new HoldBooksCommand()));
+			SystemDatabase.MemoryJobHostDataProvider.Jobs.Add(JobsEngineTests.Row(BooksJob, "books", DateTime.Now.AddDays(1), new HoldBooksCommand()));
 			var result = new List<string>();
 			var runtime = new WorkflowRuntime();
 			runtime.Run();
@@ -223,8 +218,7 @@ namespace SelleZo.Tests
 			{
 				runtime.Shutdown();
 			}
-			lock (JobsEngineTests.LedgerJobsProvider.History)
-				result.AddRange(JobsEngineTests.LedgerJobsProvider.History);
+			result.AddRange(JobsEngineTests.StoredRuns());
 			AppDomain.CurrentDomain.SetData("result", result.ToArray());
 		}
 

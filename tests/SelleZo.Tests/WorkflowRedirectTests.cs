@@ -125,7 +125,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"SelleZo.Sequence.Security.AccessControl.AccessControlService, SelleZo.Sequence\" />"
 				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" />"
 				+ "</services><persistence><database provider=\"memory\" connectionString=\"memory\" />"
-				+ "<add type=\"" + typeof(JobsEngineTests.LedgerJobsProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f|ledger-host||\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
