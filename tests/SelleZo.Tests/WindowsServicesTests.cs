@@ -198,76 +198,22 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The organisation data of the test: one directory filter over the slapd directory, and a
-		/// record of what the synchronisation hands over, kept in the domain's data.
-		/// </summary>
-		public sealed class OrganizationProvider : IADSynchronizationDataProvider, IADBulkSynchronizationDataProvider, IADSynchronizationServiceStateDataProvider, ISubscriberDataProvider
-		{
-			static void Record(string line)
-			{
-				lock (typeof(OrganizationProvider))
-				{
-					var log = (string)AppDomain.CurrentDomain.GetData("log");
-					AppDomain.CurrentDomain.SetData("log", log + line + "\n");
-				}
-			}
-
-			public void Initialize(NameValueCollection config) { }
-
-			public void GetADFiltersAndProperties(IList<ADFilter> filters, IList<ADProperty> properties)
-			{
-				filters.Add(new ADFilter(7, (string)AppDomain.CurrentDomain.GetData("ldap"), "(|(objectClass=user)(objectClass=group))", null, true, true, true, DateTime.UtcNow.AddDays(-1)));
-				properties.Add(new ADProperty("mail", ADClassType.User, false, "DirectoryString", "nvarchar(255)"));
-			}
-
-			public void HandleUser(List<ADProperty> properties, DirectoryEntry de, ADFilter filter, string domain, UniqueKeyProperty uniqueKey, string apostrophe)
-			{
-				Record("user " + domain + "\\" + de.Properties["uid"].Value + " " + string.Join(",", properties.Where(p => p.ClassType == ADClassType.User).Select(p => de.Properties[p.PropertyName].Value)));
-			}
-
-			public void HandleGroup(List<ADProperty> properties, DirectoryEntry de, ADFilter filter, UniqueKeyProperty uniqueKey, string apostrophe)
-			{
-				Record("group " + de.Properties["cn"].Value + " " + string.Join("|", de.Properties["member"].Cast<object>().OrderBy(m => m.ToString())));
-			}
-
-			public void HandleOrganization(List<ADProperty> properties, DirectoryEntry de, ADFilter filter, UniqueKeyProperty uniqueKey, string apostrophe) { Record("organization " + de.Name); }
-			public void HandleBulkGroupMembershipUpdate() { Record("membership updated"); }
-			public void ExecuteDeleteQuery(int filterId, UniqueKeyProperty uniqueKey) { Record("delete query " + filterId + " " + uniqueKey); }
-			public void UpdateLastSyncAt(int filterId, DateTime lastSyncAt) { Record("synchronized " + filterId); }
-			public void DeleteTemporaryTables(int filterId) { Record("temporary tables dropped " + filterId); }
-			public void ClearGroupMembershipHelper() { }
-			public void UpdateState(ServiceState state, DateTimeOffset? date) { Record("state " + state); }
-
-			public void Subscribe(Guid instanceId, int timeout, out object[] output) { output = new object[] { true }; }
-			public void Unsubscribe(Guid instanceId, out object[] output) { output = null; Record("unsubscribed"); }
-
-			public DataSet GenerateHelperDataTables() { throw new NotSupportedException(); }
-			public void ClearHelperTables() { }
-			public void FillDataRow(DataRow row, IEnumerable<ADProperty> properties, DirectoryEntry de) { throw new NotSupportedException(); }
-			public void BulkCopyTable(string tableName, DataTable table, IEnumerable<ADProperty> properties) { throw new NotSupportedException(); }
-			public void MergeEmployees(UniqueKeyProperty uniqueKey) { throw new NotSupportedException(); }
-			public void MergeOrganizations() { throw new NotSupportedException(); }
-			public bool CheckedIfSqlTimeoutException(Exception ex) { return false; }
-			public int FindConflictsBeforeMerging(UniqueKeyProperty uniqueKey, DateTimeOffset lastSyncAt) { throw new NotSupportedException(); }
-			public void ClearOldConflictingRows(int numberOfCyclesToStore) { throw new NotSupportedException(); }
-		}
-
-		/// <summary>
 		/// Runs job in a domain whose configuration is the ADSS service's own App.config with the
-		/// test's provider in place of the SQL Server ones; returns what the provider recorded.
+		/// system database's stand-in stores in place of the SQL Server ones (one directory filter over
+		/// the slapd directory, the mail of its users); returns what job kept in the domain's data.
 		/// </summary>
 		string RunAdss(CrossAppDomainDelegate job)
 		{
 			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.ADSS.exe.config"));
 			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
-			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(OrganizationProvider).AssemblyQualifiedName + "\" />" + config.Substring(end)
+			config = config.Substring(0, start) + "<providers><add type=\"SystemDatabase.MemoryADSynchronizationDataProvider, SystemDatabase\" filters=\"7 " + ldap.Path
+				+ " (|(objectClass=user)(objectClass=group))\" properties=\"mail:User\" /><add type=\"SystemDatabase.MemorySubscriberDataProvider, SystemDatabase\" service=\"ADSS\" />" + config.Substring(end)
 				.Replace("interval=\"1\"", "interval=\"0\"");
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
 			File.WriteAllText(path, config);
 			var domain = AppDomain.CreateDomain("adss", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
 			try
 			{
-				domain.SetData("ldap", ldap.Path);
 				domain.DoCallBack(job);
 				return (string)domain.GetData("log");
 			}
@@ -283,22 +229,31 @@ namespace SelleZo.Tests
 			var service = new ADSynchronizationService();
 			MethodInfo onStart = typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic);
 			MethodInfo onStop = typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic);
+			DateTime started = DateTime.UtcNow;
 			onStart.Invoke(service, new object[] { new string[0] });
-			for (int i = 0; i < 300 && !((string)AppDomain.CurrentDomain.GetData("log") ?? "").Contains("state Stopped"); i++)
+			var store = (SystemDatabase.MemoryADSynchronizationDataProvider)WorkflowRuntime.Engine.GetDataProvider<IADSynchronizationServiceStateDataProvider>();
+			var subscribers = (SystemDatabase.MemorySubscriberDataProvider)WorkflowRuntime.Engine.GetDataProvider<ISubscriberDataProvider>();
+			for (int i = 0; i < 300 && !(store.State.Value != null && store.State.Key == ServiceState.Stopped); i++)
 				Thread.Sleep(100);
+			var log = new List<string> { "state " + store.State.Key, "registrations " + subscribers.Registrations.Count };
+			log.AddRange(store.Employees.Select(e => "user " + e.Domain + "\\" + e.UserName + " " + e.Properties["mail"] + (e.Active ? "" : " inactive")));
+			log.AddRange(store.Organizations.Select(o => "group " + o.Name + " " + string.Join("|", store.Memberships.Where(m => m.Key == o.Id).Select(m => store.Employees.First(e => e.Id == m.Value).UserName).OrderBy(n => n))));
+			log.Add(store.LastSyncAt(7) >= started.AddSeconds(-1) ? "synchronized 7" : "not synchronized");
 			onStop.Invoke(service, null);
+			log.Add("registrations " + subscribers.Registrations.Count);
+			AppDomain.CurrentDomain.SetData("log", string.Join("\n", log));
 		}
 
 		[Fact]
-		public void SynchronisationHandsTheDirectoryUsersAndGroupMembershipToTheOrganizationProvider()
+		public void SynchronisationWritesTheDirectoryUsersAndGroupMembershipIntoTheStandIn()
 		{
-			var log = RunAdss(RunTheServiceUntilOneCycleEnds).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			var log = RunAdss(RunTheServiceUntilOneCycleEnds).Split('\n');
 
-			Assert.Equal("state Running", log.First());
+			// One cycle ended while the service held the only registration, which it gave up when stopped.
+			Assert.Equal(new[] { "state Stopped", "registrations 1" }, log.Take(2));
 			Assert.Equal(new[] { "user TOOLKIT\\asmith asmith@toolkit.local", "user TOOLKIT\\jdoe jdoe@toolkit.local" }, log.Where(l => l.StartsWith("user ")).OrderBy(l => l));
-			Assert.Equal("group Clerks uid=asmith,ou=People,dc=toolkit,dc=local|uid=jdoe,ou=People,dc=toolkit,dc=local", Assert.Single(log, l => l.StartsWith("group ")));
-			// The service unregisters once for each of its configured retry attempts (2).
-			Assert.Equal(new[] { "delete query 7 objectGuid", "synchronized 7", "membership updated", "state Stopped", "unsubscribed", "unsubscribed" }, log.SkipWhile(l => !l.StartsWith("delete")));
+			Assert.Equal("group Clerks asmith|jdoe", Assert.Single(log, l => l.StartsWith("group ")));
+			Assert.Equal(new[] { "synchronized 7", "registrations 0" }, log.Skip(log.Length - 2));
 		}
 
 		static void SynchronizeWithBothKeys()
