@@ -37,9 +37,10 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The runtime portal's site (the repository's sites/Portal) in a temporary folder, hosted in an
-	/// ASP.NET application domain as XspLite hosts it, on the site's own web.config over the tests'
-	/// memory stores (the users alice/secret and bob/pw, their sessions, the messages), with the
-	/// tests' handler of the inbox grid's two-parameter call to the messages service.
+	/// ASP.NET application domain as XspLite hosts it, on the site's own web.config with the settings of its start on
+	/// the system database's stand-in (stubs/SystemDatabase/Portal.config: the users alice/secret and bob/pw, their
+	/// sessions, the messages), with the tests' activity types and the tests' handler of the inbox grid's two-parameter
+	/// call to the messages service.
 	/// </summary>
 	public sealed class PortalSite : IDisposable
 	{
@@ -51,14 +52,12 @@ namespace SelleZo.Tests
 
 			string activityTypes = TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(ViewServicesTests.ReviewActivity), typeof(RecipientsTables.MessageStep));
 
-			TestSites.Configure(site, "", "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
-				+ "<add type=\"SystemDatabase.MemoryExecutionDataProvider, SystemDatabase\" />"
-				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
-				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee;8:bob:pw:Bob:Ray\" />"
-				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(SystemDatabase.MemoryMessagingDataProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(SystemDatabase.MemoryDataStreamPackageDataProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(SystemDatabase.MemoryHotOperationDataProvider).AssemblyQualifiedName + "\" />",
+			// The portal's settings on the system database's stand-in (stubs/SystemDatabase/Portal.config, as its start
+			// lays them), the tests' activity types added to its definition store.
+			List<XElement> providers = XElement.Load(Path.Combine(TestSites.Repository(), "stubs", "SystemDatabase", "Portal.config"))
+				.Element("sequence.engine").Element("persistence").Element("providers").Elements().ToList();
+			providers.Single(p => ((string)p.Attribute("type")).StartsWith("SystemDatabase.MemoryDefinitionDataProvider,")).SetAttributeValue("activityTypes", activityTypes);
+			TestSites.Configure(site, "", string.Concat(providers),
 				change: config => config.Element("system.web").Element("httpModules").Add(XElement.Parse("<add name=\"ColumnValuesCall\" type=\"" + typeof(PortalMessagesServiceCall).AssemblyQualifiedName + "\" />")));
 
 			// The folder ends with a separator, as a web server gives it, so the site's relative folders resolve inside it.
@@ -567,6 +566,20 @@ namespace SelleZo.Tests
 			Assert.True(inbox.Status == 200, TestSites.Body(inbox));
 			Assert.Matches("\"CurrentRows\":1,\"Items\":\\[\\{\"Id\":\\d+,\"Subject\":\"Review order 42\"\\}\\],\"TotalRows\":1\\}$", TestSites.Body(inbox));
 			Assert.Equal("[\"Review order 42\"]", TestSites.Body(Subjects(cookie)));
+		}
+
+		[Fact]
+		public void ThePortalsPagesAnswerInsideTheSitesMasterPageWithItsMenu()
+		{
+			string cookie = Alice();
+
+			foreach (string page in new[] { "/Default.aspx", "/MyTasks.aspx", "/Inbox.aspx", "/Delegations.aspx", "/Workflows.aspx" })
+			{
+				Exchange answer = site.Send("GET", page, null, cookie);
+				Assert.True(answer.Status == 200, page + ": " + TestSites.Body(answer));
+				Assert.Contains("id=\"ctl00_portal\"", TestSites.Body(answer));
+				Assert.Contains("<a href=\"/MyTasks.aspx\" target=\"_self\">My tasks</a>", TestSites.Body(answer));
+			}
 		}
 
 		[Fact]
