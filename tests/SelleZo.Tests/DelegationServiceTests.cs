@@ -19,7 +19,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The engine's delegation service (<see cref="WorkflowDelegationService"/>), listed in an engine's
-	/// configuration over the tests' memory stores, as the portal's services (012) and the core's
+	/// configuration over the system database's stand-in, as the portal's services (012) and the core's
 	/// start check call it.
 	/// </summary>
 	public class DelegationServiceTests
@@ -28,7 +28,7 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// An engine as the portal's configuration lists it: security, workflow, Obs, messaging, the
-		/// delegation service and the process list, over the tests' memory stores (alice, 7, and bob, 8).
+		/// delegation service and the process list, over the system database's stand-in (alice, 7, and bob, 8).
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{

@@ -27,7 +27,7 @@ namespace SelleZo.Tests
 	/// <summary>
 	/// The portal's summaries (processes started and owned, the inbox) and its category tree, read
 	/// through the portal's services (012) from the engine's view services, listed in an engine's
-	/// configuration over the tests' memory stores (the users alice, 7, and bob, 8).
+	/// configuration over the system database's stand-in (the users alice, 7, and bob, 8).
 	/// </summary>
 	public class PortalViewServicesTests
 	{

@@ -60,7 +60,7 @@ namespace SelleZo.Tests
 		public StudioProbe Probe { get; private set; }
 
 		/// <summary>
-		/// The tests' memory stores that the studio's engine reads when it starts: the system tables, the data stream
+		/// The stores that the studio's engine reads when it starts: the system tables, the data stream
 		/// packages, the hot operations store and the job definitions.
 		/// </summary>
 		internal static readonly string Stores = "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"

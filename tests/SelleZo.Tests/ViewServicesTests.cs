@@ -33,7 +33,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The engine's message, delegation and delegator views, listed in an engine's configuration
-	/// over the tests' memory stores, read as the portal's services (012) read them.
+	/// over the system database's stand-in, read as the portal's services (012) read them.
 	/// </summary>
 	public class ViewServicesTests
 	{
@@ -57,7 +57,7 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// An engine as the portal's configuration lists it: the workflow, Obs and messaging services
-		/// and the view services, over the tests' memory stores (the users alice, 7, and bob, 8).
+		/// and the view services, over the system database's stand-in (the users alice, 7, and bob, 8).
 		/// </summary>
 		static IWorkflowEngine Run(WorkflowRuntime runtime)
 		{

@@ -60,7 +60,7 @@ namespace SelleZo.Tests
 	}
 
 	/// <summary>
-	/// The workflow explorer (031) over an engine of the tests' memory stores (the users alice, 7,
+	/// The workflow explorer (031) over an engine of the system database's stand-in (the users alice, 7,
 	/// and bob, 8): its pages' views rendered in a page, its dialogs' and tool bar's commands run as
 	/// their buttons run them.
 	/// </summary>
