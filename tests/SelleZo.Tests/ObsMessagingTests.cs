@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Data;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -99,31 +100,28 @@ namespace SelleZo.Tests
 
 		/// <summary>
 		/// The business calendars table of the tests' engines, as the studio's calendar pages store it (working days
-		/// and rules as XML): Monday to Friday, 09:00 to 17:00, with Monday 9 March 2026 off by a rule.
+		/// and rules as XML): Monday to Friday, 09:00 to 17:00, with Monday 9 March 2026 off by a rule; a system table
+		/// of the system database's stand-in for the test's engine (see <see cref="WithCalendars"/>).
 		/// </summary>
-		public sealed class WorkingWeekCalendars : IDbSystemDataSourceProvider
+		internal static class WorkingWeekCalendars
 		{
+			internal static readonly Guid TableId = new Guid("79792E57-6205-4617-9C92-3807122765EA");
 			internal static readonly Guid CalendarId = new Guid("3c1e7b2a-5d4f-4e8a-9b6c-0f2d1a3e5c77");
 
-			public void Initialize(NameValueCollection config) { }
-
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources() { return new[] { Table() }; }
-			IEnumerable<DbPredefinedDataSourceDefinition> IDbSystemDataSourceProvider.GetSystemTablesDataSources(Assembly assembly) { return new[] { Table() }; }
-
-			static MemorySystemTable Table()
+			internal static DataTable Table()
 			{
-				return new MemorySystemTable(new Guid("79792E57-6205-4617-9C92-3807122765EA"), "tblCalendars", table =>
-				{
-					var days = new WorkingDayCollection();
-					foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
-						days.Add(day, TimeSpan.FromHours(9), TimeSpan.FromHours(17), day != DayOfWeek.Saturday && day != DayOfWeek.Sunday);
-					var dayOff = new DateTime(2026, 3, 9);
-					var rules = new RecurrenceRuleCollection { new DailyRecurrenceRule("Founders' day", dayOff, dayOff) };
+				var table = new DataTable("tblCalendars");
+				var days = new WorkingDayCollection();
+				foreach (DayOfWeek day in Enum.GetValues(typeof(DayOfWeek)))
+					days.Add(day, TimeSpan.FromHours(9), TimeSpan.FromHours(17), day != DayOfWeek.Saturday && day != DayOfWeek.Sunday);
+				var dayOff = new DateTime(2026, 3, 9);
+				var rules = new RecurrenceRuleCollection { new DailyRecurrenceRule("Founders' day", dayOff, dayOff) };
 
-					foreach (string column in new[] { "fldGuid", "fldName", "fldDescription", "fldFirstDayOfWeek", "fldWorkingDays", "fldRecurrenceRules" })
-						table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : column == "fldFirstDayOfWeek" ? typeof(int) : typeof(string));
-					table.Rows.Add(CalendarId, "Office", "", 1, Xml(days), Xml(rules));
-				});
+				foreach (string column in new[] { "fldGuid", "fldName", "fldDescription", "fldFirstDayOfWeek", "fldWorkingDays", "fldRecurrenceRules" })
+					table.Columns.Add(column, column == "fldGuid" ? typeof(Guid) : column == "fldFirstDayOfWeek" ? typeof(int) : typeof(string));
+				table.PrimaryKey = new[] { table.Columns["fldGuid"] };
+				table.Rows.Add(CalendarId, "Office", "", 1, Xml(days), Xml(rules));
+				return table;
 			}
 
 			static string Xml(object value)
@@ -131,6 +129,20 @@ namespace SelleZo.Tests
 				var text = new StringWriter();
 				new XmlSerializer(value.GetType()).Serialize(text, value);
 				return text.ToString();
+			}
+		}
+
+		/// <summary>Runs the test with the calendars table among the stand-in's system tables, and takes it out after.</summary>
+		static void WithCalendars(Action test)
+		{
+			MemorySystemDataSourceProvider.Tables[WorkingWeekCalendars.TableId] = WorkingWeekCalendars.Table();
+			try
+			{
+				test();
+			}
+			finally
+			{
+				MemorySystemDataSourceProvider.Tables.Remove(WorkingWeekCalendars.TableId);
 			}
 		}
 
@@ -148,7 +160,7 @@ namespace SelleZo.Tests
 		const string ObsServiceLine = "<add type=\"SelleZo.Sequence.Runtime.ObsService, SelleZo.Sequence\" />";
 		const string MessagingServiceLine = "<add type=\"SelleZo.Sequence.Runtime.MessagingService, SelleZo.Sequence\" />";
 		const string CalendarServiceLine = "<add type=\"SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence\" />";
-		static readonly string CalendarProviderLines = "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" />" + ProviderLine(typeof(WorkingWeekCalendars));
+		static readonly string CalendarProviderLines = "<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" />" + ProviderLine(typeof(MemorySystemDataSourceProvider));
 
 		static string ProviderLine(Type type, string attributes = "")
 		{
@@ -256,7 +268,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void AWorkingTimeTimerCountsTheCalendarsHoursPastTheWeekendAndTheDayOff()
 		{
-			TestEngines.WithEngine(runtime => Run(runtime, CalendarServiceLine, CalendarProviderLines), engine =>
+			WithCalendars(() => TestEngines.WithEngine(runtime => Run(runtime, CalendarServiceLine, CalendarProviderLines), engine =>
 			{
 				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
 
@@ -265,13 +277,13 @@ namespace SelleZo.Tests
 				// Two hours on Friday, none at the weekend or on Monday, the day off, eight on Tuesday.
 				Assert.Equal(new DateTime(2026, 3, 10, 17, 0, 0), friday + interval);
 				Assert.Equal(TimeSpan.FromHours(10), BuiltInFunctions.TimerInterval(RuntimeExpression.Create(engine), friday, 10, (byte)TimerExpressionUnits.Hours, null));
-			});
+			}));
 		}
 
 		[Fact]
 		public void AWorkingTimeTaskIsDueAfterItsRecipientsWorkingDays()
 		{
-			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine + CalendarServiceLine,
+			WithCalendars(() => TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine + CalendarServiceLine,
 				ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"") + ProviderLine(typeof(SystemDatabase.MemoryMessagingDataProvider)) + CalendarProviderLines), engine =>
 			{
 				RowsObsProvider.Current.Users[0].CalendarId = WorkingWeekCalendars.CalendarId;
@@ -287,7 +299,7 @@ namespace SelleZo.Tests
 
 				// Tuesday and Wednesday: the weekend and Monday, the day off, don't count.
 				Assert.Equal(new DateTime(2026, 3, 11, 15, 0, 0), Assert.Single(MemoryMessagingDataProvider.Messages).DueDate);
-			});
+			}));
 		}
 	}
 }
