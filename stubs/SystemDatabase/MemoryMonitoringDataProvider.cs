@@ -13,8 +13,8 @@ namespace SystemDatabase
 	/// <summary>
 	/// The system database's stand-in: its monitoring store, kept in memory for the life of the process: the charts the
 	/// monitoring service writes, each kept as the XML row it was last written with (a deleted one removed) and read back
-	/// from those rows, the palettes and the dashboard filters. It has no stored procedures of its own: a chart's
-	/// procedure answers one set named after it, with a value for each parameter it was given. Listed by name (the class
+	/// from those rows, the palettes and the dashboard filters. It runs no stored procedures, so a chart's data
+	/// (from its procedure) is not served. Listed by name (the class
 	/// is internal, as the store contracts are): "SystemDatabase.MemoryMonitoringDataProvider, SystemDatabase". Each
 	/// engine start (Initialize) starts from an empty store. Members no job reaches are not served.
 	/// </summary>
@@ -77,19 +77,13 @@ namespace SystemDatabase
 		public void UpdatePalette(Palette palette) { lock (SyncRoot) palettes[palette.Id] = Copy(palette); }
 		public void DeletePalette(Palette palette) { lock (SyncRoot) palettes.Remove(palette.Id); }
 
-		public XmlDocument CalculateDataBySP(string spName, ParameterList parameterList, string dateFormat)
-		{
-			var doc = new XmlDocument();
-			doc.LoadXml(new XElement("graph", new XElement("set", new XAttribute("name", spName),
-				parameterList.Select(p => new XElement("value", new XAttribute("parameter", p.Name), p.DefaultValue)))).ToString());
-			return doc;
-		}
-
 		public IEnumerable<DashboardFilter> GetDashboardFilters() { lock (SyncRoot) return filters.Values.ToList(); }
 		public DashboardFilter GetDashboardFilter(Guid filterId) { lock (SyncRoot) { DashboardFilter f; return filters.TryGetValue(filterId, out f) ? f : null; } }
 		public void UpdateDashboardFilter(DashboardFilter filter) { lock (SyncRoot) filters[filter.Id] = filter; }
 		public void DeleteDashboardFilter(Guid filterId) { lock (SyncRoot) filters.Remove(filterId); }
 
+		// A chart's data comes from its stored procedure, which the stand-in can't run.
+		public XmlDocument CalculateDataBySP(string spName, ParameterList parameterList, string dateFormat) { throw NotServed(); }
 		public XmlDocument CalculateDataByStatistic(double value, Guid indicatorId) { throw NotServed(); }
 		public XmlDocument GetDataStructureBySP(string spName, ParameterList parameterList, string dateFormat) { throw NotServed(); }
 		public void GetTabs(TabList tabsList) { throw NotServed(); }

@@ -40,7 +40,7 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
-		public void AChartsDataComesFromItsStoredProcedureThroughTheMonitoringService()
+		public void AChartSavedThroughTheMonitoringServiceIsReadBackByIdWithItsProcedure()
 		{
 			TestEngines.WithEngine(Run, engine =>
 			{
@@ -49,11 +49,8 @@ namespace SelleZo.Tests
 				// The chart control's way: a list on the engine, the chart by id, then its data.
 				Chart chart = new ChartList(engine)[chartId.ToString()];
 				Assert.Equal("Open tasks", chart.TextList["de-DE"].Title);
-				chart.SPParameters["@DAYS"].DefaultValue = "30";
-
-				XmlElement set = (XmlElement)chart.Data.SelectSingleNode("/graph/set");
-				Assert.Equal("spCharts_OpenTasks", set.GetAttribute("name"));
-				Assert.Equal("30", set.SelectSingleNode("value[@parameter='@days']").InnerText);
+				Assert.Equal("spCharts_OpenTasks", chart.SpName);
+				Assert.Equal("7", chart.SPParameters["@DAYS"].DefaultValue);
 			});
 		}
 
