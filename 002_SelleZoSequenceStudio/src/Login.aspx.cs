@@ -30,7 +30,8 @@ namespace SelleZo.Sequence.Studio
 		protected void Page_Load(object sender, System.EventArgs e)
 		{
 			if(IsPostBack) {
-				if(AuthenticationManager.Login() == false) {
+				// The form's user name and password sign in (no authentication provider of the engine reads them).
+				if(AuthenticationManager.Login(txtUserName.Text, txtPassword.Text) == false) {
 					Response.Redirect(Application["Main.aspx"].ToString(), false);
 				}
 				else {

@@ -54,7 +54,8 @@ namespace SelleZo.Sequence.Notifications.Sql
             this.serviceBrokerOptions = serviceBrokerOptions;
             this.timingOptions = timingOptions;
 
-            serviceBroker = new ServiceBroker(serviceBrokerOptions, timingOptions, SqlConnectionProvider.DefaultConnection);
+            // Local-only mode reaches no database, so it has no broker (nor reads the database's connection string).
+            serviceBroker = localOnly ? null : new ServiceBroker(serviceBrokerOptions, timingOptions, SqlConnectionProvider.DefaultConnection);
 
             switch (connectivityBehaviorType)
             {                
@@ -248,7 +249,7 @@ namespace SelleZo.Sequence.Notifications.Sql
                     // Cancel comes first so the loop can exit. The broker is disposed only after
                     // the loop has stopped using it.
                     receiveThreadFinishedSignal.WaitOne();
-                    serviceBroker.Dispose();
+                    serviceBroker?.Dispose();
                 }
 
                 isDisposed = true;

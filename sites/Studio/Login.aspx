@@ -1,4 +1,4 @@
-<%@ Page Language="C#" Inherits="SelleZo.Sequence.Studio.Login, SelleZo.Sequence.Studio" %>
+<%@ Page Language="C#" EnableSessionState="false" Inherits="SelleZo.Sequence.Studio.Login, SelleZo.Sequence.Studio" %>
 <html>
 <head runat="server"></head>
 <body>

@@ -21,8 +21,8 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The design studio's site (sites/Studio) in a temporary folder, hosted as <see cref="StudioSite"/> hosts it,
-	/// over the tests' memory stores (the system tables with the extra-objects one, empty) and the deployment versions
-	/// store below.
+	/// over the tests' memory stores (the system tables with the extra-objects one, empty) and the stand-in's stores of the
+	/// workflows' and solutions' deployment versions.
 	/// </summary>
 	public sealed class DeploymentPagesSite : StudioTestSite<StudioProbe>
 	{
@@ -32,44 +32,10 @@ namespace SelleZo.Tests
 				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" tables=\"tblExtraObjects:" + SelleZo.Sequence.Data.DbSystemTableDataSourceDefinition.TableExtraObjects + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0\" />"
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(MemoryDeploymentVersions).AssemblyQualifiedName + "\" />")
+				+ "<add type=\"SystemDatabase.MemoryDeploymentDataProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemorySolutionDeploymentDataProvider, SystemDatabase\" />")
 		{
 		}
-	}
-
-	/// <summary>
-	/// The tests' store of a workflow's and a solution's deployment versions, kept in memory: each version with its package.
-	/// </summary>
-	public sealed class MemoryDeploymentVersions : IDeploymentDataProvider, ISolutionDeploymentDataProvider
-	{
-		internal static readonly List<Tuple<DeploymentVersion, byte[]>> Workflows = new List<Tuple<DeploymentVersion, byte[]>>();
-		internal static readonly List<Tuple<SolutionDeploymentVersion, byte[]>> Solutions = new List<Tuple<SolutionDeploymentVersion, byte[]>>();
-
-		public void Initialize(NameValueCollection config) { }
-
-		IEnumerable<DeploymentVersion> IDeploymentDataProvider.GetDeploymentVersions(Guid workflowId) { return Workflows.Select(v => v.Item1).Where(v => v.WorkflowId == workflowId).ToList(); }
-		IEnumerable<SolutionDeploymentVersion> ISolutionDeploymentDataProvider.GetDeploymentVersions(Guid solutionId) { return Solutions.Select(v => v.Item1).Where(v => v.SolutionId == solutionId).ToList(); }
-		public SolutionDeploymentVersion GetDeploymentVersion(string name, Guid solutionId) { return Solutions.Select(v => v.Item1).FirstOrDefault(v => v.SolutionId == solutionId && v.Name == name); }
-
-		public void AddDeploymentVersion(DeploymentVersion version, byte[] package, string contentType)
-		{
-			version.Id = Workflows.Count + 1;
-			Workflows.Add(Tuple.Create(version, package));
-		}
-
-		public void AddDeploymentVersion(SolutionDeploymentVersion version, byte[] package, string contentType)
-		{
-			version.Id = Solutions.Count + 1;
-			Solutions.Add(Tuple.Create(version, package));
-		}
-
-		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
-		DeploymentVersion IDeploymentDataProvider.GetDeploymentVersion(int versionId, Guid workflowId) { throw NotUsed(); }
-		SolutionDeploymentVersion ISolutionDeploymentDataProvider.GetDeploymentVersion(int versionId, Guid solutionId) { throw NotUsed(); }
-		public void UpdateDeploymentVersion(int versionId, string comments, string remarks) { throw NotUsed(); }
-		public void DeleteDeploymentVersion(int versionId) { throw NotUsed(); }
-		byte[] IDeploymentDataProvider.GetDeploymentVersionPackage(int versionId, out string contentType) { contentType = "application/zip"; return Workflows.Single(v => v.Item1.Id == versionId).Item2; }
-		public byte[] GetDeploymentVersionPackage(int versionId, out string contentType) { throw NotUsed(); }
 	}
 
 	public sealed partial class StudioProbe
@@ -98,13 +64,13 @@ namespace SelleZo.Tests
 		/// <summary>The names of the solution's stored deployment versions.</summary>
 		public string[] SolutionVersions(Guid solutionId)
 		{
-			return MemoryDeploymentVersions.Solutions.Where(v => v.Item1.SolutionId == solutionId).Select(v => v.Item1.Name).ToArray();
+			return SystemDatabase.MemorySolutionDeploymentDataProvider.Versions.Where(v => v.Item1.SolutionId == solutionId).Select(v => v.Item1.Name).ToArray();
 		}
 
 		/// <summary>The workflow elements file of the solution's stored version of the name given.</summary>
 		public string SolutionPackageElements(Guid solutionId, string name)
 		{
-			byte[] package = MemoryDeploymentVersions.Solutions.Single(v => v.Item1.SolutionId == solutionId && v.Item1.Name == name).Item2;
+			byte[] package = SystemDatabase.MemorySolutionDeploymentDataProvider.Versions.Single(v => v.Item1.SolutionId == solutionId && v.Item1.Name == name).Item2;
 			using (var zip = System.IO.Packaging.Package.Open(new MemoryStream(package), FileMode.Open, FileAccess.Read))
 			{
 				var part = zip.GetParts().Single(p => p.Uri.OriginalString.EndsWith("WorkflowElements.xml", StringComparison.OrdinalIgnoreCase));

@@ -31,28 +31,6 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class JobsDesignTests
 	{
-		/// <summary>The stored job definitions of the tests' system database.</summary>
-		internal sealed class MemoryJobDefinitionProvider : IJobDefinitionDataProvider
-		{
-			internal static readonly List<JobDefinitionMetadata> Rows = new List<JobDefinitionMetadata>();
-
-			public void Initialize(NameValueCollection config) { }
-
-			public void AddJobDefinition(JobDefinitionMetadata jobDefinition) { Rows.Add(jobDefinition); }
-
-			public void DeleteJobDefinition(Guid jobId) { Rows.RemoveAll(r => r.Id == jobId); }
-
-			public JobDefinitionMetadata GetJobDefinition(Guid jobId) { return Rows.FirstOrDefault(r => r.Id == jobId); }
-
-			public JobDefinitionMetadata GetJobDefinition(string name) { return Rows.FirstOrDefault(r => r.Name == name); }
-
-			public IList<JobDefinitionMetadata> GetJobDefinitions() { return Rows.ToList(); }
-
-			public IList<JobDefinitionMetadata> GetJobDefinitions(string jobHostName) { return Rows.Where(r => r.HostName == jobHostName).ToList(); }
-
-			public void UpdateJobDefinition(JobDefinitionMetadata jobDefinition) { Rows[Rows.FindIndex(r => r.Id == jobDefinition.Id)] = jobDefinition; }
-		}
-
 		/// <summary>The engine's notices, as the job hosts would hear them.</summary>
 		public sealed class RecordingNotificationService : WorkflowEngineService, INotificationService
 		{
@@ -150,7 +128,7 @@ namespace SelleZo.Tests
 				+ "<persistence><database provider=\"memory\" connectionString=\"memory\" />"
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(CredentialTableProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(MemoryJobDefinitionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "</persistence>"
 				+ "<jobs.designtime><components>"
 				+ "<add type=\"SelleZo.Sequence.Jobs.BuiltInCommands.Design.BuiltInJobHostComponentFactory, SelleZo.Sequence.Jobs.BuiltInCommands.Design\" />"

@@ -66,7 +66,7 @@ namespace SelleZo.Tests
 		internal static readonly string Stores = "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
 			+ "<add type=\"" + typeof(SystemDatabase.MemoryDataStreamPackageDataProvider).AssemblyQualifiedName + "\" />"
 			+ "<add type=\"" + typeof(SystemDatabase.MemoryHotOperationDataProvider).AssemblyQualifiedName + "\" />"
-			+ "<add type=\"" + typeof(JobsDesignTests.MemoryJobDefinitionProvider).AssemblyQualifiedName + "\" />";
+			+ "<add type=\"" + typeof(SystemDatabase.MemoryJobDefinitionDataProvider).AssemblyQualifiedName + "\" />";
 
 		/// <summary>
 		/// Builds a copied studio's web.config from the site's own (<see cref="TestSites.Configure"/>): the providers
@@ -328,6 +328,33 @@ namespace SelleZo.Tests
 			string body = TestSites.Body(page);
 			Assert.Contains("<span id=\"lblDetails\">License validation failed.<br>The following error was thrown:<br>", body);
 			Assert.DoesNotContain("lbtnCreateNewVersion", body);
+		}
+
+		[Fact]
+		public void TheSignInFormSignsInAUserOfTheStoreWhoseSessionEndsOnTheLicencePage()
+		{
+			string form = TestSites.Body(site.Get("/Login.aspx", null));
+			Exchange signedIn = Send("POST", "/Login.aspx", TestSites.PostBack(form, "txtUserName=alice", "txtPassword=secret", "txtResolution=1024", "txtUserGMT=0"), null);
+
+			Assert.Equal(302, signedIn.Status);
+			Assert.Equal("/Default.aspx", PortalSite.Header(signedIn, "Location"));
+			bool expired;
+			string body = TestSites.Body(Send("GET", "/Default.aspx", null, PortalSite.SessionCookie(signedIn, out expired)));
+			Assert.Contains("<span id=\"lblDetails\">License validation failed.<br>The following error was thrown:<br>", body);
+		}
+
+		Exchange Send(string verb, string pathAndQuery, string form, string cookie)
+		{
+			var exchange = TestSites.Request(verb, pathAndQuery);
+			if (cookie != null)
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Cookie", cookie));
+			if (form != null)
+			{
+				exchange.RequestBody = Encoding.UTF8.GetBytes(form);
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Type", "application/x-www-form-urlencoded"));
+				exchange.RequestHeaders.Add(new KeyValuePair<string, string>("Content-Length", exchange.RequestBody.Length.ToString()));
+			}
+			return site.Probe.Send(exchange);
 		}
 
 		[Fact]

@@ -41,8 +41,9 @@ namespace SelleZo.Tests
 		/// <summary>
 		/// Rewrites a copied site's own web.config for a test's host, changing only what stands in for what can't be had
 		/// here: the persistence section's database and SQL Server providers become the memory database and the
-		/// providers given (a type given twice is kept once, the first), the SQL Server notification service becomes the
-		/// tests' recording one, and the stand-in services given that the site doesn't list come before the site's. The
+		/// providers given (a type given twice is kept once, the first), the notification service tells the site's engine
+		/// only (localOnly: the database's Service Broker can't be had), and the stand-in services given that the site
+		/// doesn't list come before the site's. The
 		/// engine's sections given are declared, the engine's elements given replace those of their names, and the
 		/// change given is made last.
 		/// </summary>
@@ -53,8 +54,8 @@ namespace SelleZo.Tests
 			Func<XElement, string> type = e => (string)e.Attribute("type");
 			persistence.ReplaceNodes(new XElement("database", new XAttribute("provider", "memory"), new XAttribute("connectionString", "memory")), Fragment(providers));
 			persistence.Elements().GroupBy(type).SelectMany(g => g.Skip(1)).Remove();
-			services.Elements().Where(e => type(e).StartsWith("SelleZo.Sequence.Notifications.Sql.")).ToList()
-				.ForEach(e => e.SetAttributeValue("type", typeof(JobsDesignTests.RecordingNotificationService).AssemblyQualifiedName));
+			if (sequence.Element("notifications") != null)
+				sequence.Element("notifications").SetAttributeValue("localOnly", "true");
 			services.AddFirst(Fragment(standIns).Where(s => !services.Elements().Any(e => type(e) == type(s))).ToList());
 			Merge(config.Element("configSections").Element("sectionGroup"), sections);
 			Merge(sequence, engine);

@@ -5,3 +5,5 @@ using System.Runtime.CompilerServices;
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Deployment.Data")]
 [assembly: InternalsVisibleTo("SelleZo.Tests")]
 [assembly: InternalsVisibleTo("SelleZo.Sequence.Design")]
+// The system database's stand-in (stubs/SystemDatabase) numbers the deployment versions it stores (their internal Id setters).
+[assembly: InternalsVisibleTo("SystemDatabase")]
