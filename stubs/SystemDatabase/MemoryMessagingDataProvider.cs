@@ -23,6 +23,7 @@ namespace SystemDatabase
 		static readonly List<MessageInstanceMetadata> messages = new List<MessageInstanceMetadata>();
 		static readonly List<MessageAttachmentInstanceMetadata> attachments = new List<MessageAttachmentInstanceMetadata>();
 		static readonly Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata> reminders = new Dictionary<Tuple<long, int>, TaskReminderInstanceMetadata>();
+		static readonly Dictionary<long, List<RecipientCreationResult>> breadCrumbs = new Dictionary<long, List<RecipientCreationResult>>();
 		static long lastId = 499;
 
 		static Exception NotServed() { return new NotSupportedException("The system database's stand-in: its message store does not serve this."); }
@@ -46,6 +47,7 @@ namespace SystemDatabase
 				messages.Clear();
 				attachments.Clear();
 				reminders.Clear();
+				breadCrumbs.Clear();
 				lastId = 499;
 			}
 		}
@@ -100,9 +102,31 @@ namespace SystemDatabase
 		public IEnumerable<RecipientCreationResult> CreateObsRoleRecipient(ObsRoleRecipient recipient) { throw NotServed(); }
 		public int? CalculateLoadBalancingRecipient(XDocument recipientIds) { throw NotServed(); }
 		public void RecallMessageInstanceOrganization(long messageInstanceId, int organizationId) { throw NotServed(); }
-		public void ClearRecipientBreadCrumbs(long activityInstanceId) { throw NotServed(); }
-		public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source) { throw NotServed(); }
-		public IEnumerable<RecipientCreationResult> GetRecipientsFromRecipientBreadCrumbs(long activityInstanceId) { throw NotServed(); }
+
+		// An activity instance's recipient bread crumbs: the recipients saved to be replayed (the store holds no user's
+		// calendar or time zone, so a replayed recipient has neither).
+		public void ClearRecipientBreadCrumbs(long activityInstanceId) { lock (SyncRoot) breadCrumbs.Remove(activityInstanceId); }
+
+		public void AddRecipientBreadCrumb(long workflowInstanceId, long activityInstanceId, int userId, int organizationId, string email, Guid messageBehaviorType, int createdById, int createdByOriginalId, MessageSource source)
+		{
+			lock (SyncRoot)
+			{
+				List<RecipientCreationResult> recipients;
+				if (!breadCrumbs.TryGetValue(activityInstanceId, out recipients))
+					breadCrumbs[activityInstanceId] = recipients = new List<RecipientCreationResult>();
+				recipients.Add(new RecipientCreationResult(userId, email, messageBehaviorType, organizationId, SelleZo.Sequence.Obs.EscalationLevel.NotSet, 0, Guid.Empty, TimeZoneInfo.Local, createdById, createdByOriginalId, source));
+			}
+		}
+
+		public IEnumerable<RecipientCreationResult> GetRecipientsFromRecipientBreadCrumbs(long activityInstanceId)
+		{
+			lock (SyncRoot)
+			{
+				List<RecipientCreationResult> recipients;
+				return breadCrumbs.TryGetValue(activityInstanceId, out recipients) ? recipients.ToList() : new List<RecipientCreationResult>();
+			}
+		}
+
 		public void FetchTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotServed(); }
 		public void ReturnTaskInstance(long activityInstanceId, long taskInstanceId) { throw NotServed(); }
 		public void UpdateReturnedTaskInstances(long taskInstanceId) { throw NotServed(); }
