@@ -31,71 +31,12 @@ namespace SelleZo.Tests
 		static Exception NotUsed() { return new NotSupportedException("not used by these tests"); }
 
 		/// <summary>
-		/// The organization store of the tests: users, groups and memberships held as rows, and a
-		/// licensed number of users taken from its configuration element.
+		/// The organisation the tests give the system database's stand-in's organisation store: ann (1) and ben (2) in
+		/// Sales (10, with its calendar), ben its manager and also in Export (11); passwords encrypted.
 		/// </summary>
-		internal sealed class RowsObsProvider : ObsDataProviderBase
+		static string ObsRows(string users = "1:ann::Ann:Lee;2:ben::Ben:Ray")
 		{
-			public static RowsObsProvider Current;
-			public readonly List<User> Users = new List<User>();
-			public readonly List<Group> Groups = new List<Group>();
-			// (user, group, manager of the group)
-			public readonly List<Tuple<int, int, bool>> Memberships = new List<Tuple<int, int, bool>>();
-			public readonly Dictionary<int, string> Passwords = new Dictionary<int, string>();
-			int maxUsers;
-
-			public override void Initialize(NameValueCollection config)
-			{
-				maxUsers = int.Parse(config["maxUsers"]);
-				Users.Add(NewUser(1, "Ann", "Lee"));
-				Users.Add(NewUser(2, "Ben", "Ray"));
-				Groups.Add(new Group { GroupId = 10, DisplayName = "Sales", CalendarId = new Guid("11111111-1111-1111-1111-111111111111") });
-				Groups.Add(new Group { GroupId = 11, DisplayName = "Export" });
-				Memberships.Add(Tuple.Create(1, 10, false));
-				Memberships.Add(Tuple.Create(2, 10, true));
-				Memberships.Add(Tuple.Create(2, 11, false));
-				Current = this;
-			}
-
-			static User NewUser(int id, string first, string last)
-			{
-				return new User(id, new UserPreferences(1, "~/")) { FirstName = first, LastName = last, UserName = first.ToLowerInvariant() };
-			}
-
-			public override void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Encrypted; }
-
-			public override User CreateUser(string firstName, string lastName, string useName, string email, string domain, string password, UserPasswordFormat passwordFormat, string language, string timeZoneId, int organizationRoleId, bool isGlobalAdmin, bool isDeveloper, bool isActive, Guid calendarId, int startPageId, IDictionary<string, object> extendedProperties, out MemberUpdateStatus status)
-			{
-				if (Users.Count >= maxUsers)
-				{
-					status = MemberUpdateStatus.LicensedUserNumberExceeded;
-					return null;
-				}
-				status = MemberUpdateStatus.Success;
-				User user = NewUser(Users.Max(u => u.UserId) + 1, firstName, lastName);
-				Users.Add(user);
-				Passwords[user.UserId] = password;
-				return user;
-			}
-
-			public override User GetUserByUserId(int userId) { return Users.FirstOrDefault(u => u.UserId == userId); }
-			public override Group GetGroupByGroupId(int id) { return Groups.FirstOrDefault(g => g.GroupId == id); }
-			public override IEnumerable<Group> GetMemberOf(int userId) { return Memberships.Where(m => m.Item1 == userId).Select(m => GetGroupByGroupId(m.Item2)); }
-			public override IEnumerable<Member> GetMembers(int groupId) { return Memberships.Where(m => m.Item2 == groupId).Select(m => (Member)GetUserByUserId(m.Item1)); }
-			public override bool IsUserGroupManager(int userId) { return Memberships.Any(m => m.Item1 == userId && m.Item3); }
-			public override bool IsUserGroupManager(int userId, int groupId) { return Memberships.Any(m => m.Item1 == userId && m.Item2 == groupId && m.Item3); }
-
-			// The direct managers of a user: the managers of the groups the user belongs to, each
-			// with the calendar of the group.
-			public override IEnumerable<Pair<int, Guid>> GetHierarchyRoleUserId(int userId, EscalationLevel escalationLevel, int organizationRoleId)
-			{
-				return from own in Memberships
-					   where own.Item1 == userId
-					   from manager in Memberships
-					   where manager.Item2 == own.Item2 && manager.Item3 && manager.Item1 != userId
-					   select new Pair<int, Guid>(manager.Item1, GetGroupByGroupId(own.Item2).CalendarId);
-			}
-
+			return "users=\"" + users + "\" groups=\"10:Sales:0:11111111-1111-1111-1111-111111111111;11:Export:0\" members=\"1:10;2:10:manager;2:11\" passwordFormat=\"Encrypted\"";
 		}
 
 		/// <summary>
@@ -170,7 +111,7 @@ namespace SelleZo.Tests
 		[Fact]
 		public void ObsServiceAnswersAUsersGroupsAndManagerFromTheProvidersRows()
 		{
-			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"")), engine =>
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(MemoryObsDataProvider), ObsRows() + " maxUsers=\"5\"")), engine =>
 			{
 				IObsService obs = engine.GetServiceWithCheck<IObsService>();
 
@@ -194,16 +135,16 @@ namespace SelleZo.Tests
 		[Fact]
 		public void CreatingAUserStoresTheEncodedPasswordAndStopsAtTheLicensedNumber()
 		{
-			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(RowsObsProvider), "maxUsers=\"3\"")), engine =>
+			TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine, ProviderLine(typeof(MemoryObsDataProvider), ObsRows() + " maxUsers=\"3\"")), engine =>
 			{
 				IObsService obs = engine.GetServiceWithCheck<IObsService>();
-				RowsObsProvider rows = RowsObsProvider.Current;
+				MemoryObsDataProvider rows = MemoryObsDataProvider.Current;
 
 				User cleo = obs.CreateUser("Cleo", "Fox", "cleo", "cleo@example.org", "", "s3cret", "en-US", null, 0, false, false, true, Guid.Empty, 1);
 				Assert.Equal(3, cleo.UserId);
 				// The store is set to encrypted passwords: it gets the cipher, never the password.
-				Assert.NotEqual("s3cret", rows.Passwords[3]);
-				Assert.Equal("s3cret", Cryptography.Decrypt(rows.Passwords[3]));
+				Assert.NotEqual("s3cret", rows.PasswordOf(3));
+				Assert.Equal("s3cret", Cryptography.Decrypt(rows.PasswordOf(3)));
 
 				var refused = Assert.Throws<LicenseException>(() =>
 					obs.CreateUser("Dan", "Oak", "dan", "dan@example.org", "", "pw", "en-US", null, 0, false, false, true, Guid.Empty, 1));
@@ -284,9 +225,9 @@ namespace SelleZo.Tests
 		public void AWorkingTimeTaskIsDueAfterItsRecipientsWorkingDays()
 		{
 			WithCalendars(() => TestEngines.WithEngine(runtime => Run(runtime, ObsServiceLine + MessagingServiceLine + CalendarServiceLine,
-				ProviderLine(typeof(RowsObsProvider), "maxUsers=\"5\"") + ProviderLine(typeof(SystemDatabase.MemoryMessagingDataProvider)) + CalendarProviderLines), engine =>
+				ProviderLine(typeof(MemoryObsDataProvider), ObsRows("1:ann::Ann:Lee:::" + WorkingWeekCalendars.CalendarId + ";2:ben::Ben:Ray") + " maxUsers=\"5\"")
+				+ ProviderLine(typeof(SystemDatabase.MemoryMessagingDataProvider)) + CalendarProviderLines), engine =>
 			{
-				RowsObsProvider.Current.Users[0].CalendarId = WorkingWeekCalendars.CalendarId;
 				DateTime friday = new DateTime(2026, 3, 6, 15, 0, 0);
 				var activity = new TaskActivity { Name = "Review" };
 				activity.Task.DueDate = SqExpression.Object("2");

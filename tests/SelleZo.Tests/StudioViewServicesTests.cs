@@ -54,39 +54,12 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// The tests' organisation: alice (7), bob (8) and carol (9) in Sales (2); alice manages it, bob is
-		/// its Clerk (role 1), carol its Buyer (role 2); alice's title is Buyer.
+		/// The tests' organisation, as the system database's stand-in's organisation store's settings: alice (7), bob (8)
+		/// and carol (9) in Sales (2); alice manages it, bob is its Clerk (role 1), carol its Buyer (role 2); alice's title is Buyer.
 		/// </summary>
-		internal sealed class SalesObsProvider : ObsDataProviderBase
-		{
-			readonly List<User> users = new List<User>();
-			readonly List<OrganizationRole> roles = new List<OrganizationRole> { new OrganizationRole(1, "clerk", "Clerk", "", false), new OrganizationRole(2, "buyer", "Buyer", "", false) };
-			readonly List<RoleAssignment> assignments = new List<RoleAssignment>
-			{
-				new RoleAssignment { UserId = 8, TitleId = 1, Title = "Clerk" },
-				new RoleAssignment { UserId = 9, TitleId = 2, Title = "Buyer" },
-				new RoleAssignment { UserId = 7, TitleId = 0, IsGroupManager = true }
-			};
-
-			public override void Initialize(NameValueCollection config)
-			{
-				users.Add(new User(7, new UserPreferences(1, "~/")) { UserName = "alice", FirstName = "Alice", LastName = "Lee", Email = "alice@example.com", Title = 2 });
-				users.Add(new User(8, new UserPreferences(1, "~/")) { UserName = "bob", FirstName = "Bob", LastName = "Ray", Email = "bob@example.com" });
-				users.Add(new User(9, new UserPreferences(1, "~/")) { UserName = "carol", FirstName = "Carol", LastName = "Diaz", Email = "carol@example.com" });
-			}
-
-			public override void InitializeSettings(out UserPasswordFormat passwordFormat) { passwordFormat = UserPasswordFormat.Clear; }
-			public override User GetUserByUserId(int userId) { return users.FirstOrDefault(u => u.UserId == userId); }
-			public override IEnumerable<Member> GetMembers(int groupId) { return groupId == 2 ? users.Cast<Member>().ToList() : new List<Member>(); }
-			public override IEnumerable<User> GetAdminsInGroup(int groupId) { return users.Where(u => groupId == 2 && u.UserId == 7).ToList(); }
-			public override IEnumerable<RoleAssignment> GetRoleAssignmentsForGroup(int groupId) { return groupId == 2 ? assignments : new List<RoleAssignment>(); }
-			public override IEnumerable<OrganizationRole> GetOrganizationRoles() { return roles; }
-			public override IDictionary<string, object> GetUserExtendedProperties(int userId) { return new Dictionary<string, object>(); }
-			public override UserPreferences GetUserPreferences(int userId) { return GetUserByUserId(userId).UserPreferences; }
-
-			public override Group GetGroupByGroupId(int id) { return id == 2 ? new Group { GroupId = 2, DisplayName = "Sales" } : null; }
-			public override bool IsExistsUsersWithoutRole(int groupId) { return GetMembers(groupId).OfType<User>().Any(u => !assignments.Any(a => a.UserId == u.UserId && a.TitleId != 0)); }
-		}
+		internal const string SalesOrganization = "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\""
+			+ " users=\"7:alice:secret:Alice:Lee:alice@example.com:2;8:bob:pw:Bob:Ray:bob@example.com;9:carol:pw:Carol:Diaz:carol@example.com\""
+			+ " groups=\"2:Sales:0\" roles=\"1:Clerk;2:Buyer\" members=\"7:2:manager;8:2;9:2\" assignments=\"8:2:1;9:2:2\" />";
 
 		/// <summary>
 		/// An engine as the studio's configuration lists it: the workflow and Obs services and the
@@ -107,7 +80,7 @@ namespace SelleZo.Tests
 				+ "<add type=\"" + typeof(MemoryDefinitionDataProvider).AssemblyQualifiedName + "\" activityTypes=\"" + activityTypes + "\" globalVariables=\"true\" />"
 				+ "<add type=\"" + typeof(MemoryExecutionDataProvider).AssemblyQualifiedName + "\" />"
 				+ "<add type=\"" + typeof(MemorySystemDataSourceProvider).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"" + typeof(SalesObsProvider).AssemblyQualifiedName + "\" />"
+				+ SalesOrganization
 				+ "</persistence></sequence.engine>");
 		}
 
@@ -294,7 +267,7 @@ namespace SelleZo.Tests
 			: base("",
 				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity)) + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryExecutionDataProvider, SystemDatabase\" />"
-				+ "<add type=\"" + typeof(StudioViewServicesTests.SalesObsProvider).AssemblyQualifiedName + "\" />"
+				+ StudioViewServicesTests.SalesOrganization
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
 		{
 		}
