@@ -4,8 +4,11 @@ using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Transactions;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Administration;
+using SelleZo.Sequence.Administration.ActiveDirectory;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
@@ -18,11 +21,16 @@ namespace SystemDatabase
 	/// the workflow spaces it puts in them. A category's sub-tree lists its child categories (fldType 1) and then its
 	/// workflow spaces (fldType 2). The organisation's roles are the organisation store's (fldName, fldTitleDesc); it keeps
 	/// no page texts (a page's text ids stay as they are) and no tables; a workflow space's open instances are counted in
-	/// the instance store (none without one). Listed by name (the class is internal, as the store contracts are):
+	/// the instance store (none without one). It keeps the directory property mappings, per property type: a save
+	/// replaces the type's mapping, and within an ambient transaction it stands only if that transaction commits, as the
+	/// SQL Server provider's write inside it would; a property a save adds is refused, as the SQL Server provider refuses
+	/// it, when its SQL type is not a plain SQL Server type (ArgumentException). It holds none of the directory
+	/// synchronisation service's state rows, so the service's state is the one read with no row (stopped, no dates).
+	/// Listed by name (the class is internal, as the store contracts are):
 	/// "SystemDatabase.MemoryAdministrationDataProvider, SystemDatabase". Each engine start (Initialize) starts from an
 	/// empty store. Members no job reaches are not served.
 	/// </summary>
-	internal sealed class MemoryAdministrationDataProvider : IAdministrationDataProvider, IAdministrationDataProviderEx
+	internal sealed class MemoryAdministrationDataProvider : IAdministrationDataProvider, IAdministrationDataProviderEx, IActiveDirectoryAdministrationDataProvider
 	{
 		sealed class Category
 		{
@@ -34,6 +42,7 @@ namespace SystemDatabase
 		static readonly object SyncRoot = new object();
 		static readonly List<Category> categories = new List<Category>();
 		static readonly List<Tuple<Guid, Guid>> spaces = new List<Tuple<Guid, Guid>>();
+		static readonly Dictionary<PropertyType, List<ActiveDirectoryPropertyInfo>> directoryProperties = new Dictionary<PropertyType, List<ActiveDirectoryPropertyInfo>>();
 
 		static Exception NotServed() { return new NotSupportedException("The system database's stand-in: its administration store does not serve this."); }
 
@@ -43,6 +52,7 @@ namespace SystemDatabase
 			{
 				categories.Clear();
 				spaces.Clear();
+				directoryProperties.Clear();
 			}
 		}
 
@@ -121,6 +131,40 @@ namespace SystemDatabase
 				.ToDictionary(w => w.Name, w => instances == null ? 0 : instances.QueryWorkflowInstances(new WorkflowInstanceSelectArguments { WorkflowId = w.Id }, 0)
 					.Count(i => i.Status < WorkflowInstanceStatus.Completed));
 		}
+
+		public IList<ActiveDirectoryPropertyInfo> GetCurrentActiveDirectoryProperties(PropertyType propertyType)
+		{
+			List<ActiveDirectoryPropertyInfo> properties;
+			lock (SyncRoot)
+				return directoryProperties.TryGetValue(propertyType, out properties) ? properties.ToList() : new List<ActiveDirectoryPropertyInfo>();
+		}
+
+		public IList<ActiveDirectoryPropertyInfo> UpdateActiveDirectoryProperties(PropertyType propertyType, IList<ActiveDirectoryPropertyInfo> activeDirectoryProperties)
+		{
+			var properties = activeDirectoryProperties.ToList();
+			IList<ActiveDirectoryPropertyInfo> current = GetCurrentActiveDirectoryProperties(propertyType);
+			// The SQL Server provider adds a column for each property the save adds (but the names it keeps on its own
+			// tables) and refuses a type that is not a plain SQL Server type.
+			string[] kept = propertyType == PropertyType.User ? new[] { "givenName", "sn", "sAMAccountName", "mail", "thumbnailPhoto" } : new[] { "name" };
+			foreach (ActiveDirectoryPropertyInfo property in properties)
+				if (!current.Any(p => p.PropertyName == property.PropertyName) && !kept.Contains(property.PropertyName)
+					&& (property.PropertySQLType == null || !Regex.IsMatch(property.PropertySQLType, @"^\s*\[?[A-Za-z_][A-Za-z0-9_]*\]?(\s*\(\s*([0-9]+|max)\s*(,\s*[0-9]+\s*)?\))?\s*$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant)))
+					throw new ArgumentException("The column type is not a valid SQL Server data type.", "type");
+
+			// Inside an ambient transaction the save stands only if the transaction commits.
+			Transaction transaction = Transaction.Current;
+			if (transaction == null)
+				lock (SyncRoot) directoryProperties[propertyType] = properties;
+			else
+				transaction.TransactionCompleted += (sender, e) =>
+				{
+					if (e.Transaction.TransactionInformation.Status == TransactionStatus.Committed)
+						lock (SyncRoot) directoryProperties[propertyType] = properties;
+				};
+			return new List<ActiveDirectoryPropertyInfo>();
+		}
+
+		public ActiveDirectoryServiceStatus GetState() { return new ActiveDirectoryServiceStatus(); }
 
 		public MoveResult MoveCategory(Guid categoryId, Guid newParentId) { throw NotServed(); }
 		public MoveResult MoveWorkflowSpaceToCategory(Guid workflowSpaceId, Guid oldCategoryId, Guid newCategoryId) { throw NotServed(); }
