@@ -4,11 +4,11 @@ using System.Collections.Specialized;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Transactions;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Administration;
 using SelleZo.Sequence.Administration.ActiveDirectory;
+using SelleZo.Sequence.Administration.Data.Sql;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Providers;
 using SelleZo.Sequence.Runtime;
@@ -147,9 +147,8 @@ namespace SystemDatabase
 			// tables) and refuses a type that is not a plain SQL Server type.
 			string[] kept = propertyType == PropertyType.User ? new[] { "givenName", "sn", "sAMAccountName", "mail", "thumbnailPhoto" } : new[] { "name" };
 			foreach (ActiveDirectoryPropertyInfo property in properties)
-				if (!current.Any(p => p.PropertyName == property.PropertyName) && !kept.Contains(property.PropertyName)
-					&& (property.PropertySQLType == null || !Regex.IsMatch(property.PropertySQLType, @"^\s*\[?[A-Za-z_][A-Za-z0-9_]*\]?(\s*\(\s*([0-9]+|max)\s*(,\s*[0-9]+\s*)?\))?\s*$", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant)))
-					throw new ArgumentException("The column type is not a valid SQL Server data type.", "type");
+				if (!current.Any(p => p.PropertyName == property.PropertyName) && !kept.Contains(property.PropertyName))
+					SqlAdministrationDataProvider.GetColumnSqlType(property.PropertySQLType);
 
 			// Inside an ambient transaction the save stands only if the transaction commits.
 			Transaction transaction = Transaction.Current;

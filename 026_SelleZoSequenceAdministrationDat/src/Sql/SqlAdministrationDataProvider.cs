@@ -1395,7 +1395,7 @@ ORDER   BY s.[name], sp.[name]");
 			}
 		}
 
-		private static string GetColumnSqlType(string type)
+		internal static string GetColumnSqlType(string type)
 		{
 			// Accepts only a bare type name, optionally bracketed, with an optional length or
 			// precision and scale, for example "nvarchar(256)", "nvarchar(max)" or "decimal(18,
