@@ -1,72 +1,25 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Linq;
 using SelleZo.Sequence.Deployment.Solutions;
 using SelleZo.Sequence.Deployment.Solutions.Providers;
 
 namespace SystemDatabase
 {
 	/// <summary>
-	/// The system database's stand-in: its store of the solutions' deployment versions, kept in memory: each version with
-	/// its package and the package's content type, numbered from 1 in the order stored.
+	/// The system database's stand-in: its store of the solutions' deployment versions, kept in memory (see
+	/// <see cref="MemoryDeploymentVersions{TVersion}"/>).
 	/// It is listed by name: "SystemDatabase.MemorySolutionDeploymentDataProvider, SystemDatabase".
 	/// </summary>
-	internal sealed class MemorySolutionDeploymentDataProvider : ISolutionDeploymentDataProvider
+	internal sealed class MemorySolutionDeploymentDataProvider : MemoryDeploymentVersions<SolutionDeploymentVersion>, ISolutionDeploymentDataProvider
 	{
-		internal static readonly List<Tuple<SolutionDeploymentVersion, byte[], string>> Versions = new List<Tuple<SolutionDeploymentVersion, byte[], string>>();
+		protected override int IdOf(SolutionDeploymentVersion version) { return version.Id; }
+		protected override void Number(SolutionDeploymentVersion version, int id) { version.Id = id; }
+		protected override Guid OwnerOf(SolutionDeploymentVersion version) { return version.SolutionId; }
+		protected override string NameOf(SolutionDeploymentVersion version) { return version.Name; }
 
-		public void Initialize(NameValueCollection config)
+		protected override void Note(SolutionDeploymentVersion version, string comments, string remarks)
 		{
-		}
-
-		public IEnumerable<SolutionDeploymentVersion> GetDeploymentVersions(Guid solutionId)
-		{
-			lock (Versions) return Versions.Select(v => v.Item1).Where(v => v.SolutionId == solutionId).ToList();
-		}
-
-		public SolutionDeploymentVersion GetDeploymentVersion(int versionId, Guid solutionId)
-		{
-			lock (Versions) return Versions.Select(v => v.Item1).FirstOrDefault(v => v.Id == versionId && v.SolutionId == solutionId);
-		}
-
-		public SolutionDeploymentVersion GetDeploymentVersion(string name, Guid solutionId)
-		{
-			lock (Versions) return Versions.Select(v => v.Item1).FirstOrDefault(v => v.Name == name && v.SolutionId == solutionId);
-		}
-
-		public void AddDeploymentVersion(SolutionDeploymentVersion version, byte[] package, string contentType)
-		{
-			lock (Versions)
-			{
-				version.Id = Versions.Count == 0 ? 1 : Versions.Max(v => v.Item1.Id) + 1;
-				Versions.Add(Tuple.Create(version, package, contentType));
-			}
-		}
-
-		public void UpdateDeploymentVersion(int versionId, string comments, string remarks)
-		{
-			lock (Versions)
-				foreach (SolutionDeploymentVersion version in Versions.Select(v => v.Item1).Where(v => v.Id == versionId))
-				{
-					version.Comments = comments;
-					version.Remarks = remarks;
-				}
-		}
-
-		public void DeleteDeploymentVersion(int versionId)
-		{
-			lock (Versions) Versions.RemoveAll(v => v.Item1.Id == versionId);
-		}
-
-		public byte[] GetDeploymentVersionPackage(int versionId, out string contentType)
-		{
-			lock (Versions)
-			{
-				var version = Versions.FirstOrDefault(v => v.Item1.Id == versionId);
-				contentType = version == null ? null : version.Item3;
-				return version == null ? null : version.Item2;
-			}
+			version.Comments = comments;
+			version.Remarks = remarks;
 		}
 	}
 }
