@@ -114,7 +114,7 @@ namespace SelleZo.Sequence.Studio.Administration
             public string authMode { get; set; }
         }
 
-        [WebMethod(EnableSession = true)]
+        [WebMethod(EnableSession = true, MessageName = "CheckAccessMenuItems")]
         public MenuItem[] CheckAccess(Guid workflowSpaceId, MenuItem[] menuItems)
         {
             var workflowSpace = WorkflowDefinitionService.GetWorkflowSpace(workflowSpaceId);
