@@ -77,11 +77,12 @@ namespace SelleZo.Sequence.Studio.BaseControls
 		{
 			get
 			{
-				// This reads the field, so it stays null until ActivityInstance has been read at
-				// least once after setting the id.
-				if (activityInstance != null)
+				// This reads the ActivityInstance property, so the instance is fetched from the id
+				// when it has been set.
+				ActivityInstance instance = this.ActivityInstance;
+				if (instance != null)
 				{
-					return activityInstance.WorkflowInstance;
+					return instance.WorkflowInstance;
 				}
 				return null;
 			}
