@@ -91,11 +91,12 @@ namespace SelleZo.Sequence.Studio.BasePages
         }
 
         /// <summary>
-        /// Access is granted only when the activity instance lookup finds a record.
+        /// Access is granted only when the activity instance lookup finds a record and the
+        /// base page's access check passes.
         /// </summary>
         protected override bool IsAccessAllowed()
         {
-            return this.ActivityInstance != null;
+            return this.ActivityInstance != null && base.IsAccessAllowed();
         }
     }
 }
