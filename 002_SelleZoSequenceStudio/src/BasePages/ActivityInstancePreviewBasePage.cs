@@ -97,12 +97,12 @@ namespace SelleZo.Sequence.Studio.BasePages
 		}
 
 		/// <summary>
-		/// WorkflowInstance is dereferenced without a null check, so an unknown instance id throws
-		/// instead of returning false.
+		/// A missing or unknown workflow instance id denies access by returning false.
 		/// </summary>
 		protected override bool IsAccessAllowed()
 		{
-			return this.HasDesignTimePermissions(
+			return this.WorkflowInstance != null
+			&& this.HasDesignTimePermissions(
 				this.WorkflowInstance.Workflow,
 				WorkflowDesignTimeAuthorizedActions.View)
 			&& this.WorkflowInstance.AuthorizationContext.CheckAccess(WorkflowRuntimeAuthorizedActions.ViewInstance);
