@@ -71,13 +71,13 @@ namespace SelleZo.Sequence.Studio
 
                 // The inline script goes to the sign-in page with signout=true, so a single
                 // provider does not re-authenticate at once. The startup script registered next
-                // points at Default.aspx.
+                // points at the same sign-in page.
                 builder.AppendFormat("window.location.href = \"{0}\";\n\t", this.Page.ResolveClientUrl("~/ClaimsLogin.aspx?signout=true"));
                 builder.Append("window.resizeTo(iLeft,iTop);\n\t");
                 builder.Append("window.moveTo(0,0);\n");
                 this.Page.ClientScript.RegisterStartupScript(typeof(System.Type), "Scr1",
                     "<Script language=javascript> {iTop = window.top.screen.availHeight;\tiLeft = window.top.screen.availWidth;"
-                    + "window.location.href = '" + this.Application["Default.aspx"] + "'; window.resizeTo(iLeft,iTop); window.moveTo(0,0); }</Script>");
+                    + "window.location.href = '" + this.Page.ResolveClientUrl("~/ClaimsLogin.aspx?signout=true") + "'; window.resizeTo(iLeft,iTop); window.moveTo(0,0); }</Script>");
             }
 
             builder.Append("//-->\n</script>\n");
