@@ -295,7 +295,7 @@ namespace SelleZo.Sequence.Studio.Controls
             if (destNode != null)
             {
                 // With one or no selected nodes the dragged node itself is moved. With several,
-                // each selected node's parent is passed in.
+                // each selected node is passed in.
                 if (sourceNode.TreeView.SelectedNodes.Count <= 1)
                 {
                     PerformDragAndDrop(sourceNode, destNode);
@@ -304,8 +304,7 @@ namespace SelleZo.Sequence.Studio.Controls
                 {
                     foreach (var node in sourceNode.TreeView.SelectedNodes)
                     {
-                        var parentNode = node.ParentNode;
-                        PerformDragAndDrop(parentNode, destNode);
+                        PerformDragAndDrop(node, destNode);
                     }
                 }
                 // The destination is expanded so the moved node is visible, and checks are cleared
@@ -973,7 +972,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             protected override void RenderContents(HtmlTextWriter writer)
             {
-                Attributes["SolutionId"] = this.Solution.Id.ToString();
+                Attributes["SolutionId"] = this.SolutionId.ToString();
                 base.RenderContents(writer);
             }
             #endregion
