@@ -498,13 +498,13 @@ namespace SelleZo.Sequence.Studio.Controls
 			else
 			{
 				var cmb = (MultipleValuedDropDownList)container.FindControl("cmb" + this.property.Name);
-				// The split depends on no key value containing a comma. keys[i] assumes the
-				// selected value has at least as many parts as KeyMembers.
+				// The split depends on no key value containing a comma. Keys past the selected
+				// value's parts, as when nothing is selected, are set to null.
 				var keys = cmb.SelectedValue.Split(new[] { ',' });
 				for (int i = 0; i < property.Association.KeyMembers.Count; i++)
 				{
 					EntityProperty key = property.Association.KeyMembers[i];
-					if (string.IsNullOrEmpty(keys[i]))
+					if (i >= keys.Length || string.IsNullOrEmpty(keys[i]))
 					{
 						dic[key.Name] = null;
 					}
