@@ -69,8 +69,8 @@ namespace SelleZo.Sequence.Studio
 
 				AuthenticatedUser user = WorkflowEngineHttpModule.Engine.GetCurrentUser();
 				IObsService obs = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IObsService>();
-				// double.Parse uses the current culture, so the decimal separator must match it.
-				obs.UpdateUserGMT(user.UserId, double.Parse(userGMT));
+				// double.Parse uses the invariant culture, so the decimal separator is a dot.
+				obs.UpdateUserGMT(user.UserId, double.Parse(userGMT, System.Globalization.CultureInfo.InvariantCulture));
 
 				// An empty entry means Application_Start did not finish, so the page shows a
 				// message and stops.
