@@ -90,7 +90,7 @@ namespace SelleZo.Sequence.Studio
 				{
 					AuthenticatedUser user = SelleZo.Sequence.Web.WorkflowEngineHttpModule.Engine.GetCurrentUser();
 					IObsService obs = SelleZo.Sequence.Web.WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IObsService>();
-					obs.UpdateUserGMT(user.UserId, double.Parse(userGMT));
+					obs.UpdateUserGMT(user.UserId, double.Parse(userGMT, System.Globalization.CultureInfo.InvariantCulture));
 
 					// An empty entry means Application_Start did not finish, so a message is shown
 					// instead of navigating.
