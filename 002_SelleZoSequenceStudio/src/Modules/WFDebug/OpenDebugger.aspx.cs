@@ -61,9 +61,13 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
             debuggingService.AttachDebugger(workflowInstance.Id);
 
             // The last activity instance is where client-side debugging opens; an instance with no
-            // activity instances gives null here and the format call below throws.
+            // activity instances gives null here and no debugging script is registered.
             var startActivity = workflowInstance.ActivityInstances.LastOrDefault();
             txtWorkflowInstanceId.Text = workflowInstance.Id.ToString();
+            if (startActivity == null)
+            {
+                return;
+            }
 
             this.ClientScript.RegisterClientScriptBlock(
                 typeof(Page),
