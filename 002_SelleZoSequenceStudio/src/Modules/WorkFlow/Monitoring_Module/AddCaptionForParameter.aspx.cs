@@ -115,6 +115,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
             string lngId = Request.QueryString["lngId"];
             select = string.Empty;
 
+            using (values)
             while (values.Read())
             {
                 int i = 0;
