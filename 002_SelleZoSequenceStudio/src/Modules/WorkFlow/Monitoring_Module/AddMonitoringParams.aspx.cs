@@ -352,30 +352,38 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
             }
             ddDefault.Items.Add(tmpli);
 
-            while (dr.Read())
+            try
             {
-                ListItem tmp = new ListItem(dr[displayValue].ToString());
-                ddDefault.Items.Add(tmp);
-
-
-                int i = 0;
-                for (; i < dr.FieldCount; i++)
+                while (dr.Read())
                 {
-                    if (dr.GetName(i).ToLower() == "fldid")
+                    ListItem tmp = new ListItem(dr[displayValue].ToString());
+                    ddDefault.Items.Add(tmp);
+
+
+                    int i = 0;
+                    for (; i < dr.FieldCount; i++)
                     {
-                        tmp.Value = dr[i].ToString();
-                        break;
+                        if (dr.GetName(i).ToLower() == "fldid")
+                        {
+                            tmp.Value = dr[i].ToString();
+                            break;
+                        }
+                    }
+                    if (i == dr.FieldCount) 
+                    {
+                        tmp.Value = dr[displayValue].ToString();
+                    }
+                    if (tmp.Value == defaultSelect && tmpselect == 0)
+                    {
+                        tmp.Selected = true;
+                        tmpselect = 1;
                     }
                 }
-                if (i == dr.FieldCount) 
-                {
-                    tmp.Value = dr[displayValue].ToString();
-                }
-                if (tmp.Value == defaultSelect && tmpselect == 0)
-                {
-                    tmp.Selected = true;
-                    tmpselect = 1;
-                }
+            }
+            finally
+            {
+                if (dr != null)
+                    dr.Close();
             }
         }
 
@@ -558,7 +566,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                         ddDefault.Style["display"] = "none";
                         txtDefault.Style["display"] = "block";
                         chkDefault.Style["display"] = "none";
-                        txtDefault.Text = DateTime.Parse(chartList[chartId].SPParameters[data.ParameterName].DefaultValue.ToString()).ToString(GlobalizationInfo.Current.DateFormat);
+                        string dtDefault = chartList[chartId].SPParameters[data.ParameterName].DefaultValue.ToString();
+                        txtDefault.Text = string.IsNullOrEmpty(dtDefault) ? string.Empty : DateTime.Parse(dtDefault).ToString(GlobalizationInfo.Current.DateFormat);
                     }
                     else
                     {
