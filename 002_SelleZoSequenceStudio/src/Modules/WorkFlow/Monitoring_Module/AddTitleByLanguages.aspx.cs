@@ -118,6 +118,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                     ddLng.Items.Add(item);
                 }                
             }
+            sqlDataReader.Close();
             if (select != string.Empty)
             { ddLng.SelectedValue = select; }
             // With a single choice there is no further language left to add after saving, so "save
