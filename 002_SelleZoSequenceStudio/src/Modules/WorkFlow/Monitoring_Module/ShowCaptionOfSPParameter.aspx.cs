@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                     noItemsDiv.Style.Add("display", "none");
                 }
 
-                for (int i = 0; i < chartList[ChartId].SPParameters[indexParam].Caption.Count; i++)
+                for (int i = 0; chartList[ChartId].SPParameters[indexParam].Caption != null && i < chartList[ChartId].SPParameters[indexParam].Caption.Count; i++)
                 {
                     myTable.Rows.Add(myTable.NewRow());
 
