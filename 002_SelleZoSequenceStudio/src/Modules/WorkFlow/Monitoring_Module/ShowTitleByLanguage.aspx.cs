@@ -220,7 +220,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
 
             // Dids[0] now holds the localized delete prompt that the client confirmDelete script
             // reads.
-            Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "alert", "var messageDelete='" + Dids[0] + "';", true);
+            Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "alert", "var messageDelete=" + HttpUtility.JavaScriptStringEncode(Dids[0], true) + ";", true);
 
             dgData.Columns[1].HeaderText = id[0];
             dgData.Columns[2].HeaderText = id[1];
@@ -258,9 +258,9 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                 // prompt.
                 string id = e.Item.Cells[4].Text;
                 // Titles and descriptions are user text, so they are HTML-encoded before display.
-                e.Item.Cells[1].Text = Server.HtmlEncode((string)drv["Languages"]);
-                e.Item.Cells[2].Text = Server.HtmlEncode((string)drv["Title"]);
-                e.Item.Cells[3].Text = Server.HtmlEncode((string)drv["Description"]);
+                e.Item.Cells[1].Text = Server.HtmlEncode(Convert.ToString(drv["Languages"]));
+                e.Item.Cells[2].Text = Server.HtmlEncode(Convert.ToString(drv["Title"]));
+                e.Item.Cells[3].Text = Server.HtmlEncode(Convert.ToString(drv["Description"]));
                 string chartId = dgData.DataKeys[e.Item.ItemIndex].ToString();
 
                 e.Item.Attributes.Add("onclick", "window.location.href = 'AddTitleByLanguages.aspx?Up=1&lngId=" + id + "&ChartId=" + chartId + "';");
