@@ -179,9 +179,13 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                             string xm = "<Parameters><Parameter><Name>@twfGuid</Name><Type>guid</Type><Size/><Value/></Parameter>";
                             if (index == 0)
                                 xm = xm + "</Parameters>";
-                            int len = xmlParameters.Length - 12;
-                            string xc = xmlParameters.Substring(12, len);
-                            xmlParameters = xm + xc;
+                            else
+                            {
+                                int len = xmlParameters.Length - 12;
+                                string xc = xmlParameters.Substring(12, len);
+                                xm = xm + xc;
+                            }
+                            xmlParameters = xm;
                         }
 
 
@@ -231,27 +235,30 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                 parameters[0].Value = columnName;
                 sqlReader = Util.GetDataReader(spName, parameters);
 
-                while (sqlReader.Read())
+                using (sqlReader)
                 {
-                    ListItem opt = new ListItem(sqlReader[columnValue].ToString());
-
-                    int index;
-                    for (index = 0; index < sqlReader.FieldCount; index++)
+                    while (sqlReader.Read())
                     {
-                        if (sqlReader.GetName(index).ToLower() == "fldid")
+                        ListItem opt = new ListItem(sqlReader[columnValue].ToString());
+
+                        int index;
+                        for (index = 0; index < sqlReader.FieldCount; index++)
                         {
-                            opt.Value = sqlReader[index].ToString();
-                            break;
+                            if (sqlReader.GetName(index).ToLower() == "fldid")
+                            {
+                                opt.Value = sqlReader[index].ToString();
+                                break;
+                            }
                         }
-                    }
-                    if (index == sqlReader.FieldCount)//not found fldid
-                    {
-                        opt.Value = sqlReader[columnValue].ToString();//display value
+                        if (index == sqlReader.FieldCount)//not found fldid
+                        {
+                            opt.Value = sqlReader[columnValue].ToString();//display value
 
-                    }
+                        }
 
-                    xml += "<value>"+ opt.Value + "</value>";
-                    xml += "<text>"+ opt.Text + "</text>";
+                        xml += "<value>"+ System.Security.SecurityElement.Escape(opt.Value) + "</value>";
+                        xml += "<text>"+ System.Security.SecurityElement.Escape(opt.Text) + "</text>";
+                    }
                 }
                 xml += "</root>";
             }
