@@ -109,10 +109,9 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard
                     
                     // Create Node
                     // -----------
-                    if (oldLevel > FunctionLevel)
+                    if (oldLevel > FunctionLevel || FunctionLevel == 0)
                     {
-                        // With no stack, a level-0 row that follows another level-0 row stays in
-                        // the previous group's child table.
+                        // With no stack, every level-0 row goes back to the root table.
                         tableParent = CH0;
                     }
                     System.Web.UI.WebControls.Table table = GetNode(tableParent,
