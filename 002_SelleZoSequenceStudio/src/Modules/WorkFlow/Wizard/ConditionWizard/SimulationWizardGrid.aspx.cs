@@ -21,16 +21,17 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard
         protected System.Web.UI.WebControls.Button btnAdd;
         protected System.Web.UI.WebControls.Button btnFinish;
         /// <summary>
-        /// This field is static, so one DataSet is shared by every user and request in the
-        /// application domain, and it is rebuilt on each first (non-postback) load.
+        /// This DataSet is kept in the page's view state, so each page has its own copy, and
+        /// it is rebuilt on each first (non-postback) load.
         /// </summary>
-        protected static System.Data.DataSet ds;
+        protected System.Data.DataSet ds;
 
         protected void Page_Load(object sender, System.EventArgs e)
         {
             if (!IsPostBack)
             {
                 ds = new DataSet();
+                ViewState["SimData"] = ds;
                 ds.Tables.Add("tblSim");
                 ds.Tables["tblSim"].Columns.Add("fldID");
                 ds.Tables["tblSim"].Columns.Add("fldActField");
@@ -69,6 +70,10 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard
                 // The reader is closed only after binding; an exception before this line leaves it
                 // open.
                 dr.Close();
+            }
+            else
+            {
+                ds = (DataSet)ViewState["SimData"];
             }
         }
 
