@@ -153,6 +153,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ConditionWizard
                         // When the level drops, Pop on an empty stack throws; the catch logs it
                         // and ends the tree.
                         tableParent = (System.Web.UI.WebControls.Table)st.Pop();
+                        for (int i = level + 1; i < oldLevel; i++)
+                            tableParent = (System.Web.UI.WebControls.Table)st.Pop();
                     }
                     System.Web.UI.WebControls.Table table = GetNode(tableParent,
                         docName,
