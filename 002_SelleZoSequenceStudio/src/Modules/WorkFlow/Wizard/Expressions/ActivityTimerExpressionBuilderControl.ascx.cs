@@ -290,6 +290,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.Expressions
 
         private void FillLists()
         {
+            FillFilterDropDownList();
             FillUserListBox();
             FillDepartmentListBox();
             FillFieldsListBox();
