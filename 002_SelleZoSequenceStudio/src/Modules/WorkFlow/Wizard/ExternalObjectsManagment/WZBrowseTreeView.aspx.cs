@@ -3,6 +3,7 @@ using SelleZo.Sequence.Design.Web.UI.WebControls;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.Design.Web.UI;
 using System.IO;
+using System.Web;
 
 namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ExternalObjectsManagment
 {
@@ -47,8 +48,11 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ExternalObjectsManagme
 		private void BuildTree(TreeNode node)
 		{
 			string path = node.Value;
-			var dir = new DirectoryInfo(path);
-			if (dir.Exists)
+			var rootPath = Path.GetFullPath(Server.MapPath("~/Shared Resources")).TrimEnd(Path.DirectorySeparatorChar);
+			var fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar);
+			var dir = new DirectoryInfo(fullPath);
+			if (dir.Exists && (string.Equals(fullPath, rootPath, StringComparison.OrdinalIgnoreCase)
+				|| fullPath.StartsWith(rootPath + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)))
 			{
 				var directories = dir.GetDirectories();
 				foreach (var directory in directories)
@@ -74,7 +78,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.ExternalObjectsManagme
 					// Resources\a\b.txt becomes \\a\\b.txt.
 					var fileFullName = file.FullName.Replace(mappedPath, "").Replace(@"\", @"\\");
 					var fileName = Path.GetFileName(file.FullName);
-					var text = @"<span ondblclick=""ShowFullPath('" + fileFullName + @";" + fileName + @"')"">" + file.Name + @"</span>";
+					var text = @"<span ondblclick=""ShowFullPath('" + HttpUtility.HtmlAttributeEncode((fileFullName + @";" + fileName).Replace("'", @"\'")) + @"')"">" + HttpUtility.HtmlEncode(file.Name) + @"</span>";
 					var currentFile = new TreeNode(text, fileFullName)
 									{
 										PopulateOnDemand = false,
