@@ -66,6 +66,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 				FormsName.Visible = false;
 				subFormTd.Visible = false;
 			}
+			reader.Close();
 		}
 
 		#region Web Form Designer generated code
