@@ -42,7 +42,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 		{
 			if (masterPage.Validate()) 
 			{
-				ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "next", " if (checkValidity()) {parent.returnValue='" + masterPage.Expression.ToString().Replace("\r\n", "\\r\\n").Replace("'", "\\'") + "'; top.closeDialog(window);}", true);
+				ClientScript.RegisterStartupScript(typeof(System.Web.UI.Page), "next", " if (checkValidity()) {parent.returnValue='" + masterPage.Expression.ToString().Replace("\\", "\\\\").Replace("\r\n", "\\r\\n").Replace("\r", "\\r").Replace("\n", "\\n").Replace("'", "\\'").Replace("<", "\\x3c") + "'; top.closeDialog(window);}", true);
 			}
 		}
 	}
