@@ -301,11 +301,13 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                                     var filters = new Dictionary<string, object>();
                                     filters.Add("fldId", value);
 
-                                    var resultSet = (System.Data.IDataReader)executor.Execute(filters);
-                                    if (resultSet.Read())
+                                    using (var resultSet = (System.Data.IDataReader)executor.Execute(filters))
                                     {
-                                        var text = resultSet[comb.DataTextField].ToString();
-                                        labelValue = text != string.Empty ? text : value;
+                                        if (resultSet.Read())
+                                        {
+                                            var text = resultSet[comb.DataTextField].ToString();
+                                            labelValue = text != string.Empty ? text : value;
+                                        }
                                     }
                                 }
                             }
@@ -409,7 +411,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                 var dbSource = (DbTableDataSourceDefinition)filteredField.DataSource;
                 var relation = dbSource.Relations.FirstOrDefault();
 
-                dataSource = dbSource.CommandText;
+                dataSource = System.Web.HttpUtility.JavaScriptStringEncode(dbSource.CommandText);
 
                 if (isFiltered && (filteredField.FilteringField != null))
                 {
@@ -1332,6 +1334,9 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             {
                 GetService<Design.IUIService>().ShowError(ex.Message);
             }
+
+            if (form == null)
+                return;
 
             var pageSize = !form.IsMultiple ? 1 : ((MultipleFormSettings)form.Settings).PageSize;
 
