@@ -112,6 +112,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                 // The procedure returns the columns of this field's table first and, when a second
                 // name is given, the columns of the filtering table as a second result set.
                 rdPins = Util.GetDataReader("spDev_GetFirstRowFilter", prmTable, prmTableFilterBy);
+                try
+                {
                 // Only column names are read from the schema; the row data is not used.
                 for (int i = 0; i < rdPins.FieldCount; i++)
                 {
@@ -138,6 +140,11 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                         drpFieldsList.Items.Add(oItem);
                     }
                 }
+                }
+                finally
+                {
+                    rdPins.Close();
+                }
                 // Saving needs a column on the filtering side; an empty second list keeps the
                 // button disabled.
                 Button1.Enabled = (drpFieldsList.SelectedIndex != -1);
@@ -155,8 +162,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             combo = (ListField)FormDesigner.Form.GetField(new Guid(drpComboList.SelectedValue));
             if (combo != null)
             {
-                // Casts without a check, so a non-table data source throws here.
-                if (combo.DataSource != null)
+                // Only a table-bound data source supplies a table name.
+                if (combo.DataSource is DbTableDataSourceDefinition)
                     tableName = ((DbTableDataSourceDefinition)combo.DataSource).TableName;
             }
             drpFieldsList.Items.Clear();
@@ -164,10 +171,12 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
             {
                 SqlParameter prmTable = new SqlParameter("@tableName", DbType.String);
                 prmTable.Value = tableName;
-                SqlDataReader rdPins = Util.GetDataReader("spDev_GetFirstRow", prmTable);
-                for (int i = 0; i < rdPins.FieldCount; i++)
+                using (SqlDataReader rdPins = Util.GetDataReader("spDev_GetFirstRow", prmTable))
                 {
-                    drpFieldsList.Items.Add(new ListItem(rdPins.GetName(i), rdPins.GetName(i)));
+                    for (int i = 0; i < rdPins.FieldCount; i++)
+                    {
+                        drpFieldsList.Items.Add(new ListItem(rdPins.GetName(i), rdPins.GetName(i)));
+                    }
                 }
             }
             // Nothing is selected after the list is rebuilt unless the first item is picked by
