@@ -55,7 +55,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 					activity.Alias = Request.Form["txtAlias"];
 					activity.Description = Request.Form["txtDescription"];
 					DbTableDataSourceDefinition dbdsd = activity.DataSource as DbTableDataSourceDefinition;
-					dbdsd.TableName = Request.Form["DataTbl"];
+					if (dbdsd != null)
+						dbdsd.TableName = Request.Form["DataTbl"];
 					TaskActivity ta = activity as TaskActivity;
 					if (ta != null)
 						ta.Instancing = Util.NVL(Request.Form["SelInstancing"], TaskActivityInstancing.SingleInstancing);
