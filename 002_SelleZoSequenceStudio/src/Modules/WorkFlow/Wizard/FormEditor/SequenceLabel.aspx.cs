@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 			tdTitle.InnerHtml = "Set "+ HttpUtility.HtmlEncode(controlName) + @"label" ;
 			HtmlEditor.Style["align"] = this.FormDesigner.UICulture.TextInfo.IsRightToLeft?"right":"left";
 			HtmlEditor.InnerHtml = labelField.Text;
-			txtLabel.InnerHtml = labelField.Text;
+			txtLabel.InnerHtml = HttpUtility.HtmlEncode(labelField.Text);
 			
 		}
 		protected void btnNext_Click(object sender, System.EventArgs e)
