@@ -44,8 +44,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Simulation
 			try
 			{
 				Table CH = this.CH0;
-				// PrevLevelId starts at 0, so the first row never triggers a return to the root
-				// table.
+				// PrevLevelId starts at 0, and CH already points at the root table for the first
+				// row.
 				int PrevLevelId = 0;
 				string NodeKey = string.Empty;
 				string DocId = string.Empty;
@@ -89,9 +89,9 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Simulation
 					string DocID = Util.NVL(dr["fldFunctionName"], string.Empty);
 					string DocNAME = Util.NVL(dr["fldFunctionDesc"], string.Empty);
 				
-					// On stepping back to a shallower level, rows go to the root table again. This
+					// Root rows always go to the root table. This
 					// supports two levels only: a root followed by its leaves.
-					if (PrevLevelId > LevelId)
+					if (LevelId == 0)
 					{
 						CH = this.CH0;
 					}
