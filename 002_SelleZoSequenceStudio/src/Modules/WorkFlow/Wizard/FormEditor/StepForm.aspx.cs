@@ -387,13 +387,13 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                     sb.AppendFormat("<OPTION urn='{0}' title='{1}&nbsp;&nbsp;&nbsp;&nbsp;{2}&nbsp;&nbsp;&nbsp;&nbsp;{3}' value='{0}'>{2}&nbsp;&nbsp;&nbsp;&nbsp;Process: {3}</OPTION>",
                         activity.Form.Id,
                         Server.HtmlEncode(activity.Description),
-                        activity.Name,
-                        activity.Workflow.Name);
+                        Server.HtmlEncode(activity.Name),
+                        Server.HtmlEncode(activity.Workflow.Name));
                 }
             }
 
             ClientScript.RegisterClientScriptBlock(typeof(Page),
-                "sendList2", "var List2=\"" + sb.ToString() + "\";\n",
+                "sendList2", "var List2=\"" + HttpUtility.JavaScriptStringEncode(sb.ToString()) + "\";\n",
                 true);
         }
 
@@ -412,14 +412,14 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                         sb.AppendFormat("<OPTION urn='{0}' title='{1}&nbsp;&nbsp;&nbsp;&nbsp;{2}&nbsp;&nbsp;&nbsp;&nbsp;{3}' value='{0}'>{2}&nbsp;&nbsp;&nbsp;&nbsp;Process: {3}</OPTION>",
                             form.Id,
                             Server.HtmlEncode(form.Description),
-                            form.Title,
-                            form.Workflow.Name);
+                            Server.HtmlEncode(form.Title),
+                            Server.HtmlEncode(form.Workflow.Name));
                     }
                 }
             }
 
             ClientScript.RegisterClientScriptBlock(typeof(Page),
-                "sendList1", "var List1=\"" + sb.ToString() + "\";\n",
+                "sendList1", "var List1=\"" + HttpUtility.JavaScriptStringEncode(sb.ToString()) + "\";\n",
                 true);
         }
 
