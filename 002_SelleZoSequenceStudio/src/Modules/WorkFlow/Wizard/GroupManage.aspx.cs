@@ -219,13 +219,13 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard
         }
 
         /// <summary>
-        /// Removes the selected activity from the selected group. Throws before the try if no
-        /// activity is selected, because new Guid gets an empty string.
+        /// Removes the selected activity from the selected group. Does nothing if no
+        /// activity is selected.
         /// </summary>
         protected void btnDelete_Click(object sender, EventArgs e)
         {
 
-            if (drpGroups.SelectedValue != string.Empty)
+            if (drpGroups.SelectedValue != string.Empty && drpGroupActList.SelectedValue != string.Empty)
             {
                 //Find the Activity
                 Guid activityId = new Guid(drpGroupActList.SelectedValue);
@@ -366,7 +366,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard
                         Workflow workflow = (Workflow)context.RootWorkflowElement;
 
                         //Find the Group
-                        ActivityGroup group = this.Workflow.ActivityGroups.Where(g => g.Name == drpGroups.SelectedValue).FirstOrDefault();
+                        ActivityGroup group = workflow.ActivityGroups.Where(g => g.Name == drpGroups.SelectedValue).FirstOrDefault();
 
                         workflow.ActivityGroups.Remove(group);
 
