@@ -104,6 +104,7 @@ namespace SelleZo.Sequence.Studio.Tables
             catch (Exception ex)
             {
                 DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+                this.GetService<IUIService>().ShowError(ex.Message);
             }
         }
 
