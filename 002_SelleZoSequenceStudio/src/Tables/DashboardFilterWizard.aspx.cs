@@ -162,8 +162,6 @@ namespace SelleZo.Sequence.Studio.Tables
                 this.DashboardFilterIdHiddenField.Value = filter.Id.ToString();
                 this.DashboardFilterFormIdHiddenField.Value = filter.FormId.ToString();
 
-                this.IsNew = false;
-
                 this.Form1.Attributes.Add("dir", GlobalizationInfo.Current.IsLeftToRight ? "ltr" : "rtl");
             }
 
