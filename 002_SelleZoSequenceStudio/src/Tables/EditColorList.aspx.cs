@@ -200,6 +200,7 @@ namespace SelleZo.Sequence.Studio.Tables
 		/// <param name="e"></param>
 		protected void OnColorGridRowDeleting(object sender, GridViewDeleteEventArgs e)
 		{
+			SaveListColors();
 			Colors.RemoveAt(e.RowIndex);
 		}
 	}
