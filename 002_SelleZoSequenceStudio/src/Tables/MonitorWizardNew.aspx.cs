@@ -208,7 +208,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
                     xmlTextList = ChartList[ChartId].TextList.ConvertTextListToXml();
 
-                    ClientScript.RegisterClientScriptBlock(typeof(Page), "xmlText", "xmlTextList='" + xmlTextList + "';", true);
+                    ClientScript.RegisterClientScriptBlock(typeof(Page), "xmlText", "xmlTextList='" + HttpUtility.JavaScriptStringEncode(xmlTextList) + "';", true);
                 }
                 catch (Exception ex)
                 {
