@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 
 			// The message is read from view state, which SetControlsOfPage filled just above, so
 			// this must stay after that call.
-			addEmp.Attributes.Add("onclick", "return AddEmp_onclick('" + this.ViewState["message"] + "');");
+			addEmp.Attributes.Add("onclick", "return AddEmp_onclick('" + HttpUtility.JavaScriptStringEncode((string)this.ViewState["message"]) + "');");
 			
 			close.ServerClick += close_ServerClick;
 			
