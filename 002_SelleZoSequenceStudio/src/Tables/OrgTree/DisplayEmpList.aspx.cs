@@ -388,7 +388,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 			try
 			{
                 int userId = int.Parse(txtEmpId.Value);
-                int groupId = int.Parse(txtOrgId.Value);
+                int groupId = this.CurrentGroup.GroupId;
                 bool result = this.ObsService.RemoveUserFromGroup(userId, groupId);
                 if (!result)
                 {
