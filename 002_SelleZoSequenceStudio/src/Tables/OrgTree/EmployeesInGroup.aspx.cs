@@ -188,9 +188,9 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 				Label renderedRoleList = dataItem.FindControl<Label>("RolesLabel");
 				if (renderedRoleList != null)
 				{
-					string roles = row.Field<string>("Roles");
+					string roles = row.Field<string>("Roles") ?? string.Empty;
 					// Role lists longer than 20 characters are cut to the first 20 plus "..."; the
-					// tooltip keeps the full text. A null Roles value would throw here.
+					// tooltip keeps the full text. A null Roles value shows as empty.
 					if (roles.Length > 20)
 					{
 						renderedRoleList.Text = AntiXss.HtmlEncode(roles.Substring(0, 20) + "...");
