@@ -196,7 +196,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 			//"TDDocName" Nugget's document name
 			TableCell tdDocName= new TableCell();
 			tdDocName.Style["display"]="none";
-			tdDocName.Text=DocName;
+			tdDocName.Text=Server.HtmlEncode(DocName);
 			trTreeLine.Cells.Add(tdDocName);
 
 			//IconTable
