@@ -154,7 +154,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                 e.Item.Cells[4].Text = RsButtons.RemoveRole;
             }
 
-            else if (e.Item.ItemType == ListItemType.Item)
+            else if (e.Item.ItemType == ListItemType.Item || e.Item.ItemType == ListItemType.AlternatingItem)
             {
                 ObjectDataRecord employee = e.Item.DataItem as ObjectDataRecord;
                 if (employee != null)
