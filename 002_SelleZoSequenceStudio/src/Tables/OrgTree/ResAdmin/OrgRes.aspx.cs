@@ -195,6 +195,10 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                     row.Cells.Add(tc);
                     table.Rows.Add(row);
 
+                    if (org == null)
+                    {
+                        return;
+                    }
                     // Sorted by display name.
                     var admin = ObsService.GetAdminsInGroup(org.GroupId).OrderBy(u => u.DisplayName);
                     foreach (var user in admin)
@@ -295,7 +299,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                         // Groups" gives "Upper_and_Lower_Groups".
                         sbpath.AppendFormat("AsignPermB.aspx?Resource={0}&PermCode={1}&GID={2}&WFID={3}&Key={4}&PublicM={5}&CascadeM={6}",
                             WF.Key.Name, (int)WF.Value.PermissionAccess, OrgID, WF.Key.Id, orgNum, WF.Value.PublicMode, GetCascadeTypeDesc(WF.Value).Replace(" ", "_"));
-                        b.Attributes.Add("onclick", "WFBtn_onclick('" + sbpath.ToString() + "')");
+                        b.Attributes.Add("onclick", "WFBtn_onclick('" + Web.Security.AntiXss.JavaScriptEncode(sbpath.ToString(), false) + "')");
                         row.Cells.Add(CreateCell(b));
                         table.Rows.Add(row);
                     }
