@@ -105,9 +105,8 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 
                 IAuthorizationService auth = Engine.GetService<IAuthorizationService>();
 
-                // Splits into at most 50 parts, so from the 50th id on the rest stays in one piece
-                // and fails to parse as a Guid.
-                string[] wfs = selectedWf.Value.Split(new char[] { ',' }, 50);
+                // Splits into one part per selected id.
+                string[] wfs = selectedWf.Value.Split(new char[] { ',' });
                 foreach (string id in wfs)
                 {
                     // Empty or unparsable ids become Guid.Empty and are skipped.
