@@ -117,13 +117,13 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 		");
                 if (HasResultsFlag == true)
                 {
-                    sb.AppendFormat(@"window.parent.Sp{0}.innerHTML = document.getElementById(""{1}"").outerHTML;
-	", key, table.ID);
+                    sb.AppendFormat(@"window.parent[""Sp{0}""].innerHTML = document.getElementById(""{1}"").outerHTML;
+	", System.Web.HttpUtility.JavaScriptStringEncode(key), System.Web.HttpUtility.JavaScriptStringEncode(table.ID));
                 }
                 else
                 {
-                    sb.AppendFormat(@"window.parent.Sp{0}.innerHTML = """";
-	", key);
+                    sb.AppendFormat(@"window.parent[""Sp{0}""].innerHTML = """";
+	", System.Web.HttpUtility.JavaScriptStringEncode(key));
                 }
                 sb.Append(@"}
 	catch(Err){}
