@@ -152,9 +152,8 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 
                 SqlParameter[] sqlParams = new SqlParameter[7];
                 sqlParams[0] = new SqlParameter("@FilterValue", SqlDbType.NVarChar, 50);
-                // Both filter slots are declared with the name "@FilterValue". The second slot
-                // carries the FilterColumn text.
-                sqlParams[1] = new SqlParameter("@FilterValue", SqlDbType.NVarChar, 50);
+                // The second slot carries the FilterColumn text.
+                sqlParams[1] = new SqlParameter("@FilteredColumn", SqlDbType.NVarChar, 50);
                 sqlParams[2] = new SqlParameter("@ColOrder", SqlDbType.Int, 4);
                 sqlParams[3] = new SqlParameter("@TableName", SqlDbType.NVarChar, 50);
                 sqlParams[4] = new SqlParameter("@PageSize", SqlDbType.Int, 4);
