@@ -471,8 +471,10 @@ namespace SelleZo.Sequence.Studio.Tables
                     if (IsColumnExists("Type"))
                     {
                         // Only the short type name is shown. Type.GetType returns null for a type
-                        // it cannot load, and Name then throws.
-                        item["Type"].Text = AntiXss.HtmlEncode(Type.GetType(dataRow.Field<string>("Type")).Name);
+                        // it cannot load, and the stored name is shown instead.
+                        string typeName = dataRow.Field<string>("Type");
+                        Type type = Type.GetType(typeName);
+                        item["Type"].Text = AntiXss.HtmlEncode(type != null ? type.Name : typeName);
                     }
                 }
 
