@@ -53,8 +53,9 @@ namespace SelleZo.Sequence.Studio.Tables
             }
             catch (Exception ex)
             {
-                // Failures are only logged, so the user stays on the page with no message.
+                // Failures are logged and shown, and the user stays on the page.
                 DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+                this.GetService<IUIService>().ShowError(ex.Message);
             }
         }
 
