@@ -399,14 +399,14 @@ namespace SelleZo.Sequence.Studio.Tables
 				FirstNameTextBox.Text = user.FirstName;
 				UserNameTextBox.Text = user.UserName;
 				LastNameTextBox.Text = user.LastName;
-				// SelectedValue throws when the value is not in the bound list. Any such error
-				// aborts the remaining fields and is only logged.
-				TitleComboBox.SelectedValue = user.Title.ToString();
+				// SelectedValue throws when the value is not in the bound list. For the title and
+				// language this is logged and the remaining fields are still filled.
+				TrySelectValue(TitleComboBox, user.Title.ToString());
 				EmailTextBox.Text = user.Email;
 				GlobalAdministratorCheckBox.Checked = user.IsAdministrator;
 				DomainTextBox.Text = user.Domain;
 				ActiveCheckBox.Checked = user.IsActive;
-				UILanguageComboBox.SelectedValue = user.Culture.Name;
+				TrySelectValue(UILanguageComboBox, user.Culture.Name);
 				CalendarComboBox.SelectedValue = user.CalendarId.ToString();
 
 				// The updatedAt ticks make the URL change whenever the picture changes, so
@@ -419,6 +419,18 @@ namespace SelleZo.Sequence.Studio.Tables
 				{
 					this.TimeZoneComboBox.SelectedValue = user.TimeZone.Id;
 				}
+			}
+			catch (Exception ex)
+			{
+				Util.LogError(ex, "Tables/UpdateEmployee.aspx", "FillEmployeeData");
+			}
+		}
+
+		private static void TrySelectValue(ComboBox comboBox, string value)
+		{
+			try
+			{
+				comboBox.SelectedValue = value;
 			}
 			catch (Exception ex)
 			{
