@@ -41,8 +41,8 @@ namespace SelleZo.Sequence.Studio.Tables.WFCategories
 
 			// Return a Full Message to the client and refresh the Tree
 			header.InnerText = RsAlerts.SuccessfullyDeleted;
-			// The success message is shown even when the delete failed, because both delete
-			// helpers log the error and swallow it.
+			// The success message is shown only when the delete succeeded, because both delete
+			// helpers log the error and rethrow it.
 			this.RegisterStartupScript("",
 				"<script type='text/javascript'>try{window.parent.opener.top.refreshRootWorkspaceNode();}catch (ex) { } "+
 				"window.parent.frames['FLeft'].IFrameTree.IFDocAction.navigate('TreeAction.aspx?Key=" +
@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Studio.Tables.WFCategories
 
 		/// <summary>
 		/// Removes the workflow space from its parent category rather than deleting the space
-		/// itself; exceptions are only logged.
+		/// itself; exceptions are logged and rethrown.
 		/// </summary>
 		private void DeleteWorkflowSpace(Guid spaceId, Guid categoryId)
 		{
@@ -62,6 +62,7 @@ namespace SelleZo.Sequence.Studio.Tables.WFCategories
 			catch(Exception ex)
 			{
 				DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+				throw;
 			}
 		}
 
@@ -74,6 +75,7 @@ namespace SelleZo.Sequence.Studio.Tables.WFCategories
 			catch(Exception ex)
 			{
 				DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+				throw;
 			}
 		}
 		#endregion
