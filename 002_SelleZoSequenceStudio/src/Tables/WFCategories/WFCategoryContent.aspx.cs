@@ -331,8 +331,8 @@ namespace SelleZo.Sequence.Studio.Tables.WFCategories
 				while (oSqlDataReader.Read()) 
 				{
 					strBuilder.AppendFormat("case {0}:\n\t\t\t\t", oSqlDataReader["fldMsgCode"]);
-					// Message text is put inside a double-quoted JavaScript string as it stands.
-					strBuilder.AppendFormat("return \"{0}\";\n\t\t\t", oSqlDataReader["fldMsgText"]);
+					// Message text is encoded and put inside a double-quoted JavaScript string.
+					strBuilder.AppendFormat("return \"{0}\";\n\t\t\t", HttpUtility.JavaScriptStringEncode(oSqlDataReader["fldMsgText"].ToString()));
 				}
 				// Any code that has no row returns "No Message", which also happens when the query
 				// returns nothing.
