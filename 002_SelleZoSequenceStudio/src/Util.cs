@@ -299,8 +299,7 @@ namespace SelleZo.Sequence.Studio
         public static DateTime FormatDateIn(string crtDate, string dateFormat, bool withTime)
         {
             // An empty input, or one that does not parse, returns DateTime(1,1,1) rather than
-            // throwing. An input with fewer than three parts is handled the same way, because the
-            // exception that array indexing causes there is not caught.
+            // throwing. An input with fewer than three parts is handled the same way.
             DateTime result = new DateTime(1, 1, 1);
 
             System.Globalization.CultureInfo provider = null;
@@ -310,6 +309,8 @@ namespace SelleZo.Sequence.Studio
                 string strSep = "/.-_ ";
 
                 string[] strArr = crtDate.Split(strSep.ToCharArray());
+                if (strArr.Length < 3)
+                    return result;
 
                 // The day and month parts are padded to two digits, and a two-digit year above 60
                 // becomes 19xx, otherwise 20xx. For example, "5-3-61" becomes "05/03/1961" when
@@ -2309,11 +2310,14 @@ FROM    (
             return false;
         }
 
-        DirectorySearcher search = new DirectorySearcher(entry);
+        using (entry)
+        using (DirectorySearcher search = new DirectorySearcher(entry))
+        {
         // The user name is escaped before it goes into the filter, so characters such as '*' or
         // '(' match literally instead of changing the query.
         search.Filter = String.Format("(&(objectCategory=Person)(objectClass=user)(sAMAccountName={0}))", EscapeLdapFilterValue(UserName));
-        foreach (SearchResult result in search.FindAll())
+        using (SearchResultCollection results = search.FindAll())
+        foreach (SearchResult result in results)
         {
             if (result == null)
             {
@@ -2348,6 +2352,7 @@ FROM    (
                 UpdateGroupMembership(Domain, UserName, group);
                 return true;
             }
+        }
         }
 
         LogError(new Exception("Could find user in active directory"), "Util.cs", "VerifyUserInActiveDirectory");
