@@ -2,6 +2,7 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
 {
     using System;
     using System.Collections.Concurrent;
+    using System.Collections.Generic;
     using System.Runtime.Caching;
     using System.Threading;
     using SelleZo.Sequence.Diagnostics;
@@ -150,8 +151,7 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
                     // table entry, so the table does not keep every key ever used.
                     if (Interlocked.Decrement(ref this.counter) <= 0)
                     {
-                        KeyedLock ignore;
-                        lockTable.TryRemove(this.key, out ignore);
+                        ((ICollection<KeyValuePair<string, KeyedLock>>)lockTable).Remove(new KeyValuePair<string, KeyedLock>(this.key, this));
                     }
                 }
                 finally
@@ -163,9 +163,19 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
 
             internal static IDisposable AcquireLock(string key)
             {
-                KeyedLock temp = lockTable.GetOrAdd(key, KeyedLockFactory);
-                temp.Enter();
-                return temp;
+                while (true)
+                {
+                    KeyedLock temp = lockTable.GetOrAdd(key, KeyedLockFactory);
+                    temp.Enter();
+                    KeyedLock current;
+                    if (lockTable.TryGetValue(key, out current) && ReferenceEquals(current, temp))
+                    {
+                        return temp;
+                    }
+
+                    // The entry was dropped from the table while waiting; release it and retry.
+                    temp.Dispose();
+                }
             }
 
             private void Enter()
