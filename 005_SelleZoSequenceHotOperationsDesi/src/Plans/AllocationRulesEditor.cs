@@ -225,14 +225,16 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Plans
 
                 // The statement type must match the visible panel. The Update command casts
                 // ThenStatement to the type of whichever panel is visible.
-                if (listAllocationGroupTypePanel.Visible)
+                var dataItem = editableItem as RadListViewDataItem;
+
+                if (listAllocationGroupTypePanel.Visible && dataItem != null)
                 {
-                    AllocationRules[((RadListViewDataItem)editableItem).DataItemIndex].ThenStatement = new ResourceGroupAllocationStatement();
+                    AllocationRules[dataItem.DataItemIndex].ThenStatement = new ResourceGroupAllocationStatement();
                 }
 
-                if (exprAllocationGroupTypePanel.Visible)
+                if (exprAllocationGroupTypePanel.Visible && dataItem != null)
                 {
-                    AllocationRules[((RadListViewDataItem)editableItem).DataItemIndex].ThenStatement = new ExpressionAllocationStatement();
+                    AllocationRules[dataItem.DataItemIndex].ThenStatement = new ExpressionAllocationStatement();
                 }
             }
         }
@@ -257,14 +259,16 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Plans
 
                 // Again, the statement type must match the visible panel, because Update casts
                 // ElseStatement by panel visibility.
-                if (listAllocationGroupTypePanel.Visible)
+                var dataItem = editableItem as RadListViewDataItem;
+
+                if (listAllocationGroupTypePanel.Visible && dataItem != null)
                 {
-                    AllocationRules[((RadListViewDataItem)editableItem).DataItemIndex].ElseStatement = new ResourceGroupAllocationStatement();
+                    AllocationRules[dataItem.DataItemIndex].ElseStatement = new ResourceGroupAllocationStatement();
                 }
 
-                if (exprAllocationGroupTypePanel.Visible)
+                if (exprAllocationGroupTypePanel.Visible && dataItem != null)
                 {
-                    AllocationRules[((RadListViewDataItem)editableItem).DataItemIndex].ElseStatement = new ExpressionAllocationStatement();
+                    AllocationRules[dataItem.DataItemIndex].ElseStatement = new ExpressionAllocationStatement();
                 }
             }
         }
