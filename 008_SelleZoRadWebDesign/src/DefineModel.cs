@@ -25,6 +25,7 @@ namespace SelleZo.Rad.Web.Design
         private ODataSourceWizardForm WizardForm { get { return Form as ODataSourceWizardForm; } }        
         private ODataDataSource.MetadataLoader _loader;
         private ODataDataSource.MetadataWrapper _wrapper;        
+        private bool _parseFailed;
         private TreeViewControl _selectedFieldsList;
 
         const string Label_Status_Requesting = "Requesting...";
@@ -238,8 +239,13 @@ namespace SelleZo.Rad.Web.Design
         {
             UpdateStatusLabel(Label_Status_Requesting);
 
-            // Each call makes a new loader, and earlier loaders keep their handlers, so a slow
-            // response from an older address can still arrive and rebind the lists.
+            // Each call makes a new loader; the earlier loader loses its handlers, so a slow
+            // response from an older address cannot rebind the lists.
+            if (_loader != null)
+            {
+                _loader.DownloadMetadataSuccess -= loader_DownloadMetadataComplete;
+                _loader.DownloadMetadataFail -= loader_DownloadMetadataFail;
+            }
             _loader = new ODataDataSource.MetadataLoader(uri);
             _loader.DownloadMetadataSuccess += new DownloadStringCompletedEventHandler(loader_DownloadMetadataComplete);
             _loader.DownloadMetadataFail += new UnhandledExceptionEventHandler(loader_DownloadMetadataFail);
@@ -410,7 +416,9 @@ namespace SelleZo.Rad.Web.Design
         {
             _wrapper = new ODataDataSource.MetadataWrapper();
             _wrapper.ParseException += new UnhandledExceptionEventHandler(wrapper_ParseException);
+            _parseFailed = false;
             _wrapper.LoadData(e.Result);
+            if (_parseFailed) return;
 
             // Shared with the form so later steps use the same parsed metadata.
             WizardForm.Wrapper = _wrapper;
@@ -424,6 +432,7 @@ namespace SelleZo.Rad.Web.Design
         protected void wrapper_ParseException(object sender, UnhandledExceptionEventArgs e)
         {
             //Handle the parse error as a failed download
+            _parseFailed = true;
             loader_DownloadMetadataFail(this, e);
         }
 
