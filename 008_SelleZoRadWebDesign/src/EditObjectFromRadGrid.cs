@@ -159,12 +159,13 @@ namespace SelleZo.Rad.Web.Design {
             }
         }
         /// <summary>
-        /// The read asks for the converter of the current value and converts the grid object with
-        /// it, not the value; the write stores the string as given with no conversion.
+        /// The read converts the current value with the property's own type converter; the write
+        /// stores the string as given with no conversion.
         /// </summary>
         public override string DataKeyNames {
             get {
-                return (string)TypeDescriptor.GetConverter(TypeDescriptor.GetProperties(wrapped)["DataKeyNames"].GetValue(wrapped)).ConvertTo(wrapped, typeof(string));
+                PropertyDescriptor dataKeysDescr = TypeDescriptor.GetProperties(wrapped)["DataKeyNames"];
+                return (string)dataKeysDescr.Converter.ConvertTo(dataKeysDescr.GetValue(wrapped), typeof(string));
             }
             set {
                 TypeDescriptor.GetProperties(wrapped)["DataKeyNames"].SetValue(wrapped, value);
