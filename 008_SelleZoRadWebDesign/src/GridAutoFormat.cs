@@ -9,7 +9,7 @@ namespace SelleZo.Rad.Web.Design
     internal class GridAutoFormat : DesignerAutoFormat
     {
         /// <summary>
-        /// Grid given at construction, which also receives the skin on every Apply.
+        /// Grid given at construction, which receives the skin when Apply is given that grid.
         /// </summary>
         private SelleZo.Rad.Web.UI.RadGrid _grid;
 
@@ -32,7 +32,10 @@ namespace SelleZo.Rad.Web.Design
             ((SelleZo.Rad.Web.UI.RadGrid)control).Skin = base.Name;
 
             // Apply the skin name to the grid
-            _grid.Skin = base.Name;
+            if (control == _grid)
+            {
+                _grid.Skin = base.Name;
+            }
         }
     }
 }
