@@ -510,6 +510,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
             this.txtAxisItemLabelText.Name = "txtAxisItemLabelText";
             this.txtAxisItemLabelText.Size = new System.Drawing.Size(140, 21);
             this.txtAxisItemLabelText.TabIndex = 14;
+            this.txtAxisItemLabelText.Leave += new System.EventHandler(this.txtAxisItemLabelText_Leave);
             // 
             // label1
             // 
