@@ -166,10 +166,8 @@ namespace SelleZo.Rad.Web.Design
             if (chart.Layout == UI.HtmlChart.ChartLayout.Pie)
             {
                 type = chartTypePreview.ChartType;
-                if (type == RadHtmlChartType.Bar ||
-                    type == RadHtmlChartType.HorizontalStackedBar ||
-                    type == RadHtmlChartType.Donut ||
-                    type == RadHtmlChartType.Bubble)
+                if (type == RadHtmlChartType.Pie ||
+                    type == RadHtmlChartType.Donut)
                 {
                     return true;
                 }
