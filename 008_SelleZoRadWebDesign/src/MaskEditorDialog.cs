@@ -26,6 +26,8 @@ namespace SelleZo.Rad.Web.Design
         
         private DescriptorCollection predefinedMasks = new DescriptorCollection();
 
+        private System.Windows.Forms.SortOrder maskSortOrder = System.Windows.Forms.SortOrder.None;
+
         private System.ComponentModel.Container components = null;
 
         public MaskEditorDialog(RadMaskedTextBox maskedTextBox)
@@ -254,21 +256,21 @@ namespace SelleZo.Rad.Web.Design
 
         private void lstMasks_ColumnClick(object sender, System.Windows.Forms.ColumnClickEventArgs e)
         {
-            switch (lstMasks.Sorting)
+            switch (maskSortOrder)
             {
                 // Both None and Descending switch to Ascending, so the first click sorts
                 // ascending.
                 case System.Windows.Forms.SortOrder.None:
                 case System.Windows.Forms.SortOrder.Descending:
-                    lstMasks.Sorting = System.Windows.Forms.SortOrder.Ascending;
+                    maskSortOrder = System.Windows.Forms.SortOrder.Ascending;
                     break;
                 case System.Windows.Forms.SortOrder.Ascending:
-                    lstMasks.Sorting = System.Windows.Forms.SortOrder.Descending;
+                    maskSortOrder = System.Windows.Forms.SortOrder.Descending;
                     break;
             }
 
             // Column 0 sorts by description and any other column sorts by sample.
-            predefinedMasks.Sort(new MaskDescriptorComparer(e.Column == 0, lstMasks.Sorting));
+            predefinedMasks.Sort(new MaskDescriptorComparer(e.Column == 0, maskSortOrder));
             PopulateMasks();
         }
 
