@@ -26,7 +26,7 @@ namespace SelleZo.Rad.Web.Design
 
         /// <summary>
         /// Example for DataField "Price" in edit mode with NumericType Currency:
-        /// &lt;telerik:RadNumericTextBox runat="server" ID="PriceRadNumericTextBox" Value='&lt;%#
+        /// &lt;telerik:RadNumericTextBox runat="server" ID="PriceRadNumericTextBox" DbValue='&lt;%#
         /// Bind("Price") %&gt;' Type="Currency"&gt;&lt;/telerik:RadNumericTextBox&gt;.
         /// </summary>
         protected override string GetTemplateContent( bool editMode )
@@ -56,9 +56,9 @@ namespace SelleZo.Rad.Web.Design
                     sbScript.Append(dataField + telerikControlName);
                     sbScript.Append("\"");
 
-                    // The edit control binds Value rather than Text, so the bound data keeps its
+                    // The edit control binds DbValue rather than Text, so the bound data keeps its
                     // number type.
-                    sbScript.Append(" Value='<%# Bind(\"");
+                    sbScript.Append(" DbValue='<%# Bind(\"");
                 }
                 sbScript.Append(dataField);
                 sbScript.Append("\"");
