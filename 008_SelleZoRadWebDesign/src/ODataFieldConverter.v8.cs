@@ -92,10 +92,10 @@ namespace SelleZo.Rad.Web.Design
                                 var dataSource = GetDataSource(designer);
                                 if (dataSource != null)
                                 {
-                                    // If no model ID matches, Find returns null and reading Fields
-                                    // throws.
+                                    // If no model ID matches, Find returns null and no fields
+                                    // are listed.
                                     var foundItem = dataSource.Schema.Find(p => p.ModelID == this.ModelName);
-                                    List<DataModelField> fields = foundItem.Fields;
+                                    List<DataModelField> fields = foundItem != null ? foundItem.Fields : new List<DataModelField>();
 
                                     items = new string[fields.Count];
                                     for (int i = 0; i < fields.Count; i++)
