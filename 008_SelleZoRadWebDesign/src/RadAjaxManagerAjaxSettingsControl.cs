@@ -158,9 +158,11 @@ namespace SelleZo.Rad.Web.Design
 
         private void UpdateTagTreeview()
         {
-            // Assumes the selected initiator already has its cached TreeView. That holds after
-            // tvInitiators_AfterSelect has run for it.
+            // Does nothing when the selected node has no cached TreeView, as with the root. The
+            // cache exists after tvInitiators_AfterSelect has run for an initiator.
             TreeView tv = tvInitiators.SelectedNode.Tag as TreeView;
+            if (tv == null)
+                return;
 
             tv.Nodes.Clear();
             foreach (TreeNode node in tvUpdated.Nodes)
@@ -234,7 +236,7 @@ namespace SelleZo.Rad.Web.Design
 
         /// <summary>
         /// Depth-first search for the first setting whose ControlID equals the node text. A matched
-        /// node's children are not searched.
+        /// node's children are searched as well.
         /// </summary>
         private void UpdateNodes(TreeNode node, AjaxSetting ajaxSetting)
         {
@@ -248,7 +250,7 @@ namespace SelleZo.Rad.Web.Design
                         auc.Site = ajaxManager.Site;
                     else if(ajaxManagerProxy != null)
                         auc.Site = ajaxManagerProxy.Site;
-                    return;
+                    break;
                 }
             }
 
