@@ -27,6 +27,7 @@ namespace SelleZo.Rad.Web.Design
         {
             this.Skin = RadDataFormComponent.Skin;
             this.checkBoxRenderWrapper.Checked = RadDataFormComponent.RenderWrapper;
+            this.checkBoxLightweightRendering.Checked = RadDataFormComponent.RenderMode == RenderMode.Lightweight;
         }
 
         public override void Initialize()
@@ -46,6 +47,7 @@ namespace SelleZo.Rad.Web.Design
 
         public override void Save()
         {
+            RadDataFormComponent.RenderWrapper = this.checkBoxRenderWrapper.Checked;
             this.ApplySelectedLayout(this.RadDataFormComponent);
 
             // The same checkbox also reaches ApplyLayout, so the render mode and the generated
