@@ -207,7 +207,7 @@ namespace SelleZo.Rad.Web.Design
         }
 
         /// <summary>
-        /// The placeholder entry matches no case, so nothing is added for it.
+        /// The placeholder entry matches no setting name, so nothing is added and the form is left as it is.
         /// </summary>
         private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -231,6 +231,8 @@ namespace SelleZo.Rad.Web.Design
                 case "DatePickerSetting":
                     listInputSetting.Add(new DatePickerSetting());
                     break;
+                default:
+                    return;
             }
             PopulateForm();
         }
