@@ -70,10 +70,10 @@ namespace SelleZo.Rad.Web.Design
 
                     string columnHeaderText = fieldSchemaItem.Name;
                     // AssociatedControlID must match the editor's id suffix ("TextBox" from
-                    // GetTextBox, "CheckBox" below). Keys and identity fields have no editor, so
-                    // their label gets no association.
+                    // GetTextBox, "CheckBox" below). Keys, identity fields and dynamic fields have
+                    // no such editor, so their label gets no association.
                     string forClause = " AssociatedControlID=\"{0}TextBox\" ";
-                    if (fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
+                    if (isDynamic || fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
                         forClause = string.Empty;
                     else if (fieldSchemaItem.DataType == typeof(Boolean))
                         forClause = " AssociatedControlID=\"{0}CheckBox\" ";
@@ -174,7 +174,7 @@ namespace SelleZo.Rad.Web.Design
 
                         string columnHeaderText = fieldSchemaItem.Name;
                         string forClause = " AssociatedControlID=\"{0}TextBox\" ";
-                        if (fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
+                        if (isDynamic || fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
                             forClause = string.Empty;
                         else if (fieldSchemaItem.DataType == typeof(Boolean))
                             forClause = " AssociatedControlID=\"{0}CheckBox\" ";
