@@ -58,9 +58,9 @@ namespace SelleZo.Rad.Web.Design
                     // the control id built in the second cell.
                     string forAttribute = " AssociatedControlID=\"{0}TextBox\" ";
 
-                    // Key and identity fields get no editable TextBox or CheckBox, so their label
-                    // is left without an AssociatedControlID.
-                    if (field.Identity || field.PrimaryKey)
+                    // Key and identity fields, and every field under Dynamic Data, get no TextBox
+                    // or CheckBox, so their label is left without an AssociatedControlID.
+                    if (isDynamic || field.Identity || field.PrimaryKey)
                     {
                         forAttribute = String.Empty;
                     }
@@ -157,7 +157,7 @@ namespace SelleZo.Rad.Web.Design
                         string fieldName = field.Name;
                         string forAttribute = " AssociatedControlID=\"{0}TextBox\" ";
 
-                        if (field.Identity || field.PrimaryKey)
+                        if (isDynamic || field.Identity || field.PrimaryKey)
                         {
                             forAttribute = string.Empty;
                         }
