@@ -249,7 +249,7 @@ namespace SelleZo.Rad.Web.Design
                     {
                         if( DialogResult.Yes == MessageBox.Show( String.Format( "Apply the new datasource schema to {0} ?", ListViewComponent.ID ), "Telerik RadListView designer", MessageBoxButtons.YesNo ) )
                         {
-                            ListView.DataKeyNames = new string[0];
+                            ListViewComponent.DataKeyNames = new string[0];
                             ApplySchemaOnTableView( ListViewComponent, schema );
                         }
                     }
@@ -266,7 +266,7 @@ namespace SelleZo.Rad.Web.Design
                     {
                         if( DialogResult.Yes == MessageBox.Show( String.Format( "Clear the datasource schema of {0} ?", ListViewComponent.ID ), "Telerik RadGrid designer", MessageBoxButtons.YesNo ) )
                         {
-                            ListView.DataKeyNames = new string[0];
+                            ListViewComponent.DataKeyNames = new string[0];
                         }
                     }
                 }
