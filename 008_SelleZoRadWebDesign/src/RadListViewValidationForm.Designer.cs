@@ -36,7 +36,7 @@ namespace SelleZo.Rad.Web.Design
             chbValidationEnabled.Checked = validationSettings.EnableValidation;
             txtValidationGroup.Enabled = txtCommandsToValidate.Enabled = chbValidationEnabled.Checked;
             txtValidationGroup.Text = validationSettings.ValidationGroup;
-            txtCommandsToValidate.Text = String.Join(",", validationSettings.CommandsToValidate);
+            txtCommandsToValidate.Text = String.Join(" ", validationSettings.CommandsToValidate);
         }
 
         void RadListViewAdvancedLayoutForm_Activated(object sender, EventArgs e)
