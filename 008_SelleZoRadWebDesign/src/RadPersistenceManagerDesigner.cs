@@ -173,9 +173,9 @@ In this case, you can try one of the following:
                     bool OK = new RadPersistenceManagerWizardForm("persistenceSettingsTab", this).ShowDialog() == DialogResult.Yes;
                     if (changeService != null)
                     {
-                        // Reports _manager, not the argument, so when a proxy is edited the
-                        // changed event names null.
-                        changeService.OnComponentChanged(_manager, null, null, null);
+                        // Reports the argument, so the changed event names the edited manager
+                        // or proxy.
+                        changeService.OnComponentChanged(manager, null, null, null);
                         // Committed only when a change service exists; otherwise the using block
                         // disposes the transaction without commit, which cancels it.
                         transaction.Commit();
