@@ -387,7 +387,7 @@ namespace SelleZo.Rad.Web.Design
 
             // Returns the selected skin name or the incoming value unchanged when nothing was
             // picked.
-            if (lvwColor.SelectedItems.Count > 0)
+            if (lvwColor.SelectedItems.Count > 0 && lvwColor.SelectedItems[0].ImageKey != RadSkinManagerSkinEditor.SkinsAssemblyImageKey)
             {
                 value = lvwColor.SelectedItems[0].Text;
             }
