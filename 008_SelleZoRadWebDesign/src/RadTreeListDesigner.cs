@@ -165,7 +165,7 @@ namespace SelleZo.Rad.Web.Design
 					{
 						if (DialogResult.Yes == MessageBox.Show(string.Format("Apply the new datasource schema to {0} ?", ((System.Web.UI.Control)TreeListComponent).ID), "Telerik RadTreeList designer", MessageBoxButtons.YesNo))
 						{
-							TreeList.DataKeyNames = new string[] { };
+							TreeListComponent.DataKeyNames = new string[] { };
 							ApplySchemaOnTableView(TreeListComponent, schema);
 						}
 					}
@@ -180,7 +180,7 @@ namespace SelleZo.Rad.Web.Design
 					{
 						if (DialogResult.Yes == MessageBox.Show(string.Format("Clear the datasource schema of {0} ?", ((System.Web.UI.Control)TreeListComponent).ID), "Telerik RadGrid designer", MessageBoxButtons.YesNo))
 						{
-							TreeList.DataKeyNames = new string[] { };
+							TreeListComponent.DataKeyNames = new string[] { };
 						}
 					}
 				}
