@@ -326,8 +326,8 @@ namespace SelleZo.Rad.Web.Design
             newScriptManager.SupportsPartialRendering = scriptManager.SupportsPartialRendering;
 
             // Walking backwards lets RemoveAt run without shifting entries that haven't been
-            // visited yet. It also reverses the order: Scripts [A, B, C] end up as [C, B, A] on
-            // the new manager.
+            // visited yet. Each entry is inserted at the front, so the new manager keeps the
+            // original order.
             for (int i = scriptManager.Scripts.Count - 1; i >= 0; i--)
             {
                 ScriptReference scriptReference = scriptManager.Scripts[i];
@@ -337,17 +337,17 @@ namespace SelleZo.Rad.Web.Design
                 // kept.
                 if (!FindExistingReference(scriptReference, newScriptManager))
                 {
-                    newScriptManager.Scripts.Add(scriptReference);
+                    newScriptManager.Scripts.Insert(0, scriptReference);
                 }
             }
 
-            // Services move the same way, without duplicate filtering, and also end up in reverse
+            // Services move the same way, without duplicate filtering, and also keep their
             // order.
             for (int i = scriptManager.Services.Count - 1; i >= 0; i--)
             {
                 ServiceReference serviceReference = scriptManager.Services[i];
                 scriptManager.Services.RemoveAt(i);
-                newScriptManager.Services.Add(serviceReference);
+                newScriptManager.Services.Insert(0, serviceReference);
             }
 
             // The new manager goes first in the document, ahead of other controls. The handler is
@@ -362,7 +362,7 @@ namespace SelleZo.Rad.Web.Design
         {
             foreach (ScriptReference existingReference in radScriptManager.Scripts)
             {
-                if ((existingReference.Name == scriptReference.Name) && (existingReference.Assembly == scriptReference.Assembly))
+                if ((existingReference.Name == scriptReference.Name) && (existingReference.Assembly == scriptReference.Assembly) && (existingReference.Path == scriptReference.Path))
                     return true;
             }
             return false;
@@ -806,7 +806,7 @@ namespace SelleZo.Rad.Web.Design
                 // ListView1_Click.
                 editorService.DropDownControl(lv);
 
-                if (lv.Items[((ISkinnableControl)component).Skin] != null)
+                if (component is ISkinnableControl && lv.Items[((ISkinnableControl)component).Skin] != null)
                 {
                     lv.Items[((ISkinnableControl)component).Skin].Selected = true;
                 }
