@@ -57,7 +57,8 @@ namespace SelleZo.Rad.Web.Design
 		/// <summary>
 		/// Wraps content so it ends up as exactly one WizardSteps element: an opening tag is added
 		/// only when content lacks one, and every closing tag is stripped before a single closing
-		/// tag is appended.
+		/// tag is appended. That element takes the place of the existing WizardSteps element in
+		/// currentContent, and the rest of currentContent is kept.
 		/// </summary>
 		private string ReplaceContent(string currentContent, string content)
 		{
@@ -76,7 +77,11 @@ namespace SelleZo.Rad.Web.Design
 			// For example "<RadWizardStep/>" becomes
 			// "<WizardSteps><RadWizardStep/></WizardSteps>", and
 			// "<WizardSteps><RadWizardStep/></WizardSteps>" comes out with the same shape.
-			return newContent + inContent.Trim() + "</WizardSteps>";
+			string steps = newContent + inContent.Trim() + "</WizardSteps>";
+			int start = currentContent.IndexOf("<WizardSteps", StringComparison.InvariantCultureIgnoreCase);
+			int end = currentContent.IndexOf("</WizardSteps>", start, StringComparison.InvariantCultureIgnoreCase);
+			end = end == -1 ? currentContent.IndexOf('>', start) + 1 : end + "</WizardSteps>".Length;
+			return currentContent.Substring(0, start) + steps + currentContent.Substring(end);
 		}
 
 		public override string GetDesignTimeHtml(DesignerRegionCollection regions) 
