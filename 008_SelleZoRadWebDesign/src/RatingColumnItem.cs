@@ -108,6 +108,8 @@ namespace SelleZo.Rad.Web.Design
             // The ID is derived from DataField, so two rating columns bound to the same field get
             // the same ID.
             templateContent.Append(String.Format("ID=\"Rating_{0}\" ", this.DataField));
+            if (!String.IsNullOrEmpty(this.DataField))
+                templateContent.Append(String.Format("DbValue='<%# Bind(\"{0}\") %>' ", this.DataField));
             // Each attribute is emitted only when it differs from its default.
             if (ItemCount != 5)
                 templateContent.Append(String.Format("ItemCount=\"{0}\" ", ItemCount.ToString()));
