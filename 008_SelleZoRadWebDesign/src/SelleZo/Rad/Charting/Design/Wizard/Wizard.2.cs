@@ -258,12 +258,15 @@ namespace SelleZo.Rad.Charting.Design.Wizard
         {
             // Copies the chosen entry into the edit box so it can be used as the starting text for
             // the next added label.
+            if (mlb_Axis_ManualLabels.ListBox.SelectedItem == null)
+            {
+                return;
+            }
             tb_Axis_ManualLabel.Text = mlb_Axis_ManualLabels.ListBox.SelectedItem.ToString();
         }
 
         /// <summary>
-        /// Shows each item's numeric Value, not its label text. An item whose text was "abc" is
-        /// listed as its value, and the next Leave sync turns that shown value into its text.
+        /// Shows each item's label text, which the next Leave sync keeps as its text.
         /// Selects the first entry when there is one, and callers that need another selection set
         /// it afterwards.
         /// </summary>
@@ -272,7 +275,7 @@ namespace SelleZo.Rad.Charting.Design.Wizard
             this.mlb_Axis_ManualLabels.ListBox.Items.Clear();
             foreach (ChartAxisItem ai in collection)
             {
-                string s = ai.Value.ToString();
+                string s = ai.TextBlock.Text;
                 this.mlb_Axis_ManualLabels.ListBox.Items.Add(s);
             }
             if (mlb_Axis_ManualLabels.ListBox.Items.Count > 0)
@@ -283,8 +286,7 @@ namespace SelleZo.Rad.Charting.Design.Wizard
 
         /// <summary>
         /// Appends a label built from the edit box. Empty text gives value 0 and text "0". Text
-        /// that is not numeric gives value 0 but keeps the typed text, so the list box shows 0 for
-        /// it.
+        /// that is not numeric gives value 0 but keeps the typed text, which the list box shows.
         /// </summary>
         private void mlb_Axis_ManualLabels_AddButton_Click(object sender, EventArgs e)
         {
