@@ -416,14 +416,18 @@ namespace SelleZo.Rad.Charting.Design.Wizard
 
         private void tb_VDT_Y_Leave(object sender, EventArgs e)
         {
-            // The text is parsed without a check, so an empty or non-numeric entry throws when the
+            // The text is parsed with a check, so an empty or non-numeric entry is ignored when the
             // box loses focus.
-            ChartControlWorking.Chart.PlotArea.DataTable.Appearance.Position.Y = float.Parse(tb_VDT_Y.Text);
+            float y;
+            if (float.TryParse(tb_VDT_Y.Text, out y))
+                ChartControlWorking.Chart.PlotArea.DataTable.Appearance.Position.Y = y;
         }
 
         private void tb_VDT_X_Leave(object sender, EventArgs e)
         {
-            ChartControlWorking.Chart.PlotArea.DataTable.Appearance.Position.X = float.Parse(tb_VDT_X.Text);
+            float x;
+            if (float.TryParse(tb_VDT_X.Text, out x))
+                ChartControlWorking.Chart.PlotArea.DataTable.Appearance.Position.X = x;
         }
         #endregion Values data table Event  
         
@@ -495,8 +499,8 @@ namespace SelleZo.Rad.Charting.Design.Wizard
             cb_Axis_ShowLabels.CheckedChanged += new System.EventHandler(cb_Axis_ShowLabels_CheckedChanged); 
             cb_Axis_ShowMarks.CheckedChanged += new System.EventHandler(cb_Axis_ShowMarks_CheckedChanged); 
             cb_Axis_Visible.CheckedChanged += new System.EventHandler(cb_Axis_Visible_CheckedChanged); 
-            // The manual-label list handlers attached here are not detached in
-            // RemoveEventAxisTabControls, so attaching again adds more subscriptions.
+            // The manual-label list handlers attached here are detached in
+            // RemoveEventAxisTabControls along with the others.
             mlb_Axis_ManualLabels.ListBox.SelectedIndexChanged += new System.EventHandler(mlb_Axis_ManualLabels_ListBox_SelectedIndexChanged); 
             mlb_Axis_ManualLabels.AddButton.Click += new System.EventHandler(mlb_Axis_ManualLabels_AddButton_Click);
             mlb_Axis_ManualLabels.RemoveButton.Click += new System.EventHandler(mlb_Axis_ManualLabels_RemoveButton_Click);
@@ -551,6 +555,12 @@ namespace SelleZo.Rad.Charting.Design.Wizard
             cb_Axis_ShowLabels.CheckedChanged -= new System.EventHandler(cb_Axis_ShowLabels_CheckedChanged);
             cb_Axis_ShowMarks.CheckedChanged -= new System.EventHandler(cb_Axis_ShowMarks_CheckedChanged);
             cb_Axis_Visible.CheckedChanged -= new System.EventHandler(cb_Axis_Visible_CheckedChanged);
+            mlb_Axis_ManualLabels.ListBox.SelectedIndexChanged -= new System.EventHandler(mlb_Axis_ManualLabels_ListBox_SelectedIndexChanged);
+            mlb_Axis_ManualLabels.AddButton.Click -= new System.EventHandler(mlb_Axis_ManualLabels_AddButton_Click);
+            mlb_Axis_ManualLabels.RemoveButton.Click -= new System.EventHandler(mlb_Axis_ManualLabels_RemoveButton_Click);
+            mlb_Axis_ManualLabels.UpButton.Click -= new System.EventHandler(mlb_Axis_ManualLabels_UpButton_Click);
+            mlb_Axis_ManualLabels.DownButton.Click -= new System.EventHandler(mlb_Axis_ManualLabels_DownButton_Click);
+            mlb_Axis_ManualLabels.Leave -= new System.EventHandler(mlb_Axis_ManualLabels_Leave);
 
             link_Axis_BindLabels.Click -= new System.EventHandler(link_Axis_BindLabels_Click);
         }
