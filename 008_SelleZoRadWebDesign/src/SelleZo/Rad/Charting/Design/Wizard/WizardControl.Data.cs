@@ -102,7 +102,7 @@ namespace SelleZo.Rad.Charting.Design.Wizard
                 // selects -1.
                 this.mlb_Data_SeriesItems.ListBox.SelectedIndex = (itemIndex == this.mlb_Data_SeriesItems.ListBox.Items.Count) ?
                     itemIndex - 1 : itemIndex;
-                if (itemIndex - 1 < 0)
+                if (this.mlb_Data_SeriesItems.ListBox.SelectedIndex < 0)
                 {
                     SelectSeriesItem(-1);
                 }
@@ -121,9 +121,9 @@ namespace SelleZo.Rad.Charting.Design.Wizard
                 chartSeriesItem.Name = "Item " + itemIndex;
                 this.ChartControlWorking.Chart.Series[seriesIndex].Items.Add(chartSeriesItem);
                 this.mlb_Data_SeriesItems.ListBox.Items.Add(chartSeriesItem.Name);
-                // Setting SelectedItem raises SelectedIndexChanged, which loads the new item into
+                // Setting SelectedIndex raises SelectedIndexChanged, which loads the new item into
                 // the text boxes.
-                this.mlb_Data_SeriesItems.ListBox.SelectedItem = chartSeriesItem.Name;
+                this.mlb_Data_SeriesItems.ListBox.SelectedIndex = this.mlb_Data_SeriesItems.ListBox.Items.Count - 1;
             }
         }
 
@@ -213,7 +213,7 @@ namespace SelleZo.Rad.Charting.Design.Wizard
                 // selects -1.
                 this.mlb_Data_Series.ListBox.SelectedIndex = (itemIndex == this.mlb_Data_Series.ListBox.Items.Count) ?
                     itemIndex - 1 : itemIndex;
-                if (itemIndex - 1 < 0)
+                if (this.mlb_Data_Series.ListBox.SelectedIndex < 0)
                 {
                     SelectSeries(-1, false);
                 }
