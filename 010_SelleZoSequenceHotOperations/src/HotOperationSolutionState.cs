@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.HotOperations
 	internal sealed class HotOperationSolutionState
 	{
 		private readonly HotOperationSolution solution;
-		private IEnumerable<string> allocationVariablesInUse;
+		private volatile IEnumerable<string> allocationVariablesInUse;
 		private IEnumerable<string> prioritizationVariablesInUse;
 		private readonly object variablesInUseLockObject = new object();
 
@@ -80,8 +80,8 @@ namespace SelleZo.Sequence.HotOperations
 
 							// Copies are published, so later changes to the context lists cannot
 							// reach callers.
-							this.allocationVariablesInUse = new List<string>(context.AllocationVariablesInUse);
 							this.prioritizationVariablesInUse = new List<string>(context.PrioritizationVariablesInUse);
+							this.allocationVariablesInUse = new List<string>(context.AllocationVariablesInUse);
 						}
 					}
 				}
