@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.HotOperations.Operations
 
             foreach(var taskId in taskIds)
             {
-                var failed = failedActions.SingleOrDefault(a => a.Id == taskId);
+                var failed = failedActions.FirstOrDefault(a => a.Id == taskId);
                 if (failed != null)
                 {
                     taskActions.Add(new TaskActionResult(failed));
