@@ -94,9 +94,7 @@ namespace SelleZo.Sequence.HotOperations.Operations
                     }
                     catch
                     {
-                        // The rethrow below ends the loop, so this Faulted entry is never
-                        // published, later cases are not attempted, and cases updated before this
-                        // one keep their new values.
+                        // Record this case as Faulted and carry on with the remaining cases.
                         results.Add(
                         new CaseActionResult()
                         {
@@ -105,12 +103,11 @@ namespace SelleZo.Sequence.HotOperations.Operations
                             Failed = true
                         }
                     );
-                        throw;
+                        continue;
                     }
                 }
 
-                // Reached only when every case succeeded; a rethrow above leaves this property
-                // unassigned.
+                // Reached after every case has been attempted, whether it succeeded or faulted.
                 operationContext.CaseActionsResults = results;
             }
         }
