@@ -148,30 +148,33 @@ namespace SelleZo.Sequence.HotOperations
 
 		/// <summary>
 		/// An exception from AddSolutionCase is traced and then rethrown to the engine. The reader
-		/// lock is released in the finally block only when a state is found.
+		/// lock is released in the finally block.
 		/// </summary>
 		private void OnMasterWorkflowInstanceStarted(WorkflowInstance workflowInstance)
 		{
 			this.solutionStateCacheReaderWriterLock.AcquireReaderLock(-1);
 
-			HotOperationSolutionState state;
-			if (this.solutionStateCache.TryGetValue(workflowInstance.Workflow.Space.Id, out state))
+			try
 			{
-				var runtimeInternal = runtime.Engine.GetService<IHotOperationRuntimeInternal>();
-				try
+				HotOperationSolutionState state;
+				if (this.solutionStateCache.TryGetValue(workflowInstance.Workflow.Space.Id, out state))
 				{
-					DiagnosticUtility.TraceOnMasterWorkflowInstanceStarted(workflowInstance);
-					runtimeInternal.AddSolutionCase(state.Solution, workflowInstance.Id);
+					var runtimeInternal = runtime.Engine.GetService<IHotOperationRuntimeInternal>();
+					try
+					{
+						DiagnosticUtility.TraceOnMasterWorkflowInstanceStarted(workflowInstance);
+						runtimeInternal.AddSolutionCase(state.Solution, workflowInstance.Id);
+					}
+					catch (Exception exc)
+					{
+						DiagnosticUtility.TraceCreateCaseFailed(workflowInstance, exc);
+						throw;
+					}
 				}
-				catch (Exception exc)
-				{
-					DiagnosticUtility.TraceCreateCaseFailed(workflowInstance, exc);
-					throw;
-				}
-				finally
-				{
-					this.solutionStateCacheReaderWriterLock.ReleaseReaderLock();
-				}
+			}
+			finally
+			{
+				this.solutionStateCacheReaderWriterLock.ReleaseReaderLock();
 			}
 		}
 
