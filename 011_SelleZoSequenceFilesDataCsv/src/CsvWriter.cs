@@ -162,10 +162,10 @@ namespace SelleZo.Sequence.Files.Data.Csv
         {
             // Null and empty values are written as they are, without quotes.
             if (String.IsNullOrEmpty(value)) return value;
-            // A value already wrapped in quotes is quoted again, e.g. "a" becomes ""a"", so
-            // reading it back keeps the original quotes.
+            // A value already wrapped in quotes is quoted again with inner quotes doubled,
+            // e.g. "a" becomes """a""", so reading it back keeps the original quotes.
             return IsWrappedInQuotes(value) || ContainsSeparator(value)
-                ? $"{quote}{value}{quote}"
+                ? quote + value.Replace(quote.ToString(), new string(quote, 2)) + quote
                 : value;
         }
 
