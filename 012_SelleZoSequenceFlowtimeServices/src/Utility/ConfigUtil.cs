@@ -30,12 +30,12 @@ namespace SelleZo.Sequence.Flowtime.Services.Utility
             var key = String.IsNullOrEmpty(configName) ? "default" : configName;
             ServicesConfiguration config;
             
-            if (!configs.TryGetValue(key, out config))
+            lock (lockObject)
             {
                 lock (lockObject)
                 {
-                    // Checked again under the lock because another thread may have added this key
-                    // while this one waited; without it, Add would throw on the duplicate key.
+                    // Checked under the lock because another thread may add this key at the same
+                    // time; without it, Add would throw on the duplicate key.
                     if (!configs.TryGetValue(key, out config))
                     {
                         // The constructor gets the name as passed (null or empty), not the
