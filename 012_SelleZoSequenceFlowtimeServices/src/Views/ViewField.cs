@@ -33,6 +33,8 @@ namespace SelleZo.Sequence.Flowtime.Services.Views
             set;
         }
 
+        private string typeName;
+
         /// <summary>
         /// Sent as "Type" with the short type name, but read back through Type.GetType.
         /// </summary>
@@ -41,10 +43,11 @@ namespace SelleZo.Sequence.Flowtime.Services.Views
         {
             get
             {
-                return DataType.Name;
+                return DataType != null ? DataType.Name : typeName;
             }
             set
             {
+                typeName = value;
                 DataType = Type.GetType(value);
             }
         }
