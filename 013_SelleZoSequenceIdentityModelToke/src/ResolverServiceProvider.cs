@@ -27,8 +27,9 @@ namespace SelleZo.Sequence.IdentityModel.Tokens
         /// </summary>
         public void Add<T>(T instance)
         {
-            // ServiceContainer throws if the type is already registered, so a default cannot be
-            // replaced by calling Add again on the same instance.
+            // ServiceContainer throws if the type is already registered, so any existing
+            // registration is removed first and the new instance replaces it.
+            serviceContainer.RemoveService(typeof(T));
             serviceContainer.AddService(typeof(T), instance);
         }
 
