@@ -7,8 +7,8 @@ using System.Linq;
 namespace SelleZo.Sequence.IdentityModel.Tokens
 {
     /// <summary>
-    /// Holds the last known keys for one resolver. Keys are merged, never removed, so a rotated-out
-    /// key stays valid for lookup.
+    /// Holds the last known keys for one resolver. Each non-empty fetch replaces the keys, so a
+    /// rotated-out key is no longer valid for lookup.
     /// </summary>
     internal class SecurityKeyCache
     {
@@ -67,18 +67,16 @@ namespace SelleZo.Sequence.IdentityModel.Tokens
                 return;
             }
 
-            // On Lock, append the obtained list of keys with the cache, obtaining a distinct one.
+            // On Lock, replace the cache with the obtained list of keys, obtaining a distinct one.
             lock (lockObj)
             {
                 if (cache != null)
                 {
-                    // add the new keys to the previous cache and take the union 
-                    // with the previous cache in case of notifications where the new keys
-                    // were not updated and the old ones are entirely null and void.
-                    var previous = cache;
-                    // New keys come first in the union, so when a key id and type match, the
-                    // freshly fetched key replaces the cached one.
-                    keys = keys.Union(previous, new SecurityKeyIdComparer()).ToList();
+                    // the new keys replace the previous cache, so keys the identity
+                    // provider no longer publishes stop being trusted.
+                    // Only the freshly fetched keys are kept; when a key id and type match,
+                    // the duplicate is dropped.
+                    keys = keys.Distinct(new SecurityKeyIdComparer()).ToList();
                 }
 
                 // The list is published as a read-only copy, so readers outside the lock never see
