@@ -89,7 +89,8 @@ namespace SelleZo.Sequence.IdentityModel.Tokens
                     return null;
                 }
             }
-            else if (!securityToken.Issuer.Equals(validationParameters.ValidIssuer, StringComparison.OrdinalIgnoreCase))
+            else if (!securityToken.Issuer.Equals(validationParameters.ValidIssuer, StringComparison.OrdinalIgnoreCase) &&
+                     (validationParameters.ValidIssuers == null || !validationParameters.ValidIssuers.Any(i => securityToken.Issuer.Equals(i, StringComparison.OrdinalIgnoreCase))))
             {
                 DiagnosticUtility.Runtime.TraceInformation(string.Format("securityToken's issuer ({0}) does not match the issuer on the validationParameters.Issuer ({1}) or the ValidationParameters.Issuers({2}) ", securityToken.Issuer, validationParameters.ValidIssuer, (validationParameters.ValidIssuers == null ? "" : string.Join("; ", validationParameters.ValidIssuers))));
 
