@@ -253,10 +253,10 @@ namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Configuration
 
         public OpenIdConnectConfigurationSection()
         {
-            // The thread-safe Lazy runs the discovery fetch at most once per section instance. If
-            // the fetch throws, that exception is cached and thrown again on every later read of
-            // Metadata.
-            _configuration = new Lazy<Microsoft.IdentityModel.Protocols.OpenIdConnect.OpenIdConnectConfiguration>(() => PopulateOPConfiguration(), true);
+            // The thread-safe Lazy publishes the first successful discovery result per section
+            // instance. If the fetch throws, nothing is cached and a later read of Metadata tries
+            // again.
+            _configuration = new Lazy<Microsoft.IdentityModel.Protocols.OpenIdConnect.OpenIdConnectConfiguration>(() => PopulateOPConfiguration(), LazyThreadSafetyMode.PublicationOnly);
         }
 
         static OpenIdConnectConfigurationSection()
