@@ -52,14 +52,14 @@ namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling.Commands
 
                     ICollection<string> tokenEndpointAuthMethodsSupported = authenticationContext.HandlingContext.Configuration.Metadata.TokenEndpointAuthMethodsSupported;
 
-                    if (tokenEndpointAuthMethodsSupported.Contains("client_secret_post"))
+                    if (tokenEndpointAuthMethodsSupported != null && tokenEndpointAuthMethodsSupported.Contains("client_secret_post"))
                     {
                         row["client_id"] = authenticationContext.HandlingContext.Configuration.ClientId;
                         row["client_secret"] = authenticationContext.HandlingContext.Configuration.ClientSecret;
                     }
 
                     // the client id and secret go in the Authorization header (Basic Authn-scheme)
-                    else if (tokenEndpointAuthMethodsSupported.Contains("client_secret_basic"))
+                    else
                     {
                         string clientId = authenticationContext.HandlingContext.Configuration.ClientId;
                         string clientSecret = authenticationContext.HandlingContext.Configuration.ClientSecret;
