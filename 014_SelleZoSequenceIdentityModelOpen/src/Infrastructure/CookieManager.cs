@@ -45,7 +45,8 @@ namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Infrastructure
 			if( context.HttpContext.Request == null ) { throw new ArgumentNullException( "context.HttpContext.Request" ); }
 			if( context.HttpContext.Request.Cookies == null ) { throw new ArgumentNullException( "context.HttpContext.Request.Cookies" ); }
 
-			return context.HttpContext.Request.Cookies[key].Value;
+			var cookie = context.HttpContext.Request.Cookies[key];
+			return cookie != null ? cookie.Value : null;
 		}
 
 		public HttpCookieCollection GetRequestCookies( HandlingContext context )
