@@ -136,10 +136,10 @@ namespace SelleZo.Sequence.IdentityModel.OpenIdConnect.Stages
 
             PersistIdToken(context);
 
-            // Only a local URL or a null state is passed through; any other target is replaced by
+            // Only a local URL is passed through; a null state or any other target is replaced by
             // the application root, so the decoded state cannot send the user to another host.
             Apply(handlingContext.HttpContext.Response,
-                context.State == null || IsLocalUrl(request, context.State) ? context.State : "~/");
+                IsLocalUrl(request, context.State) ? context.State : "~/");
         }
 
         private void PersistIdToken(AuthenticationContext authenticationContext)
