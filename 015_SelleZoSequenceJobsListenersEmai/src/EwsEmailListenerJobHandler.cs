@@ -77,7 +77,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 				// The source folder path uses '/' as separator, unlike MoveTargetFolder, which
 				// uses '\'. "Inbox/Sub/" becomes ["Inbox", "Sub"].
 				string[] folderNames = this.command.Folder.TrimEnd('/').Split('/');
-				Rebex.Net.EwsFolderInfo sourceFolder = this.FindFolder((string)Rebex.Net.EwsFolderId.Root, folderNames, 0);
+				Rebex.Net.EwsFolderInfo sourceFolder = this.FindFolder(this.ews, (string)Rebex.Net.EwsFolderId.Root, folderNames, 0);
 				// Only ids are listed; each full message is fetched later one at a time, which
 				// keeps the list call small.
 				Rebex.Net.EwsMessageCollection messageCollection = await this.ews.GetMessageListAsync(sourceFolder.Id, Rebex.Net.EwsItemFields.Id).ConfigureAwait(false);
@@ -321,9 +321,9 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 						// The target folder path is split on '\'. "Archive\2024\" becomes
 						// ["Archive", "2024"].
 						string[] folderNames = this.command.MoveTargetFolder.TrimEnd('\\').Split('\\');
-						// The lookup goes through the main connection, not ewsAcknowledge, so it
-						// depends on that connection being usable when the acknowledgement runs.
-						Rebex.Net.EwsFolderInfo folder = this.FindFolder((string)Rebex.Net.EwsFolderId.Root, folderNames, 0);
+						// The lookup goes through the acknowledgement connection, so it does not
+						// depend on the main connection.
+						Rebex.Net.EwsFolderInfo folder = this.FindFolder(ewsAcknowledge, (string)Rebex.Net.EwsFolderId.Root, folderNames, 0);
 
 						DiagnosticUtility.Trace.TraceInformation("Copying the message \"{0}\" to \"{1}\".", correlationId[0], this.command.MoveTargetFolder);
 
@@ -380,9 +380,9 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 		/// Walks the folder path one level per call, starting from parentId. It returns the last
 		/// folder found, or null as soon as any level is missing.
 		/// </summary>
-		private Rebex.Net.EwsFolderInfo FindFolder(string parentId, string[] folderNames, int index)
+		private Rebex.Net.EwsFolderInfo FindFolder(Rebex.Net.Ews ewsProvider, string parentId, string[] folderNames, int index)
 		{
-			Rebex.Net.EwsFolderInfo folder = this.ews.FindFolder((Rebex.Net.EwsFolderId)parentId, folderNames[index]);
+			Rebex.Net.EwsFolderInfo folder = ewsProvider.FindFolder((Rebex.Net.EwsFolderId)parentId, folderNames[index]);
 			
 			if (folder != null)
 			{
@@ -390,7 +390,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 				
 				if (index < folderNames.Length)
 				{
-					return this.FindFolder((string)folder.Id, folderNames, index);
+					return this.FindFolder(ewsProvider, (string)folder.Id, folderNames, index);
 				}
 				else
 				{
