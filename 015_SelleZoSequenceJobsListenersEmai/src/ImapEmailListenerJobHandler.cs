@@ -286,14 +286,15 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
                     {
                         DiagnosticUtility.Trace.TraceInformation("Copying the message \"{0}\" to \"{1}\".", correlationId[0], this.command.MoveTargetFolder);
                         // Only a copy is made here; the original is removed by the delete below.
-                        // If the copy fails, the error is only traced and the message is still
-                        // marked for deletion.
+                        // If the copy fails, the error is traced and the original is left in
+                        // place, not marked for deletion.
                         await imapAcknowledge.CopyMessageAsync(uniqueId, this.command.MoveTargetFolder).ConfigureAwait(false);
                         DiagnosticUtility.Trace.TraceInformation("The message \"{0}\" is copied to \"{1}\".", correlationId[0], this.command.MoveTargetFolder);
                     }
                     catch (Exception ex)
                     {
                         DiagnosticUtility.Trace.TraceException(ex.Message, ex);
+                        return;
                     }
                 }
 
