@@ -275,6 +275,12 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
             // then ".pdf".
             int numberOfChars = 255 - extension.Length - 3;
 
+            // An extension too long to fit is not kept apart; the name is cut to 255 characters.
+            if (numberOfChars < 0)
+            {
+                return fileName.Substring(0, 255);
+            }
+
             return string.Format("{0}...{1}", name.Substring(0, numberOfChars), extension);
         }
     }
