@@ -116,7 +116,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Design.Utility
         /// </summary>
         internal static void ArgumentInSpecificRange(int low, int high, int paramValue, string paramName)
         {
-            if (paramValue < low && paramValue > high)
+            if (paramValue < low || paramValue > high)
                 throw ThrowUtil.ArgumentOutOfRangeException(paramName);
         }
     }
