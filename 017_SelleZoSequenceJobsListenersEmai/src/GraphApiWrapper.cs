@@ -150,6 +150,11 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.GraphApi
                 this.sourceMailFolder = sourceFolder;
             }
 
+            if (this.sourceMailFolder == null)
+            {
+                return new List<string>();
+            }
+
             return await this.GetMessageList(this.sourceMailFolder.Id).ConfigureAwait(false);
         }
 
@@ -257,6 +262,11 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.GraphApi
             {
                 var destinationFolder = await this.GetMailFolder(this.command.MoveTargetFolder).ConfigureAwait(false);
                 this.destinationMailFolder = destinationFolder;
+            }
+
+            if (this.destinationMailFolder == null)
+            {
+                throw new InvalidOperationException("Call to MoveItemAsync is invalid because command.MoveTargetFolder was not found.");
             }
 
             return await this.currentUserRequestBuilder.Messages[messageId].Move(this.destinationMailFolder.Id).Request(null).PostAsync().ConfigureAwait(false);
