@@ -95,9 +95,13 @@ namespace SelleZo.Rad.Web.UI
 
                 if (!String.IsNullOrEmpty(ClientSettings.Virtualization.LoadingPanelID))
                 {
-                    // The search starts at this grid, so a loading panel placed outside the grid's
-                    // control tree is not found and raises the exception below.
+                    // The search starts at this grid and falls back to the whole page, so a loading
+                    // panel placed outside the grid's control tree is also found.
                     Control control = ChildControlHelper.FindControlRecursive(this, ClientSettings.Virtualization.LoadingPanelID, null);
+                    if (control == null && Page != null)
+                    {
+                        control = ChildControlHelper.FindControlRecursive(Page, ClientSettings.Virtualization.LoadingPanelID, null);
+                    }
                     if (control == null)
                     {
                         throw new GridException(String.Format("A RadAjaxLoadingPanel with ID of {0} was not found. Please ensure the control exists.", ClientSettings.Virtualization.LoadingPanelID));
