@@ -355,7 +355,7 @@ namespace SelleZo.Rad.Web.UI
                             for (; srcIndex < destIndex; srcIndex++)
                             {
                                 GridColumn c1 = columnsList[srcIndex + 1];
-                                GridColumn c2 = columnsList[srcIndex];
+                                GridColumn c2 = srcColumn;
                                 srcTableView.SwapColumns(c1, c2);
                             }
                         }
@@ -364,7 +364,7 @@ namespace SelleZo.Rad.Web.UI
                             while (destIndex < srcIndex)
                             {
                                 GridColumn c1 = columnsList[srcIndex - 1];
-                                GridColumn c2 = columnsList[srcIndex];
+                                GridColumn c2 = srcColumn;
                                 srcTableView.SwapColumns(c1, c2);
                                 srcIndex--;
                             }
