@@ -88,13 +88,13 @@ namespace SelleZo.Sequence.Activities
         }
 
         /// <summary>
-        /// A table on a non-default connection returns false here, so it is not treated as
+        /// A table on a non-default connection returns true here, so it is treated as
         /// external.
         /// </summary>
         internal bool IsExternalDataSource(SelleZo.Sequence.Data.DbTableDataSourceDefinition table)
         {
             if (!table.UseDefaultConnection)
-                return false;
+                return true;
 
             // Tables keyed only on system fields count as internal. The exception is a table with
             // a master key in a child workflow, whose id differs from the master's, and that one
