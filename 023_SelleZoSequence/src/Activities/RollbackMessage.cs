@@ -241,7 +241,9 @@ namespace SelleZo.Sequence.Activities
 
                         template.Format = MessageFormat.PlainText;
 
-                        templates.Add(key, template);
+                        var copy = new Dictionary<string, Message>(templates);
+                        copy.Add(key, template);
+                        Interlocked.Exchange(ref templates, copy);
                     }
                 }
             }
