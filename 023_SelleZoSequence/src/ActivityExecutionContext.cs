@@ -243,6 +243,10 @@ namespace SelleZo.Sequence
                         currentInstance.DetachContext();
                         executedInstances.Add(currentInstance);
 
+                        // Rescan from the start; executed instances are skipped, so removals made
+                        // during the run cannot shift a pending instance past the index.
+                        i = -1;
+
                         if (DiagnosticUtility.Runtime.ShouldTraceInformation)
                             DiagnosticUtility.Runtime.StopActivityExecutionOperation();
 
