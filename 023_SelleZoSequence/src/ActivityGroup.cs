@@ -34,8 +34,8 @@ namespace SelleZo.Sequence
 
         public override int GetHashCode()
         {
-            // Throws when Name is unset.
-            return Name.GetHashCode();
+            // An unset Name hashes to zero.
+            return Name == null ? 0 : Name.GetHashCode();
         }
     }
 }
