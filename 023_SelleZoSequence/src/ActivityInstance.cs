@@ -204,6 +204,7 @@ namespace SelleZo.Sequence
                 EnsureStatus();
                 EnsureDataOwner();
                 metadata.KeyValue = value;
+                data = null;
                 // A key change is a full modification. Moving into the Modified state stamps the
                 // updater and clears the cached data table, so Data reloads with the new key.
                 this.state.SetModified();
