@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace SelleZo.Sequence
 {
     /// <summary>
-    /// Instances are equal when their creators match. The hash is per object, so hashed collections
-    /// will seldom treat two instances as equal.
+    /// Instances are equal when their creators match. The hash is taken from the creator id, so hashed collections
+    /// treat instances with the same creator as equal.
     /// </summary>
     internal class ActivityInstanceCreatorEqualityComparer : IEqualityComparer<ActivityInstance>
     {
@@ -15,7 +15,7 @@ namespace SelleZo.Sequence
 
         public int GetHashCode(ActivityInstance obj)
         {
-            return obj.GetHashCode();
+            return EqualityComparer<object>.Default.GetHashCode(obj.CreatedById);
         }
     }
 }
