@@ -19,10 +19,10 @@ namespace SelleZo.Sequence.Configuration
 
 
 		/// <summary>
-		/// Keys are compared ignoring case, so "Email" and "email" name the same entry for lookup
+		/// Keys are compared by equality, so equal keys name the same entry for lookup
 		/// and removal.
 		/// </summary>
-		public FormFieldValidationExtensionConfigurationElementCollection() : base(StringComparer.OrdinalIgnoreCase) { } // ignore case
+		public FormFieldValidationExtensionConfigurationElementCollection() : base() { }
 
 
 		public new FormFieldValidationExtensionConfigurationElement this[int index]
