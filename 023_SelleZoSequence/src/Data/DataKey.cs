@@ -177,12 +177,18 @@ namespace SelleZo.Sequence.Data
         }
 
         /// <summary>
-        /// Uses reference identity, so keys that are equal can still have different hash codes.
-        /// They will not match as dictionary or HashSet keys.
+        /// Combines member names, ignoring case, and values in order, so keys that are equal have
+        /// the same hash code.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            int hash = 17;
+            foreach (DataKeyMember member in this.keyValues)
+            {
+                hash = unchecked(hash * 31 + StringComparer.CurrentCultureIgnoreCase.GetHashCode(member.Key));
+                hash = unchecked(hash * 31 + member.Value.GetHashCode());
+            }
+            return hash;
         }
 
         public override bool Equals(object obj)
@@ -285,6 +291,7 @@ namespace SelleZo.Sequence.Data
 
         private static object ReadKeyMemberValue(XmlReader reader, Type type)
         {
+            if (type != null && type.IsEnum) return Enum.ToObject(type, ReadKeyMemberValue(reader, Enum.GetUnderlyingType(type)));
             switch (Type.GetTypeCode(type))
             {
                 case TypeCode.Boolean:
