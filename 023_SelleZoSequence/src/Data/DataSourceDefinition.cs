@@ -266,6 +266,7 @@ namespace SelleZo.Sequence.Data
     /// <summary>
     /// Represents a collection of <see cref="DbTableColumn"/> objects
     /// </summary>
+    [Serializable]
     public class DbTableColumnCollection : IList<DbTableColumn>
     {
         #region Private Variables
@@ -546,6 +547,7 @@ namespace SelleZo.Sequence.Data
 
 
 
+    [Serializable]
     public class DbTableForeignKey
     {
         public DbTableForeignKeyAction DeleteAction { get; set; }
@@ -556,6 +558,7 @@ namespace SelleZo.Sequence.Data
         public string ReferencedTableSchema { get; set; }
     }
 
+    [Serializable]
     public class DbTableForeignKeyCollection : IList<DbTableForeignKey>
     {
         #region Private Variables
