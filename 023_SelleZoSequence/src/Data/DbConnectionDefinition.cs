@@ -210,9 +210,8 @@ namespace SelleZo.Sequence.Data
 			// one written is kept.
 			if (defaultConnnectionDefinition == null)
 			{
-				// The name is empty and the id is new, so this instance is not equal to
-				// DefaultConnectionId or DefaultConnectionName.
-				defaultConnnectionDefinition = new DbConnectionDefinition(string.Empty,
+				// This instance carries DefaultConnectionId and DefaultConnectionName.
+				defaultConnnectionDefinition = new DbConnectionDefinition(DefaultConnectionId, DefaultConnectionName,
 					ConfigUtil.GetDatabase().Provider,
 					ConfigUtil.GetDatabase().ConnectionString);
 			}
