@@ -30,10 +30,10 @@ namespace SelleZo.Sequence.Data
 
         public int GetHashCode(IDbDataField obj)
         {
-            // The hash includes the size even though Equals may ignore it; "Name"+String+50 and
-            // "Name"+String+null hash differently although Equals returns true for them.
+            // The hash leaves out the size because Equals may ignore it; "Name"+String+50 and
+            // "Name"+String+null hash the same since Equals returns true for them.
             return
-                (obj.DbFieldName.ToLower() + obj.DbFieldType.ToString() + obj.DbFieldSize).GetHashCode();
+                (obj.DbFieldName.ToLower() + obj.DbFieldType.ToString()).GetHashCode();
         }
 
         #endregion
