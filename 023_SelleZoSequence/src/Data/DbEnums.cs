@@ -48,11 +48,11 @@ namespace SelleZo.Sequence.Data
 	[DataContract]
 	public enum DbReturnType
 	{
-		NonQuery,
-		DataSet,
-		Scalar,
-		DataReader,
-		XmlReader
+		[EnumMember] NonQuery,
+		[EnumMember] DataSet,
+		[EnumMember] Scalar,
+		[EnumMember] DataReader,
+		[EnumMember] XmlReader
 	}
 
 	public enum DbTableForeignKeyAction
