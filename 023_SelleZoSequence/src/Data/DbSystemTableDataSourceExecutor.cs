@@ -161,8 +161,11 @@ namespace SelleZo.Sequence.Data
             }
 
             // With an empty filter the data manager fills its own table through the out parameter,
-            // so the caller's table is not filled by this call.
-            owner.DataManager.GetDataTable(owner.Id, out table);
+            // and its rows are merged into the caller's table.
+            DataTable loaded;
+            owner.DataManager.GetDataTable(owner.Id, out loaded);
+            if (loaded != null)
+                table.Merge(loaded);
         }
 
         public void LoadDataTable(DataTable table, IDictionary<string, object> filter, int pageSize, int pageNumber)
