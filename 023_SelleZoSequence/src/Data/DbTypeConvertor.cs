@@ -145,7 +145,7 @@ namespace SelleZo.Sequence.Data
         /// </summary>
         public static Type ToType(DbType dbType, bool allowNull)
         {
-            // DbType values with no case, such as VarNumeric or DateTime2, return typeof(DBNull).
+            // DbType values with no case, such as VarNumeric, return typeof(DBNull).
             Type returnValue = typeof(DBNull);
 
             switch (dbType)
@@ -201,6 +201,7 @@ namespace SelleZo.Sequence.Data
                 // Date also maps to DateTime, so ToDbType(ToType(Date)) gives DateTime, not Date.
                 case DbType.Date:
                 case DbType.DateTime:
+                case DbType.DateTime2:
                     returnValue = typeof(DateTime);
                     break;
                 case DbType.Time:
