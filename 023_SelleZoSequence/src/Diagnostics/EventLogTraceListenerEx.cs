@@ -213,10 +213,10 @@ namespace SelleZo.Sequence.Diagnostics
                         }
                         else
                         {
-                            // The header is prepended to the format string itself. Any braces in
-                            // the header text are therefore parsed as format placeholders by the
-                            // inner listener.
-                            format = headerString + format;
+                            // The header is prepended to the format string itself. When args are
+                            // present, braces in the header text are doubled so the inner listener
+                            // does not parse them as format placeholders.
+                            format = (args == null ? headerString : headerString.Replace("{", "{{").Replace("}", "}}")) + format;
                         }
                     }
 
