@@ -582,9 +582,9 @@ namespace SelleZo.Sequence.Diagnostics
 
         private string ComputeArchiveFileName(string fileNameWithoutExtension, string extension)
         {
-            // This reads the raw field, not TraceDirectory, so an unset directory passes null to
-            // Directory.GetFiles.
-            int num = FindMaxSequenceNumber(traceDirectory, fileNameWithoutExtension, extension);
+            // An unset directory means the current directory, matching how Path.Combine resolves
+            // the live file.
+            int num = FindMaxSequenceNumber(TraceDirectory.Length == 0 ? "." : TraceDirectory, fileNameWithoutExtension, extension);
             // Example: with Log.3.svclog present, the archive name is Log.4.svclog. With no
             // archives, it is Log.1.svclog.
             return (string.Concat(new object[] { fileNameWithoutExtension, ".", (num + 1).ToString(CultureInfo.InvariantCulture), extension }));
