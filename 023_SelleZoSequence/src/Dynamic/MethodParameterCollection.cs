@@ -46,12 +46,12 @@ namespace SelleZo.Sequence.Dynamic
 			{ [Expressions.Compilation.MethodDefinitionExpressionNormalizer] get { return this.Get(name); } }
 
 		/// <summary>
-		/// Yields the values enumerated by the base collection, in insertion order; callers that
+		/// Yields the values stored in the base collection, in insertion order; callers that
 		/// need argument positions rely on that order matching the parameter order they added.
 		/// </summary>
 		internal object[] ToArray()
 		{
-			return this.OfType<object>().ToArray();
+			return base.BaseGetAllValues();
 		}
 
 		private object Get(int index)
