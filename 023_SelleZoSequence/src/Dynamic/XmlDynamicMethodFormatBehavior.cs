@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.ServiceModel.Channels;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using SelleZo.Sequence.Dynamic.Data;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Utility;
@@ -12,7 +13,7 @@ namespace SelleZo.Sequence.Dynamic
     public sealed class XmlDynamicMethodFormatBehavior : IDynamicProxyBehavior
     {
         private Type proxyType = null;
-        private IDictionary<MemberInfo, XmlDynamicMethodFormatter> cache = new Dictionary<MemberInfo, XmlDynamicMethodFormatter>();
+        private IDictionary<MemberInfo, XmlDynamicMethodFormatter> cache = new ConcurrentDictionary<MemberInfo, XmlDynamicMethodFormatter>();
 
         public XmlDynamicMethodFormatBehavior(Type proxyType)
         {
@@ -30,8 +31,7 @@ namespace SelleZo.Sequence.Dynamic
 
                 XmlDynamicMethodFormatter formatter;
                 // The second lookup inside the lock stops two threads that both missed the first
-                // lookup from each adding the same method, since Dictionary.Add throws on a
-                // duplicate key.
+                // lookup from each adding the same method, since Add throws on a duplicate key.
                 if (!cache.TryGetValue(methodInfo, out formatter))
                 {
                     lock (this)
