@@ -157,6 +157,7 @@ namespace SelleZo.Sequence.Expressions.Compilation
 				bool queryable = IsQueryable(instance);
 				Type declaredType = queryable ? typeof(Queryable) : typeof(Enumerable);
 				Expression[] callArgs = null;
+				var typeArgs = GetTypeArguments(instance, it, args, context);
 
 				if (args.Length == 0)
 				{
@@ -167,7 +168,7 @@ namespace SelleZo.Sequence.Expressions.Compilation
 					callArgs = queryable ? new Expression[] { instance, Expression.Quote(Expression.Lambda(args[0], it)) } : new Expression[] { instance, Expression.Lambda(args[0], it) };
 				}
 
-				return Normilize(declaredType, GetTypeArguments(instance, it, args, context), callArgs, context);
+				return Normilize(declaredType, typeArgs, callArgs, context);
 			}
 
 			/// <summary>
