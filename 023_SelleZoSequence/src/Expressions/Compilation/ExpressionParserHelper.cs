@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Expressions.Compilation
 
             // With exactly one side null, Equal, >= and <= are false and NotEqual, > and < are
             // true, whichever side is the null one.
-            if ((obj1 != null && obj2 == null) || (obj1 == null && obj2 != null))
+            if ((obj1 != null && obj1 != DBNull.Value && (obj2 == null || obj2 == DBNull.Value)) || ((obj1 == null || obj1 == DBNull.Value) && obj2 != null && obj2 != DBNull.Value))
                 switch (exprType)
                 {
                     case ExpressionType.Equal:
