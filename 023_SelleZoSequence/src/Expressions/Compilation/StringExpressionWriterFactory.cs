@@ -98,7 +98,10 @@ namespace SelleZo.Sequence.Expressions.Compilation
             {
                 // Settings are cloned because the escaping helper creates its own XmlWriter and
                 // must not share the settings instance with this writer.
-                this.AppendRaw(XmlAttributeUtility.Escape(value, this.xmlWriter.Settings.Clone()));
+                if ((value != null) && (value != System.DBNull.Value))
+                {
+                    this.AppendRaw(XmlAttributeUtility.Escape(value, this.xmlWriter.Settings.Clone()));
+                }
             }
 
             public override string ToString()
