@@ -110,11 +110,15 @@ namespace SelleZo.Sequence.Forms
 			}
 
 			/// <summary>
-			/// The replaced form's id entry is not removed, so it stays mapped unless the new form
-			/// has the same id.
+			/// The replaced form's id entry is removed before the new form is mapped.
 			/// </summary>
 			protected override void SetItem(int index, Form item)
 			{
+				Form oldItem = this[index];
+				if (this.idToFormMap != null)
+				{
+					this.idToFormMap.Remove(oldItem.Id);
+				}
 				base.SetItem(index, item);
 				UpdateMap(item);
 			}
