@@ -255,7 +255,9 @@ namespace SelleZo.Sequence.Forms {
                             f.AttachmentInfo = newAtt;
                         } else if (f.HasValue && string.IsNullOrEmpty(f.Value as string)) {
                             // This is the case in which the attachment has been removed!
-                            DoDeleteAttachment(f.AttachmentId);
+                            object storedId = GetStoredAttachmentId(form, ds, key, (FileUploadField)field);
+                            if (storedId != null && storedId != DBNull.Value)
+                                DoDeleteAttachment((Guid)storedId);
                         }
                     }
                     input.SaveInternal(values, true);
@@ -385,6 +387,16 @@ namespace SelleZo.Sequence.Forms {
             // supplied.
             OnAttachmentDeleting(attachmentId);
             attachmentsManager.DeleteAttachment(attachmentId);
+        }
+        private object GetStoredAttachmentId(Form form, DbTableDataSourceDefinition ds, DataKey key, FileUploadField field) {
+            FormDataRowView row = null;
+            using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Suppress)) {
+                FormDataView view = CreateView(form, ds, null);
+                if (view != null)
+                    row = view.ToList().FirstOrDefault(r => r.UniqueKey == key);
+                scope.Complete();
+            }
+            return row != null ? row[field.DbSecondaryFieldName] : null;
         }
         private bool CanDeleteData(DbTableDataSourceDefinition ds) {
             if (ds.KeyFields == null) {
