@@ -80,13 +80,22 @@ namespace SelleZo.Sequence.Forms
 			}
 			set
 			{
-				// Null is rejected. A source that is not a DbDataSourceDefinition makes
-				// dbDataSource null, and the next line then throws NullReferenceException before
+				// Null is rejected. A source that is not a DbDataSourceDefinition, or whose
+				// command type is not a stored procedure, is rejected with ArgumentException before
 				// anything is stored.
 				Guard.ArgumentNotNull("value", value);
 
 				var dbDataSource = value as DbDataSourceDefinition;
+				if (dbDataSource == null)
+				{
+					throw new ArgumentException("The data source must be a database data source.", "value");
+				}
+
 				var commandType = dbDataSource.CommandType;
+				if (commandType != CommandType.StoredProcedure)
+				{
+					throw new ArgumentException("The data source command type must be a stored procedure.", "value");
+				}
 
 				// The source is stored only after the checks above succeed.
 				base.DataSource = value;
