@@ -40,6 +40,7 @@ namespace SelleZo.Sequence.Globalization
         {
             CultureInfo currentCulture = CultureInfo.CurrentCulture;
             CultureInfo currentUICulture = CultureInfo.CurrentUICulture;
+            savedLocalizationContext = LocalizationContext.Current;
 
             // A null culture means leave the thread culture alone; savedCulture then stays null
             // and Dispose skips it.
@@ -85,7 +86,7 @@ namespace SelleZo.Sequence.Globalization
             }
 
             // The localization context is always reset, so contexts created without localization
-            // set it back to the value held at construction, which is null for them.
+            // set it back to the value held at construction.
             LocalizationContext.SetCurrent(savedLocalizationContext);
         }
 
@@ -133,7 +134,7 @@ namespace SelleZo.Sequence.Globalization
         public static GlobalizationContext Create(CultureInfo culture, LocalizationContext localization)
         {
             // A null localization takes the culture-only path, which leaves
-            // LocalizationContext.Current untouched and restores it to null on Dispose.
+            // LocalizationContext.Current untouched and restores that same value on Dispose.
             if (localization == null)
                 return new GlobalizationContext(culture, (CultureInfo)null);
             return new GlobalizationContext(culture, localization);
