@@ -90,7 +90,7 @@ namespace SelleZo.Sequence.Globalization
             if (resourceManager == null)
                 return null;
 
-            return resourceManager.GetObject(resourceKey);
+            return resourceManager.GetObject(resourceKey, uiCulture);
         }
 
         /// <summary>
