@@ -234,8 +234,10 @@ namespace SelleZo.Sequence.Hosting {
                     // Keys are copied first because each runtime's shutdown unregisters it,
                     // modifying the table during enumeration.
                     var cache = new List<WorkflowRuntime>();
-                    foreach (WorkflowRuntime runtime in this.runtimeCache.Keys) {
-                        cache.Add(runtime);
+                    lock (this) {
+                        foreach (WorkflowRuntime runtime in this.runtimeCache.Keys) {
+                            cache.Add(runtime);
+                        }
                     }
 
                     foreach (WorkflowRuntime runtime in cache) {
@@ -271,8 +273,10 @@ namespace SelleZo.Sequence.Hosting {
 
             do {
                 var cache = new List<WorkflowRuntime>();
-                foreach (WorkflowRuntime runtime in this.runtimeCache.Keys) {
-                    cache.Add(runtime);
+                lock (this) {
+                    foreach (WorkflowRuntime runtime in this.runtimeCache.Keys) {
+                        cache.Add(runtime);
+                    }
                 }
 
                 foreach (WorkflowRuntime runtime in cache) {
