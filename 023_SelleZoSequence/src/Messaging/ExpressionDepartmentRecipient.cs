@@ -79,8 +79,8 @@ namespace SelleZo.Sequence.Messaging
             if (result != null)
             {
                 // A non-enumerable result is wrapped in a one-item array; a string result is
-                // enumerable and is iterated character by character.
-                foreach (var item in result as IEnumerable ?? new[] { result })
+                // wrapped the same way so it is parsed as a whole.
+                foreach (var item in (result is string ? null : result as IEnumerable) ?? new[] { result })
                 {
                     if (item != null && !DBNull.Value.Equals(item))
                     {
