@@ -190,6 +190,9 @@ namespace SelleZo.Sequence.Messaging
                 {
                     this.cache.Remove(current);
                 }
+
+                // The pruned entries are read again from the store on the next access.
+                this.isLoaded = false;
             }
         }
 
