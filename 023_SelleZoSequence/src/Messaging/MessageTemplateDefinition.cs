@@ -112,8 +112,9 @@ namespace SelleZo.Sequence.Messaging
 
 		public object Clone()
 		{
-			// Shallow copy shares the cached invoker, which may then reflect the original data.
+			// Shallow copy; the cached invoker is dropped so the copy builds its own from its data.
 			var item = MemberwiseClone();
+			((MessageTemplateDefinition)item).templateInvoker = null;
 			((MessageTemplateDefinition)item).SetReadOnly(false);
 			return item;
 		}
