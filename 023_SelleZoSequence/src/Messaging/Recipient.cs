@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Messaging
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return GetType().GetHashCode();
         }
 
         public override bool Equals(object obj)
