@@ -189,9 +189,9 @@ namespace SelleZo.Sequence.Obs {
         /// 	<c>True</c> if the specified <see cref="System.Object" /> is equal to this instance; otherwise, <c>false</c>.
         /// </returns>
         public override bool Equals(object obj) {
-            // Throws InvalidCastException when obj is not a Group, and x or y being null throws in
-            // the comparer.
-            return Equals(this, (Group)obj);
+            // A null obj or one that is not a Group is not equal; otherwise groups are compared
+            // by the comparer.
+            return obj is Group && Equals(this, (Group)obj);
         }
         /// <summary>
         /// Returns a hash code for this instance.
@@ -221,9 +221,9 @@ namespace SelleZo.Sequence.Obs {
         }
 
         public int GetHashCode(Group obj) {
-            // The hash uses this instance's ToString, not obj, and includes the display name, so
-            // two groups with equal ids but different names hash differently.
-            return this.ToString().GetHashCode();
+            // The hash uses obj's GroupId alone, so two groups with equal ids hash the same
+            // whatever their names.
+            return obj.GroupId.GetHashCode();
         }
 
         object ICloneable.Clone() {
