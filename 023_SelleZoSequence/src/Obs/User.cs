@@ -97,6 +97,8 @@ namespace SelleZo.Sequence.Obs {
                     throw new ArgumentException("UserId is readonly","UserId");
                 } else if (name.Equals("UserName", StringComparison.OrdinalIgnoreCase)) {
                     this.UserName = (string)value;
+                } else if (name.Equals("Domain", StringComparison.OrdinalIgnoreCase)) {
+                    this.Domain = (string)value;
                 } else if (name.Equals("IsAdministrator", StringComparison.OrdinalIgnoreCase)) {
                     this.IsAdministrator = (bool)value;
                 } else if (name.Equals("IsDeveloper", StringComparison.OrdinalIgnoreCase)) {
@@ -340,8 +342,9 @@ namespace SelleZo.Sequence.Obs {
         }
 
         public override bool Equals(object obj) {
-            // Throws InvalidCastException when obj is not a User.
-            return Equals(this, (User)obj);
+            // Returns false when obj is null or not a User.
+            User other = obj as User;
+            return other != null && Equals(this, other);
         }
 
         public override int GetHashCode() {
@@ -386,9 +389,8 @@ namespace SelleZo.Sequence.Obs {
             return x.UserId == y.UserId;
         }
         public int GetHashCode(User obj) {
-            // The hash uses this instance's ToString, not obj, and includes the display name, so
-            // equal users whose names differ hash differently.
-            return this.ToString().GetHashCode();
+            // The hash uses obj's UserId alone, matching Equals.
+            return obj.UserId.GetHashCode();
         }
 
         object ICloneable.Clone() {
