@@ -76,13 +76,13 @@ namespace SelleZo.Sequence.Resources {
             Guard.ArgumentNotNullOrEmpty("baseName", baseName);
             Guard.ArgumentNotNullOrEmpty("resourceDir", resourceDir);
 
-            // A relative directory is resolved against the application base. AbsolutePath yields
-            // the URI path form, so characters such as spaces come back percent-encoded.
+            // A relative directory is resolved against the application base. LocalPath yields
+            // a file system path, with escaped characters such as spaces decoded.
             if (!System.IO.Path.IsPathRooted(resourceDir)) {
                 resourceDir = new Uri(
                     new Uri(AppDomain.CurrentDomain.SetupInformation.ApplicationBase),
                     resourceDir
-                ).AbsolutePath;
+                ).LocalPath;
             }
 
             // A null or empty virtual path leaves the resource directory unchanged.
@@ -276,9 +276,11 @@ namespace SelleZo.Sequence.Resources {
             System.Collections.Generic.Dictionary<string, System.Resources.ResourceSet> localResourceSets = (System.Collections.Generic.Dictionary<string, System.Resources.ResourceSet>)typeof(System.Resources.ResourceManager).GetField("_resourceSets", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetField)
                 .GetValue(this);
             System.Resources.ResourceSet rs = null;
-            // This lookup runs outside the lock that AddResourceSet takes.
-            if (localResourceSets.ContainsKey(culture.Name)) {
-                rs = localResourceSets[culture.Name];
+            // This lookup runs under the lock that AddResourceSet takes.
+            lock (localResourceSets) {
+                if (localResourceSets.ContainsKey(culture.Name)) {
+                    rs = localResourceSets[culture.Name];
+                }
             }
             if (rs != null) {
                 return rs;
