@@ -38,8 +38,8 @@ namespace SelleZo.Sequence.Runtime
 
         internal void OverrideFrom(WorkflowElement source, IDictionary<Guid, bool> ignoreElements, ApplyChangesOptions options)
         {
-            // The options argument is not used here; a new ApplyChangesOptions is always passed.
-            context.OverrideFrom(source, ignoreElements, new ApplyChangesOptions());
+            // The options argument is passed on to the workflow context as given.
+            context.OverrideFrom(source, ignoreElements, options);
         }
 
         /// <summary>
