@@ -312,11 +312,11 @@ namespace SelleZo.Sequence.Runtime
 
 				// Finds every registered definition whose SetName matches; an empty SetName is
 				// excluded so unrelated unnamed tables are not grouped.
-				var aux = this.dbDataSourceDefinitionCache.OfType<DbSystemTableDataSourceDefinition>().Where(dsd => dsd.SetName != string.Empty && dsd.SetName == ds.SetName); 
+				var aux = this.dbDataSourceDefinitionCache.Values.OfType<DbSystemTableDataSourceDefinition>().Where(dsd => dsd.Id != ds.Id && !string.IsNullOrEmpty(dsd.SetName) && dsd.SetName == ds.SetName); 
 
 				foreach (DbSystemTableDataSourceDefinition tableDef in aux)
 				{
-					dataTable = new SystemDataTable(ds.TableName);
+					dataTable = new SystemDataTable(tableDef.TableName);
 					DbSystemTableDataSourceExecutor subexecutor = tableDef.GetExecutor() as DbSystemTableDataSourceExecutor;
 
 					subexecutor.LoadDataTableInternal(dataTable, emptyDataKey);
@@ -434,12 +434,15 @@ namespace SelleZo.Sequence.Runtime
 			Guid dsdGuid = dsDef.Id;
 			// This is a linear scan over cached sets; a set with ids 1 and 2 answers lookups for
 			// either id.
-			foreach (KeyValuePair<List<Guid>, DataSet> item in this.dbDataSourceDataCache)
+			lock (this.dbDataSourceDataCache)
 			{
-				if (item.Key.Contains(dsdGuid))
+				foreach (KeyValuePair<List<Guid>, DataSet> item in this.dbDataSourceDataCache)
 				{
-					ds = item.Value;
-					return true;
+					if (item.Key.Contains(dsdGuid))
+					{
+						ds = item.Value;
+						return true;
+					}
 				}
 			}
 
