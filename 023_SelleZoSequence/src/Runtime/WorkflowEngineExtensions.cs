@@ -119,7 +119,7 @@ namespace SelleZo.Sequence.Runtime
 			}
 			// Reached also for a Local time when the user zone is local; such a time is returned
 			// unchanged.
-			if (user.OriginalUserInfo.TimeZone.Equals(EngineTimeZoneInfo))
+			if (engineTime.Kind == DateTimeKind.Utc || user.OriginalUserInfo.TimeZone.Equals(EngineTimeZoneInfo))
 				return engineTime;
 
 			// The kind is forced to Unspecified because ConvertTime throws when a Local kind does
@@ -167,6 +167,9 @@ namespace SelleZo.Sequence.Runtime
 				return TimeZoneInfo.ConvertTime(time, TimeZoneInfo.Utc, destination);
 			}
 
+			if (time.Kind == DateTimeKind.Utc)
+				return time;
+
 			// An Unspecified time is read in the engine zone.
 			return TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(time, DateTimeKind.Unspecified), EngineTimeZoneInfo, destination);
 		}
@@ -183,6 +186,9 @@ namespace SelleZo.Sequence.Runtime
 			{
 				return TimeZoneInfo.ConvertTime(time, TimeZoneInfo.Utc, EngineTimeZoneInfo);
 			}
+
+			if (time.Kind != DateTimeKind.Unspecified)
+				return time;
 
 			// The source zone is used only for Unspecified times; Local and Utc kinds ignore it.
 			return TimeZoneInfo.ConvertTime(DateTime.SpecifyKind(time, DateTimeKind.Unspecified), source, EngineTimeZoneInfo);
