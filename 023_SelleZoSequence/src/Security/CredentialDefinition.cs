@@ -100,7 +100,11 @@ namespace SelleZo.Sequence.Security
 		public string CredentialString
 		{
 			get { return credentialString; }
-			set { credentialString = value; }
+			set
+			{
+				ValidateState();
+				credentialString = value;
+			}
 		}
 
 		[DataBinding("fldCredentialType")]
