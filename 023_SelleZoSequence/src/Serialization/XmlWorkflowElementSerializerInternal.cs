@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.Serialization
                 }
                 else
                 {
-                    array.SetValue(reader.ReadElementContentAsObject(), i);
+                    array.SetValue(reader.ReadElementContentAs(elementType, null), i);
                 }
             }
 
@@ -108,6 +108,10 @@ namespace SelleZo.Sequence.Serialization
                                 WorkflowElement workflowElement = Deserialize(reader, owner);
                                 if (workflowElement != null)
                                     localCollection.Add(workflowElement);
+                                reader.Read();
+                            }
+                            else if (reader.Name != name)
+                            {
                                 reader.Read();
                             }
                         }
@@ -350,7 +354,16 @@ namespace SelleZo.Sequence.Serialization
                         }
                         catch (Exception ex)
                         {
-                            OnWorkflowElementDeserializationError(owner, ex);
+                            OnWorkflowElementDeserializationError(workflowElement ?? owner, ex);
+                            if (rootElement.Length == 0)
+                            {
+                                ReadToEndElement(reader);
+                            }
+                            else
+                            {
+                                while (!(reader.NodeType == XmlNodeType.EndElement && reader.Name == rootElement) && !reader.EOF)
+                                    reader.Read();
+                            }
                         }
                     }
                 }
