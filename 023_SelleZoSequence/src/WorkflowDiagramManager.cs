@@ -200,9 +200,8 @@ namespace SelleZo.Sequence
 
         internal void RegisterContainer(ContainerWorkflowDiagramElement element)
         {
-            // A null DiagramRef gives null, which differs from Guid.Empty, so the check passes and
-            // DiagramRef.ToId below is dereferenced.
-            if (element.DiagramRef?.ToId != Guid.Empty && workflow.Context == element.Context)
+            // A null DiagramRef is treated like an empty id, so the element is not cached.
+            if ((element.DiagramRef?.ToId ?? Guid.Empty) != Guid.Empty && workflow.Context == element.Context)
             {
                 if (diagramToContainerDiagramElementMap == null)
                 {
@@ -235,7 +234,7 @@ namespace SelleZo.Sequence
 
         internal void UnregisterContainer(ContainerWorkflowDiagramElement element)
         {
-            if (element.DiagramRef?.ToId != Guid.Empty && workflow.Context == element.Context &&
+            if ((element.DiagramRef?.ToId ?? Guid.Empty) != Guid.Empty && workflow.Context == element.Context &&
                 diagramToContainerDiagramElementMap != null)
             {
                 diagramToContainerDiagramElementMap.Remove(element.DiagramRef.ToId);
