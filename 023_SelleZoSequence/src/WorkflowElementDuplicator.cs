@@ -153,8 +153,8 @@ namespace SelleZo.Sequence
 		}
 
 		/// <summary>
-		/// The map links each old id to its new id. It is the same dictionary object the duplicator
-		/// keeps, so further calls on this instance add to it.
+		/// The map links each old id to its new id. It is the dictionary object the duplicator
+		/// kept for this call; a further call on this instance starts a new one.
 		/// </summary>
 		public WorkflowElement Duplicate(string newName, bool cloneTables, out Dictionary<Guid, Guid> idsMap)
 		{
@@ -167,6 +167,7 @@ namespace SelleZo.Sequence
 		public WorkflowElement Duplicate(string newName, bool cloneTables)
 		{
 			WorkflowElement clone = null;
+			idsMap = new Dictionary<Guid, Guid>();
 
 			XmlWorkflowElementSerializer serializer = new XmlWorkflowElementSerializer();
 
@@ -208,7 +209,7 @@ namespace SelleZo.Sequence
 		}
 
 		/// <summary>
-		/// This is shared by all calls on one instance. An id already present is not given a new
+		/// This is replaced at the start of each call. An id already present is not given a new
 		/// value a second time.
 		/// </summary>
 		Dictionary<Guid, Guid> idsMap = new Dictionary<Guid, Guid>();
