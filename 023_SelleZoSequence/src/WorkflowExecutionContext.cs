@@ -128,6 +128,7 @@ namespace SelleZo.Sequence
 
             // Dispose the transaction scope, keeping any error for tracing.
             Exception savedException = null;
+            bool transactionFailed = false;
             try
             {
                 if (this.transactionScope != null)
@@ -139,6 +140,7 @@ namespace SelleZo.Sequence
             {
                 // Catch Tx disposing error.
                 savedException = e;
+                transactionFailed = true;
             }
             finally
             {
@@ -163,10 +165,15 @@ namespace SelleZo.Sequence
                 }
             }
 
-            // If any exception, trace and don't return it into calling code.
+            // If any exception, trace it; only a Tx disposing error is returned into calling code.
             if (savedException != null && DiagnosticUtility.Runtime.ShouldTraceError)
             {
                 DiagnosticUtility.Runtime.TraceErrorData(savedException);
+            }
+
+            if (transactionFailed)
+            {
+                throw savedException;
             }
         }
         #endregion
