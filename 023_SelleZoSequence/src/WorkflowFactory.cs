@@ -113,7 +113,7 @@ namespace SelleZo.Sequence
         /// <returns>A new instance of a type inheriting from <see cref="T:SelleZo.Sequence.Solution"/>.</returns>
         public Solution CreateSolution(Guid typeId)
         {
-            return new Solution();
+            return (Solution)Activator.CreateInstance(GetSolutionType(typeId));
         }
 
         /// <summary>
@@ -424,7 +424,7 @@ namespace SelleZo.Sequence
             where T : WorkflowElement, new()
         {
             T workflowElement = new T();
-            InitWorkflowElement(workflowElement, entity, context, readOnly, false);
+            InitWorkflowElement(workflowElement, entity, context, readOnly, fixUpParentChildRelationship);
             return workflowElement;
         }
 
