@@ -37,10 +37,9 @@ namespace SelleZo.Sequence
         /// <returns>The hashcode of the <see cref="WorkflowQuickSearchField"/>.</returns>
         public int GetHashCode(WorkflowQuickSearchField obj)
         {
-            // Captions are compared ignoring case but hashed case-sensitively. Two fields that are
-            // equal but differ only in caption case can therefore hash differently, which breaks
-            // use in hash-based sets.
-            return (obj.Caption + obj.FieldValueInfo.DataFieldType.ToString() + obj.CanSearch.ToString()).GetHashCode();
+            // Captions are compared ignoring case and also hashed ignoring case, so fields that are
+            // equal but differ only in caption case hash the same.
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Caption + obj.FieldValueInfo.DataFieldType.ToString() + obj.CanSearch.ToString());
         }
     }
 }
