@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.Activities
 					IEnumerable<IDataRow> rows = invocationResult as IEnumerable<IDataRow>;
 					if (rows == null)
 					{
-						rows = new IDataRow[] { (IDataRow)invocationResult };
+						rows = invocationResult == null ? new IDataRow[0] : new IDataRow[] { (IDataRow)invocationResult };
 					}
 
 
