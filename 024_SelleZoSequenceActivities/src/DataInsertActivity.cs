@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.Activities
 
 						using (DataContext dataContext = DataContextManager.CreateDataContext(targetActivity.DataModel, ctx.WorkflowInstance.Engine))
 						{
-							IDataTable targetTable = dataContext.GetDataTable(this.TargetQueryName);
+							IDataTable targetTable = dataContext.GetDataTable(this.targetQueryName);
 
 							ExpressionParseContext parseContext = ExpressionParseContext.Create(this);
 							Expression parsedExpression = this.SourceQuery.Parse(parseContext).Body;
