@@ -66,11 +66,12 @@ namespace SelleZo.Sequence.Studio.BasePages
         {
             get
             {
-                // This reads the cached field, so it only takes effect after ActivityInstance has
-                // been read at least once.
-                if (this.activityInstance != null)
+                // This reads the ActivityInstance property, so the instance is fetched from the id
+                // when it has been set.
+                ActivityInstance instance = this.ActivityInstance;
+                if (instance != null)
                 {
-                    return this.activityInstance.WorkflowInstance;
+                    return instance.WorkflowInstance;
                 }
 
                 return base.WorkflowInstance;
