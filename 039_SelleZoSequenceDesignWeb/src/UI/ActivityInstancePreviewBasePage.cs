@@ -122,8 +122,8 @@ namespace SelleZo.Sequence.Design.Web.UI
         protected override bool IsAccessAllowed()
         {
             // The base check runs first, and short-circuiting skips loading the instance when it
-            // fails. Without a valid workflowInstanceId, WorkflowInstance is null.
-            return base.IsAccessAllowed() && this.WorkflowInstance.AuthorizationContext.CheckAccess(WorkflowRuntimeAuthorizedActions.ViewInstance);
+            // fails. Without a valid workflowInstanceId, WorkflowInstance is null and access is denied.
+            return base.IsAccessAllowed() && this.WorkflowInstance != null && this.WorkflowInstance.AuthorizationContext.CheckAccess(WorkflowRuntimeAuthorizedActions.ViewInstance);
         }
     }
 }
