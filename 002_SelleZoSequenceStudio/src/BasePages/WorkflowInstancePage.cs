@@ -60,8 +60,9 @@ namespace SelleZo.Sequence.Studio.BasePages
 
 		protected override bool IsAccessAllowed()
 		{
-			// Both checks run only when design-time access passes; a null instance then throws.
+			// Both checks run only when design-time access passes; a null instance denies access.
 			return base.IsAccessAllowed()
+				&& this.WorkflowInstance != null
 				&& this.WorkflowInstance.AuthorizationContext.CheckAccess(WorkflowRuntimeAuthorizedActions.ViewInstance);
 		}
 	}
