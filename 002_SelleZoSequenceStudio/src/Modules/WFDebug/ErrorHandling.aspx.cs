@@ -723,9 +723,11 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 
 				debuggingService.AttachDebugger(workflowInstance.Id);
 
-				// Assumes the instance has at least one activity instance; the script passes its
-				// Id and ActivityId to the client DebugInstance function.
+				// The script passes the last activity instance's Id and ActivityId to the client
+				// DebugInstance function; an instance with none yet registers no script.
 				var lastActivityInstance = workflowInstance.ActivityInstances.LastOrDefault();
+				if (lastActivityInstance == null)
+					return;
 
 				// The script is registered on updatePanel so it runs after the partial postback.
 				System.Web.UI.ScriptManager.RegisterStartupScript(
