@@ -453,7 +453,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
                             values[2] = chartList[chartId].SPParameters[cmd.Parameters[i].ParameterName].DisplayField;
                             if (type == DbType.Date || type == DbType.DateTime || type == DbType.DateTime2 || type == DbType.DateTimeOffset)
                             {
-                                values[3] = DateTime.Parse((chartList[chartId].SPParameters[cmd.Parameters[i].ParameterName].DefaultValue).ToString()).ToString(GlobalizationInfo.Current.DateFormat);
+                                string dtDefault = (chartList[chartId].SPParameters[cmd.Parameters[i].ParameterName].DefaultValue).ToString();
+                                values[3] = string.IsNullOrEmpty(dtDefault) ? string.Empty : DateTime.Parse(dtDefault).ToString(GlobalizationInfo.Current.DateFormat);
                             }
                             else
                             {
