@@ -371,6 +371,16 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void TheAdministrationServiceAnswersItsScriptProxyWithBothCheckAccessMethods()
+		{
+			Exchange js = site.Get("/Administration/AdministrationService.asmx/js", "alice:secret");
+
+			string body = TestSites.Body(js);
+			Assert.True(js.Status == 200, js.Status + " " + body);
+			Assert.Contains("CheckAccessMenuItems", body);
+		}
+
+		[Fact]
 		public void TheDeploymentPageOffersTheStoredWorkflowsVersionCommands()
 		{
 			Guid workflowId = site.Probe.AddWorkflow("Leave request");
