@@ -182,7 +182,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                 var label = item.FindControl<Label>("RolesLabel");
                 if (label != null)
                 {
-                    var rolesText = p.Field<String>("Roles");
+                    var rolesText = p.Field<String>("Roles") ?? String.Empty;
                     // Roles longer than 20 characters show their first 20 followed by "..." (a
                     // 25-character list shows 20 plus the ellipsis); the full text stays in the
                     // tooltip.
