@@ -50,8 +50,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Variables.Tables
             var literalControl = ((GridEditableItem)e1)["Type"].Controls.OfType<Literal>().FirstOrDefault();
             literalControl.Mode = LiteralMode.Encode;
             // Shows only the short type name, for example "String" for "System.String"; a type
-            // name that cannot be resolved makes GetType return null and this line throws.
-            literalControl.Text = Type.GetType(dataItem.Field<string>("Type")).Name;
+            // name that cannot be resolved is shown as stored.
+            var type = Type.GetType(dataItem.Field<string>("Type"));
+            literalControl.Text = type != null ? type.Name : dataItem.Field<string>("Type");
         }
 
         public QueryDataViewMaster Master => base.Master;
