@@ -109,8 +109,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Data.Tables
 				{ }
 				catch (Exception exp)
 				{
-					// Other failures are only logged, so the user stays on the form.
+					// Other failures are logged and shown, and the user stays on the form.
 					DiagnosticUtility.EventLog.LogError(exp.Message, exp);
+					this.GetService<IUIService>().ShowError(exp.Message);
 				}
 			}
 		}
