@@ -58,6 +58,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Data.Tables
 					// After a failure the user stays on this page, because the redirect is
 					// skipped.
 					DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+					GetService<IUIService>().ShowError(ex.Message);
 				}
 			}
 		}
