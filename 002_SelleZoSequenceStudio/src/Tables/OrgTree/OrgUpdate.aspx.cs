@@ -81,7 +81,7 @@ ORDER	BY fldMsgCode
 				while (dr.Read())
 				{
 					script.AppendFormat("case {0}:\n\t\t\t\t", dr["fldMsgCode"]);
-					script.AppendFormat("return \"{0}\";\n\t\t\t", dr["fldMsgText"]);
+					script.AppendFormat("return \"{0}\";\n\t\t\t", HttpUtility.JavaScriptStringEncode(dr["fldMsgText"].ToString()));
 				}
 
 				script.Append("default:\n\t\t\t\t");
