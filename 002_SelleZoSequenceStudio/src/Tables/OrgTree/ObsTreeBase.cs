@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
 				while (objDR.Read()) 
 				{
 					strBuilder.AppendFormat("case {0}:\n\t\t\t\t", objDR["fldMsgCode"]);
-					strBuilder.AppendFormat("return \"{0}\";\n\t\t\t", objDR["fldMsgText"]);
+					strBuilder.AppendFormat("return \"{0}\";\n\t\t\t", HttpUtility.JavaScriptStringEncode(objDR["fldMsgText"].ToString()));
 				}
 				strBuilder.Append("default:\n\t\t\t\t");
 				strBuilder.Append("return \"No Message\";\n\t\t");
