@@ -342,5 +342,13 @@ namespace SelleZo.Tests
 			Assert.Contains("<td>Carol Diaz</td>", page);
 			Assert.DoesNotContain("Alice", page);
 		}
+
+		[Fact]
+		public void AssignRolesPageGivesTheSecondMemberItsUpdateButton()
+		{
+			string page = site.Probe.ProcessPage("~/Tables/OrgTree/ResAdmin/AssignRoles.aspx", "Key=a2");
+
+			Assert.Contains("Update_onclick(&#39;9&#39;,&#39;a2&#39;,&#39;Sales&#39;,&#39;2&#39;)", page);
+		}
 	}
 }
