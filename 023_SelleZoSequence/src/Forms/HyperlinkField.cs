@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Forms
             }
             else
             {
-                field.AppendFormat("<table $direction$ cellspacing=\"4\" cellpadding=\"0\" title=\"hyperlink\" tag=\"{0}\" id=\"T{1}\" $customMethod$ valign=\"top\" class=\"FormTable\" style=\"position:absolute;z-index:{2};top:{3}px;left:{4};\"><tr><td>", Id, Name, Style.ZIndex, Style.Top, Style.Left);
+                field.AppendFormat("<table $direction$ cellspacing=\"4\" cellpadding=\"0\" title=\"hyperlink\" tag=\"{0}\" id=\"T{1}\" $customMethod$ valign=\"top\" class=\"FormTable\" style=\"position:absolute;z-index:{2};top:{3}px;left:{4}px;\"><tr><td>", Id, Name, Style.ZIndex, Style.Top, Style.Left);
                 field.AppendFormat("<input  readonly disabled type=\"file\" style=\"width:{0}px;height:{1}px;z-index:{2}px\" id=\"{3}\" name=\"{3}\" class=\"{4}\"", Style.Width, Style.Height, Style.ZIndex, Name, Style.ClassName);
                 field.Append(" $fieldStyle$ ></td></tr></table>");
             }
