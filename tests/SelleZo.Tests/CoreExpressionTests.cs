@@ -31,6 +31,19 @@ namespace SelleZo.Tests
         }
 
         [Fact]
+        public void ValueComparedWithDatabaseNullIsNotEqual()
+        {
+            var parameters = new SqExpressionParameters(new Dictionary<string, object>
+            {
+                { "items", new object[] { "a", DBNull.Value } },
+            });
+
+            var expression = SqExpression.Object("$items.Where(\"a\" = it).Count()");
+
+            Assert.Equal(1, expression.Invoke<int>(parameters));
+        }
+
+        [Fact]
         public void ParseErrorReportsMessageAndPosition()
         {
             var error = Assert.Throws<ExpressionParseException>(() => SqExpression.Object("1 + ").Parse());
