@@ -47,7 +47,7 @@ namespace SelleZo.Sequence.Net.Email
             // looked up through its workflow engine.
             var attachment = Expression.Invoke(emailAttachmentContext.ExpressionParameters);
 
-            foreach (var item in attachment as IEnumerable ?? new object[] { attachment })
+            foreach (var item in (attachment is string ? null : attachment as IEnumerable) ?? new object[] { attachment })
             {
                 if (item != null && !DBNull.Value.Equals(item))
                 {
