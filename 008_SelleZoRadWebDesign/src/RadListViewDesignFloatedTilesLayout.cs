@@ -130,10 +130,11 @@ namespace SelleZo.Rad.Web.Design
                     sb.AppendLine("<tr>");
                     string fieldName = fieldSchema.Name;
                     string associatedControlIDPattern = " AssociatedControlID=\"{0}TextBox\" ";
-                    // Key and identity fields get read-only markup instead of a TextBox or
-                    // CheckBox. Their label therefore gets no AssociatedControlID, which would
-                    // otherwise point at a control ID the template never creates.
-                    if (fieldSchema.Identity || fieldSchema.PrimaryKey)
+                    // Key and identity fields get read-only markup, and every field under Dynamic
+                    // Data a DynamicControl, instead of a TextBox or CheckBox. Their label
+                    // therefore gets no AssociatedControlID, which would otherwise point at a
+                    // control ID the template never creates.
+                    if (isDynamic || fieldSchema.Identity || fieldSchema.PrimaryKey)
                     {
                         associatedControlIDPattern = string.Empty;
                     }
@@ -229,7 +230,7 @@ namespace SelleZo.Rad.Web.Design
                     sb.AppendLine("<tr>");
                     string fieldName = fieldSchema.Name;
                     string associatedControlIDPattern = " AssociatedControlID=\"{0}TextBox\" ";
-                    if (fieldSchema.Identity || fieldSchema.PrimaryKey)
+                    if (isDynamic || fieldSchema.Identity || fieldSchema.PrimaryKey)
                     {
                         associatedControlIDPattern = string.Empty;
                     }
