@@ -67,10 +67,10 @@ namespace SelleZo.Rad.Web.Design
                     // this method, and "TextBox" must agree with what GetTextBox emits. If they
                     // differ, the label points at a control that does not exist.
                     string forClause = " AssociatedControlID=\"{0}TextBox\" ";
-                    // Key and identity fields have no input control to point at, so their label
-                    // gets no association. The checkbox test comes second, so a Boolean key still
-                    // gets no association.
-                    if (fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
+                    // Key and identity fields, and every field under Dynamic Data, have no input
+                    // control to point at, so their label gets no association. The checkbox test
+                    // comes second, so a Boolean key still gets no association.
+                    if (isDynamic || fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
                         forClause = string.Empty;
                     else if (fieldSchemaItem.DataType == typeof(Boolean))
                         forClause = " AssociatedControlID=\"{0}CheckBox\" ";
@@ -172,7 +172,7 @@ namespace SelleZo.Rad.Web.Design
 
                         string columnHeaderText = fieldSchemaItem.Name;
                         string forClause = " AssociatedControlID=\"{0}TextBox\" ";
-                        if (fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
+                        if (isDynamic || fieldSchemaItem.Identity || fieldSchemaItem.PrimaryKey)
                             forClause = string.Empty;
                         else if (fieldSchemaItem.DataType == typeof(Boolean))
                             forClause = " AssociatedControlID=\"{0}CheckBox\" ";
