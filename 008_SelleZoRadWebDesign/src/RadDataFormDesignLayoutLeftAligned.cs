@@ -80,9 +80,10 @@ namespace SelleZo.Rad.Web.Design
 
                     string extraAttributes;
 
-                    // Key and identity fields get a read-only label rather than an input, so there
-                    // is no control to associate the caption with.
-                    if (field.Identity || field.PrimaryKey)
+                    // Key and identity fields get a read-only label rather than an input, and every
+                    // field under Dynamic Data a DynamicControl, so there is no control to
+                    // associate the caption with.
+                    if (isDynamic || field.Identity || field.PrimaryKey)
                     {
                         extraAttributes = string.Empty;
                     }
@@ -182,7 +183,7 @@ namespace SelleZo.Rad.Web.Design
 
                     string extraAttributes;
 
-                    if (field.Identity || field.PrimaryKey)
+                    if (isDynamic || field.Identity || field.PrimaryKey)
                     {
                         extraAttributes = string.Empty;
                     }
@@ -280,8 +281,9 @@ namespace SelleZo.Rad.Web.Design
                     string extraAttributes = string.Empty;
 
                     // In the view template only boolean fields get an association, since a
-                    // checkbox is the only control here a label can target.
-                    if (field.DataType == typeof(System.Boolean))
+                    // checkbox is the only control here a label can target; under Dynamic Data
+                    // there is none.
+                    if (!isDynamic && field.DataType == typeof(System.Boolean))
                     {
                         extraAttributes = " AssociatedControlID=\"{0}CheckBox\" ";
                     }
