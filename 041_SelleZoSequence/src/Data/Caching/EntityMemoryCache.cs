@@ -425,8 +425,7 @@ namespace SelleZo.Sequence.Data.Caching
                     // holds keys in use.
                     if (Interlocked.Decrement(ref this.counter) <= 0)
                     {
-                        KeyedLock value;
-                        lockTable.TryRemove(this.key, out value);
+                        ((ICollection<KeyValuePair<String, KeyedLock>>)lockTable).Remove(new KeyValuePair<String, KeyedLock>(this.key, this));
                     }
                 }
                 finally
@@ -439,10 +438,19 @@ namespace SelleZo.Sequence.Data.Caching
 
             internal static IDisposable AcquireLock(String key)
             {
-                KeyedLock keyedLock = lockTable.GetOrAdd(key, KeyedLockFactory);
-                keyedLock.Enter();
+                while (true)
+                {
+                    KeyedLock keyedLock = lockTable.GetOrAdd(key, KeyedLockFactory);
+                    keyedLock.Enter();
+                    KeyedLock current;
+                    if (lockTable.TryGetValue(key, out current) && ReferenceEquals(current, keyedLock))
+                    {
+                        return keyedLock;
+                    }
 
-                return keyedLock;
+                    // The entry was dropped from the table while waiting; release it and retry.
+                    keyedLock.Dispose();
+                }
             }
 
             private void Enter()
