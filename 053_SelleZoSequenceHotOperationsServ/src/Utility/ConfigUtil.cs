@@ -24,9 +24,9 @@ namespace SelleZo.Sequence.HotOperations.Services.Utility
             // passed to the constructor.
             string config = string.IsNullOrEmpty(configName) ? "default" : configName;
             HotOperationsServicesConfiguration configuration;
-            // The unlocked read is followed by a re-check under the lock, so only one instance is
-            // created per key.
-            if (!configs.TryGetValue(config, out configuration))
+            // The read and the add both run under the lock, so only one instance is created per
+            // key.
+            lock (lockObject)
             {
                 lock (lockObject)
                 {
