@@ -58,6 +58,10 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
             // Worked example: a 300-char name with ".pdf" keeps 255 - 4 - 3 = 248 chars, then
             // "...", then ".pdf", giving exactly 255.
             var lenFileNameToCopy = maxFileNamLength - extension.Length - 3; //nr of chars between start and the '...'
+			if (lenFileNameToCopy < 0)
+			{
+				return fileName.Substring(0, maxFileNamLength - 3) + "...";
+			}
 
 			return fileWithoutExtension.Substring(
                 0,
@@ -77,7 +81,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
 			var re = new Regex(@"[/<>:""|?*\\,.;]", RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture | RegexOptions.Compiled);
 			var newFileName = re.Replace(fileWithoutExtension, string.Empty);
 
-		    return newFileName + extension;
+		    return newFileName + (extension.Length > 0 ? "." + re.Replace(extension.Substring(1), string.Empty) : extension);
 		}
 	}
 }
