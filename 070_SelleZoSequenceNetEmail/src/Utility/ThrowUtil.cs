@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Net.Email.Utility
         }
         internal static void ArgumentInSpecificRange(int low, int high, int paramValue, string paramName)
         {
-            if (paramValue < low && paramValue > high)
+            if (paramValue < low || paramValue > high)
                 throw ThrowUtil.ArgumentOutOfRangeException(paramName);
         }
     }
