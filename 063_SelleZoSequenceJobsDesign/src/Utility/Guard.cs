@@ -173,7 +173,7 @@ namespace SelleZo.Sequence.Jobs.Design.Utility
         /// <param name="paramName">The parameter name.</param>
         internal static void ArgumentInSpecificRange(int low, int high, int paramValue, string paramName)
         {
-            if (paramValue < low && paramValue > high)
+            if (paramValue < low || paramValue > high)
             {
                 throw ThrowUtil.ArgumentOutOfRangeException(paramName);
             }
