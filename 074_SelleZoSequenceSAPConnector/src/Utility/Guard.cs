@@ -169,7 +169,7 @@ namespace SelleZo.Sequence.SAPConnector.Utility {
 		/// Both bounds are inclusive.
 		/// </summary>
 		internal static void ArgumentInSpecificRange(Int32 low, Int32 high, Int32 paramValue, String paramName) {
-			if (paramValue < low && paramValue > high) {
+			if (paramValue < low || paramValue > high) {
 				throw ThrowUtil.ArgumentOutOfRangeException(paramName);
 			}
 		}
