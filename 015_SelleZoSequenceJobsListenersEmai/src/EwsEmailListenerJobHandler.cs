@@ -78,6 +78,12 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 				// uses '\'. "Inbox/Sub/" becomes ["Inbox", "Sub"].
 				string[] folderNames = this.command.Folder.TrimEnd('/').Split('/');
 				Rebex.Net.EwsFolderInfo sourceFolder = this.FindFolder(this.ews, (string)Rebex.Net.EwsFolderId.Root, folderNames, 0);
+
+				if (sourceFolder == null)
+				{
+					return;
+				}
+
 				// Only ids are listed; each full message is fetched later one at a time, which
 				// keeps the list call small.
 				Rebex.Net.EwsMessageCollection messageCollection = await this.ews.GetMessageListAsync(sourceFolder.Id, Rebex.Net.EwsItemFields.Id).ConfigureAwait(false);
