@@ -73,6 +73,31 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void ANameWithQuotesAndTheSeparatorReadsBackAsWritten()
+		{
+			FileDefinition definition = Definition();
+			var stream = new MemoryStream();
+			using (var writer = definition.GetDataWriter(stream))
+			{
+				writer.BeginPage();
+				writer.BeginRow();
+				writer.Write("Name", "Smith, \"Jr\"");
+				writer.Write("Quantity", 1);
+				writer.Write("Price", 2m);
+				writer.Write("Day", new DateTime(2024, 1, 2));
+				writer.EndRow();
+				writer.EndPage();
+				writer.Flush();
+			}
+
+			using (IDataReader reader = definition.GetDataReader(new MemoryStream(stream.ToArray())))
+			{
+				Assert.True(reader.Read());
+				Assert.Equal("Smith, \"Jr\"", reader["Name"]);
+			}
+		}
+
+		[Fact]
 		public void ValidationReportsAFieldThatReadsAnotherFieldsColumn()
 		{
 			var definition = Definition();
