@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Web.UI;
 using SelleZo.Rad.Web.UI;
 using Xunit;
@@ -12,6 +13,13 @@ namespace SelleZo.Tests
         {
             public int Id { get; set; }
             public string Customer { get; set; }
+        }
+
+        public class Line
+        {
+            public int A { get; set; }
+            public int B { get; set; }
+            public int C { get; set; }
         }
 
         private static string Render(Control control)
@@ -40,6 +48,21 @@ namespace SelleZo.Tests
             Assert.Contains("<td>Bob &amp; Co</td>", html);
             Assert.Equal(2, grid.Items.Count);
             Assert.Equal(2, grid.MasterTableView.RenderColumns.Length);
+        }
+
+        [Fact]
+        public void ColumnDraggedPastTwoColumnsInReorderModeLandsAtTheDropColumn()
+        {
+            Page page = new Page();
+            RadGrid grid = new RadGrid { ID = "Lines" };
+            grid.ClientSettings.ColumnsReorderMethod = GridClientSettings.GridColumnsReorderMethod.Reorder;
+            page.Controls.Add(grid);
+            grid.DataSource = new[] { new Line { A = 1, B = 2, C = 3 } };
+            grid.DataBind();
+
+            grid.RaisePostBackEvent("ReorderColumns," + grid.MasterTableView.UniqueID + ",C,A");
+
+            Assert.Equal(new[] { "B", "C", "A" }, grid.MasterTableView.RenderColumns.Select(c => c.UniqueName).ToArray());
         }
 
         [Fact]
