@@ -57,7 +57,14 @@ namespace SelleZo.Rad.Web.UI.Common
                 if (decryptionKey.Length >= 48)
                 {
                     decryptionKey = decryptionKey.Substring(0, 48);
-                    ConfigurationManager.AppSettings[EncryptionKeyName] = decryptionKey;
+                    try
+                    {
+                        ConfigurationManager.AppSettings[EncryptionKeyName] = decryptionKey;
+                    }
+                    catch (Exception)
+                    {
+                        //the appsettings might not be writable; the key is still used
+                    }
                     return decryptionKey;
                 }
             }
@@ -84,13 +91,12 @@ namespace SelleZo.Rad.Web.UI.Common
             try
             {
                 ConfigurationManager.AppSettings[EncryptionKeyName] = encyptionKey;
-                return encyptionKey;
             }
             catch (Exception)
             {
-                //the appsettings might not be writable so just stop here
-                return null; 
+                //the appsettings might not be writable; the generated key is still used
             }
+            return encyptionKey;
         }
 
         static private string GetServerNameKey()
