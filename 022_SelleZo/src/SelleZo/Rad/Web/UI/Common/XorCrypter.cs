@@ -56,8 +56,8 @@ namespace SelleZo.Rad.Web.UI.Common
                     if (decryptionKey.Length >= 48)
                     {
                         decryptionKey = decryptionKey.Substring(0, 48);
-                        ConfigurationManager.AppSettings[EncryptionKeyName] = decryptionKey;
                         result = decryptionKey;
+                        ConfigurationManager.AppSettings[EncryptionKeyName] = decryptionKey;
                     }
                 }
                 catch (Exception)
@@ -88,7 +88,7 @@ namespace SelleZo.Rad.Web.UI.Common
                 }
                 catch (Exception)
                 {
-                    return null;
+                    return key;
                 }
             }
         }
