@@ -255,7 +255,8 @@ namespace SelleZo.Sequence.Forms {
                             f.AttachmentInfo = newAtt;
                         } else if (f.HasValue && string.IsNullOrEmpty(f.Value as string)) {
                             // This is the case in which the attachment has been removed!
-                            object storedId = GetStoredAttachmentId(form, ds, key, (FileUploadField)field);
+                            FormDataRowView storedRow = GetStoredRow(form, ds, key);
+                            object storedId = storedRow != null ? storedRow[((FileUploadField)field).DbSecondaryFieldName] : null;
                             if (storedId != null && storedId != DBNull.Value)
                                 DoDeleteAttachment((Guid)storedId);
                         }
@@ -290,29 +291,19 @@ namespace SelleZo.Sequence.Forms {
             }
 
             if (form.Fields.OfType<FileUploadField>().ToList().Count > 0) {
-                IEnumerable<FormDataRowView> rowsToBeDeleted = null;
-                // The current rows are read with the ambient transaction suppressed.
-                using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Suppress)) {
-                    FormDataView view = CreateView(form, ds, null);
-                    if (view != null)
-                        rowsToBeDeleted = view.ToList();
-                    scope.Complete();
-                }
-                if (rowsToBeDeleted != null) {
-                    //Find the row to be deleted
-                    FormDataRowView rowToDelete = rowsToBeDeleted.FirstOrDefault(r => r.UniqueKey == key);
-                    if (rowToDelete != null) {
-                        //Delete associated attachments
-                        foreach (FileUploadField fileUploadField in form.Fields.OfType<FileUploadField>()) {
-                            // The attachment id is kept in the field's secondary column. DBNull
-                            // there means the row has no attachment. Attachments are removed
-                            // before the row itself.
-                            object uniqueIdentifier = rowToDelete[fileUploadField.DbSecondaryFieldName];
-                            if (uniqueIdentifier != null && uniqueIdentifier != DBNull.Value) {
-                                Guid attachmentId = (Guid)uniqueIdentifier;
-                                //delete attachment
-                                DoDeleteAttachment(attachmentId);
-                            }
+                //Find the row to be deleted
+                FormDataRowView rowToDelete = GetStoredRow(form, ds, key);
+                if (rowToDelete != null) {
+                    //Delete associated attachments
+                    foreach (FileUploadField fileUploadField in form.Fields.OfType<FileUploadField>()) {
+                        // The attachment id is kept in the field's secondary column. DBNull
+                        // there means the row has no attachment. Attachments are removed
+                        // before the row itself.
+                        object uniqueIdentifier = rowToDelete[fileUploadField.DbSecondaryFieldName];
+                        if (uniqueIdentifier != null && uniqueIdentifier != DBNull.Value) {
+                            Guid attachmentId = (Guid)uniqueIdentifier;
+                            //delete attachment
+                            DoDeleteAttachment(attachmentId);
                         }
                     }
                 }
@@ -388,15 +379,16 @@ namespace SelleZo.Sequence.Forms {
             OnAttachmentDeleting(attachmentId);
             attachmentsManager.DeleteAttachment(attachmentId);
         }
-        private object GetStoredAttachmentId(Form form, DbTableDataSourceDefinition ds, DataKey key, FileUploadField field) {
+        private FormDataRowView GetStoredRow(Form form, DbTableDataSourceDefinition ds, DataKey key) {
             FormDataRowView row = null;
+            // The current rows are read with the ambient transaction suppressed.
             using (TransactionScope scope = new TransactionScope(TransactionScopeOption.Suppress)) {
                 FormDataView view = CreateView(form, ds, null);
                 if (view != null)
                     row = view.ToList().FirstOrDefault(r => r.UniqueKey == key);
                 scope.Complete();
             }
-            return row != null ? row[field.DbSecondaryFieldName] : null;
+            return row;
         }
         private bool CanDeleteData(DbTableDataSourceDefinition ds) {
             if (ds.KeyFields == null) {
