@@ -32,17 +32,14 @@ namespace SelleZo.Sequence.Flowtime.Services.Utility
             
             lock (lockObject)
             {
-                lock (lockObject)
+                // Checked under the lock because another thread may add this key at the same
+                // time; without it, Add would throw on the duplicate key.
+                if (!configs.TryGetValue(key, out config))
                 {
-                    // Checked under the lock because another thread may add this key at the same
-                    // time; without it, Add would throw on the duplicate key.
-                    if (!configs.TryGetValue(key, out config))
-                    {
-                        // The constructor gets the name as passed (null or empty), not the
-                        // "default" key.
-                        config = new ServicesConfiguration(configName);
-                        configs.Add(key, config);
-                    }
+                    // The constructor gets the name as passed (null or empty), not the
+                    // "default" key.
+                    config = new ServicesConfiguration(configName);
+                    configs.Add(key, config);
                 }
             }
 

@@ -28,13 +28,10 @@ namespace SelleZo.Sequence.HotOperations.Services.Utility
             // key.
             lock (lockObject)
             {
-                lock (lockObject)
+                if (!configs.TryGetValue(config, out configuration))
                 {
-                    if (!configs.TryGetValue(config, out configuration))
-                    {
-                        configuration = new HotOperationsServicesConfiguration(configName);
-                        configs.Add(config, configuration);
-                    }
+                    configuration = new HotOperationsServicesConfiguration(configName);
+                    configs.Add(config, configuration);
                 }
             }
 
