@@ -51,8 +51,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Variables.Tables
             literalControl.Mode = LiteralMode.Encode;
             // Shows only the short type name, for example "String" for "System.String"; a type
             // name that cannot be resolved is shown as stored.
-            var type = Type.GetType(dataItem.Field<string>("Type"));
-            literalControl.Text = type != null ? type.Name : dataItem.Field<string>("Type");
+            string typeName = dataItem.Field<string>("Type");
+            var type = Type.GetType(typeName);
+            literalControl.Text = type != null ? type.Name : typeName;
         }
 
         public QueryDataViewMaster Master => base.Master;
