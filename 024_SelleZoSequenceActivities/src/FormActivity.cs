@@ -298,6 +298,7 @@ namespace SelleZo.Sequence.Activities
 			using( var t = new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.RequiresNew))
 			{
 				var result = formInstanceActivityDuplicator.Duplicate(ctx.CurrentInstance, this);
+				t.Complete();
 			}
 		}
 
