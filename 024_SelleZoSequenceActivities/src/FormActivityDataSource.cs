@@ -110,8 +110,8 @@ namespace SelleZo.Sequence.Activities
 			}
 			catch
 			{
-				// Rolls back only when a key existed before and this save replaced it.
-				if (this.originalDataKey != null && this.originalDataKeyChanged)
+				// Rolls back a key that was assigned during this save.
+				if (this.originalDataKeyChanged)
 				{
 					this.activityInstance.DataKeyValue = this.originalDataKey;
 				}
