@@ -287,8 +287,8 @@ namespace SelleZo.Sequence.Activities
 
         private void DuplicateActivity(ActivityExecutionContext ctx)
 		{
-			// The depth of 3 is decremented before each level is checked, so the root form and two
-			// levels of nested subforms are copied.
+			// The depth of 3 is checked before it is lowered for each nested level, so the root form
+			// and one level of nested subforms are copied.
 			var formInstanceActivityDuplicator = new FormActivityInstanceDuplicator(
 				this.GetSystemTableDataSourceDefinition( "463FCF67-0419-4363-98C5-F13745EC79D2" ),
 				3,

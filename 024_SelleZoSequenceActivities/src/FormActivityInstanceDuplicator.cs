@@ -97,11 +97,11 @@ namespace SelleZo.Sequence.Activities
             Guard.ArgumentNotNull("instance", instance);
             Guard.ArgumentNotNull("activity", activity);
 
-            // subFormDepth is a field shared by every recursive call and is never restored, so the
-            // budget is consumed across sibling subforms as well as nested ones.
-            subFormDepth--;
-            if (this.subFormDepth > 0)
+            // subFormDepth is a field shared by every recursive call; it is lowered for nested
+            // subforms and restored afterwards, so sibling subforms get the same budget.
+            if (this.subFormDepth > 1)
             {
+                subFormDepth--;
                 var counter = 0;
 
                 //Iterate Subform Fields Recursively                
@@ -117,10 +117,12 @@ namespace SelleZo.Sequence.Activities
                         childActivity,
                         false);
                 }
+                subFormDepth++;
                 using (var t = new TransactionScope())
                 {
                     //DATA                    
                     this.DuplicateForm(activity, instance, canUpdate);
+                    t.Complete();
                 }
 
                 return (1 + counter);
