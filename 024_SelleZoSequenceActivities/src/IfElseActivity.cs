@@ -172,6 +172,7 @@ namespace SelleZo.Sequence.Activities
                                         }
                                     }
                                 }
+                                continue;
                             }
                             else
                             {
