@@ -510,7 +510,7 @@ namespace SelleZo.Sequence.Activities
 
                     if (converter.CanConvertFrom(compareToType))
                     {
-                        compareTo = converter.ConvertTo(compareTo, objectType);
+                        compareTo = converter.ConvertFrom(compareTo);
                     }
                     else
                     {
@@ -518,7 +518,7 @@ namespace SelleZo.Sequence.Activities
 
                         if (converter.CanConvertFrom(objectType))
                         {
-                            obj = converter.ConvertTo(obj, compareToType);
+                            obj = converter.ConvertFrom(obj);
                         }
                         else
                         {
