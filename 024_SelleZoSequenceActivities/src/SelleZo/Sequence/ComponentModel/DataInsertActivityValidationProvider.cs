@@ -104,8 +104,15 @@ namespace SelleZo.Sequence.ComponentModel
 				if (Instance.TargetQueryName.StartsWith("ref:"))
 				{
 					var nsSeparatorIndex = Instance.TargetQueryName.IndexOf('/');
-					// The text starts at index 4 to skip "ref:"; a "ref:" name with no '/' gives a
-					// negative length here.
+					if (nsSeparatorIndex < 0)
+					{
+						context.Errors.Add(new ValidationError(Rs.CmValDataInsertActivityTargetActivityNotExists, ValidationErrorLevel.Warning,
+							null, context.SourceFullPath, null));
+
+						return;
+					}
+					// The text starts at index 4 to skip "ref:"; a "ref:" name with no '/' is
+					// reported above.
 					var ns = Instance.TargetQueryName.Substring(4, nsSeparatorIndex - 4);
 
 					// The alias must be declared by an EntityImportAttribute on the model context
@@ -122,7 +129,7 @@ namespace SelleZo.Sequence.ComponentModel
 
 					if (!model.GetContainer((EntityNamespace)("ref:" + ns)).Queries.Any(q => q.Name.LocalName == Instance.TargetQueryName.Substring(nsSeparatorIndex + 1)))
 					{
-						context.Errors.Add(new ValidationError(String.Format(Rs.CmValDataInsertActivityImportNsNotExistsInImportNs, Instance.TargetQueryName), ValidationErrorLevel.Warning,
+						context.Errors.Add(new ValidationError(String.Format(Rs.CmValDataInsertActivityImportNsNotExistsInImportNs, ns, Instance.TargetQueryName, Instance.TargetActivity.Activity.Name), ValidationErrorLevel.Warning,
 							null, context.SourceFullPath, null));
 
 						return;
@@ -157,6 +164,18 @@ namespace SelleZo.Sequence.ComponentModel
 				}
 			}
 
+			private static T ParseOrDefault<T>(Func<T> parse) where T : class
+			{
+				try
+				{
+					return parse();
+				}
+				catch (Exception)
+				{
+					return null;
+				}
+			}
+
 			/// <summary>
 			/// Repeats the target and query lookup because it is also reached when the target
 			/// checks above only added warnings.
@@ -181,9 +200,13 @@ namespace SelleZo.Sequence.ComponentModel
 				if (Instance.TargetQueryName.StartsWith("ref:"))
 				{
 					var nsSeparatorIndex = Instance.TargetQueryName.IndexOf('/');
+					if (nsSeparatorIndex < 0)
+						return;
 					var ns = Instance.TargetQueryName.Substring(4, nsSeparatorIndex - 4);
 
 					var importAlias = model.ContextType.GetCustomAttributes(typeof(EntityImportAttribute), true).OfType<EntityImportAttribute>().FirstOrDefault(q => q.Alias == ns);
+					if (importAlias == null)
+						return;
 
 					query = model.GetContainer((EntityNamespace)("ref:" + ns)).GetQuery(Instance.TargetQueryName.Substring(nsSeparatorIndex + 1));
 				}
@@ -191,6 +214,9 @@ namespace SelleZo.Sequence.ComponentModel
 				{
 					query = model.GetContainer((EntityNamespace)(targetActivity.DataModel.EntityModelNamespace)).GetQuery(Instance.TargetQueryName);
 				}
+
+				if (query == null)
+					return;
 
 				//non-nullable (required) fields, that neither PK-fields are defined. 
 				var insertFields = query.ElementType.PersistentMembers.Where(p => !p.Nullable && !p.IsPrimaryKey).Select(p => p.DataSourceName);
@@ -218,7 +244,9 @@ namespace SelleZo.Sequence.ComponentModel
 				if (sourceQuery != null && sourceQuery != SqExpression.EmptyString)
 				{
 					ExpressionParseContext parseContext = ExpressionParseContext.Create(Instance);
-					var expression = sourceQuery.Parse(parseContext).Body;
+					var expression = ParseOrDefault(() => sourceQuery.Parse(parseContext).Body);
+					if (expression == null)
+						return;
 
 					var entityQuery = parseContext.Scope.Find(expression, typeof(EntityQuery)) as EntityQuery;
 					Type resultType;
@@ -245,10 +273,18 @@ namespace SelleZo.Sequence.ComponentModel
 								// Each value is parsed against the field's CLR type with the
 								// source rows in scope, so values can refer to source query
 								// columns.
-								var valueExp = assignment.Value.Parse(queryField.ClrType, ctx).Body;
-								if (!queryField.ClrType.IsAssignableFrom(valueExp.Type))
+								try
 								{
-									context.Errors.Add(new ValidationError(String.Format(Rs.CmValDataUpdateActivityAssignmentTypeMismatch, assignment.FieldName, assignment.Value.ToString()), ValidationErrorLevel.Warning,
+									var valueExp = assignment.Value.Parse(queryField.ClrType, ctx).Body;
+									if (!queryField.ClrType.IsAssignableFrom(valueExp.Type))
+									{
+										context.Errors.Add(new ValidationError(String.Format(Rs.CmValDataUpdateActivityAssignmentTypeMismatch, assignment.FieldName, assignment.Value.ToString()), ValidationErrorLevel.Warning,
+											null, context.CurrentSource, null));
+									}
+								}
+								catch (Exception exc)
+								{
+									context.Errors.Add(new ValidationError(exc.Message, ValidationErrorLevel.Error,
 										null, context.CurrentSource, null));
 								}
 							}
