@@ -93,10 +93,10 @@ namespace SelleZo.Sequence.ComponentModel
 							context.Errors.Add(new ValidationError(Rs.CmValDataDeleteNotPrimaryKey, ValidationErrorLevel.Error,
 								null, context.CurrentSource, null));
 
-						// Assigned field names are matched here against display names but below
-						// against data source names; a null query throws into the catch below.
+						// Assigned field names are matched here and below against data source
+						// names; a null query throws into the catch below.
 						var updatableProps = query.ElementType.PersistentMembers.Where(m => !m.IsSystem && m.IsUpdatable);
-						var propNames = updatableProps.Select(m => m.DisplayName);
+						var propNames = updatableProps.Select(m => m.DataSourceName);
 						if (Instance.QueryFieldAssignments.Select(f => f.FieldName).Except(propNames).Any())
 						{
 							context.Errors.Add(new ValidationError(Rs.CmValDataUpdateActivityNoMatchingFieldInQuery, ValidationErrorLevel.Error,
