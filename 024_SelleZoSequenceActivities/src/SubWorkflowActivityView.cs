@@ -64,7 +64,7 @@ namespace SelleZo.Sequence.Activities
                     }
                 }
 
-                return null;
+                return subWorkflowInstance != null ? subWorkflowInstance.SubWorkflowInstance : null;
             }
         }
 
