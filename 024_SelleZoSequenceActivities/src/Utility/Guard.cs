@@ -16,10 +16,10 @@ namespace SelleZo.Sequence.Activities.Utility
         internal static void ArgumentIsOfType(string paramName, Type type, object paramValue)
         {
             ArgumentNotNull(paramName, paramValue);
-            // Only the null case throws here; the result of ArgumentMustBeOfType is not thrown.
+            // Throws when the value is not assignable to the given type.
             if (!type.IsAssignableFrom(paramValue.GetType()))
             {
-                ThrowUtil.ArgumentMustBeOfType(type);
+                throw ThrowUtil.ArgumentMustBeOfType(type);
             }
         }
 
