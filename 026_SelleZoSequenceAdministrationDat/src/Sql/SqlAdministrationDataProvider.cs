@@ -479,14 +479,15 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
             this.Provider.AddInParameter(command, "@textIds", DbType.Xml, xmlText);
             this.Provider.AddInParameter(command, "@culture", DbType.String, culture);
 
-            var reader = this.Provider.ExecuteReader(command, CommandBehavior.CloseConnection);
-
-            int count = 0;
-            // Rows beyond texts.Length are ignored, and array slots left unfilled keep their
-            // previous values.
-            while (reader.Read() && count < texts.Length)
+            using (var reader = this.Provider.ExecuteReader(command, CommandBehavior.CloseConnection))
             {
-                texts[count++] = reader[0].ToString();
+                int count = 0;
+                // Rows beyond texts.Length are ignored, and array slots left unfilled keep their
+                // previous values.
+                while (reader.Read() && count < texts.Length)
+                {
+                    texts[count++] = reader[0].ToString();
+                }
             }
             return texts;
         }
@@ -514,19 +515,19 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
             try
             {
                 int counter = 0;
-                while (reader.Read() && counter < texts.Length)
+                while (texts != null && reader.Read() && counter < texts.Length)
                 {
                     texts[counter++] = reader[0].ToString();
                 }
                 counter = 0;
                 reader.NextResult();
-                while (reader.Read() && counter < buttons.Length)
+                while (buttons != null && reader.Read() && counter < buttons.Length)
                 {
                     buttons[counter++] = reader[0].ToString();
                 }
                 counter = 0;
                 reader.NextResult();
-                while (reader.Read() && counter < messages.Length)
+                while (messages != null && reader.Read() && counter < messages.Length)
                 {
                     messages[counter++] = reader[0].ToString();
                 }
@@ -574,7 +575,7 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
             var command = this.Provider.CreateCommandByCommandType(CommandType.Text, "SELECT TOP 1 fldGlobalAdmin FROM tblEmployees WHERE fldEmployeeId = @userId AND fldGlobalAdmin = 1");
             this.Provider.AddInParameter(command, "@userId", DbType.Int32, userId);
 
-            return this.Provider.ExecuteScalar(command).ToString();
+            return Convert.ToString(this.Provider.ExecuteScalar(command));
         }
 
         public override IDataReader GetEmployeeData(int userId)
@@ -1006,7 +1007,7 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
                 if (!String.IsNullOrEmpty(commandText))
                 {
                     command = provider.CreateCommandByCommandType(commandType, commandText);
-                    command.Connection = provider.GetNewOpenConnection();
+                    command.Connection = connection;
                     SqlCommandBuilder.DeriveParameters((SqlCommand)command);
                     command.Parameters.RemoveAt("@return_value");
                 }
@@ -1017,7 +1018,7 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
             }
             catch (Exception ex)
             {
-                command = new SqlCommand("");
+                command = command ?? new SqlCommand("");
                 DiagnosticUtility.Host.TraceException(ex.Message, ex);
             }
             finally
@@ -1489,6 +1490,13 @@ IF EXISTS
 	WHERE	[name] = 'IX_tblEmployees_objectGUID_fldEmpUseName_fldGroup'
 )
     DROP INDEX [IX_tblEmployees_objectGUID_fldEmpUseName_fldGroup] ON [dbo].[tblEmployees]
+IF EXISTS
+(
+	SELECT	TOP 1 [object_id]
+	FROM	sys.indexes
+	WHERE	[name] = 'IX_tblEmployees_objectGUID'
+)
+    DROP INDEX [IX_tblEmployees_objectGUID] ON [dbo].[tblEmployees]
 IF EXISTS
 (
 	SELECT	TOP 1 [object_id]
