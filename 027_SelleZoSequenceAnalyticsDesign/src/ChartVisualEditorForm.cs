@@ -553,7 +553,7 @@ namespace SelleZo.Sequence.Analytics.Design
             // chart type panel through a partial postback.
             ChartTypeUpdatePanel.Triggers.Add(new AsyncPostBackTrigger()
             {
-                ControlID = chartSubTypeLinkButton.ID,
+                ControlID = chartSubTypeLinkButton.UniqueID,
                 EventName = "Click"
             });
         }
