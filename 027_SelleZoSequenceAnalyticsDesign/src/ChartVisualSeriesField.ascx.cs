@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.Analytics.Design
             RaiseBubbleEvent(this, new CommandEventArgs("FieldChanged", new Guid(SeriesFieldComboBox.SelectedValue)));
             // The aggregate list is rebuilt here only when DataBind has not already rebuilt it in
             // this request.
-            if (!dataBound)
+            if (!dataBound && ChartDataField != null && ChartDataField.DataColumnReference != null)
             {
                 BindSeriesAggregateComboBox();
             }
