@@ -388,6 +388,8 @@ namespace SelleZo.Sequence.Analytics.Design
 
 			// Saves first so the publish window opens on the stored dashboard.
 			Save();
+			if (!saved)
+				return;
 			ScriptManager.RegisterStartupScript(DashboardMenuTabStrip, GetType(), "publish", "PublishDashboard();", true);
 
 		}
@@ -409,6 +411,8 @@ namespace SelleZo.Sequence.Analytics.Design
 
 
 			Save();
+			if (!saved)
+				return;
 			// Uses the same script key as the other publish handler; only one of the two runs per
 			// postback.
 			ScriptManager.RegisterStartupScript(DashboardMenuTabStrip, GetType(), "publish", "PublishDashboardSSRS();", true);
@@ -532,8 +536,8 @@ namespace SelleZo.Sequence.Analytics.Design
 			if (!saved)
 				dashboardName = dashboardName + "*";
 
-			// The name is HTML-encoded before it is placed inside the script literal.
-			ScriptManager.RegisterStartupScript(DashboardMenuTabStrip, GetType(), "rename", "SetDashboardName('" + AntiXss.HtmlEncode(dashboardName) + "');", true);
+			// The name is HTML-encoded, then escaped for the script literal it is placed in.
+			ScriptManager.RegisterStartupScript(DashboardMenuTabStrip, GetType(), "rename", "SetDashboardName('" + System.Web.HttpUtility.JavaScriptStringEncode(AntiXss.HtmlEncode(dashboardName)) + "');", true);
 
 			var openWindowOption = new DashboardRenameWizardOptions(this) {
 				ClientValueControl = DashboardNameHidden.ClientID,
