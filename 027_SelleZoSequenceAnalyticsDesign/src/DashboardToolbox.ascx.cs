@@ -31,7 +31,7 @@ namespace SelleZo.Sequence.Analytics.Design
 				this.Page.ClientScript.RegisterStartupScript(
 					GetType(),
 					"componentUrl",
-					SelleZo.Sequence.Web.Security.AntiXss.UrlEncode(string.Format("var cUrl = 'workflowSpaceId={0}';", SelleZo.Sequence.Web.Security.AntiXss.JavaScriptEncode(Request.QueryString["workflowSpaceId"]))),
+					string.Format("var cUrl = 'workflowSpaceId={0}';", SelleZo.Sequence.Web.Security.AntiXss.JavaScriptEncode(SelleZo.Sequence.Web.Security.AntiXss.UrlEncode(Request.QueryString["workflowSpaceId"]))),
 					 true);
 			}
 
