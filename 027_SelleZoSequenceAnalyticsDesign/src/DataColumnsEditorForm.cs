@@ -93,6 +93,13 @@ namespace SelleZo.Sequence.Analytics.Design
                 gridItem.ExtractValues(values);
                 var newName = (string)values["Name"];
                 var newCaption = (string)values["Caption"];
+                // The grid raises Update without validating, so the editors' validators run here.
+                Page.Validate(string.Empty);
+                if (!Page.IsValid)
+                {
+                    e.Canceled = true;
+                    return;
+                }
                 this.editor.UpdateDataColumn(columnId, newName, newCaption);
             }
         }
