@@ -21,7 +21,9 @@ namespace SelleZo.Sequence.Analytics.Design.Deployment
 		{
 			string contentType = MimeTypes.GetContentType("DashboardPackage.zip");
 
-            if (fileDashboardPackage.HasFile)
+            cvalAttachment.Validate();
+
+            if (cvalAttachment.IsValid && fileDashboardPackage.HasFile)
             {
                 string path = Path.Combine(
                     Path.Combine(Request.PhysicalApplicationPath, "Templates", "VersionManagement", "TempVersions"),
