@@ -112,7 +112,7 @@ namespace SelleZo.Sequence.Analytics.Design.DesignerOptions
             }
 
             // Keeps the saved instance so the wizard can read its id after this call.
-            this.connection = connection;
+            this.Connection = connection;
         }
 
 
