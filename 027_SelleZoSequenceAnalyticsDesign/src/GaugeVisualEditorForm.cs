@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.Analytics.Design
         /// </summary>
         private GaugeVisual GaugeVisual
         {
-            get { return (GaugeVisual)this.Visual; }
+            get { return this.Visual as GaugeVisual; }
         }
 
         /// <summary>
