@@ -339,18 +339,18 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing {
                     ((HiddenField)selectedTemplateItem.FindControl("hfNumberOfZones")).Value);
                 // create a sorted global lst with all the elements
                 // and add the selected one
-                var allVisuals = new SortedList<string, string>();
+                var allVisuals = new List<KeyValuePair<string, string>>();
                 foreach (ListItem item in this.lstAvailableVisuals.Items) {
-                    allVisuals.Add(item.Text, item.Value);
+                    allVisuals.Add(new KeyValuePair<string, string>(item.Text, item.Value));
                 }
-                allVisuals.Add(visualName, visualId);
+                allVisuals.Add(new KeyValuePair<string, string>(visualName, visualId));
 
                 // remove from the selected list
                 this.lstSelectedVisuals.Items.Remove(selectedVisualItem);
 
                 // Re-add all
                 this.lstAvailableVisuals.Items.Clear();
-                foreach (var kv in allVisuals) {
+                foreach (var kv in allVisuals.OrderBy(p => p.Key)) {
                     this.lstAvailableVisuals.Items.Add(new ListItem(kv.Key, kv.Value));
                 }
 
