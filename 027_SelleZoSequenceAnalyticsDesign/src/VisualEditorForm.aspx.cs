@@ -52,7 +52,10 @@ namespace SelleZo.Sequence.Analytics.Design
 				// Clearing Initialized makes the next pre-render hide the panel again when no
 				// visual id is held.
 				this.Initialized = false;
-				this.CurrentVisualEditor.Visual = null;
+				if (this.CurrentVisualEditor != null)
+				{
+					this.CurrentVisualEditor.Visual = null;
+				}
 			}
 
 			VisualEditorFormPanel.Visible = visual != null;
