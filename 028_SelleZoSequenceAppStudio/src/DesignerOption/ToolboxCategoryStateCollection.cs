@@ -345,9 +345,11 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
                 this.shouldNotifyChange = true;
             }
 
-            // The closing tag is consumed only when the reader is not on an empty element.
+            // The closing tag is consumed, or the empty wrapper element itself when it has no end tag.
             if (!reader.IsEmptyElement)
                 reader.ReadEndElement();
+            else
+                reader.Read();
         }
 
         /// <summary>
