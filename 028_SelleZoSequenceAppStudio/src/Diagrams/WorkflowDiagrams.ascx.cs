@@ -12,11 +12,13 @@ namespace SelleZo.Sequence.AppStudio.Diagrams
     {
 		private bool Initialized
 		{
-			// Kept in view state so the stylesheet and scripts are added only once per page, not
-			// again on each postback.
-			get { return this.ViewState.Get<bool>("Initialized"); }
-			set { this.ViewState.Set<bool>("Initialized", value); }
+			// Kept for the current request only, so the stylesheet and scripts are added once per
+			// response, including on each postback.
+			get { return this.initialized; }
+			set { this.initialized = value; }
 		}
+
+		private bool initialized;
 
 		private Guid WorkflowId
 		{
