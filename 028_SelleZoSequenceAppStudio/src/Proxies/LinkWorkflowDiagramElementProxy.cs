@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using SelleZo.Sequence.Definitions.UnitTesting;
 using SelleZo.Sequence.Dto;
@@ -55,17 +56,17 @@ namespace SelleZo.Sequence.AppStudio.Proxies
                 // style becomes "exitX=1;exitY=0.5;entryX=0;entryY=0.5".
                 if (diagramElement.ExitX.HasValue && diagramElement.ExitY.HasValue && diagramElement.EntryX.HasValue && diagramElement.EntryY.HasValue)
                 {
-                    // string.Format uses the current culture, so a culture with a decimal comma
-                    // writes fractional values as "0,5" instead of "0.5".
-                    this.Style = string.Format("exitX={0};exitY={1};entryX={2};entryY={3}", diagramElement.ExitX, diagramElement.ExitY, diagramElement.EntryX, diagramElement.EntryY);
+                    // string.Format uses the invariant culture, so fractional values are always
+                    // written as "0.5" whatever the current culture is.
+                    this.Style = string.Format(CultureInfo.InvariantCulture, "exitX={0};exitY={1};entryX={2};entryY={3}", diagramElement.ExitX, diagramElement.ExitY, diagramElement.EntryX, diagramElement.EntryY);
                 }
                 else if (diagramElement.ExitX.HasValue && diagramElement.ExitY.HasValue)
                 {
-                    this.Style = string.Format("exitX={0};exitY={1}", diagramElement.ExitX, diagramElement.ExitY);
+                    this.Style = string.Format(CultureInfo.InvariantCulture, "exitX={0};exitY={1}", diagramElement.ExitX, diagramElement.ExitY);
                 }
                 else if (diagramElement.EntryX.HasValue && diagramElement.EntryY.HasValue)
                 {
-                    this.Style = string.Format("entryX={0};entryY={1}", diagramElement.EntryX, diagramElement.EntryY);
+                    this.Style = string.Format(CultureInfo.InvariantCulture, "entryX={0};entryY={1}", diagramElement.EntryX, diagramElement.EntryY);
                 }
             }
 
