@@ -84,12 +84,22 @@ namespace SelleZo.Sequence.AppStudio.Templating
                 using (fileInfo.OpenText())
                 {
                     XDocument templateDoc = null;
-                    using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(fileInfo.FullName))
+                    try
                     {
-                        templateDoc = XDocument.Load(reader);
+                        using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(fileInfo.FullName))
+                        {
+                            templateDoc = XDocument.Load(reader);
+                        }
+                    }
+                    catch (XmlException error)
+                    {
+                        if (DiagnosticUtility.Designtime.ShouldTraceError)
+                        {
+                            DiagnosticUtility.Designtime.TraceErrorData(error);
+                        }
                     }
 
-                    var templateBuilder = CreateRawTemplateBuilder(templateDoc, virtualPath, directory.FullName);
+                    var templateBuilder = templateDoc != null ? CreateRawTemplateBuilder(templateDoc, virtualPath, directory.FullName) : null;
                     if (templateBuilder != null)
                     {
                         // Indexer assignment means a later template with the same Id replaces an
@@ -198,6 +208,8 @@ namespace SelleZo.Sequence.AppStudio.Templating
             }
             catch (Exception error)
             {
+                templateBuilderInfo = null;
+
                 if (DiagnosticUtility.Designtime.ShouldTraceError)
                 {
                     DiagnosticUtility.Designtime.TraceErrorData(error);
