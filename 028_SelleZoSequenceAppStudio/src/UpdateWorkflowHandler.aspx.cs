@@ -469,6 +469,11 @@ namespace SelleZo.Sequence.AppStudio
 
 				if (activity != null)
 				{
+					var diagramElement = workflow.DiagramManager.LookupDiagramElementByActivity(activity.Id);
+					if (diagramElement != null)
+					{
+						diagramElement.Diagram.Elements.Remove(diagramElement);
+					}
 					workflow.Activities.Remove(activity);
 				}
 				else
@@ -519,7 +524,9 @@ namespace SelleZo.Sequence.AppStudio
 				// not saved.
 				var link = workflow.Links.Where(l => l.Id == edgeId).FirstOrDefault();
 
-                var diagramElement = workflow.Diagram.GetActivityDiagramElement(activity.Id);
+                var diagramElement = new ActivityWorkflowDiagramElement();
+                diagramElement.ActivityRef.ToId = activity.Id;
+                workflow.Diagram.Elements.AddActivityDiagramElement(diagramElement);
 
                 var diagramStartElement = workflow.Diagram.GetActivityDiagramElement(link.SourceActivityId);
                 var diagramEndElement = workflow.Diagram.GetActivityDiagramElement(link.TargetActivityId);
