@@ -220,7 +220,7 @@ namespace SelleZo.Sequence.AppStudio
                     Workflow editWorkflow = (Workflow)context.RootWorkflowElement;
                     activity = editWorkflow.GetActivity(elementId);
 
-                    ActivityWorkflowDiagramElement activityElement = workflow.DiagramManager.LookupDiagramElementByActivity(elementId);
+                    ActivityWorkflowDiagramElement activityElement = editWorkflow.DiagramManager.LookupDiagramElementByActivity(elementId);
                     activityElement.Diagram.Elements.Remove(activityElement);
 
                     editWorkflow.Activities.Remove(activity);
@@ -234,28 +234,35 @@ namespace SelleZo.Sequence.AppStudio
 
                 if (obj != null)
                 {
-                    switch (obj.Type)
+                    using (WorkflowEditContext context = DesignService.RequestEditContext(workflow))
                     {
-                        case WorkflowDiagramElementType.Comment:
-                            DeleteElementInternal<CommentWorkflowDiagramElement>(workflow, diagramId, elementId);
-                            break;
+                        Workflow editWorkflow = (Workflow)context.RootWorkflowElement;
 
-                        case WorkflowDiagramElementType.Swimlane:
-                            DeleteElementInternal<SwimlaneWorkflowDiagramElement>(workflow, diagramId, elementId);
-                            break;
+                        switch (obj.Type)
+                        {
+                            case WorkflowDiagramElementType.Comment:
+                                DeleteElementInternal<CommentWorkflowDiagramElement>(editWorkflow, diagramId, elementId);
+                                break;
 
-                        case WorkflowDiagramElementType.Label:
-                            DeleteElementInternal<LabelWorkflowDiagramElement>(workflow, diagramId, elementId);
-                            break;
+                            case WorkflowDiagramElementType.Swimlane:
+                                DeleteElementInternal<SwimlaneWorkflowDiagramElement>(editWorkflow, diagramId, elementId);
+                                break;
 
-                        case WorkflowDiagramElementType.Link:
-                            DeleteElementInternal<LinkWorkflowDiagramElement>(workflow, diagramId, elementId);
-                            break;
+                            case WorkflowDiagramElementType.Label:
+                                DeleteElementInternal<LabelWorkflowDiagramElement>(editWorkflow, diagramId, elementId);
+                                break;
 
-                        case WorkflowDiagramElementType.Container:
-                            //Delete Container, ContainerWorkflowDiagram, ContainerWorkflowDiagramElement (Note that the container could have sub-containers)
-                            DeleteContainer(workflow, diagramId, elementId);
-                            break;
+                            case WorkflowDiagramElementType.Link:
+                                DeleteElementInternal<LinkWorkflowDiagramElement>(editWorkflow, diagramId, elementId);
+                                break;
+
+                            case WorkflowDiagramElementType.Container:
+                                //Delete Container, ContainerWorkflowDiagram, ContainerWorkflowDiagramElement (Note that the container could have sub-containers)
+                                DeleteContainer(editWorkflow, diagramId, elementId);
+                                break;
+                        }
+
+                        context.SubmitChanges();
                     }
                 }
             }
@@ -415,8 +422,8 @@ namespace SelleZo.Sequence.AppStudio
 
                     // Check if source and target are the same as existing link source and target
                     if (link != null
-                         && link.Id == isReconnectionBetweenSameElements.FirstOrDefault()?.Id
-                         || isReconnectionBetweenSameElements.Count() == 0)
+                         && (link.Id == isReconnectionBetweenSameElements.FirstOrDefault()?.Id
+                         || isReconnectionBetweenSameElements.Count() == 0))
                     {
                         bool clear = false;
                         if (!isReconnectionBetweenSameElements.Any())
@@ -898,6 +905,8 @@ namespace SelleZo.Sequence.AppStudio
                     element.Height = 60;
                 if (string.IsNullOrEmpty(element.Text))
                     element.Text = "Insert text here";
+                element.PointX = geometry.PointX;
+                element.PointY = geometry.PointY;
                 workflowDiag.Elements.Add(element);
 
                 result = new CommentWorkflowDiagramElementProxy(element);
@@ -1138,7 +1147,7 @@ namespace SelleZo.Sequence.AppStudio
                                                                              {
                                                                                  if (pair.Count() <= 1) return (double?)null;
                                                                                  double value;
-                                                                                 if (!double.TryParse(pair[1], out value)) return (double?)null;
+                                                                                 if (!double.TryParse(pair[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value)) return (double?)null;
                                                                                  return value;
                                                                              }), StringComparer.OrdinalIgnoreCase);
 
@@ -1193,7 +1202,7 @@ namespace SelleZo.Sequence.AppStudio
                         LinkWorkflowDiagramElement linkElement = this.CreateUpdateLinkWorkflowDiagramElement(link, style);
                         if (linkElement != null)
                         {
-                            editWorkflow.Diagram.Elements.AddLinkDiagramElement(linkElement);
+                            diag.Elements.AddLinkDiagramElement(linkElement);
                         }
 
                         LinkWorkflowDiagramElementProxy linkProxy = new LinkWorkflowDiagramElementProxy(sourceId.ToString(), targetId.ToString(), link.Id.ToString(), LinkType.Normal, linkElement, false);
@@ -1296,7 +1305,7 @@ namespace SelleZo.Sequence.AppStudio
 
                 if (newLinkDia != null)
                 {
-                    editWorkflow.Diagram.Elements.AddLinkDiagramElement(newLinkDia);
+                    diag.Elements.AddLinkDiagramElement(newLinkDia);
                 }
                 connectorProxy.Links.Add(new LinkWorkflowDiagramElementProxy(ifElseActivity.Id.ToString(), targetElementId.ToString(), newLink.Id.ToString(), LinkType.Success, newLinkDia, false));
 
