@@ -430,7 +430,7 @@ namespace SelleZo.Sequence.AppStudio
                         
                         if (description != null)
                         {
-                            return description.value;
+                            return mxUtils.htmlEntities(description.value, false);
                         }
                     }                    
                 };
@@ -595,7 +595,7 @@ namespace SelleZo.Sequence.AppStudio
 				try
 				{
                     mxConstants['VERTEX_SELECTION_COLOR'] = 'gray';
-                    graph.zoom(" + DesignerOptions.Zoom.ToString() + @");
+                    graph.zoom(" + DesignerOptions.Zoom.ToString(CultureInfo.InvariantCulture) + @");
                     SetLinkStyle(" + ((int)DesignerOptions.LinkStyle).ToString() + @");
                     DrawGraph(graph, parent);
                     graph.clearSelection();
@@ -848,7 +848,7 @@ namespace SelleZo.Sequence.AppStudio
                     style += ";cut;";
 
                 }
-                sb.AppendFormat("		AddNewVertex('{0}', '{1}', '{2}', {3}, {4}, {5}, {6}, '{7}', '{8}', '', '{9}', false);\n",
+                sb.AppendFormat("		AddNewVertex('{0}', '{1}', '{2}', {3}, {4}, {5}, {6}, '{7}', '{8}', '{9}', '{10}', false);\n",
         activityId, activityTypeString, Microsoft.JScript.GlobalObject.escape(activity.Name.StringToJsValueString(true)), X, Y, Width, Height, "", style, "", (byte)sourceControlStatus);
             }
         }
@@ -1155,7 +1155,8 @@ namespace SelleZo.Sequence.AppStudio
             foreach (System.Reflection.Assembly  assembly in GetService<IWorkflowDefinitionService>().Factory.GetActivityTypes().Select(type => type.Assembly).Distinct())
             {
                 var scriptName = assembly.GetManifestResourceNames()
-                    .FirstOrDefault(name => name.EndsWith("DiagramStylesScript.js", StringComparison.OrdinalIgnoreCase));
+                    .FirstOrDefault(name => name.EndsWith("DiagramStylesScript.js", StringComparison.OrdinalIgnoreCase)
+                        && !name.EndsWith("InvokeDiagramStylesScript.js", StringComparison.OrdinalIgnoreCase));
                 var invokeFunction = assembly.GetManifestResourceNames()
                     .FirstOrDefault(name => name.EndsWith("InvokeDiagramStylesScript.js", StringComparison.OrdinalIgnoreCase));
 
