@@ -49,10 +49,10 @@ namespace SelleZo.Sequence.AppStudio
 
 			// Only non-link elements of type Activity count as activities; an ID that is not in
 			// the source workflow is dropped without error.
-			this.sourceActivities = new List<Activity>(sourceWorkflow.Activities.Where(a => mergeInfo.Elements.Where(el => !el.IsLink && el.Type == WorkflowDiagramElementType.Activity).Select(el => el.Id).Contains(a.Id)));
+			this.sourceActivities = sourceWorkflow == null ? new List<Activity>() : new List<Activity>(sourceWorkflow.Activities.Where(a => mergeInfo.Elements.Where(el => !el.IsLink && el.Type == WorkflowDiagramElementType.Activity).Select(el => el.Id).Contains(a.Id)));
 			// Materialized once at construction, whereas SelectedLinks applies the same filter
 			// lazily.
-			this.sourceLinks = new List<Link>(sourceWorkflow.Links.Where(l => mergeInfo.Links.Contains(l.Id)));
+			this.sourceLinks = sourceWorkflow == null ? new List<Link>() : new List<Link>(sourceWorkflow.Links.Where(l => mergeInfo.Links.Contains(l.Id)));
 
 			this.processedSourceActivitiesDiagramElements = new Dictionary<Guid, Guid>();
 		}
