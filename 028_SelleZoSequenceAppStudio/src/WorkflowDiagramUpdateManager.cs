@@ -145,7 +145,7 @@ namespace SelleZo.Sequence.AppStudio
 
                 // The source element is passed where the helper expects the source, so geometry
                 // and color come from the element being moved.
-                diagramUpdateManager.AddWorkflowDiagramElement(targetElement, sourceElement);
+                diagramUpdateManager.AddWorkflowDiagramElement(sourceElement, targetElement);
                 removedDiagramElements.Add(sourceDiagram.Id);
                 sourceDiagram.Elements.Remove(sourceElement);
             }
