@@ -33,13 +33,13 @@ namespace SelleZo.Sequence.AzureServiceBus
         public string ConnectionString 
         {
             get { return connectionString; }
-            set { connectionString = value; }
+            set { ValidateState(); connectionString = value; hashString = null; }
         }
 
         /// <summary>
         /// Gets or sets the Azure Service Bus Consumer name
         /// </summary>
-        public string Name { get { return name; } set { ValidateState(); name = value; } }
+        public string Name { get { return name; } set { ValidateState(); name = value; hashString = null; } }
 
         /// <summary>
         /// Gets or sets the Azure Service Bus Consumer Entity type
@@ -47,7 +47,7 @@ namespace SelleZo.Sequence.AzureServiceBus
         public EntityTypes EntityType
         {
             get { return entityType; }
-            set { entityType = value; }
+            set { ValidateState(); entityType = value; hashString = null; }
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.AzureServiceBus
         public string EntityPath 
         {
             get { return entityPath; }
-            set { entityPath = value; }
+            set { ValidateState(); entityPath = value; hashString = null; }
         }
 
         /// <summary>
@@ -75,9 +75,9 @@ namespace SelleZo.Sequence.AzureServiceBus
         /// <returns>The new copy of this instance</returns>
         public AzureServiceBusConsumerDefinition Clone()
         {
-            // MemberwiseClone copies the cached hashString too, so the clone keeps the original
-            // hash even after its fields are edited.
+            // MemberwiseClone copies the cached hashString too, so it is cleared on the clone.
             AzureServiceBusConsumerDefinition r = (AzureServiceBusConsumerDefinition)MemberwiseClone();
+            r.hashString = null;
             // The copy is made writable so a read-only cached definition can be edited through its
             // clone.
             r.SetReadOnly(false);
@@ -110,7 +110,7 @@ namespace SelleZo.Sequence.AzureServiceBus
 
         /// <summary>
         /// Writes are allowed while loading even on a read-only item; outside loading, a read-only
-        /// item throws. Only the Name setter calls this check.
+        /// item throws. Every property setter calls this check.
         /// </summary>
         private void ValidateState()
         {
@@ -156,8 +156,8 @@ namespace SelleZo.Sequence.AzureServiceBus
         }
 
         /// <summary>
-        /// The hash is computed once and cached, so later changes to Name, ConnectionString,
-        /// EntityType or EntityPath do not change HashString.
+        /// The hash is computed once and cached; changes to Name, ConnectionString,
+        /// EntityType or EntityPath clear the cache so HashString is recomputed.
         /// </summary>
         private void EnsureHashString()
         {
