@@ -30,9 +30,9 @@ namespace SelleZo.Sequence.AzureServiceBus.Dynamic
             get { return !hasValue && string.IsNullOrEmpty(body); }
             set
             {
-                // Marking the body as not null clears the text and sets the flag, so an empty
-                // string still counts as a value.
-                if (!value)
+                // Marking the body as null clears the text; marking it not null sets the flag,
+                // so an empty string still counts as a value.
+                if (value)
                 {
                     body = null;
                 }
