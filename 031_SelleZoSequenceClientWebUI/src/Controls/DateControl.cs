@@ -137,8 +137,8 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             {
                 // A partial postback replaces the text box in the DOM, so the picker is attached
                 // again after every async request ends.
-                script.AppendFormat("\n\n\nfunction EndRequestHandler(sender, args) {0}addDatePicker_{1}();{2}\n", "{", txtDate.ClientID, "}");
-                script.Append("Sys.WebForms.PageRequestManager.getInstance().add_endRequest(EndRequestHandler);\n");
+                script.AppendFormat("\n\n\nfunction EndRequestHandler_{1}(sender, args) {0}addDatePicker_{1}();{2}\n", "{", txtDate.ClientID, "}");
+                script.AppendFormat("Sys.WebForms.PageRequestManager.getInstance().add_endRequest(EndRequestHandler_{0});\n", txtDate.ClientID);
             }
 
 
