@@ -302,6 +302,26 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
                     this.selectedRecipients.DataTextField = "Name";
                     this.selectedRecipients.DataSource = this.recipients;
                     this.selectedRecipients.DataBind();
+                    for (int i = 0; i < this.selectedRecipients.Items.Count && i < this.recipients.Count; i++)
+                    {
+                        Recipient boundRecipient = this.recipients[i];
+                        RadListBoxItem boundItem = this.selectedRecipients.Items[i];
+                        if (boundRecipient is UserRecipient)
+                        {
+                            boundItem.Attributes["type"] = recipientTypeMapping[RecipientPickerListType.User];
+                            boundItem.Value = ((UserRecipient)boundRecipient).UserId.ToString();
+                        }
+                        else if (boundRecipient is DepartmentRecipient)
+                        {
+                            boundItem.Attributes["type"] = recipientTypeMapping[RecipientPickerListType.Department];
+                            boundItem.Value = ((DepartmentRecipient)boundRecipient).OrgId.ToString();
+                        }
+                        else if (boundRecipient is ObsRoleRecipient)
+                        {
+                            boundItem.Attributes["type"] = recipientTypeMapping[RecipientPickerListType.OrganizationRole];
+                            boundItem.Value = ((ObsRoleRecipient)boundRecipient).GetRecipientOrganizationRoleId().ToString();
+                        }
+                    }
                 }
 
                 // The filter combo must be filled before RefreshAvailableRecipients, which reads
