@@ -247,7 +247,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             inputDiv = new HtmlGenericControl("div");
             this.Controls.Add(inputDiv);
             recipientsTextBox = new TextBox();
-            recipientsTextBox.ReadOnly = true;
+            // Read-only through the attribute, not the ReadOnly property, so the names the picker
+            // writes on the client are posted back and the required check sees them.
+            recipientsTextBox.Attributes["readonly"] = "readonly";
             recipientsTextBox.ID = "RecipientTextBox";
             recipientsTextBox.CssClass = "weRecipientTextBox";
             inputDiv.Controls.Add(recipientsTextBox);
@@ -288,6 +290,12 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
 
             windowManager.Windows.Add(recipientsWindow);
         }        
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            this.SetupValidation();
+        }
 
         protected override void OnPreRender(EventArgs e)
         {
@@ -338,6 +346,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             else if (this.ResetRecipientsOnPostback)
             {
                 recipientsHidden.Value = string.Empty;
+                recipientsTextBox.Text = string.Empty;
             }
 
             // Runs on every request because the validator is created again each time and never
@@ -422,7 +431,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
 
         private void SetupValidation()
         {
-            if (this.Required)
+            if (this.Required && recipientsRequired == null)
             {
                 recipientsRequired = new RequiredFieldValidator();
                 // The required check validates the read-only text box, which holds names, not the
