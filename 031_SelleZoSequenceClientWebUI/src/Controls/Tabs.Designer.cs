@@ -67,7 +67,8 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
         {
             get
             {
-                return this.Tabs[this.GetSelectedIndex()];
+                int index = this.GetSelectedIndex();
+                return index != -1 ? this.Tabs[index] : null;
             }
         }
 
