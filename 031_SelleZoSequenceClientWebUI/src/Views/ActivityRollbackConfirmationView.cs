@@ -268,9 +268,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
 			// reads it in the same order.
 			object baseState = base.SaveViewState();
 
-			// The model is read here, so DataContext must be set on every request before view
-			// state is saved, or this throws.
-			return new object[] { baseState, model.BranchOnly };
+			// The property is read here, so a value restored from view state is kept when
+			// DataContext is not set again on a postback.
+			return new object[] { baseState, BranchOnly };
 		}
 
 		/// <summary>
