@@ -488,19 +488,26 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
         {
             if (!string.IsNullOrEmpty(fragment))
             {
-                fragment = StripHtmlTag(fragment, "applet");
-                fragment = StripHtmlTag(fragment, "body");
-                fragment = StripHtmlTag(fragment, "frame");
-                fragment = StripHtmlTag(fragment, "script");
-                fragment = StripHtmlTag(fragment, "frameset");
-                fragment = StripHtmlTag(fragment, "html");
-                fragment = StripHtmlTag(fragment, "iframe");
-                fragment = StripHtmlTag(fragment, "style");
-                fragment = StripHtmlTag(fragment, "layer");
-                fragment = StripHtmlTag(fragment, "link");
-                fragment = StripHtmlTag(fragment, "ilayer");
-                fragment = StripHtmlTag(fragment, "meta");
-                fragment = StripHtmlTag(fragment, "object");
+                string previous;
+                do
+                {
+                    previous = fragment;
+                    fragment = StripHtmlTag(fragment, "applet");
+                    fragment = StripHtmlTag(fragment, "body");
+                    fragment = StripHtmlTag(fragment, "frame");
+                    fragment = StripHtmlTag(fragment, "script");
+                    fragment = StripHtmlTag(fragment, "frameset");
+                    fragment = StripHtmlTag(fragment, "html");
+                    fragment = StripHtmlTag(fragment, "iframe");
+                    fragment = StripHtmlTag(fragment, "style");
+                    fragment = StripHtmlTag(fragment, "layer");
+                    fragment = StripHtmlTag(fragment, "link");
+                    fragment = StripHtmlTag(fragment, "ilayer");
+                    fragment = StripHtmlTag(fragment, "meta");
+                    fragment = StripHtmlTag(fragment, "object");
+                    fragment = System.Text.RegularExpressions.Regex.Replace(fragment, "(<[^>]*[\\s/\"'])on\\w+\\s*=\\s*(\"[^\"]*\"|'[^']*'|[^\\s>]*)", "$1", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    fragment = System.Text.RegularExpressions.Regex.Replace(fragment, "(<[^>]*?)(j\\s*a\\s*v\\s*a|v\\s*b)\\s*s\\s*c\\s*r\\s*i\\s*p\\s*t\\s*:", "$1", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                } while (fragment != previous);
             }
             return fragment;
         }
@@ -508,8 +515,9 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
         private static string StripHtmlTag(string fragment, string tag)
         {
             return
-                System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(fragment, "<(" + tag + ")([^>]*)/>", "",
-                                                                             System.Text.RegularExpressions.RegexOptions.IgnoreCase), "<(" + tag + ")([^>]*)>[\\s\\S]*?</(" + tag + ")([^>]*)>", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(fragment, "<(" + tag + ")([^>]*)/>", "",
+                                                                             System.Text.RegularExpressions.RegexOptions.IgnoreCase), "<(" + tag + ")([^>]*)>[\\s\\S]*?</(" + tag + ")([^>]*)>", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase),
+                                                             "</?" + tag + "\\b[^>]*>", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
         }
 
         #endregion
