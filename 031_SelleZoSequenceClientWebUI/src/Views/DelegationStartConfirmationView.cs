@@ -119,10 +119,11 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             tdNotificationImage.Controls.Add(imgNotification);
 
             tdNotificationMessage = new TableCell();
+            trImage.Cells.Add(tdNotificationMessage);
 
             trDelegationStartConfirmation = new TableRow();
             tblNotification.Rows.Add(trDelegationStartConfirmation);
-            trDelegationStartConfirmation.Cells.Add(tdNotificationImage);
+            trDelegationStartConfirmation.Cells.Add(new TableCell());
             TableCell tcDelegationStartConfirmation = new TableCell();
             trDelegationStartConfirmation.Cells.Add(tcDelegationStartConfirmation);
 
