@@ -121,7 +121,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
         private LinkButton CreateAttachmentCell(MessageAttachmentData attachmentData)
         {
             LinkButton linkButton = new LinkButton();
-            linkButton.Text = string.Format("{0};", attachmentData.Name);
+            linkButton.Text = string.Format("{0};", HttpUtility.HtmlEncode(attachmentData.Name));
             linkButton.OnClientClick = string.Format("window.open('{0}?messageInstanceId={1}&messageAttachmentInstanceId={2}&culture={3}&uiculture={4}','','status=no,width=650px,height=550px,center=yes')",
                         PathUtil.ShowMessageAttachmentUrl, attachmentData.MessageInstanceId,
                         attachmentData.Id, GlobalizationInfo.Current.Culture.Name, GlobalizationInfo.Current.UICulture.Name);
