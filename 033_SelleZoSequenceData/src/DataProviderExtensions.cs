@@ -409,6 +409,8 @@ namespace SelleZo.Sequence.Data
             // SqlParameter instances.
             var parameter = (SqlParameter)provider.Factory.CreateParameter();
 
+            parameter.ParameterName = name;
+
             // Routes to the SqlParameter overload, so SqlDbType is what gets set here.
             parameter.ConfigureParameter(name, dbType, size, direction, nullable, precision, scale, sourceColumn, sourceVersion, value);
 
