@@ -124,11 +124,12 @@ namespace SelleZo.Sequence.Data.Entities
 			}
 			set
 			{
-				// Description changes without any change report, so this setter alone does not
-				// mark the entity as modified.
+				// Description changes are reported so that the entity is marked as modified.
 				if (description != value)
 				{
+					ReportPropertyChanging("Description");
 					description = value;
+					ReportPropertyChanged("Description");
 				}
 			}
 		}
