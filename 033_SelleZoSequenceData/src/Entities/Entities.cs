@@ -846,13 +846,12 @@ namespace SelleZo.Sequence.Data.Entities
       {
         return this.id;
       }
-      // The change is reported under the name "TypeId", while the property and the field are named
-      // Id.
+      // The change is reported under the name "Id", matching the property.
       set
       {
-        this.ReportPropertyChanging("TypeId");
+        this.ReportPropertyChanging("Id");
         this.id = value;
-        this.ReportPropertyChanged("TypeId");
+        this.ReportPropertyChanged("Id");
       }
     }
 
