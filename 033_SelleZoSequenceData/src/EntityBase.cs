@@ -49,11 +49,17 @@ namespace SelleZo.Sequence.Data
             get { return entityKey; }
             set
             {
-                // The key is reported through the same change path as ordinary members, using a
-                // name that no mapped scalar property can have.
-                ReportPropertyChanging("-EntityKey-");
+                // The key is reported to the change tracker as a member change, using a name that
+                // no mapped scalar property can have.
+                if (changeTracker != null)
+                {
+                    changeTracker.EntityMemberChanging("-EntityKey-");
+                }
                 entityKey = value;
-                ReportPropertyChanged("-EntityKey-");
+                if (changeTracker != null)
+                {
+                    changeTracker.EntityMemberChanged("-EntityKey-");
+                }
             }
         }
 
@@ -130,10 +136,9 @@ namespace SelleZo.Sequence.Data
             get
             {
                 EnsureMaterializer();
-                // This lists getters, not setters, so the reported setter names are the same as
-                // the getter names.
-                return base.PropertyGetters
-                    .Union(materializer.PropertyGetters)
+                // Only mapped properties that have a set accessor are listed.
+                return base.PropertySetters
+                    .Union(materializer.PropertyGetters.Where(materializer.ContainsSet))
                     .Except(new string[] { ExtendedPropertyName });
             }
         }
@@ -515,17 +520,14 @@ namespace SelleZo.Sequence.Data
             {
                 var type = GetType();
 
-                // The first lookup runs without the lock, and the check is repeated inside the
-                // lock so only one thread adds the entry for a type.
-                if (!materializers.TryGetValue(type, out materializer))
+                // The lookup and the add both run inside the lock so only one thread adds the
+                // entry for a type.
+                lock (materializersLock)
                 {
-                    lock (materializersLock)
+                    if (!materializers.TryGetValue(type, out materializer))
                     {
-                        if (!materializers.TryGetValue(type, out materializer))
-                        {
-                            materializer = new EntityMaterializer(type);
-                            materializers.Add(type, materializer);
-                        }
+                        materializer = new EntityMaterializer(type);
+                        materializers.Add(type, materializer);
                     }
                 }
             }
