@@ -104,10 +104,11 @@ namespace SelleZo.Sequence.Data
             {
                 if (value != null)
                 {
-                    // Enum values are cast to byte, so this holds only for enums whose underlying
-                    // type is byte; an enum with any other underlying type makes the unboxing cast
-                    // throw.
-                    setter(owner, value.GetType().IsEnum ? (byte)value : value);
+                    // Enum values are converted to their underlying integral type before being
+                    // passed to the setter.
+                    setter(owner, value.GetType().IsEnum
+                        ? Convert.ChangeType(value, Enum.GetUnderlyingType(value.GetType()))
+                        : value);
                 }
                 else
                 {
