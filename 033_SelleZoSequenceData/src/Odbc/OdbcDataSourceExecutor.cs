@@ -93,7 +93,7 @@ namespace SelleZo.Sequence.Data.Odbc
 					commandBuilder.AppendFormat("call {0}", cmd.CommandText);
 
 					// Parameters or not ...
-					int numberOfParams = dbDataSourceDefinition.Parameters.Count;
+					int numberOfParams = parameters != null ? parameters.Length : 0;
 					if (numberOfParams > 0)
 					{
 						commandBuilder.Append("(");
@@ -134,7 +134,7 @@ namespace SelleZo.Sequence.Data.Odbc
 					case DbReturnType.DataReader:
 						// The reader still reads through the open connection, so the caller owns
 						// it and must dispose the reader to release it.
-						result = cmd.ExecuteReader();
+						result = cmd.ExecuteReader(CommandBehavior.CloseConnection);
 						break;
 					case DbReturnType.XmlReader:
 						throw new NotSupportedException("Odbc does not support XmlReader option.");
