@@ -51,13 +51,17 @@ namespace SelleZo.Sequence.Data.OleDb
             if (this.dbDataSourceDefinition.Parameters != null && this.dbDataSourceDefinition.Parameters.Count > 0)
             {
                 parameterCollection = new OleDbParameter[this.dbDataSourceDefinition.Parameters.Count];
-                if (parameterCollection != null)
-                {
-                    commandExecutor.Parameters.AddRange(this.dbDataSourceDefinition.Parameters.ToArray());
-                }
                 for (int i = 0; i < this.dbDataSourceDefinition.Parameters.Count; i++)
                 {
-                    commandExecutor.Parameters[i].Value = this.dbDataSourceDefinition.Parameters[i].Value.Invoke<object>(expressionParameters);
+                    var definition = this.dbDataSourceDefinition.Parameters[i];
+                    parameterCollection[i] = new OleDbParameter
+                    {
+                        ParameterName = definition.ParameterName,
+                        DbType = definition.DbType,
+                        Direction = definition.Direction,
+                        Size = definition.Size,
+                        Value = definition.Value.Invoke<object>(expressionParameters)
+                    };
                 }
             }
 
