@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Data.OleDb
         {
             StringBuilder commandTextBuilder = new StringBuilder();
             DbTableDataSourceDefinition dataSourceDef = (DbTableDataSourceDefinition)this.dbDataSourceDefinition;
-            OleDbParameter[] parameterCollection = new OleDbParameter[filter.Count];
+            OleDbParameter[] parameterCollection = new OleDbParameter[0];
             int counter = 0;
             object returnObject = null;
             #region prepare SqlCommand
@@ -105,16 +105,31 @@ namespace SelleZo.Sequence.Data.OleDb
         {
             int rowNumber = 0;
             object result = null;
+            Exception workerError = null;
             ThreadStart contentThreadStart = new ThreadStart(
                 () =>
                 {
-                    result = this.Execute(filter, pageSize, pageNumber);
+                    try
+                    {
+                        result = this.Execute(filter, pageSize, pageNumber);
+                    }
+                    catch (Exception err)
+                    {
+                        workerError = err;
+                    }
                 }
             );
             ThreadStart countThreadStart = new ThreadStart(
                 () =>
                 {
-                    rowNumber = this.GetNumberOfRows(filter);
+                    try
+                    {
+                        rowNumber = this.GetNumberOfRows(filter);
+                    }
+                    catch (Exception err)
+                    {
+                        workerError = err;
+                    }
                 }
             );
             Thread contentThread = new Thread(contentThreadStart);
@@ -124,6 +139,11 @@ namespace SelleZo.Sequence.Data.OleDb
 
             contentThread.Join();
             countThread.Join();
+
+            if (workerError != null)
+            {
+                throw workerError;
+            }
 
             totalRowsNumber = rowNumber;
             return result;
@@ -331,6 +351,7 @@ namespace SelleZo.Sequence.Data.OleDb
                 whereClauseInScriptionStringBuilder.Remove(whereClauseInScriptionStringBuilder.Length - 5, 5);
                 commandTextBuilder.AppendFormat("SELECT\t{0}\n" + "FROM\t{1}\n" + "WHERE\t", autoIncrementColumn.ColumnName, def.TableName);
                 commandTextBuilder.Append(whereClauseInScriptionStringBuilder);
+                commandTextBuilder.AppendFormat(" AND [{0}] = SCOPE_IDENTITY()", autoIncrementColumn.ColumnName);
             }
 
             #endregion prepare SqlCommand
@@ -579,8 +600,13 @@ namespace SelleZo.Sequence.Data.OleDb
                 whereClauseParameter.Size = tableColumn.Size;
                 whereClauseParameter.Value = filter[fi];
                 whereParameterCollection.Add(whereClauseParameter);
-                updateCommandParametersCollection.Add(whereClauseParameter);
-                insertValueParameterCollection.Add(whereClauseParameter);
+                updateCommandParametersCollection.Add(CloneParameter(whereClauseParameter));
+                insertValueParameterCollection.Add(CloneParameter(whereClauseParameter));
+
+                if (autoIncrementColumn != null)
+                {
+                    whereClauseInScriptionParameterCollection.Add(CloneParameter(whereClauseParameter));
+                }
             }
 
             commandTextBuilder.Remove(commandTextBuilder.Length - 5, 5);
@@ -599,13 +625,8 @@ namespace SelleZo.Sequence.Data.OleDb
                 tableDataParameter.Size = tableColumn.Size;
                 tableDataParameter.Value = tableData[keyvalue];
 
-                if (autoIncrementColumn != null)
-                {
-                    whereClauseInScriptionParameterCollection.Add(tableDataParameter);
-                }
-
                 insertValueParameterCollection.Add(tableDataParameter);
-                whereValueParameterCollection.Add(tableDataParameter);
+                whereValueParameterCollection.Add(CloneParameter(tableDataParameter));
             }
 
             insertCommandTextBuilder.Remove(insertCommandTextBuilder.Length - 2, 2);
@@ -618,7 +639,7 @@ namespace SelleZo.Sequence.Data.OleDb
 
             if (autoIncrementColumn != null)
             {
-                commandTextBuilder.AppendFormat("SELECT\t{0}\n" + "FROM\t{1}\n" + "WHERE\t", autoIncrementColumn.ColumnName, def.TableName);
+                commandTextBuilder.AppendFormat("SELECT\t{0}\n" + "FROM\t{1}\n", autoIncrementColumn.ColumnName, def.TableName);
                 commandTextBuilder.Append(wheresStringBuilder);
             }
 
@@ -653,6 +674,11 @@ namespace SelleZo.Sequence.Data.OleDb
             }
 
             return returnObject;
+        }
+
+        private static OleDbParameter CloneParameter(OleDbParameter parameter)
+        {
+            return (OleDbParameter)((ICloneable)parameter).Clone();
         }
         #endregion InsertOrUpdate Command
         #endregion Insert, Delete & Update operations
