@@ -199,7 +199,7 @@ namespace SelleZo.Sequence.Data.Sql
             command.AddInParameter("@session", DbType.String, 500, token.Id);
             command.AddInParameter("@applicationId", DbType.String, 500, token.ApplicationId);
             command.AddInParameter("@authenticationType", DbType.String, 500, token.AuthenticationType);
-            command.AddInParameter("@validTo", DbType.DateTime, token.ValidFrom);
+            command.AddInParameter("@validFrom", DbType.DateTime, token.ValidFrom);
             command.AddInParameter("@validTo", DbType.DateTime, token.ValidTo);
             command.AddInParameter("@userId", DbType.Int32, 1024, token.UserId);
             command.AddInParameter("@originalUserId", DbType.Int32, 1024, token.OriginalUserId);
@@ -325,9 +325,8 @@ namespace SelleZo.Sequence.Data.Sql
                 user = this.CreateUserInfoFromReader(reader);
             }
 
-            // An inactive user gives null. A null user from the reader throws
-            // NullReferenceException here.
-            return user.IsActive
+            // An inactive user gives null, and so does a null user from the reader.
+            return user != null && user.IsActive
                 ? user
                 : null;
         }
