@@ -506,7 +506,7 @@ namespace SelleZo.Sequence.Data.Sql
 						reader.Get<String>	("fldUserDisplayName"),
 						reader.Get<Int32?>	("fldOrgId"),
 						reader.Get<String>	("fldOrgName"),
-						reader.Get<String>	("fldOrgName"),
+						reader.Get<String>	("fldOrgPath"),
 						reader.Get<ActivityPermissionAccess>("fldPermCode"),
 						reader.Get<Guid>	("fldTAct"),
 						reader.Get<ProcessRole>("fldTActRole"),
