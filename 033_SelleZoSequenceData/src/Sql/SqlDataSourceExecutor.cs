@@ -275,9 +275,10 @@ namespace SelleZo.Sequence.Data.Sql
                     }
                     else
                     {
-                        // Assumes every parameter definition has a value expression when the
-                        // context has no entry for it.
-                        var value = FixNull(this.dbDataSourceDefinition.Parameters[i].Value.Invoke<object>(context.ThrowOnErrorInvoking, expressionParameters));
+                        // Falls back to the definition's value expression when the context has no
+                        // entry for it; a definition without one binds null.
+                        var paramValue = this.dbDataSourceDefinition.Parameters[i].Value;
+                        var value = FixNull(paramValue != null ? paramValue.Invoke<object>(context.ThrowOnErrorInvoking, expressionParameters) : null);
 
                         parms[i].Value = value;
                     }
