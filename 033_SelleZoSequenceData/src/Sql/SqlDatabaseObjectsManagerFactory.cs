@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Security.Cryptography;
@@ -16,10 +17,9 @@ namespace SelleZo.Sequence.Data.Sql
 		private static readonly DatabaseObjectsManagerFactory instance = new SqlDatabaseObjectsManagerFactory();
 
         /// <summary>
-        /// Null until the first Create call asks the server for its edition. After that the cached
-        /// answer is reused for every later definition, even ones that point at a different server.
+        /// Whether each server is SQL Azure, asked on the first Create call for its connection string.
         /// </summary>
-        private static bool? isSqlAzure = null;
+        private static readonly ConcurrentDictionary<string, bool> isSqlAzureByConnectionString = new ConcurrentDictionary<string, bool>();
 
         protected override DatabaseObjectsManager Create(IDbConnectionDefinition definition)
         {
@@ -39,18 +39,21 @@ namespace SelleZo.Sequence.Data.Sql
                 connection = (SqlConnection)dataProvider.GetNewClosedConnection();
             }
 
-            // The edition query runs only once per process, and it goes through the provider
+            // The edition query runs only once per connection string, and it goes through the provider
             // rather than through the connection picked above.
-            if (!isSqlAzure.HasValue)
+            string editionKey = definition.ConnectionString ?? string.Empty;
+            bool definitionIsSqlAzure;
+            if (!isSqlAzureByConnectionString.TryGetValue(editionKey, out definitionIsSqlAzure))
             {
                 DbCommand command = dataProvider.CreateSqlStringCommand("SELECT SERVERPROPERTY('Edition')");
 
                 string edition = dataProvider.ExecuteScalar(command).ToString();
 
-                isSqlAzure = edition.Equals("SQL Azure", StringComparison.OrdinalIgnoreCase);
+                definitionIsSqlAzure = edition.Equals("SQL Azure", StringComparison.OrdinalIgnoreCase);
+                isSqlAzureByConnectionString[editionKey] = definitionIsSqlAzure;
             }
 
-            if (isSqlAzure.Value)
+            if (definitionIsSqlAzure)
             {
                 // The cloud manager is loaded by name and reflection through its non-public
                 // constructor, so that assembly must be deployable and the constructor signature
