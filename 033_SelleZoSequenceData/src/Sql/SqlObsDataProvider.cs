@@ -409,12 +409,12 @@ namespace SelleZo.Sequence.Data.Sql
                     column.IsUnique = row.Field<bool>("IsUnique");
                     column.DbType = DbTypeConvertor.ToDbType(row.Field<Type>("DataType"));
                     // The schema table holds DBNull rather than null for types without precision
-                    // or scale. The check compares against null only.
-                    if (row["NumericPrecision"] != null)
+                    // or scale. Those values are skipped.
+                    if (!row.IsNull("NumericPrecision"))
                     {
                         column.Precision = row.Field<short>("NumericPrecision");
                     }
-                    if (row["NumericScale"] != null)
+                    if (!row.IsNull("NumericScale"))
                     {
                         column.Scale = row.Field<short>("NumericScale");
                     }
@@ -575,7 +575,7 @@ namespace SelleZo.Sequence.Data.Sql
                             // The parameter is typed by the column's DbType from the cached
                             // schema, so the value must convert to that column type or the batch
                             // fails when it runs.
-                            paramList.Add(provider.Provider.CreateInParameter(tableColumn.ColumnName, tableColumn.DbType, propVal.Value));
+                            paramList.Add(provider.Provider.CreateInParameter(SafeVariableName(tableColumn.ColumnName), tableColumn.DbType, propVal.Value));
                             // Column names are bracketed, and the variable name has runs of
                             // spaces, quotes, brackets or hyphens replaced by one underscore. For
                             // example, a column "Cost Center" gives "[Cost Center] =
@@ -1564,6 +1564,10 @@ namespace SelleZo.Sequence.Data.Sql
                         sbInsValues.AppendFormat("@{0}", tableColumn.ColumnName);
                     }
                 }
+                if (firstUpdateColumn)
+                {
+                    return provider.Provider.CreateSqlStringCommand("PRINT 0", paramList.ToArray());
+                }
                 sbUpdSet.Append("\nWHERE fldId = @fldId");
                 sbInsFields.Append(")");
                 sbInsValues.Append(")");
@@ -1600,7 +1604,7 @@ namespace SelleZo.Sequence.Data.Sql
                     {
                         selectSqlString = string.Format("SELECT {0} FROM tblOrganization WHERE fldId = @GroupId; SELECT {1} FROM tblOrganizationExtendedProperties WHERE fldId = @GroupId;",
                             string.Join(", ", groupReadOnlyFields),
-                            string.Join(", ", extendedPropFields));
+                            extendedPropFields.Length == 0 ? "NULL" : string.Join(", ", extendedPropFields));
                     }
                     else
                     {
@@ -1610,7 +1614,7 @@ namespace SelleZo.Sequence.Data.Sql
                         selectSqlString = string.Format(@"
                             SELECT NULL FROM tblOrganization WHERE fldId = @GroupId; 
                             SELECT {0} FROM tblOrganizationExtendedProperties WHERE fldId = @GroupId",
-                            string.Join(", ", extendedPropFields));
+                            extendedPropFields.Length == 0 ? "NULL" : string.Join(", ", extendedPropFields));
                     }
                 }
             }
