@@ -141,9 +141,18 @@ namespace SelleZo.Sequence.Data.Sql
             int rowNumber = 0;
             object result = null;
 
+            Exception loadError = null;
+
             ThreadStart loadDataThreadStart = new ThreadStart(() =>
             {
-                result = this.Execute(filter, pageSize, pageNumber);
+                try
+                {
+                    result = this.Execute(filter, pageSize, pageNumber);
+                }
+                catch (Exception ex)
+                {
+                    loadError = ex;
+                }
             });
 
             ThreadStart getCountThreadStart = new ThreadStart(() =>
@@ -159,6 +168,11 @@ namespace SelleZo.Sequence.Data.Sql
 
             loadDataThread.Join();
             getRowCountThread.Join();
+
+            if (loadError != null)
+            {
+                throw loadError;
+            }
 
             totalRowsNumber = rowNumber;
             return result;
@@ -1657,9 +1671,9 @@ namespace SelleZo.Sequence.Data.Sql
             }
 
             queryBuilder.Append("IF NOT EXISTS\n");
-            queryBuilder.AppendFormat("(\n\tSELECT\tTOP 1 *\n\tFROM\t{0} {1}\n\t", dataSource.TableName, useNoLock);
+            queryBuilder.AppendFormat("(\n\tSELECT\tTOP 1 *\n\tFROM\t[{0}].[{1}] {2}\n\t", dataSource.SchemaName, dataSource.TableName, useNoLock);
 
-            insertColumns.AppendFormat("INSERT\tINTO {0}(", dataSource.TableName);
+            insertColumns.AppendFormat("INSERT\tINTO [{0}].[{1}](", dataSource.SchemaName, dataSource.TableName);
 
             if (filter.Keys.Count > 0)
             {
