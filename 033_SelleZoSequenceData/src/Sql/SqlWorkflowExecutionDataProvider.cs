@@ -437,7 +437,7 @@ namespace SelleZo.Sequence.Data.Sql
 			string serializedArgs = argsSerializer.Serialize(args);
 
 			// cast to object to avoid parameter overloading confusions
-			object activityInstanceIdObj = activityInstanceId.HasValue ? activityInstanceId : DBNull.Value;
+			object activityInstanceIdObj = activityInstanceId.HasValue ? (object)activityInstanceId.Value : DBNull.Value;
 
 			// A missing activity id is passed as DBNull, because a null nullable would not be sent
 			// to the procedure as SQL NULL.
