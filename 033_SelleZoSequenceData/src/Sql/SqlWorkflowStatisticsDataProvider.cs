@@ -28,9 +28,8 @@ namespace SelleZo.Sequence.Data.Sql
                 result = 0.0;
             }
 
-            // The unboxing cast needs the scalar to be a double exactly; a decimal or integer
-            // result would throw InvalidCastException.
-            return (double)result;
+            // The scalar is converted, so a decimal or integer result is accepted as well as a double.
+            return Convert.ToDouble(result);
         }
     }
 }
