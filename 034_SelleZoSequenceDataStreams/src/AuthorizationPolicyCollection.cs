@@ -111,11 +111,19 @@ namespace SelleZo.Sequence.DataStreams
 			}
 
 			/// <summary>
-			/// A replaced item is added to the maps, but the one it replaces is never taken out, so
-			/// its stale entries stay.
+			/// A replaced item is added to the maps, and the one it replaces is taken out first.
 			/// </summary>
 			protected override void SetItem(int index, AuthorizationPolicy item)
 			{
+				AuthorizationPolicy old = this[index];
+				if (idToAuthorizationPolicyMap != null)
+				{
+					idToAuthorizationPolicyMap.Remove(old.Id);
+				}
+				if (nameToAuthorizationPolicyMap != null && old.Name != null)
+				{
+					nameToAuthorizationPolicyMap.Remove(old.Name);
+				}
 				base.SetItem(index, item);
 				UpdateMap(item);
 			}
@@ -139,9 +147,11 @@ namespace SelleZo.Sequence.DataStreams
 				}
 				if (nameToAuthorizationPolicyMap != null)
 				{
-					// Dictionary.Remove throws on a null key, so removing a policy with a null
-					// name throws here.
-					nameToAuthorizationPolicyMap.Remove(item.Name);
+					// Dictionary.Remove throws on a null key, so a null name is skipped here.
+					if (item.Name != null)
+					{
+						nameToAuthorizationPolicyMap.Remove(item.Name);
+					}
 				}
 				base.RemoveItem(index);
 			}
