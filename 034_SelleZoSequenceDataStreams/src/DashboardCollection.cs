@@ -160,10 +160,10 @@ namespace SelleZo.Sequence.DataStreams
 				{
 					idToDashboardMap.Remove(item.Id);
 				}
-				if (nameToDashboardMap != null)
+				if (nameToDashboardMap != null && item.Name != null)
 				{
-					// Dictionary.Remove throws on a null key, so removing a dashboard with a null
-					// name throws here.
+					// Dictionary.Remove throws on a null key, so a dashboard with a null name is
+					// never looked up in the name map here.
 					nameToDashboardMap.Remove(item.Name);
 				}
 				base.RemoveItem(index);
