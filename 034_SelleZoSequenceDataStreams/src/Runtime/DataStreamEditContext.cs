@@ -625,6 +625,8 @@ namespace SelleZo.Sequence.DataStreams.Runtime
       dataContext.AddedParts.Add(packagePart);
 
       InitDataStreamElement(filter);
+
+      processedElements.Add(filter.Id);
     }
 
     private void ProcessDeleteDashboardFilter(DashboardFilter filter, DataStreamPackageDataContext dataContext)
