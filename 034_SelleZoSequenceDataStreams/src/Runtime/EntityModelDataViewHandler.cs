@@ -326,13 +326,13 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 }
 
                 result = ((IEntityQueryView<IDataRow>)dataContext.ExecuteDataQuery(dataView.QueryName, executeParameters)).AsQueryable();
-                // On this path, Where and OrderBy are not applied as LINQ. GroupBy and then Select
-                // are applied only when GroupBy is set.
+                // On this path, Where and OrderBy are not applied as LINQ. GroupBy is applied
+                // only when set, and then Select only when set.
                 if (string.IsNullOrEmpty(dataView.GroupBy) == false)
                 {
                     result = this.ExecuteGroupByExpression(result, queryType);
-                    result = this.ExecuteSelectExpression(result, queryType);
                 }
+                result = this.ExecuteSelectExpression(result, queryType);
                 return result;
             }
 
@@ -649,9 +649,8 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
                 internal static LambdaExpression Modify(Expression whereExpression, Type queryElementType, IDictionary<String, Object> boundParameters)
                 {
-                    // Only comparisons that touch the row parameter are kept, and they are
-                    // rejoined below with AndAlso in the order found. For example, two comparisons
-                    // c0 and c1 become c0 AndAlso c1.
+                    // Only comparisons that touch the row parameter are rewritten, and each one is
+                    // put back in its own place in the predicate, so AndAlso and OrElse are kept.
                     ICollection<Expression> whereExpressions = WherePredicateParametersExpressionFinder.Find(whereExpression);
                     List<Expression> modifiedExpressions = new List<Expression>();
                     foreach (Expression expression in whereExpressions)
@@ -671,15 +670,15 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     }
                     else
                     {
+                        Dictionary<Expression, Expression> replacements = new Dictionary<Expression, Expression>();
                         Int32 index = 0;
-                        Expression previousExpression = modifiedExpressions[index++];
-                        for (; index < modifiedExpressions.Count; index++)
+                        foreach (Expression expression in whereExpressions)
                         {
-                            previousExpression = Expression.AndAlso(previousExpression, modifiedExpressions[index]);
+                            replacements[expression] = modifiedExpressions[index++];
                         }
 
                         return Expression.Lambda(
-                            previousExpression,
+                            ComparisonReplacer.ReplaceInPredicate(whereExpression, replacements),
                             WhereDataRowParameterExpressionFinder.Find(whereExpression)
                             );
                     }
@@ -753,6 +752,52 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     }
 
                     return base.VisitUnary(node);
+                }
+            }
+
+            /// <summary>
+            /// This replaces mapped nodes and returns the body of the last lambda visited that has
+            /// an IDataRow parameter.
+            /// </summary>
+            private class ComparisonReplacer
+                : ExpressionVisitor
+            {
+                private IDictionary<Expression, Expression> replacements;
+                private Expression predicateBody;
+
+                private ComparisonReplacer(IDictionary<Expression, Expression> replacements)
+                {
+                    this.replacements = replacements;
+                }
+
+                internal static Expression ReplaceInPredicate(Expression expression, IDictionary<Expression, Expression> replacements)
+                {
+                    ComparisonReplacer replacer = new ComparisonReplacer(replacements);
+                    replacer.Visit(expression);
+
+                    return replacer.predicateBody;
+                }
+
+                public override Expression Visit(Expression node)
+                {
+                    Expression replacement;
+                    if (node != null && this.replacements.TryGetValue(node, out replacement))
+                    {
+                        return replacement;
+                    }
+
+                    return base.Visit(node);
+                }
+
+                protected override Expression VisitLambda<T>(Expression<T> node)
+                {
+                    Expression body = this.Visit(node.Body);
+                    if (node.Parameters.Any(p => p.Type.Name == "IDataRow"))
+                    {
+                        this.predicateBody = body;
+                    }
+
+                    return node.Update(body, node.Parameters);
                 }
             }
 
