@@ -79,8 +79,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                             serializer = new DataContractJsonSerializer(typeof(sbyte));
                             break;
                         case ParameterDataType.Byte:
-                            if (!IsValidJson(strValue))
-                                return System.Convert.ToByte(bool.Parse(strValue) ? 1 : 0);
+                            bool byteFlag;
+                            if (!IsValidJson(strValue) && bool.TryParse(strValue, out byteFlag))
+                                return System.Convert.ToByte(byteFlag ? 1 : 0);
                             serializer = new DataContractJsonSerializer(typeof(byte));
                             break;
                         case ParameterDataType.Int16:
