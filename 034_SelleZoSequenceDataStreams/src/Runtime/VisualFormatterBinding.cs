@@ -100,7 +100,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 // Casting from object to the recorded descriptor type lets the compiled delegate
                 // call a constructor typed to a derived descriptor.
                 UnaryExpression convertParam = Expression.Convert(param, descriptorType);
-                NewExpression expression = Expression.New(compatibleConstructor, convertParam);
+                NewExpression expression = compatibleConstructor.GetParameters().Length == 0
+                    ? Expression.New(compatibleConstructor)
+                    : Expression.New(compatibleConstructor, convertParam);
 
                 this.func = Expression.Lambda<Func<VisualDescriptor, IVisualFormatterBinding>>(expression, param).Compile();
             }
