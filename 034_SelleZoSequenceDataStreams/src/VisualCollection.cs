@@ -164,7 +164,7 @@ namespace SelleZo.Sequence.DataStreams
                 if (this.idToVisualMap != null)
                     this.idToVisualMap.Remove(currentItem.Id);
 
-                if (this.nameToVisualMap != null)
+                if (this.nameToVisualMap != null && currentItem.Name != null)
                     this.nameToVisualMap.Remove(currentItem.Name);
 
                 base.RemoveItem(index);
