@@ -12,6 +12,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Contracts
     /// <summary>
     /// Contains the visual designer request.
     /// </summary>
+    [DataContract]
     public class VisualDesignerDataRequest : IRequest
     {
         /// <summary>
