@@ -572,14 +572,14 @@ namespace SelleZo.Sequence.DataStreams.Design
         #region Private members
         private void ValidatePermissions()
         {
-            // Administrators and developers pass. Everyone else needs exactly Read access on this
-            // fixed table id; any other access level is rejected.
+            // Administrators and developers pass. Everyone else needs access above Read on this
+            // fixed table id; Read or lower is rejected.
             var user = WorkflowRuntime.Engine.GetCurrentUserWithCheck();
 
             var tablePermissionAccess = WorkflowRuntime.Engine.GetService<Sequence.Security.IAuthorizationService>()
                         .GetTablePermission(user.UserId, new Guid("86093b5e-e112-481e-966a-49d536f9197e"));
 
-            if (!user.IsAdministrator && !user.IsDeveloper && tablePermissionAccess != Sequence.Security.TablePermissionAccess.Read)
+            if (!user.IsAdministrator && !user.IsDeveloper && tablePermissionAccess <= Sequence.Security.TablePermissionAccess.Read)
             {
                 throw new WebFaultException<string>(Rs.ErrorPermissionsExpected, HttpStatusCode.Forbidden);
             }
