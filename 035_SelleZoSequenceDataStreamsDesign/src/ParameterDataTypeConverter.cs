@@ -65,6 +65,10 @@ public static class ParameterDataTypeConverter
     {
         switch (parameterDataType)
         {
+            case ParameterDataType.String:
+                return EntityTypeKind.String;
+            case ParameterDataType.Single:
+                return EntityTypeKind.Single;
             case ParameterDataType.Int16:
                 return EntityTypeKind.Int16;
             case ParameterDataType.Int32:
