@@ -7,8 +7,8 @@ using SelleZo.Sequence.DataStreams.Runtime;
 namespace SelleZo.Sequence.DataStreams.Design.Runtime
 {
     /// <summary>
-    /// Builds and caches one compiled constructor delegate per model type, separately for each
-    /// handler type T.
+    /// Builds and caches one compiled constructor delegate per model type and descriptor type,
+    /// separately for each handler type T.
     /// </summary>
     internal sealed class DesigntimeRequestHandlerFactories<T> : IRequestHandlerFactories<T>
     {
@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
         /// Static per closed generic type, so each T keeps its own cache, shared across all
         /// threads.
         /// </summary>
-        private static ConcurrentDictionary<Type, RequestHandlerFactoryDelegate> cache = new ConcurrentDictionary<Type, RequestHandlerFactoryDelegate>();
+        private static ConcurrentDictionary<Tuple<Type, Type>, RequestHandlerFactoryDelegate> cache = new ConcurrentDictionary<Tuple<Type, Type>, RequestHandlerFactoryDelegate>();
 
         private DesigntimeRequestHandlerFactories()
         {
@@ -30,9 +30,9 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
         T IRequestHandlerFactories<T>.GetFactory(Type modelType, object descriptor)
         {
             var descriptorType = descriptor.GetType();
-            // The key is only the model type; the descriptor type of the first call is compiled
-            // in, and a later descriptor of another type fails the cast inside the delegate.
-            return cache.GetOrAdd(modelType, _ =>
+            // The key is the model type and the descriptor type, since the descriptor type is
+            // compiled into the delegate.
+            return cache.GetOrAdd(Tuple.Create(modelType, descriptorType), _ =>
             {
                 return GenerateFactory(modelType, descriptorType);
             }).Invoke(descriptor);
