@@ -47,10 +47,13 @@ namespace SelleZo.Sequence.DataStreams.Design.Utils
             EntityModelDataSource dataSource = CreateDefaultDataSource(provider);
             dataStream.DataSources.Add(dataSource);
 
-            // The policy type is looked up by name in the authorization config. A policy name with
+            // A null policy name gets a role-based policy; otherwise the policy type is looked up by
+            // name in the authorization config. A policy name with
             // no entry there throws, and an entry naming a type that cannot be loaded adds null to
             // the collection.
-            AuthorizationPolicy authorizationPolicy = GetAuthorizationPolicy(name, policy);
+            AuthorizationPolicy authorizationPolicy = policy == null
+                ? CreateDefaultAuthorizationPolicy(dataStream)
+                : GetAuthorizationPolicy(name, policy);
             dataStream.AuthorizationPolicies.Add(authorizationPolicy);
 
             return dataStream;
