@@ -94,9 +94,14 @@ namespace SelleZo.Sequence.DataStreams.Design.Views
             // written as a script block instead.
             if (Page.Header != null)
             {
+                // The name becomes the control ID, so a name already added to the page is
+                // skipped to keep IDs unique.
+                if (Page.Header.FindControl(name) != null)
+                {
+                    return;
+                }
+
                 HtmlLink link = new HtmlLink();
-                // The name becomes the control ID, so two calls with the same name in one head
-                // give duplicate IDs.
                 link.ID = name;
                 link.Href = url;
                 link.Attributes["rel"] = "stylesheet";
