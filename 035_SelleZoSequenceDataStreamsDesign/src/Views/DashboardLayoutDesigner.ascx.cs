@@ -13,10 +13,10 @@ namespace SelleZo.Sequence.DataStreams.Design.Views
         {
             base.OnPreRender(e);
 
-            // The name matches the shared Tiles.css entry, so without a head only the first is
-            // kept, and with a head two links share one ID.
+            // The name differs from the shared Tiles.css entry, so both sheets are kept
+            // and each link has its own ID.
             RegisterStyleSheet(
-           "dashboardtilescustom",
+           "dashboardlayoutcustom",
            "~/Web/UI/Analytics/Resources/Styles/Layout.css");
 
             Page.ClientScript.RegisterClientScriptInclude(
