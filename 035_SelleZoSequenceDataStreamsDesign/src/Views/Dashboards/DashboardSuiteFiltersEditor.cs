@@ -338,6 +338,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 					SetEditIndexes(grid);
 
 					grid.Rebind();
+					grid.SelectedIndexes.Clear();
 					grid.SelectedIndexes.Add(((direction == 1) ? selectedIndex + 1 : selectedIndex - 1));
 				}
 				//registers javascript to direction different values accordingly to arrow pressed
