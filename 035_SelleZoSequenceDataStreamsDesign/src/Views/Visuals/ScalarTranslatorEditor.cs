@@ -207,7 +207,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         /// </summary>
         private void OnEditorQueryChanged(object sender, EventArgs e)
         {
-            QueryFields.IsServiceQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName).IsParameterizable;
+            QueryFields.IsServiceQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable == true;
 
             if (QueryFields.IsServiceQuery)
             {
