@@ -229,9 +229,9 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
         private void OnEditorQueryChanged(object sender, EventArgs e)
         {
-            // Throws if no query matches the selected name, unlike OnPreRender, which uses a null
+            // A missing query counts as not parameterizable, as in OnPreRender, which uses a null
             // check.
-            QueryFields.IsServiceQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName).IsParameterizable;
+            QueryFields.IsServiceQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable ?? false;
 
             if (QueryFields.IsServiceQuery)
             {
