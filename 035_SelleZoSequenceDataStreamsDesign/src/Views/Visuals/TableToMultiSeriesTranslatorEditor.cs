@@ -271,9 +271,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
         private void OnEditorQueryChanged(object sender, EventArgs e)
         {
-            // This dereferences the selected query without a null check, so a query name must
-            // already be selected when this event fires.
-            QueryFields.IsServiceQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName).IsParameterizable;
+            // When no known query is selected, the query is treated as not being a service query.
+            QueryFields.IsServiceQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable ?? false;
 
             if (QueryFields.IsServiceQuery)
             {
