@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
             visual = (editor as VisualDefinitionWizard)?.Component;
 
-            // Captured once at construction; EnsureDataViewCreated does not update it.
+            // Captured at construction; EnsureDataViewCreated sets it after adding a data view.
             dataViewDefined = visual.DataViewReference != null && visual.DataViewReference.DataView != null;
 
             // Defaults the selected query to the existing data view's query only when none is
@@ -126,6 +126,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 ((Visual)host.Designer.Component).DataViewReference = new DataViewReference(dataView.Id);
 
                 ((DataStream)host.RootComponent).DataViews.Add(dataView);
+
+                dataViewDefined = true;
             }
         }
     }
