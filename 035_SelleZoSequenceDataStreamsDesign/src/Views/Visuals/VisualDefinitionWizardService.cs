@@ -20,6 +20,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
     {
         private readonly bool dataViewDefined;
 
+        private bool dataViewCreated;
+
         private readonly ComponentDesignerHost host;
 
         private readonly Visual visual;
@@ -116,12 +118,13 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
         /// <summary>
         /// Creates a data view bound to the first data source and points the designer's visual at
-        /// it, only when none existed at construction.
+        /// it, only when none existed at construction and none was created by an earlier call.
         /// </summary>
         void IVisualDefinitionWizardService.EnsureDataViewCreated()
         {
-            if (!this.dataViewDefined)
+            if (!this.dataViewDefined && !this.dataViewCreated)
             {
+                this.dataViewCreated = true;
                 var dataView = new EntityModelDataView()
                 {
                     DataSourceReference = new DataSourceReference(((DataStream)host.RootComponent).DataSources.First().Id)
