@@ -37,6 +37,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
 		protected override void OnPreRender(EventArgs e)
 		{
+			base.OnPreRender(e);
+
 			ScriptManager.RegisterClientScriptInclude(
 				this.Page,
 				typeof(Page),
