@@ -30,6 +30,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
+
             // Fills the editor from the saved visual only once, so edits kept on postback are not
             // overwritten.
             if (!this.Initialized)
