@@ -40,6 +40,10 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             this.AdvancedFormatterPanel.Visible = this.AdvancedOptions;
             this.OptionsTypeButton.Text = this.AdvancedOptions ? "Basic Options" : "Advanced Options";
 
+            // This runs on every request, after the change handlers for this postback, so the
+            // controls always show what is in state.
+            LoadForamtterStateValues();
+
             base.OnPreRender(e);
         }
 
@@ -100,19 +104,16 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 this.Initialized = true;
             }
 
-            // This runs on every request, first load included, so the controls always show what is
-            // in state before the change handlers for this postback run.
-            LoadForamtterStateValues();
-
             base.OnLoad(e);
         }
 
         private void LoadForamtterStateValues()
         {
-            string showCategoryText = FormatterState["ShowCategoryText"];
-            string showValueText = FormatterState["ShowValueText"];
+            string showCategoryText = WebUtility.HtmlDecode(FormatterState["ShowCategoryText"]);
+            string showValueText = WebUtility.HtmlDecode(FormatterState["ShowValueText"]);
 
-            // The text values are written back through the encoding setter on every load.
+            // The text values are decoded and written back through the encoding setter on every
+            // request, so they stay encoded once.
             FormatterState.Set("ShowCategoryText", showCategoryText, VisualEditorExtensions.EncodeType.HtmlEncode);
             FormatterState.Set("ShowValueText", showValueText, VisualEditorExtensions.EncodeType.HtmlEncode);
 
