@@ -81,8 +81,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         private void RegisterScriptReference()
         {
             var sm = ScriptManager.GetCurrent(Page);
-            // Both style sheets are added as links with the same ID, "WorkflowEditorCss", whenever
-            // the page has a header.
+            // Each style sheet is added as a link whose ID is its name whenever the page has a
+            // header.
             RegisterStyleSheet("jqueryui1816custom", PathUtil.SharedResourcesVirtualPath + "styles/jquery-ui-1.8.16.custom.css");
             RegisterStyleSheet("dashboardstyles", PathUtil.SharedResourcesVirtualPath + "Components/DataStreams/Themes/Default/Dahboard.css");
             
@@ -92,11 +92,11 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             var dashboardScriptReference = new ScriptReference(UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/DataStreams/js/dashboard.min.js"));
 			var visualDesignerTransport = new ScriptReference(UrlUtility.GetFingerprint("~/Web/UI/Analytics/Resources/JavaScript/visualDesigner.data.transport.min.js"));
 
-            // The first three includes share the key "fusionchartsjs", and ClientScriptManager
-            // keeps only the first include registered under a key.
+            // Each include has its own key, since ClientScriptManager keeps only the first
+            // include registered under a key.
             Page.ClientScript.RegisterClientScriptInclude("fusionchartsjs", UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/Fusioncharts/Js/fusioncharts.js"));
-            Page.ClientScript.RegisterClientScriptInclude("fusionchartsjs", UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/Fusioncharts/Js/fusioncharts.charts.js"));
-            Page.ClientScript.RegisterClientScriptInclude("fusionchartsjs", UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/Fusioncharts/Js/fusioncharts.widgets.js"));
+            Page.ClientScript.RegisterClientScriptInclude("fusionchartschartsjs", UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/Fusioncharts/Js/fusioncharts.charts.js"));
+            Page.ClientScript.RegisterClientScriptInclude("fusionchartswidgetsjs", UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/Fusioncharts/Js/fusioncharts.widgets.js"));
             Page.ClientScript.RegisterClientScriptInclude("fusionchartsthemejs", UrlUtility.GetFingerprint(PathUtil.SharedResourcesVirtualPath + "Components/Fusioncharts/Js/themes/fusioncharts.theme.fint.js"));
             
             // ScriptManager emits scripts in the order they are added, so jQuery must come before
@@ -154,7 +154,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             {
                 var cssLink = new HtmlLink()
                 {
-                    ID = "WorkflowEditorCss",
+                    ID = name,
                     Href = fingerprintVirtualPath
                 };
                 cssLink.Attributes["rel"] = "stylesheet";
