@@ -149,7 +149,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 		{
 			List<ParameterFilterAssignment> SyncedParametersList = new List<ParameterFilterAssignment>();
 			var availableParametersList = GetAllAvailableParameterAssignmentsList(Editor.SelectedQueryName);
-			var selectedParametersAvailableList = GetSelectedParametersAvailableList(TargetParametersAssignments, availableParametersList);
+			var selectedParametersAvailableList = GetSelectedParametersAvailableList(TargetParametersAssignments, availableParametersList ?? new List<ParameterFilterAssignment>());
 
 			// This reset touches only the freshly built available list, not the stored
 			// assignments, so stored source types and values survive.
