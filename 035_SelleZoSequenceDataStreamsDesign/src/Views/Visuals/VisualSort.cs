@@ -25,18 +25,10 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
 		private List<SortQueryFieldData> GetQuerySortFields()
 		{
+			// With no query selected there is no field to sort by, so only "- None -" is offered.
 			if (string.IsNullOrWhiteSpace(Editor.SelectedQueryName))
 			{
-				var query = VisualWizardService.GetSelectedQuery(Editor.SelectedQueryName);
-                if (query == null)
-                    return null;
-
-				return query.ElementType.Members.Select(m => new SortQueryFieldData
-					{
-                        Key = m.Name,
-						Value = m.Name,
-						TypeKind = m.TypeKind.ToString()
-					}).ToList();
+				return new List<SortQueryFieldData>();
 			}
 
             if (QueryFields == null || !QueryFields.UsingAggregations)
@@ -103,6 +95,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             if (!Initialized)
             {
                 VerifySortFieldValid();
+                return;
             }
 
             if (!string.IsNullOrEmpty(SelectedSortBy))
@@ -332,8 +325,9 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             TryGetSortByValue();
 
             // After a query change the selection always resets to none. Any value restored just
-            // above is overridden in the combo box, though SelectedSortBy keeps it.
+            // above is overridden in the combo box, and SelectedSortBy is cleared to match.
             SortByComboBox.SelectedValue = none;
+            SelectedSortBy = string.Empty;
             SortDirectionRadioButtonList.Enabled = SortDirectionRadioButtonList.Visible = false;
         }
     }
