@@ -235,11 +235,12 @@ namespace SelleZo.Sequence.DebuggerVisualizers.Web.UI
                     // Try to extract parent path
                     string strParentIndex = path.Substring(0, i);
 
-                    // If an ancestor list is found but holds no matching item, ds stays that list
-                    // and the loop stops there.
-                    if (dsCache.TryGetValue(strParentIndex, out ds))
+                    // If an ancestor list is found but holds no matching item, the walk continues
+                    // with the next ancestor up.
+                    IEnumerable<DebuggeeObjectView> cached;
+                    if (dsCache.TryGetValue(strParentIndex, out cached))
                     {
-                        foreach (var item in ds)
+                        foreach (var item in cached)
                         {
                             if (item.Path == path)
                             {
