@@ -499,6 +499,10 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 						fields.Add(column.ColumnName, column.DataType.ToDbType());
 					}
 
+					string[] parameterNames = fields.Keys
+						.Select((key, i) => string.Equals(key, KeyFieldName, StringComparison.OrdinalIgnoreCase) ? KeyFieldName : "p" + i.ToString(CultureInfo.InvariantCulture))
+						.ToArray();
+
 					//Utilize DELETE query to support cases where either overwrt is true or incremental only insert.
 					adapter.InsertCommand.CommandText = string.Format(CultureInfo.InvariantCulture,
 						"DELETE FROM [{0}] WHERE [{1}] = @{1};\n " +
@@ -506,13 +510,14 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
 						tableName,
 						KeyFieldName,
 						string.Join("],[", fields.Keys.Select(key => EscapeIdentifier(key)).ToArray()),
-						string.Join(",@", fields.Keys.ToArray()));
+						string.Join(",@", parameterNames));
 
+					int parameterIndex = 0;
 					foreach (var field in fields)
 					{
 						// Size -1 is passed for every parameter whatever its type. Values are
 						// bound per row through SourceColumn when the adapter runs.
-						var parameter = provider.CreateInParameter(field.Key, field.Value, -1, DBNull.Value);
+						var parameter = provider.CreateInParameter(parameterNames[parameterIndex++], field.Value, -1, DBNull.Value);
 						parameter.SourceColumn = field.Key;
 						adapter.InsertCommand.Parameters.Add(parameter);
 					}
