@@ -126,9 +126,12 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
             var service = Service.Engine.GetServiceWithCheck<IDataStreamDefinitionService>();
             DataStream dataStream = service.GetDataStream(definition.DataStreamId);
             List<DatabaseObject> dbObjects = new List<DatabaseObject>();
-            // Only the first data source of the stream is examined. A stream with no data sources
-            // passes null, which fails at GetType.
-            ExportDataStreamDatabaseObjects(dataStream.DataSources.FirstOrDefault(), allDbObjects, dbObjects);
+            // Every data source of the stream is examined. A stream with no data sources
+            // contributes no database objects.
+            foreach (var dataSource in dataStream.DataSources)
+            {
+                ExportDataStreamDatabaseObjects(dataSource, allDbObjects, dbObjects);
+            }
             return dbObjects;
         }
 
