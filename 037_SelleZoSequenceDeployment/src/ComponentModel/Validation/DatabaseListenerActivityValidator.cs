@@ -74,8 +74,15 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 						#endregion
 
 						// Names match case-insensitively; with no matching row this is null and
-						// the next line throws.
+						// an error is recorded for the activity.
 						DataRow connectionRow = tblConnectionString.AsEnumerable().FirstOrDefault(r => r["fldName"].ToString().Equals(connectionName, StringComparison.OrdinalIgnoreCase));
+						if (connectionRow == null)
+						{
+							isValid = false;
+							context.Errors.Add(new ValidationError(string.Format("The connection {0} defined for Database Listener Activity {1} does not exist in the package.", connectionName, activityName),
+								ValidationErrorLevel.Error, "database listener activity validator"));
+							continue;
+						}
 						DbProviderFactory factory = DbProviderFactories.GetFactory(connectionRow["fldProvider"].ToString());
 						// The stored connection string is decrypted before use.
 						string connectionString = Cryptography.Decrypt(connectionRow["fldConnectionString"].ToString());
