@@ -28,8 +28,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 
             if (this.package.FileExists("SystemTables\\tblSAPConsumers.xml"))
             {
-                // Every exception is swallowed, so a failed read returns the result as it stands
-                // with no message.
+                // Any other exception fails the table and is reported as an error.
                 try
                 {
                     IEnumerable<SAPConsumerDefinition> serverConsumers = null;
@@ -93,8 +92,15 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    result = false;
+
+                    context.Errors.Add(new ValidationError(
+                            string.Format("tblSAPConsumers could not be validated: {0}", ex.Message),
+                            ValidationErrorLevel.Error,
+                            "tblSAPConsumers validator"
+                        ));
                 }
             }
 
