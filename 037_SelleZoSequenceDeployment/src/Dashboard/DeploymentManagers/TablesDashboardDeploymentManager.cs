@@ -121,7 +121,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
                                 this.SaveTableData(package, definition, tableType, tableName, qSql);
                                 w.WriteAttributeString(Rs.XmlAttributeScripted, "true");
                             }
-                            catch (SqlException)
+                            catch (Exception)
                             {
                                 // Scripted="false" is written before the rethrow. The outer catch
                                 // then reports the failure and skips WriteEndElement, so this
