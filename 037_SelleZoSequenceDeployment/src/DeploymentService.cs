@@ -935,9 +935,9 @@ namespace SelleZo.Sequence.Deployment
             // succeeded, and they run in ascending order key from the validator cache.
             if (succeeded)
             {
-                DeploymentPackage deploymentPackage = GetDeploymentPackage(packagePath);
                 DeploymentValidator packageSpecificValidator = null;
 
+                using (DeploymentPackage deploymentPackage = GetDeploymentPackage(packagePath))
                 foreach (Type validatorType in this.validatorsCache.Values)
                 {
                     // Each validator type must have a constructor that takes exactly the
