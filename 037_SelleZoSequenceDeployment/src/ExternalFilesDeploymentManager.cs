@@ -364,9 +364,9 @@ namespace SelleZo.Sequence.Deployment
 					XPathNodeIterator itemsIterator = GetItemsToImport(objectsXmlDoc, Rs.XmlElementExternalFileObjects);
 					while (itemsIterator.MoveNext())
 					{
-						// The id is inserted between single quotes in the XPath, so an id
-						// containing an apostrophe breaks the query.
-						XPathNavigator newObject = allObjectsNode.SelectSingleNode(string.Format("/{0}/*[@{1} = '{2}']", Rs.XmlElementExternalFileObjects, Rs.XmlAttributeOriginalPath, itemsIterator.Current.GetAttribute(Rs.XmlAttributeId, string.Empty)));
+						// The id is inserted into the XPath as a quoted literal built by
+						// ToXPathLiteral, so quote characters in the id are kept intact.
+						XPathNavigator newObject = allObjectsNode.SelectSingleNode(string.Format("/{0}/*[@{1} = {2}]", Rs.XmlElementExternalFileObjects, Rs.XmlAttributeOriginalPath, ToXPathLiteral(itemsIterator.Current.GetAttribute(Rs.XmlAttributeId, string.Empty))));
 						if (newObject != null)
 						{
 							if (newObject.CanEdit)
@@ -393,6 +393,24 @@ namespace SelleZo.Sequence.Deployment
 			}
 
 			writer.WriteEndElement();
+		}
+
+		/// <summary>
+		/// Returns the value as an XPath string literal, using concat when it holds both quote kinds.
+		/// </summary>
+		private static string ToXPathLiteral(string value)
+		{
+			if (!value.Contains("'"))
+			{
+				return "'" + value + "'";
+			}
+
+			if (!value.Contains("\""))
+			{
+				return "\"" + value + "\"";
+			}
+
+			return "concat('" + value.Replace("'", "',\"'\",'") + "')";
 		}
 
 		/// <summary>
