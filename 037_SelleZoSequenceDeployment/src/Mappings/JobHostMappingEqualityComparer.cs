@@ -19,12 +19,12 @@ namespace SelleZo.Sequence.Deployment.Mappings
         }
 
         /// <summary>
-        /// Hashes the full text form, so equal mappings with different names or host names can hash
-        /// differently.
+        /// Hashes the job ID only, so equal mappings with different names or host names hash
+        /// alike.
         /// </summary>
         public int GetHashCode(JobHostMapping obj)
         {
-            return obj.ToString().GetHashCode();
+            return obj.JobId.GetHashCode();
         }
     }
 }
