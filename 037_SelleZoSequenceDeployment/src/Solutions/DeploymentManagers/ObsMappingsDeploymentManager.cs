@@ -125,7 +125,8 @@ namespace SelleZo.Sequence.Deployment.Solutions.DeploymentManagers
                 solutionType = System.Type.GetType(solutionElement.Attribute("type").Value);
             }
 
-            MemberMappingCollection[] mappings = GetSolutionObsMappingManagerHelper(solutionType).GetMappings(package);
+            SolutionObsMappingManagerHelper helper = solutionType != null ? GetSolutionObsMappingManagerHelper(solutionType) : null;
+            MemberMappingCollection[] mappings = helper != null ? helper.GetMappings(package) : new MemberMappingCollection[0];
 
             return mappings;
         }
