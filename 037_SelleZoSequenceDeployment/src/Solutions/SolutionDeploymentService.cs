@@ -327,7 +327,7 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			bool flag = new SolutionPackageValidator(packagePath, importType, solutionId).Validate(context);
 			if (flag)
 			{
-				DeploymentPackage deploymentPackage = this.GetDeploymentPackage(packagePath);
+				using (DeploymentPackage deploymentPackage = this.GetDeploymentPackage(packagePath))
 				foreach (Type current in this.validatorsCache.Values)
 				{
 					DeploymentValidator deploymentValidator = (DeploymentValidator)current.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.CreateInstance, null, new Type[]
