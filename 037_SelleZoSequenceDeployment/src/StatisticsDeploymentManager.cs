@@ -164,6 +164,8 @@ namespace SelleZo.Sequence.Deployment
                             DbParameter fldExpression = provider.CreateInParameter("StatsExp", DbType.String);
                             DbParameter fldHistoryInterval = provider.CreateInParameter("StatsHistoryInterncal", DbType.Byte);
                             DbParameter fldOldName = provider.CreateInParameter("OldStatsName", DbType.String);
+                            DbParameter fldRenameTWfGuid = provider.CreateInParameter("TWfId", DbType.Guid);
+                            DbParameter fldRenameName = provider.CreateInParameter("Statsname", DbType.String);
 
                             cmd.Parameters.Add(fldGuid);
                             cmd.Parameters.Add(fldTWfGuid);
@@ -172,11 +174,10 @@ namespace SelleZo.Sequence.Deployment
                             cmd.Parameters.Add(fldExpression);
                             cmd.Parameters.Add(fldHistoryInterval);
 
-                            // The rename command shares the workflow id and name parameter objects
-                            // with the update command, so the values set per row feed both calls
-                            // without being assigned twice.
-                            renameCmd.Parameters.Add(fldTWfGuid);
-                            renameCmd.Parameters.Add(fldName);
+                            // The rename command has its own workflow id and name parameter objects,
+                            // which take the same values set per row for the update command.
+                            renameCmd.Parameters.Add(fldRenameTWfGuid);
+                            renameCmd.Parameters.Add(fldRenameName);
                             renameCmd.Parameters.Add(fldOldName);
 
                             foreach (DataRow statistics in statisticsQuery)
@@ -186,6 +187,8 @@ namespace SelleZo.Sequence.Deployment
                                     fldGuid.Value = statistics.Field<Guid>("fldGuid");
                                     fldTWfGuid.Value = statistics.Field<Guid>("fldTWfGuid");
                                     fldName.Value = statistics.Field<string>("fldName");
+                                    fldRenameTWfGuid.Value = fldTWfGuid.Value;
+                                    fldRenameName.Value = fldName.Value;
                                     // Defaults the old name to the incoming name, so a new
                                     // statistic reaches the rename call with identical old and new
                                     // names.
