@@ -204,13 +204,12 @@ namespace SelleZo.Sequence.Deployment.Data.Sql
                     column.IsUnique = dataRow.Field<bool>("IsUnique");
                     column.DbType = dataRow.Field<Type>("DataType").ToDbType();
                     // A DataRow indexer returns DBNull.Value rather than null for a missing value,
-                    // so this check is true even for non-numeric columns and Field<short> then
-                    // throws on DBNull.
-                    if (dataRow["NumericPrecision"] != null)
+                    // so IsNull is used to skip columns that have no precision or scale.
+                    if (!dataRow.IsNull("NumericPrecision"))
                     {
                         column.Precision = dataRow.Field<short>("NumericPrecision");
                     }
-                    if (dataRow["NumericScale"] != null)
+                    if (!dataRow.IsNull("NumericScale"))
                     {
                         column.Scale = dataRow.Field<short>("NumericScale");
                     }
