@@ -69,7 +69,12 @@ namespace SelleZo.Sequence.Design.Services
             Guard.ArgumentNotNullOrEmpty("pageName", pageName);
 
             this.pageName = pageName;
-            this.DesignerOptions.PropertyChanged += OnDesignerOptionsPropertyChanged;
+            var options = this.DesignerOptions;
+            if (options != null)
+            {
+                options.PropertyChanged -= OnDesignerOptionsPropertyChanged;
+                options.PropertyChanged += OnDesignerOptionsPropertyChanged;
+            }
         }
 
         private DesignerOptionServiceBase()
@@ -214,10 +219,13 @@ namespace SelleZo.Sequence.Design.Services
             DesignerOptionServiceBase service = null;
             try
             {
-                if (reader.Read())
+                if (reader.MoveToContent() == XmlNodeType.Element)
                 {
                     service = CreateDesignerOptionService(Type.GetType(reader.GetAttribute("type"), true));
+                    reader.ReadStartElement();
                     var pageName = reader.ReadElementString();
+                    service.pageName = pageName;
+                    reader.MoveToContent();
                     var optionType = reader.GetAttribute("type");
                     if (!String.IsNullOrEmpty(optionType))
                     {
