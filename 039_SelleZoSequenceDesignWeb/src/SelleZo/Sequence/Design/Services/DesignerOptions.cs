@@ -62,6 +62,7 @@ namespace SelleZo.Sequence.Design.Services
             }
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
     }
 }
