@@ -68,8 +68,8 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 				{
 					// Values that are not strings are stored in invariant form. If no conversion
 					// exists, the stored value is left unchanged without any error.
-					var tc = TypeDescriptor.GetConverter(typeof(string));
-					if (tc.CanConvertFrom(value.GetType()))
+					var tc = Converter;
+					if (tc.CanConvertTo(typeof(string)))
 					{
 						tb.Value = tc.ConvertToInvariantString(value);
 					}
