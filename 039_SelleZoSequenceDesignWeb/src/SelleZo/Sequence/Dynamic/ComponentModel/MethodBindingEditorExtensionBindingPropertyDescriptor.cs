@@ -60,8 +60,8 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 
 		public override void SetValue(object component, object value)
 		{
-			// Anything that is not a string is stored as null.
-			binding.TypeBinding.Value = value as string;
+			// Values that are not strings are stored as their invariant text.
+			binding.TypeBinding.Value = value as string ?? (value == null ? null : this.Converter.ConvertToInvariantString(value));
 		}
 
 		public override bool ShouldSerializeValue(object component)
