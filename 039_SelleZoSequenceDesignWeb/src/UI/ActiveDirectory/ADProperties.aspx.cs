@@ -468,46 +468,48 @@ namespace SelleZo.Sequence.Design.Web.UI.ActiveDirectory
                 {
                     // Each row opens its own bind. The stored login credentials are applied only
                     // when one was supplied; otherwise the process identity is used.
-                    DirectoryEntry dirEntry = new DirectoryEntry();
-                    dirEntry.AuthenticationType = authType;
-                    dirEntry.UsePropertyCache = false;
-
-                    if (this.UserName != null)
+                    using (DirectoryEntry dirEntry = new DirectoryEntry())
                     {
-                        dirEntry.Username = this.UserName;
-                        dirEntry.Password = this.Password;
-                    }
+                        dirEntry.AuthenticationType = authType;
+                        dirEntry.UsePropertyCache = false;
 
-                    // For example, the attribute "mail" binds the parent path followed by "/mail".
-                    dirEntry.Path = this.ADClassParentPath + @"/" + propertyName;
+                        if (this.UserName != null)
+                        {
+                            dirEntry.Username = this.UserName;
+                            dirEntry.Password = this.Password;
+                        }
 
-                    ActiveDs.IADsProperty dsProp = (ActiveDs.IADsProperty)dirEntry.NativeObject;
+                        // For example, the attribute "mail" binds the parent path followed by "/mail".
+                        dirEntry.Path = this.ADClassParentPath + @"/" + propertyName;
 
-                    lblPropName.Text = propertyName;
-                    lblADSyntax.Text = dsProp.Syntax;
+                        ActiveDs.IADsProperty dsProp = (ActiveDs.IADsProperty)dirEntry.NativeObject;
 
-                    chkMultiValued.Checked = dsProp.MultiValued;
+                        lblPropName.Text = propertyName;
+                        lblADSyntax.Text = dsProp.Syntax;
 
-                    // objectGUID and distinguishedName get fixed types whatever their syntax. Any
-                    // other multi-valued attribute gets nvarchar(max) regardless of syntax.
-                    switch (propertyName)
-                    {
-                        case "objectGUID":
-                            lblSQLType.Text = "uniqueidentifier";
-                            break;
-                        case "distinguishedName":
-                            lblSQLType.Text = "nvarchar(500)";
-                            break;
-                        default:
-                            if (dsProp.MultiValued)
-                            {
-                                lblSQLType.Text = "nvarchar(max)";
-                            }
-                            else
-                            {
-                                lblSQLType.Text = ADSyntaxToSQLType(dsProp.Syntax);
-                            }
-                            break;
+                        chkMultiValued.Checked = dsProp.MultiValued;
+
+                        // objectGUID and distinguishedName get fixed types whatever their syntax. Any
+                        // other multi-valued attribute gets nvarchar(max) regardless of syntax.
+                        switch (propertyName)
+                        {
+                            case "objectGUID":
+                                lblSQLType.Text = "uniqueidentifier";
+                                break;
+                            case "distinguishedName":
+                                lblSQLType.Text = "nvarchar(500)";
+                                break;
+                            default:
+                                if (dsProp.MultiValued)
+                                {
+                                    lblSQLType.Text = "nvarchar(max)";
+                                }
+                                else
+                                {
+                                    lblSQLType.Text = ADSyntaxToSQLType(dsProp.Syntax);
+                                }
+                                break;
+                        }
                     }
                 }
 
