@@ -126,9 +126,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.AccessControl
 					{
 						if (roleAssignment != null)
 						{
-							// Removes the instance found on the current activity from the draft's
+							// Removes the draft's own matching everyone assignment from the draft's
 							// collection.
-							activityDraft.RoleAssignments.Remove(roleAssignment);
+							var draftAssignment = activityDraft.RoleAssignments.FirstOrDefault(ra => ra.Everyone && ra.RoleId == roleId);
+							if (draftAssignment != null)
+							{
+								activityDraft.RoleAssignments.Remove(draftAssignment);
+							}
 						}
 					}
 
