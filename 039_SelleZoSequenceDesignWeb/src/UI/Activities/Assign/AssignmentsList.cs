@@ -282,8 +282,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Assign
                 return;
             }
 
-            // DataItem is set only during data binding, so this assumes the handler runs from
-            // DataBind.
+            // DataItem is set only during data binding; rows rebuilt from view state restore
+            // their own control state, so they are skipped here.
+            if (e.Row.DataItem == null)
+            {
+                return;
+            }
             DataRow dataRow = ((DataRowView)e.Row.DataItem).Row;
             Workflow workflow = Host.WorkflowElement.Workflow;
 
