@@ -147,7 +147,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 			}
 			DataInsertActivity activity = ( DataInsertActivity )workflowElement;
 
-			activity.TargetActivity = new ActivityReference( new Guid( TargetActivityDropDownList.SelectedValue ) );
+			Guid targetActivityId;
+			activity.TargetActivity = GuidUtil.TryParse( TargetActivityDropDownList.SelectedValue, out targetActivityId ) ? new ActivityReference( targetActivityId ) : null;
 			activity.TargetQueryName = TargetQueryDropDownList.SelectedValue;
 			activity.SourceQuery = ( SqExpression )SourceQueryTextBox.Text;
 
@@ -168,13 +169,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 		/// </summary>
 		private void PopulateAssignment()
 		{
-			if ( Assignments.Count > 0 )
+			if ( Assignments.Count > 0 && QueryFields != null )
 			{
 				// Required fields are matched case-insensitively here. Other lookups in this class
 				// compare names exactly.
 				var newAssignments = new List<DataActivityQueryFieldAssignment>( Assignments );
-				// QueryFields is read here without a null check, so this branch expects a target
-				// query to have been resolved.
+				// This branch runs only once a target query has been resolved.
 				foreach ( DataActivityQueryField queryField in QueryFields.Where( qf => qf.IsRequired ) )
 					if ( !newAssignments.Any( a => a.FieldName.Equals( queryField.DataSourceName, StringComparison.OrdinalIgnoreCase ) ) )
 						newAssignments.Add( new DataActivityQueryFieldAssignment() { FieldName = queryField.DataSourceName, Value = ( SqExpression )string.Empty } );
