@@ -288,11 +288,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
                 Assignments = new List<SelleZo.Sequence.Activities.DataActivityQueryFieldAssignment>();
             }
 
-            // Picks the first field not yet assigned. This relies on the add button being enabled
-            // only while such a field exists.
-            var firstSúitableQueryField = QueryFields
+            // Picks the first field not yet assigned. Nothing is added when no such field exists.
+            var firstSúitableQueryField = QueryFields == null ? null : QueryFields
                 .Where(qf => !Assignments.Any(a => a.FieldName == qf.DataSourceName))
                 .FirstOrDefault();
+            if (firstSúitableQueryField == null)
+                return;
             Assignments.Add(new SelleZo.Sequence.Activities.DataActivityQueryFieldAssignment() { FieldName = firstSúitableQueryField.DataSourceName, Value = null });
             // Tells the grid's pre-render to focus the value box of the new last row.
             scrollToBottomRow = true;
