@@ -118,6 +118,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.InProcessServiceConsumer
 				method.Bindings = dynamicMethodBinding.BindingsXml;
 				method.CredentialType = dynamicMethodBinding.CredentialType;
 				method.CredentialName = dynamicMethodBinding.CredentialName;
+				method.AuthenticationType = dynamicMethodBinding.AuthenticationType;
 				method.IsOneWay = dynamicMethodBinding.IsOneWay;
 			}
 		}
