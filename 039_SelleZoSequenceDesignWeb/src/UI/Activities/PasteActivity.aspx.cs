@@ -99,13 +99,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities
                                 foreach (Sequence.Activities.SplitActivityCondition sac in srcSplitAct.Conditions)
                                 {
                                     WorkflowElementDuplicator splCond = new WorkflowElementDuplicator(sac);
-                                    WorkflowElementDuplicator splCondLink = new WorkflowElementDuplicator(sac.LinkRef.Link);
                                     Sequence.Activities.SplitActivityCondition duplicSplCond = (Sequence.Activities.SplitActivityCondition)splCond.Duplicate(string.Empty);
-                                    Link duplicSplCondLink = (Link)splCondLink.Duplicate(string.Empty);
-                                    duplicSplCondLink.SourceActivityId = copiedActivityId;
-                                    duplicSplCond.LinkRef = new LinkReference(duplicSplCondLink.Id);
+                                    if (sac.LinkRef != null &&
+                                        sac.LinkRef.Link != null)
+                                    {
+                                        WorkflowElementDuplicator splCondLink = new WorkflowElementDuplicator(sac.LinkRef.Link);
+                                        Link duplicSplCondLink = (Link)splCondLink.Duplicate(string.Empty);
+                                        duplicSplCondLink.SourceActivityId = copiedActivityId;
+                                        duplicSplCond.LinkRef = new LinkReference(duplicSplCondLink.Id);
+                                        wf.Links.Add(duplicSplCondLink);
+                                    }
                                     dstSplitAct.Conditions.Add(duplicSplCond);
-                                    wf.Links.Add(duplicSplCondLink);
                                 }
                             }
                         }
