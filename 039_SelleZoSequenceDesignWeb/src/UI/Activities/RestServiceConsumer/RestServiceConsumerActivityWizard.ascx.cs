@@ -96,7 +96,7 @@ using SelleZo.Sequence.ServiceModel;
 
         /// <summary>
         /// Copies the chosen consumer definition and the request bindings into the activity's
-        /// method; AuthenticationType is loaded in OnPreRender but not written back here.
+        /// method, including the authentication type loaded in OnPreRender.
         /// </summary>
         public override void SaveTo(Activity workflowElement)
         {
@@ -113,6 +113,7 @@ using SelleZo.Sequence.ServiceModel;
             method.Bindings = methodBinding.BindingsXml;
             method.CredentialType = methodBinding.CredentialType;
             method.CredentialName = methodBinding.CredentialName;
+            method.AuthenticationType = methodBinding.AuthenticationType;
             method.IsOneWay = methodBinding.IsOneWay;
         }
 
@@ -122,6 +123,8 @@ using SelleZo.Sequence.ServiceModel;
             // Registers this wizard so other controls can ask the host for the currently selected
             // definition.
             Host.AddService(typeof(IServiceConsumerDefinitionEditor), this);
+
+            base.OnInit(e);
         }
 
 
