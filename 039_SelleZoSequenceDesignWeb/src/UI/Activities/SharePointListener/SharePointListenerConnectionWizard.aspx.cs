@@ -124,6 +124,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SharePointListener
 					using (var ms = new System.IO.MemoryStream(rawData))
 					{
 						var serializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+						serializer.Binder = new ConnectionOptionsBinder();
 						var connectionOptions = (SharePointListenerConnectionOptions)serializer.Deserialize(ms);
 						if (connectionOptions != null)
 						{
@@ -302,5 +303,37 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SharePointListener
                 }
             }
         }
+
+		/// <summary>
+		/// Binds only the types this page writes a connection's options with (its condition is an
+		/// expression with a property bag), read back once from a sample; any other type is refused.
+		/// </summary>
+		internal sealed class ConnectionOptionsBinder : System.Runtime.Serialization.SerializationBinder
+		{
+			private static readonly HashSet<string> AllowedTypes = new HashSet<string>();
+			private bool recording;
+
+			static ConnectionOptionsBinder()
+			{
+				using (var ms = new System.IO.MemoryStream())
+				{
+					var serializer = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+					serializer.Serialize(ms, new SharePointListenerConnectionOptions { Condition = string.Empty });
+					ms.Position = 0;
+					serializer.Binder = new ConnectionOptionsBinder { recording = true };
+					serializer.Deserialize(ms);
+				}
+			}
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				if (recording)
+					AllowedTypes.Add(typeName + ", " + assemblyName);
+				else if (!AllowedTypes.Contains(typeName + ", " + assemblyName))
+					throw new System.Runtime.Serialization.SerializationException("Type not allowed: " + typeName);
+				// Null leaves the type to the formatter's own binding.
+				return null;
+			}
+		}
 	}
 }
