@@ -218,7 +218,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SplitConditions
                             item.Selected = true;
                     }
 
-                    linkReference.Items.Add(item);
+                    if (item != null)
+                        linkReference.Items.Add(item);
                 }
 
             }
