@@ -113,7 +113,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
             
             // Mappings are fully rebuilt from the table, so rows removed from the grid are dropped
             // from the activity.
-            targetActivity.MainWorkflowToSubWorkflow.Clear();
+            var arguments = new List<SubWorkflowActivityArgument>();
 
             foreach (DataRow tr in this.MainToSubTransformations.Rows)
             {
@@ -151,9 +151,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
                                             
                     argument.TargetField = destFieldRef;
 
-                    targetActivity.MainWorkflowToSubWorkflow.Add(argument);
+                    arguments.Add(argument);
                 }
             }
+
+            targetActivity.MainWorkflowToSubWorkflow.Clear();
+            foreach (var mapping in arguments)
+                targetActivity.MainWorkflowToSubWorkflow.Add(mapping);
         }
 
         /// <summary>
