@@ -187,11 +187,11 @@ namespace SelleZo.Sequence.Design.Web.UI.CodeEditor
             string virtualPathTag = GetFingerprint(virtualPath); 
 
             System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            sb.AppendLine("if (!document.getElementById('" + clientId + "')) {");
+            sb.AppendLine("if (!document.getElementById('" + HttpUtility.JavaScriptStringEncode(clientId) + "')) {");
             sb.AppendLine("var link = document.createElement('link');");
-            sb.AppendFormat("link.id = '{0}';", clientId);
+            sb.AppendFormat("link.id = '{0}';", HttpUtility.JavaScriptStringEncode(clientId));
             sb.AppendLine("link.rel = 'stylesheet';");
-            sb.AppendFormat("link.href = '{0}';", virtualPathTag);
+            sb.AppendFormat("link.href = '{0}';", HttpUtility.JavaScriptStringEncode(virtualPathTag));
             sb.AppendLine("link.type = 'text/css';");
             sb.AppendLine("document.head.appendChild(link);}");
 
