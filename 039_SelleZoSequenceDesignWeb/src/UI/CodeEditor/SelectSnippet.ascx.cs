@@ -125,7 +125,14 @@ namespace SelleZo.Sequence.Design.Web.UI.CodeEditor
                 return;
             }
 
-            DirectoryInfo directory = new DirectoryInfo(Server.MapPath(virtualPath));
+            string physicalPath = Path.GetFullPath(Server.MapPath(virtualPath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string rootPhysicalPath = Path.GetFullPath(Server.MapPath(rootPath)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (!physicalPath.StartsWith(rootPhysicalPath, StringComparison.OrdinalIgnoreCase))
+            {
+                return;
+            }
+
+            DirectoryInfo directory = new DirectoryInfo(physicalPath);
             if (directory.Exists)
             {
                 foreach (DirectoryInfo info in directory.GetDirectories())
