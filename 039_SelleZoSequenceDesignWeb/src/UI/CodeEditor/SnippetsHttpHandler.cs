@@ -93,11 +93,16 @@ namespace SelleZo.Sequence.Design.Web.UI.CodeEditor
         {
             // The newline separator keeps service and language names from running together into
             // the same key.
-            String cacheKey = serviceName + "\n" + language;
+            String cacheKey = serviceName + "\n" + language + "\n" + service.Timestamp.Ticks.ToString(CultureInfo.InvariantCulture);
             String jsonString;
-            // The first lookup runs outside the lock, relying on the dictionary being written only
-            // under it; the second check stops two threads building the same entry.
-            if (!cache.TryGetValue(cacheKey, out jsonString))
+            // The first lookup also runs under the lock; the second check stops two threads
+            // building the same entry.
+            Boolean found;
+            lock (lockObject)
+            {
+                found = cache.TryGetValue(cacheKey, out jsonString);
+            }
+            if (!found)
             {
                 lock (lockObject)
                 {
