@@ -30,7 +30,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
 
             // Double-checked lock: the check inside the lock keeps two requests from both loading
             // the same icon.
-            if (iconsInfo.ContainsKey(extension) == false)
+            bool missing;
+            lock (lockObject)
+            {
+                missing = iconsInfo.ContainsKey(extension) == false;
+            }
+            if (missing)
             {
                 lock (lockObject)
                 {
@@ -57,7 +62,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
                 }
             }
 
-            iconsInfo.TryGetValue(extension, out icon);
+            lock (lockObject)
+            {
+                iconsInfo.TryGetValue(extension, out icon);
+            }
             if (icon != null)
             {
                 using (var memoryStream = new MemoryStream())
