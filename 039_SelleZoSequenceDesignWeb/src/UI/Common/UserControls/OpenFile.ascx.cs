@@ -290,7 +290,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
                     }
                     else
                     {
-                        txtFileName.Text = HttpUtility.UrlDecode(path.Replace(VirtualPathUtility.GetExtension(path), string.Empty));
+                        txtFileName.Text = HttpUtility.UrlDecode(path.Substring(0, path.Length - VirtualPathUtility.GetExtension(path).Length));
                     }
                 }
             }
@@ -461,7 +461,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
                 if (!virtualFile.IsDirectory && !ShowFileExtensions)
                 {
                     lblItemName.Text = AntiXss.HtmlEncode(Server.UrlDecode(System.IO.Path.GetFileNameWithoutExtension(virtualFile.Name)));
-                    hfItemArguments.Value = string.Format("{0}|{1}", virtualFile.IsDirectory, decoded.Replace(VirtualPathUtility.GetExtension(decoded), string.Empty));
+                    hfItemArguments.Value = string.Format("{0}|{1}", virtualFile.IsDirectory, decoded.Substring(0, decoded.Length - VirtualPathUtility.GetExtension(decoded).Length));
                 }
                 else
                 {
@@ -553,7 +553,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
                 }
                 else
                 {
-                    txtFileName.Text = HttpUtility.UrlDecode(decoded.Replace(VirtualPathUtility.GetExtension(decoded), string.Empty));
+                    txtFileName.Text = HttpUtility.UrlDecode(decoded.Substring(0, decoded.Length - VirtualPathUtility.GetExtension(decoded).Length));
                 }
 
                 OnFileSelected(new FileSelectedEventArgs(decoded));
