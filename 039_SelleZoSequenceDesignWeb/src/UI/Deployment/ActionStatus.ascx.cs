@@ -105,7 +105,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			add
 			{
 				btnViewLog.Click += value;
-				btnViewLog.Click += value;
 			}
 			remove
 			{
