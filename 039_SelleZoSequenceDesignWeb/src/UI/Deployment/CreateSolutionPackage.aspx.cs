@@ -135,9 +135,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			var versionDetalis = new SolutionDeploymentVersion(name.Text, solutionId, solution.Name,
 																comments.Text, string.Empty, Engine.GetEngineTime(),
 																CurrentUser.UserId, CurrentUser.CurrentUserInfo.DisplayName);
-            // The package file name is built from the workflowId query value and the typed version
-            // name, e.g. "WF_42_Ver_v1.zip".
-            string deploymentFolderPath = string.Format("WF_{0}_Ver_{1}.zip", Request["workflowId"], name.Text);
+            // The package file name is built from the solution id and the typed version
+            // name, e.g. "WF_<solutionId>_Ver_v1.zip".
+            string deploymentFolderPath = string.Format("WF_{0}_Ver_{1}.zip", solutionId, name.Text);
             string k2Path = Server.MapPath("~/Shared Resources");
 			var solutionService = GetService<ISolutionDeploymentService>();
 		    var exportDefinitions = (SolutionExportDefinition) solutionService.CreateExportDefinitions(deploymentFolderPath, k2Path, solutionId);
