@@ -193,10 +193,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     }
                     finally
                     {
-                        FileInfo logFile = new FileInfo(actionStatus.ViewLogCommandArgument);
+                        FileInfo logFile = string.IsNullOrEmpty(actionStatus.ViewLogCommandArgument) ? null : new FileInfo(actionStatus.ViewLogCommandArgument);
                         // The log link is shown only when the log file really exists, whether the
                         // import succeeded or failed.
-                        actionStatus.ShowViewLogLink = logFile.Exists;
+                        actionStatus.ShowViewLogLink = logFile != null && logFile.Exists;
                     }
 
                     // Moves to the result page whatever the outcome; SuccessScreen or ErrorScreen
