@@ -237,8 +237,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     {
                         // The view-log link is shown only if the import actually produced a log
                         // file, whether it succeeded or failed.
-                        var file = new FileInfo(actionStatus.ViewLogCommandArgument);
-                        actionStatus.ShowViewLogLink = file.Exists;
+                        actionStatus.ShowViewLogLink = !string.IsNullOrEmpty(actionStatus.ViewLogCommandArgument)
+                            && new FileInfo(actionStatus.ViewLogCommandArgument).Exists;
                     }
                     // The wizard moves to page 4 (result) in both the success and error cases.
                     WizardForm.ActivePageIndex++;
@@ -517,15 +517,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
                             if (service.ValidateImportedPackage(fileName, solutionId, importType))
                             {
-                                // An empty file is still rejected after the package check, but the
-                                // page index has already been advanced.
+                                // An empty file is still rejected after the package check, and the
+                                // page index is then not advanced.
                                 if (fileSize == 0)
                                 {
                                     customValidatorControl.ErrorMessage = DesignRs.SpecifiedFileEmpty;
                                     args.IsValid = false;
                                 }
-
-                                WizardForm.ActivePageIndex++;
+                                else
+                                {
+                                    WizardForm.ActivePageIndex++;
+                                }
                             }
                             else
                             {
