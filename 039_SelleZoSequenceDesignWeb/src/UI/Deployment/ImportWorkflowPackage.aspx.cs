@@ -273,8 +273,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     }
                     finally
                     {
-                        FileInfo file = new FileInfo(actionStatus.ViewLogCommandArgument);
-                        actionStatus.ShowViewLogLink = file.Exists;
+                        actionStatus.ShowViewLogLink = !String.IsNullOrEmpty(actionStatus.ViewLogCommandArgument)
+                            && new FileInfo(actionStatus.ViewLogCommandArgument).Exists;
                     }
                     // Advances to the result page whether the import succeeded or failed.
                     WizardForm.ActivePageIndex++;
@@ -605,13 +605,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                             var validationResult = GetService<IDeploymentService>().ValidateImportedPackage(packagePath, workflowId, importType);
                             if (validationResult)
                             {
-                                // An empty file sets the error but still advances the page index.
+                                // An empty file sets the error and does not advance the page index.
                                 if (fileSize == 0)
                                 {
                                     cvalAttachment.ErrorMessage = DesignRs.SpecifiedFileEmpty;
                                     args.IsValid = false;
                                 }
-                                WizardForm.ActivePageIndex++;
+                                else
+                                {
+                                    WizardForm.ActivePageIndex++;
+                                }
                             }
                             else if (importType == ImportType.RestoreFrom)
                             {
