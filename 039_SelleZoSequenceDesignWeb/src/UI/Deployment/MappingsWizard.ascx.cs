@@ -265,7 +265,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 						// The pattern splits "Display (Domain\User)" or "Display (Path)" back into
 						// parts; the captured groups come back from Split alongside empty strings,
 						// which the loops below skip.
-						var regex = new System.Text.RegularExpressions.Regex(@"^([^\(]*)\s\(*([^\\\)]*)\\*([^\\\)]*)\)*$");
+						var regex = new System.Text.RegularExpressions.Regex(@"^(.*?)\s\(*([^\\\(\)]*)\\*([^\\\(\)]*)\)*$");
 						var parsed = regex.Split(value);
 						var index = 0;
 
