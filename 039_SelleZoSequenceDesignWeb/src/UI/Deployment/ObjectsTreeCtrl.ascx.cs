@@ -139,7 +139,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			// Clearing the cached document forces GetImportXml and check changes to reparse the
 			// view state copy just stored.
 			dataSourceXml = null;
-			this.ViewState["dataSource"] = xDoc.OuterXml;
+			this.ViewState["dataSource"] = xDoc.DocumentElement != null ? xDoc.OuterXml : null;
 
 			treeDeploymentElements.DataSource = xmlDataSource;
 			treeDeploymentElements.DataBind();
