@@ -80,9 +80,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 DataStream dataStream = GetService<IDataStreamDefinitionService>().GetDataStream(new Guid(Request["dataStreamId"]));
                 byte[] package = deploymentService.GetDeploymentVersionPackage(versionId, out packageVersion);
                 string location = Server.MapPath("~/Shared Resources");
-                // The temporary file is named after the data stream, so restoring the same stream
-                // again overwrites the same file.
-                string fileName = Path.Combine(Server.MapPath("~/Templates/VersionManagement/TempVersions"), dataStream.Name + ".zip");
+                // The temporary file is named after the data stream plus a unique suffix, so each
+                // restore request writes its own file.
+                string fileName = Path.Combine(Server.MapPath("~/Templates/VersionManagement/TempVersions"), dataStream.Name + "_" + Guid.NewGuid().ToString("N") + ".zip");
                 // The package must be written to disk before binding, because the tree, validation
                 // and import all read it from this path.
                 File.WriteAllBytes(fileName, package);
@@ -159,8 +159,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 finally
                 {
                     // Show the View Log link only if the log file actually exists
-                    FileInfo logFile = new FileInfo(actionStatus.ViewLogCommandArgument);
-                    actionStatus.ShowViewLogLink = logFile.Exists;
+                    FileInfo logFile = string.IsNullOrEmpty(actionStatus.ViewLogCommandArgument) ? null : new FileInfo(actionStatus.ViewLogCommandArgument);
+                    actionStatus.ShowViewLogLink = logFile != null && logFile.Exists;
                 }
                 // The wizard advances to the result page after both success and failure, because
                 // the catch block handles the error instead of rethrowing it.
