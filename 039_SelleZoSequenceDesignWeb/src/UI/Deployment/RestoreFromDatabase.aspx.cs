@@ -124,9 +124,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
                 var tempFolder = Server.MapPath("~/Templates/VersionManagement/TempVersions");
 
-                // The file is named after the workflow only, so two restores of the same workflow
-                // write the same path and the later write replaces the earlier file.
-                var fileName = Path.Combine(tempFolder, workflow.Name + ".zip");
+                // The file is named after the workflow plus a unique suffix, so each restore
+                // request writes its own file.
+                var fileName = Path.Combine(tempFolder, workflow.Name + "_" + Guid.NewGuid().ToString("N") + ".zip");
                 File.WriteAllBytes(fileName, package);
 
                 this.ViewState["fileName"] = fileName;
@@ -265,10 +265,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 finally
                 {
                     // If the import failed before the log was assigned, ViewLogCommandArgument may
-                    // be empty and FileInfo throws. Otherwise the download link appears only when
+                    // be empty and no link is shown. Otherwise the download link appears only when
                     // the log file exists on disk.
-                    FileInfo logFile = new FileInfo(actionStatus.ViewLogCommandArgument);
-                    actionStatus.ShowViewLogLink = logFile.Exists;
+                    FileInfo logFile = String.IsNullOrEmpty(actionStatus.ViewLogCommandArgument) ? null : new FileInfo(actionStatus.ViewLogCommandArgument);
+                    actionStatus.ShowViewLogLink = logFile != null && logFile.Exists;
                   
                 }
 
@@ -603,9 +603,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             JobHostMappingsWizard mwJobs = this.WizardForm.WizardPages[4].FindControl<JobHostMappingsWizard>("mwJobs");
             MappingsWizard previousMapping = this.GetPreviousMappingsWizard();
 
-            // Job mappings are saved only after leaving page 6, not page 4. Import reads
+            // Job mappings are saved after leaving page 4. Import reads
             // mwJobs.DataSource directly.
-            if (this.previousActivePageIndex == 6 && mwJobs != null)
+            if (this.previousActivePageIndex == 4 && mwJobs != null)
             {
                 mwJobs.Save();
             }
