@@ -71,7 +71,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 var versionPackage = manageService.GetDeploymentVersionPackage(versionId, out destinationPath);
                 var targetFolder = Server.MapPath("~/Shared Resources");
 
-                fileName = System.IO.Path.Combine(Server.MapPath("~/Templates/VersionManagement/TempVersions"), solution.Name + ".zip");
+                var tempFolder = System.IO.Path.Combine(Server.MapPath("~/Templates/VersionManagement/TempVersions"), Guid.NewGuid().ToString("N"));
+                System.IO.Directory.CreateDirectory(tempFolder);
+                fileName = System.IO.Path.Combine(tempFolder, solution.Name + ".zip");
                 System.IO.File.WriteAllBytes(fileName, versionPackage);
 
                 this.ViewState["fileName"] = fileName;
@@ -159,8 +161,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 }
                 finally
                 {
-                    System.IO.FileInfo infoFile = new System.IO.FileInfo(actionStatus.ViewLogCommandArgument);
-                    actionStatus.ShowViewLogLink = infoFile.Exists;
+                    System.IO.FileInfo infoFile = string.IsNullOrEmpty(actionStatus.ViewLogCommandArgument) ? null : new System.IO.FileInfo(actionStatus.ViewLogCommandArgument);
+                    actionStatus.ShowViewLogLink = infoFile != null && infoFile.Exists;
                 }
 
                 WizardForm.ActivePageIndex++;
