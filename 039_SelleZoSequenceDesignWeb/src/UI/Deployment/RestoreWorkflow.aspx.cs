@@ -194,6 +194,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     // shown through the upload validator rather than as an unhandled error.
                     cvalAttachment.ErrorMessage = ex.Message;
                     cvalAttachment.IsValid = false;
+                    WizardForm.ActivePageIndex = 0;
                 }
             }
         }
@@ -292,8 +293,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                         // If CreateImportDefinitions itself threw, ViewLogCommandArgument still
                         // holds whatever value it had before, and the log link depends on that
                         // value.
-                        FileInfo fileInfo = new FileInfo(actionStatus.ViewLogCommandArgument);
-                        actionStatus.ShowViewLogLink = fileInfo.Exists;
+                        string logFile = actionStatus.ViewLogCommandArgument;
+                        actionStatus.ShowViewLogLink = !string.IsNullOrEmpty(logFile) && new FileInfo(logFile).Exists;
                     }
 
                     // Moves on to the result page whether the import succeeded or failed, since
@@ -668,17 +669,19 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                             if (this.GetService<IDeploymentService>().ValidateImportedPackage(fileName, workflowId, importType))
                             {
                                 // An empty file is rejected only after the package has passed the
-                                // service check, and the page index still moves forward. A failed
-                                // validation keeps OnNextClick from going any further.
+                                // service check, and the page index then stays.
                                 if (fileSize == 0)
                                 {
                                     cvalAttachment.ErrorMessage = DesignRs.SpecifiedFileEmpty;
                                     args.IsValid = false;
                                 }
-                                // A valid upload moves the wizard forward from inside the
-                                // validator, so OnNextClick runs after the page has already
-                                // changed.
-                                WizardForm.ActivePageIndex += 1;
+                                else
+                                {
+                                    // A valid upload moves the wizard forward from inside the
+                                    // validator, so OnNextClick runs after the page has already
+                                    // changed.
+                                    WizardForm.ActivePageIndex += 1;
+                                }
                             }
                             else
                             {
