@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Dynamic
             }
 
             if (!string.IsNullOrEmpty(value))
-                result += " = <span class=\"btvnValue\">" + value + "</span>";
+                result += " = <span class=\"btvnValue\">" + System.Web.HttpUtility.HtmlEncode(value) + "</span>";
 
             return result;
         }
