@@ -3,6 +3,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     using System;
     using System.ComponentModel;
     using System.IO;
+    using System.Runtime.Serialization;
     using System.Runtime.Serialization.Formatters.Binary;
     using System.Web.UI;
     using System.Web.UI.WebControls;
@@ -68,6 +69,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                     using (var stream = new MemoryStream(bytes))
                     {
                         var bf = new BinaryFormatter();
+                        bf.Binder = new FontInfoWrapperBinder();
                         value = (WebControls.FontInfoWrapper)bf.Deserialize(stream);
                     }
                 }
@@ -121,6 +123,27 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                 {
                     result = null;
                     return false;
+                }
+            }
+
+            private sealed class FontInfoWrapperBinder : SerializationBinder
+            {
+                public override Type BindToType(string assemblyName, string typeName)
+                {
+                    var type = Type.GetType(typeName + ", " + assemblyName, false);
+                    if (type != null
+                        && (type.Assembly == typeof(WebControls.FontInfoWrapper).Assembly
+                            || type.IsPrimitive
+                            || type.IsEnum
+                            || type == typeof(string)
+                            || type == typeof(string[])
+                            || type == typeof(FontUnit)
+                            || type == typeof(Unit)))
+                    {
+                        return type;
+                    }
+
+                    throw new SerializationException("Type not allowed: " + typeName);
                 }
             }
 
