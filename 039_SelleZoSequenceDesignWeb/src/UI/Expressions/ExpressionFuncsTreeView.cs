@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                 }
                 else
                 {
-                    ViewState.Set<string[]>("FunctionsTreeObjectType", value.AssemblyQualifiedName);
+                    ViewState.Set<string>("FunctionsTreeObjectType", value.AssemblyQualifiedName);
                     funcsType = value;
                 }
             }
