@@ -350,7 +350,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
         /// </summary>
         protected override void OnPreRender(EventArgs e)
         {
-            if (!DesignMode)
+            if (EnableClientScript && !DesignMode)
                 ScriptManager.RegisterScriptControl<ExpressionTextBox>(this);
 
             base.OnPreRender(e);
