@@ -64,7 +64,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
             {
                 // This calls the static helper, which searches the subtree and then the whole
                 // page, so the text box does not need to share a naming container.
-                Control control = FindControl(expressionTextBoxId);
+                Control control = FindControl(this, expressionTextBoxId);
 
                 if (control == null)
                 {
@@ -162,7 +162,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
                 foreach (Control childContainer in container.Controls)
                 {
-                    control = FindControl(childContainer, id);
+                    control = FindControlRecursive(childContainer, id);
 
                     if (control != null)
                         return control;
