@@ -265,6 +265,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
             }
             set
             {
+                this.EnsureChildControls();
                 scrollXHiddenField.Value = value.ToString(CultureInfo.InvariantCulture);
             }
         }
@@ -281,6 +282,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
             }
             set
             {
+                this.EnsureChildControls();
                 scrollYHiddenField.Value = value.ToString(CultureInfo.InvariantCulture);
             }
         }
@@ -1314,7 +1316,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
             if (ActivityIdsFilter != null && ActivityIdsFilter.Length > 0)
             {
-                ActivityIdsFilter.FirstOrDefault(g => g == activity.Id);
+                if (!ActivityIdsFilter.Contains(activity.Id))
+                {
+                    return false;
+                }
             }
 
             return true;
