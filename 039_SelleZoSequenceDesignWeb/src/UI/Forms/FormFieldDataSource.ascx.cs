@@ -232,6 +232,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
             this.RegisterControlOnClient(CombKeyFieldHiddenField);
             this.RegisterControlOnClient(ComboDisplayNameHiddenField);
 
+            bool newDataSource = false;
+
             if (string.IsNullOrEmpty(DataModelState))
             {
                 if (IsNewTable)
@@ -248,14 +250,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
             else
             {
                 LoadStateDataModel();
+                newDataSource = IsNewDataSource();
 
-                if ((DataModel == null && EntityName != null) || IsNewDataSource())
+                if ((DataModel == null && EntityName != null) || newDataSource)
                 {
                     LoadExistsDataModel();
                 }
             }
 
-            if (this.IsNewDataSource())
+            if (newDataSource || this.IsNewDataSource())
             {
                 TableFieldName = string.Empty;
 
@@ -440,6 +443,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
             {
                 TableFieldName = FieldsListBox.SelectedValue;
             }
+
+            LoadStateDataModel();
 
             if (GetTableType() == TableType.User)
             {
