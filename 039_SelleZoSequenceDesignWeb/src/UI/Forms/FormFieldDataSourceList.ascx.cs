@@ -349,7 +349,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 
 		private void FillUserList()
 		{
-			var dic = new Dictionary<string, string>();
+			var dic = new List<KeyValuePair<string, string>>();
 			foreach (var ns in EntityDataModelService.GetUserNamespaces())
 			{
 				var container = EntityModelWorkspace.GetContainer(ns);
@@ -357,10 +357,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 				{
 					foreach (var query in container.Queries)
 					{
-						// Reference queries are skipped. A second query whose padded name and
-						// table produce the same key would make Add throw.
+						// Reference queries are skipped. Queries whose padded name and table
+						// produce the same text are all kept as separate entries.
 						if (!query.IsReference)
-							dic.Add((query.Name.LocalName + blankString).Substring(0, 34) + query.DataSource.Table, query.Name.ToString());
+							dic.Add(new KeyValuePair<string, string>((query.Name.LocalName + blankString).Substring(0, 34) + query.DataSource.Table, query.Name.ToString()));
 					}
 
 				}
