@@ -115,10 +115,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
                 DataBoundField boundField = (DataBoundField)FormDesigner.Field;
                 if (boundField != null)
                 {
-                    // These casts assume the edited field is a list field backed by a table data
-                    // source. Any other kind throws here.
-                    DbTableDataSourceDefinition ds = (DbTableDataSourceDefinition)boundField.DataSource;
-                    TableName = ds.TableName;
+                    // These casts assume the edited field is a list field backed by a table or
+                    // database data source. Any other kind throws here.
+                    DbTableDataSourceDefinition ds = boundField.DataSource as DbTableDataSourceDefinition;
+                    TableName = ds != null ? ds.TableName : ((DbDataSourceDefinition)boundField.DataSource).CommandText;
                     TableFieldName = ((ListField)boundField).DataTextField;
                     TableValueFieldName = ((ListField)boundField).DataValueField;
                     TableSortFieldName = ((ListField)boundField).DataSortField;
