@@ -182,12 +182,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                 //add the name and time
                 Definition.Name = RuleNameTextBox.Text;
 
-                // Index 0 is the non-working option. Times are only written for the working
+                // Index 0 is the non-working option. Times are cleared for the non-working
                 // option, and an unset picker gives an empty string.
                 if (WorkingTimeRadioButtons.SelectedIndex > 0)
                 {
                     Definition.FromTimeString = StartHourTimePicker.SelectedTime.HasValue ? StartHourTimePicker.SelectedTime.Value.ToString() : string.Empty;
                     Definition.ToTimeString = EndHourTimePicker.SelectedTime.HasValue ? EndHourTimePicker.SelectedTime.Value.ToString() : string.Empty;
+                }
+                else
+                {
+                    Definition.FromTime = TimeSpan.Zero;
+                    Definition.ToTime = TimeSpan.Zero;
                 }
                 
                 //add range pattern details
@@ -658,6 +663,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
 
             MonthlyNumberDaysTextBox.Enabled = isShow;
             MonthlyNumberMonth1TextBox.Enabled = isShow;
+            MonthlyNumberDaysRequiredValidator.Enabled = isShow;
+            MonthlyNumberMonth1RequiredValidator.Enabled = isShow;
         }
 
         private void SetYearlyControlShowMode(int displayIndex)
@@ -671,11 +678,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
             YearlyRangeDaysDropDownList.Enabled = false;
             YearlyRangeOnDateTextBox.Enabled = false;
             YearlyOnDateTextBox.Enabled = false;
+            YearlyOnDateRequiredValidator.Enabled = false;
+            YearlyRangeDatesRequiredValidator.Enabled = false;
 
             switch (displayIndex)
             {
                 case 0:
                     YearlyOnDateTextBox.Enabled = true;
+                    YearlyOnDateRequiredValidator.Enabled = true;
                     break;
                 case 1:
                     YearlyOrderOfDayOfWeekDropDownList.Enabled = true;
@@ -686,6 +696,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                     YearlyRangeMonthDropDownList.Enabled = true;
                     YearlyRangeDaysDropDownList.Enabled = true;
                     YearlyRangeOnDateTextBox.Enabled = true;
+                    YearlyRangeDatesRequiredValidator.Enabled = true;
                     break;
             }
         }
