@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 using System.Web.UI;
@@ -207,6 +208,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                 using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(executionResult)))
                 {
                     BinaryFormatter serializer = new BinaryFormatter();
+                    serializer.Binder = new RecurrenceRuleBinder();
                     BusinessCalendarRecurrenceRuleWizardOptions options = (BusinessCalendarRecurrenceRuleWizardOptions)serializer.Deserialize(ms);
 
                     foreach (DataRow dataRow in RecurrenceRules.Tables[tableName].Rows)
@@ -215,6 +217,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                             using (MemoryStream ms1 = new MemoryStream(Convert.FromBase64String(options.Object.ToString())))
                             {
                                 BinaryFormatter serializer1 = new BinaryFormatter();
+                                serializer1.Binder = new RecurrenceRuleBinder();
                                 Sequence.RecurrenceRule recurrenceRule = (Sequence.RecurrenceRule)serializer1.Deserialize(ms1);
 
                                 dataRow[nameColumnName] = recurrenceRule.Name;
@@ -303,6 +306,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                     using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(dataRow[objectColumnName].ToString())))
                     {
                         BinaryFormatter serializer = new BinaryFormatter();
+                        serializer.Binder = new RecurrenceRuleBinder();
                         Sequence.RecurrenceRule recurrenceRule = (Sequence.RecurrenceRule)serializer.Deserialize(ms);
 
                         DateTime startDate = DateTime.Today;
@@ -346,6 +350,36 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
 
                 dataRow[startDateColumnName] = startDate;
                 dataRow[endDateColumnName] = endDate;
+            }
+        }
+
+        private sealed class RecurrenceRuleBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new SerializationException(typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsAllowed))
+                    return false;
+                if (type.Namespace != null && type.Namespace.StartsWith("SelleZo.Sequence", StringComparison.Ordinal))
+                    return true;
+                // The wizard options carry their query string (an HttpValueCollection with its comparer
+                // and ArrayList values) and Unit sizes.
+                if (typeof(System.Collections.Specialized.NameValueCollection).IsAssignableFrom(type) || type == typeof(System.Collections.ArrayList)
+                    || typeof(StringComparer).IsAssignableFrom(type) || type == typeof(Unit))
+                    return true;
+                if (type.IsGenericType)
+                    return type.Namespace == "System.Collections.Generic" || type.GetGenericTypeDefinition() == typeof(Nullable<>);
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                    || type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid);
             }
         }
 
