@@ -353,7 +353,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
             }
         }
 
-        private sealed class RecurrenceRuleBinder : SerializationBinder
+        internal sealed class RecurrenceRuleBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {

@@ -81,6 +81,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                   using (MemoryStream ms = new MemoryStream(Convert.FromBase64String((string)Options.Object)))
                   {
                     BinaryFormatter serializer = new BinaryFormatter();
+                    serializer.Binder = new BusinessCalendarRecurrenceRuleList.RecurrenceRuleBinder();
                     definition = (Sequence.RecurrenceRule)serializer.Deserialize(ms);
                     if (definition.StartDate != startDate)
                         definition.StartDate = startDate;
