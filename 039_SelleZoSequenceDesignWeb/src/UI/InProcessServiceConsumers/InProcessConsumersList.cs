@@ -198,6 +198,10 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
                     SelectedDefinitionName = inProcessConsumer.Name;
                 }
             }
+            else
+            {
+                SelectedDefinitionName = null;
+            }
             // Raised even when nothing is selected, so listeners also learn that the selection was
             // cleared.
             OnSelectedFactoryChanged();
