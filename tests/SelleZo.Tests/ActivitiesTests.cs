@@ -111,6 +111,28 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void IfElseWithOnlyATimerRuleAndNoMatchedLinkWaitsForItsTimedRetry()
+		{
+			TestEngines.WithEngine(runtime => EngineServicesTests.Run(runtime, typeof(IfElseActivity)), running =>
+			{
+				using (EngineServicesTests.SignIn())
+				{
+					// A rule that is not met yet, to be checked again in five hours; only the true branch is linked.
+					var rules = new BusinessRuleExpression();
+					rules.BusinessRules.Add(new BusinessRule { Name = "Later", Expression = new StandardTimerExpression { Body = "false", Interval = 5, TimeUnits = TimerExpressionUnits.Hours } });
+					var check = new IfElseActivity { Name = "Check", Condition = rules };
+					Workflow flow = TestWorkflows.Flow("Timed check", check);
+					check.IfTrueLink = new LinkReference(flow.Links.Single(l => l.SourceActivityId == check.Id).Id);
+					running.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(flow);
+
+					WorkflowInstance instance = running.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(flow.Id);
+
+					Assert.Equal(ActivityInstanceStatus.Executed, instance.ActivityInstances.Single(a => a.Activity is IfElseActivity).Status);
+				}
+			});
+		}
+
+		[Fact]
 		public void DataDeleteNeedsTargetQueryAndLongerTransactionTimeout()
 		{
 			var delete = Add<DataDeleteActivity>("Delete");

@@ -198,5 +198,34 @@ namespace SelleZo.Tests
 				runtime.Shutdown();
 			}
 		}
+
+		[Fact]
+		public void LookedUpConsumerIsReadOnlySoLaterLookupsKeepItsStoredQueue()
+		{
+			AzureServiceBusConsumerDefinition consumer = AzureServiceBusConsumerDefinition.CreateAzureServiceBusConsumer();
+			consumer.Name = "Orders";
+			consumer.ConnectionString = ConnectionString;
+			consumer.EntityType = EntityTypes.Queue;
+			consumer.EntityPath = "orders";
+			ConsumerTableProvider.Rows = TableOf(consumer);
+
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				AzureServiceBusConsumerDefinition found = AzureServiceBusConsumerDefinition.GetAzureServiceBusConsumer("Orders", engine);
+				Assert.Throws<InvalidOperationException>(() => found.EntityPath = "invoices");
+				Assert.Equal("orders", AzureServiceBusConsumerDefinition.GetAzureServiceBusConsumer("Orders", engine).EntityPath);
+
+				// Its clone is the copy to edit.
+				AzureServiceBusConsumerDefinition copy = found.Clone();
+				copy.EntityPath = "invoices";
+				Assert.Equal("invoices", copy.EntityPath);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
 	}
 }
