@@ -87,6 +87,73 @@ namespace SelleZo.Tests
 			});
 		}
 
+		[Fact]
+		public void BuilderServiceKeepsFractionalLinkPointsUnderACultureWithADecimalComma()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				var workflow = new Workflow { Name = "Orders" };
+				var start = new StartEventActivity { Name = "Start" };
+				var end = new EndEventActivity { Name = "End" };
+				workflow.Activities.Add(start);
+				workflow.Activities.Add(end);
+				var diagram = new WorkflowDiagram();
+				workflow.Diagrams.Add(diagram);
+				foreach (var activity in new Activity[] { start, end })
+				{
+					var shape = new ActivityWorkflowDiagramElement { PointX = 10, PointY = 20, Width = 48, Height = 48 };
+					diagram.Elements.Add(shape);
+					shape.ActivityRef.ToId = activity.Id;
+				}
+
+				var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+				System.Threading.Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE");
+				try
+				{
+					using (SecurityManager.Impersonate(Ann(), true))
+					{
+						engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+						// The diagram's script writes the edge's points with a decimal point.
+						var proxies = new WorkflowBuilderService().QuickBindWorkflowElements(workflow.Id, Guid.Empty, start.Id + "," + end.Id, "edgeStyle;ExitX=1;ExitY=0.5;EntryX=0;EntryY=0.5");
+						Assert.Equal("exitX=1;exitY=0.5;entryX=0;entryY=0.5", proxies.Single().Style);
+					}
+				}
+				finally
+				{
+					System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+				}
+
+				Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
+				LinkWorkflowDiagramElement linkShape = stored.Diagram.Elements.OfType<LinkWorkflowDiagramElement>().Single();
+				Assert.Equal(0.5, linkShape.ExitY);
+				Assert.Equal(0.5, linkShape.EntryY);
+			});
+		}
+
+		[Fact]
+		public void BuilderServiceDeletesACommentFromTheStoredDiagram()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				var workflow = new Workflow { Name = "Orders" };
+				var diagram = new WorkflowDiagram();
+				workflow.Diagrams.Add(diagram);
+				var comment = new CommentWorkflowDiagramElement { Text = "Check stock", PointX = 10, PointY = 20, Width = 100, Height = 60 };
+				diagram.Elements.Add(comment);
+
+				using (SecurityManager.Impersonate(Ann(), true))
+				{
+					engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+
+					new WorkflowBuilderService().DeleteElement(workflow.Id, Guid.Empty, comment.Id);
+				}
+
+				Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
+				Assert.Empty(stored.Diagram.Elements.OfType<CommentWorkflowDiagramElement>());
+			});
+		}
+
 		/// <summary>The expression tree the designer fills: its nodes, and the parameter nodes its factory makes.</summary>
 		sealed class Node : IExpressionTreeNode
 		{
