@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.AppStudio
 				{
 					// The zoom value's text form must match an item value in the list; ASP.NET
 					// throws during render if no item matches.
-					this.zoomDropDown.SelectedValue = options.Zoom.ToString();
+					this.zoomDropDown.SelectedValue = options.Zoom.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 		}
