@@ -146,9 +146,9 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             // if scripts included to support ajax, should be added EndRequestHandler function which inisilize after update
             if (System.Web.UI.ScriptManager.GetCurrent(this.Page) != null)
             {
-                sb.AppendFormat("\n\n\nfunction EndRequestHandler(sender, args) {0}addDatePicker_{1}();{2}\n",
+                sb.AppendFormat("\n\n\nfunction EndRequestHandler_{1}(sender, args) {0}addDatePicker_{1}();{2}\n",
                     "{", this.txtDate.ClientID, "}");
-                sb.Append("Sys.WebForms.PageRequestManager.getInstance().add_endRequest(EndRequestHandler);\n");
+                sb.AppendFormat("Sys.WebForms.PageRequestManager.getInstance().add_endRequest(EndRequestHandler_{0});\n", this.txtDate.ClientID);
             }
             // The function name includes the text box ClientID, so several pickers on one page
             // each get their own function.
