@@ -156,8 +156,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Controls
 			{
 				// Braces are passed as arguments because literal braces inside the format string
 				// would be read as placeholders.
-				sb_inicializeDatepicker.AppendFormat("\n\n\nfunction EndRequestHandler(sender, args) {0}addDatePicker_{1}();{2}\n", '{', txtDate.ClientID, '}');
-				sb_inicializeDatepicker.Append("Sys.WebForms.PageRequestManager.getInstance().add_endRequest(EndRequestHandler);\n");
+				sb_inicializeDatepicker.AppendFormat("\n\n\nfunction EndRequestHandler_{1}(sender, args) {0}addDatePicker_{1}();{2}\n", '{', txtDate.ClientID, '}');
+				sb_inicializeDatepicker.AppendFormat("Sys.WebForms.PageRequestManager.getInstance().add_endRequest(EndRequestHandler_{0});\n", txtDate.ClientID);
 			}
 
 			sb_inicializeDatepicker.AppendFormat("\nfunction addDatePicker_{0}", txtDate.ClientID);
