@@ -197,6 +197,17 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void DelegationStartConfirmationShowsTheCancelReasonBesideTheImage()
+		{
+			var view = new DelegationStartConfirmationView();
+			new DelegationStartConfirmationViewModel(view) { CancelReason = "The task is already delegated.", StartDelegationButtonText = "Start" };
+
+			string html = Render(view);
+
+			Assert.Contains(">The task is already delegated.</td>", html);
+		}
+
+		[Fact]
 		public void ExplorerLaysOutItsSideBarAndShowsViewsInItsContentFrame()
 		{
 			var application = AspWorkflowExplorerApplication.CreateApplication(null);
@@ -302,6 +313,15 @@ namespace SelleZo.Tests
 			strip.Tabs.Add(new TabStripItem());
 
 			Assert.Throws<ArgumentOutOfRangeException>(() => strip.SelectedIndex = 1);
+		}
+
+		[Fact]
+		public void TabStripWithoutASelectedTabHasNoSelectedTab()
+		{
+			var strip = new TabStrip();
+			strip.Tabs.Add(new TabStripItem());
+
+			Assert.Null(strip.SelectedTab);
 		}
 
 		private static int CountOf(string text, string part)
