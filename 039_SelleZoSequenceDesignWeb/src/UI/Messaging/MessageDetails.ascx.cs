@@ -372,6 +372,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 fragment = StripHtmlTag(fragment, "ilayer");
                 fragment = StripHtmlTag(fragment, "meta");
                 fragment = StripHtmlTag(fragment, "object");
+                string previous;
+                do
+                {
+                    previous = fragment;
+                    fragment = Regex.Replace(fragment, "(<[^>]*[\\s/\"'])on\\w+\\s*=\\s*(\"[^\"]*\"|'[^']*'|[^\\s>]*)", "$1", RegexOptions.IgnoreCase);
+                    fragment = Regex.Replace(fragment, "(<[^>]*?)(j\\s*a\\s*v\\s*a|v\\s*b)\\s*s\\s*c\\s*r\\s*i\\s*p\\s*t\\s*:", "$1", RegexOptions.IgnoreCase);
+                } while (fragment != previous);
             }
 
             return fragment;
