@@ -140,8 +140,17 @@ namespace SelleZo.Sequence.DataStreams
 
             protected override void SetItem(int index, DataSource item)
             {
+                // The entries of the item being replaced are taken out of the maps first.
+                DataSource old = this[index];
+                if (idToDashboardMap != null)
+                {
+                    idToDashboardMap.Remove(old.Id);
+                }
+                if (nameToDashboardMap != null && old.Name != null)
+                {
+                    nameToDashboardMap.Remove(old.Name);
+                }
                 base.SetItem(index, item);
-                // Adds the new item to the maps; the entries of the item it replaced stay there.
                 UpdateMap(item);
             }
 
@@ -161,7 +170,7 @@ namespace SelleZo.Sequence.DataStreams
                 {
                     idToDashboardMap.Remove(removed.Id);
                 }
-                if (nameToDashboardMap != null)
+                if (nameToDashboardMap != null && removed.Name != null)
                 {
                     nameToDashboardMap.Remove(removed.Name);
                 }
