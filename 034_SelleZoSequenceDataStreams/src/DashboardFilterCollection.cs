@@ -120,6 +120,15 @@ namespace SelleZo.Sequence.DataStreams
 
 			protected override void SetItem(int index, DashboardFilter item)
 			{
+				DashboardFilter old = this[index];
+				if (idToFilterlMap != null)
+				{
+					idToFilterlMap.Remove(old.Id);
+				}
+				if (nameToFilterMap != null && old.Name != null)
+				{
+					nameToFilterMap.Remove(old.Name);
+				}
 				base.SetItem(index, item);
 				UpdateMap(item);
 			}
@@ -139,10 +148,10 @@ namespace SelleZo.Sequence.DataStreams
 				{
 					idToFilterlMap.Remove(item.Id);
 				}
-				if (nameToFilterMap != null)
+				if (nameToFilterMap != null && item.Name != null)
 				{
-					// Dictionary.Remove throws on a null key, so removing a filter with a null
-					// name throws here.
+					// Dictionary.Remove throws on a null key, so a filter with a null name is
+					// never looked up in the name map here.
 					nameToFilterMap.Remove(item.Name);
 				}
 				base.RemoveItem(index);
