@@ -80,7 +80,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 // recorded when the factory was built. A descriptor of another type throws
                 // InvalidCastException.
                 UnaryExpression convertParam = Expression.Convert(param, descriptorType);
-                NewExpression expression = Expression.New(compatibleConstructor, convertParam);
+                NewExpression expression = compatibleConstructor.GetParameters().Length == 0
+                    ? Expression.New(compatibleConstructor)
+                    : Expression.New(compatibleConstructor, convertParam);
 
                 this.func = Expression.Lambda<Func<VisualDescriptor, ITranslatorBinding>>(expression, param).Compile();
             }
@@ -105,8 +107,8 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     }
                 }
 
-                // Falls back to a parameterless constructor. Expression.New would then reject the
-                // single argument, and with no such constructor it receives null and throws.
+                // Falls back to a parameterless constructor. With no such constructor Expression.New
+                // receives null and throws.
                 return bindingType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             }
         }
