@@ -70,7 +70,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 // The cast from object to the stored descriptor type throws InvalidCastException
                 // if a later descriptor is of an unrelated type.
                 UnaryExpression convertParam = Expression.Convert(param, descriptorType);
-                NewExpression expression = Expression.New(compatibleConstructor, convertParam);
+                NewExpression expression = compatibleConstructor.GetParameters().Length == 0
+                    ? Expression.New(compatibleConstructor)
+                    : Expression.New(compatibleConstructor, convertParam);
 
                 this.func = Expression.Lambda<Func<VisualDescriptor, IVisualBinding>>(expression, param).Compile();
             }
