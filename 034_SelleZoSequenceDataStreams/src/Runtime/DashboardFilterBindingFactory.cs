@@ -24,7 +24,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 // type happens inside the compiled delegate.
                 ParameterExpression parameter = Expression.Parameter(typeof(object), "");
                 Expression convertedParameter = Expression.Convert(parameter, descriptorType);
-                NewExpression newExpression = Expression.New(ctor, convertedParameter);
+                NewExpression newExpression = ctor.GetParameters().Length == 0
+                    ? Expression.New(ctor)
+                    : Expression.New(ctor, convertedParameter);
                 this.func = Expression.Lambda<Func<DashboardFilterDescriptor, IDashboardFilterBinding>>(newExpression, parameter).Compile();
             }
 
