@@ -8,11 +8,11 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 {
     /// <summary>
     /// Builds request handlers of type T for a request model type, caching one compiled constructor
-    /// delegate per model type for the life of the process.
+    /// delegate per model type and descriptor type for the life of the process.
     /// </summary>
     internal sealed class RequestHandlerFactories<T> : IRequestHandlerFactories<T>
     {
-        static ConcurrentDictionary<Type, RequestHandlerFactoryDelegate> cache = new ConcurrentDictionary<Type, RequestHandlerFactoryDelegate>();
+        static ConcurrentDictionary<Tuple<Type, Type>, RequestHandlerFactoryDelegate> cache = new ConcurrentDictionary<Tuple<Type, Type>, RequestHandlerFactoryDelegate>();
         static RequestHandlerFactories<T> instance = new RequestHandlerFactories<T>();
 
         RequestHandlerFactories()
@@ -28,8 +28,8 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         }
 
         /// <summary>
-        /// The cache is keyed by model type only, so the descriptor type seen on the first call for
-        /// a model type decides the constructor and cast used for every later call.
+        /// The cache is keyed by model type and descriptor type, since the descriptor type decides
+        /// the constructor and cast compiled into the delegate.
         /// </summary>
         private T GetFactory(Type modelType, object descriptor)
         {
@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
             // GetOrAdd may run GenerateFactory more than once under contention; only one delegate
             // is kept, and the others are discarded.
-            var factory = cache.GetOrAdd(modelType, _ => GenerateFactory(modelType, descriptorType));
+            var factory = cache.GetOrAdd(Tuple.Create(modelType, descriptorType), _ => GenerateFactory(modelType, descriptorType));
 
             return factory(descriptor);
         }
