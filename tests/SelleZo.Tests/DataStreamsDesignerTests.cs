@@ -150,6 +150,43 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
+		/// Adds to the stream in the designer's session a view of the orders whose amount is at least "min" or whose
+		/// customer is "who", and previews it in the designer as a developer with those values. Returns the status
+		/// and the JSON.
+		/// </summary>
+		public string[] PreviewEither(Guid[] ids, string min, string who)
+		{
+			return InSession(ids[0], Person(7, true), (engine, session) =>
+			{
+				var view = new EntityModelDataView
+				{
+					Name = "ChosenOrders",
+					QueryName = "Orders",
+					Where = "Amount >= @min || Customer == @who",
+					DataSourceReference = new DataSourceReference(session.DataStream.DataSources[0].Id),
+				};
+				view.WhereParameters.Add(new RequestParameter { Name = "min", DataType = ParameterDataType.Decimal, IsRequired = true });
+				view.WhereParameters.Add(new RequestParameter { Name = "who", DataType = ParameterDataType.String, IsRequired = true });
+				session.DataStream.DataViews.Add(view);
+				try
+				{
+					var request = new DataRequest();
+					var viewRequest = new DataViewRequest { Id = view.Id, Name = view.Name };
+					viewRequest.Parameters["min"] = min;
+					viewRequest.Parameters["who"] = who;
+					request.DataViews.Add(viewRequest);
+					int status;
+					string json = Serve(session, request, true, out status);
+					return new[] { status.ToString(CultureInfo.InvariantCulture), json };
+				}
+				finally
+				{
+					session.DataStream.DataViews.Remove(view);
+				}
+			});
+		}
+
+		/// <summary>
 		/// Renders the dashboard "Overview" as the designer's web service serves a dashboard (with the runtime's
 		/// configuration: the design-time bindings are named by 034 under the maker's signed assembly name, which
 		/// this build's assembly doesn't carry). Returns the status and the JSON.
@@ -283,6 +320,17 @@ namespace SelleZo.Tests
 			string[] refused = probe.Preview(ids, "100", false, TablePermissionAccess.Read);
 			Assert.Equal("403", refused[0]);
 			Assert.Contains("permission", (string)JObject.Parse(refused[1])["statusDescription"], StringComparison.OrdinalIgnoreCase);
+		}
+
+		[Fact]
+		public void PreviewKeepsRowsThatMatchEitherSideOfAnOr()
+		{
+			string[] result = probe.PreviewEither(ids, "200", "Bolt");
+
+			Assert.True(result[0] == "200", result[1]);
+			var view = (JObject)JArray.Parse(result[1]).Single();
+			Assert.True((int)view["status"] == 200, result[1]);
+			Assert.Equal(new[] { 7, 8 }, ((JArray)view["data"]).Select(r => (int)r["Id"]));
 		}
 
 		[Fact]
