@@ -20,7 +20,7 @@ namespace SelleZo.Sequence.Deployment.Mappings
 
         public int GetHashCode(MemberMapping obj)
         {
-            return obj.ToString().GetHashCode();
+            return obj.SourceMemberInfo.GetHashCode();
         }
     }
 }
