@@ -28,8 +28,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 
             if (this.package.FileExists("SystemTables\\tblSAPConnections.xml"))
             {
-                // The outer catch swallows every exception, so failures here leave the result
-                // unchanged and report nothing further.
+                // Any other exception fails the table and is reported as an error.
                 try
                 {
                     IEnumerable<SAPConnectionDefinition> serverConnections = null;
@@ -94,8 +93,15 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    result = false;
+
+                    context.Errors.Add(new ValidationError(
+                            string.Format("tblSAPConnections could not be validated: {0}", ex.Message),
+                            ValidationErrorLevel.Error,
+                            "tblSAPConnections validator"
+                        ));
                 }
             }
 
