@@ -27,8 +27,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 
             if (this.package.FileExists("SystemTables\\tblCrmConnections.xml"))
             {
-                // Any exception here is swallowed, so a broken file or failed lookup yields true
-                // with no message for this table.
+                // Any other exception fails the table and is reported as an error.
                 try
                 {
                     IEnumerable<CrmConnectionDefinition> serverConnections = null;
@@ -92,8 +91,15 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    result = false;
+
+                    context.Errors.Add(new ValidationError(
+                            string.Format("tblCrmConnections could not be validated: {0}", ex.Message),
+                            ValidationErrorLevel.Error,
+                            "tblCrmConnections validator"
+                        ));
                 }
             }
 
