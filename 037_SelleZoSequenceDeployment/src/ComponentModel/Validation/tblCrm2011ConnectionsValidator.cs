@@ -27,8 +27,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 
             if (this.package.FileExists("SystemTables\\tblCrm2011Connections.xml"))
             {
-                // The outer catch swallows every exception, so a read or parse failure in this
-                // table leaves the result as it stands and adds no entry.
+                // Any other exception fails the table and is reported as an error.
                 try
                 {
                     IEnumerable<CrmConnectionDefinition> serverConnections = null;
@@ -76,8 +75,8 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                             }
                             else
                             {
-                                // Errors added before an exception stay in context.Errors even
-                                // though the catch hides the exception.
+                                // Errors added before an exception stay in context.Errors, next
+                                // to the one the catch reports.
                                 result = false;
 
                                 error = new ValidationError(
@@ -93,8 +92,15 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    result = false;
+
+                    context.Errors.Add(new ValidationError(
+                            string.Format("tblCrm2011Connections could not be validated: {0}", ex.Message),
+                            ValidationErrorLevel.Error,
+                            "tblCrm2011Connections validator"
+                        ));
                 }
             }
 
