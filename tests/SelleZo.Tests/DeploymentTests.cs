@@ -307,5 +307,37 @@ namespace SelleZo.Tests
 				}
 			});
 		}
+
+		[Fact]
+		public void ADashboardPackageWhoseTablesFailedToExportImportsWithoutThem()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				using (SignIn())
+				{
+					var form = new SelleZo.Sequence.Forms.DashboardFilterForm { Title = "Regions" };
+					engine.GetServiceWithCheck<IFormDesignService>().AddForm(form);
+					var monitoring = engine.GetServiceWithCheck<SelleZo.Sequence.Monitoring.IMonitoringDesignService>();
+					var filter = monitoring.CreateDashboardFilter();
+					filter.Name = "Regions";
+					filter.FormId = form.Id;
+					monitoring.UpdateDashboardFilter(filter);
+
+					// The tables step's export fails on each table with the tests' database provider, which is not SQL Server's.
+					var dashboards = engine.GetServiceWithCheck<SelleZo.Sequence.Deployment.Dashboard.IDashboardDeploymentService>();
+					var service = (SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentService)dashboards;
+					string folder = NewFolder();
+					var items = new SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentItemCollection { new SelleZo.Sequence.Deployment.Dashboard.DashboardDeploymentItem(filter.Id, "Regions", "Dashboard Filter") };
+					byte[] bytes = dashboards.Export(dashboards.CreateExportDefinitions(Path.Combine(folder, "dashboard.pkg"), folder, items));
+
+					var import = (SelleZo.Sequence.Deployment.Dashboard.DashboardImportDefinition)dashboards.CreateImportDefinitions(bytes, false, folder);
+					using (var package = new DeploymentPackage(bytes, true))
+					{
+						// The tables that were not exported are skipped.
+						new SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers.TablesDashboardDeploymentManager(service).Import(package, import);
+					}
+				}
+			});
+		}
 	}
 }
