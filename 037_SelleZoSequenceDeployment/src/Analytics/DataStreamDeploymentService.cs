@@ -848,7 +848,7 @@ namespace SelleZo.Sequence.Deployment.Analytics
         /// <summary>
         /// The package check runs first; the registered validators run only when it passes, in
         /// ascending order of their registered order. Every validator runs even after one fails, so
-        /// all problems are reported. The opened package is not disposed here.
+        /// all problems are reported.
         /// </summary>
         public bool Validate(ValidationContext context, string packagePath, DataStreamImportType importType, Guid dataStreamId)
         {
@@ -856,8 +856,8 @@ namespace SelleZo.Sequence.Deployment.Analytics
 
             if (result)
             {
-                DeploymentPackage package = this.GetDeploymentPackage(packagePath);
                 DeploymentValidator validator = null;
+                using (DeploymentPackage package = this.GetDeploymentPackage(packagePath))
                 foreach (Type type in this.validatorsCache.Values)
                 {
                     // Each validator type must have a constructor that takes a DeploymentPackage;
