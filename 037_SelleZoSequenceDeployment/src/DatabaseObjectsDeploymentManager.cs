@@ -1095,14 +1095,16 @@ namespace SelleZo.Sequence.Deployment
                     // Each row first deletes any existing row with the same fldId and then inserts
                     // its own copy, so the table must have a fldId column. With the columns fldId
                     // and fldName this builds "DELETE FROM [T] WHERE [fldId] = @fldId; INSERT INTO
-                    // [T] ([fldId],[fldName]) VALUES (@fldId,@fldName)". Column identifiers have
-                    // "]" doubled, but the parameter names use the raw column names.
+                    // [T] ([fldId],[fldName]) VALUES (@fldId,@p1)". Column identifiers have
+                    // "]" doubled, and columns other than fldId are bound as @p0, @p1, and so on.
+                    string[] parameterNames = cols.Keys.Select((key, i) => key == "fldId" ? "fldId" : "p" + i.ToString(System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     adapter.InsertCommand.CommandText = string.Format(@"DELETE FROM [{0}] WHERE [{1}] = @{1};
- INSERT INTO [{0}] ([{2}]) VALUES (@{3})", quotedTableName, "fldId", string.Join("],[", cols.Keys.Select(k => k.Replace("]", "]]")).ToArray()), string.Join(",@", cols.Keys.ToArray()));
+ INSERT INTO [{0}] ([{2}]) VALUES (@{3})", quotedTableName, "fldId", string.Join("],[", cols.Keys.Select(k => k.Replace("]", "]]")).ToArray()), string.Join(",@", parameterNames));
 
+                    int parameterIndex = 0;
                     foreach (var col in cols)
                     {
-                        var param = sqlProvider.CreateInParameter(col.Key, col.Value, -1, DBNull.Value);
+                        var param = sqlProvider.CreateInParameter(parameterNames[parameterIndex++], col.Value, -1, DBNull.Value);
                         param.SourceColumn = col.Key;
                         adapter.InsertCommand.Parameters.Add(param);
                     }
