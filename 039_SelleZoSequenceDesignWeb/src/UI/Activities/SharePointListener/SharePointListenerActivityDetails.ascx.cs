@@ -92,6 +92,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SharePointListener
                     using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(value)))
                     {
                         BinaryFormatter formatter = new BinaryFormatter();
+                        formatter.Binder = new SharePointListenerConnectionWizard.ConnectionOptionsBinder();
                         SharePointListenerConnectionOptions options = (SharePointListenerConnectionOptions)formatter.Deserialize(stream);
 
                         if (options.Id == Guid.Empty)
