@@ -315,8 +315,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
             SaveGridState();
 
 
-            // Reset collection.
-            subWorkflowActivity.SubWorkflowToMainWorkflow.Clear();
+            // The collection is reset only once every row has been read.
+            var items = new System.Collections.Generic.List<SubWorkflowActivityArgument>();
 
             foreach (DataRow row in SubToMainTransformations.Rows)
             {
@@ -361,9 +361,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SubWorkflow
 
                     item.TargetField = reference;
 
-                    subWorkflowActivity.SubWorkflowToMainWorkflow.Add(item);
+                    items.Add(item);
                 }
             }
+
+            subWorkflowActivity.SubWorkflowToMainWorkflow.Clear();
+            foreach (var mapping in items)
+                subWorkflowActivity.SubWorkflowToMainWorkflow.Add(mapping);
         }
     }
 }
