@@ -7,6 +7,8 @@ using System.Text;
 using System.Web;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.AppStudio.DesignerOption;
+using SelleZo.Sequence.Design.Services;
 using SelleZo.Sequence.Design.Web.UI.SourceControl;
 using StatisticsWebService = SelleZo.Sequence.Design.Web.UI.Statistics.WorkflowStatisticsService;
 using SelleZo.Sequence.Runtime;
@@ -20,7 +22,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The designer's web UI (039): its source-control handler as the designer's client posts to it,
-	/// its statistics web service.
+	/// its statistics web service, its designer options.
 	/// </summary>
 	public class DesignWebTests
 	{
@@ -124,6 +126,36 @@ namespace SelleZo.Tests
 				Workflow stored = engine.GetServiceWithCheck<IWorkflowDefinitionService>().GetWorkflow(workflow.Id);
 				Assert.Equal(new[] { "Open" }, stored.Statistics.StatisticItems.Select(i => i.Name));
 			});
+		}
+
+		/// <summary>
+		/// A user's workflow designer options as the SQL store keeps them (GetDesignerOptionData) and reads them back
+		/// (LoadDesignerOption).
+		/// </summary>
+		[Fact]
+		public void SavedDesignerOptionsLoadBackWithTheirPageAndValues()
+		{
+			var saved = new WorkflowDesignerOptionService();
+			((WorkflowDesignerOptions)saved.DesignerOptions).ShowGridLines = true;
+			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+			string data = (string)typeof(DesignerOptionServiceBase).GetMethod("GetDesignerOptionData", flags).Invoke(saved, null);
+
+			var loaded = (DesignerOptionServiceBase)typeof(DesignerOptionServiceBase).GetMethod("LoadDesignerOption", flags).Invoke(null, new object[] { data });
+
+			Assert.Equal("AppStudio", loaded.PageName);
+			Assert.True(((WorkflowDesignerOptions)loaded.DesignerOptions).ShowGridLines);
+		}
+
+		[Fact]
+		public void ADesignerOptionChangeIsReportedOnce()
+		{
+			var service = new WorkflowDesignerOptionService();
+			var changes = new List<string>();
+			service.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+
+			((WorkflowDesignerOptions)service.DesignerOptions).ShowGridLines = true;
+
+			Assert.Equal(new[] { "ShowGridLines" }, changes);
 		}
 	}
 }
