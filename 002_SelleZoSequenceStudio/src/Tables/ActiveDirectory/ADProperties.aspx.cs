@@ -393,38 +393,40 @@ namespace SelleZo.Sequence.Studio.Tables.ActiveDirectory
                 {
                     // Binds to the schema object for this one attribute, reusing the credentials
                     // the grid was listed with.
-                    DirectoryEntry entry = new DirectoryEntry();
-                    entry.AuthenticationType = this.authType;
-                    entry.UsePropertyCache = false;
-                    if (this.UserName != null)
+                    using (DirectoryEntry entry = new DirectoryEntry())
                     {
-                        entry.Username = this.UserName;
-                        entry.Password = this.Password;
-                    }
-                    entry.Path = ADClassParentPath + "/" + propertyName;
-                    ActiveDs.IADsProperty iadsProperty = (ActiveDs.IADsProperty)entry.NativeObject;
-                    lblPropertyName.Text = propertyName;
-                    lblPropertyADSyntax.Text = iadsProperty.Syntax;
-                    chkMultiValued.Checked = iadsProperty.MultiValued;
-                    // objectGUID and distinguishedName always get fixed types. Any other
-                    // multi-valued attribute becomes nvarchar(max) whatever its syntax. Only
-                    // single-valued attributes go through ADSyntaxToSQLType.
-                    switch (propertyName)
-                    {
-                        case "objectGUID":
-                            lblPropertySQLType.Text = "uniqueidentifier";
-                            break;
-                        case "distinguishedName":
-                            lblPropertySQLType.Text = "nvarchar(500)";
-                            break;
-                        default:
-                            if(iadsProperty.MultiValued)
-                            {
-                                lblPropertySQLType.Text = "nvarchar(max)";
+                        entry.AuthenticationType = this.authType;
+                        entry.UsePropertyCache = false;
+                        if (this.UserName != null)
+                        {
+                            entry.Username = this.UserName;
+                            entry.Password = this.Password;
+                        }
+                        entry.Path = ADClassParentPath + "/" + propertyName;
+                        ActiveDs.IADsProperty iadsProperty = (ActiveDs.IADsProperty)entry.NativeObject;
+                        lblPropertyName.Text = propertyName;
+                        lblPropertyADSyntax.Text = iadsProperty.Syntax;
+                        chkMultiValued.Checked = iadsProperty.MultiValued;
+                        // objectGUID and distinguishedName always get fixed types. Any other
+                        // multi-valued attribute becomes nvarchar(max) whatever its syntax. Only
+                        // single-valued attributes go through ADSyntaxToSQLType.
+                        switch (propertyName)
+                        {
+                            case "objectGUID":
+                                lblPropertySQLType.Text = "uniqueidentifier";
                                 break;
-                            }
-                            lblPropertySQLType.Text = ADSyntaxToSQLType(iadsProperty.Syntax);
-                            break;
+                            case "distinguishedName":
+                                lblPropertySQLType.Text = "nvarchar(500)";
+                                break;
+                            default:
+                                if(iadsProperty.MultiValued)
+                                {
+                                    lblPropertySQLType.Text = "nvarchar(max)";
+                                    break;
+                                }
+                                lblPropertySQLType.Text = ADSyntaxToSQLType(iadsProperty.Syntax);
+                                break;
+                        }
                     }
                 }
                 //select if property is besides the pre-selected list
