@@ -206,8 +206,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                         // The link is shown only when the log file exists, on success or failure.
                         // If the definition was never created, ViewLogCommandArgument is whatever
                         // it held before.
-                        FileInfo file = new FileInfo(actionStatus.ViewLogCommandArgument);
-                        actionStatus.ShowViewLogLink = file.Exists;
+                        actionStatus.ShowViewLogLink = !string.IsNullOrEmpty(actionStatus.ViewLogCommandArgument)
+                            && new FileInfo(actionStatus.ViewLogCommandArgument).Exists;
                     }
 
                     WizardForm.ActivePageIndex++;
