@@ -202,8 +202,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 					{
 						// Runs after success or failure; the log link appears only if the
 						// deployment service actually wrote the log file.
-						FileInfo log = new FileInfo(actionStatus.ViewLogCommandArgument);
-						actionStatus.ShowViewLogLink = log.Exists;
+						actionStatus.ShowViewLogLink = !string.IsNullOrEmpty(actionStatus.ViewLogCommandArgument)
+							&& new FileInfo(actionStatus.ViewLogCommandArgument).Exists;
 					}
 
 					// Advances to the result page (4) whether the import succeeded or failed.
