@@ -405,10 +405,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                                     cvalAttachment.ErrorMessage = DesignRs.SpecifiedFileEmpty;
                                     args.IsValid = false;
                                 }
-
-                                // The page still advances when the file is empty. The failed
-                                // validation then stops the Next handlers that check Page.IsValid.
-                                WizardForm.ActivePageIndex++;
+                                else
+                                {
+                                    WizardForm.ActivePageIndex++;
+                                }
                             }
                             else
                             {
