@@ -492,16 +492,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 							if (deploymentService.ValidateImportedPackage(filePath, solutionId, importType))
 							{
 								// The empty-file check runs only after the package validates, and
-								// the page index is still advanced below, so an empty file can
-								// move the wizard forward while the validator reports the file as
-								// empty.
+								// an empty file leaves the page index where it is.
 								if (fileContentLength == 0)
 								{
 									valAttachment.ErrorMessage = DesignRs.SpecifiedFileEmpty;
 									args.IsValid = false;
 								}
-
-								WizardForm.ActivePageIndex++;
+								else
+								{
+									WizardForm.ActivePageIndex++;
+								}
 							}
 							else
 							{
