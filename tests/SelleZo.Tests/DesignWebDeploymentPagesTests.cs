@@ -208,6 +208,21 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void AnUploadOfAnEmptyFileStaysOnTheUploadPageWithItsMessage()
+		{
+			const string Import = "~/Web/UI/Deployment/ImportWorkflowPackage.aspx";
+			site.Probe.ExportForImport("Purchase order", "order.tmp");
+			string page = site.Probe.ProcessPageInSession(Import, "importType=Import", null);
+			string upload = Regex.Match(page, "name=\"([^\"]*rauPackageUpload_ClientState)\"").Groups[1].Value;
+
+			// The upload as its client reports an empty file.
+			page = site.Probe.ProcessPageInSession(Import, "importType=Import", Form(page, upload + "=" + Uri.EscapeDataString("{\"UploadedFiles\":[{\"FileName\":\"order.zip\",\"ContentType\":\"application/zip\",\"ContentLength\":0,\"TempFileName\":\"order.tmp\"}]}"), NameOf(page, "btnUploadNext") + "=Next"));
+
+			Assert.Matches("<span id=\"[^\"]*_cvalAttachment\"[^>]*>Specified file empty</span>", page);
+			Assert.NotEqual("", NameOf(page, "btnUploadNext"));
+		}
+
+		[Fact]
 		public void TheVersionGridListsTheWorkflowsStoredVersions()
 		{
 			Guid workflowId = site.Probe.AddWorkflow("Leave request");
