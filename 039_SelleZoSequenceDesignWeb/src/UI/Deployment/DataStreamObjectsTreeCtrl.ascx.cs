@@ -101,7 +101,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			dataSourceXml = null;
 			// The XML is kept in ViewState because the tree and the cached document do not survive
 			// postbacks.
-			this.ViewState["dataSource"] = xDoc.OuterXml;
+			this.ViewState["dataSource"] = xDoc.DocumentElement != null ? xDoc.OuterXml : null;
 			treeDeploymentElements.DataSource = xSource;
 			treeDeploymentElements.DataBind();
 		}
