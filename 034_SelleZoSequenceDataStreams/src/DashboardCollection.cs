@@ -136,11 +136,20 @@ namespace SelleZo.Sequence.DataStreams
 			}
 
 			/// <summary>
-			/// A replaced dashboard is added to the maps, but the one it replaces keeps its
-			/// entries.
+			/// A replaced dashboard is added to the maps, and the one it replaces is taken out
+			/// first.
 			/// </summary>
 			protected override void SetItem(int index, Dashboard item)
 			{
+				Dashboard old = this[index];
+				if (idToDashboardMap != null)
+				{
+					idToDashboardMap.Remove(old.Id);
+				}
+				if (nameToDashboardMap != null && old.Name != null)
+				{
+					nameToDashboardMap.Remove(old.Name);
+				}
 				base.SetItem(index, item);
 				UpdateMap(item);
 			}
