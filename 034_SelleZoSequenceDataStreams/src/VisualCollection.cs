@@ -141,11 +141,20 @@ namespace SelleZo.Sequence.DataStreams
             }
 
             /// <summary>
-            /// The new item is mapped here, but the entry for the item it replaces is left in
-            /// place.
+            /// The new item is mapped here, and the entry for the item it replaces is taken out
+            /// first.
             /// </summary>
             protected override void SetItem(int index, Visual item)
             {
+                Visual old = this[index];
+                if (idToVisualMap != null)
+                {
+                    idToVisualMap.Remove(old.Id);
+                }
+                if (nameToVisualMap != null && old.Name != null)
+                {
+                    nameToVisualMap.Remove(old.Name);
+                }
                 base.SetItem(index, item);
                 UpdateMap(item);
             }
