@@ -217,7 +217,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 
 		protected void OnAddRowButtonClick( object sender, EventArgs e )
 		{
-			Assignments.Add( new DataActivityQueryFieldAssignment() { FieldName = QueryFields.Where( qf => !Assignments.Any( a => a.FieldName == qf.DataSourceName ) ).FirstOrDefault().DataSourceName, Value = null } );
+			// Nothing is added when no field is left unassigned.
+			var queryField = QueryFields == null ? null : QueryFields.Where( qf => !Assignments.Any( a => a.FieldName == qf.DataSourceName ) ).FirstOrDefault();
+			if ( queryField == null )
+				return;
+			Assignments.Add( new DataActivityQueryFieldAssignment() { FieldName = queryField.DataSourceName, Value = null } );
 			scrollToBottomRow = true;
 
 			RebindAssignmentGrid();
