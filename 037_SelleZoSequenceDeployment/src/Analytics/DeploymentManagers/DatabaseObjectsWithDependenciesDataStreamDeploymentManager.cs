@@ -635,18 +635,21 @@ namespace SelleZo.Sequence.Deployment.Analytics.DeploymentManagers
                     // instead of adding duplicates. The data must therefore contain a fldId
                     // column, since @fldId is bound only from the table's columns. Example for
                     // columns fldId and Name: "DELETE FROM [T] WHERE [fldId] = @fldId; INSERT INTO
-                    // [T] ([fldId],[Name]) VALUES (@fldId,@Name)".
+                    // [T] ([fldId],[Name]) VALUES (@fldId,@p1)". Columns other than fldId are bound as
+                    // @p0, @p1, and so on.
+                    string[] parameterNames = columns.Keys.Select((key, i) => key == "fldId" ? "fldId" : "p" + i.ToString(System.Globalization.CultureInfo.InvariantCulture)).ToArray();
                     dataAdapter.InsertCommand.CommandText =
                         string.Format("DELETE FROM {0}", QuoteIdentifier(ds.TableName))
                         + string.Format(" WHERE [{0}] = @{0};\n ", "fldId")
                         + string.Format("INSERT INTO {0} ({1})", QuoteIdentifier(ds.TableName), string.Join(",", columns.Keys.Select(QuoteIdentifier).ToArray()))
-                        + string.Format(" VALUES (@{0})", string.Join(",@", columns.Keys.ToArray()));
+                        + string.Format(" VALUES (@{0})", string.Join(",@", parameterNames));
 
+                    int parameterIndex = 0;
                     foreach (KeyValuePair<string, DbType> column in columns)
                     {
                         // A size of -1 and a DBNull default leave the actual value to come from
                         // the bound DataTable column, named by SourceColumn, for each row.
-                        IDataParameter parameter = service.CreateInParameter(column.Key, column.Value, -1, DBNull.Value);
+                        IDataParameter parameter = service.CreateInParameter(parameterNames[parameterIndex++], column.Value, -1, DBNull.Value);
                         parameter.SourceColumn = column.Key;
                         dataAdapter.InsertCommand.Parameters.Add(parameter);
                     }
