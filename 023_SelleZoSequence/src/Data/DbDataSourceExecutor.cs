@@ -2,6 +2,7 @@
 using System;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
+using System.Threading;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Runtime;
@@ -44,6 +45,43 @@ namespace SelleZo.Sequence.Data
 		protected object FixNull(object value)
 		{
 			return (value != null ? value : DBNull.Value);
+		}
+
+		/// <summary>
+		/// Runs the two parts on their own threads and waits for both. An exception left on a
+		/// thread would end the process, so the error of either part is thrown again here.
+		/// </summary>
+		protected static void RunOnTwoThreads(ThreadStart first, ThreadStart second)
+		{
+			Exception error = null;
+			ThreadStart[] starts = new ThreadStart[] { first, second };
+			Thread[] threads = new Thread[starts.Length];
+			for (int i = 0; i < starts.Length; i++)
+			{
+				ThreadStart start = starts[i];
+				threads[i] = new Thread(() =>
+				{
+					try
+					{
+						start();
+					}
+					catch (Exception ex)
+					{
+						error = ex;
+					}
+				});
+				threads[i].Start();
+			}
+
+			foreach (Thread thread in threads)
+			{
+				thread.Join();
+			}
+
+			if (error != null)
+			{
+				throw error;
+			}
 		}
 
 		#endregion

@@ -105,45 +105,19 @@ namespace SelleZo.Sequence.Data.OleDb
         {
             int rowNumber = 0;
             object result = null;
-            Exception workerError = null;
             ThreadStart contentThreadStart = new ThreadStart(
                 () =>
                 {
-                    try
-                    {
-                        result = this.Execute(filter, pageSize, pageNumber);
-                    }
-                    catch (Exception err)
-                    {
-                        workerError = err;
-                    }
+                    result = this.Execute(filter, pageSize, pageNumber);
                 }
             );
             ThreadStart countThreadStart = new ThreadStart(
                 () =>
                 {
-                    try
-                    {
-                        rowNumber = this.GetNumberOfRows(filter);
-                    }
-                    catch (Exception err)
-                    {
-                        workerError = err;
-                    }
+                    rowNumber = this.GetNumberOfRows(filter);
                 }
             );
-            Thread contentThread = new Thread(contentThreadStart);
-            Thread countThread = new Thread(countThreadStart);
-            contentThread.Start();
-            countThread.Start();
-
-            contentThread.Join();
-            countThread.Join();
-
-            if (workerError != null)
-            {
-                throw workerError;
-            }
+            RunOnTwoThreads(contentThreadStart, countThreadStart);
 
             totalRowsNumber = rowNumber;
             return result;
@@ -165,13 +139,7 @@ namespace SelleZo.Sequence.Data.OleDb
                     rowNumber = GetNumberOfRows(filter);
                 }
             );
-            Thread contentThread = new Thread(contentThreadStart);
-            Thread countThread = new Thread(countThreadStart);
-            contentThread.Start();
-            countThread.Start();
-
-            contentThread.Join();
-            countThread.Join();
+            RunOnTwoThreads(contentThreadStart, countThreadStart);
 
             totalRowsNumber = rowNumber;
             return result;
@@ -256,13 +224,7 @@ namespace SelleZo.Sequence.Data.OleDb
                     rowNumber = GetNumberOfRows(filter);
                 }
             );
-            Thread contentThread = new Thread(contentThreadStart);
-            Thread countThread = new Thread(countThreadStart);
-            contentThread.Start();
-            countThread.Start();
-
-            contentThread.Join();
-            countThread.Join();
+            RunOnTwoThreads(contentThreadStart, countThreadStart);
 
             totalRowsNumber = rowNumber;
         }
@@ -282,13 +244,7 @@ namespace SelleZo.Sequence.Data.OleDb
                     rowNumber = GetNumberOfRows(filter);
                 }
             );
-            Thread contentThread = new Thread(contentThreadStart);
-            Thread countThread = new Thread(countThreadStart);
-            contentThread.Start();
-            countThread.Start();
-
-            contentThread.Join();
-            countThread.Join();
+            RunOnTwoThreads(contentThreadStart, countThreadStart);
 
             totalRowsNumber = rowNumber;
         }

@@ -141,18 +141,9 @@ namespace SelleZo.Sequence.Data.Sql
             int rowNumber = 0;
             object result = null;
 
-            Exception loadError = null;
-
             ThreadStart loadDataThreadStart = new ThreadStart(() =>
             {
-                try
-                {
-                    result = this.Execute(filter, pageSize, pageNumber);
-                }
-                catch (Exception ex)
-                {
-                    loadError = ex;
-                }
+                result = this.Execute(filter, pageSize, pageNumber);
             });
 
             ThreadStart getCountThreadStart = new ThreadStart(() =>
@@ -160,19 +151,7 @@ namespace SelleZo.Sequence.Data.Sql
                     rowNumber = this.GetNumberOfRows(filter);
                 });
 
-            Thread loadDataThread = new Thread(loadDataThreadStart);
-            Thread getRowCountThread = new Thread(getCountThreadStart);
-
-            loadDataThread.Start();
-            getRowCountThread.Start();
-
-            loadDataThread.Join();
-            getRowCountThread.Join();
-
-            if (loadError != null)
-            {
-                throw loadError;
-            }
+            RunOnTwoThreads(loadDataThreadStart, getCountThreadStart);
 
             totalRowsNumber = rowNumber;
             return result;
@@ -296,14 +275,7 @@ namespace SelleZo.Sequence.Data.Sql
                 rowNumber = this.GetNumberOfRows(filter);
             });
 
-            Thread loadDataThread = new Thread(loadDataThreadStart);
-            Thread getRowCountThread = new Thread(getCountThreadStart);
-
-            loadDataThread.Start();
-            getRowCountThread.Start();
-
-            loadDataThread.Join();
-            getRowCountThread.Join();
+            RunOnTwoThreads(loadDataThreadStart, getCountThreadStart);
 
             totalRowsNumber = rowNumber;
             return result;
@@ -557,14 +529,7 @@ namespace SelleZo.Sequence.Data.Sql
                 rowNumber = this.GetNumberOfRows(filter);
             });
 
-            Thread loadDataThread = new Thread(loadDataThreadStart);
-            Thread getRowCountThread = new Thread(getCountThreadStart);
-
-            loadDataThread.Start();
-            getRowCountThread.Start();
-
-            loadDataThread.Join();
-            getRowCountThread.Join();
+            RunOnTwoThreads(loadDataThreadStart, getCountThreadStart);
 
             totalRowsNumber = rowNumber;
         }
@@ -673,14 +638,7 @@ namespace SelleZo.Sequence.Data.Sql
                 rowNumber = this.GetNumberOfRows(filter);
             });
 
-            Thread loadDataThread = new Thread(loadDataThreadStart);
-            Thread getRowCountThread = new Thread(getCountThreadStart);
-
-            loadDataThread.Start();
-            getRowCountThread.Start();
-
-            loadDataThread.Join();
-            getRowCountThread.Join();
+            RunOnTwoThreads(loadDataThreadStart, getCountThreadStart);
 
             totalRowsNumber = rowNumber;
         }
@@ -1188,14 +1146,7 @@ namespace SelleZo.Sequence.Data.Sql
                     rowNumber = this.GetNumberOfRows(filter);
                 });
 
-            Thread loadDataThread = new Thread(loadDataThreadStart);
-            Thread getRowCountThread = new Thread(getCountThreadStart);
-
-            loadDataThread.Start();
-            getRowCountThread.Start();
-
-            loadDataThread.Join();
-            getRowCountThread.Join();
+            RunOnTwoThreads(loadDataThreadStart, getCountThreadStart);
 
             totalRowsNumber = rowNumber;
             return result;
@@ -1400,14 +1351,7 @@ namespace SelleZo.Sequence.Data.Sql
                 rowNumber = this.GetNumberOfRows(filter);
             });
 
-            Thread loadDataThread = new Thread(loadDataThreadStart);
-            Thread getRowCountThread = new Thread(getCountThreadStart);
-
-            loadDataThread.Start();
-            getRowCountThread.Start();
-
-            loadDataThread.Join();
-            getRowCountThread.Join();
+            RunOnTwoThreads(loadDataThreadStart, getCountThreadStart);
 
             totalRowsNumber = rowNumber;
             return result;
