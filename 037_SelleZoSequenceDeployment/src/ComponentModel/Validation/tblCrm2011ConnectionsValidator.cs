@@ -95,12 +95,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                 catch (Exception ex)
                 {
                     result = false;
-
-                    context.Errors.Add(new ValidationError(
-                            string.Format("tblCrm2011Connections could not be validated: {0}", ex.Message),
-                            ValidationErrorLevel.Error,
-                            "tblCrm2011Connections validator"
-                        ));
+                    AddNotValidatedError(context, "tblCrm2011Connections", ex);
                 }
             }
 

@@ -94,12 +94,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                 catch (Exception ex)
                 {
                     result = false;
-
-                    context.Errors.Add(new ValidationError(
-                            string.Format("tblCrmConnections could not be validated: {0}", ex.Message),
-                            ValidationErrorLevel.Error,
-                            "tblCrmConnections validator"
-                        ));
+                    AddNotValidatedError(context, "tblCrmConnections", ex);
                 }
             }
 

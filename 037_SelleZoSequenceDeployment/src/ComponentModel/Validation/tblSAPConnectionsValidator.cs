@@ -96,12 +96,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                 catch (Exception ex)
                 {
                     result = false;
-
-                    context.Errors.Add(new ValidationError(
-                            string.Format("tblSAPConnections could not be validated: {0}", ex.Message),
-                            ValidationErrorLevel.Error,
-                            "tblSAPConnections validator"
-                        ));
+                    AddNotValidatedError(context, "tblSAPConnections", ex);
                 }
             }
 

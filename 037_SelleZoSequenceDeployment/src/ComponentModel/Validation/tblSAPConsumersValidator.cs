@@ -95,12 +95,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
                 catch (Exception ex)
                 {
                     result = false;
-
-                    context.Errors.Add(new ValidationError(
-                            string.Format("tblSAPConsumers could not be validated: {0}", ex.Message),
-                            ValidationErrorLevel.Error,
-                            "tblSAPConsumers validator"
-                        ));
+                    AddNotValidatedError(context, "tblSAPConsumers", ex);
                 }
             }
 
