@@ -329,6 +329,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
         /// </summary>
         public override void SetRecipient(Recipient recipient)
         {
+            EnsureChildControls();
             string state = this.Page.Request.Form[comboBox.ClientID + "_ClientState"];
             string value = this.Page.Request.Form[comboBox.UniqueID];
 
