@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 			Guid activityId;
 			// The prefix letter is dropped before parsing; if the rest is not a GUID the existing
 			// ActivityRef is kept unchanged.
-			if (Guid.TryParse(SelectedValue.Substring(1), out activityId))
+			if (SelectedValue.Length > 1 && Guid.TryParse(SelectedValue.Substring(1), out activityId))
 			{
 				processRoleRecipient.ActivityRef = new ActivityReference(activityId);
 			}
