@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
                     if (targetActivity != null)
                     {
                         Text = targetActivity.Name + (processRoleRecipient.ProcessRole == ProcessRole.Creator ? " - Creator" : " - Recipient");
-                        Description = WfUtil.GetActivityDisplayName(activity); 
+                        Description = WfUtil.GetActivityDisplayName(targetActivity); 
                     }
                     else
                     {
