@@ -242,6 +242,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             }
 
             var process = attValueHidden.Value.Split(new char[] { ',' }, 2);
+            attValueHidden.Value = string.Empty;
 
             int currIndex;
 
