@@ -52,6 +52,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             }
 
             ScriptManager.RegisterClientScriptBlock(this.Page, this.formatMessageDropDown.GetType(), "lastFormat", string.Format(CultureInfo.InvariantCulture, "var lastMessageFormat = {0};", this.formatMessageDropDown.SelectedValue), true);
+            this.ViewState["lastMessageFormat"] = this.formatMessageDropDown.SelectedValue;
             this.useTemplateCheckBox.Visible = this.IsRollBackMessage;
             this.MessageTemplates.Enabled = !this.IsRollBackMessage;
 
@@ -99,6 +100,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             {
                 this.calculatePerRecipientCheckBox.Enabled = true;
                 this.SetDesignByFormat(this.Message.Format, this.Message.DesigntimeSettings.EnableHtmlPreview);
+                this.MessageBodyEditorEx.EditModes = EditModes.All;
                 this.MessageBodyEditorEx.Enabled = true;
             }
         }
@@ -275,7 +277,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
         private string ParseTextToHtml(string text)
         {
-            if (this.formatMessageDropDown.SelectedValue == "2")
+            if ((this.ViewState["lastMessageFormat"] as string) == "2")
             {
                 // replace enters by <BR>
                 return text.Replace("\n", "<br />");
