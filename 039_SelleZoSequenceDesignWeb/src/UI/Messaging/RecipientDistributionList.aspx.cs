@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             // 2) is only triggered when recipients has never been loaded 
             // or after toggling the distribution type (i.e, using template or not):
             ViewState.Set<bool>("usingTemplate", useTemplate);
-            ViewState.Set<List<RecipientSet>>("recipientSets", recipientSets);
+            ViewState.Set<List<RecipientDefinition>>("recipientSets", recipientSets);
             if (recipientSets.Count == 0)
             {
                 recipientSets.Add(new RecipientDefinition()); //empty recipient set. 
