@@ -198,12 +198,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
 					}
 					break;
 				case RecipientType.ProcessRole:
+					if (this.RecipientListBox.SelectedItem == null)
+						return;
 					recipient = new ProcessRoleRecipient();
 					((ProcessRoleRecipient)recipient).ProcessRole = this.RecipientListBox.SelectedItem.Value.Substring(0, 1) == "C" ? ProcessRole.Creator : ProcessRole.Recipient;
 					((ProcessRoleRecipient)recipient).ActivityRef = new ActivityReference(new Guid(this.RecipientListBox.SelectedItem.Value.Substring(1)));
 					recipient.Name = this.RecipientListBox.SelectedItem.Text;
 					break;
 				case RecipientType.EmployeeRole:
+					if (this.RecipientListBox.SelectedItem == null)
+						return;
 					recipient = new ObsRoleRecipient();
 					pobs.OrganizationRole role = ObsService.GetOrganizationRoleById(actorId);
 					if (role != null)
@@ -286,13 +290,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
 		bool IEqualityComparer<SelleZo.Sequence.Messaging.Recipient>.Equals(SelleZo.Sequence.Messaging.Recipient x, SelleZo.Sequence.Messaging.Recipient y)
 		{
 			if (x is UserRecipient)
-				return (x as UserRecipient).UserId == (y as UserRecipient).UserId;
+				return y is UserRecipient && (x as UserRecipient).UserId == (y as UserRecipient).UserId;
 			if (x is DepartmentRecipient)
-				return (x as DepartmentRecipient).OrgId == (y as DepartmentRecipient).OrgId;
+				return y is DepartmentRecipient && (x as DepartmentRecipient).OrgId == (y as DepartmentRecipient).OrgId;
 			if (x is ObsRoleRecipient)
-				return (x as ObsRoleRecipient).RecipientOrganizationRoleName == (y as ObsRoleRecipient).RecipientOrganizationRoleName;
+				return y is ObsRoleRecipient && (x as ObsRoleRecipient).RecipientOrganizationRoleName == (y as ObsRoleRecipient).RecipientOrganizationRoleName;
 			if (x is ProcessRoleRecipient)
-				return (x as ProcessRoleRecipient).Name == (y as ProcessRoleRecipient).Name;
+				return y is ProcessRoleRecipient && (x as ProcessRoleRecipient).Name == (y as ProcessRoleRecipient).Name;
 			return false;
 		}
 
