@@ -58,6 +58,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         protected override void OnPreRender(EventArgs e)
         {
             base.OnPreRender(e);
+            MoveUpImageButton.Enabled = false;
+            MoveDownImageButton.Enabled = false;
             if (SelectedRecipientPickerListGrid.SelectedIndexes.Count > 0)
             {
                 int itemIndex = ((GridItem)SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0]).ItemIndex;
