@@ -263,7 +263,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             var usingTemplate = MessageEditor.UseTemplate;
 
-            List<RecipientDefinition> recipientSets = null;
+            List<RecipientDefinition> recipientSets = new List<RecipientDefinition>();
 
             if (ViewState.Get<List<RecipientDefinition>>("recipientSets") != null)
             {
@@ -294,7 +294,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
             ViewState.Set<bool>("usingTemplate", usingTemplate);
 
-            ViewState.Set<List<RecipientSet>>("recipientSets", recipientSets);
+            ViewState.Set<List<RecipientDefinition>>("recipientSets", recipientSets);
 
             if (recipientSets.Count == 0)
             {
