@@ -202,9 +202,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 		    foreach (GridViewRow row in parametersGrid.Rows)
 		    {
 		        var text = row.FindControl<TextBox>("txtValue");
-		        // Single quotes are escaped before the value is HTML-encoded and joined into the
-		        // call text.
-		        arguments.Add(SelleZo.Sequence.Web.Security.AntiXss.HtmlEncode(text.Text.Replace("'", "\\'")));
+		        // Each value is joined into the call text as entered.
+		        arguments.Add(text.Text);
 		    }
 
 		    string value = string.Format("{0}({1})", FunctionName, string.Join(",", arguments.ToArray()));
