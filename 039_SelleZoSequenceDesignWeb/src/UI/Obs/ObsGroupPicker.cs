@@ -628,7 +628,7 @@ function ObsSearchBoxClearSelection(sender, eventArgs)
                 }
                 else
                 {
-                    target.Text = (string)DataBinder.Eval(container, owner.DataTextField);
+                    target.Text = (string)DataBinder.Eval(container.DataItem, owner.DataTextField);
                 }
             }
             private void DescriptionLabel_DataBinding(object sender, EventArgs e)
@@ -644,7 +644,7 @@ function ObsSearchBoxClearSelection(sender, eventArgs)
                 }
                 else
                 {
-                    target.Text = (string)DataBinder.Eval(container, owner.DataDescriptionField);
+                    target.Text = (string)DataBinder.Eval(container.DataItem, owner.DataDescriptionField);
                 }
             }
             #endregion
