@@ -29,12 +29,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
         {
             get
             {
-                // This getter and the setter below do not call EnsureChildControls, so using them
-                // before the child controls exist fails on a null search box.
+                // This getter does not call EnsureChildControls, so using it before the child
+                // controls exist fails on a null search box.
                 return this.searchBox.CausesValidation;
             }
             set
             {
+                EnsureChildControls();
                 this.searchBox.CausesValidation = value;
             }
         }
@@ -46,6 +47,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             }
             set
             {
+                EnsureChildControls();
                 this.searchBox.ValidationGroup = value;
             }
         }
@@ -91,8 +93,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
 
 
         /// <summary>
-        /// Like CausesValidation, this passes straight through to the search box and needs it to
-        /// exist already.
+        /// Like CausesValidation, this passes straight through to the search box; reading it needs
+        /// the box to exist already.
         /// </summary>
         [Bindable(false), Category("Behavior"), DefaultValue(false)]
         public bool AutoPostBack
@@ -103,6 +105,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             }
             set
             {
+                EnsureChildControls();
                 this.searchBox.AutoPostBack = value;
             }
         }
@@ -272,6 +275,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
         {
             // The server-side selection is cleared at once; the client-side clear waits for
             // PreRender.
+            EnsureChildControls();
             this.searchBox.ClearSelection();
             this.clearSelection = true;
         }
