@@ -217,8 +217,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
 
 		private void LoadNode(RadTreeNode node)
 		{
-			// The key is "a" followed by the node value, except that value "8" sends "a" alone.
-			var obsGroups = this.ObsService.GetObsSubTree(this.User.UserId, node.Value == "8" ? "a" : "a" + node.Value, false);
+			// The key is "a" followed by the node value.
+			var obsGroups = this.ObsService.GetObsSubTree(this.User.UserId, "a" + node.Value, false);
 
 			foreach (var obsGroup in obsGroups)
 			{
