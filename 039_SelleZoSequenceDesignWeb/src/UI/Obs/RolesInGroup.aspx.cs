@@ -362,7 +362,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                     if (roles.Any(r => r.TitleId == this.Role.RoleId))
                     {
                         ScriptManager.RegisterClientScriptBlock(owner.UpdatePanel1, typeof(Control), "message", "showMessage =true; " +
-                                                                " message = \"" + string.Format(Resources.RsAlerts.ExDistinctOrganizationRoleUsedMoreThanOnce, Role.RoleTitle) + "\";", true);
+                                                                " message = \"" + System.Web.HttpUtility.JavaScriptStringEncode(string.Format(Resources.RsAlerts.ExDistinctOrganizationRoleUsedMoreThanOnce, Role.RoleTitle)) + "\";", true);
                         return;
                     }
                 }
