@@ -119,9 +119,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                 }
                 else if (!string.IsNullOrEmpty(exp.HelpLink) && exp.HelpLink.Contains("ExOrganizationRoleCannotSetDistinst"))
                 {
-                    // This case builds no alert, so the page posts back without any message.
+                    // This case shows the generic save-failed alert.
                     int startIndex = exp.HelpLink.IndexOf("ExOrganizationRoleCannotSetDistinst");
                     string[] msg = exp.HelpLink.Substring(startIndex, exp.HelpLink.Length - startIndex).Split(new string[] { "-|-" }, StringSplitOptions.RemoveEmptyEntries);
+                    outStr.AppendFormat("alert(\"{0}\");\n", AntiXss.JavaScriptEncode(Resources.RsAlerts.FailedSaveDataToTable));
                 }
                 else if (!string.IsNullOrEmpty(exp.HelpLink) && exp.HelpLink.Contains("ExSystemRoleDelete"))
                 {
