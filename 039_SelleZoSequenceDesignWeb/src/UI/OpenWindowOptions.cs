@@ -123,19 +123,19 @@ namespace SelleZo.Sequence.Design.Web.UI
 		}
 
 		/// <summary>
-		/// Setting Left or Top also sets Center: it is true for any non-empty value and false for
+		/// Setting Left or Top also sets Center: it is false for any non-empty value and true for
 		/// Unit.Empty. If both are set, the one set last decides.
 		/// </summary>
 		public Unit Left
 		{
 			get { return left; }
-			set { left = value; Center = left != Unit.Empty; }
+			set { left = value; Center = left == Unit.Empty; }
 		}
 
 		public Unit Top
 		{
 			get { return top; }
-			set { top = value; Center = top != Unit.Empty; }
+			set { top = value; Center = top == Unit.Empty; }
 		}
 
 		public bool Center
