@@ -384,7 +384,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 AuthorizationService.AddActivityPermission(entity);
                 ReturnToPreviusePage(null, null);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                GetService<IUIService>().ShowError("The permission could not be added: " + ex.Message);
+            }
         }
 
         /// <summary>
@@ -406,7 +409,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 // and activity.
                 Response.Redirect(string.Format("ActivityPermissions.aspx{0}", Request.Url.Query), false);
             }
-            catch (System.Exception) { }
+            catch (System.Exception ex)
+            {
+                GetService<IUIService>().ShowError("The permission could not be updated: " + ex.Message);
+            }
         }
 
         protected void ReturnToPreviusePage(object sender, System.EventArgs e)
