@@ -248,6 +248,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Controls
         {
             base.OnPreRender(e);
 
+            SaveChanges();
+
             AuthorizedActionCollection componentActions = RoleManager.Components[this.ComponentName].Actions;
 
             // One permissions row is bound per distinct category, sorted by name; each row binds
