@@ -96,7 +96,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Credentials
         {
             Credential.Name = NameTextBox.Text;
             Credential.Username = UserNameTextBox.Text;
-            Credential.Password = PasswordTextBox.Text;
+            // A blank password keeps a stored credential's password. The credential holds it as
+            // stored, encrypted, and saving encrypts it again, so it is decrypted first. A new
+            // credential has none and takes the blank.
+            if (string.IsNullOrEmpty(PasswordTextBox.Text) && Credential.Password != null)
+            {
+                Credential.Password = Cryptography.Decrypt(Credential.Password);
+            }
+            else
+            {
+                Credential.Password = PasswordTextBox.Text;
+            }
 
             return this.Credential;
         }
