@@ -163,7 +163,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
 			// Lets the group picker's GroupFound event post back asynchronously and refresh the
 			// grid inside the update panel.
-			var asyncTrigger = new AsyncPostBackTrigger() { ControlID = this.GroupSearchTextBox.ClientID, EventName = "GroupFound" };
+			var asyncTrigger = new AsyncPostBackTrigger() { ControlID = this.GroupSearchTextBox.ID, EventName = "GroupFound" };
 			this.updatePanel.Triggers.Add(asyncTrigger);
 
 			/* 
