@@ -546,7 +546,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                         }
                         ImageButton propagateButton = ((ImageButton)item["PropagatePermissionColumn"].Controls[0]);
                         propagateButton.CommandArgument = data.PermissionId.ToString();
-                        propagateButton.OnClientClick = string.Format("if(!$find('{0}').fireCommand('PropagatePermission','{1}'))", item.OwnerTableView.ClientID, propagateButton.CommandArgument);
+                        propagateButton.OnClientClick = string.Format("if(!$find('{0}').fireCommand('PropagatePermission','{1}')) return false;", item.OwnerTableView.ClientID, propagateButton.CommandArgument);
 
                     }
                 }
