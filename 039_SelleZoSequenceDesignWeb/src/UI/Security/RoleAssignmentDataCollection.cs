@@ -275,9 +275,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             private const int HigherCompareResult = 1;
 
             /// <summary>
-            /// Users sort by name, email, then id. Groups sort by name, path, then Id. Expression
-            /// entries sort by Id. Any other pairing, such as a user entry against a group entry,
-            /// reaches the throw at the end, and SortedSet.Add passes that exception on.
+            /// Users sort by name, email, employee id, then Id. Groups sort by name, path, then Id.
+            /// Expression entries sort by Id. Entries of different kinds put users first, then
+            /// groups, then the rest. Any other pairing reaches the throw at the end, and
+            /// SortedSet.Add passes that exception on.
             /// </summary>
             public int Compare(RoleAssignmentData x, RoleAssignmentData y)
             {
@@ -305,7 +306,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                     if (result != 0)
                         return result;
 
-                    return Comparer<int>.Default.Compare(x.EmployeeId.Value, y.EmployeeId.Value);
+                    result = Comparer<int>.Default.Compare(x.EmployeeId.Value, y.EmployeeId.Value);
+                    if (result != 0)
+                        return result;
+
+                    result = CompareIds(x, y);
+                    if (result != 0 || ReferenceEquals(x, y))
+                        return result;
+
+                    return CompareStates(x, y);
                 }
 
                 //ensure expression types do not appear on top if they are not ordered by some user / group
@@ -353,6 +362,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                     return CompareStates(x, y);
                 }
 
+                result = KindRank(x).CompareTo(KindRank(y));
+                if (result != 0)
+                    return result;
+
                 //ensure specified elements appear at top if they are ordered by the specified rule
                 if (x.GroupExpression != null && y.GroupExpression != null ||
                     x.UserExpression != null && y.UserExpression != null ||
@@ -385,6 +398,28 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 {
                     throw new InvalidOperationException();
                 }
+            }
+
+            private int CompareIds(RoleAssignmentData x, RoleAssignmentData y)
+            {
+                if (x.Id < 0 && y.Id < 0)
+                    return Comparer<Int64>.Default.Compare(x.Id, y.Id) * -1;
+
+                if (x.Id >= 0 && y.Id >= 0)
+                    return Comparer<Int64>.Default.Compare(x.Id, y.Id);
+
+                return x.Id >= 0 ? LowerCompareResult : HigherCompareResult;
+            }
+
+            private static int KindRank(RoleAssignmentData item)
+            {
+                if (item.EmployeeId.HasValue)
+                    return 0;
+
+                if (item.GroupId.HasValue)
+                    return 1;
+
+                return 2;
             }
 
             /// <summary>
