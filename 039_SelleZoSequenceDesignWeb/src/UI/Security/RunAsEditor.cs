@@ -78,9 +78,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             }
             set
             {
-                // This setter assigns to the property itself and would recurse without end; the
-                // getter is the only working path.
-                this.Editor = value;
+                // Replaces the editor held in the placeholder, so the getter finds it first.
+                var placeHolder = this.FindControl("PlaceHolder");
+                placeHolder.Controls.Clear();
+                placeHolder.Controls.Add((Control)value);
             }
         }
 
@@ -126,6 +127,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 // Hands the saved credential back to the editor so that what it shows matches what
                 // was stored.
                 this.Editor.Credential = credential;
+                this.Credential = credential;
+                this.IsNew = false;
                 return true;
             }
 
