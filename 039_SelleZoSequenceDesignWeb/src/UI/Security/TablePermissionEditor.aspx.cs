@@ -47,6 +47,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         private static readonly int rowsPerPage = 15;
         private int totalRows;
         private int rowsBoundToAvailableList;
+        private bool permissionSaveFailed;
 
 
 
@@ -354,6 +355,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                     isEntireOrganization = WizardForm.WizardPages[0].FindControl<CheckBox>("PropagateToSubgroupsCheckBox").Checked;
                 }
                 UpdateTablePermissionRecord(permissionAccess, isEntireOrganization);
+                if (permissionSaveFailed)
+                {
+                    return;
+                }
             }
             else if (PermissionList == null || PermissionList.Count == 0)
             {
@@ -399,6 +404,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                             break;
                     }
 
+                }
+
+                if (permissionSaveFailed)
+                {
+                    return;
                 }
 
                 var entityTypeDropdown = WizardForm.WizardPages[0].FindControl<DropDownList>("EntityTypeDropDown");
@@ -452,8 +462,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             {
                 AuthenticationService.AddTablePermission(tablePermissionRecord);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                permissionSaveFailed = true;
+                this.GetService<IUIService>().ShowError(ex.Message);
             }
         }
 
@@ -469,8 +481,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 // After a successful update, the client goes back in browser history.
                 ScriptManager.RegisterStartupScript(this, typeof(Page), "AddAndCloseTheWindow", "window.history.back();\n", true);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                permissionSaveFailed = true;
+                this.GetService<IUIService>().ShowError(ex.Message);
             }
         }
 
@@ -596,6 +610,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             switch (entityTypeDropdown.SelectedItem.Text)
             {
                 case "Users":
+                    CurrentPageNumber = 0;
                     RefreshAvailableEmployees();
                     break;
                 case "Groups":
