@@ -142,7 +142,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Tables
             SelleZo.Sequence.Data.DbPredefinedDataSourceDefinition definition;
             // System table definitions are removed through the administration service and the
             // grid's own delete is cancelled.
-            if (Engine.GetServiceWithCheck<IWorkflowDefinitionService>().DataManager.TryGetDataSourceDefinition(TableId, out definition)
+            if (EnableDelete && Engine.GetServiceWithCheck<IWorkflowDefinitionService>().DataManager.TryGetDataSourceDefinition(TableId, out definition)
                 && definition is SelleZo.Sequence.Data.DbSystemTableDataSourceDefinition)
             {
                 AdministrationService.DeleteSystemDefinition((Guid)item.GetDataKeyValue(keyField), TableId);
