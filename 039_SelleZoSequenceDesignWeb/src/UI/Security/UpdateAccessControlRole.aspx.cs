@@ -141,6 +141,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
 					RedirectDataViewPage();
 				}
+				catch (ThreadAbortException)
+				{
+					throw;
+				}
 				catch (Exception exception)
 				{
 					// An exception leaves the user on the page without a redirect.
