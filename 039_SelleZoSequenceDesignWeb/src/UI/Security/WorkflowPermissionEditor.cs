@@ -49,6 +49,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 	{
         private Control pickerControl;
 
+        private bool permissionSaveFailed;
+
         protected WizardForm WizardForm;
 
         protected WizardTemplatedPage AssignPermissionsPage;
@@ -488,6 +490,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
                         #endregion
                 }
+
+                // The list page opens only when every selected entity was saved.
+                if (!permissionSaveFailed)
+                {
+                    ReturnToPreviousePage(null, null);
+                }
             }
             #endregion
         }
@@ -508,13 +516,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             try
             {
                 AuthorizationService.AddWorkflowPermission(permission);
-                // Called after every successful add. The redirect does not end the request, so a
-                // multi-select loop goes on adding the remaining entities.
-                ReturnToPreviousePage(null,null);
             }
             catch (Exception)
             {
+                permissionSaveFailed = true;
+                ShowSaveError("One or more permissions could not be saved.");
             }
+        }
+
+        private void ShowSaveError(string message)
+        {
+            ScriptManager.RegisterStartupScript(this, typeof(Page), "PermissionSaveError", String.Format("alert('{0}');", message), true);
         }
 
         protected void ReturnToPreviousePage(object sender, EventArgs e)
@@ -548,6 +560,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 }
                 catch (Exception)
                 {
+                    ShowSaveError("The permission could not be updated.");
                 }
             }
         }
