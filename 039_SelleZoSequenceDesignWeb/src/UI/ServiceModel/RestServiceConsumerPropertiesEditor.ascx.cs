@@ -546,10 +546,11 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
                     }
 
                     ServiceDescription newDescription = CopyServiceDescription(this.ServiceDescription);
-                    // The new import refers to the schema object rather than a namespace. The
-                    // delete handler finds imports by that object reference.
+                    // The new import names the target namespace of the schema. The delete
+                    // handler finds imports by that namespace.
                     XmlSchemaImport importedSchema = new XmlSchemaImport();
                     importedSchema.Schema = newSchema;
+                    importedSchema.Namespace = newSchema.TargetNamespace;
                     GetDefaultSchema(newDescription.Types.Schemas).Includes.Add(importedSchema);
                     newDescription.Types.Schemas.Add(newSchema);
                     this.ServiceDescription = CopyServiceDescription(newDescription);
@@ -586,10 +587,9 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
                 if (schemaToRemove != null)
                 {
                     XmlSchema defaultSchema = GetDefaultSchema(newDescription.Types.Schemas);
-                    // The import is matched by the schema object. An import created only from a
-                    // namespace has a null Schema and is not matched here.
+                    // The import is matched by the target namespace of the schema being removed.
                     XmlSchemaImport importedSchema =
-                        defaultSchema.Includes.OfType<XmlSchemaImport>().FirstOrDefault(t => t.Schema == schemaToRemove);
+                        defaultSchema.Includes.OfType<XmlSchemaImport>().FirstOrDefault(t => t.Namespace == schemaToRemove.TargetNamespace);
                     if (importedSchema !=null) 
                         defaultSchema.Includes.Remove(importedSchema);
 
