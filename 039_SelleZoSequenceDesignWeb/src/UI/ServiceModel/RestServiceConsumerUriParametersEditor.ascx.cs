@@ -22,6 +22,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 
 		internal void Save()
 		{
+			UriParameters?.Clear();
 			foreach(GridViewRow row in UriParametersGridView.Rows)
 			{
 				TextBox nameTextBox = row.FindControl<TextBox>("UriParameterNameTextBox");
