@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 				RestServiceConsumerUriParametersWizardOptions options = new RestServiceConsumerUriParametersWizardOptions(this, Request.Url.Query);
 				if (!string.IsNullOrEmpty(options.Value))
 				{
-					LosFormatter formatter = new LosFormatter();
+					LosFormatter formatter = new LosFormatter(true, typeof(RestServiceConsumerUriParametersWizard).FullName);
 					Editor.UriParameters = (System.Collections.Generic.Dictionary<string, string>)formatter.Deserialize(options.Value);
 				}
 			}
@@ -84,7 +84,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 				string settings;
 				using (StringWriter writer = new StringWriter())
 				{
-					LosFormatter formatter = new LosFormatter();
+					LosFormatter formatter = new LosFormatter(true, typeof(RestServiceConsumerUriParametersWizard).FullName);
 					formatter.Serialize(writer, Editor.UriParameters);
 					settings = writer.ToString();
 				}
