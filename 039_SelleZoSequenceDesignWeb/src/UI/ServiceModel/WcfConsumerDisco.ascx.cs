@@ -527,8 +527,11 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 			}
 			catch (Exception ex)
 			{
-				// Any failure drops the definition so a half-discovered consumer cannot be saved.
-				Definition = null;
+				// Any failure drops a new definition so a half-discovered consumer cannot be saved.
+				if (IsNew)
+				{
+					Definition = null;
+				}
 				DiagnosticUtility.Designtime.TraceErrorData(ex);
 				// An exception message of exactly "uri" is replaced with a readable text; all
 				// others use the exception's own message.
