@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
                 {
                     src = app.GetWindowUrl(app.Frame);
                 }
-                src += "&dteRenderMode=frameset";
+                src += (src.IndexOf('?') < 0 ? "?" : "&") + "dteRenderMode=frameset";
 
                 writer.Write("<iframe id=\"dteAppFrame\" style=\"width:100%; height:100%;\" frameborder=\"0\" src=\"" + HttpUtility.HtmlAttributeEncode(src) + "\"></iframe>");
             }
