@@ -275,7 +275,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
                     var fileName = categoryName + extension;
                     fileName = System.IO.File.Exists(System.IO.Path.Combine(defaultImagePath, fileName)) ? fileName : "default" + extension;
 
-                    var image = System.Drawing.Image.FromFile(defaultImagePath + @"\" + fileName);
+                    using (var image = System.Drawing.Image.FromFile(defaultImagePath + @"\" + fileName))
                     if (image != null)
                     {
                         lock (image)
@@ -324,10 +324,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
             if (String.IsNullOrEmpty(ifModifiedSince) || !DateTime.TryParse(ifModifiedSince, out lastModified))
             {
                 lastModified = DateTime.Now.AddMinutes(-1);
+                expires = lastModified.AddDays(1);
+                return true;
             }
 
             expires = lastModified.AddDays(1);
-            return expires > DateTime.Now;
+            return expires <= DateTime.Now;
         }
     }
 }
