@@ -39,6 +39,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
 
         protected override void OnPreRender(EventArgs e)
         {
+            base.OnPreRender(e);
             UIExtensions.RegisterControlOnClient(this, this);
         }
     }
