@@ -186,23 +186,23 @@ namespace SelleZo.Sequence.Design.Web.UI
         public Unit Left
         {
             get { return left; }
-            // Setting Left to any non-empty unit also turns Center on, and an empty unit turns it
-            // off.
+            // Setting Left to any non-empty unit also turns Center off, and an empty unit turns it
+            // on.
             set
             {
                 left = value;
-                Center = (left != Unit.Empty);
+                Center = (left == Unit.Empty);
             }
         }
 
         public Unit Top
         {
             get { return top; }
-            // Same rule as Left: a non-empty Top turns Center on, an empty one turns it off.
+            // Same rule as Left: a non-empty Top turns Center off, an empty one turns it on.
             set
             {
                 top = value;
-                Center = (top != Unit.Empty);
+                Center = (top == Unit.Empty);
             }
         }
 
