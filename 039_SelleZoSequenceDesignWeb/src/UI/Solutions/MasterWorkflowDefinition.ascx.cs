@@ -105,6 +105,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Solutions
                     Host.GetService<IWorkflowDesignService>().AddWorkflow(newWorkflow);
 
                     masterWorkflowReference = new ActiveWorkflowReference(newWorkflow.Space.Id);
+
+                    // The created workflow now exists, so later saves select it as an existing one.
+                    NewWorkflow.Checked = false;
+                    ExistingWorkflow.Checked = true;
+                    workspaceComboBox.Text = newWorkflow.Space.Name;
+                    workspaceComboBox.SelectedValue = newWorkflow.Space.Id.ToString();
+                    SetVisibleControls();
                 }
 
                 if (masterWorkflowReference != null)
