@@ -52,12 +52,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Solutions
         #region Public Methods
 
         /// <summary>
-        /// Replaces the solution's whole view list with the working list. Views of other types,
-        /// which the editor never loaded, are dropped by the Clear.
+        /// Replaces the solution's URL views with the working list. Views of other types, which
+        /// the editor never loaded, are kept.
         /// </summary>
         public override void SaveTo(Solution component)
         {
+            var otherViews = component.Views.OfType<SolutionView>().Where(v => !(v is AspUrlSolutionView)).ToList();
             component.Views.Clear();
+            foreach (SolutionView view in otherViews)
+                component.Views.Add(view);
             foreach (SolutionView view in Views)
                 component.Views.Add(view);
         }
@@ -337,6 +340,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Solutions
                 {
                     lastDirectorySeparator = i;
                 }
+            }
+
+            if (i == path1.Length && i < path2.Length && path2[i] == '/')
+            {
+                lastDirectorySeparator = i;
             }
 
             if (i == 0)
