@@ -65,7 +65,7 @@ namespace SelleZo.Sequence.Design.Web.UI.SourceControl
             ActsCheckBoxTd.Visible = workflowChecked;
 
             HtmlTableCell FutureInstancesOnlyCheckBoxTd = SourceControlPage.ContentTemplateContainer.FindControl<HtmlTableCell>("FutureInstancesOnlyCheckBoxTd");
-            FutureInstancesOnlyCheckBoxTd.Visible = workflowChecked && WebConfigurationManager.AppSettings["AllowVersioning"].ToLower() == "yes";
+            FutureInstancesOnlyCheckBoxTd.Visible = workflowChecked && string.Equals(WebConfigurationManager.AppSettings["AllowVersioning"], "yes", StringComparison.OrdinalIgnoreCase);
 		}
 
         private void OnOkButtonClick(object sender, EventArgs e)
