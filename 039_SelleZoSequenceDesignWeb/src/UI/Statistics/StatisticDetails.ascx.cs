@@ -100,7 +100,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 
             if (!e.IsValid && sm != null && sm.IsInAsyncPostBack)
                 System.Web.UI.ScriptManager.RegisterStartupScript(this, typeof(StatisticDetails), "NameAlreadyExists",
-                    "var nameAlreadyExists = \" - " + AntiXss.JavaScriptEncode(cvName.ErrorMessage, false) + "\";\\n", true);
+                    "var nameAlreadyExists = \" - " + AntiXss.JavaScriptEncode(cvName.ErrorMessage, false) + "\";\n", true);
 		}
 	}
 }
