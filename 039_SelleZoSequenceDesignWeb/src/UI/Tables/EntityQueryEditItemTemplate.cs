@@ -546,7 +546,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
 					EntityProperty item = keyMembers[i];
 
 					// An empty part, as in ",7", sets that key to null.
-					if (string.IsNullOrEmpty(selectedValue[i]))
+					if (i >= selectedValue.Length || string.IsNullOrEmpty(selectedValue[i]))
 					{
 						values[item.Name] = null;
 					}
