@@ -61,13 +61,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
                             // Version 2 gives the value "5,2".
                             string[] multipleValues = dValue.Split(',');
                             var valueBuilder = new System.Text.StringBuilder();
+                            bool firstValue = true;
 
                             foreach (string v in multipleValues)
                             {
                                 // The first value is added bare and later ones get a leading
                                 // comma, so there is no leading separator.
-                                if (valueBuilder.Length == 0)
+                                if (firstValue)
                                 {
+                                    firstValue = false;
                                     valueBuilder.Append(DataBinder.GetPropertyValue(dataItem, v, null));
                                 }
                                 else
