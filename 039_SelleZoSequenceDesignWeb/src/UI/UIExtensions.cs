@@ -684,7 +684,7 @@ function __windowOpen(url, urlmodifier, name, features, replace, center, leftw, 
                 return window.showModalDialog(u,name,features, null, originalEvent, window, isModal);
     }
     else
-        return window.open(u, name);
+        return window.open(u, name, features, replace);
 }
 ";
 
