@@ -158,6 +158,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
 					SelectedDefinitionName = wsConsumer.Name;
 				}
 			}
+			else
+			{
+				SelectedDefinitionName = null;
+			}
 
 			// Raised even when the selected value is empty, so listeners also hear about a cleared
 			// selection.
