@@ -113,13 +113,15 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             set;
         }
 
+        public DatePickerControl()
+        {
+            // Enabled defaults to true, and a value assigned from markup or code takes effect.
+            this.Enabled = true;
+        }
+
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-
-            // Enabled is true from Init onward, so only a value assigned after this point takes
-            // effect.
-            this.Enabled = true;
         }
         /// <summary>
         ///		Verify the setting of the date picker's id and width.
