@@ -226,7 +226,10 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
 
             mb.ApplyStyleSheetSkin(mb.Page);
 
-            mb.Caption = info.Caption;
+            if (!String.IsNullOrEmpty(info.Caption))
+            {
+                mb.Caption = info.Caption;
+            }
             mb.MessageBoxIconImagesFolder = info.MessageBoxIconImagesFolder;
             mb.StylesLocation = info.StylesLocation;
 
@@ -638,7 +641,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             }
             else if (!string.IsNullOrEmpty(SourceControlId))
             {
-                Control sourceControl = FindControl(SourceControlId);
+                Control sourceControl = (NamingContainer ?? page).FindControl(SourceControlId);
                 if (sourceControl != null)
                 {
                     sourceControlClientId = sourceControl.ClientID;
