@@ -350,7 +350,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
                 selectedObject = null;
                 bindingRequired = true;
                 EnsureSelectedObject();
-                CreateChildControls(false);
+                CreateChildControls(true);
                 this.Update();
             }
             base.OnPreRender(e);
