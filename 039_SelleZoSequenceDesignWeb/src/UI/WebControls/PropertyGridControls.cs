@@ -148,6 +148,20 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         {
             SetValue(dropdown.SelectedValue);
         }
+        protected override object ConvertValueBack(object value)
+        {
+            if (value is string && !Converter.CanConvertTo(TypeDescriptorContext, typeof(ListItem)) && Converter.CanConvertFrom(typeof(string)))
+            {
+                try
+                {
+                    return Converter.ConvertFromInvariantString(TypeDescriptorContext, (string)value);
+                }
+                catch
+                {
+                }
+            }
+            return base.ConvertValueBack(value);
+        }
     }
     /// <summary>
     /// Base editor for one property, built inside its own conditional update panel so edits refresh
@@ -328,9 +342,9 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
                     if (uiService != null)
                     {
                         // On a checkout failure the grid is rebuilt, so the old value shows again,
-                        // before the error is shown; row is dereferenced here and must be
-                        // non-null.
-                        row.PropertyGrid.OnRefreshGrid();
+                        // before the error is shown; the parent row is used when the context is
+                        // not a row.
+                        (row ?? Row).PropertyGrid.OnRefreshGrid();
                         uiService.ShowError(ex);
                         return;
                     }
