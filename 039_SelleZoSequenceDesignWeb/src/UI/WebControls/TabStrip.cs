@@ -200,7 +200,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls {
         }
 
         protected override void Render(HtmlTextWriter writer) {
-            foreach (TabStripItem tab in this.tabs) {
+            foreach (TabStripItem tab in this.Tabs) {
                 // Disabled wins over selected, so a disabled tab that is selected still gets the
                 // disabled style.
                 if (!tab.Enabled) {
@@ -220,8 +220,8 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls {
         protected virtual void OnTabStripItemCommand(object sender, CommandEventArgs e) {
             TabStripItem item = (TabStripItem)sender;
 
-            // Tabs that cause validation do not switch while the page is invalid.
-            if (item.CausesValidation && !this.Page.IsValid) {
+            // Tabs that cause validation do not switch on a click while the page is invalid.
+            if (item.CausesValidation && e != null && !this.Page.IsValid) {
                 return;
             }
             if (this.OnSelectedIndexChanging()) {
