@@ -96,6 +96,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            this.EnsureChildControls();
             // This adds whatever handlers are attached to ToolboxTabCreating at this moment.
             // Handlers attached to this event after OnLoad are not passed on to the container.
             toolboxContainer.ToolboxTabCreating += ToolboxTabCreating;
