@@ -280,7 +280,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
                 if (!string.IsNullOrEmpty(onClientSelectedWorkflowTypeChanged))
                 {
-                    callback.Append("if (" + wfId + ".value != arr[0] && " + wfSpaceId + ".value != arr[1]) {");
+                    callback.Append("if (" + wfId + ".value == arr[0] && " + wfSpaceId + ".value != arr[1]) {");
                     callback.Append(onClientSelectedWorkflowTypeChanged + "(e);");
                     callback.Append("if (e.cancel) { return false; }");
                     callback.Append("}");
