@@ -192,7 +192,12 @@ namespace SelleZo.Sequence.Design.Web.UI
 			SetNameUnique.ErrorMessage = Rs.NameUnique;
 
 			// Rebinds on every render so the grid matches Items after any add, delete or move in
-			// this request.
+			// this request. On a postback the typed values are read back first, so a save refused
+			// as invalid keeps them.
+			if (IsPostBack)
+			{
+				ExtractEditedItems();
+			}
 			ItemsGrid.Rebind();
 
 			base.OnPreRender(e);
@@ -449,6 +454,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
 			SetEditIndexes();
 			ItemsGrid.Rebind();
+			ItemsGrid.SelectedIndexes.Clear();
 			ItemsGrid.SelectedIndexes.Add(newIndex);
 		}
 
