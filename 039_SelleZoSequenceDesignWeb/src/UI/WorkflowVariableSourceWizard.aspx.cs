@@ -82,7 +82,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 
 					// With no destination type in the query string, or an unresolvable one, the
 					// expression's own type is the target and the types always match.
-					Type destinationType = Type.GetType(Request.QueryString["exprClrType"]) ?? expressionReturnType;
+					Type destinationType = (string.IsNullOrEmpty(Request.QueryString["exprClrType"]) ? null : Type.GetType(Request.QueryString["exprClrType"])) ?? expressionReturnType;
 
 					// The result has the form "expression|type|flag". The flag is true when the
 					// destination keeps or takes this type and false when the value will be
