@@ -93,7 +93,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
             #endregion
 
 			//Return the new property descriptor collection
-			return new PropertyDescriptorCollection(new PropertyDescriptor[] { Name, type, IsAbstract, Block, Final, IsMixed, id, new XmlSchemaAnnotationPropertyDescription() });
+			return new PropertyDescriptorCollection(new PropertyDescriptor[] { Name, type, IsAbstract, Block, Final, IsMixed, id, new XmlSchemaAnnotationPropertyDescription(readOnlyAttr) });
 		}
 		#endregion
 
@@ -709,6 +709,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 
 		internal XmlSchemaAnnotationPropertyDescription()
 			: base("Annotation", new Attribute[] { Cm.GeneralCategory, new EditorAttribute(typeof(MultilineStringWebUITypeEditor), typeof(IWebUITypeEditor)) })
+		{
+		}
+
+		internal XmlSchemaAnnotationPropertyDescription(ReadOnlyAttribute readOnlyAttr)
+			: this(new Attribute[] { Cm.GeneralCategory, new EditorAttribute(typeof(MultilineStringWebUITypeEditor), typeof(IWebUITypeEditor)), readOnlyAttr })
 		{
 		}
 
