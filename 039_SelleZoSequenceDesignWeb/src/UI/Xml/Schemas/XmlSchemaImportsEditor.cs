@@ -258,6 +258,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas {
 					                                        	// repeater is rebound right after to refresh stored
 					                                        	// indexes.
 					                                        	schemas.RemoveAt(schemaIndex);
+					                                        	if (schemaIndex < selectedXmlSchemaIndex) {
+					                                        		selectedXmlSchemaIndex--;
+					                                        	}
 					                                        });
 					
 					BindSchemasRepeater();
@@ -299,8 +302,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas {
 			XmlSchemas schemas = XmlSchemas;
 			
 			// A namespace may appear only once, except the replaced schema itself and the selected
-			// schema's namespace. SelectedXmlSchema is read per item here, so it must not be null.
-			if (schemas.Any(s => s != currentSchema && s.TargetNamespace != SelectedXmlSchema.TargetNamespace && s.TargetNamespace == newSchemaNamespace)) {
+			// schema's namespace, if a schema is selected.
+			XmlSchema selectedXmlSchema = SelectedXmlSchema;
+			if (schemas.Any(s => s != currentSchema && (selectedXmlSchema == null || s.TargetNamespace != selectedXmlSchema.TargetNamespace) && s.TargetNamespace == newSchemaNamespace)) {
 				//schema with this namespace already included
 				string error = string.Format(CultureInfo.CurrentUICulture, DesignRs.ExXsdImportsSchemaExists, newSchemaNamespace);
 				ShowError(error);
@@ -322,7 +326,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas {
 			                                              			}
 			                                              		}
 			                                              		
-			                                              		XmlSchemaImport import = new XmlSchemaImport() { Schema =  newSchema };
+			                                              		XmlSchemaImport import = new XmlSchemaImport() { Schema =  newSchema, Namespace = newSchemaNamespace };
 			                                              		selectedSchema.Includes.Add(import);
 			                                              	}
 			                                              	
