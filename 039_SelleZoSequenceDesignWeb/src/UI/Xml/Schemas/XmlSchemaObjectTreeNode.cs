@@ -96,11 +96,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
         {
             get
             {
-                if (isReadOnly)
-                {
-                    return true;
-                }
-
                 if (isReadOnlyRecursive)
                 {
                     return true;
@@ -196,9 +191,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 
             if (IsReadOnly)
             {
-                // XOR clears Delete only if the subclass set it; if it was not set, this line
-                // would add it.
-                action ^= XmlSchemaObjectTreeNodeAction.Delete;
+                // Clears Delete whether or not the subclass set it.
+                action &= ~XmlSchemaObjectTreeNodeAction.Delete;
             }
 
             return action;
