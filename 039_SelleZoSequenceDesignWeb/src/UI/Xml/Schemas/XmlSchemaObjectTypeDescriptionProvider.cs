@@ -29,11 +29,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
         public override ICustomTypeDescriptor GetTypeDescriptor(Type objectType, Object instance)
         {
             // Only tree nodes get a custom descriptor. A bare XmlSchemaObject or any other
-            // instance falls through to null, so TypeDescriptor uses its default description.
+            // instance falls through to the base provider, which gives the default description.
             IXmlSchemaObjectTreeNode node = instance as IXmlSchemaObjectTreeNode;
 
             if (node == null)
-                return null;
+                return base.GetTypeDescriptor(objectType, instance);
 
             // The read-only flag comes from the node, not the schema object, so the same schema
             // object can appear editable or locked depending on the node that wraps it.
