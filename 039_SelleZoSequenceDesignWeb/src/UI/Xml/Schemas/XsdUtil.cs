@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 			builtInTypes.Add(new XmlQualifiedName("decimal", namespaceUri), "decimal");
 			builtInTypes.Add(new XmlQualifiedName("float", namespaceUri), "float");
 			builtInTypes.Add(new XmlQualifiedName("double", namespaceUri), "double");
-			builtInTypes.Add(new XmlQualifiedName("Duration", namespaceUri), "Duration");
+			builtInTypes.Add(new XmlQualifiedName("duration", namespaceUri), "duration");
 			builtInTypes.Add(new XmlQualifiedName("dateTime", namespaceUri), "dateTime");
 			builtInTypes.Add(new XmlQualifiedName("gYearMonth", namespaceUri), "gYearMonth");
 			builtInTypes.Add(new XmlQualifiedName("gYear", namespaceUri), "gYear");
