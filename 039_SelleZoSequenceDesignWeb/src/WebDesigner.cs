@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.Design.Web
         }
 
         /// <summary>
-        /// Only the typed overload checks for null; the untyped one used by the host does not.
+        /// The untyped overload used by the host forwards here, so both check for null.
         /// </summary>
         public virtual void Initialize(T component)
         {
@@ -121,7 +121,7 @@ namespace SelleZo.Sequence.Design.Web
         void IWebDesigner.Initialize(object component)
         {
             // A component not of type T throws InvalidCastException.
-            this.component = (T)component;
+            this.Initialize((T)component);
         }
 
         #endregion
