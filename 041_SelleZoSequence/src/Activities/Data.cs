@@ -387,7 +387,7 @@ namespace SelleZo.Sequence.Activities
 
         /// <summary>
         /// Checks that each key matches a persistent member's data source name, ignoring case, and
-        /// throws otherwise. The original keys are kept and nothing is renamed, so a null input
+        /// throws otherwise. Each key is replaced by the matched member's property name; a null input
         /// returns null.
         /// </summary>
         private static Dictionary<string, object> ConvertDataSourceNameToEntityProperty(EntityQuery queryType, IDictionary<string, object> values)
@@ -416,7 +416,7 @@ namespace SelleZo.Sequence.Activities
                     if (member == null)
                         throw ThrowUtilEx.EntityPropertyDataSourceNameDoesNotExist(queryType.Name.LocalName, name);
 
-                    ret[name] = v.Value;
+                    ret[(string)member.Name] = v.Value;
                 }
             }
 
