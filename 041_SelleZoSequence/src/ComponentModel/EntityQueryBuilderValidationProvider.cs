@@ -128,6 +128,18 @@ namespace SelleZo.Sequence.ComponentModel
 
                 var dataSourceDefinition = GetDataSources(context)[EntityType.DataSource] as DbTableDataSourceDefinition;
 
+                if (dataSourceDefinition == null)
+                {
+                    var error = new ValidationError(
+                        string.Format("The data source {0} of query {1} is not a table data source", EntityType.DataSource, Instance.Name),
+                        ValidationErrorLevel.Error,
+                        null,
+                        context.SourceFullPath,
+                        Instance);
+                    context.Errors.Add(error);
+                    return;
+                }
+
                 ValidateDataSourceDefinition(dataSourceDefinition, context);
 
                 var dataSourceState = DbTableDataSourceDefinitionValidationState.GetTableDataSourceStateFromContext(context, dataSourceDefinition.TableFullName);
