@@ -27,11 +27,13 @@ namespace SelleZo.Sequence.ComponentModel
         ///<param name="context">The context.</param>
         public override void Validate(object instance, string memberName, object value, ValidationContext context)
         {
-            // The base required check runs first, but its errors do not stop the checks below, so
-            // a null name reaches the regex calls.
+            // The base required check runs first and reports a null name, which then skips the
+            // checks below.
             base.Validate(instance, memberName, value, context);
 
             var name = value as string;
+            if (name == null)
+                return;
             EntityContainerBuilder container = null;
 
             // The attribute is applied to both query builders and query reference builders; any
@@ -121,8 +123,12 @@ namespace SelleZo.Sequence.ComponentModel
                     var workspace = (IEntityModelWorkspace)context.Provider.GetService(typeof(IEntityModelWorkspace));
 
                     // The part before the first slash is the container namespace, resolved
-                    // relative to the model namespace; a path without a slash makes IndexOf return
-                    // -1 and Substring throw.
+                    // relative to the model namespace; a path without a slash is reported as not found.
+                    if (Instance.ReferencePath.IndexOf("/") < 0)
+                    {
+                        context.Errors.Add(new ValidationError(string.Format(RsEx.CmValQueryReferencePathNotFound, Instance.ReferencePath, Instance.ReferencePath), ValidationErrorLevel.FatalError, null, context.SourceFullPath, Instance));
+                        return;
+                    }
                     var itemNamespace = new EntityNamespace(Instance.ReferencePath.Substring(0, Instance.ReferencePath.IndexOf("/")));
 
                     var containerNamespace = modelNamespace.MakeAbsolute(itemNamespace);
