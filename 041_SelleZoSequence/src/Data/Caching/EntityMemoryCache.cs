@@ -384,6 +384,13 @@ namespace SelleZo.Sequence.Data.Caching
                 if (this.state == ActiveState && this.changeMonitors.TryAdd(monitor.UniqueId, monitor))
                 {
                     monitor.Activate(OnMonitorDisposed);
+
+                    // A dispose that began after the state check may have taken its snapshot
+                    // before this monitor was added.
+                    if (Volatile.Read(ref this.state) != ActiveState)
+                    {
+                        monitor.Dispose();
+                    }
                 }
                 else
                 {
