@@ -291,7 +291,7 @@ namespace SelleZo.Sequence.Data {
         /// </summary>
         private object ExecuteRow(EntityQuery query, params object[] keys) {
             if (IsTableQuery(query)) {
-                return this.GetQuery(query.Name.LocalName).FirstOrDefaultByKey(keys);
+                return this.GetQuery((string)query.Name).FirstOrDefaultByKey(keys);
             } else {
                 if (!query.IsParameterizable) {
                     throw ThrowUtilEx.EntityQueryDoesNotSupportParameters(query.Name.LocalName);
