@@ -72,7 +72,7 @@ namespace SelleZo.Sequence.Data
                         {
                             var fragment = this.EntityModelFragment;
                             // With an empty fragment no factory is built and null is returned, so
-                            // GetDefaultEntityModel would fail on it.
+                            // GetDefaultEntityModel returns no model for it.
                             if( !String.IsNullOrEmpty( fragment ) )
                             {
                                 this.entityModelFactory = XmlEntityModelFactory.FromXml( fragment );
@@ -99,7 +99,13 @@ namespace SelleZo.Sequence.Data
                 workspace = context.Provider.GetService<IEntityModelWorkspace>();
             }
 
-            return this.EntityModelFactory.GetModel( workspace );
+            EntityModelFactory factory = this.EntityModelFactory;
+            if( factory == null )
+            {
+                return null;
+            }
+
+            return factory.GetModel( workspace );
         }
 
         internal void CloneTo( EntityDataModel dataModel )
