@@ -847,18 +847,28 @@ namespace SelleZo.Sequence.Data
         }
 
         /// <summary>
-        /// Throws if a model for ns already exists. GetDataModel builds and stores the model when
-        /// no row exists, so the check is expected to find it and fail.
+        /// Throws if a model for ns already exists. For an external namespace the check looks only
+        /// at the context and the database, so it does not build or store a model.
         /// </summary>
         public EntityDataModel CreateExternalDataModel(EntityNamespace ns, string tableName)
         {
             EntityDataModel dataModel = null;
+            bool exists = false;
             try
             {
-                dataModel = GetDataModel(ns);
+                if (this.externalNamespacesProvider.FilterNamespace(ns))
+                {
+                    var schemeSplitted = ns.Scheme.Split('.');
+                    var key = schemeSplitted.Length >= 2 && schemeSplitted[1] == DbConnectionDefinition.DefaultConnectionName ? new EntityNamespace(ExternalNamespacePrefix, ns.Container) : ns;
+                    exists = context.Search(key) != null || this.GetDataModelFromDatabase(key) != null;
+                }
+                else
+                {
+                    dataModel = GetDataModel(ns);
+                }
             }
             catch (InvalidOperationException) { }
-            if (dataModel != null)
+            if (dataModel != null || exists)
             {
                 throw new InvalidOperationException(string.Format(RsEx.ExExternalDataModelExists, ns));
             }
