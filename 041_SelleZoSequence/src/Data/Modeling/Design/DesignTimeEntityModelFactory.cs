@@ -47,7 +47,7 @@ namespace SelleZo.Sequence.Data.Modeling.Design
             // Passing null means the check against existing names is skipped and the name falls
             // back to the default prefix, so the result is that prefix followed by the next free
             // number.
-            return CreateValidQueryName(null, container);
+            return CreateValidQueryName(null, container, false);
         }
 
         /// <summary>
@@ -412,9 +412,9 @@ namespace SelleZo.Sequence.Data.Modeling.Design
             {
                 if (element != null)
                 {
-                    // The stored element is the whole former inspector node, so on save it is
-                    // nested inside the new node rather than merged into it.
-                    inspectorNode.Add(element);
+                    // The stored element is the whole former inspector node, so on save its
+                    // attributes and content replace those of the new node.
+                    inspectorNode.ReplaceAll(element.Attributes(), element.Nodes());
                 }
             }
 
