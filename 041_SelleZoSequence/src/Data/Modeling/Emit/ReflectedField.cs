@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.Data.Modeling.Emit
 			get
 			{
 				if(this.underlyingReflectedField != null)
-					return this.underlyingReflectedField.FieldType;
+					return this.underlyingReflectedField.ReflectedType;
 				return null;
 			}
 		}
