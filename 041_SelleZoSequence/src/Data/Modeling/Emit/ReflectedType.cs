@@ -181,9 +181,9 @@ namespace SelleZo.Sequence.Data.Modeling.Emit
                     return underlyingReflectedType.UnderlyingSystemType;
                 }
 
-                // A synthetic type has no runtime type of its own, so callers that resolve
-                // UnderlyingSystemType receive the base type instead; this may be null.
-                return this.baseType;
+                // A synthetic type has no runtime type of its own, so it stands in as its own
+                // underlying system type.
+                return this;
             }
         }
 
@@ -204,7 +204,7 @@ namespace SelleZo.Sequence.Data.Modeling.Emit
         {
             get
             {
-                return false;
+                return underlyingReflectedType != null && underlyingReflectedType.IsGenericType;
             }
         }
 
