@@ -84,7 +84,7 @@ namespace SelleZo.Sequence.Data.Modeling.Emit
             else
             {
                 Type returnType;
-                IReflectedMethod method = CreateQueryMethod(contextType, builder.Name, builder.Attribute, out returnType);
+                IReflectedMethod method = CreateQueryMethod(contextType, builder.Name, queryAttribute, out returnType);
                 IReflectedParameter returnParameter = new ReflectedParameter(null, returnType, method, -1, ParameterAttributes.Retval);
 
                 method.AddParameter(returnParameter);
