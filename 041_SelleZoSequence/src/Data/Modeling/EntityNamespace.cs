@@ -151,7 +151,8 @@ namespace SelleZo.Sequence.Data.Modeling
 
 		public override int GetHashCode()
 		{
-			return this.ToString().ToLower().GetHashCode();
+			var schemePart = this.scheme == null ? string.Empty : this.scheme.Split('.')[0] + ":";
+			return (schemePart + this.container).ToLower().GetHashCode();
 		}
 
 		public override bool Equals(object obj)
@@ -387,7 +388,7 @@ namespace SelleZo.Sequence.Data.Modeling
 
             if (i == path1.Length && i == path2.Length)
             {
-                return string.Empty;
+                return path2.Substring(lastBackSlash + 1);
             }
 
             var sb = new StringBuilder();
