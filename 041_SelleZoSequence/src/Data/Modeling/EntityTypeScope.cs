@@ -80,7 +80,7 @@ namespace SelleZo.Sequence.Data.Modeling
         /// </devdoc>
         private static void PushItem(EntityType entityType)
         {
-            var stack = GetStack();
+            var stack = GetWritableStack();
             stack.Push(entityType);
         }
 
@@ -89,7 +89,7 @@ namespace SelleZo.Sequence.Data.Modeling
         /// </devdoc>
         private static void PopItem()
         {
-            var stack = GetStack();
+            var stack = GetWritableStack();
             stack.Pop();
             // Freeing the slot once empty keeps an empty stack from lingering in the call context;
             // the next GetStack creates a fresh one.
@@ -133,8 +133,8 @@ namespace SelleZo.Sequence.Data.Modeling
             }
             else
             {
-                // The logical call context flows to child calls, which then share this same stack
-                // instance with the caller.
+                // The logical call context flows to child calls, which then see this same stack
+                // instance as the caller; writers replace it with a copy instead of changing it.
                 stack = CallContext.LogicalGetData(DataSlotName) as Stack<EntityType>;
 
                 if (stack == null)
@@ -144,6 +144,24 @@ namespace SelleZo.Sequence.Data.Modeling
                     stack = new Stack<EntityType>();
                     CallContext.LogicalSetData(DataSlotName, stack);
                 }
+            }
+
+            return stack;
+        }
+
+        /// <devdoc>
+        /// Gets a stack for the current context that can be changed without affecting other flows.
+        /// </devdoc>
+        private static Stack<EntityType> GetWritableStack()
+        {
+            var stack = GetStack();
+
+            if (!WorkflowRuntimeCallContext.IsAvailable())
+            {
+                var items = stack.ToArray();
+                Array.Reverse(items);
+                stack = new Stack<EntityType>(items);
+                CallContext.LogicalSetData(DataSlotName, stack);
             }
 
             return stack;
