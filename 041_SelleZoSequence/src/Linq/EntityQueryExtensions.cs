@@ -531,9 +531,9 @@ namespace SelleZo.Sequence.Linq
 					throw ThrowUtilEx.EntityQueryPropertyValueIsInvalid(queryType.Name.LocalName, property.Name, property.ClrType, value);
 				}
 
-				// The constant takes the runtime type of the converted value, so a null value
-				// gives an object-typed constant that may not match the member's type in Equal.
-				var right = Expression.Constant(normalizedValue);
+				// The constant is typed to the member's CLR type so Equal compares like types even
+				// when the converted value is null.
+				var right = Expression.Constant(normalizedValue, property.ClrType);
 				Expression member;
 
 				if (entityType.IsDataTable)
