@@ -288,6 +288,8 @@ namespace SelleZo.Sequence.Linq
                 this.rawData = rawData;
             }
 
+            internal override bool CanSeek => rawData.CanSeek;
+
             internal override object Current
             {
                 get
