@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Messaging
             var value = Expression.Invoke<object>(context.Expression);
             if (value != null)
             {
-                IEnumerable values = (value is IEnumerable ? (IEnumerable)value : new object[] { value });
+                IEnumerable values = (value is IEnumerable && !(value is string) ? (IEnumerable)value : new object[] { value });
 
                 foreach (var obj in values)
                 {
