@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.Web.UI.Adapters
             }
 
             // RowState is a flags value, so combined states such as Alternate with Edit fall to
-            // the default case and are treated as read-only.
+            // the default case and are resolved by their Edit flag.
             switch (gridViewRow.RowState)
             {
                 case DataControlRowState.Normal:
@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Web.UI.Adapters
                 case DataControlRowState.Edit:
                     return BoundControlMode.Edit;
                 default:
-                    return BoundControlMode.ReadOnly;
+                    return (gridViewRow.RowState & DataControlRowState.Edit) != 0 ? BoundControlMode.Edit : BoundControlMode.ReadOnly;
             }
         }
 
