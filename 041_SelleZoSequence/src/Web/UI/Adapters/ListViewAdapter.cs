@@ -69,9 +69,9 @@ namespace SelleZo.Sequence.Web.UI.Adapters
 
         protected internal override void HandleUpdate(bool causesValidation)
         {
-            // An insert is attempted whenever an insert item exists, and then the edit item is
-            // updated too, so one call can do both.
-            if (this.AllowAutomaticInserts && this.Control.InsertItem != null)
+            // An insert is attempted only when an insert item exists and no item is being edited;
+            // otherwise the edit item is updated.
+            if (this.AllowAutomaticInserts && this.Control.InsertItem != null && this.Control.EditIndex < 0)
             {
                 this.Control.InsertNewItem(causesValidation);
             }
