@@ -38,6 +38,7 @@ namespace SelleZo.Sequence.Web.UI
                if (item.Binding != null)
                    throw new System.Net.WebException("BindingItemCollection_BindingItemAlreadyBelongToOtherBinding");
                    
+               this.Items[index].SetParentBindingItem(null);
                item.SetParentBindingItem(this.owner);
                base.SetItem(index, item);
            }
