@@ -54,22 +54,23 @@ namespace SelleZo.Sequence.Web.UI
 
 		/// <summary>
 		/// The cache is read without the lock first and read again under the lock, so each type is
-		/// resolved and instantiated once. The key is the type alone, so the first call's inherit
-		/// flag decides what is stored for that type.
+		/// resolved and instantiated once. The key is the type together with the inherit flag, so
+		/// each combination is stored separately.
 		/// </summary>
 		private static ReflectedTypeInfo GetReflectedTypeInfo( Type type, bool inherit )
 		{
 			EnsureInitialized();
-			ReflectedTypeInfo info = (ReflectedTypeInfo)reflectedTypeCache[type];
+			object key = new KeyValuePair<Type, bool>( type, inherit );
+			ReflectedTypeInfo info = (ReflectedTypeInfo)reflectedTypeCache[key];
 			if (info == null)
 			{
 				lock (lockObj)
 				{
-					info = (ReflectedTypeInfo)reflectedTypeCache[type];
+					info = (ReflectedTypeInfo)reflectedTypeCache[key];
 					if (info == null)
 					{
 						info = new ReflectedTypeInfo( GetReflectedTypeNoLock( type, inherit ) );
-						reflectedTypeCache[type] = info;
+						reflectedTypeCache[key] = info;
 					}
 				}
 			}
