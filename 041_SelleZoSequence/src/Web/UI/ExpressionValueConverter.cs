@@ -66,9 +66,12 @@ namespace SelleZo.Sequence.Web.UI
 					{
 						String convertFromString = converterString.Substring(semicolonIndex + 1);
 
-                        // The result is used only if the expression yields an object array; any
-                        // other result becomes null.
-                        return new SqExpressionBuilder().EvaluateExpression( convertFromString, owner, value) as object[];
+                        // An object array result is used as is; with a single target type any other
+                        // non-null result is wrapped in a one-element array, otherwise it becomes null.
+                        object result = new SqExpressionBuilder().EvaluateExpression( convertFromString, owner, value);
+                        if (result == null || result is object[] || targetTypes == null || targetTypes.Length != 1)
+                            return result as object[];
+                        return new object[] { result };
 					}
 				}
 			}
