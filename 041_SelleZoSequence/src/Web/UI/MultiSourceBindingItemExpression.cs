@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Web.UI {
 
 			Type[] sourceTypes = new Type[sourceBindingExpressions.Count];
 			for (int i = 0; i < sourceBindingExpressions.Count; i++) {
-				sourceTypes[i] = sourceBindingExpressions[i].Type;
+				sourceTypes[i] = (sourceBindingExpressions[i] is MultiSourceBindingItemExpression) ? typeof(object) : sourceBindingExpressions[i].Type;
 			}
 			BindingExpression bindingExpression = BindingExpression;
 			IMultiValueConverter converter = ConverterHelper.GetMultiValueConverter(bindingItem.Converter, bindingExpression.Owner);
