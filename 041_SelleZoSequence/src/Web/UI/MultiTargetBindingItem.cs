@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.Web.UI {
 
 			Type[] targetTypes = new Type[targetBindingExpressions.Count];
 			for (int i = 0; i < targetBindingExpressions.Count; i++) {
-				targetTypes[i] = targetBindingExpressions[i].Type;
+				targetTypes[i] = (targetBindingExpressions[i] is MultiTargetBindingItemExpression) ? typeof(object) : targetBindingExpressions[i].Type;
 			}
 			BindingExpression bindingExpression = BindingExpression;
 			IMultiValueConverter converter = ConverterHelper.GetMultiValueConverter(bindingItem.Converter, bindingExpression.Owner);
