@@ -232,6 +232,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Activities.Oca
 
         protected void OnDeleteAssignment(object sender, EventArgs e)
         {
+            this.SaveGrid();
+
             ImageButton button = (ImageButton)sender;
             // NamingContainer is the grid row, so its index also selects the table row.
             GridViewRow row = (GridViewRow)button.NamingContainer;
