@@ -33,8 +33,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 int connectionStart = value.IndexOf('.');
                 int connectionEnd = value.IndexOf(':');
                 // Takes the text between the first dot and the first colon as the connection name;
-                // with no colon, IndexOf returns -1 and the length goes negative, so Substring
-                // throws.
+                // a value with no colon after the dot has no connection name and is not matched.
+                if (connectionEnd < connectionStart)
+                    return false;
                 string connectionName = value.Substring(
                     connectionStart + 1,
                     connectionEnd - connectionStart - 1);
@@ -50,9 +51,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             else if (selected == false && !string.IsNullOrEmpty(value))
             {
                 int connectionEnd = value.IndexOf(':');
-                // Inserts the default connection name one character before the first colon; a
-                // value with no colon gives an index of -2 and Insert throws.
-                string defaultConnectionValue = value.Insert(connectionEnd - 1, defaultConnection);
+                // Inserts a dot and the default connection name before the first colon; a
+                // value with no colon is not matched.
+                if (connectionEnd < 0)
+                    return false;
+                string defaultConnectionValue = value.Insert(connectionEnd, "." + defaultConnection);
 
                 return FindByValue(listControl, defaultConnectionValue);
             }
