@@ -152,9 +152,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             {
                 if (entityQuery == null)
                 {
-                    // A missing "q" parameter gives null, not string.Empty, so this check passes
-                    // and GetQuery receives null.
-                    if (QueryName == string.Empty)
+                    // A missing "q" parameter gives null and an empty one gives string.Empty;
+                    // both mean there is no query.
+                    if (string.IsNullOrEmpty(QueryName))
                     {
                         return null;
                     }
@@ -252,9 +252,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 }
             }
 
-            // Dereferences EntityQuery, which is null when no query name was supplied.
-            var entityParameters = new EntityParameterBuilderDictionary(this.EntityQuery.Parameters, QueryName);
-            runtimeArguments.Add(entityParameters);
+            // EntityQuery is null when no query name was supplied; no query parameters are added then.
+            if (this.EntityQuery != null)
+            {
+                var entityParameters = new EntityParameterBuilderDictionary(this.EntityQuery.Parameters, QueryName);
+                runtimeArguments.Add(entityParameters);
+            }
 
             e.RuntimeArguments = runtimeArguments.ToArray();
         }
