@@ -742,6 +742,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 {
                     EntityName name = (EntityName)UserTableListBox.SelectedValue;
                     QueryName = name.LocalName;
+                    IsNew = true;
                     TableName = name.ToString();
                     SelectedTableTextBox.Text = name.LocalName;
                     // QueryName was just set from the same name, so the alias becomes the table's
@@ -764,6 +765,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 {
                     var name = (EntityName)ExternalTableListBox.SelectedValue;
                     QueryName = name.LocalName;
+                    IsNew = true;
                     TableName = name.ToString();
                     SelectedTableTextBox.Text = name.LocalName;
                     AliasTextBox.Text = string.IsNullOrEmpty(QueryName) ? name.LocalName : QueryName;
