@@ -118,9 +118,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             var selectedItem = ResultMembersListBox.SelectedItem;
             if (selectedItem != null)
             {
-                // Assumes the counter holds an integer; it is cleared to an empty string when
-                // there are no rows, and int.Parse then throws.
-                GridRowsCountTextBox.Text = (int.Parse(GridRowsCountTextBox.Text) + 1).ToString();
+                // The counter holds an integer; it is cleared to an empty string when there are
+                // no rows, which counts as zero.
+                GridRowsCountTextBox.Text = ((string.IsNullOrEmpty(GridRowsCountTextBox.Text) ? 0 : int.Parse(GridRowsCountTextBox.Text)) + 1).ToString();
                 // List item values are "column#type#allowNull", as built in PopulateMembers, so
                 // all three parts are expected.
                 var currentValue = selectedItem.Value.Trim().Split("#".ToCharArray());
@@ -238,7 +238,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             var selectedItem = ResultMembersListBox.SelectedItem;
             if (selectedItem != null)
             {
-                GridRowsCountTextBox.Text = (int.Parse(GridRowsCountTextBox.Text) + 1).ToString();
+                GridRowsCountTextBox.Text = ((string.IsNullOrEmpty(GridRowsCountTextBox.Text) ? 0 : int.Parse(GridRowsCountTextBox.Text)) + 1).ToString();
                 var currentValue = selectedItem.Value.Trim().Split("#".ToCharArray());
                 var name = GetValidName(EntityType, currentValue[0]);
                 selectedField = name;
