@@ -1113,7 +1113,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                     // The dictionary is stored before it is filled, so a schema load that throws
                     // still leaves an empty map in ViewState and the load is not retried on later
                     // postbacks; every column lookup then fails.
-                    this.ViewState.Set<Dictionary<string, EntityTypeKind>>("ExternalFields", fields);
+                    this.ViewState.Set<Dictionary<string, DbTableColumn>>("ExternalFields", fields);
                     LinqDataSourceDefinition dataSourceDefinition = this.DataModel.DataSources[this.EntityQuery.DataSource] as LinqDataSourceDefinition;
 
                     if (dataSourceDefinition != null)
