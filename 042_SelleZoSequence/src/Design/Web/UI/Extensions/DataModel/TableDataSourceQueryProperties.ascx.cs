@@ -430,9 +430,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             AliasTextBox.ReadOnly = false;
             this.AliasTextBox.Text = queryBuilderQ.Name.LocalName;
             this.FieldNameTextBox.Text = protoDefinition.KeyFields[0];
-            // Assumes the source definition has a secondary key field; a null or empty
-            // SecondaryKeyFields array throws here.
-            this.SecondaryFieldNameTextBox.Text = protoDefinition.SecondaryKeyFields[0];
+            // A null or empty SecondaryKeyFields array leaves the secondary field name empty.
+            this.SecondaryFieldNameTextBox.Text = (protoDefinition.SecondaryKeyFields != null && protoDefinition.SecondaryKeyFields.Length > 0) ? protoDefinition.SecondaryKeyFields[0] : string.Empty;
             // The default connection is shown as an empty box, and UpdateDataModel and
             // GetOrCreateDataSource read an empty box as "use default".
             this.ConnectionStringTextBox.Text = (protoDefinition.ConnectionName != DbConnectionDefinition.DefaultConnectionName) ? protoDefinition.ConnectionName : string.Empty;
