@@ -193,13 +193,14 @@ namespace SelleZo.Sequence.Web.UI.Design
         {
             get
             {
-                // Null means the query takes no parameters; callers must tell this apart from an
-                // empty collection.
-                if (!this.EntityQuery.IsParameterizable)
+                // Null means there is no query or it takes no parameters; callers must tell this
+                // apart from an empty collection.
+                EntityQuery query = this.EntityQuery;
+                if (query == null || !query.IsParameterizable)
                 {
                     return null;
                 }
-                return this.EntityQuery.Parameters;
+                return query.Parameters;
             }
         }
 
