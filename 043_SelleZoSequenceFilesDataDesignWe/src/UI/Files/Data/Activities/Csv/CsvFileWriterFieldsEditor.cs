@@ -189,6 +189,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
                 var advancedOptionButton = item.FindControl<Button>("AdvancedOptionButton");
                 var advancedOptionHiddenField = item.FindControl<HiddenField>("AdvancedOptionsObjectHiddenField");
                 advancedOptionTextBox.Text = string.Empty;
+                advancedOptionHiddenField.Value = string.Empty;
 
                 var hasAdvancedOption = IsAdvancedOptionSupported(selected);
                 advancedOptionButton.Enabled = advancedOptionTextBox.Enabled = hasAdvancedOption;
