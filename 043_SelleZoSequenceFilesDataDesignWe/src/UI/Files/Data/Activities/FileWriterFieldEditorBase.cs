@@ -369,7 +369,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities
 
 				// An empty field list always gets one default field, so the grid never shows
 				// empty.
-				if (grid.Items.Count == 0)
+				if (Fields.Count == 0)
 				{
 					var newItem = NewFieldDefinition();
 					AddField(grid, newItem, 0);
