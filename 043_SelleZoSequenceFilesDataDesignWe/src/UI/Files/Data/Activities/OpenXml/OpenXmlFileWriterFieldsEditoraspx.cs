@@ -146,6 +146,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.OpenXm
 				// The old converter belonged to the previous type, so its description and stored
 				// value are both cleared before the new type is checked.
 				advancedOptionTextBox.Text = string.Empty;
+				advancedOptionHiddenField.Value = string.Empty;
 
 				var isEnabled = IsAdvancedOptionSupported(fieldType);
 				advancedOptionButton.Enabled = advancedOptionTextBox.Enabled = isEnabled;
