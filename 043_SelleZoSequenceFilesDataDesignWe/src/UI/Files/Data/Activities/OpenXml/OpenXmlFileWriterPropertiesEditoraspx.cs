@@ -36,19 +36,17 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.OpenXm
 		{
 			FileWriterActivity activity = workflowElement as FileWriterActivity;
 
-			if (workflowElement.IsReadOnly)
-			{
-				// Even when read-only, the control values are written into the editor's
-				// definition, so the screen and that definition stay in step.
-				OpenXmlFileDefinition fileDefinition = (OpenXmlFileDefinition)FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
-				fileDefinition.Encoding = FileEncodingEditor.Encoding;
-				fileDefinition.Culture = FileFormatEditor.Culture;
-				fileDefinition.SheetName = SheetNameTextBox.Text;
-				// Enum.Parse throws if the combo box has no selection or an unknown value.
-				fileDefinition.InvalidCharacterHandling = (InvalidCharacterHandlingMethod)Enum.Parse(typeof(InvalidCharacterHandlingMethod), CharacterHandlingRadComboBox.SelectedValue);
-				fileDefinition.FirstRowContainsHeaders = FirstRowContainsHeaderCheckBox.Checked;
-			}
-			else
+			// Even when read-only, the control values are written into the editor's
+			// definition, so the screen and that definition stay in step.
+			OpenXmlFileDefinition fileDefinition = (OpenXmlFileDefinition)FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
+			fileDefinition.Encoding = FileEncodingEditor.Encoding;
+			fileDefinition.Culture = FileFormatEditor.Culture;
+			fileDefinition.SheetName = SheetNameTextBox.Text;
+			// Enum.Parse throws if the combo box has no selection or an unknown value.
+			fileDefinition.InvalidCharacterHandling = (InvalidCharacterHandlingMethod)Enum.Parse(typeof(InvalidCharacterHandlingMethod), CharacterHandlingRadComboBox.SelectedValue);
+			fileDefinition.FirstRowContainsHeaders = FirstRowContainsHeaderCheckBox.Checked;
+
+			if (!workflowElement.IsReadOnly)
 			{
 				SaveTo(workflowElement);
 				activity.FileDataSourceDefinition.FileDefinition = FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
