@@ -149,7 +149,8 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
         {
             // The loaded control writes its converter into AdvancedOption first, so the serialized
             // value below reflects the dialog's inputs.
-            advancedOptionsPropertiesEditor.UpdateConverter();
+            if (advancedOptionsPropertiesEditor != null)
+                advancedOptionsPropertiesEditor.UpdateConverter();
 
             Response.Write("<html><head><script type=\"text/javascript\"><!--//\n");
             Response.Write("window.returnValue=");
