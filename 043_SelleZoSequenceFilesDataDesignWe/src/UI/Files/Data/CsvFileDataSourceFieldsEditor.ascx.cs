@@ -218,6 +218,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 // Changing the type throws away the old converter in both the text and the model,
                 // because it was built for the previous type.
                 advancedOptionTextBox.Text = string.Empty;
+                advancedOptionHiddenField.Value = string.Empty;
                 var isAdvancedOptionSupported = IsAdvancedOptionSupported(selectedDataKind);
 
                 advancedOptionButton.Enabled = advancedOptionTextBox.Enabled = isAdvancedOptionSupported;
