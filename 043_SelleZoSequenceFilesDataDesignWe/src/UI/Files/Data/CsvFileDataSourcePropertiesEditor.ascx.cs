@@ -184,8 +184,10 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 }
 
                 // An empty box stores an empty array, not null. Whitespace is kept as a token,
-                // since only empty text is checked.
-                this.CsvFileDefinition.CommentTokens = String.IsNullOrEmpty(this.CommentTokensTextBox.Text) ? new string[0] : new[] { this.CommentTokensTextBox.Text };
+                // since only empty text is checked. Tokens after the first, which are not shown,
+                // are kept.
+                var existingTokens = this.CsvFileDefinition.CommentTokens;
+                this.CsvFileDefinition.CommentTokens = String.IsNullOrEmpty(this.CommentTokensTextBox.Text) ? new string[0] : new[] { this.CommentTokensTextBox.Text }.Concat(existingTokens?.Skip(1) ?? Enumerable.Empty<string>()).ToArray();
             }
         }
 
