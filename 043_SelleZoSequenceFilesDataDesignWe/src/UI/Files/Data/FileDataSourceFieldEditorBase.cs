@@ -95,9 +95,9 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
             foreach (TFieldDefinition field in Fields)
             {
-                // Only names made of letters, digits, underscores or '|' become properties; an
-                // invalid field is renamed to the next default name instead, and is not added
-                // until the next update.
+                // Only names made of letters, digits, underscores or '|' become properties as they
+                // are; an invalid field is renamed to the next default name and then added under
+                // that name.
                 if (IsValidFieldName(field.Name))
                 {
                     var property = dataSourceEntityBuilder.DefineProperty(field.Name);
@@ -108,6 +108,11 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 else
                 {
                     field.Name = SetDefaultItemText();
+
+                    var property = dataSourceEntityBuilder.DefineProperty(field.Name);
+
+                    property.Nullable = field.IsNullable;
+                    property.TypeKind = FieldTypeKindConverter.GetTypeKind(field.FieldType);
                 }
             }
         }
