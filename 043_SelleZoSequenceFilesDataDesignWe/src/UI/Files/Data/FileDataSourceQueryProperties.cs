@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
                 // Set after the update, because both update paths look up the data source, entity
                 // and query by the old name held in Editor.QueryName.
-                Editor.QueryName = QueryNameTextBox.Text;
+                Editor.QueryName = QueryNameTextBox.Text.Trim();
             }
 
             return true;
@@ -230,9 +230,9 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 			dataSource.Name = queryName;
 			dataSource.FileName = SqExpression.String(FileNameTextBox.Text.Trim());
 			dataSource.RelativePath = SqExpression.String(SourcePathTextBox.Text.Trim());
-			// Takes the connection name from the label, which holds the encoded text set in
-			// OnPreRender, rather than from FileConnectionName.
-			dataSource.ConnectionName = FileConnectionNameValueLabel.Text;
+			// Takes the connection name from FileConnectionName rather than from the label, which
+			// holds the encoded text set in OnPreRender.
+			dataSource.ConnectionName = this.FileConnectionName;
 
 			// data model builder
 			var container = EntityModelFactory.Builder;
@@ -270,7 +270,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
 
 			if (string.IsNullOrEmpty(Editor.QueryName))
 			{
-				var newDataSourceName = QueryNameTextBox.Text;
+				var newDataSourceName = QueryNameTextBox.Text.Trim();
 				dataSource = new FileDataSourceDefinition();
 
                 // When the selected file type is neither "Csv" nor "OpenXml", FileDefinition stays
