@@ -165,6 +165,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.OpenXml
                 var advancedOptionsButton = existentDataItem.FindControl<Button>("AdvancedOptionButton");
                 var advancedOptionsObjectHiddenField = existentDataItem.FindControl<HiddenField>("AdvancedOptionsObjectHiddenField");
                 advancedOptionTextBox.Text = string.Empty;
+                advancedOptionsObjectHiddenField.Value = string.Empty;
                 var isAdvancedOptionSupported = IsAdvancedOptionSupported(fieldType);
 
                 advancedOptionsButton.Enabled = advancedOptionTextBox.Enabled = isAdvancedOptionSupported;
