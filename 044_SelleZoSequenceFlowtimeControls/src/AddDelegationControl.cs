@@ -244,7 +244,7 @@ var today = ""{3}"";
             {
                 // A fixed delegatee is shown as text only, and its validators are hidden so they
                 // do not fire.
-                this.DelegateeDisplayNameLabel.ToolTip = this.DelegateeDisplayNameLabel.Text = AntiXss.HtmlEncode(obsService.GetUserByUserId(this.DelegateeId).DisplayName);
+                this.DelegateeDisplayNameLabel.ToolTip = this.DelegateeDisplayNameLabel.Text = AntiXss.HtmlEncode(obsService.GetUserByUserId(this.DelegateeId)?.DisplayName);
                 this.DelegateeDisplayNameLabel.Visible =  true;
 
                 this.UsersTextBox.Visible = false;
