@@ -315,7 +315,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
                 {
                     var builder = new StringBuilder();
                     builder.Append("{");
-                    builder.AppendFormat("Field:\"{0}\",", item.Field);
+                    builder.AppendFormat("Field:\"{0}\",", SelleZo.Sequence.Web.Security.AntiXss.JavaScriptEncode(item.Field, false));
                     // Direction is written as the enum's integer value, so the client must read
                     // the same numbering.
                     builder.AppendFormat("Direction:{0}", (int)item.Direction);
