@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
         public String ProcessInstancesPage
         {
             // When unset, the default "/Process.aspx" is used. The value is stored through
-            // Set<bool>, but that type argument is ignored and the string is stored unchanged.
+            // Set<String> as a string.
             get
             {
                 return this.ViewState.Get<String>("ProcessInstancesPage", "/Process.aspx");
@@ -62,8 +62,8 @@ namespace SelleZo.Sequence.Flowtime.Controls
                 {
                     this.NotifyPropertyChanged("ProcessInstancesPage");
                 }
-                // Set<T> stores the object as given, so the bool type argument has no effect.
-                this.ViewState.Set<bool>("ProcessInstancesPage", value);
+                // The page is stored as a string.
+                this.ViewState.Set<String>("ProcessInstancesPage", value);
             }
         }
 
@@ -84,8 +84,8 @@ namespace SelleZo.Sequence.Flowtime.Controls
                 {
                     this.NotifyPropertyChanged("ProcessInstancesPageTarget");
                 }
-                // The bool type argument is ignored here too, and the string is stored unchanged.
-                this.ViewState.Set<bool>("ProcessInstancesPageTarget", value);
+                // The target is stored as a string too.
+                this.ViewState.Set<String>("ProcessInstancesPageTarget", value);
             }
         }
 
