@@ -118,7 +118,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
                 {
                     this.NotifyPropertyChanged("ShowPager");
                 }
-                this.ViewState.Set<String>("ShowPager", value);
+                this.ViewState.Set<bool>("ShowPager", value);
             }
         }
 
