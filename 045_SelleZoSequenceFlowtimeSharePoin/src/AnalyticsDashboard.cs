@@ -25,6 +25,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint
     public class AnalyticsDashboard : BaseWebPart<AnalyticsDashboardControl>
     {
         private string dataStreamUrl = string.Empty;
+        [Personalizable(PersonalizationScope.Shared)]
         public string DataStreamUrl
         {
             get { return dataStreamUrl; }
@@ -32,6 +33,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint
         }
 
         private string dataStreamName = string.Empty;
+        [Personalizable(PersonalizationScope.Shared)]
         public string DataStreamName
         {
             get { return dataStreamName; }
@@ -39,6 +41,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint
         }
 
         private string layout = "Default";
+        [Personalizable(PersonalizationScope.Shared)]
         public string Layout
         {
             get { return layout; }
