@@ -39,9 +39,10 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
             set
             {
                 EnsureChildControls();
-                // Throws if the saved group is not in the list, for example when the user is no
-                // longer an admin of it.
-                groupsDropDownList.SelectedValue = value.ToString();
+                // Selects the saved group only if it is in the list, for example it is absent when
+                // the user is no longer an admin of it.
+                if (groupsDropDownList.Items.FindByValue(value.ToString()) != null)
+                    groupsDropDownList.SelectedValue = value.ToString();
             }
         }
 
