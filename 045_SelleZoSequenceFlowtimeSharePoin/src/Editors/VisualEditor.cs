@@ -141,6 +141,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
 
                 if(items != null)
                 {
+                    dimensionsFropDownList.ClearSelection();
                     items.Selected = true;
                 }
             }
