@@ -89,9 +89,9 @@ namespace SelleZo.Sequence.Forms.Activities
 					}
 				}
 
-				// Redirect is also passed as the close-activity flag, while the parsed
-				// close-activity value becomes the close-task flag.
-				return new TaskExecutor.SubmitTaskOptions(forceRedirect, forceRedirect, forceCloseActivity, forceCloseAllTasks);
+				// Each parsed flag goes to its own slot; the submit string never sets
+				// close-task.
+				return new TaskExecutor.SubmitTaskOptions(forceRedirect, forceCloseActivity, false, forceCloseAllTasks);
 			}
 		}
 		#endregion
