@@ -135,12 +135,18 @@ namespace SelleZo.Sequence.Forms.Utility {
 		/// <param name="paramName">Name of the parameter.</param>
 		/// <param name="paramValue">Value of the parameter.</param>
 		internal static void ArgumentIsIntegerAndNotNegative( String paramName, Object paramValue ) {
-			// Succeeds whenever Convert.ToInt64 succeeds, and the converted value is discarded.
+			// Succeeds when Convert.ToInt64 succeeds and the value is a whole, non-negative number.
 			// Any conversion failure, such as a bad format, overflow or an unconvertible type,
 			// becomes ArgumentOutOfRangeException.
+			Int64 value;
 			try {
-				Convert.ToInt64( paramValue );
+				value = Convert.ToInt64( paramValue );
 			} catch {
+				throw ThrowUtil.ArgumentOutOfRangeException( paramName );
+			}
+			if ( value < 0
+				|| ( ( paramValue is Double || paramValue is Single ) && Convert.ToDouble( paramValue ) % 1 != 0 )
+				|| ( paramValue is Decimal && (Decimal)paramValue % 1 != 0 ) ) {
 				throw ThrowUtil.ArgumentOutOfRangeException( paramName );
 			}
 		}
