@@ -130,9 +130,9 @@ namespace SelleZo.Sequence.Forms.Web.UI
                 case CodeConstructType.CodeSnippet:
                 case CodeConstructType.ScriptTag:
                     throw new InvalidOperationException("Script tags or code blocks are not allowed.");
-                // Any other construct is left to the parser's default handling.
+                // Any other construct is rejected as well.
                 default:
-                    return false;
+                    throw new InvalidOperationException("Code blocks are not allowed.");
             }
 
             // The attribute keys become property values on the new control, so they must match its
