@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.Forms.Web.UI {
                 base.LoadControlState(stateArray[0]);
                 // Index 0 holds the base state and index 1 the path, matching the array built in
                 // SaveControlState.
-                virtualPath = (string)stateArray[1];
+                VirtualPath = (string)stateArray[1];
             } else {
                 base.LoadControlState(null);
             }
