@@ -57,10 +57,11 @@ namespace SelleZo.Sequence.Forms.Design.Asp {
 
                 // A value made only of one quote character starts and ends with it, so
                 // Substring(1, -1) would throw here.
-                if ((value.StartsWith("\"", StringComparison.Ordinal)
-                     && value.EndsWith("\"", StringComparison.Ordinal))
-                    || (value.StartsWith("'", StringComparison.Ordinal)
-                        && value.EndsWith("'", StringComparison.Ordinal))) {
+                if (value.Length >= 2
+                    && ((value.StartsWith("\"", StringComparison.Ordinal)
+                         && value.EndsWith("\"", StringComparison.Ordinal))
+                        || (value.StartsWith("'", StringComparison.Ordinal)
+                            && value.EndsWith("'", StringComparison.Ordinal)))) {
                     return value.Substring(1, value.Length - 2);
                 }
 
