@@ -208,7 +208,7 @@ namespace SelleZo.Sequence.Forms.Design.Asp {
         /// inner text is attribute-encoded.
         /// </summary>
         static string PrepareAttributeValue(string value) {
-            if ((!value.StartsWith("\"", StringComparison.Ordinal)
+            if (value.Length < 2 || (!value.StartsWith("\"", StringComparison.Ordinal)
                  || !value.EndsWith("\"", StringComparison.Ordinal))
                 && (!value.StartsWith("'", StringComparison.Ordinal)
                     || !value.EndsWith("'", StringComparison.Ordinal))) {
