@@ -137,11 +137,12 @@ namespace SelleZo.Sequence.Forms.Design.Asp {
                         insertOffset = attribute.ValueFragment.Start.Offset;
                         loader.Remove(attribute.ValueFragment);
                     } else {
-                        // A name with no value gets ":" added after it before the new value is
-                        // inserted.
+                        // A name with no value gets ":" added after it, unless it already has
+                        // one, before the new value is inserted.
                         insertOffset = attribute.NameFragment.End.Offset;
                         while (insertOffset < text.Length
-                                && loader.GetText(insertOffset, 1)[0] != ';') {
+                                && loader.GetText(insertOffset, 1)[0] != ';'
+                                && loader.GetText(insertOffset, 1)[0] != ':') {
                             ++insertOffset;
                         }
 
@@ -150,6 +151,8 @@ namespace SelleZo.Sequence.Forms.Design.Asp {
                             if (insertOffset < text.Length) {
                                 ++insertOffset;
                             }
+                        } else {
+                            ++insertOffset;
                         }
                     }
 
