@@ -209,7 +209,7 @@ namespace SelleZo.Sequence.Forms.Design.Asp {
         internal int GetLineNumber(int position) {
             int lines = 1;
             int pos = 0;
-            while (pos <= position && (pos = text.IndexOf('\n', pos)) != -1) {
+            while ((pos = text.IndexOf('\n', pos)) != -1 && pos < position) {
                 ++lines;
                 ++pos;
             }
