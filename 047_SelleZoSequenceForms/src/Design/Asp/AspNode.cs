@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.Forms.Design.Asp
 
 		internal virtual void AttachFragment(AspTextFragment content)
 		{
-			if (document == null)
+			if (content == null)
 				throw new ArgumentNullException("content");
 
 			this.content = content;
