@@ -776,7 +776,10 @@ namespace SelleZo.Sequence.Forms.Design.Asp
 				}
 				// Dictionary.Add throws when owner already has an entry, so callers remove the old
 				// entry first, as SetControlInnerContent does.
-				directivesMap.Add(owner, directives);
+				if (directivesMap != null)
+				{
+					directivesMap.Add(owner, directives);
+				}
 			}
 		}
 
@@ -816,7 +819,7 @@ namespace SelleZo.Sequence.Forms.Design.Asp
 			if (location == AspNodeLocation.First)
 			{
 				position = 0;
-				return nodes.First;
+				return null;
 			}
 			else if (location == AspNodeLocation.Last)
 			{
@@ -959,6 +962,10 @@ namespace SelleZo.Sequence.Forms.Design.Asp
 				{
 					document.OnChildNodeRemoved(directive);
 				}
+				directivesMap.Remove(node);
+			}
+			else if (directivesMap != null)
+			{
 				directivesMap.Remove(node);
 			}
 			// The text is removed from the loader before the node is unlinked, while its content
