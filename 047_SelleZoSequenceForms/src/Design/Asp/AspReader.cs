@@ -234,7 +234,7 @@ namespace SelleZo.Sequence.Forms.Design.Asp
                         }
                         balance--;
                     }
-                    if (nodeType == AspNodeType.Element && elementName == Name)
+                    if (nodeType == AspNodeType.Element && elementName == Name && !isEmptyElement)
                     {
                         balance++;
                     }
