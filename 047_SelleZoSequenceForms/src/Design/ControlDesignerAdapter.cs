@@ -300,7 +300,7 @@ namespace SelleZo.Sequence.Forms.Design
         {
             get
             {
-                DesignerActionListCollection designerActionListCollection = null;
+                DesignerActionListCollection designerActionListCollection = new DesignerActionListCollection();
                 DesignerActionService designerActionService = (DesignerActionService)GetService(typeof(DesignerActionService));
                 if (designerActionService != null)
                 {
@@ -470,7 +470,7 @@ namespace SelleZo.Sequence.Forms.Design
                 }
                 catch (COMException)
                 {
-                    throw Marshal.GetExceptionForHR(Marshal.GetLastWin32Error());
+                    throw;
                 }
                 catch (Exception)
                 {
@@ -500,7 +500,6 @@ namespace SelleZo.Sequence.Forms.Design
             // This is set first, so any UpdateView reached during teardown returns at once.
             shuttingDown = true;
             designerState = null;
-            regionContainers = null;
             templateEditingUI = null;
             // Setting this to false disposes the container UI, if one exists.
             IsContainerControlDesignerUI = false;
@@ -514,6 +513,7 @@ namespace SelleZo.Sequence.Forms.Design
                 throw;
             }
             viewRendering = null;
+            regionContainers = null;
             viewEventHandler = null;
             viewFlags = 0;
             isDirty = false;
