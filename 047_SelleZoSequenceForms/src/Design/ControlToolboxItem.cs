@@ -53,9 +53,8 @@ namespace SelleZo.Sequence.Forms.Design {
         }
 
         /// <summary>
-        /// The deserialization constructor leaves the type field null, and GetType below
-        /// dereferences it. A deserialized item can therefore resolve types only if that field is
-        /// set some other way.
+        /// The deserialization constructor leaves the type field null, so GetType below falls back
+        /// to the incoming type name for a deserialized item.
         /// </summary>
         private ControlToolboxItem(SerializationInfo info, StreamingContext context) {
             toolId = null;
@@ -76,11 +75,11 @@ namespace SelleZo.Sequence.Forms.Design {
         }
 
         /// <summary>
-        /// The incoming typeName is ignored and the stored type's assembly-qualified name is used
-        /// instead.
+        /// When a type is stored, the incoming typeName is ignored and the stored type's
+        /// assembly-qualified name is used instead.
         /// </summary>
         protected override Type GetType(IDesignerHost host, AssemblyName assemblyName, string typeName, bool reference) {
-            return base.GetType(host, assemblyName, type.AssemblyQualifiedName, reference);
+            return base.GetType(host, assemblyName, (type != null) ? type.AssemblyQualifiedName : typeName, reference);
         }
 
         protected override void Serialize(SerializationInfo info, StreamingContext context) {
