@@ -208,8 +208,8 @@ namespace SelleZo.Sequence.Forms.Design
         }
 
         /// <summary>
-        /// Only the adjacent locations are supported. First before a reference control maps to
-        /// Before, and First with no reference maps to the start of the document. Any other
+        /// Only the adjacent locations are supported. First or Before with a reference control maps
+        /// to Before, and First with no reference maps to the start of the document. Any other
         /// location appends to the end of the document, or places the control after the reference
         /// control.
         /// </summary>
@@ -257,7 +257,7 @@ namespace SelleZo.Sequence.Forms.Design
                     formElement = referenceElementDesigner.FormElement;
                     formDocument = formElement.Document;
 
-                    if (controlLocation == ControlLocation.First)
+                    if (controlLocation == ControlLocation.First || controlLocation == ControlLocation.Before)
                     {
                         elementLocation = FormElementLocation.Before;
                     }
