@@ -53,15 +53,16 @@ namespace SelleZo.Sequence.Forms.Design
         private static ReflectedTypeInfo GetReflectedTypeInfo(Type type, bool inherit)
         {
             EnsureInitialized();
-            // The cache key is the type alone, so whichever inherit value is used first for a type
-            // decides the result for both.
-            ReflectedTypeInfo tinfo = (ReflectedTypeInfo)reflectedTypeCache[type];
+            // The cache key is the type together with the inherit value, so each is looked up
+            // separately.
+            object key = Tuple.Create(type, inherit);
+            ReflectedTypeInfo tinfo = (ReflectedTypeInfo)reflectedTypeCache[key];
 
             if (tinfo == null)
             {
                 lock (lockObj)
                 {
-                    tinfo = (ReflectedTypeInfo)reflectedTypeCache[type];
+                    tinfo = (ReflectedTypeInfo)reflectedTypeCache[key];
 
                     if (tinfo == null)
                     {
@@ -69,7 +70,7 @@ namespace SelleZo.Sequence.Forms.Design
                         // Each reflected type is instantiated once and that instance is shared by
                         // all callers.
                         tinfo = new ReflectedTypeInfo(GetReflectedTypeNoLock(type, inherit));
-                        reflectedTypeCache[type] = tinfo;
+                        reflectedTypeCache[key] = tinfo;
                     }
                 }
             }
