@@ -216,13 +216,24 @@ namespace SelleZo.Sequence.Forms.Design.Html
                             // cell's rowspan grows by one.
                             if (dummyCell.Orientation == Orientation.Vertical)
                             {
+                                if (!newRow.Cells.OfType<DummyTableCellHtmlElementDesignerWrapper>().Any(d => d.ReferenceTableCell == dummyCell.ReferenceTableCell))
+                                {
+                                    dummyCell.ReferenceTableCell.RowSpan++;
+                                }
+
                                 newRow.CreateDummyCell(dummyCell.ReferenceTableCell, Orientation.Vertical);
-                                dummyCell.ReferenceTableCell.RowSpan++;
                             }
                             else
                             {
                                 // Reference cell could be a dummy cell so it has to copy from the real cell
                                 int realIndex = row.GetCellIndex(dummyCell.ReferenceTableCell);
+                                if (realIndex < 0)
+                                {
+                                    // The reference cell was moved up into the new row, where it is
+                                    // the last real cell added so far.
+                                    realIndex = newRow.Cells.FindLastIndex(c => c is TableCellHtmlElementDesignerWrapper);
+                                }
+
                                 if (newRow.Cells[realIndex] is TableCellHtmlElementDesignerWrapper)
                                 {
                                     newRow.CreateDummyCell((TableCellHtmlElementDesignerWrapper)newRow.Cells[realIndex], Orientation.Horizontal);
