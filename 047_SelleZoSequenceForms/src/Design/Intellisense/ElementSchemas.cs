@@ -80,7 +80,13 @@ namespace SelleZo.Sequence.Forms.Design.Intellisense
 			// When several flags are set, Attribute wins, then TopLevelElement, ElementInner,
 			// ElementInnerDefault and Event. A Flattened flag alone creates nothing.
 			if ((schemaType & MemberSchemaType.Attribute) != 0)
-				CreatePropertyAttributeSchema((PropertyInfo)memberInfo, elementType);
+			{
+				// An enum type with no member only needs its attribute type schema built.
+				if (memberInfo == null)
+					TypeSchemaCache.GetAttributeTypeSchema(memberType);
+				else
+					CreatePropertyAttributeSchema((PropertyInfo)memberInfo, elementType);
+			}
 			else if ((schemaType & MemberSchemaType.TopLevelElement) != 0)
 				CreateTypeElementSchema(memberType, elementType);
 			else if ((schemaType & MemberSchemaType.ElementInner) != 0)
