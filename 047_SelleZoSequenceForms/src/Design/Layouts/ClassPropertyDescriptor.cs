@@ -166,10 +166,10 @@ namespace SelleZo.Sequence.Forms.Design.Layouts
                     if (match != null)
                     {
                         var classGroup = match.Groups["class"];
-                        // Replace swaps every occurrence of the matched text, not only the matched
-                        // position. A null classValue removes the text, e.g. "a sqf-rtl" becomes
+                        // Only the matched position is swapped. A null classValue removes the
+                        // text, e.g. "a sqf-rtl" becomes
                         // "a ".
-                        @class = @class.Replace(classGroup.Value, classValue);
+                        @class = @class.Remove(classGroup.Index, classGroup.Length).Insert(classGroup.Index, classValue ?? string.Empty);
                     }
                     else
                     {
