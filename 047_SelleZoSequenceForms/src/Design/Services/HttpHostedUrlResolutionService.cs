@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Forms.Design.Services
                 {
                     // The trailing slash is removed so that paths do not double up. For example,
                     // app path "/app/" and "~/x" give "/app/x".
-                    relativeUrl = System.Web.VirtualPathUtility.RemoveTrailingSlash(appPath) + relativeUrl.Substring(1);
+                    relativeUrl = (appPath == "/" ? String.Empty : System.Web.VirtualPathUtility.RemoveTrailingSlash(appPath)) + relativeUrl.Substring(1);
                 }
                 else
                 {
