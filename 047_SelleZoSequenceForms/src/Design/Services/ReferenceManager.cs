@@ -203,6 +203,7 @@ namespace SelleZo.Sequence.Forms.Design.Services
 				foreach (var directive in AllDirectives)
 				{
 					if (string.Compare(directive.TagPrefix, tagPrefix, StringComparison.OrdinalIgnoreCase) == 0 &&
+						string.Compare(directive.TagName, tagName, StringComparison.OrdinalIgnoreCase) == 0 &&
 						directive.IsUserControl)
 					{
 						return directive.Src;
@@ -240,7 +241,7 @@ namespace SelleZo.Sequence.Forms.Design.Services
 		}
 
 		/// <summary>
-		/// Cached until the next SetDocument; default directives are not written.
+		/// Cached until the next SetDocument or document directive change; default directives are not written.
 		/// </summary>
 		internal string GetRegisterDirectivesHtml()
 		{
@@ -269,6 +270,8 @@ namespace SelleZo.Sequence.Forms.Design.Services
 		/// </summary>
 		internal void OnDocumentDirectivesChanged()
 		{
+			registerDirectivesHtml = null;
+
 			if (documentDirectives != null)
 			{
 				documentDirectives.Clear();
