@@ -953,18 +953,21 @@ namespace SelleZo.Sequence.Forms.Design.Web
         {
             FormDesignSurface designSurface;
 
-            if (!designSurfaces.TryGetValue(userId, out designSurface))
+            lock (designSurfaces)
             {
-                IServiceContainer serviceContainer = serviceContainerCallback();
-                ClientFormDesignSurfaceManager designerManager = new ClientFormDesignSurfaceManager(serviceContainer);
-                designSurface = (FormDesignSurface)designerManager.CreateDesignSurface(serviceContainer);
-                designSurface.UserId = userId;
-                // Subscribing here lets a surface that is disposed anywhere else remove itself
-                // from this per-user map, so the next request for the same user builds a fresh
-                // surface and does not reuse a disposed one.
-                designSurface.Disposed += new EventHandler(OnDesignSurfaceDisposed);
+                if (!designSurfaces.TryGetValue(userId, out designSurface))
+                {
+                    IServiceContainer serviceContainer = serviceContainerCallback();
+                    ClientFormDesignSurfaceManager designerManager = new ClientFormDesignSurfaceManager(serviceContainer);
+                    designSurface = (FormDesignSurface)designerManager.CreateDesignSurface(serviceContainer);
+                    designSurface.UserId = userId;
+                    // Subscribing here lets a surface that is disposed anywhere else remove itself
+                    // from this per-user map, so the next request for the same user builds a fresh
+                    // surface and does not reuse a disposed one.
+                    designSurface.Disposed += new EventHandler(OnDesignSurfaceDisposed);
 
-                designSurfaces.Add(userId, designSurface);
+                    designSurfaces.Add(userId, designSurface);
+                }
             }
 
             return designSurface;
@@ -979,7 +982,10 @@ namespace SelleZo.Sequence.Forms.Design.Web
         private FormDesignSurface GetDesignSurface(int userId)
         {
             FormDesignSurface designSurface = null;
-            designSurfaces.TryGetValue(userId, out designSurface);
+            lock (designSurfaces)
+            {
+                designSurfaces.TryGetValue(userId, out designSurface);
+            }
 
             return designSurface;
         }
@@ -988,7 +994,10 @@ namespace SelleZo.Sequence.Forms.Design.Web
         {
             // Removes by the surface's UserId. Removing a user who is not present is a no-op,
             // because Dictionary.Remove just returns false.
-            designSurfaces.Remove(designSurface.UserId);
+            lock (designSurfaces)
+            {
+                designSurfaces.Remove(designSurface.UserId);
+            }
         }
 
         #endregion
@@ -1028,7 +1037,12 @@ namespace SelleZo.Sequence.Forms.Design.Web
         {
             // ToList() copies the values first, because each Dispose raises Disposed, and
             // OnDesignSurfaceDisposed removes that surface from the dictionary during the loop.
-            foreach (FormDesignSurface designSurface in designSurfaces.Values.ToList())
+            List<FormDesignSurface> surfacesToDispose;
+            lock (designSurfaces)
+            {
+                surfacesToDispose = designSurfaces.Values.ToList();
+            }
+            foreach (FormDesignSurface designSurface in surfacesToDispose)
             {
                 designSurface.Dispose();
             }
