@@ -107,7 +107,9 @@ namespace SelleZo.Sequence.Forms.Design.Web.UI {
             // title with no tasks.
             if (actionItemFound) {
                 foreach (PanelRowInfo lineInfo in lineInfos) {
-                    this.Controls.Add(lineInfo.Control);
+                    if (lineInfo.Control != null) {
+                        this.Controls.Add(lineInfo.Control);
+                    }
                 }
             }
             else {
