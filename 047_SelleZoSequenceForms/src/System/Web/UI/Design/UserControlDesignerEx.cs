@@ -169,10 +169,8 @@ namespace System.Web.UI.Design
 
                 // Prepopulate the anti recursion dictionary in the new design surface.
                 if (dictionaryService == null)
-                {
                     dictionaryService = (IDictionaryService)subDesignSurface.GetService(typeof(IDictionaryService));
-                    dictionaryService.SetValue("SQ_AntiRecursionDictionary", antiRecursionDictionary);
-                }
+                dictionaryService.SetValue("SQ_AntiRecursionDictionary", antiRecursionDictionary);
 
                 subDesignSurface.BeginLoad(new FormDesignerLoader());
 
@@ -208,6 +206,7 @@ namespace System.Web.UI.Design
             finally
             {
                 // Clean up
+                antiRecursionDictionary.Remove(userControlVirtualPath);
                 if (subDesignSurface != null)
                 {
                     try { subDesignSurface.Dispose(); }
