@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
         /// </summary>
         public override bool IsApplicable(EntityQuery query)
         {
-            return query.TypeKind == EntityQueryTypeKind.Default;
+            return query.TypeKind == EntityQueryTypeKind.Normal;
         }
 
         #endregion
