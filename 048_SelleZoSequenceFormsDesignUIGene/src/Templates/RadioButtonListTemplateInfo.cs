@@ -22,10 +22,10 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
 
         public override bool IsApplicable(EntityProperty property, ITemplateUIGeneratorInfo templateInfo)
         {
-			// Only Value kinds qualify. Outside RelatedDetails mode the property must be an
+			// Only Value kinds qualify. In every mode the property must be an
 			// association, because the template casts its Association to EntityAssociation.
 			if (property.TypeKind != EntityTypeKind.Value ||
-				templateInfo.Mode != UIGenerationMode.RelatedDetails && !property.IsAssociation)
+				!property.IsAssociation)
 				return false;
 
 			return true;
