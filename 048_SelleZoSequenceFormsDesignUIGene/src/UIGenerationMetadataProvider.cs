@@ -271,8 +271,8 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration
         }
 
         /// <summary>
-        /// Read-only defaults are mostly labels, but Boolean stays a check box, EnumInt32 uses a
-        /// hyperlink and HyperLink uses a link button.
+        /// Read-only defaults are mostly labels, but Boolean stays a check box and HyperLink uses
+        /// a link button.
         /// </summary>
         private static void CreatePropertyToReadOnlyGeneratorMap()
         {
@@ -296,7 +296,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration
             propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.EnumByte, propertyGenerators[Constants.LabelTemplateId]);
             propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.UInt16, propertyGenerators[Constants.LabelTemplateId]);
             propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.EnumInt16, propertyGenerators[Constants.LabelTemplateId]);
-            propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.EnumInt32, propertyGenerators[Constants.HyperLinkTemplateId]);
+            propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.EnumInt32, propertyGenerators[Constants.LabelTemplateId]);
             propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.EnumInt64, propertyGenerators[Constants.LabelTemplateId]);
             propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.UInt32, propertyGenerators[Constants.LabelTemplateId]);
             propertyToReadOnlyGeneratorMap.Add(EntityTypeKind.UInt64, propertyGenerators[Constants.LabelTemplateId]);
