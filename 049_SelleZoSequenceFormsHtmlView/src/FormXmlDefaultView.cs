@@ -686,7 +686,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 			DbDataSourceRelationExecutionFilter filter = new DbDataSourceRelationExecutionFilter();
 			DataSet sourceSet;
 
-			if (filteringField.DbFieldType == DbType.Guid)
+			if (filteringField.DbSecondaryFieldType == DbType.Guid)
 			{
 				Guid guidValue = Guid.Empty;
 
@@ -757,7 +757,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 		{
 			object value = string.Empty;
 
-			if (data == null && inputData != null)
+			if (data == null && inputData != null && index >= 0)
 			{
 				return GetFieldValueFromInput(ff, index);
 			}
@@ -834,7 +834,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 			// type, so a list with no data and no default still has a typed value.
 			object value = GetDefaultValueFromDbType(ff.DbSecondaryFieldType);
 
-			if (data == null && inputData != null)
+			if (data == null && inputData != null && index >= 0)
 			{
 				return GetFieldValueFromInput(ff, index);
 			}
@@ -885,7 +885,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 		{
 			object text = string.Empty;
 
-			if (data == null && inputData != null)
+			if (data == null && inputData != null && index >= 0)
 			{
 				return GetFieldTextFromInput(ff, index, value);
 			}
@@ -923,7 +923,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 		{
 			object text = string.Empty;
 
-			if (data == null && inputData != null)
+			if (data == null && inputData != null && index >= 0)
 			{
 				return GetFieldTextFromInput(ff, index, value);
 			}
@@ -1316,7 +1316,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 				case DbType.Decimal:
 					return decimal.Zero;
 				case DbType.Boolean:
-					return typeof(bool);
+					return false;
 				case DbType.Guid:
 					return Guid.Empty;
 				case DbType.DateTime:
