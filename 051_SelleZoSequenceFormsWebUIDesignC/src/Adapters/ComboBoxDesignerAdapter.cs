@@ -384,7 +384,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
 		private string GetDataSourceQueryName(IDesigner designer)
 		{
 			var dataSourceView = GetDataSourceView(designer);
-			if (dataSourceView != null)
+			if (dataSourceView != null && dataSourceView.Schema != null)
 			{
 				return dataSourceView.Schema.Name;
 			}
