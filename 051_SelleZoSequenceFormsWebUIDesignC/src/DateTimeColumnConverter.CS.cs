@@ -90,12 +90,6 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
                     // the data value of the picker.
                     if (!isEditTemplate)
                     {
-                        // This repeats the Mode attribute already written by HtmlEncode above when
-                        // HtmlEncode is set, so the tag would then carry Mode twice.
-                        if (this.BoundColumn.HtmlEncode)
-                        {
-                            builder.Append(" Mode=\"Encode\"");
-                        }
                         builder.AppendFormat(" Text='<%# Eval(\"{0}\") %>'", dataField);
                     }
                     else
