@@ -227,7 +227,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
 				writer.AddAttribute("href", this.Page.ResolveClientUrl(this.PersistedFileUrl));
 				writer.AddAttribute("class", "ruUploadViewFile");
 				writer.RenderBeginTag(HtmlTextWriterTag.A);
-				writer.Write(this.PersistedFileName);
+				writer.Write(HttpUtility.HtmlEncode(this.PersistedFileName));
 				writer.RenderEndTag();
 
 				// Remove button
