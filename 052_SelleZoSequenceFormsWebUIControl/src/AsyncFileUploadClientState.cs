@@ -62,11 +62,12 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
 		{
 			get
 			{
-				if (UploadedFiles.Count > 0)
+				UploadedFile uploadedFile = UploadedFiles.Count > 0 ? GetFileByGuid(UploadedFiles, uniqueFileId) : null;
+				if (uploadedFile != null)
 				{
 					// Due to the fact that the byte array could be too large, we are not considering
 					// the possibility of storing it as a member of the BatchAsyncFileUpload instance. 
-					var inputStream = GetFileByGuid(UploadedFiles, uniqueFileId).InputStream;
+					var inputStream = uploadedFile.InputStream;
 					byte[] bytes = new byte[inputStream.Length];
 					inputStream.Read(bytes, 0, (int)inputStream.Length);
 					this.uploadedFileContent = bytes;
