@@ -279,22 +279,22 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             }
             else
             {
-                // The validator label is written only when the display mode is not None.
+                // The validator label is always written here, since the expando script targets its
+                // id; in None mode it gets no hiding style.
                 bool showMessageFlag = (DisplayValidationFailureMessage != ValidatorDisplay.None);
                 bool setVisibilityHiddenFlag = showMessageFlag && renderDisabled;
-                bool displayFlag = showMessageFlag || setVisibilityHiddenFlag;
+                bool displayFlag = renderUplevel || showMessageFlag || setVisibilityHiddenFlag;
 
                 if (displayFlag)
                 {
                     RegisterValidatorDeclaration();
                     // Dynamic mode while valid uses display:none so it takes no space; Static mode
                     // while valid uses visibility:hidden so it keeps its space.
-                    if ((DisplayValidationFailureMessage == ValidatorDisplay.None) ||
-                        ((renderDisabled == false) && (DisplayValidationFailureMessage == ValidatorDisplay.Dynamic)))
+                    if ((renderDisabled == false) && (DisplayValidationFailureMessage == ValidatorDisplay.Dynamic))
                     {
                         writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
                     }
-                    else if (!renderDisabled)
+                    else if (showMessageFlag && !renderDisabled)
                     {
                         writer.AddStyleAttribute(HtmlTextWriterStyle.Visibility, "hidden");
                     }
