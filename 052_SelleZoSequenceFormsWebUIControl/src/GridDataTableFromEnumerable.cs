@@ -354,11 +354,10 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             if (dataRow != null)
             {
                 PropertyDescriptorCollection pdc = dataRow.GetProperties();
-                // For entity rows, associations show their display member value. This assumes
-                // every column name maps to an EntityPropertyDescriptor, and that a display member
-                // exists.
+                // For entity rows, associations show their display member value when one exists.
+                // This assumes every column name maps to an EntityPropertyDescriptor.
                 EntityPropertyDescriptor epd = pdc.Find(columnName, true) as EntityPropertyDescriptor;
-                if (epd.EntityProperty.IsAssociation)
+                if (epd.EntityProperty.IsAssociation && epd.EntityProperty.Association.DisplayMember != null)
                 {
                     val = dataRow[epd.EntityProperty.Association.DisplayMember.Name];
                 }
