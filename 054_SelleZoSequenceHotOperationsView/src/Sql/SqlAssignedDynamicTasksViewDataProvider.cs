@@ -118,8 +118,8 @@ namespace SelleZo.Sequence.HotOperations.Views.Data.Sql
                 command.AddInParameter("solutionId", DbType.Guid, 16, viewSettings.SolutionId);
                 command.AddInParameter("rootGroupId", DbType.Int32, 4, viewSettings.RootGroupId);
                 command.AddInParameter("masterWorkflowSpaceId", DbType.Guid, 16, viewSettings.MasterWorkflowSpaceId);
-                // This is the current user's id, not the TeamMemberId fallback used in GetView.
-                command.AddInParameter("teamMemberId", DbType.Int32, 4, viewSettings.UserId);
+                // The team member defaults to the current user when no TeamMemberId is given, as in GetView.
+                command.AddInParameter("teamMemberId", DbType.Int32, 4, viewSettings.TeamMemberId ?? viewSettings.UserId);
                 command.AddInParameter("viewType", DbType.Byte, 1, viewSettings.AssignedDynamicTasksViewType);
                 // Column names longer than 250 characters do not fit this parameter.
                 command.AddInParameter("columnName", DbType.String, 250, columnName);
