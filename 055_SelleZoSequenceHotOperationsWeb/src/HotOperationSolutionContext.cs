@@ -302,9 +302,8 @@ namespace SelleZo.Sequence.HotOperations.Web
             {
                 if (!isTeamLeader.HasValue)
                 {
-                    // Reads the field, not the SolutionId property, so an id not yet resolved goes
-                    // through as Guid.Empty.
-                    isTeamLeader = ResolveIsTeamLeader(engine, solutionId, user.OriginalUserId);
+                    // Reads the SolutionId property, so an id not yet resolved is resolved first.
+                    isTeamLeader = ResolveIsTeamLeader(engine, SolutionId, user.OriginalUserId);
                 }
                 return isTeamLeader.Value;
             }
