@@ -120,7 +120,7 @@ namespace SelleZo.Sequence.HotOperations.Web
         /// </summary>
         protected virtual void Initialize()
         {
-            CreateHotOperationSolutionContext(SolutionContext.SolutionId);
+            CreateHotOperationSolutionContext(SolutionContext == null ? Guid.Empty : SolutionContext.SolutionId);
         }
 
         /// <summary>
