@@ -78,7 +78,10 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
                 EnsureChildControls();
                 var item = workspacesDropDownList.Items.FindByValue(value.ToString());
                 if (item != null)
+                {
+                    workspacesDropDownList.ClearSelection();
                     item.Selected = true;
+                }
             }
         }
 
