@@ -132,6 +132,20 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void SingleFormOfAnInstanceWithoutRowsShowsDefaultValues()
+		{
+			var form = NewForm(false);
+			((ComboBoxField)form.Fields[2]).DbSecondaryFieldType = System.Data.DbType.Boolean;
+
+			XmlElement page = new FormXmlDefaultView(form, NewActivityInstance(), new FormInstance(form), null).RenderForm().DocumentElement;
+
+			Assert.Equal("0", page.GetAttribute("RecordExist"));
+			var items = page.SelectNodes("control/Item").Cast<XmlElement>().ToList();
+			Assert.Equal("", items[0].GetAttribute("value"));
+			Assert.Equal("False", items[2].GetAttribute("value"));
+		}
+
+		[Fact]
 		public void MultipleFormRendersHeadersAndRowsAndARowToDeleteGetsIdZero()
 		{
 			var form = NewForm(true);
