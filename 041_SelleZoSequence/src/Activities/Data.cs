@@ -298,6 +298,8 @@ namespace SelleZo.Sequence.Activities
                 if (dm != null)
                 {
                     var entModel = dm.GetDefaultEntityModel();
+                    if (entModel == null)
+                        yield break;
                     foreach (var container in entModel.Containers)
                     {
                         foreach (var query in container.Queries)
