@@ -32,8 +32,9 @@ namespace SelleZo.Sequence.HotOperations.Activities
         List<EntityContainer> list = new List<EntityContainer>();
         // A data model that is not an entity data model yields no data sources rather than
         // failing.
-        if (dataModel != null)
-          list.AddRange(dataModel.GetDefaultEntityModel().Containers);
+        EntityModel entityModel = dataModel?.GetDefaultEntityModel();
+        if (entityModel != null)
+          list.AddRange(entityModel.Containers);
         foreach (EntityContainer ec in list)
         {
           foreach (EntityQuery eq in ec.Queries)
