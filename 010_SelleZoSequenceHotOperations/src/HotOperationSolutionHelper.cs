@@ -126,7 +126,7 @@ namespace SelleZo.Sequence.HotOperations
         {
             if (this.solution.DataModel is EntityDataModel entityModel)
             {
-                foreach (EntityContainer dataContext in entityModel.GetDefaultEntityModel().Containers)
+                foreach (EntityContainer dataContext in entityModel.GetDefaultEntityModel()?.Containers ?? Enumerable.Empty<EntityContainer>())
                 {
                     foreach (EntityQuery dataSource in dataContext.Queries)
                     {
@@ -147,7 +147,7 @@ namespace SelleZo.Sequence.HotOperations
         {
             if (this.solution.DataModel is EntityDataModel entityModel)
             {
-                foreach (EntityContainer dataContext in entityModel.GetDefaultEntityModel().Containers)
+                foreach (EntityContainer dataContext in entityModel.GetDefaultEntityModel()?.Containers ?? Enumerable.Empty<EntityContainer>())
                 {
                     foreach (EntityQuery dataSource in dataContext.Queries)
                     {
