@@ -347,6 +347,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 			TargetQueryDropDownList.Items.Clear();
 
 			var defaultEntityModel = selectedActivity.DataModel.GetDefaultEntityModel();
+			if ( defaultEntityModel == null )
+				return true;
 
 			foreach ( var query in defaultEntityModel.DefaultContainer.Queries.Where( q => q.TypeKind == EntityQueryTypeKind.Table ).OrderBy( q => q.DisplayName ) )
 				TargetQueryDropDownList.Items.Add( new ListItem( query.DisplayName, query.Name.LocalName ) );
