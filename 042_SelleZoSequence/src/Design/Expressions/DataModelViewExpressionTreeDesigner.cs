@@ -30,6 +30,8 @@ namespace SelleZo.Sequence.Design.Expressions
 			if (dataModel != null)
 			{
 				EntityModel dataModelForProcess = dataModel.GetDefaultEntityModel();
+				if (dataModelForProcess == null)
+					return;
 				// Queries of the default container get no prefix; imported containers below are
 				// listed under their alias.
 				PopulateContainer(parent, tree, parentExpression, dataModelForProcess.DefaultContainer, string.Empty, string.Empty);
