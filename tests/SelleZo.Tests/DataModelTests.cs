@@ -77,12 +77,12 @@ namespace SelleZo.Tests
 			}
 		}
 
-		static DataContext NewContext(out RecordingExecutor executor)
+		static DataContext NewContext(out RecordingExecutor executor, string fragment = Fragment)
 		{
 			var table = new RecordedTable { Name = "Orders", TableName = "tblOrders" };
 			var model = new EntityDataModel();
 			model.DataSources.Add(table);
-			model.EntityModelFragment = Fragment;
+			model.EntityModelFragment = fragment;
 			executor = table.Executor;
 			var context = DataContextManager.CreateDataContext(model, null);
 			context.CommandTimeout = 30; // no engine configuration here to read the default from
@@ -139,6 +139,16 @@ namespace SelleZo.Tests
 			var row = context.ExecuteDataRow("Orders", 7);
 			Assert.Equal(7, row.Field<int>("Id"));
 			Assert.Throws<InvalidOperationException>(() => context.ExecuteDataRow("Orders", 7, 8));
+		}
+
+		[Fact]
+		public void LookupByKeyFindsTheRowWhenTheKeyMemberIsNullable()
+		{
+			RecordingExecutor executor;
+			var context = NewContext(out executor, Fragment.Replace("IsPrimaryKey=\"true\"", "IsPrimaryKey=\"true\" Nullable=\"true\""));
+
+			var row = context.ExecuteDataRow("Orders", 7);
+			Assert.Equal(7, row.Field<int?>("Id"));
 		}
 
 		[Fact]
