@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Design;
 using System.Data;
 using System.Linq;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
+using SelleZo.Sequence.Data.Modeling.Emit;
 using SelleZo.Sequence.Linq;
 using Xunit;
 
@@ -149,6 +152,19 @@ namespace SelleZo.Tests
 
 			var row = context.ExecuteDataRow("Orders", 7);
 			Assert.Equal(7, row.Field<int?>("Id"));
+		}
+
+		[Fact]
+		public void QueryReferencePathWithoutNamespaceIsReportedAsNotFound()
+		{
+			var reference = EntityModelBuilder.Create().DefineContainer().DefineQueryReference("Customers");
+			reference.ReferencePath = "Customers";
+			var context = new ValidationContext(new ServiceContainer());
+			context.State["ModelNamespace"] = "ref:Self";
+
+			Validator.GetValidator(reference, context.Provider).Validate(context);
+			var error = (ValidationError)Assert.Single(context.Errors);
+			Assert.Equal(ValidationErrorLevel.FatalError, error.Level);
 		}
 
 		[Fact]
