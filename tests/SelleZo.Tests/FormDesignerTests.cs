@@ -49,6 +49,16 @@ namespace SelleZo.Tests
 			}
 		}
 
+		[Fact]
+		public void ControlHoldingASelfClosingControlOfTheSameNameLoads()
+		{
+			IFormDocument document = AspDocument.Load("/SequenceForms/Form.ascx", "<asp:Panel runat=\"server\" ID=\"outer\">\r\n<asp:Panel runat=\"server\" ID=\"inner\" />\r\n</asp:Panel>\r\n<p>x</p>\r\n", null);
+
+			var control = document.Elements.Single(e => e.IsControl);
+			Assert.Equal("<asp:Panel runat=\"server\" ID=\"outer\">\r\n<asp:Panel runat=\"server\" ID=\"inner\" />\r\n</asp:Panel>", control.Content);
+			Assert.Single(document.Elements, e => e.IsElement && e.TagName == "p");
+		}
+
 		static EntityDataModel OrdersModel()
 		{
 			var model = new EntityDataModel();
