@@ -191,6 +191,16 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void TaskSubmitStringEndingInOneClosesTheActivityNotTheTask()
+		{
+			var options = TaskExecutor.SubmitTaskOptions.Parse("0,1");
+
+			Assert.True(options.ForceCloseActivity);
+			Assert.False(options.ForceCloseTask);
+			Assert.False(options.ForceRedirect);
+		}
+
+		[Fact]
 		public void TaskActivityInstanceGetsTheTaskControllerWithoutTheFormController()
 		{
 			var instance = NewInstance(new TaskActivity { Name = "Review" }, 3, ActivityInstanceStatus.Pending);
