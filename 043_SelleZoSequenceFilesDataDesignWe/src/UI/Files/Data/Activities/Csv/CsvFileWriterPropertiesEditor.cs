@@ -38,36 +38,31 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
         {
             var activity = workflowElement as FileWriterActivity;
 
-            // In read-only mode the settings go only to the editor's shared definition and the
+            // The settings always go to the editor's shared definition; in read-only mode the
             // activity is left as it is.
-            if (workflowElement.IsReadOnly)
+            CsvFileDefinition definition = this.FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition as CsvFileDefinition;
+
+            definition.Encoding = FileEncodingEditor.Encoding;
+            definition.Culture = FileFormatEditor.Culture;
+            definition.FirstRowContainsHeaders = FirstRowContainsHeaderCheckBox.Checked;
+            definition.TrimWhiteSpaces = TrimWhiteSpacesCheckBox.Checked;
+            var fieldType = (CsvFieldType) Enum.Parse(typeof (CsvFieldType), FieldTypeRadioButtonList.SelectedValue);
+            definition.FieldType = fieldType;
+
+            // Fixed-width files drop all delimiters and skip the delimiter step below.
+            if (fieldType == CsvFieldType.FixedWidth)
             {
-                CsvFileDefinition definition = this.FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition as CsvFileDefinition;
-
-                definition.Encoding = FileEncodingEditor.Encoding;
-                definition.Culture = FileFormatEditor.Culture;
-                definition.FirstRowContainsHeaders = FirstRowContainsHeaderCheckBox.Checked;
-                definition.TrimWhiteSpaces = TrimWhiteSpacesCheckBox.Checked;
-                var fieldType = (CsvFieldType) Enum.Parse(typeof (CsvFieldType), FieldTypeRadioButtonList.SelectedValue);
-                definition.FieldType = fieldType;
-
-                // Fixed-width files drop all delimiters and skip the delimiter step below.
-                if (fieldType == CsvFieldType.FixedWidth)
-                {
-                    definition.FieldDelimiters.Clear();
-                    return;
-                }
-
-                // Only the first chosen delimiter is kept; with none chosen, the existing
-                // delimiters are left untouched.
-                if (FileDelimitersEditor.Delimiters.Count > 0)
-                {
-                    definition.FieldDelimiters.Clear();
-                    definition.FieldDelimiters.Add(FileDelimitersEditor.Delimiters.First());
-                }
-
+                definition.FieldDelimiters.Clear();
             }
-            else
+            // Only the first chosen delimiter is kept; with none chosen, the existing
+            // delimiters are left untouched.
+            else if (FileDelimitersEditor.Delimiters.Count > 0)
+            {
+                definition.FieldDelimiters.Clear();
+                definition.FieldDelimiters.Add(FileDelimitersEditor.Delimiters.First());
+            }
+
+            if (!workflowElement.IsReadOnly)
             {
                 // Normal save
                 SaveTo(workflowElement);
