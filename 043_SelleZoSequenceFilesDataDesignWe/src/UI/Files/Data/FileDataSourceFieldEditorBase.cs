@@ -411,7 +411,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                     grid.DataBind();
                 }
 
-                if (grid.Items.Count == 0)
+                if (Fields.Count == 0)
                 {
                     var newField = new TFieldDefinition();
                     AddItem(grid, newField, 0);
