@@ -562,7 +562,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 					dataSource.ConnectionName = ConnectionName;
 
 					EntityModelBuilder entityModel = this.EntityModelFactory.Builder;
-					entityModel.Container.GetDataSource(QueryName).Name = AliasTextBox.Text;
+					entityModel.Container.GetDataSource(QueryName).Name = AliasTextBox.Text.Trim();
 					EntityTypeBuilder entity = entityModel.Container.GetEntity(QueryName);
 					entity.Name = AliasTextBox.Text.Trim();
 					entity.DataSource = AliasTextBox.Text.Trim();
