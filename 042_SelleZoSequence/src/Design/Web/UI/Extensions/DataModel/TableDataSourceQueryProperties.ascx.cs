@@ -618,7 +618,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // Renames the data source, entity and query together so that all three keep the one
             // name that links them.
             var dataSourceBuilder = entityModelBuilder.Container.GetDataSource(QueryName);
-            dataSourceBuilder.Name = AliasTextBox.Text;
+            dataSourceBuilder.Name = AliasTextBox.Text.Trim();
             var entityTypeBuilder = entityModelBuilder.Container.GetEntity(QueryName);
             entityTypeBuilder.Name = AliasTextBox.Text.Trim();
             entityTypeBuilder.DataSource = AliasTextBox.Text.Trim();
