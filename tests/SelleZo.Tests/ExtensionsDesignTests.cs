@@ -1,9 +1,11 @@
 using System.ComponentModel;
 using System.Linq;
+using System.Web.UI.WebControls;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Data.Modeling;
 using SelleZo.Sequence.Data.Modeling.Emit;
 using SelleZo.Sequence.Design.ComponentModel;
+using SelleZo.Sequence.Design.Web.UI.Extensions.DataModel;
 using Xunit;
 using DesignUtils = SelleZo.Sequence.Design.Web.UI.Utils;
 
@@ -62,6 +64,21 @@ namespace SelleZo.Tests
             Assert.NotSame(dataModel, restored);
             Assert.Equal(fragment, restored.EntityModelFragment);
             Assert.Null(DesignUtils.DataModelDeserializer(string.Empty));
+        }
+
+        [Fact]
+        public void TableListSelectsAStoredNameUnderTheDefaultConnection()
+        {
+            string listed = "user." + DbConnectionDefinition.DefaultConnectionName + ":Sales/Orders";
+            var list = new ListBox();
+            list.Items.Add(listed);
+
+            // A name stored without a connection name is the listed one on the default connection.
+            Assert.True(list.TrySetSelectedValueAdvanced("user:Sales/Orders"));
+            Assert.Equal(listed, list.SelectedValue);
+            // A name that is not listed selects nothing.
+            Assert.False(list.TrySetSelectedValueAdvanced("Customers"));
+            Assert.Equal(-1, list.SelectedIndex);
         }
     }
 }
