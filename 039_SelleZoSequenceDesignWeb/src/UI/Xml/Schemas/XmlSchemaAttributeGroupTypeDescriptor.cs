@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
             {
                 name,
                 id,
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
