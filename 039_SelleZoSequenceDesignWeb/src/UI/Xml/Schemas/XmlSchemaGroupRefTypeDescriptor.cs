@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                 refName,
                 refMinOccurs,
                 refMaxOccurs,
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
