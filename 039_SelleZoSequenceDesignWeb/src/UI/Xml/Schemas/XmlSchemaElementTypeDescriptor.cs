@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                     idRef,
                     new XmlSchemaMinOccursPropertyDescription(readOnlyAttribute),
                     new XmlSchemaMaxOccursPropertyDescription(readOnlyAttribute),
-                    new XmlSchemaAnnotationPropertyDescription(),
+                    new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
                 });
             }
             //When XmlSchemaElement Contains Name
@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                     form,
                     id,
                     isNillable,
-                    new XmlSchemaAnnotationPropertyDescription(),
+                    new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
                 });
             }
         }
