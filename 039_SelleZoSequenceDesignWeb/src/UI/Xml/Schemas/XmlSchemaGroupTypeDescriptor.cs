@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                 id,
                 refMinOccurs,
                 refMaxOccurs,
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
