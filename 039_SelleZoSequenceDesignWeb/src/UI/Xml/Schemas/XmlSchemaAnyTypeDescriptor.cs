@@ -57,7 +57,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                 id,
                 nameSpace,
                 processContents,
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
