@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                 type,
                 final,
                 id,
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
