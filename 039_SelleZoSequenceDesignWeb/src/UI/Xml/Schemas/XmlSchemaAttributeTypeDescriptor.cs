@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                 {
                     idRef,
                     use,
-                    new XmlSchemaAnnotationPropertyDescription(),
+                    new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
                 });
             }
             else
@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                     fixedValue,
                     form,
                     id,
-                    new XmlSchemaAnnotationPropertyDescription(),
+                    new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
                 });
             }
         }
