@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                 refMinOccurs,
                 refMaxOccurs,
                 id,
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
