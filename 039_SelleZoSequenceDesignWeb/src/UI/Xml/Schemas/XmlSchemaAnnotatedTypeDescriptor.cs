@@ -11,11 +11,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
         internal XmlSchemaAnnotatedTypeDescriptor(XmlSchemaAnnotated annotated, ICustomTypeDescriptor parent, bool isReadOnly) : base(annotated, parent, isReadOnly) { }
         public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            // Only the annotation is shown, whatever filter is passed, and the read-only flag is
-            // not applied here.
+            // Only the annotation is shown, whatever filter is passed.
             return new PropertyDescriptorCollection(new PropertyDescriptor[]
             {
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(new ReadOnlyAttribute(IsReadOnly)),
             });
         }
     }
