@@ -12,12 +12,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
         internal XmlSchemaAttributeGroupRefTypeDescriptor(XmlSchemaAttributeGroupRef attributeGroupRef, ICustomTypeDescriptor parent, bool isReadOnly) : base(attributeGroupRef, parent, isReadOnly) { }
         public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            // Only the annotation is exposed. The read-only attribute built here is not attached
-            // to anything.
+            // Only the annotation is exposed.
             ReadOnlyAttribute readOnlyAttribute = new ReadOnlyAttribute(IsReadOnly);
             return new PropertyDescriptorCollection(new PropertyDescriptor[]
             {
-                new XmlSchemaAnnotationPropertyDescription(),
+                new XmlSchemaAnnotationPropertyDescription(readOnlyAttribute),
             });
         }
     }
