@@ -144,6 +144,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Externals
 					SelectedDefinitionName = definition.Name;
 				}
 			}
+			else
+			{
+				SelectedDefinitionName = null;
+			}
 
 			OnSelectedFactoryChanged();
 		}
