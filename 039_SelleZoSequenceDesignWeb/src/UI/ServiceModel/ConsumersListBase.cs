@@ -145,6 +145,10 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 					SelectedDefinitionName = consumer.Name;
 				}
 			}
+			else
+			{
+				SelectedDefinitionName = null;
+			}
 
 			OnSelectedFactoryChanged();
 		}
