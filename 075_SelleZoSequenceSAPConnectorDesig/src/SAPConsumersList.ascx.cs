@@ -133,6 +133,10 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
                     SelectedDefinitionName = consumer.Name;
                 }
             }
+            else
+            {
+                SelectedDefinitionName = null;
+            }
             OnSelectedFactoryChanged();
         }
         private void OnAddButtonClick(object sender, EventArgs e)
