@@ -50,5 +50,20 @@ namespace SelleZo.Tests
 			Assert.Equal(0, list.SelectedIndex);
 			Assert.Equal("5,2", list.SelectedValue);
 		}
+
+		[Fact]
+		public void MultipleValuedDropDownListKeepsTheSeparatorAfterAnEmptyFirstValue()
+		{
+			var list = new MultipleValuedDropDownList
+			{
+				DataTextField = "Name",
+				DataValueField = "Name,Id",
+				DataSource = new List<Row> { new Row { Id = 5, Version = 2, Name = "" } }
+			};
+
+			list.DataBind();
+
+			Assert.Equal(",5", list.Items[0].Value);
+		}
 	}
 }
