@@ -126,6 +126,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
 					RedirectDataViewPage();
 				}
+				catch (ThreadAbortException)
+				{
+					throw;
+				}
 				catch (Exception exception)
 				{
 					// Failures are only logged; the page stays open without redirecting.
