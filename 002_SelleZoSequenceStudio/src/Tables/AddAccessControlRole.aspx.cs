@@ -161,6 +161,9 @@ namespace SelleZo.Sequence.Studio.Tables
 
                     RedirectDataViewPage();
                 }
+                catch (System.Threading.ThreadAbortException)
+                {
+                }
                 catch (Exception ex)
                 {
                     // Errors are logged but not shown, so the user stays on the page without
