@@ -139,6 +139,9 @@ namespace SelleZo.Sequence.Studio.Tables
 					roleManager.AcceptChanges();
 					this.RedirectDataViewPage();
 				}
+				catch (System.Threading.ThreadAbortException)
+				{
+				}
 				catch (Exception ex)
 				{
 					// Errors are logged only and the user stays on the page; a failed save shows
