@@ -111,10 +111,12 @@ namespace SelleZo.Sequence.Diagrams.Web
                 // A missing or unreadable header is treated as last modified one minute ago, which
                 // always counts as expired and sends the script.
                 lastModified = DateTime.Now.AddMinutes(-1);
+                expires = lastModified.AddDays(1);
+                return true;
             }
 
             expires = lastModified.AddDays(1);
-            return (expires > DateTime.Now);
+            return (expires <= DateTime.Now);
         }
 
         private static string BuildScript()
