@@ -625,7 +625,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
                 }
                 e.Canceled = true;
             }
-            else if (
+            else if (EnableDelete &&
                 Engine.GetServiceWithCheck<IWorkflowDefinitionService>().DataManager.TryGetDataSourceDefinition(
                     EntityQueryPage.TableId, out DbPredefinedDataSourceDefinition dataSource) &&
                 dataSource is DbSystemTableDataSourceDefinition)
