@@ -643,7 +643,7 @@ namespace SelleZo.Sequence.Studio.Tables
             DbPredefinedDataSourceDefinition definition;
 
             // If System table delete command
-            if (manager.TryGetDataSourceDefinition(EntityQueryPage.TableId, out definition) &&
+            if (EnableDelete && manager.TryGetDataSourceDefinition(EntityQueryPage.TableId, out definition) &&
                 definition is DbSystemTableDataSourceDefinition)
             {
                 EntityQueryPage.AdministrationService.DeleteSystemDefinition((Guid)((GridDataItem)e.Item).GetDataKeyValue("Id"), EntityQueryPage.TableId);
