@@ -641,6 +641,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Common.UserControls
                 }
             }
 
+            if (i == path1.Length && i < path2.Length && path2[i] == '/')
+            {
+                lastCommonSeparatorIndex = i;
+            }
+
             // When nothing is shared, path2 comes back unchanged.
             if (i == 0)
             {
