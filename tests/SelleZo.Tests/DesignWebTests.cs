@@ -157,5 +157,33 @@ namespace SelleZo.Tests
 
 			Assert.Equal(new[] { "ShowGridLines" }, changes);
 		}
+
+		/// <summary>A toolbox image the browser cached an hour ago is answered as not modified.</summary>
+		[Fact]
+		public void ToolboxImageHandlerAnswersARecentIfModifiedSinceWithNotModified()
+		{
+			var context = new HttpContext(new ConditionalGet("ToolboxImageHandler.ashx", DateTime.UtcNow.AddHours(-1).ToString("R"), new StringWriter()));
+
+			new SelleZo.Sequence.Design.Web.UI.Shell.ToolboxImageHandler().ProcessRequest(context);
+
+			Assert.Equal(304, context.Response.StatusCode);
+		}
+
+		/// <summary>A GET with an If-Modified-Since header, for an application at "/" in the temporary folder.</summary>
+		sealed class ConditionalGet : System.Web.Hosting.SimpleWorkerRequest
+		{
+			readonly string ifModifiedSince;
+
+			public ConditionalGet(string page, string ifModifiedSince, TextWriter output)
+				: base("/", Path.GetTempPath(), page, "", output)
+			{
+				this.ifModifiedSince = ifModifiedSince;
+			}
+
+			public override string GetKnownRequestHeader(int index)
+			{
+				return index == HeaderIfModifiedSince ? ifModifiedSince : base.GetKnownRequestHeader(index);
+			}
+		}
 	}
 }
