@@ -95,7 +95,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             var useTemplate = this.MessageEditor.UseTemplate;
 
-            List<RecipientDefinition> recipientSets = null;
+            List<RecipientDefinition> recipientSets = new List<RecipientDefinition>();
 
             if (this.ViewState.Get<List<RecipientDefinition>>("recipientSets") != null)
             {
@@ -119,8 +119,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 {
                     // 2) Or the distribution types have changed (template vs. stand-alone)
                     var rollbackExtension = this.Activity.Extensions.Find<SendMessageActivityRollbackExtension>();
-                    // Without a rollback extension recipientSets stays null and the Count check
-                    // below throws.
+                    // Without a rollback extension recipientSets stays empty.
                     if (rollbackExtension != null)
                     {
                         recipientSets = rollbackExtension.GetRollbackMessageTemplate().Recipients.Select(r => new RecipientDefinition(r)).ToList();
