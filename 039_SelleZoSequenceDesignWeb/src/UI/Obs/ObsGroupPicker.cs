@@ -34,9 +34,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
         private bool clearSelection = false;
 
         /// <summary>
-        /// Reads searchBox without EnsureChildControls, unlike the sizing properties, so it needs
-        /// the child controls to exist already. ValidationGroup and AutoPostBack have the same
-        /// precondition.
+        /// The getter reads searchBox without EnsureChildControls, unlike the sizing properties, so
+        /// it needs the child controls to exist already. ValidationGroup and AutoPostBack have the
+        /// same precondition.
         /// </summary>
         public bool CausesValidation
         {
@@ -46,6 +46,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             }
             set
             {
+                EnsureChildControls();
                 this.searchBox.CausesValidation = value;
             }
         }
@@ -58,6 +59,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             }
             set
             {
+                EnsureChildControls();
                 this.searchBox.ValidationGroup = value;
             }
         }
@@ -131,6 +133,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
             }
             set
             {
+                EnsureChildControls();
                 this.searchBox.AutoPostBack = value;
             }
         }
@@ -367,6 +370,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
         /// </summary>
         public void ClearSearchBox()
         {
+            EnsureChildControls();
             this.searchBox.ClearSelection();
 
             this.clearSelection = true;
