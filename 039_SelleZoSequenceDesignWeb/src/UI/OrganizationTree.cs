@@ -246,9 +246,8 @@ var approveDelete = ""{2}"";
 
         private void LoadNode(RadTreeNode node)
         {
-            // Builds the subtree query key from the node value; the value "8" maps to "a" and
-            // every other value is prefixed with "a".
-            var nodeValue = (node.Value == "8" ? "a" : "a" + node.Value);
+            // Builds the subtree query key from the node value, prefixed with "a".
+            var nodeValue = "a" + node.Value;
             foreach (var group in ObsService.GetObsSubTree(User.UserId, nodeValue, false))
             {
                 var n = new RadTreeNode(group.DisplayName, group.GroupId.ToString());
