@@ -272,7 +272,7 @@ namespace SelleZo.Sequence.Studio.Controls
         private void LoadNode(RadTreeNode node)
         {
             // Check parent group id.
-            var obsEntries = ObsService.GetObsSubTree(User.UserId, node.Value == "8" ? "a" : "a" + node.Value, false);
+            var obsEntries = ObsService.GetObsSubTree(User.UserId, "a" + node.Value, false);
             foreach (Group obsEntry in obsEntries)
             {
                 // Create obs node.
