@@ -85,7 +85,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 			// Makes the picker's UserFound event refresh the update panel asynchronously; it is
 			// added again on every render.
 			AsyncPostBackTrigger searchBtnTrigger = new AsyncPostBackTrigger();
-			searchBtnTrigger.ControlID = UserSearchTextBox.ClientID;
+			searchBtnTrigger.ControlID = UserSearchTextBox.ID;
 			searchBtnTrigger.EventName = "UserFound";
 			updatePanel.Triggers.Add(searchBtnTrigger);
 
