@@ -94,7 +94,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Controls
 		{
 			base.OnPreRender(e);
 			var postBackTrigger = new System.Web.UI.AsyncPostBackTrigger();
-			postBackTrigger.ControlID = GroupSearchTextBox.ClientID;
+			postBackTrigger.ControlID = GroupSearchTextBox.ID;
 			postBackTrigger.EventName = "GroupFound";
 			this.updatePanel.Triggers.Add(postBackTrigger);
 
