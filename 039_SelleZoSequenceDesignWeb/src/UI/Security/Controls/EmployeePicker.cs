@@ -80,7 +80,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security.Controls
         {
             base.OnPreRender(e);
             var postBackTrigger = new System.Web.UI.AsyncPostBackTrigger();
-            postBackTrigger.ControlID = UserSearchTextBox.ClientID;
+            postBackTrigger.ControlID = UserSearchTextBox.ID;
             postBackTrigger.EventName = "UserFound";
             this.updatePanel.Triggers.Add(postBackTrigger);
 
