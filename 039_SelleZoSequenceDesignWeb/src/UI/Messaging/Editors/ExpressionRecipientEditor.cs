@@ -258,6 +258,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
         /// </summary>
         public override void SetRecipient(Recipient recipient)
         {
+            EnsureChildControls();
             // If there is an error when validating the destination step then we need to restore the textbox values
             string value = Page.Request.Form[expressionPickerTextBox.UniqueID];
 
