@@ -714,12 +714,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 					recipient.Name = recipientListBox.SelectedItem.Text;
 					break;
 				case RecipientType.ProcessRole:
+					if (recipientListBox.SelectedItem == null)
+						return;
 					recipient = new ProcessRoleRecipient();
 					((ProcessRoleRecipient)recipient).ProcessRole = (recipientListBox.SelectedItem.Value.Substring(0, 1) == "C" ? ProcessRole.Creator : ProcessRole.Recipient);
 					((ProcessRoleRecipient)recipient).ActivityRef = new ActivityReference(new Guid(recipientListBox.SelectedItem.Value.Substring(1)));
 					recipient.Name = recipientListBox.SelectedItem.Text;
 					break;
 				case RecipientType.EmployeeRole:
+					if (recipientListBox.SelectedItem == null)
+						return;
 					recipient = new ObsRoleRecipient();
 					((ObsRoleRecipient)recipient).RecipientOrganizationRoleName = commandArgumnet;
 					recipient.Name = recipientListBox.SelectedItem.Text;
