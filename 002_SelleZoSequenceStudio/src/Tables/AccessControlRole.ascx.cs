@@ -222,6 +222,8 @@ namespace SelleZo.Sequence.Studio.Tables
         {
             base.OnPreRender(e);
 
+            SaveChanges();
+
             var roleManager = Engine.GetService<IAccessControlService>().GetRoleManager(ModuleId);
             var actions = roleManager.Components[this.ComponentName].Actions;
             // One row per distinct category, sorted by name, is bound on every render, so the
