@@ -186,6 +186,18 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void APlainTextBodySwitchedToHtmlKeepsItsLineBreaks()
+		{
+			string query = probe.AddMessageWorkflow("Order packed", "ann@example.org");
+
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			page = probe.ProcessPageInSession(Wizard, query, Post(page, "formatMessageDropDown=2"));
+			probe.ProcessPageInSession(Wizard, query, Post(page, "formatMessageDropDown=1", "MessageBodyEditorEx=Packed today.\nShipped tomorrow.", "Ok=OK"));
+
+			Assert.Equal("Packed today.<br />Shipped tomorrow.", probe.StoredSubjectAndBody(query)[1]);
+		}
+
+		[Fact]
 		public void TheWizardListsAStoredMessageTemplateAndStoresTheMessageStepWithTheOneChosen()
 		{
 			probe.StoreMessageTemplate("Order letter");
