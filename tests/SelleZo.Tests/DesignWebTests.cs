@@ -9,7 +9,9 @@ using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.AppStudio.DesignerOption;
 using SelleZo.Sequence.Design.Services;
+using SelleZo.Sequence.Design.Web.UI.Messaging.Editors;
 using SelleZo.Sequence.Design.Web.UI.SourceControl;
+using SelleZo.Sequence.Messaging;
 using StatisticsWebService = SelleZo.Sequence.Design.Web.UI.Statistics.WorkflowStatisticsService;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
@@ -22,7 +24,7 @@ namespace SelleZo.Tests
 {
 	/// <summary>
 	/// The designer's web UI (039): its source-control handler as the designer's client posts to it,
-	/// its statistics web service, its designer options.
+	/// its statistics web service, its designer options, its recipient editors.
 	/// </summary>
 	public class DesignWebTests
 	{
@@ -184,6 +186,19 @@ namespace SelleZo.Tests
 			{
 				return index == HeaderIfModifiedSince ? ifModifiedSince : base.GetKnownRequestHeader(index);
 			}
+		}
+
+		/// <summary>
+		/// The process role recipient's editor saving while nothing is chosen in its list.
+		/// </summary>
+		[Fact]
+		public void AProcessRoleRecipientSavedWithNothingChosenIsTheRecipientRole()
+		{
+			var recipient = new ProcessRoleRecipient { ProcessRole = ProcessRole.Creator };
+
+			new ProcessRoleRecipientEditor().Save(recipient);
+
+			Assert.Equal(ProcessRole.Recipient, recipient.ProcessRole);
 		}
 	}
 }
