@@ -55,8 +55,8 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
 
         protected override bool ShouldSignAuthnRequest(IPartnerIdentityProviderOptions idp)
         {
-            // Same rule as the base class: follows the provider's SignAuthnRequest setting.
-            return idp.SignAuthnRequest;
+            // The redirect binding signs the query string, so no XML signature is embedded.
+            return false;
         }
 
         protected override void SendLoginRequest(
@@ -68,7 +68,7 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
             XmlElement authnRequestXml)
         {
             // The SP private key is passed on every redirect login, whatever SignAuthnRequest
-            // says. CreateAuthnRequest may also have signed the XML itself.
+            // says. The XML itself is not signed for this binding.
             System.Security.Cryptography.X509Certificates.X509Certificate2 spSigningCert = CertificateHelper.GetLocalServiceProviderSignatureCertificate(idp);
             ServiceProvider.SendAuthnRequestByHTTPRedirect(response, idpURL, authnRequestXml, relayState, spSigningCert.PrivateKey);
         }
