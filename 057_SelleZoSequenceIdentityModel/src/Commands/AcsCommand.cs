@@ -147,6 +147,10 @@ namespace SelleZo.Sequence.IdentityModel.Commands
 
             if (unsignedAssertions.Count > 0)
             {
+                if (idp.WantAssertionEncrypted)
+                {
+                    throw new InvalidOperationException("SAML assertion is not encrypted");
+                }
                 if (idp.WantAssertionSigned)
                 {
                     throw new InvalidOperationException("SAML assertion is not signed");
@@ -160,6 +164,11 @@ namespace SelleZo.Sequence.IdentityModel.Commands
             {
                 // Verify the signature only.
                 Trace.TraceSignature(DiagnosticUtility.Host);
+
+                if (idp.WantAssertionEncrypted)
+                {
+                    throw new InvalidOperationException("SAML assertion is not encrypted");
+                }
 
                 var xml = signedAssertionsXml[0];
 
