@@ -96,10 +96,10 @@ namespace SelleZo.Sequence.IdentityModel.Commands
             }
 
             // Receiving the response of a local initiated logout.
-            var returnUrl = new Uri(relayState);
+            var returnUrl = string.IsNullOrEmpty(relayState) ? null : new Uri(relayState);
             // With no configured ReturnUrl, the relay state must point at this request's host over
             // http or https, so a logout cannot bounce the user to another site.
-            if (options?.ReturnUrl == null && !IsApplicationHost(request, returnUrl))
+            if (options?.ReturnUrl == null && (returnUrl == null || !IsApplicationHost(request, returnUrl)))
             {
                 throw new SAMLProtocolException("The logout relay state does not refer to this application.");
             }
