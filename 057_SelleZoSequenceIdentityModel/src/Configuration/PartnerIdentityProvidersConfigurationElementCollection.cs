@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.IdentityModel.Configuration
                 {
                     BaseRemoveAt(index);
                 }
-                BaseAdd(value);
+                BaseAdd(index, value);
             }
         }
 
