@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.IdentityModel.Configuration
         [ConfigurationProperty("wantAuthnRequestSigned")]
         public string WantAuthnRequestSigned
         {
-            get { return (string)base[propWantAuthnRequestSigned]; }
+            get { return Convert.ToString(base[propWantAuthnRequestSigned]); }
             set { base[propWantAuthnRequestSigned] = value; }
         }
 
@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.IdentityModel.Configuration
         [ConfigurationProperty("signSAMLResponse")]
         public string SignSAMLResponse
         {
-            get { return (string)base[propSignSAMLResponse]; }
+            get { return Convert.ToString(base[propSignSAMLResponse]); }
             set { base[propSignSAMLResponse] = value; }
         }
 
@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.IdentityModel.Configuration
         [ConfigurationProperty("encryptAssertion")]
         public string EncryptAssertion
         {
-            get { return (string)base[propEncryptAssertion]; }
+            get { return Convert.ToString(base[propEncryptAssertion]); }
             set { base[propEncryptAssertion] = value; }
         }
 
