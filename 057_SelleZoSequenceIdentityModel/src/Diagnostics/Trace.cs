@@ -84,12 +84,12 @@ namespace SelleZo.Sequence.IdentityModel.Diagnostics
         {
             if (DiagnosticUtility.Host.ShouldTraceInformation)
             {
-                trace.TraceInformation($"Assertion Information: Subject {assertion.Subject?.NameID?.NameIdentifier}, Issuer {assertion.Issuer?.NameIdentifier}, Not Before {assertion.Conditions.NotBefore}, Not On Or After {assertion.Conditions.NotOnOrAfter}\n");
+                trace.TraceInformation($"Assertion Information: Subject {assertion.Subject?.NameID?.NameIdentifier}, Issuer {assertion.Issuer?.NameIdentifier}, Not Before {assertion.Conditions?.NotBefore}, Not On Or After {assertion.Conditions?.NotOnOrAfter}\n");
             }
 
             StringBuilder conditions = new StringBuilder();
 
-            foreach (var condition in assertion.Conditions?.ConditionsList)
+            foreach (var condition in assertion.Conditions?.ConditionsList ?? Enumerable.Empty<Condition>())
             {
                 // Only AudienceRestriction conditions are written; other condition types are
                 // skipped.
