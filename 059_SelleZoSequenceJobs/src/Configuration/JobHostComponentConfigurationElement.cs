@@ -15,6 +15,7 @@ namespace SelleZo.Sequence.Jobs.Configuration
         /// </summary>
         private static readonly ConfigurationProperty propType;
         private static ConfigurationPropertyCollection properties;
+        private ConfigurationPropertyCollection instanceProperties;
 
         private readonly NameValueCollection parameters = new NameValueCollection();
 
@@ -44,7 +45,18 @@ namespace SelleZo.Sequence.Jobs.Configuration
 
         protected override ConfigurationPropertyCollection Properties
         {
-            get { return properties; }
+            get
+            {
+                if (instanceProperties == null)
+                {
+                    instanceProperties = new ConfigurationPropertyCollection();
+                    foreach (ConfigurationProperty p in properties)
+                    {
+                        instanceProperties.Add(p);
+                    }
+                }
+                return instanceProperties;
+            }
         }
 
         /// <summary>
@@ -61,8 +73,7 @@ namespace SelleZo.Sequence.Jobs.Configuration
                 null,
                 null,
                 ConfigurationPropertyOptions.None);
-            // This adds to the shared static property collection, so the parameter names of one
-            // component become properties of every instance.
+            // This adds to the property collection of this instance only.
             Properties.Add(property);
             this[property] = value;
             return true;
