@@ -175,6 +175,7 @@ namespace SelleZo.Sequence.Jobs
 
         private void LoadComponents()
         {
+            CloseComponents();
             foreach (var component in JobHostComponentFactory.CreateComponents(context))
             {
                 this.components.Add(component);
