@@ -347,6 +347,12 @@ namespace SelleZo.Sequence.Jobs
                 if (!e.Cancel)
                 {
                     job.Activate();
+                    // A disabled definition leaves the job inactive, so only an active job is
+                    // reported as activated.
+                    if (job.IsActive)
+                    {
+                        this.OnJobActivated(new JobEventArgs(job));
+                    }
                 }
                 else
                 {
