@@ -40,6 +40,11 @@ namespace SelleZo.Sequence.Jobs
         private DateTime nextRunTime;
 
         /// <summary>
+        /// Guards the timer and trigger strategy between Stop and the timer callback.
+        /// </summary>
+        private readonly object syncRoot = new object();
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="JobScheduler" /> class.
         /// </summary>
         /// <param name="job">The job.</param>
@@ -106,14 +111,17 @@ namespace SelleZo.Sequence.Jobs
         /// </summary>
         internal void Stop()
         {
-            if (this.timer != null)
+            lock (this.syncRoot)
             {
-                this.timer.Dispose();
-                this.timer = null;
-                // The state is reset only when a timer existed. A scheduler that started a job
-                // without a timer keeps its strategy.
-                this.nextRunTime = DateTime.MinValue;
-                this.triggerStrategy = null;
+                if (this.timer != null)
+                {
+                    this.timer.Dispose();
+                    this.timer = null;
+                    // The state is reset only when a timer existed. A scheduler that started a job
+                    // without a timer keeps its strategy.
+                    this.nextRunTime = DateTime.MinValue;
+                    this.triggerStrategy = null;
+                }
             }
         }
 
@@ -126,24 +134,33 @@ namespace SelleZo.Sequence.Jobs
             // from after the start call returns.
             this.job.Start(JobStartReason.Schedule);
 
-            var now = DateTime.Now;
-
-            var nextRunTimeCandidate = this.triggerStrategy.GetNextRunTime(now);
-            // A candidate of MinValue from the strategy means the schedule has ended.
-            if (nextRunTimeCandidate > DateTime.MinValue)
+            lock (this.syncRoot)
             {
-                this.nextRunTime = this.CheckBoundaries(nextRunTimeCandidate);
-
-                // A time that is not later than now is not scheduled, so the chain of runs stops
-                // there. NextRunTime still reports that time.
-                if (this.nextRunTime > now)
+                // A stopped scheduler has no strategy and schedules nothing further.
+                if (this.triggerStrategy == null)
                 {
-                    this.ScheduleJob(this.nextRunTime - now);
+                    return;
                 }
-            }
-            else
-            {
-                this.nextRunTime = DateTime.MinValue;
+
+                var now = DateTime.Now;
+
+                var nextRunTimeCandidate = this.triggerStrategy.GetNextRunTime(now);
+                // A candidate of MinValue from the strategy means the schedule has ended.
+                if (nextRunTimeCandidate > DateTime.MinValue)
+                {
+                    this.nextRunTime = this.CheckBoundaries(nextRunTimeCandidate);
+
+                    // A time that is not later than now is not scheduled, so the chain of runs stops
+                    // there. NextRunTime still reports that time.
+                    if (this.nextRunTime > now)
+                    {
+                        this.ScheduleJob(this.nextRunTime - now);
+                    }
+                }
+                else
+                {
+                    this.nextRunTime = DateTime.MinValue;
+                }
             }
         }
 
