@@ -58,6 +58,12 @@ namespace SelleZo.Sequence.Jobs.Design
                 this.context = new JobHostContext(this);
             }
 
+            foreach (var component in this.components.OfType<IDisposable>())
+            {
+                component.Dispose();
+            }
+
+            this.components.Clear();
             LoadComponents();
             OpenComponents();
         }
