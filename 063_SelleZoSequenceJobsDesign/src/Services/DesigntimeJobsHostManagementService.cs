@@ -195,6 +195,7 @@ namespace SelleZo.Sequence.Jobs.Design.Services
                 binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
                 binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
                 binding.MaxBufferPoolSize = 2147483647;
+                binding.MaxReceivedMessageSize = int.MaxValue;
                 // A short send timeout keeps a call to an unreachable host from blocking the
                 // designer for long.
                 binding.SendTimeout = TimeSpan.FromSeconds(25);
