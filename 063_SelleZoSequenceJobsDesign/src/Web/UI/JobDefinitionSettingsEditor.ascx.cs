@@ -487,8 +487,8 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
                 // check each selected month
                 foreach(RadComboBoxItem monthItem in this.MonthlyMonthsPicker.CheckedItems)
                 {
-                    // Month values are parsed as full month names in the current culture.
-                    var month = System.DateTime.ParseExact(monthItem.Value, "MMMM", System.Globalization.CultureInfo.CurrentCulture).Month;
+                    // Month values are English month names, so they are parsed in the invariant culture.
+                    var month = System.DateTime.ParseExact(monthItem.Value, "MMMM", System.Globalization.CultureInfo.InvariantCulture).Month;
                     // validate also against leap year non existent days
                     if (DateTime.DaysInMonth(2015, month) < day)
                     {
