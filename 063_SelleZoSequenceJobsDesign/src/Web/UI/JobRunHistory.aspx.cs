@@ -92,8 +92,8 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 
 					if (string.IsNullOrEmpty(host))
 					{
-						// With no host from either source the page variables are not registered
-						// and base.OnPreRender is skipped as well.
+						// With no host from either source the page variables are not registered.
+						base.OnPreRender(e);
 						return;
 					}
 				}
