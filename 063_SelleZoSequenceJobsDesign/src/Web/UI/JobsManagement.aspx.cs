@@ -317,6 +317,12 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
         {
             using (var page = new JobsManagement())
             {
+                // The page's own check also needs the table permission that only PreInit sets,
+                // so the method checks the admin/developer role that the page asks for.
+                if (!page.IsAdminOrDeveloper())
+                {
+                    throw new UnauthorizedAccessException(page.GetPermissionViolationMessage());
+                }
                 var jobData = page.GetJobData(hostId, new Guid(jobId));
                 return new JobDataStatus(
                     DesignRs.ResourceManager.GetString(jobData.State.ToString()),
