@@ -66,7 +66,17 @@ namespace SelleZo.Sequence.Jobs.Distribution
         /// </summary>
         public async void SendAsync(Message message, CancellationToken cancellationToken)
         {
-            if (await this.TrySendAsync(message, this.stationContext.MessageOptions.MaxSendMessageRetries, cancellationToken).ConfigureAwait(false))
+            bool sent;
+            try
+            {
+                sent = await this.TrySendAsync(message, this.stationContext.MessageOptions.MaxSendMessageRetries, cancellationToken).ConfigureAwait(false);
+            }
+            catch (OperationCanceledException)
+            {
+                return;
+            }
+
+            if (sent)
                 return;
 
             this.stationContext.Logger.Warning($"Failed to send {message.GetType().Name}. Connectivity lost.");
