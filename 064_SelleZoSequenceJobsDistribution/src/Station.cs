@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Jobs.Distribution
             {
                 // Canceling first lets the loop's checks see the request before the wait handle
                 // below is released.
-                cancellationTokenSource.Cancel();
+                cancellationTokenSource?.Cancel();
 
                 // AutoResetEvent: this wait consumes the signal, so only the first Cancel after
                 // Run gets past here and a second call returns.
@@ -147,11 +147,12 @@ namespace SelleZo.Sequence.Jobs.Distribution
                 // Unlock the possibly blocked GetNextState and let advanceStatesTask finish:
                 nextStateReady.Set();
 
-                // Unsubscribe from the latest events:
-                CleanStateAction(state);
-                
-                // And stop the latest state:
-                state.Stop();
+                // Stop the latest state, then unsubscribe from its events:
+                stateLock.Write(() =>
+                {
+                    state.Stop();
+                    CleanStateAction(state);
+                });
 
                 // Wait for AdvanceStatesThread to finish:
                 advanceStatesTask.SafeWait();
@@ -234,6 +235,11 @@ namespace SelleZo.Sequence.Jobs.Distribution
                     // replace current state with the new state:
                     stateLock.Write(() =>
                     {
+                        if (cancellationToken.IsCancellationRequested)
+                        {
+                            return;
+                        }
+
                         var oldState = state;
                         // Unsubscribes the old state and disposes it while holding the write lock,
                         // so no message can reach a disposed state.
@@ -287,9 +293,8 @@ namespace SelleZo.Sequence.Jobs.Distribution
                         return;
                     }
 
-                    // Read the current state
-                    stateLock.Read(() => state)
-                             .OnMessage(message);
+                    // Read the current state and handle the message under the read lock:
+                    stateLock.Read(() => state.OnMessage(message));
                 }, cancellationToken);
             }
 
