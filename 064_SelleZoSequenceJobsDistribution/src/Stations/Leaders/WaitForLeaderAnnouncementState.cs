@@ -56,17 +56,30 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Leaders
         /// </summary>
         protected override async void Run()
         {
-            do
+            try
             {
-                lock (this)
+                do
                 {
-                    // The candidate is reset each round, so it must show up again through an
-                    // election message to keep the wait going.
-                    this.potentialLeader = null;
-                }
+                    lock (this)
+                    {
+                        // The candidate is reset each round, so it must show up again through an
+                        // election message to keep the wait going.
+                        this.potentialLeader = null;
+                    }
 
-                await this.SendMessageUntilSignalAsync(() => new LeaderQueryMessage { Sender = this.Context.Details }, this.leaderMessageSignal);
-            } while (!this.leaderMessageSignal.WaitOne(this.Context.TimingOptions.LeaderQueryResponseTimeout) && this.HasPotentialLeader());
+                    await this.SendMessageUntilSignalAsync(() => new LeaderQueryMessage { Sender = this.Context.Details }, this.leaderMessageSignal);
+                } while (!this.leaderMessageSignal.WaitOne(this.Context.TimingOptions.LeaderQueryResponseTimeout) && this.HasPotentialLeader());
+            }
+            catch (ObjectDisposedException)
+            {
+                // The state was disposed while waiting; its replacement was already chosen.
+                return;
+            }
+            catch (OperationCanceledException)
+            {
+                // The state was disposed while the send waited to retry.
+                return;
+            }
 
             // If the candidate disconnected or went silent, nextState is still the election
             // default.
