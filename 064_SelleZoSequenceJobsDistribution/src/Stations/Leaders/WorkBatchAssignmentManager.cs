@@ -155,20 +155,18 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Leaders
                                     {
                                         this.context.Logger.Information("Assigning next work batch...");
                                         var getAssignmentTask = this.workAssigner.GetNextAssignmentAsync(this.workProvider, this.stationsWorkBatchCache, this.cancellationTokenSource.Token);
-                                        // A faulted or cancelled fetch leaves the loop entirely.
-                                        // No further assignments happen until a new instance is
-                                        // created.
+                                        // A faulted or cancelled fetch ends this pass. The loop
+                                        // then waits for the next signal.
                                         getAssignmentTask.SafeWait();
 
                                         // getAssignmentTask.Wait may be canceled, so we must check if the task completed successfully always.
                                         if (getAssignmentTask.Status != TaskStatus.RanToCompletion)
-                                            return;
+                                            break;
 
-                                        // A null assignment also ends the loop, not just the inner
-                                        // pass.
+                                        // A null assignment also ends only the inner pass.
                                         WorkBatchAssignment assignment = getAssignmentTask.Result;
                                         if (assignment == null)
-                                            return;
+                                            break;
                                         // Ensure that the assignment is still valid before proceeding to set work and send assignment message.
                                         if (this.stationsWorkBatchCache.AllStations.ToList().Any(a => a.Equals(assignment.StationDetails)))
                                             this.HandleAssignment(assignment);
