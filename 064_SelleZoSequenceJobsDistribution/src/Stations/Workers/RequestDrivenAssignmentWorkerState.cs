@@ -108,8 +108,9 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Workers
         /// </summary>
         private async void WaitForWorkBatchCompletion()
         {
-            var report = await this.Context.WorkBatchManager.WaitAsync(combinedCancellationTokenSource.Token);
-            if (!this.combinedCancellationTokenSource.IsCancellationRequested)
+            var cancellationTokenSource = this.combinedCancellationTokenSource;
+            var report = await this.Context.WorkBatchManager.WaitAsync(cancellationTokenSource.Token);
+            if (!cancellationTokenSource.IsCancellationRequested)
             {
                 Logger.Information($"Finished work batch ({report.WorkBatch.Id}).");
                 this.OnFinishedWorkBatch(report);
