@@ -31,10 +31,10 @@ namespace SelleZo.Sequence.Jobs.Distribution
         public void Write(Action<TResource> action) => ReaderWriterLockExtensions.Write(this, () => action(value));
 
         /// <summary>
-        /// The function runs on the current value before any lock is taken; only the store is under
-        /// the write lock.
+        /// The function runs on the current value and its result is stored, both under the write
+        /// lock.
         /// </summary>
-        public void Write(Func<TResource, TResource> action) => Write(action(value));
+        public void Write(Func<TResource, TResource> action) => ReaderWriterLockExtensions.Write<TResource>(this, () => value = action(value));
 
         public void Write(TResource newValue) => ReaderWriterLockExtensions.Write<TResource>(this, () => value = newValue);
     }
