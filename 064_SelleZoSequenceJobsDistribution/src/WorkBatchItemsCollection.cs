@@ -138,7 +138,7 @@ namespace SelleZo.Sequence.Jobs.Distribution
 
         public override bool Equals ( Object obj ) => Equals ( obj as WorkBatchItemsCollection );
 
-        public override int GetHashCode () => itemsByKey.GetHashCode ();
+        public override int GetHashCode () => itemsByKey.Keys.Aggregate ( itemsByKey.Count, ( h, k ) => h ^ k.GetHashCode () );
 
         public IEnumerator<WorkBatchItem> GetEnumerator ()
         {
@@ -161,8 +161,10 @@ namespace SelleZo.Sequence.Jobs.Distribution
         public bool Remove ( WorkBatchItem item )
         {
             EnsureNotReadOnly ();
-            itemsByKey.Remove ( item.Key );
-            return items.Remove ( item );
+            var removed = items.Remove ( item );
+            if ( removed )
+                itemsByKey.Remove ( item.Key );
+            return removed;
         }
 
         public void RemoveAt ( int index )
