@@ -6,13 +6,20 @@ namespace SelleZo.Sequence.Jobs
     public abstract class ListenerCommand : Command
     {
         /// <summary>
-        /// Both flags default to true, because field initializers run before deserialization sets
+        /// Both flags default to true, and are set to true again before deserialization sets
         /// any values.
         /// </summary>
         bool requiresDuplicateDetection = true;
         bool requiresAcknowledgement = true;
 
         protected ListenerCommand() { }
+
+        [OnDeserializing]
+        void SetDefaultsOnDeserializing(StreamingContext context)
+        {
+            this.requiresDuplicateDetection = true;
+            this.requiresAcknowledgement = true;
+        }
 
         /// <summary>
         /// Virtual so a listener command type can force duplicate detection on or off.
