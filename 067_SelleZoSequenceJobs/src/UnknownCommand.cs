@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Jobs
 
         internal static UnknownCommand CreateUnknownCommand(string commandXml)
         {
-            return new UnknownCommand();
+            return new UnknownCommand { CommandXml = commandXml };
         }
     }
 }
