@@ -245,6 +245,10 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
 		/// <inheritdoc/>
 		public void Dispose()
 		{
+			lock (forceTokenLock)
+			{
+				forceToken.Dispose();
+			}
 		}
 
 		/// <summary>
@@ -260,19 +264,21 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
 				logger.Information($"[TryWait] Waiting for {nextWaitInterval}");
 			}
 
+			CancellationTokenSource waitToken;
 			lock (forceTokenLock)
 			{
 				// A fresh source per wait, because a cancelled source stays cancelled; linking it
-				// keeps the caller's token able to end the wait too. Earlier sources are not
+				// keeps the caller's token able to end the wait too. The previous source is
 				// disposed here.
-				forceToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
+				forceToken.Dispose();
+				forceToken = waitToken = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
 			}
 
 			try
 			{
 				// Cancellation from either ResumeFromDelay or the caller's token ends the delay
 				// early and is swallowed; the caller checks its token on the next loop pass.
-				await Task.Delay(nextWaitInterval, forceToken.Token);
+				await Task.Delay(nextWaitInterval, waitToken.Token);
 			}
 			catch (TaskCanceledException)
 			{
