@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
                         tasks.Remove(task);
                     }
                 }
-            }, workBatchProcessContext.CancellationToken, TaskCreationOptions.LongRunning);
+            }, TaskCreationOptions.LongRunning);
 
             lock (tasks)
             {
@@ -197,13 +197,14 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
             {
                 if (disposing)
                 {
+                    Task[] pending;
                     lock (tasks)
                     {
-                        // Waits while holding the lock; a running task's finally block needs this
-                        // lock to remove itself, so the two block each other until the waited
-                        // tasks finish.
-                        Task.WaitAll(tasks.ToArray());
+                        pending = tasks.ToArray();
                     }
+                    // Waits outside the lock, since a running task's finally block needs this
+                    // lock to remove itself.
+                    Task.WaitAll(pending);
                 }
                 isDisposed = true;
             }
