@@ -40,7 +40,17 @@ namespace SelleZo.Sequence.Jobs.WorkflowRedirect
 
             // An ActionBlock runs one item at a time by default, so finishedRedirections, a plain
             // HashSet, is only touched from this single consumer.
-            updateActions = new ActionBlock<DateTime>((redirectDate) => QueueUpdateLastRedirect(redirectDate));
+            updateActions = new ActionBlock<DateTime>((redirectDate) =>
+            {
+                try
+                {
+                    QueueUpdateLastRedirect(redirectDate);
+                }
+                catch (Exception ex)
+                {
+                    this.logger.Error($"[QueueUpdateLastRedirect] Update failed for redirect date: {redirectDate}.", ex);
+                }
+            });
 
             this.logger = logger;
             persistenceLocker = new object();
