@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Monitoring
             this.show = show;
             caption = new CaptionParameterList();
             // The caption passed in replaces the empty list made on the line above, so Caption is
-            // null whenever null is passed, as the DbType overload of ParameterList.Add does.
+            // null whenever null is passed.
             caption = captionParameterList;
         }
 

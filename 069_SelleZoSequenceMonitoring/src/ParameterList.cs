@@ -92,8 +92,8 @@ namespace SelleZo.Sequence.Monitoring
         public Parameter Add(string name, System.Data.DbType type, object value)
         {
             // The DbType enum name becomes the type string, the value's ToString the default, and
-            // the name doubles as the display field; Show is false and the caption list is null.
-            return Add(name, System.Enum.GetName(typeof(System.Data.DbType), type), null != value ? value.ToString() : string.Empty, 0, string.Empty, name, false,null);
+            // the name doubles as the display field; Show is false and the caption list is empty.
+            return Add(name, System.Enum.GetName(typeof(System.Data.DbType), type), null != value ? value.ToString() : string.Empty, 0, string.Empty, name, false, new CaptionParameterList());
         }
 
 
@@ -214,7 +214,7 @@ namespace SelleZo.Sequence.Monitoring
                     // list instead of throwing.
                     if (list.Item(k).ChildNodes[8] != null)
                     {
-                       captionList.CovertXmlToCaptionParameterList(list.Item(k).ChildNodes[8].InnerXml);    
+                       captionList.CovertXmlToCaptionParameterList(list.Item(k).ChildNodes[8].InnerText);    
                     }
                     
                     Insert(id, name, type, defaultValue, controlType, source, displayField, show, captionList);
