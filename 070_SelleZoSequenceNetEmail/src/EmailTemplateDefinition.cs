@@ -101,6 +101,7 @@ namespace SelleZo.Sequence.Net.Email
             {
                 this.ValidateState();
                 this.template = value;
+                this.templateInvoker = null;
             }
         }
 
@@ -108,9 +109,9 @@ namespace SelleZo.Sequence.Net.Email
         {
             get
             {
-                // The invoker is built once from the Template text current at first access; later
-                // changes to Template do not rebuild it. Under a race, only one created invoker is
-                // kept.
+                // The invoker is built from the Template text current at first access; setting
+                // Template discards it so the next access rebuilds it. Under a race, only one created
+                // invoker is kept.
                 LazyInitializer.EnsureInitialized(ref this.templateInvoker, () => new EmailTemplateInvoker(this.Template));
                 return this.templateInvoker;
             }
