@@ -175,7 +175,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
         /// <param name='e'>Event arguments.</param>
         protected void OnAttachmentsGridDeleteCommand(object sender, GridCommandEventArgs e)
         {
-            if (e.Item.ItemType == GridItemType.EditFormItem || e.Item.ItemType == GridItemType.Item)
+            if (e.Item.ItemType == GridItemType.EditFormItem || e.Item.ItemType == GridItemType.Item || e.Item.ItemType == GridItemType.AlternatingItem)
             {
                 var itemIndex = e.Item.ItemIndex;
 
@@ -248,7 +248,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
         /// <param name="e">The <see cref="GridItemEventArgs"/> instance containing the event data.</param>
         protected void OnAttachmentsGridItemDataBound(object sender, GridItemEventArgs e)
         {
-            if (e.Item.ItemType == GridItemType.EditFormItem || e.Item.ItemType == GridItemType.Item)
+            if (e.Item.ItemType == GridItemType.EditFormItem || e.Item.ItemType == GridItemType.Item || e.Item.ItemType == GridItemType.AlternatingItem)
             {
                 var attachment = (ExpressionEmailAttachment)e.Item.DataItem;
                 var expressionTextbox = e.Item.FindControl<ExpressionPickerTextBox>("ExpressionTextbox");
