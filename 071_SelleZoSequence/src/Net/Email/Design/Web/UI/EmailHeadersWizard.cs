@@ -47,7 +47,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
             base.OnPreRender(e);
 
             var options = new ShowModalDialogOptions(this, Request.Url.Query);
-            if (options.Object != null)
+            if (!IsPostBack && options.Object != null)
             {
                 var headerCollection = options.Object as List<EmailHeader>;
                 if (headerCollection != null)
