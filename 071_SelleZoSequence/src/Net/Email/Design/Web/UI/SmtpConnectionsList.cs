@@ -180,11 +180,15 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
 
         /// <summary>
         /// Updates button state and the remembered name for the current selection. new Guid(value)
-        /// throws on an empty value, so callers invoke it only when an item is selected.
+        /// throws on an empty value, so nothing is done when no item is selected.
         /// </summary>
         protected void OnConnectionsDropDownListSelectedIndexChanged(object sender, EventArgs e)
         {
             string value = ConnectionsDropDownList.SelectedValue;
+            if (string.IsNullOrEmpty(value))
+            {
+                return;
+            }
             // The default connection can never be removed.
             if (new Guid(value) == DefaultConnection)
             {
