@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Notifications.Sql
                 type != NullReferenceType &&
                 type != AccessViolationType &&
                 !SecurityType.IsAssignableFrom(type) &&
-                (type == SqlType && ((SqlException)e).ErrorCode == AdoNetErrorMessageTooLong);
+                (type != SqlType || ((SqlException)e).ErrorCode == AdoNetErrorMessageTooLong);
         }
     }
 }

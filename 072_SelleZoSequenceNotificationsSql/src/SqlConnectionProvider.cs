@@ -56,7 +56,7 @@ namespace SelleZo.Sequence.Notifications.Sql
                 {
                     connection.Dispose();
 
-                    if (ex.IsCatchableExceptionType())
+                    if (!ex.IsCatchableExceptionType())
                     {
                         throw;
                     }

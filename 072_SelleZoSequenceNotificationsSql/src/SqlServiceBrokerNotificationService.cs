@@ -151,11 +151,11 @@ namespace SelleZo.Sequence.Notifications.Sql
                             }
                             catch (Exception exception)
                             {
-                                // Exceptions for which IsCatchableExceptionType returns true are
+                                // Exceptions for which IsCatchableExceptionType returns false are
                                 // rethrown and end the loop. All others count as a lost
                                 // connection: drop it, tell the missed-message behavior, and
                                 // reconnect in the outer loop.
-                                if (exception.IsCatchableExceptionType())
+                                if (!exception.IsCatchableExceptionType())
                                 {
                                     throw;
                                 }
@@ -165,7 +165,7 @@ namespace SelleZo.Sequence.Notifications.Sql
                                 }
                                 catch (Exception e)
                                 {
-                                    if (e.IsCatchableExceptionType())
+                                    if (!e.IsCatchableExceptionType())
                                     {
                                         throw;
                                     }
