@@ -183,6 +183,10 @@ namespace SelleZo.Sequence.Notifications.Sql
                     throw;
                 }
             }
+            finally
+            {
+                internalCancellationTokenSource.Dispose();
+            }
 
             return new EngineEventNotificationMessage[0];
         }
