@@ -178,6 +178,10 @@ namespace SelleZo.Sequence.Notifications.Sql
                     }
                 }
             }
+            catch (OperationCanceledException) when (cancellationTokenSource.IsCancellationRequested)
+            {
+                // Disposal cancelled a pending wait; the loop ends normally.
+            }
             finally
             {
                 receiveThreadFinishedSignal.Set();
