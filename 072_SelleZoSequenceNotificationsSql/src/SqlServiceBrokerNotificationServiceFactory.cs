@@ -136,6 +136,7 @@ namespace SelleZo.Sequence.Notifications.Sql
             // forwarded to Receive.
             defaultInstance.Receive -= OnDefaultInstanceReceive;
             defaultInstance.Dispose();
+            defaultInstance = null;
         }
 
         private void OnDefaultInstanceReceive(object sender, NotificationEventArgs e)
@@ -151,12 +152,12 @@ namespace SelleZo.Sequence.Notifications.Sql
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            // Cleanup of the default instance runs only on a second call, once isDisposed was set
-            // by an earlier call.
-            if (isDisposed)
+            // Cleanup of the default instance runs only on the first call, while it is still held.
+            if (!isDisposed && defaultInstance != null)
             {
                 defaultInstance.Receive -= OnDefaultInstanceReceive;
                 defaultInstance.Dispose();
+                defaultInstance = null;
             }
             isDisposed = true;
         }
