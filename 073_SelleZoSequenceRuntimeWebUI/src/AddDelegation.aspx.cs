@@ -184,6 +184,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI
         {
             base.OnLoad(e);
 
+            CheckPermission();
+
             if (!IsPostBack)
             {
                 AddDelegationControl.UserId = UserId;
