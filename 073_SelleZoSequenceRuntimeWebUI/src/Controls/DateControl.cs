@@ -36,6 +36,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Controls
 				panel.ID = "divEndDate";
 
 				txtDate = new TextBox();
+				// Starts the box enabled; markup or view state values applied later may change it.
+				txtDate.Enabled = true;
 				panel.Controls.Add(txtDate);
 				this.Controls.Add(panel);
 			}
@@ -120,9 +122,6 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Controls
 		protected override void OnInit(EventArgs e)
 		{
 			base.OnInit(e);
-			// Sets the box to enabled on every init, before view state or markup values are
-			// applied afterwards.
-			Enabled = true;
 		}
 
 		protected override void CreateChildControls()
