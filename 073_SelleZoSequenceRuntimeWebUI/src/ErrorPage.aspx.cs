@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI
             imgError.ImageUrl = ImagesPath;
             if (exp != null)
             {
-                lblMessage.Text = exp.Message;
+                lblMessage.Text = Server.HtmlEncode(exp.Message);
             }
         }
 
