@@ -57,10 +57,9 @@ namespace SelleZo.Sequence.Runtime.Web.UI
             if (sequenceAuthenticated == null)
             {
                 var url = ResolveUrl("~/AccessDenied.aspx");
-                // Passing false with CompleteRequest skips the rest of the pipeline without
-                // throwing ThreadAbortException. Page events still run, so overrides must not
-                // assume the user is signed in.
-                Response.Redirect(url, false);
+                // Passing true ends the response at once through ThreadAbortException, so no
+                // further page events run and no page content is rendered.
+                Response.Redirect(url, true);
                 System.Web.HttpContext.Current.ApplicationInstance.CompleteRequest();
             }
         }
@@ -103,7 +102,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI
         protected override void OnLoad(EventArgs e)
         {
             // The user check runs before base.OnLoad so that, when a redirect happens, subclass
-            // load logic is still reached but the response is already complete.
+            // load logic is not reached.
             EnsureAuthenticatedUser();
             base.OnLoad(e);
         }
