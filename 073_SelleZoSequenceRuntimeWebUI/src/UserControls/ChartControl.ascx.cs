@@ -719,8 +719,8 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 if (ViewState["legend"] != null)
                 {
                     script.Append(ViewState["legend"].ToString());
-                    // The legend grid is declared with ClientID in CreateLegend but rendered here
-                    // with controlId, so both ids must produce the same name.
+                    // The legend grid is declared in CreateLegend with the same controlId that is
+                    // used here to render it.
                     script.AppendFormat("myGrid{0}.render('{0}_ChartLegendDiv');", controlId);
                 }
 
@@ -1032,16 +1032,17 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
 
                 ChartLegendTr.Style.Add("background-color", legendXml.Attributes["bgColor"].Value);
 
+                string controlId = UniqueID.ToString().Replace("ChartControl_", "").Replace("$", "_");
                 //Creat Legend Chart
-                builder.AppendFormat("var myGrid{0} = new FusionCharts('{3}Resources/Sequence/Charts/Flash/SSGrid.swf', 'flashGrid{0}', {1} ,document.getElementById('{0}_ChartLegendDiv').height.replace('px',''), '0', '0','{2}');", this.ClientID, gridWidth, legendXml.Attributes["bgColor"].Value, PathUtil.SharedResourcesVirtualPath);
-                builder.AppendFormat("myGrid{0}.setDataXML(\"", this.ClientID);
+                builder.AppendFormat("var myGrid{0} = new FusionCharts('{3}Resources/Sequence/Charts/Flash/SSGrid.swf', 'flashGrid{0}', {1} ,document.getElementById('{0}_ChartLegendDiv').height.replace('px',''), '0', '0','{2}');", controlId, gridWidth, legendXml.Attributes["bgColor"].Value, PathUtil.SharedResourcesVirtualPath);
+                builder.AppendFormat("myGrid{0}.setDataXML(\"", controlId);
                 // Quotes are swapped for the same reason: the legend XML sits inside a
                 // double-quoted JavaScript string.
                 builder.Append(xmlStructure.InnerXml.ToString().Replace("\"", "'"));
                 builder.Append("\");");
 
                 // Items per page falls back to 4 when CountItems is absent.
-                builder.AppendFormat(" myGrid{0}.addVariable('showPercentValues', '1'); myGrid{0}.addVariable('numberItemsPerPage', '{1}');", this.ClientID, (chart.DisplayParameters["CountItems"] ?? "4").ToString());
+                builder.AppendFormat(" myGrid{0}.addVariable('showPercentValues', '1'); myGrid{0}.addVariable('numberItemsPerPage', '{1}');", controlId, (chart.DisplayParameters["CountItems"] ?? "4").ToString());
 
                 ViewState["legend"] = builder.ToString();
             }
@@ -1049,6 +1050,15 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
             {
                 ViewState["legend"] = null;
             }
+        }
+
+        private static string XPathLiteral(string value)
+        {
+            if (!value.Contains("'"))
+                return "'" + value + "'";
+            if (!value.Contains("\""))
+                return "\"" + value + "\"";
+            return "concat('" + value.Replace("'", "',\"'\",'") + "')";
         }
 
         private string GetFCExporterUrl()
@@ -1086,7 +1096,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     // to the template's own label is still added as a real category, and later
                     // rows with that label reuse it. The template is removed once all rows are
                     // processed.
-                    if (graph.SelectSingleNode("categories/category[(@label='" + categoryValue + "')and(position()>1)]") == null)
+                    if (graph.SelectSingleNode("categories/category[(@label=" + XPathLiteral(categoryValue) + ")and(position()>1)]") == null)
                     {
                         XmlNode category = graph.SelectSingleNode("categories/category[position()=1]").Clone();
                         category.Attributes["label"].Value = categoryValue;
@@ -1118,14 +1128,14 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     // A new series copies the first dataset, which is still the padded template at
                     // this point. The template is removed only after all rows are placed, so it
                     // must stay first until then.
-                    if (graph.SelectSingleNode("dataset[@seriesName='" + seriesName + "']") == null)
+                    if (graph.SelectSingleNode("dataset[@seriesName=" + XPathLiteral(seriesName) + "]") == null)
                     {
                         set = graph.SelectSingleNode("dataset[position()=1]").Clone();
                         set.Attributes["seriesName"].Value = seriesName;
                         graph.InsertAfter(set, graph.SelectSingleNode("dataset[position()=last()]"));
                     }
                     else
-                        set = graph.SelectSingleNode("dataset[@seriesName='" + seriesName + "']");
+                        set = graph.SelectSingleNode("dataset[@seriesName=" + XPathLiteral(seriesName) + "]");
 
                     // Finds the index j of the category whose label equals this row's first
                     // column. The loop stops at index countOfCategories - 1, so a row whose label
@@ -1356,9 +1366,12 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 }
 
                 //Create dial
-                graph.SelectSingleNode("dials/dial").Attributes["value"].Value = dataOfChart.DocumentElement.ChildNodes[0].ChildNodes[0].InnerText;
+                if (dataOfChart.DocumentElement.ChildNodes[0] != null)
+                {
+                    graph.SelectSingleNode("dials/dial").Attributes["value"].Value = dataOfChart.DocumentElement.ChildNodes[0].ChildNodes[0].InnerText;
 
-                graph.Attributes["clickURL"].Value = this.BuildDrillDownLink(dataOfChart.DocumentElement.ChildNodes[0]);
+                    graph.Attributes["clickURL"].Value = this.BuildDrillDownLink(dataOfChart.DocumentElement.ChildNodes[0]);
+                }
             }
 
             XmlNode annotation = graph.SelectSingleNode("annotations/annotationGroup/annotation[position()=1]");
@@ -1473,9 +1486,12 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 }
 
                 //Create indicator
-                graph.SelectSingleNode("value").InnerText = dataOfChart.DocumentElement.ChildNodes[0].ChildNodes[0].InnerText;
+                if (dataOfChart.DocumentElement.ChildNodes[0] != null)
+                {
+                    graph.SelectSingleNode("value").InnerText = dataOfChart.DocumentElement.ChildNodes[0].ChildNodes[0].InnerText;
 
-                graph.Attributes["clickURL"].Value = this.BuildDrillDownLink(dataOfChart.DocumentElement.ChildNodes[0]);
+                    graph.Attributes["clickURL"].Value = this.BuildDrillDownLink(dataOfChart.DocumentElement.ChildNodes[0]);
+                }
             }
 
             //Remove template
