@@ -180,7 +180,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
 
                 // The single-record view shows the last data row. With no data, the index is -1,
                 // which the value lookups treat as "use defaults". Input-instance mode with no
-                // rows would index Rows[-1].
+                // rows uses the defaults as well.
                 RenderFieldCollection(writer, _dataRowsCount - 1, fields);
             }
 
@@ -790,7 +790,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         {
             object value = string.Empty;
 
-            if (_data == null && _inputData != null)
+            if (_data == null && _inputData != null && index >= 0)
             {
                 return GetFieldValueFromInput(ff, index);
             }
@@ -871,7 +871,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
             object value = GetDefaultValueFromDbType(ff.DbSecondaryFieldType);
 
 
-            if (_data == null && _inputData != null)
+            if (_data == null && _inputData != null && index >= 0)
             {
                 return GetFieldValueFromInput(ff, index);
             }
@@ -926,7 +926,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         {
             object text = string.Empty;
 
-            if (_data == null && _inputData != null)
+            if (_data == null && _inputData != null && index >= 0)
             {
                 return GetFieldTextFromInput(ff, index, value);
             }
@@ -961,7 +961,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         {
             object text = string.Empty;
 
-            if (_data == null && _inputData != null)
+            if (_data == null && _inputData != null && index >= 0)
             {
                 return GetFieldTextFromInput(ff, index, value);
             }
