@@ -304,11 +304,12 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 reportViewer.ShowParameterPrompts = ShowParameters;
                 reportViewer.ShowPromptAreaButton = ShowParameters;
                 reportParameterCollection = null;
+                IsParametersLoaded = false;
                 Initialized = true;
             }
 
             // Parameters are sent on the first load, or on a postback only when the filter data
-            // changed.
+            // changed or the viewer was reinitialized.
             if (!IsPostBack || !IsParametersLoaded)
             {
                 if (FilterData != null)
