@@ -143,11 +143,17 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
             {
                 style += "strokeColor=#A1A1A2;";
             }
-            // Throws KeyNotFoundException if either end activity was skipped because its activity
+            // The link is not drawn if either end activity was skipped because its activity
             // reference was null.
+            mxCell sourceCell, targetCell;
+            if (!this.diagramActivities.TryGetValue(link.SourceActivityId.ToString("D").ToUpper(), out sourceCell) ||
+                !this.diagramActivities.TryGetValue(link.TargetActivityId.ToString("D").ToUpper(), out targetCell))
+            {
+                return;
+            }
             graph.InsertEdge(parent, link.Id.ToString("D").ToUpper(), string.Empty,
-                this.diagramActivities[link.SourceActivityId.ToString("D").ToUpper()],
-                this.diagramActivities[link.TargetActivityId.ToString("D").ToUpper()], style);
+                sourceCell,
+                targetCell, style);
         }
 
         private void CreateCommentElement(CommentWorkflowDiagramElement diagramElement, mxGraph graph, object parent)
