@@ -214,7 +214,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                         sb.AppendFormat("\t\t\tbwcube.Dimensions[\"{0}\"].SelectForFlatMDX = true;\r\n", dimension.UniqueName);
 
                         // Properties are emitted only under a selected dimension here. GetFields
-                        // adds them on their own Selected flag alone.
+                        // applies the same rule.
                         foreach (BWCubeDimensionPropertyDefinition property in dimension.Properties)
                         {
                             if (Convert.ToBoolean(property.Selected))
@@ -374,8 +374,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
 
             // The result collection is its own enumerator, so GetEnumerator returns this same
-            // instance and every enumeration shares one position. A second foreach over the same
-            // instance starts where the last one stopped, because Reset is never called.
+            // instance and every enumeration shares one position. The generic GetEnumerator calls
+            // Reset first, so each generic enumeration starts again from the first row.
             sb.AppendFormat("\r\n\t\tpublic class {0} : IEnumerator<{1}>, IEnumerable<{1}>, IListSource\r\n", resultCollectionName, objectName);
             sb.Append("\t\t{\r\n");
             sb.Append("\t\t\tDataRowCollection _rows;\r\n");
@@ -413,6 +413,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sb.AppendFormat("\t\t\tpublic IEnumerator<{0}> GetEnumerator()\r\n", objectName);
             sb.Append("\t\t\t{\r\n");
+            sb.Append("\t\t\t\tReset();\r\n");
             sb.AppendFormat("\t\t\t\treturn (IEnumerator<{0}>)this;\r\n", objectName);
             sb.Append("\t\t\t}\r\n\r\n");
 
@@ -943,7 +944,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 }
                 foreach (BWCubeDimensionPropertyDefinition property in dimension.Properties)
                 {
-                    if (Convert.ToBoolean(property.Selected))
+                    if (Convert.ToBoolean(dimension.Selected) && Convert.ToBoolean(property.Selected))
                     {
                         result.Add(property);
                     }
