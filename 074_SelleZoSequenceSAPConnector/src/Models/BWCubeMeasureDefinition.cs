@@ -48,9 +48,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteStartElement("measure");
             writer.WriteAttributeString("name", Name);
             writer.WriteAttributeString("uniqueName", UniqueName);
-            // Only the caption goes through Helper.EscapeForXml; the other attributes are written
-            // as held.
-            writer.WriteAttributeString("caption", Helper.EscapeForXml(Caption));
+            // All attributes, the caption included, are written as held; the writer escapes them.
+            writer.WriteAttributeString("caption", Caption);
             writer.WriteAttributeString("selected", Selected);
             writer.WriteAttributeString("dataType", DataType);
             writer.WriteAttributeString("variable", Variable);
@@ -117,7 +116,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteStartElement("dimension");
             writer.WriteAttributeString("name", Name);
             writer.WriteAttributeString("uniqueName", UniqueName);
-            writer.WriteAttributeString("caption", Helper.EscapeForXml(Caption));
+            writer.WriteAttributeString("caption", Caption);
             writer.WriteAttributeString("selected", Selected);
             writer.WriteAttributeString("dataType", DataType);
             writer.WriteAttributeString("variable", Variable);
@@ -184,7 +183,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             writer.WriteStartElement("property");
             writer.WriteAttributeString("name", Name);
-            writer.WriteAttributeString("caption", Helper.EscapeForXml(Caption));
+            writer.WriteAttributeString("caption", Caption);
             writer.WriteAttributeString("selected", Selected);
             writer.WriteAttributeString("dataType", DataType);
             writer.WriteAttributeString("variable", Variable);
@@ -259,7 +258,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
         {
             writer.WriteStartElement("variable");
             writer.WriteAttributeString("name", Name);
-            writer.WriteAttributeString("caption", Helper.EscapeForXml(Caption));
+            writer.WriteAttributeString("caption", Caption);
             writer.WriteAttributeString("selectionType", SelectionType);
             writer.WriteAttributeString("required", Required);
             writer.WriteAttributeString("selected", Selected);
