@@ -40,10 +40,10 @@ namespace SelleZo.Sequence.SAPConnector.Models
         {
             writer.WriteStartElement("changing");
             writer.WriteAttributeString("name", Name);
-            writer.WriteAttributeString("dataType", DataType.ToString());
+            if (DataType != null) writer.WriteAttributeString("dataType", DataType);
             writer.WriteAttributeString("passed", Passed);
-            writer.WriteAttributeString("variable", Variable.ToString());
-            writer.WriteAttributeString("structureName", StructureName.ToString());
+            if (Variable != null) writer.WriteAttributeString("variable", Variable);
+            if (StructureName != null) writer.WriteAttributeString("structureName", StructureName);
 
             // The "fields" element is always written, so a parameter without structure fields
             // still round-trips to an empty list.
