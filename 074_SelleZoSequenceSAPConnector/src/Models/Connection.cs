@@ -163,7 +163,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                     if (!currentMatch.Success)
                         throw new ERPException("Format is not valid.");
 
-                    string[] keyvalue= currentMatch.Value.Split("=".ToCharArray());
+                    string[] keyvalue= currentMatch.Value.Split("=".ToCharArray(), 2);
                     string key= keyvalue[0].Trim().ToUpper();
                     // Surrounding spaces and double quotes are trimmed; doubled quotes inside the
                     // value stay.
