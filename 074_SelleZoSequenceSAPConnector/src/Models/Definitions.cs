@@ -80,7 +80,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
         }
 
         /// <summary>
-        /// Returns the distinct upper-cased object names used across all definitions.
+        /// Returns the upper-cased object names used across all definitions, each name once for
+        /// every definition that uses it.
         /// </summary>
         internal List<string> GetUsedObjectNames()
         {
@@ -109,14 +110,11 @@ namespace SelleZo.Sequence.SAPConnector.Models
             {
                 _objectNames = new List<string>();
             }
-            foreach (string item in objectNames)
+            // Names are stored upper-cased, and each one is kept once per definition, so a name
+            // that two definitions use is listed twice.
+            foreach (string name in objectNames.Select(n => n.ToUpper()).Distinct())
             {
-                // Names are stored upper-cased, and each one is kept only once.
-                string name = item.ToUpper();
-                if (!_objectNames.Contains(name))
-                {
-                    _objectNames.Add(name);
-                }
+                _objectNames.Add(name);
             }
         }
 
@@ -248,11 +246,12 @@ namespace SelleZo.Sequence.SAPConnector.Models
             function.MethodName = validMethodName;
             function.AccessModifier = "Public";
             function.Description = description;
+            R3Connection connection = null;
             try
             {
                 // The connection is opened only when Ping reports it is not usable. It is closed
-                // only after every parameter has been read.
-                R3Connection connection = GetConnection(provider, connectionName);
+                // when the method leaves, whether or not reading succeeded.
+                connection = GetConnection(provider, connectionName);
                 if (!connection.Ping())
                 {
                     connection.Open();
@@ -521,7 +520,6 @@ namespace SelleZo.Sequence.SAPConnector.Models
                         Helper.CheckFieldNaming(field);
                     }
                 }
-                connection.Close();
                 return function;
             }
             catch (System.Exception ex)
@@ -529,6 +527,13 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 // Any failure, whether connecting, an unknown function name or reading columns,
                 // surfaces as this one exception. The real cause is in InnerException.
                 throw new System.Exception("The application could not read structure of the table.", ex);
+            }
+            finally
+            {
+                if (connection != null)
+                {
+                    connection.Close();
+                }
             }
         }
 
