@@ -45,9 +45,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteAttributeString("name", Name);
             writer.WriteAttributeString("dataType", DataType);
             writer.WriteAttributeString("passed", Passed);
-            writer.WriteAttributeString("variable", Variable.ToString());
-            writer.WriteAttributeString("value", Value.ToString());
-            writer.WriteAttributeString("structureName", StructureName.ToString());
+            writer.WriteAttributeString("variable", Variable);
+            writer.WriteAttributeString("value", Value);
+            writer.WriteAttributeString("structureName", StructureName);
             writer.WriteAttributeString("fixedLength", FixedLength.ToString());
 
             // An empty "fields" element is still written when there are no structure fields;
