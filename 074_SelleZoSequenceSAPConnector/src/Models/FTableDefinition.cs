@@ -47,9 +47,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteAttributeString("name", Name);
             writer.WriteAttributeString("returned", Returned);
             writer.WriteAttributeString("passed", Passed);
-            writer.WriteAttributeString("variable", Variable.ToString());
-            writer.WriteAttributeString("tableName", TableName.ToString());
-            writer.WriteAttributeString("structureName", StructureName.ToString());
+            writer.WriteAttributeString("variable", Variable);
+            writer.WriteAttributeString("tableName", TableName);
+            writer.WriteAttributeString("structureName", StructureName);
             writer.WriteAttributeString("fixedLength", FixedLength.ToString());
 
             // The "fields" element is written even when empty; Create then leaves StructureFields
