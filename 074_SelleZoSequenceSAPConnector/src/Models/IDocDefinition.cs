@@ -419,11 +419,12 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sbc.Append("\t\t\t}\r\n");
 
             sbc.AppendLine("\r\n\t\t\tpublic void UpdateChildSegmentList()")
-                .Append("\t\t\t{\r\n");
+                .Append("\t\t\t{\r\n")
+                .Append("\t\t\t\tChildSegments.Clear();\r\n\r\n");
 
             // This recurses through the child classes, so one call on a top-level segment fills
-            // ChildSegments for the whole subtree. ChildSegments is not cleared here, so repeated
-            // calls append again.
+            // ChildSegments for the whole subtree. ChildSegments is cleared first, so repeated
+            // calls rebuild it.
             foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
             {
                 sbc.AppendFormat("\t\t\t\tforeach({0} childSegment in {1})\r\n", isd2.ClassName, isd2.CollectionName)
@@ -728,6 +729,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sbc.Append("\t\t\tEnd Sub\r\n\r\n");
 
             sbc.AppendLine("\r\n\t\t\tPublic Sub UpdateChildSegmentList()");
+            sbc.Append("\t\t\t\tChildSegments.Clear()\r\n");
 
             foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
             {
