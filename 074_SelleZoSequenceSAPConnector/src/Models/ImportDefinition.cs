@@ -48,7 +48,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteAttributeString("returned", Returned);
             writer.WriteAttributeString("passed", Passed);
             writer.WriteAttributeString("variable", Variable);
-            writer.WriteAttributeString("structureName", StructureName.ToString());
+            if (StructureName != null)
+                writer.WriteAttributeString("structureName", StructureName);
             writer.WriteAttributeString("fixedLength", FixedLength.ToString());
 
             // The "fields" element is written even when StructureFields is empty; Create then
