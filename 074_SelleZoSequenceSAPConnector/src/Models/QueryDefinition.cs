@@ -150,9 +150,10 @@ namespace SelleZo.Sequence.SAPConnector.Models
             // marker before being handed to the comment writer.
             Utility.Helper.WriteXmlCommentForCSharp(sb, UserGroup + " " + Name + ":#NEWLINE#" + Description, "\t\t");
 
-            // The signature uses the MethodName property itself, while the local methodName from
-            // the reuse lookup only feeds the class names and the generation key.
-            sb.AppendFormat("\t\t{0} {1} {2}({3})\r\n", AccessModifier.ToLower(), wrapperCollectionName, MethodName, string.Join(", ", parameters.ToArray()))
+            // The signature uses the MethodName property, or the query Name when it is empty,
+            // while the local methodName from the reuse lookup only feeds the class names and the
+            // generation key.
+            sb.AppendFormat("\t\t{0} {1} {2}({3})\r\n", AccessModifier.ToLower(), wrapperCollectionName, string.IsNullOrEmpty(MethodName) ? Name : MethodName, string.Join(", ", parameters.ToArray()))
                 .Append("\t\t{\r\n")
                 .Append("\t\t\tif(!Connection.Ping()) Connection.Open();\r\n\r\n")
                 .AppendFormat("\t\t\tQuery query = Connection.CreateQuery(WorkSpace.{0}, \"{1}\", \"{2}\");\r\n\r\n", Workspace.ToString(), UserGroup, Name);
@@ -295,8 +296,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 sb.Append("\t\t\t}\r\n\r\n");
                 sb.Append("\t\t}\r\n");
 
-                // This class is its own enumerator, so GetEnumerator hands back this instance and
-                // shares its position.
+                // This class is its own enumerator, and GetEnumerator hands back a new instance
+                // over the same rows, so each enumeration starts before the first row.
                 sb.AppendFormat("\r\n\t\tpublic class {0} : IEnumerator<{1}>, IEnumerable<{1}>, IListSource\r\n", wrapperCollectionName, objectName);
                 sb.Append("\t\t{\r\n");
                 sb.Append("\t\t\tDataRowCollection _rows;\r\n");
@@ -327,12 +328,12 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
                 sb.Append("\t\t\tIEnumerator IEnumerable.GetEnumerator()\r\n");
                 sb.Append("\t\t\t{\r\n");
-                sb.Append("\t\t\t\treturn (IEnumerator)this;\r\n");
+                sb.AppendFormat("\t\t\t\treturn new {0}(_rows);\r\n", wrapperCollectionName);
                 sb.Append("\t\t\t}\r\n\r\n");
 
                 sb.AppendFormat("\t\t\tpublic IEnumerator<{0}> GetEnumerator()\r\n", objectName);
                 sb.Append("\t\t\t{\r\n");
-                sb.AppendFormat("\t\t\t\treturn (IEnumerator<{0}>)this;\r\n", objectName);
+                sb.AppendFormat("\t\t\t\treturn new {0}(_rows);\r\n", wrapperCollectionName);
                 sb.Append("\t\t\t}\r\n\r\n");
 
                 sb.Append("\t\t\tpublic bool MoveNext()\r\n");
@@ -440,7 +441,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 
             Utility.Helper.WriteXmlCommentForVisualBasic(sb, UserGroup + " " + Name + ":#NEWLINE#" + Description, "\t\t");
 
-            // The lowered access modifier is mapped by the helper to Visual Basic spelling. Unlike
+            // The lowered access modifier is mapped by the helper to Visual Basic spelling. As in
             // the C# version, an empty MethodName falls back to the query Name.
             sb.AppendFormat("\t\t{0} Function {1}({2}) As {3}\r\n\r\n", Utility.Helper.GetAccessModifierVisualBasic(AccessModifier.ToLower()), 
                         string.IsNullOrEmpty(MethodName) ? Name : MethodName, 
@@ -483,7 +484,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 
 				sb.Append("\t\t\tDim _table As DataTable\r\n\r\n");
                 // Unlike the C# collection, the Visual Basic one caches the wrapper on first read,
-                // so later reads of Rows share one enumerator position.
+                // so later reads of Rows return the same wrapper instance.
                 sb.AppendFormat("\t\t\tDim _rows As {0}\r\n\r\n", wrapperCollectionName);
 
                 sb.Append("\t\t\tPublic ReadOnly Property Table() As DataTable\r\n");
@@ -620,11 +621,11 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 sb.Append("\t\t\tEnd Sub\r\n\r\n");
 
                 sb.AppendFormat("\t\t\tPublic Function GetEnumerator() As IEnumerator(Of {0}) Implements IEnumerable(Of {0}).GetEnumerator\r\n", objectName);
-                sb.Append("\t\t\t\tReturn Me\r\n");
+                sb.AppendFormat("\t\t\t\tReturn New {0}(_rows)\r\n", wrapperCollectionName);
                 sb.Append("\t\t\tEnd Function\r\n\r\n");
 
                 sb.Append("\t\t\tPublic Function GetEnumerator1() As IEnumerator Implements IEnumerable.GetEnumerator\r\n");
-                sb.Append("\t\t\t\tReturn DirectCast(Me, IEnumerator)\r\n");
+                sb.AppendFormat("\t\t\t\tReturn New {0}(_rows)\r\n", wrapperCollectionName);
                 sb.Append("\t\t\tEnd Function\r\n\r\n");
 
                 sb.Append("\t\t\tPublic Function MoveNext() As Boolean Implements IEnumerator.MoveNext\r\n");
