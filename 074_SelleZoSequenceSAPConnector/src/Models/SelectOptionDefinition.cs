@@ -69,9 +69,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
 		{
 			writer.WriteStartElement("selectOption");
 			writer.WriteAttributeString("name", Name);
-			// The description is escaped before writing, while the other attributes are written as
-			// they stand.
-			writer.WriteAttributeString("description", Helper.EscapeForXml(Description));
+			// All attributes are written as they stand; the writer escapes them.
+			writer.WriteAttributeString("description", Description);
 			writer.WriteAttributeString("selected", Selected);
 			writer.WriteAttributeString("passed", Passed);
 			writer.WriteAttributeString("variable", Variable);
