@@ -252,7 +252,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 			writer.WriteAttributeString("className", ClassName);
 			writer.WriteAttributeString("accessModifier", AccessModifier);
 			writer.WriteAttributeString("customFunction", CustomFunction);
-			writer.WriteAttributeString("description", Helper.EscapeForXml(Description));
+			writer.WriteAttributeString("description", Description);
 			writer.WriteStartElement("fields");
 			foreach (TableFieldDefinition field in Fields)
 			{
