@@ -110,6 +110,12 @@ namespace SelleZo.Sequence.SAPConnector
         public Object Clone()
         {
             Object clone = this.MemberwiseClone();
+            if (model != null)
+            {
+                // The clone unpacks its own model from the packed bytes instead of sharing this one.
+                ((SAPConsumerDefinition)clone).data = Data;
+                ((SAPConsumerDefinition)clone).model = null;
+            }
             ((SAPConsumerDefinition)clone).SetReadOnly(false);
             return clone;
         }
