@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.SAPConnector
 
         private SAPConsumerProxyReflector reflector;
         /// <summary>
-        /// Read outside the lock in CreateProxy and written only inside it.
+        /// Read and written only inside the lock in CreateProxy.
         /// </summary>
         private Dictionary<Type, SAPConsumerProxyCachedData> cache;
         private string connectionName;
@@ -101,9 +101,14 @@ namespace SelleZo.Sequence.SAPConnector
 
             SAPConsumerProxyCachedData cachedData;
 
-            // The first lookup avoids the lock on the common hit; the second, under the lock,
-            // stops two threads both creating and storing an entry for the same type.
-            if (cache.TryGetValue(proxyType, out cachedData) == false)
+            // Both lookups take the lock; the second stops two threads both creating and
+            // storing an entry for the same type.
+            bool found;
+            lock (this)
+            {
+                found = cache.TryGetValue(proxyType, out cachedData);
+            }
+            if (found == false)
             {
                 lock (this)
                 {
