@@ -240,10 +240,10 @@ namespace SelleZo.Sequence.SAPConnector.Utility
                     return @"Int32";
                 case "P":   // Mathematical number
                     return "Decimal";
-                // "Float" upper-cases to "FLOAT", which GetTypeNameCSharp maps to float and
-                // GetTypeNameVisualBasic maps to Single.
+                // "Double" upper-cases to "DOUBLE", which GetTypeNameCSharp maps to double and
+                // GetTypeNameVisualBasic maps to Double.
                 case "F":   // Floating point
-                    return @"Float";
+                    return @"Double";
                 case "g":   // Character string with variable length
                     return @"String";
                 case "y":   // Character string with variable length that is converted with binary zeros when sent
@@ -346,8 +346,7 @@ namespace SelleZo.Sequence.SAPConnector.Utility
         }
 
         /// <summary>
-        /// There is no "BYTE[]" case here, so "byte[]" becomes String in Visual Basic, whereas C#
-        /// gives byte[].
+        /// "byte[]" becomes Byte() in Visual Basic, matching byte[] in C#.
         /// </summary>
         public static string GetTypeNameVisualBasic(string typeName)
         {
@@ -361,6 +360,8 @@ namespace SelleZo.Sequence.SAPConnector.Utility
                     return "Double";
                 case "DECIMAL":
                     return "Decimal";
+                case "BYTE[]":
+                    return "Byte()";
                 default:
                     return "String";
             }
