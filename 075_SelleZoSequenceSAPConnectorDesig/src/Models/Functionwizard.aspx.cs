@@ -930,9 +930,8 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                     if (Utility.Helper.IsReservedName(e.Variable) || Utility.Helper.IsReservedName(e.StructureName)) return true;
 
                     // Unlike exports and imports, changing parameters check their structure fields
-                    // regardless of ReuseClasses. If StructureFields is null, this throws outside
-                    // any try.
-                    if (!ValidateForValidStructureFields(e.StructureFields)) return true;
+                    // regardless of ReuseClasses. A null StructureFields list is not checked.
+                    if (e.StructureFields != null && !ValidateForValidStructureFields(e.StructureFields)) return true;
 
                     if (!ReuseClasses && e.DataType == "STRUCTURE")
                     {
@@ -1127,6 +1126,10 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
 
             public IEnumerable GetData(Int32 type)
             {
+                // An empty list, not null: the data source would bind null as one row.
+                if (wizard.Function == null)
+                    return new object[0];
+
                 switch (type)
                 {
                     case ExportsViewPageIndex: 
