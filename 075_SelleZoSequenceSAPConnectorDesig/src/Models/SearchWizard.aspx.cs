@@ -229,7 +229,20 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
 
         private void OnSearchButtonClick(object sender, EventArgs e)
         {
-            this.PerformSearch();
+            switch (this.SearchTypeDropDownList.SelectedValue)
+            {
+                case "Query":
+                    this.PerformQuerySearch();
+                    break;
+
+                case "BWCube":
+                    this.PerformCubeSearch();
+                    break;
+
+                default:
+                    this.PerformSearch();
+                    break;
+            }
         }
 
         #endregion
