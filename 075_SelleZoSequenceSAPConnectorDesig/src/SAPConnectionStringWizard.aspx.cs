@@ -146,8 +146,10 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
 
                     ScriptManager.RegisterStartupScript(this, typeof(Page), "ClosePage", "window.returnValue=" + Sequence.Web.Utility.JsUtil.EncloseJsValueString(connectionDef.Id.ToString()) + ";window.close()", true);
                 }
-                
-                this.GetService<IUIService>().ShowError(message);
+                else
+                {
+                    this.GetService<IUIService>().ShowError(message);
+                }
             }
             catch (System.Threading.ThreadAbortException) { }
             catch (Exception ex)
