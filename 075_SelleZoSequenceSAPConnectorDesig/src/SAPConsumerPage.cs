@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
         {
             if (state != null && state.Length > 0)
             {
-                LosFormatter formatter = new LosFormatter();
+                LosFormatter formatter = CreateDefinitionFormatter();
                 definition = (SAPConsumerDefinition)formatter.Deserialize(state);
             }
         }
