@@ -69,6 +69,7 @@ namespace SelleZo.Sequence.UXStudio.DataModel
                 }
 
                 Bitmap bmp = null;
+                bool ownsBitmap = false;
                 if (generator != null)
                 {
                     string bitmapPath = generator.BitmapPath;
@@ -77,6 +78,7 @@ namespace SelleZo.Sequence.UXStudio.DataModel
                         // A generator's own bitmap file is loaded fresh on every request and is
                         // not cached.
                         bmp = new Bitmap(context.Server.MapPath(bitmapPath));
+                        ownsBitmap = true;
                     }
                 }
 
@@ -101,6 +103,7 @@ namespace SelleZo.Sequence.UXStudio.DataModel
 
                 if (bmp != null)
                 {
+                    using (ownsBitmap ? bmp : null)
                     using (var ms = new MemoryStream())
                     {
                         // Icons are always re-encoded to PNG, whatever format the source bitmap
