@@ -93,7 +93,12 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
 				if (!IsService)
 				{
 					this.DataSourceWizardForm.ActivePage.FindControl<MultiView>("WhereMultiView").ActiveViewIndex = 1;
-					this.SetupExpressionEditor();
+					// Only the first request copies values from the control; after that the editor
+					// keeps its own view state.
+					if (!IsPostBack)
+					{
+						this.SetupExpressionEditor();
+					}
 				}
 				else
 				{
@@ -171,22 +176,18 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
 		}
 
 		/// <summary>
-		/// Only the first request copies values from the control; after that the editor keeps its
-		/// own view state. Parameters are cloned, so they stay separate from the control until the
-		/// dialog is saved.
+		/// Copies the values from the control. Parameters are cloned, so they stay separate from the
+		/// control until the dialog is saved.
 		/// </summary>
 		private void SetupExpressionEditor()
 		{
-			if (!IsPostBack)
+			SelleZo.Sequence.Web.UI.EntityDataSource ds = this.GetElementComponent() as SelleZo.Sequence.Web.UI.EntityDataSource;
+			IEntityDataSourceStatementView editor = this.GetParametersExpressionView();
+			editor.AutoGen = ds.AutoGenerateWhereClause;
+			editor.Statement = ds.Where;
+			foreach (Parameter p in ds.WhereParameters)
 			{
-				SelleZo.Sequence.Web.UI.EntityDataSource ds = this.GetElementComponent() as SelleZo.Sequence.Web.UI.EntityDataSource;
-				IEntityDataSourceStatementView editor = this.GetParametersExpressionView();
-				editor.AutoGen = ds.AutoGenerateWhereClause;
-				editor.Statement = ds.Where;
-				foreach (Parameter p in ds.WhereParameters)
-				{
-					editor.Parameters.Add((Parameter)((ICloneable)p).Clone());
-				}
+				editor.Parameters.Add((Parameter)((ICloneable)p).Clone());
 			}
 		}
 
