@@ -102,7 +102,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
 
 		void IEntityDataSourceConfigureOrderByView.SetSelectedOrderByField(int clauseNumber, IEntityDataSourceFieldSchema field, bool isAsc)
 		{
-			this.OrderByExpressions[clauseNumber].SelectedItem = field.Name;
+			this.OrderByExpressions[clauseNumber].SelectedItem = field != null ? field.Name : "None";
 			this.OrderByExpressions[clauseNumber].IsAsc = isAsc;
 		}
 
