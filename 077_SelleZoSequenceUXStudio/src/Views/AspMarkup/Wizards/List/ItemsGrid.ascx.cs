@@ -102,7 +102,10 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.List
         protected void RemoveOptionButton_Click(object sender, EventArgs e)
         {
             GridDataItem[] selectedItems = OptionsGrid.MasterTableView.GetSelectedItems();
-            DeleteItem(selectedItems[0].ItemIndex);
+            if (selectedItems.Length > 0)
+            {
+                DeleteItem(selectedItems[0].ItemIndex);
+            }
         }
 
         protected void OptionsGrid_NeedDataSource(object sender, GridNeedDataSourceEventArgs e)
