@@ -247,6 +247,10 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
         {
             // The available-columns list holds type names that Type.GetType resolves to GridColumn
             // subclasses.
+            if (String.IsNullOrEmpty(this.lstAvailableColumns.SelectedValue))
+            {
+                return;
+            }
             var gridColumn = (GridColumn)Activator.CreateInstance(Type.GetType(this.lstAvailableColumns.SelectedValue));
 
             if (Grid.Columns.Count == 0)
