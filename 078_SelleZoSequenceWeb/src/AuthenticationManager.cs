@@ -743,8 +743,8 @@ namespace SelleZo.Sequence.Web
         }
 
         /// <summary>
-        /// Case-insensitive substring match on path and query. Throws if forms and claims are both
-        /// enabled.
+        /// Case-insensitive match of the request path against the login page path. Throws if forms
+        /// and claims are both enabled.
         /// </summary>
         static bool IsLoginPageRequest(AuthenticationContext context)
         {
@@ -754,9 +754,9 @@ namespace SelleZo.Sequence.Web
 
             if (!string.IsNullOrEmpty(loginUrl))
             {
-                loginUrl = HttpUtility.UrlPathEncode(ResolveUrl(loginUrl, false));
+                loginUrl = HttpUtility.UrlPathEncode(ResolveUrl(loginUrl, false)).Split('?')[0];
 
-                if (context.HttpRequest.Url.PathAndQuery.IndexOf(loginUrl, StringComparison.InvariantCultureIgnoreCase) > -1)
+                if (string.Equals(context.HttpRequest.Url.AbsolutePath, loginUrl, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
