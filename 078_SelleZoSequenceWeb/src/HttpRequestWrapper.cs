@@ -93,9 +93,9 @@ namespace SelleZo.Sequence.Web
                     if (request.Files.Count > 0)
                     {
                         list = new List<IHttpPostedFile>();
-                        foreach(string key in request.Files.Keys)
+                        for (int i = 0; i < request.Files.Count; i++)
                         {
-                            list.Add(new HttpPostedFileWrapper(key, request.Files[key]));
+                            list.Add(new HttpPostedFileWrapper(request.Files.GetKey(i), request.Files[i]));
                         }
                     }
                     else
