@@ -96,7 +96,8 @@ namespace SelleZo.Sequence.Web.Json
                 @"                else if (t.type == ""Array"") {" + "\r\n" +
                 @"                    var obj = [];" + "\r\n" +
                 @"                    for (var i = 0; i < row[1].length; i++) {" + "\r\n" +
-                @"                        obj.push(this.factory(row[1][i]))" + "\r\n" +
+                @"                        var val = row[1][i];" + "\r\n" +
+                @"                        obj.push((val != null && val.constructor === Array) ? this.factory(val) : val);" + "\r\n" +
                 @"                    }" + "\r\n" +
                 @"                    return obj;" + "\r\n" +
                 @"                }" + "\r\n" +
@@ -196,9 +197,8 @@ namespace SelleZo.Sequence.Web.Json
                 return;
             }
             Type type = value.GetType();
-            // The key is the XOR of key-name hashes, so dictionaries with the same names in any
-            // order share an entry; an empty dictionary gets key 0. Two equal names cancel each
-            // other out.
+            // The key combines key-name hashes in order, so dictionaries with the same names in the
+            // same order share an entry; an empty dictionary gets key 0.
             int key = 0;
             foreach (var k in value.Keys)
             {
@@ -209,7 +209,7 @@ namespace SelleZo.Sequence.Web.Json
                 }
                 if (!string.IsNullOrEmpty(name))
                 {
-                    key = key ^ name.GetHashCode();
+                    key = unchecked(key * 31 + name.GetHashCode());
                 }
             }
 
@@ -260,9 +260,8 @@ namespace SelleZo.Sequence.Web.Json
             int key = 0;
             foreach (System.Data.DataColumn col in value.Table.Columns)
             {
-                // Tables with the same set of column names share one type entry, whatever their
-                // order.
-                key = key ^ col.ColumnName.GetHashCode();
+                // Tables with the same column names in the same order share one type entry.
+                key = unchecked(key * 31 + col.ColumnName.GetHashCode());
             }
 
             bool addMembers = false;
