@@ -26,7 +26,12 @@ namespace SelleZo.Sequence.Web.Utility
 		{
 			Guard.ArgumentNotNull("relativeUrl", relativeUrl);
 			string url;
-			if (!fingerprintCache.TryGetValue(relativeUrl, out url))
+			bool found;
+			lock (fingerprintCache)
+			{
+				found = fingerprintCache.TryGetValue(relativeUrl, out url);
+			}
+			if (!found)
 			{
 				// App-relative paths become absolute before mapping, so the cached URL can be
 				// emitted directly.
@@ -35,7 +40,10 @@ namespace SelleZo.Sequence.Web.Utility
 				// exception, so it still gets a stamp.
 				long currentFingerprint = File.GetLastWriteTime(HostingEnvironment.MapPath(url)).Ticks;
 				url = url + "?d=" + currentFingerprint.ToString(CultureInfo.InvariantCulture);
-                fingerprintCache[relativeUrl] = url;
+                lock (fingerprintCache)
+                {
+                    fingerprintCache[relativeUrl] = url;
+                }
 			}
 			return url;
 		}
