@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Web;
 using System.Xml.Serialization;
@@ -113,13 +114,12 @@ namespace SelleZo.Sequence.Web.Services
 			else
 			{
 				stack = CallContext.LogicalGetData(DataSlotName) as Stack<WebReferenceDefinition>;
-				if (stack == null)
-				{
-					stack = new Stack<WebReferenceDefinition>();
-					// Logical call context data flows to child async calls, and the flowed Stack
-					// is the same instance, so pushes in a child are seen by the parent.
-					CallContext.LogicalSetData(DataSlotName, stack);
-				}
+				// Logical call context data flows to child async calls, so each access works on
+				// its own copy of the flowed Stack and pushes in a child are not seen by the parent.
+				stack = stack == null
+					? new Stack<WebReferenceDefinition>()
+					: new Stack<WebReferenceDefinition>(stack.Reverse());
+				CallContext.LogicalSetData(DataSlotName, stack);
 			}
 			return stack;
 		}
