@@ -33,10 +33,15 @@ namespace SelleZo.Sequence.Web.Services
 
             DynamicProxy proxy = new DynamicProxy(proxyType, this, settings);
 
-            // The first lookup runs without the lock, so concurrent readers may see the dictionary
-            // while another thread writes to it under the lock.
+            // The first lookup also runs under the lock, so readers never see the dictionary
+            // while another thread writes to it.
             IDynamicProxyBehavior formatter;
-            if (!this.formatters.TryGetValue(proxyType, out formatter))
+            bool found;
+            lock (this)
+            {
+                found = this.formatters.TryGetValue(proxyType, out formatter);
+            }
+            if (!found)
             {
                 lock (this)
                 {
