@@ -124,8 +124,8 @@ namespace SelleZo.Sequence.Web.Services
 
 						// Generate method body.
 						CodeExpression[] parameterCodeExpressionArray = new CodeExpression[2];
-						// Only In parameters are passed; Ref parameters match neither the In nor
-						// the Out filter and are neither sent nor written back.
+						// In and Ref parameters are passed; Ref parameters are also written back
+						// with the Out parameters.
 						CodeExpression[] codeExpressionArray = new CodeExpression[inParameters.Count];
 
 						for (Int32 index = 0; index < inParameters.Count; index++)
@@ -193,13 +193,13 @@ namespace SelleZo.Sequence.Web.Services
 		private static IList<CodeParameterDeclarationExpression> GetInParameters(CodeParameterDeclarationExpressionCollection parameters)
 		{
 			return parameters.Cast<CodeParameterDeclarationExpression>()
-				.Where(p => p.Direction == FieldDirection.In).ToList();
+				.Where(p => p.Direction == FieldDirection.In || p.Direction == FieldDirection.Ref).ToList();
 		}
 
 		private static IList<CodeParameterDeclarationExpression> GetOutParameters(CodeParameterDeclarationExpressionCollection parameters)
 		{
 			return parameters.Cast<CodeParameterDeclarationExpression>()
-				.Where(p => p.Direction == FieldDirection.Out).ToList();
+				.Where(p => p.Direction == FieldDirection.Out || p.Direction == FieldDirection.Ref).ToList();
 		}
 
 		/// <summary>
