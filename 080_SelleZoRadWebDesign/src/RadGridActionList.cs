@@ -118,7 +118,6 @@ namespace SelleZo.Rad.Web.Design
             }
         }
 
-        [Editor(typeof(GridCommandItemDisplay), typeof(UITypeEditor))]
         public GridCommandItemDisplay CommandItemDisplay
         {
             get { return this.GridComponent.MasterTableView.CommandItemDisplay; }
@@ -128,7 +127,6 @@ namespace SelleZo.Rad.Web.Design
             }
         }
 
-        [Editor(typeof(GridEditMode), typeof(UITypeEditor))]
         public GridEditMode EditMode
         {
             get { return this.GridComponent.MasterTableView.EditMode; }
