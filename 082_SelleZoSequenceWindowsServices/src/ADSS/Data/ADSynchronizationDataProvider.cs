@@ -354,7 +354,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Data
 									{
 										// Rebuilds the 64-bit value from its two 32-bit halves,
 										// e.g. HighPart 1 and LowPart 5 give 4294967301.
-										var fileTime = ((long)item.HighPart << 32) + item.LowPart;
+										var fileTime = ((long)item.HighPart << 32) + (uint)item.LowPart;
 
 										// Values outside the DateTime tick range are skipped so
 										// FromFileTimeUtc does not throw. Those skipped values
@@ -380,7 +380,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Data
 
 								if (data != null)
 								{
-									var fileTime = ((long)data.HighPart << 32) + data.LowPart;
+									var fileTime = ((long)data.HighPart << 32) + (uint)data.LowPart;
 
 									if (fileTime >= DateTime.MinValue.Ticks &&
 									   fileTime <= DateTime.MaxValue.Ticks)
@@ -397,7 +397,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Data
 
 							if (data != null)
 							{
-								var fileTime = ((long)data.HighPart << 32) + data.LowPart;
+								var fileTime = ((long)data.HighPart << 32) + (uint)data.LowPart;
 
 								if (fileTime >= DateTime.MinValue.Ticks &&
 								   fileTime <= DateTime.MaxValue.Ticks)
