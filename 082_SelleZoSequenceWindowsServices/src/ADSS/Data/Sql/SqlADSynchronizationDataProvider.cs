@@ -834,6 +834,7 @@ The domain or organization with name '{de.Properties["name"].Value}' was not upd
                 builderValues = null;
 
                 builderInsert.Append(
+                    "IF @@ERROR <> 0 GOTO IERROR\n		\n		" +
                     "DECLARE @currentOrgId int\n		" +
                     "SET @currentOrgId = SCOPE_IDENTITY()\n		\n		");
 
@@ -1248,6 +1249,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
                 builderValues = null;
 
                 builderInsert.Append(
+                    "IF @@ERROR <> 0 GOTO IERROR\n		\n		" +
                     "DECLARE @currentOrgId int\n		" +
                     "SET @currentOrgId = SCOPE_IDENTITY()\n		\n		");
 
@@ -2390,7 +2392,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             builder.Append("BEGIN TRAN\nTRUNCATE TABLE tblADGroupToGroup\n\n");
             builder.Append("TRUNCATE TABLE tblADEmployeeToGroup\n\n");
 
-            builder.Append("DECLARE @orgId int\n\n");
+            builder.Append("DECLARE @orgId int\nDECLARE @cursorError int\nSET @cursorError = 0\n\n");
 
             builder.Append("INSERT	INTO tblADGroupToGroup(fldParentGroupId, fldSonGroupId, fldADFilterId)\n	");
             // Direct nesting comes from the pipe-split member rows collected during group
@@ -2434,7 +2436,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             builder.Append("AND ADGroupToGroup.fldADFilterId = tblADGroupToGroup.fldADFilterId\n			");
             builder.Append("WHERE	tblADGroupToGroup.fldParentGroupId IS NULL\n		\n		");
 
-            builder.Append("IF @@ERROR <> 0 GOTO CLOSECURSOR\n		\n		");
+            builder.Append("IF @@ERROR <> 0 BEGIN SET @cursorError = 1 GOTO CLOSECURSOR END\n		\n		");
 
             builder.Append("INSERT	tblADGroupToGroup(fldParentGroupId, fldSonGroupId, fldADFilterId)\n			");
             builder.Append("SELECT	ADGroupToGroup.fldParentGroupId, ADGroupToGroup.fldSonGroupId, ADGroupToGroup.fldADFilterId\n			");
@@ -2463,7 +2465,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             builder.Append("WHERE	tblADGroupToGroup.fldParentGroupId IS NULL\n				");
             builder.Append("AND ADGroupToGroup.fldSonGroupId <> ADGroupToGroup.fldParentGroupId\n		\n		");
 
-            builder.Append("IF @@ERROR <> 0 GOTO CLOSECURSOR\n		\n		");
+            builder.Append("IF @@ERROR <> 0 BEGIN SET @cursorError = 1 GOTO CLOSECURSOR END\n		\n		");
             builder.Append("FETCH NEXT FROM group_cursor INTO @orgId\n	");
             builder.Append("END\n\n");
 
@@ -2471,7 +2473,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             // whether to roll back.
             builder.Append("CLOSECURSOR:\n	CLOSE group_cursor\n	DEALLOCATE group_cursor\n\n");
 
-            builder.Append("IF @@ERROR <> 0 GOTO IERROR\n\n");
+            builder.Append("IF @cursorError <> 0 GOTO IERROR\n\n");
 
             // Only active employees are taken as direct members, and they are matched by exact
             // distinguishedName.
@@ -2938,7 +2940,14 @@ IF @@ERROR <> 0 GOTO IERROR
 
                         using (var stream = response.Stream)
                         {
-                            if (stream.ReadAsync(tempResponse, totalRead, (int)bufferSize).Result > 0)
+                            int bytesRead;
+
+                            while (totalRead < bufferSize && (bytesRead = stream.ReadAsync(tempResponse, totalRead, (int)bufferSize - totalRead).Result) > 0)
+                            {
+                                totalRead += bytesRead;
+                            }
+
+                            if (totalRead == bufferSize)
                             {
                                 // A served Content-Type is kept as-is and the bytes are not
                                 // converted. Conversion to PNG happens only when the type is
