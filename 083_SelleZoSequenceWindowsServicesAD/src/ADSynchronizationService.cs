@@ -33,6 +33,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS
         private System.Threading.Thread threadSubscriber;
         private bool bAbort;
         private int isActive;
+        private readonly ManualResetEvent stopEvent = new ManualResetEvent(false);
 
         /// <summary>
         /// Required designer variable.
@@ -47,6 +48,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS
         protected override void OnStart(string[] args)
         {
             this.bAbort = false;
+            stopEvent.Reset();
             System.Threading.Thread.CurrentPrincipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
             runtime = new WorkflowRuntime();
             runtime.Run(typeof(WorkflowEngine));
@@ -66,9 +68,12 @@ namespace SelleZo.Sequence.WindowsServices.ADSS
 
         protected override void OnStop()
         {
-            // bAbort is read only at the top of each worker loop, and the threads are not joined.
-            // A thread that is sleeping finishes its current sleep before it exits.
+            // bAbort is read only at the top of each worker loop, and stopEvent wakes a waiting
+            // worker. Both threads are joined before the instance is unregistered.
             this.bAbort = true;
+            stopEvent.Set();
+            if (threadSubscriber != null && threadSubscriber != Thread.CurrentThread) threadSubscriber.Join();
+            if (threadActiveDirectory != null && threadActiveDirectory != Thread.CurrentThread) threadActiveDirectory.Join();
             // Unsubscribe passes the engine to the subscriber, so it runs before the runtime is
             // shut down.
             Unsubscribe();
@@ -252,10 +257,10 @@ namespace SelleZo.Sequence.WindowsServices.ADSS
                         // The next pass rechecks the window before synchronizing.
                         if (StartSynchLoopsAt < actualTime)
                         {
-                            Thread.Sleep((StartSynchLoopsAt.Add(new TimeSpan(24, 0, 0))) - actualTime + new TimeSpan(0, 0, 1));
+                            stopEvent.WaitOne((StartSynchLoopsAt.Add(new TimeSpan(24, 0, 0))) - actualTime + new TimeSpan(0, 0, 1));
                         }
                         else
-                            Thread.Sleep(StartSynchLoopsAt - actualTime + new TimeSpan(0, 0, 1));
+                            stopEvent.WaitOne(StartSynchLoopsAt - actualTime + new TimeSpan(0, 0, 1));
 
                         Diagnostics.DiagnosticUtility.Runtime.TraceInformationData("SelleZo Sequence Active Directory Synchronization Service.\nIdle time.");
                     }
@@ -274,14 +279,14 @@ namespace SelleZo.Sequence.WindowsServices.ADSS
 
                         // The interval is measured from the end of a cycle, so cycles start
                         // interval plus run time apart.
-                        Thread.Sleep(interval);
+                        stopEvent.WaitOne(interval);
                     }
                 }
                 else
                 {
                     // An inactive instance only waits and rechecks, so another instance may hold
                     // the registration.
-                    Thread.Sleep(interval);
+                    stopEvent.WaitOne(interval);
                 }
             }
         }
@@ -317,7 +322,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS
                         Diagnostics.DiagnosticUtility.EventLog.LogError(errorMessage, ex);
                     }
                     Diagnostics.DiagnosticUtility.Runtime.TraceInformationData("SelleZo Sequence Active Directory Synchronization Service.\nSubscriber process ended.\n");
-                    Thread.Sleep(sleep);
+                    stopEvent.WaitOne(sleep);
                 }
             }
             catch (Exception ex)
