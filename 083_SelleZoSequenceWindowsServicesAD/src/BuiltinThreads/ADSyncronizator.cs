@@ -634,6 +634,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
 
                 string errorMessage = "SelleZo Sequence Active Directory Synchronization Service.\n" + builder.ToString() + "\n" + ex.StackTrace;
                 DiagnosticUtility.Runtime.TraceErrorData(errorMessage);
+                throw;
             }
             catch (Exception ex)
             {
@@ -783,7 +784,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                             {
                                 // In users-only mode no group row is written, but the GUID is
                                 // still recorded so the group is not walked again.
-                                importedObjectGuids.Add(groupId, null);
+                                importedObjectGuids[groupId] = null;
                             }
                         }
 
