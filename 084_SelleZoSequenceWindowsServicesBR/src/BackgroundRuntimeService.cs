@@ -168,9 +168,9 @@ namespace SelleZo.Sequence.WindowsServices.BRS
                 Thread.Sleep(100);
             }
 
-            // This runs on the service's start thread. With a configured Delay it blocks OnStart
-            // for that many minutes before the custom threads start.
-            StartCustomThreads();
+            // This runs on its own thread, so a configured Delay does not block OnStart while it
+            // waits before the custom threads start.
+            new Thread(new ThreadStart(StartCustomThreads)).Start();
         }
 
         /// <summary>
@@ -909,7 +909,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS
         /// <summary>
         /// Each pass covers closings from the previous pass time up to now. The very first pass
         /// starts from the fixed date on the line below, so it covers everything closed since then.
-        /// Because a failed call leaves the thread, the range is never retried.
+        /// Because a failed call keeps the lower bound, the range is retried on the next pass.
         /// </summary>
         public void RemoveClosedRecipientBreadCrumbs()
         {
@@ -934,11 +934,24 @@ namespace SelleZo.Sequence.WindowsServices.BRS
                 while (!bAbort && span.TotalMinutes > 0)
                 {
                     DateTime now = DateTime.Now;
-                    // This call has no inner catch, so an exception ends the thread.
-                    cleaner.DeleteClosedRecipientBreadCrumbs(engine, NumberOfServices, ModValue, lastClosedAt, now, ref bAbort);
-                    // The lower bound advances only after a successful call. The next pass starts
-                    // exactly where this one ended, so no gap opens and no time is covered twice.
-                    lastClosedAt = now;
+                    if (NumberOfServices > 0)
+                    {
+                        try
+                        {
+                            // An exception here is logged and the pass is retried next cycle.
+                            cleaner.DeleteClosedRecipientBreadCrumbs(engine, NumberOfServices, ModValue, lastClosedAt, now, ref bAbort);
+                            // The lower bound advances only after a successful call. The next pass starts
+                            // exactly where this one ended, so no gap opens and no time is covered twice.
+                            lastClosedAt = now;
+                        }
+                        catch (Exception exc)
+                        {
+                            String strMessage = "SEQUENCE Background Runtime Service.\n" +
+                                                    "Removing closed recipient breadcrumbs.\n" + exc.Message;
+                            DiagnosticUtility.Runtime.TraceErrorData(strMessage);
+                            DiagnosticUtility.EventLog.LogError(strMessage, exc);
+                        }
+                    }
                     Thread.Sleep(span);
                 }
             }
@@ -1167,9 +1180,9 @@ namespace SelleZo.Sequence.WindowsServices.BRS
             if (service != null)
             {
                 service.Receive += new EventHandler<NotificationEventArgs>(OnNotificationReceive);
+                // This call runs only when the service lookup returned a service.
+                service.Notify(message);
             }
-            // This call runs even when the service lookup returned null.
-            service.Notify(message);
         }
 
         private void NotifyInstanceRemoved()
@@ -1191,9 +1204,9 @@ namespace SelleZo.Sequence.WindowsServices.BRS
             if (service != null)
             {
                 service.Receive -= new EventHandler<NotificationEventArgs>(OnNotificationReceive);
+                // This call runs only when the service lookup returned a service.
+                service.Notify(message);
             }
-            // This call runs even when the service lookup returned null.
-            service.Notify(message);
         }
 
         /// <summary>
