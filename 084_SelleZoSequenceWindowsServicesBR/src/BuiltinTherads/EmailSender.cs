@@ -417,6 +417,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
             messageNode.Attributes.Append(dateNode);
             messageNode.Attributes.Append(delegateNode);
             messageNode.Attributes.Append(delegatorNode);
+            messageNode.Attributes.Append(dueDateNode);
 
             XmlElement subjectNode = xml.CreateElement("subject");
             subjectNode.AppendChild(xml.CreateCDataSection(subject));
