@@ -134,7 +134,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.Configuration
         /// <summary>
         /// Optional; the integer validator rejects negative values when the section is read.
         /// </summary>
-        [ConfigurationProperty("delay", IsRequired = false)]
+        [ConfigurationProperty("delay", IsRequired = false, DefaultValue = 5)]
         [IntegerValidator(MinValue = 0)]
         [DefaultSettingValue("5")]
         public int Delay
