@@ -267,7 +267,7 @@ namespace SelleZo.Tests
 		/// A site whose SAML module has the identity provider's certificate as the partner's and, as the
 		/// service provider's own, the same key pair (a file with its private key).
 		/// </summary>
-		static IdentitySite SamlSite(string folder, X509Certificate2 certificate)
+		static IdentitySite SamlSite(string folder, X509Certificate2 certificate, string binding = "HTTP-POST", string partnerAttributes = "")
 		{
 			string certificateFile = Path.Combine(folder, "idp.cer");
 			File.WriteAllBytes(certificateFile, certificate.Export(X509ContentType.Cert));
@@ -279,7 +279,7 @@ namespace SelleZo.Tests
 				"<saml enabled=\"true\" modulePath=\"/AuthServices\" samlCommandFactoryType=\"SelleZo.Sequence.IdentityModel.Commands.CommandFactory, SelleZo.Sequence.IdentityModel.Saml2\">"
 				+ "<serviceProvider name=\"http://127.0.0.1/sp\" localCertificateFile=\"" + keyFile + "\" localCertificatePassword=\"test\" />"
 				+ "<partnerIdentityProviders><add name=\"https://idp.test\" localCertificateFile=\"" + keyFile + "\" partnerCertificateFile=\"" + certificateFile + "\""
-				+ " singleSignOnServiceUrl=\"https://idp.test/sso\" singleSignOnServiceBinding=\"urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST\" signAuthnRequest=\"true\" wantAssertionSigned=\"true\""
+				+ " singleSignOnServiceUrl=\"https://idp.test/sso\" singleSignOnServiceBinding=\"urn:oasis:names:tc:SAML:2.0:bindings:" + binding + "\" signAuthnRequest=\"true\" wantAssertionSigned=\"true\"" + partnerAttributes
 				// Mono gives a TimeSpan setting declared by attribute no default (null): these two are given.
 				+ " logoutRequestLifeTime=\"00:03:00\" clockSkew=\"00:00:00\" /></partnerIdentityProviders>"
 				+ "</saml>");
@@ -342,6 +342,25 @@ namespace SelleZo.Tests
 				var signedXml = new SignedXml(request.DocumentElement);
 				signedXml.LoadXml((XmlElement)request.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
 				Assert.True(signedXml.CheckSignature(certificate, true));
+			}
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void AssertionConsumerRefusesAPlainAssertionWhenEncryptionIsWanted()
+		{
+			X509Certificate2 certificate = IdentityProviderCertificate();
+			string folder = Path.Combine(Path.GetTempPath(), "sz-idp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+
+			using (var site = SamlSite(folder, certificate, partnerAttributes: " wantAssertionEncrypted=\"true\""))
+			{
+				XmlDocument signed = SamlResponse("alice");
+				SignAssertion(signed, certificate);
+				Exchange refused = Post(site, signed);
+
+				Assert.Equal(500, refused.Status);
+				Assert.Contains("SAML assertion is not encrypted", TestSites.Body(refused));
 			}
 			Directory.Delete(folder, true);
 		}
