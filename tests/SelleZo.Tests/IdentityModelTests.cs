@@ -347,6 +347,28 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void AssertionConsumerAcceptsASignedAssertionWithoutConditions()
+		{
+			X509Certificate2 certificate = IdentityProviderCertificate();
+			string folder = Path.Combine(Path.GetTempPath(), "sz-idp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+
+			using (var site = SamlSite(folder, certificate))
+			{
+				XmlDocument response = SamlResponse("alice");
+				XmlNode conditions = response.GetElementsByTagName("Conditions", Saml)[0];
+				conditions.ParentNode.RemoveChild(conditions);
+				SignAssertion(response, certificate);
+				Exchange accepted = Post(site, response);
+
+				// Conditions are optional: the assertion reaches the claims (see above) instead of failing in its trace.
+				Assert.DoesNotContain("NullReferenceException", TestSites.Body(accepted));
+				Assert.Contains("System.IdentityModel.Tokens.Saml2SecurityToken", TestSites.Body(accepted));
+			}
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
 		public void AssertionConsumerRefusesAPlainAssertionWhenEncryptionIsWanted()
 		{
 			X509Certificate2 certificate = IdentityProviderCertificate();
