@@ -387,6 +387,28 @@ namespace SelleZo.Tests
 			Directory.Delete(folder, true);
 		}
 
+		[Fact]
+		public void SignInByRedirectSignsTheQueryAndNotTheRequestXml()
+		{
+			X509Certificate2 certificate = IdentityProviderCertificate();
+			string folder = Path.Combine(Path.GetTempPath(), "sz-idp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+
+			using (var site = SamlSite(folder, certificate, "HTTP-Redirect"))
+			{
+				Exchange response = site.Send("GET", "/AuthServices/SignIn?ReturnUrl=%2FDefault.aspx", null);
+
+				var query = HttpUtility.ParseQueryString(new Uri(response.ResponseHeaders.First(h => h.Key == "Location").Value).Query);
+				Assert.NotNull(query["Signature"]);
+				var request = new XmlDocument();
+				using (var inflated = new StreamReader(new System.IO.Compression.DeflateStream(new MemoryStream(Convert.FromBase64String(query["SAMLRequest"])), System.IO.Compression.CompressionMode.Decompress)))
+					request.LoadXml(inflated.ReadToEnd());
+				Assert.Equal("AuthnRequest", request.DocumentElement.LocalName);
+				Assert.Equal(0, request.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl).Count);
+			}
+			Directory.Delete(folder, true);
+		}
+
 		static Exchange Post(IdentitySite site, XmlDocument response)
 		{
 			return site.Send("POST", "/AuthServices/Acs?binding=" + HttpUtility.UrlEncode("urn:oasis:names:tc:SAML:2.0:bindings:HTTP-POST"),
