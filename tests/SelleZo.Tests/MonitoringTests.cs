@@ -81,6 +81,23 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void AParameterAddedByItsDbTypeIsSavedWithItsChart()
+		{
+			TestEngines.WithEngine(Run, engine =>
+			{
+				IMonitoringService monitoring = engine.GetServiceWithCheck<IMonitoringService>();
+				ChartList charts = monitoring.GetCharts();
+				Chart chart = charts.Create();
+				chart.TextList.Add("Open tasks", "Tasks not completed", "en-US");
+				chart.SpName = "spCharts_OpenTasks";
+				chart.SPParameters.Add("@days", DbType.Int32, 7);
+				monitoring.UpdateCharts(charts);
+
+				Assert.Equal("Int32", new ChartList(engine)[chart.Id.ToString()].SPParameters["@days"].Type);
+			});
+		}
+
+		[Fact]
 		public void ADashboardFilterNameMayBeUsedOnce()
 		{
 			TestEngines.WithEngine(Run, engine =>
