@@ -52,6 +52,19 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void EditedCopyOfAUsedTemplateRendersItsNewText()
+		{
+			var values = new EmailTemplateExpressionProperties(new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) { { "body", "Dear ann" } });
+			var stored = new EmailTemplateDefinition(Guid.NewGuid(), "Shipped", "<p>Shipped</p>");
+			Assert.Contains("Shipped", stored.TemplateInvoker.Invoke(values, true));
+
+			// As the template editor edits a stored template: a copy, then its new text.
+			var copy = (EmailTemplateDefinition)stored.Clone();
+			copy.Template = "<p>Delivered</p>";
+			Assert.Contains("Delivered", copy.TemplateInvoker.Invoke(values, true));
+		}
+
+		[Fact]
 		public void RecipientThatIsNotAnAddressIsRefused()
 		{
 			var error = Assert.Throws<InvalidOperationException>(() => Message("$order").CreateInstance(Context("ann", 42)));
