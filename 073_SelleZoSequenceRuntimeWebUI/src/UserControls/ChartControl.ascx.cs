@@ -1182,7 +1182,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     string categoryValue = dataOfChart.DocumentElement.ChildNodes[i].ChildNodes[0].InnerText;
                     // position()>1 skips the template category, so only real categories count as
                     // already present.
-                    if (graph.SelectSingleNode("categories/category[(@label='" + categoryValue + "')and(position()>1)]") == null)
+                    if (graph.SelectSingleNode("categories/category[(@label=" + XPathLiteral(categoryValue) + ")and(position()>1)]") == null)
                     {
                         XmlNode category = graph.SelectSingleNode("categories/category[position()=1]").Clone();
                         category.Attributes["label"].Value = categoryValue;
@@ -1214,14 +1214,14 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                         seriesName = dataOfChart.DocumentElement.ChildNodes[i].ChildNodes[1].InnerText;
                     }
                     XmlNode set;
-                    if (graph.SelectSingleNode("dataset[@seriesName='" + seriesName + "']") == null)
+                    if (graph.SelectSingleNode("dataset[@seriesName=" + XPathLiteral(seriesName) + "]") == null)
                     {
                         set = graph.SelectSingleNode("dataset[position()=1]").Clone();
                         set.Attributes["seriesName"].Value = seriesName;
                         graph.InsertAfter(set, graph.SelectSingleNode("dataset[position()=last()]"));
                     }
                     else
-                        set = graph.SelectSingleNode("dataset[@seriesName='" + seriesName + "']");
+                        set = graph.SelectSingleNode("dataset[@seriesName=" + XPathLiteral(seriesName) + "]");
 
                     // Same category search as in the bars builder: j ends on the matching
                     // category's index, or on the last index when no label matches.
@@ -1526,7 +1526,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     string categoryValue = dataOfChart.DocumentElement.ChildNodes[i].ChildNodes[0].InnerText;
                     // position()>1 skips the template category, so only real categories count as
                     // already present.
-                    if (graph.SelectSingleNode("categories/category[(@label='" + categoryValue + "')and(position()>1)]") == null)
+                    if (graph.SelectSingleNode("categories/category[(@label=" + XPathLiteral(categoryValue) + ")and(position()>1)]") == null)
                     {
                         XmlNode category = graph.SelectSingleNode("categories/category[position()=1]").Clone();
                         category.Attributes["label"].Value = categoryValue;
@@ -1552,14 +1552,14 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     // Stacked rows use the same category, series and value layout as bars.
                     string seriesName = dataOfChart.DocumentElement.ChildNodes[i].ChildNodes[1].InnerText;
                     XmlNode set;
-                    if (graph.SelectSingleNode("dataset[@seriesName='" + seriesName + "']") == null)
+                    if (graph.SelectSingleNode("dataset[@seriesName=" + XPathLiteral(seriesName) + "]") == null)
                     {
                         set = graph.SelectSingleNode("dataset[position()=1]").Clone();
                         set.Attributes["seriesName"].Value = seriesName;
                         graph.InsertAfter(set, graph.SelectSingleNode("dataset[position()=last()]"));
                     }
                     else
-                        set = graph.SelectSingleNode("dataset[@seriesName='" + seriesName + "']");
+                        set = graph.SelectSingleNode("dataset[@seriesName=" + XPathLiteral(seriesName) + "]");
 
                     // Same category search as in the bars builder: j ends on the matching
                     // category's index, or on the last index when no label matches.
