@@ -186,8 +186,7 @@ namespace SelleZo.Sequence.Web
             return true;
         }
         /// <summary>
-        /// Matches when the resolved logout path appears anywhere in the path and query, ignoring
-        /// case.
+        /// Matches when the request path is the resolved logout path, ignoring case.
         /// </summary>
         internal static bool IsLogoutPageRequest(this AuthenticationContext context)
         {
@@ -195,11 +194,11 @@ namespace SelleZo.Sequence.Web
 
             if (!string.IsNullOrEmpty(logoutUrl))
             {
-                // Path-encoded so it compares against the encoded form in Url.PathAndQuery, for
+                // Path-encoded so it compares against the encoded form in Url.AbsolutePath, for
                 // example a space becomes %20.
-                logoutUrl = HttpUtility.UrlPathEncode(ResolveUrl(logoutUrl, false, "ReturnUrl"));
+                logoutUrl = HttpUtility.UrlPathEncode(ResolveUrl(logoutUrl, false, "ReturnUrl")).Split('?')[0];
 
-                if (context.HttpRequest.Url.PathAndQuery.IndexOf(logoutUrl, StringComparison.InvariantCultureIgnoreCase) > -1)
+                if (string.Equals(context.HttpRequest.Url.AbsolutePath, logoutUrl, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
@@ -779,9 +778,9 @@ namespace SelleZo.Sequence.Web
 
             if (!string.IsNullOrEmpty(accessDeniedUrl))
             {
-                accessDeniedUrl = HttpUtility.UrlPathEncode(ResolveUrl(accessDeniedUrl, false));
+                accessDeniedUrl = HttpUtility.UrlPathEncode(ResolveUrl(accessDeniedUrl, false)).Split('?')[0];
 
-                if (context.HttpRequest.Url.PathAndQuery.IndexOf(accessDeniedUrl, StringComparison.InvariantCultureIgnoreCase) > -1)
+                if (string.Equals(context.HttpRequest.Url.AbsolutePath, accessDeniedUrl, StringComparison.InvariantCultureIgnoreCase))
                 {
                     return true;
                 }
