@@ -245,6 +245,24 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void TabularWriterKeepsTheColumnNamesOfRowsFromTablesWithTheirColumnsInAnotherOrder()
+		{
+			var first = new System.Data.DataTable();
+			first.Columns.Add("Name");
+			first.Columns.Add("Count", typeof(int));
+			first.Rows.Add("x", 1);
+			var second = new System.Data.DataTable();
+			second.Columns.Add("Count", typeof(int));
+			second.Columns.Add("Name");
+			second.Rows.Add(2, "y");
+			var text = new StringWriter();
+			var options = new JsonTextWriterOptions { Mode = JsonTextWriterMode.JavaScript };
+			new TabularJsonTextWriter(text, options).WriteTable(new[] { first.Rows[0], second.Rows[0] });
+
+			Assert.StartsWith("{data:[[0,'x',1],[1,2,'y']],types:[{type: 'Object',members: ['Name','Count']},{type: 'Object',members: ['Count','Name']}]", text.ToString());
+		}
+
+		[Fact]
 		public void TabularWriterRefusesJsonMode()
 		{
 			var writer = new TabularJsonTextWriter(new StringWriter());
