@@ -670,6 +670,15 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void APageWhoseQueryNamesTheSignInPageStillSendsARequestWithoutAUserToIt()
+		{
+			Exchange answer = site.Send("GET", "/Inbox.aspx?from=/_layouts/FormLogin.aspx", null, null);
+
+			Assert.True(answer.Status == 302, TestSites.Body(answer));
+			Assert.Equal("/_layouts/FormLogin.aspx", PortalSite.Header(answer, "Location"));
+		}
+
+		[Fact]
 		public void LogControlAndProcessWallShowTheInstancesActionsInOrderWithWhoDidThem()
 		{
 			Guid review = site.Probe.AddTaskProcess("Invoice review", 7);
