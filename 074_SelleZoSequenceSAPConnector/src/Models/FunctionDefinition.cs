@@ -1692,8 +1692,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 			writer.WriteAttributeString("name", this.Name);
 			writer.WriteAttributeString("methodName", this.MethodName);
 			writer.WriteAttributeString("accessModifier", this.AccessModifier);
-			// The description is escaped before it is written as an attribute.
-			writer.WriteAttributeString("description", Helper.EscapeForXml(this.Description));
+			writer.WriteAttributeString("description", this.Description);
 
 			// Imports
 			writer.WriteStartElement("imports");
