@@ -68,7 +68,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 			writer.WriteAttributeString("memberName", MemberName);
 			writer.WriteAttributeString("dataType", DataType);
 			writer.WriteAttributeString("selected", Selected);
-			writer.WriteAttributeString("description", Helper.EscapeForXml(Description));
+			writer.WriteAttributeString("description", Description);
 			writer.WriteEndElement();
 		}
 
