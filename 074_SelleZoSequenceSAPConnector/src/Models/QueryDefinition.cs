@@ -682,8 +682,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
         }
         
         /// <summary>
-        /// Attribute names here must match those read in Create. Only the description goes through
-        /// EscapeForXml, and the other values are written as they are.
+        /// Attribute names here must match those read in Create. All values are written as they
+        /// are; the writer escapes them.
         /// </summary>
         public void ToXml(XmlWriter writer)
         {
@@ -697,7 +697,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteAttributeString("objectName", ObjectName);
             writer.WriteAttributeString("collectionName", CollectionName);
             writer.WriteAttributeString("accessModifier", AccessModifier);
-            writer.WriteAttributeString("description", Utility.Helper.EscapeForXml(Description));
+            writer.WriteAttributeString("description", Description);
 
             // Fields and select options are written as child lists in their current order. The
             // order of fields matters because generated accessors index rows by position.
