@@ -841,8 +841,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
             writer.WriteAttributeString("objectName", this.ObjectName);
             writer.WriteAttributeString("collectionName", this.CollectionName);
             writer.WriteAttributeString("accessModifier", this.AccessModifier);
-            // The description is escaped by the helper before it is written as an attribute.
-            writer.WriteAttributeString("description", Helper.EscapeForXml(this.Description));
+            writer.WriteAttributeString("description", this.Description);
 
             writer.WriteStartElement("measures");
             foreach (BWCubeMeasureDefinition measure in this.Measures)
