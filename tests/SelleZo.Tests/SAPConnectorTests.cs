@@ -56,6 +56,14 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void StoredConnectionKeepsAPasswordThatHoldsAnEqualsSign()
+		{
+			object connection = New("SAPConnectionDefinition", "Stand-in", "USER=tester PASSWD=se=cret LANG=EN CLIENT=800 ASHOST=127.0.0.1 SYSNR=00");
+			string logon = (string)connection.GetType().GetMethod("ToERPContextConntectionString", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(connection, null);
+			Assert.Contains("PASSWD=se=cret ", logon);
+		}
+
+		[Fact]
 		public void RfcConsumerCallsItsFunctionModuleThroughTheGeneratedContext()
 		{
 			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection, "<sequence.engine><services>"
