@@ -63,6 +63,24 @@ namespace SelleZo.Tests
 			Assert.Contains("PASSWD=se=cret ", logon);
 		}
 
+		static object ModelWith(params string[] methodNames)
+		{
+			object model = New("Models.Definitions");
+			foreach (string methodName in methodNames)
+			{
+				Add(model, "Functions", New("Models.FunctionDefinition", Guid.NewGuid().ToString(), "BAPI_" + methodName, methodName, "public", ""));
+			}
+			return model;
+		}
+
+		[Fact]
+		public void ModelFindsAMethodNameOnlyWhenAnotherFunctionHasIt()
+		{
+			MethodInfo exists = Connector.GetType("SelleZo.Sequence.SAPConnector.Models.Definitions", true).GetMethod("ExistsObjectWithIdenticalName", BindingFlags.Instance | BindingFlags.NonPublic);
+			Assert.False((bool)exists.Invoke(ModelWith("GetOrders"), new object[] { "GetOrders" }));
+			Assert.True((bool)exists.Invoke(ModelWith("GetOrders", "GetOrders"), new object[] { "GetOrders" }));
+		}
+
 		[Fact]
 		public void RfcConsumerCallsItsFunctionModuleThroughTheGeneratedContext()
 		{
