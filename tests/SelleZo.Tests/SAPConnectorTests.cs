@@ -50,9 +50,14 @@ namespace SelleZo.Tests
 			return Activator.CreateInstance(Connector.GetType("SelleZo.Sequence.SAPConnector." + typeName, true), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args, null);
 		}
 
+		static IList Items(object owner, string list)
+		{
+			return (IList)owner.GetType().GetField(list, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+		}
+
 		static void Add(object owner, string list, object item)
 		{
-			((IList)owner.GetType().GetField(list, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner)).Add(item);
+			Items(owner, list).Add(item);
 		}
 
 		[Fact]
@@ -79,6 +84,21 @@ namespace SelleZo.Tests
 			MethodInfo exists = Connector.GetType("SelleZo.Sequence.SAPConnector.Models.Definitions", true).GetMethod("ExistsObjectWithIdenticalName", BindingFlags.Instance | BindingFlags.NonPublic);
 			Assert.False((bool)exists.Invoke(ModelWith("GetOrders"), new object[] { "GetOrders" }));
 			Assert.True((bool)exists.Invoke(ModelWith("GetOrders", "GetOrders"), new object[] { "GetOrders" }));
+		}
+
+		static object ModelOf(object consumer)
+		{
+			return consumer.GetType().GetProperty("Model", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(consumer);
+		}
+
+		[Fact]
+		public void FunctionDescriptionComesBackAsSavedFromTheConsumerData()
+		{
+			object consumer = New("SAPConsumerDefinition");
+			Add(ModelOf(consumer), "Functions", New("Models.FunctionDefinition", Guid.NewGuid().ToString(), "BAPI_READ", "Read", "public", "Read & write"));
+			object loaded = New("SAPConsumerDefinition", Guid.NewGuid(), "Reader", "Stand-in", consumer.GetType().GetProperty("Data").GetValue(consumer), null);
+			object function = Items(ModelOf(loaded), "Functions")[0];
+			Assert.Equal("Read & write", function.GetType().GetProperty("Description").GetValue(function));
 		}
 
 		[Fact]
