@@ -102,6 +102,16 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void EditingACloneLeavesTheConsumerModelAlone()
+		{
+			object consumer = New("SAPConsumerDefinition");
+			object original = ModelOf(consumer);
+			object clone = ((SAPConsumerDefinition)consumer).Clone();
+			Add(ModelOf(clone), "Functions", New("Models.FunctionDefinition", Guid.NewGuid().ToString(), "BAPI_READ", "Read", "public", ""));
+			Assert.Empty(Items(original, "Functions"));
+		}
+
+		[Fact]
 		public void RfcConsumerCallsItsFunctionModuleThroughTheGeneratedContext()
 		{
 			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection, "<sequence.engine><services>"
