@@ -41,19 +41,16 @@ namespace SelleZo.Sequence.Web.Services
 			DynamicProxy dynamicProxy = new WebServiceConsumerProxy(proxyType, this, settings);
 
 			IDynamicProxyBehavior formatter;
-			// Double-checked lookup; the first read is done without the lock, so the dictionary
-			// may be read while another thread writes to it.
-			if (!this.formatters.TryGetValue(proxyType, out formatter))
+			// The lookup runs under the lock, so the dictionary is never read while another
+			// thread writes to it.
+			lock (this)
 			{
-				lock (this)
+				if (!this.formatters.TryGetValue(proxyType, out formatter))
 				{
-					if (!this.formatters.TryGetValue(proxyType, out formatter))
-					{
-						// At most one formatter is built per proxy type, and it is reused by every
-						// later proxy of that type.
-						formatter = new XmlDynamicMethodFormatBehavior(proxyType);
-						this.formatters[proxyType] = formatter;
-					}
+					// At most one formatter is built per proxy type, and it is reused by every
+					// later proxy of that type.
+					formatter = new XmlDynamicMethodFormatBehavior(proxyType);
+					this.formatters[proxyType] = formatter;
 				}
 			}
 			dynamicProxy.Behaviors.Add(formatter);
