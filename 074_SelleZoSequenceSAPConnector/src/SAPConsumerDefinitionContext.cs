@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Web;
 
@@ -108,11 +109,12 @@ namespace SelleZo.Sequence.SAPConnector
             {
                 stack = CallContext.LogicalGetData(DataSlotName) as Stack<SAPConsumerDefinition>;
 
-                if (stack == null)
-                {
-                    stack = new Stack<SAPConsumerDefinition>();
-                    CallContext.LogicalSetData(DataSlotName, stack);
-                }
+                // The flowed stack is the same instance in a child async call, so each access
+                // works on its own copy and pushes in a child are not seen by the parent.
+                stack = stack == null
+                    ? new Stack<SAPConsumerDefinition>()
+                    : new Stack<SAPConsumerDefinition>(stack.Reverse());
+                CallContext.LogicalSetData(DataSlotName, stack);
             }
 
             return stack;
