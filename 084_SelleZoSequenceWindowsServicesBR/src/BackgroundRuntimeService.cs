@@ -889,9 +889,21 @@ namespace SelleZo.Sequence.WindowsServices.BRS
                     }
                     else
                     {
-                        // This call, unlike the other worker passes, has no inner catch. An
-                        // exception here ends the thread for good.
-                        separator.SeparateClosedInstances(engine, NumberOfServices, ModValue, element.PageSize, ref bAbort);
+                        if (NumberOfServices > 0)
+                        {
+                            try
+                            {
+                                // An exception here is logged and the pass is retried next cycle.
+                                separator.SeparateClosedInstances(engine, NumberOfServices, ModValue, element.PageSize, ref bAbort);
+                            }
+                            catch (Exception exc)
+                            {
+                                String strMessage = "SEQUENCE Background Runtime Service.\n" +
+                                                        "Separating closed instances.\n" + exc.Message;
+                                DiagnosticUtility.Runtime.TraceErrorData(strMessage);
+                                DiagnosticUtility.EventLog.LogError(strMessage, exc);
+                            }
+                        }
                         Thread.Sleep(span);
                     }
                 }
