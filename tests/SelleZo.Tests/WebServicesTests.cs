@@ -174,6 +174,41 @@ namespace SelleZo.Tests
 				});
 			}
 		}
+		[Fact]
+		public void AScopeThatAChildCallOpensIsNotTheParentsCurrentDefinition()
+		{
+			PropertyInfo current = typeof(WebReferenceDefinitionScope).GetProperty("Current", BindingFlags.Static | BindingFlags.NonPublic);
+			var parent = (WebReferenceDefinition)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(WebServiceConsumerDefinition));
+			var child = (WebReferenceDefinition)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(WebServiceConsumerDefinition));
+
+			// Outside a web request, as in the runtime's own threads: the parent's scope is open while a child call,
+			// which the parent's logical call context flows to, opens one of its own.
+			using (new WebReferenceDefinitionScope(parent))
+			using (var opened = new ManualResetEventSlim())
+			using (var parentLooked = new ManualResetEventSlim())
+			{
+				var childCall = System.Threading.Tasks.Task.Run(() =>
+				{
+					using (new WebReferenceDefinitionScope(child))
+					{
+						opened.Set();
+						parentLooked.Wait();
+					}
+				});
+				opened.Wait();
+				try
+				{
+					Assert.Same(parent, current.GetValue(null));
+				}
+				finally
+				{
+					parentLooked.Set();
+					childCall.Wait();
+				}
+				Assert.Same(parent, current.GetValue(null));
+			}
+		}
+
 			[Fact]
 		public void BuiltInCommandActivityReachesItsCommandThroughTheRuntime()
 		{
