@@ -152,6 +152,40 @@ namespace SelleZo.Tests
 			Assert.Contains("Dear Ann Smith,", smtp.Data);
 			Assert.Contains("Your invoice was approved.", smtp.Data);
 		}
+
+		static void StartAndStopTheService()
+		{
+			var service = (ServiceBase)Activator.CreateInstance(Type.GetType("SelleZo.Sequence.WindowsServices.BRS.BackgroundRuntimeService, SelleZo.Sequence.WindowsServices.BRS", true), true);
+			typeof(ServiceBase).GetMethod("OnStart", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, new object[] { new string[0] });
+			typeof(ServiceBase).GetMethod("OnStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(service, null);
+			AppDomain.CurrentDomain.SetData("status", "stopped");
+		}
+
+		[Fact]
+		public void TheServiceStartsAndStopsWhenNoNotificationServiceIsRegistered()
+		{
+			// The service's own App.config without the notification service, with its threads off, the stand-in's
+			// subscriber store and the test's definition service.
+			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.BRS.exe.config"))
+				.Replace("<add type=\"SelleZo.Sequence.Notifications.Sql.SqlServiceBrokerNotificationServiceFactory, SelleZo.Sequence.Notifications.Sql\" />", "")
+				.Replace("interval=\"1\"", "interval=\"0\"")
+				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName)
+				.Replace("<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />", "");
+			config = config.Substring(0, config.IndexOf("<providers>")) + "<providers><add type=\"SystemDatabase.MemorySubscriberDataProvider, SystemDatabase\" service=\"BRS\" />" + config.Substring(config.IndexOf("</providers>"));
+			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
+			File.WriteAllText(path, config);
+			var domain = AppDomain.CreateDomain("brs", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = path });
+			try
+			{
+				domain.DoCallBack(StartAndStopTheService);
+				Assert.Equal("stopped", domain.GetData("status"));
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+				File.Delete(path);
+			}
+		}
 	}
 
 	/// <summary>
