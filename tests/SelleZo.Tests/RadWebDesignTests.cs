@@ -54,6 +54,23 @@ namespace SelleZo.Tests
         }
 
         /// <summary>
+        /// The grid's smart tag offers the command item display and the edit mode from the lists of
+        /// their values: neither has an editor of its own.
+        /// </summary>
+        [Fact]
+        public void GridSmartTagOffersCommandItemDisplayAndEditModeFromTheirValues()
+        {
+            // UITypeEditor, which the smart tag asks each property for.
+            Type editorBase = typeof(System.ComponentModel.Design.CollectionEditor).BaseType;
+            foreach (string name in new[] { "CommandItemDisplay", "EditMode" })
+            {
+                PropertyDescriptor property = TypeDescriptor.GetProperties(typeof(RadGridActionList))[name];
+                Assert.Null(property.GetEditor(editorBase));
+                Assert.True(property.Converter.GetStandardValuesSupported());
+            }
+        }
+
+        /// <summary>
         /// In the form designer the adapters of the Rad controls hide the embedded skin, script and
         /// theming switches and leave the other properties as they are.
         /// </summary>
