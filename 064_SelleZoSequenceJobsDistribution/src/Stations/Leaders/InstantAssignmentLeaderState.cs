@@ -190,7 +190,6 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Leaders
             base.OnDisposing();
             this.workBatchAssignmentManager.SendAssignment -= this.SendWorkAssignment;
             this.workBatchAssignmentManager.Dispose();
-            this.workProvider.Dispose();
             this.stationsWorkBatchCache.Dispose();
         }
     }
