@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using SelleZo.Sequence.Jobs;
 using SelleZo.Sequence.Jobs.Listeners.Email;
@@ -57,6 +59,22 @@ namespace SelleZo.Tests
             Assert.True(trigger.Repetition.StopAtDurationEnd);
             Assert.Equal("ledger", Assert.IsType<SampleCommand>(read.Command).Target);
             Assert.Equal(definition.Id, read.Id);
+        }
+
+        [Fact]
+        public void AListenerCommandStoredWithoutItsFlagsStillDetectsDuplicatesAndAcknowledges()
+        {
+            // A command stored before the two flags were written: its XML lacks them.
+            var serializer = new DataContractSerializer(typeof(Command), new[] { typeof(EmailListenerCommand) });
+            var stored = new XDocument();
+            using (var writer = stored.CreateWriter())
+                serializer.WriteObject(writer, new EmailListenerCommand { Folder = "Inbox" });
+            stored.Descendants().Where(e => e.Name.LocalName.StartsWith("Requires")).Remove();
+
+            var read = (EmailListenerCommand)serializer.ReadObject(stored.CreateReader());
+            Assert.Equal("Inbox", read.Folder);
+            Assert.True(read.RequiresDuplicateDetection);
+            Assert.True(read.RequiresAcknowledgement);
         }
 
         [Fact]
