@@ -143,6 +143,21 @@ namespace SelleZo.Tests
 			store.UpdateWorkflowInstance(instance);
 		}
 
+		/// <summary>
+		/// The worker's processor for the job of the given definition, made by the handler the host
+		/// resolves for the job's command.
+		/// </summary>
+		static IWorkBatchProcessor CreateWorkerProcessor(JobDefinition definition, out JobExecutionContext jobContext)
+		{
+			var job = new Job(RedirectLeaderProbe.Context, new JobMetadata { Id = definition.Id, Definition = definition },
+				new JobHistoryManager((IJobHostDataProvider)RedirectLeaderProbe.Context.GetService(typeof(IJobHostDataProvider))));
+			jobContext = new JobExecutionContext(job, CancellationToken.None, null);
+			var handler = (WorkerStationJobHandler)jobContext.HandlerFactory.GetHandler(jobContext);
+			var createProcessor = (Func<JobExecutionContext, ILogger, IWorkBatchProcessor>)typeof(WorkerStationJobHandler)
+				.GetField("createWorkBatchProcessor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
+			return createProcessor(jobContext, ((ILoggerFactory)jobContext.GetService(typeof(ILoggerFactory))).CreateLogger("SelleZo.Sequence.Jobs.Worker", new LoggerMetadata()));
+		}
+
 		static string Describe(WorkBatch batch)
 		{
 			return batch.Timestamp.ToString("o") + " [" + string.Join(",", batch.AddedItems.Keys) + "]";
@@ -170,13 +185,7 @@ namespace SelleZo.Tests
 
 				// The worker's processor, made by the handler the host resolves for the job's command.
 				var definition = new JobDefinition { Id = Guid.NewGuid(), Name = "Redirects", Command = new RedirectCommand() };
-				var job = new Job(RedirectLeaderProbe.Context, new JobMetadata { Id = definition.Id, Definition = definition },
-					new JobHistoryManager((IJobHostDataProvider)RedirectLeaderProbe.Context.GetService(typeof(IJobHostDataProvider))));
-				var jobContext = new JobExecutionContext(job, CancellationToken.None, null);
-				var handler = (WorkerStationJobHandler)jobContext.HandlerFactory.GetHandler(jobContext);
-				var createProcessor = (Func<JobExecutionContext, ILogger, IWorkBatchProcessor>)typeof(WorkerStationJobHandler)
-					.GetField("createWorkBatchProcessor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(handler);
-				IWorkBatchProcessor processor = createProcessor(jobContext, ((ILoggerFactory)jobContext.GetService(typeof(ILoggerFactory))).CreateLogger("SelleZo.Sequence.Jobs.Worker", new LoggerMetadata()));
+				IWorkBatchProcessor processor = CreateWorkerProcessor(definition, out JobExecutionContext jobContext);
 
 				IWorkBatchProvider provider = RedirectLeaderProbe.Provider;
 				// A call that finds nothing waits for more; the limit makes it hand back an empty batch.
@@ -284,6 +293,39 @@ namespace SelleZo.Tests
 			Assert.Equal("1970-01-01T00:00:00.0000000 [" + id + "]", batches[0]);
 			Assert.EndsWith(" []", batches[1]);
 			Assert.EndsWith(" []", batches[2]);
+		}
+
+		/// <summary>
+		/// A batch whose token is cancelled before the worker's processor starts it, as when the
+		/// station stops as the batch comes: the processor redirects none of it and still disposes.
+		/// </summary>
+		static void ProcessABatchCancelledBeforeItStarts()
+		{
+			var result = new List<string>();
+			var runtime = new WorkflowRuntime();
+			runtime.Run();
+			try
+			{
+				var definition = new JobDefinition { Id = Guid.NewGuid(), Name = "Redirects", Command = new RedirectCommand() };
+				IWorkBatchProcessor processor = CreateWorkerProcessor(definition, out JobExecutionContext jobContext);
+				var batch = new WorkBatch { Id = Guid.NewGuid(), AddedItems = new WorkBatchItemsCollection { new WorkBatchItem(1L) } };
+				var context = new WorkBatchProcessContext(batch, jobContext, new CancellationToken(true));
+				processor.ProcessAsync(context).Wait();
+				((IDisposable)processor).Dispose();
+				WorkBatchReport report = context.WorkBatchReportBuilder.WorkBatchReport;
+				result.Add("succeeded " + report.SucceededItems.Count() + " failed " + report.FailedItems.Count());
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+			AppDomain.CurrentDomain.SetData("result", result.ToArray());
+		}
+
+		[Fact]
+		public void ABatchCancelledBeforeItStartsIsNotRedirectedAndTheProcessorStillDisposes()
+		{
+			Assert.Equal(new[] { "succeeded 0 failed 1" }, RunInDomain(ProcessABatchCancelledBeforeItStarts));
 		}
 	}
 }
