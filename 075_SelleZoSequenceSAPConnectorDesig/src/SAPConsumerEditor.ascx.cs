@@ -139,7 +139,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
             string hDef = Page.Request.Form["__SAPDefinition"];
             if (hDef != null)
             {
-                System.Web.UI.LosFormatter formatter = new System.Web.UI.LosFormatter();
+                System.Web.UI.LosFormatter formatter = new System.Web.UI.LosFormatter(true, "__SAPDefinition");
                 this.definition = (SAPConsumerDefinition)formatter.Deserialize(hDef);
             }
         }
@@ -179,7 +179,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP
         }
         protected override object SaveViewState()
         {
-            System.Web.UI.LosFormatter formatter = new System.Web.UI.LosFormatter();
+            System.Web.UI.LosFormatter formatter = new System.Web.UI.LosFormatter(true, "__SAPDefinition");
             StringWriter sw = new StringWriter();
             formatter.Serialize(sw, Definition);
             string hSerializedDef = sw.ToString();
