@@ -140,6 +140,21 @@ namespace SelleZo.Tests
 			Assert.Equal("Not all parameters were filled.", message);
 		}
 
+		/// <summary>
+		/// The SAP function wizard opened on a function its consumer doesn't have (here a new
+		/// consumer's empty model) says so and closes.
+		/// </summary>
+		[Fact]
+		public void FunctionWizardOnAFunctionItsConsumerLacksSaysSoAndCloses()
+		{
+			using (var site = new UXStudioSite())
+			{
+				string page = site.Probe.SapFunctionWizard(Guid.NewGuid().ToString());
+				Assert.Contains("The application could not read structure of the function.", page);
+				Assert.Contains("window.close()", page);
+			}
+		}
+
 		public sealed class Order
 		{
 			public string Number { get { return "42"; } }
@@ -212,6 +227,21 @@ namespace SelleZo.Tests
 
 			Assert.IsType<TabularDataDebuggerVisualizer>(WebDebuggerVisualizerFactory.GetVisualizers(typeof(List<Order>)).Single().Visualizer);
 			Assert.Empty(WebDebuggerVisualizerFactory.GetVisualizers(typeof(Order)));
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>
+		/// Processes the SAP function wizard for the function id given, over a new consumer's
+		/// definition handed over in the query as the consumer editor's field holds it.
+		/// </summary>
+		public string SapFunctionWizard(string functionId)
+		{
+			object consumer = Activator.CreateInstance(typeof(SelleZo.Sequence.SAPConnector.SAPRuntime).Assembly.GetType("SelleZo.Sequence.SAPConnector.SAPConsumerDefinition", true), true);
+			var state = new StringWriter();
+			new LosFormatter(true, "__SAPDefinition").Serialize(state, consumer);
+			return ProcessPage("~/Web/UI/SAP/Models/FunctionWizard.aspx", "defId=" + functionId + "&value=" + Uri.EscapeDataString(state.ToString()), true);
 		}
 	}
 }
