@@ -313,6 +313,10 @@ namespace SelleZo.Sequence.Studio.Tables
         {
             using (var source = new JobsManagement())
             {
+                if (!source.CurrentUser.IsAdministrator && !source.CurrentUser.IsDeveloper)
+                {
+                    throw new UnauthorizedAccessException("You don't have sufficient permissions to the page.");
+                }
                 return source.GetStatus(hostId, jobId);
             }
         }
