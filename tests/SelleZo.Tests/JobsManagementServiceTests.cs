@@ -16,6 +16,7 @@ using JobHostConfiguration = SelleZo.Sequence.Jobs.Design.JobHostConfiguration;
 using SelleZo.Sequence.Jobs.Design.Services;
 using SelleZo.Sequence.Jobs.Management;
 using SelleZo.Sequence.Runtime;
+using SelleZo.Sequence.Security;
 using Xunit;
 
 namespace SelleZo.Tests
@@ -120,6 +121,27 @@ namespace SelleZo.Tests
 				return "fault: " + e.Message;
 			}
 		}
+
+		/// <summary>
+		/// The job's status as the jobs page's script asks the page for it, for the developer or for a user who is neither
+		/// administrator nor developer; the error's type where it is refused.
+		/// </summary>
+		public string JobStatus(string jobHostId, Guid jobId, bool developer)
+		{
+			var user = developer ? Developer : new TestUser { UserId = 8, UserName = "bob", DisplayName = "Bob" };
+			try
+			{
+				using (SecurityManager.Impersonate(new AuthenticatedUser(user, user, null), true))
+				{
+					var status = SelleZo.Sequence.Jobs.Design.Web.UI.JobsManagement.GetJobStatus(jobHostId, jobId.ToString());
+					return status.Status + " " + status.ActiveClass;
+				}
+			}
+			catch (Exception e)
+			{
+				return e.GetType().Name;
+			}
+		}
 	}
 
 	/// <summary>
@@ -169,17 +191,7 @@ namespace SelleZo.Tests
 		public void TheStudiosJobsPageStartsAndStopsAJobOnARunningJobsHost()
 		{
 			site.Probe.AddJob(BooksJob, "Hold the books", "ledger-host");
-			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
-				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
-				"<sequence.engine>"
-				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
-				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\""
-				+ ManagedJobHosts.LedgerHostId + "|ledger-host|" + site.ManagementServiceUri + "|" + Key + "\" /></providers></persistence>"
-				+ "<jobs hostId=\"" + ManagedJobHosts.LedgerHostId + "\"><components>"
-				+ "<add type=\"" + typeof(HoldBooksComponentFactory).AssemblyQualifiedName + "\" />"
-				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobManagementServiceJobHostComponentFactory, SelleZo.Sequence.Jobs.Runtime\" />"
-				+ "</components></jobs>"
-				+ "</sequence.engine>");
+			string path = HostConfiguration();
 
 			string[] result = TestEngines.RunInDomain<string[]>("jobs", path, RunTheHostAndItsPage, domain => domain.SetData("studio", site.Probe), keep: true);
 
@@ -192,6 +204,48 @@ namespace SelleZo.Tests
 			Assert.StartsWith("fault: No valid API key", result[4]);
 			Assert.StartsWith("started " + BooksJob + " 1 ", result[5]);
 			Assert.Equal("completed " + BooksJob + " 1 Canceled  True", result[6]);
+		}
+
+		/// <summary>The jobs host's configuration: the jobs engine service over the stand-in with the ledger host, the test's command and the management service.</summary>
+		string HostConfiguration()
+		{
+			return TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
+				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
+				"<sequence.engine>"
+				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
+				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\""
+				+ ManagedJobHosts.LedgerHostId + "|ledger-host|" + site.ManagementServiceUri + "|" + Key + "\" /></providers></persistence>"
+				+ "<jobs hostId=\"" + ManagedJobHosts.LedgerHostId + "\"><components>"
+				+ "<add type=\"" + typeof(HoldBooksComponentFactory).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"SelleZo.Sequence.Jobs.Runtime.JobManagementServiceJobHostComponentFactory, SelleZo.Sequence.Jobs.Runtime\" />"
+				+ "</components></jobs>"
+				+ "</sequence.engine>");
+		}
+
+		static readonly Guid LedgerJob = new Guid("3e8a4f2b-6a5d-4c4e-9b7f-4d5e6f708192");
+
+		[Fact]
+		public void TheJobsPageTellsADeveloperAJobsStatusAndRefusesItToOtherUsers()
+		{
+			string[] result = TestEngines.RunInDomain<string[]>("jobs", HostConfiguration(), AskForTheLedgerJobsStatus, domain => domain.SetData("studio", site.Probe), keep: true);
+
+			Assert.Equal(new[] { "Ready yes", "UnauthorizedAccessException" }, result);
+		}
+
+		static void AskForTheLedgerJobsStatus()
+		{
+			var studio = (StudioServicesProbe)AppDomain.CurrentDomain.GetData("studio");
+			SystemDatabase.MemoryJobHostDataProvider.Jobs.Add(JobsEngineTests.Row(LedgerJob, "ledger", DateTime.Now.AddDays(1), new HoldBooksCommand()));
+			var runtime = new WorkflowRuntime();
+			runtime.Run();
+			try
+			{
+				AppDomain.CurrentDomain.SetData("result", new[] { studio.JobStatus(ManagedJobHosts.LedgerHostId, LedgerJob, true), studio.JobStatus(ManagedJobHosts.LedgerHostId, LedgerJob, false) });
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
 		}
 
 		static void RunTheHostAndItsPage()
