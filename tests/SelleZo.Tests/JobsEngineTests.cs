@@ -57,6 +57,20 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// Notes the name of each job that the host's manager reports as activated.
+		/// </summary>
+		public sealed class ActivationsComponentFactory : JobHostComponentFactory
+		{
+			internal static readonly List<string> Activated = new List<string>();
+
+			public override IJobHostComponent CreateComponent(JobHostContext context, NameValueCollection config)
+			{
+				context.Manager.JobActivated += (sender, e) => { lock (Activated) Activated.Add(e.Job.Name); };
+				return base.CreateComponent(context, config);
+			}
+		}
+
 		[DataContract(Name = "Settings", Namespace = "http://schemas.vendor.example/sequence/jobs/2014/12")]
 		sealed class Settings
 		{
@@ -119,7 +133,7 @@ namespace SelleZo.Tests
 		/// of its own with a configuration file that lists the jobs engine service, the test's
 		/// provider and the host's components.
 		/// </summary>
-		static string[] RunInDomain(CrossAppDomainDelegate job)
+		static string[] RunInDomain(CrossAppDomainDelegate job, string components = "")
 		{
 			string path = TestEngines.WriteConfiguration(TestEngines.ServicesSection + TestEngines.PersistenceSection
 				+ "<section name=\"jobs\" type=\"SelleZo.Sequence.Jobs.Configuration.JobsConfigurationSection, SelleZo.Sequence.Jobs\" />",
@@ -127,7 +141,7 @@ namespace SelleZo.Tests
 				+ "<services><add type=\"SelleZo.Sequence.Jobs.Runtime.JobWorkflowEngineService, SelleZo.Sequence.Jobs.Runtime\" /></services>"
 				+ "<persistence><database connectionString=\"none\" /><providers><add type=\"SystemDatabase.MemoryJobHostDataProvider, SystemDatabase\" hosts=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f|ledger-host||\" /></providers></persistence>"
 				+ "<jobs hostId=\"6f1c2d3e-0a4b-4c5d-9e8f-7a6b5c4d3e2f\" maxConcurrencyLevel=\"2\"><components>"
-				+ "<add type=\"" + typeof(LedgerCommandsComponentFactory).AssemblyQualifiedName + "\" />"
+				+ "<add type=\"" + typeof(LedgerCommandsComponentFactory).AssemblyQualifiedName + "\" />" + components
 				+ "</components></jobs>"
 				+ "</sequence.engine>");
 			return TestEngines.RunInDomain<string[]>("jobs", path, job);
@@ -202,6 +216,21 @@ namespace SelleZo.Tests
 			Assert.Single(result, r => r.StartsWith("started " + LockedJob + " 1 "));
 			Assert.Equal("completed " + LockedJob + " 1 Faulted The ledger is locked. True", Assert.Single(result, r => r.StartsWith("completed")));
 			Assert.DoesNotContain(result, r => r.StartsWith("closed"));
+		}
+
+		static void OpenTheHostWithTheMarchLedgerJob()
+		{
+			MemoryJobHostDataProvider.Jobs.Add(Row(MarchJob, "march", DateTime.Now.AddDays(1)));
+			var runtime = new WorkflowRuntime();
+			runtime.Run();
+			runtime.Shutdown();
+			AppDomain.CurrentDomain.SetData("result", ActivationsComponentFactory.Activated.ToArray());
+		}
+
+		[Fact]
+		public void TheHostsManagerReportsTheJobItActivatesOnOpen()
+		{
+			Assert.Equal(new[] { "Close march" }, RunInDomain(OpenTheHostWithTheMarchLedgerJob, "<add type=\"" + typeof(ActivationsComponentFactory).AssemblyQualifiedName + "\" />"));
 		}
 
 		[Fact]
