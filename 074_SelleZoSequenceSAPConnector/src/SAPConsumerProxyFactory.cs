@@ -101,22 +101,14 @@ namespace SelleZo.Sequence.SAPConnector
 
             SAPConsumerProxyCachedData cachedData;
 
-            // Both lookups take the lock; the second stops two threads both creating and
-            // storing an entry for the same type.
-            bool found;
+            // The lookup and the store run under one lock, so two threads never both create and
+            // store an entry for the same type.
             lock (this)
             {
-                found = cache.TryGetValue(proxyType, out cachedData);
-            }
-            if (found == false)
-            {
-                lock (this)
+                if (cache.TryGetValue(proxyType, out cachedData) == false)
                 {
-                    if (cache.TryGetValue(proxyType, out cachedData) == false)
-                    {
-                         cachedData = new SAPConsumerProxyCachedData(new XmlDynamicMethodFormatBehavior(proxyType), new SAPConsumerProxyInstanceProvider(proxyType));
-                         cache[proxyType] = cachedData;
-                    }
+                     cachedData = new SAPConsumerProxyCachedData(new XmlDynamicMethodFormatBehavior(proxyType), new SAPConsumerProxyInstanceProvider(proxyType));
+                     cache[proxyType] = cachedData;
                 }
             }
             

@@ -33,26 +33,17 @@ namespace SelleZo.Sequence.Web.Services
 
             DynamicProxy proxy = new DynamicProxy(proxyType, this, settings);
 
-            // The first lookup also runs under the lock, so readers never see the dictionary
-            // while another thread writes to it.
+            // The lookup and the store run under one lock, so readers never see the dictionary
+            // while another thread writes to it, and two threads missing at once still store
+            // only one formatter for the type.
             IDynamicProxyBehavior formatter;
-            bool found;
             lock (this)
             {
-                found = this.formatters.TryGetValue(proxyType, out formatter);
-            }
-            if (!found)
-            {
-                lock (this)
+                if (!this.formatters.TryGetValue(proxyType, out formatter))
                 {
-                    // Re-checked under the lock so that two threads missing at once still store
-                    // only one formatter for the type.
-                    if (!this.formatters.TryGetValue(proxyType, out formatter))
-                    {
-                        formatter = new XmlDynamicMethodFormatBehavior(proxyType);
+                    formatter = new XmlDynamicMethodFormatBehavior(proxyType);
 
-                        this.formatters[proxyType] = formatter;
-                    }
+                    this.formatters[proxyType] = formatter;
                 }
             }
             // Every proxy of the same type gets the same formatter instance, so the formatter must
