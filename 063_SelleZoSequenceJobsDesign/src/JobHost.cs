@@ -58,12 +58,7 @@ namespace SelleZo.Sequence.Jobs.Design
                 this.context = new JobHostContext(this);
             }
 
-            foreach (var component in this.components.OfType<IDisposable>())
-            {
-                component.Dispose();
-            }
-
-            this.components.Clear();
+            DisposeComponents();
             LoadComponents();
             OpenComponents();
         }
@@ -97,14 +92,22 @@ namespace SelleZo.Sequence.Jobs.Design
         {
             if (!disposed)
             {
-                foreach (var component in this.components.OfType<IDisposable>())
-                {
-                    component.Dispose();
-                }
-                
-                this.components.Clear();
+                DisposeComponents();
                 this.disposed = true;
             }
+        }
+
+        /// <summary>
+        /// Disposes the loaded components and empties the list.
+        /// </summary>
+        private void DisposeComponents()
+        {
+            foreach (var component in this.components.OfType<IDisposable>())
+            {
+                component.Dispose();
+            }
+
+            this.components.Clear();
         }
 
         /// <summary>
