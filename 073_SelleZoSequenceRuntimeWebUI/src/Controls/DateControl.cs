@@ -36,8 +36,6 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Controls
 				panel.ID = "divEndDate";
 
 				txtDate = new TextBox();
-				// Starts the box enabled; markup or view state values applied later may change it.
-				txtDate.Enabled = true;
 				panel.Controls.Add(txtDate);
 				this.Controls.Add(panel);
 			}
@@ -117,11 +115,6 @@ namespace SelleZo.Sequence.Runtime.Web.UI.Controls
 			{
 				DateTextBox.Attributes["onchange"] = value;
 			}
-		}
-
-		protected override void OnInit(EventArgs e)
-		{
-			base.OnInit(e);
 		}
 
 		protected override void CreateChildControls()

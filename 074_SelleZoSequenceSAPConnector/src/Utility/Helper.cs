@@ -588,16 +588,6 @@ namespace SelleZo.Sequence.SAPConnector.Utility
             }
         }
 
-        public static string EscapeForXml(string text)
-        {
-            if (string.IsNullOrEmpty(text))
-                return text;
-
-            // Line breaks are removed only where they match Environment.NewLine ("\r\n" on
-            // Windows); a lone "\n" stays in the text.
-            return System.Security.SecurityElement.Escape(text.Replace(System.Environment.NewLine, string.Empty));
-        }
-
         /// <summary>
         /// Joins the items with '|'. Any '|' inside an item is stored as "&amp;ts;" and Split turns
         /// it back, so ("a|b","c") gives "a&amp;ts;b|c". Null items are stored as empty strings.

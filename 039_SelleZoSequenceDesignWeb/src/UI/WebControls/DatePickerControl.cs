@@ -119,10 +119,6 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             this.Enabled = true;
         }
 
-        protected override void OnInit(EventArgs e)
-        {
-            base.OnInit(e);
-        }
         /// <summary>
         ///		Verify the setting of the date picker's id and width.
         /// </summary>
