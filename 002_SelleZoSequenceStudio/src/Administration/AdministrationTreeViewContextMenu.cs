@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Studio.Administration
     /// </summary>
     partial class AdministrationTreeViewContextMenu : RadTreeViewContextMenu
     {
-#if DUPLICATE_OF_2 // AdministrationTreeViewContextMenu.2.cs holds these constructors (it sets TreeNodeType/TreeNodeValue)
+#if DUPLICATE_OF_TREE_NODE // AdministrationTreeViewContextMenu.TreeNode.cs holds these constructors (it sets TreeNodeType/TreeNodeValue)
         /// <summary>
         /// The parameterless constructor sets neither NodeTypeId nor NodeValue.
         /// </summary>
@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.Studio.Administration
             private set { ViewState.Set<String>("NodeValue", value); }
         }
 
-#if DUPLICATE_OF_2 // .2.cs holds Permission; this one's default, MenuPermissions.Edit, is no member of the enum there
+#if DUPLICATE_OF_TREE_NODE // AdministrationTreeViewContextMenu.TreeNode.cs holds Permission; this one's default, MenuPermissions.Edit, is no member of the enum there
         public MenuPermissions Permission
         {
             // Defaults to Edit when no permission has been set.
