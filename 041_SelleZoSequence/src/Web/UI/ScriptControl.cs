@@ -28,14 +28,14 @@ namespace SelleZo.Sequence.Web.UI
         {
             get
             {
-                string str = this.Attributes["src"];
-                if (str == null)
+                string src = this.Attributes["src"];
+                if (src == null)
                 {
                     return string.Empty;
                 }
                 else
                 {
-                    return str;
+                    return src;
                 }
             }
 
@@ -76,14 +76,14 @@ namespace SelleZo.Sequence.Web.UI
         {
             get
             {
-                string str = this.Attributes["type"];
-                if (str == null)
+                string type = this.Attributes["type"];
+                if (type == null)
                 {
                     return string.Empty;
                 }
                 else
                 {
-                    return str;
+                    return type;
                 }
             }
 
