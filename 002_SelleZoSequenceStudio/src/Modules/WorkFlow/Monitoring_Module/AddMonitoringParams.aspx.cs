@@ -405,10 +405,10 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
 
         protected void btnValidation_Click(object sender, EventArgs e)
         {
-            bool flag = validtion();
+            ValidateStoredProcedure();
         }
 
-        private bool validtion()
+        private bool ValidateStoredProcedure()
         {
             string[] errors = hvalid.Value.Split(',');
             string[] typeVal = hTypeVal.Value.Split(',');
@@ -446,7 +446,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Monitoring_Module
 
             try
             {
-                int tmp = Util.GetDataNonQuery(SPName, par);
+                Util.GetDataNonQuery(SPName, par);
                 this.Page.ClientScript.RegisterStartupScript(typeof(Page), "next", "document.getElementById('btnNext').disabled=false ;", true);
                 result = true;
             }
