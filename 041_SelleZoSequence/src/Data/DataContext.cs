@@ -268,17 +268,17 @@ namespace SelleZo.Sequence.Data {
             if (IsTableQuery(query)) {
                 result = factory.CreateView(this.GetQuery((string)query.Name), new EntityQueryViewContext(this));
             } else {
-                object obj = null;
+                object rawResult = null;
                 try {
                     var context = CreateExecutionContext(query, parameters);
                     context.RetrieveOutputParameters = true;
-                    obj = ExecuteDataSource(query, context);
+                    rawResult = ExecuteDataSource(query, context);
 
-                    result = factory.CreateView(query, obj, context.ExecutionParameters, context.OutputParameters, new EntityQueryViewContext(this));
+                    result = factory.CreateView(query, rawResult, context.ExecutionParameters, context.OutputParameters, new EntityQueryViewContext(this));
                 } finally {
                     // The raw result is disposed once the view has been built, so the view must
                     // not keep a reference to it.
-                    if (obj != null && obj is IDisposable) { ((IDisposable)obj).Dispose(); }
+                    if (rawResult != null && rawResult is IDisposable) { ((IDisposable)rawResult).Dispose(); }
                 }
             }
 
