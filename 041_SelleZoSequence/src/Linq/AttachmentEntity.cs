@@ -64,9 +64,9 @@ namespace SelleZo.Sequence.Linq
             {
                 // Each setter raises PropertyChanging before the store and PropertyChanged after
                 // it, even when the new value equals the old one.
-                this.OnProperyChanging("Id");
+                this.OnPropertyChanging("Id");
                 id = value;
-                this.OnProperyChanged("Id");
+                this.OnPropertyChanged("Id");
             }
         }
 
@@ -79,9 +79,9 @@ namespace SelleZo.Sequence.Linq
             }
             set
             {
-                this.OnProperyChanging("FileName");
+                this.OnPropertyChanging("FileName");
                 fileName = value;
-                this.OnProperyChanged("FileName");
+                this.OnPropertyChanged("FileName");
             }
         }
 
@@ -94,9 +94,9 @@ namespace SelleZo.Sequence.Linq
             }
             set
             {
-                this.OnProperyChanging("ContentType");
+                this.OnPropertyChanging("ContentType");
                 contentType = value;
-                this.OnProperyChanged("ContentType");
+                this.OnPropertyChanged("ContentType");
             }
         }
 
@@ -113,9 +113,9 @@ namespace SelleZo.Sequence.Linq
             }
             set
             {
-                this.OnProperyChanging("ContentLength");
+                this.OnPropertyChanging("ContentLength");
                 contentLength = value;
-                this.OnProperyChanged("ContentLength");
+                this.OnPropertyChanged("ContentLength");
             }
         }
 
@@ -128,9 +128,9 @@ namespace SelleZo.Sequence.Linq
             }
             set
             {
-                this.OnProperyChanging("Content");
+                this.OnPropertyChanging("Content");
                 content = value;
-                this.OnProperyChanged("Content");
+                this.OnPropertyChanged("Content");
             }
         }
 
@@ -143,9 +143,9 @@ namespace SelleZo.Sequence.Linq
             }
             set
             {
-                this.OnProperyChanging("ActivityInstanceId");
+                this.OnPropertyChanging("ActivityInstanceId");
                 activityInstanceId = value;
-                this.OnProperyChanged("ActivityInstanceId");
+                this.OnPropertyChanged("ActivityInstanceId");
             }
         }
 
@@ -158,9 +158,9 @@ namespace SelleZo.Sequence.Linq
             }
             set
             {
-                this.OnProperyChanging("MessageInstanceId");
+                this.OnPropertyChanging("MessageInstanceId");
                 messageInstanceId = value;
-                this.OnProperyChanged("MessageInstanceId");
+                this.OnPropertyChanged("MessageInstanceId");
             }
         }
 
@@ -209,9 +209,9 @@ namespace SelleZo.Sequence.Linq
             }
             internal set
             {
-                this.OnProperyChanging("AccessMode");
+                this.OnPropertyChanging("AccessMode");
                 accessMode = value;
-                this.OnProperyChanged("AccessMode");
+                this.OnPropertyChanged("AccessMode");
             }
         }
 
@@ -246,7 +246,7 @@ namespace SelleZo.Sequence.Linq
             }
         }
 
-        private void OnProperyChanging(string property)
+        private void OnPropertyChanging(string property)
         {
             if (propertyChanging != null)
             {
@@ -254,7 +254,7 @@ namespace SelleZo.Sequence.Linq
             }
         }
 
-        private void OnProperyChanged(string property)
+        private void OnPropertyChanged(string property)
         {
             if (propertyChanged != null)
             {

@@ -354,9 +354,9 @@ namespace SelleZo.Sequence.Linq
                 return;
             }
 
-            this.OnProperyChanging(property);
+            this.OnPropertyChanging(property);
             this.values[property] = value;
-            this.OnProperyChanged(property);
+            this.OnPropertyChanged(property);
         }
         public void SetField<T>(string property, T value)
         {
@@ -381,7 +381,7 @@ namespace SelleZo.Sequence.Linq
             remove { this.propertyChanged -= value; }
         }
 
-        private void OnProperyChanging(string property)
+        private void OnPropertyChanging(string property)
         {
             if (this.propertyChanging != null)
             {
@@ -389,7 +389,7 @@ namespace SelleZo.Sequence.Linq
             }
         }
 
-        private void OnProperyChanged(string property)
+        private void OnPropertyChanged(string property)
         {
             if (this.propertyChanged != null)
             {
