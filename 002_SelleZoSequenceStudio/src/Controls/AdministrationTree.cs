@@ -734,7 +734,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             public override TreeNode Clone()
             {
-                var clone = (LookupTablesContainerNode)(object)base.Clone();
+                var clone = (LookupTablesContainerNode)base.Clone();
                 clone.ContainerId = this.ContainerId;
                 return clone;
             }
@@ -1094,7 +1094,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             public override TreeNode Clone()
             {
-                var clone = (LookupTableNode)(object)base.Clone();
+                var clone = (LookupTableNode)base.Clone();
                 clone.TableId = this.TableId;
                 clone.QueryPath = this.QueryPath;
                 return clone;
@@ -1217,7 +1217,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             public override TreeNode Clone()
             {
-                var clone = (WorkflowSpaceNode)(object)base.Clone();
+                var clone = (WorkflowSpaceNode)base.Clone();
                 clone.WorkflowSpaceId = this.WorkflowSpaceId;
                 clone.CategoryId = this.CategoryId;
                 return clone;
@@ -1292,7 +1292,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             public override TreeNode Clone()
             {
-                var clone = (WorkflowNode)(object)base.Clone();
+                var clone = (WorkflowNode)base.Clone();
                 clone.workflow = this.workflow;
                 clone.categoryId = this.CategoryId;
                 return clone;
@@ -1415,7 +1415,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             public override TreeNode Clone()
             {
-                var clone = (CategoryNode)(object)base.Clone();
+                var clone = (CategoryNode)base.Clone();
                 clone.CategoryId = this.CategoryId;
                 return clone;
             }
