@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.ComponentModel
         /// </summary>
         private class EntityQueryReferenceBuilderValidator : Validator
         {
-            private EntityQueryReferenceBuilder Instance => (EntityQueryReferenceBuilder)((object)base.Instance);
+            private EntityQueryReferenceBuilder Instance => (EntityQueryReferenceBuilder)base.Instance;
 
             public EntityQueryReferenceBuilderValidator(EntityQueryReferenceBuilder instance) : base(instance)
             {

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.ComponentModel
         /// </summary>
         private class OneClickActionCommandValidator : WorkflowElementValidator
         {
-            private OneClickActionCommand Instance => (OneClickActionCommand)((object)base.Instance);
+            private OneClickActionCommand Instance => (OneClickActionCommand)base.Instance;
 
             public OneClickActionCommandValidator(OneClickActionCommand instance) : base(instance)
             {
