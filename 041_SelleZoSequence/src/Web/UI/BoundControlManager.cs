@@ -33,12 +33,12 @@ namespace SelleZo.Sequence.Web.UI
 		{
 			Guard.ArgumentNotNull("adapter", adapter);
 
-			BoundControlManager obj = GetBoundControlManager(adapter.ControlInternal);
-			if (obj != null)
+			BoundControlManager manager = GetBoundControlManager(adapter.ControlInternal);
+			if (manager != null)
 			{
 				// The control is the key, so registering a second adapter for the same control
 				// replaces the first rather than adding a duplicate.
-				obj.registeredControls[adapter.ControlInternal] = adapter;
+				manager.registeredControls[adapter.ControlInternal] = adapter;
 			}
 		}
 
@@ -50,10 +50,10 @@ namespace SelleZo.Sequence.Web.UI
 		{
 			Guard.ArgumentNotNull("adapter", adapter);
 
-			BoundControlManager obj = GetBoundControlManager(adapter.ControlInternal);
-			if (obj != null)
+			BoundControlManager manager = GetBoundControlManager(adapter.ControlInternal);
+			if (manager != null)
 			{
-				obj.registeredControls.Remove(adapter.ControlInternal);
+				manager.registeredControls.Remove(adapter.ControlInternal);
 			}
 		}
 
@@ -68,8 +68,8 @@ namespace SelleZo.Sequence.Web.UI
 		{
 			Guard.ArgumentNotNull("control", control);
 
-			BoundControlManager obj = GetBoundControlManager(control);
-			return (obj != null) && obj.registeredControls.Contains(control);
+			BoundControlManager manager = GetBoundControlManager(control);
+			return (manager != null) && manager.registeredControls.Contains(control);
 		}
 
 		/// <summary>
@@ -81,26 +81,26 @@ namespace SelleZo.Sequence.Web.UI
 		{
 			Guard.ArgumentNotNull("control", control);
 
-			BoundControlManager obj = GetBoundControlManager(control);
-			if (obj == null)
+			BoundControlManager manager = GetBoundControlManager(control);
+			if (manager == null)
 			{
 				return null;
 			}
 
 			// The walk starts at the control itself and climbs through its parents, so an adapter
 			// registered on a container also answers for every control nested inside it.
-			Control control2 = control;
+			Control current = control;
 			// The walk stops at the page, so the page itself is never looked up, and a control
 			// without a parent ends the search with null.
-			while ((control2 != null) && (control2.Page != control2))
+			while ((current != null) && (current.Page != current))
 			{
-				BoundControlAdapter result = obj.registeredControls[control2] as BoundControlAdapter;
+				BoundControlAdapter result = manager.registeredControls[current] as BoundControlAdapter;
 				if (result != null)
 				{
 					return result;
 				}
 
-				control2 = control2.Parent;
+				current = current.Parent;
 			}
 
 			return null;
