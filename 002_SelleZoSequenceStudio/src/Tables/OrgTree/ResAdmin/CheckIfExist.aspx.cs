@@ -57,13 +57,13 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                 //Return result
                 XmlDocument xmlOut = new XmlDocument();
                 XmlNode root = xmlOut.CreateElement("root");
-                XmlNode node2 = xmlOut.CreateElement("IsOkay");
-                root.AppendChild(node2);
+                XmlNode isOkayNode = xmlOut.CreateElement("IsOkay");
+                root.AppendChild(isOkayNode);
                 xmlOut.AppendChild(root);
 
                 // No row and a NULL column both map to an empty IsOkay, so the client sees only an
                 // empty string when no match is found.
-                node2.InnerText = returnValue==null || DBNull.Value.Equals(returnValue) ? string.Empty : returnValue.ToString();
+                isOkayNode.InnerText = returnValue==null || DBNull.Value.Equals(returnValue) ? string.Empty : returnValue.ToString();
                 xmlOut.Save(Response.OutputStream);
             }
             catch (Exception exp)
