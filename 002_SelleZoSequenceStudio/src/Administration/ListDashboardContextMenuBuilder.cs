@@ -54,7 +54,7 @@ namespace SelleZo.Sequence.Studio.Administration
                                 // Administrators get all three permission variants; developers get
                                 // only the LimitedAccess (0) and Contribute variants; other users
                                 // get none.
-                                if (user.IsAdministrator || (user.IsDeveloper && (listDashboardContextMenu.Permission == MenuPermissions.Contribute || listDashboardContextMenu.Permission == 0)))
+                                if (user.IsAdministrator || (user.IsDeveloper && (listDashboardContextMenu.Permission == MenuPermissions.Contribute || listDashboardContextMenu.Permission == MenuPermissions.LimitedAccess)))
                                 {
                                     contextMenus.Add(listDashboardContextMenu);
                                 }
