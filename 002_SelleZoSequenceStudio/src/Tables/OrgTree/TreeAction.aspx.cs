@@ -165,8 +165,6 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree
             string strRowID = string.Empty;
             string strCellID = string.Empty;
             string script = string.Empty;
-            string script1 = string.Empty;
-            string str = string.Empty;
 
             var row = new TableRow();
             row.ID = "TR" + NodeKey;
