@@ -122,7 +122,6 @@ namespace SelleZo.Sequence.Data
             // A MaxLength of 0 means none was set, so the default size for the type kind is used
             // instead.
             int size = property.MaxLength != 0 ? property.MaxLength : EntityTypeKindConverter.GetSize( property.TypeKind );
-            string description = null;
             if( property.IsPrimaryKey )
             {
                 bool isIndexActive = true;
