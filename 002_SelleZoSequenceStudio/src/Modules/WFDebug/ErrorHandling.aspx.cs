@@ -464,7 +464,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 				}
 			}
 
-			ShowIndicatorOnAction(OpertaionType.Abort, errorCount, length);
+			ShowIndicatorOnAction(OperationType.Abort, errorCount, length);
 
 			instancesGridView.Rebind();
 		}
@@ -494,7 +494,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 				}
 			}
 
-			ShowIndicatorOnAction(OpertaionType.Delete, errorCount, length);
+			ShowIndicatorOnAction(OperationType.Delete, errorCount, length);
 
 			instancesGridView.Rebind();
 		}
@@ -527,7 +527,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 
 			}
 
-			ShowIndicatorOnAction(OpertaionType.ForceResume, errorCount, length);
+			ShowIndicatorOnAction(OperationType.ForceResume, errorCount, length);
 		}
 
 		protected void imgRetry_Click(object sender, EventArgs e)
@@ -566,7 +566,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 				}
 			}
 
-			ShowIndicatorOnAction(OpertaionType.Retry, errorCount, length);
+			ShowIndicatorOnAction(OperationType.Retry, errorCount, length);
 		}
 		/// <summary>
 		/// Called when [property changing].
@@ -630,7 +630,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 
 		#region Implementation
 
-		private enum OpertaionType
+		private enum OperationType
 		{
 			Delete,
 			ForceResume,
@@ -638,7 +638,7 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 			Retry
 		}
 
-		private void ShowIndicatorOnAction(OpertaionType operation, int errorCount, int selectedItems)
+		private void ShowIndicatorOnAction(OperationType operation, int errorCount, int selectedItems)
 		{
 			// A count of 3 selected and 1 failed reads "succeeded on 2 items, but failed on 1
 			// items".
@@ -647,19 +647,19 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 				string op = string.Empty;
 				switch (operation)
 				{
-					case OpertaionType.Abort:
+					case OperationType.Abort:
 						op = "Abort";
 						break;
 
-					case OpertaionType.Delete:
+					case OperationType.Delete:
 						op = "Delete";
 						break;
 
-					case OpertaionType.ForceResume:
+					case OperationType.ForceResume:
 						op = "Forced resume";
 						break;
 
-					case OpertaionType.Retry:
+					case OperationType.Retry:
 						op = "Retry";
 						break;
 				}
@@ -675,19 +675,19 @@ namespace SelleZo.Sequence.Studio.Modules.WFDebug
 				string op = string.Empty;
 				switch (operation)
 				{
-					case OpertaionType.Abort:
+					case OperationType.Abort:
 						op = "aborted";
 						break;
 
-					case OpertaionType.Delete:
+					case OperationType.Delete:
 						op = "deleted";
 						break;
 
-					case OpertaionType.ForceResume:
+					case OperationType.ForceResume:
 						op = "resumed";
 						break;
 
-					case OpertaionType.Retry:
+					case OperationType.Retry:
 						op = "retried";
 						break;
 				}
