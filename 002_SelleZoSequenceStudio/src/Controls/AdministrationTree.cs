@@ -223,7 +223,7 @@ namespace SelleZo.Sequence.Studio.Controls
                 WorkflowSpace workflowSpace;
                 if (DefinitionService.TryGetWorkflowSpace(workflowSpaceId, out workflowSpace))
                 {
-                    return new WorkspaceTableContainereNode(workflowSpace);
+                    return new WorkspaceTableContainerNode(workflowSpace);
                 }
             }
             else if (nodeType == Cm.WorkflowNodeTypeId)
@@ -676,7 +676,7 @@ namespace SelleZo.Sequence.Studio.Controls
                             WorkflowSpace workflowSpace;
                             if (DefinitionService.TryGetWorkflowSpace(dataReader.Get<Guid>("WorkflowSpaceId"), out workflowSpace))
                             {
-                                this.Nodes.Add(new WorkspaceTableContainereNode(workflowSpace));
+                                this.Nodes.Add(new WorkspaceTableContainerNode(workflowSpace));
                             }
                         }
                     }
@@ -750,17 +750,17 @@ namespace SelleZo.Sequence.Studio.Controls
         /// <summary>
         /// Tables of one workspace. Its Value is "wstbc" plus the workspace id.
         /// </summary>
-        private class WorkspaceTableContainereNode : TreeNode
+        private class WorkspaceTableContainerNode : TreeNode
         {
             private readonly WorkflowSpace workflowSpace;
 
             #region Ctors
 
-            public WorkspaceTableContainereNode()
+            public WorkspaceTableContainerNode()
             {
             }
 
-            public WorkspaceTableContainereNode(WorkflowSpace workflowSpace)
+            public WorkspaceTableContainerNode(WorkflowSpace workflowSpace)
             {
                 this.Text = workflowSpace.Name;
                 this.Value = "wstbc" + workflowSpace.Id.ToString();
@@ -822,7 +822,7 @@ namespace SelleZo.Sequence.Studio.Controls
             }
             protected override TreeNode CreateTreeNode()
             {
-                return new WorkspaceTableContainereNode();
+                return new WorkspaceTableContainerNode();
             }
             #endregion Overrides
         }
