@@ -262,7 +262,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
             // add the group manager column first
             var gmCol = new GridTemplateColumn()
             {
-                ItemTemplate = new GroupManangerColumnTemplate(new OrganizationRole(-1, GroupManagerColumnName, GroupManagerColumnName, string.Empty, false, true), this),
+                ItemTemplate = new GroupManagerColumnTemplate(new OrganizationRole(-1, GroupManagerColumnName, GroupManagerColumnName, string.Empty, false, true), this),
                 AllowFiltering = false,
                 HeaderText = AntiXss.HtmlEncode(RsText.GroupManager),
                 HeaderTooltip = AntiXss.HtmlEncode(RsText.GroupManager),
@@ -392,9 +392,9 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
         /// This uses the same checkbox behaviour as other roles, but it sets or revokes the group
         /// manager instead of writing a role assignment.
         /// </summary>
-        class GroupManangerColumnTemplate : RoleColumnTemplate
+        class GroupManagerColumnTemplate : RoleColumnTemplate
         {
-            public GroupManangerColumnTemplate(OrganizationRole role, RolesInGroup owner) : base(role, owner) { }
+            public GroupManagerColumnTemplate(OrganizationRole role, RolesInGroup owner) : base(role, owner) { }
 
             protected override void RemoveRole(int userId)
             {
