@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Controls
 							xmlw.WriteString(param.ParameterName);
 							xmlw.WriteEndElement();
 							xmlw.WriteStartElement("Type");
-							xmlw.WriteString(((DbType)param.DbType).ToString().ToLower());
+							xmlw.WriteString(param.DbType.ToString().ToLower());
 							xmlw.WriteEndElement();
 							xmlw.WriteStartElement("Size");
 							xmlw.WriteString(param.Size.ToString());
@@ -210,7 +210,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Controls
 						xmlw.WriteString(param.ParameterName);
 						xmlw.WriteEndElement();
 						xmlw.WriteStartElement("Type");
-						xmlw.WriteString(((DbType)param.DbType).ToString().ToLower());
+						xmlw.WriteString(param.DbType.ToString().ToLower());
 						xmlw.WriteEndElement();
 						xmlw.WriteStartElement("Size");
 						xmlw.WriteString(param.Size.ToString());
