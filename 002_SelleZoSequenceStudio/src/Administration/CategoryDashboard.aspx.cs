@@ -197,7 +197,7 @@ namespace SelleZo.Sequence.Studio.Administration
             }
             #endregion
 
-            ScriptManager.RegisterClientScriptBlock(((Page)this), typeof(System.Web.UI.Page)
+            ScriptManager.RegisterClientScriptBlock(this, typeof(System.Web.UI.Page)
                     , "PageVariaplesAndFunctionsDeclaration"
                     , pageVariablesDeclaration.ToString(), true);
 
