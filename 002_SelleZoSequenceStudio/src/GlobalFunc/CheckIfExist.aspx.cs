@@ -66,7 +66,7 @@ namespace SelleZo.Sequence.Studio.GlobalFunc
 
                 //Added the size to avoid the truncation warning.
 
-                System.Data.SqlClient.SqlParameter searchValueParameter = new System.Data.SqlClient.SqlParameter("@SearchValue", SqlDbType.NVarChar, 1073741823);
+                System.Data.SqlClient.SqlParameter searchValueParameter = new System.Data.SqlClient.SqlParameter("@SearchValue", SqlDbType.NVarChar, Util.NVARCHARMAX);
 
                 searchValueParameter.Value = SearchValue;
 

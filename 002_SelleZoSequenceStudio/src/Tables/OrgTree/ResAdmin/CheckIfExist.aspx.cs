@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 
                 // The name is passed as a parameter and never joined into the SQL text. The size
                 // used is the largest that NVarChar allows.
-                SqlParameter paramSearchValue = new SqlParameter("@" + "SearchValue", SqlDbType.NVarChar, 1073741823);
+                SqlParameter paramSearchValue = new SqlParameter("@" + "SearchValue", SqlDbType.NVarChar, Util.NVARCHARMAX);
                 paramSearchValue.Value = searchValue;
 
                 returnValue = Util.GetDataScalar(sqlQuery, CommandType.Text, new SqlParameter[] { paramSearchValue });

@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Simulation
 			{
 				SqlParameter paramTActId = new SqlParameter("@TActId", System.Data.SqlDbType.Int);
 				SqlParameter paramDefaultAllocation = new SqlParameter("@DefaultAllocation", System.Data.SqlDbType.Int);
-				SqlParameter paramDuration = new SqlParameter("@Duration", System.Data.SqlDbType.NVarChar, 1073741823);
+				SqlParameter paramDuration = new SqlParameter("@Duration", System.Data.SqlDbType.NVarChar, Util.NVARCHARMAX);
 
 				paramTActId.Value = Request["TActId"];
 				// The allocation text goes into an Int parameter, so non-numeric input fails at
