@@ -165,16 +165,16 @@ namespace SelleZo.Sequence.Activities
             {
                 if (value is bool)
                 {
-                    bool b = (bool)value;
-                    if (!b)
+                    bool hasAction = (bool)value;
+                    if (!hasAction)
                         return null;
                     return new OneClickAction();
                 }
                 else if (value is string)
                 {
-                    bool b = false;
-                    Boolean.TryParse((string)value, out b);
-                    if (!b)
+                    bool hasAction = false;
+                    Boolean.TryParse((string)value, out hasAction);
+                    if (!hasAction)
                         return null;
                     return new OneClickAction();
                 }
