@@ -163,8 +163,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 
 				foreach(RadListViewItem item in RolesListView.Items)
 				{
-					bool result = item.FindControl<CheckBox>("RoleCheckBox").Checked;
-					if (result)
+					if (item.FindControl<CheckBox>("RoleCheckBox").Checked)
 						selectedRoleIds.Add(int.Parse(item.FindControl<HiddenField>("RoleIdHidden").Value));					
 				}
 
