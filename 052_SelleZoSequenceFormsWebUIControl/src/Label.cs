@@ -2,7 +2,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
 {
     /// <summary>
     /// The forms' label: the web control library's label under the forms' controls namespace
-    /// (039's editors cast it to RadLabel). Written from its callers (039's activity editors).
+    /// (039's activity editors cast it to RadLabel).
     /// </summary>
     public class Label : global::SelleZo.Rad.Web.UI.RadLabel
     {
