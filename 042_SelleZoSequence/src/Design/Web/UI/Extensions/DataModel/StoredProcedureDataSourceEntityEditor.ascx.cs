@@ -293,18 +293,18 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         /// </summary>
         private bool TryGetTypeKind(Type type, out EntityTypeKind typeKind)
         {
-            bool flag = false;
+            bool converted = false;
             try
             {
                 typeKind = EntityTypeKindConverter.GetEntityTypeKind(type);
-                flag = true;
+                converted = true;
             }
             catch
             {
                 typeKind = default(EntityTypeKind);
-                flag = false;
+                converted = false;
             }
-            return flag;
+            return converted;
         }
 
         /// <summary>
@@ -313,12 +313,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         /// </summary>
         private string GetValidName(EntityTypeBuilder entityType, string name)
         {
-            int num = 1;
-            string str = name;
+            int suffix = 1;
+            string baseName = name;
             while ((entityType.GetProperty(name) != null) || (entityType.GetAssociation(name) != null))
             {
-                name = str + num.ToString(CultureInfo.InvariantCulture);
-                num++;
+                name = baseName + suffix.ToString(CultureInfo.InvariantCulture);
+                suffix++;
             }
             return name;
         }
