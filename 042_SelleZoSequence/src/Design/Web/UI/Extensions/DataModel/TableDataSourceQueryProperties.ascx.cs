@@ -199,18 +199,18 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 {
                     // Picks the next free "UACT<n>" alias, one above the highest numeric suffix
                     // found among queries and query references. For example, with UACT1 and UACT4
-                    // present, num ends at 5. A name whose suffix is not numeric (such as a
-                    // GUID-based table name) parses as 0 and leaves num unchanged.
-                    int num = 1;
+                    // present, aliasNumber ends at 5. A name whose suffix is not numeric (such as a
+                    // GUID-based table name) parses as 0 and leaves aliasNumber unchanged.
+                    int aliasNumber = 1;
                     foreach (var entityModelBuilder in EntityModelFactory.Builder.Container.Queries)
                     {
                         if (entityModelBuilder.Name.StartsWith("UACT"))
                         {
-                            int num3;
-                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out num3);
+                            int existingNumber;
+                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out existingNumber);
                             // Only a suffix at or above the current candidate raises it, so the
                             // result does not depend on the order of the loop.
-                            num = (num3 < num) ? num : (num3 + 1);
+                            aliasNumber = (existingNumber < aliasNumber) ? aliasNumber : (existingNumber + 1);
                         }
                     }
                     // Query references share the alias namespace with queries; CheckQueryName
@@ -219,19 +219,19 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                     {
                         if (entityModelBuilder.Name.StartsWith("UACT"))
                         {
-                            int num3;
-                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out num3);
-                            num = (num3 < num) ? num : (num3 + 1);
+                            int existingNumber;
+                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out existingNumber);
+                            aliasNumber = (existingNumber < aliasNumber) ? aliasNumber : (existingNumber + 1);
                         }
                     }
                     // The physical table name is made unique with a new GUID, while the alias
                     // stays short and sequential. The id is kept in view state so that
                     // GetOrCreateDataSource builds the definition with the same id on postback.
                     dataSourceId = Guid.NewGuid();
-                    string str = "UACT" + dataSourceId.ToString("N");
-                    this.SelectedTableTextBox.Text = str;
-                    this.TableName = str;
-                    AliasTextBox.Text = "UACT" + num;
+                    string tableName = "UACT" + dataSourceId.ToString("N");
+                    this.SelectedTableTextBox.Text = tableName;
+                    this.TableName = tableName;
+                    AliasTextBox.Text = "UACT" + aliasNumber;
                     // New tables are keyed by default on the activity-instance system column that
                     // CreateTableBasedQuery defines.
                     this.FieldNameTextBox.Text = "fldIActId";
@@ -361,32 +361,31 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                         this.SelectedTableTextBox.Text = TableName;
                     else
                     {
-                        string str = "UACT" + Guid.NewGuid().ToString("N");
-                        this.SelectedTableTextBox.Text = str;
+                        this.SelectedTableTextBox.Text = "UACT" + Guid.NewGuid().ToString("N");
                     }
                     AliasTextBox.ReadOnly = false;
                     // Same next-alias rule as in OnLoad; keep both in step if the "UACT" naming
                     // changes.
-                    int num = 1;
+                    int aliasNumber = 1;
                     foreach (var entityModelBuilder in EntityModelFactory.Builder.Container.Queries)
                     {
                         if (entityModelBuilder.Name.StartsWith("UACT"))
                         {
-                            int num3;
-                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out num3);
-                            num = (num3 < num) ? num : (num3 + 1);
+                            int existingNumber;
+                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out existingNumber);
+                            aliasNumber = (existingNumber < aliasNumber) ? aliasNumber : (existingNumber + 1);
                         }
                     }
                     foreach (var entityModelBuilder in EntityModelFactory.Builder.Container.QueryReferences)
                     {
                         if (entityModelBuilder.Name.StartsWith("UACT"))
                         {
-                            int num3;
-                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out num3);
-                            num = (num3 < num) ? num : (num3 + 1);
+                            int existingNumber;
+                            int.TryParse(entityModelBuilder.Name.Replace("UACT", string.Empty), out existingNumber);
+                            aliasNumber = (existingNumber < aliasNumber) ? aliasNumber : (existingNumber + 1);
                         }
                     }
-                    AliasTextBox.Text = "UACT" + num;
+                    AliasTextBox.Text = "UACT" + aliasNumber;
                     this.FieldNameTextBox.Text = "fldIActId";
                     break;
                 default:
@@ -396,7 +395,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // generate it.
             this.SelectedTableTextBox.ReadOnly = ((ListControl)sender).SelectedValue != "ExternalTable";
             this.CurrentWorkflowListBox.Visible = ((ListControl)sender).SelectedValue == "CurrentWorkflow";
-            this.ConnectionStringButton.Enabled = ((ListControl)sender).SelectedValue == "ExternalTable" ? true : false;
+            this.ConnectionStringButton.Enabled = ((ListControl)sender).SelectedValue == "ExternalTable";
         }
 
         protected void OnCurrentWorkflowListBoxSelectedIndexChanged(object sender, EventArgs e)
