@@ -768,7 +768,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         }
         protected void OnRetrieveSelectedObject(object sender, EventArgs e)
         {
-            object obj = null;
+            object selectedMember = null;
             string selectedKey = this.SelectedItem;
             // When no name is stored, the list's own selected key is used; if there is none, the
             // grid shows the query.
@@ -779,22 +779,21 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
             if (!string.IsNullOrEmpty(selectedKey))
             {
-                obj = this.EntityType.GetProperty(selectedKey);
-                if (obj == null)
+                selectedMember = this.EntityType.GetProperty(selectedKey);
+                if (selectedMember == null)
                 {
-                    obj = this.EntityType.GetAssociation(selectedKey);
+                    selectedMember = this.EntityType.GetAssociation(selectedKey);
                 }
             }
 
-            if (obj != null)
+            if (selectedMember != null)
             {
                 var component = this.Component;
-                this.PropertyGridControl.SelectedObject = new EntityMemberBuilderTypeDescriptionProvider(this.DataModel, this.EntityQuery, component.Context).GetTypeDescriptor(obj);
+                this.PropertyGridControl.SelectedObject = new EntityMemberBuilderTypeDescriptionProvider(this.DataModel, this.EntityQuery, component.Context).GetTypeDescriptor(selectedMember);
             }
             else
             {
-                obj = this.EntityQuery;
-                PropertyGridControl.SelectedObject = obj;
+                PropertyGridControl.SelectedObject = this.EntityQuery;
             }
 
         }

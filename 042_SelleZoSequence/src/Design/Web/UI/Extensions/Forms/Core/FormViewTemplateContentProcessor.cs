@@ -99,23 +99,23 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Core
             else if (this.templateBuilder.Parameters.Contains(key))
             {
                 value = null;
-                object obj = this.templateBuilder.Parameters[key];
-                if (obj != null)
+                object parameterValue = this.templateBuilder.Parameters[key];
+                if (parameterValue != null)
                 {
-                    if (obj is string)
+                    if (parameterValue is string)
                     {
-                        value = (string)obj;
+                        value = (string)parameterValue;
                     }
                     else
                     {
                         object newPropertyValue;
-                        if (TypeUtil.TryConvertValue(obj, typeof(string), CultureInfo.InvariantCulture, out newPropertyValue))
+                        if (TypeUtil.TryConvertValue(parameterValue, typeof(string), CultureInfo.InvariantCulture, out newPropertyValue))
                         {
                             value = (string)newPropertyValue;
                         }
                         else
                         {
-                            value = obj.ToString();
+                            value = parameterValue.ToString();
                         }
                     }
                 }
