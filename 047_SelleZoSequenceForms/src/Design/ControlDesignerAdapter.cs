@@ -433,25 +433,25 @@ namespace SelleZo.Sequence.Forms.Design
                                 // appear in the rendered markup. Regions that are present in the
                                 // collection but not in the markup get none.
                                 var designerRegionsFromHtml = FormElement.GetDesignerRegionsFromHtml(designTimeHtml, DesignerRegion.DesignerRegionAttributeName);
-                                foreach (int num in designerRegionsFromHtml)
+                                foreach (int regionIndex in designerRegionsFromHtml)
                                 {
-                                    DesignerRegion designerRegion = regions[num];
+                                    DesignerRegion designerRegion = regions[regionIndex];
                                     if (designerRegion is EditableDesignerRegion)
                                     {
-                                        string text = designerRegion.Name;
+                                        string keyPrefix = designerRegion.Name;
                                         if (templateEditingUI != null)
                                         {
                                             // The key joins name, template group and index. "Item"
                                             // in group 1 at index 3 gives "Item1,3"; with no
                                             // template UI it is "Item3". An existing adapter with
                                             // the same key is reused, not recreated.
-                                            text = text + templateEditingUI.TemplateGroupIndex + ",";
+                                            keyPrefix = keyPrefix + templateEditingUI.TemplateGroupIndex + ",";
                                         }
-                                        string key = text + num;
+                                        string key = keyPrefix + regionIndex;
                                         DesignerRegionAdapter designerRegionAdapter;
                                         if (!loadedEditableRegionAdapters.TryGetValue(key, out designerRegionAdapter))
                                         {
-                                            designerRegionAdapter = new DesignerRegionAdapter(designerRegion, num, this);
+                                            designerRegionAdapter = new DesignerRegionAdapter(designerRegion, regionIndex, this);
                                             designerRegionAdapter.Initialize();
                                             loadedEditableRegionAdapters.Add(key, designerRegionAdapter);
                                         }
@@ -592,9 +592,9 @@ namespace SelleZo.Sequence.Forms.Design
                     {
                         ComponentCollection components = container.Components;
                         arrayList.AddRange(components);
-                        foreach (object obj in components)
+                        foreach (object component in components)
                         {
-                            ControlDesignerAdapter controlDesignerAdapter = GetControlDesignerAdapter((Control)obj);
+                            ControlDesignerAdapter controlDesignerAdapter = GetControlDesignerAdapter((Control)component);
                             if (controlDesignerAdapter != null)
                             {
                                 controlDesignerAdapter.GetAllComponents(arrayList);
@@ -750,33 +750,33 @@ namespace SelleZo.Sequence.Forms.Design
             {
                 // Remembers whether the control was dirty before the change, or was made dirty by
                 // the control designer while handling it.
-                bool flag = isDirty;
+                bool markupDirty = isDirty;
                 ((System.Web.UI.Design.ControlDesigner)ControlDesigner).OnComponentChanged(sender, ce);
-                flag = (flag || isDirty);
+                markupDirty = (markupDirty || isDirty);
                 PropertyDescriptor propertyDescriptor = ce.Member as PropertyDescriptor;
-                bool flag2 = false;
+                bool regenerateMarkup = false;
                 // If the member is unknown, read-only, or persisted other than as an attribute,
                 // the inner markup has to be regenerated and the view redrawn.
                 if (propertyDescriptor == null || propertyDescriptor.IsReadOnly)
                 {
-                    flag2 = true;
+                    regenerateMarkup = true;
                 }
                 else
                 {
                     PersistenceModeAttribute persistenceModeAttribute = propertyDescriptor.Attributes[typeof(PersistenceModeAttribute)] as PersistenceModeAttribute;
                     if (persistenceModeAttribute != null && persistenceModeAttribute.Mode != PersistenceMode.Attribute)
                     {
-                        flag2 = true;
+                        regenerateMarkup = true;
                     }
                 }
-                if (flag2)
+                if (regenerateMarkup)
                 {
                     PersistControl();
                     UpdateView();
                 }
                 // The form element is notified only when the markup became dirty. Member details
                 // are passed on only if the change names a member.
-                if (flag)
+                if (markupDirty)
                 {
                     if (ce != null && ce.Member != null)
                     {
