@@ -64,9 +64,9 @@ namespace SelleZo.Sequence.Forms.Design.Layouts
         {
             if (value != null && value is string && ((string)value).Trim().Length == 0)
             {
-                string str = (string)value;
-                str = str.Trim();
-                value = str.Length == 0 ? null : str;
+                string stringValue = (string)value;
+                stringValue = stringValue.Trim();
+                value = stringValue.Length == 0 ? null : stringValue;
             }
             if (value != null)
             {

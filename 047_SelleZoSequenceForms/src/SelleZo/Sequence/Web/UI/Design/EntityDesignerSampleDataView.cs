@@ -38,8 +38,7 @@ namespace SelleZo.Sequence.Web.UI.Design
 			{
 				list.Add(new EntityDesignerSampleDataView.EntityPropertyDescriptor(property.Property));
 			}
-			PropertyDescriptor[] array = list.ToArray();
-			return new PropertyDescriptorCollection(array);
+			return new PropertyDescriptorCollection(list.ToArray());
 		}
 
 		public string GetListName(PropertyDescriptor[] listAccessors)
