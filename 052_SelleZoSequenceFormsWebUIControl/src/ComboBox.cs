@@ -48,8 +48,8 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
         {
             get
             {
-                object obj2 = this.ViewState["AutoInsertEmptyItem"];
-                return ((obj2 != null) && ((bool)obj2));
+                object stored = this.ViewState["AutoInsertEmptyItem"];
+                return ((stored != null) && ((bool)stored));
             }
             set
             {
