@@ -46,10 +46,10 @@ namespace SelleZo.Sequence.Forms.HtmlView
                     // leaves the field unchanged.
                     if (isdefault == "1")
                     {
-                        string str = reader.GetValue("hidden" + InputFieldName) as string;
+                        string hiddenValue = reader.GetValue("hidden" + InputFieldName) as string;
                         Guid attachmentid;
                         // An id that fails to parse is ignored, leaving the stored id as it was.
-                        if (str != null && str != null && GuidUtil.TryParse(str.ToString(), out attachmentid))
+                        if (hiddenValue != null && GuidUtil.TryParse(hiddenValue, out attachmentid))
                        {
                             field.AttachmentId = attachmentid;
                        }
