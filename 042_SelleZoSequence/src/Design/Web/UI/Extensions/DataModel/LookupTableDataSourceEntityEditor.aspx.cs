@@ -632,7 +632,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         protected void OnPropertyGridControlPropertyValueChanging(object sender, PropertyValueChangingEventArgs e) {
 
             if (this.IsExternal && e.Property.Name == "DataSourceName") {
-                EntityPropertyBuilder item = ((EntityPropertyBuilderDescriptor)(object)this.PropertyGridControl.SelectedObject).Property;
+                EntityPropertyBuilder item = ((EntityPropertyBuilderDescriptor)this.PropertyGridControl.SelectedObject).Property;
                 externalFieldName = item.DataSourceName;
             }
 
@@ -650,7 +650,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             }
 
             if (this.IsExternal && e.Property.Name == "DataSourceName") {
-                EntityPropertyBuilder item = ((EntityPropertyBuilderDescriptor)(object)this.PropertyGridControl.SelectedObject).Property;
+                EntityPropertyBuilder item = ((EntityPropertyBuilderDescriptor)this.PropertyGridControl.SelectedObject).Property;
 
                 if (!ExternalFields.ContainsKey(item.DataSourceName.ToLower())) {
 

@@ -1068,7 +1068,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             Dictionary<string, string> values =
             (from f in Enum.GetValues(typeof(EntityTypeKind)).OfType<EntityTypeKind>().Where(f => Utils.GetBrowsableValue(f, this.UseAdvancedMode))
-             select new { v = f.ToString(), k = Utils.GetEnumValueDescription((Enum)((object)f)) }).ToDictionary(a => a.v, a => a.k);
+             select new { v = f.ToString(), k = Utils.GetEnumValueDescription((Enum)f) }).ToDictionary(a => a.v, a => a.k);
             return values;
         }
         private void EnsureModel()
