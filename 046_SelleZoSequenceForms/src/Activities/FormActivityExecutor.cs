@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Forms.Activities
             // Passes this executor so the manager can submit; the double cast compiles for any
             // activity type and throws at runtime if it is not a form.
             return new FormActivityDataContextManager(
-                ((IFormDefinition)(object)this.ActivityInstance.Activity).DataModel,
+                ((IFormDefinition)this.ActivityInstance.Activity).DataModel,
                 this);
         }
 

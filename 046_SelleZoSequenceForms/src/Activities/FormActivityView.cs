@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.Forms.Activities
         {
             // Built without an executor, so contexts from this view can read but throw on submit.
             return new FormActivityDataContextManager(
-                ((IFormDefinition)(object)this.Owner.Activity).DataModel,
+                ((IFormDefinition)this.Owner.Activity).DataModel,
                 this.Owner)
                 .GetDataContext();
         }

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Forms.ComponentModel
         {
             internal FormTemplateValidator
             (FormTemplate instance)
-                : base((WorkflowElement)instance)
+                : base(instance)
             {
             }
 
@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Forms.ComponentModel
             {
                 // Casts the base instance back to the form template that the constructor passed
                 // in.
-                get { return (FormTemplate)(object)base.Instance; }
+                get { return (FormTemplate)base.Instance; }
             }
 
             protected override void Validate
