@@ -122,7 +122,7 @@ namespace SelleZo.Sequence.Forms.Design.Web
 
 			// The designer's component is cast to EntityDataModel, so a query that points at any
 			// other kind of component fails here with an invalid cast.
-			var entityModelFactory = new DesigntimeEntityModelFactory( (EntityDataModel)(object)host.Designer.Component, inspectors, host );
+			var entityModelFactory = new DesigntimeEntityModelFactory( (EntityDataModel)host.Designer.Component, inspectors, host );
 			return new ModelInfo
 			{
 				EntityModelFactory = entityModelFactory,
