@@ -698,18 +698,15 @@ namespace SelleZo.Sequence.Data.Sql
 		}
 
 		internal override bool IsTableExists(string tableName) {
-			bool isTableExists = this.Database.Tables.Contains(tableName);
-			return isTableExists;
+			return this.Database.Tables.Contains(tableName);
 		}
 
 		internal override bool IsUserDefinedFuntionExists(string userDefinedFunctionName) {
-			bool isUserDefinedFunctionExists = this.Database.UserDefinedFunctions.Contains(userDefinedFunctionName);
-			return isUserDefinedFunctionExists;
+			return this.Database.UserDefinedFunctions.Contains(userDefinedFunctionName);
 		}
 
 		internal override bool IsViewExists(string viewName) {
-			bool isViewExists = this.Database.Views.Contains(viewName);
-			return isViewExists;
+			return this.Database.Views.Contains(viewName);
 		}
 
 		protected override void Dispose(bool disposing) {

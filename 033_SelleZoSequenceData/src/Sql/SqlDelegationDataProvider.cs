@@ -62,9 +62,7 @@ namespace SelleZo.Sequence.Data.Sql
 			DbCommand command = this.Provider.CreateCommandByCommandType(CommandType.StoredProcedure, "spDelegation_GetItemsById");
             command.AddInParameter("@id", DbType.Int32, id);
 
-			DataSet dataSet = null;
-            dataSet = this.Provider.ExecuteDataSet(command);
-            return dataSet;
+			return this.Provider.ExecuteDataSet(command);
 		}
 
 		/// <summary>
@@ -78,9 +76,7 @@ namespace SelleZo.Sequence.Data.Sql
             command.AddInParameter("@showHistory", DbType.Boolean, showHistory);
             command.AddInParameter("@now", DbType.DateTime, now);
 
-			DataSet dataSet = null;
-            dataSet = this.Provider.ExecuteDataSet(command);
-            return dataSet;
+			return this.Provider.ExecuteDataSet(command);
 		}
 
 		internal override DataTable GetDelegationById(int id)
