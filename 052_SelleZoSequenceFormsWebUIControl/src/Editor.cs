@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
         {
             get
             {
-                return (EditorToolbarMode)1;
+                return EditorToolbarMode.PageTop;
             }
             set
             {
