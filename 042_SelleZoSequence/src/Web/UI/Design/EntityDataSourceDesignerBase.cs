@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.Web.UI.Design
             get
             {
                 // Configuration depends only on the site offering an IDesignTimeDataModelProvider.
-                return this.GetDataModelProvider() != null ? true : false;
+                return this.GetDataModelProvider() != null;
             }
         }
 
@@ -66,7 +66,7 @@ namespace SelleZo.Sequence.Web.UI.Design
                 {
                     return false;
                 }
-                return this.GetDataModelProvider() != null ? true : false;
+                return this.GetDataModelProvider() != null;
             }
         }
 

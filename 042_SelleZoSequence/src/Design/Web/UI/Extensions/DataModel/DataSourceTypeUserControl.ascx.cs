@@ -65,8 +65,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 img.ImageUrl = row.Value;
                 lbl.Text = row.Key;
                 hdf.Value = row.Key;
-                img.Enabled = row.Key == "Table" || row.Key == "Lookup Table" ? true : false;
-                lbl.Enabled = row.Key == "Table" || row.Key == "Lookup Table" ? true : false;
+                img.Enabled = row.Key == "Table" || row.Key == "Lookup Table";
+                lbl.Enabled = row.Key == "Table" || row.Key == "Lookup Table";
                 e.Item.CssClass = row.Key == "Table" || row.Key == "Lookup Table" ? "dataItem" : "";
             }
         }

@@ -299,7 +299,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             FieldNameTextBox.Attributes.Add("onblur", "return OnFieldNameTextBoxBlur()");
             SecondaryFieldNameTextBox.Attributes.Add("onblur", "return OnSecondaryFieldNameTextBoxBlur()");
 
-            this.ConnectionStringButton.Enabled = TableTypeRadioButtonList.SelectedValue == "ExternalTable" ? true : false;
+            this.ConnectionStringButton.Enabled = TableTypeRadioButtonList.SelectedValue == "ExternalTable";
 
             var activity = base.Host.RootComponent as Activity;
             var workflow = activity != null ? activity.Workflow : null;
@@ -434,7 +434,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             // The default connection is shown as an empty box, and UpdateDataModel and
             // GetOrCreateDataSource read an empty box as "use default".
             this.ConnectionStringTextBox.Text = (protoDefinition.ConnectionName != DbConnectionDefinition.DefaultConnectionName) ? protoDefinition.ConnectionName : string.Empty;
-            IsExternal = protoDefinition.TableType == LinqDataSourceDefinitionType.ExternalTable ? true : false;
+            IsExternal = protoDefinition.TableType == LinqDataSourceDefinitionType.ExternalTable;
         }
 
         protected void CheckQueryName(object source, ServerValidateEventArgs args)
