@@ -440,14 +440,14 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         protected void CheckQueryName(object source, ServerValidateEventArgs args)
         {
             args.IsValid = true;
-            var text1 = args.Value.Trim();
+            var queryName = args.Value.Trim();
             // Keeping the current name is always valid; otherwise the name must be unused by both
             // queries and query references.
-            if (QueryName == text1) return;
-            var builder1 = EntityModelFactory.Builder;
-            var queryBuilder = builder1.Container.GetQuery(text1);
+            if (QueryName == queryName) return;
+            var modelBuilder = EntityModelFactory.Builder;
+            var queryBuilder = modelBuilder.Container.GetQuery(queryName);
             if (queryBuilder != null) args.IsValid = false;
-            var queryReferenceBuilder = builder1.Container.GetQueryReference(text1);
+            var queryReferenceBuilder = modelBuilder.Container.GetQueryReference(queryName);
             if (queryReferenceBuilder != null) args.IsValid = false;
         }
 
