@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Forms.ComponentModel {
 		internal const String TaskActivityExpressionTreeDesigner = "SelleZo.Sequence.Design.Expressions.TaskActivityExpressionTreeDesigner, SelleZo.Sequence.Extensions.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1";
 		internal const String TaskViewExpressionTreeDesigner = "SelleZo.Sequence.Design.Expressions.TaskViewExpressionTreeDesigner, SelleZo.Sequence.Extensions.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1";
 
-		internal const String AspMarkupForViewTemplateValidator = "SelleZo.Sequence.ComponentModel.AspMarkupFormViewValidationProvider, SelleZo.Sequence.Forms.Validation, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1";
+		internal const String AspMarkupFormViewTemplateValidator = "SelleZo.Sequence.ComponentModel.AspMarkupFormViewValidationProvider, SelleZo.Sequence.Forms.Validation, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1";
 		internal const String FormViewTemplateCompatibilityLevelWebUITypeEditor = "SelleZo.Sequence.Design.Web.UI.Editors.FormViewTemplateCompatibilityLevelWebUITypeEditor, SelleZo.Sequence.Extensions.Design, Version=8.0.0.0, Culture=neutral, PublicKeyToken=0a1a1b90c1c5dca1";
 	}
 
