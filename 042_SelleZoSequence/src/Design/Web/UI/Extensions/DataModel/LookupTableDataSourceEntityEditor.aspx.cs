@@ -670,7 +670,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             if (e.Item.ItemType == ListViewItemType.DataItem) {
                 using (ListViewDataItem dataItem = e.Item as ListViewDataItem) {
                     EntityPropertyBuilder property = (EntityPropertyBuilder)dataItem.DataItem;
-                    EntityAssociationBuilder property2 = Utils.GetAssociationProperty(property);
+                    EntityAssociationBuilder association = Utils.GetAssociationProperty(property);
                     TextBox nameTextBox = e.Item.FindControl("ItemNameTextBox") as TextBox;
                     Image keyIcon = e.Item.FindControl("keyIcon") as Image;
                     DropDownList typeDropDownList = e.Item.FindControl("ItemTypeDropDownList") as DropDownList;
@@ -679,7 +679,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                     nameTextBox.Text = property.Name;
                     nameTextBox.Attributes["onfocus"] = "SetSelectedRow(\"" + nameTextBox.Text + "\",\"" + selectImageButton.ClientID + "\")";
 
-                    string[] combination = property2.KeyMembers.Split(new char[] { ',' });
+                    string[] combination = association.KeyMembers.Split(new char[] { ',' });
                     keyIcon.Style.Add("visibility", property.IsPrimaryKey || combination.Contains(property.Name) ? "visible" : "hidden");
                     string keyImage = "key_gray.png";
                     if (property.IsPrimaryKey)

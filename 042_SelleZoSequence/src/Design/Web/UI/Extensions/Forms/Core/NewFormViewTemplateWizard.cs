@@ -34,10 +34,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.Forms.Core
             {
                 if (this.dataModel == null && this.Component.DataModel != null)
                 {
-                    var model1 = this.Component.DataModel;
-                    var model2 = new EntityDataModel();
-                    model1.CloneTo(model2);
-                    this.dataModel = model2;
+                    var sourceModel = this.Component.DataModel;
+                    var modelCopy = new EntityDataModel();
+                    sourceModel.CloneTo(modelCopy);
+                    this.dataModel = modelCopy;
                 }
 
                 return this.dataModel;
