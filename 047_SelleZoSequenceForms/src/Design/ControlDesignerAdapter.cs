@@ -663,10 +663,10 @@ namespace SelleZo.Sequence.Forms.Design
                         {
                             using (DesignerTransaction designerTransaction = DesignerHost.CreateTransaction("ControlResize"))
                             {
-                                PropertyDescriptor propertyDescriptor = TypeDescriptor.GetProperties(webControl)["Width"];
-                                PropertyDescriptor propertyDescriptor2 = TypeDescriptor.GetProperties(webControl)["Height"];
-                                propertyDescriptor.SetValue(webControl, (width == 0) ? Unit.Empty : Unit.Pixel(width));
-                                propertyDescriptor2.SetValue(webControl, (height == 0) ? Unit.Empty : Unit.Pixel(height));
+                                PropertyDescriptor widthProperty = TypeDescriptor.GetProperties(webControl)["Width"];
+                                PropertyDescriptor heightProperty = TypeDescriptor.GetProperties(webControl)["Height"];
+                                widthProperty.SetValue(webControl, (width == 0) ? Unit.Empty : Unit.Pixel(width));
+                                heightProperty.SetValue(webControl, (height == 0) ? Unit.Empty : Unit.Pixel(height));
                                 designerTransaction.Commit();
                                 return;
                             }
