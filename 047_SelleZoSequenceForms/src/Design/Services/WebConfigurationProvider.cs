@@ -29,20 +29,20 @@ namespace SelleZo.Sequence.Forms.Design.Services
             WebConfigurationFileMap fileMap = new WebConfigurationFileMap();
 
             // add root directory
-            VirtualDirectoryMapping vdm = new VirtualDirectoryMapping(rootsite, true, "web.config");
+            VirtualDirectoryMapping rootMapping = new VirtualDirectoryMapping(rootsite, true, "web.config");
             // The control templates folder is mapped as the site root, so its web.config is the
             // base of the hierarchy.
-            fileMap.VirtualDirectories.Add("/", vdm);
+            fileMap.VirtualDirectories.Add("/", rootMapping);
 
             // ensure we have absolute path
             string vp = VirtualPathUtility.IsAppRelative(virtualPath) ? VirtualPathUtility.ToAbsolute(virtualPath) : virtualPath;
 
             // get folder where we can find form
             string wd = HostingEnvironment.MapPath(VirtualPathUtility.GetDirectory(vp));
-            VirtualDirectoryMapping vdm2 = new VirtualDirectoryMapping(wd, true, "web.config");
+            VirtualDirectoryMapping formFolderMapping = new VirtualDirectoryMapping(wd, true, "web.config");
             // The form's folder is mapped under the form's absolute virtual path, so its
             // web.config layers over the root one.
-            fileMap.VirtualDirectories.Add(vp, vdm2);
+            fileMap.VirtualDirectories.Add(vp, formFolderMapping);
 
             return WebConfigurationManager.OpenMappedWebConfiguration(fileMap, virtualPath, HostingEnvironment.SiteName);
         }

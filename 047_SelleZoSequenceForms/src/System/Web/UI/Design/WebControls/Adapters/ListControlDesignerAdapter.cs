@@ -241,10 +241,10 @@ namespace System.Web.UI.Design.WebControls.Adapters
 					sb.Append(Environment.NewLine);
 					sb.Append("var associationFields = new Array();");
 					sb.Append(Environment.NewLine);
-					var order1 = from p in dataFieldSchema.GetProperties() where (p.Property.IsAssociation && p.Property.TypeKind != EntityTypeKind.None) select p;
+					var associationProperties = from p in dataFieldSchema.GetProperties() where (p.Property.IsAssociation && p.Property.TypeKind != EntityTypeKind.None) select p;
 					int associationFieldsIndex = 0;
 					int optionFieldsIndex = 0;
-					foreach (IEntityDataSourceFieldSchema item in order1)
+					foreach (IEntityDataSourceFieldSchema item in associationProperties)
 					{
 						sb.AppendFormat("associationFields[{0}] = \"{1}\";{2}", associationFieldsIndex++, item.Name, Environment.NewLine);
 						// A field whose association or related query cannot be read is left out of
