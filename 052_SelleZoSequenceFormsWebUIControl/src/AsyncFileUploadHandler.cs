@@ -216,9 +216,9 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             AddCacheDependency(context, tempFileName, config.TimeToLive, fileId);
 
             var engine = WorkflowRuntime.Engine;
-            using (var context2 = DataContextManager.CreateDataContext(engine.GetServiceWithCheck<IEntityDataModelService>().GetDataModel(SystemIntenalNamespacePrefix + ":Attachments"), engine))
+            using (var dataContext = DataContextManager.CreateDataContext(engine.GetServiceWithCheck<IEntityDataModelService>().GetDataModel(SystemIntenalNamespacePrefix + ":Attachments"), engine))
             {
-                IDataTable table = context2.GetDataTable("TemporaryAttachments");
+                IDataTable table = dataContext.GetDataTable("TemporaryAttachments");
 
                 // fill the datarow with information about the file
                 var row = table.CreateRow();
@@ -257,7 +257,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
 
                 table.InsertOnSubmit(row);
 
-                context2.SubmitChanges();
+                dataContext.SubmitChanges();
             }
         }
 

@@ -330,16 +330,16 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
                 rows.Add(row);
             }
 
-            FormViewRow row2 = this.CreateRow(index, DataControlRowType.DataRow, DataControlRowState.Edit);
+            FormViewRow dataRow = this.CreateRow(index, DataControlRowType.DataRow, DataControlRowState.Edit);
             TableCell cell;
 
             cell = new TableCell();
             cell.ColumnSpan = 2;
             // This attribute marks the cell as the editable designer region with index 0.
             cell.Attributes.Add(designerRegionName, "0");
-            row2.Cells.Add(cell);
+            dataRow.Cells.Add(cell);
             
-            rows.Add(row2);
+            rows.Add(dataRow);
 
             if (this.FooterTemplate != null || this.FooterText.Length != 0)
             {
