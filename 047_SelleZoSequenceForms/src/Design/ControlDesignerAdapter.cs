@@ -977,9 +977,9 @@ namespace SelleZo.Sequence.Forms.Design
             }
             if (regionContainers != null)
             {
-                foreach (object obj in regionContainers.Values)
+                foreach (object container in regionContainers.Values)
                 {
-                    ((INestedContainer)obj).Dispose();
+                    ((INestedContainer)container).Dispose();
                 }
                 regionContainers.Clear();
             }
