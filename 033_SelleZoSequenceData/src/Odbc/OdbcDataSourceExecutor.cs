@@ -153,9 +153,8 @@ namespace SelleZo.Sequence.Data.Odbc
 			{
 				DiagnosticUtility.EventLog.LogError("OdbcDataSourceExecutor.Execute failed.", ex);
 
-				// When errors are ignored, execution carries on and returns the null result; the
-				// cast requires the definition to be a DataSourceDefinition.
-				if (!((DataSourceDefinition) dbDataSourceDefinition).IgnoreDataSourceErrors)
+				// When errors are ignored, execution carries on and returns the null result.
+				if (!dbDataSourceDefinition.IgnoreDataSourceErrors)
 				{
 					throw ex;
 				}

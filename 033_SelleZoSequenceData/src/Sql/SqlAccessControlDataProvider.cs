@@ -398,8 +398,8 @@ namespace SelleZo.Sequence.Data.Sql
                 // undisposed until they have been read.
                 Provider.ExecuteNonQuery(cmd);
 
-                allowMask = ((IDataParameter)cmd.Parameters["allowMask"]).GetValue<int>();
-                denyMask = ((IDataParameter)cmd.Parameters["denyMask"]).GetValue<int>();
+                allowMask = cmd.Parameters["allowMask"].GetValue<int>();
+                denyMask = cmd.Parameters["denyMask"].GetValue<int>();
             }
         }
     }

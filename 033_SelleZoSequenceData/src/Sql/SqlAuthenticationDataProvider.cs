@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Data.Sql
             string identity = token.Name;
 
             // The token type selects which user lookup runs; an unknown type leaves the user null.
-            switch (((AuthenticationToken)token).AuthenticationType)
+            switch (token.AuthenticationType)
             {
                 case "http://sellezo.com/sequence/2008/03/authentication/types/username":
                     user = this.GetUserInfoByLoginName(identity);

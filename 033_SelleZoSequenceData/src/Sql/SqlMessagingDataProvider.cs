@@ -150,10 +150,10 @@ namespace SelleZo.Sequence.Data.Sql
             DbCommand command = Provider.CreateCommandByCommandType(
                 CommandType.StoredProcedure, "spRT_GetObsRoleRecipient");
             command.AddInParameter("@recipientOrganizationRole", DbType.Int32, recipient.RecipientOrganizationRoleIdInternal);
-            // The casts to ObsRecipient read the base-type values of the recipient, which are
-            // passed as the escalation level and organization role.
-            command.AddInParameter("@escalationLevel", DbType.Int32, ((ObsRecipient)recipient).EscalationLevel);
-            command.AddInParameter("@organizationRole", DbType.Int32, ((ObsRecipient)recipient).OrganizationRoleIdInternal);
+            // The recipient's ObsRecipient values are passed as the escalation level and
+            // organization role.
+            command.AddInParameter("@escalationLevel", DbType.Int32, recipient.EscalationLevel);
+            command.AddInParameter("@organizationRole", DbType.Int32, recipient.OrganizationRoleIdInternal);
 
             using (dr = Provider.ExecuteReader(command))
             {
@@ -222,13 +222,12 @@ namespace SelleZo.Sequence.Data.Sql
             // applies. That is different from sending an empty headers element.
             if (data.Headers != null)
             {
-                // Headers must be a Dictionary<string, object>, otherwise this cast throws
-                // InvalidCastException. The shape is
+                // The shape is
                 // <headers><header><key>k</key><value>v</value></header>…</headers>. For example,
                 // {"Lang": 5} becomes one header whose value text is "5".
                 var headers = new XElement(
                     "headers",
-                    ((Dictionary<string, object>)data.Headers)
+                    data.Headers
                     .Select(h => new XElement(
                                 "header",
                                 new XElement("key", h.Key),

@@ -77,8 +77,8 @@ namespace SelleZo.Sequence.Data.Sql
             scope = notifConfig.Scope;
 
             // Retrieve the instance ID.
-            if (!String.IsNullOrEmpty(((SequenceConfigurationSectionBase)notifConfig).Parameters["InstanceId"]))
-                instanceId = new Guid(((SequenceConfigurationSectionBase)notifConfig).Parameters["InstanceId"]);
+            if (!String.IsNullOrEmpty(notifConfig.Parameters["InstanceId"]))
+                instanceId = new Guid(notifConfig.Parameters["InstanceId"]);
             else
                 instanceId = Guid.NewGuid();
 

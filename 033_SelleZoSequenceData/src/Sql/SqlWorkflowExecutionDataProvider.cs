@@ -122,7 +122,7 @@ namespace SelleZo.Sequence.Data.Sql
 
 				// The output parameter is read only after ExecuteNonQuery returns, because its
 				// value is filled in by the procedure.
-				workflowInstance.Id = ((IDataParameter)command.Parameters["@instanceId"]).GetValue<long>();
+				workflowInstance.Id = command.Parameters["@instanceId"].GetValue<long>();
 			}
 		}
 
@@ -287,7 +287,7 @@ namespace SelleZo.Sequence.Data.Sql
 
 				Provider.ExecuteNonQuery(command);
 
-				activityInstance.Id = ((IDataParameter)command.Parameters["@instanceId"]).GetValue<long>();
+				activityInstance.Id = command.Parameters["@instanceId"].GetValue<long>();
 			}
 		}
 
