@@ -47,7 +47,7 @@ namespace SelleZo.Sequence.Web.UI.Design
 
 			private EntityDataSourceDesignerBase Designer
 			{
-				get { return ((HtmlControlDesignerAdapter)ControlDesignerAdapter.GetControlDesignerAdapter(Instance)).ControlDesigner as EntityDataSourceDesignerBase; }
+				get { return ControlDesignerAdapter.GetControlDesignerAdapter(Instance).ControlDesigner as EntityDataSourceDesignerBase; }
 			}
 			
 			// Constructors

@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.Web.UI.Design
 			{
 				// Assumes the adapter for Instance is an HtmlControlDesignerAdapter. The "as"
 				// yields null when its designer is not an EntityDataSourceDesignerBase.
-				get { return ((HtmlControlDesignerAdapter)ControlDesignerAdapter.GetControlDesignerAdapter(Instance)).ControlDesigner as EntityDataSourceDesignerBase; }
+				get { return ControlDesignerAdapter.GetControlDesignerAdapter(Instance).ControlDesigner as EntityDataSourceDesignerBase; }
 			}
 
 			private ControlDesignerAdapter ControlAdapter

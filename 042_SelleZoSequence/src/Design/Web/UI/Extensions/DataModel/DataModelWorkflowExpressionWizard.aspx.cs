@@ -202,7 +202,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             if ( !IsPostBack )
             { 
                 var options = new WorkflowExpressionWizardOptions(this, Request.Url.Query);
-                string dataModelString = ((ShowModalDialogOptions)options).ExtraData["DataModel"];
+                string dataModelString = options.ExtraData["DataModel"];
                 this.DataModel = Utils.DataModelDeserializer(dataModelString);
             }
             // Postbacks raised by the expression builder are routed through the base page's

@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 			if (!Page.IsPostBack)
 			{
 				// Initialize the data model.
-				DataModel = (EntityDataModel)((WorkflowElement)Component).Clone(true);
+				DataModel = (EntityDataModel)Component.Clone(true);
 
 				CurrentDataSourcesList.AllowedEntityQueryTypeKind = ((EntityDataModelWebDesigner)Host.Designer).AllowedEntityQueryTypeKind;
 			}

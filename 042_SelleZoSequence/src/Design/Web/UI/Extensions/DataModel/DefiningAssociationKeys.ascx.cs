@@ -116,7 +116,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
                 {
                     displayFieldsDropDown.TrySetSelectedValue(etb.DisplayMember);
                 }
-                keyFields = etb.Properties.Where(p => p.IsPrimaryKey).Select(p => ((EntityMemberBuilder)p).Name).ToList();
+                keyFields = etb.Properties.Where(p => p.IsPrimaryKey).Select(p => p.Name).ToList();
             }
 
             // Saved keys that are no longer members of the related type are skipped silently.

@@ -1143,7 +1143,7 @@ $(""#" + this.EntityModelClientName + @""").val(" + SelleZo.Sequence.Web.Utility
         private void SelectTypeKind(DropDownList typeDropDownList, EntityTypeKind typeKind) {
             if (!typeDropDownList.TrySetSelectedValue(typeKind.ToString())) {
                 if (Enum.IsDefined(typeof(EntityTypeKind), typeKind)) {
-                    EntityTypeKind tk = (EntityTypeKind)typeKind;
+                    EntityTypeKind tk = typeKind;
                     if (Utils.GetBrowsableValue(tk)) {
                         ListItem item = new ListItem(Utils.GetEnumValueDescription(tk), tk.ToString());
                         item.Selected = true;

@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             {
                 if (entityDataModelService == null)
                     entityDataModelService =
-                    ((IServiceProviderEx)SelleZo.Sequence.Runtime.WorkflowRuntime.Engine)
+                    SelleZo.Sequence.Runtime.WorkflowRuntime.Engine
                     .GetService<IEntityDataModelService>();
                 return entityDataModelService;
             }
@@ -180,7 +180,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             {
                 if (authorizationService == null)
                 {
-                    authorizationService = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IAuthorizationService>();
+                    authorizationService = WorkflowRuntime.Engine.GetService<IAuthorizationService>();
 
                 }
                 return authorizationService;

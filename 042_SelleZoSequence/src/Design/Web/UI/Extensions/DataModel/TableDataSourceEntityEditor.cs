@@ -120,7 +120,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
             {
                 if (this.entityDataModelService == null)
                 {
-                    this.entityDataModelService = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IEntityDataModelService>();
+                    this.entityDataModelService = WorkflowRuntime.Engine.GetService<IEntityDataModelService>();
                 }
                 return this.entityDataModelService;
             }
@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             get
             {
-                return (string)this.ViewState.Get<string>("QueryName");
+                return this.ViewState.Get<string>("QueryName");
             }
             set
             {
@@ -199,7 +199,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             get
             {
-                return (bool)this.ViewState.Get<bool>("IsExternal");
+                return this.ViewState.Get<bool>("IsExternal");
             }
             set
             {
@@ -210,7 +210,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             get
             {
-                return (string)this.ViewState.Get<string>("TableName");
+                return this.ViewState.Get<string>("TableName");
             }
             set
             {
@@ -221,7 +221,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             get
             {
-                return (string)this.ViewState.Get<string>("ConnectioName");
+                return this.ViewState.Get<string>("ConnectioName");
             }
             set
             {
@@ -239,7 +239,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
         {
             get
             {
-                return (string)this.ViewState.Get<string>("DataModelQuery", base.Host.ComponentQuery);
+                return this.ViewState.Get<string>("DataModelQuery", base.Host.ComponentQuery);
             }
             set
             {

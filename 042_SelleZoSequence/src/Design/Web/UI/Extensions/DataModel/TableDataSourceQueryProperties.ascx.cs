@@ -629,7 +629,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Extensions.DataModel
 
         private void CreateExternalTableBasedQuery(EntityTypeBuilder entity, LinqDataSourceDefinition definition)
         {
-            var service = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IEntityModelWorkspace>();
+            var service = WorkflowRuntime.Engine.GetService<IEntityModelWorkspace>();
             definition.TableType = LinqDataSourceDefinitionType.ExternalTable;
 
             // Reading TableSchema needs a context. The temporary context is attached only when the

@@ -110,7 +110,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
 
         protected void LoadWorkSpaces()
         {
-            var wds = (IWorkflowDefinitionService)((IServiceProvider)WorkflowRuntime.Engine).GetService(typeof(IWorkflowDefinitionService));
+            var wds = (IWorkflowDefinitionService)WorkflowRuntime.Engine.GetService(typeof(IWorkflowDefinitionService));
             WorkSpaceRadComboBox.Items.Clear();
             WorkFlowRadComboBox.Items.Clear();
             FormsRadComboBox.Items.Clear();
@@ -126,7 +126,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
         {
             WorkFlowRadComboBox.Items.Clear();
             FormsRadComboBox.Items.Clear();
-            var wds = (IWorkflowDefinitionService)((IServiceProvider)WorkflowRuntime.Engine).GetService(typeof(IWorkflowDefinitionService));
+            var wds = (IWorkflowDefinitionService)WorkflowRuntime.Engine.GetService(typeof(IWorkflowDefinitionService));
             // An empty workspace id leaves both dependent lists empty; a non-empty id that isn't a
             // GUID throws.
             if (string.IsNullOrEmpty(workSpaceId))
@@ -144,7 +144,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
         protected void LoadForms(string workFlowId, string selectedValue)
         {
             FormsRadComboBox.Items.Clear();
-            var wds = (IWorkflowDefinitionService)((IServiceProvider)WorkflowRuntime.Engine).GetService(typeof(IWorkflowDefinitionService));
+            var wds = (IWorkflowDefinitionService)WorkflowRuntime.Engine.GetService(typeof(IWorkflowDefinitionService));
 
             if (string.IsNullOrEmpty(workFlowId))
                 return;
@@ -188,7 +188,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
 
                 // Assumes the workflow combo holds a GUID; an empty or prompt value throws here.
                 var guid = new Guid(WorkFlowRadComboBox.SelectedValue);
-                var wds = (IWorkflowDefinitionService)((IServiceProvider)WorkflowRuntime.Engine).GetService(typeof(IWorkflowDefinitionService));
+                var wds = (IWorkflowDefinitionService)WorkflowRuntime.Engine.GetService(typeof(IWorkflowDefinitionService));
                 var wf = wds.GetWorkflow(guid);
                 var instance = wf.Activities.OfType<IFormActivity>().FirstOrDefault(f => f.Id == new Guid(FormsRadComboBox.SelectedValue));
                 if (instance != null)
@@ -196,7 +196,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms.Activities
                     var form = (IFormActivity)Host.Designer.Component;
                     // The data model is duplicated, not shared, and takes the target form's
                     // namespace so its entities belong to this form.
-                    var sourceDataModel = (EntityDataModel)new WorkflowElementDuplicator((WorkflowElement)instance.DataModel).Duplicate(string.Empty, true);
+                    var sourceDataModel = (EntityDataModel)new WorkflowElementDuplicator(instance.DataModel).Duplicate(string.Empty, true);
                     sourceDataModel.EntityModelNamespace = form.DataModel.EntityModelNamespace;
                     // If the source has no FormTemplate, nothing is copied and true is still
                     // returned.
