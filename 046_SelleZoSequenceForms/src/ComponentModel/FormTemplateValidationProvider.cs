@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.Forms.ComponentModel
                 {
                     // Names are compared by ToLower, so "Main" and "main" count as duplicates. One
                     // error is added per clashing name, not per view.
-                    foreach (var duplicates in ((IEnumerable<FormViewTemplate>)this.Instance.Views).GroupBy(v => v.Name.ToLower()))
+                    foreach (var duplicates in this.Instance.Views.GroupBy(v => v.Name.ToLower()))
                     {
                         if (duplicates.Count() > 1)
                         {

@@ -69,8 +69,7 @@ namespace SelleZo.Sequence.Forms.Web.UI
                         IDataModelAccessor dataModelAccessor = control as IDataModelAccessor;
                         if (dataModelAccessor != null)
                         {
-                            // The cast throws if the form's data model is not a DataModel.
-                            dataModelAccessor.DataModel = (DataModel)template.FormTemplate.Form.DataModel;
+                            dataModelAccessor.DataModel = template.FormTemplate.Form.DataModel;
                         }
                     }
                 }
