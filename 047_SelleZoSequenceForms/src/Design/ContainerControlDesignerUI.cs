@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Forms.Design
                 // After Dispose clears the adapter, this returns null and GetViewRendering returns
                 // null.
                 if (designerAdapter == null) return null;
-                return designerAdapter.ControlDesigner as ControlDesigner;
+                return designerAdapter.ControlDesigner;
             }
         }
 

@@ -207,7 +207,7 @@ namespace SelleZo.Sequence.Forms.Design
         {
             get
             {
-                return ((System.Web.UI.Design.ControlDesigner)ControlDesigner).AllowResize;
+                return ControlDesigner.AllowResize;
             }
         }
 
@@ -223,7 +223,7 @@ namespace SelleZo.Sequence.Forms.Design
         {
             get
             {
-                System.Web.UI.Design.ControlDesigner controlDesigner = ControlDesigner as System.Web.UI.Design.ControlDesigner;
+                System.Web.UI.Design.ControlDesigner controlDesigner = ControlDesigner;
                 // A view waits for the load to finish if the control designer asks for it, if the
                 // flag is set, or if the container UI is in use.
                 return (controlDesigner != null && controlDesigner.DesignTimeHtmlRequiresLoadComplete) || (this.viewFlags & ViewFlags.DesignTimeHtmlRequiresLoadComplete) != 0 || IsContainerControlDesignerUI;
@@ -334,7 +334,7 @@ namespace SelleZo.Sequence.Forms.Design
                 // through regions instead.
                 Control.Controls.Clear();
             }
-            else if (!((System.Web.UI.Design.ControlDesigner)ControlDesigner).ReadOnly)
+            else if (!ControlDesigner.ReadOnly)
             {
                 // A writable control that parses its children as controls, not as properties, is
                 // given the container designer UI.
@@ -378,7 +378,7 @@ namespace SelleZo.Sequence.Forms.Design
                     {
                         displayedRegionAdapters.Clear();
                     }
-                    System.Web.UI.Design.ControlDesigner controlDesigner = (System.Web.UI.Design.ControlDesigner)ControlDesigner;
+                    System.Web.UI.Design.ControlDesigner controlDesigner = ControlDesigner;
                     // The rendering comes from the first source that applies: a custom-paint
                     // placeholder, then the template UI, then the container UI, then the control's
                     // own designer.
@@ -739,7 +739,7 @@ namespace SelleZo.Sequence.Forms.Design
 
         protected internal virtual void OnComponentChanging(object sender, ComponentChangingEventArgs ce)
         {
-            ((System.Web.UI.Design.ControlDesigner)ControlDesigner).OnComponentChanging(sender, ce);
+            ControlDesigner.OnComponentChanging(sender, ce);
         }
 
         protected internal virtual void OnComponentChanged(object sender, ComponentChangedEventArgs ce)
@@ -751,7 +751,7 @@ namespace SelleZo.Sequence.Forms.Design
                 // Remembers whether the control was dirty before the change, or was made dirty by
                 // the control designer while handling it.
                 bool markupDirty = isDirty;
-                ((System.Web.UI.Design.ControlDesigner)ControlDesigner).OnComponentChanged(sender, ce);
+                ControlDesigner.OnComponentChanged(sender, ce);
                 markupDirty = (markupDirty || isDirty);
                 PropertyDescriptor propertyDescriptor = ce.Member as PropertyDescriptor;
                 bool regenerateMarkup = false;
@@ -949,7 +949,7 @@ namespace SelleZo.Sequence.Forms.Design
         {
             if (ControlDesigner != null)
             {
-                string persistenceContent = ((System.Web.UI.Design.ControlDesigner)ControlDesigner).GetPersistenceContent();
+                string persistenceContent = ControlDesigner.GetPersistenceContent();
                 if (persistenceContent != null)
                 {
                     ((IControlDesignerTag)this).SetContent(persistenceContent);

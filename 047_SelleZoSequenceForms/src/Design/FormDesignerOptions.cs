@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.Forms.Design {
         #region Design Time UI (legacy)
         public byte DisplayMode {
             get {
-                return Get<byte>("DisplayMode", (byte)0);
+                return Get<byte>("DisplayMode", 0);
             }
             set {
                 Set<byte>("DisplayMode", value);
@@ -109,7 +109,7 @@ namespace SelleZo.Sequence.Forms.Design {
         #region Design Time UI
         public byte PropertyGridSort {
             get {
-                return Get<byte>("PropertyGridSort", (byte)0);
+                return Get<byte>("PropertyGridSort", 0);
             }
             set {
                 Set<byte>("PropertyGridSort", value);

@@ -769,11 +769,9 @@ namespace SelleZo.Sequence.Forms.Design.Web
                 }
 
                 EntityDataModel dataModel;
-                // The cast assumes the provider returns a DataModel instance. Any other
-                // EntityDataModel type throws InvalidCastException.
                 using (IComponentEditContext editContext = dataModelProvider.RequestEditContext(designerHost, out dataModel))
                 {
-                    ((DataModel)dataModel).EntityModelFragment = fragment.ToString();
+                    dataModel.EntityModelFragment = fragment.ToString();
                     editContext.SubmitChanges();
                 }
                 return true;

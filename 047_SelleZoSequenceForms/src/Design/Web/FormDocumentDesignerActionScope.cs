@@ -196,7 +196,7 @@ namespace SelleZo.Sequence.Forms.Design.Web
 
 		private void OnElementRemoving(object sender, FormElementEventArgs e)
 		{
-			e.State[REMOVING_ELEMENT_ID] = (string)e.Element.DesignerId;
+			e.State[REMOVING_ELEMENT_ID] = e.Element.DesignerId;
 		}
 
 		private void OnElementRemoved(object sender, FormElementEventArgs e)
@@ -210,7 +210,7 @@ namespace SelleZo.Sequence.Forms.Design.Web
 
 		private void OnElementMoving(object sender, FormDocumentFragmentEventArgs e)
 		{
-			e.State[MOVING_ELEMENT_ID] = (string)e.Element.DesignerId;
+			e.State[MOVING_ELEMENT_ID] = e.Element.DesignerId;
 		}
 
 		private void OnElementMoved(object sender, FormDocumentFragmentEventArgs e)

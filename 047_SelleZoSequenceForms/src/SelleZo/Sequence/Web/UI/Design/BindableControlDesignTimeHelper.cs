@@ -87,7 +87,7 @@ namespace SelleZo.Sequence.Web.UI.Design
         /// </summary>
         internal static string GetElementName(ControlDesignerAdapter adapter) {
             string name = string.Empty;
-            ControlDesigner controlDesigner = adapter.ControlDesigner as ControlDesigner;
+            ControlDesigner controlDesigner = adapter.ControlDesigner;
             if(controlDesigner != null) {
                 name = controlDesigner.ID;
             }
