@@ -40,8 +40,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
             StringBuilder additionalMarkup = new StringBuilder();
             string controlTypeName = "Literal";
             string tagPrefix = "asp";
-            // The cast selects the DataField of the bound column base type.
-            string dataField = ((GridBoundColumn)this.DateTimeColumn).DataField;
+            string dataField = this.DateTimeColumn.DataField;
 
             // The picker type picks the edit control; an unknown value falls back to DatePicker.
             if (isEditTemplate)

@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
             // Display uses a Literal and edit uses the sq masked text box.
             string controlTypeName = isEditTemplate ? "MaskedTextBox" : "Literal";
             string tagPrefix = isEditTemplate ? "sq" : "asp";
-            string dataField = ((GridBoundColumn)this.MaskedColumn).DataField;
+            string dataField = this.MaskedColumn.DataField;
 
             builder.AppendFormat("<{0}:{1} runat=\"server\"", tagPrefix, controlTypeName);
             // The inherited encoding writes Mode="Encode" only on the Literal, and only when

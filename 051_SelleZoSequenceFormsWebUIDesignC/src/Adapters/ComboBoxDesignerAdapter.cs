@@ -169,7 +169,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
 
                     string designerActionStateCallback = GetClientDesignerActionStateCallback();
 
-                    string dataSourceQueryName = GetDataSourceQueryName(((HtmlControlDesignerAdapter)controlDesigner).ControlDesigner);
+                    string dataSourceQueryName = GetDataSourceQueryName(controlDesigner.ControlDesigner);
 
                     // The $elementid$ and $relatedelementid$ tokens are passed through literally
                     // for the client side to fill in. When there is no state callback, the literal
@@ -418,9 +418,9 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls.Adapters
 		/// </summary>
 		private string GetDataSourceControlName()
 		{
-			if (((HtmlControlDesignerAdapter)this.adapter).ControlDesigner is DataBoundControlDesigner)
+			if (this.adapter.ControlDesigner is DataBoundControlDesigner)
 			{
-				var dataSourceDesigner = (DataBoundControlDesigner)((HtmlControlDesignerAdapter)this.adapter).ControlDesigner;
+				var dataSourceDesigner = (DataBoundControlDesigner)this.adapter.ControlDesigner;
 				if (dataSourceDesigner.DesignerView != null && dataSourceDesigner.DesignerView.Schema != null)
 				{
 					var entityDataSourceViewSchema = dataSourceDesigner.DesignerView.Schema as IEntityDataSourceViewSchema;
