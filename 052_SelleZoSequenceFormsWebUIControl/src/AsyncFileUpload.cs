@@ -802,7 +802,7 @@ document.getElementById('{0}').dispose = function() {{
 
 			if (!result)
 			{
-				ErrorMessage = string.Format(((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager().GetString("MsgFileUploadFieldFileSizeValidationMessage"), Path.GetExtension(fileName), Path.GetFileName(fileName));
+				ErrorMessage = string.Format(WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager().GetString("MsgFileUploadFieldFileSizeValidationMessage"), Path.GetExtension(fileName), Path.GetFileName(fileName));
 				return result;
 			}
 
@@ -844,7 +844,7 @@ document.getElementById('{0}').dispose = function() {{
 			if (!result)
 			{
 				ErrorMessage =
-					String.Format(((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager().GetString("MsgFileUploadFieldMimeTypeValidationExtensionMessage"),
+					String.Format(WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager().GetString("MsgFileUploadFieldMimeTypeValidationExtensionMessage"),
 						Path.GetExtension(fileName), Path.GetFileName(fileName));
 			}
 			else
@@ -878,7 +878,7 @@ document.getElementById('{0}').dispose = function() {{
 			if (!result)
 			{
 				ErrorMessage =
-					String.Format(((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager().GetString("MsgFileUploadFieldMimeTypeValidationExtensionMessage"),
+					String.Format(WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager().GetString("MsgFileUploadFieldMimeTypeValidationExtensionMessage"),
 						Path.GetExtension(fileName), Path.GetFileName(fileName));
 			}
 			else

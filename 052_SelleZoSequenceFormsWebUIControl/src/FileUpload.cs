@@ -353,7 +353,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             {
                 // Resources come from the workflow engine's global resource manager; the size
                 // message takes the file name as {0}.
-                var resourceManager = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager();
+                var resourceManager = WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager();
                 // It has to be this string that exactly renders in a server side for no match also the user sees it in client side as well ....
                 ErrorMessage = String.Format(resourceManager.GetString("MsgFileUploadFieldFileSizeValidationMessage"),
                     Path.GetFileName(fileName));
@@ -372,7 +372,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             bool isValidExtension = base.IsValidExtension(file);
             if (!isValidExtension)
             {
-                var resourceManager = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager();
+                var resourceManager = WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager();
                 // It has to be this string that exactly renders in a server side for no match also the user sees it in client side as well ....
                 ErrorMessage = String.Format(resourceManager.GetString("MsgFileUploadFieldMimeTypeValidationExtensionMessage"),
                     Path.GetExtension(fileName), Path.GetFileName(fileName));
@@ -398,7 +398,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             }
             if (!isValidMimeType)
             {
-                var resourceManager = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager();
+                var resourceManager = WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager();
                 // It has to be this string that exactly renders in a server side for no match also the user sees it in client side as well.
                 ErrorMessage = String.Format(
                     resourceManager.GetString("MsgFileUploadFieldMimeTypeValidationExtensionMessage"), Path.GetExtension(fileName),

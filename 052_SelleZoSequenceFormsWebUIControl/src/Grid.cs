@@ -348,7 +348,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
     {
       // Columns are switched by their ColumnType name, so a column of the same name from either
       // namespace reaches the same case.
-      switch ((string)column.ColumnType)
+      switch (column.ColumnType)
       {
         case "GridDateTimeColumn":
           var dateTimeColumn = column as GridDateTimeColumn;

@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Forms.Web.UI.Controls
             control.Parent.Controls.Add(replacement);
             replacement.ID = control.ID;
             // bool.ToString gives "True" or "False" as the exported text.
-            replacement.Text = ((SelleZo.Rad.Web.UI.ButtonBase.CheckableButton)(CheckBox)control).Checked.ToString();
+            replacement.Text = ((CheckBox)control).Checked.ToString();
             control.Parent.Controls.Remove(control);
         }
 
