@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
             UIGenerationContext context = (UIGenerationContext)Session["UIGenerationContext"];
             PropertyUIBuilder propertyInfo = context.Property;
             string controlId = context.DefineControl(propertyInfo.Name);
-            EntityAssociation relatedQuery = propertyInfo.EntityProperty.IsAssociation ? (EntityAssociation)propertyInfo.EntityProperty.Association : null;
+            EntityAssociation relatedQuery = propertyInfo.EntityProperty.IsAssociation ? propertyInfo.EntityProperty.Association : null;
             context.GeneratedControlID = controlId;
 
             string dataSourceId = null;
