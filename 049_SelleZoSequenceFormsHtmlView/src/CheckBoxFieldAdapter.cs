@@ -12,9 +12,9 @@ namespace SelleZo.Sequence.Forms.HtmlView
         /// <param name="row">The row.</param>
         public override void Save(HtmlFormDataReader reader, FormInstanceRow row)
         {
-            // The cast to IInputField selects the row's instance of this field; the stored value
+            // The row's instance of this field is taken; the stored value
             // comes straight from the submitted input, with no conversion.
-            var field = row.Field<InputFieldInstance>((IInputField)this.Field);
+            var field = row.Field<InputFieldInstance>(this.Field);
 
             field.Value = reader.GetValue(this.InputFieldName);
         }

@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
         {
            // Precedence is a new upload first, then a cleared input, then a kept default; only the
            // first that applies changes the field.
-           var field = row.Field<FileUploadFieldInstance>((IInputField)this.Field);
+           var field = row.Field<FileUploadFieldInstance>(this.Field);
             // save attachment
            AttachmentInfo attachment = reader.GetAttachment(InputFieldName);
            if (attachment != null)

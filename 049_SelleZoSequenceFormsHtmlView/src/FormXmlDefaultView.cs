@@ -644,7 +644,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 			// more than one table.
 			using (IDataReader sourceReader = (IDataReader)executor.ExecuteWithRelations(filter, string.Format("[{0}].[{1}]", dataSource.TableName, field.DataSortField)))
 			{
-				EnumerateDataReader(writer, sourceReader, (ListField)field, selectedValue);
+				EnumerateDataReader(writer, sourceReader, field, selectedValue);
 			}
 		}
 
@@ -700,7 +700,7 @@ namespace SelleZo.Sequence.Forms.HtmlView
 
 			sourceSet = (DataSet)executor.ExecuteWithRelations(filter, string.Format("[{0}].[{1}]", dataSource.TableName, field.DataSortField));
 
-			EnumerateDataSet(writer, sourceSet, (ListField)field, selectedValue);
+			EnumerateDataSet(writer, sourceSet, field, selectedValue);
 		}
 		#endregion
 

@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Forms.HtmlView.Expressions
 		/// </summary>
 		public override Expression Normalize(Expression expression, ExpressionParseContext context)
 		{
-			var form = context.Form as Form;
+			var form = context.Form;
 			if (form != null)
 			{
 				var methodCall = expression as MethodCallExpression;
