@@ -1,5 +1,4 @@
-// The controls of ChartControl.ascx that the code-behind uses; the first commit has the code-behind
-// without its designer file, so the fields are declared here with the types their uses need.
+// The controls of ChartControl.ascx that the code-behind uses, declared with the types their uses need.
 namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
 {
     public partial class ChartControl
