@@ -4,7 +4,7 @@ namespace SelleZo.Sequence.UXStudio.DataModel
 {
     /// <summary>
     /// A node of the data model toolbox's tree: a query, a template or a property of the form's data
-    /// model, which can be disabled. Written from its subclasses; no part holds it.
+    /// model, which can be disabled.
     /// </summary>
     public class ListBoxTreeNode : TreeNode
     {

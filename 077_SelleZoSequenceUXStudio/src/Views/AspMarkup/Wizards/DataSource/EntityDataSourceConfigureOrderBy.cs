@@ -8,8 +8,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
 {
     /// <summary>
     /// Manages the Order By wizard page of the EntityDataSourceWizard: up to three sort keys ("Name ASC,
-    /// Total DESC"), each a field of the data source's query and a direction. Written from the page and
-    /// its editor; no part holds it.
+    /// Total DESC"), each a field of the data source's query and a direction.
     /// </summary>
     internal class EntityDataSourceConfigureOrderBy : IEntityDataSourceConfigureOrderBy
     {

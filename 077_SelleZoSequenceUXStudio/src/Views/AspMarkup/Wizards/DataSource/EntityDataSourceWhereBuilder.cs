@@ -11,8 +11,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
     /// <summary>
     /// Reads a data source's where clause into the where page's statement, and lists the fields the
     /// page offers. The page writes statements as "Field op @Parameter" joined by " &amp;&amp; "
-    /// (EntityDataSourceWhereStatement.ToString); that is the form read back. Written from the where
-    /// page; no part holds it.
+    /// (EntityDataSourceWhereStatement.ToString); that is the form read back.
     /// </summary>
     internal sealed class EntityDataSourceWhereBuilder
     {
