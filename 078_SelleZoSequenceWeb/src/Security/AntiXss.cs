@@ -91,7 +91,7 @@ namespace SelleZo.Sequence.Web.Security
         /// <summary>
         /// Encodes <paramref name="input"/> for a URL's query or path: the same characters stay as for
         /// script, except the space; every other one becomes %XX of its UTF-8 bytes. Null gives an
-        /// empty string. Written from 039's callers.
+        /// empty string.
         /// </summary>
         public static string UrlEncode(this string input)
         {
@@ -117,8 +117,7 @@ namespace SelleZo.Sequence.Web.Security
 
         /// <summary>
         /// Encodes <paramref name="input"/> for a CSS value: letters and digits stay; every other
-        /// character becomes a CSS escape (\XXXXXX). Null gives an empty string. Written from 039's
-        /// callers.
+        /// character becomes a CSS escape (\XXXXXX). Null gives an empty string.
         /// </summary>
         public static string CssEncode(string input)
         {
