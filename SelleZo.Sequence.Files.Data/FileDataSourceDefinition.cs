@@ -8,8 +8,8 @@ namespace SelleZo.Sequence.Files.Data
 {
     /// <summary>
     /// A data model's data source over a file: the file definition (CSV, ...) says how the records are
-    /// laid out, the file name expression says which file is read. Written from the file data designer's
-    /// callers (043): it sets FileDefinition, FileName, ConnectionName and RelativePath.
+    /// laid out, the file name expression says which file is read. The file data designer (043) sets
+    /// FileDefinition, FileName, ConnectionName and RelativePath.
     /// </summary>
     [Serializable]
     public class FileDataSourceDefinition : DataSourceDefinition

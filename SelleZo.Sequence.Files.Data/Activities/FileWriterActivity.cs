@@ -12,9 +12,8 @@ namespace SelleZo.Sequence.Files.Data.Activities
 {
     /// <summary>
     /// The activity that writes the records of a source query to a file laid out by a file definition.
-    /// Written from the file data designer's callers (043): the wizard sets its file data source
-    /// (definition and file name), the source query and the query's field assignments. Its type id is
-    /// chosen here; the code holds none.
+    /// The file data designer's wizard (043) sets its file data source (definition and file name), the
+    /// source query and the query's field assignments.
     /// </summary>
     [Serializable]
     [ActivityMetadata("{3C8E5B71-6F2A-4D19-B0E4-9A7D1C25F843}", "File Writer")]

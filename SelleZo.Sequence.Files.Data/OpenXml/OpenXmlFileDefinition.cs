@@ -18,8 +18,8 @@ namespace SelleZo.Sequence.Files.Data.OpenXml
 
     /// <summary>
     /// The definition of a spreadsheet (Open XML) file: the sheet, whether the first row holds the
-    /// headers, what is done with characters a cell cannot hold, and the fields. Written from the file
-    /// data designer's callers (043); it reads and writes workbooks through DocumentFormat.OpenXml.
+    /// headers, what is done with characters a cell cannot hold, and the fields. It reads and
+    /// writes workbooks through DocumentFormat.OpenXml.
     /// </summary>
     [Serializable]
     public class OpenXmlFileDefinition : FileDefinition
