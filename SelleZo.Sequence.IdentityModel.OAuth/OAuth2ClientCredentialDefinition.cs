@@ -10,8 +10,8 @@ namespace SelleZo.Sequence.IdentityModel.OAuth
 {
     /// <summary>
     /// A credential that signs in as an application with the OAuth 2.0 client-credentials grant
-    /// (written from its callers: the core's credential factory loads it by name, the Graph mail
-    /// listener asks it for a bearer token). The stored credential's user name is the client id, its
+    /// (the core's credential factory loads it by name, the Graph mail listener asks it for a bearer
+    /// token). The stored credential's user name is the client id, its
     /// password the client secret, its credential string "TokenEndpoint=…;Scope=…".
     /// </summary>
     [ComponentController(typeof(OAuth2ClientCredentialDefinitionFactory), typeof(ICredentialDefinitionFactory))]
