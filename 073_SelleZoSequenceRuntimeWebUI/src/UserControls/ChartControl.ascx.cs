@@ -1649,16 +1649,16 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                 colors.AddRange(Palette.Default.GetColors());
             }
 
-            var str = new StringBuilder();
+            var hexColors = new StringBuilder();
             foreach (var color in colors)
             {
                 // ToArgb gives AARRGGBB in hex, and Substring(2) drops the alpha byte. For
                 // example, opaque red FFFF0000 becomes "FF0000". The result ends with a trailing
                 // comma.
-                str.AppendFormat("{0},", color.ToArgb().ToString("X").Substring(2));
+                hexColors.AppendFormat("{0},", color.ToArgb().ToString("X").Substring(2));
             }
 
-            return str.ToString();
+            return hexColors.ToString();
         }
 
         private void GetDisplayParameter(XmlNode node, string key, string nodeAttribue)

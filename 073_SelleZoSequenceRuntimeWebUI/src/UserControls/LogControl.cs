@@ -115,24 +115,24 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
 
         private string GetActionString(long workflowInstanceId, IWorkflowLogFormatter formatter, string actionKey, object[] arguments)
         {
-            string str = null;
-            string s = RsManager.GetString(actionKey);
+            string actionText = null;
+            string format = RsManager.GetString(actionKey);
 
             // The instance is looked up even when no formatter uses it, so each node costs one
             // lookup.
             var wfInstance = WorkflowRuntime.Engine.GetService<IWorkflowExecutionService>().GetWorkflowInstance(workflowInstanceId);
             if (formatter != null)
             {
-                str = formatter.Format(null, s, wfInstance, arguments);
+                actionText = formatter.Format(null, format, wfInstance, arguments);
             }
             else
             {
-                str = string.Format(s, arguments);
+                actionText = string.Format(format, arguments);
             }
 
             // Encoded because the text goes into tree node markup; the user name and date are
             // encoded separately when rendered.
-            return HttpUtility.HtmlEncode(str);
+            return HttpUtility.HtmlEncode(actionText);
         }
 
         /// <summary>
