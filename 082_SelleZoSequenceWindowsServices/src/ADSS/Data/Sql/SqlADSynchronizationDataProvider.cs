@@ -672,19 +672,19 @@ Domain: {domain}");
                 // failing user never stops the caller from handling the next object.
                 if (e is SqlException && e.Message.IndexOf("UNIQUE KEY") != -1)
                 {
-                    string str = "SelleZo Sequence Active Directory Synchronization Service.\n" +
+                    string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                         e.Message + "\n" + "User object\nUsername: " + de.Properties["sAMAccountName"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                         "\nDomain: " + domain + "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(str);
+                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
                 }
                 else
                 {
-                    string str = "SelleZo Sequence Active Directory Synchronization Service.\n" +
+                    string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                         e.Message + "\n" + "User object\nUsername: " + de.Properties["sAMAccountName"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                          "\nDomain: " + domain + "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(str);
+                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
                 }
             }
             finally
@@ -1062,11 +1062,11 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             }
             catch (Exception e)
             {
-                string str = "SelleZo Sequence Active Directory Synchronization Service.\n" +
+                string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                         e.Message + "\n" + "OU or Domain object\nName: " + de.Properties["name"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                          "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(str);
+                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
             }
             finally
             {
@@ -1402,11 +1402,11 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             }
             catch (Exception e)
             {
-                string str = "SelleZo Sequence Active Directory Synchronization Service.\n" +
+                string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                         e.Message + "\n" + "Group object\nName: " + de.Properties["name"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                          "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(str);
+                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
             }
             finally
             {
@@ -2555,9 +2555,9 @@ IF @@ERROR <> 0 GOTO IERROR
             }
             catch (Exception e)
             {
-                string str = "SelleZo Sequence Active Directory Synchronization Service.\n" +
+                string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                     e.Message + "\n" + e.StackTrace + "\n" + builder.ToString();
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(str);
+                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
             }
             finally
             {
@@ -2579,9 +2579,9 @@ IF @@ERROR <> 0 GOTO IERROR
             }
             catch (Exception e)
             {
-                string str = "SelleZo Sequence Active Directory Synchronization Service.\n" +
+                string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                    e.Message + "\n" + e.StackTrace + "\n";
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(str);
+                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
             }
         }
 
