@@ -270,7 +270,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Data.Sql
                     if (image != null && image.ContentLength > 102400)
                     {
                         image = null;
-                        ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData(
+                        DiagnosticUtility.Runtime.TraceInformationData(
                             $@"User's picture size exceeds 100KB. The picture will not be synchronized for this user.
 Username: {de.Properties["sAMAccountName"].Value}
 objectGUID: {de.Guid}
@@ -285,7 +285,7 @@ Domain: {domain}");
                     // characters replaced by underscores, matching the @names written into the
                     // SQL.
                     lstNames.Add(CreateDbParameter(property, de, apostrophe));
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData($"SQL Parameter has been created for '{property.PropertyName}' property of the user object.");
+                    DiagnosticUtility.Runtime.TraceInformationData($"SQL Parameter has been created for '{property.PropertyName}' property of the user object.");
 
                     switch (property.PropertyName)
                     {
@@ -356,7 +356,7 @@ Domain: {domain}");
                                 }
                                 else
                                 {
-                                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(
+                                    DiagnosticUtility.Runtime.TraceErrorData(
                                         $@"Failed to calculate user's location. The user will not be added to organizational structure.
 Username: {de.Properties["sAMAccountName"].Value}
 objectGUID: {de.Guid}
@@ -635,7 +635,7 @@ Domain: {domain}");
             // both guards are false and the batch changes nothing.
             builderUpdate.Append(builderInsert.ToString());
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("INSERT and UPDATE queries of user object has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("INSERT and UPDATE queries of user object has been generated.");
 
             builderInsert = null;
 
@@ -649,17 +649,17 @@ Domain: {domain}");
                 {
                     this.AddTemporaryADUser(filter.Id, de.Guid);
 
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("User object has been added to the current synchonized users list.");
+                    DiagnosticUtility.Runtime.TraceInformationData("User object has been added to the current synchonized users list.");
                 }
 
                 if (filter.Insert || filter.Update)
                 {
                     this.ExecuteTextQuery(builderUpdate.ToString(), lstNames);
 
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("INSERT and UPDATE queries of user object has been successfully executed.");
+                    DiagnosticUtility.Runtime.TraceInformationData("INSERT and UPDATE queries of user object has been successfully executed.");
                 }
 
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData(
+                DiagnosticUtility.Runtime.TraceInformationData(
                     $@"User object has been handled successfully.
 Username: {de.Properties["sAMAccountName"].Value}
 objectGUID: {de.Guid}
@@ -676,7 +676,7 @@ Domain: {domain}");
                         e.Message + "\n" + "User object\nUsername: " + de.Properties["sAMAccountName"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                         "\nDomain: " + domain + "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
+                    DiagnosticUtility.Runtime.TraceErrorData(errorData);
                 }
                 else
                 {
@@ -684,7 +684,7 @@ Domain: {domain}");
                         e.Message + "\n" + "User object\nUsername: " + de.Properties["sAMAccountName"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                          "\nDomain: " + domain + "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
+                    DiagnosticUtility.Runtime.TraceErrorData(errorData);
                 }
             }
             finally
@@ -767,7 +767,7 @@ The domain or organization with name '{de.Properties["name"].Value}' was not upd
             foreach (ADProperty property in organizationProperties)
             {
                 parameters.Add(CreateDbParameter(property, de, apostrophe));
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData($"SQL Parameter has been created for '{property.PropertyName}' property of the Domain or OrganizationUnit object.");
+                DiagnosticUtility.Runtime.TraceInformationData($"SQL Parameter has been created for '{property.PropertyName}' property of the Domain or OrganizationUnit object.");
 
                 switch (property.PropertyName)
                 {
@@ -1034,7 +1034,7 @@ The domain or organization with name '{de.Properties["name"].Value}' was not upd
 
             builderUpdate.Append(builderInsert.ToString());
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("INSERT and UPDATE queries of Domain or OrganizationUnit object has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("INSERT and UPDATE queries of Domain or OrganizationUnit object has been generated.");
 
             builderInsert = null;
 
@@ -1044,17 +1044,17 @@ The domain or organization with name '{de.Properties["name"].Value}' was not upd
                 {
                     this.AddTemporaryADOrganization(filter.Id, de.Guid, false);
 
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("Domain or OrganizationUnit object has been added to the current synchonized Domain and OrganizationUnits list.");
+                    DiagnosticUtility.Runtime.TraceInformationData("Domain or OrganizationUnit object has been added to the current synchonized Domain and OrganizationUnits list.");
                 }
 
                 if (filter.Insert || filter.Update)
                 {
                     this.ExecuteTextQuery(builderUpdate.ToString(), parameters);
 
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("INSERT and UPDATE queries of Domain or OrganizationUnit object has been successfully executed.");
+                    DiagnosticUtility.Runtime.TraceInformationData("INSERT and UPDATE queries of Domain or OrganizationUnit object has been successfully executed.");
                 }
 
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData(
+                DiagnosticUtility.Runtime.TraceInformationData(
                     $@"Domain or OrganizationUnit object has been handled successfully.
 Name: {de.Properties["name"].Value}
 objectGUID: {de.Guid}
@@ -1066,7 +1066,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
                         e.Message + "\n" + "OU or Domain object\nName: " + de.Properties["name"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                          "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
+                DiagnosticUtility.Runtime.TraceErrorData(errorData);
             }
             finally
             {
@@ -1180,7 +1180,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
             foreach (ADProperty property in organizationProperties)
             {
                 parameters[count] = CreateDbParameter(property, de, apostrophe);
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData($"SQL Parameter has been created for '{property.PropertyName}' property of the Group object.");
+                DiagnosticUtility.Runtime.TraceInformationData($"SQL Parameter has been created for '{property.PropertyName}' property of the Group object.");
 
                 switch (property.PropertyName)
                 {
@@ -1374,7 +1374,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
 
             builderUpdate.Append(builderInsert.ToString());
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("INSERT and UPDATE queries of Group object has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("INSERT and UPDATE queries of Group object has been generated.");
 
             builderInsert = null;
 
@@ -1384,17 +1384,17 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
                 {
                     this.AddTemporaryADOrganization(filter.Id, de.Guid, true);
 
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("Group object has been added to the current synchonized Domain and OrganizationUnits list.");
+                    DiagnosticUtility.Runtime.TraceInformationData("Group object has been added to the current synchonized Domain and OrganizationUnits list.");
                 }
 
                 if (filter.Insert || filter.Update)
                 {
                     this.ExecuteTextQuery(builderUpdate.ToString(), parameters);
 
-                    ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("INSERT and UPDATE queries of Group object has been successfully executed.");
+                    DiagnosticUtility.Runtime.TraceInformationData("INSERT and UPDATE queries of Group object has been successfully executed.");
                 }
 
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData(
+                DiagnosticUtility.Runtime.TraceInformationData(
                     $@"Group object has been handled successfully.
 Name: {de.Properties["name"].Value}
 objectGUID: {de.Guid}
@@ -1406,7 +1406,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
                         e.Message + "\n" + "Group object\nName: " + de.Properties["name"].Value +
                         "\nobjectGUID: " + de.Guid + "\ndistinguishedName: " + de.Properties["distinguishedName"].Value +
                          "\n" + e.StackTrace + "\n" + builderUpdate.ToString();
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
+                DiagnosticUtility.Runtime.TraceErrorData(errorData);
             }
             finally
             {
@@ -1428,7 +1428,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
         /// <param name="apostrophe">The apostrophe.</param>
         protected override DbParameter CreateDbParameter(ADProperty property, DirectoryEntry de, string apostrophe)
         {
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData($"Creating Sql parameter for property '{property.PropertyName}'");
+            DiagnosticUtility.Runtime.TraceInformationData($"Creating Sql parameter for property '{property.PropertyName}'");
 
             Regex regex = new Regex(@"\W");
             string paramName = "@" + (regex.Replace(property.PropertyName, @"_"));
@@ -1502,7 +1502,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
                 propValue = FixPropertyValue(property, null, dbType, size);
             }
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData($"The value of the property '{property.PropertyName}' was retrieved.");
+            DiagnosticUtility.Runtime.TraceInformationData($"The value of the property '{property.PropertyName}' was retrieved.");
 
             return new SqlParameter()
             {
@@ -2375,7 +2375,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
 
             var prmADFilterID = new SqlParameter("@ADFilterID", SqlDbType.Int, 4) { Value = filterId };
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query has been generated.");
 
             this.ExecuteTextQuery(builder.ToString(), prmADFilterID);
         }
@@ -2548,7 +2548,7 @@ IF @@ERROR <> 0 GOTO IERROR
             builder.Append("IERROR:\n	ROLLBACK TRAN\nRETURN\n\n");
             try
             {
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("Bulk query has been generated.");
+                DiagnosticUtility.Runtime.TraceInformationData("Bulk query has been generated.");
 
                 // The batch has no parameters, so the params overload runs with an empty array.
                 this.ExecuteTextQuery(builder.ToString());
@@ -2557,7 +2557,7 @@ IF @@ERROR <> 0 GOTO IERROR
             {
                 string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                     e.Message + "\n" + e.StackTrace + "\n" + builder.ToString();
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
+                DiagnosticUtility.Runtime.TraceErrorData(errorData);
             }
             finally
             {
@@ -2581,7 +2581,7 @@ IF @@ERROR <> 0 GOTO IERROR
             {
                 string errorData = "SelleZo Sequence Active Directory Synchronization Service.\n" +
                    e.Message + "\n" + e.StackTrace + "\n";
-                ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(errorData);
+                DiagnosticUtility.Runtime.TraceErrorData(errorData);
             }
         }
 
@@ -2671,11 +2671,11 @@ IF @@ERROR <> 0 GOTO IERROR
             prms[1].Value = username;
             prms[2].Value = filterId;
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query of user object has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query of user object has been generated.");
 
             this.ExecuteTextQuery(queryBuilder.ToString(), prms);
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query of user object has been successfully executed.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query of user object has been successfully executed.");
         }
 
         /// <summary>
@@ -2733,11 +2733,11 @@ IF @@ERROR <> 0 GOTO IERROR
             prmObjectGuid.Value = objectGuid;
             prmFilterId.Value = filterId;
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query of Domain or OrganizationUnit object has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query of Domain or OrganizationUnit object has been generated.");
 
             this.ExecuteTextQuery(queryBuilder.ToString(), prmObjectGuid, prmFilterId);
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query of Domain or OrganizationUnit object has been successfully executed.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query of Domain or OrganizationUnit object has been successfully executed.");
         }
 
         /// <summary>
@@ -2832,11 +2832,11 @@ IF @@ERROR <> 0 GOTO IERROR
             prmObjectGuid.Value = objectGuid;
             prmFilterId.Value = filterId;
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query of group object has been generated.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query of group object has been generated.");
 
             this.ExecuteTextQuery(queryBuilder.ToString(), prmObjectGuid, prmFilterId);
 
-            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData("DELETE query of group object has been successfully executed.");
+            DiagnosticUtility.Runtime.TraceInformationData("DELETE query of group object has been successfully executed.");
         }
 
         /// <summary>
@@ -3075,7 +3075,7 @@ IF @@ERROR <> 0 GOTO IERROR
                         if (image != null && image.ContentLength > 102400)
                         {
                             image = null;
-                            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData(
+                            DiagnosticUtility.Runtime.TraceInformationData(
                                 $@"User's picture size exceeds 100KB. The picture will not be synchronized for this user.
 Username: {de.Properties["sAMAccountName"].Value}
 objectGUID: {de.Guid}
@@ -3159,7 +3159,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
 
                 if (emailAddr != null && !emailAddressRegex.IsMatch(emailAddr))
                 {
-                    (DiagnosticUtility.Runtime as WorkflowEngineTrace).TraceInformationData($"MailNickName '{ emailAddr }' is not a valid e-mail address.");
+                    DiagnosticUtility.Runtime.TraceInformationData($"MailNickName '{ emailAddr }' is not a valid e-mail address.");
                     emailAddr = null;
                 }
 
@@ -3194,7 +3194,7 @@ distinguishedName: {de.Properties["distinguishedName"].Value}");
                         if (image != null && image.ContentLength > 102400)
                         {
                             image = null;
-                            ((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceInformationData(
+                            DiagnosticUtility.Runtime.TraceInformationData(
                                 $@"User's picture size exceeds 100KB. The picture will not be synchronized for this user.
 Username: {azureUser.UserPrincipalName}
 objectGUID: {(azureUser as IDirectoryObject).ObjectId}");
