@@ -25,12 +25,12 @@ namespace SelleZo.Sequence.Web
                 {
                     case 1:
 
-                        ProcessUser(arguments.MemeberInfoId, xmlWriter);
+                        ProcessUser(arguments.MemberInfoId, xmlWriter);
                         break;
 
                     default:
 
-                        ProcessGroup(arguments.MemeberInfoId, xmlWriter);
+                        ProcessGroup(arguments.MemberInfoId, xmlWriter);
                         break;
 
                 }
@@ -84,7 +84,7 @@ namespace SelleZo.Sequence.Web
         private class MemberInfoDetailsHttpHandlerArguments
         {
             private int memberInfoType;
-            private int memeberInfoId;
+            private int memberInfoId;
 
             private MemberInfoDetailsHttpHandlerArguments()
             {
@@ -95,16 +95,16 @@ namespace SelleZo.Sequence.Web
                 get { return memberInfoType; }
             }
 
-            internal int MemeberInfoId
+            internal int MemberInfoId
             {
-                get { return memeberInfoId; }
+                get { return memberInfoId; }
             }
 
             internal static MemberInfoDetailsHttpHandlerArguments Create(HttpContext context)
             {
                 var arguments = new MemberInfoDetailsHttpHandlerArguments();
                 arguments.memberInfoType = GetInt32(context, "__memberInfoType");
-                arguments.memeberInfoId = GetInt32(context, "__memberInfoId");
+                arguments.memberInfoId = GetInt32(context, "__memberInfoId");
                 return arguments;
             }
 
