@@ -247,17 +247,17 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 // lower case, "1" is appended so the variable cannot equal any identifier derived
                 // from the name. For example, "E1MARAM" becomes "e1maram", while "e1maram" becomes
                 // "e1maram1".
-                string @class = isd.Name.ToLower();
-                if (@class == isd.Name)
-                    @class = @class + "1";
+                string variableName = isd.Name.ToLower();
+                if (variableName == isd.Name)
+                    variableName = variableName + "1";
 
                 // Segments are matched by exact name. A segment whose name matches no definition
                 // falls through every if and is not put into any typed collection.
                 sbc.AppendFormat("\t\t\t\t\tif(segment.SegmentName == \"{0}\")\r\n", isd.Name)
                     .Append("\t\t\t\t\t{\r\n")
-                    .AppendFormat("\t\t\t\t\t\t{0} {1} = new {0}();\r\n", segmentClass, @class)
-                    .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(segment);\r\n", @class)
-                    .AppendFormat("\t\t\t\t\t\t{0}.Add({1});\r\n", isd.CollectionName, @class)
+                    .AppendFormat("\t\t\t\t\t\t{0} {1} = new {0}();\r\n", segmentClass, variableName)
+                    .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(segment);\r\n", variableName)
+                    .AppendFormat("\t\t\t\t\t\t{0}.Add({1});\r\n", isd.CollectionName, variableName)
                     .Append("\t\t\t\t\t\tcontinue;\r\n")
                     .Append("\t\t\t\t\t}\r\n\r\n");
             }
@@ -357,12 +357,12 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 .AppendLine()
                 .AppendLine("\t\t{");
 
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
             {
                 sbc.Append("\t\t\t/// <summary>\r\n")
-                    .AppendFormat("\t\t\t/// {0}\r\n", isd2.Description)
+                    .AppendFormat("\t\t\t/// {0}\r\n", childDefinition.Description)
                     .Append("\t\t\t/// </summary>\r\n")
-                    .AppendFormat("\t\t\tpublic List<{0}> {1};\r\n\r\n", isd2.ClassName, isd2.CollectionName);
+                    .AppendFormat("\t\t\tpublic List<{0}> {1};\r\n\r\n", childDefinition.ClassName, childDefinition.CollectionName);
             }
 
             // Only selected fields get a typed property. Every field, selected or not, is still
@@ -411,9 +411,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sbc.AppendLine();
 
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
             {
-                sbc.AppendFormat("\t\t\t\t{0} = new List<{1}>();\r\n", isd2.CollectionName, isd2.ClassName);
+                sbc.AppendFormat("\t\t\t\t{0} = new List<{1}>();\r\n", childDefinition.CollectionName, childDefinition.ClassName);
             }
 
             sbc.Append("\t\t\t}\r\n");
@@ -425,9 +425,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
             // This recurses through the child classes, so one call on a top-level segment fills
             // ChildSegments for the whole subtree. ChildSegments is cleared first, so repeated
             // calls rebuild it.
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
             {
-                sbc.AppendFormat("\t\t\t\tforeach({0} childSegment in {1})\r\n", isd2.ClassName, isd2.CollectionName)
+                sbc.AppendFormat("\t\t\t\tforeach({0} childSegment in {1})\r\n", childDefinition.ClassName, childDefinition.CollectionName)
                     .Append("\t\t\t\t{\r\n")
                     .Append("\t\t\t\t\tchildSegment.UpdateChildSegmentList();\r\n")
                     .Append("\t\t\t\t\tChildSegments.Add(childSegment);\r\n")
@@ -461,17 +461,17 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 sbc.AppendLine().Append("\t\t\t\tforeach(IdocSegment child in segment.ChildSegments)\r\n")
                     .Append("\t\t\t\t{\r\n");
 
-                foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+                foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
                 {
-                    string vn = isd2.Name.ToLower();
-                    if (vn == isd2.Name)
-                        vn = vn + "1";
+                    string variableName = childDefinition.Name.ToLower();
+                    if (variableName == childDefinition.Name)
+                        variableName = variableName + "1";
 
-                    sbc.AppendFormat("\t\t\t\t\tif(child.SegmentName == \"{0}\")\r\n", isd2.Name)
+                    sbc.AppendFormat("\t\t\t\t\tif(child.SegmentName == \"{0}\")\r\n", childDefinition.Name)
                         .Append("\t\t\t\t\t{\r\n")
-                        .AppendFormat("\t\t\t\t\t\t{0} {1} = new {0}();\r\n", isd2.ClassName, vn)
-                        .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(child);\r\n", vn)
-                        .AppendFormat("\t\t\t\t\t\t{0}.Add({1});\r\n", isd2.CollectionName, vn)
+                        .AppendFormat("\t\t\t\t\t\t{0} {1} = new {0}();\r\n", childDefinition.ClassName, variableName)
+                        .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(child);\r\n", variableName)
+                        .AppendFormat("\t\t\t\t\t\t{0}.Add({1});\r\n", childDefinition.CollectionName, variableName)
                         .Append("\t\t\t\t\t\tcontinue;\r\n")
                         .Append("\t\t\t\t\t}\r\n\r\n");
                 }
@@ -485,8 +485,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             // Child classes are written depth-first after their parent. They are not checked with
             // CanGenerateClass.
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
-                WriteSegmentCSharp(sbc, isd2);
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
+                WriteSegmentCSharp(sbc, childDefinition);
         }
         #endregion
 
@@ -566,14 +566,14 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 // This uses the same local-naming rule as the C# Load. Because VB identifiers are
                 // case-insensitive, the "1" suffix also keeps the local from clashing with a class
                 // whose name differs only by case.
-                string @class = isd.Name.ToLower();
-                if (@class == isd.Name)
-                    @class = @class + "1";
+                string variableName = isd.Name.ToLower();
+                if (variableName == isd.Name)
+                    variableName = variableName + "1";
 
                 sbc.AppendFormat("\t\t\t\t\tIf segment.SegmentName = \"{0}\" Then\r\n", isd.Name)
-                    .AppendFormat("\t\t\t\t\t\tDim {0} As {1} = New {1}()\r\n", @class, segmentClass)
-                    .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(segment)\r\n", @class)
-                    .AppendFormat("\t\t\t\t\t\t{0}.Add({1})\r\n", isd.CollectionName, @class)
+                    .AppendFormat("\t\t\t\t\t\tDim {0} As {1} = New {1}()\r\n", variableName, segmentClass)
+                    .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(segment)\r\n", variableName)
+                    .AppendFormat("\t\t\t\t\t\t{0}.Add({1})\r\n", isd.CollectionName, variableName)
                     .Append("\t\t\t\t\t\tContinue For\r\n")
                     .Append("\t\t\t\t\tEnd If\r\n\r\n");
             }
@@ -671,12 +671,12 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 .Append("\t\t\tInherits IdocSegment")
                 .AppendLine();
 
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
             {
                 sbc.Append("\r\n\t\t\t''' <summary>\r\n")
-                    .AppendFormat("\t\t\t''' {0}\r\n", isd2.Description)
+                    .AppendFormat("\t\t\t''' {0}\r\n", childDefinition.Description)
                     .Append("\t\t\t''' </summary>\r\n")
-                    .AppendFormat("\t\t\tPublic {0} As List(Of {1})\r\n\r\n", isd2.CollectionName, isd2.ClassName);
+                    .AppendFormat("\t\t\tPublic {0} As List(Of {1})\r\n\r\n", childDefinition.CollectionName, childDefinition.ClassName);
             }
 
             foreach (IDocSegmentFieldDefinition isfd in isd.Fields)
@@ -721,9 +721,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sbc.AppendLine();
 
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
             {
-                sbc.AppendFormat("\t\t\t\t{0} = New List(Of {1})()\r\n", isd2.CollectionName, isd2.ClassName);
+                sbc.AppendFormat("\t\t\t\t{0} = New List(Of {1})()\r\n", childDefinition.CollectionName, childDefinition.ClassName);
             }
 
             sbc.Append("\t\t\tEnd Sub\r\n\r\n");
@@ -731,9 +731,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sbc.AppendLine("\r\n\t\t\tPublic Sub UpdateChildSegmentList()");
             sbc.Append("\t\t\t\tChildSegments.Clear()\r\n");
 
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
             {
-                sbc.AppendFormat("\t\t\t\tFor Each childSegment As {0} In {1}\r\n", isd2.ClassName, isd2.CollectionName)
+                sbc.AppendFormat("\t\t\t\tFor Each childSegment As {0} In {1}\r\n", childDefinition.ClassName, childDefinition.CollectionName)
                     .Append("\t\t\t\t\tchildSegment.UpdateChildSegmentList()\r\n")
                     .Append("\t\t\t\t\tChildSegments.Add(childSegment)\r\n")
                     .Append("\t\t\t\tNext\r\n");
@@ -763,18 +763,18 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
                 sbc.AppendLine().Append("\t\t\t\tFor Each child As IdocSegment In segment.ChildSegments\r\n");
 
-                foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
+                foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
                 {
-                    string @class = isd2.Name.ToLower();
-                    if (@class == isd2.Name)
-                        @class = @class + "1";
+                    string variableName = childDefinition.Name.ToLower();
+                    if (variableName == childDefinition.Name)
+                        variableName = variableName + "1";
 
                     // The conditional carries no Then, unlike the top-level Load. The line-break
                     // rules of Visual Basic decide whether this generated code compiles.
-                    sbc.AppendFormat("\t\t\t\t\tIf child.SegmentName = \"{0}\"\r\n", isd2.Name)
-                        .AppendFormat("\t\t\t\t\t\tDim {0} As {1} = New {1}()\r\n", @class, isd2.ClassName)
-                        .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(child)\r\n", @class)
-                        .AppendFormat("\t\t\t\t\t\t{0}.Add({1})\r\n", isd2.CollectionName, @class)
+                    sbc.AppendFormat("\t\t\t\t\tIf child.SegmentName = \"{0}\"\r\n", childDefinition.Name)
+                        .AppendFormat("\t\t\t\t\t\tDim {0} As {1} = New {1}()\r\n", variableName, childDefinition.ClassName)
+                        .AppendFormat("\t\t\t\t\t\t{0}.LoadFromIdocSegment(child)\r\n", variableName)
+                        .AppendFormat("\t\t\t\t\t\t{0}.Add({1})\r\n", childDefinition.CollectionName, variableName)
                         .Append("\t\t\t\t\t\tContinue For\r\n")
                         .Append("\t\t\t\t\tEnd If\r\n\r\n");
                 }
@@ -786,8 +786,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sbc.Append("\t\tEnd Class\r\n");
 
-            foreach (IDocSegmentDefinition isd2 in isd.ChildSegments)
-                WriteSegmentVisualBasic(sbc, isd2);
+            foreach (IDocSegmentDefinition childDefinition in isd.ChildSegments)
+                WriteSegmentVisualBasic(sbc, childDefinition);
         }
         #endregion
 
