@@ -91,7 +91,7 @@ namespace SelleZo.Sequence.Web
                                             break;
 
                                         case "XML":
-                                            DbDataReader reader1 = null;
+                                            DbDataReader dataReader = null;
                                             try
                                             {
                                                 this.Response.ContentType = "text/xml";
@@ -102,14 +102,14 @@ namespace SelleZo.Sequence.Web
                                                 xmlTextWriter.WriteAttributeString("id", "xmlData");
                                                 xmlTextWriter.WriteAttributeString("name", "xmlData");
 
-                                                reader1 = sqlCmnd.ExecuteReader();
-                                                while (reader1.Read())
+                                                dataReader = sqlCmnd.ExecuteReader();
+                                                while (dataReader.Read())
                                                 {
                                                     xmlTextWriter.WriteStartElement("row");
-                                                    for (int curFieldIdx = 0; curFieldIdx < reader1.FieldCount; curFieldIdx++)
+                                                    for (int curFieldIdx = 0; curFieldIdx < dataReader.FieldCount; curFieldIdx++)
                                                     {
-                                                        xmlTextWriter.WriteStartElement(reader1.GetName(curFieldIdx));
-                                                        xmlTextWriter.WriteString(reader1[curFieldIdx].ToString());
+                                                        xmlTextWriter.WriteStartElement(dataReader.GetName(curFieldIdx));
+                                                        xmlTextWriter.WriteString(dataReader[curFieldIdx].ToString());
                                                         xmlTextWriter.WriteEndElement();
                                                     }
                                                     xmlTextWriter.WriteEndElement();
@@ -122,7 +122,7 @@ namespace SelleZo.Sequence.Web
                                             }
                                             finally
                                             {
-                                                if (reader1 != null) reader1.Close();
+                                                if (dataReader != null) dataReader.Close();
                                             }
 
                                             break;
