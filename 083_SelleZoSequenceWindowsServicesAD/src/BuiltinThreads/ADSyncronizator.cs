@@ -976,11 +976,11 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
             }
             catch (AggregateException ex)
             {
-                StringBuilder builder2 = new StringBuilder();
+                StringBuilder innerMessages = new StringBuilder();
 
                 foreach (var innerEx in ex.InnerExceptions)
                 {
-                    builder2.Append(innerEx.Message);
+                    innerMessages.Append(innerEx.Message);
                 }
 
                 string errorMessage = string.Format(
@@ -990,7 +990,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                     "\r\nNote: \"Read all groups (Group.Read.All)\" permission requires administrator consent." +
                     "\r\n{1}\r\n{2}",
                     groupObject.DisplayName,
-                    builder2.ToString(),
+                    innerMessages.ToString(),
                     ex.StackTrace);
 
                 DiagnosticUtility.Runtime.TraceErrorData(errorMessage.ToString());
