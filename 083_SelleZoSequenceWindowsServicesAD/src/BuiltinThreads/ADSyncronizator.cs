@@ -993,7 +993,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                     innerMessages.ToString(),
                     ex.StackTrace);
 
-                DiagnosticUtility.Runtime.TraceErrorData(errorMessage.ToString());
+                DiagnosticUtility.Runtime.TraceErrorData(errorMessage);
             }
 
             return builder.ToString();
