@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads
                                         // Column values are copied by name, so every source column
                                         // must also exist in the destination table, or the
                                         // assignment throws and the row is logged.
-                                        var parameters = (((DataBoundActivity)(dbListener)).DataSource as DbTableDataSourceDefinition).CreateParametersDictionary();
+                                        var parameters = (dbListener.DataSource as DbTableDataSourceDefinition).CreateParametersDictionary();
                                         foreach (DataColumn col in sourceDataSet.Tables[0].Columns)
                                         {
                                             newDataRow[col.ColumnName] = dataRow[col.ColumnName];
