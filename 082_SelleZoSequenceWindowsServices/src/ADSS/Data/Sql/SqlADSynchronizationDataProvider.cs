@@ -3283,9 +3283,9 @@ objectGUID: {(azureUser as IDirectoryObject).ObjectId}");
                 }
                 else
                 {
-                    foreach (var tempEx in sqlEx.Errors)
+                    foreach (SqlError error in sqlEx.Errors)
                     {
-                        if (((SqlError)tempEx).Number == TimeoutExpired)
+                        if (error.Number == TimeoutExpired)
                         {
                             retVal = true;
                             break;
