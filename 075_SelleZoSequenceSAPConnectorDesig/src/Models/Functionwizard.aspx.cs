@@ -708,7 +708,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                         {
                             // The tab is switched before the throw, so the error is shown on the
                             // tab that holds the offending parameter.
-                            this.Tabs.SelectedIndex = 0;
+                            this.Tabs.SelectedIndex = ExportsViewPageIndex;
                             throw new Exception(e.Name);
                         }
                 });
@@ -720,7 +720,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                         if (e.DataType == "STRUCTURE" && e.StructureFields != null)
                             if (!ValidateForUniqueNameInFields(e.StructureFields))
                             {
-                                this.Tabs.SelectedIndex = 1;
+                                this.Tabs.SelectedIndex = ImportsViewPageIndex;
                                 throw new Exception(e.Name);
                             }
                     }
@@ -731,7 +731,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                     if (Convert.ToBoolean(e.Passed) && e.DataType == "STRUCTURE" && e.StructureFields != null)
                         if (!ValidateForUniqueNameInFields(e.StructureFields))
                         {
-                            this.Tabs.SelectedIndex = 2;
+                            this.Tabs.SelectedIndex = ChangingViewPageIndex;
                             throw new Exception(e.Name);
                         }
                 });
@@ -743,7 +743,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                         if (e.StructureFields != null)
                             if (!ValidateForUniqueNameInFields(e.StructureFields))
                             {
-                                this.Tabs.SelectedIndex = 3;
+                                this.Tabs.SelectedIndex = TablesViewPageIndex;
                                 throw new Exception(e.Name);
                             }
                     }
@@ -852,7 +852,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                 return false;
             }))
             {
-                this.Tabs.SelectedIndex = 0;
+                this.Tabs.SelectedIndex = ExportsViewPageIndex;
                 if (type == "STRUCTUREALREADYINUSE")
                 {
                     this.ShowError(string.Format("Structure name for selected export parameter {0} is already in use by another object definition.\n\nPlease provide an unique value as structure name.", name));
@@ -902,7 +902,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                 return false;
             }))
             {
-                this.Tabs.SelectedIndex = 1;
+                this.Tabs.SelectedIndex = ImportsViewPageIndex;
                 if (type == "STRUCTUREALREADYINUSE")
                 {
                     this.ShowError(string.Format("Structure name for selected import parameter {0} is already in use by another object definition.\n\nPlease provide an unique value as structure name.", name));
@@ -954,7 +954,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
                 return false;
             }))
             {
-                this.Tabs.SelectedIndex = 2;
+                this.Tabs.SelectedIndex = ChangingViewPageIndex;
                 if (type == "STRUCTUREALREADYINUSE")
                 {
                     this.ShowError(string.Format("Structure name for selected changing parameter {0} is already in use by another object definition.\n\nPlease provide an unique value as structure name.", name));
@@ -1027,7 +1027,7 @@ namespace SelleZo.Sequence.SAPConnector.Design.Web.UI.SAP.Models
 
             }))
             {
-                this.Tabs.SelectedIndex = 3;
+                this.Tabs.SelectedIndex = TablesViewPageIndex;
                 if (type == "TABLEALREADYINUSE")
                 {
                     this.ShowError(string.Format("Table name for selected table parameter {0} is already in use by another object definition.\n\nPlease provide an unique value as table name.", name));
