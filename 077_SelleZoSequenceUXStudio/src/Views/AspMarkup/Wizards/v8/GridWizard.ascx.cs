@@ -172,14 +172,14 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
 
         private string GetGridMarkUp(Grid grid)
         {
-            string str = null;
+            string markup = null;
             using (var session = this.CreateReadSession())
             {
                 var designerHost = session.GetService<IDesignerHost>();
-                str = ControlPersister.PersistControl(grid, designerHost);
+                markup = ControlPersister.PersistControl(grid, designerHost);
             }
 
-            return str;
+            return markup;
         }
 
         private Grid LoadGridFromMarkUp(string gridMarkup)
