@@ -224,7 +224,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
             {
                 return null;
             }
-            return (IComponent)controlDesignerAdapter.Control;
+            return controlDesignerAdapter.Control;
         }
 
         protected void btnSelectedColumnChanged_Click(object sender, EventArgs e)

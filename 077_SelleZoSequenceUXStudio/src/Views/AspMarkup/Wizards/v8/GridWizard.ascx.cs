@@ -166,7 +166,7 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.v8
             {
                 return null;
             }
-            return (IComponent)controlDesignerAdapter.Control;
+            return controlDesignerAdapter.Control;
         }
         #region Typed Grid Loading
 
