@@ -411,13 +411,13 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                                     row = organizations.NewRow();
                                     row["fldAdFilterId"] = filter.Id;
                                     adType = ADClassType.Organization;
-                                    IEnumerable<ADProperty> props = properties.Where(p => p.ClassType == adType);
+                                    IEnumerable<ADProperty> organizationProperties = properties.Where(p => p.ClassType == adType);
 
                                     if (filter.SynchronizeGroupManages)
                                     {
                                         // Union removes duplicates, so a managedBy property
                                         // already configured is not read twice.
-                                        props = props.Union(new[] { groupManagerProperty });
+                                        organizationProperties = organizationProperties.Union(new[] { groupManagerProperty });
                                     }
                                     else
                                     {
@@ -429,18 +429,18 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                                     }
 
                                     organizations.Rows.Add(row);
-                                    bulkProvider.FillDataRow(row, props, deResult);
+                                    bulkProvider.FillDataRow(row, organizationProperties, deResult);
                                     numOfOUsImported++;
                                     break;
                                 case "group":
                                     row = groups.NewRow();
                                     row["fldAdFilterId"] = filter.Id;
                                     adType = ADClassType.Organization;
-                                    IEnumerable<ADProperty> props2 = properties.Where(p => p.ClassType == adType);
+                                    IEnumerable<ADProperty> groupProperties = properties.Where(p => p.ClassType == adType);
 
                                     if (filter.SynchronizeGroupManages)
                                     {
-                                        props2 = props2.Union(new[] { groupManagerProperty });
+                                        groupProperties = groupProperties.Union(new[] { groupManagerProperty });
                                     }
                                     else
                                     {
@@ -448,7 +448,7 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.BuiltinThreads
                                     }
 
                                     groups.Rows.Add(row);
-                                    bulkProvider.FillDataRow(row, props2, deResult);
+                                    bulkProvider.FillDataRow(row, groupProperties, deResult);
                                     numOfGroupsImported++;
                                     break;
 
