@@ -205,11 +205,11 @@ namespace SelleZo.Sequence.UXStudio.Views.AspMarkup.Wizards.DataSource
             GridDataItem item = e.Item as GridDataItem;
             if (whereExpression != null && item != null)
             {
-                Label label1 = item["ExpressionColumn"].FindControl("ExpressionLabel") as Label;
-                Label label2 = item["ValueColumn"].FindControl("ValueLabel") as Label;
-                label1.Text = whereExpression.ToString();
+                Label expressionLabel = item["ExpressionColumn"].FindControl("ExpressionLabel") as Label;
+                Label valueLabel = item["ValueColumn"].FindControl("ValueLabel") as Label;
+                expressionLabel.Text = whereExpression.ToString();
                 bool hasValue;
-                label2.Text = ParameterSourceEditor.GetParameterExpression(WhereStatement.Parameters[whereExpression.ParameterName], out hasValue);
+                valueLabel.Text = ParameterSourceEditor.GetParameterExpression(WhereStatement.Parameters[whereExpression.ParameterName], out hasValue);
             }
         }
 
