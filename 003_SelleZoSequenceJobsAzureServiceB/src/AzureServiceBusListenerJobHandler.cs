@@ -8,8 +8,8 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
     using SelleZo.Sequence.Jobs.Listeners;
 
     /// <summary>
-    /// The Azure Service Bus listener job (written from its callers and the listener job handler
-    /// pattern of the jobs engine): for as long as the run lasts it receives from the command's
+    /// The Azure Service Bus listener job, after the listener job handler pattern of the jobs
+    /// engine: for as long as the run lasts it receives from the command's
     /// queue or subscription and hands each message on as the job's message, a copy of the brokered
     /// message with its id, correlation id and properties. The listener completes a message once it
     /// is handed on; the run ends when the job is cancelled (its time limit or a stop).

@@ -3,8 +3,8 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
     using System;
 
     /// <summary>
-    /// The job handler factory the listener command names (written from its callers: the command's
-    /// JobHandler attribute and the jobs engine): one handler a run, over the listener its factory
+    /// The job handler factory the listener command names (in its JobHandler attribute) and the
+    /// jobs engine uses: one handler a run, over the listener its factory
     /// builds from the command.
     /// </summary>
     public sealed class AzureServiceBusListenerJobHandlerFactory : IJobHandlerFactory
