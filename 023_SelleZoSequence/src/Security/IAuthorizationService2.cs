@@ -4,8 +4,8 @@ namespace SelleZo.Sequence.Security
 {
     /// <summary>
     /// The authorization service's calls on one stored permission, found by its id: read a workflow or
-    /// activity permission, delete a workflow, activity or table permission. Written from its callers
-    /// (the designer's permission editors and data providers, 002 and 039); the engine lists an
+    /// activity permission, delete a workflow, activity or table permission. The designer's permission
+    /// editors and data providers (002 and 039) call it; the engine lists an
     /// implementation in its configuration.
     /// </summary>
     public interface IAuthorizationService2

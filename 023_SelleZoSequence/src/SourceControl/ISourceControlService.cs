@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.SourceControl
     /// <summary>
     /// The engine service that keeps workflow elements (a workflow, its forms and activities) under
     /// source control: check out to a user, check in under a label, undo a check-out, list the versions
-    /// checked in and get one back. Written from its callers; the engine lists an implementation in its
+    /// checked in and get one back. The engine lists an implementation in its
     /// configuration, and where none is listed the callers skip source control.
     /// </summary>
     public interface ISourceControlService

@@ -6,7 +6,7 @@ using SelleZo.Sequence.Diagrams;
 namespace SelleZo.Sequence.Utility
 {
     /// <summary>
-    /// What the workflow designer (028) asks of WfUtil, written from its callers: an activity type's
+    /// What the workflow designer (028) asks of WfUtil: an activity type's
     /// metadata, and new unique names for activities and container shapes.
     /// </summary>
     internal static partial class WfUtil
