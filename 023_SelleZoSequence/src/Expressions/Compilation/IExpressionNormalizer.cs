@@ -1,9 +1,12 @@
 using System.Linq.Expressions;
+using System.Runtime.CompilerServices;
+using System.Diagnostics.CodeAnalysis;
 
 namespace SelleZo.Sequence.Expressions.Compilation
 {
     /// <summary>
-    /// IExpressionNormalizer Interface.
+    /// Rewrites a parsed expression using the parse context; the aggregate attributes name the
+    /// normalizers that implement this.
     /// </summary>
     public interface IExpressionNormalizer
     {
