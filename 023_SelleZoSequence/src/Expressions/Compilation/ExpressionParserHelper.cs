@@ -48,21 +48,21 @@ namespace SelleZo.Sequence.Expressions.Compilation
             if (nonNullableType == typeof(string))
             {
                 // Case-insensitive comparison using the current culture, so "abc" equals "ABC".
-                int num = String.Compare((string)obj1, (string)obj2, true);
+                int comparison = String.Compare((string)obj1, (string)obj2, true);
                 switch (exprType)
                 {
                     case ExpressionType.Equal:
-                        return num == 0;
+                        return comparison == 0;
                     case ExpressionType.NotEqual:
-                        return num != 0;
+                        return comparison != 0;
                     case ExpressionType.GreaterThan:
-                        return num > 0;
+                        return comparison > 0;
                     case ExpressionType.GreaterThanOrEqual:
-                        return num >= 0;
+                        return comparison >= 0;
                     case ExpressionType.LessThan:
-                        return num < 0;
+                        return comparison < 0;
                     case ExpressionType.LessThanOrEqual:
-                        return num <= 0;
+                        return comparison <= 0;
                 }
             }
             // A positive kind widens both values before comparing: to Decimal for 1, long for 2
@@ -73,114 +73,114 @@ namespace SelleZo.Sequence.Expressions.Compilation
             {
                 if (numericTypeKind == 1)
                 {
-                    Decimal num = (Decimal)Convert.ChangeType(obj1, typeof(Decimal));
-                    Decimal num2 = (Decimal)Convert.ChangeType(obj2, typeof(Decimal));
+                    Decimal left = (Decimal)Convert.ChangeType(obj1, typeof(Decimal));
+                    Decimal right = (Decimal)Convert.ChangeType(obj2, typeof(Decimal));
                     switch (exprType)
                     {
                         case ExpressionType.Equal:
-                            return num == num2;
+                            return left == right;
                         case ExpressionType.NotEqual:
-                            return num != num2;
+                            return left != right;
                         case ExpressionType.GreaterThan:
-                            return num > num2;
+                            return left > right;
                         case ExpressionType.GreaterThanOrEqual:
-                            return num >= num2;
+                            return left >= right;
                         case ExpressionType.LessThan:
-                            return num < num2;
+                            return left < right;
                         case ExpressionType.LessThanOrEqual:
-                            return num <= num2;
+                            return left <= right;
                     }
                 }
                 if (numericTypeKind == 2)
                 {
-                    long num3 = (long)Convert.ChangeType(obj1, typeof(long));
-                    long num4 = (long)Convert.ChangeType(obj2, typeof(long));
+                    long left = (long)Convert.ChangeType(obj1, typeof(long));
+                    long right = (long)Convert.ChangeType(obj2, typeof(long));
                     switch (exprType)
                     {
                         case ExpressionType.Equal:
-                            return num3 == num4;
+                            return left == right;
                         case ExpressionType.NotEqual:
-                            return num3 != num4;
+                            return left != right;
                         case ExpressionType.GreaterThan:
-                            return num3 > num4;
+                            return left > right;
                         case ExpressionType.GreaterThanOrEqual:
-                            return num3 >= num4;
+                            return left >= right;
                         case ExpressionType.LessThan:
-                            return num3 < num4;
+                            return left < right;
                         case ExpressionType.LessThanOrEqual:
-                            return num3 <= num4;
+                            return left <= right;
                     }
                 }
                 // Enums are only tested once the kind is positive. They compare by their
                 // underlying value as ulong.
                 if (numericTypeKind == 3 || ExpressionParser.IsEnumType(nonNullableType))
                 {
-                    ulong num5 = (ulong)Convert.ChangeType(obj1, typeof(ulong));
-                    ulong num6 = (ulong)Convert.ChangeType(obj2, typeof(ulong));
+                    ulong left = (ulong)Convert.ChangeType(obj1, typeof(ulong));
+                    ulong right = (ulong)Convert.ChangeType(obj2, typeof(ulong));
                     switch (exprType)
                     {
                         case ExpressionType.Equal:
-                            return num5 == num6;
+                            return left == right;
                         case ExpressionType.NotEqual:
-                            return num5 != num6;
+                            return left != right;
                         case ExpressionType.GreaterThan:
-                            return num5 > num6;
+                            return left > right;
                         case ExpressionType.GreaterThanOrEqual:
-                            return num5 >= num6;
+                            return left >= right;
                         case ExpressionType.LessThan:
-                            return num5 < num6;
+                            return left < right;
                         case ExpressionType.LessThanOrEqual:
-                            return num5 <= num6;
+                            return left <= right;
                     }
                 }
             }
             if (nonNullableType == typeof(DateTime))
             {
-                DateTime d = (DateTime)obj1;
-                DateTime d2 = (DateTime)obj2;
+                DateTime left = (DateTime)obj1;
+                DateTime right = (DateTime)obj2;
                 switch (exprType)
                 {
                     case ExpressionType.Equal:
-                        return d == d2;
+                        return left == right;
                     case ExpressionType.NotEqual:
-                        return d != d2;
+                        return left != right;
                     case ExpressionType.GreaterThan:
-                        return d > d2;
+                        return left > right;
                     case ExpressionType.GreaterThanOrEqual:
-                        return d >= d2;
+                        return left >= right;
                     case ExpressionType.LessThan:
-                        return d < d2;
+                        return left < right;
                     case ExpressionType.LessThanOrEqual:
-                        return d <= d2;
+                        return left <= right;
                 }
             }
             if (nonNullableType == typeof(TimeSpan))
             {
-                TimeSpan d3 = (TimeSpan)obj1;
-                TimeSpan d4 = (TimeSpan)obj2;
+                TimeSpan left = (TimeSpan)obj1;
+                TimeSpan right = (TimeSpan)obj2;
                 switch (exprType)
                 {
                     case ExpressionType.Equal:
-                        return d3 == d4;
+                        return left == right;
                     case ExpressionType.NotEqual:
-                        return d3 != d4;
+                        return left != right;
                     case ExpressionType.GreaterThan:
-                        return d3 > d4;
+                        return left > right;
                     case ExpressionType.GreaterThanOrEqual:
-                        return d3 >= d4;
+                        return left >= right;
                     case ExpressionType.LessThan:
-                        return d3 < d4;
+                        return left < right;
                     case ExpressionType.LessThanOrEqual:
-                        return d3 <= d4;
+                        return left <= right;
                 }
             }
             // Guids support only Equal. Any other operator falls through to the exception below.
             if (nonNullableType == typeof(Guid))
             {
-                Guid g = (Guid)obj1;
-                Guid g2 = (Guid)obj2;
+                Guid left = (Guid)obj1;
+                Guid right = (Guid)obj2;
                 if (exprType == ExpressionType.Equal)
-                    return g == g2;
+                    return left == right;
             }
             // Types not handled above support only Equal, done through obj1.Equals. Unmatched
             // operators on the handled types also end up here and throw.
