@@ -24,27 +24,27 @@ namespace SelleZo.Sequence.Forms {
 			object value;
 			// check if the value exists in the Item
 			if (items.TryGetValue(inputField.DbFieldName, out value)) {
-				bool flag = false;
+				bool isChecked = false;
 
 				// Let's convert and store result which is bool
 				if (value == null) {
-					flag = false;
+					isChecked = false;
 				}
 				else if (value is bool) {
-					flag = (bool)value;
+					isChecked = (bool)value;
 				}
 				else if (value is string) {
 					// Any non-empty string counts as checked, including "false"; values of other
 					// types load as false.
-					flag = !string.IsNullOrEmpty(value.ToString());
+					isChecked = !string.IsNullOrEmpty(value.ToString());
 				}
 
-				this.Value = flag;
+				this.Value = isChecked;
 			}
 		}
 
 		protected override void Save(IDictionary<string, object> items) {
-			bool flag = false;
+			bool isChecked = false;
 			object value = Value;
 
 			// Convert value to boolean value
@@ -54,14 +54,14 @@ namespace SelleZo.Sequence.Forms {
 
 				if (value is string)
 				{
-					flag = !string.IsNullOrEmpty((string) value);
+					isChecked = !string.IsNullOrEmpty((string) value);
 				}
 				else if (value is bool)
 				{
-					flag = (bool) value;
+					isChecked = (bool) value;
 				}
 
-				items[inputField.DbFieldName] = flag;
+				items[inputField.DbFieldName] = isChecked;
 			}
 			else
 			{
