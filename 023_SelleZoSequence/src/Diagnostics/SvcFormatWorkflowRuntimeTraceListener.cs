@@ -584,32 +584,32 @@ namespace SelleZo.Sequence.Diagnostics
         {
             // An unset directory means the current directory, matching how Path.Combine resolves
             // the live file.
-            int num = FindMaxSequenceNumber(TraceDirectory.Length == 0 ? "." : TraceDirectory, fileNameWithoutExtension, extension);
+            int maxSequenceNumber = FindMaxSequenceNumber(TraceDirectory.Length == 0 ? "." : TraceDirectory, fileNameWithoutExtension, extension);
             // Example: with Log.3.svclog present, the archive name is Log.4.svclog. With no
             // archives, it is Log.1.svclog.
-            return (string.Concat(new object[] { fileNameWithoutExtension, ".", (num + 1).ToString(CultureInfo.InvariantCulture), extension }));
+            return (string.Concat(new object[] { fileNameWithoutExtension, ".", (maxSequenceNumber + 1).ToString(CultureInfo.InvariantCulture), extension }));
         }
 
         private static int FindMaxSequenceNumber(string directoryName, string fileName, string extension)
         {
-            string[] strArray = Directory.GetFiles(directoryName, string.Format("{0}*{1}", fileName, extension));
-            int num = 0;
+            string[] fileNames = Directory.GetFiles(directoryName, string.Format("{0}*{1}", fileName, extension));
+            int maxSequenceNumber = 0;
             // The name and extension are inserted into the pattern unescaped, so the "." in
             // ".svclog" matches any character. The match is unanchored against full paths.
             Regex regex = new Regex(string.Format(@"{0}\.(?<sequence>\d+){1}", fileName, extension));
-            for (int i = 0; i < strArray.Length; i++)
+            for (int i = 0; i < fileNames.Length; i++)
             {
-                Match match = regex.Match(strArray[i]);
+                Match match = regex.Match(fileNames[i]);
                 if (match.Success)
                 {
-                    int num3;
-                    if (int.TryParse(match.Groups["sequence"].Value, out num3) && (num3 > num))
+                    int sequenceNumber;
+                    if (int.TryParse(match.Groups["sequence"].Value, out sequenceNumber) && (sequenceNumber > maxSequenceNumber))
                     {
-                        num = num3;
+                        maxSequenceNumber = sequenceNumber;
                     }
                 }
             }
-            return num;
+            return maxSequenceNumber;
         }
 
         private static void SafeMove(string actualFileName, string archiveFileName, DateTime currentDateTime)
