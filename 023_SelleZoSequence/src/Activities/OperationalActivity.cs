@@ -95,9 +95,9 @@ namespace SelleZo.Sequence.Activities
 
 		protected virtual void CreateMessageInstances(ActivityInstance activityInstance)
 		{
-			// The cast goes through object because this class does not itself implement
-			// IMessageActivity; only a derived class that does will get messages.
-			IMessageActivity messageTarget = (object)this as IMessageActivity;
+			// This class does not itself implement IMessageActivity; only a derived class that
+			// does will get messages.
+			IMessageActivity messageTarget = this as IMessageActivity;
 
 			if (messageTarget == null)
 			{

@@ -75,7 +75,7 @@ namespace SelleZo.Sequence.Configuration
             }
             set
             {
-                base[propType] = (object)value;
+                base[propType] = value;
                 typeCache = value;
             }
         }
@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.Configuration
             }
             set
             {
-                base[propAvailabilityGroupRouting] = (object)value;
+                base[propAvailabilityGroupRouting] = value;
                 availabilityGroupRoutingCache = value;
             }
         }

@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Forms
 			{
 				base.ValidateInstance(context);
 
-				var field = (SubformField)(object)base.Instance;
+				var field = (SubformField)base.Instance;
 				if (field.DataSourceResolver != null && field.DataSource == null)
 				{
 					string message = string.Format(Rs.CmValSubFormSourceValidationError, field.Name);
