@@ -29,9 +29,7 @@ namespace SelleZo.Sequence
         /// <returns></returns>
         public T Last()
         {
-            var enumerable = this.scope.Last();
-
-            return enumerable as T;
+            return this.scope.Last() as T;
         }
 
         /// <summary>
@@ -40,9 +38,7 @@ namespace SelleZo.Sequence
         /// <returns></returns>
         public T First()
         {
-            var enumerable = this.scope.First();
-
-            return enumerable as T;
+            return this.scope.First() as T;
         }
 
         /// <summary>
@@ -51,9 +47,7 @@ namespace SelleZo.Sequence
         /// <returns></returns>
         public T At(int index)
         {
-            var enumerable = this.scope.At(index);
-
-            return enumerable as T;
+            return this.scope.At(index) as T;
         }
 
         /// <summary>
@@ -84,9 +78,7 @@ namespace SelleZo.Sequence
 
         internal T Group(String groupName)
         {
-            var enumerable = this.scope.Group(groupName);
-
-            return enumerable as T;
+            return this.scope.Group(groupName) as T;
         }
 
         internal ActivityInstance GetByIndex(int index)
