@@ -107,11 +107,9 @@ namespace SelleZo.Sequence
 
             // Scans all diagrams, which loads their elements; the first element pointing at the
             // activity is returned.
-            var lde = workflow.Diagrams.SelectMany(d => d.Elements)
+            return workflow.Diagrams.SelectMany(d => d.Elements)
                               .OfType<ActivityWorkflowDiagramElement>()
                               .FirstOrDefault(e => e.ActivityRef.ToId == activityId);
-
-            return lde;
         }
 
         public LinkWorkflowDiagramElement LookupDiagramElementByLink(Guid linkId)
@@ -127,11 +125,9 @@ namespace SelleZo.Sequence
                 }
             }
 
-            var lde2 = workflow.Diagrams.SelectMany(d => d.Elements)
+            return workflow.Diagrams.SelectMany(d => d.Elements)
                               .OfType<LinkWorkflowDiagramElement>()
                               .FirstOrDefault(e => e.LinkRef.ToId == linkId);
-
-            return lde2;
         }
 
         internal ContainerWorkflowDiagramElement LookupContainerElementByDiagram(WorkflowDiagram diagram)
@@ -154,11 +150,9 @@ namespace SelleZo.Sequence
                 }
             }
 
-            var lde = workflow.Diagrams.SelectMany(d => d.Elements)
+            return workflow.Diagrams.SelectMany(d => d.Elements)
                               .OfType<ContainerWorkflowDiagramElement>()
                               .FirstOrDefault(e => e.DiagramRef.ToId == diagramId);
-
-            return lde;
         }
 
         internal void RegisterActivity(ActivityWorkflowDiagramElement element)

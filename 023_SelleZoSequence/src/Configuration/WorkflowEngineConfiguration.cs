@@ -54,8 +54,7 @@ namespace SelleZo.Sequence.Configuration
 			}
 			else
 			{
-				IWorkflowEngineConfiguration cfg =  new DefaultWorkflowRuntimeConfiguration(configurationName);
-				return cfg;
+				return new DefaultWorkflowRuntimeConfiguration(configurationName);
 			}
 		}
 

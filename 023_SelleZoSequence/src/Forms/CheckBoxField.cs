@@ -114,8 +114,7 @@ namespace SelleZo.Sequence.Forms
 
 		public override InputFieldInstance CreateInstance()
 		{
-			CheckBoxFieldInstance instance = new CheckBoxFieldInstance(this);
-			return instance;
+			return new CheckBoxFieldInstance(this);
 		}
 
 		#endregion

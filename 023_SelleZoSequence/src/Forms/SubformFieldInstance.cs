@@ -43,8 +43,7 @@ namespace SelleZo.Sequence.Forms
 		{
 			// Returns a new, unattached instance each time and does not store it in
 			// SubformInstance.
-			FormInstance instance = new SubformInstance((SubformField)this.Field);
-			return instance;
+			return new SubformInstance((SubformField)this.Field);
 		}
 
 		/// <summary>

@@ -379,8 +379,7 @@ namespace SelleZo.Sequence.Serialization
 
         internal virtual IPropertyBag CreatePropertyBag(Type type)
         {
-            IPropertyBag bag = new PropertyBag();
-            return bag;
+            return new PropertyBag();
         }
 
         private void OnWorkflowElementDeserializationError(WorkflowElement workflowElement, Exception ex)
