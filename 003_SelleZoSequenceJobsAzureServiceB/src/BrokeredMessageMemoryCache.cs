@@ -165,16 +165,16 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
             {
                 while (true)
                 {
-                    KeyedLock temp = lockTable.GetOrAdd(key, KeyedLockFactory);
-                    temp.Enter();
+                    KeyedLock keyedLock = lockTable.GetOrAdd(key, KeyedLockFactory);
+                    keyedLock.Enter();
                     KeyedLock current;
-                    if (lockTable.TryGetValue(key, out current) && ReferenceEquals(current, temp))
+                    if (lockTable.TryGetValue(key, out current) && ReferenceEquals(current, keyedLock))
                     {
-                        return temp;
+                        return keyedLock;
                     }
 
                     // The entry was dropped from the table while waiting; release it and retry.
-                    temp.Dispose();
+                    keyedLock.Dispose();
                 }
             }
 

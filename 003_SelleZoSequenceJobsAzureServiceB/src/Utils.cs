@@ -33,13 +33,13 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
 
         public static Dictionary<TKey, TValue> DictionaryFromXml<TKey, TValue>(string xml, Func<string, TValue> valueConvertor = null)
         {
-            Dictionary<TKey, TValue> d = new Dictionary<TKey, TValue>();
+            Dictionary<TKey, TValue> dictionary = new Dictionary<TKey, TValue>();
 
             // Descendants finds item elements at any depth, not only direct children of items.
             System.Collections.Generic.IEnumerable<XElement> messageProperties = XDocument.Parse(xml).Descendants(DictionarySerializeItemTitle);
             
-            TKey _key = default(TKey);
-            TValue _value = default(TValue);
+            TKey key = default(TKey);
+            TValue value = default(TValue);
 
             foreach (XElement messageProp in messageProperties)
             {
@@ -47,23 +47,23 @@ namespace SelleZo.Sequence.Jobs.AzureServiceBus
                 // The key is cast from its string text through dynamic, so this only succeeds when
                 // TKey accepts a string (string itself or a type with a conversion from string);
                 // otherwise it throws at run time.
-                _key = (TKey)(dynamic)messageProp.Attribute(DictionarySerializeItemKeyTitle).Value;
+                key = (TKey)(dynamic)messageProp.Attribute(DictionarySerializeItemKeyTitle).Value;
 
                 if (valueConvertor != null)
                 {
-                    _value = valueConvertor.Invoke(messageProp.Attribute(DictionarySerializeItemValueTitle).Value);
+                    value = valueConvertor.Invoke(messageProp.Attribute(DictionarySerializeItemValueTitle).Value);
                 }
                 else
                 {
-                    _value = (TValue)(dynamic)messageProp.Attribute(DictionarySerializeItemValueTitle).Value;
+                    value = (TValue)(dynamic)messageProp.Attribute(DictionarySerializeItemValueTitle).Value;
                 }
 
                 // Add throws on a repeated key, so a document with two items sharing a Key fails
                 // as a whole.
-                d.Add(_key, _value);
+                dictionary.Add(key, value);
             }
 
-            return d;
+            return dictionary;
 
         }
     }
