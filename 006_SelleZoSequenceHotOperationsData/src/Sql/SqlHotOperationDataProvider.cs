@@ -41,8 +41,8 @@ namespace SelleZo.Sequence.HotOperations.Data.Sql
                 // Subject is sized to 256 characters to match the procedure parameter.
                 command.AddInParameter("subject", DbType.String, 256, executionResult.Subject);
                 command.AddInParameter("effort", DbType.Int32, executionResult.Effort);
-                // A new dynamic task is always stored with status 0.
-                command.AddInParameter("status", DbType.Byte, (byte)0);
+                // A new dynamic task is always stored as pending.
+                command.AddInParameter("status", DbType.Byte, (byte)DynamicTaskStatus.Pending);
 
                 Provider.ExecuteNonQuery(command);
             }
