@@ -46,13 +46,13 @@ namespace SelleZo.Sequence
         /// </summary>
         public override bool Equals(object obj)
         {
-            var wdr2 = obj as WorkflowDiagramReference;
-            if (wdr2 == null)
+            var other = obj as WorkflowDiagramReference;
+            if (other == null)
             {
                 return false;
             }
 
-            return this.ToId == wdr2.ToId;
+            return this.ToId == other.ToId;
         }
 
         public override int GetHashCode()

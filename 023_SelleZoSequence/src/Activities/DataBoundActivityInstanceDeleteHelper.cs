@@ -143,10 +143,10 @@ namespace SelleZo.Sequence.Activities
                 {
                     foreach (object dataSource in helper.DataSources)
                     {
-                        DbTableDataSourceDefinition dataSource1 = helper.GetUnderlinedDataSourceDefinition(dataSource);
-                        if (dataSource1 != null)
+                        DbTableDataSourceDefinition tableDataSource = helper.GetUnderlinedDataSourceDefinition(dataSource);
+                        if (tableDataSource != null)
                         {
-                            DataKey dataKey = CreateDataKey(dataSource1, activityInstance);
+                            DataKey dataKey = CreateDataKey(tableDataSource, activityInstance);
                             // Sources whose key cannot be derived are skipped rather than risking
                             // a delete with an unrelated key.
                             if (dataKey != null)

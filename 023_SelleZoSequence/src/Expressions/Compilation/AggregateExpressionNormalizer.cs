@@ -231,11 +231,11 @@ namespace SelleZo.Sequence.Expressions.Compilation
 
 			protected override Type[] GetTypeArguments(Expression instance, ParameterExpression it, Expression[] args, ExpressionParseContext context)
 			{
-				var args2 = base.GetTypeArguments(instance, it, args, context);
+				var typeArguments = base.GetTypeArguments(instance, it, args, context);
 				// The grouping type is registered so that later member access on the groups can
 				// resolve; note that the key type comes first.
-				context.WellKnownTypes.Add(typeof(IGrouping<,>).MakeGenericType(args2[1], args2[0]));
-				return args2;
+				context.WellKnownTypes.Add(typeof(IGrouping<,>).MakeGenericType(typeArguments[1], typeArguments[0]));
+				return typeArguments;
 			}
 		}
 
