@@ -36,8 +36,8 @@ namespace SelleZo.Sequence.ComponentModel
             ValidationError error = (ValidationError)value;
 
             // This runs before the item is stored, so a throw leaves the error out of the
-            // collection. With throwOnError set, any Level other than 0 stops at once.
-            if ( throwOnError && (int)error.Level != 0)
+            // collection. With throwOnError set, any Level other than Warning stops at once.
+            if ( throwOnError && error.Level != ValidationErrorLevel.Warning)
             {
                 throw new ValidationException(error);
             }
