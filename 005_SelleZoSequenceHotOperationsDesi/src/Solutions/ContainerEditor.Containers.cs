@@ -7,8 +7,7 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Solutions
 {
     /// <summary>
     /// The containers a solution's dashboards can be filed under: those of the stored data streams
-    /// (the data stream definition service of the engine), each once, in name order. No part holds
-    /// this member; it is written from the editor that lists them.
+    /// (the data stream definition service of the engine), each once, in name order.
     /// </summary>
     public partial class ContainerEditor
     {
