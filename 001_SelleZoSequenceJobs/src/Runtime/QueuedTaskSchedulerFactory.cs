@@ -7,8 +7,8 @@ using System.Threading.Tasks;
 namespace SelleZo.Sequence.Jobs.Runtime
 {
     /// <summary>
-    /// The task schedulers of the jobs runtime (written from JobWorkflowEngineService and the job
-    /// that asks it for a scheduler by its priority): all jobs share one queue, run at most
+    /// The task schedulers of the jobs runtime (JobWorkflowEngineService holds it, and a job asks
+    /// it for a scheduler by its priority): all jobs share one queue, run at most
     /// maxConcurrencyLevel at a time (zero: as many as the processors) and the queued task of the
     /// highest priority (JobPriority: 1 is the highest, 7 the lowest, 0 the default, taken as normal)
     /// goes first.

@@ -7,7 +7,7 @@ using SelleZo.Sequence.Logging;
 namespace SelleZo.Sequence.Jobs.Runtime.Distribution
 {
     /// <summary>
-    /// The work of a worker station of the jobs host (written from the primary worker's factory): a
+    /// The work of a worker station of the jobs host (the primary worker's factory creates it): a
     /// work batch names the jobs (by id) that this host runs. Added jobs are activated, removed jobs
     /// deactivated, and the job manager may activate no other job.
     /// </summary>

@@ -7,7 +7,7 @@ namespace SelleZo.Sequence.Jobs.Runtime.Distribution
 {
     /// <summary>
     /// Assigns the jobs list to the worker station that comes first by the station comparer among
-    /// those without work (written from the primary leader's factory).
+    /// those without work (the primary leader's factory creates it).
     /// </summary>
     internal sealed class JobsWorkBatchAssigner : UnassignedStationPriorityWorkBatchAssigner
     {
