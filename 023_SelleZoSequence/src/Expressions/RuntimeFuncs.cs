@@ -6,8 +6,8 @@ namespace SelleZo.Sequence.Expressions
 {
     /// <summary>
     /// The runtime functions the designer lists in its functions tree, grouped by their category
-    /// (a key of this assembly's resources). Written from their callers: the designer's functions
-    /// tree and the table pages' LINQ filters, which call ToGuid on a column.
+    /// (a key of this assembly's resources). The designer's functions tree calls them, and the
+    /// table pages' LINQ filters call ToGuid on a column.
     /// </summary>
     public static class RuntimeFuncs
     {

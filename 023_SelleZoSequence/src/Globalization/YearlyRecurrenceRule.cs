@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Globalization
     /// Yearly rule of a business calendar, in one of three forms (as the calendar's rule editor
     /// writes and reads them): every Interval years on the start date (Interval not 0); Duraion
     /// days from DayInMonth of MonthInYear (DayInMonth above 0); or the WeekInMonth DayOfWeek of
-    /// MonthInYear. Written from the editor, beside the daily, weekly and monthly rules.
+    /// MonthInYear. It sits beside the daily, weekly and monthly rules.
     /// </summary>
     [Serializable]
     public class YearlyRecurrenceRule : RecurrenceRule
