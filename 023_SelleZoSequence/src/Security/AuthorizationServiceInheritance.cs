@@ -4,7 +4,7 @@ using SelleZo.Sequence.Security;
 namespace SelleZo.Sequence
 {
     /// <summary>
-    /// The designer's "inherit workflow permissions" (028's WorkflowBuilderService), written from its caller:
+    /// The designer's "inherit workflow permissions" (028's WorkflowBuilderService calls it):
     /// an activity inherits its workflow's permissions once it holds none of its own, so its own are deleted.
     /// </summary>
     public static class AuthorizationServiceInheritance

@@ -6,8 +6,7 @@ namespace SelleZo.Sequence.Utility
 {
     /// <summary>
     /// What the designer's binding editors call besides the helpers above: setting a property or
-    /// field, the name a type is stored under, a type's C# name with keywords. Written from those
-    /// callers.
+    /// field, the name a type is stored under, a type's C# name with keywords.
     /// </summary>
     internal static partial class TypeUtil
     {

@@ -5,8 +5,7 @@ using SelleZo.Sequence.ComponentModel;
 namespace SelleZo.Sequence.Utility
 {
     /// <summary>
-    /// The type ids the designer's pages and handlers tell workflow elements apart by (written from
-    /// those callers): a workflow's is its WorkflowMetadata guid, the empty guid when it has none;
+    /// The type ids the designer's pages and handlers tell workflow elements apart by: a workflow's is its WorkflowMetadata guid, the empty guid when it has none;
     /// a form's is 00000000-0000-0000-0000-000000000202 (a link's is ...0201); an activity's is its
     /// ActivityMetadata guid (GetActivityTypeId).
     /// </summary>

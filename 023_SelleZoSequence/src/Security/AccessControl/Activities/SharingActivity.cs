@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Security.AccessControl.Activities
     /// Shares the workflow instance: each of its role assignments gives the role on the instance
     /// to everyone, to a group or to a user (fixed, or what an expression gives when the activity
     /// runs). The assignments are recorded as made by the activity's instance, so a stop sharing
-    /// activity can take them back. Written from the designer's sharing wizard and role pages.
+    /// activity can take them back. The designer's sharing wizard and role pages edit it.
     /// </summary>
     [Serializable]
     [ActivityMetadata("{5B0E4C2D-8A3F-4E61-9C7B-2D4F6A8E1B35}")]

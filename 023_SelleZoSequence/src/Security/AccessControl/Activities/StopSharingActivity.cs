@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Security.AccessControl.Activities
     /// <summary>
     /// Takes back what a sharing activity gave: the role assignments made by the instance the
     /// expression gives (an activity instance id), or else by every instance of the referenced
-    /// sharing activity in this process instance. Written from the designer's stop sharing pages.
+    /// sharing activity in this process instance. The designer's stop sharing pages edit it.
     /// </summary>
     [Serializable]
     [ActivityMetadata("{9E3A7C41-2B6D-4F08-A5E9-7C1D3B5F8A62}")]
