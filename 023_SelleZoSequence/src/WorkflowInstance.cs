@@ -25,7 +25,7 @@ namespace SelleZo.Sequence
 
         private readonly WorkflowInstanceMetadata metadata;
         private readonly IWorkflowExecutionInternalService executionInternalService;
-        private Dictionary<int, WorkflowAuthorizationContext> pemissionsCache;
+        private Dictionary<int, WorkflowAuthorizationContext> permissionsCache;
         private WorkflowExecutionContext executionContext;
 
         private HashSet<WorkflowVariable> modifiedVariables;
@@ -52,7 +52,7 @@ namespace SelleZo.Sequence
             this.workflow = store.Workflow;
             this.metadata = store.WorkflowInstanceMetadata;
 
-            this.pemissionsCache = new Dictionary<int, WorkflowAuthorizationContext>();
+            this.permissionsCache = new Dictionary<int, WorkflowAuthorizationContext>();
 
             var executionSettings = ConfigUtil.GetWorkflowExecution();
             this.instanceExecutionLimit = executionSettings.InstanceExecutionLimit;
@@ -1519,14 +1519,14 @@ namespace SelleZo.Sequence
         {
             // Authorisation contexts are cached per user id for the life of this object. A changed
             // permission is not picked up until the instance is opened again.
-            if (this.pemissionsCache.ContainsKey(userId))
+            if (this.permissionsCache.ContainsKey(userId))
             {
-                return this.pemissionsCache[userId];
+                return this.permissionsCache[userId];
             }
             else
             {
                 var context = WorkflowAuthorizationContextFactory.Create(this, userId);
-                this.pemissionsCache[userId] = context;
+                this.permissionsCache[userId] = context;
                 return context;
             }
         }
