@@ -253,7 +253,7 @@ namespace SelleZo.Sequence.Activities
                 }
 
                 /// <summary>
-                /// A string that does not parse, such as "yes", leaves b false and removes the
+                /// A string that does not parse, such as "yes", leaves hasMessage false and removes the
                 /// message, as false does.
                 /// </summary>
                 public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
@@ -268,9 +268,9 @@ namespace SelleZo.Sequence.Activities
 
                     if (value is string)
                     {
-                        bool b;
-                        bool.TryParse((string)value, out b);
-                        if (b == false)
+                        bool hasMessage;
+                        bool.TryParse((string)value, out hasMessage);
+                        if (hasMessage == false)
                             return null;
 
                         return new RollbackMessage();
