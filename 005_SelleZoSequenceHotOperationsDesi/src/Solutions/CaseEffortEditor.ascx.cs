@@ -23,11 +23,11 @@ namespace SelleZo.Sequence.HotOperations.Design.Web.UI.Solutions
                 return;
             }
 
-            // A value that does not parse as a short leaves s at zero, so zero is stored rather
+            // A value that does not parse as a short leaves effort at zero, so zero is stored rather
             // than an error.
-            short s;
-            short.TryParse(EffortTextBox.Text, out s);
-            hotOperationSolution.Effort = s;
+            short effort;
+            short.TryParse(EffortTextBox.Text, out effort);
+            hotOperationSolution.Effort = effort;
         }
         #endregion
 
