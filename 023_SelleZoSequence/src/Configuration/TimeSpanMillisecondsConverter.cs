@@ -21,8 +21,8 @@ namespace SelleZo.Sequence.Configuration
 
 			
 			// Fractions are cut off: 1.5 ms is written as "1".
-			long l = (long)((TimeSpan)value).TotalMilliseconds;
-			return l.ToString(CultureInfo.InvariantCulture);
+			long milliseconds = (long)((TimeSpan)value).TotalMilliseconds;
+			return milliseconds.ToString(CultureInfo.InvariantCulture);
 		}
 
 		public override object ConvertFrom(
@@ -30,12 +30,12 @@ namespace SelleZo.Sequence.Configuration
 			CultureInfo ci,
 			object data)
 		{
-			long ret = 0;
+			long milliseconds = 0;
 
 			try
 			{
 				// Parse errors and overflow are both turned into one argument error.
-				ret = long.Parse((string)data, CultureInfo.InvariantCulture);
+				milliseconds = long.Parse((string)data, CultureInfo.InvariantCulture);
 			}
 			catch
 			{
@@ -43,7 +43,7 @@ namespace SelleZo.Sequence.Configuration
 				throw ThrowUtil.ArgumentIsNotTimeSpanInMilliseconds();
 			}
 
-			return TimeSpan.FromMilliseconds(ret);
+			return TimeSpan.FromMilliseconds(milliseconds);
 		}
 	}
 }
