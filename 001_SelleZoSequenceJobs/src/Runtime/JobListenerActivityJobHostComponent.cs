@@ -933,9 +933,9 @@ namespace SelleZo.Sequence.Jobs.Runtime
                     // Cancelling a throwaway source yields a standard OperationCanceledException
                     // when the engine is no longer running, even though the host-wide token is
                     // still live.
-                    CancellationTokenSource temp = new CancellationTokenSource();
-                    temp.Cancel();
-                    temp.Token.ThrowIfCancellationRequested();
+                    CancellationTokenSource cancelledSource = new CancellationTokenSource();
+                    cancelledSource.Cancel();
+                    cancelledSource.Token.ThrowIfCancellationRequested();
                 }
             }
         }
