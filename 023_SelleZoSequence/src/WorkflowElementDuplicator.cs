@@ -361,7 +361,7 @@ namespace SelleZo.Sequence
 						// The table name is built from the activity's id, which FixCloneId has
 						// already replaced. That gives one name per activity, for example "UACT"
 						// followed by 32 hex digits.
-						string newTableName = String.Format("{0}{1}", "UACT", activity.Id.ToString("N"));
+						string newTableName = String.Format("{0}{1}", DataBoundActivity.TableDefaultPrefix, activity.Id.ToString("N"));
 						tableMappings[tableDataSource.TableName] = newTableName;
 
 						tableDataSource.TableName = newTableName;
@@ -389,7 +389,7 @@ namespace SelleZo.Sequence
 					{
 						// Data models have no id to use in the name, so a fresh Guid is used
 						// instead.
-						string newTableName = String.Format("{0}{1}", "UACT", Guid.NewGuid().ToString("N"));
+						string newTableName = String.Format("{0}{1}", DataBoundActivity.TableDefaultPrefix, Guid.NewGuid().ToString("N"));
 						tableMappings[tableDataSource.TableName] = newTableName;
 
 						tableDataSource.TableName = newTableName;

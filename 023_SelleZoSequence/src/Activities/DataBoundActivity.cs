@@ -97,8 +97,8 @@ namespace SelleZo.Sequence.Activities
       };
       // One table per activity. For example, the id 1b4e28ba-2fa1-11d2-883f-0016d3cca427 gives
       // UACT1b4e28ba2fa111d2883f0016d3cca427.
-      dataSourceDefinition.TableName = "UACT" + this.Id.ToString("N");
-      dataSourceDefinition.SchemaName = "dbo";
+      dataSourceDefinition.TableName = TableDefaultPrefix + this.Id.ToString("N");
+      dataSourceDefinition.SchemaName = TableDefaultSchemaName;
       return dataSourceDefinition;
     }
 
