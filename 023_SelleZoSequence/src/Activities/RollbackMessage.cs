@@ -179,7 +179,7 @@ namespace SelleZo.Sequence.Activities
         {
             get
             {
-                return "(Default Message Template)";
+                return MessageTemplateDefinition.DefaultMessageTemplateName;
             }
             set
             {

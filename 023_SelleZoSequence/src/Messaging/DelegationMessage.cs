@@ -169,7 +169,7 @@ namespace SelleZo.Sequence.Messaging
         public override string MessageTemplate
         {
             // Returns a fixed placeholder and cannot be replaced by a custom template.
-            get { return "(Default Message Template)"; }
+            get { return MessageTemplateDefinition.DefaultMessageTemplateName; }
             set
             {
                 throw new NotSupportedException(
