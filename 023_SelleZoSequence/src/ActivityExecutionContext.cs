@@ -433,7 +433,7 @@ namespace SelleZo.Sequence
         public T GetService<T>()
         {
             // Both overloads delegate to the workflow instance's engine.
-            return ((IServiceProviderEx)workflowInstance.Engine).GetService<T>();
+            return workflowInstance.Engine.GetService<T>();
         }
 
         public object GetService(Type serviceType)

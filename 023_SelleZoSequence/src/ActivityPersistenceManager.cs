@@ -58,7 +58,7 @@ namespace SelleZo.Sequence
                     } 
                     else
                     {
-                        manager.CreateTable((IPersistenceManager)this);
+                        manager.CreateTable(this);
                     }
                 }
             }

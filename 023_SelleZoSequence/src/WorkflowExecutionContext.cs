@@ -34,7 +34,7 @@ namespace SelleZo.Sequence
 
             // Increment Work In Progress.
             IWorkflowEngineLifeTimeManager lifeTimeManager =
-                ((IServiceProviderEx)workflowInstance.Engine).GetService<IWorkflowEngineLifeTimeManager>();
+                workflowInstance.Engine.GetService<IWorkflowEngineLifeTimeManager>();
             if (lifeTimeManager != null)
             {
                 // Paired with the decrement in Dispose, so every constructed context must be
@@ -73,7 +73,7 @@ namespace SelleZo.Sequence
             // result takes no lock.
             if (lockDuration == TimeSpan.Zero)
             {
-                lockDuration = (TimeSpan)executionOptions.Configuration.InstanceLockDuration;
+                lockDuration = executionOptions.Configuration.InstanceLockDuration;
             }
 
             if (lockDuration > TimeSpan.Zero)
@@ -149,7 +149,7 @@ namespace SelleZo.Sequence
 
             // Decrement Work In Progress.
             IWorkflowEngineLifeTimeManager lifeTimeManager =
-                ((IServiceProviderEx)workflowInstance.Engine).GetService<IWorkflowEngineLifeTimeManager>();
+                workflowInstance.Engine.GetService<IWorkflowEngineLifeTimeManager>();
             if (lifeTimeManager != null)
             {
                 try

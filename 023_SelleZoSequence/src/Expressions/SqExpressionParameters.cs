@@ -51,7 +51,7 @@ namespace SelleZo.Sequence.Expressions
 		{
 			// Never null: when none is given, a fresh RuntimeExpression is created, so Values[0]
 			// is always set.
-			this.runtimeExpression = runtimeExpression ?? (RuntimeExpression)RuntimeExpression.Create();
+			this.runtimeExpression = runtimeExpression ?? RuntimeExpression.Create();
 			// Kept by reference and not copied, so later changes to the dictionary show up in
 			// Values.
 			this.namedParameters = namedParameters;

@@ -57,7 +57,7 @@ namespace SelleZo.Sequence.Forms
 		{
 			// Throws if the owner has not been set; the cast fails if the owner returns something
 			// other than a FormField.
-			get { return (FormField)this.owner.GetField(this.name); }
+			get { return this.owner.GetField(this.name); }
 		}
 
 		/// <summary>

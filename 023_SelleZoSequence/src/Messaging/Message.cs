@@ -219,7 +219,7 @@ namespace SelleZo.Sequence.Messaging
 
         private HashSet<RecipientCreationResult> CalculateRuntimeRecipients(IWorkflowEngine engine, WorkflowInstance workflowInstance, ActivityInstance activityInstance, int? exceptRecipientId)
         {
-            IServiceProviderEx provider = (IServiceProviderEx)engine;
+            IServiceProviderEx provider = engine;
             var result = new HashSet<RecipientCreationResult>();
 
             foreach (RecipientSet recipientSet in Recipients)

@@ -42,7 +42,7 @@ namespace SelleZo.Sequence.Messaging
                 if (!organizationRoleIdInternalSet && !string.IsNullOrEmpty(OrganizationRoleName))
                 {
                     var role = 
-                        ((SelleZo.Sequence.Runtime.IServiceProviderEx)WorkflowRuntime.Engine).GetService<IObsService3>().GetOrganizationRoleByName(OrganizationRoleName);
+                        WorkflowRuntime.Engine.GetService<IObsService3>().GetOrganizationRoleByName(OrganizationRoleName);
                     if (role != null)
                     {
                         organizationRoleIdInternal = role.RoleId;

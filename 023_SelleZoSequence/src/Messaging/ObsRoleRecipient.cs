@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Messaging
                 if (!recipientOrganizationRoleIdInternalSet && !string.IsNullOrEmpty(RecipientOrganizationRoleName))
                 {
                     var role =
-                        ((SelleZo.Sequence.Runtime.IServiceProviderEx)WorkflowRuntime.Engine).GetService<IObsService3>().GetOrganizationRoleByName(RecipientOrganizationRoleName);
+                        WorkflowRuntime.Engine.GetService<IObsService3>().GetOrganizationRoleByName(RecipientOrganizationRoleName);
                     if (role != null)
                     {
                         recipientOrganizationRoleIdInternal = role.RoleId;

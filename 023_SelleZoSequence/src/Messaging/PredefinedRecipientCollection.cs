@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.Messaging {
 		/// <param name="qualifiedName"></param>
 		/// <param name="owner"></param>
 		public PredefinedRecipientCollection(string qualifiedName, RecipientPickerList owner)
-			: base(qualifiedName, (WorkflowElement)owner) {
+			: base(qualifiedName, owner) {
 		}
 
 		#endregion

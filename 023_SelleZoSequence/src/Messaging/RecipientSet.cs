@@ -55,7 +55,7 @@ namespace SelleZo.Sequence.Messaging
 				Set("MessageBehaviorType", value);
 
 				//Get source
-				IServiceProvider services = (IServiceProvider)Context.Provider;
+				IServiceProvider services = Context.Provider;
 				// The setter stores the value before resolving the behavior, so the new value is
 				// kept even if the lookup or instantiation below throws.
 				var behaviorInfo = SelleZo.Sequence.Messaging.MessageBehaviorType.GetMessageBehaviorType(services, value);

@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.Messaging {
                 return this.FirstOrDefault(rs => {
                     // Each set's behavior type is resolved and instantiated on every read of this
                     // property.
-                    var taskBehavior = Activator.CreateInstance(Type.GetType(MessageBehaviorType.GetMessageBehaviorType((IServiceProvider)Owner.Context.Provider, rs.MessageBehaviorType).Type)) as ITaskBehavior;
+                    var taskBehavior = Activator.CreateInstance(Type.GetType(MessageBehaviorType.GetMessageBehaviorType(Owner.Context.Provider, rs.MessageBehaviorType).Type)) as ITaskBehavior;
                     return taskBehavior != null && taskBehavior.IsQueue;
                 }) != null;
             }

@@ -208,7 +208,7 @@ namespace SelleZo.Sequence.Obs {
         /// default dictionary.
         /// </summary>
         protected override IDictionary<string, object> LoadExtendedProperties() {
-            return ((IServiceProviderEx)this.Context.Engine)
+            return this.Context.Engine
                 .GetService<IObsService>()
                 .GetGroupExtendedProperties(this.GroupId);
         }

@@ -83,7 +83,7 @@ namespace SelleZo.Sequence.Obs {
             if (!isLoaded) {
                 // The owner group's context supplies the engine that resolves the directory
                 // service.
-                roleAssignments = ((IServiceProviderEx)owner.Context.Engine)
+                roleAssignments = owner.Context.Engine
                    .GetService<IObsService>()
                    .GetRoleAssignmentsForGroup(owner.GroupId).ToList();
                 isLoaded = true;

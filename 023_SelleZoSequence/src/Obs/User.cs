@@ -332,7 +332,7 @@ namespace SelleZo.Sequence.Obs {
         /// on the object.
         /// </summary>
         public void SetPassword(string password) {
-            ((IServiceProviderEx)this.Context.Engine)
+            this.Context.Engine
                 .GetService<IObsService>()
                 .SetUserPassword(this.userId,password);
         }
@@ -363,7 +363,7 @@ namespace SelleZo.Sequence.Obs {
                         if (this.picture == null) {
                             // Fetched once under the lock and cached; a null result from the
                             // service is fetched again on the next read.
-                            this.picture = ((IServiceProviderEx)this.Context.Engine)
+                            this.picture = this.Context.Engine
                                 .GetService<IObsPictureService>()
                                 .GetUserPicture(this.userId);
                         }
@@ -377,7 +377,7 @@ namespace SelleZo.Sequence.Obs {
         /// User properties come from the internal directory service by UserId.
         /// </summary>
         protected override IDictionary<string, object> LoadExtendedProperties() {
-            return ((IServiceProviderEx)this.Context.Engine)
+            return this.Context.Engine
                 .GetService<IObsInternalService>()
                 .GetUserExtendedProperties(this.UserId);
         }

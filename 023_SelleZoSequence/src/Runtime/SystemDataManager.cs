@@ -219,7 +219,7 @@ namespace SelleZo.Sequence.Runtime
 		/// <param name="systemTableDataSourceGuid">The identifier of the system table data source.</param>
 		public void Refresh(Guid systemTableDataSourceGuid)
 		{
-			INotificationService notificationSvc = ((IServiceProviderEx)this.engine).GetService<INotificationService>();
+			INotificationService notificationSvc = this.engine.GetService<INotificationService>();
 			if (notificationSvc != null)
 			{
 				SystemDataChangeNotificationMessage reconciliationMessage = new SystemDataChangeNotificationMessage(systemTableDataSourceGuid);
@@ -453,7 +453,7 @@ namespace SelleZo.Sequence.Runtime
 		{
 			// Without a notification service, a schema change is not propagated and the cache is
 			// left as it is.
-			INotificationService notificationSvc = ((IServiceProviderEx)this.engine).GetService<INotificationService>();
+			INotificationService notificationSvc = this.engine.GetService<INotificationService>();
 			if (notificationSvc != null)
 			{
 				SystemDataChangeNotificationMessage reconciliationMessage = new SystemDataChangeNotificationMessage(systemTableDataSourceGuid);

@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.Runtime
 			if(!engine.IsStarted)
 				throw ThrowUtil.WorkflowEngineIsNotStarted();
 
-			T service = ((IServiceProviderEx)engine).GetService<T>();
+			T service = engine.GetService<T>();
 			if(service == null)
 				throw ThrowUtil.ServiceNotAddedToEngine(typeof(T));
 

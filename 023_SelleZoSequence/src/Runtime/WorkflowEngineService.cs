@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.Runtime
 		/// </summary>
 		protected T GetService<T>()
 		{
-			return ((IServiceProviderEx)this.engine).GetService<T>();
+			return this.engine.GetService<T>();
 		}
 
 		/// <summary>

@@ -107,7 +107,7 @@ namespace SelleZo.Sequence.Security.AccessControl.Activities
             int? roleInGroupId = null;
             if (!string.IsNullOrEmpty(element.RoleInGroupName))
             {
-                OrganizationRole organizationRole = ((IServiceProviderEx)engine).GetService<IObsService3>().GetOrganizationRoleByName(element.RoleInGroupName);
+                OrganizationRole organizationRole = engine.GetService<IObsService3>().GetOrganizationRoleByName(element.RoleInGroupName);
                 if (organizationRole == null)
                 {
                     return null;
