@@ -391,16 +391,16 @@ namespace SelleZo.Sequence.Serialization
 
                 if (workflowElement != null)
                 {
-                    Guid tmpPropValue;
-                    if (workflowElement.PropertyBag.TryGet<Guid>("Id", out tmpPropValue))
+                    Guid id;
+                    if (workflowElement.PropertyBag.TryGet<Guid>("Id", out id))
                     {
-                        eventArgs.WorkflowElementId = tmpPropValue;
+                        eventArgs.WorkflowElementId = id;
                     }
 
-                    string tmpPropValue2;
-                    if (workflowElement.PropertyBag.TryGet<string>("Name", out tmpPropValue2))
+                    string name;
+                    if (workflowElement.PropertyBag.TryGet<string>("Name", out name))
                     {
-                        eventArgs.WorkflowElementName = tmpPropValue2;
+                        eventArgs.WorkflowElementName = name;
                     }
                     else
                     {
@@ -561,16 +561,16 @@ namespace SelleZo.Sequence.Serialization
             {
                 var eventArgs = new WorkflowElementSerializerErrorEventArgs();
 
-                Guid propertyValue;
-                if (workflowElement.PropertyBag.TryGet<Guid>("Id", out propertyValue))
+                Guid id;
+                if (workflowElement.PropertyBag.TryGet<Guid>("Id", out id))
                 {
-                    eventArgs.WorkflowElementId = propertyValue;
+                    eventArgs.WorkflowElementId = id;
                 }
 
-                string propertyValue2;
-                if (workflowElement.PropertyBag.TryGet<string>("Name", out propertyValue2))
+                string name;
+                if (workflowElement.PropertyBag.TryGet<string>("Name", out name))
                 {
-                    eventArgs.WorkflowElementName = propertyValue2;
+                    eventArgs.WorkflowElementName = name;
                 }
                 else
                 {
@@ -626,16 +626,16 @@ namespace SelleZo.Sequence.Serialization
             {
                 var eventArgs = new WorkflowElementSerializerEventArgs();
 
-                Guid propertyValue;
-                if (workflowElement.PropertyBag.TryGet<Guid>("Id", out propertyValue))
+                Guid id;
+                if (workflowElement.PropertyBag.TryGet<Guid>("Id", out id))
                 {
-                    eventArgs.WorkflowElementId = propertyValue;
+                    eventArgs.WorkflowElementId = id;
                 }
 
-                string propertyValue2;
-                if (workflowElement.PropertyBag.TryGet<string>("Name", out propertyValue2))
+                string name;
+                if (workflowElement.PropertyBag.TryGet<string>("Name", out name))
                 {
-                    eventArgs.WorkflowElementName = propertyValue2;
+                    eventArgs.WorkflowElementName = name;
                 }
                 else
                 {
@@ -655,16 +655,16 @@ namespace SelleZo.Sequence.Serialization
                 var eventArgs = new WorkflowElementSerializerEventArgs();
                 eventArgs.WorkflowElement = workflowElement;
 
-                Guid objId;
-                if (workflowElement.PropertyBag.TryGet<Guid>("Id", out objId))
+                Guid id;
+                if (workflowElement.PropertyBag.TryGet<Guid>("Id", out id))
                 {
-                    eventArgs.WorkflowElementId = objId;
+                    eventArgs.WorkflowElementId = id;
                 }
 
-                string objName;
-                if (workflowElement.PropertyBag.TryGet<string>("Name", out objName))
+                string name;
+                if (workflowElement.PropertyBag.TryGet<string>("Name", out name))
                 {
-                    eventArgs.WorkflowElementName = objName;
+                    eventArgs.WorkflowElementName = name;
                 }
                 else
                 {
