@@ -657,10 +657,10 @@ namespace SelleZo.Sequence
                     int count = (int)siInfo.GetValue(nameof(items.Count), typeof(int));
 
                     var newItems = this.CreateItemsCollection();
-                    var array = (T[])siInfo.GetValue("Items", typeof(T[]));
-                    for (int i = 0; i < array.Length; i++)
+                    var storedItems = (T[])siInfo.GetValue("Items", typeof(T[]));
+                    for (int i = 0; i < storedItems.Length; i++)
                     {
-                        newItems.Add(array[i]);
+                        newItems.Add(storedItems[i]);
                     }
                     this.LoadItems(newItems);
                 }

@@ -75,15 +75,15 @@ namespace SelleZo.Sequence.Dynamic
 			{
 				get
 				{
-					var array = new KeyValuePair[this.dictionary.Count];
+					var entries = new KeyValuePair[this.dictionary.Count];
 
 					// Keys and Count agree because nothing is added after construction.
 					for (int i = 0; i < this.dictionary.Keys.Count; i++)
 					{
 						var key = this.dictionary.Keys[i];
-						array[i] = new KeyValuePair(key, this.dictionary[key]); ;
+						entries[i] = new KeyValuePair(key, this.dictionary[key]); ;
 					}
-					return array;
+					return entries;
 				}
 			}
 		

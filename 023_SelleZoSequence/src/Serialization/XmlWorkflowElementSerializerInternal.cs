@@ -59,22 +59,22 @@ namespace SelleZo.Sequence.Serialization
             }
 
             Type elementType = propertyType.GetElementType();
-            var array = Array.CreateInstance(elementType, length);
+            var elements = Array.CreateInstance(elementType, length);
 
             for (int i = 0; i < length; i++)
             {
                 if (typeof(WorkflowElement).IsAssignableFrom(elementType))
                 {
-                    array.SetValue(DeserializeProperty(reader, "Item", elementType, owner), i);
+                    elements.SetValue(DeserializeProperty(reader, "Item", elementType, owner), i);
                 }
                 else
                 {
-                    array.SetValue(reader.ReadElementContentAs(elementType, null), i);
+                    elements.SetValue(reader.ReadElementContentAs(elementType, null), i);
                 }
             }
 
             reader.Read();
-            return array;
+            return elements;
         }
 
         internal object DeserializeProperty(XmlReader reader, string property, Type type, WorkflowElement owner)
