@@ -6,7 +6,7 @@ namespace SelleZo.Rad.Web.Design
 {
     /// <summary>
     /// Smart-tag actions of an item container: "Edit Items" (which the form designer's adapters
-    /// turn into a client-side call) and the data text and value fields. Written from its callers:
+    /// turn into a client-side call) and the data text and value fields. In use,
     /// the list box action list adds its items to <see cref="ActionItems"/>, puts its data fields
     /// before <see cref="DataBindingActionItems"/>, adds controls through <see cref="RootDesigner"/>
     /// and sets properties with <see cref="SetPropertyValue"/>.
