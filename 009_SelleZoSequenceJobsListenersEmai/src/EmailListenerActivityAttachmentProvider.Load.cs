@@ -7,7 +7,7 @@ using SelleZo.Sequence.Linq;
 namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities
 {
     /// <summary>
-    /// The loading half of the provider (the first commit holds only the interface members): the
+    /// The loading half of the provider: the
     /// attachment rows the activity stored for the message, read back through the activity's data
     /// model.
     /// </summary>

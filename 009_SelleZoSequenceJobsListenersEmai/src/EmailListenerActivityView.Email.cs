@@ -7,7 +7,7 @@ using SelleZo.Sequence.Linq;
 namespace SelleZo.Sequence.Jobs.Listeners.Email.Activities
 {
     /// <summary>
-    /// The loading half of the view (the first commit holds only the Email property): the message
+    /// The loading half of the view: the message
     /// the activity instance stored, read back from its data model with its attachments.
     /// </summary>
     public partial class EmailListenerActivityView
