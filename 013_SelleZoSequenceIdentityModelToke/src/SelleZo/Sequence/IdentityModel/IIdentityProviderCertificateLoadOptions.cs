@@ -4,7 +4,6 @@ namespace SelleZo.Sequence.IdentityModel
 {
     /// <summary>
     /// Tells where and how to find an identity provider's certificate in a certificate store.
-    /// (No part holds this type; written from its callers.)
     /// </summary>
     public interface IIdentityProviderCertificateLoadOptions
     {

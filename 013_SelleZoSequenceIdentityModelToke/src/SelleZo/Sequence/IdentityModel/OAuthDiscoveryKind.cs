@@ -2,7 +2,7 @@ namespace SelleZo.Sequence.IdentityModel
 {
     /// <summary>
     /// Type of resource that <see cref="ISigningKeyRetrieverConfiguration.DiscoveryUri"/> refers to, which decides
-    /// how the authority's signing keys are obtained. (No part holds this type; written from its callers.)
+    /// how the authority's signing keys are obtained.
     /// </summary>
     public enum OAuthDiscoveryKind
     {
