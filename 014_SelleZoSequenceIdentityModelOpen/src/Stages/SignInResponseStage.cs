@@ -12,7 +12,6 @@ using System.IdentityModel.Tokens.Jwt;
 using SelleZo.Sequence.IdentityModel.Tokens.SigningKeys;
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Infrastructure;
 using System.IdentityModel.Services;
-//using SelleZo.Sequence.IdentityModel.OpenIdConnect.Datamodel; (no part holds this namespace, and nothing here uses it)
 using SelleZo.Sequence.IdentityModel.OpenIdConnect.Handling.Commands;
 using SelleZo.Sequence.Diagnostics;
 

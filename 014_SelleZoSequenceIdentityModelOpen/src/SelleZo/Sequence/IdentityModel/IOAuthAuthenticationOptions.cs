@@ -3,7 +3,7 @@ namespace SelleZo.Sequence.IdentityModel
     /// <summary>
     /// The options of an OAuth sign-in: whether it is on, the client, the authority and where the
     /// authority's signing keys come from; the options are themselves a signing key retriever configuration (the
-    /// configuration section implements both through this interface). (No part holds this type; written from its callers.)
+    /// configuration section implements both through this interface).
     /// </summary>
     public interface IOAuthAuthenticationOptions : ISigningKeyRetrieverConfiguration
     {

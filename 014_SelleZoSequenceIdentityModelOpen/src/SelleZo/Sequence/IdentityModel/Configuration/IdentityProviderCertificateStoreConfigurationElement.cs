@@ -6,7 +6,6 @@ namespace SelleZo.Sequence.IdentityModel.Configuration
     /// <summary>
     /// One identity provider certificate in a certificate store, as an element of
     /// <see cref="IdentityProviderCertificateStoreConfigurationElementCollection"/>.
-    /// (No part holds this type; written from its callers.)
     /// </summary>
     public class IdentityProviderCertificateStoreConfigurationElement : ConfigurationElement, IIdentityProviderCertificateLoadOptions
     {
