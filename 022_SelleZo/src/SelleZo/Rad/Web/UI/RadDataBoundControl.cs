@@ -55,7 +55,7 @@ namespace SelleZo.Rad.Web.UI
 
         /// <summary>
         /// Whether the skin's stylesheet is also sent with a partial (AJAX) update, which cannot add
-        /// links to the page header. Written from its callers (063's job settings editor).
+        /// links to the page header. Used by 063's job settings editor.
         /// </summary>
         [DefaultValue(false)]
         public virtual bool EnableAjaxSkinRendering

@@ -22,7 +22,7 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>
     /// Picks a color. The web palette is shown as the 216 web-safe swatches, the other modes as a
     /// color input; the chosen color is posted as "#RRGGBB" under the control's unique id.
-    /// Written from its callers (the designer's color picker dialog).
+    /// Used by the designer's color picker dialog.
     /// </summary>
     [EmbeddedSkin("ColorPicker")]
     public class RadColorPicker : RadWebControl, IPostBackDataHandler

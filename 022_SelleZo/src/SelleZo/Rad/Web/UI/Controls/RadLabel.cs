@@ -5,8 +5,8 @@ using System.Web.UI;
 namespace SelleZo.Rad.Web.UI
 {
     /// <summary>
-    /// A label that can encode its text as HTML. Written from its callers (039's pickers and the
-    /// forms label, 052, which derives from it).
+    /// A label that can encode its text as HTML. Used by 039's pickers; the forms label of
+    /// 052 derives from it.
     /// </summary>
     public class RadLabel : System.Web.UI.WebControls.Label
     {

@@ -5,7 +5,7 @@ namespace SelleZo.Rad.Web.UI
 {
     /// <summary>
     /// The hierarchical indexes of grid rows ("0", "0:0_1"); a row of the master table can be
-    /// added by its number. Written from its callers (039's recipient picker list grid).
+    /// added by its number. Used by 039's recipient picker list grid.
     /// </summary>
     public class GridIndexCollection : List<string>
     {

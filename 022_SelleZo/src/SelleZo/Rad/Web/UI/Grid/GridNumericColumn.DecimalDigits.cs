@@ -5,7 +5,7 @@ namespace SelleZo.Rad.Web.UI
 {
     /// <summary>
     /// The numeric column's decimal digits: with <see cref="DecimalDigits"/> set (0 or more) a number is
-    /// shown with that many decimal digits. Written from its callers (039's table views).
+    /// shown with that many decimal digits. Used by 039's table views.
     /// </summary>
     public partial class GridNumericColumn
     {

@@ -3,8 +3,8 @@ using System.Web.UI.WebControls;
 namespace SelleZo.Rad.Web.UI
 {
     /// <summary>
-    /// Insert mode and the parent row of a detail table. Written from its callers (039's role and
-    /// recipient grids, the directory connection wizard's nested grid).
+    /// Insert mode and the parent row of a detail table. Used by 039's role and recipient
+    /// grids and the directory connection wizard's nested grid.
     /// </summary>
     public partial class GridTableView
     {

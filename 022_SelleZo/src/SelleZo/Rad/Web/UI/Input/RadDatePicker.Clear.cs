@@ -3,7 +3,7 @@ namespace SelleZo.Rad.Web.UI
     public partial class RadDatePicker
     {
         /// <summary>
-        /// Clears the selected date. Written from its callers (063's job settings editor).
+        /// Clears the selected date. Used by 063's job settings editor.
         /// </summary>
         public void Clear()
         {

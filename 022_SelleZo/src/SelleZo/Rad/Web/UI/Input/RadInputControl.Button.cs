@@ -5,8 +5,7 @@ namespace SelleZo.Rad.Web.UI
 {
     /// <summary>
     /// The button an input may show after its text (an anchor, <see cref="ButtonContainer"/>, that a
-    /// derived control fills and adds to its children). Written from its callers (039's expression
-    /// pickers).
+    /// derived control fills and adds to its children). Used by 039's expression pickers.
     /// </summary>
     public abstract partial class RadInputControl
     {

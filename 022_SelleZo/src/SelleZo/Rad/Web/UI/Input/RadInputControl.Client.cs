@@ -12,7 +12,7 @@ namespace SelleZo.Rad.Web.UI
 
     /// <summary>
     /// The names of the client functions an input calls on its client events; kept in the
-    /// input's view state. Written from its callers (the designers' item editors).
+    /// input's view state. Used by the designers' item editors.
     /// </summary>
     public class InputClientEvents
     {
