@@ -10,9 +10,7 @@ using System.Web.Security;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 
-// using SelleZo.Rad.Web.Design.ComponentModel; -- no part declares this namespace and the file uses none of its types
 using SelleZo.Rad.Web.UI;
-// using SelleZo.Rad.Web.Design.Services; -- no part declares this namespace and the file uses none of its types
 
 namespace SelleZo.Rad.Web.Design
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms.Design;
 using System.Windows.Forms;
 using System.Web.UI;
 using System.Runtime.CompilerServices;
-// using SelleZo.Rad.Web.Design.Forms; -- no part declares this namespace and the file uses none of its types
 
 namespace SelleZo.Rad.Web.Design
 {

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Web.UI.Design;
 using System.ComponentModel.Design;
 
-// using SelleZo.Rad.Web.Design.Interfaces; -- no part declares this namespace and the file uses none of its types
 using SelleZo.Rad.Web.UI;
 
 namespace SelleZo.Rad.Web.Design
