@@ -20,15 +20,15 @@ namespace SelleZo.Rad.Web.Design
         /// </summary>
         internal static string GetContainerDesignTimeHtml(string title, string subtitle, string content, string contentAttributes, bool isError)
         {
-            string text = string.Empty;
-            string str2 = isError ? string.Format(CultureInfo.InvariantCulture, "<span style=\"color:red\">{0}</span>", new object[] { title }) : title;
-            string str3 = !string.IsNullOrEmpty(subtitle) ? string.Format(CultureInfo.InvariantCulture, " - {0}", new object[] { subtitle }) : string.Empty;
-            string str4 = string.Empty;
+            string extraStyle = string.Empty;
+            string titleHtml = isError ? string.Format(CultureInfo.InvariantCulture, "<span style=\"color:red\">{0}</span>", new object[] { title }) : title;
+            string subtitleHtml = !string.IsNullOrEmpty(subtitle) ? string.Format(CultureInfo.InvariantCulture, " - {0}", new object[] { subtitle }) : string.Empty;
+            string contentRow = string.Empty;
             if (!string.IsNullOrEmpty(content) || !string.IsNullOrEmpty(contentAttributes))
             {
-                str4 = string.Format(CultureInfo.InvariantCulture, "\r\n<tr>\r\n<td {1}>{0}</td>\r\n</tr>\r\n", new object[] { content, contentAttributes });
+                contentRow = string.Format(CultureInfo.InvariantCulture, "\r\n<tr>\r\n<td {1}>{0}</td>\r\n</tr>\r\n", new object[] { content, contentAttributes });
             }
-            return string.Format(CultureInfo.InvariantCulture, "<table style=\"height:40px;background-color:#DDDDDD;border:1px solid #CCCCCC;\" cellspacing=\"0\" cellpadding=\"0\">\r\n<tr>\r\n<td nowrap style=\"font:messagebox;color:#444444;{0}background-position:bottom;background-repeat:repeat-x;padding:4px;\"><strong>{1}</strong>{2}</td>\r\n</tr>{3}\r\n</table>", new object[] { text, str2, str3, str4 });
+            return string.Format(CultureInfo.InvariantCulture, "<table style=\"height:40px;background-color:#DDDDDD;border:1px solid #CCCCCC;\" cellspacing=\"0\" cellpadding=\"0\">\r\n<tr>\r\n<td nowrap style=\"font:messagebox;color:#444444;{0}background-position:bottom;background-repeat:repeat-x;padding:4px;\"><strong>{1}</strong>{2}</td>\r\n</tr>{3}\r\n</table>", new object[] { extraStyle, titleHtml, subtitleHtml, contentRow });
         }
         internal static string GetStandardDesignTimeHtml(string title, string subtitle, bool isError)
         {
