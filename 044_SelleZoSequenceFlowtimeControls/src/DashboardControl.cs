@@ -205,8 +205,8 @@ namespace SelleZo.Sequence.Flowtime.Controls
         {
             IDictionary<string, object> dic = obj as IDictionary<string, object>;
             // Non-dictionary input leaves dic null, and reading Keys then throws.
-            var array = dic.Keys.Select(key => new {Key = key, Value = dic[key]});
-            return new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(array);
+            var pairs = dic.Keys.Select(key => new {Key = key, Value = dic[key]});
+            return new System.Web.Script.Serialization.JavaScriptSerializer().Serialize(pairs);
         }
     }
 }
