@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
   internal sealed class DynamicTaskActivityHelper : EntityBoundActivityHelper
   {
     internal DynamicTaskActivityHelper(DynamicTaskActivity activity)
-      : base((DataBoundActivity) activity)
+      : base(activity)
     {
     }
 
@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
     internal IEnumerable<IPersistenceManager> GetPersistanceManagers()
     {
       EntityDataModelPersistenceManagerOptions mgrOptions = new EntityDataModelPersistenceManagerOptions();
-      return new EntityBoundActivityPersistenceManagerProvider((DataBoundActivity) this.Activity, (IPersistenceManagerOptions) mgrOptions).GetPersistenceManagers();
+      return new EntityBoundActivityPersistenceManagerProvider(this.Activity, mgrOptions).GetPersistenceManagers();
     }
 
     protected internal override IEnumerable DataSources
@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
           {
             // Only entity-kind queries are offered as data sources; other query kinds are skipped.
             if (eq.TypeKind == EntityQueryTypeKind.Table)
-              yield return (object) eq;
+              yield return eq;
           }
         }
       }

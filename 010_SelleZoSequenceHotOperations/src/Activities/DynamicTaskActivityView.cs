@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.HotOperations.Activities
     private IEnumerable<UserView> assignedTo;
 
     public DynamicTaskActivityView(DynamicTaskActivity activity)
-      : base((IEntityBoundActivity) activity)
+      : base(activity)
     {
     }
 

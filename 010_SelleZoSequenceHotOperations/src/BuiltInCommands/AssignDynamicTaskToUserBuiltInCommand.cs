@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.HotOperations.BuiltInCommands
 
             // The engine is cast to IServiceProviderEx; the cast throws if the engine does not
             // implement it.
-            var runtime = ((IServiceProviderEx)context.WorkflowInstance.Engine).GetService<IHotOperationRuntime>();
+            var runtime = context.WorkflowInstance.Engine.GetService<IHotOperationRuntime>();
             var service = runtime.GetExecutor(solution.Id);
             // Starts empty so the failure check after the try still works.
             var results = Enumerable.Empty<TaskActionResult>();

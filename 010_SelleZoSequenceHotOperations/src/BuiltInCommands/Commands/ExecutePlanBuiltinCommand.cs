@@ -37,7 +37,7 @@ namespace SelleZo.Sequence.HotOperations.BuiltInCommands.Commands
 
             // The engine of the resolved instance is used, which may differ from the current one
             // when another instance was loaded.
-            var runtime = ((IServiceProviderEx)workflowInstance.Engine).GetService<IHotOperationRuntimeInternal>();
+            var runtime = workflowInstance.Engine.GetService<IHotOperationRuntimeInternal>();
             // The solution comes from the master instance's workflow; a workflow with no solution
             // state makes the command a no-op.
             var solution = runtime.GetSolutionState(workflowInstance.MasterWorkflowInstance.Workflow)?.Solution;
@@ -63,7 +63,7 @@ namespace SelleZo.Sequence.HotOperations.BuiltInCommands.Commands
         /// <param name="workflowInstanceId">The workflow instance identifier.</param>
         private static WorkflowInstance LoadWorkflowInstance(ActivityExecutionContext context, long workflowInstanceId)
         {
-            var executionService = ((IServiceProviderEx)context.WorkflowInstance.Engine).GetService<IWorkflowExecutionService>();
+            var executionService = context.WorkflowInstance.Engine.GetService<IWorkflowExecutionService>();
             return executionService.GetWorkflowInstance(workflowInstanceId);
         }
     }
