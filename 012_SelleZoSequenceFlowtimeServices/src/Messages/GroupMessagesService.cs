@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Messages
     {
         protected IMessagingService MessagingService
         {
-            get { return ((IServiceProviderEx)Runtime.WorkflowRuntime.Engine).GetService<IMessagingService>(); }
+            get { return Runtime.WorkflowRuntime.Engine.GetService<IMessagingService>(); }
         }
 
         [XsrfTokenOperationBehavior]
