@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
         /// </summary>
         static RsManager()
         {
-            resource = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IResourceManagerProvider>().GetGlobalResourceManager();
+            resource = WorkflowRuntime.Engine.GetService<IResourceManagerProvider>().GetGlobalResourceManager();
         }
 
         public static string GetString(string key)
