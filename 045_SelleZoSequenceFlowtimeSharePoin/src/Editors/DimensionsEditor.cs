@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
             // Workspace
             CreateDropDownListEditorPart("workspacesDropDownList", @RsManager.GetString("WorkflowSpace"), true, out workspacesDropDownList);
 
-            var svc = ((IServiceProviderEx) this.Engine).GetService<IWorkflowDefinitionService>();
+            var svc = this.Engine.GetService<IWorkflowDefinitionService>();
 
             workspacesDropDownList.DataTextField = "Alias";
             workspacesDropDownList.DataValueField = "Id";
@@ -156,7 +156,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
             if(WorkflowSpaceId != Guid.Empty)
             {
                 WorkflowSpace workflowSpace;
-                var svc = ((IServiceProviderEx)Engine).GetService<IWorkflowDefinitionService>();
+                var svc = Engine.GetService<IWorkflowDefinitionService>();
                 var result = svc.TryGetWorkflowSpace(WorkflowSpaceId, out workflowSpace);
 
                 if (result == false)

@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Flowtime.SharePoint.Editors
 
             groupsDropDownList.EnableViewState = true;
 
-            var obsService = ((IServiceProviderEx)Engine).GetService<IObsService>();
+            var obsService = Engine.GetService<IObsService>();
             var auth = Engine.GetCurrentUserWithCheck();
 
             var user = obsService.GetUserByUserId(auth.UserId);
