@@ -74,7 +74,7 @@ namespace SelleZo.Rad.Web.Design
                     changeService = (IComponentChangeService)provider.GetService(typeof(IComponentChangeService));
                     // Changing must be raised before any edit so that undo captures the state
                     // before the change.
-                    changeService.OnComponentChanging((object)dataGrid, null);
+                    changeService.OnComponentChanging(dataGrid, null);
 
                     try
                     {
@@ -84,7 +84,7 @@ namespace SelleZo.Rad.Web.Design
                     {
                         // Changed is raised in finally, so every Changing is matched even when the
                         // base editor throws.
-                        changeService.OnComponentChanged((object)dataGrid, null, null, null);
+                        changeService.OnComponentChanged(dataGrid, null, null, null);
                     }
 
                     transaction.Commit();
