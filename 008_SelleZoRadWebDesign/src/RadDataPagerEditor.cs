@@ -442,9 +442,9 @@ namespace SelleZo.Rad.Web.Design
             // Only direct children of each container are examined, not deeper descendants.
             foreach (Control c in container.Controls)
             {
-                object tmp = this.isValidPageableContainer.Invoke(c);
-                if (tmp != null)
-                    ComboBox1.Items.Add(tmp);
+                object containerId = this.isValidPageableContainer.Invoke(c);
+                if (containerId != null)
+                    ComboBox1.Items.Add(containerId);
             }
 
             // Climbs naming containers up to the page, collecting candidates at each level; a

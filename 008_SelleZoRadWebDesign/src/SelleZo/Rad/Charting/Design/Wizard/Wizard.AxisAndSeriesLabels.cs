@@ -293,8 +293,8 @@ namespace SelleZo.Rad.Charting.Design.Wizard
             ChartAxis a = GetSelectedAxis();
             ChartAxisItem ai = new ChartAxisItem();
             double d;
-            bool b = Double.TryParse(tb_Axis_ManualLabel.Text, out d);
-            ai.Value = b ? (decimal)d : 0;
+            bool isNumber = Double.TryParse(tb_Axis_ManualLabel.Text, out d);
+            ai.Value = isNumber ? (decimal)d : 0;
             ai.TextBlock.Text = string.IsNullOrEmpty(tb_Axis_ManualLabel.Text) ? "0" : tb_Axis_ManualLabel.Text;
             a.Items.Add(ai);
             mlb_Axis_ManualLabels.ListBox.Items.Clear();
