@@ -82,21 +82,21 @@ namespace SelleZo.Sequence.Flowtime.Controls
             string url = SelleZo.Sequence.Web.Utility.UrlUtility.GetFingerprint(this.Page.ResolveClientUrl(BoardThemePath + "Flowtime/board.css"));
 
 
-            var tmp = new HtmlLink();
-            tmp.Attributes.Add("href", url);
-            tmp.Attributes.Add("type", "text/css");
-            tmp.Attributes.Add("rel", "stylesheet");
+            var styleLink = new HtmlLink();
+            styleLink.Attributes.Add("href", url);
+            styleLink.Attributes.Add("type", "text/css");
+            styleLink.Attributes.Add("rel", "stylesheet");
 
             // A page without a runat=server head has a null Header; the link is then added to this
             // control's own children instead.
             var head = this.Page.Header;
             if (head != null)
             {
-                head.Controls.Add(tmp);
+                head.Controls.Add(styleLink);
             }
             else
             {
-                this.Controls.Add(tmp);
+                this.Controls.Add(styleLink);
             }
         }
         protected override void OnPreRender(EventArgs e)
