@@ -26,10 +26,9 @@ namespace SelleZo.Sequence.HotOperations.Operations
 
         internal static HotOperationSolutionExecutor GetExecutor(Guid solutionId, global::SelleZo.Sequence.Runtime.IWorkflowEngine engine)
         {
-            var service = (engine.GetServiceWithCheck<global::SelleZo.Sequence.Runtime.IWorkflowDefinitionService>() as global::SelleZo.Sequence.Runtime.IWorkflowDefinitionService);
+            var service = engine.GetServiceWithCheck<global::SelleZo.Sequence.Runtime.IWorkflowDefinitionService>();
             var solution = (HotOperationSolution)service.GetSolution(solutionId);
-            var executor = new HotOperationSolutionExecutor(solution);
-            return executor;
+            return new HotOperationSolutionExecutor(solution);
         }
 
         IEnumerable<TaskActionResult> IHotOperationExecutor.ReallocateTasks(IEnumerable<TaskAllocation> tasksAllocations, int allocateTo)
