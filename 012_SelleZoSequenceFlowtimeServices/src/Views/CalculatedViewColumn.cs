@@ -77,8 +77,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Views
                 // A fresh calculator is created for every row, so calculators should not rely on
                 // state between rows.
                 var calculatorInstance = CreateCalculatorInstance(this.Calculator);
-                var calculatedColumn = calculatorInstance.CalculateValue(record);
-                return calculatedColumn;
+                return calculatorInstance.CalculateValue(record);
             }
 
             return null;
