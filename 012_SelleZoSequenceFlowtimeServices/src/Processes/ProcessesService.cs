@@ -70,7 +70,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Processes
 		{
 			var viewService = Engine.GetService<IWorkflowCategoriesViewService>();
 
-			var list = new List<Categtory>();
+			var list = new List<Category>();
 
 			using (IDataReader reader = viewService.GetAllCategories())
 			{
@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Processes
 				{
 					// Root categories must carry Guid.Empty as ParentId to appear under "All"; a
 					// null ParentId would throw in GetGuid.
-					list.Add(new Categtory(reader.GetGuid(reader.GetOrdinal("CategoryId")),
+					list.Add(new Category(reader.GetGuid(reader.GetOrdinal("CategoryId")),
 										   reader.GetString(reader.GetOrdinal("CategoryName")),
 										   reader.GetGuid(reader.GetOrdinal("ParentId"))));
 				}
@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.Flowtime.Services.Processes
 		/// Recursive; a parent cycle in the data would recurse without end, and each level rescans
 		/// the full list.
 		/// </summary>
-		private CategoryItem[] GetItems(List<Categtory> categories, Guid parentId)
+		private CategoryItem[] GetItems(List<Category> categories, Guid parentId)
 		{
 			var list = new List<CategoryItem>();
 
@@ -136,13 +136,13 @@ namespace SelleZo.Sequence.Flowtime.Services.Processes
 			return GetColumns();
 		}
 
-        private class Categtory
+        private class Category
         {
-            public Categtory()
+            public Category()
             {
             }
 
-            public Categtory(Guid id, string name, Guid parentId)
+            public Category(Guid id, string name, Guid parentId)
             {
                 Id = id;
                 Name = name;
