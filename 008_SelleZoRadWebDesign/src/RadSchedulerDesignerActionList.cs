@@ -106,7 +106,7 @@ namespace SelleZo.Rad.Web.Design
         /// <summary>
         /// The drop-down offers "(None)" as a choice; the setter turns it into an empty ID.
         /// </summary>
-        [IDReferenceProperty(typeof(DataSourceControl)), TypeConverter(typeof(ODataSourceIDTypeCOnverter))]
+        [IDReferenceProperty(typeof(DataSourceControl)), TypeConverter(typeof(ODataSourceIDTypeConverter))]
         public string ODataSourceID
         {
             get

@@ -138,7 +138,7 @@ namespace SelleZo.Rad.Web.Design
             }
         }
 
-        [TypeConverter(typeof(ODataSourceIDTypeCOnverter))]
+        [TypeConverter(typeof(ODataSourceIDTypeConverter))]
         public string ODataSourceID
         {
             set

@@ -11,7 +11,7 @@ namespace SelleZo.Rad.Web.Design
     /// <summary>
     /// Offers the IDs of RadODataDataSource controls, with "(None)" placed first.
     /// </summary>
-    class ODataSourceIDTypeCOnverter : ControlIDConverter
+    class ODataSourceIDTypeConverter : ControlIDConverter
     {
         /// <summary>
         /// Represents "(None)" as value.
