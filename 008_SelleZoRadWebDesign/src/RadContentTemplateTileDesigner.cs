@@ -27,7 +27,7 @@ namespace SelleZo.Rad.Web.Design
     /// Smart-tag list for content template tiles; all behaviour is in the base list, which is given
     /// only the product name.
     /// </summary>
-    internal class RadContentTemplateTileDesignerActionList : RaBaseTileDesignerActionList
+    internal class RadContentTemplateTileDesignerActionList : RadBaseTileDesignerActionList
     {
         RadContentTemplateTileDesigner _designer;
         public RadContentTemplateTileDesignerActionList(RadContentTemplateTileDesigner designer, System.ComponentModel.IComponent component)

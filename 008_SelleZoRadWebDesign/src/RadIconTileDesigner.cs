@@ -25,7 +25,7 @@ namespace SelleZo.Rad.Web.Design
     /// <summary>
     /// Smart-tag list for icon tiles; only the product name differs from the base list.
     /// </summary>
-    internal class RadIconTileDesignerActionList : RaBaseTileDesignerActionList
+    internal class RadIconTileDesignerActionList : RadBaseTileDesignerActionList
     {
         RadIconTileDesigner _designer;
         public RadIconTileDesignerActionList(RadIconTileDesigner designer, System.ComponentModel.IComponent component)

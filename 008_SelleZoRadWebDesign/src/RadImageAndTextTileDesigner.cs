@@ -27,7 +27,7 @@ namespace SelleZo.Rad.Web.Design
     /// Smart-tag list for image-and-text tiles; all behaviour is in the base list, which is given
     /// only the product name.
     /// </summary>
-    internal class RadImageAndTextTileDesignerActionList : RaBaseTileDesignerActionList
+    internal class RadImageAndTextTileDesignerActionList : RadBaseTileDesignerActionList
     {
         RadImageAndTextTileDesigner _designer;
         public RadImageAndTextTileDesignerActionList(RadImageAndTextTileDesigner designer, System.ComponentModel.IComponent component)

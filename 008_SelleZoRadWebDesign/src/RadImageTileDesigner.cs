@@ -23,7 +23,7 @@ namespace SelleZo.Rad.Web.Design
     /// <summary>
     /// Smart-tag list for image tiles; only the product name differs from the base list.
     /// </summary>
-    internal class RadImageTileDesignerActionList : RaBaseTileDesignerActionList
+    internal class RadImageTileDesignerActionList : RadBaseTileDesignerActionList
     {
         RadImageTileDesigner _designer;
         public RadImageTileDesignerActionList(RadImageTileDesigner designer, System.ComponentModel.IComponent component)

@@ -11,7 +11,7 @@ namespace SelleZo.Rad.Web.Design
     /// Smart-tag action list for live tiles; it keeps the base tile behavior and changes only the
     /// product name.
     /// </summary>
-    internal class RadLiveTileDesignerActionList : RaBaseTileDesignerActionList
+    internal class RadLiveTileDesignerActionList : RadBaseTileDesignerActionList
     {
         RadLiveTileDesigner _designer;
 

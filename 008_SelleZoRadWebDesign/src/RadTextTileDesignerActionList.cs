@@ -9,7 +9,7 @@ namespace SelleZo.Rad.Web.Design
 
 
 
-    internal class RadTextTileDesignerActionList : RaBaseTileDesignerActionList
+    internal class RadTextTileDesignerActionList : RadBaseTileDesignerActionList
     {
         RadTextTileDesigner _designer;
 

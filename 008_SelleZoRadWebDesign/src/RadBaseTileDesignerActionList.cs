@@ -21,11 +21,11 @@ namespace SelleZo.Rad.Web.Design
     /// <summary>
     /// Shared smart-tag action list for tile designers; derived lists change only the product name.
     /// </summary>
-    internal class RaBaseTileDesignerActionList : RadWebControlDesignerActionList
+    internal class RadBaseTileDesignerActionList : RadWebControlDesignerActionList
     {
         RadBaseTileDesigner _designer;
         
-        public RaBaseTileDesignerActionList(RadBaseTileDesigner designer,IComponent component) :
+        public RadBaseTileDesignerActionList(RadBaseTileDesigner designer,IComponent component) :
             base(designer,component)
         {
             this._designer = designer;
