@@ -482,7 +482,7 @@ namespace SelleZo.Rad.Web.UI
             MasterTableView._currentDataSource = data;
             MasterTableView.DataBind();
             SetHierarchyIndexes(MasterTableView);
-            FinishedDetailDetabind();
+            FinishedDetailDataBind();
         }
 
         /// <summary>Select, Page and Sort commands of rows act on the grid; every command raises ItemCommand.</summary>

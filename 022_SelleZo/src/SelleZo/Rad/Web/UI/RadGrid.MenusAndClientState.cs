@@ -486,7 +486,7 @@ namespace SelleZo.Rad.Web.UI
             }
         }
 
-        internal void FinishedDetailDetabind()
+        internal void FinishedDetailDataBind()
         {
             this.GroupPanel.InitializeIn(this, false);
         }

@@ -46,7 +46,7 @@ namespace SelleZo.Rad.Web.UI
             // This step is skipped in design mode.
             if (MasterTableView.SelfHierarchySettings.IsSet() && !DesignMode)
             {
-                CreateSelfRefence(MasterTableView, MasterTableView.SelfHierarchySettings, 0);
+                CreateSelfReference(MasterTableView, MasterTableView.SelfHierarchySettings, 0);
                 // Nested self-reference tables need the master's data source, so they are rebound
                 // from it in RadGrid_DetailTableDataBind.
                 DetailTableDataBind += new GridDetailTableDataBindEventHandler(RadGrid_DetailTableDataBind);
@@ -57,7 +57,7 @@ namespace SelleZo.Rad.Web.UI
             {
                 if (detailTableView.SelfHierarchySettings.IsSet() && !DesignMode)
                 {
-                    CreateSelfRefence(detailTableView, detailTableView.SelfHierarchySettings, 0);
+                    CreateSelfReference(detailTableView, detailTableView.SelfHierarchySettings, 0);
                 }
             }
             // Crawlers get SEO paging, so pages are reachable through links rather than script
@@ -142,7 +142,7 @@ namespace SelleZo.Rad.Web.UI
         /// and properties are copied, and the tables are linked by KeyName to ParentKeyName. Depth
         /// starts at 0 and stops past MaximumDepth, so MaximumDepth 2 adds three nested levels.
         /// </summary>
-        private void CreateSelfRefence(GridTableView parentTableView, GridSelfHierarchySettings settings, int currentLevel)
+        private void CreateSelfReference(GridTableView parentTableView, GridSelfHierarchySettings settings, int currentLevel)
         {
             if (currentLevel > settings.MaximumDepth)
             {
@@ -169,7 +169,7 @@ namespace SelleZo.Rad.Web.UI
             clone.ParentTableRelation.Add(relation);
 
             parentTableView.DetailTables.Add(clone);
-            this.CreateSelfRefence(clone, settings, currentLevel + 1);
+            this.CreateSelfReference(clone, settings, currentLevel + 1);
         }
 
         /// <summary>
