@@ -50,14 +50,14 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
         {
             ChartXAxis xAxis = chart.PlotArea.XAxis;
 
-            ((AxisBase)xAxis).Visible = chb_XAxis_Visible.Checked;
-            ((AxisBase)xAxis).Reversed = chb_XAxis_Reversed.Checked;
+            xAxis.Visible = chb_XAxis_Visible.Checked;
+            xAxis.Reversed = chb_XAxis_Reversed.Checked;
 
-            ((AxisBase)xAxis).MaxValue = txt_XAxis_MaxValue.DecimalValue;
-            ((AxisBase)xAxis).MinValue = txt_XAxis_MinValue.DecimalValue;
+            xAxis.MaxValue = txt_XAxis_MaxValue.DecimalValue;
+            xAxis.MinValue = txt_XAxis_MinValue.DecimalValue;
 
-            ((AxisBase)xAxis).Step = txt_XAxis_Step.DecimalValue;
-            ((AxisBase)xAxis).AxisCrossingValue = txt_XAxis_AxisCrossingValue.DecimalValue;
+            xAxis.Step = txt_XAxis_Step.DecimalValue;
+            xAxis.AxisCrossingValue = txt_XAxis_AxisCrossingValue.DecimalValue;
 
             SaveXAxisItems();
         }
@@ -220,7 +220,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
         {
             ChartXAxis xAxis = chart.PlotArea.XAxis;
 
-            if (((AxisBase)xAxis).Visible == true)
+            if (xAxis.Visible == true)
             {
                 chb_XAxis_Visible.Checked = true;
             }
@@ -229,12 +229,12 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
                 chb_XAxis_Visible.Checked = false;
             }
 
-            chb_XAxis_Reversed.Checked = ((AxisBase)xAxis).Reversed;
+            chb_XAxis_Reversed.Checked = xAxis.Reversed;
 
-            txt_XAxis_MaxValue.Text = ((AxisBase)xAxis).MaxValue.ToString();
-            txt_XAxis_MinValue.Text = ((AxisBase)xAxis).MinValue.ToString();
-            txt_XAxis_Step.Text = ((AxisBase)xAxis).Step.ToString();
-            txt_XAxis_AxisCrossingValue.Text = ((AxisBase)xAxis).AxisCrossingValue.ToString();
+            txt_XAxis_MaxValue.Text = xAxis.MaxValue.ToString();
+            txt_XAxis_MinValue.Text = xAxis.MinValue.ToString();
+            txt_XAxis_Step.Text = xAxis.Step.ToString();
+            txt_XAxis_AxisCrossingValue.Text = xAxis.AxisCrossingValue.ToString();
 
             // Items go through AddAxisItem so both lists are filled together.
             foreach (AxisItem item in xAxis.Items)
