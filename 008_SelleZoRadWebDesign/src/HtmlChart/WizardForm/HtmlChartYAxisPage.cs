@@ -184,7 +184,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
             AxisY axis = new AxisY();
             axis.Name = GenerateNewAdditionalYAxisName("YAxis");
 
-            AddAdditinalYAxis(axis);
+            AddAdditionalYAxis(axis);
 
             lbAdditionalYAxes.SelectedIndex = lbAdditionalYAxes.Items.Count - 1;
 
@@ -226,7 +226,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
         /// The list box stores the name as text at add time, so editing Name later does not change
         /// the list entry.
         /// </summary>
-        private void AddAdditinalYAxis(AxisY yAxis)
+        private void AddAdditionalYAxis(AxisY yAxis)
         {
             additionalYAxes.Add(yAxis);
             lbAdditionalYAxes.Items.Add(yAxis.Name);
@@ -362,17 +362,11 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
             {
                 foreach (AxisY axis in chart.PlotArea.AdditionalYAxes)
                 {
-                    AddAdditinalYAxis(axis);
+                    AddAdditionalYAxis(axis);
                 }
 
                 mlbAdditionalYAxis.listBox_ItemsChanged(mlbAdditionalYAxis.ListBox);
             }
-        }
-
-        private void AddAdditionalYAxis(AxisY yaxis)
-        {
-            additionalYAxes.Add(yaxis);
-            lbAdditionalYAxes.Items.Add(yaxis.Name);
         }
     }
 }
