@@ -59,8 +59,8 @@ namespace SelleZo.Rad.Web.Design
                     ControlObjectsVisibility=""None"" ReadOnlyFileInputs=""true"" {3} {4}>
                     </telerik:RadUpload>", AttachmentColumn.UniqueName,
                     string.Join(",", AttachmentColumn.AllowedFileExtensions), AttachmentColumn.MaxFileSize
-                    , ((GridTableViewBase)AttachmentColumn.Owner).OwnerGrid.EnableEmbeddedSkins ? string.Empty : "EnableEmbeddedSkins=\"false\""
-                    , ((GridTableViewBase)AttachmentColumn.Owner).OwnerGrid.RuntimeSkin != "Default" ? "Skin=\"" + ((GridTableViewBase)AttachmentColumn.Owner).OwnerGrid.RuntimeSkin + "\"" : string.Empty);
+                    , AttachmentColumn.Owner.OwnerGrid.EnableEmbeddedSkins ? string.Empty : "EnableEmbeddedSkins=\"false\""
+                    , AttachmentColumn.Owner.OwnerGrid.RuntimeSkin != "Default" ? "Skin=\"" + AttachmentColumn.Owner.OwnerGrid.RuntimeSkin + "\"" : string.Empty);
             }
         }
 

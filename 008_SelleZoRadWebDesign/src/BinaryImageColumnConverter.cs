@@ -58,8 +58,8 @@ namespace SelleZo.Rad.Web.Design
                     ControlObjectsVisibility=""None"" {1} {2}>
                     </telerik:RadUpload>"
                     , BinaryImageColumn.UniqueName
-                    , ((GridTableViewBase)BinaryImageColumn.Owner).OwnerGrid.EnableEmbeddedSkins ? string.Empty : "EnableEmbeddedSkins=\"false\""
-                    , ((GridTableViewBase)BinaryImageColumn.Owner).OwnerGrid.RuntimeSkin != "Default" ? "Skin=\"" + ((GridTableViewBase)BinaryImageColumn.Owner).OwnerGrid.RuntimeSkin + "\"" : string.Empty);
+                    , BinaryImageColumn.Owner.OwnerGrid.EnableEmbeddedSkins ? string.Empty : "EnableEmbeddedSkins=\"false\""
+                    , BinaryImageColumn.Owner.OwnerGrid.RuntimeSkin != "Default" ? "Skin=\"" + BinaryImageColumn.Owner.OwnerGrid.RuntimeSkin + "\"" : string.Empty);
             }
         }
 

@@ -60,7 +60,7 @@ namespace SelleZo.Rad.Web.Design
 		{
 			try
 			{
-                return ControlParser.ParseTemplate((IDesignerHost)((System.Web.UI.Control)radGrid).Site.GetService(typeof(IDesignerHost)), templateContent, null);
+                return ControlParser.ParseTemplate((IDesignerHost)radGrid.Site.GetService(typeof(IDesignerHost)), templateContent, null);
 			}
 			catch (Exception)
 			{

@@ -93,7 +93,7 @@ namespace SelleZo.Rad.Web.Design
                     // Parsing needs the designer host from the owning grid's site. This assumes
                     // the owner is a GridTableViewBase whose grid is sited.
                     template = ControlParser.ParseTemplate(
-                        (IDesignerHost)(((GridTableViewBase)Column.Owner).OwnerGrid.Site.GetService(typeof(IDesignerHost)))
+                        (IDesignerHost)(Column.Owner.OwnerGrid.Site.GetService(typeof(IDesignerHost)))
                         , markup, null);
                 }
                 catch (Exception)

@@ -343,7 +343,7 @@ namespace SelleZo.Rad.Web.Design
 			// The data source is looked up by name among the components in the grid's own design
 			// container. Any missing link (no name, no container, no component) leaves
 			// currentDataSource null.
-			IContainer container = ((System.Web.UI.Control)this.GridEditor.ComponentToEdit).Site.GetService(typeof(IContainer)) as IContainer;
+			IContainer container = this.GridEditor.ComponentToEdit.Site.GetService(typeof(IContainer)) as IContainer;
 			if (container == null)
 			{
 				return;

@@ -163,7 +163,7 @@ namespace SelleZo.Rad.Web.Design
 				{
 					if (this.TreeListComponent.DataKeyNames.Length != 0)
 					{
-						if (DialogResult.Yes == MessageBox.Show(string.Format("Apply the new datasource schema to {0} ?", ((System.Web.UI.Control)TreeListComponent).ID), "Telerik RadTreeList designer", MessageBoxButtons.YesNo))
+						if (DialogResult.Yes == MessageBox.Show(string.Format("Apply the new datasource schema to {0} ?", TreeListComponent.ID), "Telerik RadTreeList designer", MessageBoxButtons.YesNo))
 						{
 							TreeListComponent.DataKeyNames = new string[] { };
 							ApplySchemaOnTableView(TreeListComponent, schema);
@@ -178,7 +178,7 @@ namespace SelleZo.Rad.Web.Design
 				{
 					if (this.TreeListComponent.DataKeyNames.Length != 0)
 					{
-						if (DialogResult.Yes == MessageBox.Show(string.Format("Clear the datasource schema of {0} ?", ((System.Web.UI.Control)TreeListComponent).ID), "Telerik RadGrid designer", MessageBoxButtons.YesNo))
+						if (DialogResult.Yes == MessageBox.Show(string.Format("Clear the datasource schema of {0} ?", TreeListComponent.ID), "Telerik RadGrid designer", MessageBoxButtons.YesNo))
 						{
 							TreeListComponent.DataKeyNames = new string[] { };
 						}
