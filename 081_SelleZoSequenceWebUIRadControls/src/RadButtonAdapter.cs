@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                             // The radio group is found among siblings in the same naming container
                             // with the same GroupName; the first button whose Value matches the
                             // bound text is checked, and none is checked if there is no match.
-                            var grp = ((Control)base.Control).NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
+                            var grp = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
                             if (grp != null)
                             {
                                 grp.Checked = true;
@@ -101,7 +101,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     if (x != null && !x.IsEmpty)
                     {
                         var value = x.Value.ToString();
-                        var grp = ((Control)base.Control).NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
+                        var grp = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
                         if (grp != null)
                         {
                             grp.Checked = true;
@@ -142,7 +142,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     {
                         // The checked button is searched across the whole group, not only this
                         // one, so any member of the group yields the group's value.
-                        var rdb = ((Control)base.Control).NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
+                        var rdb = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
                         if (rdb != null)
                         {
                             dictionary[property.Name] = base.ConvertValueBack(rdb.Value, property);
@@ -181,7 +181,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     dictionary[dataField] = base.ConvertValueBack(base.Control.Checked, dataType);
                     break;
                 case ButtonToggleType.Radio:
-                    var rdb = ((Control)base.Control).NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
+                    var rdb = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
                     if (rdb != null)
                     {
                         dictionary[dataField] = base.ConvertValueBack(rdb.Value, dataType);
