@@ -841,8 +841,8 @@ namespace SelleZo.Rad.Web.UI
                             {
                                 for (int i = 0; i < header.MultiHeaderCells.Count; i++)
                                 {
-                                    GridColumn s = header.MultiHeaderCells[i] as GridColumn;
-                                    if (s != null && s.UniqueName == column.UniqueName)
+                                    GridColumn headerColumn = header.MultiHeaderCells[i] as GridColumn;
+                                    if (headerColumn != null && headerColumn.UniqueName == column.UniqueName)
                                     {
                                         el = header.Cells[i].Controls[0] as WebControl;
                                         break;
