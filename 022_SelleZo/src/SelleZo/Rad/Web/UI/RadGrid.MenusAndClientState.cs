@@ -791,8 +791,7 @@ namespace SelleZo.Rad.Web.UI
                     {
                         if (items.ContainsKey(index))
                         {
-                            bool val = items[index];
-                            items[index] = !val;
+                            items[index] = !items[index];
                         }
                         else
                         {
