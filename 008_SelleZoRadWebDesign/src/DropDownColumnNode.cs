@@ -7,7 +7,7 @@ namespace SelleZo.Rad.Web.Design
     /// </summary>
     internal class DropDownColumnNode : AvailableColumnNode
 	{
-		public DropDownColumnNode() : base("DropDown Column", 14)
+		public DropDownColumnNode() : base("DropDown Column", GridColumnType.DropDownColumn)
 		{
 		}
 
