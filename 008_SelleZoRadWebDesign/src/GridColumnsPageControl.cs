@@ -315,7 +315,7 @@ namespace SelleZo.Rad.Web.Design
 			{
 				// With no data source there are no field nodes, so a single field node with no
 				// name is put at the top and selected instead.
-				DataFieldNode dataFieldNode = new DataFieldNode((string)null);
+				DataFieldNode dataFieldNode = new DataFieldNode(null);
 				availableColumnsTree.Nodes.Insert(0, dataFieldNode);
 				
 				this.availableColumnsTree.SelectedNode = dataFieldNode;
