@@ -195,7 +195,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
 
             // Reading this here also stores the original start date in view state if it has not
             // been stored yet.
-            DateTime tmpDate = OriginialStartDate;
+            DateTime originalStartDate = OriginialStartDate;
             string currentDateString = Engine.EngineTimeToCurrentUserTime().Date.ToShortDateString();
             
             // JavaScript months run from 0, hence Month - 1. For example, 15 March 2024 is emitted
@@ -203,7 +203,7 @@ namespace SelleZo.Sequence.Flowtime.Controls
             ScriptManager.RegisterClientScriptBlock(this, this.GetType(), "originialStartDate", string.Format(@"
 var  originialStartDate=new Date({0}, {1}, {2});
 var today = ""{3}"";
-", tmpDate.Year, tmpDate.Month - 1, tmpDate.Day, currentDateString), true);
+", originalStartDate.Year, originalStartDate.Month - 1, originalStartDate.Day, currentDateString), true);
         }
         #endregion
 
