@@ -24,7 +24,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
 
         protected internal override void SetValues(EntityProperty property, BindingContext bindingContext)
         {
-            BindingValue x = null;
+            BindingValue bindingValue = null;
 
             // Any other ToggleType leaves the button untouched.
             switch (base.Control.ToggleType)
@@ -46,17 +46,17 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     // Associations cannot be expressed by a radio value, so they are skipped.
                     if (!property.IsAssociation)
                     {
-                        x = base.GetBindingValue(property, bindingContext);
-                        if (x != null && !x.IsEmpty)
+                        bindingValue = base.GetBindingValue(property, bindingContext);
+                        if (bindingValue != null && !bindingValue.IsEmpty)
                         {
-                            var value = x.Value.ToString();
+                            var value = bindingValue.Value.ToString();
                             // The radio group is found among siblings in the same naming container
                             // with the same GroupName; the first button whose Value matches the
                             // bound text is checked, and none is checked if there is no match.
-                            var grp = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
-                            if (grp != null)
+                            var matchingButton = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
+                            if (matchingButton != null)
                             {
-                                grp.Checked = true;
+                                matchingButton.Checked = true;
                             }
                         }
                     }
@@ -64,15 +64,15 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                 case ButtonToggleType.CustomToggle:
                     if (!property.IsAssociation)
                     {
-                        x = base.GetBindingValue(property, bindingContext);
-                        if (x != null && !x.IsEmpty)
+                        bindingValue = base.GetBindingValue(property, bindingContext);
+                        if (bindingValue != null && !bindingValue.IsEmpty)
                         {
-                            var value = x.Value.ToString();
+                            var value = bindingValue.Value.ToString();
                             // If no toggle state has the bound value, the current selection stays.
-                            var stg = base.Control.FindToggleStateByValue(value);
-                            if (stg != null)
+                            var toggleState = base.Control.FindToggleStateByValue(value);
+                            if (toggleState != null)
                             {
-                                stg.Selected = true;
+                                toggleState.Selected = true;
                             }
                         }
                     }
@@ -86,7 +86,7 @@ namespace SelleZo.Sequence.Web.UI.RadControls
         /// </summary>
         protected internal override void SetValues(string dataField, Type dataType, BindingContext bindingContext)
         {
-            BindingValue x = null;
+            BindingValue bindingValue = null;
             switch (base.Control.ToggleType)
             {
                 case ButtonToggleType.CheckBox:
@@ -97,26 +97,26 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     }
                     break;
                 case ButtonToggleType.Radio:
-                    x = base.GetBindingValue(dataField, dataType, bindingContext);
-                    if (x != null && !x.IsEmpty)
+                    bindingValue = base.GetBindingValue(dataField, dataType, bindingContext);
+                    if (bindingValue != null && !bindingValue.IsEmpty)
                     {
-                        var value = x.Value.ToString();
-                        var grp = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
-                        if (grp != null)
+                        var value = bindingValue.Value.ToString();
+                        var matchingButton = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Value == value).FirstOrDefault<RadButton>();
+                        if (matchingButton != null)
                         {
-                            grp.Checked = true;
+                            matchingButton.Checked = true;
                         }
                     }
                     break;
                 case ButtonToggleType.CustomToggle:
-                    x = base.GetBindingValue(dataField, dataType, bindingContext);
-                    if (x != null && !x.IsEmpty)
+                    bindingValue = base.GetBindingValue(dataField, dataType, bindingContext);
+                    if (bindingValue != null && !bindingValue.IsEmpty)
                     {
-                        var value = x.Value.ToString();
-                        var stg = base.Control.FindToggleStateByValue(value);
-                        if (stg != null)
+                        var value = bindingValue.Value.ToString();
+                        var toggleState = base.Control.FindToggleStateByValue(value);
+                        if (toggleState != null)
                         {
-                            stg.Selected = true;
+                            toggleState.Selected = true;
                         }
                     }
                     break;
@@ -142,10 +142,10 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     {
                         // The checked button is searched across the whole group, not only this
                         // one, so any member of the group yields the group's value.
-                        var rdb = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
-                        if (rdb != null)
+                        var checkedButton = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
+                        if (checkedButton != null)
                         {
-                            dictionary[property.Name] = base.ConvertValueBack(rdb.Value, property);
+                            dictionary[property.Name] = base.ConvertValueBack(checkedButton.Value, property);
                         }
                         else
                         {
@@ -181,10 +181,10 @@ namespace SelleZo.Sequence.Web.UI.RadControls
                     dictionary[dataField] = base.ConvertValueBack(base.Control.Checked, dataType);
                     break;
                 case ButtonToggleType.Radio:
-                    var rdb = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
-                    if (rdb != null)
+                    var checkedButton = base.Control.NamingContainer.FindAllControlsOfType<RadButton>((RadButton b) => b.GroupName == base.Control.GroupName && b.ToggleType == ButtonToggleType.Radio && b.Checked).FirstOrDefault<RadButton>();
+                    if (checkedButton != null)
                     {
-                        dictionary[dataField] = base.ConvertValueBack(rdb.Value, dataType);
+                        dictionary[dataField] = base.ConvertValueBack(checkedButton.Value, dataType);
                     }
                     else
                     {
