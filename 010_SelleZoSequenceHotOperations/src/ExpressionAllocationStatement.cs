@@ -53,25 +53,25 @@ namespace SelleZo.Sequence.HotOperations
 			internal void Evaluate(IAllocationContext allocationContext)
 			{
 				// Evaluate expression
-				var e = allocationStatement.ResourceGroupExpression.Invoke(allocationContext.Runtime);
+				var result = allocationStatement.ResourceGroupExpression.Invoke(allocationContext.Runtime);
 
 				// A null result allocates nothing.
-				if (e != null)
+				if (result != null)
 				{
-					var i = e as IEnumerable<int>;
+					var groupIds = result as IEnumerable<int>;
 
 					// A sequence of ints is allocated as a list of group ids. Any other non-null
 					// result is taken as a single int id.
-					if (i != null)
+					if (groupIds != null)
 					{
-						allocationContext.AllocateObsGroupsById(i);
+						allocationContext.AllocateObsGroupsById(groupIds);
 					}
 					else
 					{
 						// Zero counts as "no group", so it allocates nothing.
-						if ((int)e != 0)
+						if ((int)result != 0)
 						{
-							allocationContext.AllocateObsGroupsById(new int[] { (int)e });
+							allocationContext.AllocateObsGroupsById(new int[] { (int)result });
 						}
 					}
 				}
