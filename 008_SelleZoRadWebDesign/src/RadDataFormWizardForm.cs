@@ -31,9 +31,9 @@ namespace SelleZo.Rad.Web.Design
         {
             // Copying the handler first means a subscriber removed between the check and the call
             // cannot cause a null invocation.
-            var tmpEvt = SelectedTabChanged;
-            if (tmpEvt != null)
-                tmpEvt(this, e);
+            var handler = SelectedTabChanged;
+            if (handler != null)
+                handler(this, e);
         }
 
         /// <summary>

@@ -296,15 +296,15 @@ namespace SelleZo.Rad.Web.Design.WebConfig
             {
                 // Each segment must be a plain element name. A segment with a predicate or
                 // attribute test could not be created by CreateElement.
-                XmlElement tmpElement = (XmlElement)current.SelectSingleNode(element);
+                XmlElement childElement = (XmlElement)current.SelectSingleNode(element);
 
-                if (tmpElement == null)
+                if (childElement == null)
                 {
-                    tmpElement = document.CreateElement(element);
-                    current.AppendChild(tmpElement);
+                    childElement = document.CreateElement(element);
+                    current.AppendChild(childElement);
                 }
 
-                current = tmpElement;
+                current = childElement;
             }
 
             return current;
