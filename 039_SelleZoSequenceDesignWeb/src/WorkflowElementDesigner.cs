@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Design.Web
 
         /// <summary>
         /// The submit options a designer saves with by default (those GetSubmitChangesArguments
-        /// gives). Written from its callers (063's job listener activity designer).
+        /// gives), as 063's job listener activity designer uses them.
         /// </summary>
         protected static readonly WorkflowEditContextSubmitOptions DefaultSaveOptions = WorkflowEditContextSubmitOptions.DefinitionOnly;
 

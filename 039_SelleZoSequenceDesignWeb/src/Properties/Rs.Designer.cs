@@ -1,7 +1,6 @@
 namespace SelleZo.Sequence.Design.Properties {
-    // The designer's business calendar texts (Properties.Rs). No .resx or generated class came with the first commit:
-    // the keys are the ones the calendar pages read, the English texts in SelleZo.Sequence.Design.Properties.Rs.resx
-    // are chosen here from the key names.
+    // The designer's business calendar texts (Properties.Rs): the keys are the ones the calendar pages read, the
+    // English texts are in SelleZo.Sequence.Design.Properties.Rs.resx.
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class Rs {

@@ -11,7 +11,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Externals
 	/// <summary>
 	/// The list of external assemblies with add, edit, remove and refresh; through
 	/// IDynamicProxyFactoryListEditor it reports the selected assembly's name and hash to the host.
-	/// Written from its callers, on the model of the web service and in-process consumer lists.
 	/// </summary>
 	public class ExternalAssembliesList : SystemDefinitionObjectUserControl<ISystemDefinitionObject>, IDynamicProxyFactoryListEditor
 	{

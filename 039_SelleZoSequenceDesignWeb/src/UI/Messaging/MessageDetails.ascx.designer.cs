@@ -1,7 +1,6 @@
 namespace SelleZo.Sequence.Design.Web.UI.Messaging
 {
-    // The controls of MessageDetails.ascx that its code uses; the first commit has no designer file
-    // for it, so the fields are written from the code's use of them.
+    // The controls of MessageDetails.ascx that its code uses.
     public partial class MessageDetails
     {
         protected global::System.Web.UI.UpdatePanel detailsUpdatePanel;

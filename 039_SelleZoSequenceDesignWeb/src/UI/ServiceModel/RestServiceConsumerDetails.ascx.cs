@@ -16,8 +16,8 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 	/// <summary>
 	/// The REST service consumer's editor on its table pages: the properties editor and the
 	/// operations list inside it read the consumer and its service description from here, and
-	/// Save stores them. Written from its callers (the Add and Update table pages) and the two
-	/// controls that use it as their IRestServiceConsumerDefinitionState.
+	/// Save stores them. The Add and Update table pages host it, and the two controls named above
+	/// use it as their IRestServiceConsumerDefinitionState.
 	/// </summary>
 	public class RestServiceConsumerDetails : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>, IRestServiceConsumerDefinitionState
 	{

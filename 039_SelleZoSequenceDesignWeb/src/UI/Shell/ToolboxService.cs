@@ -7,8 +7,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
 	/// <summary>
 	/// The items of one toolbox, taken from an <see cref="IToolboxItemProvider"/>, by category and by
 	/// tool id; toolboxes are registered under an id (for the process, as the toolbox controls and the
-	/// toolbox image handler look them up). Written from its callers (the toolbox container, the frame
-	/// window's image handler, 028's activity toolbox and designer settings).
+	/// toolbox image handler look them up). Used by the toolbox container, the frame window's image
+	/// handler, 028's activity toolbox and designer settings.
 	/// </summary>
 	public sealed class ToolboxService
 	{

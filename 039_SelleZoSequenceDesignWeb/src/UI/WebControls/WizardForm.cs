@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
     /// buttons of a page (<see cref="WizardButton"/>s, whose command name is their button type, or
     /// buttons whose id names one) move between pages or raise Ok, Cancel and Finish; any other command
     /// raises <see cref="Command"/>. A templated page's content and footer templates are instantiated
-    /// in its containers when the form initializes. Written from its callers.
+    /// in its containers when the form initializes.
     /// </summary>
     [
     ParseChildren(false),

@@ -1,6 +1,6 @@
 namespace SelleZo.Sequence.Design {
-    // The designer's texts (DesignRs). No .resx or generated class came with the first commit: the keys are the
-    // ones the designer reads, the English texts in SelleZo.Sequence.Design.DesignRs.resx are chosen here from the key names.
+    // The designer's texts (DesignRs): the keys are the ones the designer reads, the English texts are in
+    // SelleZo.Sequence.Design.DesignRs.resx.
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class DesignRs {

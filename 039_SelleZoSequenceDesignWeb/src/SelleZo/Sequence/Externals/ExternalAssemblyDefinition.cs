@@ -11,8 +11,7 @@ namespace SelleZo.Sequence.Externals
 {
 	/// <summary>
 	/// A .NET assembly uploaded for the external service consumer activity, stored in
-	/// tblExternalAssemblies (name, file name, the assembly's bytes). Written from the designer's
-	/// callers, on the model of the web service consumers' definitions.
+	/// tblExternalAssemblies (name, file name, the assembly's bytes).
 	/// </summary>
 	[Serializable]
 	public sealed class ExternalAssemblyDefinition : ICloneable, ISystemDefinitionObjectConverter

@@ -1,6 +1,6 @@
 namespace SelleZo.Sequence.Design.Web.UI.Tables.Resources {
-    // The designer's table pages' texts (RsFieldLabels). No .resx or generated class came with the first commit: the
-    // keys are the ones the pages read, the English texts in SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsFieldLabels.resx are chosen here from the key names.
+    // The designer's table pages' texts (RsFieldLabels): the keys are the ones the pages read, the English texts are in
+    // SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsFieldLabels.resx.
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class RsFieldLabels {

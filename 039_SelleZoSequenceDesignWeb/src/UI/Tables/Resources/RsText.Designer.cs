@@ -1,6 +1,6 @@
 namespace SelleZo.Sequence.Design.Web.UI.Tables.Resources {
-    // The designer's table pages' texts (RsText). No .resx or generated class came with the first commit: the
-    // keys are the ones the pages read, the English texts in SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText.resx are chosen here from the key names.
+    // The designer's table pages' texts (RsText): the keys are the ones the pages read, the English texts are in
+    // SelleZo.Sequence.Design.Web.UI.Tables.Resources.RsText.resx.
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class RsText {

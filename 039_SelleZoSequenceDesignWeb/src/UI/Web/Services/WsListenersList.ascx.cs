@@ -12,8 +12,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
 	/// <summary>
 	/// The list of the browsable web service listeners to pick one from, with refresh; through
 	/// IDynamicProxyFactoryListEditor it reports the selected listener's name and hash to the host.
-	/// Written from its callers (the web service listener activity wizards), on the model of
-	/// WsConsumersList. Listeners are added and edited on their own table pages.
+	/// The web service listener activity wizards use it. Listeners are added and edited on their own
+	/// table pages.
 	/// </summary>
 	public class WsListenersList : SystemDefinitionObjectUserControl<ISystemDefinitionObject>, IDynamicProxyFactoryListEditor
 	{

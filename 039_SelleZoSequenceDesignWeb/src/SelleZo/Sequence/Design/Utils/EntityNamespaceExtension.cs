@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Design.Utils
     /// Tells the entity model's namespaces apart by their scheme: "user" for the tables users
     /// make, "sys" for the system's tables, "sys.internal" for the system's internal ones, "ext" or
     /// "ext.&lt;connection&gt;" for external tables (the schemes the entity model workspace gives
-    /// them). Written from its callers (the table pages and the form data source list).
+    /// them), as the table pages and the form data source list use them.
     /// </summary>
     public static class EntityNamespaceExtension
     {

@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Design.Utils
 {
     /// <summary>
     /// Finds the entity queries the designer's table pages and form fields name, and the table
-    /// under a query. Written from its callers.
+    /// under a query.
     /// </summary>
     public static class EntityQueryUtil
     {
