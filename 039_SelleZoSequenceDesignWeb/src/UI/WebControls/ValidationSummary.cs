@@ -122,9 +122,9 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         /// </summary>
         private string[] GetErrorMessages(out bool hasErrors)
         {
-            string[] strArrays = null;
+            string[] errorMessages = null;
             hasErrors = false;
-            int num = 0;
+            int messageCount = 0;
             ValidatorCollection validators = base.Page.GetValidators(this.ValidationGroup);
             for (int i = 0; i < validators.Count; i++)
             {
@@ -134,14 +134,14 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
                     hasErrors = true;
                     if (item.ErrorMessage.Length != 0)
                     {
-                        num++;
+                        messageCount++;
                     }
                 }
             }
-            if (num != 0)
+            if (messageCount != 0)
             {
-                strArrays = new string[num];
-                int num1 = 0;
+                errorMessages = new string[messageCount];
+                int messageIndex = 0;
                 for (int j = 0; j < validators.Count; j++)
                 {
                     IValidator validator = validators[j];
@@ -149,13 +149,13 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
                     {
                         if (!string.IsNullOrEmpty(validator.ErrorMessage))
                         {
-                            strArrays[num1] = string.Copy(validator.ErrorMessage);
-                            num1++;
+                            errorMessages[messageIndex] = string.Copy(validator.ErrorMessage);
+                            messageIndex++;
                         }
                     }
                 }
             }
-            return strArrays;
+            return errorMessages;
         }
     }
 }
