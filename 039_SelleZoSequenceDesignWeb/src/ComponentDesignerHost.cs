@@ -206,9 +206,9 @@ namespace SelleZo.Sequence.Design.Web
 
         public IComponentEditContext RequestEditContext<T>(out T component)
         {
-            object obj;
-            IComponentEditContext context = RequestEditContext(out obj);
-            component = (T)obj;
+            object untypedComponent;
+            IComponentEditContext context = RequestEditContext(out untypedComponent);
+            component = (T)untypedComponent;
             return context;
         }
 

@@ -35,13 +35,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities
             get
             {
                 Guid typeId = Guid.Empty;
-                string str = Request.QueryString[NewActivity.TypeIdKey];
+                string typeIdText = Request.QueryString[NewActivity.TypeIdKey];
 
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(typeIdText))
                 {
                     try
                     {
-                        typeId = new Guid(str);
+                        typeId = new Guid(typeIdText);
                     }
                     catch
                     {

@@ -18,7 +18,7 @@ binaryFormatter.Serialize(memoryStream,editor.RecipientPickerLists);memoryStream
 internal void ReorderList(IRecipientPickerListGrid grid,int selectedIndex,int direction){if(editor.RecipientPickerLists.Count>1){if(selectedIndex!=0||direction>=0)if(selectedIndex!=editor.RecipientPickerLists.Count-1
 ||direction<=0){var recipientPickerList=editor.RecipientPickerLists[selectedIndex];editor.RecipientPickerLists.Remove(recipientPickerList);editor.RecipientPickerLists.Insert(selectedIndex+direction,recipientPickerList);
 }grid.SetSelectedIndex(selectedIndex+direction);}}internal void DeleteList(IRecipientPickerListGrid grid,int selectedIndex){if(editor.RecipientPickerLists!=null&&selectedIndex>=0&&editor.RecipientPickerLists.Count>selectedIndex)
-{var flag=editor.RecipientPickerLists.Count-1==selectedIndex;editor.RecipientPickerLists.RemoveAt(selectedIndex);if(editor.RecipientPickerLists.Count>0)if(flag)grid.SetSelectedIndex(editor.RecipientPickerLists.Count
+{var wasLast=editor.RecipientPickerLists.Count-1==selectedIndex;editor.RecipientPickerLists.RemoveAt(selectedIndex);if(editor.RecipientPickerLists.Count>0)if(wasLast)grid.SetSelectedIndex(editor.RecipientPickerLists.Count
 -1);else grid.SetSelectedIndex(selectedIndex);}}internal void AddList(IRecipientPickerListGrid grid,RecipientPickerList list){editor.RecipientPickerLists.Add(list);}internal void Save(){editor.Save();
 
 }internal static IRecipientPickerDefinitionEditor GetEditorFromChildControl(Control child){return child.Page as IRecipientPickerDefinitionEditor;}}}

@@ -195,29 +195,29 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         public override bool IsValid(out string errorMessage)
         {
             StringBuilder messages = new StringBuilder();
-            bool flag = true;
+            bool isValid = true;
 
             if (Initialized)
             {
                 if (!DueDateReminderIsValid())
                 {
                     messages.Append("-Value of selected reminder must be numeric.\n");
-                    flag = false;
+                    isValid = false;
                 }
                 if (!ActivityCreationReminderIsValid())
                 {
                     messages.Append("-Value of selected reminder must be numeric.\n");
-                    flag = false;
+                    isValid = false;
                 }
                 if (!ExplicitReminderIsValid())
                 {
                     messages.Append("-Value of selected reminder must be date.\n");
-                    flag = false;
+                    isValid = false;
                 }
             }
 
             errorMessage = messages.ToString();
-            return flag;
+            return isValid;
         }
 
         /// <summary>

@@ -58,10 +58,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             {
                 bool retVal = true;
 
-                string temp = ConfigurationManager.AppSettings["SelleZo.Sequence.Administration.Tables.AllowExport"];
-                if (temp != null)
+                string allowExportSetting = ConfigurationManager.AppSettings["SelleZo.Sequence.Administration.Tables.AllowExport"];
+                if (allowExportSetting != null)
                 {
-                    bool.TryParse(temp, out retVal);
+                    bool.TryParse(allowExportSetting, out retVal);
                 }
 
                 return retVal;

@@ -140,9 +140,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
 		public bool Scrolling
 		{
 			get { 
-				object obj = ViewState["Scrolling"];
+				object scrolling = ViewState["Scrolling"];
 				// A missing entry means no scroll bars.
-				return (obj == null) ? false : (bool)obj;
+				return (scrolling == null) ? false : (bool)scrolling;
 			}
 			set { ViewState["Scrolling"] = value; }
 		}

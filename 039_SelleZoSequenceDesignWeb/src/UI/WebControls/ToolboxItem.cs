@@ -26,9 +26,9 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls {
 
         public string ToolId {
             get {
-                object obj = this.ViewState["ToolId"];
+                object toolId = this.ViewState["ToolId"];
 
-                return obj == null ? null : (string)obj;
+                return toolId == null ? null : (string)toolId;
             }
             set {
                 this.ViewState["ToolId"] = value;
