@@ -242,7 +242,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
         private void FillMessageBehaviorTypes(DropDownList cmbMessageBehaviorTypes)
         {
-            var messageBehaviorTypes = MessageBehaviorType.GetMessageBehaviorTypes((IServiceProvider)this);
+            var messageBehaviorTypes = MessageBehaviorType.GetMessageBehaviorTypes(this);
 
             foreach (var messageBehaviorType in messageBehaviorTypes)
             {

@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var obsRecipient = (ObsRecipient)(object)recipient;
+            var obsRecipient = (ObsRecipient)recipient;
 
             // A stored role means the stored level is shown. Without a role, the selection is
             // restored from what was posted back.
@@ -189,7 +189,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var obsRecipient = (ObsRecipient)(object)recipient;
+            var obsRecipient = (ObsRecipient)recipient;
 
             EscalationLevel escalationLevel;
 

@@ -223,7 +223,7 @@ function OnRoleEditorClientClientTextChange(sender, args)
 
             EnsureChildControls();
 
-            var obsRecipient = (ObsRecipient)(object)recipient;
+            var obsRecipient = (ObsRecipient)recipient;
 
             // If the stored role is found, it is shown and the method returns. An unknown stored
             // name leaves the combo box as it was.
@@ -276,7 +276,7 @@ function OnRoleEditorClientClientTextChange(sender, args)
 
             EnsureChildControls();
 
-            var obsRecipient = (ObsRecipient)(object)recipient;
+            var obsRecipient = (ObsRecipient)recipient;
             // An empty selection saves an empty role name.
             obsRecipient.OrganizationRoleName = this.comboBox.SelectedValue;
         }

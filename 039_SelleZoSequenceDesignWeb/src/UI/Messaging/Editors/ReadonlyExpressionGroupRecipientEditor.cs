@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var expressionRecipient = (ExpressionDepartmentRecipient)(object)recipient;
+            var expressionRecipient = (ExpressionDepartmentRecipient)recipient;
             this.Recipient = expressionRecipient;
 
             // A recipient without an expression shows no text.

@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var expressionUserRecipient = (ExpressionUserRecipient)(object)recipient;
+            var expressionUserRecipient = (ExpressionUserRecipient)recipient;
             this.Recipient = expressionUserRecipient;
 
             // A recipient without an expression shows no text.

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var externalRecipient = (ExternalRecipient)(object)recipient;
+            var externalRecipient = (ExternalRecipient)recipient;
             this.Recipient = externalRecipient;
 
             // A recipient without an e-mail shows no text.

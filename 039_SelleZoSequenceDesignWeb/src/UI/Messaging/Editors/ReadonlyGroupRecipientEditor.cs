@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var departmentRecipient = (DepartmentRecipient)(object)recipient;
+            var departmentRecipient = (DepartmentRecipient)recipient;
             this.Recipient = departmentRecipient;
 
             // The name is shown as the text and the path as the secondary description.

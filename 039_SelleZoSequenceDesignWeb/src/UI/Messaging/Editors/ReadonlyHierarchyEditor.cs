@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var obsRecipient = (ObsRecipient)(object)recipient;
+            var obsRecipient = (ObsRecipient)recipient;
 
             // Level None is shown as an empty label instead of the enum name.
             Text = obsRecipient.EscalationLevel == EscalationLevel.NotSet ? string.Empty : obsRecipient.EscalationLevel.ToString();

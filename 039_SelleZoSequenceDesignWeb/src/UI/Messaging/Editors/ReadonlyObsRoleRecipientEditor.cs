@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var obsRoleRecipient = (ObsRoleRecipient)(object)recipient;
+            var obsRoleRecipient = (ObsRoleRecipient)recipient;
             this.Recipient = obsRoleRecipient;
 
             // A recipient with no role name leaves the text unset.

@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
             EnsureActivity();
             EnsureChildControls();
 
-            var processRoleRecipient = (ProcessRoleRecipient)(object)recipient;
+            var processRoleRecipient = (ProcessRoleRecipient)recipient;
             this.Recipient = processRoleRecipient;
 
             if (processRoleRecipient.ProcessRole != ProcessRole.None)

@@ -71,7 +71,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
 
             EnsureChildControls();
 
-            var obsRecipient = (ObsRecipient)(object)recipient;
+            var obsRecipient = (ObsRecipient)recipient;
 
             // A recipient with no role name leaves the label empty.
             if (!string.IsNullOrEmpty(obsRecipient.OrganizationRoleName))
