@@ -479,7 +479,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
                         // In new-window mode only the URL-encoded Id key is appended directly to
                         // UpdatePageUrl. That URL must therefore end where the id value goes, and
                         // the grid must have an "Id" data key.
-                        btn.OnClientClick = string.Format("openNewWindow(\"{0}{1}\"); return false;", ResolveClientUrl(this.UpdatePageUrl), AntiXss.UrlEncode(((object)(item.GetDataKeyValue("Id"))).ToString()));
+                        btn.OnClientClick = string.Format("openNewWindow(\"{0}{1}\"); return false;", ResolveClientUrl(this.UpdatePageUrl), AntiXss.UrlEncode(item.GetDataKeyValue("Id").ToString()));
                     }
                 }
                 if (IsColumnExists(DeleteColumn))
@@ -491,7 +491,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
                     {
                         // Here DeletePageUrl is a format string, and {0} receives the URL-encoded
                         // Id of the row.
-                        var url = string.Format(DeletePageUrl, AntiXss.UrlEncode(((object)item.GetDataKeyValue("Id")).ToString()));
+                        var url = string.Format(DeletePageUrl, AntiXss.UrlEncode(item.GetDataKeyValue("Id").ToString()));
                         btn.OnClientClick = "if (confirm(\"" + Resources.RsAlerts.ApproveDeleteQuestion + "\")) deleteEntity(\"" + url + "\"); return false;";
                     }
 
@@ -970,7 +970,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
             {
                 // Each data key becomes name=value, with URL-encoded values. For example, keys Id
                 // and Code give "Id=5&Code=A%20B".
-                queryStringIds.Add(string.Format("{0}={1}", dataKeyName, AntiXss.UrlEncode(((object)(item.GetDataKeyValue(dataKeyName))).ToString())));
+                queryStringIds.Add(string.Format("{0}={1}", dataKeyName, AntiXss.UrlEncode(item.GetDataKeyValue(dataKeyName).ToString())));
             }
 
             return string.Join("&", queryStringIds.ToArray());
