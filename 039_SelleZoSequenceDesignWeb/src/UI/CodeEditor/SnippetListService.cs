@@ -305,8 +305,8 @@ namespace SelleZo.Sequence.Design.Web.UI.CodeEditor
 
             if (codeElement != null)
             {
-                snippet.Language = codeElement.Attribute((XName)"Language").Value;
-                snippet.Code = (string)codeElement.Value;
+                snippet.Language = codeElement.Attribute("Language").Value;
+                snippet.Code = codeElement.Value;
             }
 
             return snippet;

@@ -244,8 +244,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                     if (YearlyOnDateRadioButton.Checked)
                     {
                         Definition.Interval = int.Parse(YearlyOnDateTextBox.Text);
-                        (Definition as YearlyRecurrenceRule).DayInMonth = (short)0;
-                        (Definition as YearlyRecurrenceRule).Duraion = (short)0;
+                        (Definition as YearlyRecurrenceRule).DayInMonth = 0;
+                        (Definition as YearlyRecurrenceRule).Duraion = 0;
                         (Definition as YearlyRecurrenceRule).WeekInMonth = WeekOfMonth.First;
                         (Definition as YearlyRecurrenceRule).DayOfWeek = DayOfWeek.Sunday;
                         (Definition as YearlyRecurrenceRule).MonthInYear = MonthOfYear.June;
@@ -255,8 +255,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                         // Interval must stay 0 here and in the range branch, because any non-zero
                         // Interval is read back as the "on date" mode.
                         Definition.Interval = 0;
-                        (Definition as YearlyRecurrenceRule).DayInMonth = (short)0;
-                        (Definition as YearlyRecurrenceRule).Duraion = (short)0;
+                        (Definition as YearlyRecurrenceRule).DayInMonth = 0;
+                        (Definition as YearlyRecurrenceRule).Duraion = 0;
                         (Definition as YearlyRecurrenceRule).WeekInMonth = (WeekOfMonth)Enum.Parse(typeof(WeekOfMonth), YearlyOrderOfDayOfWeekDropDownList.SelectedValue);
                         (Definition as YearlyRecurrenceRule).DayOfWeek = (DayOfWeek)Enum.Parse(typeof(DayOfWeek), YearlyDayOfWeekDropDownList.SelectedValue);
                         (Definition as YearlyRecurrenceRule).MonthInYear = (MonthOfYear)Enum.Parse(typeof(MonthOfYear), YearlyMonthDropDownList.SelectedValue);

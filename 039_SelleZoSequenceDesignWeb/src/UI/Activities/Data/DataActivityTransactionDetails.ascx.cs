@@ -25,7 +25,7 @@ using SelleZo.Sequence.Activities;
 
         internal int MaximumRows
         {
-            get { return (int)int.Parse(MaximumRowsToProcessTextBox.Text); }
+            get { return int.Parse(MaximumRowsToProcessTextBox.Text); }
             set { MaximumRowsToProcessTextBox.Text = value.ToString(); }
         }
 
