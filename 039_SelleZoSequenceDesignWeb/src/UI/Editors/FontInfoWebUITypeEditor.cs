@@ -17,8 +17,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new FontInfoPropertyGridWindowOpenItem(context);
-            return value;
+            return new FontInfoPropertyGridWindowOpenItem(context);
         }
 
         private class FontInfoPropertyGridWindowOpenItem : WebControls.PropertyGridShowModalDialogItem

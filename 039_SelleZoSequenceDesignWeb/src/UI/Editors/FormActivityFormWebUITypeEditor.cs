@@ -12,8 +12,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new ActivityFormPropertyGridWindowOpenItem(context);
-            return value;
+            return new ActivityFormPropertyGridWindowOpenItem(context);
         }
 
         private class ActivityFormPropertyGridWindowOpenItem : WebControls.PropertyGridWindowOpenItem

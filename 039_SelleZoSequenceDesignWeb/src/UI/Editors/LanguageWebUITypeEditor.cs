@@ -12,8 +12,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new LanguagePropertyGridItem(context);
-            return value;
+            return new LanguagePropertyGridItem(context);
         }
 
         internal class LanguagePropertyGridItem : CultureInfoPropertyGridItem

@@ -11,8 +11,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new StagePropertyGridWindowOpenItem(context);
-            return value;
+            return new StagePropertyGridWindowOpenItem(context);
         }
 
         private class StagePropertyGridWindowOpenItem : WebControls.PropertyGridWindowOpenItem

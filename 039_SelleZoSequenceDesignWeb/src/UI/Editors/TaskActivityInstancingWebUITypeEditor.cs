@@ -12,8 +12,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new TaskActivityInstancingPropertyGridItem(context);
-            return value;
+            return new TaskActivityInstancingPropertyGridItem(context);
         }
 
         private class TaskActivityInstancingPropertyGridItem : WebControls.PropertyGridDropDownItem

@@ -17,8 +17,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WebServiceFaultActivityFaultStringPropertyGridWindowOpenItem(context);
-            return value;
+            return new WebServiceFaultActivityFaultStringPropertyGridWindowOpenItem(context);
         }
 
         private class WebServiceFaultActivityFaultStringPropertyGridWindowOpenItem : WebControls.PropertyGridShowModalDialogItem

@@ -16,8 +16,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WebServiceFaultActivityInputActivityPropertyGridWindowOpenItem(context);
-            return value;
+            return new WebServiceFaultActivityInputActivityPropertyGridWindowOpenItem(context);
         }
 
         private class WebServiceFaultActivityInputActivityPropertyGridWindowOpenItem : WebControls.PropertyGridDropDownItem

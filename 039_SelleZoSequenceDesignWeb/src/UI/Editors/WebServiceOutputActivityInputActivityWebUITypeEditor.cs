@@ -17,8 +17,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WebServiceOutputActivityInputActivityPropertyGridWindowOpenItem(context);
-            return value;
+            return new WebServiceOutputActivityInputActivityPropertyGridWindowOpenItem(context);
         }
 
         private class WebServiceOutputActivityInputActivityPropertyGridWindowOpenItem : WebControls.PropertyGridWindowOpenItem

@@ -11,8 +11,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WorkflowGlobalizationCulturePropertyGridItem(context);
-            return value;
+            return new WorkflowGlobalizationCulturePropertyGridItem(context);
         }
 
         internal class WorkflowGlobalizationCulturePropertyGridItem : CultureInfoPropertyGridItem

@@ -11,8 +11,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WorkflowGlobalizationIsLocalizablePropertyGridItem(context);
-            return value;
+            return new WorkflowGlobalizationIsLocalizablePropertyGridItem(context);
         }
 
         private class WorkflowGlobalizationIsLocalizablePropertyGridItem : WebControls.PropertyGridDropDownItem

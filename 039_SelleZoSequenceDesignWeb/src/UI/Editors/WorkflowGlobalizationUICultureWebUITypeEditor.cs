@@ -9,8 +9,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WorkflowGlobalizationUICulturePropertyGridItem(context);
-            return value;
+            return new WorkflowGlobalizationUICulturePropertyGridItem(context);
         }
 
         internal class WorkflowGlobalizationUICulturePropertyGridItem : LanguagePropertyGridItem

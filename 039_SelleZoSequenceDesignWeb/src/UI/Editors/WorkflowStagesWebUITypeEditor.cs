@@ -18,8 +18,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     {
         public override object CreateValueControl(ITypeDescriptorContext context)
         {
-            var value = new WorkflowStagesGridItem(context);
-            return value;
+            return new WorkflowStagesGridItem(context);
         }
 
         private class WorkflowStagesGridItem : WebControls.PropertyGridShowModalDialogItem
