@@ -60,8 +60,7 @@ namespace SelleZo.Sequence.Design.Web
                 // runtime type, which can be a subclass of T.
                 if (workflowElement != null)
                 {
-                    var runtimeType = workflowElement.GetType();
-                    return runtimeType;
+                    return workflowElement.GetType();
                 }
                 return typeof(T);
             }

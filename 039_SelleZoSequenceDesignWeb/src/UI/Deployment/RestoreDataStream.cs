@@ -266,9 +266,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             XmlDocument result = importElementsTree.GetImportXml();
 
             var service = GetService<IDataStreamDeploymentService>();
-            var definition = (DataStreamImportDefinition)service.CreateImportDefinitions(result.OuterXml, ViewState["fileName"].ToString(), filesPath, importType);
-
-            return definition;
+            return (DataStreamImportDefinition)service.CreateImportDefinitions(result.OuterXml, ViewState["fileName"].ToString(), filesPath, importType);
         }
 
         private void SuccessScreen(Guid dataStreamId)

@@ -312,8 +312,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			var solutionsPath = Server.MapPath("~/Shared Resources");
 			var importType = (SolutionImportType)Enum.Parse(typeof(SolutionImportType), Request["importType"], true);
 			var deploymentService = this.GetService<ISolutionDeploymentService>();
-			var definition = (SolutionImportDefinition)deploymentService.CreateImportDefinitions(ViewState["fileName"].ToString(), solutionsPath, importType);
-			return definition;
+			return (SolutionImportDefinition)deploymentService.CreateImportDefinitions(ViewState["fileName"].ToString(), solutionsPath, importType);
 		}
 
 		private void BindMappingWizard(PlanMappingsWizard mappingsWizard)

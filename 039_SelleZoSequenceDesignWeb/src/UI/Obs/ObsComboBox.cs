@@ -188,8 +188,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
     	    };
 
             var serializer = new JavaScriptSerializer();
-            string stateString = serializer.Serialize(clientState);
-            return stateString;
+            return serializer.Serialize(clientState);
         }
 
         protected override void OnPreRender(EventArgs args)
