@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 	/// The authorization a new workflow space starts with, before the new-workflow wizard writes the
 	/// chosen mode into the space's <see cref="WorkflowSpaceAuthorization"/>; a new definition has no
 	/// mode chosen (<see cref="WorkflowSpaceAuthorizationMode.NotDefined"/>), so the wizard offers the
-	/// choice. Written from its caller (NewWorkflowWizard).
+	/// choice.
 	/// </summary>
 	[Serializable]
 	public sealed class WorkflowSpaceAuthorizationDefinition

@@ -9,8 +9,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 	/// <summary>
 	/// The page of employees or departments the available list shows: the rows of the recipients
 	/// model's employee and department views whose name starts with the search text (any case), in
-	/// name order; the context gets the count of every match. Written from its caller
-	/// (RefreshAvailableMembers), over the same views the recipient pickers read.
+	/// name order; the context gets the count of every match. RefreshAvailableMembers calls it; it
+	/// reads the same views the recipient pickers read.
 	/// </summary>
 	public partial class MappingTargetSelector
 	{

@@ -7,9 +7,8 @@ using SelleZo.Sequence.Externals;
 namespace SelleZo.Sequence.Design.Web.UI.Externals
 {
 	/// <summary>
-	/// Editor of one external assembly: its name and the uploaded assembly file. Written from its
-	/// callers (the external assembly wizard and the table pages), on the model of the in-process
-	/// consumer editor.
+	/// Editor of one external assembly: its name and the uploaded assembly file. The external
+	/// assembly wizard and the table pages host it.
 	/// </summary>
 	public class ExternalAssemblyEditor : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>
 	{

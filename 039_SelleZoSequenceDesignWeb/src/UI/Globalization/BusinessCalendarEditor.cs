@@ -9,8 +9,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
     /// <summary>
     /// Editor of one business calendar (the add and update pages of the calendars table): its name,
     /// description, first day of the week and the working time of each day of the week, one
-    /// <see cref="BusinessCalendarWorkingTimeControl"/> a day. Its state lives in ViewState. Written
-    /// from the pages that host it, after the other system definition editors.
+    /// <see cref="BusinessCalendarWorkingTimeControl"/> a day. Its state lives in ViewState.
     /// </summary>
     public class BusinessCalendarEditor : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>
     {

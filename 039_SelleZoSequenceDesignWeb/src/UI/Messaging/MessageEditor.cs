@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
     /// state; whether the message uses the rollback template and whether it is calculated per
     /// recipient are read from the details page's check boxes while that page is shown, and kept
     /// for the other pages. HasQueue is set on the container (in markup) for messages that go to a
-    /// queue. Written from the pages that use it.
+    /// queue.
     /// </summary>
     public class MessageEditor : Control, INamingContainer
     {

@@ -9,7 +9,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
     /// <summary>
     /// The page of employees the available list shows: the rows of the "Employees" query of the
     /// sys:Employees model whose name contains the search text (any case), in name order.
-    /// Written from its caller (RefreshAvailableMembers).
+    /// RefreshAvailableMembers calls it.
     /// </summary>
     public partial class AddRolesInGroup
     {

@@ -9,8 +9,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 	/// <summary>
 	/// The page of employees the available list shows: the rows of the recipients model's employee
 	/// view whose name starts with the search text (any case), in name order; the context gets the
-	/// count of every match. Written from its caller (RefreshAvailableEmployees), over the view the
-	/// recipient pickers read.
+	/// count of every match. RefreshAvailableEmployees calls it; it reads the view the recipient
+	/// pickers read.
 	/// </summary>
 	public partial class TablePermissionEditor
 	{

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 	/// The list of WCF or REST service consumers with add, edit, remove and refresh, as the web
 	/// service and in-process consumer lists have it; a derived list gives its controls, its
 	/// consumers and its wizard. Through IDynamicProxyFactoryListEditor it reports the selected
-	/// consumer's name and hash to the host. Written from WcfConsumersList, its derived class.
+	/// consumer's name and hash to the host.
 	/// </summary>
 	public abstract class ConsumersListBase : SystemDefinitionObjectUserControl<ISystemDefinitionObject>, IDynamicProxyFactoryListEditor
 	{

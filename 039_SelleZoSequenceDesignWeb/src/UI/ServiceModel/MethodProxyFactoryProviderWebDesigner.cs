@@ -5,8 +5,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 {
 	/// <summary>
 	/// The designer of the WCF service consumer provider: its name and the list of its consumers
-	/// (WcfConsumersList.ascx). The REST consumer provider's designer derives from it. Written from
-	/// that subclass and its siblings in Externals and Web.Services.
+	/// (WcfConsumersList.ascx). The REST consumer provider's designer derives from it.
 	/// </summary>
 	internal class MethodProxyFactoryProviderWebDesigner : IMethodProxyFactoryProviderWebDesigner
 	{

@@ -5,7 +5,7 @@ using SelleZo.Sequence.ServiceModel;
 namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 {
 	/// <summary>
-	/// The list of REST service consumers; written on the model of WcfConsumersList. Its add and
+	/// The list of REST service consumers, like WcfConsumersList. Its add and
 	/// edit dialogs are the REST consumer's table pages.
 	/// </summary>
 	public class RestConsumersList : ConsumersListBase

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 	/// operation, its binding operation (the URI template as the HTTP location, the HTTP method as
 	/// its documentation), its request and response messages (name + "SoapIn"/"SoapOut") and
 	/// their elements in the consumer's schema (name and name + "Response"), as the operations
-	/// list deletes them. Written from the operation wizard, its caller.
+	/// list deletes them. The operation wizard hosts it.
 	/// </summary>
 	public class RestServiceConsumerOperationEditor : SequenceUserControl
 	{

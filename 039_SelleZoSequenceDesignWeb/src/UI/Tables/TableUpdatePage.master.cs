@@ -9,9 +9,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
 {
     /// <summary>
     /// The master page of the designer's table update pages: the update and cancel buttons under the
-    /// page's fields. Written from its content pages' calls, after its sibling <see cref="TableAddPage"/>
-    /// (the update button shows only with write permission on the table; cancel goes back to the
-    /// table's data view).
+    /// page's fields (the update button shows only with write permission on the table; cancel goes back
+    /// to the table's data view). Its sibling for add pages is <see cref="TableAddPage"/>.
     /// </summary>
     public partial class TableUpdatePage : MasterPage
     {

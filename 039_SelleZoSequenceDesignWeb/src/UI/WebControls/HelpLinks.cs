@@ -7,8 +7,8 @@ namespace SelleZo.Sequence.Design.Configuration
     /// <summary>
     /// The designer's help links: a help page's id is made from the title of the window it helps
     /// with, its address from the help site the "SelleZo.Sequence.Design.HelpBaseUrl" setting
-    /// names. Without that setting there is no help and the help buttons stay hidden. Written from
-    /// its callers (the help link buttons).
+    /// names. Without that setting there is no help and the help buttons stay hidden. The help link
+    /// buttons use it.
     /// </summary>
     public static class HelpLinks
     {

@@ -4,8 +4,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
 {
     /// <summary>
     /// Raised by a <see cref="WizardForm"/> before it moves from one page to another (Next, Back): the
-    /// page it leaves, the page it goes to (a handler may change it) and Cancel to stay. Written from
-    /// its callers.
+    /// page it leaves, the page it goes to (a handler may change it) and Cancel to stay.
     /// </summary>
     public class WizardFormNavigationEventArgs : CancelEventArgs
     {

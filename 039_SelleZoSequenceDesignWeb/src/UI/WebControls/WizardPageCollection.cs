@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
 {
     /// <summary>
     /// The pages of a <see cref="WizardForm"/> in their order; they live in the form's inner
-    /// <see cref="MultiView"/>, which shows the active one. Written from the callers of WizardPages.
+    /// <see cref="MultiView"/>, which shows the active one.
     /// </summary>
     public class WizardPageCollection : IEnumerable<WizardPage>
     {

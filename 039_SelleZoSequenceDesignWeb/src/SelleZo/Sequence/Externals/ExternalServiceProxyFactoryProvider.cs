@@ -10,7 +10,7 @@ namespace SelleZo.Sequence.Externals
 	/// The dynamic proxy provider of the external service consumer activity
 	/// ("ExternalServiceConsumerProvider"): a factory per external assembly, over the assembly
 	/// loaded from its stored bytes; its proxy types are the assembly's public classes that can be
-	/// created. Written from the designer's caller.
+	/// created.
 	/// </summary>
 	public class ExternalServiceProxyFactoryProvider : DynamicProxyFactoryProvider
 	{

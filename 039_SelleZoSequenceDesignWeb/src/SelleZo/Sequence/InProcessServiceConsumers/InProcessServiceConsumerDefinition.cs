@@ -11,7 +11,6 @@ namespace SelleZo.Sequence.InProcessServiceConsumers
 	/// <summary>
 	/// A consumer that calls a web service listener of this server in process: its name, the
 	/// provider that serves the listener ("WebServiceListenerProvider") and the listener's name.
-	/// Written from the designer's callers.
 	/// </summary>
 	[Serializable]
 	public sealed class InProcessServiceConsumerDefinition : ICloneable, ISystemDefinitionObjectConverter

@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.ServiceModel
 	/// <summary>
 	/// A WCF or REST service consumer stored in the consumers' system table: the metadata its proxy
 	/// is generated from (a WCF metadata set, or the WSDL a REST consumer is described by), the
-	/// credentials it calls with and its client configuration. Written from the designer's callers.
+	/// credentials it calls with and its client configuration.
 	/// </summary>
 	[Serializable]
 	public sealed class ServiceConsumerDefinition : ICloneable, ISystemDefinitionObjectConverter

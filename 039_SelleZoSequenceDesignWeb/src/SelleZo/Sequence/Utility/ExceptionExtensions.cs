@@ -4,7 +4,7 @@ namespace SelleZo.Sequence.Utility
 {
 	/// <summary>
 	/// 039's message of an exception for the user, as the other parts' ThrowUtil.GetExceptionMessage
-	/// gives it; called as an extension. Written from its caller (the WCF consumer editor).
+	/// gives it; called as an extension (by the WCF consumer editor).
 	/// </summary>
 	internal static class ExceptionExtensions
 	{

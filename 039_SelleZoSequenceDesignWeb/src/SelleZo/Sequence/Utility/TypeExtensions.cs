@@ -4,7 +4,7 @@ namespace SelleZo.Sequence.Utility
 {
 	/// <summary>
 	/// 039's type helpers, called as extensions of a type (the core's TypeUtil holds the same as plain
-	/// static methods). Written from their callers.
+	/// static methods).
 	/// </summary>
 	internal static class TypeExtensions
 	{

@@ -10,8 +10,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
     /// Editor of one web service consumer: its name and the discovery URL its service description
     /// is read from, with the credentials the discovery uses. Discover reads the description
     /// (through the web services part's discovery session) into the definition; Save stores it in
-    /// the consumers table. Its state lives in ViewState. Written from the pages that host it, after
-    /// the WCF consumer's editor (<see cref="ServiceModel.WcfConsumerDisco"/>).
+    /// the consumers table. Its state lives in ViewState. The WCF consumer's editor is
+    /// <see cref="ServiceModel.WcfConsumerDisco"/>.
     /// </summary>
     public class WsConsumerDisco : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>
     {

@@ -11,8 +11,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
     /// "~/….asmx" that the listener handler factory compares), who may call it (this machine, other
     /// machines) and the service description it offers, read from a discovery URL (through the web
     /// services part's discovery session) into the definition; Save stores it in the listeners
-    /// table. Its state lives in ViewState. Written from the pages that host it, after
-    /// <see cref="WsConsumerDisco"/>.
+    /// table. Its state lives in ViewState, as <see cref="WsConsumerDisco"/>'s does.
     /// </summary>
     public class WsListenerEditor : SystemDefinitionObjectEditorUserControl<ISystemDefinitionObject>
     {

@@ -6,8 +6,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Web.Services
 {
     /// <summary>
     /// The arguments of the web service listener wizard, read from its query string: the listener
-    /// edited (the dialog's value) or that a new one is made. Written from the wizard, after
-    /// <see cref="WsConsumerWizardOptions"/>.
+    /// edited (the dialog's value) or that a new one is made, as <see cref="WsConsumerWizardOptions"/>
+    /// does for consumers.
     /// </summary>
     public class WsListenerWizardOptions : ShowModalDialogOptions
     {

@@ -5,8 +5,7 @@ namespace SelleZo.Sequence.Design.Utils
 {
     /// <summary>
     /// Thin P/Invoke wrapper over the Win32 shell's file information call, as <see cref="User32"/> is over
-    /// the icon API; <see cref="IconReader"/> reads the shell's file and folder icons through it. Written
-    /// from its caller.
+    /// the icon API; <see cref="IconReader"/> reads the shell's file and folder icons through it.
     /// </summary>
     public class Shell32
     {
