@@ -7,7 +7,6 @@ using System.Web.UI.WebControls;
 using SelleZo.Rad.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.Expressions;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
-// using SelleZo.Sequence.Design.Workflow; (no such namespace; see Namespaces.cs)
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Runtime;

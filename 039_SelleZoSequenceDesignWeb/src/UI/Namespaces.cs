@@ -1,9 +1,9 @@
 // using directives in this part name namespaces that no file declares (or that hold no public type in the
 // parts it references); these empty declarations let those usings compile (they add no types).
 // Not declared: SelleZo.Sequence.Design.Workflow and SelleZo.Sequence.Design.DataSource; a namespace of either
-// name would hide the Workflow and DataSource types from every file under SelleZo.Sequence.Design, so the
-// few usings of them are turned into comments instead. Nor SelleZo.Sequence.Design.Web.UI.Resources and
-// SelleZo.Sequence.Util: they would hide Resources.RsFieldLabels and Util.LogError from the files under them.
+// name would hide the Workflow and DataSource types from every file under SelleZo.Sequence.Design. Nor
+// SelleZo.Sequence.Design.Web.UI.Resources and SelleZo.Sequence.Util: they would hide Resources.RsFieldLabels
+// and Util.LogError from the files under them.
 namespace ComponentModel.Design { }
 namespace Forms.Web.UI.Controls { }
 namespace SelleZo.Data { }

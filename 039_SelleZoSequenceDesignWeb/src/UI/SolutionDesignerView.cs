@@ -2,10 +2,6 @@ using SelleZo.Sequence;
 using SelleZo.Sequence.Configuration;
 using SelleZo.Sequence.Deployment;
 using SelleZo.Sequence.Design.Json.Serialization;
-// using SelleZo.Sequence.Design.Workflow; (no such namespace; see Namespaces.cs)
-// using SelleZo.Sequence.Design.Workflow.Activities; (no such namespace; see Namespaces.cs)
-// using SelleZo.Sequence.Design.Workflow.Converters; (no such namespace; see Namespaces.cs)
-// using SelleZo.Sequence.Design.Workflow.DesignTime; (no such namespace; see Namespaces.cs)
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Specifications;

@@ -21,7 +21,6 @@ using SelleZo.Sequence.Monitoring;
 using SelleZo.Sequence.Processes.Online;
 using SelleZo.Sequence.Processes.SourceControl;
 using SelleZo.Sequence.Runtime;
-// using SelleZo.Sequence.Security.Cryptography; (Cryptography is a class of the core, and this file uses none of it)
 using SelleZo.Sequence.Services;
 using SelleZo.Sequence.SourceControl;
 using SelleZo.Sequence.Specialized;

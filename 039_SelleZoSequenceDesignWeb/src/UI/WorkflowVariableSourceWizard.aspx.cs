@@ -16,7 +16,6 @@ namespace SelleZo.Sequence.Design.Web.UI
 	using System.Web.UI;
 	using System.Web.UI.WebControls;
 	using SelleZo.Sequence.Web;
-	// using ComponentModel.Design; (names nothing this file uses; it would resolve under SelleZo.Sequence.Design.Web.UI.ComponentModel)
 	using System.ComponentModel;
 
 	public partial class WorkflowVariableSourceWizard : WorkflowPage

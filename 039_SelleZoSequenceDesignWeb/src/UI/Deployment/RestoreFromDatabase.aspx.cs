@@ -3,7 +3,6 @@ using SelleZo.Sequence.Design.Security.AccessControl;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Deployment;
 using SelleZo.Sequence.Deployment.Mappings;
-// using SelleZo.Sequence.Design.Resources; -- no part declares this namespace, and declaring it would hide the Resources alias from this part's files
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Web;

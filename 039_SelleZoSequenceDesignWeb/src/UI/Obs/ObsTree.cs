@@ -14,7 +14,6 @@ using System.Web.Caching;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Design;
 using SelleZo.Sequence.Design.Utils;
-// using SelleZo.Sequence.Design.DataSource; -- no part declares this namespace, and declaring it would hide the DataSource control from this part's files
 using SelleZo.Sequence.GlobalTypes.Provider;
 using SelleZo.Sequence.Design.Web.UI.Tables;
 using SelleZo.Sequence.Security;

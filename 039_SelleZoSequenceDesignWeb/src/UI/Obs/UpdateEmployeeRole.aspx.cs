@@ -10,7 +10,6 @@ using SelleZo.Sequence.Design.Web.UI.Tables.Resources;
 using System.ComponentModel;
 using System.Text;
 using System.Linq;
-// using SelleZo.Sequence.Design.DataSource; -- no part declares this namespace, and declaring it would hide the DataSource control from this part's files
 using SelleZo.Sequence.Obs;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;

@@ -19,7 +19,6 @@ using SelleZo.Sequence.Business.Externals;
 using SelleZo.Sequence.Client.UI;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Design.Web.UI.Tables.Resources.WSDLAssembly;
-// using SelleZo.Sequence.Util; (no such namespace; nothing here uses it, and declaring it would hide Util.LogError)
 using SelleZo.Sequence.Specialized.Data;
 using SelleZo.Sequence.Design.Web.UI.Tables.Constants;
 

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.Data.Modeling;
-// using SelleZo.Sequence.Design.Web.UI.Resources; (no such namespace; nothing here uses it)
 using SelleZo.Sequence.Design.Web.UI.Security.Credentials;
 using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Linq;
