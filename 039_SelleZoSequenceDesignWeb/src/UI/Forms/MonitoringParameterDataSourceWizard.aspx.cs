@@ -55,32 +55,32 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 		/// </summary>
 		private System.Web.UI.WebControls.Button NewButton
 		{
-			get { return ((WebControls.WizardTemplatedPage)WizardForm.WizardPages[0]).FooterTemplateContainer.FindControl<WebControls.WizardButton>("New"); }
+			get { return ((WebControls.WizardTemplatedPage)WizardForm.WizardPages[FormFieldDataSourceListPageIndex]).FooterTemplateContainer.FindControl<WebControls.WizardButton>("New"); }
 		}
 
 		private System.Web.UI.WebControls.Button DataSourceFinishButton
 		{
-			get { return ((WebControls.WizardTemplatedPage)WizardForm.WizardPages[1]).FooterTemplateContainer.FindControl<WebControls.WizardButton>("Finish"); }
+			get { return ((WebControls.WizardTemplatedPage)WizardForm.WizardPages[FormFieldDataSourcePageIndex]).FooterTemplateContainer.FindControl<WebControls.WizardButton>("Finish"); }
 		}
 
 		private System.Web.UI.WebControls.Button NewDataSourceFinishButton
 		{
-			get { return ((WebControls.WizardTemplatedPage)WizardForm.WizardPages[2]).FooterTemplateContainer.FindControl<WebControls.WizardButton>("Finish"); }
+			get { return ((WebControls.WizardTemplatedPage)WizardForm.WizardPages[FormFieldNewDataSourcePageIndex]).FooterTemplateContainer.FindControl<WebControls.WizardButton>("Finish"); }
 		}
 
 		private FormFieldDataSource FormFieldDataSource
 		{
-			get { return WizardForm.WizardPages[1].FindControl<FormFieldDataSource>("FormFieldDataSourceControl"); }
+			get { return WizardForm.WizardPages[FormFieldDataSourcePageIndex].FindControl<FormFieldDataSource>("FormFieldDataSourceControl"); }
 		}
 
 		private FormFieldDataSource FormFieldNewDataSource
 		{
-			get { return WizardForm.WizardPages[2].FindControl<FormFieldDataSource>("FormFieldNewDataSourceControl"); }
+			get { return WizardForm.WizardPages[FormFieldNewDataSourcePageIndex].FindControl<FormFieldDataSource>("FormFieldNewDataSourceControl"); }
 		}
 
 		private FormFieldDataSourceList FormFieldDataSourceList
 		{
-			get { return WizardForm.WizardPages[0].FindControl<FormFieldDataSourceList>("FormFieldDataSourceListControl"); }
+			get { return WizardForm.WizardPages[FormFieldDataSourceListPageIndex].FindControl<FormFieldDataSourceList>("FormFieldDataSourceListControl"); }
 		}
 
 		#endregion Private properties

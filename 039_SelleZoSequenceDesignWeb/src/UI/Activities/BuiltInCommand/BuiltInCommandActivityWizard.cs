@@ -58,17 +58,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
         {
             get
             {
-                // This is the binding page, the same page as MethodBindingPageIndex.
-                return 2;
+                return MethodBindingPageIndex;
             }
         }
 
         private BuiltInCommandSelector Selector
         {
-            // The hard-coded indexes must match the page order in the .ascx markup.
-            get { return WizardForm.WizardPages[1].FindControl<BuiltInCommandSelector>("CommandSelector"); }
+            // The page indexes must match the page order in the .ascx markup.
+            get { return WizardForm.WizardPages[CommandSelectionPageIndex].FindControl<BuiltInCommandSelector>("CommandSelector"); }
         }
-        private MethodBindingEditor MethodBinding { get { return WizardForm.WizardPages[2].FindControl<MethodBindingEditor>("MethodBinding"); } }
+        private MethodBindingEditor MethodBinding { get { return WizardForm.WizardPages[MethodBindingPageIndex].FindControl<MethodBindingEditor>("MethodBinding"); } }
 
 
         private void AttachEvents()
