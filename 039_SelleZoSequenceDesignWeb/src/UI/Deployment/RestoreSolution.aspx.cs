@@ -78,10 +78,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 			this.RegisterJavascriptVariables();
 			// The upload control is limited to one file input with no multiple selection, since
 			// validation expects exactly one package.
-			var radAsyncUpload1 = this.WizardForm.WizardPages[0].FindControl<RadAsyncUpload>("rauPackageUpload");
-			radAsyncUpload1.MaxFileInputsCount = 1;
-			radAsyncUpload1.InitialFileInputsCount = 1;
-			radAsyncUpload1.MultipleFileSelection = MultipleFileSelection.Disabled;
+			var packageUpload = this.WizardForm.WizardPages[0].FindControl<RadAsyncUpload>("rauPackageUpload");
+			packageUpload.MaxFileInputsCount = 1;
+			packageUpload.InitialFileInputsCount = 1;
+			packageUpload.MultipleFileSelection = MultipleFileSelection.Disabled;
 			RegisterControlsOnClient();
 		}
 

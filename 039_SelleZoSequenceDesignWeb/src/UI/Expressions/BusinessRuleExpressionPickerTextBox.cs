@@ -177,13 +177,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
 
                 ShowModalDialogOptions options = null;
 
-                var args2 = new RetrieveExpressionArgumentsEventArgs();
+                var retrieveArguments = new RetrieveExpressionArgumentsEventArgs();
                 // Handlers are asked only once per control instance; a null result leaves the
                 // field null, so a later call asks again.
                 if (runtimeArguments == null)
                 {
-                    OnRetrieveRuntime(args2);
-                    this.runtimeArguments = args2.RuntimeArguments;
+                    OnRetrieveRuntime(retrieveArguments);
+                    this.runtimeArguments = retrieveArguments.RuntimeArguments;
                 }
 
                 // Without runtime arguments the button gets no click script and opens nothing.

@@ -214,11 +214,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
                     foreach (DataRow dataRow in RecurrenceRules.Tables[tableName].Rows)
                         if (dataRow[idColumnName].ToString() == options.Id.ToString())
                         {
-                            using (MemoryStream ms1 = new MemoryStream(Convert.FromBase64String(options.Object.ToString())))
+                            using (MemoryStream ruleStream = new MemoryStream(Convert.FromBase64String(options.Object.ToString())))
                             {
-                                BinaryFormatter serializer1 = new BinaryFormatter();
-                                serializer1.Binder = new RecurrenceRuleBinder();
-                                Sequence.RecurrenceRule recurrenceRule = (Sequence.RecurrenceRule)serializer1.Deserialize(ms1);
+                                BinaryFormatter ruleSerializer = new BinaryFormatter();
+                                ruleSerializer.Binder = new RecurrenceRuleBinder();
+                                Sequence.RecurrenceRule recurrenceRule = (Sequence.RecurrenceRule)ruleSerializer.Deserialize(ruleStream);
 
                                 dataRow[nameColumnName] = recurrenceRule.Name;
 

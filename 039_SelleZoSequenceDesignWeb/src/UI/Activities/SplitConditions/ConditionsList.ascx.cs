@@ -353,12 +353,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SplitConditions
             // to the top.
             if (order.SelectedIndex != gridRow.RowIndex)
             {
-                DataRow row1 = Conditions.Tables[tableName].Rows[gridRow.RowIndex];
+                DataRow movedRow = Conditions.Tables[tableName].Rows[gridRow.RowIndex];
                 DataRow newRow = Conditions.Tables[tableName].NewRow();
                 // A row that has been removed cannot be reinserted, so its values go into a new
                 // row placed at the chosen index.
-                newRow.ItemArray = row1.ItemArray;
-                Conditions.Tables[tableName].Rows.Remove(row1);
+                newRow.ItemArray = movedRow.ItemArray;
+                Conditions.Tables[tableName].Rows.Remove(movedRow);
                 Conditions.Tables[tableName].Rows.InsertAt(newRow, order.SelectedIndex);
             }
         }

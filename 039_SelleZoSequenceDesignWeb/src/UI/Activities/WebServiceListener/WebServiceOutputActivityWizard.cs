@@ -145,8 +145,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
                 if (null != activity.InputActivity)
                 {
                     this.InputActivityId = activity.InputActivity.ToId;
-                    DropDownList ddl0 = this.InputActivityDropDownList;
-                    ddl0.TrySetSelectedValue(this.InputActivityId.ToString());
+                    this.InputActivityDropDownList.TrySetSelectedValue(this.InputActivityId.ToString());
                 }
 
                 WebServiceInputActivity inputactivity = this.InputActivity;
@@ -223,10 +222,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
 
         private void OnInputActivityDropDownListSelectedIndexChanged(object sender, EventArgs e)
         {
-            DropDownList ddl0 = (DropDownList)sender;
-            if (false == string.IsNullOrEmpty(ddl0.SelectedValue))
+            DropDownList inputActivityDropDown = (DropDownList)sender;
+            if (false == string.IsNullOrEmpty(inputActivityDropDown.SelectedValue))
             {
-                this.InputActivityId = new Guid(ddl0.SelectedValue);
+                this.InputActivityId = new Guid(inputActivityDropDown.SelectedValue);
             }
             else
             { 

@@ -762,15 +762,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 				return String.Empty;
 			}
 
-			XmlSchemaDocumentation schemaObject2 = schemaObject.Items.OfType<XmlSchemaDocumentation>().FirstOrDefault();
-			if (schemaObject2 == null || schemaObject2.Markup == null || schemaObject2.Markup.Length == 0)
+			XmlSchemaDocumentation documentation = schemaObject.Items.OfType<XmlSchemaDocumentation>().FirstOrDefault();
+			if (documentation == null || documentation.Markup == null || documentation.Markup.Length == 0)
 			{
 				return String.Empty;
 			}
 
 			// Only the text of the first markup node is shown. Any other documentation or appinfo
 			// items are not shown.
-			return schemaObject2.Markup[0].InnerText;
+			return documentation.Markup[0].InnerText;
 		}
 
 		public override bool CanResetValue(object component)
@@ -801,11 +801,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 
 			// A non-empty value replaces the annotation with a new one that holds a single
 			// documentation item.
-			XmlSchemaAnnotation schemaObject2 = new XmlSchemaAnnotation();
-			schemaObject.Annotation = schemaObject2;
-			XmlSchemaDocumentation schemaObject3 = new XmlSchemaDocumentation();
-			schemaObject2.Items.Add(schemaObject3);
-			schemaObject3.Markup = TextToNodeArray(docText);
+			XmlSchemaAnnotation annotation = new XmlSchemaAnnotation();
+			schemaObject.Annotation = annotation;
+			XmlSchemaDocumentation documentation = new XmlSchemaDocumentation();
+			annotation.Items.Add(documentation);
+			documentation.Markup = TextToNodeArray(docText);
 		}
 
 		public override bool ShouldSerializeValue(object component)
