@@ -47,16 +47,16 @@ namespace SelleZo.Sequence.Design.Expressions
 							else
 								type = parameterInfo.ParameterType.IsByRef? parameterInfo.ParameterType.GetElementType(): parameterInfo.ParameterType;
 
-							var childNode2 = tree.Factory.CreateTypeNode(type);
+							var parameterNode = tree.Factory.CreateTypeNode(type);
 
-							childNode2.Text = parameterInfo.Name;
-							childNode2.Expression = expr;
+							parameterNode.Text = parameterInfo.Name;
+							parameterNode.Expression = expr;
 
 							// Members are expanded only when the node was really added, so a node
 							// that is refused never gets children.
-							if (childNode.AddChildNode(childNode2))
+							if (childNode.AddChildNode(parameterNode))
 							{
-								PopulateObject(type, childNode2, tree, expression, info, childNode2.Expression);
+								PopulateObject(type, parameterNode, tree, expression, info, parameterNode.Expression);
 							}
 
 						}
@@ -88,13 +88,13 @@ namespace SelleZo.Sequence.Design.Expressions
 									else
 										type = parameterInfo.ParameterType.IsByRef? parameterInfo.ParameterType.GetElementType(): parameterInfo.ParameterType;
 
-									var childNode2 = tree.Factory.CreateTypeNode(type);
+									var parameterNode = tree.Factory.CreateTypeNode(type);
 
-									childNode2.Text = parameterInfo.Name;
-									childNode2.Expression = expr;
-									if (childNode.AddChildNode(childNode2))
+									parameterNode.Text = parameterInfo.Name;
+									parameterNode.Expression = expr;
+									if (childNode.AddChildNode(parameterNode))
 									{
-										PopulateObject(type, childNode2, tree, expression, info, childNode2.Expression);
+										PopulateObject(type, parameterNode, tree, expression, info, parameterNode.Expression);
 									}
 
 								}
@@ -111,13 +111,13 @@ namespace SelleZo.Sequence.Design.Expressions
 						else
 							type = compiledMethod.Method.ReturnType;
 
-						var childNode2 = tree.Factory.CreateTypeNode(type);
+						var returnValueNode = tree.Factory.CreateTypeNode(type);
 
-						childNode2.Text = "ReturnValue";
-						childNode2.Expression = parentExpression + ".ReturnValue";
-						if (parent.AddChildNode(childNode2))
+						returnValueNode.Text = "ReturnValue";
+						returnValueNode.Expression = parentExpression + ".ReturnValue";
+						if (parent.AddChildNode(returnValueNode))
 						{
-							PopulateObject(type, childNode2, tree, expression, info, childNode2.Expression);
+							PopulateObject(type, returnValueNode, tree, expression, info, returnValueNode.Expression);
 						}
 					}
 				}
