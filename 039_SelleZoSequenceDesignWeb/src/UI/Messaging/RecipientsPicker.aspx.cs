@@ -675,10 +675,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 			}
 		}
 
-		private void AddRecipient(string commandArgumnet)
+		private void AddRecipient(string commandArgument)
 		{
 			int id;
-			int.TryParse(commandArgumnet, out id);
+			int.TryParse(commandArgument, out id);
 			Recipient recipient = null;
 			switch ((RecipientType)CurrentType)
 			{
@@ -710,7 +710,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 					break;
 				case RecipientType.Field:
 					recipient = new FieldRecipient();
-					((FieldRecipient)recipient).Field = SqExpression.Object(commandArgumnet);
+					((FieldRecipient)recipient).Field = SqExpression.Object(commandArgument);
 					recipient.Name = recipientListBox.SelectedItem.Text;
 					break;
 				case RecipientType.ProcessRole:
@@ -725,32 +725,32 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 					if (recipientListBox.SelectedItem == null)
 						return;
 					recipient = new ObsRoleRecipient();
-					((ObsRoleRecipient)recipient).RecipientOrganizationRoleName = commandArgumnet;
+					((ObsRoleRecipient)recipient).RecipientOrganizationRoleName = commandArgument;
 					recipient.Name = recipientListBox.SelectedItem.Text;
 					break;
 				case RecipientType.DbFunction:
 					recipient = new DbFunctionRecipient();
-					string s = string.Format("{0}sql: SELECT {1}{2}", "{", commandArgumnet, "}");
-					((DbFunctionRecipient)recipient).Function = SqExpression.Object(s);
-					recipient.Name = commandArgumnet;
+					string functionExpression = string.Format("{0}sql: SELECT {1}{2}", "{", commandArgument, "}");
+					((DbFunctionRecipient)recipient).Function = SqExpression.Object(functionExpression);
+					recipient.Name = commandArgument;
 					break;
 				case RecipientType.ExternalUser:
 					recipient = new ExternalRecipient();
-					SqExpression expr = SqExpression.Object(commandArgumnet);
+					SqExpression expr = SqExpression.Object(commandArgument);
 					((ExternalRecipient)recipient).ExternalEmail = expr;
-					recipient.Name = commandArgumnet;
+					recipient.Name = commandArgument;
 					break;
 				case RecipientType.ExpressionDepartment:
 					recipient = new ExpressionDepartmentRecipient();
-					SqExpression expDepExpr = SqExpression.Object(commandArgumnet);
+					SqExpression expDepExpr = SqExpression.Object(commandArgument);
 					((ExpressionDepartmentRecipient)recipient).Expression = expDepExpr;
-					recipient.Name = commandArgumnet;
+					recipient.Name = commandArgument;
 					break;
 				case RecipientType.ExpressionUser:
 					recipient = new ExpressionUserRecipient();
-					SqExpression expUserExpr = SqExpression.Object(commandArgumnet);
+					SqExpression expUserExpr = SqExpression.Object(commandArgument);
 					((ExpressionUserRecipient)recipient).Expression = expUserExpr;
-					recipient.Name = commandArgumnet;
+					recipient.Name = commandArgument;
 					break;
 			}
 			if (recipient != null)

@@ -163,10 +163,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
 
 		#region Private Methods
 
-		private void AddRecipient(string commandArgumnet)
+		private void AddRecipient(string commandArgument)
 		{
 			int actorId;
-			int.TryParse(commandArgumnet, out actorId);
+			int.TryParse(commandArgument, out actorId);
 
 			SelleZo.Sequence.Messaging.Recipient recipient = null;
 			switch (SelectedRecipientType)
