@@ -469,7 +469,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 			obsTree.Visible = false;
 			recipientListBoxContainer.Visible = false;
 			TRTextBox.Visible = false;
-			switch ((RecipientType)CurrentType)
+			switch (CurrentType)
 			{
 				case RecipientType.User:
 					userPickerPanel.Style.Remove("display");
@@ -618,7 +618,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 		private void LoadList()
 		{
 			recipientListBox.Items.Clear();
-			switch ((RecipientType)CurrentType)
+			switch (CurrentType)
 			{
 				case RecipientType.Field:
 					FillFields();
@@ -680,7 +680,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 			int id;
 			int.TryParse(commandArgument, out id);
 			Recipient recipient = null;
-			switch ((RecipientType)CurrentType)
+			switch (CurrentType)
 			{
 				case RecipientType.User:
 					recipient = new UserRecipient();
