@@ -250,19 +250,19 @@ var approveDelete = ""{2}"";
             var nodeValue = "a" + node.Value;
             foreach (var group in ObsService.GetObsSubTree(User.UserId, nodeValue, false))
             {
-                var n = new RadTreeNode(group.DisplayName, group.GroupId.ToString());
-                n.ExpandMode = TreeNodeExpandMode.ServerSideCallBack;
-                n.ImageUrl = imageUrl + "organizationTree.png";
-                n.DataItem = group;
-                n.EnableContextMenu = EnableContextMenu;
+                var childNode = new RadTreeNode(group.DisplayName, group.GroupId.ToString());
+                childNode.ExpandMode = TreeNodeExpandMode.ServerSideCallBack;
+                childNode.ImageUrl = imageUrl + "organizationTree.png";
+                childNode.DataItem = group;
+                childNode.EnableContextMenu = EnableContextMenu;
                 // Child nodes are always marked allowed without checking access, unlike the root
                 // node.
-                n.Attributes["allowed"] = "true";
+                childNode.Attributes["allowed"] = "true";
                 if (EnableContextMenu)
                 {                    
-                    n.ContextMenuID = "NodeContextMenu";                    
+                    childNode.ContextMenuID = "NodeContextMenu";                    
                 }
-                node.Nodes.Add(n);
+                node.Nodes.Add(childNode);
             }            
         }
 

@@ -65,7 +65,7 @@ namespace SelleZo.Sequence.Design.Web.UI
             var workflowFile = WorkflowOpenFile.VirtualPathProvider.GetFile("/wf/" + e.VirtualPath) as WorkflowVirtualFile;
             if (workflowFile != null)
             {
-                var arr = "";
+                var workflowArray = "";
                 var workflow = workflowFile.Workflow;
                 // An active-version file points to the space's current workflow, so its array also
                 // carries the space id.
@@ -79,16 +79,16 @@ namespace SelleZo.Sequence.Design.Web.UI
                 {
                     // This array uses the [workflowId, spaceId, displayPath] layout that the
                     // picker's client callback expects.
-                    arr = "[\"" + workflow.Id.ToString() + "\", \"" + workflow.Space.Id.ToString() + "\", " + name + "]";
+                    workflowArray = "[\"" + workflow.Id.ToString() + "\", \"" + workflow.Space.Id.ToString() + "\", " + name + "]";
                 }
                 else
                 {
-                    arr = "[\"" + workflow.Id.ToString() + "\", \"\", " + name + "]";
+                    workflowArray = "[\"" + workflow.Id.ToString() + "\", \"\", " + name + "]";
                 }
 
-                // The dialog closes itself from the client, and the opener receives arr through
+                // The dialog closes itself from the client, and the opener receives the array through
                 // window.returnValue.
-                ScriptManager.RegisterClientScriptBlock(this, typeof(Page), "close", string.Format("window.returnValue = {0}; top.closeDialog(window);", arr), true);
+                ScriptManager.RegisterClientScriptBlock(this, typeof(Page), "close", string.Format("window.returnValue = {0}; top.closeDialog(window);", workflowArray), true);
             }
         }
 

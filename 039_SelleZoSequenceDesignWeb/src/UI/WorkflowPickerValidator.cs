@@ -15,16 +15,16 @@ namespace SelleZo.Sequence.Design.Web.UI
         {
             get
             {
-                var c = NamingContainer.FindControl(ControlToValidate) as WorkflowPicker;
+                var picker = NamingContainer.FindControl(ControlToValidate) as WorkflowPicker;
 
-                if (c == null)
+                if (picker == null)
                 {
                     // The message covers both cases: no control with that ID, and a control of the
                     // wrong type.
                     throw new InvalidOperationException("The control with ID '" + ControlToValidate + "' was not found or must be of type '" + typeof(WorkflowPicker).FullName + "'.");
                 }
 
-                return c;
+                return picker;
             }
         }
 

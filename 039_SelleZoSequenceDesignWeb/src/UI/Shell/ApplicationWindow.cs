@@ -78,8 +78,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Shell
 
             protected override void RenderContents(HtmlTextWriter writer)
             {
-                var x = new HtmlTextWriter(new System.IO.StringWriter(new StringBuilder()));
-                base.RenderContents(x);
+                var discardedWriter = new HtmlTextWriter(new System.IO.StringWriter(new StringBuilder()));
+                base.RenderContents(discardedWriter);
 
                 var src = app.Frame.Url;
                 if (src.Length == 0)

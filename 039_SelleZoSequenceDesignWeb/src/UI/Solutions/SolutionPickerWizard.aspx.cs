@@ -98,13 +98,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Solutions
 
 			if(file != null)
 			{
-				var s = "";
+				var solutionIdLiteral = "";
 				var solution = file.Solution;
 				// Wraps the Guid in double quotes so the script assigns a string literal to
 				// window.returnValue.
-				s = '"' + solution.Id.ToString() + '"';
+				solutionIdLiteral = '"' + solution.Id.ToString() + '"';
 
-				ScriptManager.RegisterClientScriptBlock(this, typeof(Page), "close", String.Format("window.returnValue = {0}; top.closeDialog(window);", s), true);
+				ScriptManager.RegisterClientScriptBlock(this, typeof(Page), "close", String.Format("window.returnValue = {0}; top.closeDialog(window);", solutionIdLiteral), true);
 			}
 		}
 

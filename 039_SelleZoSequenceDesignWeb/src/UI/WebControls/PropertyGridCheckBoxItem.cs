@@ -52,10 +52,10 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         protected virtual CheckBox CreateCheckBoxControl()
         {
             CheckBox countCheckBox = new CheckBox();
-            string s = PropertyDescriptor.Name;
+            string propertyName = PropertyDescriptor.Name;
             // The ID is built from the property name, so it stays the same across postbacks and
             // view state and events map back to it.
-            countCheckBox.ID = "pdc" + s;
+            countCheckBox.ID = "pdc" + propertyName;
             countCheckBox.Width = Unit.Pixel(21);
 
             return countCheckBox;

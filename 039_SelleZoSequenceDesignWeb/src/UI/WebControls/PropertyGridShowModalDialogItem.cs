@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
 
         private void CreateControls(Control container)
         {
-            string s = PropertyDescriptor.Name;
+            string propertyName = PropertyDescriptor.Name;
 
             labelControl = CreateLabelControl();
             if (labelControl != null)
@@ -105,14 +105,14 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
             {
                 container.Controls.Add(valueControl);
                 // The ID is set after Add, so it is only known once the control sits in the tree.
-                valueControl.ID = "pttb" + s;
+                valueControl.ID = "pttb" + propertyName;
             }
 
             if (CreateButton)
             {
                 buttonControl = CreateButtonControl();
                 container.Controls.Add(buttonControl);
-                buttonControl.ID = "ptb" + s;
+                buttonControl.ID = "ptb" + propertyName;
 
                 // The button click saves the value only when there is no TextBox, because a
                 // TextBox already saves on TextChanged.

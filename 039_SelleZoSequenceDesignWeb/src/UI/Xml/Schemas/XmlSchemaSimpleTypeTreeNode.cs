@@ -20,15 +20,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 
             // The label has the form "name :type"; it is just the name when no type name can be
             // found, and empty when the name is null.
-            var sb = SchemaObject.Name;
-            var t = XsdUtil.GetXmlSchemaSimpleTypeTypeName(SchemaObject, Owner.XmlSchema);
+            var label = SchemaObject.Name;
+            var typeName = XsdUtil.GetXmlSchemaSimpleTypeTypeName(SchemaObject, Owner.XmlSchema);
 
-            if (!string.IsNullOrEmpty(t))
+            if (!string.IsNullOrEmpty(typeName))
             {
-                sb += " :" + t;
+                label += " :" + typeName;
             }
 
-            Text = sb ?? string.Empty;
+            Text = label ?? string.Empty;
         }
 
         protected override void SetSupportedActions(ref XmlSchemaObjectTreeNodeAction action)

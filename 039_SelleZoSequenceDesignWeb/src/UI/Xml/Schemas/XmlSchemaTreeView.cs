@@ -247,15 +247,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                             nodeName = en.Text;
                         }
 
-                        var t = container.FindControl("EditNodeType");
-                        if (t is TextBox)
+                        var nodeTypeControl = container.FindControl("EditNodeType");
+                        if (nodeTypeControl is TextBox)
                         {
-                            nodeType = ((TextBox)t).Text;
+                            nodeType = ((TextBox)nodeTypeControl).Text;
                         }
-                        else if (t is DropDownList)
+                        else if (nodeTypeControl is DropDownList)
                         {
-                            nodeType = ((DropDownList)t).SelectedValue;
-                            ((DropDownList)t).SelectedIndex = 0;
+                            nodeType = ((DropDownList)nodeTypeControl).SelectedValue;
+                            ((DropDownList)nodeTypeControl).SelectedIndex = 0;
                         }
 
                         UpdateSelectedNode(nodeName, nodeType);
@@ -418,10 +418,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                     editNodePlaceHolder.ShouldRender = true;
                     editNodePlaceHolder.RenderControl(writer);
 
-                    var c = editNodePlaceHolder.FindControl("EditNodeName");
-                    if (c is TextBox)
+                    var nodeNameControl = editNodePlaceHolder.FindControl("EditNodeName");
+                    if (nodeNameControl is TextBox)
                     {
-                        editControlClientId = c.ClientID;
+                        editControlClientId = nodeNameControl.ClientID;
                     }
                 }
                 else 
@@ -788,10 +788,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
                     }
                     else
                     {
-                        var s = FindSelectedNode(node.ChildNodes);
-                        if (s != null)
+                        var foundNode = FindSelectedNode(node.ChildNodes);
+                        if (foundNode != null)
                         {
-                            return s;
+                            return foundNode;
                         }
                     }
                 }
