@@ -28,11 +28,11 @@ protected override void OnPreRender(EventArgs e){base.OnPreRender(e);this.Regist
 =DueDateIsValid();}private void RegisterMessageWizards(){if(Message!=null){if(Message is SelleZo.Sequence.Messaging.Task){var workflowExpressionWizardOptions=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);workflowExpressionWizardOptions.PageTitle
 ="Message Activity Wizard";workflowExpressionWizardOptions.WizardTitle="Customize Message Due Date";workflowExpressionWizardOptions.ClientValueControl=dueDateTextBox.ClientID;workflowExpressionWizardOptions.ExpressionType
 =TypeCode.Int32;workflowExpressionWizardOptions.ValidateOnClose=true;workflowExpressionWizardOptions.ExpressionFormat=SqExpressionFormat.String;dueDateExpressionButton.OnClientClick=Page.ClientScript.GetShowModalDialogReference(
-workflowExpressionWizardOptions);}var workflowExpressionWizardOptions1=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);workflowExpressionWizardOptions1.PageTitle="Message Activity Wizard";
+workflowExpressionWizardOptions);}var importanceWizardOptions=new WorkflowExpressionWizardOptions(this,Activity.Workflow,Activity);importanceWizardOptions.PageTitle="Message Activity Wizard";
 // Importance allows an empty expression, unlike the due date, which must type to Int32.
-workflowExpressionWizardOptions1.WizardTitle="Customize Message Importance";workflowExpressionWizardOptions1.ExpressionFormat=SqExpressionFormat.String;workflowExpressionWizardOptions1.ClientValueControl=highPriorityTextBox.ClientID;
-workflowExpressionWizardOptions1.ValidateEmptyExpression=false;workflowExpressionWizardOptions1.ExpressionType=TypeCode.Boolean;workflowExpressionWizardOptions1.ValidateOnClose=true;highPriorityExpressionButton.
-OnClientClick=Page.ClientScript.GetShowModalDialogReference(workflowExpressionWizardOptions1);if(RestrictRecipientsCheckBox.Checked){var showModalDialogOptions=new RecipientPickerDefinitionWizardOptions(this);
+importanceWizardOptions.WizardTitle="Customize Message Importance";importanceWizardOptions.ExpressionFormat=SqExpressionFormat.String;importanceWizardOptions.ClientValueControl=highPriorityTextBox.ClientID;
+importanceWizardOptions.ValidateEmptyExpression=false;importanceWizardOptions.ExpressionType=TypeCode.Boolean;importanceWizardOptions.ValidateOnClose=true;highPriorityExpressionButton.
+OnClientClick=Page.ClientScript.GetShowModalDialogReference(importanceWizardOptions);if(RestrictRecipientsCheckBox.Checked){var showModalDialogOptions=new RecipientPickerDefinitionWizardOptions(this);
 // Restriction only counts when the message supports it, so a stored non-default picker is not
 // shown as checked on a message type that cannot use it.
 EditRestrictRecipientsButton.OnClientClick=ScriptManager.GetCurrent(Page).GetShowModalDialogReference(showModalDialogOptions);}}}private void FillMessageProperties(){emailModeDropDown.TrySetSelectedValue(((byte)(Message.Mode)).ToString());
@@ -59,8 +59,8 @@ timeZoneDropDown.Items.Add(new WebControls.ListItem(TimeUnit.Month.ToString(),((
 WebControls.ListItem("None",((byte)(0)).ToString()){Selected=true});emailModeDropDown.Items.Add(new WebControls.ListItem("Send Link",((byte)(1)).ToString()));if(IsRollBackMessage||!(Activity is SelleZo.Sequence.Activities.IFormActivity)
 &&!(Activity is SelleZo.Sequence.Forms.Activities.IFormActivity))emailModeDropDown.Items.Add(new WebControls.ListItem("Email Only",((byte)(4)).ToString()));}private bool DueDateIsValid(){if(Message is SelleZo.Sequence.Messaging.Task)
 {if(dueDateTextBox.Text=="")return false;var sqExpression=SqExpression.Object(dueDateTextBox.Text);try{var type=sqExpression.Parse(Activity).Body.Type;if(type!=typeof(int))if(!TypeUtil.TryConvertValue(TypeUtil.GetDefaultValue(type),typeof(int),out
-_))return false;}catch{return false;}}return true;}private void EnsureRecipientPickerLists(){if(RestrictRecipientsCheckBox.Checked&&ViewState.Get<List<RecipientPickerList>>("RecipientPickerLists")==null){var recipientPickerListList=new
-List<RecipientPickerList>();recipientPickerListList=Message.RecipientPicker.RecipientPickerLists.Select(s=>s.Clone(true)).Cast<RecipientPickerList>().ToList();ViewState.Set("RecipientPickerLists",recipientPickerListList);
+_))return false;}catch{return false;}}return true;}private void EnsureRecipientPickerLists(){if(RestrictRecipientsCheckBox.Checked&&ViewState.Get<List<RecipientPickerList>>("RecipientPickerLists")==null){var clonedPickerLists=new
+List<RecipientPickerList>();clonedPickerLists=Message.RecipientPicker.RecipientPickerLists.Select(s=>s.Clone(true)).Cast<RecipientPickerList>().ToList();ViewState.Set("RecipientPickerLists",clonedPickerLists);
 
 }}public override void SaveTo(Activity workflowElement){if(Initialized){var message=GetMessage(workflowElement);message.Mode=(MessageMode)Enum.Parse(typeof(MessageMode),emailModeDropDown.SelectedValue);
 // UseDefault becomes true, and the lists are cleared, whenever restriction is unsupported or
@@ -74,12 +74,12 @@ if(message.Importance==MessageImportance.High)message.ImportantCondition=new Mes
 DueDateCalculationOptions=(TaskDueDateCalculationOptions)Enum.Parse(typeof(TaskDueDateCalculationOptions),cmbCalculateDueDateFrom.SelectedValue);}if(message.SupportsDynamicSettings){
 message.DynamicSettings.AllowReassign=enableReassigningCheckBox.Checked;message.DynamicSettings.AllowRecall=enableRemovingRecipientsCheckBox.Checked;message.DynamicSettings.AllowSend=enableAddingRecipientsCheckBox.Checked;
 
-}}else if(GetMessage(workflowElement)is SelleZo.Sequence.Messaging.Task task1&&task1.DueDate==null)task1.DueDate=SqExpression.Object("1");}public override bool IsValid(out string errorMessage){var text=string.Empty;
+}}else if(GetMessage(workflowElement)is SelleZo.Sequence.Messaging.Task task1&&task1.DueDate==null)task1.DueDate=SqExpression.Object("1");}public override bool IsValid(out string errorMessage){var messages=string.Empty;
 // Validation is skipped before initialization, because the text box has not been filled yet.
-var isValid=true;if(Initialized&&!DueDateIsValid()){text="-Due date must be numeric.\n";isValid=false;}errorMessage=text;return isValid;}protected void OnRestrictRecipientsCheckBoxCheckedChanged(object sender,
+var isValid=true;if(Initialized&&!DueDateIsValid()){messages="-Due date must be numeric.\n";isValid=false;}errorMessage=messages;return isValid;}protected void OnRestrictRecipientsCheckBoxCheckedChanged(object sender,
 EventArgs e){if(RestrictRecipientsCheckBox.Checked)EditRestrictRecipientsButton.Enabled=true;else EditRestrictRecipientsButton.Enabled=false;}protected void OnLoadRecipientPickerListFromModal()
-{List<RecipientPickerList>value=null;if(!string.IsNullOrEmpty(RecipientPickerDefinitionHidden.Value)){var from64String=System.Web.Security.MachineKey.Unprotect(Convert.FromBase64String(RecipientPickerDefinitionHidden.Value),RecipientPickerDefinitionEditorHelper.ProtectionPurpose);if(from64String.Length!=0)using(var
-memoryStream=new System.IO.MemoryStream(from64String))value=(List<RecipientPickerList>)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(memoryStream);}if(value!=null){RecipientPickerLists.Clear();
+{List<RecipientPickerList>value=null;if(!string.IsNullOrEmpty(RecipientPickerDefinitionHidden.Value)){var definitionBytes=System.Web.Security.MachineKey.Unprotect(Convert.FromBase64String(RecipientPickerDefinitionHidden.Value),RecipientPickerDefinitionEditorHelper.ProtectionPurpose);if(definitionBytes.Length!=0)using(var
+memoryStream=new System.IO.MemoryStream(definitionBytes))value=(List<RecipientPickerList>)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(memoryStream);}if(value!=null){RecipientPickerLists.Clear();
 // The hidden field carries a base64 payload protected by MachineKey with ProtectionPurpose; it
 // must be unprotected with the same purpose, and an empty result leaves the current lists
 // unchanged.
