@@ -257,20 +257,20 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             HtmlString = Regex.Replace(HtmlString, @"<head.*?</head>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             HtmlString = Regex.Replace(HtmlString, @"<script.*?</script>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-            var tube = new StringBuilder(HtmlString);
+            var html = new StringBuilder(HtmlString);
             string[] literals = { @"&nbsp;", @"&amp;", @"&quot;", @"&lt;", @"&gt;", @"&reg;", @"&copy;", @"&bull;", @"&trade;" };
             string[] convertCodes = { " ", "&", "\"", "<", ">", "®", "©", "•", "™" };
 
             for (var i = 0; i < literals.Length; i++)
             {
-                tube.Replace(literals[i], convertCodes[i]);
+                html.Replace(literals[i], convertCodes[i]);
             }
 
-            tube.Replace("<br>", "\n<br>");
-            tube.Replace("<br ", "\n<br ");
-            tube.Replace("<p ", "\n<p ");
+            html.Replace("<br>", "\n<br>");
+            html.Replace("<br ", "\n<br ");
+            html.Replace("<p ", "\n<p ");
 
-            HtmlString = tube.ToString();
+            HtmlString = html.ToString();
 
             return Regex.Replace(HtmlString, @"<[^>]*>", @"");
         }

@@ -12,8 +12,8 @@ RecipientPickerDefinitionEditorHelper helper;protected SelleZo.Sequence.Design.W
 /// </summary>
 protected override void OnLoad(EventArgs e){base.OnLoad(e);helper=new RecipientPickerDefinitionEditorHelper(this);}private void
 EnsurePickerDefinition(){if(ViewState.Get<List<RecipientPickerList>>("List")==null)
-{var apPickerDefinitions=new List<RecipientPickerList>();var enumerable=new List<RecipientPickerList>();var showModalDialogOptions=new ShowModalDialogOptions(this,Request.Url.Query);if(showModalDialogOptions.Object!=null){enumerable=
-showModalDialogOptions.Object as List<RecipientPickerList>;if(enumerable!=null)foreach(var recipientPickerList in enumerable)apPickerDefinitions.Add(recipientPickerList);}ViewState.Set("List",apPickerDefinitions);
+{var pickerLists=new List<RecipientPickerList>();var passedLists=new List<RecipientPickerList>();var showModalDialogOptions=new ShowModalDialogOptions(this,Request.Url.Query);if(showModalDialogOptions.Object!=null){passedLists=
+showModalDialogOptions.Object as List<RecipientPickerList>;if(passedLists!=null)foreach(var recipientPickerList in passedLists)pickerLists.Add(recipientPickerList);}ViewState.Set("List",pickerLists);
 }}protected void OnSaveButtonClick(object sender,EventArgs e){Page.Validate();this.helper.Save();}void IRecipientPickerDefinitionEditor.Save(){if(!Page.IsValid)return;ClientScript.RegisterClientScriptBlock(GetType(),"close",string.Format("window.returnValue = \"{0}\"; top.closeDialog(window);",helper.SerializeDefinition()),true);
 }void IRecipientPickerDefinitionEditor.ReorderList(IRecipientPickerListGrid grid,int direction){helper.ReorderList(grid,grid.SelectedIndex,direction);}void IRecipientPickerDefinitionEditor.DeleteList(IRecipientPickerListGrid
 grid){helper.DeleteList(grid,grid.SelectedIndex);}void IRecipientPickerDefinitionEditor.AddList(IRecipientPickerListGrid grid,RecipientPickerList list){helper.AddList(grid,list);}List<RecipientPickerList>
