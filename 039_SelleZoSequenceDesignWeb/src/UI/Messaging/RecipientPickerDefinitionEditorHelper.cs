@@ -6,10 +6,10 @@ using SelleZo.Sequence.Runtime;using SelleZo.Sequence.ServiceModel;
 /// MessageProperties uses to unprotect the data.
 /// </summary>
 internal class RecipientPickerDefinitionEditorHelper{internal const string ProtectionPurpose="RecipientPickerDefinition";private IRecipientPickerDefinitionEditor editor;internal RecipientPickerDefinitionEditorHelper(IRecipientPickerDefinitionEditor editor){this.editor=editor;
-}internal string SerializeDefinition(){string text=null;using(var memoryStream=new System.IO.MemoryStream()){var binaryFormatter=new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+}internal string SerializeDefinition(){string serializedDefinition=null;using(var memoryStream=new System.IO.MemoryStream()){var binaryFormatter=new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
 // Serializes the lists, then protects them with MachineKey before base64-encoding, which is the
 // reverse of the order used when loading in MessageProperties.
-binaryFormatter.Serialize(memoryStream,editor.RecipientPickerLists);memoryStream.Flush();memoryStream.Position=0L;text=Convert.ToBase64String(System.Web.Security.MachineKey.Protect(memoryStream.ToArray(),ProtectionPurpose));}return text;}
+binaryFormatter.Serialize(memoryStream,editor.RecipientPickerLists);memoryStream.Flush();memoryStream.Position=0L;serializedDefinition=Convert.ToBase64String(System.Web.Security.MachineKey.Protect(memoryStream.ToArray(),ProtectionPurpose));}return serializedDefinition;}
 /// <summary>
 /// Moves the item by direction and refuses to move the first item up or the last item down,
 /// although the selection still shifts by direction. Example: with 3 items, index 1 and direction 1
