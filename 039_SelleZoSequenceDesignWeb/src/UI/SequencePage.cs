@@ -6,8 +6,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-// using Rs = SelleZo.Sequence.Resources.RsWebControls; (unused alias of a type no part declares)
-
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Design.Resources;
 using SelleZo.Sequence.Dynamic;

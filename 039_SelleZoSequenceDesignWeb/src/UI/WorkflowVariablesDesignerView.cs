@@ -13,8 +13,6 @@ using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Web.Utility;
-// using Text = SelleZo.Text; (unused alias of a type no part declares)
-// using Compiler = SelleZo.Sequence.Compilers; (unused alias of a type no part declares)
 
 namespace SelleZo.Sequence.Design.Web.UI
 {

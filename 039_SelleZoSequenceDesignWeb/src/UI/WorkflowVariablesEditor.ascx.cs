@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-// using Types = SelleZo.Sequence.Runtime.Types; (unused alias of a type no part declares)
-// using Conditionals = SelleZo.Sequence.Expressions.Conditionals; (unused alias of a type no part declares)
 using SelleZo.Sequence.Design.Compatibility;
 using SelleZo.Sequence.Design.Obs.UI;
 using SelleZo.Sequence.Design.Utils;

@@ -5,8 +5,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-// using Types = SelleZo.Sequence.Runtime.Types; (unused alias of a type no part declares)
-// using Conditionals = SelleZo.Sequence.Expressions.Conditionals; (unused alias of a type no part declares)
 using SelleZo.Sequence.Design.Compatibility;
 using SelleZo.Sequence.Design.Obs.UI;
 using SelleZo.Sequence.Design.Utils;

@@ -5,7 +5,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
     using System.Web.UI;
     using System.Web.UI.WebControls;
 
-    // using PackageReferences = SelleZo.Sequence.Design.Web.UI.PackageReferences; (unused alias of a type no part declares)
     using WebControls = SelleZo.Sequence.Design.Web.UI.WebControls;
     using System.Drawing.Design;
     using System.Security.Principal;

@@ -19,13 +19,9 @@ using System.Security.Principal;
 using SelleZo.Sequence.Security;
 using SelleZo.Sequence.Design.Web.UI.Constants;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
-// using FunctionView = SelleZo.Sequence.CustomFunctionView; -- unused alias of a type no part declares
-// using DataFunctionView = SelleZo.Sequence.CustomDataFunctionView; -- unused alias of a type no part declares
-// using ActionFunctionView = SelleZo.Sequence.CustomActionFunctionView; -- unused alias of a type no part declares
 using SelleZo.Sequence.DataStreams.Descriptor;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Design.Expressions;
-// using ExpressionValidationResult = SelleZo.Sequence.Runtime.ExpressionValidationResult; -- unused alias of a type no part declares
 using SelleZo.Sequence.Design.Web.UI.Statistics;
 
 

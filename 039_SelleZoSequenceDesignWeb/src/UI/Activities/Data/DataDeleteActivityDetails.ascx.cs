@@ -13,8 +13,6 @@ using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Linq;
 using SelleZo.Sequence.Utility;
 
-// using UIExtensions = SelleZo.Sequence.Design.Web.UI.WebExtensions; (unused alias of a type no part declares)
-
    namespace SelleZo.Sequence.Design.Web.UI.Activities.Data
 {
     public partial class DataDeleteActivityDetails : SelleZo.Sequence.Design.Web.UI.ActivityDesignerView

@@ -2,8 +2,6 @@ using System;
 using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
 
-// using UIExtensions = SelleZo.Sequence.Design.Web.UI.WebExtensions; (unused alias of a type no part declares)
-
     namespace SelleZo.Sequence.Design.Web.UI.Activities.Message
 {
     public partial class MessageActivityWizard : ActivityWizardView

@@ -15,8 +15,6 @@ using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.ServiceModel;
 
-// using UIExtensions = SelleZo.Sequence.Design.Web.UI.WebExtensions; (unused alias of a type no part declares)
-
 
     namespace SelleZo.Sequence.Design.Web.UI.Activities.RestServiceConsumer
 {

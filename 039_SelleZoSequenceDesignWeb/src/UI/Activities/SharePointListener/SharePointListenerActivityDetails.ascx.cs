@@ -9,7 +9,6 @@ using SelleZo.Sequence.Localization;
 using SelleZo.Sequence.Design.Web.UI.Messaging;
 using System.Collections.Generic;
 using System.Web.Services.Description;
-// using Schemas = SelleZo.Sequence.Activities.SharePoint.Schemas; (unused alias of a type no part declares)
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
