@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Externals
 	public sealed class ExternalAssemblyDefinition : ICloneable, ISystemDefinitionObjectConverter
 	{
 		/// <summary>
-		/// The code names no id for the table; this one is the designer's.
+		/// The id of the table, the designer's own.
 		/// </summary>
 		internal static readonly Guid TableDataSourceGuid = new Guid("3c7d9e21-58b4-4f0a-a6e2-91d4b0c8f573");
 

@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.InProcessServiceConsumers
 	internal sealed class InProcessServiceConsumerSystemDefinitionObject : ISystemDefinitionObject
 	{
 		/// <summary>
-		/// The code names no id for the table; this one is the designer's.
+		/// The id of the table, the designer's own.
 		/// </summary>
 		internal static readonly Guid TableDataSourceGuid = new Guid("a84e1f6d-2c39-4b57-8e0f-6d1b3a9c7e24");
 

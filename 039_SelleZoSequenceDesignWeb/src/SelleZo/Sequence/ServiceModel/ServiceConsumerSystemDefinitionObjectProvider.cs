@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.ServiceModel
 	internal static class ServiceConsumerSystemDefinitionObjectProvider
 	{
 		/// <summary>
-		/// The code names no id for the table; this one is the designer's.
+		/// The id of the table, the designer's own.
 		/// </summary>
 		internal static readonly Guid ServiceConsumerTableDataSourceGuid = new Guid("6f0b3c52-9a41-4e8d-b7c3-2d5e8a1f4c90");
 
