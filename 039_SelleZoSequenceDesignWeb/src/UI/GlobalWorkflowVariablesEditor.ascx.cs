@@ -316,7 +316,7 @@ namespace SelleZo.Sequence.Design.Web.UI
             HiddenField hfType = row.FindControl<HiddenField>("hfType");
             WorkflowVariableDataItem item = (WorkflowVariableDataItem)row.DataItem;
 
-            WorkflowExpressionWizardOptions expressionOptions = new WorkflowExpressionWizardOptions(this, this.Workflow, (Activity)null)
+            WorkflowExpressionWizardOptions expressionOptions = new WorkflowExpressionWizardOptions(this, this.Workflow, null)
             {
                 CancelPostBack = true,
                 PageTitle = "Workflow Variable Source Expression",

@@ -416,7 +416,7 @@ namespace SelleZo.Sequence.Design.Web.UI
             // RowDataBound.
             var item = (WorkflowVariableDataItem)row.DataItem;
 
-            var options = new WorkflowExpressionWizardOptions(this, this.Workflow, (Activity)null);
+            var options = new WorkflowExpressionWizardOptions(this, this.Workflow, null);
 
             options.CancelPostBack = true;
             options.PageTitle = "Workflow Variable Source Expression";

@@ -74,7 +74,7 @@ namespace SelleZo.Sequence.Design.Web.UI
         {
             var provider = Page as IServiceProviderEx;
             if (provider != null)
-                return ((IServiceProvider)provider).GetService(serviceType);
+                return provider.GetService(serviceType);
 
             var sequencePage = SequencePage;
             if (sequencePage != null)

@@ -374,7 +374,7 @@ namespace SelleZo.Sequence.Design.Web.UI
 		{
 			foreach (var obj in ItemsGrid.MasterTableView.Items)
 			{
-				var dataItem = obj as GridDataItem;
+				var dataItem = obj;
 
 				if (dataItem != null)
 				{

@@ -54,7 +54,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities
                 Activity activity = null;
                 if (this.Host != null)
                 {
-                    activity = (Activity)this.Host.WorkflowElement;
+                    activity = this.Host.WorkflowElement;
                 }
                 else
                 {

@@ -149,7 +149,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
         /// <param name="targetWorkflowId">The target workflow id.</param>
         protected void DuplicateExternalObjectsTable(Guid sourceWorkflowId, Guid targetWorkflowId)
         {
-            IAdministrationService adminService = (IAdministrationService)Engine.GetService<IAdministrationService>();
+            IAdministrationService adminService = Engine.GetService<IAdministrationService>();
             // Entries are read by source workflow id and written under the target id, each with a
             // fresh Guid, so the source rows stay untouched.
             IEnumerable<DeploymentExternalObject> deploymentObjects = DeploymentExternalObject.GetDeploymentExternalObjects(WorkflowDefinitionService.DataManager, sourceWorkflowId);

@@ -232,8 +232,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 
                         // Member mappings from pages 3 and 4 are merged into one collection. Both
                         // grids use the same control ID on different pages.
-                        MemberMappingCollection mappings = new MemberMappingCollection(((MappingsWizard)mappingsWizard).DataSource);
-                        mappings.UnionWith(((MappingsWizard)memberMappingsWizard).DataSource);
+                        MemberMappingCollection mappings = new MemberMappingCollection(mappingsWizard.DataSource);
+                        mappings.UnionWith(memberMappingsWizard.DataSource);
                         importDefinitions.SetMemberMappings(mappings);
                         importDefinitions.SetJobHostMappings(jobHostMappingsWizard.DataSource);
                         importDefinitions.CreateNewDataSourcesWhenDuplicating(createNewDataSources);

@@ -168,7 +168,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     VersionManagementControl versionManagementControl = WizardForm.ActivePage.FindControl<VersionManagementControl>("versionManagementControl");
                     // The row index from the argument must still match the bound rows, or the
                     // indexer throws and the error is only logged.
-                    Label lbl = UIExtensions.FindControl<Label>((GridItem)versionManagementControl.Items[item], "lblName");
+                    Label lbl = UIExtensions.FindControl<Label>(versionManagementControl.Items[item], "lblName");
 
 					// Produces a file name such as "Sales-v1.zip"; both parts are escaped so that
 					// spaces or separators cannot break the header.

@@ -383,7 +383,7 @@ document.getElementById(""" + RefreshButton.ClientID + @""").click();
         private void OnBindingTreeViewRetrieveRootBinding(object sender, EventArgs e)
         {
             Binding rootBinding = null;
-            TypeBinding tb = (TypeBinding)this.TypeBinding;
+            TypeBinding tb = this.TypeBinding;
             if (tb != null)
             {
                 SelectRootBindingEventArgs args = new SelectRootBindingEventArgs();
@@ -394,7 +394,7 @@ document.getElementById(""" + RefreshButton.ClientID + @""").click();
                 }
                 else
                 {
-                    rootBinding = (args.RootBinding ?? (Binding)tb);
+                    rootBinding = (args.RootBinding ?? tb);
                 }
             }
             this.BindingTreeView.RootBinding = rootBinding;

@@ -48,7 +48,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 			{
 				Workflow workflow = (Workflow)this.Instance;
 				if (workflow.DisplayField != null
-					&& workflow.DisplayField.FieldValue != (SqExpression)null)
+					&& workflow.DisplayField.FieldValue != null)
 				{
 					return workflow.DisplayField.FieldValue.ToString();
 				}

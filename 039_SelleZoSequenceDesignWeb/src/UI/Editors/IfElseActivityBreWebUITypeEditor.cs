@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                     if (activity.Condition != null)
                     {
                         // The condition is rendered with the workflow element's context provider.
-                        this.Text = activity.Condition.ToString(((WorkflowElement)activity).Context.Provider);
+                        this.Text = activity.Condition.ToString(activity.Context.Provider);
                     }
 
                 }

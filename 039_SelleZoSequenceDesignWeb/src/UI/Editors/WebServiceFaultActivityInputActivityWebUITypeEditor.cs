@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                 if (activity.InputActivity == null)
                     dropDown.Items.Add(new ListItem());
 
-                foreach (var item in ((Activity)activity).Workflow.Activities.OrderBy(a => a.Name))
+                foreach (var item in activity.Workflow.Activities.OrderBy(a => a.Name))
                 {
                     if (item is WebServiceInputActivity)
                         dropDown.Items.Add(new ListItem(item.Name, item.Id.ToString()));

@@ -29,7 +29,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
 
                     if (resourceManager != null)
                     {
-                        var wds = ((WorkflowElement)activity).Context.Provider.GetService<IWorkflowDefinitionService>();
+                        var wds = activity.Context.Provider.GetService<IWorkflowDefinitionService>();
                         WorkflowLocalizationProvider.GenerateTemplate(wds.GetWorkflow(activity.Id), resourceManager);
                     }
                 }

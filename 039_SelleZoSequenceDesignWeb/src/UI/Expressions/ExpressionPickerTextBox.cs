@@ -256,7 +256,7 @@ function(url)
 }";
                     if (this.ExpressionType != null)
                     {
-                        options.ExpressionType = (TypeCode?)ExpressionType;
+                        options.ExpressionType = ExpressionType;
                     }
 
                     options.ClientCallback = @"

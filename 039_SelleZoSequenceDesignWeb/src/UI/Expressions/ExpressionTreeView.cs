@@ -1176,7 +1176,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Expressions
                     {
                         foreach (string path in this.DataSourcePath)
                         {
-                            Expression expr = (Expression)SqExpression.Object(path).Parse(this.ParseContext).Body;
+                            Expression expr = SqExpression.Object(path).Parse(this.ParseContext).Body;
                             this.parseContext.PushDataSource(expr);
                         }
                     }

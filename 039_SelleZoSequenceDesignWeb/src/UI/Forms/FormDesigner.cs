@@ -397,7 +397,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 
         public object GetService(Type serviceType)
         {
-            return ((IServiceProvider)this.host).GetService(serviceType);
+            return this.host.GetService(serviceType);
         }
 
         #endregion

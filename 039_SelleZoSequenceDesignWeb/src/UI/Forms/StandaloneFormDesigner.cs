@@ -72,13 +72,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Forms
 			SelleZo.Sequence.Forms.Form IFormEditContext.Form
 			{
 				// Each property returns null when the context does not hold that kind of element.
-				get { return ctx.Form as SelleZo.Sequence.Forms.Form; }
+				get { return ctx.Form; }
 			}
 
 
 			SelleZo.Sequence.Forms.FormField IFormFieldEditContext.Field
 			{
-				get { return ctx.Field as SelleZo.Sequence.Forms.FormField; }
+				get { return ctx.Field; }
 			}
 
 			public void Validate()

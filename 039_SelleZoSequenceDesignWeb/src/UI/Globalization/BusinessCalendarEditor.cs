@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization
             }
             Definition = calendar;
 
-            ISystemDefinitionObject definitionObject = ((ISystemDefinitionObjectConverter)calendar).ToSystemDefinitionObject();
+            ISystemDefinitionObject definitionObject = calendar.ToSystemDefinitionObject();
             if (BusinessCalendar.GetCalendar(calendar.Id, this) == null)
             {
                 AddSystemDefinitionObject(definitionObject);

@@ -245,7 +245,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 
             // The script include is registered against the parent when one exists; otherwise the
             // control registers it itself.
-            var registeredControl = (Control)Parent ?? this;
+            var registeredControl = Parent ?? this;
             ScriptManager.RegisterClientScriptInclude(registeredControl, registeredControl.GetType(), "RecipientGrid", UrlUtility.GetFingerprint("~/Web/UI/Resources/JavaScript/Messaging/RecipientGrid.js"));
 
             // The client-side empty-list validator reads the list index from this expando
@@ -621,7 +621,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             }
             // A change to the condition updates the model directly and skips rebinding the grid,
             // so rows being edited are not lost.
-            DataSource.RecipientSet.Condition = (SqExpression)e.Expression;
+            DataSource.RecipientSet.Condition = e.Expression;
             ConditionPickerTextBox.Object = e.Expression;
             rebindGrid = false;
         }

@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             MoveDownImageButton.Enabled = false;
             if (SelectedRecipientPickerListGrid.SelectedIndexes.Count > 0)
             {
-                int itemIndex = ((GridItem)SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0]).ItemIndex;
+                int itemIndex = SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0].ItemIndex;
 
                 RecipientPickerListEditor.Enabled = true;
                 DeleteImageButton.ImageUrl = "../../Resources/Images/Wizards/remove.gif";
@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             {
                 // The index is read before the reorder and Rebind, so it names the row being
                 // moved. The selection then follows that row to its new position.
-                var itemIndex = ((GridItem)SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0]).ItemIndex;
+                var itemIndex = SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0].ItemIndex;
 
                 Editor.ReorderList(this, -1);
                 SelectedRecipientPickerListGrid.Rebind();
@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             Page.Validate();
             if (Page.IsValid)
             {
-                var itemIndex = ((GridItem)SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0]).ItemIndex;
+                var itemIndex = SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0].ItemIndex;
 
                 Editor.ReorderList(this, 1);
                 SelectedRecipientPickerListGrid.Rebind();
@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             if (e.Item is GridDataItem)
             {
-                ((RadLabel)e.Item.FindControl<global::SelleZo.Sequence.Forms.Web.UI.Controls.Label>("ValueLabel")).Text = e.Item.DataItem.ToString();
+                e.Item.FindControl<global::SelleZo.Sequence.Forms.Web.UI.Controls.Label>("ValueLabel").Text = e.Item.DataItem.ToString();
             }
         }
 
@@ -145,7 +145,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
             Page.Validate();
             if (Page.IsValid)
             {
-                var itemIndex = ((GridItem)SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0]).ItemIndex;
+                var itemIndex = SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0].ItemIndex;
                 SetSelectedIndex(itemIndex);
                 if (SelectedIndexChanged != null)
                 {
@@ -230,7 +230,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             get
             {
-                return ((GridItem)SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0]).ItemIndex;
+                return SelectedRecipientPickerListGrid.MasterTableView.GetSelectedItems()[0].ItemIndex;
             }
         }
 

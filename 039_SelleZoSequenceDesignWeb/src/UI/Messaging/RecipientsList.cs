@@ -271,7 +271,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 {
                     ViewState.Set<bool>("usingTemplate", usingTemplate);
 
-                    recipientSets = (List<RecipientDefinition>)ViewState.Get<List<RecipientDefinition>>("recipientSets");
+                    recipientSets = ViewState.Get<List<RecipientDefinition>>("recipientSets");
 
                     if (recipientSets.Count == 0)
                     {

@@ -161,7 +161,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
         protected void OnDataContextManagerCreating(object sender, DataManagerControlEventArgs e)
         {
             // Engine must implement IServiceProviderEx.
-            var service = ((IServiceProviderEx)Engine).GetService<IEntityDataModelService>();
+            var service = Engine.GetService<IEntityDataModelService>();
             EntityDataModel model = service.GetDataModel(EntityNamespace);
             e.DataContextManager = new TableDataContextManager(model, Engine);
         }

@@ -105,8 +105,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
             if (pickerControl != null)
             {
-                RadWindow selectEntityRadWindow = (RadWindow)WizardForm.WizardPages[0].FindControl<RadWindow>("SelectEntityRadWindow");
-                WizardPage wizardPage = ((WizardForm)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm")).WizardPages[0];
+                RadWindow selectEntityRadWindow = WizardForm.WizardPages[0].FindControl<RadWindow>("SelectEntityRadWindow");
+                WizardPage wizardPage = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0];
 
                 // Add the content control (the picker), using the RadWindow's wizard page as parent control
                 wizardPage.Title = GetWizardPageTitle();
@@ -137,13 +137,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
             SelleZo.Sequence.Security.Permission permission = ActivityPermission;
 
-            HtmlGenericControl groupSettings = (HtmlGenericControl)this.WizardForm.WizardPages[0].FindControl<HtmlGenericControl>("GroupSettings");
-            DropDownList permissionDropDown = (DropDownList)this.WizardForm.WizardPages[0].FindControl<DropDownList>("PermissionDropDown");
+            HtmlGenericControl groupSettings = this.WizardForm.WizardPages[0].FindControl<HtmlGenericControl>("GroupSettings");
+            DropDownList permissionDropDown = this.WizardForm.WizardPages[0].FindControl<DropDownList>("PermissionDropDown");
 
             WizardTemplatedPage wizardPage = this.WizardForm.ActivePage as WizardTemplatedPage;
 
-            RadWindow selectEntityRadWindow = (RadWindow)this.WizardForm.WizardPages[0].FindControl<RadWindow>("SelectEntityRadWindow");
-            CustomValidator selectedEnityItemsAreaCustomValidator = (CustomValidator)this.WizardForm.WizardPages[0].FindControl<CustomValidator>("SelectedEnityItemsAreaCustomValidator");
+            RadWindow selectEntityRadWindow = this.WizardForm.WizardPages[0].FindControl<RadWindow>("SelectEntityRadWindow");
+            CustomValidator selectedEnityItemsAreaCustomValidator = this.WizardForm.WizardPages[0].FindControl<CustomValidator>("SelectedEnityItemsAreaCustomValidator");
 
             // Editing an existing grant: the entity is fixed, so only the access level and group
             // options are shown, and the picker window stays closed.
@@ -160,9 +160,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                     {
                         groupSettings.Visible = true;
 
-                        CheckBox publichCheckBox = (CheckBox)this.WizardForm.WizardPages[0].FindControl<CheckBox>("PublichCheckBox");
+                        CheckBox publichCheckBox = this.WizardForm.WizardPages[0].FindControl<CheckBox>("PublichCheckBox");
                         publichCheckBox.Checked = permission.PublicMode;
-                        DropDownList cascade = (DropDownList)this.WizardForm.WizardPages[0].FindControl<DropDownList>("CascadeDropDown");
+                        DropDownList cascade = this.WizardForm.WizardPages[0].FindControl<DropDownList>("CascadeDropDown");
                         // Cascading only applies to public grants, so a private grant shows None
                         // and locks the list, the same way the checkbox handler does.
                         if (!publichCheckBox.Checked)
@@ -176,7 +176,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                             cascade.TrySetSelectedValue(((int)permission.CascadeType).ToString());
                         }
 
-                        CheckBox PropagateToSubgroupsCheckBox = (CheckBox)this.WizardForm.WizardPages[0].FindControl<CheckBox>("PropagateToSubgroupsCheckBox");
+                        CheckBox PropagateToSubgroupsCheckBox = this.WizardForm.WizardPages[0].FindControl<CheckBox>("PropagateToSubgroupsCheckBox");
                         PropagateToSubgroupsCheckBox.Checked = permission.IsEntireOrganization;
                     }
                 }
@@ -186,16 +186,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             {
                 // Creating new grants: the selection panel and picker are shown, and on first load
                 // the picker window opens automatically.
-                Panel selectedEnityItemsArea = (Panel)this.WizardForm.WizardPages[0].FindControl<Panel>("SelectedEnityItemsArea");
+                Panel selectedEnityItemsArea = this.WizardForm.WizardPages[0].FindControl<Panel>("SelectedEnityItemsArea");
                 // Only the picker matching EntityType was loaded in OnInit, so the other two
                 // lookups return null here and must not be used.
-                Controls.GroupPicker groupPicker = (Controls.GroupPicker)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<Controls.GroupPicker>("GroupPickerControl");
-                EmployeePicker employeePicker = (EmployeePicker)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<EmployeePicker>("EmployeePickerControl");
-                ProcessRolePicker processRolePicker = (ProcessRolePicker)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<ProcessRolePicker>("ProcessRolePickerControl");
+                Controls.GroupPicker groupPicker = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<Controls.GroupPicker>("GroupPickerControl");
+                EmployeePicker employeePicker = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<EmployeePicker>("EmployeePickerControl");
+                ProcessRolePicker processRolePicker = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<ProcessRolePicker>("ProcessRolePickerControl");
 
-                Button selectedEnityItemsButton = (Button)this.WizardForm.WizardPages[0].FindControl<Button>("SelectedEnityItemsButton");
-                Label assignLabel = (Label)this.WizardForm.WizardPages[0].FindControl<Label>("Assign");
-                Label instructionsLabel = (Label)this.WizardForm.WizardPages[0].FindControl<Label>("AssignInstruction");
+                Button selectedEnityItemsButton = this.WizardForm.WizardPages[0].FindControl<Button>("SelectedEnityItemsButton");
+                Label assignLabel = this.WizardForm.WizardPages[0].FindControl<Label>("Assign");
+                Label instructionsLabel = this.WizardForm.WizardPages[0].FindControl<Label>("AssignInstruction");
 
                 selectedEnityItemsButton.Visible = true;
                 selectedEnityItemsArea.Visible = true;
@@ -252,7 +252,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         /// </summary>
         protected void OnPublichCheckBoxCheckedChanged(object sender, EventArgs e)
         {
-            DropDownList cascade = (DropDownList)this.WizardForm.WizardPages[0].FindControl<DropDownList>("CascadeDropDown");
+            DropDownList cascade = this.WizardForm.WizardPages[0].FindControl<DropDownList>("CascadeDropDown");
             if (!((CheckBox)sender).Checked)
             {
                 cascade.TrySetSelectedValue(((int)CascadeType.None).ToString());
@@ -427,12 +427,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         /// </summary>
         public void CopySelectedItemsToTextArea(object sender, System.EventArgs e)
         {
-            Control selectEntityRadWindow = (Control)WizardForm.WizardPages[0].FindControl<RadWindow>("SelectEntityRadWindow");
-            EmployeePicker employeePicker = (EmployeePicker)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<EmployeePicker>("EmployeePickerControl");
-            Controls.GroupPicker groupPicker = (Controls.GroupPicker)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<Controls.GroupPicker>("GroupPickerControl");
-            ProcessRolePicker processRolePicker = (ProcessRolePicker)selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<ProcessRolePicker>("ProcessRolePickerControl");
+            Control selectEntityRadWindow = WizardForm.WizardPages[0].FindControl<RadWindow>("SelectEntityRadWindow");
+            EmployeePicker employeePicker = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<EmployeePicker>("EmployeePickerControl");
+            Controls.GroupPicker groupPicker = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<Controls.GroupPicker>("GroupPickerControl");
+            ProcessRolePicker processRolePicker = selectEntityRadWindow.Controls[0].FindControl<WizardForm>("RadWindowWizardForm").WizardPages[0].FindControl<ProcessRolePicker>("ProcessRolePickerControl");
 
-            Panel selectedEnityItemsArea = (Panel)this.WizardForm.WizardPages[0].FindControl<Panel>("selectedEnityItemsArea");
+            Panel selectedEnityItemsArea = this.WizardForm.WizardPages[0].FindControl<Panel>("selectedEnityItemsArea");
 
             StringBuilder sb = new StringBuilder();
 
@@ -481,7 +481,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
         protected void SelectedEnityItemsAreaCustomValidator_ServerValidate(object source, ServerValidateEventArgs args)
         {
-            Panel selectedEnityItemsArea = (Panel)this.WizardForm.WizardPages[0].FindControl<Panel>("SelectedEnityItemsArea");
+            Panel selectedEnityItemsArea = this.WizardForm.WizardPages[0].FindControl<Panel>("SelectedEnityItemsArea");
             // The check is skipped when the panel is hidden, since an edit needs no selection.
             args.IsValid = !selectedEnityItemsArea.Visible || (this.PermissionList != null && this.PermissionList.Any());
         }

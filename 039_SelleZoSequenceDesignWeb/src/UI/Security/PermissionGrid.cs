@@ -600,7 +600,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             var permissionAccessList = this.PermissionAccessList;
             foreach (GridFilteringItem item in this.PermissionsGrid.MasterTableView.GetItems(GridItemType.FilteringItem))
             {
-                var filterItem = (GridFilteringItem)item;
+                var filterItem = item;
                 var entityTypeList_Item = (RadComboBox)filterItem.FindControl("EntityTypeFilterComboBox");
                 var permissionAccessList_Item = (RadComboBox)filterItem.FindControl("PermissionAccessFilterComboBox");
                 

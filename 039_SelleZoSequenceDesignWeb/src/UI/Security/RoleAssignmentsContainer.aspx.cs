@@ -253,7 +253,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 args.GroupExpressionsTab.Visible = false;
                 args.UserExpressionsTab.Visible = false;
 
-                DataContext dataContext = DataContextManager.CreateDataContext((DataModel)GetService<IEntityDataModelService>().GetDataModel((EntityNamespace)"sys.internal:Security"), this);
+                DataContext dataContext = DataContextManager.CreateDataContext(GetService<IEntityDataModelService>().GetDataModel((EntityNamespace)"sys.internal:Security"), this);
                 dataContext.EntityModel.GetQuery((EntityName)"CountOfGroupAndUserRoleAssignments");
 
                 // The query takes positional values, so insertion order here (module, resource,
@@ -268,7 +268,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
                 var result = dataContext.ExecuteQuery("CountOfGroupAndUserRoleAssignments", paramValues);
 
-                if (((ICollection)result).Count > 0)
+                if (result.Count > 0)
                 {
                     var row = (IDataRow)((IList)result)[0];
 

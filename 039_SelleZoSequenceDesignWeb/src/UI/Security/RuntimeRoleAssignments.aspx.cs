@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 // lookup is tried again on the next access.
                 if (workflowSpace == null)
                 {
-                    ((IServiceProviderEx)Engine).GetService<IWorkflowDefinitionService>().TryGetWorkflowSpace(WorkflowSpaceId, out workflowSpace);
+                    Engine.GetService<IWorkflowDefinitionService>().TryGetWorkflowSpace(WorkflowSpaceId, out workflowSpace);
                 }
 
                 return workflowSpace;

@@ -233,7 +233,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
                 // All edits depend on a numeric roleId in the request; without one, the change is
                 // silently ignored.
                 int roleId;
-                if (Int32.TryParse((string)Request["roleId"], out roleId))
+                if (Int32.TryParse(Request["roleId"], out roleId))
                 {
                     // ItemIndex matches the collection index only because the grid is always bound
                     // to this same collection in order.
@@ -257,10 +257,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         {
             if (e.Item.ItemType == GridItemType.AlternatingItem || e.Item.ItemType == GridItemType.Item)
             {
-                long assignmentId = (long)((GridEditableItem)((GridDataItem)e.Item)).GetDataKeyValue("Id");
+                long assignmentId = (long)((GridDataItem)e.Item).GetDataKeyValue("Id");
 
                 int roleId;
-                if (Int32.TryParse((string)Request["roleId"], out roleId))
+                if (Int32.TryParse(Request["roleId"], out roleId))
                 {
                     RoleAssignmentDataCollection allRA = this.RoleAssignments;
                     RoleAssignmentData data = allRA[e.Item.ItemIndex];
@@ -279,7 +279,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             {
                 RoleAssignmentData data = null;
                 int roleId;
-                if (Int32.TryParse((string)Request["roleId"], out roleId))
+                if (Int32.TryParse(Request["roleId"], out roleId))
                 {
                     // The negative tick count gives new, unsaved rows a temporary Id that cannot
                     // clash with positive stored Ids and is unique per click.

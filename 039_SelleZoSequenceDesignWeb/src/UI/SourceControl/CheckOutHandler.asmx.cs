@@ -68,19 +68,19 @@ namespace SelleZo.Sequence.Design.Web.UI.SourceControl
                 {
                     if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Workflow)))
                     {
-                        sourceControlService.CheckOut(((WorkflowElement)workflow), userId, recursive);
+                        sourceControlService.CheckOut(workflow, userId, recursive);
                     }
                     else
                         if (workflowElementType == WfUtil.GetFormTypeId(typeof(Sequence.Forms.Form)))
                         {
                             Sequence.Forms.Form form = workflow.GetForm(workflowElementId);
-                            sourceControlService.CheckOut(((WorkflowElement)form), userId, recursive);
+                            sourceControlService.CheckOut(form, userId, recursive);
                         }
                         else
                             if (workflowElementType != new Guid("00000000-0000-0000-0000-000000000201"))
                             {
                                 Activity activity = workflow.GetActivity(workflowElementId);
-                                sourceControlService.CheckOut(((WorkflowElement)activity), userId, recursive);
+                                sourceControlService.CheckOut(activity, userId, recursive);
                             }
                 }
 			}

@@ -94,7 +94,7 @@ namespace SelleZo.Sequence.Design.Web.UI.SourceControl
                 {
                     row["Status"] = "Checked In";
                 }
-                row["LastUpdated"] = ((DateTime)(this.workflow.UpdatedAt)).ToString(GlobalizationInfo.Current.DateTimeFormat);
+                row["LastUpdated"] = this.workflow.UpdatedAt.ToString(GlobalizationInfo.Current.DateTimeFormat);
                 row["WorkflowId"] = this.workflow.Id.ToString();
                 dSet.Tables[tableName].Rows.Add(row);
 
@@ -120,7 +120,7 @@ namespace SelleZo.Sequence.Design.Web.UI.SourceControl
                     {
                         row["Status"] = "Checked In";
                     }
-                    row["LastUpdated"] = ((DateTime)(activity.UpdatedAt)).ToString(GlobalizationInfo.Current.DateTimeFormat);
+                    row["LastUpdated"] = activity.UpdatedAt.ToString(GlobalizationInfo.Current.DateTimeFormat);
                     row["WorkflowId"] = this.workflow.Id.ToString();
                     dSet.Tables[tableName].Rows.Add(row);
                 }

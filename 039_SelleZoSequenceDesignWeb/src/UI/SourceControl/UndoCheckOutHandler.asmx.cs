@@ -69,19 +69,19 @@ namespace SelleZo.Sequence.Design.Web.UI.SourceControl
                 {
                     if (workflowElementType == WfUtil.GetWorkflowTypeId(typeof(Workflow)))
                     {
-                        sourceControlService.UndoCheckOut(((WorkflowElement)workflow), userId, recursive);
+                        sourceControlService.UndoCheckOut(workflow, userId, recursive);
                     }
                     else
                         if (workflowElementType == WfUtil.GetFormTypeId(typeof(Sequence.Forms.Form)))
                         {
                             Sequence.Forms.Form form = workflow.GetForm(workflowElementId);
-                            sourceControlService.UndoCheckOut(((WorkflowElement)form), userId, recursive);
+                            sourceControlService.UndoCheckOut(form, userId, recursive);
                         }
                         else
                             if (workflowElementType != new Guid("00000000-0000-0000-0000-000000000201"))
                             {
                                 Activity activity = workflow.GetActivity(workflowElementId);
-                                sourceControlService.UndoCheckOut(((WorkflowElement)activity), userId, true);
+                                sourceControlService.UndoCheckOut(activity, userId, true);
                             }
                 }
 			}

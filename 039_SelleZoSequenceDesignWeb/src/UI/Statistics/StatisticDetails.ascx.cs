@@ -22,7 +22,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 		[Browsable(true)]
 		public bool IsNew
 		{
-			get { return (bool)ViewState.Get<bool>("isNew"); }
+			get { return ViewState.Get<bool>("isNew"); }
 			set { ViewState.Set<bool>("isNew", value); }
 		}
 

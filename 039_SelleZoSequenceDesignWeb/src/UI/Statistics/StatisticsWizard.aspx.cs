@@ -36,7 +36,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 
 		private WizardTemplatedPage EditStatisticPage
 		{
-			get { return ((WizardForm)wizardForm).FindControl<WizardTemplatedPage>("editStatisticPage"); }
+			get { return wizardForm.FindControl<WizardTemplatedPage>("editStatisticPage"); }
 		}
 
 		private EditStatisticExpression EditStatisticExpression

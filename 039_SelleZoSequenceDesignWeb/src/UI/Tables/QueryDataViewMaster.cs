@@ -211,11 +211,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
 
                 // This cast assumes every LinqDataSourceDefinition found here is a
                 // DbTableDataSourceDefinition. It only runs when the data source kind is Table.
-                var dataSource = ((DataModel)EntityQueryPage.EntityQuery.Container.Model.DataModel).DataSources[EntityQueryPage.EntityQuery.DataSource.Name.LocalName] as LinqDataSourceDefinition;
+                var dataSource = EntityQueryPage.EntityQuery.Container.Model.DataModel.DataSources[EntityQueryPage.EntityQuery.DataSource.Name.LocalName] as LinqDataSourceDefinition;
                 if (dataSource == null)
                     return false;
 
-                return !((DbTableDataSourceDefinition)dataSource).IsView;
+                return !dataSource.IsView;
             }
         }
 

@@ -57,7 +57,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
         {
             get
             {
-                return (String)this.ViewState.Get("DataViewPageName", "QueryDataView.aspx");
+                return this.ViewState.Get("DataViewPageName", "QueryDataView.aspx");
             }
             set
             {

@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         /// <summary>
         /// Creates the new instance of the message box.
         /// </summary>
-        public MessageBox() : this((Page)null)
+        public MessageBox() : this(null)
         {
         }
 
@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         /// <param name="evaluateFunction"></param>
         public static void Show(string text, string caption, MessageBoxIcon icon, MessageBoxButtons buttons, string evaluateFunction)
         {
-            MessageBox.Show(text, caption, icon, buttons, evaluateFunction, (Control)null);
+            MessageBox.Show(text, caption, icon, buttons, evaluateFunction, null);
         }
 
         /// <summary>
@@ -124,7 +124,7 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         /// <param name="sourceControl"></param>
         public static void Show(string text, string caption, MessageBoxIcon icon, MessageBoxButtons buttons, Control sourceControl)
         {
-            MessageBox.Show(text, caption, icon, buttons, (string)null, sourceControl);
+            MessageBox.Show(text, caption, icon, buttons, null, sourceControl);
         }
 
         /// <summary>

@@ -155,7 +155,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
                 }
                 catch (Exception ex)
                 {
-                    ((WorkflowEngineTrace)DiagnosticUtility.Designtime).TraceErrorData(ex);
+                    DiagnosticUtility.Designtime.TraceErrorData(ex);
                     wizard.GetService<IUIService>().ShowError(ex.Message);
                 }
             }

@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.ExternalServiceConsumer
 
 		private ExternalServiceConsumerActivity Activity
 		{
-			get { return (ExternalServiceConsumerActivity)(Activity)Host.WorkflowElement; }
+			get { return (ExternalServiceConsumerActivity)Host.WorkflowElement; }
 		}
 
 		private ExternalAssembliesList ExternalAssembliesList

@@ -160,7 +160,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.SharePointListener
 
             foreach (DataRow row in Connections.Tables["SharePointConnections"].Rows)
             {
-                SharePointConnection connection = (SharePointConnection)activity.CreateConnection();
+                SharePointConnection connection = activity.CreateConnection();
                 using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(row["object"].ToString())))
                 {
                     BinaryFormatter formatter = new BinaryFormatter();

@@ -117,7 +117,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceConsumer
             // their own state is kept so user edits are not overwritten.
             if (!Page.IsPostBack)
             {
-                MethodDefinition method = ((ConsumerActivity)Activity).Method;
+                MethodDefinition method = Activity.Method;
 
                 WsConsumersList.SelectedDefinitionName = method.FactoryName;
 

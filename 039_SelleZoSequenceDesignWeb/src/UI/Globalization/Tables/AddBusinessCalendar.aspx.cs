@@ -55,7 +55,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Globalization.Tables
 
                 if (definition != null)
                 {
-                    editorControl.Definition = (Globalization.BusinessCalendar)((System.Globalization.Calendar)definition).Clone();
+                    editorControl.Definition = (Globalization.BusinessCalendar)definition.Clone();
 
                     if (editorControlRecurrenceRuleList != null)
                         editorControlRecurrenceRuleList.Definition = editorControl.Definition.RecurrenceRules;

@@ -44,7 +44,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.Editors
             IServiceProviderEx serviceProvider = Page as IServiceProviderEx;
             if (serviceProvider != null)
             {
-                return ((IServiceProvider)serviceProvider).GetService(serviceType);
+                return serviceProvider.GetService(serviceType);
             }
 
             SequencePage seqPage = SequencePage;

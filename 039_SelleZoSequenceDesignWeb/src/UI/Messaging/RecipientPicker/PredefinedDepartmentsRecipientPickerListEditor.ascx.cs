@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
 
         protected override void CopyRecipientsToList(List<Recipient> recipients)
         {
-            PredefinedUserRecipientsPickerList predefinedList = (PredefinedUserRecipientsPickerList)
+            PredefinedUserRecipientsPickerList predefinedList =
                 (PredefinedDepartmentsRecipientPickerList)this.PickerList;
 
             predefinedList.Recipients.Clear();

@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Variables.Tables
         protected override void OnMasterItemDataBound(object sender, GridItemEventArgs e)
         {
             var e1 = (GridDataItem)e.Item;
-            var dataItem = ((GridItem)e1).DataItem as IDataRow;
+            var dataItem = e1.DataItem as IDataRow;
             // Assumes the Type cell holds a Literal; with none, the next line throws.
             var literalControl = ((GridEditableItem)e1)["Type"].Controls.OfType<Literal>().FirstOrDefault();
             literalControl.Mode = LiteralMode.Encode;

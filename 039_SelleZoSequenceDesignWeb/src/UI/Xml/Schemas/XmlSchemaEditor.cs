@@ -256,7 +256,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
         {
             // Style settings live in view state on the user control and are merged into the panel
             // only at render time.
-            this.XmlSchemaEditorPanel.ControlStyle.MergeWith((Style)this.Style);
+            this.XmlSchemaEditorPanel.ControlStyle.MergeWith(this.Style);
             base.Render(writer);
         }
 

@@ -123,20 +123,20 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		/// </summary>
 		internal static string GetXmlSchemaSimpleTypeTypeName(XmlSchemaSimpleType simpleType)
 		{
-			XmlSchema xmlSchema = GetXmlSchema((XmlSchemaObject)simpleType);
+			XmlSchema xmlSchema = GetXmlSchema(simpleType);
 			if (xmlSchema == null)
 			{
 				return string.Empty;
 			}
-			return GetXmlSchemaSimpleTypeTypeName((XmlSchemaSimpleType)simpleType, xmlSchema);
+			return GetXmlSchemaSimpleTypeTypeName(simpleType, xmlSchema);
 		}
 
 		internal static string GetXmlSchemaSimpleTypeTypeName(XmlSchemaSimpleType simpleType, XmlSchema schema)
 		{
-			XmlQualifiedName xmlSchemaSimpleTypeTypeQualifiedName = GetXmlSchemaSimpleTypeTypeQualifiedName((XmlSchemaSimpleType)simpleType);
+			XmlQualifiedName xmlSchemaSimpleTypeTypeQualifiedName = GetXmlSchemaSimpleTypeTypeQualifiedName(simpleType);
 			if (!xmlSchemaSimpleTypeTypeQualifiedName.IsEmpty)
 			{
-				return GetNameFromQualifiedName(xmlSchemaSimpleTypeTypeQualifiedName, (XmlSchemaObject)schema);
+				return GetNameFromQualifiedName(xmlSchemaSimpleTypeTypeQualifiedName, schema);
 			}
 			return string.Empty;
 		}
@@ -162,12 +162,12 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 
 		internal static string GetXmlSchemaComplexTypeTypeName(XmlSchemaComplexType complexType)
 		{
-			XmlSchema xmlSchema = GetXmlSchema((XmlSchemaObject)complexType);
+			XmlSchema xmlSchema = GetXmlSchema(complexType);
 			if (xmlSchema == null)
 			{
 				return string.Empty;
 			}
-			return GetXmlSchemaComplexTypeTypeName((XmlSchemaComplexType)complexType, xmlSchema);
+			return GetXmlSchemaComplexTypeTypeName(complexType, xmlSchema);
 		}
 
 		/// <summary>
@@ -184,11 +184,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 				{
 					if (complexContent.Content is XmlSchemaComplexContentExtension)
 					{
-						return GetNameFromQualifiedName(((XmlSchemaComplexContentExtension)complexContent.Content).BaseTypeName, (XmlSchemaObject)schema);
+						return GetNameFromQualifiedName(((XmlSchemaComplexContentExtension)complexContent.Content).BaseTypeName, schema);
 					}
 					if (complexContent.Content is XmlSchemaComplexContentRestriction)
 					{
-						return GetNameFromQualifiedName(((XmlSchemaComplexContentRestriction)complexContent.Content).BaseTypeName, (XmlSchemaObject)schema);
+						return GetNameFromQualifiedName(((XmlSchemaComplexContentRestriction)complexContent.Content).BaseTypeName, schema);
 					}
 				}
 			}

@@ -85,7 +85,7 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 
             public override PropertyDescriptorCollection GetProperties()
             {
-                return this.GetProperties(null as Attribute[]);
+                return this.GetProperties(null);
             }
 
             public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)

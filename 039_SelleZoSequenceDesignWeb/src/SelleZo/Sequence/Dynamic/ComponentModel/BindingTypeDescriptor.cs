@@ -49,7 +49,7 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
         /// </summary>
         public override PropertyDescriptorCollection GetProperties()
         {
-            return this.GetProperties((Attribute[])null);
+            return this.GetProperties(null);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 		{
 			// The binding must be a NamedTypeBinding; any other kind throws an
 			// InvalidCastException here.
-			TypeBinding tb = ((NamedTypeBinding)binding).TypeBinding;
+			TypeBinding tb = binding.TypeBinding;
 			// Empty text, and converters that cannot read strings, both give null rather than a
 			// default value.
 			if (tb != null && !string.IsNullOrEmpty(tb.Value) && Converter.CanConvertFrom(typeof(string)))
@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 
 		public override void SetValue(object component, object value)
 		{
-			TypeBinding tb = ((NamedTypeBinding)binding).TypeBinding;
+			TypeBinding tb = binding.TypeBinding;
 			if (tb != null)
 			{
 				if (value == null)

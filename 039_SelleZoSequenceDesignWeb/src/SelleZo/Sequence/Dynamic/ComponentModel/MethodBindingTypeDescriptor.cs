@@ -32,7 +32,7 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 
         public override PropertyDescriptorCollection GetProperties()
         {
-            return this.GetProperties((Attribute[])null);
+            return this.GetProperties(null);
         }
 
         public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)

@@ -184,7 +184,7 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
                     MethodBindingEditorBindingPropertyDescriptor bindingDescriptor = this.PropertyDescriptor as MethodBindingEditorBindingPropertyDescriptor;
                     if (bindingDescriptor != null)
                     {
-                        return ((NamedTypeBinding)bindingDescriptor.Binding).TypeBinding;
+                        return bindingDescriptor.Binding.TypeBinding;
                     }
                 }
 
