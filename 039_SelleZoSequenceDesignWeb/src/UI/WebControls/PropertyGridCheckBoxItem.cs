@@ -51,14 +51,14 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
 
         protected virtual CheckBox CreateCheckBoxControl()
         {
-            CheckBox countCheckBox = new CheckBox();
+            CheckBox newCheckBox = new CheckBox();
             string propertyName = PropertyDescriptor.Name;
             // The ID is built from the property name, so it stays the same across postbacks and
             // view state and events map back to it.
-            countCheckBox.ID = "pdc" + propertyName;
-            countCheckBox.Width = Unit.Pixel(21);
+            newCheckBox.ID = "pdc" + propertyName;
+            newCheckBox.Width = Unit.Pixel(21);
 
-            return countCheckBox;
+            return newCheckBox;
         }
 
         protected override void OnPreRender(EventArgs e)
