@@ -201,9 +201,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
 		    List<string> arguments = new List<string>();
 		    foreach (GridViewRow row in parametersGrid.Rows)
 		    {
-		        var text = row.FindControl<TextBox>("txtValue");
+		        var valueTextBox = row.FindControl<TextBox>("txtValue");
 		        // Each value is joined into the call text as entered.
-		        arguments.Add(text.Text);
+		        arguments.Add(valueTextBox.Text);
 		    }
 
 		    string value = string.Format("{0}({1})", FunctionName, string.Join(",", arguments.ToArray()));

@@ -73,8 +73,8 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 		{
 			get
 			{
-				string text = ViewState.Get<string>("ServiceDescription");
-				if (text == null)
+				string serviceDescriptionText = ViewState.Get<string>("ServiceDescription");
+				if (serviceDescriptionText == null)
 				{
 					var definition = Definition;
 					var section = definition.GetMetadata().MetadataSections;
@@ -84,7 +84,7 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 					ServiceDescription = description;
 					return description;
 				}
-				using (var reader = new StringReader(text))
+				using (var reader = new StringReader(serviceDescriptionText))
 				{
 					return ServiceDescription.Read(reader);
 				}

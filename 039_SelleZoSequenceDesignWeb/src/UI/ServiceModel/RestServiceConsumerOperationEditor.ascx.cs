@@ -27,10 +27,10 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel
 		{
 			get
 			{
-				string text = ViewState.Get<string>("ServiceDescription");
-				if (text == null)
+				string serviceDescriptionText = ViewState.Get<string>("ServiceDescription");
+				if (serviceDescriptionText == null)
 					return null;
-				using (var reader = new StringReader(text))
+				using (var reader = new StringReader(serviceDescriptionText))
 				{
 					return ServiceDescription.Read(reader);
 				}

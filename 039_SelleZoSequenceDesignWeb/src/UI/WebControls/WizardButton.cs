@@ -63,9 +63,9 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
 
         private string GetButtonText()
         {
-            string text = ButtonType.ToString();
-            DescriptionAttribute description = typeof(WizardButtonType).GetField(text).GetCustomAttributes(false).OfType<DescriptionAttribute>().FirstOrDefault();
-            return description != null ? description.Description : text;
+            string buttonTypeName = ButtonType.ToString();
+            DescriptionAttribute description = typeof(WizardButtonType).GetField(buttonTypeName).GetCustomAttributes(false).OfType<DescriptionAttribute>().FirstOrDefault();
+            return description != null ? description.Description : buttonTypeName;
         }
     }
 }

@@ -95,11 +95,11 @@ namespace SelleZo.Sequence.Design.Web.UI.WebControls
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             base.AddAttributesToRender(writer);
-            string text = this.ClientValidationFunction;
+            string functionName = this.ClientValidationFunction;
             writer.AddAttribute("evaluationfunction", "CustomValidatorEvaluateIsValid", false);
-            if (text.Length > 0)
+            if (functionName.Length > 0)
             {
-                writer.AddAttribute("clientvalidationfunction", text, true);                
+                writer.AddAttribute("clientvalidationfunction", functionName, true);                
                 writer.AddAttribute("validateemptytext", "true", false);
             }
         }
