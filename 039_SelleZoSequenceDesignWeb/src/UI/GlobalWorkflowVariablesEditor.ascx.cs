@@ -48,37 +48,37 @@ namespace SelleZo.Sequence.Design.Web.UI
                 table.CellSpacing = table.CellPadding = 0;
                 TableRow tableRow = new TableRow();
 
-                TableCell cell1 = new TableCell();
-                cell1.Width = Unit.Pixel(300);
+                TableCell nameCell = new TableCell();
+                nameCell.Width = Unit.Pixel(300);
                 Label labelName = new Label();
                 labelName.Width = Unit.Pixel(300);
                 labelName.ID = "lblName";
                 labelName.SkinID = "SecondaryInstructionTextOverflow";
                 // Combo item text is HTML-encoded before it is shown in the label.
                 labelName.Text = AntiXss.HtmlEncode(item.Text);
-                cell1.Controls.Add(labelName);
+                nameCell.Controls.Add(labelName);
                 // The alias and size travel in hidden fields inside each item, so the client can
                 // copy them into the row when an item is picked.
-                HiddenField hfValue1 = new HiddenField();
-                hfValue1.ID = "hfAlias";
-                hfValue1.Value = item.Value;
-                cell1.Controls.Add(hfValue1);
-                HiddenField hfValue2 = new HiddenField();
-                hfValue2.ID = "hfSize";
-                hfValue2.Value = item.Attributes["Size"];
-                cell1.Controls.Add(hfValue2);
-                tableRow.Cells.Add(cell1);
+                HiddenField aliasField = new HiddenField();
+                aliasField.ID = "hfAlias";
+                aliasField.Value = item.Value;
+                nameCell.Controls.Add(aliasField);
+                HiddenField sizeField = new HiddenField();
+                sizeField.ID = "hfSize";
+                sizeField.Value = item.Attributes["Size"];
+                nameCell.Controls.Add(sizeField);
+                tableRow.Cells.Add(nameCell);
 
-                TableCell cell2 = new TableCell();
-                cell2.Width = Unit.Pixel(80);
+                TableCell typeCell = new TableCell();
+                typeCell.Width = Unit.Pixel(80);
                 Label labelType = new Label();
                 labelType.ID = "lblType";
                 labelType.Width = Unit.Pixel(80);
                 labelType.SkinID = "SecondaryInstructionTextOverflow";
                 // The "Type" attribute holds a type name; only its short Name is displayed.
                 labelType.Text = AntiXss.HtmlEncode(Type.GetType(item.Attributes["Type"]).Name);
-                cell2.Controls.Add(labelType);
-                tableRow.Cells.Add(cell2);
+                typeCell.Controls.Add(labelType);
+                tableRow.Cells.Add(typeCell);
 
                 table.Rows.Add(tableRow);
                 container.Controls.Add(table);
@@ -100,15 +100,15 @@ namespace SelleZo.Sequence.Design.Web.UI
                 table.CellSpacing = table.CellPadding = 0;
                 TableRow tableRow = new TableRow();
 
-                TableCell cell1 = new TableCell();
-                cell1.Width = Unit.Pixel(300);
-                cell1.Text = "Name";
-                tableRow.Cells.Add(cell1);
+                TableCell nameCell = new TableCell();
+                nameCell.Width = Unit.Pixel(300);
+                nameCell.Text = "Name";
+                tableRow.Cells.Add(nameCell);
 
-                TableCell cell2 = new TableCell();
-                cell2.Width = Unit.Pixel(80);
-                cell2.Text = "Type";
-                tableRow.Cells.Add(cell2);
+                TableCell typeCell = new TableCell();
+                typeCell.Width = Unit.Pixel(80);
+                typeCell.Text = "Type";
+                tableRow.Cells.Add(typeCell);
                
                 table.Rows.Add(tableRow);
                 container.Controls.Add(table);
