@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Editors
                 var wds = engine.GetService<SelleZo.Sequence.Runtime.IWorkflowDefinitionService>();
                 DataTable cultures;
 
-                wds.DataManager.GetDataTable(new Guid("4D72F024-7C31-484a-A82E-C17B0D753132"), out cultures);
+                wds.DataManager.GetDataTable(new Guid(SelleZo.Sequence.Data.DbSystemTableDataSourceDefinition.TableLanguages), out cultures);
 
                 var value = from r in cultures.AsEnumerable()
                             select SelleZo.Sequence.Globalization.GlobalizationInfo.CreateCulture(r.Field<string>("fldCulture"))

@@ -158,7 +158,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             DataTable cultures;
             var workflowDefinitionService = GetService<IWorkflowDefinitionService>();
-            workflowDefinitionService.DataManager.GetDataTable(new Guid("4D72F024-7C31-484a-A82E-C17B0D753132"), out cultures);
+            workflowDefinitionService.DataManager.GetDataTable(new Guid(DbSystemTableDataSourceDefinition.TableLanguages), out cultures);
             return cultures.AsEnumerable()
                 .Select(r => GlobalizationInfo.CreateCulture(r.Field<string>("fldCulture")))
                 .OrderBy(c => c.DisplayName);

@@ -597,7 +597,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
             var itemCount = lookUpTableGridView.MasterTableView.Items.Count;
             var currentPageCount = lookUpTableGridView.MasterTableView.PageCount;
 
-            if (EntityQueryPage.TableId == new Guid("F7FA5242-3422-4B64-A445-25DB3BAAD76D"))
+            if (EntityQueryPage.TableId == new Guid(DbSystemTableDataSourceDefinition.TableEmployees))
             {
                 try
                 {
