@@ -372,10 +372,8 @@ namespace SelleZo.Sequence.Design.Web.UI
 		/// </summary>
 		private void ExtractEditedItems()
 		{
-			foreach (var obj in ItemsGrid.MasterTableView.Items)
+			foreach (var dataItem in ItemsGrid.MasterTableView.Items)
 			{
-				var dataItem = obj;
-
 				if (dataItem != null)
 				{
 					var nameTextBox = dataItem["NameColumn"].FindControl<RadTextBox>("NameTextBox");

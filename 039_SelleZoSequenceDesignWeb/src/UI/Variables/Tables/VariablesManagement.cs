@@ -44,10 +44,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Variables.Tables
 
         protected override void OnMasterItemDataBound(object sender, GridItemEventArgs e)
         {
-            var e1 = (GridDataItem)e.Item;
-            var dataItem = e1.DataItem as IDataRow;
+            var gridItem = (GridDataItem)e.Item;
+            var dataItem = gridItem.DataItem as IDataRow;
             // Assumes the Type cell holds a Literal; with none, the next line throws.
-            var literalControl = ((GridEditableItem)e1)["Type"].Controls.OfType<Literal>().FirstOrDefault();
+            var literalControl = ((GridEditableItem)gridItem)["Type"].Controls.OfType<Literal>().FirstOrDefault();
             literalControl.Mode = LiteralMode.Encode;
             // Shows only the short type name, for example "String" for "System.String"; a type
             // name that cannot be resolved is shown as stored.
