@@ -598,9 +598,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         {
             var entityTypeList = this.EntityTypeList;
             var permissionAccessList = this.PermissionAccessList;
-            foreach (GridFilteringItem item in this.PermissionsGrid.MasterTableView.GetItems(GridItemType.FilteringItem))
+            foreach (GridFilteringItem filterItem in this.PermissionsGrid.MasterTableView.GetItems(GridItemType.FilteringItem))
             {
-                var filterItem = item;
                 var entityTypeList_Item = (RadComboBox)filterItem.FindControl("EntityTypeFilterComboBox");
                 var permissionAccessList_Item = (RadComboBox)filterItem.FindControl("PermissionAccessFilterComboBox");
                 
