@@ -525,7 +525,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
             if (this.WizardForm.ActivePageIndex == 3 || this.WizardForm.ActivePageIndex == 4)
             {
                 Boolean hasMissingExtensions = (Boolean)ViewState["hasMissingExtensions"];
-                var tempPageIndex = previousActivePageIndex;
+                var leftPageIndex = previousActivePageIndex;
                 previousActivePageIndex = this.WizardForm.ActivePageIndex;
                 // masterWizard is non-null here because the active page is 3 or 4.
                 masterWizard.WithPermissions = importElementsTree.ImportPermissions;
@@ -534,36 +534,36 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                 // handler for the target page.
                 if (masterWizard.DataSource.Count == 0)
                 {
-                    if (tempPageIndex < this.WizardForm.ActivePageIndex)
+                    if (leftPageIndex < this.WizardForm.ActivePageIndex)
                     {
                         this.WizardForm.ActivePageIndex++;
                     }
-                    if (tempPageIndex > this.WizardForm.ActivePageIndex)
+                    if (leftPageIndex > this.WizardForm.ActivePageIndex)
                     {
                         this.WizardForm.ActivePageIndex--;
                     }
                 }
                 // When moving backward lands on page 2 and no extensions are missing, page 2 is
                 // skipped as well, going to the tree page.
-                if (tempPageIndex > this.WizardForm.ActivePageIndex && this.WizardForm.ActivePageIndex == 2 && !hasMissingExtensions)
+                if (leftPageIndex > this.WizardForm.ActivePageIndex && this.WizardForm.ActivePageIndex == 2 && !hasMissingExtensions)
                 {
                     this.WizardForm.ActivePageIndex--;
                 }
             }
             if (this.WizardForm.ActivePageIndex == 5)
             {
-                int tempPageIndex = previousActivePageIndex;
+                int leftPageIndex = previousActivePageIndex;
                 previousActivePageIndex = this.WizardForm.ActivePageIndex;
                 BindMappingWizard(jobHostMappingsWizard);
                 // The job host page is also skipped when jobs are not selected for import, even if
                 // mappings exist.
                 if (jobHostMappingsWizard.DataSource == null || jobHostMappingsWizard.DataSource.Count == 0 || !importElementsTree.ImportJobs)
                 {
-                    if (tempPageIndex < this.WizardForm.ActivePageIndex)
+                    if (leftPageIndex < this.WizardForm.ActivePageIndex)
                     {
                         this.WizardForm.ActivePageIndex++;
                     }
-                    if (tempPageIndex > this.WizardForm.ActivePageIndex)
+                    if (leftPageIndex > this.WizardForm.ActivePageIndex)
                     {
                         this.WizardForm.ActivePageIndex--;
                     }
