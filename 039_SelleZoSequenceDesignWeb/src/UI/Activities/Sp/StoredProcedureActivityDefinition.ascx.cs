@@ -254,7 +254,7 @@ function (value)
         // +-----------------------------------------------------------------------------------------------------
         public override void SaveTo(Activity workflowElement)
         {
-            List<DbDataSourceParameter> tempParams = new List<DbDataSourceParameter>();
+            List<DbDataSourceParameter> gridParameters = new List<DbDataSourceParameter>();
             StoredProcedureActivity spActivity = (StoredProcedureActivity)workflowElement;
 
             //Create an Array of all parameters info in ParametersGrid
@@ -281,7 +281,7 @@ function (value)
                 }
                 prm.Size = size;
 
-                tempParams.Add(prm);
+                gridParameters.Add(prm);
             }
 
             //Set WFA activity fields
@@ -290,7 +290,7 @@ function (value)
             // Parameters are collected before the activity is changed, then fully replace the old
             // list.
             spActivity.Parameters.Clear();
-            foreach (var item in tempParams)
+            foreach (var item in gridParameters)
             {
                 spActivity.Parameters.Add(item);
             }
