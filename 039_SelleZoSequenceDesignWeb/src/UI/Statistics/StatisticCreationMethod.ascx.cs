@@ -49,11 +49,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
         {
             get 
             {
-                IWorkflowDefinitionService def = WorkflowRuntime.Engine.GetService<IWorkflowDefinitionService>();
+                IWorkflowDefinitionService definitionService = WorkflowRuntime.Engine.GetService<IWorkflowDefinitionService>();
                 Guid workflowSpaceId = Guid.Empty;
                 Guid workflowId = Guid.Empty;
                 Guid statisticId = Guid.Empty;
-                WorkflowStatisticItem ret = null;
+                WorkflowStatisticItem statistic = null;
 
                 GuidUtil.TryParse(cmbWorkflowSpaces.SelectedValue, out workflowSpaceId);
                 GuidUtil.TryParse(cmbWorkflows.SelectedValue, out workflowId);
@@ -64,18 +64,18 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
                     && statisticId != Guid.Empty
                     )
                 {
-                    WorkflowSpace workflowSpace = def.GetWorkflowSpace(workflowSpaceId);
+                    WorkflowSpace workflowSpace = definitionService.GetWorkflowSpace(workflowSpaceId);
                     if (workflowSpace != null)
                     {
                         Workflow workflow = workflowSpace.Workflows.FirstOrDefault(w => w.Id == workflowId);
                         if (workflow != null)
                         {
-                            ret = workflow.Statistics.StatisticItems.FirstOrDefault(si => si.Id == statisticId);
+                            statistic = workflow.Statistics.StatisticItems.FirstOrDefault(si => si.Id == statisticId);
                         }
                     }
                 }
 
-                return ret; 
+                return statistic; 
             }
         }
 

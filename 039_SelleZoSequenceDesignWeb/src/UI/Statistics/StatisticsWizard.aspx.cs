@@ -50,15 +50,15 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 			get 
             {
                 Guid statisticId = Guid.Empty;
-                WorkflowStatisticItem ret = null;
+                WorkflowStatisticItem statistic = null;
 
                 GuidUtil.TryParse(Request["statisticId"], out statisticId);
 
                 if (statisticId != Guid.Empty)
                 {
-                    ret = Workflow.Statistics.StatisticItems.FirstOrDefault(si => si.Id == statisticId);
+                    statistic = Workflow.Statistics.StatisticItems.FirstOrDefault(si => si.Id == statisticId);
                 }
-                return ret; 
+                return statistic; 
             }
 		}
 
