@@ -6,9 +6,8 @@ using SelleZo.Sequence.Activities;
 namespace SelleZo.Sequence.Jobs.Activities
 {
     /// <summary>
-    /// A workflow step that receives the messages of a listener job (written from its callers: the
-    /// e-mail listener step, the jobs runtime's listener component, deployment and the jobs
-    /// designer). The job is named by JobName; each step kind gives its message handler.
+    /// A workflow step that receives the messages of a listener job (used by the e-mail listener
+    /// step, the jobs runtime's listener component, deployment and the jobs designer). The job is named by JobName; each step kind gives its message handler.
     /// </summary>
     [Serializable]
     public abstract class JobListenerActivity : DataBoundActivity

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace SelleZo.Sequence.MBus
 {
     /// <summary>
-    /// The in-process message bus of a job host (written from its callers: the jobs runtime service
+    /// The in-process message bus of a job host (the jobs runtime service
     /// creates one, listener job handlers publish to a topic named by the job id and read their
     /// acknowledgement queue, listener step components subscribe to the topic and answer on the queue).
     /// Topics deliver each message to every open subscription; a queue hands each message to one open
