@@ -4,7 +4,7 @@ namespace SelleZo.Sequence.Client.Web.UI
 {
 	/// <summary>
 	/// Typed view state access (this part's own copy of the web helpers, in the namespace its
-	/// designer view imports for them). Written from its callers.
+	/// designer view imports for them).
 	/// </summary>
 	internal static class UIExtensions
 	{
