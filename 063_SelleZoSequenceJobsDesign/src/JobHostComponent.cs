@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Jobs.Design
     /// <summary>
     /// A component of the design-time job host: opened and closed with the host, it holds the
     /// services it adds in its own container, which falls back to the host context's services.
-    /// Written from its callers (the default factory, the listeners' design-time components).
+    /// Used by the default factory and the listeners' design-time components.
     /// </summary>
     public class JobHostComponent : IJobHostComponent, IDisposable
     {
