@@ -4,7 +4,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 {
     /// <summary>
     /// An attachment or linked resource of a received message, or the raw message itself, with its
-    /// content in memory (written from its callers: the listeners build it, the listener activity
+    /// content in memory (the listeners build it, the listener activity
     /// stores it).
     /// </summary>
     [Serializable]

@@ -4,7 +4,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 {
     /// <summary>
     /// The e-mail listener job's settings: the mailbox's server, protocol, credential and folder,
-    /// and what is done with a message once it is processed (written from its callers).
+    /// and what is done with a message once it is processed.
     /// </summary>
     [DataContract]
     [JobHandler("SelleZo.Sequence.Jobs.Listeners.Email.EmailListenerJobHandlerFactory, SelleZo.Sequence.Jobs.Listeners.Email")]

@@ -11,7 +11,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email
 {
     /// <summary>
     /// A message an e-mail listener read from a mailbox, as it hands it on as its job message
-    /// (written from its callers: the listeners build it, the listener activity stores its fields
+    /// (the listeners build it, the listener activity stores its fields
     /// and its collections as XML text).
     /// </summary>
     [Serializable]

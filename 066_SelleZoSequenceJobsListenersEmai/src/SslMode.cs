@@ -1,7 +1,7 @@
 namespace SelleZo.Sequence.Jobs.Listeners.Email
 {
     /// <summary>
-    /// How the listener secures its connection to the mail server (written from its callers).
+    /// How the listener secures its connection to the mail server.
     /// </summary>
     public enum SslMode
     {
