@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.DataStreams.Design
 			return session;
 		}
 
-		public IDataStreamDesignerSession GetOrCreateDesignerSession(string sessionKey, Func<IDataStreamDesignerSession> createSessionCallcack)
+		public IDataStreamDesignerSession GetOrCreateDesignerSession(string sessionKey, Func<IDataStreamDesignerSession> createSessionCallback)
 		{
 			var keyWithCurrentUser = GenerateUserKey(sessionKey);
 
@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.DataStreams.Design
 				{
 					// The callback runs inside the lock, so a slow creation blocks every other
 					// cache call that takes the lock.
-					var newSession = createSessionCallcack.Invoke();
+					var newSession = createSessionCallback.Invoke();
 					AddDesignerToCache(keyWithCurrentUser, newSession);
 					session = newSession;
 				}

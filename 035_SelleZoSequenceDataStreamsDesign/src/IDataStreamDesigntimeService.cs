@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.DataStreams.Design
         /// <summary>
         /// The callback runs only when no session exists under the key.
         /// </summary>
-        IDataStreamDesignerSession GetOrCreateDesignerSession(string sessionKey, Func<IDataStreamDesignerSession> createSessionCallcack);
+        IDataStreamDesignerSession GetOrCreateDesignerSession(string sessionKey, Func<IDataStreamDesignerSession> createSessionCallback);
 
         IDataStreamDesignerSession GetDesignerSession(string sessionKey);
 
