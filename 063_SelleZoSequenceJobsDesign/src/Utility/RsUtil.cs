@@ -12,12 +12,12 @@ namespace SelleZo.Sequence.Jobs.Design.Utility
 
         internal static string GetString(string name)
         {
-            string str = Rs.ResourceManager.GetString(name);
-            if (str == null)
+            string text = Rs.ResourceManager.GetString(name);
+            if (text == null)
             {
                 throw new ConfigurationErrorsException(string.Format("The key {0} does not exists in the resource file.", name));
             }
-            return str;
+            return text;
         }
 
         internal static string GetString(string name, params object[] args)
@@ -33,10 +33,10 @@ namespace SelleZo.Sequence.Jobs.Design.Utility
             }
             for (int i = 0; i < args.Length; i++)
             {
-                string str2 = args[i] as string;
-                if ((str2 != null) && (str2.Length > 0x400))
+                string arg = args[i] as string;
+                if ((arg != null) && (arg.Length > 1024))
                 {
-                    args[i] = str2.Substring(0, 0x3fd) + "...";
+                    args[i] = arg.Substring(0, 1021) + "...";
                 }
             }
             return string.Format(Rs.Culture, s, args);
