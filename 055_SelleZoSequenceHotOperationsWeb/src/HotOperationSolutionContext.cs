@@ -119,8 +119,8 @@ namespace SelleZo.Sequence.HotOperations.Web
             {
                 if (solutionId == Guid.Empty || solutionId != (CacheItem.SolutionId ?? Guid.Empty)) 
                 {
-                    var str = HttpContext.Current.Request.QueryString["solutionId"];
-                    if (!GuidUtil.TryParse(str, out solutionId) || solutionId == Guid.Empty)
+                    var solutionIdText = HttpContext.Current.Request.QueryString["solutionId"];
+                    if (!GuidUtil.TryParse(solutionIdText, out solutionId) || solutionId == Guid.Empty)
                     {
                         // select the first solution for the user as the starting solution.
                         var defaultSolution = Solutions.FirstOrDefault();
@@ -146,10 +146,10 @@ namespace SelleZo.Sequence.HotOperations.Web
                 if ((opsManagerGroupId == 0) || (opsManagerGroupId != CacheItem.GroupId.GetValueOrDefault()))
                 {
                     // try to get from QueryString
-                    string str = HttpContext.Current.Request.QueryString["groupId"];
+                    string groupIdText = HttpContext.Current.Request.QueryString["groupId"];
                     // A failed parse leaves opsManagerGroupId at 0, so the default is taken only
                     // from the first group; with no groups the id stays 0.
-                    if (!int.TryParse(str, out opsManagerGroupId) || opsManagerGroupId == 0)
+                    if (!int.TryParse(groupIdText, out opsManagerGroupId) || opsManagerGroupId == 0)
                     {
                         var defaultGroup = SolutionOpsManagerGroups.FirstOrDefault();
                         if (!defaultGroup.Equals(default(KeyValuePair<string, int>)))
@@ -177,8 +177,8 @@ namespace SelleZo.Sequence.HotOperations.Web
                 if ((teamLeaderGroupId == 0) || (teamLeaderGroupId != CacheItem.GroupId.GetValueOrDefault()))
                 {
                     // try to get from QueryString
-                    string str = HttpContext.Current.Request.QueryString["groupId"];
-                    if (!int.TryParse(str, out teamLeaderGroupId) || teamLeaderGroupId == 0)
+                    string groupIdText = HttpContext.Current.Request.QueryString["groupId"];
+                    if (!int.TryParse(groupIdText, out teamLeaderGroupId) || teamLeaderGroupId == 0)
                     {
                         var defaultGroup = SolutionTeamLeaderGroups.FirstOrDefault();
                         if (!defaultGroup.Equals(default(KeyValuePair<string, int>)))
