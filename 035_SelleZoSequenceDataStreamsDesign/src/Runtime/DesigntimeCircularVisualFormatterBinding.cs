@@ -30,10 +30,10 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
             protected override JObject CreateFormattedContent()
             {
                 // Setting the properties
-                JObject obj = JObject.Parse(Skin);
+                JObject skinObject = JObject.Parse(Skin);
                 // The skin must parse as JSON and contain a "chart" object, or the writes below
                 // fail.
-                JToken chartObject = obj["chart"];
+                JToken chartObject = skinObject["chart"];
 
                 // Flags are written as the strings "1" and "0" rather than booleans.
                 chartObject["showLabels"] = VisualFormatter.ShowLabels ? "1" : "0";
@@ -63,9 +63,9 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
                 chartObject["showPercentInToolTip"] = VisualFormatter.AddTooltipsByPercentage ? "1" : "0";
 
                 // Advanced formatting is merged last, so it can override any value set above.
-                MergeAdvancedFormatting(obj);
+                MergeAdvancedFormatting(skinObject);
 
-                return obj;
+                return skinObject;
             }
         }
     }
