@@ -39,9 +39,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
         public TInterface GetService<TInterface>()
         {
-            var obj = this.GetService(typeof(TInterface));
-            if (obj == null) return default(TInterface);
-            return (TInterface)obj;
+            var service = this.GetService(typeof(TInterface));
+            if (service == null) return default(TInterface);
+            return (TInterface)service;
         }
 
         /// <summary>
@@ -52,27 +52,27 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         {
             // The unlocked read is the fast path. The factory is re-checked under the lock so that
             // two racing callers cannot both run the callback.
-            var obj = this.services[serviceType];
-            if (obj is ServiceFactory)
+            var service = this.services[serviceType];
+            if (service is ServiceFactory)
             {
                 lock (lockObject)
                 {
-                    obj = this.services[serviceType];
-                    if (obj is ServiceFactory)
+                    service = this.services[serviceType];
+                    if (service is ServiceFactory)
                     {
-                        obj = ((ServiceFactory)obj).CreateInstance();
+                        service = ((ServiceFactory)service).CreateInstance();
                         // The created instance replaces the factory, so every later lookup returns
                         // the same object.
-                        this.services[serviceType] = obj;
+                        this.services[serviceType] = service;
                     }
                 }
             }
 
-            if (obj == null && this.innerServices != null)
+            if (service == null && this.innerServices != null)
             {
-                obj = this.innerServices.GetService(serviceType);
+                service = this.innerServices.GetService(serviceType);
             }
-            return obj;
+            return service;
         }
 
         #endregion
