@@ -44,9 +44,9 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Design.Utility
             // Trim long strings so the message doesn't get super long
             for (int i = 0; i < args.Length; ++i)
             {
-                string str = args[i] as string;
-                if (str != null && str.Length > 1024)
-                    args[i] = str.Substring(0, 1021) + "...";
+                string arg = args[i] as string;
+                if (arg != null && arg.Length > 1024)
+                    args[i] = arg.Substring(0, 1021) + "...";
             }
 
             // Formats with Rs.Culture; when it is null the current culture is used.
