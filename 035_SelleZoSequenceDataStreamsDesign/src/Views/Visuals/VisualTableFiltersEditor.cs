@@ -193,7 +193,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             if (!Page.IsValid || this.Editor.Assignments == null)
                 return;
 
-            EntityModelDataView dataView = (EntityModelDataView)(object)visual.DataViewReference.DataView;
+            EntityModelDataView dataView = (EntityModelDataView)visual.DataViewReference.DataView;
             VisualWhereExpressionBuilder.VisualWhereStatement statement = new VisualWhereExpressionBuilder.VisualWhereStatement();
             // Existing parameters are cleared before any binding, so a save rebuilds
             // WhereParameters from the current rows alone and leaves no parameters from removed

@@ -29,8 +29,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 				// Outside a VisualDataSource container the translator comes from the visual being
 				// designed; inside one, from that container's translator host.
 				if (VisualTranslatorDesignerHost == null)
-					return (T)(object)((Visual)(object)this.Host.Designer.Component).Translator;
-				return (T)(object)VisualTranslatorDesignerHost.Designer.Component;
+					return (T)((Visual)this.Host.Designer.Component).Translator;
+				return (T)VisualTranslatorDesignerHost.Designer.Component;
 			}
 		}
 
@@ -119,8 +119,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 		/// </summary>
 		protected void SaveDataViewQuerySelect(bool saveAsAggregations)
 		{
-			if (((Visual)(object)this.Host.Designer.Component).DataViewReference == null) { return; }
-			EntityModelDataView dataView = (EntityModelDataView)(((Visual)(object)this.Host.Designer.Component).DataViewReference.DataView);
+			if (((Visual)this.Host.Designer.Component).DataViewReference == null) { return; }
+			EntityModelDataView dataView = (EntityModelDataView)(((Visual)this.Host.Designer.Component).DataViewReference.DataView);
 			dataView.Select = (saveAsAggregations) ? QueryFields.GetSelectExpression() : null;
 			dataView.GroupBy = saveAsAggregations ? QueryFields.Where(m => m.Grouping == true && m.Valid).SingleOrDefault()?.Name : null;
 		}
