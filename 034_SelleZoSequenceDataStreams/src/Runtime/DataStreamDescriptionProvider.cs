@@ -125,8 +125,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             var theme = descriptor.DataStreamDescriptor.Configuration.Services
                                     .GetService<IDataStreamThemeProvider>()
                                         .GetDataStreamTheme(themeId);
-            string skin = theme.GetVisualSkin(GetMetadata(descriptor.Visual).ClientTypeName, descriptor.Visual.Formatter.SkinId);
-            return skin;
+            return theme.GetVisualSkin(GetMetadata(descriptor.Visual).ClientTypeName, descriptor.Visual.Formatter.SkinId);
         }
 
         internal static T GetService<T>(this DashboardDescriptor dashboardDescriptor)

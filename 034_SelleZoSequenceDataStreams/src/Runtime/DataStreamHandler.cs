@@ -82,8 +82,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 request.SetProperties(context.Request.Properties);
             }
 
-            var responseAsync = dataViewDescriptor.HandlerFactory.CreateHandler(request).ProcessRequestAsync(request, cancellationToken);
-            return responseAsync;
+            return dataViewDescriptor.HandlerFactory.CreateHandler(request).ProcessRequestAsync(request, cancellationToken);
         }
 
         private IResponse PostExecuteDataView(Task<IResponse> task, object state)
