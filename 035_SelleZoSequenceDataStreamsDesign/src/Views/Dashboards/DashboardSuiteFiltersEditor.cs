@@ -450,8 +450,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
 		private static int GetFilterItemNumber(string filterName, string filterTypeName)
 		{
 			// A name equal to the prefix leaves an empty suffix, which fails to parse and gives 0.
-			var filterNumber = int.TryParse(filterName.Substring(filterTypeName.Length), out var number);
-			if (!filterNumber)
+			if (!int.TryParse(filterName.Substring(filterTypeName.Length), out var number))
 				return 0;
 			return number;
 		}

@@ -44,8 +44,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             // Linear scan with ordinal ignore-case matching, whatever comparer the dictionary
             // uses.
             IList<string> keys = new List<string>(state.Keys);
-            bool exists = keys.Any(p => string.Equals(p, key, StringComparison.OrdinalIgnoreCase));
-            return exists;
+            return keys.Any(p => string.Equals(p, key, StringComparison.OrdinalIgnoreCase));
         }
 
         public static void Set<TKey, TValue>(this IDictionary<TKey, TValue> state, TKey key, TValue value) where TValue : class
@@ -89,8 +88,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             // Each channel becomes two upper-case hex digits, so R=255, G=0, B=16 gives "#FF0010".
             // Alpha is dropped.
-            string basicColor = String.Concat("#", BitConverter.ToString(new byte[1] { color.R }), BitConverter.ToString(new byte[1] { color.G }), BitConverter.ToString(new byte[1] { color.B }));
-            return basicColor;
+            return String.Concat("#", BitConverter.ToString(new byte[1] { color.R }), BitConverter.ToString(new byte[1] { color.G }), BitConverter.ToString(new byte[1] { color.B }));
         }
     }
 }
