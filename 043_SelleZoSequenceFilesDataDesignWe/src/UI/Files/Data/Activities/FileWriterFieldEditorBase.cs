@@ -75,8 +75,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities
 		private TFieldDefinition NewFieldDefinition()
 		{
 			// New fields start nullable.
-			var newItem = new TFieldDefinition { IsNullable = true };
-			return newItem;
+			return new TFieldDefinition { IsNullable = true };
 		}
 
 		protected void UpdateFields(RadGrid grid)
