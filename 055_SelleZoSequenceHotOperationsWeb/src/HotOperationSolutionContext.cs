@@ -276,8 +276,7 @@ namespace SelleZo.Sequence.HotOperations.Web
 
             var records = ResolveSolutionGroups(engine, user, rootId, roleName);
 
-            var dictionary = records.ToDictionary(r => (int)r["GroupId"], r => (string)r["GroupName"]);            
-            return dictionary;
+            return records.ToDictionary(r => (int)r["GroupId"], r => (string)r["GroupName"]);
         }
 
         /// <summary>
