@@ -26,8 +26,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 			{
 				// Assumes the editor view is the first control added to the placeholder in
 				// CreateChildControls; it is null if no editor view was added.
-				var jobDefinitionEditor = this.JobDefinitionEditorPlaceHolder.Controls[0] as IJobDefinitionEditor;
-				return jobDefinitionEditor;
+				return this.JobDefinitionEditorPlaceHolder.Controls[0] as IJobDefinitionEditor;
 			}
 		}
 
