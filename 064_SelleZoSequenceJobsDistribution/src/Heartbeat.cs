@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.Jobs.Distribution
 	sealed class Heartbeat : IDisposable
 	{
 		readonly TimingOptions timingOptions;
-		readonly ThreadSafeResource<Dictionary<IStationDetails, HearbeatData>> heartbeats;
+		readonly ThreadSafeResource<Dictionary<IStationDetails, HeartbeatData>> heartbeats;
 		readonly CancellationTokenSource monitorTaskCancellationToken;
 		Action startAction;
 		bool isDisposed;
@@ -30,7 +30,7 @@ namespace SelleZo.Sequence.Jobs.Distribution
 			// Swapped to DontStart on dispose, so Start after Dispose does nothing.
 			startAction = DoStart;
 			// Keyed with the station comparer, so stations equal by that comparer share one entry.
-			heartbeats = new ThreadSafeResource<Dictionary<IStationDetails, HearbeatData>>(new Dictionary<IStationDetails, HearbeatData>(stationDetailsComparer));
+			heartbeats = new ThreadSafeResource<Dictionary<IStationDetails, HeartbeatData>>(new Dictionary<IStationDetails, HeartbeatData>(stationDetailsComparer));
 			monitorTaskCancellationToken = new CancellationTokenSource();
 		}
 
@@ -60,9 +60,9 @@ namespace SelleZo.Sequence.Jobs.Distribution
 		{
 			heartbeats.Write((w) =>
 			{
-				if (!w.TryGetValue(station, out HearbeatData data))
+				if (!w.TryGetValue(station, out HeartbeatData data))
 				{
-					data = HearbeatData.Empty;
+					data = HeartbeatData.Empty;
 					w[station] = data;
 				}
 
@@ -93,9 +93,9 @@ namespace SelleZo.Sequence.Jobs.Distribution
 			{
 				foreach (var station in stations)
 				{
-					if (!w.TryGetValue(station, out HearbeatData data))
+					if (!w.TryGetValue(station, out HeartbeatData data))
 					{
-						data = HearbeatData.Empty;
+						data = HeartbeatData.Empty;
 						w[station] = data;
 					}
 
@@ -214,7 +214,7 @@ namespace SelleZo.Sequence.Jobs.Distribution
 			Dispose(true);
 		}
 
-		class HearbeatData
+		class HeartbeatData
 		{
 			public DateTime NextSend { get; }
 
@@ -224,9 +224,9 @@ namespace SelleZo.Sequence.Jobs.Distribution
 			/// MinValue deadlines make a new entry due for a send and already timed out until it is
 			/// updated.
 			/// </summary>
-			public static HearbeatData Empty { get; } = new HearbeatData(DateTime.MinValue, DateTime.MinValue);
+			public static HeartbeatData Empty { get; } = new HeartbeatData(DateTime.MinValue, DateTime.MinValue);
 
-			private HearbeatData(DateTime nextSend, DateTime nextExpectedReceive)
+			private HeartbeatData(DateTime nextSend, DateTime nextExpectedReceive)
 			{
 				NextSend = nextSend;
 				NextExpectedReceive = nextExpectedReceive;
@@ -236,9 +236,9 @@ namespace SelleZo.Sequence.Jobs.Distribution
 			/// Immutable; each update returns a new instance, so readers never see a half-written
 			/// entry.
 			/// </summary>
-			public HearbeatData Received(DateTime nextExpectedReceive) => new HearbeatData(NextSend, nextExpectedReceive);
+			public HeartbeatData Received(DateTime nextExpectedReceive) => new HeartbeatData(NextSend, nextExpectedReceive);
 
-			public HearbeatData Sent(DateTime nextSend) => new HearbeatData(nextSend, NextExpectedReceive);
+			public HeartbeatData Sent(DateTime nextSend) => new HeartbeatData(nextSend, NextExpectedReceive);
 		}
 	}
 }
