@@ -7,7 +7,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
     /// Writes binary expressions to the console with parentheses; only Add and Divide print an
     /// operator, so other operators print their operands side by side.
     /// </summary>
-    class MyExpressionVisitor : ExpressionVisitor
+    class ConsoleExpressionVisitor : ExpressionVisitor
     {
 
         protected override Expression VisitBinary(BinaryExpression node)
