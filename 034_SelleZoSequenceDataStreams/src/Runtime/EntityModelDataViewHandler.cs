@@ -532,14 +532,14 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             {
                 private Dictionary<String, Object> innerDictionary;
 
-                internal WhereParametersWithValues(ParameterCollection parameters, IDictionary<string, object> recievedParameters, Func<Parameter, Object> missingParameterValueGenerator)
+                internal WhereParametersWithValues(ParameterCollection parameters, IDictionary<string, object> receivedParameters, Func<Parameter, Object> missingParameterValueGenerator)
                 {
                     // The inner dictionary uses the default, case-sensitive comparer. Only the
-                    // lookup into recievedParameters follows that dictionary's own comparer.
+                    // lookup into receivedParameters follows that dictionary's own comparer.
                     this.innerDictionary = parameters.ToDictionary(k => "@" + k.Name, v =>
                     {
                         Object value;
-                        return recievedParameters.TryGetValue("@" + v.Name, out value)
+                        return receivedParameters.TryGetValue("@" + v.Name, out value)
                             ? value
                             : missingParameterValueGenerator.Invoke(v);
                     });
@@ -642,9 +642,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 private bool foundParameterValue;
                 private Expression modifiedExpression;
 
-                private WhereParametersExpressionModifier(IDictionary<String, Object> paramters)
+                private WhereParametersExpressionModifier(IDictionary<String, Object> parameters)
                 {
-                    this.boundParameters = paramters;
+                    this.boundParameters = parameters;
                 }
 
                 internal static LambdaExpression Modify(Expression whereExpression, Type queryElementType, IDictionary<String, Object> boundParameters)
