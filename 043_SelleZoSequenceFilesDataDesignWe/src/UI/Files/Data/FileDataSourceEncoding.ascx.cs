@@ -17,7 +17,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
         protected System.Web.UI.WebControls.Label EncodingLabel;
         protected RadComboBox EncodingRadComboBox;
 
-        static Dictionary<String, Int32> encodings = IntializeEncodings();
+        static Dictionary<String, Int32> encodings = CreateEncodings();
 
         internal Encoding Encoding
         {
@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
                 InitializeEncodings();
         }
 
-        private static Dictionary<String, Int32> IntializeEncodings()
+        private static Dictionary<String, Int32> CreateEncodings()
         {
             var encodings = new Dictionary<String, Int32>();
             encodings.Add("ASCII", System.Text.Encoding.ASCII.CodePage);
