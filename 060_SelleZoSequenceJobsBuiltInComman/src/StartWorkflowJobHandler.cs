@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Jobs.BuiltInCommands
                             using (Globalization.GlobalizationContext.Create(workflow.DefaultCulture, workflow.DefaultUICulture))
                             {
                                 string tryMsg = String.Format("Starting an instance of the active workflow \"{0}\" of the workflow space {1}.", workflow.Name, workflowSpace.Name);
-                                string sucesssMsg = String.Format("An instance of the active workflow \"{0}\" of the workflow space {1} was successfully started.", workflow.Name, workflowSpace.Name);
+                                string successMessage = String.Format("An instance of the active workflow \"{0}\" of the workflow space {1} was successfully started.", workflow.Name, workflowSpace.Name);
 
                                 executionContext.Status.Report(new JobProgressStatus(tryMsg));
                                 DiagnosticUtility.Trace.TraceInformation(tryMsg);
@@ -62,8 +62,8 @@ namespace SelleZo.Sequence.Jobs.BuiltInCommands
                                 // exception escapes the task past the final status report.
                                 wfExecutionService.StartWorkflow(workflow);
 
-                                executionContext.Status.Report(new JobProgressStatus(sucesssMsg));
-                                DiagnosticUtility.Trace.TraceInformation(sucesssMsg);
+                                executionContext.Status.Report(new JobProgressStatus(successMessage));
+                                DiagnosticUtility.Trace.TraceInformation(successMessage);
                             }
                         }
                     }
