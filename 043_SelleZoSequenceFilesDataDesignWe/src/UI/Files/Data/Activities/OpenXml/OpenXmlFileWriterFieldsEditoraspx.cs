@@ -169,11 +169,11 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.OpenXm
 		protected void OnCheckSpecialCharacterValidatorServerValidate(object source, ServerValidateEventArgs args)
 		{
 			CustomValidator validator = (CustomValidator)source;
-			var ret = IsValidFieldName(args.Value);
-			if (!ret)
+			var valid = IsValidFieldName(args.Value);
+			if (!valid)
 				validator.ErrorMessage = DesignRs.ValFieldNameSpecialCharacters;
 
-			args.IsValid = ret;
+			args.IsValid = valid;
 		}
 
 		protected void OnUniqueFieldValidatorServerValidate(object source, ServerValidateEventArgs args)
@@ -186,11 +186,11 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.OpenXm
 
 			// Names are compared exactly as ordinal strings, so "Id" and "id" both pass; one
 			// repeated name fails the whole grid.
-			var ret = !Fields.GroupBy(x => x.Name).Any(g => g.Count() > 1);
-			if (!ret)
+			var valid = !Fields.GroupBy(x => x.Name).Any(g => g.Count() > 1);
+			if (!valid)
 				validator.ErrorMessage = DesignRs.ValUniqueFieldName;
 
-			args.IsValid = ret;
+			args.IsValid = valid;
 		}
 
 		protected void OnFieldsGridNeedDataSource(object sender, GridNeedDataSourceEventArgs e)
