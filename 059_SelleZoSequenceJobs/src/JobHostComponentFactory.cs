@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Jobs
         //
         internal static IEnumerable<IJobHostComponent> CreateComponents(JobHostContext context)
         {
-            var retval = new List<IJobHostComponent>();
+            var components = new List<IJobHostComponent>();
             foreach(JobHostComponentConfigurationElement component in JobsConfigurationSection.Current.Components) 
             {
                 // The configured type name must resolve with Type.GetType, so types outside the
@@ -34,7 +34,7 @@ namespace SelleZo.Sequence.Jobs
                 if (typeof(IJobHostComponentFactory).IsAssignableFrom(componentType))
                 {
                     var factory = (IJobHostComponentFactory)Activator.CreateInstance(componentType);
-                    retval.Add(factory.CreateComponent(context, component.Parameters));
+                    components.Add(factory.CreateComponent(context, component.Parameters));
                 }
                 else if (typeof(IJobHostComponent).IsAssignableFrom(componentType))
                 {
@@ -45,11 +45,10 @@ namespace SelleZo.Sequence.Jobs
                     {
                         throw ThrowUtil.JobHostComponentFactoryNoApplicableConstructor(component.Type);
                     }
-                    var o = (IJobHostComponent)ci.Invoke(null);
-                    retval.Add(o);
+                    components.Add((IJobHostComponent)ci.Invoke(null));
                 }
             }
-            return retval;
+            return components;
         }
 
         /// <summary>

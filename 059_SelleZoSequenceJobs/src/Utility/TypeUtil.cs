@@ -31,10 +31,10 @@ namespace SelleZo.Sequence.Jobs.Utility
                         // Interfaces are checked recursively at each base level. GetInterfaces
                         // already returns inherited interfaces, so base levels may check the same
                         // interfaces again, and the first match found is returned.
-                        var x = GetGenericType(generic, t);
-                        if (x != null)
+                        var genericType = GetGenericType(generic, t);
+                        if (genericType != null)
                         {
-                            return x;
+                            return genericType;
                         }
                     }
                 }
