@@ -20,8 +20,8 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
             get
             {
                 System.Guid activityId = System.Guid.Empty;
-                string q = Request.QueryString[ActivityIdKey];
-                GuidUtil.TryParse(q, out activityId);
+                string activityIdText = Request.QueryString[ActivityIdKey];
+                GuidUtil.TryParse(activityIdText, out activityId);
                 return activityId;
             }
         }
