@@ -69,7 +69,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
                 // edited settings leave HasChanged false.
                 bool hasChanged = name != Component.Name || alias != Component.Alias || description != Component.Description || container != Component.Container || policyName != newPolicyName;
 
-                var ds = new Dictionary<string, object>()
+                var returnValue = new Dictionary<string, object>()
                     {
                         { "HasChanged",  hasChanged },
                         { "Name",  editor.Component.Name },
@@ -84,7 +84,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
                 Response.Write("window.returnValue=");
                 // Serialized as a JSON object so the opener receives the values through
                 // window.returnValue.
-                Response.Write(serializer.Serialize(ds));
+                Response.Write(serializer.Serialize(returnValue));
                 Response.Write(";\n");
                 Response.Write("top.closeDialog(window)\n");
                 Response.Write("\n//-->\n</script></head><body></body></html>");
