@@ -45,9 +45,9 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
 		/// </summary>
 		internal static string LimitFileNameTo255Chars(this string fileName)
 		{
-			const int maxFileNamLength = 255;
+			const int maxFileNameLength = 255;
 
-			if (string.IsNullOrEmpty(fileName) || fileName.Length <= maxFileNamLength)
+			if (string.IsNullOrEmpty(fileName) || fileName.Length <= maxFileNameLength)
 			{
 				return fileName;
 			}
@@ -57,10 +57,10 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
 
             // Worked example: a 300-char name with ".pdf" keeps 255 - 4 - 3 = 248 chars, then
             // "...", then ".pdf", giving exactly 255.
-            var lenFileNameToCopy = maxFileNamLength - extension.Length - 3; //nr of chars between start and the '...'
+            var lenFileNameToCopy = maxFileNameLength - extension.Length - 3; //nr of chars between start and the '...'
 			if (lenFileNameToCopy < 0)
 			{
-				return fileName.Substring(0, maxFileNamLength - 3) + "...";
+				return fileName.Substring(0, maxFileNameLength - 3) + "...";
 			}
 
 			return fileWithoutExtension.Substring(
