@@ -49,9 +49,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 // unresolved.
                 var visualId = item.VisualReference?.ToId ?? Guid.Empty;
 
-                var visbal = this.visualDescriptor.DataStreamDescriptor.VisualDescriptors[visualId];
+                var nestedVisual = this.visualDescriptor.DataStreamDescriptor.VisualDescriptors[visualId];
 
-                if (visbal != null)
+                if (nestedVisual != null)
                 {
                     writer.WriteStartObject();
                     writer.WritePropertyName("width");
@@ -59,7 +59,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     writer.WritePropertyName("visual");
                     writer.WriteStartObject();
                     // The nested visual's content is written inside its own object under "visual".
-                    writer.WriteValue(visbal.VisualBinding.GetContent(request));
+                    writer.WriteValue(nestedVisual.VisualBinding.GetContent(request));
                     writer.WriteEndObject();
                     writer.WriteEndObject();
                 }

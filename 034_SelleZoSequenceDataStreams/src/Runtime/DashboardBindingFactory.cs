@@ -95,8 +95,8 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 ConstructorInfo[] constructors = bindingType.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 foreach (var ctor in constructors)
                 {
-                    var prms = ctor.GetParameters();
-                    if (prms.Length == 1 && prms[0].ParameterType.IsAssignableFrom(descriptorType))
+                    var parameters = ctor.GetParameters();
+                    if (parameters.Length == 1 && parameters[0].ParameterType.IsAssignableFrom(descriptorType))
                     {
                         return ctor;
                     }

@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
     {
         private static ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>> filtersfactoryCache = new ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>>();
 
-        private static ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>> adapatersFactoryCache = new ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>>();
+        private static ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>> adaptersFactoryCache = new ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>>();
 
         internal static DashboardFilterComponentFactory Instance { get; } = new DashboardFilterComponentFactory();
 
@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             var filterType = DashboardFilterComponentFactoryTypeConverter<DashboardFilterPropertiesAdapter>.GetType(metadataTypeName);
             // The type lookup runs on every call, even when the factory for this name is already
             // cached.
-            return adapatersFactoryCache.GetOrAdd(metadataTypeName, 
+            return adaptersFactoryCache.GetOrAdd(metadataTypeName, 
                 _ => CreateDashboardFilterComponentFactory(filterType))
                 .CreateFactoryComponent() as IDashboardFilterFactoryComponent;
         }

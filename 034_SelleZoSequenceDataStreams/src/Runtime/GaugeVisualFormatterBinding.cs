@@ -87,12 +87,12 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     var colorRangeArray = new JArray();
                     for (int i = 0; i < this.kpi.Segments.Count; i++)
                     {
-                        var sgmntObject = new JObject(
+                        var segmentObject = new JObject(
                             new JProperty("minValue", currentLowerValue),
                             new JProperty("maxValue", this.kpi.Segments[i].MaximumValue),
                             new JProperty("code", this.kpi.Segments[i].Color.GetHexCode()));
                         currentLowerValue = this.kpi.Segments[i].MaximumValue;
-                        colorRangeArray.Add(sgmntObject);
+                        colorRangeArray.Add(segmentObject);
                     }
                     var kpicolorRangeObject = new JObject(new JProperty("color", colorRangeArray));
                     skinObject["colorRange"] = kpicolorRangeObject;

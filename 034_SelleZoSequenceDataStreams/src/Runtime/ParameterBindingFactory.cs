@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 			var bindingType = ComponentControllerHelper.GetComponentType<IParameterBinding>(parameterType);
 			if (bindingType == null)
             {
-				throw ThrowUtil.ParameterBindingTypeCanotBeResolved(parameterType);
+				throw ThrowUtil.ParameterBindingTypeCannotBeResolved(parameterType);
 			}
 			// A type that implements IParameterBindingFactory is used as the factory itself, even
 			// if it also implements IParameterBinding.

@@ -38,7 +38,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             public override Task<IResponse> ProcessRequestAsync(IRequest request, CancellationToken cancellationToken)
             {
                 // Denied requests get Forbidden and skip the inner handler.
-                if (IsAuthorizaed() == false)
+                if (IsAuthorized() == false)
                 {
                     return Task.FromResult(request.CreateErrorResponse(ResponseStatusCode.Forbidden, "Unauthorizaed"));
                 }
@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             /// Verifies whether the current user has read access to the data stream that owns the policy
             /// </summary>
             /// <returns>true if is authorized</returns>
-            private bool IsAuthorizaed()
+            private bool IsAuthorized()
             {
                 // The user comes from the workflow engine, not from the request properties set by
                 // the authentication filter.

@@ -78,7 +78,7 @@ namespace SelleZo.Sequence.DataStreams.Utility
             return new InvalidOperationException("The query '" + queryName + "' expects a parameter '" +  parameterName + "'.");
         }
 
-        internal static Exception ParameterBindingTypeCanotBeResolved(Type parameterType)
+        internal static Exception ParameterBindingTypeCannotBeResolved(Type parameterType)
         {
             return new InvalidOperationException("ExParameterBindingTypeCanotBeResolved");
         }
