@@ -83,7 +83,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             base.OnPreRender(e);
             
-            bool? isPameterizableQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable; 
+            bool? isParameterizableQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable; 
             FieldsComboBox.Enabled = !String.IsNullOrWhiteSpace(Editor.SelectedQueryName);
 
             // The field list is rebound on every render so it follows the current query.

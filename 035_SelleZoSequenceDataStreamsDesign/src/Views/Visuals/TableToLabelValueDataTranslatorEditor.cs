@@ -93,10 +93,10 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             base.OnPreRender(e);
 
             // A missing query counts as not parameterizable, so the checkbox stays visible.
-            bool isPameterizableQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable ?? false; 
+            bool isParameterizableQuery = Helper.GetSelectedQuery(Editor.SelectedQueryName)?.IsParameterizable ?? false; 
 
             // Service queries cannot aggregate, so the checkbox is hidden for them.
-            UseAggregationCheckbox.Visible = !isPameterizableQuery;
+            UseAggregationCheckbox.Visible = !isParameterizableQuery;
             UseAggregationCheckbox.Checked = QueryFields.UsingAggregations;
 
             LabelsComboBox.Enabled = !String.IsNullOrWhiteSpace(Editor.SelectedQueryName);

@@ -105,7 +105,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             LoadPersistedDatasets();
             // Runs last so that render values are applied to the dataset rows merged in just
             // above.
-            LoadPeristedRenderData();
+            LoadPersistedRenderData();
 
             Initialized = true;
         }
@@ -314,7 +314,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             QueryFields.MergeQueryFieldsData(datasets);
         }
 
-        private void LoadPeristedRenderData()
+        private void LoadPersistedRenderData()
         {
             // Render settings apply only to line and column charts.
             if (!(Host.Designer.Component is LineColumnChartVisual)) return;
@@ -408,7 +408,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             if (row.RowType != DataControlRowType.DataRow) return;
 
             RadComboBox fieldsCombobox = row.FindControl<RadComboBox>("DatasetsComboBox");
-            RadComboBox aggFunctCombobox = row.FindControl<RadComboBox>("AggFunctionsComboBox");
+            RadComboBox aggFunctionsComboBox = row.FindControl<RadComboBox>("AggFunctionsComboBox");
             RadComboBox renderCombobox = row.FindControl<RadComboBox>("RenderAsComboBox");
 
             renderCombobox.Visible = Host.Designer.Component is LineColumnChartVisual;
@@ -418,12 +418,12 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 // Field combobox widths are in pixels: 166 or 248 with aggregation on, 248 or 335
                 // with it off, narrower when the render combobox is shown next to it.
                 fieldsCombobox.Width = renderCombobox.Visible ? 166 : 248;
-                aggFunctCombobox.Visible = true;
+                aggFunctionsComboBox.Visible = true;
             }
             else
             {
                 fieldsCombobox.Width = renderCombobox.Visible ? 248 : 335;
-                aggFunctCombobox.Visible = false;
+                aggFunctionsComboBox.Visible = false;
             }
         }
 

@@ -42,7 +42,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
             // This runs on every request, after the change handlers for this postback, so the
             // controls always show what is in state.
-            LoadForamtterStateValues();
+            LoadFormatterStateValues();
 
             base.OnPreRender(e);
         }
@@ -107,7 +107,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             base.OnLoad(e);
         }
 
-        private void LoadForamtterStateValues()
+        private void LoadFormatterStateValues()
         {
             string showCategoryText = WebUtility.HtmlDecode(FormatterState["ShowCategoryText"]);
             string showValueText = WebUtility.HtmlDecode(FormatterState["ShowValueText"]);
