@@ -204,9 +204,9 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             }
 
             // A name is taken if either a query or a query reference already uses it.
-            var querReference = builder.Container.GetQueryReference(queryName);
+            var queryReference = builder.Container.GetQueryReference(queryName);
 
-            if (querReference != null)
+            if (queryReference != null)
             {
                 args.IsValid = false;
             }

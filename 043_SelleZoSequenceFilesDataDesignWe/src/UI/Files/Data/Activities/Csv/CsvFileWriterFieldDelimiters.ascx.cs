@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 				if (!this.Enabled)
 				{ return new List<CsvFieldDelimiter>(); }
 
-				return this.GetSelectedDemilimetrs();
+				return this.GetSelectedDelimiters();
 			}
 			set
 			{
@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 		{
 			base.OnPreRender(e);
 
-			this.UpdateOtherDelimeterRadioButton();
+			this.UpdateOtherDelimiterRadioButton();
 		}
 
 		protected void OnDelimitersRequiredValidatorServerValidate(object source, ServerValidateEventArgs args)
@@ -92,7 +92,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 
 		protected void OnOtherDelimiterRadioButtonCheckedChanged(object sender, EventArgs e)
 		{
-			this.UpdateOtherDelimeterRadioButton();
+			this.UpdateOtherDelimiterRadioButton();
 		}
 
 		void SetDelimiters(List<CsvFieldDelimiter> value)
@@ -115,7 +115,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 			}
 		}
 
-		List<CsvFieldDelimiter> GetSelectedDemilimetrs()
+		List<CsvFieldDelimiter> GetSelectedDelimiters()
 		{
 			string selectedValue = this.DelimitersRadioButtonList.SelectedValue;
 			if (selectedValue == CsvFieldDelimiterType.Other.ToString())
@@ -135,7 +135,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
 			return new List<CsvFieldDelimiter>();
 		}
 
-		void UpdateOtherDelimeterRadioButton()
+		void UpdateOtherDelimiterRadioButton()
 		{
 			if (this.DelimitersRadioButtonList.SelectedValue == CsvFieldDelimiterType.Other.ToString())
 			{
