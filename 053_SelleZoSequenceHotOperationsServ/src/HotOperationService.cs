@@ -75,7 +75,7 @@ namespace SelleZo.Sequence.HotOperations.Services
                 taskActionList = new List<TaskActionResult>();
             }
 
-            MultipleItemsCommandResult multipeItemsResult = new MultipleItemsCommandResult();
+            MultipleItemsCommandResult multipleItemsResult = new MultipleItemsCommandResult();
 
             foreach (long id in taskId)
             {
@@ -84,17 +84,17 @@ namespace SelleZo.Sequence.HotOperations.Services
                 TaskActionResult result = taskActionList.FirstOrDefault(a => a.TaskId == id);
                 if (result != null)
                 {
-                    multipeItemsResult.Add(new CommandResult(result.TaskId.ToString(), result.Failed, result.Status.ToString()));
+                    multipleItemsResult.Add(new CommandResult(result.TaskId.ToString(), result.Failed, result.Status.ToString()));
                 }
             }
-            return multipeItemsResult;
+            return multipleItemsResult;
         }
 
         /// <summary>
         /// Case version of the task overload, with the same rules for order, skipped ids and null
         /// input.
         /// </summary>
-        protected MultipleItemsCommandResult GetMultipleItemsCommandResult(IEnumerable<CaseActionResult> caseActionList, IEnumerable<long> caess)
+        protected MultipleItemsCommandResult GetMultipleItemsCommandResult(IEnumerable<CaseActionResult> caseActionList, IEnumerable<long> cases)
         {
             if (caseActionList == null)
             {
@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.HotOperations.Services
 
             MultipleItemsCommandResult multipleItemsResult = new MultipleItemsCommandResult();
 
-            foreach (long id in caess)
+            foreach (long id in cases)
             {
                 CaseActionResult result = caseActionList.FirstOrDefault(a => a.CaseId == id);
                 if (result != null)
