@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.HotOperations.Views.Data.Sql
             if (viewSettings != null)
             {
                 // for team viewer view assign Team Member ID
-                int teamMemberWorkflowblePerson = viewSettings.TeamMemberId ?? viewSettings.UserId;
+                int teamMemberId = viewSettings.TeamMemberId ?? viewSettings.UserId;
                 // The procedure name starts at the default and may be replaced twice below, so the
                 // order of the checks matters.
                 DbCommand command = CreateCommandByCommandType(CommandType.StoredProcedure, "spHotOpsViews_AssignedDynamicTasksByTeamMember");
@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.HotOperations.Views.Data.Sql
                 command.AddInParameter("rootGroupId", DbType.Int32, 4, viewSettings.RootGroupId);
                 command.AddInParameter("masterWorkflowSpaceId", DbType.Guid, 16, viewSettings.MasterWorkflowSpaceId);
                 // The team member defaults to the current user when no TeamMemberId is given.
-                command.AddInParameter("teamMemberId", DbType.Int32, 4, teamMemberWorkflowblePerson);
+                command.AddInParameter("teamMemberId", DbType.Int32, 4, teamMemberId);
                 // The view type must fit in a single byte.
                 command.AddInParameter("viewType", DbType.Byte, 1, viewSettings.AssignedDynamicTasksViewType);
                 // Add sort fields
