@@ -50,11 +50,11 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
             }
         }
 
-        public static SamlBinding Get(HttpRequestBase requst)
+        public static SamlBinding Get(HttpRequestBase request)
         {
             // Picks a binding whose CanUnbind accepts the request. The result is null when none
             // does.
-            return bindings.FirstOrDefault(b => b.Value.CanUnbind(requst)).Value;
+            return bindings.FirstOrDefault(b => b.Value.CanUnbind(request)).Value;
         }
 
         public abstract void SendLogoutRequest(
