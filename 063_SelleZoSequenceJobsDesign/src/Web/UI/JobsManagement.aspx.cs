@@ -674,7 +674,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
                 }
                 else
                 {
-                    UpdateViewStateListEnableByJobDefenition(jobDefinition);
+                    UpdateViewStateListEnableByJobDefinition(jobDefinition);
                 }
             }
         }
@@ -683,7 +683,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
         /// Updates the view state list enable by job definition.
         /// </summary>
         /// <param name="jobDefinition">Job definition.</param>
-        private void UpdateViewStateListEnableByJobDefenition(JobDefinition jobDefinition)
+        private void UpdateViewStateListEnableByJobDefinition(JobDefinition jobDefinition)
         {
             if (CurrentJobsManagementList != null && jobDefinition != null)
             {
