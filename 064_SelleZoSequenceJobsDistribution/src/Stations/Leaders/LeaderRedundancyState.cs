@@ -28,10 +28,10 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Leaders
 
             this.heartbeat = new Heartbeat(context.TimingOptions, context.StationDetailsComparer);
             this.heartbeat.HeartbeatTimeout += this.OnHeartbeatTimeout;
-            this.heartbeat.SendHeartbeat += this.OnSendHeartbeath;
+            this.heartbeat.SendHeartbeat += this.OnSendHeartbeat;
         }
 
-        private void OnSendHeartbeath(System.Collections.Generic.IEnumerable<IStationDetails> stations)
+        private void OnSendHeartbeat(System.Collections.Generic.IEnumerable<IStationDetails> stations)
         {
             // Recording the send before the message goes out keeps the heartbeat bookkeeping in
             // step with what was actually sent.
