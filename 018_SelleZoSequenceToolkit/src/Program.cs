@@ -66,8 +66,8 @@ namespace SelleZo.Sequence.Toolkit
         /// </summary>
         /// <param name="source">Exception source</param>
         /// <param name="ex">Exception to write in full</param>
-        /// <param name="addtionalText">Any additional text to add to the description of the exception</param>
-        public static void writeExceptionToLogFile(string source, Exception ex, string addtionalText = "")
+        /// <param name="additionalText">Any additional text to add to the description of the exception</param>
+        public static void writeExceptionToLogFile(string source, Exception ex, string additionalText = "")
         {
             // The file is opened before the try, so a failure to open it is thrown to the caller
             // and does nothing to the UI.
@@ -82,7 +82,7 @@ namespace SelleZo.Sequence.Toolkit
                     DateTime.Now,
                     source,
                     ex.Message,
-                    addtionalText,
+                    additionalText,
                     ex.StackTrace.ToString());
                 writer.WriteLine(outputPattern);
                 writer.WriteLine();
