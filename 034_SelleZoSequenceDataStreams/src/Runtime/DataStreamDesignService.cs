@@ -223,7 +223,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         /// </summary>
         private void RegisterEditContextTransactions(DataStreamEditContext ctx)
         {
-            if (ctx.IsCommited)
+            if (ctx.IsCommitted)
             {
                 Transaction currentTransaction = Transaction.Current;
                 if (currentTransaction != null)

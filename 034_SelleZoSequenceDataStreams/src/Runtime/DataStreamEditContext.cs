@@ -87,7 +87,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
     internal WorkflowElementChangeManager Changes { get; }
 
-    internal bool IsCommited { get; private set; }
+    internal bool IsCommitted { get; private set; }
 
     internal IWorkflowEngine Engine { get; }
 
@@ -141,7 +141,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         // The commit flag is cleared only when no pending changes are left.
         if (!Changes.HasChanges)
         {
-          IsCommited = false;
+          IsCommitted = false;
         }
 
         disposed = true;
@@ -180,7 +180,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         // The commit flag is set before ContextSaved is raised, so handlers can still reach the
         // saved elements. OnContextSaved clears the flag again, but only when at least one handler
         // is attached.
-        IsCommited = true;
+        IsCommitted = true;
 
         OnContextSaved();
 
@@ -820,7 +820,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         //       in order to provide access to DataStreamElements after changes
         //       are commited
 
-        IsCommited = false;
+        IsCommitted = false;
       }
     }
 

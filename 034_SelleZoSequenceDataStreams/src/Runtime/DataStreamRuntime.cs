@@ -186,7 +186,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             this.configuration.Services.AddService<IDashboardBindingFactory>(DashboardBindingFactory.Instance);
             this.configuration.Services.AddService<IVisualBindingFactory>(VisualBindingFactory.Instance);
             this.configuration.Services.AddService<IDashboardFilterBindingFactory>(DashboardFilterBindingFactory.Instance);
-            this.configuration.Services.AddService<ITranslatorBindingFactory>(TranslatorBindingFactory.Instace);
+            this.configuration.Services.AddService<ITranslatorBindingFactory>(TranslatorBindingFactory.Instance);
             this.configuration.Services.AddService<IVisualFormatterBindingFactory>(VisualFormatterBindingFactory.Instance);
             this.configuration.Services.AddService<IDashboardFilterComponentFactory>(DashboardFilterComponentFactory.Instance);
 

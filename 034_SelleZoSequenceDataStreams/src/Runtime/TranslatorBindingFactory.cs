@@ -15,7 +15,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         {
         }
 
-        internal static TranslatorBindingFactory Instace { get; } = new TranslatorBindingFactory();
+        internal static TranslatorBindingFactory Instance { get; } = new TranslatorBindingFactory();
 
         /// <summary>
         /// Keyed by translator type only. The descriptor type seen on the first call is compiled
