@@ -217,7 +217,7 @@ namespace SelleZo.Sequence.Jobs
             Type handlerType = Type.GetType(ctx.HandlerType);
             if (handlerType == null)
             {
-                throw ThrowUtil.JobHandlerFactoriesJobHandlerTypeCanntBeResolved(commandType, ctx.HandlerType);
+                throw ThrowUtil.JobHandlerFactoriesJobHandlerTypeCannotBeResolved(commandType, ctx.HandlerType);
             }
             if (handlerType.GetConstructor(Type.EmptyTypes) == null)
             {
@@ -276,14 +276,14 @@ namespace SelleZo.Sequence.Jobs
         /// </summary>
         private IJobHandlerFactory GetHandlerFactoryPerCall(JobExecutionContext executionContext)
         {
-            Type jobHanlerType = Type.GetType(GetJobHandlerAttribute(executionContext.Command.GetType()).HandlerType);
-            if (!typeof(IJobHandler).IsAssignableFrom(jobHanlerType))
+            Type jobHandlerType = Type.GetType(GetJobHandlerAttribute(executionContext.Command.GetType()).HandlerType);
+            if (!typeof(IJobHandler).IsAssignableFrom(jobHandlerType))
             {
-                return (IJobHandlerFactory)Activator.CreateInstance(jobHanlerType);
+                return (IJobHandlerFactory)Activator.CreateInstance(jobHandlerType);
             }
             else
             {
-                return new JobHandlerFactory(jobHanlerType);
+                return new JobHandlerFactory(jobHandlerType);
             }
         }
         private IJobHandlerFactory GetHandlerFactoryPerCommand(JobExecutionContext executionContext)

@@ -152,7 +152,7 @@ namespace SelleZo.Sequence.Jobs.Utility
             return new InvalidOperationException(Utility.RsUtil.Format(Rs.ExJobHandlerFactoriesJobHandlerAttributeMustBeDeclaredOnCommand, commandType));
         }
 
-        internal static Exception JobHandlerFactoriesJobHandlerTypeCanntBeResolved(Type commandType, string handlerType)
+        internal static Exception JobHandlerFactoriesJobHandlerTypeCannotBeResolved(Type commandType, string handlerType)
         {
             // Only handlerType goes into the message; commandType is accepted but not used.
             return new InvalidOperationException(Utility.RsUtil.Format(Rs.ExJobHandlerFactoriesJobHandlerTypeCanntBeResolved, handlerType));
