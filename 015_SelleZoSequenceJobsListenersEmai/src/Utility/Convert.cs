@@ -228,13 +228,13 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
                 return fileName;
             }
 
-            int indexOfLastDote = fileName.LastIndexOf('.');
-            if(indexOfLastDote == -1)
+            int indexOfLastDot = fileName.LastIndexOf('.');
+            if(indexOfLastDot == -1)
             {
                 return string.Empty;
             }
 
-            return fileName.Substring(indexOfLastDote);
+            return fileName.Substring(indexOfLastDot);
         }
 
         /// <summary>
@@ -248,13 +248,13 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Utility
                 return fileName;
             }
 
-            int indexOfLastDote = fileName.LastIndexOf('.');
-            if (indexOfLastDote == -1)
+            int indexOfLastDot = fileName.LastIndexOf('.');
+            if (indexOfLastDot == -1)
             {
                 return fileName;
             }
 
-            return fileName.Substring(0, indexOfLastDote);
+            return fileName.Substring(0, indexOfLastDot);
         }
 
         /// <summary>
