@@ -31,10 +31,10 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Workers
             this.workBatchProcessor = workBatchProcessor ?? throw new ArgumentNullException(nameof(workBatchProcessor));
             // Item events are optional; processors that do not raise them are only driven through
             // ProcessAsync.
-            if (this.workBatchProcessor is IWorkBatchItemStatusEvents itemEventEmmiter)
+            if (this.workBatchProcessor is IWorkBatchItemStatusEvents itemStatusEvents)
             {
-                itemEventEmmiter.ItemFinished += OnItemFinished;
-                itemEventEmmiter.ItemAdded += OnItemAdded;
+                itemStatusEvents.ItemFinished += OnItemFinished;
+                itemStatusEvents.ItemAdded += OnItemAdded;
             }
             this.workBatchProcess = new ThreadSafeResource<WorkBatchProcess>(WorkBatchProcess.Empty);
         }
@@ -108,10 +108,10 @@ namespace SelleZo.Sequence.Jobs.Distribution.Stations.Workers
             {
                 if (disposing)
                 {
-                    if (this.workBatchProcessor is IWorkBatchItemStatusEvents itemEventEmmiter)
+                    if (this.workBatchProcessor is IWorkBatchItemStatusEvents itemStatusEvents)
                     {
-                        itemEventEmmiter.ItemFinished -= this.OnItemFinished;
-                        itemEventEmmiter.ItemAdded -= OnItemAdded;
+                        itemStatusEvents.ItemFinished -= this.OnItemFinished;
+                        itemStatusEvents.ItemAdded -= OnItemAdded;
                     }
                     // The manager owns the processor and disposes it.
                     workBatchProcessor.Dispose();
