@@ -18,7 +18,7 @@ namespace SelleZo.Sequence.Notifications.Sql
     internal sealed class SqlServiceBrokerNotificationService : INotificationService, IDisposable
     {
         private static readonly string scope;
-        private static readonly Func<Guid> getInstaceId;
+        private static readonly Func<Guid> getInstanceId;
 
         private readonly CancellationTokenSource cancellationTokenSource;
         private readonly Task receiveThread;
@@ -40,12 +40,12 @@ namespace SelleZo.Sequence.Notifications.Sql
             scope = section.Scope;
             if (Guid.TryParse(section.Parameters["InstanceId"], out var instanceId))
             {
-                getInstaceId = () => instanceId;
+                getInstanceId = () => instanceId;
             }
             else
             {
                 // Without a parsable configured InstanceId, every call yields a new Guid.
-                getInstaceId = Guid.NewGuid;
+                getInstanceId = Guid.NewGuid;
             }
         }
 
