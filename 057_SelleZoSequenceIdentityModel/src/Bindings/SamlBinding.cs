@@ -70,7 +70,7 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
 
         public abstract void ReceiveLogoutMessage(
             HttpRequestBase request,
-            out XmlElement samleResponseXml,
+            out XmlElement samlResponseXml,
             out string relayState,
             out bool isRequest,
             out bool? isSigned);

@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
 
         public override void ReceiveLogoutMessage(
             HttpRequestBase request, 
-            out XmlElement samleResponseXml, 
+            out XmlElement samlResponseXml, 
             out string relayState, 
             out bool isRequest, 
             out bool? isSigned)
@@ -35,7 +35,7 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
             // Receiving by POST does not report signature state, so callers get null rather than
             // true or false.
             isSigned = null;
-            SingleLogoutService.ReceiveLogoutMessageByHTTPPost(request, out samleResponseXml, out relayState, out isRequest);
+            SingleLogoutService.ReceiveLogoutMessageByHTTPPost(request, out samlResponseXml, out relayState, out isRequest);
         }
 
         public override bool CanUnbind(HttpRequestBase request)

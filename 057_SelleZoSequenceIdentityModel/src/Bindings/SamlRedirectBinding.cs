@@ -35,13 +35,13 @@ namespace SelleZo.Sequence.IdentityModel.Bindings
 
         public override void ReceiveLogoutMessage(
             HttpRequestBase request,
-            out XmlElement samleResponseXml, 
+            out XmlElement samlResponseXml, 
             out string relayState, 
             out bool isRequest, 
             out bool? isSigned)
         {
             bool signed;
-            SingleLogoutService.ReceiveLogoutMessageByHTTPRedirect(request, out samleResponseXml, out relayState, out isRequest, out signed);
+            SingleLogoutService.ReceiveLogoutMessageByHTTPRedirect(request, out samlResponseXml, out relayState, out isRequest, out signed);
             // Converts the library's plain bool into the nullable form shared with the POST
             // binding, where null means not reported.
             isSigned = signed;
