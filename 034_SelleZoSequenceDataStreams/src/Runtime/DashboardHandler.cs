@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 {
                     // The content is built lazily per request; serialization happens after the
                     // response is returned.
-                    Status = 200,
+                    Status = (int)ResponseStatusCode.OK,
                     Dashboard = descriptor.DashboardBinding.GetContent(request)
                 });
         }

@@ -46,7 +46,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             var results = await Task.WhenAll(dataRequest.DataViews.Select(dv => this.ExecuteDataViewAsync(dv, context, cancellationToken).ContinueWith(PostExecuteDataView, dv)));
 
             // The status is always 200, even when some views returned errors.
-            var response = new DataResponse { Status = 200 };
+            var response = new DataResponse { Status = (int)ResponseStatusCode.OK };
             foreach (var dvresponse in results)
             {
                 response.DataViews.Add(dvresponse);

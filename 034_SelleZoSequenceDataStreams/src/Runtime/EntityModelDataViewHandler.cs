@@ -63,7 +63,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 // read.
                 cancellationToken.ThrowIfCancellationRequested();
 
-                response.Status = 200;
+                response.Status = (int)ResponseStatusCode.OK;
                 // Rows typed as IDataRow are wrapped so only non-association members are written.
                 // Any other element type is kept as plain objects. Both branches call ToList
                 // inside the using block, so the query runs before the data context is disposed.
