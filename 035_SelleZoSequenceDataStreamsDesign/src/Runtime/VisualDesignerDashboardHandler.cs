@@ -55,7 +55,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
             DesigntimeDashboardBinding dashBinding = new DesigntimeDashboardBinding(dashboard, new TileBinding[] { tileBinding });
             // The response is returned without passing through the request's error-response
             // helper, and its status is set to 200 directly.
-            DashboardResponse response = new DashboardResponse() { Status = 200, Dashboard = dashBinding.GetContent(request) };
+            DashboardResponse response = new DashboardResponse() { Status = (int)ResponseStatusCode.OK, Dashboard = dashBinding.GetContent(request) };
             
             return Task.FromResult((IResponse)response);
         }
