@@ -12,10 +12,8 @@ namespace SelleZo.Sequence.DataStreams.Design.Web
         /// </summary>
         protected override EntityQueryAllowedTypeKind AllowedEntityQueryTypeKind
         {
-            // Only EDM entity types, CLR entity types and EDM complex types are offered when the
-            // designer acts as a filter.
-            // The names of another version (EDM entity types, CLR entity types, EDM complex types) are the query kinds
-            // 042 lists: entity sets the model defines (tables, lookups, SQL queries), services and stored procedures.
+            // When the designer acts as a filter it offers the query kinds 042 lists: entity sets
+            // the model defines (tables, lookups, SQL queries), services and stored procedures.
             get { return EntityQueryAllowedTypeKind.Table | EntityQueryAllowedTypeKind.Lookup | EntityQueryAllowedTypeKind.SqlQuery | EntityQueryAllowedTypeKind.Service | EntityQueryAllowedTypeKind.StoredProcedure; }
         }
     }

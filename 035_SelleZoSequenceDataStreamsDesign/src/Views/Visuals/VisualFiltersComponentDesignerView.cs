@@ -351,7 +351,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             options.WizardTitle = "Filter Expression";
 
             options.ClientValueControl = expressionCollectedWhereParamValue.ClientID;
-            // The name of another version (InfoPath-style expressions over the context node's parameters) is the core's object expression.
+            // Expressions over the context node's parameters are written in the core's object expression format.
             options.ExpressionFormat = SqExpressionFormat.Object;
             // CancelPostBack is false, so closing the wizard posts the page back.
             options.CancelPostBack = false;
