@@ -52,7 +52,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             // metadata type name. Each call returns a new component instance.
             return filtersfactoryCache.GetOrAdd(filterType.Name, 
                     _ => CreateDashboardFilterComponentFactory(filterType))
-                    .CreateFactoryComponent() as IDashboardFilterFactoryComponent;
+                    .CreateFactoryComponent();
         }
 
         private static IDashboardFilterFactoryComponent GetOrAddAdapterFactory(string metadataTypeName)
@@ -62,7 +62,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             // cached.
             return adaptersFactoryCache.GetOrAdd(metadataTypeName, 
                 _ => CreateDashboardFilterComponentFactory(filterType))
-                .CreateFactoryComponent() as IDashboardFilterFactoryComponent;
+                .CreateFactoryComponent();
         }
 
         private static ICompiledComponentFactory<IDashboardFilterFactoryComponent> CreateDashboardFilterComponentFactory(Type type)

@@ -134,7 +134,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
             // The definition service must also implement IDataStreamDefinitionLoadService,
             // otherwise this cast throws when the service starts.
-            definitionService = ((IServiceProviderEx)Engine).GetService<IDataStreamDefinitionService>();
+            definitionService = Engine.GetService<IDataStreamDefinitionService>();
             defLoadService = (IDataStreamDefinitionLoadService)definitionService;
         }
 
@@ -275,7 +275,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                 {
                     // Each context is notified through the design service of its own engine, not a
                     // fixed instance.
-                    IDataStreamDesignService designService = ((IServiceProviderEx)ctx.Engine).GetService<IDataStreamDesignService>();
+                    IDataStreamDesignService designService = ctx.Engine.GetService<IDataStreamDesignService>();
                     DataStreamDesignService designServiceC = (DataStreamDesignService)designService;
                     designServiceC.NotifyChange(ctx.RootDataStreamElement, ctx.Action);
                 }
@@ -284,7 +284,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
         private void NotifyChange(DataStreamElement dataStreamElement, WorkflowElementChangeAction action)
         {
-            INotificationService notificationService = ((IServiceProviderEx)Engine).GetService<INotificationService>();
+            INotificationService notificationService = Engine.GetService<INotificationService>();
             // With no notification service registered, changes pass silently.
             if (notificationService != null)
             {
@@ -403,7 +403,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     return this.designService;
                 }
 
-                return ((IServiceProvider)this.designService.Engine).GetService(serviceType);
+                return this.designService.Engine.GetService(serviceType);
             }
 
             public T GetService<T>()

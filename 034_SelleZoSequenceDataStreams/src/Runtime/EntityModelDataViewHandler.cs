@@ -246,7 +246,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
 
             private IQueryable ExecuteNonParameterizableQuery(DataContext dataContext, EntityQuery queryType, IDictionary<String, Object> whereParametersValues, IOrderedDictionary orderByParametersValues, Object[] executeParameters)
             {
-                IQueryable result = ((IEntityQueryView<IDataRow>)dataContext.ExecuteDataQuery(dataView.QueryName, executeParameters)).AsQueryable();
+                IQueryable result = dataContext.ExecuteDataQuery(dataView.QueryName, executeParameters).AsQueryable();
 
                 // The order is fixed: filter first, then group, then project, then sort. Because
                 // sorting runs last, its column names must exist on the grouped or selected shape.
@@ -325,7 +325,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
                     }
                 }
 
-                result = ((IEntityQueryView<IDataRow>)dataContext.ExecuteDataQuery(dataView.QueryName, executeParameters)).AsQueryable();
+                result = dataContext.ExecuteDataQuery(dataView.QueryName, executeParameters).AsQueryable();
                 // On this path, Where and OrderBy are not applied as LINQ. GroupBy is applied
                 // only when set, and then Select only when set.
                 if (string.IsNullOrEmpty(dataView.GroupBy) == false)
