@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.DataStreams.Design
             }
 
             // Check the specific table permissions
-            return ((IServiceProviderEx)this.Engine).GetService<IAuthorizationService>().GetTablePermission(this.CurrentUser.UserId, tableId) == TablePermissionAccess.Write;
+            return this.Engine.GetService<IAuthorizationService>().GetTablePermission(this.CurrentUser.UserId, tableId) == TablePermissionAccess.Write;
         }
     }
 }

@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.DataStreams.Design
                 return false;
             }
 
-            TablePermissionAccess permission = ((IServiceProviderEx)Engine).GetService<IAuthorizationService>().GetTablePermission(this.CurrentUser.UserId, new Guid("86093B5E-E112-481E-966A-49D536F9197E"));
+            TablePermissionAccess permission = Engine.GetService<IAuthorizationService>().GetTablePermission(this.CurrentUser.UserId, new Guid("86093B5E-E112-481E-966A-49D536F9197E"));
 
             // The permission is fetched even for administrators and developers, so the
             // authorization service is always called for a signed-in user.
@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.DataStreams.Design
                 return false;
             }
 
-            TablePermissionAccess permission = ((IServiceProviderEx)Engine).GetService<IAuthorizationService>().GetTablePermission(this.CurrentUser.UserId, new Guid("86093B5E-E112-481E-966A-49D536F9197E"));
+            TablePermissionAccess permission = Engine.GetService<IAuthorizationService>().GetTablePermission(this.CurrentUser.UserId, new Guid("86093B5E-E112-481E-966A-49D536F9197E"));
 
             return this.CurrentUser != null && (this.CurrentUser.IsAdministrator || this.CurrentUser.IsDeveloper || permission == TablePermissionAccess.Write);
         }

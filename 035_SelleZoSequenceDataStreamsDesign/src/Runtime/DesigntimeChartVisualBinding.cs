@@ -65,7 +65,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
                     writer.WriteStartObject();
                     if (translatorBinding != null)
                     {
-                        writer.WriteValue(((IDataStreamElementBinding)translatorBinding).GetContent(request));
+                        writer.WriteValue(translatorBinding.GetContent(request));
                     }
 
                     writer.WriteEndObject();
@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
                 writer.WriteStartObject();
                 if (translatorBinding != null)
                 {
-                    writer.WriteValue(((IDataStreamElementBinding)translatorBinding).GetContent(request));
+                    writer.WriteValue(translatorBinding.GetContent(request));
                 }
 
                 writer.WriteEndObject();

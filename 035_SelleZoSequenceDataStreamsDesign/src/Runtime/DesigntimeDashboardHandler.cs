@@ -45,7 +45,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
             // indexer never sees a blank key.
             if (string.IsNullOrWhiteSpace(dashboardName))
             {
-                return Task.FromResult((IResponse)request.CreateErrorResponse(
+                return Task.FromResult(request.CreateErrorResponse(
                     ResponseStatusCode.BadRequest,
                     Rs.ErrorDashboardNameIsRequired));
             }
@@ -54,7 +54,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
             // An unknown name is reported as 404 with the name included in the message.
             if (dashboardDescriptor == null)
             {
-                return Task.FromResult((IResponse)request.CreateErrorResponse(
+                return Task.FromResult(request.CreateErrorResponse(
                     ResponseStatusCode.NotFound,
                     string.Format(Rs.ErrorDashboardNotFound, dashboardName)));
             }

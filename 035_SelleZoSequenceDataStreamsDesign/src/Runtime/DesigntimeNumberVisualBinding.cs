@@ -58,7 +58,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
                     // With no translator binding an empty object is written, so "dataTranslator"
                     // is always present.
                     if (translatorBinding != null)
-                        writer.WriteValue(((IDataStreamElementBinding)translatorBinding).GetContent(request));
+                        writer.WriteValue(translatorBinding.GetContent(request));
 
                     writer.WriteEndObject();
                 }
@@ -97,7 +97,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Runtime
                 // Unlike the translator, the formatter binding is not null-checked, so a visual
                 // without one fails here.
                 writer.WritePropertyName("bigNumber");
-                writer.WriteValue(((IDataStreamElementBinding)formatterBinding).GetContent(request));
+                writer.WriteValue(formatterBinding.GetContent(request));
             }
         }
     }

@@ -79,7 +79,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Web
 			{
 				if (disposing)
 				{
-					((WorkflowContext)this.EditContext).Dispose();
+					this.EditContext.Dispose();
 
 					if (readWriterLock != null)
 					{

@@ -58,7 +58,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Dashboards
             {
                 if (resource == null)
                 {
-                    resource = ((IServiceProviderEx)Engine).GetService<IAccessControlService>().GetResourceSecurity(ModuleId, Component.Id);
+                    resource = Engine.GetService<IAccessControlService>().GetResourceSecurity(ModuleId, Component.Id);
                 }
 
                 return resource;

@@ -45,9 +45,9 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             try
             {
-                if (!string.IsNullOrEmpty((dynamic)FormatterState["AdvancedFormat"]))
+                if (!string.IsNullOrEmpty(FormatterState["AdvancedFormat"]))
                 {
-                    JObject advFormat = JObject.Parse((dynamic)FormatterState["AdvancedFormat"]);
+                    JObject advFormat = JObject.Parse(FormatterState["AdvancedFormat"]);
                     // Merges into the passed object itself, so the caller's format is changed too.
                     format.Merge(advFormat, new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Union });
                 }

@@ -58,7 +58,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 FormatterState.Set("AddValuePrefix", Formatter.AddValuePrefix, EncodeType.HtmlEncode);
                 FormatterState.Set<string, object>("UseAddValueSuffix", Formatter.UseAddValueSuffix);
                 FormatterState.Set("AddValueSuffix", Formatter.AddValueSuffix, EncodeType.HtmlEncode);
-                FormatterState.Set<string, object>("AdvancedFormat", ((VisualFormatter) Formatter).AdvancedFormat);
+                FormatterState.Set<string, object>("AdvancedFormat", Formatter.AdvancedFormat);
 
                 ShowValueCheckBox.Checked = Formatter.ShowValue;
                 ShowTickValueCheckbox.Checked = Formatter.ShowTickValues;

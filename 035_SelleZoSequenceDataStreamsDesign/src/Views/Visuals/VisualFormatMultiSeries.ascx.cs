@@ -71,7 +71,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
                 // The advanced settings are held alongside the basic ones, so SaveTo writes both
                 // whichever panel is showing.
-                FormatterState.Set("AdvancedFormat", ((VisualFormatter) Formatter).AdvancedFormat);
+                FormatterState.Set("AdvancedFormat", Formatter.AdvancedFormat);
 
                 // Basic formatter
                 ShowCategoryCheckBox.Checked = Formatter.UseShowCategory;
@@ -137,7 +137,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 Formatter.LegendPosition = FormatterState["LegendPosition"];
                 Formatter.ColorPalette = FormatterState["ColorPalette"];
 
-                ((VisualFormatter)Formatter).AdvancedFormat = FormatterState["AdvancedFormat"];
+                Formatter.AdvancedFormat = FormatterState["AdvancedFormat"];
             }
 
             return;
