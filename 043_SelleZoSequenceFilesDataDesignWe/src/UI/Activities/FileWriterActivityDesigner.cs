@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Activities {
     
     public class FileWriterActivityDesigner : ActivityDesigner {
         public override IWorkflowElementWizardView<Activity> GetWizardView() {
-            var cls = ((IServiceProviderEx)Host).GetService<IControlLoaderService>();
+            var cls = Host.GetService<IControlLoaderService>();
             // The loaded control must derive from ActivityWizardView, or this cast throws
             // InvalidCastException.
             return (ActivityWizardView)cls.LoadControl("~/Web/UI/Files/Data/Activities/FileWriterActivityWizard.ascx");

@@ -111,7 +111,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             // Each wizard copies the chosen expression straight into its text box on the client
             // and cancels the postback, so picking a value does not round-trip to the server.
             var sourcePathOptions = new WorkflowExpressionWizardOptions(this,
-                (Workflow)((WorkflowElement)Activity).Parent, Activity)
+                (Workflow)Activity.Parent, Activity)
             {
                 CancelPostBack = true, PageTitle = "Edit Source Path",
                 ExpressionFormat = SqExpressionFormat.Object,
@@ -125,7 +125,7 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             SourcePathButton.OnClientClick = ScriptManager.GetCurrent(Page).GetShowModalDialogReference(sourcePathOptions);
 
             var fileNameOptions = new WorkflowExpressionWizardOptions(this,
-                    (Workflow)((WorkflowElement)Activity).Parent, Activity)
+                    (Workflow)Activity.Parent, Activity)
             {
                 CancelPostBack = true, PageTitle = "File Name",
                 ExpressionFormat = SqExpressionFormat.Object,

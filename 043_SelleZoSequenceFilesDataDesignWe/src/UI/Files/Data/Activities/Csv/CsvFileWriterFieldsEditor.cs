@@ -323,13 +323,13 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
                 // Normal save
                 SaveTo(workflowElement);
 
-                ((FileWriterActivity) activity).FileDataSourceDefinition.FileDefinition = FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
-                ((FileWriterActivity)activity).FileDataSourceDefinition.FileName = FileWriterActivityEditor.FileDataSourceDefinition.FileName;
-                ((FileWriterActivity)activity).SourceQuery = (SqExpression)FileWriterActivityEditor.SourceQuery;
+                activity.FileDataSourceDefinition.FileDefinition = FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
+                activity.FileDataSourceDefinition.FileName = FileWriterActivityEditor.FileDataSourceDefinition.FileName;
+                activity.SourceQuery = (SqExpression)FileWriterActivityEditor.SourceQuery;
                 // The activity's own collections are filled after SaveTo, so the assignments just
                 // copied over are not overwritten.
-                SetQueryFieldAssignments(((FileWriterActivity)activity).QueryFieldAssignments);
-                SetDefinitionFields(((FileWriterActivity)activity).FileDataSourceDefinition);
+                SetQueryFieldAssignments(activity.QueryFieldAssignments);
+                SetDefinitionFields(activity.FileDataSourceDefinition);
             }
         }
 

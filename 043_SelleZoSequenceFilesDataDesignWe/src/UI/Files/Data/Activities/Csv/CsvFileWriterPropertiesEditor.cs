@@ -66,8 +66,8 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.Activities.Csv
             {
                 // Normal save
                 SaveTo(workflowElement);
-                ((FileWriterActivity) activity).FileDataSourceDefinition.FileDefinition = FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
-                ((FileWriterActivity) activity).FileDataSourceDefinition.FileName = FileWriterActivityEditor.FileDataSourceDefinition.FileName;
+                activity.FileDataSourceDefinition.FileDefinition = FileWriterActivityEditor.FileDataSourceDefinition.FileDefinition;
+                activity.FileDataSourceDefinition.FileName = FileWriterActivityEditor.FileDataSourceDefinition.FileName;
             }
         }
 
