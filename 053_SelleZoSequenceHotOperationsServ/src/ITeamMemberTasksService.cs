@@ -98,7 +98,7 @@ namespace SelleZo.Sequence.HotOperations.Services
         {
             get
             {
-                return ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IWorkflowDefinitionService>();
+                return WorkflowRuntime.Engine.GetService<IWorkflowDefinitionService>();
             }
         }
 
