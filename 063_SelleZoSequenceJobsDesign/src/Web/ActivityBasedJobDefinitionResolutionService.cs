@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web
                 }
                 else
                 {
-                    var designtimeService = (IDesigntimeJobHostManagementService)((IServiceProvider)host).GetService(typeof(IDesigntimeJobHostManagementService));
+                    var designtimeService = (IDesigntimeJobHostManagementService)host.GetService(typeof(IDesigntimeJobHostManagementService));
                     definition = designtimeService.GetJobDefinition(listener.JobName);
                     if (definition == null)
                     {

@@ -28,7 +28,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web
 
         public override object GetRootComponent(IComponentDesignerHost host)
         {
-            var managementService = (IDesigntimeJobHostManagementService)((IServiceProvider)host).GetService(typeof(IDesigntimeJobHostManagementService));
+            var managementService = (IDesigntimeJobHostManagementService)host.GetService(typeof(IDesigntimeJobHostManagementService));
             if (this.jobId != Guid.Empty)
             {
                 return managementService.GetJobDefinition(this.jobId);

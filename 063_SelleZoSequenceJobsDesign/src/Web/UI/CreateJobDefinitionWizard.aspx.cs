@@ -16,7 +16,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 		{
 			base.OnPreRender(e);
 
-			Button button = (Button)WizardForm.ActivePage.FindControl<WizardButton>("CreateButton");
+			Button button = WizardForm.ActivePage.FindControl<WizardButton>("CreateButton");
 			button.OnClientClick = string.Format("return AddJobDefinition(\"{0}\");", AntiXss.JavaScriptEncode(Request["hostName"], false));
 		}
     }

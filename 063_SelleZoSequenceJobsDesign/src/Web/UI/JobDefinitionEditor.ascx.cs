@@ -150,7 +150,7 @@ namespace SelleZo.Sequence.Jobs.Design.Web.UI
 
 			if (definition.Command != null)
 			{
-				var commandHost = new ComponentDesignerHost(Context, (System.ComponentModel.Design.IServiceContainer)Host);
+				var commandHost = new ComponentDesignerHost(Context, Host);
 				commandHost.AddService(typeof(IComponentResolutionService), new CommandResolutionService(definition.Command));
 				var view = commandHost.Designer.GetView(WebDesignerWindowType.View) as Control;
 				if (view != null)
