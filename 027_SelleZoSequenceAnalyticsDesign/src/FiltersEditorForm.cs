@@ -7,8 +7,7 @@ namespace SelleZo.Sequence.Analytics.Design
 
     /// <summary>
     /// The filters page of the dashboard editor: the grid of the dashboard's filters and the
-    /// conditions editor of the selected one. Written from its callers (the dashboard editor's
-    /// page and the filters editor); no part holds it.
+    /// conditions editor of the selected one.
     /// </summary>
     public class FiltersEditorForm : DashboardFeatureEditorFormBase, IFiltersEditorForm
     {

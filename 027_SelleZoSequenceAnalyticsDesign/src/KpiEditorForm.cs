@@ -7,8 +7,7 @@ namespace SelleZo.Sequence.Analytics.Design
 
     /// <summary>
     /// The KPIs page of the dashboard editor: the grid of the dashboard's KPIs and the ranges
-    /// editor of the selected one. Written from its callers (the dashboard editor's page and the
-    /// KPI editor); no part holds it.
+    /// editor of the selected one.
     /// </summary>
     public class KpiEditorForm : DashboardFeatureEditorFormBase, IKpiEditorForm
     {
