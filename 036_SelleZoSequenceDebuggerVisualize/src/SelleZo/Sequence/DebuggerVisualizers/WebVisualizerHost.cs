@@ -8,7 +8,7 @@ namespace SelleZo.Sequence.DebuggerVisualizers
     /// Evaluates the debuggee expression of a visualizer window: the expression comes from the
     /// request ("vis.e") or from the quick watch's text box; the evaluator is the one the visualizer
     /// service provider of the window's factory ("vis.f") gives for the page. The window's title
-    /// comes from "vis.n" (a key chosen here). No part holds this class; it is written from its callers.
+    /// comes from "vis.n" (a key chosen here).
     /// </summary>
     public class WebVisualizerHost
     {
