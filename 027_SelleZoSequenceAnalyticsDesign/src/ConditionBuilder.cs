@@ -5,7 +5,7 @@ namespace SelleZo.Sequence.Analytics.Design
 	/// <summary>
 	/// Which expressions a filter condition can take as its value (written between braces): the
 	/// current time, or a date interval added to it, as the conditions editor offers them
-	/// (DateAdd("Day", -30, Now())). Written from the conditions editor; no part holds it.
+	/// (DateAdd("Day", -30, Now())).
 	/// </summary>
 	internal static class ConditionBuilder
 	{

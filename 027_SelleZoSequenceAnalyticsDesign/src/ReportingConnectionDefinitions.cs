@@ -6,9 +6,9 @@ using SelleZo.Sequence.Security;
 namespace SelleZo.Sequence.Analytics.Design
 {
 	/// <summary>
-	/// The connections the dashboard designer publishes through (report servers, SharePoint sites),
-	/// written from the designer's callers: no part holds them and the code names no table for them,
-	/// so the designer's application keeps them, with the default one of each kind.
+	/// The connections the dashboard designer publishes through (report servers, SharePoint sites):
+	/// the code names no table for them, so the designer's application keeps them, with the default
+	/// one of each kind.
 	/// </summary>
 	[Serializable]
 	public abstract class ReportingConnectionDefinition : ICloneable

@@ -1,7 +1,7 @@
 // Stand-ins for the publishing layer the designer calls (SelleZo.Sequence.Analytics.Publishing):
 // deploying a dashboard's reports to a report server (SSRS) and publishing a web part page to a
-// SharePoint site go through those servers' web services, which can't be had here. No part holds
-// this layer; it is written from the designer's callers (the publish wizards and the layout page).
+// SharePoint site go through those servers' web services, which can't be had here. The publish
+// wizards and the layout page call this layer.
 using System;
 using System.Collections.Generic;
 using SelleZo.Sequence.Analytics.Design;
