@@ -7,9 +7,9 @@ using SelleZo.Sequence.Utility;
 namespace SelleZo.Sequence.AppStudio
 {
 	/// <summary>
-	/// Written from its caller (the properties grid, which asks for no edit context of the workflow when a
-	/// changed property is one of these): a property of an activity's diagram shape shown among the
-	/// activity's own. It reads the value from the activity's shape and writes it through an edit
+	/// A property of an activity's diagram shape shown among the activity's own (the properties grid asks
+	/// for no edit context of the workflow when a changed property is one of these). It reads the value
+	/// from the activity's shape and writes it through an edit
 	/// context of that shape, which it submits itself.
 	/// </summary>
 	public sealed class ActivityWorkflowDiagramElementPropertyDescriptor : PropertyDescriptor

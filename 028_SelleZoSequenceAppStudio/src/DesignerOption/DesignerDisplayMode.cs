@@ -3,7 +3,7 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
     /// <summary>
     /// The designer's display modes, as WorkflowDesignerOptions.DisplayMode stores them (a byte) and the
     /// options wizard's list orders them: the Basic and Advanced presets are 0 and 1, custom settings 2.
-    /// Written from the options wizard, which compares the stored mode with Custom.
+    /// The options wizard compares the stored mode with Custom.
     /// </summary>
     public static class DesignerDisplayMode
     {

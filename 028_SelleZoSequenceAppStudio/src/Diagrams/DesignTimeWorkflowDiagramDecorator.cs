@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.AppStudio.Diagrams
     using WorkflowDiagramControl = SelleZo.Sequence.Diagrams.Web.UI.WorkflowDiagramControl;
 
     /// <summary>
-    /// Written from its caller (the diagram wrapper page): draws the diagram as the designer shows it,
+    /// The diagram wrapper page's decorator: draws the diagram as the designer shows it,
     /// the way the designer's own diagram control does: a disabled activity dashed, and an activity's or
     /// container's description only where its shape asks for it and the user's options show descriptions.
     /// </summary>

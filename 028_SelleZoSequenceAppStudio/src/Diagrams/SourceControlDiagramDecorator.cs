@@ -8,8 +8,8 @@ namespace SelleZo.Sequence.AppStudio.Diagrams
     using SelleZo.Sequence.Web.Json;
 
     /// <summary>
-    /// Written from its caller (the diagram wrapper page, when the user's options ask for source control
-    /// markers): marks each activity shape with the element's source control status, checked out by the
+    /// The diagram wrapper page's decorator when the user's options ask for source control
+    /// markers: marks each activity shape with the element's source control status, checked out by the
     /// signed-in user or locked by another, as the designer's own diagram control does.
     /// </summary>
     internal sealed class SourceControlDiagramDecorator : WorkflowDiagramDecorator, IActivityWorkflowDiagramElementDecorator

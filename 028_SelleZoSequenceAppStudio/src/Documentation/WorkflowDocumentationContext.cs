@@ -5,7 +5,7 @@ using SelleZo.Sequence.Runtime;
 namespace SelleZo.Sequence.Documentation
 {
     /// <summary>
-    /// Written from its caller (the designer's documentation page): the engine and workflow a documentation
+    /// For the designer's documentation page: the engine and workflow a documentation
     /// is made for, and the style sheets the generated page links.
     /// </summary>
     public class WorkflowDocumentationContext

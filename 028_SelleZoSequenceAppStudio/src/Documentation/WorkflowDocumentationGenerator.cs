@@ -6,7 +6,7 @@ using System.Web;
 namespace SelleZo.Sequence.Documentation
 {
     /// <summary>
-    /// Written from its caller (the designer's documentation page): the HTML documentation of a workflow,
+    /// For the designer's documentation page: the HTML documentation of a workflow,
     /// its name and description, its activities (name, kind, description) and its links (from, to), after
     /// links to the context's style sheets. Every text is HTML-encoded.
     /// </summary>
