@@ -4,8 +4,7 @@ namespace SelleZo.Sequence.DebuggerVisualizers
 {
     /// <summary>
     /// Receives what happens while a debuggee expression is evaluated and its members are read:
-    /// messages and the errors met. No part holds it; it is written from the quick watch's message
-    /// control, which implements it.
+    /// messages and the errors met. The quick watch's message control implements it.
     /// </summary>
     public interface IVisualizerTrace
     {
