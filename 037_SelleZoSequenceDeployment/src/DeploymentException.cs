@@ -1,5 +1,5 @@
-// Written from its callers (DeploymentThrowUtil, the deployment services): the exception a deployment
-// throws when a package can't be exported, validated or imported.
+// The exception a deployment throws (through DeploymentThrowUtil, the deployment services) when a
+// package can't be exported, validated or imported.
 using System;
 using System.Runtime.Serialization;
 

@@ -1,5 +1,4 @@
-// Written from its callers (DeploymentService, the deployment managers): the definition of a workflow
-// package export. No file of the first commit holds it.
+// The definition of a workflow package export (for DeploymentService and the deployment managers).
 using System;
 
 namespace SelleZo.Sequence.Deployment

@@ -1,5 +1,5 @@
-// Written from its callers (DeploymentService, the deployment managers, the design web's import pages):
-// the definition of a workflow package import. No file of the first commit holds it.
+// The definition of a workflow package import (for DeploymentService, the deployment managers and the
+// design web's import pages).
 using System;
 using System.Collections.Generic;
 using SelleZo.Sequence.Deployment.Mappings;

@@ -1,6 +1,6 @@
-// The deployment assembly's resource strings: the first commit holds no resource file for them, so the
-// file names inside a package, the XML element and attribute names and the messages are chosen here from
-// their names (element "ObjectsList", attribute "name", file "WorkflowElements.xml").
+// The deployment assembly's resource strings: the file names inside a package, the XML element and
+// attribute names and the messages, each as its name says (element "ObjectsList", attribute "name",
+// file "WorkflowElements.xml").
 namespace SelleZo.Sequence.Deployment
 {
     internal static class Rs

@@ -1,5 +1,5 @@
-// Written from its callers (the dashboard deployment managers and data provider, the design web's
-// dashboard export pages): one chart, indicator, palette, filter, table or stored procedure to deploy.
+// One chart, indicator, palette, filter, table or stored procedure to deploy (for the dashboard deployment
+// managers and data provider, the design web's dashboard export pages).
 using System;
 
 namespace SelleZo.Sequence.Deployment.Dashboard

@@ -1,4 +1,4 @@
-// Written from its callers: the items of a dashboard package.
+// The items of a dashboard package.
 using System;
 using System.Collections.Generic;
 

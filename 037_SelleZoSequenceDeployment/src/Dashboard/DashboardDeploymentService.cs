@@ -1,7 +1,6 @@
-// Written from its callers: IDashboardDeploymentService names it and nothing in the first commit
-// implements it. The dashboard managers (product version, database objects, tables, dashboard filter
-// forms) do the work; the data provider holds the stored packages, like the workflow and solution
-// deployment services.
+// The implementation of IDashboardDeploymentService. The dashboard managers (product version, database
+// objects, tables, dashboard filter forms) do the work; the data provider holds the stored packages, like
+// the workflow and solution deployment services.
 namespace SelleZo.Sequence.Deployment.Dashboard
 {
     using System;

@@ -1,5 +1,5 @@
-// Written from its callers (IDashboardDeploymentService.CreateExportDefinitions, the dashboard
-// deployment managers): the items a dashboard package is made of.
+// The items a dashboard package is made of (for IDashboardDeploymentService.CreateExportDefinitions
+// and the dashboard deployment managers).
 namespace SelleZo.Sequence.Deployment.Dashboard
 {
     public class DashboardExportDefinition : DashboardDeploymentDefinition

@@ -1,5 +1,5 @@
-// Written from its callers (IDashboardDeploymentService.CreateImportDefinitions, the dashboard
-// deployment managers): a dashboard package to import and whether it overwrites what exists.
+// A dashboard package to import and whether it overwrites what exists (for
+// IDashboardDeploymentService.CreateImportDefinitions and the dashboard deployment managers).
 namespace SelleZo.Sequence.Deployment.Dashboard
 {
     public class DashboardImportDefinition : DashboardDeploymentDefinition

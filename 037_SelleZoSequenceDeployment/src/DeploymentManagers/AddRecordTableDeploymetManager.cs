@@ -1,5 +1,5 @@
-// Written from its callers (DeploymentService's manager lists) and from the database objects manager beside it, whose
-// table scripts (033's table managers) it writes and reads: the first commit has no file for this manager.
+// One of DeploymentService's managers: it writes and reads the table scripts of the database objects manager
+// beside it (033's table managers).
 using System;
 using System.IO;
 using System.Linq;

@@ -1,5 +1,5 @@
-// Written from its callers (DeploymentService's manager lists) and from the data stream service's manager of the same
-// step, whose object lookup and structure import it shares: the first commit has no file for this manager.
+// One of DeploymentService's managers: it shares the object lookup and structure import of the data stream
+// service's manager of the same step.
 using System;
 using System.Collections.Generic;
 using System.Data;

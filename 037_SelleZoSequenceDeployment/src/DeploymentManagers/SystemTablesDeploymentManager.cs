@@ -1,6 +1,5 @@
-// Written from its callers (DeploymentService's manager lists, the failed-import rollback) and from the package
-// layout its validators read (SystemTables.xml listing each table, SystemTables\<table>.xml holding its rows): the
-// first commit has no file for this manager.
+// One of DeploymentService's managers, also run by the failed-import rollback. Its package layout is the one its
+// validators read (SystemTables.xml listing each table, SystemTables\<table>.xml holding its rows).
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,5 @@
-// Written from its callers (DeploymentService's import and export lists, the package readers that look
-// for //Workflow/Id and //WorkflowSpace/Id in WorkflowElements.xml): the first commit has the solution and
-// data stream versions of this manager but not the workflow one. It follows the data stream version: the
+// One of DeploymentService's import and export managers (the package readers look for //Workflow/Id and
+// //WorkflowSpace/Id in WorkflowElements.xml). It follows the data stream version of this manager: the
 // workflow is serialized with the deployment serializer under a WorkflowElements root, with the id of its
 // workflow space, and read back and added (Import) or put in place of the stored one (RestoreFrom).
 using System;

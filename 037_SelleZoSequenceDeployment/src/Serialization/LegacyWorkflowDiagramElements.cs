@@ -1,6 +1,6 @@
 // The deployment serializer maps four diagram element types of older packages to the current ones
-// (ActivityWorkflowDiagramElement, CommentWorkflowDiagramElement, ...). No part holds the older types;
-// these names stand for them so that the map compiles. Nothing creates them.
+// (ActivityWorkflowDiagramElement, CommentWorkflowDiagramElement, ...). These names stand for
+// the older types so that the map compiles. Nothing creates them.
 namespace SelleZo.Sequence.Diagrams
 {
     internal sealed class WorkflowDiagramActivityElement

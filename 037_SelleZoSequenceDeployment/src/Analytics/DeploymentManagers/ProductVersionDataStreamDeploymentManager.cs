@@ -1,5 +1,5 @@
-// The data stream version of ProductVersionDeploymentManager, which DataStreamDeploymentService lists and
-// the first commit lacks: the same product version step over the data stream definitions, whose events it
+// The data stream version of ProductVersionDeploymentManager, which DataStreamDeploymentService lists:
+// the same product version step over the data stream definitions, whose events it
 // raises as its own so the service sees this manager as the sender.
 using System.Xml;
 

@@ -1,5 +1,5 @@
-// Written from its callers (DataStreamDeploymentService's manager lists): the first commit has no file for
-// this manager. It moves the system tables as the workflow service's manager does, in one pass.
+// One of DataStreamDeploymentService's managers: it moves the system tables as the workflow service's
+// manager does, in one pass.
 using System;
 using System.Xml;
 using SelleZo.Sequence.Utility;

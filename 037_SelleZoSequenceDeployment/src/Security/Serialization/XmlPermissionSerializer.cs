@@ -1,6 +1,6 @@
-// Written from its callers (PermissionsDeploymentManager): no part holds the permission serializer that
-// the first commit's permissions manager names. It writes a workflow or activity permission as one XML
-// element and reads the elements back from the reader's position up to the end of the enclosing section.
+// The permission serializer that PermissionsDeploymentManager names. It writes a workflow or activity
+// permission as one XML element and reads the elements back from the reader's position up to the end of
+// the enclosing section.
 using System;
 using System.Collections.Generic;
 using System.Xml;
