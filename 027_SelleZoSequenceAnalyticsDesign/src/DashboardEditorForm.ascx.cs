@@ -322,14 +322,14 @@ namespace SelleZo.Sequence.Analytics.Design
 		{
 			// Layout is [0] base state (may be null) and [1] the saved flag. LoadViewState depends
 			// on this exact shape.
-			var obj = new object[2];
-			object obj2 = base.SaveViewState();
+			var state = new object[2];
+			object baseState = base.SaveViewState();
 
-			if ( obj2 != null )
-				obj[0] = obj2;
+			if ( baseState != null )
+				state[0] = baseState;
 
-			obj[1] = saved;
-			return obj;
+			state[1] = saved;
+			return state;
 		}
 		/// <summary>
 		/// Loads the state of the view.
@@ -339,13 +339,13 @@ namespace SelleZo.Sequence.Analytics.Design
 		{
 			// Expects the two-slot array written by SaveViewState; any other shape fails on the
 			// cast or index.
-			object[] array = (object[])savedState;
+			object[] state = (object[])savedState;
 
-			if ( array[0] != null )
-				base.LoadViewState(array[0]);
+			if ( state[0] != null )
+				base.LoadViewState(state[0]);
 
-			if ( array[1] != null )
-				saved = (bool)array[1];
+			if ( state[1] != null )
+				saved = (bool)state[1];
 		}
 		#endregion
 

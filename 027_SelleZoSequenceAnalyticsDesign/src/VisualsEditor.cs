@@ -58,12 +58,12 @@ namespace SelleZo.Sequence.Analytics.Design
                         visualNames.Select(
                             v =>
                                 {
-                                    var num = 0;
-                                    if (!int.TryParse(v.Name.ToLower().Substring("visual".Length), out num))
+                                    var suffixNumber = 0;
+                                    if (!int.TryParse(v.Name.ToLower().Substring("visual".Length), out suffixNumber))
                                     {
-                                        num = 0;
+                                        suffixNumber = 0;
                                     }
-                                    return num;
+                                    return suffixNumber;
                                 }).Max();
                 }
             }
