@@ -1120,10 +1120,10 @@ namespace SelleZo.Sequence.AppStudio
         {
             WorkflowDiagram diag = editWorkflow.GetChildDiagram(diagramId);
 
-            var obj = (WorkflowDiagramElement)diag.Elements.OfType<T>().FirstOrDefault(e => e.Id == diagramElementId);
-            if (obj != null)
+            var element = diag.Elements.OfType<T>().FirstOrDefault(e => e.Id == diagramElementId);
+            if (element != null)
             {
-                diag.Elements.Remove(obj);
+                diag.Elements.Remove(element);
             }
         }
 
