@@ -254,16 +254,16 @@ namespace SelleZo.Sequence.AppStudio.Templating
                 return false;
             }
 
-            bool b;
+            bool value;
 
             // TryParse accepts "true" and "false" in any case. XmlConvert also accepts "1" and "0"
             // and throws on anything else.
-            if (!bool.TryParse(s, out b))
+            if (!bool.TryParse(s, out value))
             {
-                b = XmlConvert.ToBoolean(s);
+                value = XmlConvert.ToBoolean(s);
             }
 
-            return b;
+            return value;
         }
     }
 }
