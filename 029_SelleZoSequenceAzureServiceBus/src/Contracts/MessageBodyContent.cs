@@ -76,16 +76,16 @@ namespace SelleZo.Sequence.AzureServiceBus.Contracts
             if (asStringContent != null)
             {
                 // A missing body or null text gives null, not an empty array.
-                var str = asStringContent.Body?.Value;
+                var text = asStringContent.Body?.Value;
 
-                if (str != null)
+                if (text != null)
                 {
                     if (encoding == null)
                     {
                         encoding = MessageBodyContent.defaultEncoding;
                     }
 
-                    return encoding.GetBytes(str);
+                    return encoding.GetBytes(text);
                 }
             }
 
