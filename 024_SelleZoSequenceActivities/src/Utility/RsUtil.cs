@@ -40,9 +40,9 @@ namespace SelleZo.Sequence.Activities.Utility
             // Any string argument longer than 1024 characters is cut to 1021 plus "..." so it is
             // exactly 1024 long. The caller's array is changed in place.
             for (int i = 0; i < args.Length; i++) {
-                string s = args[i] as string;
-                if (s != null && s.Length > 1024) {
-                    args[i] = s.Substring(0, 1021) + "...";
+                string argument = args[i] as string;
+                if (argument != null && argument.Length > 1024) {
+                    args[i] = argument.Substring(0, 1021) + "...";
                 }
             }
 
@@ -58,9 +58,9 @@ namespace SelleZo.Sequence.Activities.Utility
                 return s;
 
             for (int i = 0; i < args.Length; i++) {
-                string s2 = args[i] as string;
-                if (s2 != null && s2.Length > 1024) {
-                    args[i] = s2.Substring(0, 1021) + "...";
+                string argument = args[i] as string;
+                if (argument != null && argument.Length > 1024) {
+                    args[i] = argument.Substring(0, 1021) + "...";
                 }
             }
 
