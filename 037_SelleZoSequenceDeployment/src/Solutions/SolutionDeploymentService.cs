@@ -131,8 +131,8 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			// replaced, plus a local timestamp to the minute. For example, "Sales/HR" becomes
 			// ExportLogs\Sales_HR_2024_01_31_14_05.svclog. Two exports in the same minute produce
 			// the same name.
-			string text = Path.Combine(sharedResourcesPath, string.Format("ExportLogs\\{0}_{1:yyyy_MM_dd_HH_mm}.svclog", this.MakeValidFileName(solution.Name), DateTime.Now));
-			solutionExportDefinition.CreateTraceLog(text);
+			string traceLogPath = Path.Combine(sharedResourcesPath, string.Format("ExportLogs\\{0}_{1:yyyy_MM_dd_HH_mm}.svclog", this.MakeValidFileName(solution.Name), DateTime.Now));
+			solutionExportDefinition.CreateTraceLog(traceLogPath);
 			return solutionExportDefinition;
 		}
 
@@ -141,10 +141,10 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			// Both of these reads open the package and parse the workflow elements file. They
 			// throw if the file is missing or has no Solution element.
 			Guid solutionId = this.GetSolutionIdFromPackage(packagePath);
-			string text = (this as ISolutionDeploymentServiceInternal).GetSolutionNameFromPackage(packagePath);
-			string text2 = Path.Combine(sharedResourcesPath, string.Format("ImportLogs\\{0}_{1:yyyy_MM_dd_HH_mm}.svclog", this.MakeValidFileName(text), DateTime.Now));
+			string solutionName = (this as ISolutionDeploymentServiceInternal).GetSolutionNameFromPackage(packagePath);
+			string traceLogPath = Path.Combine(sharedResourcesPath, string.Format("ImportLogs\\{0}_{1:yyyy_MM_dd_HH_mm}.svclog", this.MakeValidFileName(solutionName), DateTime.Now));
 			SolutionImportDefinition solutionImportDefinition = new SolutionImportDefinition(packagePath, sharedResourcesPath, solutionId, importType);
-			solutionImportDefinition.CreateTraceLog(text2);
+			solutionImportDefinition.CreateTraceLog(traceLogPath);
 			return solutionImportDefinition;
 		}
 
@@ -158,7 +158,7 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			// A definition that is not an export definition skips the managers entirely. The
 			// package is still returned as bytes.
 			SolutionExportDefinition solutionExportDefinition = definition as SolutionExportDefinition;
-			DeploymentManager[] array = this.CreateDeploymentManagers(definition);
+			DeploymentManager[] managers = this.CreateDeploymentManagers(definition);
 			using (DeploymentPackage deploymentPackage = new DeploymentPackage(definition.PackagePath, false))
 			{
 				if (solutionExportDefinition != null)
@@ -174,9 +174,9 @@ namespace SelleZo.Sequence.Deployment.Solutions
 							{
 								File.Delete(definition.PackagePath);
 							}
-							for (int i = 0; i < array.Length; i++)
+							for (int i = 0; i < managers.Length; i++)
 							{
-								array[i].Export(deploymentPackage, solutionExportDefinition);
+								managers[i].Export(deploymentPackage, solutionExportDefinition);
 							}
 						}
 						finally
@@ -217,7 +217,7 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			SolutionImportDefinition solutionImportDefinition = definition as SolutionImportDefinition;
 			// Managers are created before the type check, so a wrong definition type still builds
 			// and wires them before throwing.
-			DeploymentManager[] array = this.CreateDeploymentManagers(definition);
+			DeploymentManager[] managers = this.CreateDeploymentManagers(definition);
 			if (solutionImportDefinition == null)
 			{
 				throw DeploymentThrowUtil.DeploymentException(string.Format("The definitions are not of the correct type. The definition should be of type {0}.", typeof(ImportDefinitions).Name));
@@ -233,12 +233,12 @@ namespace SelleZo.Sequence.Deployment.Solutions
 						// CommandTimeout is taken as seconds. A 300 command timeout gives 600, and
 						// 1200 gives 1200. The ambient transaction may still limit this to
 						// TransactionManager.MaximumTimeout.
-						double num = Math.Max(SolutionDeploymentService.MinImportTimeOut, (double)ConfigUtil.GetDatabase().CommandTimeout);
+						double timeoutSeconds = Math.Max(SolutionDeploymentService.MinImportTimeOut, ConfigUtil.GetDatabase().CommandTimeout);
 						if (!this.VefiryImportMode(solutionImportDefinition.SolutionId, solutionImportDefinition.ImportType))
 						{
 							throw DeploymentThrowUtil.DeploymentException("Incorrect import mode.");
 						}
-						TimeSpan timeSpan = TimeSpan.FromSeconds((double)num);
+						TimeSpan timeSpan = TimeSpan.FromSeconds(timeoutSeconds);
 						// This is tracing only. A failure to trace must not stop the import.
 						try
 						{
@@ -253,9 +253,9 @@ namespace SelleZo.Sequence.Deployment.Solutions
 						{
 							try
 							{
-								for (int i = 0; i < array.Length; i++)
+								for (int i = 0; i < managers.Length; i++)
 								{
-									array[i].Import(deploymentPackage, solutionImportDefinition);
+									managers[i].Import(deploymentPackage, solutionImportDefinition);
 								}
 								transactionScope.Complete();
 							}
@@ -324,13 +324,13 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			// The custom validators run only if the basic package check passes. Each one is built
 			// through a constructor that takes the package type, public or not. A missing one
 			// fails at Invoke.
-			bool flag = new SolutionPackageValidator(packagePath, importType, solutionId).Validate(context);
-			if (flag)
+			bool isValid = new SolutionPackageValidator(packagePath, importType, solutionId).Validate(context);
+			if (isValid)
 			{
 				using (DeploymentPackage deploymentPackage = this.GetDeploymentPackage(packagePath))
-				foreach (Type current in this.validatorsCache.Values)
+				foreach (Type validatorType in this.validatorsCache.Values)
 				{
-					DeploymentValidator deploymentValidator = (DeploymentValidator)current.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.CreateInstance, null, new Type[]
+					DeploymentValidator deploymentValidator = (DeploymentValidator)validatorType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.CreateInstance, null, new Type[]
 					{
 						deploymentPackage.GetType()
 					}, null).Invoke(new object[]
@@ -341,14 +341,14 @@ namespace SelleZo.Sequence.Deployment.Solutions
 					{
 						// Every validator runs even after one has failed. The result is the AND of
 						// them all.
-						flag &= deploymentValidator.Validate(context);
+						isValid &= deploymentValidator.Validate(context);
 					}
 					catch (FileNotFoundException)
 					{
 					}
 				}
 			}
-			return flag;
+			return isValid;
 		}
 
 		public bool ValidateImportedPackage(string packagePath, Guid solutionId, SolutionImportType importType)
@@ -566,10 +566,9 @@ namespace SelleZo.Sequence.Deployment.Solutions
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
-			string text = fileName;
-			for (int i = 0; i < text.Length; i++)
+			for (int i = 0; i < fileName.Length; i++)
 			{
-				char c = text[i];
+				char c = fileName[i];
 				if (invalidFileNameChars.Contains(c))
 				{
 					stringBuilder.Append("_");
@@ -695,20 +694,20 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			}
 			if (xDocument != null)
 			{
-				IEnumerable<XElement> enumerable = xDocument.Root.Elements("validator");
-				int num = 0;
+				IEnumerable<XElement> validatorElements = xDocument.Root.Elements("validator");
+				int order = 0;
 				Type type = null;
-				foreach (XElement current in enumerable)
+				foreach (XElement validatorElement in validatorElements)
 				{
 					// A missing order or type attribute throws NullReferenceException. A
 					// non-numeric order parses to 0, and those entries are skipped.
-					int.TryParse(current.Attribute("order").Value, out num);
+					int.TryParse(validatorElement.Attribute("order").Value, out order);
 					// Type.GetType returns null for an unresolvable name, and the entry is then
 					// skipped.
-					type = Type.GetType(current.Attribute("type").Value);
-					if (num != 0 && type != null && !this.distinctsValidators.ContainsKey(type))
+					type = Type.GetType(validatorElement.Attribute("type").Value);
+					if (order != 0 && type != null && !this.distinctsValidators.ContainsKey(type))
 					{
-						this.validatorsCache.Add(num, type);
+						this.validatorsCache.Add(order, type);
 						this.distinctsValidators.Add(type, type);
 					}
 				}
@@ -717,19 +716,19 @@ namespace SelleZo.Sequence.Deployment.Solutions
 
 		private Stream GetDeploymentValidatorsResourceStream(Assembly assembly)
 		{
-			string text = "SolutionDeploymentValidators.xml";
+			string resourceName = "SolutionDeploymentValidators.xml";
 			string[] manifestResourceNames = assembly.GetManifestResourceNames();
 			for (int i = 0; i < manifestResourceNames.Length; i++)
 			{
-				string text2 = manifestResourceNames[i];
+				string manifestResourceName = manifestResourceNames[i];
 				// The resource is matched by name suffix, ignoring case. The first match wins, so
 				// the resource's namespace prefix does not matter.
-				if (text2.EndsWith(text, StringComparison.InvariantCultureIgnoreCase))
+				if (manifestResourceName.EndsWith(resourceName, StringComparison.InvariantCultureIgnoreCase))
 				{
-					return assembly.GetManifestResourceStream(text2);
+					return assembly.GetManifestResourceStream(manifestResourceName);
 				}
 			}
-			throw DeploymentThrowUtil.ResourceFileDoesNotExist(text, assembly);
+			throw DeploymentThrowUtil.ResourceFileDoesNotExist(resourceName, assembly);
 		}
 	}
 }
