@@ -173,7 +173,7 @@ namespace SelleZo.Sequence.Activities
                 return base.GetSourceInstances(instance);
             }
 
-            List<ActivityInstance> list = new List<ActivityInstance>();
+            List<ActivityInstance> sourceInstances = new List<ActivityInstance>();
             var wi = instance.WorkflowInstance;
             var view = (DataBoundActivityView)instance.GetView();
 
@@ -183,7 +183,7 @@ namespace SelleZo.Sequence.Activities
                 rowView = (DbTableDataRowView)x;
                 try
                 {
-                    list.Add(wi.GetActivityInstance((long)rowView["fldSourceIActId"]));
+                    sourceInstances.Add(wi.GetActivityInstance((long)rowView["fldSourceIActId"]));
                 }
                 catch (Exception ex)
                 {
@@ -193,7 +193,7 @@ namespace SelleZo.Sequence.Activities
                     }
                 }
             }
-            return list;
+            return sourceInstances;
         }
 
         protected override IEnumerable<IPersistenceManager> GetPersistanceManagers()
