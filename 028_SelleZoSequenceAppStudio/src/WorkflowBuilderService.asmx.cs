@@ -230,15 +230,15 @@ namespace SelleZo.Sequence.AppStudio
             }
             else
             {
-                WorkflowDiagramElement obj = workflow.Diagram.Elements.FirstOrDefault(e => e.Id == elementId);
+                WorkflowDiagramElement element = workflow.Diagram.Elements.FirstOrDefault(e => e.Id == elementId);
 
-                if (obj != null)
+                if (element != null)
                 {
                     using (WorkflowEditContext context = DesignService.RequestEditContext(workflow))
                     {
                         Workflow editWorkflow = (Workflow)context.RootWorkflowElement;
 
-                        switch (obj.Type)
+                        switch (element.Type)
                         {
                             case WorkflowDiagramElementType.Comment:
                                 DeleteElementInternal<CommentWorkflowDiagramElement>(editWorkflow, diagramId, elementId);
