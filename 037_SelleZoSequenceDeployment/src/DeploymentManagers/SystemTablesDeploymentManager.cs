@@ -127,9 +127,9 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
             SystemDataManager dataManager = engine.GetServiceWithCheck<IWorkflowDefinitionService>().DataManager;
             int count = 0;
 
-            using (MemoryStream list = new MemoryStream())
+            using (MemoryStream listStream = new MemoryStream())
             {
-                using (XmlWriter writer = XmlWriter.Create(list))
+                using (XmlWriter writer = XmlWriter.Create(listStream))
                 {
                     writer.WriteStartElement(Rs.XmlElementSystemTables);
                     foreach (DbPredefinedDataSourceDefinition source in dataManager.DataSourceDefinitions.Where(d => d.SupportsCaching && !Util.CheckIfNonDeploymentSystemTable(d.TableName)).ToList())
@@ -157,8 +157,8 @@ namespace SelleZo.Sequence.Deployment.DeploymentManagers
                     writer.WriteEndElement();
                 }
 
-                list.Seek(0, SeekOrigin.Begin);
-                package.AddFile(Rs.FileNameSystemTables, list);
+                listStream.Seek(0, SeekOrigin.Begin);
+                package.AddFile(Rs.FileNameSystemTables, listStream);
             }
 
             return count;

@@ -219,7 +219,7 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
             // Results from each item are merged into one DataSet. Setting the same table name each
             // time makes the rows of every item land in one table.
             DataSet result = new DataSet();
-            DataSet temp = null;
+            DataSet itemData = null;
 
             // Retrieve information from DB
             DataProvider provider = DataProviderFactory.Create(ConfigUtil.GetDatabase().Provider, ConfigUtil.GetDatabase().ConnectionString);
@@ -232,9 +232,9 @@ namespace SelleZo.Sequence.Deployment.Dashboard.DeploymentManagers
             foreach (var deployItem in definition.Items.Cast<DashboardDeploymentItem>().Where(it => it.Type == type))
             {
                 cmd.Parameters["@id"].Value = deployItem.Id;
-                temp = provider.ExecuteDataSet(cmd);
-                temp.Tables[0].TableName = tableName;
-                result.Merge(temp);
+                itemData = provider.ExecuteDataSet(cmd);
+                itemData.Tables[0].TableName = tableName;
+                result.Merge(itemData);
             }
 
             // With no matching items there are no tables, so no file is added and nothing is
