@@ -14,13 +14,13 @@ namespace SelleZo.Sequence.Diagrams.Web.UI
         /// </summary>
         internal static T Get<T>(this StateBag bag, string key)
         {
-            var obj = bag[key];
+            var value = bag[key];
 
-            if (obj != null)
+            if (value != null)
             {
                 // Direct cast, so a stored value of another type throws instead of falling back to
                 // the default.
-                return (T)obj;
+                return (T)value;
             }
 
             return default(T);
@@ -32,11 +32,11 @@ namespace SelleZo.Sequence.Diagrams.Web.UI
         /// </summary>
         internal static T Get<T>(this StateBag bag, string key, T defaultValue)
         {
-            var obj = bag[key];
+            var value = bag[key];
 
-            if (obj != null)
+            if (value != null)
             {
-                return (T)obj;
+                return (T)value;
             }
 
             return defaultValue;
@@ -54,11 +54,11 @@ namespace SelleZo.Sequence.Diagrams.Web.UI
 
         internal static object Get(this StateBag bag, string key, object defaultValue)
         {
-            var obj = bag[key];
+            var value = bag[key];
 
-            if (obj != null)
+            if (value != null)
             {
-                return obj;
+                return value;
             }
 
             return defaultValue;
