@@ -25,7 +25,7 @@ namespace SelleZo.Sequence.Activities.ComponentModel
             {
                 get
                 {
-                    return (AssignActivity)(object)base.Instance;
+                    return (AssignActivity)base.Instance;
                 }
             }
 

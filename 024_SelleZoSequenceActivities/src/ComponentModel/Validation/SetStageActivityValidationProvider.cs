@@ -57,7 +57,7 @@ namespace SelleZo.Sequence.Activities.ComponentModel.Validation
             {
                 get
                 {
-                    return (SetStageActivity)(object)base.Instance;
+                    return (SetStageActivity)base.Instance;
                 }
             }
 
