@@ -19,13 +19,13 @@ namespace SelleZo.Sequence.Deployment.Internal
         /// </summary>
         protected override void EnsureParametersKey()
         {
-            Parameters.Add("fldGuid", (object)DBNull.Value);
-            Parameters.Add("fldId", (object)DBNull.Value);
-            Parameters.Add("fldTWfGuid", (object)DBNull.Value);
-            Parameters.Add("fldName", (object)DBNull.Value);
-            Parameters.Add(FieldDescription, (object)DBNull.Value);
-            Parameters.Add(FieldExpression, (object)DBNull.Value);
-            Parameters.Add(FieldHistoryInterval, (object)DBNull.Value);
+            Parameters.Add("fldGuid", DBNull.Value);
+            Parameters.Add("fldId", DBNull.Value);
+            Parameters.Add("fldTWfGuid", DBNull.Value);
+            Parameters.Add("fldName", DBNull.Value);
+            Parameters.Add(FieldDescription, DBNull.Value);
+            Parameters.Add(FieldExpression, DBNull.Value);
+            Parameters.Add(FieldHistoryInterval, DBNull.Value);
         }
 
         /// <summary>
