@@ -96,9 +96,9 @@ namespace SelleZo.Sequence.Activities
         {
             get
             {
-                // With no stored value, the default follows ShowInTree: true gives 1, false gives
-                // 0.
-                return this.Get("HierarchyVisibility", ShowInTree ? (SubWorkflowActivityHierarchyVisibility)1 : (SubWorkflowActivityHierarchyVisibility)0);
+                // With no stored value, the default follows ShowInTree: true gives Visible, false
+                // gives Hidden.
+                return this.Get("HierarchyVisibility", ShowInTree ? SubWorkflowActivityHierarchyVisibility.Visible : SubWorkflowActivityHierarchyVisibility.Hidden);
             }
             set
             {
