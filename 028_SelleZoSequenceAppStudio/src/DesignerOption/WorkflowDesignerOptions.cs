@@ -231,8 +231,8 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
         {
             get
             {
-                return this.DisplayMode == 0 ? BasicToolboxId :
-                       this.DisplayMode == 1 ? AdvancedToolboxId :
+                return this.DisplayMode == DesignerDisplayMode.Basic ? BasicToolboxId :
+                       this.DisplayMode == DesignerDisplayMode.Advanced ? AdvancedToolboxId :
                        this.Get<string>("ToolboxName", CustomToolboxId);
             }
             set

@@ -127,8 +127,8 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
                 refreshProperties = oldUseAdvancedUserInterface ^ ShowAdvancedPropertyGridCheckBox.Checked;
                 refreshToolbox = oldToolboxId != toolBoxId;
                 // Category visibility is only editable in custom mode, matching the grid, which
-                // enables its check boxes only when the mode is 2.
-                if (displayMode == 2)
+                // enables its check boxes only when the mode is Custom.
+                if (displayMode == DesignerDisplayMode.Custom)
                 {
                     refreshToolbox |= this.SaveCategoriesState(options);
                 }
@@ -202,10 +202,10 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
             WorkflowDesignerOptions options;
             switch (displayMode)
             {
-                case 0:
+                case DesignerDisplayMode.Basic:
                     options = WorkflowDesignerOptions.Basic;
                     break;
-                case 1:
+                case DesignerDisplayMode.Advanced:
                     options = WorkflowDesignerOptions.Advanced;
                     break;
                 default:
@@ -254,7 +254,7 @@ namespace SelleZo.Sequence.AppStudio.DesignerOption
                 lblName.Text = categoryName;
                 chkVisible.Checked = state.Visible;
 
-                chkVisible.Enabled = this.displayMode == 2;
+                chkVisible.Enabled = this.displayMode == DesignerDisplayMode.Custom;
             }
         }
         #endregion
