@@ -72,8 +72,7 @@ namespace SelleZo.Sequence.DebuggerVisualizers.Web.UI.Common
 
         WebDebuggerVisualizerDialogOptions IWebDebuggerVisualizer.GetModalDialogOptions(object debugeeObject)
         {
-            var retVal = new TabularDataWebDebuggerVisualizerDialogOptions();
-            return retVal;
+            return new TabularDataWebDebuggerVisualizerDialogOptions();
         }
 
         #endregion

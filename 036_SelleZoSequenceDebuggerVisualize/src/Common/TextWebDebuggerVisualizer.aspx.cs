@@ -40,8 +40,7 @@ namespace SelleZo.Sequence.DebuggerVisualizers.Web.UI.Common
 
         WebDebuggerVisualizerDialogOptions IWebDebuggerVisualizer.GetModalDialogOptions(object debugeeObject)
         {
-            var retVal = new TextWebDebuggerVisualizerDialogOptions();
-            return retVal;
+            return new TextWebDebuggerVisualizerDialogOptions();
         }
 
         #endregion

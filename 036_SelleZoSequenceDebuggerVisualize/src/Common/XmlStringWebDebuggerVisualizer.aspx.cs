@@ -48,8 +48,7 @@ namespace SelleZo.Sequence.DebuggerVisualizers.Web.UI.Common
 
         WebDebuggerVisualizerDialogOptions IWebDebuggerVisualizer.GetModalDialogOptions(object debugeeObject)
         {
-            var retVal = new XmlStringWebDebuggerVisualizerDialogOptions();
-            return retVal;
+            return new XmlStringWebDebuggerVisualizerDialogOptions();
         }
 
         #endregion
