@@ -473,8 +473,7 @@ namespace SelleZo.Sequence.Deployment.ComponentModel.Validation
 
 			var manager = new XmlNamespaceManager(packageNavigator.NameTable);
 			manager.AddNamespace("seq", XmlWorkflowElementSerializer.NamespaceURI);
-			var result = packageNavigator.SelectSingleNode("//seq:Workflow/seq:Name", manager).InnerXml;
-			return result;
+			return packageNavigator.SelectSingleNode("//seq:Workflow/seq:Name", manager).InnerXml;
 		}
 		#endregion
 	}
