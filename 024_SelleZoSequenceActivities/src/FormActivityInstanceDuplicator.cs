@@ -141,8 +141,7 @@ namespace SelleZo.Sequence.Activities
         {
             // load existing activity instance (to map old records, i.e., WorkflowInstanceId, ActivityId) ...
 
-            var initialInstance = this.duplicatingWorkflowInstance.ActivityInstances.Where(ai => ai.Activity.Id == activityId).FirstOrDefault();
-            return initialInstance;
+            return this.duplicatingWorkflowInstance.ActivityInstances.Where(ai => ai.Activity.Id == activityId).FirstOrDefault();
         }
 
         private Guid DuplicateAttachment(Guid sourceAttachmentGuid, ActivityInstance sourceInstance, ActivityInstance targetInstance)
