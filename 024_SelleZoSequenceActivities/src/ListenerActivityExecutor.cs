@@ -88,7 +88,7 @@ namespace SelleZo.Sequence.Activities
                     // decides and the rest are ignored.
                     if (header.ActivityInstanceId != 0)
                     {
-                        ActivityInstance ai = ((IServiceProviderEx)engine).GetService<IWorkflowExecutionService>().GetActivityInstance(header.ActivityInstanceId);
+                        ActivityInstance ai = engine.GetService<IWorkflowExecutionService>().GetActivityInstance(header.ActivityInstanceId);
 
                         if (ai == null)
                         {
@@ -99,7 +99,7 @@ namespace SelleZo.Sequence.Activities
                     }
                     else if (header.WorkflowInstanceId != 0)
                     {
-                        WorkflowInstance wi = ((IServiceProviderEx)engine).GetService<IWorkflowExecutionService>().GetWorkflowInstance(header.WorkflowInstanceId);
+                        WorkflowInstance wi = engine.GetService<IWorkflowExecutionService>().GetWorkflowInstance(header.WorkflowInstanceId);
 
                         if (wi == null)
                         {
@@ -128,7 +128,7 @@ namespace SelleZo.Sequence.Activities
 	                    // execute.
 	                    if (workflow.GetActivitiesConnectedToStartActivity().OfType<T>().Any(a => IsMethodMatchActivityDefinition(a, providerName, factoryName, serviceType, methodInfo)))
 	                    {
-		                    IWorkflowExecutionService wes = ((IServiceProviderEx)engine).GetService<IWorkflowExecutionService>();
+		                    IWorkflowExecutionService wes = engine.GetService<IWorkflowExecutionService>();
 
 		                    WorkflowStartParameters wf = new WorkflowStartParameters();
 
@@ -163,7 +163,7 @@ namespace SelleZo.Sequence.Activities
                     {
                         // Activities from all workflows are searched, so the first match by id or
                         // case-insensitive name wins across workflows.
-                        T activity = GetActivityOrThrowException<T>(((IServiceProviderEx)engine).GetService<IWorkflowDefinitionService>().Workflows.SelectMany(wf => wf.Activities), header);
+                        T activity = GetActivityOrThrowException<T>(engine.GetService<IWorkflowDefinitionService>().Workflows.SelectMany(wf => wf.Activities), header);
 
                         if (activity != null)
                         {
@@ -323,7 +323,7 @@ namespace SelleZo.Sequence.Activities
                 {
                     // A listener connected to the start activity always begins a new workflow
                     // instance instead of resuming one.
-                    WorkflowInstance instance = ((IServiceProviderEx)engine).GetService<IWorkflowExecutionService>().StartWorkflow(activity.Workflow);
+                    WorkflowInstance instance = engine.GetService<IWorkflowExecutionService>().StartWorkflow(activity.Workflow);
 
                     // If the new instance holds no instance of this activity, a null is passed on
                     // to Create.
@@ -350,7 +350,7 @@ namespace SelleZo.Sequence.Activities
                 if (header.WorkflowSpaceId != Guid.Empty)
                 {
                     // An id takes precedence over a name; the name match ignores case.
-                    workflowSpace = ((IServiceProviderEx)engine).GetService<IWorkflowDefinitionService>().WorkflowSpaces.FirstOrDefault(ws => ws.Id == header.WorkflowSpaceId);
+                    workflowSpace = engine.GetService<IWorkflowDefinitionService>().WorkflowSpaces.FirstOrDefault(ws => ws.Id == header.WorkflowSpaceId);
 
                     if (workflowSpace == null)
                     {
@@ -359,7 +359,7 @@ namespace SelleZo.Sequence.Activities
                 }
                 else
                 {
-                    workflowSpace = ((IServiceProviderEx)engine).GetService<IWorkflowDefinitionService>().WorkflowSpaces.FirstOrDefault(ws => string.Compare(ws.Name, header.WorkflowSpaceName, true) == 0);
+                    workflowSpace = engine.GetService<IWorkflowDefinitionService>().WorkflowSpaces.FirstOrDefault(ws => string.Compare(ws.Name, header.WorkflowSpaceName, true) == 0);
 
                     if (workflowSpace == null)
                     {
@@ -379,7 +379,7 @@ namespace SelleZo.Sequence.Activities
 
             if (header.WorkflowId != Guid.Empty || !string.IsNullOrEmpty(header.WorkflowName))
             {
-                IEnumerable<Workflow> workflows = workflowSpace != null ? workflowSpace.Workflows : ((IServiceProviderEx)engine).GetService<IWorkflowDefinitionService>().Workflows;
+                IEnumerable<Workflow> workflows = workflowSpace != null ? workflowSpace.Workflows : engine.GetService<IWorkflowDefinitionService>().Workflows;
 
                 if (header.WorkflowId != Guid.Empty)
                 {

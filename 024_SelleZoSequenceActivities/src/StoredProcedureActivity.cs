@@ -134,7 +134,7 @@ namespace SelleZo.Sequence.Activities
                     {
                         try
                         {
-                            ((DbDataSourceExecutor)((DataSourceDefinition)this.DataSource).GetExecutor()).Execute(dsctx);
+                            ((DbDataSourceExecutor)this.DataSource.GetExecutor()).Execute(dsctx);
                             break;
                         }
                         catch when (attempt < this.RetryCount)

@@ -39,7 +39,7 @@ namespace SelleZo.Sequence.Activities
                                 WorkflowInstanceDeleteResult verifyResult = WorkflowInstanceDeleteVerifier.Verify(deleteContext);
                                 if (verifyResult.Cancelled)
                                 {
-                                    ((CancelEventArgs)e).Cancel = true;
+                                    e.Cancel = true;
                                     e.CancelReason = verifyResult.CancelReason;
                                     e.CancelReasonKey = verifyResult.CancelReasonKey;
                                     e.SupportsForceRollback = verifyResult.SupportsForceRollback;
@@ -53,7 +53,7 @@ namespace SelleZo.Sequence.Activities
                         break;
 
                     case SubWorkflowActivityInstanceDeleteAction.Restrict:
-                        ((CancelEventArgs)e).Cancel = true;
+                        e.Cancel = true;
 
                         // The cancel message and its resource key depend on whether this is a
                         // rollback or a plain delete.

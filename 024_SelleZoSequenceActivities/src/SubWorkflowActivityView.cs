@@ -90,7 +90,7 @@ namespace SelleZo.Sequence.Activities
                     if (!this.isLoaded)
                     {
                         // Load already executed workflow instance
-                        WorkflowInstance wi = ((IServiceProviderEx)this.parentActivityInstance.WorkflowInstance.Engine).GetService<IWorkflowExecutionService>().GetWorkflowInstance(this.subWorkflowInstanceId);
+                        WorkflowInstance wi = this.parentActivityInstance.WorkflowInstance.Engine.GetService<IWorkflowExecutionService>().GetWorkflowInstance(this.subWorkflowInstanceId);
 
                         if (wi != null)
                         {

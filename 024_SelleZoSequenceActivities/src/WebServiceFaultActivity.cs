@@ -126,8 +126,8 @@ namespace SelleZo.Sequence.Activities
 					}
 					catch (Exception expEx)
 					{
-						if (((WorkflowEngineTrace)DiagnosticUtility.Runtime).ShouldTraceError)
-							((WorkflowEngineTrace)DiagnosticUtility.Runtime).TraceErrorData(expEx);
+						if (DiagnosticUtility.Runtime.ShouldTraceError)
+							DiagnosticUtility.Runtime.TraceErrorData(expEx);
 					}
 					finally
 					{

@@ -187,7 +187,7 @@ namespace SelleZo.Sequence.ComponentModel
 
 				// The target is found by id among the workflow's activities; a missing or
 				// non-entity-bound target ends validation here.
-				var targetActivity = ((Sequence.Activity)Instance).Workflow.Activities.SingleOrDefault(a => a.Id == Instance.TargetActivity.ToId) as IEntityBoundActivity;
+				var targetActivity = Instance.Workflow.Activities.SingleOrDefault(a => a.Id == Instance.TargetActivity.ToId) as IEntityBoundActivity;
 				if (targetActivity == null)
 					return;
 
