@@ -119,7 +119,7 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
 
 				this.Provider.ExecuteNonQuery(command);
 
-				result = this.Provider.GetValue<MoveResult>((IDataParameter)command.Parameters["RETURN_VALUE"]);
+				result = this.Provider.GetValue<MoveResult>(command.Parameters["RETURN_VALUE"]);
 			}
 			catch (SqlException)
 			{
@@ -138,7 +138,7 @@ IF OBJECT_ID(N'[dbo].[spADSS_MergeGroups]', 'P') IS NOT NULL
             this.Provider.AddParameter(command, "RETURN_VALUE", DbType.Int32, 4, ParameterDirection.ReturnValue, (string)null, DataRowVersion.Default, null);
             this.Provider.ExecuteNonQuery(command);
 
-            return (this.Provider.GetValue<MoveResult>((IDataParameter)command.Parameters["RETURN_VALUE"]));
+            return (this.Provider.GetValue<MoveResult>(command.Parameters["RETURN_VALUE"]));
         }
         public override IDataReader GetFormatDate()
         {
