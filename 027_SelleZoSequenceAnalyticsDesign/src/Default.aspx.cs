@@ -123,7 +123,7 @@ namespace SelleZo.Sequence.Analytics.Design
         {
             // The hidden field carries a serialized DataModel. Only its EntityModelFragment is
             // copied onto the current dashboard's model.
-            dashboardState.Dashboard.DataModel.EntityModelFragment = ((DataModel)SelleZo.Sequence.Design.Web.UI.Utils.DataModelDeserializer(this.EntityDataModelHidden.Value)).EntityModelFragment;
+            dashboardState.Dashboard.DataModel.EntityModelFragment = SelleZo.Sequence.Design.Web.UI.Utils.DataModelDeserializer(this.EntityDataModelHidden.Value).EntityModelFragment;
         }
 
 
@@ -175,7 +175,7 @@ namespace SelleZo.Sequence.Analytics.Design
             {
                 // A missing or unparsable dashboardId becomes Guid.Empty. In that case
                 // GetComponent's Single call throws unless a dashboard has that Id.
-                if (!GuidUtil.TryParse((string)componentPage.Request.QueryString["dashboardId"], out this.dashbaordId))
+                if (!GuidUtil.TryParse(componentPage.Request.QueryString["dashboardId"], out this.dashbaordId))
                 {
                     this.dashbaordId = Guid.Empty;
                 }

@@ -164,7 +164,7 @@ namespace SelleZo.Sequence.Analytics.Design
 
         protected void OnFilterToApplyComboBoxItemDataBound(object sender, RadComboBoxItemEventArgs e)
         {
-            var filter = ((ControlItem)e.Item).DataItem as Filter;
+            var filter = e.Item.DataItem as Filter;
             if (filter != null)
             {
                 e.Item.Checked = this.GaugeVisual.Filters.Any(f => f.ToId == filter.Id);
@@ -186,7 +186,7 @@ namespace SelleZo.Sequence.Analytics.Design
 
         protected void OnKpiToApplyComboBoxItemDataBound(object sender, RadComboBoxItemEventArgs e)
         {
-            Kpi kpi = ((ControlItem)e.Item).DataItem as Kpi;
+            Kpi kpi = e.Item.DataItem as Kpi;
             // With no KPI linked, no item is marked here; BindKpis then selects the placeholder.
             if (kpi != null && GaugeVisual.Kpi != null)
             {
@@ -196,7 +196,7 @@ namespace SelleZo.Sequence.Analytics.Design
 
         protected void OnFilterToApplyComboBoxItemChecked(object sender, RadComboBoxItemEventArgs e)
         {
-            Guid filterId = new Guid(((ControlItem)e.Item).Value);
+            Guid filterId = new Guid(e.Item.Value);
 
             if (e.Item.Checked)
             {

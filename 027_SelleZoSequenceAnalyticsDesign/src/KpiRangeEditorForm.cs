@@ -445,13 +445,13 @@ namespace SelleZo.Sequence.Analytics.Design
             {
                 get
                 {
-                    return ((Kpi)((KpiRange)((GridItem)this.ContainerItem).DataItem).Parent).DataColumn.DataColumn;
+                    return ((Kpi)((KpiRange)this.ContainerItem.DataItem).Parent).DataColumn.DataColumn;
                 }
             }
 
             private KpiRange Range
             {
-                get { return (KpiRange)((GridItem)this.ContainerItem).DataItem; }
+                get { return (KpiRange)this.ContainerItem.DataItem; }
             }
 
             public KpiRangeToTextBoxColumnEditor(KpiRangeEditorForm form)
@@ -515,13 +515,13 @@ namespace SelleZo.Sequence.Analytics.Design
             {
                 get
                 {
-                    return ((Kpi)((KpiRange)((GridItem)this.ContainerItem).DataItem).Parent).DataColumn.DataColumn;
+                    return ((Kpi)((KpiRange)this.ContainerItem.DataItem).Parent).DataColumn.DataColumn;
                 }
             }
 
             private KpiRange Range
             {
-                get { return (KpiRange)((GridItem)this.ContainerItem).DataItem; }
+                get { return (KpiRange)this.ContainerItem.DataItem; }
             }
             public override bool IsInitialized
             {
