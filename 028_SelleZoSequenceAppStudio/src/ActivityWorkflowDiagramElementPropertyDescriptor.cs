@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.AppStudio
 				return;
 			}
 
-			var designService = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IWorkflowDesignService>();
+			var designService = WorkflowRuntime.Engine.GetService<IWorkflowDesignService>();
 			using (var context = designService.RequestEditContext(element))
 			{
 				this.elementProperty.SetValue(context.RootWorkflowElement, value);

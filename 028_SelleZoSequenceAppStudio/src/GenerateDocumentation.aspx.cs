@@ -27,7 +27,7 @@ namespace SelleZo.Sequence.AppStudio
         public GenerateDocumentation()
             : base()
         {
-            this.DesignService = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IWorkflowDesignService>();
+            this.DesignService = WorkflowRuntime.Engine.GetService<IWorkflowDesignService>();
         }
 
         protected override void Render(HtmlTextWriter writer)

@@ -60,7 +60,7 @@ namespace SelleZo.Sequence.AppStudio
                     // Only the current user's own checkout counts as CheckOut; a checkout by
                     // anyone else reads as LockedForCheckOut. The cast assumes the page is a
                     // SecuredSequencePageBase.
-                    if (status.CheckedOutByUserId == ((SecuredSequencePageBase)SequencePage).CurrentUser.UserId)
+                    if (status.CheckedOutByUserId == SequencePage.CurrentUser.UserId)
                     {
                         return SourceControlStatus.CheckOut;
                     }

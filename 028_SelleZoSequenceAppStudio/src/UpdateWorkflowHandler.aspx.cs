@@ -460,7 +460,7 @@ namespace SelleZo.Sequence.AppStudio
 
 		private void DeleteIfElseActivity()
 		{
-			using (var editContext = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IWorkflowDesignService>().RequestEditContext(Workflow))
+			using (var editContext = WorkflowRuntime.Engine.GetService<IWorkflowDesignService>().RequestEditContext(Workflow))
 			{
 				var workflow = (Workflow)editContext.RootWorkflowElement;
 
@@ -492,7 +492,7 @@ namespace SelleZo.Sequence.AppStudio
 
 		private void DelActivity()
 		{
-			using (var editContext = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IWorkflowDesignService>().RequestEditContext(Workflow))
+			using (var editContext = WorkflowRuntime.Engine.GetService<IWorkflowDesignService>().RequestEditContext(Workflow))
 			{
 				var workflow = (Workflow)editContext.RootWorkflowElement;
 
@@ -562,7 +562,7 @@ namespace SelleZo.Sequence.AppStudio
 		{
 			get
 			{
-				return ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IWorkflowDesignService>();
+				return WorkflowRuntime.Engine.GetService<IWorkflowDesignService>();
 			}
 		}
 	}

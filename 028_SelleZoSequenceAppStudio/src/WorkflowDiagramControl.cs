@@ -36,9 +36,9 @@ namespace SelleZo.Sequence.AppStudio
         /// </summary>
         enum SourceControlStatus : byte
         {
-            CheckedIn = (byte)1, 
-            CheckedOut = (byte)2, 
-            Locked = (byte)3,
+            CheckedIn = 1, 
+            CheckedOut = 2, 
+            Locked = 3,
         }
 
         /// <summary>
@@ -136,7 +136,7 @@ namespace SelleZo.Sequence.AppStudio
         {
             get
             {
-                return ((SecuredSequencePageBase)SequencePage).CurrentUser;
+                return SequencePage.CurrentUser;
             }
         }
 

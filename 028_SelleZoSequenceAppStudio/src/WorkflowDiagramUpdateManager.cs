@@ -589,7 +589,7 @@ namespace SelleZo.Sequence.AppStudio
                 processedSourceLinks[sourceLink.Id] = copiedLink.Id;
                 context.EditedWorkflow.Links.Add(copiedLink);
 
-                LinkWorkflowDiagramElement linkDiagramElement = (LinkWorkflowDiagramElement)context.EditedWorkflow.DiagramManager.LookupDiagramElementByLink(sourceLink.Id);
+                LinkWorkflowDiagramElement linkDiagramElement = context.EditedWorkflow.DiagramManager.LookupDiagramElementByLink(sourceLink.Id);
                 if (linkDiagramElement != null)
                 {
                     //Duplicate and add to the diagram
@@ -887,7 +887,7 @@ namespace SelleZo.Sequence.AppStudio
                 {
                 }
 
-                string imageData = (imageAttribute != null) ? imageAttribute.GetImage((Activity)diagramElement.ActivityRef.Activity) : string.Empty;
+                string imageData = (imageAttribute != null) ? imageAttribute.GetImage(diagramElement.ActivityRef.Activity) : string.Empty;
                 return new ActivityWorkflowDiagramElementProxy(diagramElement, diagramElement.ActivityRef.Activity.GetType(), imageData);
             }
 

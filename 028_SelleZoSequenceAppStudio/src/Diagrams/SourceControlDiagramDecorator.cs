@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.AppStudio.Diagrams
 
         public SourceControlDiagramDecorator(Workflow workflow, IWorkflowEngine engine)
         {
-            var service = ((IServiceProviderEx)engine).GetService<ISourceControlService>();
+            var service = engine.GetService<ISourceControlService>();
             if (service != null)
             {
                 this.statuses = service.GetWorkflowElementsStatus(workflow);
