@@ -225,7 +225,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             int _last;
             // Zero-based index of the last page: 25 items with 10 per page gives 2, and 20 items
             // gives 1.
-            _last = (ItemCount % PageSize) > 0 ? (int)(ItemCount / PageSize) : (int)(ItemCount / PageSize) - 1;
+            _last = (ItemCount % PageSize) > 0 ? (ItemCount / PageSize) : (ItemCount / PageSize) - 1;
 
             // Notify consumers that the image has been clicked
             GridViewPageEventArgs args = new GridViewPageEventArgs(_last);
@@ -282,7 +282,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             // Here _last is the page count: 25 items with 10 per page gives 3, and a page size of
             // 0 gives 0.
             if (PageSize != 0)
-                _last = (ItemCount % PageSize) > 0 ? (int)(ItemCount / PageSize) + 1 : (int)(ItemCount / PageSize);
+                _last = (ItemCount % PageSize) > 0 ? (ItemCount / PageSize) + 1 : (ItemCount / PageSize);
             else
                 _last = 0;
 

@@ -23,7 +23,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
                 // The payload must carry a "List" key holding an array of objects; a missing key
                 // or another shape throws.
                 ArrayList list = (ArrayList)dictionary["List"];
-                IObsService obsSvc = ((IServiceProviderEx)WorkflowRuntime.Engine).GetService<IObsService>();
+                IObsService obsSvc = WorkflowRuntime.Engine.GetService<IObsService>();
 
                 foreach (Dictionary<string,object> item in list)
                 {

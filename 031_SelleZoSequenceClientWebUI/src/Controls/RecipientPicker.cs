@@ -122,7 +122,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
                         // When no Type is given, or it yields no message, the question of the
                         // social feature extension supplies the picker definition.
                         SocialFeatures.WorkflowSocialFeatureExtension sfed = ((WorkflowInstance)ResovledComponent).Workflow.Extensions.Find<SocialFeatures.WorkflowSocialFeatureExtension>();
-                        return ((Message)sfed.Question).RecipientPicker;
+                        return sfed.Question.RecipientPicker;
                     }
                     else if (ResovledComponent is ActivityInstance)
                     {
@@ -461,12 +461,12 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
 
         private void OnAvailableRecipientsItemDataBound(object sender, RadListBoxItemEventArgs e)
         {
-            RecipientPickerListItem listRecipient = (RecipientPickerListItem)((RadListBoxItem)e.Item).DataItem;
+            RecipientPickerListItem listRecipient = (RecipientPickerListItem)e.Item.DataItem;
 
             if (!string.IsNullOrEmpty(listRecipient.Email))
             {
-                ((RadListBoxItem)e.Item).Text = string.Format("{0} ({1})", ((RadListBoxItem)e.Item).Text, listRecipient.Email);
-                ((RadListBoxItem)e.Item).ToolTip = listRecipient.Email;
+                e.Item.Text = string.Format("{0} ({1})", e.Item.Text, listRecipient.Email);
+                e.Item.ToolTip = listRecipient.Email;
             }
 
             // This counter starts at 0 for each request and counts the rows bound on this refresh.

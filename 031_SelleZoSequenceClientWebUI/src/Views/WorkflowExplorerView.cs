@@ -554,7 +554,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             // Top and Bottom, hence the separate null check on the cell.
             if (this.stageBarContainer != null)
             {
-                WorkflowStageBarViewModel stageBar = ((IServiceProvider)this.model.Application).GetService<WorkflowStageBarViewModel>();
+                WorkflowStageBarViewModel stageBar = this.model.Application.GetService<WorkflowStageBarViewModel>();
                 if ((stageBar != null) && (stageBar.HasStages))
                 {
                     // When the side bar and separator add cells to the main row, the stage bar
