@@ -110,41 +110,41 @@ namespace SelleZo.Sequence.AzureServiceBus
         {
             // Each row caches its definition in State, so every lookup of the same row returns the
             // same read-only instance.
-            AzureServiceBusConsumerDefinition vmd = (AzureServiceBusConsumerDefinition)row.State;
+            AzureServiceBusConsumerDefinition definition = (AzureServiceBusConsumerDefinition)row.State;
 
-            if (vmd == null)
+            if (definition == null)
             {
                 // Double-checked lock: the State is read again under the row lock so two threads
                 // do not build two definitions for one row.
                 lock (row.SyncRoot)
                 {
-                    vmd = (AzureServiceBusConsumerDefinition)row.State;
-                    if (vmd == null)
+                    definition = (AzureServiceBusConsumerDefinition)row.State;
+                    if (definition == null)
                     {
-                        vmd = new AzureServiceBusConsumerDefinition(row.Field<Guid>("fldGuid"));
-                        vmd.BeginLoad();
-                        vmd.Name = row.Field<string>("fldName");
+                        definition = new AzureServiceBusConsumerDefinition(row.Field<Guid>("fldGuid"));
+                        definition.BeginLoad();
+                        definition.Name = row.Field<string>("fldName");
 
-                        vmd.ConnectionString = Cryptography.Decrypt(row.Field<string>("fldConnectionString"));
+                        definition.ConnectionString = Cryptography.Decrypt(row.Field<string>("fldConnectionString"));
 
                         // An unparsable or empty entity type leaves the enum at its default value
                         // instead of throwing.
                         Enum.TryParse(row.Field<string>("fldEntityType"), out EntityTypes entityType);
-                        vmd.EntityType = entityType;
+                        definition.EntityType = entityType;
 
-                        vmd.EntityPath = row.Field<string>("fldEntityPath");
+                        definition.EntityPath = row.Field<string>("fldEntityPath");
 
-                        vmd.EndLoad();
+                        definition.EndLoad();
                         // Read-only is set only after EndLoad, so the setters above run without
                         // the read-only check throwing.
-                        vmd.SetReadOnly(true);
+                        definition.SetReadOnly(true);
 
-                        row.State = vmd;
+                        row.State = definition;
                     }
                 }
             }
 
-            return vmd;            
+            return definition;            
         }
     }
 }
