@@ -379,7 +379,7 @@ namespace SelleZo.Sequence.AppStudio
         {
             if (items == null)
             {
-                var tmp = new List<IToolboxItem>();
+                var unsortedItems = new List<IToolboxItem>();
                 foreach (Type type in WorkflowRuntime.Engine.GetServiceWithCheck<IWorkflowDefinitionService>().Factory.GetActivityTypes())
                 {
                     // Activities without a CategoryAttribute fall into "General".
@@ -395,23 +395,23 @@ namespace SelleZo.Sequence.AppStudio
                     if (toolboxAttr == null || !string.IsNullOrEmpty(toolboxAttr.ToolboxItemTypeName))
                     {
                         if (WfUtil.GetActivityMetadata(type, true) != null)
-                            tmp.Add(new ActivityToolboxItem(type, new System.Guid(WfUtil.GetActivityMetadata(type).Guid).ToString(), category));
+                            unsortedItems.Add(new ActivityToolboxItem(type, new System.Guid(WfUtil.GetActivityMetadata(type).Guid).ToString(), category));
                     }
                 }
 
                 foreach (ActivityTemplateBuilderInfo ai in ActivityTemplateBuilderManager.Instance.GetTemplateBuilders())
                 {
-                    tmp.Add(new ActivitySnippetToolboxItem(ai));
+                    unsortedItems.Add(new ActivitySnippetToolboxItem(ai));
                 }
 
                 foreach (DiagramElementTemplateBuilderInfo ai in DiagramElementTemplateBuilderManager.Instance.GetTemplateBuilders())
                 {
                     if (!ai.Hidden)
-                        tmp.Add(new DiagramElementTemplateToolboxItem(ai));
+                        unsortedItems.Add(new DiagramElementTemplateToolboxItem(ai));
                 }
 
                 // The final order is by display name across all three kinds of items.
-                items = tmp.OrderBy(ai => ai.DisplayName).ToList();
+                items = unsortedItems.OrderBy(ai => ai.DisplayName).ToList();
             }
         }
     }
