@@ -168,16 +168,16 @@ namespace SelleZo.Sequence.Analytics.Design
 
         private class DashboardResolutionService: IComponentResolutionService
         {
-            private readonly Guid dashbaordId;
+            private readonly Guid dashboardId;
             private readonly ComponentPage<Dashboard> page;
 
             public DashboardResolutionService(ComponentPage<Dashboard> componentPage)
             {
                 // A missing or unparsable dashboardId becomes Guid.Empty. In that case
                 // GetComponent's Single call throws unless a dashboard has that Id.
-                if (!GuidUtil.TryParse(componentPage.Request.QueryString["dashboardId"], out this.dashbaordId))
+                if (!GuidUtil.TryParse(componentPage.Request.QueryString["dashboardId"], out this.dashboardId))
                 {
-                    this.dashbaordId = Guid.Empty;
+                    this.dashboardId = Guid.Empty;
                 }
 
                 this.page = componentPage;
@@ -185,7 +185,7 @@ namespace SelleZo.Sequence.Analytics.Design
 
             public object GetComponent(IComponentDesignerHost host, object parent)
             {
-                return ((WorkflowSpace)parent).Extensions.Find<IWorkflowSpaceDashboardExtension>().Dashboards.Single(m => m.Id == dashbaordId);
+                return ((WorkflowSpace)parent).Extensions.Find<IWorkflowSpaceDashboardExtension>().Dashboards.Single(m => m.Id == dashboardId);
 
             }
             string IComponentResolutionService.BaseQuery
@@ -193,7 +193,7 @@ namespace SelleZo.Sequence.Analytics.Design
                 get
                 {
                     // Keeps the dashboard id in the query string for later requests.
-                    return "dashboardId=" + dashbaordId;
+                    return "dashboardId=" + dashboardId;
                 }
             }
         }

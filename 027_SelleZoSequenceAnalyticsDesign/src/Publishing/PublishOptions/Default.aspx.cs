@@ -8,41 +8,41 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions
 
 	public class VisualPublishOptions : IList<VisualPublishOption>
 	{
-		private List<VisualPublishOption> visualOptins;
+		private List<VisualPublishOption> visualOptions;
 
 		public VisualPublishOptions() 
 		{
-			this.visualOptins = new List<VisualPublishOption>();
+			this.visualOptions = new List<VisualPublishOption>();
 		}
 
 		#region IList<VisualPublishOption> Members
 
 		public int IndexOf(VisualPublishOption item)
 		{
-			return visualOptins.IndexOf(item);
+			return visualOptions.IndexOf(item);
 		}
 
 		public void Insert(int index, VisualPublishOption item)
 		{
-			visualOptins.Insert(index, item);
+			visualOptions.Insert(index, item);
 		}
 
 		
 		public void RemoveAt(int index)
 		{
-			visualOptins.RemoveAt(index);
+			visualOptions.RemoveAt(index);
 		}
 
 		public VisualPublishOption this[int index]
 		{
 			get
 			{
-				return visualOptins[index];
+				return visualOptions[index];
 			}
 
 			set
 			{
-				visualOptins[index] = value;
+				visualOptions[index] = value;
 			}
 		}
 
@@ -52,27 +52,27 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions
 
 		public void Add(VisualPublishOption item)
 		{
-			visualOptins.Add(item);
+			visualOptions.Add(item);
 		}
 
 		public void Clear()
 		{
-			visualOptins.Clear();
+			visualOptions.Clear();
 		}
 
 		public bool Contains(VisualPublishOption item)
 		{
-			return visualOptins.Contains(item);
+			return visualOptions.Contains(item);
 		}
 
 		public void CopyTo(VisualPublishOption[] array, int arrayIndex)
 		{
-			visualOptins.CopyTo(array, arrayIndex);
+			visualOptions.CopyTo(array, arrayIndex);
 		}
 
 		public int Count
 		{
-			get { return visualOptins.Count; }
+			get { return visualOptions.Count; }
 		}
 
 		public bool IsReadOnly
@@ -82,7 +82,7 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions
 
 		public bool Remove(VisualPublishOption item)
 		{
-			return visualOptins.Remove(item);
+			return visualOptions.Remove(item);
 		}
 
 		#endregion
@@ -91,7 +91,7 @@ namespace SelleZo.Sequence.Analytics.Design.Publishing.PublishOptions
 
 		public IEnumerator<VisualPublishOption> GetEnumerator()
 		{
-			return visualOptins.GetEnumerator();
+			return visualOptions.GetEnumerator();
 		}
 
 		#endregion
