@@ -73,7 +73,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
             }
         }
 
-        private object ResovledComponent
+        private object ResolvedComponent
         {
             get
             {
@@ -93,20 +93,20 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
         {
             get
             {
-                if (ResovledComponent != null)
+                if (ResolvedComponent != null)
                 {
                     string extension = Page.Request.QueryString["Extension"];
                     string type = Page.Request.QueryString["Type"];
 
                     object owner = null;
 
-                    if (ResovledComponent is WorkflowInstance)
+                    if (ResolvedComponent is WorkflowInstance)
                     {
-                        owner = ((WorkflowInstance)ResovledComponent).Workflow;
+                        owner = ((WorkflowInstance)ResolvedComponent).Workflow;
 
                         if (!string.IsNullOrEmpty(extension))
                         {
-                            owner = ((WorkflowInstance)ResovledComponent).Workflow.Extensions.Find(extension);
+                            owner = ((WorkflowInstance)ResolvedComponent).Workflow.Extensions.Find(extension);
                         }
                         if (!string.IsNullOrEmpty(type))
                         {
@@ -121,16 +121,16 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
 
                         // When no Type is given, or it yields no message, the question of the
                         // social feature extension supplies the picker definition.
-                        SocialFeatures.WorkflowSocialFeatureExtension sfed = ((WorkflowInstance)ResovledComponent).Workflow.Extensions.Find<SocialFeatures.WorkflowSocialFeatureExtension>();
+                        SocialFeatures.WorkflowSocialFeatureExtension sfed = ((WorkflowInstance)ResolvedComponent).Workflow.Extensions.Find<SocialFeatures.WorkflowSocialFeatureExtension>();
                         return sfed.Question.RecipientPicker;
                     }
-                    else if (ResovledComponent is ActivityInstance)
+                    else if (ResolvedComponent is ActivityInstance)
                     {
-                        owner = ((ActivityInstance)ResovledComponent).Activity;
+                        owner = ((ActivityInstance)ResolvedComponent).Activity;
 
                         if (!string.IsNullOrEmpty(extension))
                         {
-                            owner = ((ActivityInstance)ResovledComponent).Activity.Extensions.Find(extension);
+                            owner = ((ActivityInstance)ResolvedComponent).Activity.Extensions.Find(extension);
                         }
                         if (!string.IsNullOrEmpty(type))
                         {
@@ -143,7 +143,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
 
                         // For activities, the fallback is the activity's own message, if it is a
                         // message activity. Otherwise the getter returns null.
-                        IMessageActivity messageActivity = ((ActivityInstance)ResovledComponent).Activity as IMessageActivity;
+                        IMessageActivity messageActivity = ((ActivityInstance)ResolvedComponent).Activity as IMessageActivity;
                         if (messageActivity != null)
                         {
                             return messageActivity.Message.RecipientPicker;
@@ -542,7 +542,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Controls
         {
             var context = new RecipientPickerListSearchContext
             {
-                Expression = RuntimeExpression.Create(ResovledComponent),
+                Expression = RuntimeExpression.Create(ResolvedComponent),
                 Page = this.CurrentPageNumber,
                 Rows = rowsPerPage,
                 Search = String.IsNullOrEmpty(filterTextBox.Text) ? null : filterTextBox.Text,
