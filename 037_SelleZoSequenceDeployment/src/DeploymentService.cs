@@ -462,7 +462,7 @@ namespace SelleZo.Sequence.Deployment
         /// workflow for Import or a duplicate, or an existing workflow for RestoreFrom or a
         /// duplicate. Importing over an existing workflow with plain Import is rejected.
         /// </summary>
-        private bool VefiryImportMode(Guid workflowId, ImportType importType)
+        private bool VerifyImportMode(Guid workflowId, ImportType importType)
         {
             IWorkflowDefinitionService definitionService = WorkflowEngineExtensions.GetServiceWithCheck<IWorkflowDefinitionService>(Engine);
             var existedWorfklow = definitionService.Workflows.Where(w => { return w.Id == workflowId; }).FirstOrDefault();
@@ -665,7 +665,7 @@ namespace SelleZo.Sequence.Deployment
                             // false result nothing is imported and the failure is reported through
                             // the ImportCompleted handler with a null sender, which maps to "the
                             // package" in the trace, before the exception is thrown.
-                            if (VefiryImportMode(importDefinition.WorkflowId, importDefinition.ImportType))
+                            if (VerifyImportMode(importDefinition.WorkflowId, importDefinition.ImportType))
                             {
                                 TimeSpan transactionTimeout = TimeSpan.FromSeconds(timeout);
 

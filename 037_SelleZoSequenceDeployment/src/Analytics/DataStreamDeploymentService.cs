@@ -335,7 +335,7 @@ namespace SelleZo.Sequence.Deployment.Analytics
                             // The import mode must agree with whether the dashboard suite already
                             // exists; otherwise the import is refused before any transaction
                             // starts.
-                            if (VefiryImportMode(importDefinition.DataStreamId, importDefinition.ImportType))
+                            if (VerifyImportMode(importDefinition.DataStreamId, importDefinition.ImportType))
                             {
                                 var transactionTimeout = TimeSpan.FromSeconds(timeOut);
 
@@ -425,7 +425,7 @@ namespace SelleZo.Sequence.Deployment.Analytics
         /// type except RestoreFrom; an existing suite accepts RestoreFrom or IgnoreIfExists and
         /// rejects every other type.
         /// </summary>
-        private bool VefiryImportMode(Guid dataStreamId, DataStreamImportType importType)
+        private bool VerifyImportMode(Guid dataStreamId, DataStreamImportType importType)
         {
             var definitionService = Engine.GetServiceWithCheck<IDataStreamDefinitionService>();
             DataStream dataStream = null;

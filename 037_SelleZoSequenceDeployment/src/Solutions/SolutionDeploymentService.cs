@@ -234,7 +234,7 @@ namespace SelleZo.Sequence.Deployment.Solutions
 						// 1200 gives 1200. The ambient transaction may still limit this to
 						// TransactionManager.MaximumTimeout.
 						double timeoutSeconds = Math.Max(SolutionDeploymentService.MinImportTimeOut, ConfigUtil.GetDatabase().CommandTimeout);
-						if (!this.VefiryImportMode(solutionImportDefinition.SolutionId, solutionImportDefinition.ImportType))
+						if (!this.VerifyImportMode(solutionImportDefinition.SolutionId, solutionImportDefinition.ImportType))
 						{
 							throw DeploymentThrowUtil.DeploymentException("Incorrect import mode.");
 						}
@@ -628,7 +628,7 @@ namespace SelleZo.Sequence.Deployment.Solutions
 			return result;
 		}
 
-		private bool VefiryImportMode(Guid solutionId, SolutionImportType importType)
+		private bool VerifyImportMode(Guid solutionId, SolutionImportType importType)
 		{
 			IWorkflowDefinitionService serviceWithCheck = base.Engine.GetServiceWithCheck<IWorkflowDefinitionService>();
 			Solution solution = null;
