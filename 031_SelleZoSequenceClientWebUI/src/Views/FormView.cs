@@ -694,16 +694,16 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
 
                     if (this.IsSubForm)
                     {
-                        SubformField currentSubFrom;
+                        SubformField currentSubForm;
                         // Each comma-separated name leads one level deeper, compared without
-                        // regard to case. An unknown name makes currentSubFrom null and throws
+                        // regard to case. An unknown name makes currentSubForm null and throws
                         // here, while ResolveSubformField returns null in that case.
                         string[] subFormFieldNames = this.SubFormHierarchy.Split(',');
                         for (int i = 0; i < subFormFieldNames.Length; i++)
                         {
                             string fieldName = subFormFieldNames[i];
-                            currentSubFrom = form.Fields.OfType<SubformField>().FirstOrDefault(sbf => string.Compare(sbf.Name, fieldName, StringComparison.InvariantCultureIgnoreCase) == 0);
-                            form = currentSubFrom.Subform;
+                            currentSubForm = form.Fields.OfType<SubformField>().FirstOrDefault(sbf => string.Compare(sbf.Name, fieldName, StringComparison.InvariantCultureIgnoreCase) == 0);
+                            form = currentSubForm.Subform;
                         }
                     }
 
@@ -722,22 +722,22 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             if (activity != null)
             {
                 Form form = activity.Form;
-                SubformField currentSubFrom = null;
+                SubformField currentSubForm = null;
                 string[] subFormFieldNames = this.SubFormHierarchy.Split(',');
                 for (int i = 0; i < subFormFieldNames.Length; i++)
                 {
                     string fieldName = subFormFieldNames[i];
-                    currentSubFrom = form.Fields.OfType<SubformField>().FirstOrDefault(sbf => string.Compare(sbf.Name, fieldName, StringComparison.InvariantCultureIgnoreCase) == 0);
+                    currentSubForm = form.Fields.OfType<SubformField>().FirstOrDefault(sbf => string.Compare(sbf.Name, fieldName, StringComparison.InvariantCultureIgnoreCase) == 0);
 
-                    if (currentSubFrom == null)
+                    if (currentSubForm == null)
                     {
                         return null;
                     }
 
-                    form = currentSubFrom.Subform;
+                    form = currentSubForm.Subform;
                 }
 
-                return currentSubFrom;
+                return currentSubForm;
             }
 
             return null;
@@ -1047,13 +1047,13 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             td1.ID = "cellMultipleForm1";
             td1.VAlign = "top";
 
-            HtmlGenericControl massageWrapperDiv = new HtmlGenericControl("div");
-            massageWrapperDiv.ID = "MultipleFormDiv";
-            massageWrapperDiv.Style.Add("text-align", "center");
+            HtmlGenericControl formWrapperDiv = new HtmlGenericControl("div");
+            formWrapperDiv.ID = "MultipleFormDiv";
+            formWrapperDiv.Style.Add("text-align", "center");
 
-            massageWrapperDiv.Controls.Add(this.renderForm);
+            formWrapperDiv.Controls.Add(this.renderForm);
 
-            td1.Controls.Add(massageWrapperDiv);
+            td1.Controls.Add(formWrapperDiv);
             tr1.Cells.Add(td1);
             table.Rows.Add(tr1);
 
@@ -1206,7 +1206,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             UIExtensions.RegisterControlOnClient(this, this.btnContinue);
 
             this.Page.ClientScript.RegisterClientScriptBlock(typeof(Page), "multipleFormDiv" + this.UniqueID,
-                  "var multipleForm='" + massageWrapperDiv.ClientID + "';var tableForm='" + table.ClientID + "';" + "var rowMultipleForm='" + AntiXss.JavaScriptEncode(rowMultipleFormID, false) + "';", true);
+                  "var multipleForm='" + formWrapperDiv.ClientID + "';var tableForm='" + table.ClientID + "';" + "var rowMultipleForm='" + AntiXss.JavaScriptEncode(rowMultipleFormID, false) + "';", true);
         }
 
         private void Invalidate()
