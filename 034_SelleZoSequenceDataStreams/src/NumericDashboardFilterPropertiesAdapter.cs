@@ -5,7 +5,7 @@ using SelleZo.Sequence.DataStreams.ComponentModel;
 namespace SelleZo.Sequence.DataStreams
 {
     /// <summary>
-    /// The properties adapter of the "Number" filter category (<see cref="NumericDashboardFilter"/>), written from the
+    /// The properties adapter of the "Number" filter category (<see cref="NumericDashboardFilter"/>), for the
     /// designer's number filter editor (035), which reads and writes the filter's number type under
     /// <see cref="NumericEntityTypeKindKey"/>. Built like the date and combo box adapters.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace SelleZo.Sequence.Forms.Web.UI.Controls
 {
-    // The forms grid's columns, as GridCheckBoxColumn is: written from their callers (039's table views;
-    // the drop-down and masked columns from 051's column converters).
+    // The forms grid's columns, as GridCheckBoxColumn is, used by 039's table views
+    // (the drop-down and masked columns by 051's column converters).
 
     public class GridBoundColumn : SelleZo.Rad.Web.UI.GridBoundColumn
     {

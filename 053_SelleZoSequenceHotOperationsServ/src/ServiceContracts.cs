@@ -1,5 +1,5 @@
-// The service contracts of the hot operations web services, written from the services that
-// implement them (the team member's contract, ITeamMemberTasksService, is the pattern): every
+// The service contracts of the hot operations web services that the services
+// implement (the team member's contract, ITeamMemberTasksService, is the pattern): every
 // operation is a JSON call, lists take POST and the toolbar and columns GET; the second GetData
 // of a contract and the parameterless GetColumns get their own operation names, as WCF asks.
 using System;

@@ -3,8 +3,8 @@ using SelleZo.Sequence.Views;
 
 namespace SelleZo.Sequence.HotOperations.Views
 {
-    // The settings of the hot operations views, written from the data providers that read them
-    // and the services that fill them.
+    // The settings of the hot operations views, which the data providers read
+    // and the services fill.
 
     /// <summary>
     /// A view of one hot operations solution: its solution and workflow space, and the variables

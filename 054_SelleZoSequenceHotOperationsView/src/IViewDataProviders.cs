@@ -6,7 +6,7 @@ using SelleZo.Sequence.Views;
 namespace SelleZo.Sequence.HotOperations.Views.Data
 {
     // The data providers of the hot operations views, as the engine's persistence section lists
-    // them; written from the providers that implement them.
+    // them.
 
     public interface IHotCasesViewDataProvider : IDataProvider
     {

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace SelleZo.Sequence.Jobs.Distribution
 {
     /// <summary>
-    /// Orders stations (the one that can lead comes first) and tells them apart; written from its
-    /// callers and its default implementation, DefaultStationDetailsIdComparer.
+    /// Orders stations (the one that can lead comes first) and tells them apart; its default
+    /// implementation is DefaultStationDetailsIdComparer.
     /// </summary>
     public interface IStationDetailsComparer : IComparer<IStationDetails>, IEqualityComparer<IStationDetails>
     {

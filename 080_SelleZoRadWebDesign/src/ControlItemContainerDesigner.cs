@@ -9,8 +9,8 @@ using SelleZo.Rad.Web.UI;
 namespace SelleZo.Rad.Web.Design
 {
     /// <summary>
-    /// Base designer of the controls that hold a list of items (list box, combo box). Written from
-    /// its callers: the list box designer names the container and its items, says which items offer
+    /// Base designer of the controls that hold a list of items (list box, combo box). The
+    /// list box designer names the container and its items, says which items offer
     /// templates and gives the action list that this designer adds to the smart tag; it shadows
     /// control properties with its own through <see cref="CreateProperty"/>.
     /// </summary>

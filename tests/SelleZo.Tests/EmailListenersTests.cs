@@ -519,7 +519,7 @@ namespace SelleZo.Tests
 		}
 
 		/// <summary>
-		/// Registers the Service Bus listener command with the host (no part holds a component for it).
+		/// Registers the Service Bus listener command with the host, which has no component for it.
 		/// </summary>
 		public sealed class ServiceBusCommandsComponentFactory : JobHostComponentFactory
 		{

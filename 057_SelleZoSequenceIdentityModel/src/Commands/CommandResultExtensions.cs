@@ -9,8 +9,7 @@ namespace SelleZo.Sequence.IdentityModel.Commands
 
     /// <summary>
     /// Carries out a command's result: the local session it starts or ends, and the response it
-    /// describes. (No part holds this type; written from its caller, the SAML module, and the trace
-    /// helpers it left unused.)
+    /// describes, for the SAML module.
     /// </summary>
     internal static class CommandResultExtensions
     {

@@ -14,7 +14,7 @@ namespace SelleZo.Sequence.IdentityModel.Saml2
     /// here is the certificate the assertion embeds; the issuer name is the one the assertion states,
     /// and the audiences allowed are the federation configuration's. The framework's handler is reached
     /// only when this one is first used, so a runtime without it (Mono) fails at that point and not
-    /// before. (No part holds this type; written from its caller, the assertion consumer.)
+    /// before. The assertion consumer uses it.
     /// </summary>
     internal class Saml2PSecurityTokenHandler
     {

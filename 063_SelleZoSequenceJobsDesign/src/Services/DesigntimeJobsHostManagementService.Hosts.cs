@@ -6,7 +6,6 @@ using SelleZo.Sequence.Data;
 namespace SelleZo.Sequence.Jobs.Design.Services
 {
     // The job hosts, read from the JobHosts query of the jobs data model (sys.internal:Jobs).
-    // Written from their callers in DesigntimeJobsHostManagementService.cs.
     public sealed partial class DesigntimeJobsHostManagementService
     {
         private IList<JobHostConfiguration> GetJobHostConfigurations()

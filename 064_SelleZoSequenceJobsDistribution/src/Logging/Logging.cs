@@ -6,7 +6,7 @@ using System.Linq;
 namespace SelleZo.Sequence.Logging
 {
     /// <summary>
-    /// Named loggers of the jobs distribution and its users (written from their callers): a station,
+    /// Named loggers of the jobs distribution and its users: a station,
     /// worker or redirect job asks the host for an ILoggerFactory and makes a logger that carries the
     /// station's metadata with every entry.
     /// </summary>

@@ -8,8 +8,8 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
 
 	/// <summary>
 	/// The page of employees the available list shows: the rows of the "Employees" query of the sys:Employees model
-	/// whose name contains the search text (any case), in name order; the count covers every match. Written from its
-	/// caller (the available members' refresh).
+	/// whose name contains the search text (any case), in name order; the count covers every match. The available members'
+	/// refresh reads it.
 	/// </summary>
 	public partial class AddRolesInGroup
 	{

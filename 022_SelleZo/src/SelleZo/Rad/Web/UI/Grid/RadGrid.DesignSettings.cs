@@ -3,7 +3,7 @@ namespace SelleZo.Rad.Web.UI
     /// <summary>
     /// The grid-level switches that the grid's smart tag (080's RadGridActionList) reads and sets:
     /// filtering by column (the master table's setting), the group panel, and the automatically
-    /// generated edit and delete columns. Written from their callers.
+    /// generated edit and delete columns.
     /// </summary>
     public partial class RadGrid
     {

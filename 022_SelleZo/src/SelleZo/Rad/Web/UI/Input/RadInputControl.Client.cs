@@ -32,8 +32,8 @@ namespace SelleZo.Rad.Web.UI
     }
 
     /// <summary>
-    /// The text an empty input shows, the side of its button and its client events. Written from
-    /// its callers (039's search boxes and expression pickers).
+    /// The text an empty input shows, the side of its button and its client events, as
+    /// 039's search boxes and expression pickers set them.
     /// </summary>
     public abstract partial class RadInputControl
     {

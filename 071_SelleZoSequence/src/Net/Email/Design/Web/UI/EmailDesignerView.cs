@@ -10,7 +10,6 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
     /// A designer view of the e-mail activity's message, as the message designer view is for a message:
     /// the activity is the host's element, the message the one of the e-mail editor the view sits in.
     /// SaveTo(EmailMessage) saves what the view holds into a message (the editor calls it on each view).
-    /// Written from the views that derive from it.
     /// </summary>
     public class EmailDesignerView : ActivityDesignerView
     {

@@ -8,8 +8,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
     /// as the message editor is for a message's: the views find it among their parents and read the
     /// message from it. The message is asked of the page through EmailMessageNeeded the first time it
     /// is read in a request (the e-mail wizards hand the activity's own message). SaveTo saves what each
-    /// view inside the container holds into a message, in the views' order. Written from the pages
-    /// that use it.
+    /// view inside the container holds into a message, in the views' order.
     /// </summary>
     public class EmailEditor : Control, INamingContainer
     {

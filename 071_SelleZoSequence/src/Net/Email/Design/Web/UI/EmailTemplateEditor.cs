@@ -12,7 +12,7 @@ namespace SelleZo.Sequence.Net.Email.Design.Web.UI
 {
     /// <summary>
     /// Editor for one e-mail template (name and template text) of the e-mail templates table, on the
-    /// add and update pages of that table; written from those pages, after the SMTP connection editor.
+    /// add and update pages of that table, like the SMTP connection editor.
     /// The update page hands a copy of the stored definition; with none the editor adds a new template.
     /// The definition is kept in view state so it survives postbacks.
     /// </summary>
