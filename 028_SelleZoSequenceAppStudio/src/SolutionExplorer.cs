@@ -58,8 +58,7 @@ namespace SelleZo.Sequence.AppStudio
                 if (status.IsCheckedOut)
                 {
                     // Only the current user's own checkout counts as CheckOut; a checkout by
-                    // anyone else reads as LockedForCheckOut. The cast assumes the page is a
-                    // SecuredSequencePageBase.
+                    // anyone else reads as LockedForCheckOut.
                     if (status.CheckedOutByUserId == SequencePage.CurrentUser.UserId)
                     {
                         return SourceControlStatus.CheckOut;

@@ -1,8 +1,7 @@
 namespace SelleZo.Sequence.Forms.Web.UI.Controls
 {
     /// <summary>
-    /// The forms' label: the web control library's label under the forms' controls namespace
-    /// (039's activity editors cast it to RadLabel).
+    /// The forms' label: the web control library's label under the forms' controls namespace.
     /// </summary>
     public class Label : global::SelleZo.Rad.Web.UI.RadLabel
     {

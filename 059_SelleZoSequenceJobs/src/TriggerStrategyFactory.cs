@@ -3,8 +3,8 @@ namespace SelleZo.Sequence.Jobs
     using System;
 
     /// <summary>
-    /// Gives the job scheduler the strategy of a job's trigger, after the
-    /// trigger contracts. A strategy answers DateTime.MinValue when there is no run. Times are local,
+    /// Gives the job scheduler the strategy of a job's trigger, one for each
+    /// kind of trigger. A strategy answers DateTime.MinValue when there is no run. Times are local,
     /// as the scheduler compares them with DateTime.Now.
     /// </summary>
     internal static class TriggerStrategyFactory

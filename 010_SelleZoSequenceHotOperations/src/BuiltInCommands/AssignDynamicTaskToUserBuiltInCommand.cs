@@ -48,8 +48,6 @@ namespace SelleZo.Sequence.HotOperations.BuiltInCommands
             // executor cannot be resolved.
             DiagnosticUtility.TraceAssignDynamicTaskToUserBuildInCommandExecuting(solution.Name, request.GroupId, request.UserId, request.DynamicTaskId);
 
-            // The engine is cast to IServiceProviderEx; the cast throws if the engine does not
-            // implement it.
             var runtime = context.WorkflowInstance.Engine.GetService<IHotOperationRuntime>();
             var service = runtime.GetExecutor(solution.Id);
             // Starts empty so the failure check after the try still works.

@@ -6,7 +6,7 @@ namespace SelleZo.Sequence.Expressions
 {
     /// <summary>
     /// The runtime functions the designer lists in its functions tree, grouped by their category
-    /// (a key of this assembly's resources). The designer's functions tree calls them, and the
+    /// (a key of this assembly's resources). The designer's functions tree lists them, and the
     /// table pages' LINQ filters call ToGuid on a column.
     /// </summary>
     public static class RuntimeFuncs

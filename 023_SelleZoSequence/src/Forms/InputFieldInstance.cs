@@ -55,8 +55,7 @@ namespace SelleZo.Sequence.Forms
 		/// </summary>
 		public FormField Field
 		{
-			// Throws if the owner has not been set; the cast fails if the owner returns something
-			// other than a FormField.
+			// Throws if the owner has not been set.
 			get { return this.owner.GetField(this.name); }
 		}
 

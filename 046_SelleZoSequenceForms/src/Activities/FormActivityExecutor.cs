@@ -50,8 +50,8 @@ namespace SelleZo.Sequence.Forms.Activities
         /// <returns>A new data context manager.</returns>
         public DataContextManager CreateDataManager()
         {
-            // Passes this executor so the manager can submit; the double cast compiles for any
-            // activity type and throws at runtime if it is not a form.
+            // Passes this executor so the manager can submit; the cast to IFormDefinition
+            // throws at runtime if the activity is not a form.
             return new FormActivityDataContextManager(
                 ((IFormDefinition)this.ActivityInstance.Activity).DataModel,
                 this);

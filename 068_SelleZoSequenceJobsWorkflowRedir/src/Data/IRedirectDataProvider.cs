@@ -5,7 +5,7 @@ using SelleZo.Sequence.Data;
 namespace SelleZo.Sequence.Jobs.WorkflowRedirect.Data
 {
     /// <summary>
-    /// The redirect job's store, which SynchronizationTracker reads: the workflow instances to
+    /// The redirect job's store, which SynchronizationTracker reads and updates: the workflow instances to
     /// redirect, page by page, and the date of the last finished redirection of a work-batch
     /// provider. 082's SelleZo.Sequence.WindowsServices.BRS.Data.RedirectDataProvider implements it
     /// (SQL Server: SqlRedirectDataProvider, the background runtime service's store); the engine's

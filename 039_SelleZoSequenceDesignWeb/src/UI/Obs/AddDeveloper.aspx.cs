@@ -160,7 +160,6 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
 
         protected void OnDataContextManagerCreating(object sender, DataManagerControlEventArgs e)
         {
-            // Engine must implement IServiceProviderEx.
             var service = Engine.GetService<IEntityDataModelService>();
             EntityDataModel model = service.GetDataModel(EntityNamespace);
             e.DataContextManager = new TableDataContextManager(model, Engine);

@@ -209,8 +209,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Tables
                 if (EntityQueryPage.EntityQuery.DataSource.TypeKind != EntityDataSourceTypeKind.Table)
                     return false;
 
-                // This cast assumes every LinqDataSourceDefinition found here is a
-                // DbTableDataSourceDefinition. It only runs when the data source kind is Table.
+                // It only runs when the data source kind is Table.
                 var dataSource = EntityQueryPage.EntityQuery.Container.Model.DataModel.DataSources[EntityQueryPage.EntityQuery.DataSource.Name.LocalName] as LinqDataSourceDefinition;
                 if (dataSource == null)
                     return false;

@@ -44,7 +44,7 @@ namespace SelleZo.Sequence.Web.UI.Design
 
 			private EntityDataSourceDesignerBase Designer
 			{
-				// Assumes the adapter for Instance is an HtmlControlDesignerAdapter. The "as"
+				// Throws when Instance has no adapter. The "as"
 				// yields null when its designer is not an EntityDataSourceDesignerBase.
 				get { return ControlDesignerAdapter.GetControlDesignerAdapter(Instance).ControlDesigner as EntityDataSourceDesignerBase; }
 			}

@@ -39,8 +39,6 @@ namespace SelleZo.Sequence.Dynamic.ComponentModel
 
 		public override object GetValue(object component)
 		{
-			// The binding must be a NamedTypeBinding; any other kind throws an
-			// InvalidCastException here.
 			TypeBinding tb = binding.TypeBinding;
 			// Empty text, and converters that cannot read strings, both give null rather than a
 			// default value.
