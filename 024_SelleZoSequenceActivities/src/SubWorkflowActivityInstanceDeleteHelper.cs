@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using SelleZo.Sequence.Runtime;
 
 namespace SelleZo.Sequence.Activities

@@ -9,7 +9,6 @@ using SelleZo.Sequence.Design.Web.UI.WebControls;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.Design.Web.UI.WebControls.Telerik;
 using System.Linq;
-using SelleZo.Sequence.Data;
 
 namespace SelleZo.Sequence.Analytics.Design
 {

@@ -1,7 +1,6 @@
 namespace SelleZo.Sequence.DataStreams.Design
 {
     using SelleZo.Sequence.Design.Web.UI;
-    using SelleZo.Sequence.Runtime;
     using SelleZo.Sequence.Security;
     using System;
 

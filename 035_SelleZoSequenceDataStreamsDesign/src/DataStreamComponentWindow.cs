@@ -5,7 +5,6 @@ using SelleZo.Sequence.Design.Web;
 using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Design.Web.ComponentModel;
 using SelleZo.Sequence.Design.Web.Services;
-using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security;
 
 namespace SelleZo.Sequence.DataStreams.Design

@@ -2,8 +2,6 @@ namespace SelleZo.Sequence.Forms.Web.UI.Design.Controls
 {
     using SelleZo.Sequence.Web.UI;
     using Sequence.Forms.Web.UI.Controls;
-    // The Rad grid's bound column: the forms grid's bound, date-time and masked columns all derive from it.
-    using GridBoundColumn = SelleZo.Rad.Web.UI.GridBoundColumn;
     using System;
     using System.ComponentModel.Design;
     using System.Globalization;

@@ -2,7 +2,6 @@ using SelleZo.Sequence;
 using SelleZo.Rad.Web.UI;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using System.Drawing.Design;
 using System.Linq;
 using System.Text;
 using System.Web.UI;

@@ -14,7 +14,6 @@ using StackOverflowException = System.StackOverflowException;
 using OutOfMemoryException = System.OutOfMemoryException;
 using ThreadAbortException = System.Threading.ThreadAbortException;
 using AccessViolationException = System.AccessViolationException;
-using SelleZo.Sequence.Configuration;
 using SelleZo.Sequence.Diagnostics;
 using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Utility;

@@ -1,5 +1,4 @@
 using SelleZo.Sequence.DataStreams.Runtime;
-using SelleZo.Sequence.Runtime;
 using System;
 using System.Threading;
 

@@ -6,7 +6,6 @@ using SelleZo.Sequence.Design.Web.UI;
 using SelleZo.Sequence.Design.Web.UI.Security;
 using SelleZo.Sequence.Design.Web.UI.Security.Controls;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
-using SelleZo.Sequence.Runtime;
 using SelleZo.Sequence.Security.AccessControl;
 using SelleZo.Sequence.Utility;
 using SelleZo.Sequence.ComponentModel;

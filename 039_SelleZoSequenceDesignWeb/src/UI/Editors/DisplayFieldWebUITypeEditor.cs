@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
-using SelleZo.Sequence.Expressions;
 
 namespace SelleZo.Sequence.Design.Web.UI.Editors
 {

@@ -16,7 +16,6 @@ using SelleZo.Sequence.Design.Web.UI.Messaging;
 using SelleZo.Sequence.Design.Web.UI.Messaging.Editors;
 using SelleZo.Sequence.Design.Web.UI.Messaging.Editors.Generators;
 using SelleZo.Sequence.Design.Web.UI.WebControls;
-using SelleZo.Sequence.Expressions;
 using SelleZo.Sequence.Forms.Web.UI.Controls;
 using Button = SelleZo.Sequence.Forms.Web.UI.Controls.Button;
 using Label = System.Web.UI.WebControls.Label;
