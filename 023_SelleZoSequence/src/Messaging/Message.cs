@@ -219,7 +219,6 @@ namespace SelleZo.Sequence.Messaging
 
         private HashSet<RecipientCreationResult> CalculateRuntimeRecipients(IWorkflowEngine engine, WorkflowInstance workflowInstance, ActivityInstance activityInstance, int? exceptRecipientId)
         {
-            IServiceProviderEx provider = engine;
             var result = new HashSet<RecipientCreationResult>();
 
             foreach (RecipientSet recipientSet in Recipients)
@@ -230,10 +229,10 @@ namespace SelleZo.Sequence.Messaging
                 }
 
                 // A behavior that calculates the recipients itself replaces those of the set.
-                IEnumerable<RecipientCreationResult> recipients = OnCalculateRecipients(provider, recipientSet.MessageBehaviorType)
+                IEnumerable<RecipientCreationResult> recipients = OnCalculateRecipients(engine, recipientSet.MessageBehaviorType)
                     ?? recipientSet.Recipients.SelectMany(r => r.CreateRecipients(workflowInstance, activityInstance, engine)).ToList();
 
-                recipients = OnBeforeRecipientsAdded(provider, recipients, recipientSet.MessageBehaviorType, exceptRecipientId);
+                recipients = OnBeforeRecipientsAdded(engine, recipients, recipientSet.MessageBehaviorType, exceptRecipientId);
                 result.UnionWith(recipients.Where(r => r.UserId != exceptRecipientId));
             }
 

@@ -270,7 +270,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
 
                 if (result.Count > 0)
                 {
-                    var row = (IDataRow)((IList)result)[0];
+                    var row = (IDataRow)result[0];
 
                     args.GroupsTab.Text = string.Format("Groups ({0})", row["NumberOfGroupRoleAssignments"]);
                     args.UsersTab.Text = string.Format("Users ({0})", row["NumberOfUserRoleAssignments"]);

@@ -1143,9 +1143,8 @@ $(""#" + this.EntityModelClientName + @""").val(" + SelleZo.Sequence.Web.Utility
         private void SelectTypeKind(DropDownList typeDropDownList, EntityTypeKind typeKind) {
             if (!typeDropDownList.TrySetSelectedValue(typeKind.ToString())) {
                 if (Enum.IsDefined(typeof(EntityTypeKind), typeKind)) {
-                    EntityTypeKind tk = typeKind;
-                    if (Utils.GetBrowsableValue(tk)) {
-                        ListItem item = new ListItem(Utils.GetEnumValueDescription(tk), tk.ToString());
+                    if (Utils.GetBrowsableValue(typeKind)) {
+                        ListItem item = new ListItem(Utils.GetEnumValueDescription(typeKind), typeKind.ToString());
                         item.Selected = true;
                         typeDropDownList.Items.Add(item);
                     }
