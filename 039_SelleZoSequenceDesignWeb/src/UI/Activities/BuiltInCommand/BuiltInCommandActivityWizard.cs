@@ -21,7 +21,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
     public class BuiltInCommandActivityWizard : ActivityWizardView, SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand.IBuiltInCommandActivityWizard
     {
         private const int CommandSelectionPageIndex = 1;
-        private const int MethodBindingPageIndex = 2;
+        internal const int MethodBindingPageIndex = 2;
 
         private BuiltInCommandActivityWizardHelper helper;
         private bool eventsAttached = false;

@@ -117,11 +117,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.BuiltInCommand
         #region Private methods
         private void OnWizardNextButtonClick(object sender, WebControls.WizardFormNavigationEventArgs e)
         {
-            // Index 2 is the binding page; its title carries the chosen command name, for example
+            // The binding page's title carries the chosen command name, for example
             // "X - Input Parameter Bindings".
-            if (e.NextPageIndex == 2)
+            if (e.NextPageIndex == BuiltInCommandActivityWizard.MethodBindingPageIndex)
             {
-                wizard.Wizard.TemplatedPages[2].Title = wizard.SelectorView.SelectedCommandName + " - Input Parameter Bindings";
+                wizard.Wizard.TemplatedPages[BuiltInCommandActivityWizard.MethodBindingPageIndex].Title = wizard.SelectorView.SelectedCommandName + " - Input Parameter Bindings";
             }
         }
         void OnMethodBindingRetrieveRuntime(object sender, SelleZo.Sequence.Design.Web.UI.Expressions.RetrieveExpressionArgumentsEventArgs e)
