@@ -40,7 +40,7 @@ namespace SelleZo.Sequence.Studio
         /// <summary>
         /// Represents the NodeType of Workspce Table Container
         /// </summary>
-        internal static readonly Guid WorkspaceTableContainereNodeTypeId = new Guid("7A5A1EE0-CE2D-4A9F-8740-B73EB6ECD537");        
+        internal static readonly Guid WorkspaceTableContainerNodeTypeId = new Guid("7A5A1EE0-CE2D-4A9F-8740-B73EB6ECD537");        
 
         /// <summary>
         /// Represents the NodeType of a Root Workspace

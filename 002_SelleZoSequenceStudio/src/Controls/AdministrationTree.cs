@@ -217,7 +217,7 @@ namespace SelleZo.Sequence.Studio.Controls
                     return new WorkflowSpaceNode(workflowSpace, categoryId);
                 }
             }
-            else if (nodeType == Cm.WorkspaceTableContainereNodeTypeId)
+            else if (nodeType == Cm.WorkspaceTableContainerNodeTypeId)
             {
                 var workflowSpaceId = GetAttributeValue<Guid>(attributes, "WorkflowSpaceId");
                 WorkflowSpace workflowSpace;
@@ -812,7 +812,7 @@ namespace SelleZo.Sequence.Studio.Controls
 
             protected internal override Guid NodeType
             {
-                get { return Cm.WorkspaceTableContainereNodeTypeId; }
+                get { return Cm.WorkspaceTableContainerNodeTypeId; }
             }
 
             protected override void RenderContents(HtmlTextWriter writer)

@@ -13,7 +13,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
     /// </summary>
     internal sealed class DashboardFilterComponentFactory : IDashboardFilterComponentFactory
     {
-        private static ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>> filtersfactoryCache = new ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>>();
+        private static ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>> filtersFactoryCache = new ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>>();
 
         private static ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>> adaptersFactoryCache = new ConcurrentDictionary<string, ICompiledComponentFactory<IDashboardFilterFactoryComponent>>();
 
@@ -50,7 +50,7 @@ namespace SelleZo.Sequence.DataStreams.Runtime
             var filterType = DashboardFilterComponentFactoryTypeConverter<DashboardFilter>.GetType(descriptor);
             // Filter factories are keyed by CLR type name, while adapter factories are keyed by
             // metadata type name. Each call returns a new component instance.
-            return filtersfactoryCache.GetOrAdd(filterType.Name, 
+            return filtersFactoryCache.GetOrAdd(filterType.Name, 
                     _ => CreateDashboardFilterComponentFactory(filterType))
                     .CreateFactoryComponent();
         }

@@ -59,7 +59,7 @@ namespace SelleZo.Sequence.DataStreams.Utility
             return new InvalidOperationException(Rs.ExCannotDuplicateNotPersistedDataStream);
         }
 
-        internal static Exception DataViewHandlerFactoryTypeCanotBeResolved(Type dataViewType)
+        internal static Exception DataViewHandlerFactoryTypeCannotBeResolved(Type dataViewType)
         {
             return new InvalidOperationException("ExDataViewHandlerFactoryTypeCanotBeResolved");
         }

@@ -14,7 +14,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
         private AdditionalYAxes additionalYAxes;
 
         private ListBox lbAdditionalYAxes;
-        private AxisY currentAdditinalYAxis;
+        private AxisY currentAdditionalYAxis;
 
         public HtmlChartYAxisPage()
         {
@@ -57,13 +57,13 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
 
             if(lbAdditionalYAxes.SelectedIndex > -1)
             {
-                currentAdditinalYAxis = GetSelectedAdditinalYAxis();
-                PopulateAdditinalYAxisProertyFields();
+                currentAdditionalYAxis = GetSelectedAdditionalYAxis();
+                PopulateAdditionalYAxisPropertyFields();
                 EnableAdditionalYAxesPropertiesFields(true);
             }
             else
             {
-                currentAdditinalYAxis = null;
+                currentAdditionalYAxis = null;
                 ClearAdditionalYAxesFields();
                 EnableAdditionalYAxesPropertiesFields(false);
             }
@@ -99,22 +99,22 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
             txt_AdditionalYAxis_AxisCrossingValue.Text = "";
         }
 
-        private void PopulateAdditinalYAxisProertyFields()
+        private void PopulateAdditionalYAxisPropertyFields()
         {
-            if(currentAdditinalYAxis != null)
+            if(currentAdditionalYAxis != null)
             {
                 // A null Visible value shows as unchecked.
-                if(currentAdditinalYAxis.Visible.GetValueOrDefault() == true)
+                if(currentAdditionalYAxis.Visible.GetValueOrDefault() == true)
                     chb_AdditionalYAxis_Visible.Checked = true;
                 else
                     chb_AdditionalYAxis_Visible.Checked = false;
 
-                chb_AdditionalYAxis_Reversed.Checked = currentAdditinalYAxis.Reversed;
-                txt_AdditionalYAxis_Name.Text = currentAdditinalYAxis.Name;
-                txt_AdditionalYAxis_MaxValue.Text = currentAdditinalYAxis.MaxValue.ToString();
-                txt_AdditionalYAxis_MinValue.Text = currentAdditinalYAxis.MinValue.ToString();
-                txt_AdditionalYAxis_Step.Text = currentAdditinalYAxis.Step.ToString();
-                txt_AdditionalYAxis_AxisCrossingValue.Text = currentAdditinalYAxis.AxisCrossingValue.ToString();
+                chb_AdditionalYAxis_Reversed.Checked = currentAdditionalYAxis.Reversed;
+                txt_AdditionalYAxis_Name.Text = currentAdditionalYAxis.Name;
+                txt_AdditionalYAxis_MaxValue.Text = currentAdditionalYAxis.MaxValue.ToString();
+                txt_AdditionalYAxis_MinValue.Text = currentAdditionalYAxis.MinValue.ToString();
+                txt_AdditionalYAxis_Step.Text = currentAdditionalYAxis.Step.ToString();
+                txt_AdditionalYAxis_AxisCrossingValue.Text = currentAdditionalYAxis.AxisCrossingValue.ToString();
             }
         }
 
@@ -122,22 +122,22 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
         /// This relies on additionalYAxes and the list box items sharing the same order, so index i
         /// in one is index i in the other.
         /// </summary>
-        private AxisY GetSelectedAdditinalYAxis()
+        private AxisY GetSelectedAdditionalYAxis()
         {
             return additionalYAxes[lbAdditionalYAxes.SelectedIndex];
         }
 
         private void SaveCurrentAdditionalYAxisProperties()
         {
-            if(currentAdditinalYAxis != null)
+            if(currentAdditionalYAxis != null)
             {
-                currentAdditinalYAxis.Visible = chb_AdditionalYAxis_Visible.Checked;
-                currentAdditinalYAxis.Reversed = chb_AdditionalYAxis_Reversed.Checked;
-                currentAdditinalYAxis.Name = txt_AdditionalYAxis_Name.Text;
-                currentAdditinalYAxis.MaxValue = txt_AdditionalYAxis_MaxValue.DecimalValue;
-                currentAdditinalYAxis.MinValue = txt_AdditionalYAxis_MinValue.DecimalValue;
-                currentAdditinalYAxis.Step = txt_AdditionalYAxis_Step.DecimalValue;
-                currentAdditinalYAxis.AxisCrossingValue = txt_AdditionalYAxis_AxisCrossingValue.DecimalValue;
+                currentAdditionalYAxis.Visible = chb_AdditionalYAxis_Visible.Checked;
+                currentAdditionalYAxis.Reversed = chb_AdditionalYAxis_Reversed.Checked;
+                currentAdditionalYAxis.Name = txt_AdditionalYAxis_Name.Text;
+                currentAdditionalYAxis.MaxValue = txt_AdditionalYAxis_MaxValue.DecimalValue;
+                currentAdditionalYAxis.MinValue = txt_AdditionalYAxis_MinValue.DecimalValue;
+                currentAdditionalYAxis.Step = txt_AdditionalYAxis_Step.DecimalValue;
+                currentAdditionalYAxis.AxisCrossingValue = txt_AdditionalYAxis_AxisCrossingValue.DecimalValue;
             }
         }
 
@@ -244,7 +244,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
 
             if (newIndex > 0 && newIndex < lbAdditionalYAxes.Items.Count)
             {
-                AxisY selectedAxis = GetSelectedAdditinalYAxis();
+                AxisY selectedAxis = GetSelectedAdditionalYAxis();
 
                 AdditionalYAxisRemoveAt(index);
                 
@@ -270,7 +270,7 @@ namespace SelleZo.Rad.Web.Design.HtmlChart.WizardForm
 
             if (newIndex > -1)
             {
-                AxisY selectedAxis = GetSelectedAdditinalYAxis();
+                AxisY selectedAxis = GetSelectedAdditionalYAxis();
 
                 AdditionalYAxisRemoveAt(index);
 

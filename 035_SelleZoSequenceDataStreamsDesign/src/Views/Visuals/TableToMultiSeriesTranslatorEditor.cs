@@ -408,7 +408,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             if (row.RowType != DataControlRowType.DataRow) return;
 
             RadComboBox fieldsCombobox = row.FindControl<RadComboBox>("DatasetsComboBox");
-            RadComboBox aggFunctionsComboBox = row.FindControl<RadComboBox>("AggFunctionsComboBox");
+            RadComboBox aggFunctionsCombobox = row.FindControl<RadComboBox>("AggFunctionsComboBox");
             RadComboBox renderCombobox = row.FindControl<RadComboBox>("RenderAsComboBox");
 
             renderCombobox.Visible = Host.Designer.Component is LineColumnChartVisual;
@@ -418,12 +418,12 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 // Field combobox widths are in pixels: 166 or 248 with aggregation on, 248 or 335
                 // with it off, narrower when the render combobox is shown next to it.
                 fieldsCombobox.Width = renderCombobox.Visible ? 166 : 248;
-                aggFunctionsComboBox.Visible = true;
+                aggFunctionsCombobox.Visible = true;
             }
             else
             {
                 fieldsCombobox.Width = renderCombobox.Visible ? 248 : 335;
-                aggFunctionsComboBox.Visible = false;
+                aggFunctionsCombobox.Visible = false;
             }
         }
 

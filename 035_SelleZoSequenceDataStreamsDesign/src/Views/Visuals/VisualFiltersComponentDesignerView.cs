@@ -166,7 +166,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
             bool ShowExpressionTextAndButton = selectedSourceType == VisualSourceType.Expression;
             bool ShowRequestTextAndButton = selectedSourceType == VisualSourceType.Context;
             bool ShowDashboardFilterComboAndButton = selectedSourceType == VisualSourceType.DashboardFilter;
-            bool showNoTextBoxOrComboBox = selectedSourceType == VisualSourceType.None;
+            bool ShowNoTextBoxOrComboBox = selectedSourceType == VisualSourceType.None;
 
             expressionCollectedWhereParamValue.Visible = ShowExpressionTextAndButton;
             // The expression wizard button is shown only to administrators and developers; other
@@ -193,7 +193,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
                 parameterAssignment.Value = String.Empty;
 
             }
-            else if (showNoTextBoxOrComboBox)
+            else if (ShowNoTextBoxOrComboBox)
             {
                 requestCollectedWhereParamValue.Text = String.Empty;
                 parameterAssignment.Value = "null";

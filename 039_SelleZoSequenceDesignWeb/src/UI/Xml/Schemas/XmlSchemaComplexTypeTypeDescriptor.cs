@@ -756,13 +756,13 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		public override object GetValue(object component)
 		{
 			// The schema object must derive from XmlSchemaAnnotated, or the cast throws.
-			XmlSchemaAnnotation schemaObject = ((XmlSchemaAnnotated)((IXmlSchemaObjectTreeNode)component).SchemaObject).Annotation;
-			if (schemaObject == null)
+			XmlSchemaAnnotation annotation = ((XmlSchemaAnnotated)((IXmlSchemaObjectTreeNode)component).SchemaObject).Annotation;
+			if (annotation == null)
 			{
 				return String.Empty;
 			}
 
-			XmlSchemaDocumentation documentation = schemaObject.Items.OfType<XmlSchemaDocumentation>().FirstOrDefault();
+			XmlSchemaDocumentation documentation = annotation.Items.OfType<XmlSchemaDocumentation>().FirstOrDefault();
 			if (documentation == null || documentation.Markup == null || documentation.Markup.Length == 0)
 			{
 				return String.Empty;
