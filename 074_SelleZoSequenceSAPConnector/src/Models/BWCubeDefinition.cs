@@ -373,9 +373,8 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sb.Append("\t\t}\r\n");
 
 
-            // The result collection is its own enumerator, so GetEnumerator returns this same
-            // instance and every enumeration shares one position. The generic GetEnumerator calls
-            // Reset first, so each generic enumeration starts again from the first row.
+            // The result collection is its own enumerator, and GetEnumerator hands back a new
+            // instance over the same rows, so each enumeration starts before the first row.
             sb.AppendFormat("\r\n\t\tpublic class {0} : IEnumerator<{1}>, IEnumerable<{1}>, IListSource\r\n", resultCollectionName, objectName);
             sb.Append("\t\t{\r\n");
             sb.Append("\t\t\tDataRowCollection _rows;\r\n");
@@ -383,7 +382,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sb.AppendFormat("\t\t\t{0} IEnumerator<{0}>.Current\r\n", objectName);
             sb.Append("\t\t\t{\r\n");
-            // Current reads the row at the shared position. Before the first MoveNext, or after
+            // Current reads the row at the enumerator's position. Before the first MoveNext, or after
             // MoveNext has returned false, the index is out of range.
             sb.Append("\t\t\t\tget { return this[_position]; }\r\n");
             sb.Append("\t\t\t}\r\n\r\n");
@@ -408,13 +407,12 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sb.Append("\t\t\tIEnumerator IEnumerable.GetEnumerator()\r\n");
             sb.Append("\t\t\t{\r\n");
-            sb.Append("\t\t\t\treturn (IEnumerator)this;\r\n");
+            sb.AppendFormat("\t\t\t\treturn new {0}(_rows);\r\n", resultCollectionName);
             sb.Append("\t\t\t}\r\n\r\n");
 
             sb.AppendFormat("\t\t\tpublic IEnumerator<{0}> GetEnumerator()\r\n", objectName);
             sb.Append("\t\t\t{\r\n");
-            sb.Append("\t\t\t\tReset();\r\n");
-            sb.AppendFormat("\t\t\t\treturn (IEnumerator<{0}>)this;\r\n", objectName);
+            sb.AppendFormat("\t\t\t\treturn new {0}(_rows);\r\n", resultCollectionName);
             sb.Append("\t\t\t}\r\n\r\n");
 
             sb.Append("\t\t\tpublic bool MoveNext()\r\n");
@@ -455,8 +453,6 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sb.AppendLine("\t\t\t{");
             sb.AppendFormat("\t\t\t\tList<{0}> list = new List<{0}>();", objectName).AppendLine();
             sb.AppendLine();
-            // In GetList, the enumerator is this instance, so GetList moves the shared position to
-            // the end.
             sb.AppendFormat("\t\t\t\tIEnumerator<{0}> e = GetEnumerator();", objectName).AppendLine();
             sb.AppendLine();
             sb.AppendLine("\t\t\t\tif (e != null)");
@@ -597,7 +593,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sb.AppendFormat("\t\t\tImplements IEnumerable(Of {0}), IListSource\r\n\r\n", objectName);
             sb.Append("\t\t\tDim _table As DataTable\r\n");
             // The Visual Basic collection caches the result collection in _rows, so repeated Rows
-            // calls share one enumerator position. The C# output creates a new one each time.
+            // calls return the same collection. The C# output creates a new one each time.
             sb.AppendFormat("\t\t\tDim _rows As {0}\r\n\r\n", resultCollectionName);
 
             sb.Append("\t\t\tPublic ReadOnly Property Table() As DataTable\r\n");
@@ -763,7 +759,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sb.Append("\t\t\tEnd Sub\r\n\r\n");
 
             sb.AppendFormat("\t\t\tPublic Function GetEnumerator() As IEnumerator(Of {0}) Implements IEnumerable(Of {0}).GetEnumerator\r\n", objectName);
-            sb.Append("\t\t\t\tReturn Me\r\n");
+            sb.AppendFormat("\t\t\t\tReturn New {0}(_rows)\r\n", resultCollectionName);
             sb.Append("\t\t\tEnd Function\r\n\r\n");
 
             sb.Append("\t\t\tPublic Function GetEnumerator2() As IEnumerator Implements IEnumerable.GetEnumerator\r\n");
