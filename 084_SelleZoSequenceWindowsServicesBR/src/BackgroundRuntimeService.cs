@@ -236,6 +236,12 @@ namespace SelleZo.Sequence.WindowsServices.BRS
                 Thread.Sleep(new TimeSpan(0, SelleZo.Sequence.WindowsServices.BRS.Configuration.BuiltinThreadsConfigurationSection.Config.Delay, 0));
             }
 
+            // A stop during the delay leaves the custom threads unstarted.
+            if (bAbort)
+            {
+                return;
+            }
+
             try
             {
                 #region Load custom assemblies
