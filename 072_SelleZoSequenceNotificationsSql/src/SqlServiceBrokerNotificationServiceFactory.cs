@@ -14,7 +14,6 @@ namespace SelleZo.Sequence.Notifications.Sql
         private const string defaultContract = "http://sellezo.com/sequence/Notifications/EngineEventNotification";
         private const string defaultMessageType = "http://sellezo.com/sequence/Notifications/EngineEventNotification";
         private readonly Func<NotificationServiceOptions, Guid, string, string, INotificationService> createNotificationServiceDelegate;
-        private bool isDisposed;
 
         private static readonly NotificationServiceConfigurationSection notificationsConfig;
         private static readonly string scope;
@@ -132,6 +131,16 @@ namespace SelleZo.Sequence.Notifications.Sql
         {
             base.OnStopped();
 
+            ReleaseDefaultInstance();
+        }
+
+        private void ReleaseDefaultInstance()
+        {
+            if (defaultInstance == null)
+            {
+                return;
+            }
+
             // The handler is detached before disposal so no event raised during shutdown is
             // forwarded to Receive.
             defaultInstance.Receive -= OnDefaultInstanceReceive;
@@ -152,14 +161,8 @@ namespace SelleZo.Sequence.Notifications.Sql
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            // Cleanup of the default instance runs only on the first call, while it is still held.
-            if (!isDisposed && defaultInstance != null)
-            {
-                defaultInstance.Receive -= OnDefaultInstanceReceive;
-                defaultInstance.Dispose();
-                defaultInstance = null;
-            }
-            isDisposed = true;
+            // Cleanup of the default instance runs only while it is still held.
+            ReleaseDefaultInstance();
         }
         #endregion
     }
