@@ -30,6 +30,16 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         private XmlDocument dataOfChart = null;
         private XmlDocument xmlStructure = null;
         private Chart chart = null;
+
+        /// <summary>
+        /// The suffix of the chart's client variables and div ids: the unique id without
+        /// "ChartControl_", with "$" as "_". For example, "Zone1$ChartControl_Main" gives
+        /// "Zone1_Main", which yields myChartZone1_Main and Zone1_Main_ChartObjectDiv.
+        /// </summary>
+        private string ClientScriptId
+        {
+            get { return UniqueID.Replace("ChartControl_", "").Replace("$", "_"); }
+        }
         #endregion
 
         #region Properties
@@ -622,10 +632,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
                     ChartDescriptionTr.Visible = false;
                 }
 
-                // This id becomes the suffix of the client variables and div ids. "ChartControl_"
-                // is removed and "$" becomes "_". For example, "Zone1$ChartControl_Main" gives
-                // "Zone1_Main", which yields myChartZone1_Main and Zone1_Main_ChartObjectDiv.
-                string controlId = UniqueID.ToString().Replace("ChartControl_", "").Replace("$", "_");
+                string controlId = ClientScriptId;
 
                 StringBuilder script = new StringBuilder();
                 script.AppendFormat("<script type='text/javascript'>{0} ", Environment.NewLine);
@@ -943,9 +950,9 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         /// <param name="chart">The chart.</param>
         private void DrawChart(SelleZo.Sequence.Monitoring.Chart chart)
         {
-            // Must derive the same id as RenderChartControl, because the script it stores names
+            // The same id as RenderChartControl's, because the script it stores names
             // myChart{id} and {id}_ChartObjectDiv.
-            string controlId = UniqueID.ToString().Replace("ChartControl_", "").Replace("$", "_");
+            string controlId = ClientScriptId;
             StringBuilder builder = new StringBuilder();
 
             if (chart.DisplayParameters["BackGroundColor"] != string.Empty)
@@ -1032,7 +1039,7 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
 
                 ChartLegendTr.Style.Add("background-color", legendXml.Attributes["bgColor"].Value);
 
-                string controlId = UniqueID.ToString().Replace("ChartControl_", "").Replace("$", "_");
+                string controlId = ClientScriptId;
                 //Creat Legend Chart
                 builder.AppendFormat("var myGrid{0} = new FusionCharts('{3}Resources/Sequence/Charts/Flash/SSGrid.swf', 'flashGrid{0}', {1} ,document.getElementById('{0}_ChartLegendDiv').height.replace('px',''), '0', '0','{2}');", controlId, gridWidth, legendXml.Attributes["bgColor"].Value, PathUtil.SharedResourcesVirtualPath);
                 builder.AppendFormat("myGrid{0}.setDataXML(\"", controlId);
