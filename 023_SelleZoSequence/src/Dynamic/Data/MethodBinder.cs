@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -235,7 +236,8 @@ namespace SelleZo.Sequence.Dynamic.Data
 			BinderCacheKey key = new BinderCacheKey(readerType, instanceType, expression);
 
 			// Checked again under the lock so two threads never compile and Add the same key; the
-			// first read is unlocked for speed.
+			// first read is unlocked for speed, which the concurrent dictionary allows while another
+			// thread adds.
 			if (!cache.TryGetValue(key, out exp))
 			{
 				lock (cache)
@@ -278,7 +280,7 @@ namespace SelleZo.Sequence.Dynamic.Data
 			{
 				// The cache lives on the method definition, so every binder for the same method
 				// shares compiled expressions.
-				cache = this.MethodDefinition.CompiledMethodState[typeof(MethodBinder)] as Dictionary<BinderCacheKey, SqExpression>;
+				cache = this.MethodDefinition.CompiledMethodState[typeof(MethodBinder)] as ConcurrentDictionary<BinderCacheKey, SqExpression>;
 
 				if (cache == null)
 				{
@@ -286,11 +288,11 @@ namespace SelleZo.Sequence.Dynamic.Data
 					// method definition.
 					lock (this.MethodDefinition.SyncRoot)
 					{
-						cache = this.MethodDefinition.CompiledMethodState[typeof(MethodBinder)] as Dictionary<BinderCacheKey, SqExpression>;
+						cache = this.MethodDefinition.CompiledMethodState[typeof(MethodBinder)] as ConcurrentDictionary<BinderCacheKey, SqExpression>;
 
 						if (cache == null)
 						{
-							cache = new Dictionary<BinderCacheKey, SqExpression>(BinderCacheKeyComparer.Instance);
+							cache = new ConcurrentDictionary<BinderCacheKey, SqExpression>(BinderCacheKeyComparer.Instance);
 							this.MethodDefinition.CompiledMethodState[typeof(MethodBinder)] = cache;
 						}
 					}
