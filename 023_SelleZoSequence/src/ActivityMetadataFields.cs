@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using SelleZo.Sequence.Activities;
 using SelleZo.Sequence.Utility;
 
@@ -12,7 +12,7 @@ namespace SelleZo.Sequence
 	{
 		private readonly Type type;
 
-		private static readonly Dictionary<Type, ActivityMetadataFields> cache = new Dictionary<Type, ActivityMetadataFields>();
+		private static readonly ConcurrentDictionary<Type, ActivityMetadataFields> cache = new ConcurrentDictionary<Type, ActivityMetadataFields>();
 		private static Object lockObject = new Object();
 
 		internal readonly bool IsStartEventActivity;
@@ -50,8 +50,9 @@ namespace SelleZo.Sequence
 		internal static ActivityMetadataFields GetFields(Type type)
 		{
 			ActivityMetadataFields result;
-			// Double-checked lookup: the first read takes no lock, and the second read under the
-			// lock makes sure only one entry is built per type.
+			// Double-checked lookup: the first read takes no lock, which the concurrent dictionary
+			// allows while another thread writes, and the second read under the lock makes sure
+			// only one entry is built per type.
 			if (!cache.TryGetValue(type, out result))
 			{
 				lock (lockObject)
