@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Dynamic;
 using SelleZo.Sequence.Forms;
@@ -75,6 +76,16 @@ namespace SelleZo.Tests
 			Assert.True(result.HasErrors);
 			Assert.Single(result.Errors);
 			Assert.Equal("letters only", result.Errors[0].ErrorText);
+		}
+
+		[Fact]
+		public void ThrowingValidationCollectionKeepsInformation()
+		{
+			var errors = new ValidationErrorCollection(true);
+			errors.Add(new ValidationError("note", ValidationErrorLevel.Information, null, "Form1", null));
+
+			Assert.Single(errors);
+			Assert.Throws<ValidationException>(() => errors.Add(new ValidationError("bad", ValidationErrorLevel.Error, null, "Form1", null)));
 		}
 
 		[Fact]

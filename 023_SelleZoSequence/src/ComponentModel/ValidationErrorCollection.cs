@@ -36,8 +36,9 @@ namespace SelleZo.Sequence.ComponentModel
             ValidationError error = (ValidationError)value;
 
             // This runs before the item is stored, so a throw leaves the error out of the
-            // collection. With throwOnError set, any Level other than Warning stops at once.
-            if ( throwOnError && error.Level != ValidationErrorLevel.Warning)
+            // collection. With throwOnError set, any Level other than Warning or Information
+            // stops at once.
+            if ( throwOnError && error.Level != ValidationErrorLevel.Warning && error.Level != ValidationErrorLevel.Information)
             {
                 throw new ValidationException(error);
             }
