@@ -82,5 +82,14 @@ namespace SelleZo.Tests
             Assert.False(LicenseManager.IsValid(typeof(RadGrid)));
             Assert.Throws<LicenseException>(() => LicenseManager.Validate(typeof(RadGrid)));
         }
+
+        [Fact]
+        public void ToolBarSkinIsFoundForTheToolBar()
+        {
+            EmbeddedSkinAttribute skin = SkinRegistrar.GetEmbeddedSkinAttribute(typeof(RadToolBar), "Office2007");
+
+            Assert.NotNull(skin);
+            Assert.Equal("SelleZo.Rad.Web.UI.Skins.Office2007.ToolBar.Office2007.css", skin.CssResourceName);
+        }
     }
 }
