@@ -258,24 +258,25 @@ namespace SelleZo.Rad.Web.Design
         /// </summary>
         private void ApplySelectedStyle(SelleZo.Rad.Web.UI.RadListView listView)
         {
-            // Null when no layout is selected; the stylable-layout step below is then skipped.
+            // Null when no layout is selected; the layout steps below are then skipped.
             RadListViewDesignLayout selectedLayout = (layoutsListBox.SelectedItem as RadListViewDesignLayout);
 
             bool allowDeleting = (deletingCheckBox.Enabled) ? deletingCheckBox.Checked : false;
             bool allowEditing = (editingCheckBox.Enabled) ? editingCheckBox.Checked : false;
             bool allowInserting = (insertingCheckBox.Enabled) ? insertingCheckBox.Checked : false;
             bool allowSelection = (selectionCheckBox.Enabled) ? selectionCheckBox.Checked : false;
+            SelleZo.Rad.Web.UI.RadDataPager dataPager = null;
 
-            // Index 4 is excluded from pager creation, as is a null selection or disabled paging;
+            // Index 4 is excluded from pager creation, as is a null selection or unchecked paging;
             // the index maps to a PagerMode by its position in Enum.GetNames order.
-            if (pagingCheckBox.Enabled && (pagerStyleDropDown.SelectedItem != null) &&
+            if (pagingCheckBox.Checked && (pagerStyleDropDown.SelectedItem != null) &&
                 ((pagerStyleDropDown.SelectedItem as PagerModeBoxItem).Index != 4))
             {
                 // The index is turned back into an enum by parsing its decimal string, which
                 // yields the enum value with that number, not the name at that position.
                 RadDataPagerModes mode = new RadDataPagerModes((PagerMode)Enum.Parse(typeof(PagerMode), ((PagerModeBoxItem)this.pagerStyleDropDown.SelectedItem).Index.ToString()));
 
-                SelleZo.Rad.Web.UI.RadWebControl dataPager = mode.CreateDataPager(ListViewDesigner.Component.Site);
+                dataPager = mode.CreateDataPager(ListViewDesigner.Component.Site);
                 dataPager.Skin = this.Skin;
             }
 
@@ -284,6 +285,14 @@ namespace SelleZo.Rad.Web.Design
             if (selectedLayout != null && selectedLayout is IRadListViewStylableLayout)
             {
                 ((IRadListViewStylableLayout)selectedLayout).ItemStyle = _floatedTileItemStyle;
+            }
+
+            // The layout puts its templates, the command buttons of the checked options and the
+            // pager on the list view; an insert item goes first, as the list view opens it.
+            if (selectedLayout != null)
+            {
+                selectedLayout.ApplyLayout(listView, dataPager, this.Skin, allowSelection, allowDeleting, allowEditing,
+                    allowInserting ? SelleZo.Rad.Web.UI.RadListViewInsertItemPosition.FirstItem : SelleZo.Rad.Web.UI.RadListViewInsertItemPosition.None, false);
             }
         }
 
