@@ -1,33 +1,33 @@
 namespace SelleZo.Rad.Web.UI.Skins
 {
     /// <summary>
-    /// Registers the themes under the control name "ListBox", with this class as the owning type.
+    /// Registers the themes under the control name "ListBox", with the list box control as the owning type.
     /// Each theme name pairs with "ListBox" to key one stylesheet lookup. The theme names use the
     /// same spelling as the other controls, so the theme a page chooses for other controls can also
     /// be applied to the list box.
     /// </summary>
-    [EmbeddedSkin("ListBox", "Black", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "BlackMetroTouch", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Bootstrap", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Glow", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Material", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Metro", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "MetroTouch", typeof(RadListBox))]
-	[EmbeddedSkin("ListBox", "Office2007", typeof(RadListBox))]
-	[EmbeddedSkin("ListBox", "Office2010Black", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Office2010Black", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Office2010Blue", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Office2010Silver", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Outlook", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Silk", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Simple", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Sunset", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Telerik", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Vista", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Web20", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "WebBlue", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Windows7", typeof(RadListBox))]
-    [EmbeddedSkin("ListBox", "Sequence8", typeof(RadListBox))]
+    [EmbeddedSkin("ListBox", "Black", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "BlackMetroTouch", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Bootstrap", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Glow", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Material", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Metro", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "MetroTouch", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+	[EmbeddedSkin("ListBox", "Office2007", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+	[EmbeddedSkin("ListBox", "Office2010Black", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Office2010Black", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Office2010Blue", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Office2010Silver", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Outlook", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Silk", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Simple", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Sunset", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Telerik", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Vista", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Web20", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "WebBlue", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Windows7", typeof(SelleZo.Rad.Web.UI.RadListBox))]
+    [EmbeddedSkin("ListBox", "Sequence8", typeof(SelleZo.Rad.Web.UI.RadListBox))]
     public class RadListBox
     {
     }

@@ -2,32 +2,32 @@ namespace SelleZo.Rad.Web.UI.Skins
 {
     /// <summary>
     /// Registers the themes under the control name "ListView", one attribute per theme, all naming
-    /// this class. A theme name missing from these attributes could not be looked up for the list
+    /// the list view control. A theme name missing from these attributes could not be looked up for the list
     /// view. Keep the names spelled as in the other controls so a theme chosen once matches across
     /// all of them.
     /// </summary>
-    [EmbeddedSkin("ListView", "Black", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "BlackMetroTouch", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Bootstrap", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Glow", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Material", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Metro", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "MetroTouch", typeof(RadListView))]
-	[EmbeddedSkin("ListView", "BlackMetroTouch", typeof(RadListView))]
-	[EmbeddedSkin("ListView", "Office2007", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Office2010Black", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Office2010Blue", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Office2010Silver", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Outlook", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Silk", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Simple", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Sunset", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Telerik", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Vista", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Web20", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "WebBlue", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Windows7", typeof(RadListView))]
-    [EmbeddedSkin("ListView", "Sequence8", typeof(RadListView))]
+    [EmbeddedSkin("ListView", "Black", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "BlackMetroTouch", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Bootstrap", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Glow", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Material", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Metro", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "MetroTouch", typeof(SelleZo.Rad.Web.UI.RadListView))]
+	[EmbeddedSkin("ListView", "BlackMetroTouch", typeof(SelleZo.Rad.Web.UI.RadListView))]
+	[EmbeddedSkin("ListView", "Office2007", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Office2010Black", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Office2010Blue", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Office2010Silver", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Outlook", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Silk", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Simple", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Sunset", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Telerik", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Vista", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Web20", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "WebBlue", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Windows7", typeof(SelleZo.Rad.Web.UI.RadListView))]
+    [EmbeddedSkin("ListView", "Sequence8", typeof(SelleZo.Rad.Web.UI.RadListView))]
     public class RadListView
     {
     }
