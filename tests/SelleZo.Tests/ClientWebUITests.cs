@@ -185,6 +185,25 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void MessageDetailsViewShowsAnHtmlBodyWithoutItsScript()
+		{
+			var view = new MessageDetailsView();
+			new MessageDetailsViewModel(view)
+			{
+				SubjectTitle = "Subject",
+				Subject = "Invoice",
+				Body = "<b onclick=\"pay()\">pay</b><script>pay()</script>",
+				BodyFormat = MessageFormat.Html,
+				Attachments = new List<MessageAttachmentData>()
+			};
+
+			string html = Render(view);
+
+			Assert.Contains("<b >pay</b></div>", html);
+			Assert.DoesNotContain("pay()", html);
+		}
+
+		[Fact]
 		public void RollbackConfirmationOffersTheForcedRollbackOnlyWhenTheActivitySupportsIt()
 		{
 			var refused = new ActivityRollbackConfirmationView();

@@ -484,7 +484,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
             }
         }
 
-        private static string SimpleGetSafeHtmlFragment(string fragment)
+        internal static string SimpleGetSafeHtmlFragment(string fragment)
         {
             if (!string.IsNullOrEmpty(fragment))
             {

@@ -166,7 +166,7 @@ namespace SelleZo.Sequence.Client.Web.UI.Views
                     }
 
                     string body = Model.Body == null ? "" : Model.Body;
-                    body = Model.BodyFormat == MessageFormat.PlainText ? "<pre>" + HttpUtility.HtmlEncode(body) + "</pre>" : body;
+                    body = Model.BodyFormat == MessageFormat.PlainText ? "<pre>" + HttpUtility.HtmlEncode(body) + "</pre>" : CreateMessageView.SimpleGetSafeHtmlFragment(body);
                     bodyControl.InnerHtml = body;
                 }
 
