@@ -120,6 +120,15 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Design {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Connected to email account successfully..
+        /// </summary>
+        internal static string ValAccountConnectionSucceeded {
+            get {
+                return ResourceManager.GetString("ValAccountConnectionSucceeded", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to {0} does not exist in account {1}..
         /// </summary>
         internal static string ValAccountFolderDoesNotExist {

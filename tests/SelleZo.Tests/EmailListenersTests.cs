@@ -564,5 +564,98 @@ namespace SelleZo.Tests
 			Assert.Single(result, r => r.StartsWith("completed"));
 			Assert.Contains("left on queue: 0", result);
 		}
+
+		/// <summary>
+		/// The e-mail listener job's designer view with its form filled in, on a jobs designer page whose host finds
+		/// every account and folder there; the messages the view shows are kept.
+		/// </summary>
+		sealed class DesignerView : SelleZo.Sequence.Jobs.Listeners.Email.Design.Web.UI.EmailListenerCommandDesignerView
+		{
+			public DesignerView(string protocol, string folder, string targetFolder)
+			{
+				EmailProtocolDropDownList = new System.Web.UI.WebControls.DropDownList { Items = { protocol } };
+				SslModeDropDownList = new System.Web.UI.WebControls.DropDownList { Items = { "None" } };
+				EmailServerTextBox = new System.Web.UI.WebControls.TextBox { Text = "127.0.0.1" };
+				PortTextBox = new SelleZo.Sequence.Forms.Web.UI.Controls.NumericTextBox();
+				CredentialNameTextBox = new System.Web.UI.WebControls.TextBox { Text = "Support mailbox" };
+				FolderTextBox = new System.Web.UI.WebControls.TextBox { Text = folder };
+				MoveTargetFolderTextBox = new System.Web.UI.WebControls.TextBox { Text = targetFolder };
+				SmtpAddressTextBox = new System.Web.UI.WebControls.TextBox();
+			}
+
+			public void Test()
+			{
+				btnValidate_Click(this, EventArgs.Empty);
+			}
+		}
+
+		sealed class DesignerPage : System.Web.UI.Page, IServiceProviderEx, SelleZo.Sequence.Design.Web.IUIService
+		{
+			internal readonly List<string> Messages = new List<string>();
+			readonly JobHost host = new JobHost();
+
+			public T GetService<T>() { return (T)GetService(typeof(T)); }
+
+			public object GetService(Type serviceType)
+			{
+				if (serviceType == typeof(SelleZo.Sequence.Jobs.Design.Services.IDesigntimeJobHostManagementService)) return host;
+				if (serviceType == typeof(SelleZo.Sequence.Design.Web.IUIService)) return this;
+				return null;
+			}
+
+			public void ShowMessage(string message) { Messages.Add(message); }
+			public void ShowError(string message) { Messages.Add(message); }
+			public void ShowError(Exception ex) { Messages.Add(ex.Message); }
+			public void ShowError(Exception ex, string message) { Messages.Add(message); }
+			public void RedirectToAccessDeniedPage() { }
+		}
+
+		sealed class JobHost : SelleZo.Sequence.Jobs.Design.Services.IDesigntimeJobHostManagementService
+		{
+			readonly Accounts accounts = new Accounts();
+
+			public SelleZo.Sequence.Jobs.Design.JobHostContext Host { get { return null; } }
+			public T GetComponent<T>() where T : SelleZo.Sequence.Jobs.Design.JobHostComponent { return accounts as T; }
+			public SelleZo.Sequence.Jobs.Management.JobManagementServiceClient CreateJobManagementService(string jobHostId) { throw new NotSupportedException(); }
+			public SelleZo.Sequence.Jobs.Management.JobManagementServiceClient CreateJobManagementServiceByName(string jobHostName) { throw new NotSupportedException(); }
+			public void EnableJob(Guid jobId) { throw new NotSupportedException(); }
+			public void DisableJob(Guid jobId) { throw new NotSupportedException(); }
+			public void AddJobDefinition(JobDefinition jobDefinition) { throw new NotSupportedException(); }
+			public void DeleteJobDefinition(Guid jobId) { throw new NotSupportedException(); }
+			public JobDefinition GetJobDefinition(Guid jobId) { throw new NotSupportedException(); }
+			public JobDefinition GetJobDefinition(string name) { throw new NotSupportedException(); }
+			public IList<JobDefinition> GetJobDefinitions() { throw new NotSupportedException(); }
+			public IList<JobDefinition> GetJobDefinitions(string jobHostName) { throw new NotSupportedException(); }
+			public void UpdateJobDefinition(JobDefinition jobDefinition) { throw new NotSupportedException(); }
+		}
+
+		/// <summary>The host's e-mail component, whose account service signs in to any account and finds any folder.</summary>
+		sealed class Accounts : SelleZo.Sequence.Jobs.Listeners.Email.Design.EmailListenerJobHostComponent,
+			SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementServiceProviderFactory,
+			SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementService
+		{
+			public Accounts()
+				: base(new SelleZo.Sequence.Jobs.Design.JobHostContext(null))
+			{
+				ServiceContainer.RemoveService(typeof(SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementServiceProviderFactory));
+				ServiceContainer.AddService(typeof(SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementServiceProviderFactory), this);
+			}
+
+			public SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementService GetEmailAccountManagementService(EmailProtocol protocol, string credentialName, string emailServer, int port, SslMode sslMode, string smtpAddress) { return this; }
+			public bool Validate() { return true; }
+			public bool FolderExists(string folderPath) { return true; }
+		}
+
+		[Fact]
+		public void DesignersConnectionTestReportsSuccessWhenTheAccountAndItsFoldersAreThere()
+		{
+			var page = new DesignerPage();
+			var view = new DesignerView("Imap", "INBOX", "Done") { Page = page };
+			page.Validate();
+
+			view.Test();
+
+			Assert.Equal(new[] { "Connected to email account successfully." }, page.Messages);
+		}
 	}
 }

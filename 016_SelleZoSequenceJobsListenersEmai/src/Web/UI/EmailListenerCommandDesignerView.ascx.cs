@@ -275,7 +275,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Design.Web.UI
                     return;
                 }
 
-                uiSvc.ShowMessage(Rs.ValInvalidCommandDefinition);
+                uiSvc.ShowMessage(Rs.ValAccountConnectionSucceeded);
             }
         }
         protected void OnEmailProtocolDropDownListSelectedIndexChanged(object sender, EventArgs e)
