@@ -581,11 +581,28 @@ namespace SelleZo.Tests
 				FolderTextBox = new System.Web.UI.WebControls.TextBox { Text = folder };
 				MoveTargetFolderTextBox = new System.Web.UI.WebControls.TextBox { Text = targetFolder };
 				SmtpAddressTextBox = new System.Web.UI.WebControls.TextBox();
+				EmailServerPanel = new System.Web.UI.WebControls.Panel();
+				CredentialPanel = new System.Web.UI.WebControls.Panel();
+				SMTPAddressPanel = new System.Web.UI.WebControls.Panel();
+				ActionAndFolderDiv = new System.Web.UI.HtmlControls.HtmlGenericControl("div");
+				DownloadAttachmentsCheckBoxPanel = new System.Web.UI.WebControls.Panel();
+				SaveMailAsAttachmentCheckBoxPanel = new System.Web.UI.WebControls.Panel();
+				TestCommandButtonPanel = new System.Web.UI.WebControls.Panel();
+				ActionRadioButonList = new System.Web.UI.WebControls.RadioButtonList { Items = { "Delete", new System.Web.UI.WebControls.ListItem("Move") { Selected = true } } };
+				MoveTargetFolderRequiredFieldValidator = new System.Web.UI.WebControls.RequiredFieldValidator();
 			}
 
 			public void Test()
 			{
 				btnValidate_Click(this, EventArgs.Empty);
+			}
+
+			/// <summary>The protocol picked in the list, as its postback on a change does.</summary>
+			public void Pick(string protocol)
+			{
+				EmailProtocolDropDownList.Items.Add(protocol);
+				EmailProtocolDropDownList.SelectedValue = protocol;
+				OnEmailProtocolDropDownListSelectedIndexChanged(this, EventArgs.Empty);
 			}
 		}
 
@@ -629,7 +646,10 @@ namespace SelleZo.Tests
 			public void UpdateJobDefinition(JobDefinition jobDefinition) { throw new NotSupportedException(); }
 		}
 
-		/// <summary>The host's e-mail component, whose account service signs in to any account and finds any folder.</summary>
+		/// <summary>
+		/// The host's e-mail component, whose account service signs in to any account and finds any folder, save that a
+		/// POP3 account has no folders to look for, as with the POP3 account service.
+		/// </summary>
 		sealed class Accounts : SelleZo.Sequence.Jobs.Listeners.Email.Design.EmailListenerJobHostComponent,
 			SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementServiceProviderFactory,
 			SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementService
@@ -641,9 +661,11 @@ namespace SelleZo.Tests
 				ServiceContainer.AddService(typeof(SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementServiceProviderFactory), this);
 			}
 
-			public SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementService GetEmailAccountManagementService(EmailProtocol protocol, string credentialName, string emailServer, int port, SslMode sslMode, string smtpAddress) { return this; }
+			EmailProtocol protocol;
+
+			public SelleZo.Sequence.Jobs.Listeners.Email.Design.Services.IEmailAccountManagementService GetEmailAccountManagementService(EmailProtocol protocol, string credentialName, string emailServer, int port, SslMode sslMode, string smtpAddress) { this.protocol = protocol; return this; }
 			public bool Validate() { return true; }
-			public bool FolderExists(string folderPath) { return true; }
+			public bool FolderExists(string folderPath) { if (protocol == EmailProtocol.Pop3) throw new NotImplementedException(); return true; }
 		}
 
 		[Fact]
@@ -651,6 +673,20 @@ namespace SelleZo.Tests
 		{
 			var page = new DesignerPage();
 			var view = new DesignerView("Imap", "INBOX", "Done") { Page = page };
+			page.Validate();
+
+			view.Test();
+
+			Assert.Equal(new[] { "Connected to email account successfully." }, page.Messages);
+		}
+
+		/// <summary>An IMAP job moving its mail to "Done", switched to POP3, which has no folders, passes the test.</summary>
+		[Fact]
+		public void DesignersConnectionTestOfAJobSwitchedToPop3LooksForNoMoveTargetFolder()
+		{
+			var page = new DesignerPage();
+			var view = new DesignerView("Imap", "INBOX", "Done") { Page = page };
+			view.Pick("Pop3");
 			page.Validate();
 
 			view.Test();

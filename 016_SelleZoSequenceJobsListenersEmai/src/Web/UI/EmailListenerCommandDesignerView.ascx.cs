@@ -312,6 +312,7 @@ namespace SelleZo.Sequence.Jobs.Listeners.Email.Design.Web.UI
                 TestCommandButtonPanel.Visible= true;
                 //POP3 is cursor based. We should not allow folder selection.
                 FolderTextBox.Text = string.Empty;
+                MoveTargetFolderTextBox.Text = string.Empty;
             }
             else if (EmailProtocolDropDownList.SelectedValue == "Imap")
             {
