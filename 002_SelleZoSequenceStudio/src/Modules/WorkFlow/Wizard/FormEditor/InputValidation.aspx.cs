@@ -187,7 +187,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 		");
                     sb.Append(@"if(value == """") { return; }
 		");
-                    sb.AppendFormat("var rx = new RegExp(\"{0}\");\n\t\t", this.txtValRegex.Text.Replace("\\", "\\\\"));
+                    sb.AppendFormat("var rx = new RegExp(\"{0}\");\n\t\t", HttpUtility.JavaScriptStringEncode(this.txtValRegex.Text));
                     sb.Append(@"retval = rx.test(value)?true:false;
 		");
                     sb.Append(@"if(!retval)
