@@ -162,12 +162,12 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor.Controls
 				sb.Append("top.closeDialog(window);\n");
 				sb.Append("//-->\n</script>\n");
 
-				// The close script is written before Validate and SubmitChanges run, so the dialog
-				// closes even if saving then fails and is only logged.
-				this.Response.Write(sb.ToString());
-
 				editContext.Validate();
 				editContext.SubmitChanges();
+
+				// The close script is written only once the changes are saved, so a failed save
+				// leaves the dialog open.
+				this.Response.Write(sb.ToString());
 			}
 			catch (Exception ex)
 			{
