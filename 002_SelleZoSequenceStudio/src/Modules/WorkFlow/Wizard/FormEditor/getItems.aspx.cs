@@ -103,8 +103,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 							string filterValue = doc.SelectSingleNode("//FilterValue").InnerText;
 							string filterColumn = doc.SelectSingleNode("//FilterColumn").InnerText;
 
-							// In the filtered branch, ColumnValue must hold a number (it is used
-							// as iActId), yet the check below requires "Employee_Name".
+							// In the filtered branch, ColumnValue holds a number, the column order
+							// that the filtered lookup takes, and not a column name.
 							int iActId = Convert.ToInt32(columnValue);
 
 							int pageSize = Convert.ToInt32(doc.SelectSingleNode("//PageSize").InnerText);
@@ -122,10 +122,6 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 						        if (!columnName.Equals("fldId", StringComparison.OrdinalIgnoreCase))
 						        {
 						            throw new InvalidOperationException("ColumnName is invalid. Must be fldId.");
-						        }
-						        if (!columnValue.Equals("Employee_Name", StringComparison.OrdinalIgnoreCase))
-						        {
-						            throw new InvalidOperationException("ColumnName is invalid. Must be Employee_Name.");
 						        }
 						        columnName = "fldId";
 						        columnValue = "Employee_Name";
