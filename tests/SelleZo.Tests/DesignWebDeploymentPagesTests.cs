@@ -223,6 +223,25 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void TheDashboardImportNeitherReadsNorDeletesAFileOutsideTheUploadFolder()
+		{
+			const string Import = "~/Web/UI/Deployment/DashboardImport.aspx";
+			string file = Path.GetTempFileName();
+			try
+			{
+				string page = site.Probe.ProcessPage(Import, "");
+
+				site.Probe.PostPage(Import, "", Form(page, NameOf(page, "txtFilePath") + "=" + Uri.EscapeDataString(file), NameOf(page, "btnImport") + "=Import"));
+
+				Assert.True(File.Exists(file));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public void TheVersionGridListsTheWorkflowsStoredVersions()
 		{
 			Guid workflowId = site.Probe.AddWorkflow("Leave request");

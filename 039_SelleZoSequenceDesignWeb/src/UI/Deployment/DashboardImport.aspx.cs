@@ -30,8 +30,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
         {
             TextBox txtFilePath = WizardForm.WizardPages[0].FindControl<TextBox>("txtFilePath");
             CheckBox chkOverwrite = WizardForm.WizardPages[0].FindControl<CheckBox>("chkOverwrite");
+            string uploadFolder = Path.GetFullPath(Path.Combine(Request.PhysicalApplicationPath, "Templates", "VersionManagement", "TempVersions")).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
 
-            if (File.Exists(txtFilePath.Text))
+            // Only a package that the upload frame kept in its folder is read, and then deleted.
+            if (File.Exists(txtFilePath.Text) && Path.GetFullPath(txtFilePath.Text).StartsWith(uploadFolder, StringComparison.OrdinalIgnoreCase))
             {
                 try
                 {
