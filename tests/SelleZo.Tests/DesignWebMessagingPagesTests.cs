@@ -186,6 +186,18 @@ namespace SelleZo.Tests
 		}
 
 		[Fact]
+		public void AScriptTagThatIsLeftWhenANestedOneIsStrippedIsStrippedToo()
+		{
+			string query = probe.AddMessageWorkflow("Order delayed", "ann@example.org");
+
+			string page = probe.ProcessPageInSession(Wizard, query, null);
+			// The body as the editor posts it, encoded.
+			probe.ProcessPageInSession(Wizard, query, Post(page, "subjectTextBox=Your order is late", "MessageBodyEditorEx=It left &lt;scr&lt;script&gt;ipt&gt;today.", "Ok=OK"));
+
+			Assert.Equal("It left today.", probe.StoredSubjectAndBody(query)[1]);
+		}
+
+		[Fact]
 		public void APlainTextBodySwitchedToHtmlKeepsItsLineBreaks()
 		{
 			string query = probe.AddMessageWorkflow("Order packed", "ann@example.org");

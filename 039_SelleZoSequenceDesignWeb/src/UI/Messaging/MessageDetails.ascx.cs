@@ -363,21 +363,21 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
         {
             if (!string.IsNullOrEmpty(fragment))
             {
-                fragment = StripHtmlTag(fragment, "applet");
-                fragment = StripHtmlTag(fragment, "body");
-                fragment = StripHtmlTag(fragment, "frame");
-                fragment = StripHtmlTag(fragment, "script");
-                fragment = StripHtmlTag(fragment, "frameset");
-                fragment = StripHtmlTag(fragment, "html");
-                fragment = StripHtmlTag(fragment, "iframe");
-                fragment = StripHtmlTag(fragment, "layer");
-                fragment = StripHtmlTag(fragment, "ilayer");
-                fragment = StripHtmlTag(fragment, "meta");
-                fragment = StripHtmlTag(fragment, "object");
                 string previous;
                 do
                 {
                     previous = fragment;
+                    fragment = StripHtmlTag(fragment, "applet");
+                    fragment = StripHtmlTag(fragment, "body");
+                    fragment = StripHtmlTag(fragment, "frame");
+                    fragment = StripHtmlTag(fragment, "script");
+                    fragment = StripHtmlTag(fragment, "frameset");
+                    fragment = StripHtmlTag(fragment, "html");
+                    fragment = StripHtmlTag(fragment, "iframe");
+                    fragment = StripHtmlTag(fragment, "layer");
+                    fragment = StripHtmlTag(fragment, "ilayer");
+                    fragment = StripHtmlTag(fragment, "meta");
+                    fragment = StripHtmlTag(fragment, "object");
                     fragment = Regex.Replace(fragment, "(<[^>]*[\\s/\"'])on\\w+\\s*=\\s*(\"[^\"]*\"|'[^']*'|[^\\s>]*)", "$1", RegexOptions.IgnoreCase);
                     fragment = Regex.Replace(fragment, "(<[^>]*?)(j\\s*a\\s*v\\s*a|v\\s*b)\\s*s\\s*c\\s*r\\s*i\\s*p\\s*t\\s*:", "$1", RegexOptions.IgnoreCase);
                 } while (fragment != previous);
