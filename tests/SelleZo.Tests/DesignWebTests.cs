@@ -200,5 +200,37 @@ namespace SelleZo.Tests
 
 			Assert.Equal(ProcessRole.Recipient, recipient.ProcessRole);
 		}
+
+		/// <summary>
+		/// The predefined users' list editor reading the recipients that its selection dialog posts back in the
+		/// hidden field: the list's own with a new one, then a posted list of another type.
+		/// </summary>
+		[Fact]
+		public void ThePredefinedUsersEditorReadsThePostedRecipientsAndRefusesAnotherTypeUnread()
+		{
+			var editor = new SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker.PredefinedUserRecipientsPickerListEditor();
+			var list = new PredefinedUserRecipientsPickerList { Name = "Managers" };
+			list.Recipients.Add(new UserRecipient { UserId = 7, Name = "Ann" });
+			// The list being edited, as the editor keeps it in its view state.
+			var state = (System.Web.UI.StateBag)typeof(System.Web.UI.Control).GetProperty("ViewState", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor, null);
+			state["List"] = list;
+			var hidden = (System.Web.UI.WebControls.HiddenField)editor.FindControl("SelectedRecipientsHidden");
+
+			hidden.Value = Serialized(list.Recipients.Concat(new[] { new UserRecipient { UserId = 8, Name = "Bob" } }).ToList());
+			((System.Web.UI.IPostBackDataHandler)hidden).RaisePostDataChangedEvent();
+			Assert.Equal(new[] { "Ann", "Bob" }, list.Recipients.Select(r => r.Name));
+
+			hidden.Value = Serialized(new System.Collections.ArrayList { "Carl" });
+			Assert.Throws<System.Runtime.Serialization.SerializationException>(() => ((System.Web.UI.IPostBackDataHandler)hidden).RaisePostDataChangedEvent());
+		}
+
+		static string Serialized(object graph)
+		{
+			using (var stream = new MemoryStream())
+			{
+				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, graph);
+				return Convert.ToBase64String(stream.ToArray());
+			}
+		}
 	}
 }

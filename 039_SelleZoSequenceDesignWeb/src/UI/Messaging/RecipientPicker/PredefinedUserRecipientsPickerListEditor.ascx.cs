@@ -157,6 +157,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
                 using (MemoryStream stream = new MemoryStream(bytes))
                 {
                     BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Binder = new RecipientsBinder();
                     recipients = (List<Recipient>)formatter.Deserialize(stream);
                     this.Recipients = recipients;
                 }
@@ -198,6 +199,35 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging.RecipientPicker
                 this.Url = string.Format(RecipientPickerListSelectionWizardOptions.url, owner.RecipientType.ToString(), workflowDesigner.Host.WorkflowElement.Id);
                 this.Object = owner.Recipients;
                 this.ClientCallback = string.Format(callbackFunction, owner.selectedRecipientsHiddenField.ClientID);
+            }
+        }
+
+        /// <summary>
+        /// Binds only the types the selection dialog writes the recipients with: the program's own (the recipients,
+        /// the list they belong to and its property bag), generic collections of admitted types (the bag's values are
+        /// objects), primitives, strings, Guids and the bag's string comparer; any other type is refused.
+        /// </summary>
+        private sealed class RecipientsBinder : System.Runtime.Serialization.SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !IsAllowed(type))
+                    throw new System.Runtime.Serialization.SerializationException("Type not allowed: " + typeName);
+                return type;
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                    return IsAllowed(type.GetElementType());
+                if (type.IsGenericType && !type.GetGenericArguments().All(IsAllowed))
+                    return false;
+                if (type.Assembly.GetName().Name.StartsWith("SelleZo.", StringComparison.Ordinal))
+                    return true;
+                if (type.IsGenericType)
+                    return type.Namespace == "System.Collections.Generic";
+                return type.IsPrimitive || type == typeof(object) || type == typeof(string) || type == typeof(Guid) || typeof(StringComparer).IsAssignableFrom(type);
             }
         }
     }
