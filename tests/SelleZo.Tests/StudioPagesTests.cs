@@ -137,4 +137,68 @@ namespace SelleZo.Tests
 			return Regex.Match(page, "name=\"" + name + "\"[^>]*value=\"([^\"]*)\"").Groups[1].Value;
 		}
 	}
+
+	/// <summary>
+	/// The design studio's site hosted as <see cref="StudioSite"/> hosts it, over the groups Head office and its Sales and
+	/// the authorization store that keeps their workflow permissions.
+	/// </summary>
+	public sealed class StudioTablesSite : StudioTestSite<StudioProbe>
+	{
+		public StudioTablesSite()
+			: base("",
+				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity)) + "\" />"
+				+ "<add type=\"SystemDatabase.MemorySystemDataSourceProvider, SystemDatabase\" />"
+				+ "<add type=\"SystemDatabase.MemoryObsDataProvider, SystemDatabase\" users=\"7:alice:secret:Alice:Lee\" groups=\"1:Head office:0;2:Sales:1\" />"
+				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />"
+				+ "<add type=\"" + typeof(SystemDatabase.MemoryAdministrationDataProvider).AssemblyQualifiedName + "\" />")
+		{
+		}
+	}
+
+	public sealed partial class StudioProbe
+	{
+		/// <summary>Adds a public read permission of the group's on the workflow, propagated to its subgroups; returns its id.</summary>
+		public Guid AddPropagatedGroupPermission(int groupId, Guid workflowId)
+		{
+			var permission = new Permission(workflowId, 0, groupId, ActivityPermissionAccess.Read, Guid.Empty, ProcessRole.Requestor, true, CascadeType.None, true);
+			using (SecurityManager.Impersonate(new AuthenticatedUser(Developer, Developer, null), true))
+				WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IAuthorizationService>().AddWorkflowPermission(permission);
+			return permission.Id;
+		}
+
+		/// <summary>The stored permission, as "access propagated".</summary>
+		public string GroupPermission(Guid id)
+		{
+			Permission permission = WorkflowEngineHttpModule.Engine.GetServiceWithCheck<IAuthorizationService2>().GetWorkflowPermission(id);
+			return permission.PermissionAccess + " " + permission.IsEntireOrganization;
+		}
+	}
+
+	public class StudioTablePagesTests : IClassFixture<StudioTablesSite>
+	{
+		readonly StudioTablesSite site;
+
+		public StudioTablePagesTests(StudioTablesSite site)
+		{
+			this.site = site;
+		}
+
+		[Fact]
+		public void TheGroupPermissionPageKeepsThePropagationOfAPermissionWhoseAccessAloneChanges()
+		{
+			Guid id = site.Probe.AddPropagatedGroupPermission(2, site.Probe.AddWorkflow("Purchase order"));
+			const string page = "~/Tables/OrgTree/ResAdmin/EditGroupPermissions.aspx";
+			string query = "GroupId=2&permissionId=" + id;
+			string form = site.Probe.ProcessPageInSession(page, query, null);
+
+			// The form as the browser posts it: the fields' values as rendered, a checked box's "on", the access changed.
+			var fields = new List<string> { Uri.EscapeDataString("ctl00$content$AccessTypeComboBox") + "=Resubmit", Uri.EscapeDataString("ctl00$content$CascadeComboBox") + "=None",
+				Uri.EscapeDataString("ctl00$content$PublicCheckBox") + "=on", Uri.EscapeDataString("ctl00$content$SaveButton") + "=Update" };
+			if (form.Contains("name=\"ctl00$content$PropegateToSubGroupsCheckBox\" checked=\"checked\""))
+				fields.Add(Uri.EscapeDataString("ctl00$content$PropegateToSubGroupsCheckBox") + "=on");
+			site.Probe.ProcessPageInSession(page, query, TestSites.PostBack(form, fields.ToArray()));
+
+			Assert.Equal("Resubmit True", site.Probe.GroupPermission(id));
+		}
+	}
 }

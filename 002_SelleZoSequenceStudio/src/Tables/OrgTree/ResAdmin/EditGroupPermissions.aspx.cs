@@ -102,6 +102,7 @@ namespace SelleZo.Sequence.Studio.Tables.OrgTree.ResAdmin
                     }
 
                     AccessTypeComboBox.SelectedValue = Permission.PermissionAccess.ToString();
+                    PropegateToSubGroupsCheckBox.Checked = Permission.IsEntireOrganization;
 
 
                     SaveButton.Text = Resources.RsButtons.Update;
