@@ -58,8 +58,7 @@ namespace SelleZo.Sequence.Studio.Tables
 
          try
          {
-            // Any failure while saving is shown to the user and then rethrown, so the request
-            // still ends with the error.
+            // Any failure while saving is shown to the user, who stays on the form.
             RestDetails.Save();
             RedirectDataViewPage();
          }
@@ -71,7 +70,6 @@ namespace SelleZo.Sequence.Studio.Tables
          {
             IUIService uiService = this.GetService<IUIService>();
             uiService.ShowError(ex);
-            throw;
          }
       }
 
