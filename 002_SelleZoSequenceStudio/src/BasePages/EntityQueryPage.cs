@@ -123,18 +123,18 @@ namespace SelleZo.Sequence.Studio.BasePages
         }
 
         /// <summary>
-        /// Permission is computed in PreInit, so it is ready for OnInit and OnLoad in derived
-        /// pages.
+        /// Permission is computed in PreInit for a signed-in user (None without one), so it is
+        /// ready for OnInit and OnLoad in derived pages.
         /// </summary>
         protected override void OnPreInit(EventArgs e)
         {
             base.OnPreInit(e);
 
-            //get access permission
-            permission = GetAccessPermission();
             // A null user skips the check here and is redirected by ValidateSession during OnLoad.
             if (CurrentUser != null)
             {
+                //get access permission
+                permission = GetAccessPermission();
                 if ((AccessibleOnlyAdministrator && !CurrentUser.IsAdministrator) ||
                     (!AccessibleOnlyAdministrator && Permission < MinimumPermissionsRequired))
                 {
