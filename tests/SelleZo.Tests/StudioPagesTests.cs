@@ -183,11 +183,12 @@ namespace SelleZo.Tests
 			this.site = site;
 		}
 
-		[Fact]
-		public void TheGroupPermissionPageKeepsThePropagationOfAPermissionWhoseAccessAloneChanges()
+		[Theory]
+		[InlineData("~/Tables/OrgTree/ResAdmin/EditGroupPermissions.aspx")]
+		[InlineData("~/Web/UI/Obs/EditGroupPermissions.aspx")]
+		public void TheGroupPermissionPageKeepsThePropagationOfAPermissionWhoseAccessAloneChanges(string page)
 		{
 			Guid id = site.Probe.AddPropagatedGroupPermission(2, site.Probe.AddWorkflow("Purchase order"));
-			const string page = "~/Tables/OrgTree/ResAdmin/EditGroupPermissions.aspx";
 			string query = "GroupId=2&permissionId=" + id;
 			string form = site.Probe.ProcessPageInSession(page, query, null);
 

@@ -165,6 +165,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Obs
                     }
 
                     AccessTypeComboBox.SelectedValue = Permission.PermissionAccess.ToString();
+                    PropegateToSubGroupsCheckBox.Checked = Permission.IsEntireOrganization;
                     SaveButton.Text = Resources.RsButtons.Update;
                 }
             }

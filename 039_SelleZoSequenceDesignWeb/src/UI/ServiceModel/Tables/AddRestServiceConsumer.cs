@@ -76,10 +76,8 @@ namespace SelleZo.Sequence.Design.Web.UI.ServiceModel.Tables
 			catch (System.Threading.ThreadAbortException) { }
 			catch (Exception ex)
 			{
-				// The error is shown to the user and then rethrown, so the request still fails
-				// after the message.
+				// The error is shown to the user, who stays on the form.
 				GetService<IUIService>().ShowError(ex);
-				throw;
 			}
 		}
 
