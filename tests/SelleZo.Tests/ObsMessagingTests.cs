@@ -242,5 +242,13 @@ namespace SelleZo.Tests
 				Assert.Equal(new DateTime(2026, 3, 11, 15, 0, 0), Assert.Single(MemoryMessagingDataProvider.Messages).DueDate);
 			}));
 		}
+
+		[Fact]
+		public void AMonthlyRuleFirstFallsOnTheLastDayOfAMonthShorterThanItsDay()
+		{
+			// From 20 April 2026 (30 days) and from 31 January 2026 (then February, 28 days).
+			Assert.Equal(new DateTime(2026, 4, 30), new MonthlyRecurrenceRule("Month end", new DateTime(2026, 4, 20), new DateTime(2026, 12, 31), 31, 1).FirstRecurrenceRuleDate);
+			Assert.Equal(new DateTime(2026, 2, 28), new MonthlyRecurrenceRule("Month end", new DateTime(2026, 1, 31), new DateTime(2026, 12, 31), 30, 1).FirstRecurrenceRuleDate);
+		}
 	}
 }

@@ -377,13 +377,13 @@ namespace SelleZo.Sequence.Globalization
                     if (StartDate.Day > DayOfEveryMonth)
                     {
                         // AddMonths keeps the year correct across December; a day beyond the
-                        // target month's length throws in the DateTime constructor.
+                        // target month's length gives the month's last day.
                         var nextMonth = StartDate.AddMonths(1);
-                        return new DateTime(nextMonth.Year, nextMonth.Month, DayOfEveryMonth);
+                        return new DateTime(nextMonth.Year, nextMonth.Month, Math.Min(DayOfEveryMonth, DateTime.DaysInMonth(nextMonth.Year, nextMonth.Month)));
                     }
                     else
                     {
-                        return new DateTime(StartDate.Year, StartDate.Month, DayOfEveryMonth);
+                        return new DateTime(StartDate.Year, StartDate.Month, Math.Min(DayOfEveryMonth, DateTime.DaysInMonth(StartDate.Year, StartDate.Month)));
                     }
                 }
                 else
