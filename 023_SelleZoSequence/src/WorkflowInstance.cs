@@ -1468,9 +1468,9 @@ namespace SelleZo.Sequence
         {
             Guard.ArgumentNotNull("newOwner", newOwner);
 
-            this.metadata.OwnedById = newOwner.UserId;
-
             int processOwnerId = this.metadata.OwnedById;
+
+            this.metadata.OwnedById = newOwner.UserId;
 
             AuthenticatedUser authUser = Engine.GetCurrentUser();
 

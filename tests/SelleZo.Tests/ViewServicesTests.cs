@@ -10,6 +10,7 @@ using System.Text;
 using System.Xml.Linq;
 using SelleZo.Sequence;
 using SelleZo.Sequence.Activities;
+using SelleZo.Sequence.BuiltInCommands.Commands;
 using SelleZo.Sequence.ComponentModel;
 using SelleZo.Sequence.Data;
 using SelleZo.Sequence.Expressions;
@@ -328,6 +329,29 @@ namespace SelleZo.Tests
 					Assert.Equal(new object[] { 7, "Alice Lee" }, new[] { delegator["UserId"], delegator["DisplayName"] });
 					Assert.Equal(1, new DelegatorsService().GetData(DelegatorsRequest()).TotalRows);
 				}
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void ChangingAnInstancesOwnerLogsTheOldOwnerAndTheNew()
+		{
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = Run(runtime);
+			try
+			{
+				long id = StartReview(engine).WorkflowInstance.Id;
+				using (new WorkflowEngineScope(runtime.CreateContext(engine)))
+				using (As(engine, 7))
+				{
+					Assert.Equal(7, new ChangeProcessOwnerCommand().ChangeProcessOwner(8, id).OldUserId);
+				}
+
+				WorkflowInstanceLogEntry change = engine.GetDataProviderWithCheck<IWorkflowExecutionDataProvider>().GetWorkflowInstanceLog(id).Single(e => e.ActionKey == "ChangeProcessOwner");
+				Assert.Equal(new object[] { 7, 8 }, change.Arguments);
 			}
 			finally
 			{
