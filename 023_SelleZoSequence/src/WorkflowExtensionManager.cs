@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -21,7 +22,7 @@ namespace SelleZo.Sequence
         /// </summary>
         private static object lockObj = new object();
         private static IDictionary<Type, WorkflowElementExtensionMetadata> metadataMap =
-            new Dictionary<Type, WorkflowElementExtensionMetadata>();
+            new ConcurrentDictionary<Type, WorkflowElementExtensionMetadata>();
 
         private IList<Type> extensionTypes;
         private IDictionary<Type, List<IWorkflowElementExtensionBuilder>> typeToExtensionsMap;
@@ -39,7 +40,7 @@ namespace SelleZo.Sequence
         internal WorkflowExtensionManager(IList<string> extensionTypes)
         {
             this.typeToExtensionsMap = new Dictionary<Type, List<IWorkflowElementExtensionBuilder>>();
-            this.managers = new Dictionary<Type, WorkflowElementExtensionManager>();
+            this.managers = new ConcurrentDictionary<Type, WorkflowElementExtensionManager>();
             this.extensionTypes = new List<Type>();
             this.InitializeExtensionTypes(extensionTypes);
         }
