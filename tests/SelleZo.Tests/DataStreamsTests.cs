@@ -291,6 +291,27 @@ namespace SelleZo.Tests
 			}
 		}
 
+		/// <summary>
+		/// Starts an engine, looks the saved stream up by "Default/Sales" and then again by the
+		/// qualified name its descriptor gives; returns the id found the second time, or null.
+		/// </summary>
+		public Guid? FindStreamByItsQualifiedName()
+		{
+			NewRequest();
+			var runtime = new WorkflowRuntime();
+			IWorkflowEngine engine = runtime.Run(typeof(WorkflowEngine));
+			try
+			{
+				var streams = engine.GetServiceWithCheck<IDataStreamRuntime>().Configuration.Services.GetService<IDataStreamDescriptionProvider>();
+				DataStreamDescriptor again = streams.GetDataStream(streams.GetDataStream("Default/Sales").QualifiedName);
+				return again == null ? (Guid?)null : again.DataStream.Id;
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
 		public void Unload()
 		{
 			System.Web.HttpRuntime.UnloadAppDomain();
@@ -356,6 +377,12 @@ namespace SelleZo.Tests
 			Assert.Equal(403, (int)response["status"]);
 			Assert.Equal("Request requires authenticated user.", (string)response["statusDescription"]);
 			Assert.Null(response["dataViews"]);
+		}
+
+		[Fact]
+		public void StreamIsFoundAgainByItsQualifiedName()
+		{
+			Assert.Equal(ids[0], probe.FindStreamByItsQualifiedName());
 		}
 	}
 }

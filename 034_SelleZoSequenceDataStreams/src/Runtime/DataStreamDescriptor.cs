@@ -44,10 +44,9 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         public string Name { get { return this.dataStream.Name; } }
 
         /// <summary>
-        /// Returns only the stream name, not the "Container/Name" form that GetDataStream matches
-        /// on.
+        /// Returns the "Container/Name" form that GetDataStream matches on.
         /// </summary>
-        public string QualifiedName { get { return this.DataStream.Name; } }
+        public string QualifiedName { get { return this.DataStream.Container + "/" + this.DataStream.Name; } }
 
         public DataViewDescriptorCollection DataViewsDescriptors { get { return this.dataViewsDescriptors; } }
 
