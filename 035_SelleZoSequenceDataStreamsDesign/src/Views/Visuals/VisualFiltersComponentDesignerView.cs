@@ -299,7 +299,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
         {
             if (parameter is ExpressionParameter)
             {
-                return ((ExpressionParameter)parameter).Expression.ToString();
+                return ((ExpressionParameter)parameter).Expression?.ToString() ?? string.Empty;
             }
 
             if (parameter is ContextRequestParameter)
@@ -309,7 +309,7 @@ namespace SelleZo.Sequence.DataStreams.Design.Views.Visuals
 
             if (parameter is DashboardFilterParameter)
             {
-                return ((ContextRequestParameter)parameter).RequestParameterName;
+                return ((DashboardFilterParameter)parameter).RequestParameterName;
             }
 
             return string.Empty;
