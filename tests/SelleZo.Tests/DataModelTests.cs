@@ -189,5 +189,17 @@ namespace SelleZo.Tests
 			Assert.Equal("Amount DESC", view.SortExpression);
 			Assert.Throws<ArgumentException>(() => view.SortExpression = "Unknown");
 		}
+
+		[Fact]
+		public void ProviderWithoutOptionsGivesAManagerForEachTableQuery()
+		{
+			var model = new EntityDataModel();
+			model.DataSources.Add(new RecordedTable { Name = "Orders", TableName = "tblOrders" });
+			model.EntityModelFragment = Fragment;
+			model.AttachContext(new SelleZo.Sequence.Runtime.DummyWorkflowContext((SelleZo.Sequence.Runtime.IServiceProviderEx)null));
+
+			var manager = new EntityDataModelPersistenceManagerProvider(model).GetPersistenceManagers().Single();
+			Assert.Equal(new[] { "fldId" }, manager.GetMandatoryFields().Select(f => f.DbFieldName));
+		}
 	}
 }

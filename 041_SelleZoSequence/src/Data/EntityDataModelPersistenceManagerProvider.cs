@@ -41,6 +41,7 @@ namespace SelleZo.Sequence.Data
             Guard.ArgumentNotNull( "entityDataModel", entityDataModel );
 
             this.entityDataModel = entityDataModel;
+            this.Options = new EntityDataModelPersistenceManagerOptions();
         }
 
         /// <summary>
@@ -78,8 +79,8 @@ namespace SelleZo.Sequence.Data
                 if( dataSource != null && dataSource.TableType == LinqDataSourceDefinitionType.Table )
                 {
                     // Evaluated lazily: nothing is resolved until the caller enumerates, and it
-                    // runs again on each enumeration. Options may be null when the one-argument
-                    // constructor was used, which turns index auto-generation off.
+                    // runs again on each enumeration. The one-argument constructor gives default
+                    // options, which turn index auto-generation off.
                     yield return CreatePersistenceManager( query, dataSource, this.Options );
                 }
             }
