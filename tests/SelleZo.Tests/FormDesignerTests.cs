@@ -113,5 +113,17 @@ namespace SelleZo.Tests
 			Assert.Equal("The query 'Invoices' doesn't existe within the 'OrdersSource' control.", error.ErrorText);
 			Assert.Equal(ValidationErrorLevel.Error, error.Level);
 		}
+
+		[Fact]
+		public void ChangedMarkupSettingIsReportedByTheDesignerOptions()
+		{
+			var options = new FormDesignerOptions();
+			options.MarkupOptions = new FormDesignerMarkupOptions();
+			var changed = new System.Collections.Generic.List<string>();
+			options.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+			options.MarkupOptions.FontSize = 12;
+			Assert.Equal(new[] { "MarkupOptions.FontSize" }, changed);
+		}
 	}
 }

@@ -139,6 +139,9 @@ namespace SelleZo.Sequence.Forms.Design {
                 return Get<FormDesignerMarkupOptions>("MarkupOptions");
             }
             set {
+                if (value != null) {
+                    value.SetParent(this);
+                }
                 Set<FormDesignerMarkupOptions>("MarkupOptions", value);
             }
         }
