@@ -52,19 +52,15 @@ namespace SelleZo.Sequence.Forms.Design.Intellisense
         private AttributeTypeSchema GetOrCreateAttributeTypeSchema(Type type)
         {
             AttributeTypeSchema schema;
-            // The read outside the lock is unsynchronized, so a Dictionary being written by
-            // another thread can be read at the same time.
-            if (!attributeTypes.TryGetValue(type, out schema))
+            // The Dictionary is read only under the lock, so no thread reads it while another
+            // writes to it.
+            lock (attributeTypesLock)
             {
-                lock (attributeTypesLock)
+                if (!attributeTypes.TryGetValue(type, out schema))
                 {
-                    if (!attributeTypes.TryGetValue(type, out schema))
-                    {
-                        schema = new AttributeTypeSchema(type);
-                        // Add throws on a duplicate key; the second check under the lock prevents
-                        // that.
-                        attributeTypes.Add(type, schema);
-                    }
+                    schema = new AttributeTypeSchema(type);
+                    // Add throws on a duplicate key; the check under the lock prevents that.
+                    attributeTypes.Add(type, schema);
                 }
             }
             return schema;
@@ -73,21 +69,18 @@ namespace SelleZo.Sequence.Forms.Design.Intellisense
         private ElementTypeSchema GetOrCreateElementTypeSchema(Type type)
         {
             ElementTypeSchema schema;
-            if (!elementTypes.TryGetValue(type, out schema))
+            // Element schemas share the attribute lock, so the two caches serialize against
+            // each other.
+            lock (attributeTypesLock)
             {
-                // Element schemas share the attribute lock, so the two caches serialize against
-                // each other.
-                lock (attributeTypesLock)
+                if (!elementTypes.TryGetValue(type, out schema))
                 {
-                    if (!elementTypes.TryGetValue(type, out schema))
-                    {
-                        schema = new ElementTypeSchema(type);
-                        // Stored before Init so that recursive lookups of the same type during
-                        // Init get this instance instead of recursing forever; until Init returns,
-                        // those callers see a partly built schema.
-                        elementTypes.Add(type, schema);
-                        schema.Init();
-                    }
+                    schema = new ElementTypeSchema(type);
+                    // Stored before Init so that recursive lookups of the same type during
+                    // Init get this instance instead of recursing forever; until Init returns,
+                    // those callers see a partly built schema.
+                    elementTypes.Add(type, schema);
+                    schema.Init();
                 }
             }
             return schema;
