@@ -155,8 +155,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 		}
 
 		/// <summary>
-		/// Runs the import as a restore, whatever importType the query string gives, then moves to
-		/// the result page. Nothing happens if no file was uploaded earlier.
+		/// Runs the import with the importType the query string gives, then moves to the result
+		/// page. Nothing happens if no file was uploaded earlier.
 		/// </summary>
 		protected void WizardButtonImport_OnClick(object sender, EventArgs e)
 		{
@@ -172,7 +172,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
                     try
                     {
                         string filesPath = Server.MapPath("~/Shared Resources");
-                        DataStreamImportType importType = DataStreamImportType.RestoreFrom;
+                        DataStreamImportType importType = (DataStreamImportType)Enum.Parse(typeof(DataStreamImportType), Request["importType"], true);
                         XmlDocument result = importElementsTree.GetImportXml();
                         string fileName = ViewState["fileName"].ToString();
 
