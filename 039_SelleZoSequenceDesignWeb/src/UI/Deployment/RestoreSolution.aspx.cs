@@ -171,9 +171,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Deployment
 					{
 						// Import
 						var solutionsPath = Server.MapPath("~/Shared Resources");
-						// The definition used for the actual import is always built as Restore,
-						// whatever importType the request carried.
-						var importType = SolutionImportType.RestoreFrom;
+						// The definition used for the actual import is built with the importType
+						// the request carried, as the validation and the mappings are.
+						var importType = (SolutionImportType)Enum.Parse(typeof(SolutionImportType), Request["importType"], true);
 						var fileName = ViewState["fileName"].ToString();
 						var deploymentService = this.GetService<ISolutionDeploymentService>();
 						var definition = (SolutionImportDefinition)deploymentService.CreateImportDefinitions(fileName, solutionsPath, importType);
