@@ -176,7 +176,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
             faultStringOptions.PageTitle = "Fault String Editor";
             faultStringOptions.WizardTitle = "Fault String Editor";
             faultStringOptions.ClientValueControl = this.FaultStringTextBox.ClientID;
-            faultStringOptions.ExpressionFormat = SqExpressionFormat.Object;
+            faultStringOptions.ExpressionFormat = SqExpressionFormat.String;
             this.FaultStringButton.OnClientClick = ScriptManager.GetCurrent(this.Page).GetShowModalDialogReference(faultStringOptions);
 
             base.OnPreRender(e);
