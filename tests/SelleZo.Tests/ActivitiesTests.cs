@@ -179,5 +179,16 @@ namespace SelleZo.Tests
 			Assert.Equal("New task assignmnet", activity.Message.Subject.ToString());
 			Assert.StartsWith("You have an assigned Task", activity.Message.Body.ToString());
 		}
+
+		[Fact]
+		public void IfElseImageOfAnotherActivityIsRefusedNamingTheArgumentAndType()
+		{
+			var attribute = new IfElseActivityImageAttribute("condition.png", "timer.png");
+
+			var error = Assert.Throws<ArgumentException>(() => attribute.GetImage(Add<EmptyActivity>("Plain")));
+
+			Assert.Contains("'activity'", error.Message);
+			Assert.Contains(typeof(IfElseActivity).FullName, error.Message);
+		}
 	}
 }

@@ -19,7 +19,7 @@ namespace SelleZo.Sequence.Activities.Utility
             // Throws when the value is not assignable to the given type.
             if (!type.IsAssignableFrom(paramValue.GetType()))
             {
-                throw ThrowUtil.ArgumentMustBeOfType(type);
+                throw ThrowUtil.ArgumentMustBeOfType(paramName, type);
             }
         }
 

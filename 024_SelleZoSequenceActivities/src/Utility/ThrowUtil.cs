@@ -130,9 +130,9 @@ namespace SelleZo.Sequence.Activities.Utility
         /// Uses the full type name and the current culture, not the resource culture, because
         /// string.Format is called directly.
         /// </summary>
-        internal static Exception ArgumentMustBeOfType(Type type)
+        internal static Exception ArgumentMustBeOfType(string argument, Type type)
         {
-            return new ArgumentException(string.Format(Rs.ExArgumentMustBeOfType, type.FullName));
+            return new ArgumentException(string.Format(Rs.ExArgumentMustBeOfType, argument, type.FullName));
         }
 
         #region Form Activity

@@ -43,11 +43,11 @@ namespace SelleZo.Sequence.AzureServiceBus.Utility
             return new ArgumentException(paramName);
         }
 
-        internal static Exception ArgumentMustBeOfType(Type type)
+        internal static Exception ArgumentMustBeOfType(string argument, Type type)
         {
-            // The message is formatted with the current culture and names the expected type by its
-            // full name.
-            return new ArgumentException(string.Format(CultureInfo.CurrentCulture, Rs.ExArgumentMustBeOfType, type.FullName));
+            // The message is formatted with the current culture and names the argument and the
+            // expected type by its full name.
+            return new ArgumentException(string.Format(CultureInfo.CurrentCulture, Rs.ExArgumentMustBeOfType, argument, type.FullName));
         }
 
         internal static Exception OperationOnReadOnlyItem()
