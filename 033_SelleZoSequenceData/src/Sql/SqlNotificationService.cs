@@ -742,7 +742,7 @@ namespace SelleZo.Sequence.Data.Sql
                 exceptionType != NullReferenceType &&
                 exceptionType != AccessViolationType &&
                 !SecurityType.IsAssignableFrom(exceptionType) &&
-                (exceptionType == SqlType && ((SqlException)e).ErrorCode == -2146232060);
+                (exceptionType != SqlType || ((SqlException)e).ErrorCode == -2146232060);
         }
     }
 }
