@@ -265,7 +265,7 @@ namespace SelleZo.Tests
 	{
 		public StudioViewsSite()
 			: base("",
-				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity)) + "\" />"
+				"<add type=\"SystemDatabase.MemoryDefinitionDataProvider, SystemDatabase\" activityTypes=\"" + TestEngines.ActivityTypes(typeof(StartEventActivity), typeof(EndEventActivity), typeof(WaitActivity), typeof(StudioViewServicesTests.FailingActivity), typeof(StoredProcedureActivity)) + "\" />"
 				+ "<add type=\"SystemDatabase.MemoryExecutionDataProvider, SystemDatabase\" />"
 				+ StudioViewServicesTests.SalesOrganization
 				+ "<add type=\"SystemDatabase.MemoryAuthorizationDataProvider, SystemDatabase\" />")
@@ -309,6 +309,35 @@ namespace SelleZo.Tests
 		{
 			return ProcessStudioPage(virtualPath, query, new AuthenticatedUser(Administrator, Administrator, null), true);
 		}
+
+		/// <summary>
+		/// Starts the workflow (Start, a waiting step, a stored procedure step whose parameter @RunId is the
+		/// workflow instance's id, End) as alice; returns the workflow's, the stored procedure step's and the
+		/// instance's ids.
+		/// </summary>
+		public string[] StartStoredProcedureRun()
+		{
+			var user = new AuthenticatedUser(Administrator, Administrator, null);
+			IWorkflowEngine engine = WorkflowEngineHttpModule.Engine;
+			using (SecurityManager.Impersonate(user, true))
+			{
+				var step = new StoredProcedureActivity { Name = "Record order", StoredProcedureName = "RecordOrder" };
+				step.Parameters.Add(new SelleZo.Sequence.Data.DbDataSourceParameter("@RunId", System.Data.DbType.Int64, SelleZo.Sequence.Expressions.SqExpression.Object("rt.WorkflowInstance.WorkflowInstanceId")));
+				Workflow workflow = TestWorkflows.Flow("Order record", new WaitActivity { Name = "Approve" }, step);
+				engine.GetServiceWithCheck<IWorkflowDesignService>().AddWorkflow(workflow);
+				long run = engine.GetServiceWithCheck<IWorkflowExecutionService>().StartWorkflow(workflow.Id).Id;
+				return new[] { workflow.Id.ToString(), step.Id.ToString(), run.ToString() };
+			}
+		}
+
+		/// <summary>
+		/// Posts the request body given to the page of the virtual path as the studio's script sends it (text/xml),
+		/// for alice; returns what it wrote.
+		/// </summary>
+		public string PostXml(string virtualPath, string body)
+		{
+			return ProcessStudioPage(virtualPath, "", new AuthenticatedUser(Administrator, Administrator, null), true, body, null, "text/xml");
+		}
 	}
 
 	public class StudioViewPagesTests : IClassFixture<StudioViewsSite>
@@ -341,6 +370,22 @@ namespace SelleZo.Tests
 			Assert.Contains("Update_onclick(&#39;8&#39;,&#39;a2&#39;,&#39;Sales&#39;,&#39;2&#39;)", page);
 			Assert.Contains("<td>Carol Diaz</td>", page);
 			Assert.DoesNotContain("Alice", page);
+		}
+
+		/// <summary>
+		/// The stored procedure step's tester evaluates each parameter's expression over the run it is asked
+		/// for, so a parameter that reads the workflow instance shows the run's value (there is no database
+		/// here, so the call itself is reported as failed).
+		/// </summary>
+		[Fact]
+		public void StoredProcedureTesterEvaluatesAParameterOverTheRun()
+		{
+			string[] ids = site.Probe.StartStoredProcedureRun();
+
+			string page = site.Probe.PostXml("~/Modules/WorkFlow/Wizard/ConditionWizard/XMLHttpTestBussinessRules.aspx", "<root><activityId>" + ids[1]
+				+ "</activityId><workflowId>" + ids[0] + "</workflowId><workflowInstanceId>" + ids[2] + "</workflowInstanceId><activityInstanceId>0</activityInstanceId></root>");
+
+			Assert.Contains("<parameter name=\"@RunId\" value=\"" + ids[2] + "\" status=\"1\"", page);
 		}
 
 		[Fact]

@@ -177,7 +177,7 @@ namespace SelleZo.Sequence.Expressions
 		{
 			try
 			{
-				return Invoke<T>(parameters);
+				return Invoke<T>(parameters as object[] ?? new object[] { parameters });
 			}
 			catch (Exception ex)
 			{
