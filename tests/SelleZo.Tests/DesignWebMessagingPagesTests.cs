@@ -222,5 +222,18 @@ namespace SelleZo.Tests
 
 			Assert.Equal("Order letter", probe.StoredMessageTemplate(query));
 		}
+
+		[Fact]
+		public void EachRecipientOfTheStepIsShownInTheRecipientGrid()
+		{
+			string query = probe.AddMessageWorkflow("Order split", "ann@example.org");
+
+			string page = AddExternalRecipient(query, "bob@example.org");
+			probe.ProcessPageInSession(Wizard, query, Post(page, "Ok=OK"));
+
+			page = probe.ProcessPageInSession(Wizard, query, null);
+			Assert.Contains("title=\"ann@example.org\"", page);
+			Assert.Contains("title=\"bob@example.org\"", page);
+		}
 	}
 }

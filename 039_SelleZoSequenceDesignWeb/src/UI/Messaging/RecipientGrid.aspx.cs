@@ -268,7 +268,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Messaging
                 recipient = (SelleZo.Sequence.Messaging.Recipient)e.Item.DataItem ?? DataSource.RecipientSet.Recipients[e.Item.ItemIndex];
             }
 
-            if (e.Item.ItemType == GridItemType.EditItem || e.Item.ItemType == GridItemType.Footer || e.Item.ItemType == GridItemType.Item)
+            if (e.Item.ItemType == GridItemType.EditItem || e.Item.ItemType == GridItemType.AlternatingItem || e.Item.ItemType == GridItemType.Item)
             {
                 GridItem gridItem = e.Item;
                 Label TypeLabel = gridItem.FindControl<Label>("TypeLabel");
