@@ -152,6 +152,21 @@ namespace SelleZo.Tests
 			WebServiceListenerDefinition listener = WebServiceListenerDefinition.GetWebServiceListener(WorkflowEngineHttpModule.Engine, name);
 			return listener.Url + " " + listener.AccessFlags;
 		}
+
+		/// <summary>Stores a listener that callers reach over the network, of the name given; returns its id.</summary>
+		public Guid StoreListener(string name)
+		{
+			Guid id = Guid.NewGuid();
+			MemorySystemDataSourceProvider.Tables[ListenersTable.Id].Rows.Add(id, name, "~/" + name + ".asmx", (byte)WebServiceListenerAccessFlags.RemoteServer, new byte[0], "Soap", "urn:" + name);
+			return id;
+		}
+
+		/// <summary>Removes the stored listener of the id given.</summary>
+		public void RemoveListener(Guid id)
+		{
+			DataTable table = MemorySystemDataSourceProvider.Tables[ListenersTable.Id];
+			table.Rows.Remove(table.Rows.Find(id));
+		}
 	}
 
 	/// <summary>
@@ -402,6 +417,20 @@ namespace SelleZo.Tests
 
 			Assert.Equal(500, answer.Status);
 			Assert.Contains("No handler for the current request.", TestSites.Body(answer));
+		}
+
+		[Fact]
+		public void AListenerRemovedAfterTheConsumerAddPageListedItLeavesThePageOpenWhenChosen()
+		{
+			const string page = "~/Web/UI/InProcessServiceConsumers/Tables/AddInProcessServiceConsumer.aspx", query = "queryPath=sys:WebServices/WebServiceListeners";
+			Guid id = studio.Probe.StoreListener("Shipping");
+			string wizard = studio.Probe.ProcessPage(page, query, null);
+			Assert.Contains("<option value=\"" + id + "\">Shipping</option>", wizard);
+			studio.Probe.RemoveListener(id);
+
+			string chosen = studio.Probe.ProcessPage(page, query, TestSites.PostBack(wizard, Field(wizard, "InProcessListenersDropDownList", id.ToString())));
+
+			Assert.Contains("InProcessListenersDropDownList", chosen);
 		}
 	}
 }

@@ -229,7 +229,11 @@ namespace SelleZo.Sequence.Design.Web.UI.InProcessServiceConsumers
                         NameTextBox.Text = GetNewServiceConsumerName(inProcessListenerDefinition.Name);
                     }
                 }
-                // If the listener lookup returns null, the lines below dereference it.
+                // A listener removed since the list was bound leaves the consumer as it was.
+                if (inProcessListenerDefinition == null)
+                {
+                    return;
+                }
                 if (Definition == null)
                 {
                     Definition = new InProcessServiceConsumerDefinition(NameTextBox.Text, "WebServiceListenerProvider", inProcessListenerDefinition.Name);
