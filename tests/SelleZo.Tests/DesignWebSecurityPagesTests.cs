@@ -70,6 +70,14 @@ namespace SelleZo.Tests
 			Assert.Equal(0, site.Probe.CountWorkflowPermissions(workflowId));
 			Assert.DoesNotContain("Purchase order", after);
 		}
+
+		[Fact]
+		public void TheTablePermissionsPageOpensWithItsAddLinkForTheTable()
+		{
+			string page = site.Probe.ProcessPage("~/Web/UI/Security/TablePermissions.aspx", "queryPath=sys:WebServices/WebServiceListeners");
+
+			Assert.Contains("TablePermissionEditor.aspx?", page);
+		}
 	}
 
 	/// <summary>

@@ -225,8 +225,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             // The provider is not kept in ViewState, so it is rebuilt on every load. Its type must
             // have a constructor that takes this control. OnLoad has to run before the grid asks
             // for data, which is why NeedDataSource checks for null.
-            Type permissionDataProviderType = Type.GetType(this.PermissionDataProviderType);
-            this.dataProvider = (PermissionDataProvider)Activator.CreateInstance(permissionDataProviderType, new object[] { this });
+            if (this.PermissionDataProviderType != null)
+            {
+                Type permissionDataProviderType = Type.GetType(this.PermissionDataProviderType);
+                this.dataProvider = (PermissionDataProvider)Activator.CreateInstance(permissionDataProviderType, new object[] { this });
+            }
         }
 
         protected override void OnPreRender(EventArgs e)

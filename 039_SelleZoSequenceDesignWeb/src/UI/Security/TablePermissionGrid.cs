@@ -169,8 +169,11 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
             // Builds the provider from the type name in ViewState, passing this control to its
             // constructor. The setter only stores names that resolve to a
             // TablePermissionDataProvider subtype; if none was stored, no provider is made.
-            Type type = Type.GetType(PermissionDataProviderType);
-            this.dataProvider = (TablePermissionDataProvider)Activator.CreateInstance(type, this);
+            if (PermissionDataProviderType != null)
+            {
+                Type type = Type.GetType(PermissionDataProviderType);
+                this.dataProvider = (TablePermissionDataProvider)Activator.CreateInstance(type, this);
+            }
         }
 
         protected override void OnPreRender(EventArgs e)
