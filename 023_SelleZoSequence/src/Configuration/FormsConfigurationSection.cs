@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using SelleZo.Sequence.Forms;
 using SelleZo.Sequence.Utility;
 
@@ -23,7 +25,7 @@ namespace SelleZo.Sequence.Configuration
 		/// </summary>
 		static List<Func<IFormFieldValidationRule>> nullRule = new List<Func<IFormFieldValidationRule>>();
 
-		Dictionary<Type, List<Func<IFormFieldValidationRule>>> rulesByType;
+		ConcurrentDictionary<Type, List<Func<IFormFieldValidationRule>>> rulesByType;
 		
 		static FormsConfigurationSection()
 		{
@@ -62,7 +64,7 @@ namespace SelleZo.Sequence.Configuration
 		{
 			if (rulesByType == null)
 			{
-				rulesByType = new Dictionary<Type, List<Func<IFormFieldValidationRule>>>();
+				Interlocked.CompareExchange(ref rulesByType, new ConcurrentDictionary<Type, List<Func<IFormFieldValidationRule>>>(), null);
 			}
 
 			List<Func<IFormFieldValidationRule>> rules = null;
