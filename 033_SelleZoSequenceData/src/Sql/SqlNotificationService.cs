@@ -289,7 +289,7 @@ namespace SelleZo.Sequence.Data.Sql
                         // Protect against concurrent delete case by blocking on any outstanding conversations (they'd hold a Shared lock)
                         "RECEIVE TOP(0) conversation_handle FROM " + escapedQueueName + "; " +
                         // Even if there are DialogTimer messages winging their way to us, they won't be processed until we commit our txn, which this swallows.
-                        "IF (SELECT COUNT(*) FROM " + escapedQueueName + " WHERE message_type_name = '" + NotificationMessageTypeName + "') > 0 " + 
+                        "IF (SELECT COUNT(*) FROM " + escapedQueueName + " WHERE message_type_name = 'http://schemas.microsoft.com/SQL/ServiceBroker/DialogTimer') > 0 " + 
                         "BEGIN " +
                             "DROP SERVICE " + escapedQueueName + "; " +
                             "DROP QUEUE " + escapedQueueName + "; " +
