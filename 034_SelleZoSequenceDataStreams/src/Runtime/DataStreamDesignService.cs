@@ -256,16 +256,15 @@ namespace SelleZo.Sequence.DataStreams.Runtime
         private static void OnTransactionCompleted(object sender, TransactionEventArgs e)
         {
             List<DataStreamEditContext> ctxs;
-            transactionContexts.TryGetValue(e.Transaction, out ctxs);
+            lock (transactionContexts)
+            {
+                transactionContexts.TryGetValue(e.Transaction, out ctxs);
+                transactionContexts.Remove(e.Transaction);
+            }
 
             if (ctxs == null)
             {
                 return;
-            }
-
-            lock (transactionContexts)
-            {
-                transactionContexts.Remove(e.Transaction);
             }
 
             // Aborted or in-doubt transactions drop their queued contexts without notifying.
