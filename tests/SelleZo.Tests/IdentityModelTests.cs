@@ -415,5 +415,35 @@ namespace SelleZo.Tests
 				"SAMLResponse=" + HttpUtility.UrlEncode(Convert.ToBase64String(Encoding.UTF8.GetBytes(response.OuterXml)))
 				+ "&RelayState=" + HttpUtility.UrlEncode("http://127.0.0.1/Default.aspx"));
 		}
+
+		[Fact]
+		public void AssertionConsumerDecryptsAnEncryptedAssertionWithTheServiceProviderKey()
+		{
+			X509Certificate2 certificate = IdentityProviderCertificate();
+			string folder = Path.Combine(Path.GetTempPath(), "sz-idp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+
+			using (var site = SamlSite(folder, certificate, partnerAttributes: " wantAssertionEncrypted=\"true\""))
+			{
+				XmlDocument response = SamlResponse("alice");
+				SignAssertion(response, certificate);
+				var assertion = (XmlElement)response.GetElementsByTagName("Assertion", Saml)[0];
+				using (var aes = new RijndaelManaged { KeySize = 256 })
+				{
+					var encryptedData = new EncryptedData { Type = EncryptedXml.XmlEncElementUrl, EncryptionMethod = new EncryptionMethod(EncryptedXml.XmlEncAES256Url) };
+					encryptedData.KeyInfo.AddClause(new KeyInfoEncryptedKey(new EncryptedKey { EncryptionMethod = new EncryptionMethod(EncryptedXml.XmlEncRSAOAEPUrl), CipherData = new CipherData(EncryptedXml.EncryptKey(aes.Key, (RSA)certificate.PublicKey.Key, true)) }));
+					encryptedData.CipherData.CipherValue = new EncryptedXml().EncryptData(assertion, aes, false);
+					XmlElement encrypted = response.CreateElement("saml", "EncryptedAssertion", Saml);
+					encrypted.AppendChild(response.ImportNode(encryptedData.GetXml(), true));
+					assertion.ParentNode.ReplaceChild(encrypted, assertion);
+				}
+				Exchange accepted = Post(site, response);
+
+				// Decrypted with the service provider's own key, the assertion reaches the claims (see above).
+				Assert.DoesNotContain("NullReferenceException", TestSites.Body(accepted));
+				Assert.Contains("System.IdentityModel.Tokens.Saml2SecurityToken", TestSites.Body(accepted));
+			}
+			Directory.Delete(folder, true);
+		}
 	}
 }

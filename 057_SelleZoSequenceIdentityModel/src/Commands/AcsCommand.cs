@@ -192,7 +192,7 @@ namespace SelleZo.Sequence.IdentityModel.Commands
             if (encryptedAssertions.Count > 0)
             {
                 var decryptedAssertionXmlAndVerificationCertificate =
-                    CertificateHelper.GetPartnerIdentityProviderSignatureCertificates(idp).Select(certificate =>
+                    ComponentSpace.SAML2.SAMLController.CertificateManager.GetLocalServiceProviderEncryptionCertificates(null, idp.Name).Select(certificate =>
                     {
                         try
                         {
@@ -221,7 +221,7 @@ namespace SelleZo.Sequence.IdentityModel.Commands
                     else
                     {
                         // Verify signature with certificate.
-                        if (!SAMLAssertionSignature.Verify(decryptedAssertionXmlAndVerificationCertificate.xml, decryptedAssertionXmlAndVerificationCertificate.certificate))
+                        if (!CertificateHelper.GetPartnerIdentityProviderSignatureCertificates(idp).Any(certificate => SAMLAssertionSignature.Verify(decryptedAssertionXmlAndVerificationCertificate.xml, certificate)))
                         {
                             throw new SamlSignatureException("The SAML assertion signature failed to verify.");
                         }
