@@ -156,5 +156,17 @@ namespace SelleZo.Tests
 				runtime.Shutdown();
 			}
 		}
+
+		[Fact]
+		public void ReturnedTableOfAReusedClassIsReturnedAsTheDeclaredVariable()
+		{
+			object function = New("Models.FunctionDefinition", Guid.NewGuid().ToString(), "BAPI_READ", "Read", "public", "");
+			Add(function, "Tables", New("Models.FTableDefinition", "LINES", "true", "false", "", "", "", ""));
+			var map = new System.Collections.Generic.Dictionary<string, string> { { "LINES", "OrderTable|OrderStructure" } };
+			string code = (string)function.GetType().GetMethod("ToCSharp").Invoke(function, new object[] { true, null, map });
+			Assert.Contains("OrderTable ordertable = new OrderTable();", code);
+			Assert.Contains("public OrderTable Read()", code);
+			Assert.Contains("return ordertable;", code);
+		}
 	}
 }

@@ -349,6 +349,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 				if (Convert.ToBoolean(parameter.Returned))
 				{
 					returnType = string.IsNullOrEmpty(parameter.TableName) ? parameter.Name + "Table" : parameter.TableName;
+					returnType = Helper.GetReuseClass(returnType, reuseClasses, parameter.Name, generatedObjectMap);
 					returnTag = "TABLE";
 					// The variable falls back to the lower-cased table class name, for example
 					// "OrdersTable" becomes "orderstable". It must match the variable that the
@@ -1045,6 +1046,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 				if (Convert.ToBoolean(parameter.Returned))
 				{
 					returnType = string.IsNullOrEmpty(parameter.TableName) ? parameter.Name + "Table" : parameter.TableName;
+					returnType = Helper.GetReuseClass(returnType, reuseClasses, parameter.Name, generatedObjectMap);
 					returnTag = "TABLE";
 					returnVariable = string.IsNullOrEmpty(parameter.Variable) ? returnType.ToLower() : parameter.Variable;
 					returnObject = parameter;
