@@ -329,5 +329,14 @@ namespace SelleZo.Tests
 			Assert.Throws<ArgumentException>(() => ClickjackingProtection.TryAddPathToWhitelist("/Other.aspx"));
 			Assert.False(ClickjackingProtection.IsPageOnWhitelist("/Other.aspx"));
 		}
+
+		[Fact]
+		public void JsonWriterWritesAnEnumMemberAsItsNumber()
+		{
+			XElement root = ReadJson(WriteJson(new Dictionary<string, object> { { "day", DayOfWeek.Monday } }));
+
+			Assert.Equal("number", (string)root.Element("day").Attribute("type"));
+			Assert.Equal("1", (string)root.Element("day"));
+		}
 	}
 }

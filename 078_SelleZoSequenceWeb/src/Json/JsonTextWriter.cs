@@ -439,13 +439,13 @@ namespace SelleZo.Sequence.Web.Json
             if (value is Guid) { this.Write((Guid)value); return; }
             if (value is Uri) { this.Write((Uri)value); return; }
 
-            // Any other IConvertible is written as a quoted invariant string; this runs before the
-            // enum test, and since enums are IConvertible they are written as a quoted string here
-            // rather than as a number.
-            if (value is IConvertible) { this.Write(((IConvertible)value).ToString(CultureInfo.InvariantCulture)); return; }
             Type type = value.GetType();
 
             if (type.IsEnum) { this.Write((Enum)value); return; }
+
+            // Any other IConvertible is written as a quoted invariant string; enums, though
+            // IConvertible, were written as numbers just above.
+            if (value is IConvertible) { this.Write(((IConvertible)value).ToString(CultureInfo.InvariantCulture)); return; }
 
             if (state == null)
             {
