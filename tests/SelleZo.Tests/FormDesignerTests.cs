@@ -125,5 +125,13 @@ namespace SelleZo.Tests
 			options.MarkupOptions.FontSize = 12;
 			Assert.Equal(new[] { "MarkupOptions.FontSize" }, changed);
 		}
+
+		[Fact]
+		public void LinkButtonGeneratorIsFoundByItsOwnId()
+		{
+			var provider = UIGenerationMetadataProviderFactory.GetProvider("V8");
+			var linkButton = new SelleZo.Sequence.Forms.Design.UIGeneration.Templates.LinkButtonTemplateInfo();
+			Assert.IsType<SelleZo.Sequence.Forms.Design.UIGeneration.Templates.LinkButtonTemplateInfo>(provider.GetPropertyGenerator(linkButton.Id));
+		}
 	}
 }

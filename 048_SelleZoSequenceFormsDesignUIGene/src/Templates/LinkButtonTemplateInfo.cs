@@ -7,13 +7,9 @@ namespace SelleZo.Sequence.Forms.Design.UIGeneration.Templates
     public class LinkButtonTemplateInfo :
         PropertyUIGeneratorInfo<LinkButtonTemplate>
     {
-        /// <summary>
-        /// Returns the same Id constant as the hyperlink info, so the two cannot be told apart by
-        /// Id.
-        /// </summary>
         public override Guid Id
         {
-            get { return Constants.HyperLinkTemplateId; }
+            get { return Constants.LinkButtonTemplateId; }
         }
 
         public override string DisplayName
