@@ -19,8 +19,8 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             TimeSpan? time = null;
             EntityProperty effectiveProperty = null;
 
-            // An association binds through its display member; if that is null, effectiveProperty
-            // stays null and the TypeKind check below throws.
+            // An association binds through its display member; if that is null, the picker keeps
+            // its current selection.
             if (property.IsAssociation)
             {
                 if (property.Association.DisplayMember != null)
@@ -28,6 +28,9 @@ namespace SelleZo.Sequence.Web.UI.RadControls
             }
             else
                 effectiveProperty = property;
+
+            if (effectiveProperty == null)
+                return;
 
             if (effectiveProperty.TypeKind == EntityTypeKind.Time)
                 time = GetValue<TimeSpan?>(effectiveProperty, bindingContext);

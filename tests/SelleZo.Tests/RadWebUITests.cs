@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
@@ -90,6 +91,40 @@ namespace SelleZo.Tests
 
             Assert.NotNull(skin);
             Assert.Equal("SelleZo.Rad.Web.UI.Skins.Office2007.ToolBar.Office2007.css", skin.CssResourceName);
+        }
+
+        private sealed class TimeAdapter : SelleZo.Sequence.Web.UI.RadControls.RadTimePickerAdapter
+        {
+            public TimeAdapter(RadTimePicker picker) : base(picker) { }
+
+            public void Set(SelleZo.Sequence.Data.Modeling.EntityProperty property)
+            {
+                SetValues(property, null);
+            }
+        }
+
+        [Fact]
+        public void TimePickerBoundToAnAssociationWithoutDisplayMemberKeepsItsTime()
+        {
+            var model = new SelleZo.Sequence.Data.EntityDataModel();
+            model.DataSources.Add(new DataModelTests.RecordedTable { Name = "Orders", TableName = "tblOrders" });
+            model.EntityModelFragment =
+                "<EntityModelFragment Version=\"1.0\" xmlns=\"http://pmnsoft.com/sequence/2010/11/data/modeling\">" +
+                "<EntityContainer Namespace=\"ref:Self\">" +
+                "<EntityDataSource Name=\"Orders\" TypeKind=\"Table\" />" +
+                "<EntityType Name=\"OrderItem\" DataSource=\"Orders\">" +
+                "<EntityProperty Name=\"Id\" DataSourceName=\"fldId\" TypeKind=\"Int32\" IsPrimaryKey=\"true\" />" +
+                "<EntityAssociation Name=\"Parent\" KeyMembers=\"Id\" RelatedQuery=\"Orders\" RelatedKeyMembers=\"Id\" TypeKind=\"EntityReference\" />" +
+                "</EntityType>" +
+                "<EntityQuery Name=\"Orders\" ElementType=\"OrderItem\" DataSource=\"Orders\" TypeKind=\"Table\" />" +
+                "</EntityContainer>" +
+                "</EntityModelFragment>";
+            var parent = SelleZo.Sequence.Data.DataContextManager.CreateDataContext(model, null).EntityModel.GetQuery("Orders").ElementType.GetMember("Parent");
+            RadTimePicker picker = new RadTimePicker { SelectedTime = new TimeSpan(9, 30, 0) };
+
+            new TimeAdapter(picker).Set(parent);
+
+            Assert.Equal(new TimeSpan(9, 30, 0), picker.SelectedTime);
         }
     }
 }
