@@ -93,6 +93,15 @@ namespace SelleZo.Tests
             Assert.Equal("SelleZo.Rad.Web.UI.Skins.Office2007.ToolBar.Office2007.css", skin.CssResourceName);
         }
 
+        [Fact]
+        public void ToolTipSkinIsFoundForTheToolTip()
+        {
+            EmbeddedSkinAttribute skin = SkinRegistrar.GetEmbeddedSkinAttribute(typeof(RadToolTip), "Office2007");
+
+            Assert.NotNull(skin);
+            Assert.Equal("SelleZo.Rad.Web.UI.Skins.Office2007.ToolTip.Office2007.css", skin.CssResourceName);
+        }
+
         private sealed class TimeAdapter : SelleZo.Sequence.Web.UI.RadControls.RadTimePickerAdapter
         {
             public TimeAdapter(RadTimePicker picker) : base(picker) { }
