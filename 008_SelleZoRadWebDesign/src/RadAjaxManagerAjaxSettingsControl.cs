@@ -386,8 +386,8 @@ namespace SelleZo.Rad.Web.Design
 
         private void ParseRecursive(TreeNode node, AjaxSettingsCollection ajaxSettings)
         {
-            // A checked node ends the descent, so checked descendants of a checked initiator are
-            // not saved as initiators.
+            // A checked node is saved and its descendants are still visited, so a checked control
+            // inside a checked initiator is saved as an initiator too.
             if (node.Checked)
             {
                 AjaxSetting ajaxSetting = new AjaxSetting();
@@ -406,29 +406,23 @@ namespace SelleZo.Rad.Web.Design
                 }
                 ajaxSettings.Add(ajaxSetting);
             }
-            else
+            foreach (TreeNode childNode in node.Nodes)
             {
-                foreach (TreeNode childNode in node.Nodes)
-                {
-                    this.ParseRecursive(childNode, ajaxSettings);
-                }
+                this.ParseRecursive(childNode, ajaxSettings);
             }
         }
 
         private void GetUpdatedControlsRecursive(TreeNode node, AjaxUpdatedControlsCollection updatedControls)
         {
-            // As with initiators, a checked node is taken and its subtree is skipped. Tag holds
-            // the AjaxUpdatedControl created or matched earlier.
+            // As with initiators, a checked node is taken and its subtree is still visited. Tag
+            // holds the AjaxUpdatedControl created or matched earlier.
             if (node.Checked)
             {
                 updatedControls.Add(node.Tag as AjaxUpdatedControl);
             }
-            else
+            foreach (TreeNode childNode in node.Nodes)
             {
-                foreach (TreeNode childNode in node.Nodes)
-                {
-                    GetUpdatedControlsRecursive(childNode, updatedControls);
-                }
+                GetUpdatedControlsRecursive(childNode, updatedControls);
             }
         }
         private void tvInitiators_AfterCheck(object sender, TreeViewEventArgs e)
