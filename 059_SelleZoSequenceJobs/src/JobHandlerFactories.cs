@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reflection;
@@ -18,8 +19,8 @@ namespace SelleZo.Sequence.Jobs
         /// </summary>
         private sealed class JobHandlerByHandlerIdCache : IDisposable
         {
-            private Dictionary<Type, SharedJobHandlerFactory> cache
-                = new Dictionary<Type, SharedJobHandlerFactory>();
+            private IDictionary<Type, SharedJobHandlerFactory> cache
+                = new ConcurrentDictionary<Type, SharedJobHandlerFactory>();
 
             internal JobHandlerByHandlerIdCache()
             {
@@ -29,8 +30,8 @@ namespace SelleZo.Sequence.Jobs
             {
                 Type commandType = executionContext.Command.GetType();
                 SharedJobHandlerFactory factory = null;
-                // Unlocked read first, locked re-check second, so the factory is created at most
-                // once per type.
+                // Unlocked read first, which the concurrent dictionary allows while another thread
+                // adds; locked re-check second, so the factory is created at most once per type.
                 if (!cache.TryGetValue(commandType, out factory))
                 {
                     lock (this)
