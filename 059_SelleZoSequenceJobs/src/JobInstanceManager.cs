@@ -54,9 +54,9 @@ namespace SelleZo.Sequence.Jobs
             // on the task scheduler.
             context.DurationStopwatch.Start();
             manager.SetState(JobState.Queued);
-            // Passing the token means a run cancelled before it begins never invokes the callback,
-            // so no result is recorded for it.
-            Task.Factory.StartNew(ExecuteJobCallback, context, tokenSource.Token, context.Definition.ThreadMode == JobThreadMode.NewThread ? TaskCreationOptions.LongRunning : TaskCreationOptions.None, manager.TaskScheduler);
+            // The token is not passed, so a run cancelled while still queued still invokes the
+            // callback, which records it as Canceled.
+            Task.Factory.StartNew(ExecuteJobCallback, context, CancellationToken.None, context.Definition.ThreadMode == JobThreadMode.NewThread ? TaskCreationOptions.LongRunning : TaskCreationOptions.None, manager.TaskScheduler);
         }
 
         internal void Cancel()

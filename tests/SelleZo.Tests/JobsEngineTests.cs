@@ -34,6 +34,9 @@ namespace SelleZo.Tests
 
 			public Task ExecuteAsync(JobExecutionContext executionContext, CancellationToken cancellationToken)
 			{
+				// A slow ledger holds its scheduler slot while it closes.
+				if (((CloseLedgerCommand)executionContext.Command).Ledger == "slow")
+					Thread.Sleep(4000);
 				return Task.Run(() =>
 				{
 					var command = (CloseLedgerCommand)executionContext.Command;
@@ -253,6 +256,26 @@ namespace SelleZo.Tests
 			Assert.Equal(first.AddMinutes(20), repeated.GetNextRunTime(first.AddMinutes(10)));
 			Assert.Equal(first.AddMinutes(30), repeated.GetNextRunTime(first.AddMinutes(20)));
 			Assert.Equal(DateTime.MinValue, repeated.GetNextRunTime(first.AddMinutes(30)));
+		}
+
+		static readonly Guid QueuedJob = new Guid("2d7f1e0a-5f4c-4a3b-8a6d-3c4d5e6f7081");
+
+		static void RunAJobWhoseTimeLimitElapsesWhileQueued()
+		{
+			// Two slow runs take both of the host's slots; the third times out while it waits.
+			JobData queued = Row(QueuedJob, "march", DateTime.Now.AddSeconds(2));
+			queued.SettingsXml = Serialize<Settings>(new Settings { Enabled = true, ExecutionTimeLimit = TimeSpan.FromSeconds(1) });
+			RunJobs(new[] { Row(MarchJob, "slow", DateTime.Now.AddSeconds(1)), Row(LockedJob, "slow", DateTime.Now.AddSeconds(1)), queued }, 3);
+		}
+
+		[Fact]
+		public void ARunWhoseTimeLimitElapsesWhileQueuedIsRecordedAsCanceled()
+		{
+			string[] result = RunInDomain(RunAJobWhoseTimeLimitElapsesWhileQueued);
+
+			string completed = Assert.Single(result, r => r.StartsWith("completed " + QueuedJob));
+			Assert.EndsWith(" Canceled  True", completed);
+			Assert.DoesNotContain(result, r => r.StartsWith("closed march"));
 		}
 	}
 }
