@@ -623,8 +623,7 @@ namespace SelleZo.Sequence.Jobs
                     {
                         this.ProcessJobAdded(metadata);
                     }
-                    else if (job.State != JobState.Running
-                        && (metadata.UpdatedAt == null || job.UpdatedAt == null || metadata.UpdatedAt <= job.UpdatedAt))
+                    else if (metadata.UpdatedAt == null || job.UpdatedAt == null || metadata.UpdatedAt <= job.UpdatedAt)
                     {
                     }
                     else

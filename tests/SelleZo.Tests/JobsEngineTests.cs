@@ -277,5 +277,43 @@ namespace SelleZo.Tests
 			Assert.EndsWith(" Canceled  True", completed);
 			Assert.DoesNotContain(result, r => r.StartsWith("closed march"));
 		}
+
+		public sealed class ManagerComponentFactory : JobHostComponentFactory
+		{
+			internal static JobManager Manager;
+
+			public override IJobHostComponent CreateComponent(JobHostContext context, NameValueCollection config)
+			{
+				Manager = context.Manager;
+				return base.CreateComponent(context, config);
+			}
+		}
+
+		static void PollTheStoreWhileAnUnchangedJobRuns()
+		{
+			JobData row = Row(MarchJob, "slow", DateTime.Now.AddSeconds(1));
+			row.UpdatedAt = DateTime.Now;
+			MemoryJobHostDataProvider.Jobs.Add(row);
+			var runtime = new WorkflowRuntime();
+			runtime.Run();
+			try
+			{
+				Job job = ManagerComponentFactory.Manager.GetJob(MarchJob);
+				SpinWait.SpinUntil(() => job.State == JobState.Running, 5000);
+				typeof(JobManager).GetMethod("OnJobChangeListenerTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+					.Invoke(ManagerComponentFactory.Manager, new object[] { null });
+				AppDomain.CurrentDomain.SetData("result", new[] { job.State.ToString() });
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void APollOfTheStoreLeavesARunningJobWhoseRowIsUnchangedRunning()
+		{
+			Assert.Equal(new[] { "Running" }, RunInDomain(PollTheStoreWhileAnUnchangedJobRuns, "<add type=\"" + typeof(ManagerComponentFactory).AssemblyQualifiedName + "\" />"));
+		}
 	}
 }
