@@ -212,5 +212,51 @@ namespace SelleZo.Tests
 			Assert.Equal(LinkStyle.TopToBottom, converter.ConvertFrom(3));
 			Assert.Throws<NotSupportedException>(() => converter.ConvertFrom(42));
 		}
+
+		[Fact]
+		public void TemplateFolderWithABrokenTemplateFileStillListsTheOtherTemplates()
+		{
+			string site = TestSites.New("diagrams");
+			string templates = Path.Combine(site, "Shared Resources", "Components", "Workflows", "DiagramElementTemplates", "System");
+			Directory.CreateDirectory(Path.Combine(templates, "Broken"));
+			Directory.CreateDirectory(Path.Combine(templates, "Task"));
+			File.WriteAllText(Path.Combine(templates, "Broken", "TemplateInfo.config"), "<TemplateInfo><TemplateData>");
+			File.WriteAllText(Path.Combine(templates, "Task", "TemplateInfo.config"), "<TemplateInfo xmlns=\"http://schemas.sellezo.com/sequence/2015/06/templates/diagrams\">"
+				+ "<TemplateData><ID>6d1f0b6e-58b5-4f4e-9a3c-0f5ad0a1c2d3</ID><Name>Task</Name></TemplateData></TemplateInfo>");
+			var probe = (TemplatesProbe)System.Web.Hosting.ApplicationHost.CreateApplicationHost(typeof(TemplatesProbe), "/", site);
+			try
+			{
+				Assert.Equal("Task", probe.TemplateNames());
+			}
+			finally
+			{
+				TestSites.Close(probe);
+				Directory.Delete(site, true);
+			}
+		}
+
+		/// <summary>Lists, within a request of the site's domain, the names of the diagram element templates found.</summary>
+		public sealed class TemplatesProbe : SiteProbe
+		{
+			public string TemplateNames()
+			{
+				System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Default.aspx", "", new StringWriter()));
+				try
+				{
+					var manager = typeof(WorkflowDiagramControl).Assembly.GetType("SelleZo.Sequence.Diagrams.Templating.DiagramElementTemplateBuilderManager");
+					var instance = manager.GetProperty("Instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+					var builders = (System.Collections.IEnumerable)manager.GetMethod("GetTemplateBuilders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(instance, null);
+					return string.Join(",", builders.Cast<object>().Select(b => (string)b.GetType().GetProperty("Name", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(b)));
+				}
+				catch (Exception ex)
+				{
+					return "error: " + ex.GetBaseException().Message;
+				}
+				finally
+				{
+					System.Web.HttpContext.Current = null;
+				}
+			}
+		}
 	}
 }

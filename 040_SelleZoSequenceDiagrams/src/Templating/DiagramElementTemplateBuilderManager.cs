@@ -90,12 +90,24 @@ using SelleZo.Sequence.Security;
 				using (containerFile.OpenText())
 				{
 					XDocument templateDocument = null;
-					using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(containerFile.FullName))
+					try
 					{
-						templateDocument = XDocument.Load(reader);
+						using (XmlReader reader = XmlReaderUtil.CreateSafeXmlReader(containerFile.FullName))
+						{
+							templateDocument = XDocument.Load(reader);
+						}
+					}
+					catch (XmlException ex)
+					{
+						// A file that is not well-formed XML is traced and left out like an invalid
+						// template, so the scan goes on with the other folders.
+						if (DiagnosticUtility.Designtime.ShouldTraceError)
+						{
+							DiagnosticUtility.Designtime.TraceErrorData(ex);
+						}
 					}
 
-					DiagramElementTemplateBuilderInfo templateRawData = CreateRawTemplateBuilder(templateDocument, virtualPath, directoryInfo.FullName);
+					DiagramElementTemplateBuilderInfo templateRawData = templateDocument != null ? CreateRawTemplateBuilder(templateDocument, virtualPath, directoryInfo.FullName) : null;
 
 					if (templateRawData != null)
 					{
