@@ -50,5 +50,35 @@ namespace SelleZo.Tests
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void ClearedSourceOrderBoxKeepsTheSpreadsheetFieldsIndex()
+		{
+			var row = new SelleZo.Rad.Web.UI.GridDataItem(null, 0, SelleZo.Rad.Web.UI.GridItemType.Item);
+			var cell = new System.Web.UI.WebControls.TableCell();
+			row.Cells.Add(cell);
+			cell.Controls.Add(new SelleZo.Rad.Web.UI.RadNumericTextBox { ID = "SourceOrderTextBox", Text = "" });
+			cell.Controls.Add(new System.Web.UI.WebControls.HiddenField { ID = "AdvancedOptionsObjectHiddenField" });
+			var editor = new SpreadsheetFieldsEditor();
+
+			editor.Extract(row);
+
+			Assert.Equal(4, editor.Field.SourceIndex);
+		}
+
+		sealed class SpreadsheetFieldsEditor : SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.OpenXml.OpenXmlFileDataSourceFieldsEditor
+		{
+			public readonly SelleZo.Sequence.Files.Data.OpenXml.OpenXmlFieldDefinition Field = new SelleZo.Sequence.Files.Data.OpenXml.OpenXmlFieldDefinition("Amount") { SourceIndex = 4 };
+
+			protected override System.Collections.Generic.List<SelleZo.Sequence.Files.Data.OpenXml.OpenXmlFieldDefinition> GetFields()
+			{
+				return new System.Collections.Generic.List<SelleZo.Sequence.Files.Data.OpenXml.OpenXmlFieldDefinition> { Field };
+			}
+
+			public void Extract(SelleZo.Rad.Web.UI.GridDataItem row)
+			{
+				ExtractSpecificItems(row);
+			}
+		}
 	}
 }

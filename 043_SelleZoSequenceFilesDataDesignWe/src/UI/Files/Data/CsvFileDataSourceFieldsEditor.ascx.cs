@@ -179,9 +179,9 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
         protected override void ExtractSpecificItems(GridDataItem dataItem)
         {
             var sourceOrderTextBox = dataItem.FindControl<RadNumericTextBox>("SourceOrderTextBox");
-            // This throws if the source order box is empty or holds something that is not a whole
-            // number.
-            Fields[dataItem.ItemIndex].SourceIndex = Int32.Parse(sourceOrderTextBox.Text);
+            // An empty source order box keeps the field's index; its required validator reports the
+            // box.
+            Fields[dataItem.ItemIndex].SourceIndex = (int?)sourceOrderTextBox.Value ?? Fields[dataItem.ItemIndex].SourceIndex;
 
             var advancedOptionHiddenField = dataItem.FindControl<HiddenField>("AdvancedOptionsObjectHiddenField");
             // The converter is always taken from the hidden field, so changes made in the dialog

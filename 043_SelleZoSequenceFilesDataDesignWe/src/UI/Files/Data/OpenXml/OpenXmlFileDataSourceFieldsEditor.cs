@@ -145,8 +145,9 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data.OpenXml
         {
             var sourceOrderTextBox = dataItem.FindControl<RadNumericTextBox>("SourceOrderTextBox");
             var advancedOptionsObjectHiddenField = dataItem.FindControl<HiddenField>("AdvancedOptionsObjectHiddenField");
-            // Throws if the source order box holds text that is not an integer.
-            Fields[dataItem.ItemIndex].SourceIndex = int.Parse(sourceOrderTextBox.Text);
+            // An empty source order box keeps the field's index; its required validator reports the
+            // box.
+            Fields[dataItem.ItemIndex].SourceIndex = (int?)sourceOrderTextBox.Value ?? Fields[dataItem.ItemIndex].SourceIndex;
             // Only the From converter is read back from the serialized options.
             Fields[dataItem.ItemIndex].FromConverter = FieldTypeKindConverter.DeserializeConverter(advancedOptionsObjectHiddenField.Value)?.FromConverter;
         }
