@@ -179,9 +179,16 @@ namespace SelleZo.Sequence.Forms.Web.UI {
                     // stay stable across postbacks.
                     control.ID = "fv" + ID;
 
+                    // A plain user control is added first, so that it finds the data model of its
+                    // ancestors; a FormControl takes its properties (such as Skin) before adding
+                    // runs its Init.
+                    if (!(control is FormControl))
+                        Controls.Add(control);
+
                     InitializeControl(control);
 
-                    Controls.Add(control);
+                    if (control is FormControl)
+                        Controls.Add(control);
                 }
             }
         }
