@@ -177,14 +177,16 @@ namespace SelleZo.Sequence.Design.Web.UI.Activities.WebServiceListener
                         MethodDefinition method = activity.Method;
                         if (null != method)
                         {
-                            // The warning is shown when the stored signature differs from the
-                            // input's, yet the stored bindings are still loaded below.
+                            // When the stored signature differs from the input's, the stored
+                            // bindings are not loaded and the user is told they were reset.
                             if (false == string.IsNullOrEmpty(method.Signature) && method.Signature != parentMethod.Signature)
                             {
                                 this.GetService<IUIService>().ShowError("The current bindings definition was reset because the Input Activity configuration was changed.");
                             }
-
-                            editor.BindingsXml = method.Bindings;
+                            else
+                            {
+                                editor.BindingsXml = method.Bindings;
+                            }
                         }
                     }
                 }
