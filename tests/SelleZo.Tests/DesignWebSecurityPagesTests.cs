@@ -78,6 +78,23 @@ namespace SelleZo.Tests
 
 			Assert.Contains("TablePermissionEditor.aspx?", page);
 		}
+
+		/// <summary>
+		/// The table permission grid's access filter, bound to the access texts, keeps them: its filter button and
+		/// the restore of its checks match on them.
+		/// </summary>
+		[Fact]
+		public void TheTablePermissionAccessFilterKeepsTheTextsItsItemsAreBoundTo()
+		{
+			var grid = new SelleZo.Sequence.Design.Web.UI.Security.TablePermissionGrid();
+			var filter = new SelleZo.Rad.Web.UI.RadComboBox { DataSource = new[] { "Read", "Read & Write" } };
+			filter.ItemDataBound += (SelleZo.Rad.Web.UI.RadComboBoxItemEventHandler)Delegate.CreateDelegate(typeof(SelleZo.Rad.Web.UI.RadComboBoxItemEventHandler), grid,
+				grid.GetType().GetMethod("OnPermissionAccessFilterComboBoxItemDataBound", BindingFlags.Instance | BindingFlags.NonPublic));
+
+			filter.DataBind();
+
+			Assert.Equal(new[] { "Read", "Read & Write" }, filter.Items.Cast<SelleZo.Rad.Web.UI.RadComboBoxItem>().Select(i => i.Text));
+		}
 	}
 
 	/// <summary>

@@ -322,10 +322,8 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         /// <param name="e"></param>
         protected void OnPermissionAccessFilterComboBoxItemDataBound(object sender, RadComboBoxItemEventArgs e)
         {
-            if (e.Item != null)
-            {
-                e.Item.Text = "";
-            }
+            // Bound items keep the access text they were bound to ("Read", "Read & Write"): the
+            // filter button and the restore of the checks both match on it, so it is not cleared.
         }
 
         /// <summary>
