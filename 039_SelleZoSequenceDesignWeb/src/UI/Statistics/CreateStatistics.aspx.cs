@@ -116,17 +116,20 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
             if (IsValid)
             {
                 Host.GetService<ValidationSummary>();
-                // Later pages are rebound only when the chosen statistic has changed, so edits
-                // already made on them survive going back and forward again.
-                if (wizardForm.ActivePageIndex == 0 && StatisticDetails.Statistic != StatisticCreationMethod.Statistic)
+                // Later pages are rebound only when the chosen statistic has changed (their bound
+                // statistic's id is kept across postbacks), so edits already made on them survive
+                // going back and forward again.
+                WorkflowStatisticItem statistic = StatisticCreationMethod.Statistic;
+                Guid statisticId = null == statistic ? Guid.Empty : statistic.Id;
+                if (wizardForm.ActivePageIndex == 0 && StatisticDetails.StatisticId != statisticId)
                 {
-                    StatisticDetails.Statistic = StatisticCreationMethod.Statistic;
+                    StatisticDetails.Statistic = statistic;
                     StatisticDetails.DataBind();
                 }
 
-                if (wizardForm.ActivePageIndex == 1 && EditStatisticExpression.Statistic != StatisticCreationMethod.Statistic)
+                if (wizardForm.ActivePageIndex == 1 && EditStatisticExpression.StatisticId != statisticId)
                 {
-                    EditStatisticExpression.Statistic = StatisticCreationMethod.Statistic;
+                    EditStatisticExpression.Statistic = statistic;
                     EditStatisticExpression.DataBind();
                 }
             }

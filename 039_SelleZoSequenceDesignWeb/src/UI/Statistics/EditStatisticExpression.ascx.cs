@@ -44,6 +44,17 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 			set { statisticItem = value; }
 		}
 
+		/// <summary>
+		/// The id of the statistic last bound, kept across postbacks (the statistic itself is not);
+		/// Guid.Empty when none was bound.
+		/// </summary>
+		[Browsable(false)]
+		internal Guid StatisticId
+		{
+			get { return ViewState.Get<Guid>("statisticId"); }
+			private set { ViewState.Set<Guid>("statisticId", value); }
+		}
+
 		[Browsable(false)]
 		public string Expression
 		{
@@ -74,6 +85,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 			{
 				workflowExpressionBuilder.Expression = Statistic.Expression;
 				hdOldExpression.Value = workflowExpressionBuilder.Expression;
+				StatisticId = Statistic.Id;
 			}
 
 			RegisterJSVariables();

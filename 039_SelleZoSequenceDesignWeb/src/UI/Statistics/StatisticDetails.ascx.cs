@@ -26,7 +26,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 			set { ViewState.Set<bool>("isNew", value); }
 		}
 
-		private Guid StatisticId
+		internal Guid StatisticId
 		{
 			get
 			{

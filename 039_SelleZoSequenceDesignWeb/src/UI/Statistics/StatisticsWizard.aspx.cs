@@ -124,7 +124,7 @@ namespace SelleZo.Sequence.Design.Web.UI.Statistics
 			if (Page.IsValid)
 			{
 				Host.GetService<WebControls.ValidationSummary>();
-				if (this.wizardForm.ActivePageIndex == 0 && this.EditStatisticExpression.Statistic != Statistic)
+				if (this.wizardForm.ActivePageIndex == 0 && this.EditStatisticExpression.StatisticId != Statistic.Id)
 				{
 					this.EditStatisticExpression.Statistic = Statistic;
 					this.EditStatisticExpression.DataBind();
