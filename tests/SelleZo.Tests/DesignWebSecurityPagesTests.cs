@@ -95,6 +95,19 @@ namespace SelleZo.Tests
 
 			Assert.Equal(new[] { "Read", "Read & Write" }, filter.Items.Cast<SelleZo.Rad.Web.UI.RadComboBoxItem>().Select(i => i.Text));
 		}
+
+		/// <summary>
+		/// A table's write permission shows in the table permission grid under the access text its default filter
+		/// lets through ("Read & Write").
+		/// </summary>
+		[Fact]
+		public void ATablesWritePermissionHasTheAccessTextTheGridsFilterLetsThrough()
+		{
+			Type data = typeof(SelleZo.Sequence.Design.Web.UI.Security.TablePermissionGrid).Assembly.GetType("SelleZo.Sequence.Design.Web.UI.Security.PermissionData");
+			object row = Activator.CreateInstance(data, new TablePermission { PermissionAccess = TablePermissionAccess.Write }, null);
+
+			Assert.Equal("Read & Write", data.GetProperty("PermissionAccess").GetValue(row));
+		}
 	}
 
 	/// <summary>

@@ -478,9 +478,10 @@ namespace SelleZo.Sequence.Design.Web.UI.Security
         /// <returns></returns>
         public string GetPermissionAccess()
         {
-            // Turns the enum name "ReadAndWrite" into "Read & Write" so it matches the filter text
-            // in PermissionAccessList. Any other value keeps its enum name, e.g. "Read".
-            if (this.permission.PermissionAccess.ToString().CompareTo("ReadAndWrite") == 0)
+            // Turns the enum name "Write" (a table's read and write access) into "Read & Write" so
+            // it matches the filter text in PermissionAccessList. Any other value keeps its enum
+            // name, e.g. "Read".
+            if (this.permission.PermissionAccess.ToString().CompareTo("Write") == 0)
             {
                 return "Read & Write";
             }
