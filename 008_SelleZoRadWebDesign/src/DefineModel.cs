@@ -79,6 +79,14 @@ namespace SelleZo.Rad.Web.Design
         /// </summary>
         public void Save()
         {
+            // A relative or malformed address is reported, and the step's settings are not saved.
+            Uri url;
+            if (!Uri.TryCreate(this.txtServiceUrl.Text, UriKind.Absolute, out url))
+            {
+                MessageBox.Show(string.Format("\"{0}\" is not an absolute service url; the models and the service url were not saved.", this.txtServiceUrl.Text), "RadODataDataSource", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
             // Rebuilds the schema from scratch, so a model unchecked in the tree is dropped from
             // the markup.
             DataSource.Schema.Clear(); // clear old schema
@@ -94,9 +102,7 @@ namespace SelleZo.Rad.Web.Design
             }
 
 			var transport = DataSource.Transport.Read;
-			// Throws UriFormatException for a relative or malformed address; nothing here
-			// validates the text first.
-			transport.Url = new Uri(this.txtServiceUrl.Text);
+			transport.Url = url;
 			// The checkbox starts checked, so JSONP is the default response type.
 			transport.DataType = chkJSONP.Checked ? ODataSourceResponseType.JSONP : ODataSourceResponseType.JSON;
         }
