@@ -87,9 +87,9 @@ namespace SelleZo.Rad.Web.Design
                 return;
             }
 
-            // Rebuilds the schema from scratch, so a model unchecked in the tree is dropped from
-            // the markup.
-            DataSource.Schema.Clear(); // clear old schema
+            // Rebuilds the schema from scratch once the service's models have been read, so a model
+            // unchecked in the tree is dropped from the markup; until then the stored schema stays.
+            if (WizardForm.Wrapper != null) DataSource.Schema.Clear(); // clear old schema
 
             foreach (var model in Models.CheckedNodes)
             {
