@@ -168,5 +168,15 @@ namespace SelleZo.Tests
 			Assert.Contains("public OrderTable Read()", code);
 			Assert.Contains("return ordertable;", code);
 		}
+
+		[Fact]
+		public void VisualBasicTableStartsEveryEnumerationFromItsFirstRow()
+		{
+			object function = New("Models.FunctionDefinition", Guid.NewGuid().ToString(), "BAPI_READ", "Read", "public", "");
+			Add(function, "Tables", New("Models.FTableDefinition", "LINES", "true", "false", "", "", "", ""));
+			var map = new System.Collections.Generic.Dictionary<string, string>();
+			string code = (string)function.GetType().GetMethod("ToVisualBasic").Invoke(function, new object[] { false, null, map });
+			Assert.Contains("\t\t\t\t\tEnd If\r\n\t\t\t\t\t_rows.Reset()\r\n\t\t\t\t\tReturn _rows\r\n", code);
+		}
 	}
 }

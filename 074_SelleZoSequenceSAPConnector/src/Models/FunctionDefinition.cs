@@ -1474,9 +1474,9 @@ namespace SelleZo.Sequence.SAPConnector.Models
 			sbc.AppendFormat("\r\n\t\tPublic Class {0}\r\n", tableName);
 			sbc.AppendFormat("\t\t\tImplements IEnumerable(Of {0}), IListSource\r\n\r\n", structureName);
 			sbc.Append("\t\t\tDim _table As RFCTable\r\n");
-			// The Visual Basic table caches its Rows collection, so every enumeration after the
-			// first reuses the same cursor at its last position unless Reset is called. The C#
-			// version builds a new collection on every call.
+			// The Visual Basic table caches its Rows collection and sets its cursor back to the first
+			// row on every call, so each enumeration and each GetList reads all rows. The C# version
+			// builds a new collection on every call.
 			sbc.AppendFormat("\t\t\tDim _rows As {0}\r\n\r\n", structureCollection);
 			sbc.Append("\t\t\tPublic ReadOnly Property Table() As RFCTable\r\n");
 			sbc.Append("\t\t\t\tGet\r\n");
@@ -1495,6 +1495,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
 			sbc.Append("\t\t\t\t\tIf _rows Is Nothing Then\r\n");
 			sbc.AppendFormat("\t\t\t\t\t\t_rows = New {0}(_table.Rows)\r\n", structureCollection);
 			sbc.Append("\t\t\t\t\tEnd If\r\n");
+			sbc.Append("\t\t\t\t\t_rows.Reset()\r\n");
 			sbc.Append("\t\t\t\t\tReturn _rows\r\n");
 			sbc.Append("\t\t\t\tEnd Get\r\n");
 			sbc.Append("\t\t\tEnd Property\r\n\r\n");
