@@ -178,5 +178,15 @@ namespace SelleZo.Tests
 			string code = (string)function.GetType().GetMethod("ToVisualBasic").Invoke(function, new object[] { false, null, map });
 			Assert.Contains("\t\t\t\t\tEnd If\r\n\t\t\t\t\t_rows.Reset()\r\n\t\t\t\t\tReturn _rows\r\n", code);
 		}
+
+		[Fact]
+		public void IDocMadeWithoutAConnectionIsSavedToAFileWithoutOpeningOne()
+		{
+			object idoc = New("Models.IDocDefinition", Guid.NewGuid().ToString(), "ORDERS05", "", "OrderIdoc", "public", "");
+			var map = new System.Collections.Generic.Dictionary<string, string>();
+			string code = (string)idoc.GetType().GetMethod("ToCSharp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(idoc, new object[] { false, null, map });
+			Assert.Contains("public OrderIdoc()", code);
+			Assert.Contains("public override void SaveXMLData(string IdocFileName)" + Environment.NewLine + "\t\t\t{\r\n\t\t\t\tif(Connection != null && !Connection.Ping()) Connection.Open();", code);
+		}
 	}
 }

@@ -267,8 +267,10 @@ namespace SelleZo.Sequence.SAPConnector.Models
             sbc.Append("\t\t\t}\r\n");
 
             // Every send and save override opens the connection when Ping fails, then rebuilds the
-            // segment list, then calls the base. The base only sees segments that
-            // UpdateSegmentList has copied out of the typed collections.
+            // segment list, then calls the base. The save overrides skip the connection when there
+            // is none, so an IDoc made with the parameterless constructor can still be written to a
+            // file. The base only sees segments that UpdateSegmentList has copied out of the typed
+            // collections.
             sbc.AppendLine("\r\n\t\t\tpublic override void Send()")
                 .Append("\t\t\t{\r\n")
                 .Append("\t\t\t\tif(!Connection.Ping()) Connection.Open();\r\n\r\n")
@@ -285,28 +287,28 @@ namespace SelleZo.Sequence.SAPConnector.Models
 
             sbc.AppendLine("\r\n\t\t\tpublic override void SavePlainData(System.IO.StreamWriter writer)")
                 .Append("\t\t\t{\r\n")
-                .Append("\t\t\t\tif(!Connection.Ping()) Connection.Open();\r\n\r\n")
+                .Append("\t\t\t\tif(Connection != null && !Connection.Ping()) Connection.Open();\r\n\r\n")
                 .Append("\t\t\t\tUpdateSegmentList();\r\n\r\n")
                 .Append("\t\t\t\tbase.SavePlainData(writer);\r\n")
                 .Append("\t\t\t}\r\n");
 
             sbc.AppendLine("\r\n\t\t\tpublic override void SaveXMLData(string IdocFileName)")
                 .Append("\t\t\t{\r\n")
-                .Append("\t\t\t\tif(!Connection.Ping()) Connection.Open();\r\n\r\n")
+                .Append("\t\t\t\tif(Connection != null && !Connection.Ping()) Connection.Open();\r\n\r\n")
                 .Append("\t\t\t\tUpdateSegmentList();\r\n\r\n")
                 .Append("\t\t\t\tbase.SaveXMLData(IdocFileName);\r\n")
                 .Append("\t\t\t}\r\n");
 
             sbc.AppendLine("\r\n\t\t\tpublic override void SaveXMLData(string IdocFileName, string XMLEncoding)")
                 .Append("\t\t\t{\r\n")
-                .Append("\t\t\t\tif(!Connection.Ping()) Connection.Open();\r\n\r\n")
+                .Append("\t\t\t\tif(Connection != null && !Connection.Ping()) Connection.Open();\r\n\r\n")
                 .Append("\t\t\t\tUpdateSegmentList();\r\n\r\n")
                 .Append("\t\t\t\tbase.SaveXMLData(IdocFileName, XMLEncoding);\r\n")
                 .Append("\t\t\t}\r\n");
 
             sbc.AppendLine("\r\n\t\t\tpublic override void SaveXMLData(System.IO.TextWriter IdocFileTextWriter)")
                 .Append("\t\t\t{\r\n")
-                .Append("\t\t\t\tif(!Connection.Ping()) Connection.Open();\r\n\r\n")
+                .Append("\t\t\t\tif(Connection != null && !Connection.Ping()) Connection.Open();\r\n\r\n")
                 .Append("\t\t\t\tUpdateSegmentList();\r\n\r\n")
                 .Append("\t\t\t\tbase.SaveXMLData(IdocFileTextWriter);\r\n")
                 .Append("\t\t\t}\r\n");
@@ -599,7 +601,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 .Append("\t\t\tEnd Function\r\n");
 
             sbc.AppendLine("\r\n\t\t\tPublic Overrides Sub SavePlainData(ByVal writer As System.IO.StreamWriter)")
-                .Append("\t\t\t\tIf Not Connection.Ping() Then\r\n")
+                .Append("\t\t\t\tIf Connection IsNot Nothing AndAlso Not Connection.Ping() Then\r\n")
                 .Append("\t\t\t\t\tConnection.Open()\r\n")
                 .Append("\t\t\t\tEnd If\r\n")
                 .Append("\t\t\t\tUpdateSegmentList()\r\n")
@@ -607,7 +609,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 .Append("\t\t\tEnd Sub\r\n");
 
             sbc.AppendLine("\r\n\t\t\tPublic Overrides Sub SaveXMLData(ByVal IdocFileName As String)")
-                .Append("\t\t\t\tIf Not Connection.Ping() Then\r\n")
+                .Append("\t\t\t\tIf Connection IsNot Nothing AndAlso Not Connection.Ping() Then\r\n")
                 .Append("\t\t\t\t\tConnection.Open()\r\n")
                 .Append("\t\t\t\tEnd If\r\n")
                 .Append("\t\t\t\tUpdateSegmentList()\r\n")
@@ -615,7 +617,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 .Append("\t\t\tEnd Sub\r\n");
 
             sbc.AppendLine("\r\n\t\t\tPublic Overrides Sub SaveXMLData(ByVal IdocFileName As String, XMLEncoding As String)")
-                .Append("\t\t\t\tIf Not Connection.Ping() Then\r\n")
+                .Append("\t\t\t\tIf Connection IsNot Nothing AndAlso Not Connection.Ping() Then\r\n")
                 .Append("\t\t\t\t\tConnection.Open()\r\n")
                 .Append("\t\t\t\tEnd If\r\n")
                 .Append("\t\t\t\tUpdateSegmentList()\r\n")
@@ -623,7 +625,7 @@ namespace SelleZo.Sequence.SAPConnector.Models
                 .Append("\t\t\tEnd Sub\r\n");
 
             sbc.AppendLine("\r\n\t\t\tPublic Overrides Sub SaveXMLData(ByVal IdocFileTextWriter As System.IO.TextWriter)")
-                .Append("\t\t\t\tIf Not Connection.Ping() Then\r\n")
+                .Append("\t\t\t\tIf Connection IsNot Nothing AndAlso Not Connection.Ping() Then\r\n")
                 .Append("\t\t\t\t\tConnection.Open()\r\n")
                 .Append("\t\t\t\tEnd If\r\n")
                 .Append("\t\t\t\tUpdateSegmentList()\r\n")
