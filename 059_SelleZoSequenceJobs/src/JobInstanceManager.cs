@@ -274,8 +274,9 @@ namespace SelleZo.Sequence.Jobs
             {
                 lock (lockObject)
                 {
-                    // After deactivation a completed run does not start the next queued instance.
-                    if (job.IsActive) 
+                    // After deactivation a completed run does not start the next queued instance,
+                    // nor does a run that was stopped and replaced by a newer one.
+                    if (job.IsActive && instance == this.instance) 
                     {
                         if (queue.Count > 0)
                         {

@@ -315,5 +315,46 @@ namespace SelleZo.Tests
 		{
 			Assert.Equal(new[] { "Running" }, RunInDomain(PollTheStoreWhileAnUnchangedJobRuns, "<add type=\"" + typeof(ManagerComponentFactory).AssemblyQualifiedName + "\" />"));
 		}
+
+		static readonly Guid RestartedJob = new Guid("3e6a0f1b-4c5d-4e6f-9a7b-4d5e6f708192");
+
+		static void RestartAQueuedJobWhileItsStoppedRunIsStillClosing()
+		{
+			JobData row = Row(RestartedJob, "slow", DateTime.Now.AddDays(1));
+			row.SettingsXml = Serialize<Settings>(new Settings { Enabled = true, InstanceStartMode = JobInstanceStartMode.Queue, ExecutionTimeLimit = TimeSpan.FromMinutes(1) });
+			MemoryJobHostDataProvider.Jobs.Add(row);
+			var runtime = new WorkflowRuntime();
+			runtime.Run();
+			try
+			{
+				// A run is stopped halfway through its four seconds, and a new one started with a
+				// third queued behind it while the stopped one still closes its ledger.
+				Job job = ManagerComponentFactory.Manager.GetJob(RestartedJob);
+				job.Start(JobStartReason.Manual);
+				Thread.Sleep(2000);
+				job.Stop();
+				job.Start(JobStartReason.Manual);
+				job.Start(JobStartReason.Manual);
+				SpinWait.SpinUntil(() => { lock (CloseLedgerHandler.Closed) return CloseLedgerHandler.Closed.Count >= 3; }, 20000);
+			}
+			finally
+			{
+				runtime.Shutdown();
+			}
+			lock (CloseLedgerHandler.Closed)
+				AppDomain.CurrentDomain.SetData("result", CloseLedgerHandler.Closed.ToArray());
+		}
+
+		[Fact]
+		public void AQueuedRunStartsOnlyWhenTheRunAheadOfItEndsNotWhenAStoppedOneDoes()
+		{
+			string[] closed = RunInDomain(RestartAQueuedJobWhileItsStoppedRunIsStillClosing, "<add type=\"" + typeof(ManagerComponentFactory).AssemblyQualifiedName + "\" />");
+
+			Assert.Equal(3, closed.Length);
+			DateTime[] at = closed.Select(c => DateTime.Parse(c.Substring(c.IndexOf('@') + 1), null, System.Globalization.DateTimeStyles.RoundtripKind)).OrderBy(t => t).ToArray();
+			// The queued run takes its four seconds after the run ahead of it closed, not two
+			// seconds after, as it would starting when the stopped run closed.
+			Assert.True(at[2] - at[1] >= TimeSpan.FromSeconds(3), string.Join(", ", closed));
+		}
 	}
 }
