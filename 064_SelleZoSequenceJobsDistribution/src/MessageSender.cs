@@ -50,9 +50,9 @@ namespace SelleZo.Sequence.Jobs.Distribution
         public async Task<bool> TrySendAsync(Message message, int retries, CancellationToken cancellationToken)
         {
             bool success = false;
-            // Makes at most retries attempts and waits only between failed ones; zero or negative
-            // retries sends nothing and returns false.
-            while (retries-- > 0 && !(success = this.TrySend(message)))
+            // Makes one attempt and at most retries more, waiting after each failed one; zero
+            // retries makes the one attempt only.
+            while (retries-- >= 0 && !(success = this.TrySend(message)))
             {
                 await Task.Delay(this.stationContext.TimingOptions.RetrySendMessageInterval, cancellationToken);
             }
