@@ -186,6 +186,60 @@ namespace SelleZo.Tests
 				File.Delete(path);
 			}
 		}
+
+		/// <summary>
+		/// A definition service holding one workflow, handed out as the delivery inspector asks for it.
+		/// </summary>
+		public sealed class OneWorkflowDefinitionService : WorkflowEngineService, IWorkflowDefinitionService, IServiceProviderEx
+		{
+			readonly Workflow workflow;
+			public OneWorkflowDefinitionService(Workflow workflow) { this.workflow = workflow; }
+			public IEnumerable<Solution> Solutions { get { return new Solution[0]; } }
+			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { return new[] { workflow.Space }; } }
+			public IEnumerable<Workflow> Workflows { get { return new[] { workflow }; } }
+			public SystemDataManager DataManager { get { return null; } }
+			public WorkflowExtensionManager ExtensionManager { get { return null; } }
+			public WorkflowFactory Factory { get { return null; } }
+			public GlobalWorkflowDefinition GlobalVariables { get { return null; } }
+			public Solution GetSolution(Guid solutionId) { return null; }
+			public bool TryGetSolution(Guid solutionId, out Solution solution) { solution = null; return false; }
+			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { return null; }
+			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { workflowSpace = null; return false; }
+			public Workflow GetWorkflow(Guid workflowId) { return workflowId == workflow.Id ? workflow : null; }
+			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = GetWorkflow(workflowId); return workflow != null; }
+			public T GetService<T>() { return (T)((IServiceProvider)this).GetService(typeof(T)); }
+			object IServiceProvider.GetService(Type serviceType) { return serviceType.IsInstanceOfType(this) ? this : null; }
+		}
+
+		[Fact]
+		public void AMessageOfAWorkflowStepThatIsNoMessageActivityKeepsItsSenderModeAndIsCompleted()
+		{
+			// The message belongs to a step that waits, as a task does, but sends no message itself.
+			var space = new WorkflowSpace { Name = "Invoices", Alias = "invoices" };
+			var workflow = new Workflow { Name = "Approval", Alias = "approval" };
+			var step = new WaitActivity { Name = "Approve", Alias = "approve" };
+			workflow.Activities.Add(step);
+			space.Workflows.Add(workflow);
+			var senders = new EmailSenderInfo();
+			senders.PredefinedSenderEmails[Guid.Empty] = "workflows@toolkit.local";
+			object inspector = Activator.CreateInstance(
+				Type.GetType("SelleZo.Sequence.WindowsServices.BRS.Data.MessageDeliveryItemInspector, SelleZo.Sequence.WindowsServices", true),
+				BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+				new object[] { new OneWorkflowDefinitionService(workflow), null, senders, new MessageSendingConfiguration(3, "http://toolkit.local/", "", "", "", false, "localhost", true) }, null);
+			var item = new MessageDeliveryItem
+			{
+				Id = 42, ToName = "Ann Smith", Email = "asmith@toolkit.local", Format = MessageFormat.Html, MessageDeliveryItemType = MessageDeliveryItemType.EmailOnly,
+				WorkflowId = workflow.Id, ActivityId = step.Id, Language = new CultureInfo("en-US", false)
+			};
+
+			inspector.GetType().GetMethod("OnMessageDeliveryItemCreating").Invoke(inspector, new object[] { item });
+
+			Assert.Equal("Approval", item.WorkflowName);
+			Assert.Equal("Approve", item.ActivityName);
+			Assert.Equal(MessageSenderMode.SystemDefault, item.SenderMode);
+			Assert.Equal("workflows@toolkit.local", item.FromEmail);
+			Assert.Equal("http://toolkit.local/", item.ActionUrl);
+		}
 	}
 
 	/// <summary>

@@ -95,9 +95,12 @@ namespace SelleZo.Sequence.WindowsServices.BRS.Data
 									item.ClickAction = oneClickExtension.OneClickAction;
 								}
 
-								// The matched activity is cast to IMessageActivity, so an activity
-								// of another kind throws here.
-								item.SenderMode = ((Activities.IMessageActivity)activity).Message.SenderMode;
+								// Only a message activity carries a sender mode; for an activity of
+								// another kind the item's sender mode is left as it is.
+								if (activity is Activities.IMessageActivity messageActivity)
+								{
+									item.SenderMode = messageActivity.Message.SenderMode;
+								}
 							}
 						}
 					}
