@@ -480,16 +480,24 @@ namespace SelleZo.Sequence.Data.Sql
 
         void NotifyRemoteServicesAsyncResultCallback(IAsyncResult asyncResult)
         {
+            SqlCommand command = (SqlCommand)asyncResult.AsyncState;
+
             try
             {
-                SqlCommand command = (SqlCommand)asyncResult.AsyncState;
-
                 command.EndExecuteNonQuery(asyncResult);
-                command.Connection.Close();
             }
-            catch
+            catch (Exception e)
             {
-                throw;
+                // Nothing waits on this callback, so a failed notify is logged here instead of
+                // thrown on the thread pool.
+                if (!IsCatchableExceptionType(e))
+                    throw;
+
+                DiagnosticUtility.EventLog.LogError("Notification error: " + e.Message, e);
+            }
+            finally
+            {
+                command.Connection.Close();
             }
         }
 
