@@ -575,6 +575,22 @@ namespace SelleZo.Sequence.WindowsServices.ADSS.Data
 				}
 				else
 				{
+					// The server may answer the open-ended request with a block no larger than
+					// its range limit, e.g. "member;range=0-499"; that block is taken and the next
+					// pass asks for the rest from its end.
+					foreach (string returnedMemberAttribute in memberDE.Properties.PropertyNames)
+					{
+						if (rangeTrieval && returnedMemberAttribute.StartsWith("member;range=", StringComparison.OrdinalIgnoreCase))
+						{
+							foreach (var item in memberDE.Properties[returnedMemberAttribute])
+							{
+								propValueMember.AppendFormat("{0}|", item);
+							}
+
+							currentLowerLimitNumberValue = uint.Parse(returnedMemberAttribute.Substring(returnedMemberAttribute.IndexOf('-') + 1)) + 1;
+						}
+					}
+
 					rangeTrieval = true;
 				}
 
