@@ -11,6 +11,7 @@ using SelleZo.Sequence.AppStudio.DesignerOption;
 using SelleZo.Sequence.Design.Services;
 using SelleZo.Sequence.Design.Web.UI.Messaging.Editors;
 using SelleZo.Sequence.Design.Web.UI.SourceControl;
+using SelleZo.Sequence.Design.Web.UI.Xml.Schemas;
 using SelleZo.Sequence.Messaging;
 using StatisticsWebService = SelleZo.Sequence.Design.Web.UI.Statistics.WorkflowStatisticsService;
 using SelleZo.Sequence.Runtime;
@@ -231,6 +232,42 @@ namespace SelleZo.Tests
 				new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, graph);
 				return Convert.ToBase64String(stream.ToArray());
 			}
+		}
+
+		/// <summary>
+		/// The Fixed value of an attribute with no default value cleared in the schema editor's property grid, as its
+		/// text box posts the change to the attribute's node.
+		/// </summary>
+		[Fact]
+		public void AnAttributesFixedValueClearedWithNoDefaultValueIsRemoved()
+		{
+			var attribute = new System.Xml.Schema.XmlSchemaAttribute { Name = "code", FixedValue = "A1" };
+			var node = new SchemaNode { SchemaObject = attribute };
+
+			new XmlSchemaObjectTypeDescriptionProvider().GetTypeDescriptor(node.GetType(), node).GetProperties()["FixedValue"].SetValue(node, "");
+
+			Assert.Null(attribute.FixedValue);
+		}
+
+		/// <summary>A node of the schema editor's tree over the schema object given, editable.</summary>
+		sealed class SchemaNode : IXmlSchemaObjectTreeNode
+		{
+			public System.Xml.Schema.XmlSchemaObject SchemaObject { get; set; }
+			public string Value { get { return ""; } }
+			public string Text { get { return ""; } }
+			public bool Edit { get; set; }
+			public XmlSchemaObjectTreeNodeEditMode EditMode { get { return XmlSchemaObjectTreeNodeEditMode.None; } }
+			public IXmlSchemaObjectTreeNode Parent { get { return null; } }
+			public bool IsReadOnly { get; set; }
+			public bool IsReadOnlyRecursive { get; set; }
+			public IXmlSchemaTreeView Owner { get { return null; } }
+			public bool TryGetByValue(string value, out IXmlSchemaObjectTreeNode node) { node = null; return false; }
+			public void Refresh() { }
+			public void Populate() { }
+			public void PopulateTo(System.Web.UI.WebControls.TreeNodeCollection coll) { }
+			public XmlSchemaObjectTreeNodeAction GetSupportedActions() { return XmlSchemaObjectTreeNodeAction.None; }
+			public void AddChild(Type schemaObjectType, out IXmlSchemaObjectTreeNode treeNode) { treeNode = null; }
+			public void RemoveChild(IXmlSchemaObjectTreeNode node) { }
 		}
 	}
 }

@@ -277,9 +277,9 @@ namespace SelleZo.Sequence.Design.Web.UI.Xml.Schemas
 		public override void SetValue(object component, object value)
 		{
 			XmlSchemaAttribute schemaObject = (XmlSchemaAttribute)((IXmlSchemaObjectTreeNode)component).SchemaObject;
-			// FixedValue is cleared to null only while a DefaultValue exists. DefaultValue is
+			// FixedValue is cleared to null only while DefaultValue is null. DefaultValue is
 			// cleared to null only while FixedValue is null. Otherwise an empty string is stored.
-			if (Name == "FixedValue" && schemaObject.DefaultValue != null)
+			if (Name == "FixedValue" && schemaObject.DefaultValue == null)
 			{
 				if (value != null && ((string)value).Length == 0)
 				{
