@@ -199,5 +199,17 @@ namespace SelleZo.Tests
 		{
 			return Regex.Match(tag, " " + name + "=\"([^\"]*)\"").Groups[1].Value;
 		}
+
+		/// <summary>
+		/// The advanced options dialog of a file data source's field opened with a blank option in its query, as a
+		/// field that has none yet opens it: it shows its wizard, with no options control.
+		/// </summary>
+		[Fact]
+		public void TheAdvancedOptionsDialogOpensForAFieldWithNoOption()
+		{
+			string page = site.Probe.ProcessPage("~/Web/UI/Files/Data/AdvancedOptionsWizard.aspx", "value=&pageTitle=Advanced+options&wzTitle=Date+format");
+
+			Assert.Contains("Date format", page);
+		}
 	}
 }

@@ -115,10 +115,10 @@ namespace SelleZo.Sequence.Files.Data.Design.Web.UI.Files.Data
             string userControlFormatString = "~/Web/UI/Files/Data/{0}AdvancedOptions.ascx";
             string optionType = string.Empty;
 
-            // Only Boolean and the three date/time kinds get an options control; other kinds leave
-            // the placeholder empty. For example, Date loads
+            // Only Boolean and the three date/time kinds get an options control; other kinds, and a
+            // blank option, leave the placeholder empty. For example, Date loads
             // "~/Web/UI/Files/Data/DateAndTimeAdvancedOptions.ascx".
-            switch (Editor.AdvancedOption.FieldTypeKind)
+            switch (Editor.AdvancedOption?.FieldTypeKind)
             {
                 case FieldTypeKind.Bool:
                     optionType = "Boolean";
