@@ -995,12 +995,21 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         /// <summary>
         /// isDefault stays true unless the data row holds the file column. It is also cleared when
         /// the final value is null. An overwritable field keeps isDefault false even when its value
-        /// is replaced by the default.
+        /// is replaced by the default. Input-instance mode returns the instance's file id, or null
+        /// when it has none, and isDefault false.
         /// </summary>
         private object GetFieldValue(FileUploadField ff, int index, out bool isDefault)
         {
             isDefault = true;
             object value = string.Empty;
+
+            if (_data == null && _inputData != null && index >= 0)
+            {
+                // The instance keeps the file id apart from its value, which is the file name.
+                var instance = _inputData.Rows[index][ff.Name] as FileUploadFieldInstance;
+                isDefault = false;
+                return instance == null || instance.AttachmentId == Guid.Empty ? null : (object)instance.AttachmentId;
+            }
 
             if (_data == null || (_data != null && _data.Count == 0)
                 || (_data != null && index == -1 && _cookedDefaultValues != null))
@@ -1048,6 +1057,12 @@ namespace SelleZo.Sequence.Runtime.Web.UI.UserControls
         private string GetFieldText(FileUploadField ff, int index, object value)
         {
             object text = string.Empty;
+
+            if (_data == null && _inputData != null && index >= 0)
+            {
+                return GetFieldValueFromInput(ff, index)?.ToString();
+            }
+
             if (_data == null || (_data != null && _data.Count == 0)
                 || (_data != null && index == -1))
             {
