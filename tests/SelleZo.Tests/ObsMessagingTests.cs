@@ -250,5 +250,13 @@ namespace SelleZo.Tests
 			Assert.Equal(new DateTime(2026, 4, 30), new MonthlyRecurrenceRule("Month end", new DateTime(2026, 4, 20), new DateTime(2026, 12, 31), 31, 1).FirstRecurrenceRuleDate);
 			Assert.Equal(new DateTime(2026, 2, 28), new MonthlyRecurrenceRule("Month end", new DateTime(2026, 1, 31), new DateTime(2026, 12, 31), 30, 1).FirstRecurrenceRuleDate);
 		}
+
+		[Fact]
+		public void AWeekModeMonthlyRuleStartingInItsWeekBeforeItsWeekdayFirstFallsInThatMonth()
+		{
+			// Monday 9 March 2026 is in the second week of March; that week's Thursday is still ahead.
+			var rule = new MonthlyRecurrenceRule("Second Thursday", new DateTime(2026, 3, 9), new DateTime(2026, 12, 31), WeekOfMonth.Second, DayOfWeek.Thursday, 1);
+			Assert.Equal(new DateTime(2026, 3, 9), rule.FirstRecurrenceRuleDate);
+		}
 	}
 }

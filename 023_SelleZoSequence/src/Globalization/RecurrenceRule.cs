@@ -388,10 +388,12 @@ namespace SelleZo.Sequence.Globalization
                 }
                 else
                 {
-                    // In week mode, a start date in an earlier week than the target week is
-                    // returned unchanged; otherwise the first of the next month is used.
+                    // In week mode, a start date in an earlier week than the target week, or in
+                    // the target week on or before the target weekday, is returned unchanged;
+                    // otherwise the first of the next month is used.
                     WeekOfMonth weekOfMonthStart = GetWeekInterval(StartDate);
-                    if (weekOfMonthStart < MonthlyRecurrenceInterval)
+                    if (weekOfMonthStart < MonthlyRecurrenceInterval
+                        || (weekOfMonthStart == MonthlyRecurrenceInterval && StartDate.DayOfWeek <= MonthlyRecurrenceDay))
                     {
                         return StartDate;
                     }
