@@ -120,5 +120,16 @@ namespace SelleZo.Tests
 			space.SetAsActiveWorkflow(second);
 			Assert.Same(second, space.ActiveWorkflow);
 		}
+
+		[Fact]
+		public void ALocalTimeOfAUserInAnotherZoneIsAlreadyEngineTime()
+		{
+			// The engine zone is the machine's; the user's zone is two hours ahead of it.
+			var offset = TimeZoneInfo.Local.BaseUtcOffset + TimeSpan.FromHours(2);
+			var user = new TestUser { UserId = 7, UserName = "ann", TimeZone = TimeZoneInfo.CreateCustomTimeZone("Ahead", offset, "Ahead", "Ahead") };
+			var localTime = new DateTime(2026, 3, 10, 10, 0, 0, DateTimeKind.Local);
+
+			Assert.Equal(localTime, WorkflowEngineExtensions.UserTimeToEngineTime(null, new SelleZo.Sequence.Security.AuthenticatedUser(user, user, null), localTime));
+		}
 	}
 }

@@ -146,7 +146,9 @@ namespace SelleZo.Sequence.Runtime
 			{
 				return TimeZoneInfo.ConvertTime(userTime, TimeZoneInfo.Utc, EngineTimeZoneInfo);
 			}
-			if (user.OriginalUserInfo.TimeZone.Equals(EngineTimeZoneInfo))
+			// Local and Utc kinds not converted above are already in the engine zone; only an
+			// Unspecified time is taken to be in the user zone.
+			if (userTime.Kind != DateTimeKind.Unspecified || user.OriginalUserInfo.TimeZone.Equals(EngineTimeZoneInfo))
 				return userTime;
 
 			// For example, 10:00 Unspecified in a user zone at UTC+2, with an engine zone at
