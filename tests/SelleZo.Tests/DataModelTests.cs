@@ -201,5 +201,31 @@ namespace SelleZo.Tests
 			var manager = new EntityDataModelPersistenceManagerProvider(model).GetPersistenceManagers().Single();
 			Assert.Equal(new[] { "fldId" }, manager.GetMandatoryFields().Select(f => f.DbFieldName));
 		}
+
+		[Fact]
+		public void OriginalValuesStoredInViewStateOnSelectFillADeleteAfterAPostback()
+		{
+			RecordingExecutor executor;
+			var context = NewContext(out executor);
+			var first = new SelleZo.Sequence.Web.UI.EntityDataSource { ID = "Orders", QueryName = "Orders" };
+			first.ContextCreating += (s, e) => e.DataContext = context;
+			var firstView = (SelleZo.Sequence.Web.UI.EntityDataSourceView)((System.Web.UI.IDataSource)first).GetView("DefaultView");
+			firstView.StoreOriginalValuesInViewState = true;
+			Assert.Single(firstView.Select(new System.Web.UI.DataSourceSelectArguments()).Cast<object>());
+			var state = new System.Web.UI.ObjectStateFormatter().Serialize(((System.Web.UI.IStateManager)firstView).SaveViewState());
+
+			// The next request's data source knows the row only by its key.
+			var second = new SelleZo.Sequence.Web.UI.EntityDataSource { ID = "Orders", QueryName = "Orders", EnableDelete = true };
+			second.ContextCreating += (s, e) => e.DataContext = context;
+			var secondView = (SelleZo.Sequence.Web.UI.EntityDataSourceView)((System.Web.UI.IDataSource)second).GetView("DefaultView");
+			secondView.StoreOriginalValuesInViewState = true;
+			((System.Web.UI.IStateManager)secondView).LoadViewState(new System.Web.UI.ObjectStateFormatter().Deserialize(state));
+			object deleted = null;
+			second.Deleting += (s, e) => { deleted = e.OriginalObject; e.Cancel = true; };
+			secondView.Delete(new System.Collections.Hashtable { { "Id", 7 } }, new System.Collections.Hashtable());
+
+			Assert.Equal("ACME", ((IDataRow)deleted).Field<string>("Customer"));
+			Assert.Equal(250m, ((IDataRow)deleted).Field<decimal>("Amount"));
+		}
 	}
 }

@@ -1261,6 +1261,25 @@ namespace SelleZo.Sequence.Web.UI
                 query = ExecuteSelectAutoSortAndPage(query, selectEventArgs.Arguments);
 
                 queryViewResult = EntityDataSourceUtility.ToList(query);
+
+                // Each plain value member's values are kept per row, so an update or delete after
+                // a postback can find the row's original values by its keys.
+                if (StoreOriginalValuesInViewState && string.IsNullOrEmpty(SelectNew))
+                {
+                    viewStateOriginalValues = new Hashtable(StringComparer.OrdinalIgnoreCase);
+                    foreach (EntityProperty member in ElementType.Members)
+                    {
+                        if (!member.IsAssociation && member.ClrType.IsSerializable)
+                        {
+                            ArrayList values = new ArrayList(queryViewResult.Count);
+                            foreach (object row in queryViewResult)
+                            {
+                                values.Add(member.ClrMember.GetValue(row));
+                            }
+                            viewStateOriginalValues[member.Name] = values;
+                        }
+                    }
+                }
             }
             catch (Exception ex)
             {
