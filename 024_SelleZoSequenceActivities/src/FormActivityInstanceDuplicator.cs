@@ -110,10 +110,10 @@ namespace SelleZo.Sequence.Activities
                     FormActivity childActivity = activity.Workflow.Activities.Where(act => act.Id == field.Id).OfType<FormActivity>().FirstOrDefault();
 
                     // Subforms are located by matching the subform field's Id to an activity Id.
-                    var sourceOfThisSubFormActivity = LoadInstance(childActivity.Id);
-
+                    // A subform's rows are kept under its parent form's instance, so the copy
+                    // goes to this run's instance, not to the source run's.
                     counter += Duplicate(
-                        sourceOfThisSubFormActivity,
+                        instance,
                         childActivity,
                         false);
                 }
