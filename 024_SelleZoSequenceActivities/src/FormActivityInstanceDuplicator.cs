@@ -107,9 +107,11 @@ namespace SelleZo.Sequence.Activities
                 //Iterate Subform Fields Recursively                
                 foreach (SubformField field in activity.GetSubformFields())
                 {
-                    FormActivity childActivity = activity.Workflow.Activities.Where(act => act.Id == field.Id).OfType<FormActivity>().FirstOrDefault();
+                    var subformResolver = field.FormResolver as ActivityFormResolver;
+                    FormActivity childActivity = activity.Workflow.Activities.Where(act => subformResolver != null && act.Id == subformResolver.ToId).OfType<FormActivity>().FirstOrDefault();
 
-                    // Subforms are located by matching the subform field's Id to an activity Id.
+                    // Subforms are located through the activity the subform field's form resolver
+                    // points at.
                     // A subform's rows are kept under its parent form's instance, so the copy
                     // goes to this run's instance, not to the source run's.
                     counter += Duplicate(
