@@ -174,7 +174,7 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
                     Form form = formEditor.Form;
                     InputField inpField = (InputField)form.GetField(this.FormDesigner.Field.Id);
                     inpField.ValidationRules.Clear();
-                    RegularExpressionValidationRule rule = new RegularExpressionValidationRule() { Id = new Guid(this.lstValidationName.SelectedValue), Name = this.txtValName.Text, Message = this.txtValMsg.Text, RegularExpression = this.txtValRegex.Text, RuleType = (this.rdSystem.Checked ? FormFieldValidationRuleType.SystemDefined : FormFieldValidationRuleType.UserDefined) };
+                    RegularExpressionValidationRule rule = new RegularExpressionValidationRule() { Id = this.lstValidationName.SelectedValue == string.Empty ? Guid.NewGuid() : new Guid(this.lstValidationName.SelectedValue), Name = this.txtValName.Text, Message = this.txtValMsg.Text, RegularExpression = this.txtValRegex.Text, RuleType = (this.rdSystem.Checked ? FormFieldValidationRuleType.SystemDefined : FormFieldValidationRuleType.UserDefined) };
                     inpField.ValidationRules.Add(rule);
                     sb.Append(@"
 
