@@ -166,9 +166,9 @@ namespace SelleZo.Sequence.Studio.Tables
                 }
                 catch (Exception ex)
                 {
-                    // Errors are logged but not shown, so the user stays on the page without
-                    // feedback.
+                    // Errors are logged and shown, and the user stays on the page.
                     DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+                    GetService<IUIService>().ShowError(ex);
                 }
             }
         }
