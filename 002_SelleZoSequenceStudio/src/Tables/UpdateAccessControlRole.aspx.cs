@@ -144,9 +144,9 @@ namespace SelleZo.Sequence.Studio.Tables
 				}
 				catch (Exception ex)
 				{
-					// Errors are logged only and the user stays on the page; a failed save shows
-					// no message.
+					// Errors are logged and shown, and the user stays on the page.
 					DiagnosticUtility.EventLog.LogError(ex.Message, ex);
+					GetService<Design.Web.IUIService>().ShowError(ex);
 				}
 			}
 		}
