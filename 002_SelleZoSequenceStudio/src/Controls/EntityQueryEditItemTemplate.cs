@@ -256,6 +256,12 @@ namespace SelleZo.Sequence.Studio.Controls
                 {
                     var val = row.Field(this.property.Name);
                     txt.Text = val == null ? string.Empty : val.ToString();
+                    // A password box does not render its text, so the bound value is rendered as
+                    // its value and posted back unless it is retyped.
+                    if (txt.TextMode == TextBoxMode.Password)
+                    {
+                        txt.Attributes["value"] = txt.Text;
+                    }
                 }
 			}
 		}
