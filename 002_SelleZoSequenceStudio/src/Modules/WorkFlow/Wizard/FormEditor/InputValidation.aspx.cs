@@ -202,7 +202,8 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 </script>
 ");
                     string clientCodeTmp = form.ClientCode.Replace("\r", string.Empty);
-                    form.ClientCode += sb.ToString();
+                    // The field's earlier validation script is taken out, so only the new rule's script stays.
+                    form.ClientCode = RemoveValidationScript(form.ClientCode, inpField.Name) + sb.ToString();
                     formEditor.Validate();
                     formEditor.SubmitChanges();
                 }
@@ -224,6 +225,14 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
 
         #endregion Event Handlers
 
+        /// <summary>
+        /// Takes out the blur script that the Okay button wrote for the field, with the blank lines before it.
+        /// </summary>
+        private static string RemoveValidationScript(string clientCode, string fieldName)
+        {
+            return System.Text.RegularExpressions.Regex.Replace(clientCode ?? string.Empty, @"(\r?\n\r?\n)?<script type=""text/javascript"">\s*addFormFieldEventHandler\(""" + System.Text.RegularExpressions.Regex.Escape(fieldName) + @""", ""blur"", function\(e\)\{\s*//debugger;\s*var value = e\.target\.value;.*?//-->\r?\n</script>\r?\n", string.Empty, System.Text.RegularExpressions.RegexOptions.Singleline);
+        }
+
         protected void rdUser_CheckedChanged(object sender, System.EventArgs e)
         {
             this.txtValMsg.Text = string.Empty;
@@ -237,10 +246,11 @@ namespace SelleZo.Sequence.Studio.Modules.WorkFlow.Wizard.FormEditor
         {
             try
             {
-                using (IFormFieldEditContext formEditor = this.FormDesigner.RequestFieldEditContext())
+                using (IFormEditContext formEditor = this.FormDesigner.RequestEditContext())
                 {
-                    InputField inpField = (InputField)formEditor.Field;
+                    InputField inpField = (InputField)formEditor.Form.GetField(this.FormDesigner.Field.Id);
                     inpField.ValidationRules.Clear();
+                    formEditor.Form.ClientCode = RemoveValidationScript(formEditor.Form.ClientCode, inpField.Name);
                     formEditor.Validate();
                     formEditor.SubmitChanges();
                 }
