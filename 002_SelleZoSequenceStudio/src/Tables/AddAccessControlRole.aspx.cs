@@ -125,7 +125,7 @@ namespace SelleZo.Sequence.Studio.Tables
             {
                 try
                 {
-                    var roleManager = Engine.GetService<IAccessControlService>().GetRoleManager(ModuleId);
+                    var roleManager = Engine.GetService<IAccessControlService>().GetRoleManager(ModuleId, true);
                     // The role is saved first so that its rule set exists before the permissions
                     // are applied to it.
                     Role r = roleManager.Roles.Add(this.AccessControlRole.Name, this.AccessControlRole.Description);
