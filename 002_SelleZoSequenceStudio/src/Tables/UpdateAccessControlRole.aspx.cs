@@ -103,7 +103,7 @@ namespace SelleZo.Sequence.Studio.Tables
 				try
 				{
 					var accessControlMgr = Engine.GetService<Security.AccessControl.IAccessControlService>();
-					var roleManager = accessControlMgr.GetRoleManager(ModuleId);
+					var roleManager = accessControlMgr.GetRoleManager(ModuleId, true);
 
 					var role = roleManager.Roles.FirstOrDefault(r => r.Id == RoleId);
 					
