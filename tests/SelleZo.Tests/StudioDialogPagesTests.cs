@@ -81,6 +81,12 @@ namespace SelleZo.Tests
 				return 0;
 			});
 		}
+
+		/// <summary>The names of the module's stored roles, read through the access control service.</summary>
+		public string[] RoleNames(Guid moduleId)
+		{
+			return As(engine => engine.GetServiceWithCheck<IAccessControlService>().GetRoleManager(moduleId).Roles.Select(r => r.Name).ToArray());
+		}
 	}
 
 	/// <summary>The studio's restore of a stored version (039's RestoreFromDatabase), as its version grid opens it.</summary>
@@ -131,6 +137,38 @@ namespace SelleZo.Tests
 			Assert.Matches("<span id=\"[^\"]*GroupGrid_[^\"]*_NameLabel\" title=\"Sales\">Sales</span>", page);
 			Assert.Matches("<span id=\"[^\"]*GroupGrid_[^\"]*_PathLabel\" title=\"Head office\\\\Sales\">", page);
 			Assert.Contains("Groups (1)", page);
+		}
+
+		[Fact]
+		public void AddingARoleWhosePermissionsTheStoreCannotSaveShowsTheError()
+		{
+			// The stand-in's access control store adds the role but does not save its permissions. The roles added here sort
+			// after Viewers, whose edit link the roles' test opens.
+			string posted = AddRole("Wardens");
+
+			Assert.Matches("alert\\([^)]*its access control store does not serve this\\.", posted);
+		}
+
+		[Fact]
+		public void TheAddRolePageStoresTheRole()
+		{
+			AddRole("Writers");
+
+			Assert.Contains("Writers", site.Probe.RoleNames(SecurityRolesListTests.WorkflowModule));
+		}
+
+		/// <summary>Adds a role of the name given through the studio's add role page of the workflow runtime; returns the page posted back.</summary>
+		string AddRole(string name)
+		{
+			const string page = "~/Tables/AddAccessControlRole.aspx";
+			string query = "ModuleId=" + SecurityRolesListTests.WorkflowModule + "&ComponentName=SelleZo.Sequence.WorkflowRuntime";
+			string form = site.Probe.ProcessPage(page, query);
+			return site.Probe.ProcessPage(page, query, TestSites.PostBack(form, NameOf(form, "NameTextBox") + "=" + name, NameOf(form, "btnAdd") + "=Add"), "application/x-www-form-urlencoded");
+		}
+
+		static string NameOf(string page, string id)
+		{
+			return Regex.Match(page, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value;
 		}
 	}
 
