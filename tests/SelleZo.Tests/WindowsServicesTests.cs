@@ -33,11 +33,18 @@ namespace SelleZo.Tests
 	/// </summary>
 	public class BackgroundRuntimeServiceTests
 	{
-		public sealed class NoWorkflowsDefinitionService : WorkflowEngineService, IWorkflowDefinitionService
+		/// <summary>
+		/// A definition service holding the workflows it is given, none when the engine's configuration
+		/// creates it; it hands itself out, as the delivery inspector asks for it.
+		/// </summary>
+		public sealed class WorkflowsDefinitionService : WorkflowEngineService, IWorkflowDefinitionService, IServiceProviderEx
 		{
+			readonly Workflow[] workflows;
+			public WorkflowsDefinitionService() : this(new Workflow[0]) { }
+			public WorkflowsDefinitionService(params Workflow[] workflows) { this.workflows = workflows; }
 			public IEnumerable<Solution> Solutions { get { return new Solution[0]; } }
-			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { return new WorkflowSpace[0]; } }
-			public IEnumerable<Workflow> Workflows { get { return new Workflow[0]; } }
+			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { return workflows.Select(w => w.Space); } }
+			public IEnumerable<Workflow> Workflows { get { return workflows; } }
 			public SystemDataManager DataManager { get { return null; } }
 			public WorkflowExtensionManager ExtensionManager { get { return null; } }
 			public WorkflowFactory Factory { get { return null; } }
@@ -46,8 +53,10 @@ namespace SelleZo.Tests
 			public bool TryGetSolution(Guid solutionId, out Solution solution) { solution = null; return false; }
 			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { return null; }
 			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { workflowSpace = null; return false; }
-			public Workflow GetWorkflow(Guid workflowId) { return null; }
-			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = null; return false; }
+			public Workflow GetWorkflow(Guid workflowId) { return workflows.FirstOrDefault(w => w.Id == workflowId); }
+			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = GetWorkflow(workflowId); return workflow != null; }
+			public T GetService<T>() { return (T)((IServiceProvider)this).GetService(typeof(T)); }
+			object IServiceProvider.GetService(Type serviceType) { return serviceType.IsInstanceOfType(this) ? this : null; }
 		}
 
 		/// <summary>
@@ -124,7 +133,7 @@ namespace SelleZo.Tests
 				.Replace("<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"0\"", "<emailSenderThread type=\"SelleZo.Sequence.WindowsServices.BRS.BuiltinTherads.EmailSender, SelleZo.Sequence.WindowsServices.BRS\" interval=\"10\"")
 				.Replace("smtpPort=\"25\"", "smtpPort=\"" + smtp.Port + "\"")
 				.Replace("messageXsltFolder=\"Xslt\"", "messageXsltFolder=\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Xslt") + "\"")
-				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName)
+				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(WorkflowsDefinitionService).AssemblyQualifiedName)
 				.Replace("<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />", "");
 			int start = config.IndexOf("<providers>"), end = config.IndexOf("</providers>");
 			config = config.Substring(0, start) + "<providers><add type=\"" + typeof(SystemDatabase.MemoryMessageDeliveryDataProvider).AssemblyQualifiedName
@@ -169,7 +178,7 @@ namespace SelleZo.Tests
 			string config = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SelleZo.Sequence.WindowsServices.BRS.exe.config"))
 				.Replace("<add type=\"SelleZo.Sequence.Notifications.Sql.SqlServiceBrokerNotificationServiceFactory, SelleZo.Sequence.Notifications.Sql\" />", "")
 				.Replace("interval=\"1\"", "interval=\"0\"")
-				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(NoWorkflowsDefinitionService).AssemblyQualifiedName)
+				.Replace("SelleZo.Sequence.Runtime.WorkflowDefinitionService, SelleZo.Sequence", typeof(WorkflowsDefinitionService).AssemblyQualifiedName)
 				.Replace("<add type=\"SelleZo.Sequence.Data.EntityModelWorkspaceService, SelleZo.Sequence.Extensions\" />", "");
 			config = config.Substring(0, config.IndexOf("<providers>")) + "<providers><add type=\"SystemDatabase.MemorySubscriberDataProvider, SystemDatabase\" service=\"BRS\" />" + config.Substring(config.IndexOf("</providers>"));
 			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".config");
@@ -187,30 +196,6 @@ namespace SelleZo.Tests
 			}
 		}
 
-		/// <summary>
-		/// A definition service holding one workflow, handed out as the delivery inspector asks for it.
-		/// </summary>
-		public sealed class OneWorkflowDefinitionService : WorkflowEngineService, IWorkflowDefinitionService, IServiceProviderEx
-		{
-			readonly Workflow workflow;
-			public OneWorkflowDefinitionService(Workflow workflow) { this.workflow = workflow; }
-			public IEnumerable<Solution> Solutions { get { return new Solution[0]; } }
-			public IEnumerable<WorkflowSpace> WorkflowSpaces { get { return new[] { workflow.Space }; } }
-			public IEnumerable<Workflow> Workflows { get { return new[] { workflow }; } }
-			public SystemDataManager DataManager { get { return null; } }
-			public WorkflowExtensionManager ExtensionManager { get { return null; } }
-			public WorkflowFactory Factory { get { return null; } }
-			public GlobalWorkflowDefinition GlobalVariables { get { return null; } }
-			public Solution GetSolution(Guid solutionId) { return null; }
-			public bool TryGetSolution(Guid solutionId, out Solution solution) { solution = null; return false; }
-			public WorkflowSpace GetWorkflowSpace(Guid workflowSpaceId) { return null; }
-			public bool TryGetWorkflowSpace(Guid workflowSpaceId, out WorkflowSpace workflowSpace) { workflowSpace = null; return false; }
-			public Workflow GetWorkflow(Guid workflowId) { return workflowId == workflow.Id ? workflow : null; }
-			public bool TryGetWorkflow(Guid workflowId, out Workflow workflow) { workflow = GetWorkflow(workflowId); return workflow != null; }
-			public T GetService<T>() { return (T)((IServiceProvider)this).GetService(typeof(T)); }
-			object IServiceProvider.GetService(Type serviceType) { return serviceType.IsInstanceOfType(this) ? this : null; }
-		}
-
 		[Fact]
 		public void AMessageOfAWorkflowStepThatIsNoMessageActivityKeepsItsSenderModeAndIsCompleted()
 		{
@@ -225,7 +210,7 @@ namespace SelleZo.Tests
 			object inspector = Activator.CreateInstance(
 				Type.GetType("SelleZo.Sequence.WindowsServices.BRS.Data.MessageDeliveryItemInspector, SelleZo.Sequence.WindowsServices", true),
 				BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
-				new object[] { new OneWorkflowDefinitionService(workflow), null, senders, new MessageSendingConfiguration(3, "http://toolkit.local/", "", "", "", false, "localhost", true) }, null);
+				new object[] { new WorkflowsDefinitionService(workflow), null, senders, new MessageSendingConfiguration(3, "http://toolkit.local/", "", "", "", false, "localhost", true) }, null);
 			var item = new MessageDeliveryItem
 			{
 				Id = 42, ToName = "Ann Smith", Email = "asmith@toolkit.local", Format = MessageFormat.Html, MessageDeliveryItemType = MessageDeliveryItemType.EmailOnly,
